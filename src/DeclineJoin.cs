@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class DeclineJoin : MonoBehaviour {
+    public BaseTribePanel ParentPanel;
+    public string PlayerId;
+
+    /// <summary>
+    /// Declines the invite for PlayerId via the parent panel; does nothing if none is set.
+    /// </summary>
+    private void OnClick() {
+        if (ParentPanel) {
+            ParentPanel.DeclineTribeInvite(PlayerId);
+        }
+    }
+}

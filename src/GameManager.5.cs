@@ -1,0 +1,855 @@
+using Prime31;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+public partial class GameManager : MonoBehaviour {
+    void playerDataReceived(string inJsonData) {
+        JSONObject jsonObj = new JSONObject(inJsonData);
+        if (jsonObj == null) {
+            Debug.LogError("Unable to load data from server");
+            Application.Quit();
+        }
+        else {
+            JSONObject errorObj = jsonObj.GetField("error");
+            // An error reply stops loading here and leaves the earlier player data in place.
+            if (errorObj) {
+                Debug.LogError(this.name + ".OnPlayerDataReceived: " + errorObj.str);
+                return;
+            }
+            int version = -1;
+            jsonObj.GetField(ref version, "version");
+            JSONObject id_obj = jsonObj.GetField("playerid");
+            // A profile without a string "playerid" falls back to the "_id" field.
+            if (id_obj == null || !id_obj.IsString) {
+                // try with the old _id format
+                id_obj = jsonObj.GetField("_id");
+            }
+            if (id_obj == null || !id_obj.IsString) {
+                Debug.LogError("Fail! No ID found. Requesting new ID, byebye old save.");
+                // With no usable id, the stored id file is deleted and a new id is requested. This
+                // starts a new save and forces the tutorial.
+                string idfile = System.IO.Path.Combine(Application.persistentDataPath, "playerId.json");
+                if (File.Exists(idfile)) {
+                    File.Delete(idfile);
+                }
+                TutorialsManager.Instance.ForcedStart = true;
+                NetworkManager.Instance.RequestPlayerID(new PlayerIdCallback(new Action<string>(playerIDReceived), true));
+                return;
+            }
+            ffo = new PlayerData();
+            ffo.SetID(id_obj.str);
+            Int32 nCoins = 0, nRum = 0, nSkulls = 0, nPearls = 0, nSpecialEvent = 0;
+            jsonObj.GetField(ref nCoins, "gold");
+            jsonObj.GetField(ref nRum, "rum");
+            jsonObj.GetField(ref nSkulls, "skulls");
+            jsonObj.GetField(ref nPearls, "pearls");
+            jsonObj.GetField(ref nSpecialEvent, "special_event_valentine");
+            // Negative balances from the server are clamped to zero.
+            ffo.SetCoins(Mathf.Max(0, nCoins));
+            ffo.SetRum(Mathf.Max(0, nRum));
+            ffo.SetSkulls(Mathf.Max(0, nSkulls));
+            ffo.SetPearls(Mathf.Max(0, nPearls));
+            ffo.SetSpecialEventCurrency(Mathf.Max(0, nSpecialEvent));
+            Int32 level = 0, xp = 0;
+            jsonObj.GetField(ref level, "xplevel");
+            jsonObj.GetField(ref xp, "xp");
+            ffo.SetLevel(level);
+            ffo.SetXP(xp);
+            // as getting xp and level from server happens at different times, make sure we've got correct max xp
+            if (ffq.ContainsKey(level + 1)) {
+                // Level-map keys run one higher than the server level. For example, server level 4
+                // reads the required XP from key 5.
+                SetMaxXP(ffq[level + 1].requiredXP); // indices on level map are one number higher than on server
+            }
+            JSONObject name_obj = jsonObj.GetField("name");
+            if (name_obj && name_obj.IsString) {
+                ffo.SetName(name_obj.str);
+            }
+            Int32 mansionLevel = 0;
+            if (jsonObj.GetField(ref mansionLevel, "mansionlevel", 0)) {
+                ffo.SetMansionLevel(mansionLevel);
+            }
+            // "socialId" is read only from profile version 8 or higher. Older replies leave it
+            // unset, and a missing version counts as -1.
+            if (version >= 8) {
+                JSONObject socialId_obj = jsonObj.GetField("socialId");
+                if (socialId_obj && socialId_obj.IsString) {
+                    ffo.SetSocialID(socialId_obj.str);
+                }
+            }
+            JSONObject rum_buff_time = jsonObj.GetField("rum_buff_end");
+            if (rum_buff_time && rum_buff_time.IsString) {
+                DateTime rumBuffTime = DateTime.MinValue;
+                // The server sends dates in Finnish culture format. If parsing fails, TryParse
+                // leaves MinValue, which counts as a boost that has already ended.
+                DateTime.TryParse(rum_buff_time.str, new CultureInfo("fi-FI"), DateTimeStyles.None, out rumBuffTime);
+                ffo.SetRumBoostEndTime(rumBuffTime);
+            }
+            JSONObject gold_buff_time = jsonObj.GetField("gold_buff_end");
+            if (gold_buff_time && gold_buff_time.IsString) {
+                DateTime goldBuffTime = DateTime.MinValue;
+                DateTime.TryParse(gold_buff_time.str, new CultureInfo("fi-FI"), DateTimeStyles.None, out goldBuffTime);
+                ffo.SetCoinBoostEndTime(goldBuffTime);
+            }
+            float coin_buff = 0, rum_buff = 0;
+            jsonObj.GetField(ref coin_buff, "gold_buff");
+            jsonObj.GetField(ref rum_buff, "rum_buff");
+            ffo.SetCoinBoostAmount(coin_buff);
+            ffo.SetRumBoostAmount(rum_buff);
+
+            //Special buff : from ads
+            JSONObject special_rum_buff_time = jsonObj.GetField("special_rum_buff_end");
+            if (special_rum_buff_time && special_rum_buff_time.IsString) {
+                DateTime rumBuffTime = DateTime.MinValue;
+                DateTime.TryParse(special_rum_buff_time.str, new CultureInfo("fi-FI"), DateTimeStyles.None, out rumBuffTime);
+                ffo.SetSpecialRumBoostEndTime(rumBuffTime);
+            }
+            JSONObject special_gold_buff_time = jsonObj.GetField("special_gold_buff_end");
+            if (special_gold_buff_time && special_gold_buff_time.IsString) {
+                DateTime goldBuffTime = DateTime.MinValue;
+                DateTime.TryParse(special_gold_buff_time.str, new CultureInfo("fi-FI"), DateTimeStyles.None, out goldBuffTime);
+                ffo.SetSpecialCoinBoostEndTime(goldBuffTime);
+            }
+            float special_coin_buff = 0, special_rum_buff = 0;
+            jsonObj.GetField(ref special_coin_buff, "special_gold_buff");
+            jsonObj.GetField(ref special_rum_buff, "special_rum_buff");
+            ffo.SetSpecialCoinBoostAmount(special_coin_buff);
+            ffo.SetSpecialRumBoostAmount(special_rum_buff);
+
+            //Pearl buff
+            JSONObject pearl_rum_buff_time = jsonObj.GetField("pearl_rum_buff_end");
+            if (pearl_rum_buff_time && pearl_rum_buff_time.IsString) {
+                DateTime rumBuffTime = DateTime.MinValue;
+                DateTime.TryParse(pearl_rum_buff_time.str, new CultureInfo("fi-FI"), DateTimeStyles.None, out rumBuffTime);
+                ffo.SetPearlRumBoostEndTime(rumBuffTime);
+            }
+            JSONObject pearl_gold_buff_time = jsonObj.GetField("pearl_gold_buff_end");
+            if (pearl_gold_buff_time && pearl_gold_buff_time.IsString) {
+                DateTime goldBuffTime = DateTime.MinValue;
+                DateTime.TryParse(pearl_gold_buff_time.str, new CultureInfo("fi-FI"), DateTimeStyles.None, out goldBuffTime);
+                ffo.SetPearlCoinBoostEndTime(goldBuffTime);
+            }
+            JSONObject pearl_leaderxp_buff_time = jsonObj.GetField("pearl_leaderxp_buff_end");
+            if (pearl_leaderxp_buff_time && pearl_leaderxp_buff_time.IsString) {
+                DateTime goldBuffTime = DateTime.MinValue;
+                DateTime.TryParse(pearl_leaderxp_buff_time.str, new CultureInfo("fi-FI"), DateTimeStyles.None, out goldBuffTime);
+                ffo.SetPearlLeaderXpBoostEndTime(goldBuffTime);
+            }
+            float pearl_coin_buff = 0, pearl_rum_buff = 0;
+            jsonObj.GetField(ref pearl_coin_buff, "pearl_gold_buff");
+            jsonObj.GetField(ref pearl_rum_buff, "pearl_rum_buff");
+            ffo.SetPearlCoinBoostAmount(pearl_coin_buff);
+            ffo.SetPearlRumBoostAmount(pearl_rum_buff);
+            float total_play_time = 0;
+            jsonObj.GetField(ref total_play_time, "total_play_time");
+            ffo.SetTotalPlayTime(total_play_time);
+            Int32 barrels_sent = 0, barrels_recv = 0;
+            jsonObj.GetField(ref barrels_sent, "barrels_sent");
+            jsonObj.GetField(ref barrels_recv, "barrels_received");
+            ffo.SetBarrelsSent(barrels_sent);
+            ffo.SetBarrelsRecv(barrels_recv);
+            Int32 pvp_battle_count = 0, col_progress = 0, fame = 0, leaderResetCount = 0;
+            jsonObj.GetField(ref pvp_battle_count, "pvp_battle_count");
+            jsonObj.GetField(ref col_progress, "colonyprogress");
+            jsonObj.GetField(ref fame, "notoriety");
+            jsonObj.GetField(ref leaderResetCount, "leader_resets");
+            ffo.SetPvPBattleCount(pvp_battle_count);
+            ffo.SetColonyProgress(col_progress);
+            ffo.SetFame(fame);
+            ffo.SetLeaderResetCount(leaderResetCount);
+            Int32 towerLevel = 0;
+            jsonObj.GetField(ref towerLevel, "lighthouse_level");
+            ffo.SetTowerLevel(towerLevel);
+            JSONObject tut_time = jsonObj.GetField("tutorial_started");
+            if (tut_time && tut_time.IsString) {
+                DateTime tutStartTime = DateTime.MinValue;
+                DateTime.TryParse(tut_time.str, new CultureInfo("fi-FI"), DateTimeStyles.None, out tutStartTime);
+                ffo.SetTutorialStartTime(tutStartTime);
+            }
+            string analyticsData = string.Empty;
+            string pirateLvlFlags = string.Empty;
+            jsonObj.GetField(ref analyticsData, "analytics_data");
+            jsonObj.GetField(ref pirateLvlFlags, "pirate_level_flags");
+            ffo.SetAnalyticsData(analyticsData);
+            ffo.SetPirateLevelFlags(pirateLvlFlags);
+            Int32 failedAttacks = 0, failedDefenses = 0;
+            jsonObj.GetField(ref failedAttacks, "failed_attacks_in_row");
+            jsonObj.GetField(ref failedDefenses, "failed_defences_in_row");
+            ffo.SetStraightFailedAttacks(failedAttacks);
+            ffo.SetStraightFailedDefenses(failedDefenses);
+
+            JSONObject inviteObj = jsonObj.GetField("invitations");
+            if (inviteObj && inviteObj.Count > 0) {
+                for (int i = 0; i < inviteObj.list.Count; i++) {
+                    JSONObject currentInvite = inviteObj.list[i];
+                    if (!currentInvite || !currentInvite.IsString)
+                        continue;
+
+                    ffo.GetFriendInvites().Add(currentInvite.str);
+                }
+            }
+
+            // language
+            string lang = jsonObj.GetString("lang", Language.CurrentLanguageString());
+            // A missing "lang" falls back to the current language, and an empty one falls back to
+            // "EN".
+            if (string.IsNullOrEmpty(lang))
+                ffo.SetLanguage("EN");
+            else
+                ffo.SetLanguage(lang);
+
+            // The language is applied only when it differs from the current one.
+            if (ffo.GetLanguage() != Language.CurrentLanguageString())
+                Language.ApplyLanguage(ffo.GetLanguage());
+
+            // A known brawl level triggers a brawl date query. Without one, an existing player
+            // (mansion level above 1) has their league fetched separately. New players get
+            // neither.
+            if (jsonObj.HasField("brawl_lvl")) {
+                ffo.SetBrawlLvl((int)jsonObj["brawl_lvl"].n);
+                DoBrawlQuery(true);
+            }
+            else if (ffo.GetMansionLevel() > 1) {
+                //if player already has mansion level (games detected this is not a new player) fetch the user league properties again
+                NetworkManager.Instance.QueueInstruction(new HttpGetUserLeagueConstruct(Instance.get_player_id(), new Action<string>(playerLeagueReceived), null, false));
+            }
+
+            // Missing brawl fields get defaults: -1 for the brawl number and 0 for the others.
+            // Values from an earlier load are not carried over.
+            if (jsonObj.HasField("brawl_nr"))
+                ffo.SetBrawlNr((int)jsonObj["brawl_nr"].n);
+            else
+                ffo.SetBrawlNr(-1);
+
+            if (jsonObj.HasField("brawl_skull"))
+                ffo.SetBrawlSkull((int)jsonObj["brawl_skull"].n);
+            else
+                ffo.SetBrawlSkull(0);
+
+            if (jsonObj.HasField("brawl_prevLVL"))
+                ffo.SetBrawlPrevLvl((int)jsonObj["brawl_prevLVL"].n);
+            else
+                ffo.SetBrawlPrevLvl(0);
+
+            if (jsonObj.HasField("brawl_prevPOS"))
+                ffo.SetBrawlPrevPos((int)jsonObj["brawl_prevPOS"].n);
+            else
+                ffo.SetBrawlPrevPos(0);
+
+            if (jsonObj.HasField("brawl_pts"))
+                ffo.SetBrawlPoolPoints((int)jsonObj["brawl_pts"].n);
+            else
+                ffo.SetBrawlPoolPoints(0);
+
+            // unirate conditions already returned by the server?
+            if (jsonObj.HasField("unirate_conditions"))
+                ffo.SetUniRateConditions(jsonObj["unirate_conditions"].str);
+            else {
+                // get it again then
+                ffo.SetUniRateConditions(string.Empty);
+                // An empty value is stored first, so nothing from earlier is used while the query
+                // runs.
+                DoUniRateQuery(true);
+            }
+
+            // samsung
+            if (jsonObj.HasField("samsung_free_used"))
+                ffo.SetSamsungPurchaseUsed(jsonObj["samsung_free_used"].b);
+            else
+                ffo.SetSamsungPurchaseUsed(false);
+
+            // offline data login
+            if (jsonObj.HasField("_offline_id") && jsonObj["_offline_id"].IsString)
+                ffo.SetOfflineDataLogin(jsonObj["_offline_id"].str);
+
+            string retentionReward = string.Empty;
+            jsonObj.GetField(ref retentionReward, "retention_id");
+            ffo.SetRetentionReward(retentionReward);
+
+            // A missing donation request time becomes MinValue.
+            if (jsonObj.HasField("donation_request_time") && jsonObj["donation_request_time"].IsString)
+                ffo.SetTribeDonationRequestTime(NetworkManager.UnixTimeStampToDateTime(jsonObj["donation_request_time"].str));
+            else
+                ffo.SetTribeDonationRequestTime(DateTime.MinValue);
+
+            // Social details or friends may have loaded before the profile, so their handlers are
+            // run now that player data exists.
+            if (SocialManager.Instance.IsAuthenticated())
+                OnMyDetailsReceived();
+            if (SocialManager.Instance.IsFriendsLoaded())
+                OnMyFriendsReceived();
+
+            JSONObject tribe_obj = jsonObj.GetField("tribe");
+            if (tribe_obj && tribe_obj.IsString) {
+                SetPlayerTribeId(tribe_obj.str);
+            }
+
+            JSONObject fb_obj = jsonObj.GetField("facebook_id");
+            if (fb_obj && fb_obj.IsString) {
+                ffo.SetFacebookIDHASH(NetworkManager.UnHash(fb_obj.str));
+            }
+
+            JSONObject tribe_chat_id_obj = jsonObj.GetField("tribechatid");
+            if (tribe_chat_id_obj && tribe_chat_id_obj.IsString) {
+                ffo.SetTribeChatID(tribe_chat_id_obj.str);
+            }
+
+            int level_wall = 1;
+            jsonObj.GetField(ref level_wall, "walllevel");
+            ffo.SetShieldLevel(level_wall);
+
+            int inGameSessionCount = 1;
+            jsonObj.GetField(ref inGameSessionCount, "_session_count");
+
+            // store player's register date
+            int gameStartedDays = -1;
+            JSONObject creationObj = jsonObj.GetField("created");
+            if (creationObj && creationObj.IsString) {
+                DateTime creationDate = NetworkManager.UTCDateTimeNow();
+                // Only a parsable creation date gives an age. Otherwise -1 is passed on to the
+                // notification and stronghold code.
+                if (DateTime.TryParse(creationObj.str, out creationDate)) {
+                    TimeSpan diff = NetworkManager.UTCDateTimeNow() - creationDate;
+                    // The fractional part is cut off. For example, 2.9 days gives 2.
+                    gameStartedDays = (int)diff.TotalDays;
+                }
+            }
+
+            JSONObject shield_obj = jsonObj.GetField("shield");
+            if (shield_obj && shield_obj.IsString) {
+                ffo.SetShieldEndTimeSeconds(NetworkManager.UnixTimeStampToDateTime(shield_obj.str));
+            }
+            else {
+                // With no shield on the server, the shield ends now, so the player is treated as
+                // unshielded.
+                ffo.SetShieldEndTimeSeconds(NetworkManager.UTCDateTimeNow());
+            }
+
+            JSONObject support_id_obj = jsonObj.GetField("support_id");
+            if (support_id_obj && support_id_obj.IsString) {
+                // The server id comes first, then a temporary id from NetworkManager, and only
+                // then a fresh GUID. This way an existing id is not replaced.
+                ffo.SetSupportId(support_id_obj.str);
+            }
+            else if (!string.IsNullOrEmpty(NetworkManager.Instance.get_tmp_support_id())) {
+                ffo.SetSupportId(NetworkManager.Instance.get_tmp_support_id());
+            }
+            else {
+                ffo.SetSupportId(System.Guid.NewGuid().ToString());
+            }
+
+            int nrOfAttacksDefended = 0;
+            jsonObj.GetField(ref nrOfAttacksDefended, "defences_total");
+            ffo.SetNrOfAttacksDefended(nrOfAttacksDefended);
+
+            DateTime leaderRespawn_time = DateTime.MinValue;
+            JSONObject leader_respawn_time_obj = jsonObj.GetField("leader_respawntime");
+            if (leader_respawn_time_obj && leader_respawn_time_obj.IsString) {
+                // A missing or unparseable time leaves MinValue. The respawn time is still
+                // written, so an old value never survives a reload.
+                DateTime.TryParse(leader_respawn_time_obj.str, new CultureInfo("fi-FI"), DateTimeStyles.None, out leaderRespawn_time);
+            }
+            ffo.SetLeaderRespawnTime(leaderRespawn_time);
+
+            JSONObject last_event_obj = jsonObj.GetField("last_event");
+            if (last_event_obj && last_event_obj.IsString) {
+                eEventType lastSetEventType = eEventType.NONE;
+                ToolKit.TryParseEnum<eEventType>(ref lastSetEventType, last_event_obj.str);
+                ffo.SetLastEvent(lastSetEventType);
+            }
+
+            if (jsonObj.HasField("longest_streak")) {
+                fgc = (int)jsonObj["longest_streak"].n;
+                // Called on both branches so the streak display refreshes even when the server
+                // sent no longest streak.
+                Call_UpdateBrawlStreak(-1); // update with default values, longest winstreak might have been updated
+            }
+            else {
+                fgc = 0;
+                Call_UpdateBrawlStreak(-1); // update with default values, longest winstreak might have been updated
+            }
+
+            if (jsonObj.HasField("cardSystem")) {
+                fhh = jsonObj["cardSystem"].b;
+            }
+            else {
+                fhh = false;
+            }
+
+            // Receives the session count (1 if missing) and the account age in days (-1 if
+            // unknown).
+            NotificationManager.Instance.ScheduleComeBackNotifications(inGameSessionCount, gameStartedDays);
+
+            // event manager
+            EventManager.Instance.SessionCount = inGameSessionCount;
+            PirateEventCreator.StrongholdAgeDays = gameStartedDays;
+
+            // invoke event
+            if (onPlayerLoaded != null)
+                onPlayerLoaded();
+
+            // strongholds
+            get_strongholds(true);
+
+            AdController.Init();
+
+            // apply immunity buff gfx
+            if (NetworkManager.bStats)
+                Adverts.Instance.Reload_immunity_status();
+
+            // load card packages
+            CardManager.LoadAllCards();
+            ChestManager.Init();
+
+            // card rewards
+            NetworkManager.Instance.QueueInstruction(new HttpGetCardsGiftIntervalConstruct(Instance.get_player_id(), (string result) => {
+                // The object may have been destroyed before the reply arrived. Unity's overloaded
+                // == makes a destroyed object compare equal to null.
+                if (this == null) return;
+
+                if (string.IsNullOrEmpty(result)) return;
+
+                JSONObject jsonObject = new JSONObject(result);
+                if (jsonObject == null) return;
+
+                JSONObject cards = jsonObject.GetField("cards");
+                if (cards == null || !cards.isContainer) return;
+
+                // The list is replaced, not appended to, so each reply gives a fresh card set.
+                // Entries that are null are skipped.
+                DailyCardGameParams.cards = new List<DailyCardGame.CardDetails>(cards.list.Count);
+                for (int idx = 0; idx < cards.list.Count; idx++) {
+                    JSONObject card = cards.list[idx];
+                    if (!card) continue;
+
+                    var details = default(DailyCardGame.CardDetails);
+
+                    JSONObject type = card.GetField("type");
+                    if (type && type.IsString)
+                        ToolKit.TryParseEnum<CardRewards>(ref details.reward, type.str);
+
+                    card.GetField(ref details.amount, "amount");
+                    DailyCardGameParams.cards.Add(details);
+                }
+
+                JSONObject jackpot = jsonObject.GetField("jackpot");
+                // Jackpot and config values are overwritten only when their object is present.
+                // Otherwise earlier values stay.
+                if (jackpot != null && jackpot.isContainer) {
+                    jackpot.GetField(ref DailyCardGameParams.jackpotChance, "chance");
+                    jackpot.GetField(ref DailyCardGameParams.jackpotValue, "reward");
+                    jackpot.GetField(ref DailyCardGameParams.jackpotCost, "cost");
+                    jackpot.GetField(ref DailyCardGameParams.jackpotPool, "pool");
+                }
+
+                JSONObject config = jsonObject.GetField("config");
+                if (config != null && config.isContainer) {
+                    config.GetField(ref DailyCardGameParams.extraDrawCost, "extra_draw_cost");
+                    config.GetField(ref DailyCardGameParams.minReward, "min_reward");
+                }
+            }));
+
+            NGAnalyticsSender.playerLoaded = true;
+
+            // Adds the listener only once, even when player data loads more than once.
+            if (this.GetComponent<FacebookEventListener>() == null) {
+                this.gameObject.AddComponent<FacebookEventListener>();
+            }
+
+            FacebookCombo.init();
+            FacebookAndroid.setSessionLoginBehavior(FacebookSessionLoginBehavior.SSOOnly);
+            // Friends are fetched each time a Facebook session opens.
+            FacebookManager.sessionOpenedEvent += Get_friends;
+
+            // check if we've got friends
+            NetworkManager.Instance.AddInstruction(new HttpGetListConstruct("/friends/" + get_player_id(),
+                new Hashtable() { { "start", 0 }, { "limit", 100 } },
+                registerFriends, false, 180));
+
+            // immunity
+            NetworkManager.Instance.AddInstruction(new HttpGetStandardConstruct("/immunity_cooldown/" + get_player_id(), null,
+                (string result) => { ffo.SetImmunityJSONArray(new JSONObject(result)); }, false, 0));
+
+            GetMyTribeInfo();
+            checkInbox();
+
+            if (LoadingScreen.instance)
+                LoadingScreen.instance.Finish("PlayerDataLoaded");
+        }
+    }
+
+    public void GetMyTribeInfo() {
+        // An empty tribe id means no tribe. The info is reset to default and the listeners are
+        // still notified.
+        if (get_player_tribe_id() != string.Empty)
+            NetworkManager.Instance.AddInstruction(new HttpGetTribeBasicInfoConstruct(get_player_tribe_id(), true, tribeInfoReceived));
+        else {
+            ffo.SetTribeBasicInfo(default(TribeBasicInfo));
+            if (fff != null)
+                fff();
+        }
+    }
+
+    void playerLeagueReceived(string inJsonData) {
+        JSONObject jsonObj = new JSONObject(inJsonData);
+        if (jsonObj.HasField("brawl_lvl"))
+            ffo.SetBrawlLvl((int)jsonObj["brawl_lvl"].n);
+
+        if (jsonObj.HasField("brawl_nr"))
+            ffo.SetBrawlNr((int)jsonObj["brawl_nr"].n);
+        DoBrawlQuery(true);
+    }
+
+    void tribeInfoReceived(string tribeDetails) {
+        // Skips replies that arrive after destruction, as well as empty ones, so the tribe info
+        // already held is kept.
+        if (this == null || string.IsNullOrEmpty(tribeDetails))
+            return;
+
+        JSONObject tribe_basic_info_json = new JSONObject(tribeDetails);
+        TribeBasicInfo newTribeInfo = new TribeBasicInfo(tribe_basic_info_json);
+        ffo.SetTribeBasicInfo(newTribeInfo);
+        if (fff != null)
+            fff();
+    }
+
+    internal void updatePlayerProps() {
+        if (!string.IsNullOrEmpty(get_player_id()) && NetworkManager.Instance)
+            NetworkManager.Instance.QueueInstruction(new HttpGetUserPropsConstruct(get_player_id(), false, new Action<string>(playerTribeIdReceived)));
+    }
+
+    private void playerTribeIdReceived(string json) {
+        // An "offline" reply leaves the tribe id unchanged and does not notify the listeners.
+        if (this == null || json == "offline")
+            return;
+
+        JSONObject jsonObj = new JSONObject(json);
+        if (jsonObj.HasField("tribe")) {
+            SetPlayerTribeId(jsonObj["tribe"].str);
+            ffo.SetTribeId(get_player_tribe_id());
+        }
+        if (fff != null)
+            fff();
+    }
+
+    // brawl
+    internal void DoBrawlQuery(bool fallback) {
+        // Must be set before the start-date request so its reply fills the current start rather
+        // than the next one.
+        fhm = true;
+        tryBrawlEndDate(fallback);
+        tryBrawlStartDate(fallback);
+    }
+
+    internal void tryBrawlEndDate(bool fallback) {
+        // -1 means no end-date request is pending. The returned handle stops a second request from
+        // being queued while one is outstanding.
+        if (fhi == -1 && NetworkManager.Instance)
+            fhi = NetworkManager.Instance.AddInstruction(new HttpGetTimeLeftForEventConstruct("BRAWL_NEXT_END_DATE", new Action<string>(brawlNextEndDateRetrieved), fallback));
+    }
+
+    internal void brawlNextEndDateRetrieved(string result) {
+        // The literal "null" reply is ignored, and the pending handle stays set.
+        if (result == "null")
+            return;
+
+        JSONObject jsonObj = new JSONObject(result);
+        // Quote characters are stripped before conversion. With no value, the end date is set to
+        // now.
+        if (jsonObj["value"] != null)
+            fgg = Convert.ToDateTime(jsonObj["value"].str.Replace("\"", string.Empty)).ToUniversalTime();
+        else
+            fgg = NetworkManager.UTCDateTimeNow().ToUniversalTime();
+
+        // Clearing the handle allows the next tryBrawlEndDate call to queue a new request. A
+        // literal "null" reply returns early and leaves the handle set.
+        fhi = -1;
+    }
+
+    internal void tryBrawlStartDate(bool fallback) {
+        if (fhj == -1 && NetworkManager.Instance) {
+            fhj = NetworkManager.Instance.AddInstruction(
+                new HttpGetTimeLeftForEventConstruct("BRAWL_NEXT_START_DATE", new Action<string>(brawlNextStartDateRetrieved), fallback));
+        }
+    }
+
+    internal void brawlNextStartDateRetrieved(string result) {
+        if (result == "null")
+            return;
+
+        JSONObject jsonObj = new JSONObject(result);
+        if (jsonObj["value"] != null) {
+            // The first start date after DoBrawlQuery is the current brawl's start, and the next
+            // start is unknown until asked again, so it is held at MaxValue. Later replies fill
+            // the next start instead.
+            if (fhm) {
+                fgi = Convert.ToDateTime(jsonObj["value"].str.Replace("\"", string.Empty)).ToUniversalTime();
+                fgh = DateTime.MaxValue;
+                fhm = false;
+            }
+            else {
+                fgh = Convert.ToDateTime(jsonObj["value"].str.Replace("\"", string.Empty)).ToUniversalTime();
+            }
+        }
+        // Resets the pending marker so tryBrawlStartDate can ask again. This happens even when the
+        // reply had no "value" field.
+        fhj = -1;
+    }
+
+    internal void DoNextBrawlQuery() {
+        if (NetworkManager.Instance == null)
+            return;
+
+        // -1 means no league-data request is pending, so each query is queued at most once at a
+        // time.
+        if (fhk == -1)
+            fhk = NetworkManager.Instance.AddInstruction(new HttpGetLeaderBrawlDataConstruct(get_player_id(), new Action<string>(leaderBrawlDataReceived), null, false));
+
+        if (fhl == -1)
+            fhl = NetworkManager.Instance.AddInstruction(new HttpGetTimeLeftForEventConstruct("BRAWL_COMBAT_ENABLED", new Action<string>(brawlEnabledFlagReceived), false));
+
+        // MaxValue stands for an unknown end date until brawlNextEndDateRetrieved stores the
+        // reply.
+        fgg = DateTime.MaxValue;
+        tryBrawlEndDate(false);
+
+        // Moves the known next start into the current slot. MaxValue marks the next start as
+        // unknown until a later start-date reply sets it.
+        fgi = fgh;
+        fgh = DateTime.MaxValue;
+    }
+
+    private void leaderBrawlDataReceived(string result) {
+        if (result == "null")
+            return;
+
+        JSONObject jsonObj = new JSONObject(result);
+        // An empty reply logs an error and returns before the handle is reset.
+        if (jsonObj.IsNull) {
+            Debug.LogError("OnPlayerLeagueDataLoaded got nothing!");
+            return;
+        }
+
+        if (jsonObj.HasField("brawl_lvl"))
+            ffo.SetBrawlLvl((int)jsonObj["brawl_lvl"].n);
+
+        if (jsonObj.HasField("brawl_nr"))
+            ffo.SetBrawlNr((int)jsonObj["brawl_nr"].n);
+        else
+            ffo.SetBrawlNr(-1);
+
+        if (jsonObj.HasField("brawl_skull"))
+            ffo.SetBrawlSkull((int)jsonObj["brawl_skull"].n);
+        else
+            ffo.SetBrawlSkull(0);
+
+        if (jsonObj.HasField("brawl_prevLVL"))
+            ffo.SetBrawlPrevLvl((int)jsonObj["brawl_prevLVL"].n);
+        else
+            ffo.SetBrawlPrevLvl(0);
+
+        if (jsonObj.HasField("brawl_prevPOS"))
+            ffo.SetBrawlPrevPos((int)jsonObj["brawl_prevPOS"].n);
+        else
+            ffo.SetBrawlPrevPos(0);
+
+        if (jsonObj.HasField("brawl_pts"))
+            ffo.SetBrawlPoolPoints((int)jsonObj["brawl_pts"].n);
+        else
+            ffo.SetBrawlPoolPoints(0);
+
+        fhk = -1;
+    }
+
+    private void brawlEnabledFlagReceived(string result) {
+        JSONObject jsonObj = new JSONObject(result);
+        // Defaults to disabled when the reply has no "value" field.
+        fgj = false;
+        jsonObj.GetField(ref fgj, "value");
+        fhl = -1;
+    }
+
+    internal void ActivateBrawl() {
+        JSONObject json = new JSONObject(JSONObject.Type.OBJECT);
+        json.AddField("player_id", GameManager.Instance.get_player_id());
+        NetworkManager.Instance.AddInstruction(new HttpGetStandardConstruct("/activate_pvp/" + GameManager.Instance.get_player_id(), new Hashtable() { { "data", json.Print() } },
+            new Action<string>(brawlActivatedWithNotorietyValue), false, 0));
+
+        // The forced start coroutine is skipped when that flag is set. The timer coroutines always
+        // start.
+        if (!fho) {
+            StartCoroutine(ForceBrawlStart());
+        }
+        StartCoroutine(BrawlTimerCheck());
+        StartCoroutine(LighthouseTimerCheck());
+    }
+
+    private void brawlActivatedWithNotorietyValue(string result) {
+        // The friends list is refreshed on every activation reply, even one that cannot be parsed.
+        brawlEnemyUpdateDone(string.Empty);
+
+        JSONObject jsonObj = new JSONObject(result);
+        if (jsonObj == null)
+            return;
+
+        int fame = 0;
+        jsonObj.GetField(ref fame, "notoriety");
+        // A missing notoriety field sets the value to 0.
+        SetNotorietyValue(fame);
+
+        // new shield was calculated at the server, update the local time
+        JSONObject shield_obj = jsonObj.GetField("shield");
+        if (shield_obj && shield_obj.IsString)
+            ffo.SetShieldEndTimeSeconds(NetworkManager.UnixTimeStampToDateTime(shield_obj.str));
+        else
+            ffo.SetShieldEndTimeSeconds(NetworkManager.UTCDateTimeNow());
+
+        if (BuildingManager.Instance != null)
+            BuildingManager.Instance.EnableMovement(eBuildingType.LIGHTHOUSE);
+    }
+
+    internal bool has_player_info(string id) {
+        // Returns false while the cache is null rather than throwing.
+        return fez == null ? false : fez.ContainsKey(id);
+    }
+
+    internal void brawlEnemyUpdateDone(string clear_id) {
+        if (this == null)
+            return;
+
+        Hashtable data = new Hashtable();
+        data.Add("start", 0);
+        data.Add("limit", 100);
+        NetworkManager.Instance.QueueInstruction(new HttpGetStandardConstruct("/friends/" + get_player_id(), data, new Action<string>(registerFriends), false, 0));
+    }
+
+    private void registerFriends(string request) {
+        if (this == null)
+            return;
+
+        // The cache is rebuilt from scratch on each reply, so players missing from the reply drop
+        // out of it.
+        fez.Clear();
+        JSONObject jobject = new JSONObject(request);
+        JSONObject ja = jobject.GetField("results");
+        for (int i = 0; i < ja.Count; i++) {
+            JSONObject jo = ja[i];
+            if (!jo) continue;
+
+            string id = jo.GetString("_id", null);
+            // Entries without an id are skipped, because the id is the dictionary key.
+            if (string.IsNullOrEmpty(id)) continue;
+
+            fez.Add(id, new PlayerInfo(id, jo));
+        }
+        fgd = fez.Count;
+        if (ffd != null)
+            ffd();
+    }
+
+    internal List<PlayerInfo> GetCachedFriends() {
+        return fez.Values.ToList();
+    }
+
+    internal PlayerInfo GetCachedPlayer(string player_id) {
+        foreach (PlayerInfo pp in fez.Values) {
+            if (pp.id != player_id)
+                continue;
+            return pp;
+        }
+
+        // Returns the default PlayerInfo when no cached friend matches the id.
+        return default(PlayerInfo);
+    }
+
+    internal void checkFriendInvites(string source) {
+        if (this == null) return;
+
+        // The flag lets only one friend-request query run at a time. It is cleared once the
+        // response has been handled.
+        if (!fhn && NetworkManager.Instance) {
+            fhn = true;
+
+            HttpGetStandardConstruct req = new HttpGetStandardConstruct("/friends/request/" + Instance.get_player_id(), null,
+                new Action<string>((response) => {
+                    if (this == null) return;
+
+                    bool refreshFriends = false;
+                    FriendInvite invite;
+                    JSONObject jsonObj = new JSONObject(response);
+                    JSONObject requests_obj = jsonObj.GetField("requests");
+                    if (requests_obj) {
+                        ffa.Clear();
+                        ffb.Clear();
+                        for (Int32 i = 0; i < requests_obj.Count; i++) {
+                            JSONObject invite_obj = requests_obj[i];
+                            if (!invite_obj) continue;
+
+                            invite = new FriendInvite();
+                            // Each field keeps the value the new invite already holds when the
+                            // request object lacks it.
+                            if (invite != null) {
+                                invite.invite_id = invite_obj.GetString("_id", invite.invite_id);
+                                invite.invite_message = invite_obj.GetString("message", invite.invite_message);
+                                invite.invite_from = invite_obj.GetString("from", invite.invite_from);
+                                invite.invite_to = invite_obj.GetString("to", invite.invite_to);
+                                invite.friend_name = invite_obj.GetString("name", invite.friend_name);
+                                invite.tribe_name = invite_obj.GetString("tribe", invite.tribe_name);
+
+                                // Requests this player received go to one list and requests this
+                                // player sent go to the other, decided by the sender id.
+                                if (invite.invite_from != get_player_id()) {
+                                    ffa.Add(invite);
+                                }
+                                else {
+                                    ffb.Add(invite);
+                                }
+
+                                // Stop after the first match: removing from the dictionary while
+                                // it is being enumerated would throw on the next step.
+                                foreach (string invite_getter in fez.Keys) {
+                                    if (invite_getter == invite.invite_from || invite_getter == invite.invite_to) {
+                                        fez.Remove(invite_getter);
+                                        refreshFriends = true;
+                                        break;
+                                    }
+                                }
+                            }
+                        }
+                    }
+
+                    // check if one of these is an accepted request
+                    Int32 nAcceptedInvitesSize = 0;
+                    JSONObject accepted_obj = jsonObj.GetField("accepted");
+                    if (accepted_obj) {
+                        nAcceptedInvitesSize = accepted_obj.Count;
+                        if (nAcceptedInvitesSize > 0) {
+                            refreshFriends = true;
+                        }
+                    }
+
+                    // A removed pending friend or any accepted request makes the cached friends
+                    // list stale, so it is fetched again.
+                    if (refreshFriends) {
+                        // refresh friends list
+                        brawlEnemyUpdateDone(string.Empty);
+                    }
+
+                    // The flag is cleared only once the whole response has been processed, so
+                    // another check cannot start halfway through.
+                    fhn = false;
+
+                    if (ffc != null)
+                        ffc();
+                }
+                ), false, 0);
+
+            NetworkManager.Instance.QueueInstruction(req);
+        }
+    }
+}

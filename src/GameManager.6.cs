@@ -1,0 +1,680 @@
+using UnityEngine;
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.Text;
+using System.Collections;
+using System.Collections.Generic;
+using Holoville.HOTween.Plugins;
+
+public partial class GameManager : MonoBehaviour
+{
+	internal ChatMessageCountHandler GetChatMessageCountHandler()
+	{
+		return this.ffm;
+	}
+
+	internal void OnInventoryDataReceived(string _data)
+	{
+		// Unity's overloaded equality makes a destroyed MonoBehaviour compare equal to null, so a
+		// network reply that arrives after this manager is destroyed stops here.
+		if (this == null)
+		{
+			return;
+		}
+		this.frw().Clear();
+		JSONObject jsonobject = new JSONObject(_data, -2, false, false);
+		// Only a single-element outer array is read. Any other shape leaves the list cleared, but
+		// fhq is still reset and the event still fires, so listeners must handle an empty list.
+		if (jsonobject.list != null && jsonobject.list.Count == 1)
+		{
+			using (List<JSONObject>.Enumerator enumerator = jsonobject.list[0].list.GetEnumerator())
+			{
+				while (enumerator.MoveNext())
+				{
+					JSONObject jsonobject2 = enumerator.Current;
+					this.frw().Add(jsonobject2.str);
+				}
+			}
+		}
+		this.fhq = false;
+		if (GameManager.ffe != null)
+		{
+			GameManager.ffe();
+		}
+	}
+
+	internal void OnApplicationsDataReceived(string _data)
+	{
+		// Same guard against replies arriving after this object is destroyed.
+		if (this == null)
+		{
+			return;
+		}
+		this.frw().Clear();
+		JSONObject jsonobject = new JSONObject(_data, -2, false, false);
+		// A missing or non-container "applications" field leaves fry uncalled. fhq is still reset
+		// and fff still raised.
+		if (jsonobject["applications"] != null && jsonobject["applications"].isContainer)
+		{
+			this.fry(jsonobject["applications"].list.Count);
+		}
+		this.fhq = false;
+		if (GameManager.fff != null)
+		{
+			GameManager.fff();
+		}
+	}
+
+	internal bool HasLocalBattleWith(string hashID)
+	{
+		if (this.ffb.Count > 0)
+		{
+			foreach (cj battle in this.ffb)
+			{
+				// A battle matches in either direction: this player as afi against hashID as afj,
+				// or the reverse.
+				if ((battle.afj == hashID && battle.afi == this.flm()) || (battle.afj == this.flm() && battle.afi == hashID))
+				{
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
+	internal void SavePlayerData(bool use_safe)
+	{
+		// Saving is refused without a player id, because the id is both the request key and the
+		// "playerid" field.
+		if (string.IsNullOrEmpty(this.ffo.jfd()))
+		{
+			Debug.LogError("GameManager.SavePlayerData() NOT SAVING SHIT NO PLAYERID", 0);
+			return;
+		}
+		JSONObject jsonobject = new JSONObject(JSONObject.Type.OBJECT);
+		jsonobject.AddField("version", PlayerData.PLAYER_DATA_VERSION);
+		jsonobject.AddField("playerid", this.ffo.jfd());
+		jsonobject.AddField("name", NetworkManager.ihq(this.ffo.jfn()));
+		jsonobject.AddField("facebook_id", NetworkManager.iht(this.ffo.jff()));
+		jsonobject.AddField("gold", this.ffo.jfr());
+		jsonobject.AddField("rum", this.ffo.jft());
+		jsonobject.AddField("skulls", this.ffo.jfv());
+		jsonobject.AddField("pearls", this.ffo.jfx());
+		jsonobject.AddField("special_event_valentine", this.ffo.jfz());
+		jsonobject.AddField("xp", this.ffo.jgf());
+		jsonobject.AddField("xplevel", this.ffo.jgh());
+		jsonobject.AddField("mansionlevel", this.ffo.jgj());
+		jsonobject.AddField("lighthouse_level", this.ffo.joa());
+		jsonobject.AddField("colonyprogress", this.ffo.jgp());
+		jsonobject.AddField("tribechatid", this.ffo.jfl());
+		jsonobject.AddField("gold_buff", this.ffo.jhp());
+		// All dates are written with the fixed fi-FI culture so the text format does not depend on
+		// the device locale. Reading code must parse with the same culture, so change every one of
+		// these together.
+		jsonobject.AddField("gold_buff_end", this.ffo.jhn().ToString(new CultureInfo("fi-FI")));
+		jsonobject.AddField("rum_buff", this.ffo.jif());
+		jsonobject.AddField("rum_buff_end", this.ffo.jid().ToString(new CultureInfo("fi-FI")));
+		jsonobject.AddField("pearl_gold_buff", this.ffo.jht());
+		jsonobject.AddField("pearl_rum_buff", this.ffo.jij());
+		jsonobject.AddField("pearl_rum_buff_end", this.ffo.jih().ToString(new CultureInfo("fi-FI")));
+		jsonobject.AddField("pearl_gold_buff_end", this.ffo.jhr().ToString(new CultureInfo("fi-FI")));
+		jsonobject.AddField("special_gold_buff", this.ffo.jib());
+		jsonobject.AddField("special_rum_buff", this.ffo.jin());
+		jsonobject.AddField("special_gold_buff_end", this.ffo.jhz().ToString(new CultureInfo("fi-FI")));
+		jsonobject.AddField("special_rum_buff_end", this.ffo.jil().ToString(new CultureInfo("fi-FI")));
+		jsonobject.AddField("walllevel", this.ffo.jgl());
+		jsonobject.AddField("total_play_time", this.ffo.jkh());
+		jsonobject.AddField("tutorial_started", this.ffo.jna().ToString(new CultureInfo("fi-FI")));
+		jsonobject.AddField("analytics_data", this.ffo.jmy());
+		jsonobject.AddField("unirate_conditions", this.ffo.jmw());
+		jsonobject.AddField("pirate_level_flags", this.ffo.jln());
+		jsonobject.AddField("support_id", this.ffo.jok());
+		jsonobject.AddField("last_event", this.fgl.ToString());
+		jsonobject.AddField("lang", this.ffo.jom());
+		jsonobject.AddField("retention_id", this.ffo.joq());
+		// The push token is sent only when it is non-empty and differs from the last one sent. fhr
+		// records what was sent, so later saves omit it.
+		if (this.fhr != NotificationManager.m_NotificationToken && NotificationManager.m_NotificationToken != string.Empty)
+		{
+			jsonobject.AddField("push_token", NotificationManager.m_NotificationToken);
+			this.fhr = NotificationManager.m_NotificationToken;
+		}
+		string text = jsonobject["playerid"].str;
+		// The safe path cancels any still-pending save request (fhs, where -1 means none) and
+		// queues a new one. It also drops any deferred snapshot in fey.
+		if (use_safe)
+		{
+			this.fey = null;
+			if (this.fhs != -1)
+			{
+				NetworkManager.Instance.igr(this.fhs);
+			}
+			GameManager gameManager = this;
+			NetworkManager instance = NetworkManager.Instance;
+			string id = text;
+			Hashtable hashtable = new Hashtable();
+			hashtable.Add("id", text);
+			hashtable.Add("data", jsonobject.Print(false));
+			gameManager.fhs = instance.igp(new q(id, hashtable, new Action<string>(this.OnPlayerSaveCallbackReceived), false));
+			return;
+		}
+		// fey holds the latest deferred snapshot. The coroutine starts only when none is pending,
+		// so repeated calls replace the payload instead of starting more coroutines.
+		if (this.fey == null)
+		{
+			base.StartCoroutine(this.fuk());
+		}
+		GameManager gameManager2 = this;
+		string id2 = text;
+		Hashtable hashtable2 = new Hashtable();
+		hashtable2.Add("id", text);
+		hashtable2.Add("data", jsonobject.Print(false));
+		gameManager2.fey = new q(id2, hashtable2, new Action<string>(this.OnPlayerSaveCallbackReceived), false);
+	}
+
+	private void OnPlayerSaveCallbackReceived(string _data)
+	{
+		if (this == null)
+		{
+			return;
+		}
+		// Marks that no safe save is pending, so the next safe save has nothing to cancel.
+		this.fhs = -1;
+		if (GameManager.ffg != null)
+		{
+			GameManager.ffg();
+		}
+	}
+
+	internal void LoadLevel(int level, LevelType type)
+	{
+		// Battle levels default the id to the local player's id. Other types get an empty id.
+		this.LoadLevel(level, type, (type != LevelType.BATTLE) ? string.Empty : Instance.flm(), string.Empty, string.Empty);
+	}
+
+	internal void LoadLevel(int level, LevelType type, string id, string persist, string file_name)
+	{
+		GUIManager.Instance.ShowLoadingScreen();
+		// Visiting a friend's stronghold sends a request whose reply is ignored and bumps the
+		// visit counter.
+		if (type == LevelType.FRIEND_STRONGHOLD)
+		{
+			NetworkManager.Instance.igo(new bb(id, true, new Action<string>(delegate(string _www_data)
+			{
+			})));
+			PlayerData player_data = this.ffo;
+			player_data.jkk(player_data.jkj() + 1);
+		}
+		if (GameManager.fic != null)
+		{
+			GameManager.fic(type);
+		}
+		// Level data is set before fum starts, since the coroutine works from fgz, fht and fhu.
+		this.fgz = new LevelData(level, type, id, persist);
+		this.fht = file_name;
+		this.fhu = level;
+		base.StartCoroutine(this.fum());
+	}
+
+	internal void LoadLevel(string level, LevelType type)
+	{
+		this.LoadLevel(level, type, (type != LevelType.BATTLE) ? string.Empty : Instance.flm(), string.Empty);
+	}
+
+	internal void LoadLevel(string level, LevelType type, string id, string persist)
+	{
+		int num = -1;
+		// Asset-bundle levels have no build index and use -1. A scene name that is not found is
+		// logged and still loaded with index -1.
+		if (!BuildScenes.Instance.IsAssetBundleLevel(level))
+		{
+			num = BuildScenes.Instance.GetIndexOfLevel(level);
+			if (num == -1)
+			{
+				Debug.LogError("The scene \"" + level + "\" could not be found!", 0);
+			}
+			this.LoadLevel(num, type, id, persist, level);
+		}
+		else
+		{
+			this.LoadLevel(-1, type, id, persist, level);
+		}
+	}
+
+	private void loadLevelBundle(AssetBundleRequest bundle)
+	{
+		if (this == null)
+		{
+			return;
+		}
+		// The handler is removed before loading so this bundle cannot call it again.
+		bundle.OnLoaded -= new AssetBundleRequest.BundleDelegate(this.loadLevelBundle);
+		bundle.LoadResource(this.fhw + "_shared");
+		UnityEngine.Object.Destroy(bundle);
+		// fhv records that the shared part has loaded.
+		this.fhv = true;
+	}
+
+	private void loadSharedLevelBundle(AssetBundleRequest bundle)
+	{
+		this.fhx = null;
+		bundle.LoadResource(this.fhw);
+		bundle.OnLoaded -= new AssetBundleRequest.BundleDelegate(this.loadSharedLevelBundle);
+		UnityEngine.Object.Destroy(bundle);
+		base.StartCoroutine(this.fup());
+	}
+
+	private void OnLevelWasLoaded(int level)
+	{
+		base.StartCoroutine(this.fuq(level));
+	}
+
+	internal void LoadLeadersAndTreasures()
+	{
+		Instance.ftd();
+		UnitManager.Instance.LoadUnits();
+		Instance.LoadColonies();
+		Instance.fso();
+	}
+
+	internal void SetLeader(UnitTypes type)
+	{
+		LeaderManager.Instance.Leader = type;
+	}
+
+	internal void ShowUnitIntros()
+	{
+		// Nothing happens while fhz is set or the intro queue is empty.
+		if (this.fhz || this.ffz.Count == 0)
+		{
+			return;
+		}
+		base.StartCoroutine(this.fuv());
+	}
+
+	private bool CanShowUnitIntro()
+	{
+		// Intros play only in a battle level with no tutorial running, no loading screen, and no
+		// in-game window, account dialog, production screen, radial menu or reward panel open.
+		return TutorialsManager.Instance && TutorialsManager.Instance.GetCurrentRunningTutorial() == TutorialType.FIRST_PLAY_NO_TUTORIAL && GUIManager.Instance && !GUIManager.Instance.loadingSreenIsOn && !GUIManager.Instance.AnyInGameWindowVisible && !(SelectAccountDialog.instance) && !(ProductionScreen.instance) && !RadialMenu.current && !RewardPanel.instance && this.CurrentLevel != null && this.CurrentLevel.LevelType == LevelType.BATTLE;
+	}
+
+	internal bool IsDailyCardGameActive()
+	{
+		// With no app parameter the daily card game counts as active. The parameter is a bool, and
+		// false turns it off.
+		int state = 1;
+		if (LocalGame.hpj != null && LocalGame.hpj.HasField("DailyCardGame"))
+		{
+			string key = "DailyCardGame";
+			JSONObject field;
+			// HasField was already checked above, so this branch always takes the field.
+			if (LocalGame.hpj.HasField(key))
+			{
+				field = LocalGame.hpj.GetField("DailyCardGame");
+			}
+			else
+			{
+				Debug.LogError("LocalGame.GetAppParameterValue NO PARAMETER " + key, 0);
+				field = new JSONObject(JSONObject.Type.NULL);
+			}
+			state = ((!field.b) ? 0 : 1);
+		}
+		// The result is cached in fia as well as returned.
+		this.fia = state > 0;
+		return this.fia;
+	}
+
+	internal void ShowDailyCardGame()
+	{
+		UIPanel uipanel = GUIManager.Instance.ShowInGamePanel(PanelContainer.ContainerID.CARD_GAME, true);
+		if (uipanel)
+		{
+			DailyCardGame component = uipanel.GetComponent<DailyCardGame>();
+			if (component)
+			{
+				component.Init(this.fga, this.fgb);
+			}
+		}
+	}
+
+	internal void LeaveAttack(string type)
+	{
+		Hashtable hashtable = new Hashtable();
+		JSONObject jsonobject = new JSONObject(JSONObject.Type.OBJECT);
+		jsonobject.AddField("action", "leave");
+		jsonobject.AddField("playerid", Instance.flm());
+		NetworkManager instance = NetworkManager.Instance;
+		string hashid = type;
+		Hashtable hashtable2 = hashtable;
+		hashtable.Add("data", jsonobject.Print(false));
+		instance.igo(new bm(hashid, hashtable2, new Action<string>(delegate(string _www_data)
+		{
+			this.flg(string.Empty);
+			GUIManager.Instance.HideCurrentInGamePanelImmediate();
+			UIPanel uipanel = GUIManager.Instance.ShowInGamePanel(PanelContainer.ContainerID.SOCIAL_HUB, true);
+			if (uipanel)
+			{
+				MenuWindow component = uipanel.GetComponent<MenuWindow>();
+				if (component)
+				{
+					component.__nd12db43d5e9c604e526fcef0(MenuWindow.MENU_WINDOW_TYPE.MENU_WINDOW_FACEBOOK_FRIENDS);
+				}
+			}
+		}), false));
+	}
+
+	internal void RequestAttacks()
+	{
+		if (this.flm() == null)
+		{
+			return;
+		}
+		NetworkManager.Instance.ign(new h("/attack/" + this.flm(), null, new Action<string>(this.OnGetAttackSelfData), true, 0));
+	}
+
+	private void OnGetAttackSelfData(string www_data)
+	{
+		JSONObject jsonobject = new JSONObject(www_data, -2, false, false);
+		if (!jsonobject)
+		{
+			return;
+		}
+		JSONObject field = jsonobject.GetField("attacks");
+		if (!field || field.list == null)
+		{
+			return;
+		}
+		if (field.list.Count > 0)
+		{
+			base.StartCoroutine(this.fvc(field));
+		}
+	}
+
+	internal void RequestMessages()
+	{
+		if (this.flm() == null)
+		{
+			return;
+		}
+		NetworkManager.Instance.igp(new h("/messages/" + this.flm(), null, new Action<string>(this.OnGetMessage), false, 1000));
+	}
+
+	private void OnGetMessage(string www_data)
+	{
+		JSONObject jsonobject = new JSONObject(www_data, -2, false, false);
+		if (jsonobject == null || jsonobject.IsNull)
+		{
+			return;
+		}
+		JSONObject field = jsonobject.GetField("message");
+		if (field == null || field.IsNull)
+		{
+			return;
+		}
+		base.StartCoroutine(this.fvf(field));
+	}
+
+	private void OnGoCardGame(string data)
+	{
+		// fix(true) runs before parsing, so it still runs when the reply cannot be parsed.
+		this.fix(true);
+		JSONObject jsonobject = new JSONObject(data, -2, false, false);
+		if (!jsonobject)
+		{
+			return;
+		}
+		// Missing values default to 0 draws and 1 day. These are the values ShowDailyCardGame
+		// passes to Init.
+		this.fga = jsonobject.GetInt("draws", 0);
+		this.fgb = jsonobject.GetInt("days", 1);
+	}
+
+	internal void SetGoldBuff(int amount_100th, int duration)
+	{
+		// The amount is in hundredths and duration in hours. For example, 50 and 24 give +0.5 gold
+		// for 24 hours from server time. Each buff setter saves immediately through the deferred
+		// path.
+		this.flx((float)amount_100th / 100f);
+		this.flv(NetworkManager.iha() + new TimeSpan(duration, 0, 0));
+		this.SavePlayerData(false);
+	}
+
+	internal void SetRumBuff(int amount_100th, int duration)
+	{
+		this.fml((float)amount_100th / 100f);
+		this.fmj(NetworkManager.iha() + new TimeSpan(duration, 0, 0));
+		this.SavePlayerData(false);
+	}
+
+	internal void SetPearlGoldBuff(int amount_100th, int duration)
+	{
+		this.flz(NetworkManager.iha() + new TimeSpan(duration, 0, 0));
+		this.fmb((float)amount_100th / 100f);
+		this.SavePlayerData(false);
+	}
+
+	internal void SetPearlRumBuff(int amount_100th, int duration)
+	{
+		this.fmn(NetworkManager.iha() + new TimeSpan(duration, 0, 0));
+		this.fmp((float)amount_100th / 100f);
+		this.SavePlayerData(false);
+	}
+
+	internal void SetSpecialGoldBuff(int amount_100th)
+	{
+		DateTime t = NetworkManager.iha();
+		// Special buffs take their duration from fgs hours instead of a parameter.
+		DateTime dateTime = t.AddHours((double)Instance.fgs);
+		this.fmf(dateTime);
+		this.fmh((float)amount_100th / 100f);
+		this.SavePlayerData(false);
+	}
+
+	internal void SetSpecialRumBuff(int amount_100th)
+	{
+		DateTime t = NetworkManager.iha();
+		DateTime dateTime = t.AddHours((double)Instance.fgs);
+		this.fmr(dateTime);
+		this.fmt((float)amount_100th / 100f);
+		this.SavePlayerData(false);
+	}
+
+	internal bool IsGoldBuffActive()
+	{
+		return this.flu() >= NetworkManager.iha();
+	}
+
+	internal bool IsRumBuffActive()
+	{
+		return this.fmi() >= NetworkManager.iha();
+	}
+
+	/// <summary>
+	/// Bonuses add up instead of multiplying. For example, gold buff 0.5, special 0.25 and an offer
+	/// boost of 1.5 give 1 + 0.5 + 0.25 + (1.5 - 1) = 2.25. A buff counts only while server time is
+	/// strictly before its end.
+	/// </summary>
+	internal float GetGoldMultiplier()
+	{
+		float num = 1f;
+		if (NetworkManager.iha() < this.flu())
+		{
+			num += this.flw();
+		}
+		if (NetworkManager.iha() < this.fme())
+		{
+			num += this.fmg();
+		}
+		if (NetworkManager.iha() < this.fly())
+		{
+			num += this.fma();
+		}
+		if (BuffManager.Instance && BuffManager.Instance.bnq(true, BuffID.OFFER_GOLD_BOOST))
+		{
+			// The offer boost is stored as a full multiplier, so 1 is subtracted to turn it into a
+			// bonus.
+			float num2 = BuffManager.Instance.bno(true, BuffID.OFFER_GOLD_BOOST) - 1f;
+			num += num2;
+		}
+		return num;
+	}
+
+	internal float GetRumMultiplier()
+	{
+		float num = 1f;
+		if (NetworkManager.iha() < this.fmi())
+		{
+			num += this.fmk();
+		}
+		if (NetworkManager.iha() < this.fmq())
+		{
+			num += this.fms();
+		}
+		if (NetworkManager.iha() < this.fmm())
+		{
+			num += this.fmo();
+		}
+		if (BuffManager.Instance && BuffManager.Instance.bnq(true, BuffID.OFFER_RUM_BOOST))
+		{
+			float num2 = BuffManager.Instance.bno(true, BuffID.OFFER_RUM_BOOST) - 1f;
+			num += num2;
+		}
+		return num;
+	}
+
+	internal bool HasPassiveTalent()
+	{
+		return LeaderManager.Instance.Passive_Talent != TalentTypes.NONE;
+	}
+
+	private void RequestStoreData()
+	{
+		// ffy stays false until the store reply arrives.
+		this.ffy = false;
+		// If the server config is already loaded, the store is requested at once. Otherwise the
+		// handler is subscribed before the dataset request so its completion is not missed.
+		if (eo.amp)
+		{
+			this.OnServerConfigReady();
+			return;
+		}
+		eo.ani += new Action(this.OnServerConfigReady);
+		NetworkManager.Instance.ign(new eo("/dataset", false, 1000));
+	}
+
+	private void OnServerConfigReady()
+	{
+		// Unsubscribing keeps later config reloads from requesting the store again through this
+		// handler.
+		eo.ani -= new Action(this.OnServerConfigReady);
+		eo.anm("store", new Action<string>(this.OnStoreConfigReceived));
+	}
+
+	private void OnStoreConfigReceived(string _config_data)
+	{
+		// ffy is set even when the data is invalid. It marks that a reply came, not that it was
+		// usable.
+		this.ffy = true;
+		JSONObject jsonobject = new JSONObject(_config_data, -2, false, false);
+		if (jsonobject)
+		{
+			JSONObject field = jsonobject.GetField("store");
+			if (field && field.Count > 0)
+			{
+				for (int i = 0; i < field.list.Count; i++)
+				{
+					JSONObject jsonobject2 = field.list[i];
+					if (jsonobject2)
+					{
+						// UNIT_CHEAT is the default for a missing or unknown category, so those
+						// entries are logged and skipped.
+						StoreCategory category = jsonobject2.GetEnum<StoreCategory>("category", StoreCategory.UNIT_CHEAT);
+						if (category == StoreCategory.UNIT_CHEAT)
+						{
+							Debug.LogError("Invalid store category " + jsonobject2.Print(false), 0);
+						}
+						else
+						{
+							StoreData storeData = new StoreData();
+							storeData.productId = jsonobject2.GetString("productId", string.Empty);
+							storeData.currency = jsonobject2.GetEnum<StoreCurrency>("currency", storeData.currency);
+							storeData.price = jsonobject2.GetFloat("price", 0f);
+							// The dollar price and the formatted price both start as the raw
+							// server price.
+							storeData.dollarPrice = storeData.price;
+							storeData.formattedPrice = storeData.price.ToString();
+							storeData.yield = jsonobject2.GetInt("yield", 0);
+							storeData.yieldType = jsonobject2.GetEnum<InGameCurrency>("yield_type", InGameCurrency.NONE);
+							storeData.localizationKey = jsonobject2.GetString("LOCALIZATION", string.Empty);
+							storeData.priority = jsonobject2.GetInt("priority", 0);
+							storeData.fuseboxxKey = jsonobject2.GetString("fuseboxx_key", string.Empty);
+							storeData.duration = jsonobject2.GetInt("duration", 0);
+							storeData.offer = jsonobject2.GetBool("offer", false);
+							storeData.cooldown = jsonobject2.GetInt("cooldown", 0);
+							storeData.chest = jsonobject2.GetString("chest", string.Empty);
+							JSONObject field2 = jsonobject2.GetField("chest_details");
+							if (field2)
+							{
+								storeData.chestDetails = new ChestDetails
+								{
+									totalCards = field2.GetInt("total_cards", 0),
+									slots = field2.GetInt("slots", 0),
+									rarityGuaranteeAmount = field2.GetInt("card_guarantee", 0),
+									rarityGuaranteeType = field2.GetEnum<eCardRarity>("rarity_guarantee", eCardRarity.NONE)
+								};
+								// Having chest_details overrides yield_type with CHEST.
+								storeData.yieldType = InGameCurrency.CHEST;
+							}
+							// Offers are never listed in the store.
+							storeData.showInStore = !storeData.offer;
+							// Entries are grouped by category in server order, and duplicates are
+							// kept. ffv is not cleared here, so a second reply appends to it.
+							if (this.ffv.ContainsKey(category))
+							{
+								this.ffv[category].Add(storeData);
+							}
+							else
+							{
+								List<StoreData> list = new List<StoreData>();
+								list.Add(storeData);
+								this.ffv.Add(category, list);
+							}
+						}
+					}
+				}
+			}
+			else
+			{
+				Debug.LogError("Store list empty", 0);
+			}
+		}
+		else
+		{
+			Debug.LogError("Store data invalid", 0);
+		}
+	}
+
+	private void GetSpecialEventsData()
+	{
+		// Every key shares the fvw callback, so fvw must tell the replies apart from their
+		// content. The replies may arrive in any order.
+		NetworkManager.Instance.ign(new dx("SPECIAL_EVENT_RUNNING_ALTERNATE", new Action<string>(this.fvw), true));
+		NetworkManager.Instance.ign(new dx("SPECIAL_EVENT_NEXT_START_DATE_ALTERNATE", new Action<string>(this.fvw), true));
+		NetworkManager.Instance.ign(new dx("SPECIAL_EVENT_NEXT_END_DATE_ALTERNATE", new Action<string>(this.fvw), true));
+		NetworkManager.Instance.ign(new dx("SPECIAL_EVENT_TYPE_ALTERNATE", new Action<string>(this.fvw), true));
+		NetworkManager.Instance.ign(new dx("SPECIAL_EVENT_NOTIFICATION_1_ALTERNATE", new Action<string>(this.fvw), true));
+		NetworkManager.Instance.ign(new dx("SPECIAL_EVENT_NOTIFICATION_2_ALTERNATE", new Action<string>(this.fvw), true));
+		NetworkManager.Instance.ign(new dx("SPECIAL_EVENT_NOTIFICATION_3_ALTERNATE", new Action<string>(this.fvw), true));
+		NetworkManager.Instance.ign(new dx("SPECIAL_EVENT_NOTIFICATION_4_ALTERNATE", new Action<string>(this.fvw), true));
+		NetworkManager.Instance.ign(new dx("SPECIAL_EVENT_NOTIFICATION_5_ALTERNATE", new Action<string>(this.fvw), true));
+		NetworkManager.Instance.ign(new dx("BUNNY_MIN_RESPAWN_TIME", new Action<string>(this.fvw), true));
+		NetworkManager.Instance.ign(new dx("BUNNY_MAX_RESPAWN_TIME", new Action<string>(this.fvw), true));
+		NetworkManager.Instance.ign(new dx("BUNNY_REWARD_TREASURE", new Action<string>(this.fvw), true));
+		NetworkManager.Instance.ign(new dx("BUNNY_REWARD_CATCH", new Action<string>(this.fvw), true));
+		NetworkManager.Instance.ign(new dx("EASTER_BOOST_DURATION", new Action<string>(this.fvw), true));
+		NetworkManager.Instance.ign(new dx("SHOW_WATCH_AD", new Action<string>(this.fvw), true));
+		NetworkManager.Instance.ign(new dx("WATCH_AD_REWARD", new Action<string>(this.fvw), true));
+	}
+}

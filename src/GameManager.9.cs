@@ -1,0 +1,177 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Random = System.Random;
+using UnityEngine;
+
+public partial class GameManager : MonoBehaviour
+{
+    public delegate void LevelLoadRequested(LevelType levelToLoad);
+    public delegate void LevelLoaded(LevelData levelData);
+
+    public class PveLevelData
+    {
+        public int goldAmount = 0;
+        public int rumAmount = 0;
+    }
+    /// <summary>
+    /// Runs once per scene change. Scene index 0 doubles as an intermediate step: when a level name
+    /// or dynamic level id is queued, this pass only starts that real load and exits, and the
+    /// post-load setup runs on the next call for the scene that arrives.
+    /// </summary>
+    public IEnumerator LoadLevelCoroutine(int sceneIndex)
+    {
+        isLoadingLevel = true;
+        // Waits one frame so the scene that triggered this call has finished activating before
+        // anything is read from it.
+        yield return null;
+        CacheUpdateFrame = Time.frameCount;
+        if (sceneIndex == 0)
+        {
+            if (levelToLoad != string.Empty)
+            {
+                // Frees the previous level's assets before the next one is loaded, so both are not
+                // held in memory at once.
+                Resources.UnloadUnusedAssets();
+                System.GC.Collect();
+                if (BuildScenes.Instance.IsAssetBundleLevel(levelToLoad))
+                {
+                    currentAssetBundleLevel = levelToLoad;
+                    var sharedAssetBundle = BuildScenes.Instance.GetSharedAssetBundleForLevel(levelToLoad);
+                    if (!string.IsNullOrEmpty(sharedAssetBundle))
+                    {
+                        // Cleared before the request starts so code waiting on the shared bundle
+                        // cannot see a stale true from an earlier level.
+                        sharedBundleLoaded = false;
+                        var sharedAssetRequest = gameObject.AddComponent<AssetBundleRequest>();
+                        sharedAssetRequest.Initialize(sharedAssetBundle);
+                        sharedAssetRequest.OnLoaded += SharedAssetBundleLoaded;
+                        sharedAssetRequest.LoadBundleAsync();
+                    }
+                    else
+                    {
+                        // With no shared bundle there is nothing to wait for, so the flag is set
+                        // at once.
+                        sharedBundleLoaded = true;
+                    }
+                    var assetBundle = BuildScenes.Instance.GetAssetBundleForLevel(currentAssetBundleLevel);
+                    assetRequest = gameObject.AddComponent<AssetBundleRequest>();
+                    assetRequest.Initialize(assetBundle);
+                    assetRequest.OnLoaded += AssetBundleLoaded;
+                    assetRequest.LoadBundleAsync();
+                }
+                else
+                {
+                    // An empty name marks a scene level; onLevelLoaded and the loading-screen hide
+                    // below only fire when this is empty.
+                    currentAssetBundleLevel = string.Empty;
+                    yield return Application.LoadLevelAsync(levelToLoad);
+                }
+                isLoadingLevel = false;
+                yield break;
+            }
+            else if (newDynamicLevelId > 0)
+            {
+                Resources.UnloadUnusedAssets();
+                System.GC.Collect();
+                yield return Application.LoadLevelAsync(newDynamicLevelId);
+                isLoadingLevel = false;
+                yield break;
+            }
+        }
+
+        // Clears the queued load so the next index-0 pass takes the setup path instead of loading
+        // again.
+        levelToLoad = string.Empty;
+        newDynamicLevelId = -1;
+
+        if (currentLevel != null)
+        {
+            if (sceneIndex == 0)
+                MusicManager.sharedInstance.PlayMenuMusic();
+
+            if (currentLevel.LevelType == LevelType.MAIN)
+            {
+                ReplayManager.Instance.OnPlayerStrongholdComplete(false);
+                InitializeAudioListener(false);
+                NetworkManager.Instance.StartCooldownTimerInit(new CooldownTimerInitRequest(GameManager.Instance.GetPlayerId(), OnCooldownTimerInit));
+
+                // Copied to a local before the null check so a handler removed in between cannot
+                // cause a null call.
+                var handler = onPlayerStrongholdLoaded;
+                if (handler != null)
+                    handler();
+            }
+            else if (currentLevel.LevelType == LevelType.ENEMY_STRONGHOLD || currentLevel.LevelType == LevelType.FRIEND_STRONGHOLD)
+            {
+                ReplayManager.Instance.OnEnemyStrongholdStart();
+                if (currentLevel.LevelType == LevelType.ENEMY_STRONGHOLD)
+                    ReplayManager.Instance.OnPvpLevelStart();
+                if (BuffManager.Instance != null && !string.IsNullOrEmpty(currentLevel.PlayerId))
+                    BuffManager.Instance.RequestBuffsForPlayer(currentLevel.PlayerId);
+            }
+            else if (currentLevel.LevelType == LevelType.REPLAY)
+            {
+                ReplayManager.Instance.OnReplayStart();
+                if (BuffManager.Instance != null && !string.IsNullOrEmpty(currentLevel.PlayerId))
+                    BuffManager.Instance.RequestBuffsForPlayer(currentLevel.PlayerId);
+            }
+            _mainCamera = Camera.main;
+            if (_mainCamera)
+            {
+                // A far plane above 5000 gets reset to near 1, far 500. The check reads mainCamera
+                // but the write goes to _mainCamera.
+                if (mainCamera.farClipPlane > 5000)
+                {
+                    _mainCamera.farClipPlane = 500;
+                    _mainCamera.nearClipPlane = 1;
+                }
+            }
+
+            if (currentAssetBundleLevel == string.Empty)
+            {
+                if (onLevelLoaded != null)
+                    onLevelLoaded(currentLevel);
+            }
+
+            if (currentLevel.LevelType == LevelType.MAIN && GUIManager.Instance.CurrentInGamePanelID != PanelContainer.ContainerID.MAP)
+                ShowGuiComponents();
+
+            // hide loading screen
+            if (sceneIndex != -1)
+            {
+                // Stronghold levels keep the loading screen up here, and an evil pirate camp only
+                // hides it when it has no player name.
+                if (currentLevel.LevelType != LevelType.MAIN
+                    && currentLevel.LevelType != LevelType.ENEMY_STRONGHOLD
+                    && currentLevel.LevelType != LevelType.FRIEND_STRONGHOLD)
+                {
+                    if (currentLevel.LevelType == LevelType.MAP)
+                    {
+                        GUIManager.Instance.HideLoadingScreen();
+                    }
+                    else if (currentLevel.LevelType == LevelType.REPLAY)
+                    {
+                        GUIManager.Instance.HideLoadingScreen();
+                    }
+                    else if (currentLevel.LevelType == LevelType.EVIL_PIRATE_CAMP && string.IsNullOrEmpty(currentLevel.PlayerName))
+                    {
+
+                        GUIManager.Instance.HideLoadingScreen();
+                    }
+                }
+            }
+            isLoadingLevel = false;
+        }
+        else
+        {
+            // With no current level, the loading screen is hidden only for scene levels. Bundle
+            // loads handle it when they finish.
+            if (currentAssetBundleLevel == string.Empty)
+            {
+                GUIManager.Instance.HideLoadingScreen();
+            }
+            isLoadingLevel = false;
+        }
+    }
+}

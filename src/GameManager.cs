@@ -1,0 +1,972 @@
+using System.Runtime.CompilerServices;
+using System.Collections.Generic;
+using System;
+using System.Collections;
+using System.Linq;
+using Prime31;
+using UnityEngine;
+
+public partial class GameManager : MonoBehaviour
+{
+	#region Static fields
+
+	public static bool ApplicationIsRestarting = false;
+
+	public static bool ApplicationIsQuitting = false;
+
+	private static GameManager _instance = null;
+
+	public Camera _mainCamera;
+
+	public static System.Action onLowMemoryWarning;
+
+	public static int CacheUpdateFrame = 0;
+
+	static bool _playerLoaded = false;
+
+	#endregion
+
+	#region Private fields
+
+	private TribeGeneralInfo _tribeGeneralInfo;
+
+	private Dictionary<string, PlayerInfo> _tribeMembers;
+
+	internal List<ColonyProgress> ColonyData_unlocked;
+
+	internal List<ColonyProgress> ColonyData_conquered;
+
+	internal static System.Action skipRestartCallback = null;
+	internal static System.Action connectCompletedEvent = null;
+	internal static System.Action disconnectedEvent = null;
+	internal static System.Action authenticationFailedEvent = null;
+	internal static System.Action nicknameSetEvent = null;
+	internal static Action<int> onStripeBalanceUpdated = UpdateStripeBalance;
+	public static string FacebookID = string.Empty;
+	public string FacebookFriendInviteUrl;
+	public string FacebookFriendInviteImage;
+	private float backgroundedWallTime = (float)0;
+	private DateTime backgroundedDateTime;
+	public static bool isLoadingLevel = false;
+	private bool backgrounded = false;
+	private float appBackgroundedTime = (float)0;
+	private ChatMessageCountHandler _chatMessageCountHandler = null;
+	internal ChatTimestampHandler _chatTimestampHandler;
+	public static bool skipRestartWhenReturning = false;
+	public static System.Action onPlayerLoaded = null;
+
+	public static event LevelLoaded OnLevelLoaded;
+	public static event LevelLoadRequested OnLevelLoadRequested;
+
+	public static System.Action onPlayerStrongholdLoaded = null;
+	public static System.Action onAllBuildersBusy = null;
+	public static System.Action<string> onWatchAdButtonClicked = null;
+	public static System.Action<string> onNoAdAvailable = null;
+	public static System.Action onChangedFromVisitToAttack = null;
+	public static System.Action onGoldChanged = null;
+	public static System.Action onRumChanged = null;
+	public GameObject uiAnchor;
+
+	private void OnApplicationQuit()
+	{
+		if (!ApplicationIsQuitting)
+		{
+			Save(true);
+		}
+
+		ApplicationIsQuitting = true;
+	}
+
+	internal PlayerData LocalPlayerData;
+	internal string mLocalPlayerId;
+	private Dictionary<int, DrawData> mDraws;
+	private List<ColonyData> _colonyData;
+	private List<string> _visitedColonies;
+	private List<string> _mapNewSectionIds;
+	private Dictionary<string, PveLevelData> _pveLevelsData;
+	private Dictionary<StoreCategory, List<StoreData>> _storeDatas;
+	private float _appLoadingTime;
+	private float _appRealLoadingTime;
+	private bool _creatingPlayer;
+	private List<int> _unseenAttacks;
+	private int _unseenAttackCount;
+	private int _evilNpcsToClear;
+	private int _scheduledAttackId;
+	private int mAttackResourcesAcquired;
+	private int TimerScale;
+	internal int backupTimeScale;
+	private DateTime mAttackEndDateTime;
+	private DateTime mShieldEndDateTime;
+	private DateTime mLootCastleTooltipUpdateTime;
+	internal bool _firstTimeUser;
+	internal bool PveSellInCoinsFlow;
+	internal eEventType mScheduledPvEStarted;
+	internal DateTime mScheduledPvEStartTime;
+	internal DateTime mScheduledPvEEndTime;
+	internal int mLastEnteredTime;
+	internal int mScheduledPvELastEnteredTime;
+	internal int mScheduledPvEPoints;
+	internal int mScheduledPvEEarnedCoins;
+	internal int mScheduledPveTotalTroopsKilled;
+	internal int mScheduledPvELastCoinRefreshTime;
+	internal int mScheduledPvETroopsScouted;
+	internal bool mReferralActive;
+	internal int mReferralTimeLeft;
+	internal bool mReferralInviteMode;
+	internal bool mReferralCloseMode;
+	private LevelData activeLevelData;
+	public List<eBuildingType> freePremiumBuildings;
+	private bool _hasMapEverBeenLoaded;
+	internal static bool SkipEnterMainMap;
+	internal int PopupMessageCount;
+	private WaitForSeconds WaitForSecondsPointTwoFive;
+	internal int _connectionRetryCount;
+	internal int _exponentialBackoffCount;
+	internal int retryCount;
+	private bool preloadingMap;
+	private int preMapVisitedColonyCount;
+	private int preMapAreaId;
+	private int preMapArea;
+	private int preMapOpponentLevel;
+	private bool preMapGoToCurrentArea;
+	private bool preMapIsVisiting;
+	private bool preMapIsFirstLoad;
+	private bool preMapLeader;
+	private bool preMapIsReady;
+	private string prevMapAreaId;
+	private int prevArea;
+	private string prevSceneName;
+	private int prevOpponentLevel;
+	private bool prevIsFirstLoad;
+	private string prevOpponentTribeName;
+	private AssetBundleRequest prevEnumerator;
+	private bool prevLeader;
+	private bool prevGoToCurrentArea;
+	private bool prevIsVisiting;
+	private bool _drawsReceived;
+	private int _fakeGoldAmount;
+	private int _fakeRumAmount;
+	private int _fakeSkullAmount;
+	private int _freeBuilders;
+	private int _playerCheckTries;
+	private bool _checkIfPlayerNeeded;
+
+	private static bool few = false;
+
+	#endregion
+
+	#region Getters and setters
+
+	public static GameManager Instance
+	{
+		get { return _instance; }
+	}
+
+	public Camera mainCamera {
+		get {
+			if (_mainCamera == null) {
+				_mainCamera = Camera.main;
+			}
+			return _mainCamera;
+		}
+	}
+
+	public void ReceivedLowMemoryWarning(string message)
+	{
+		if (ApplicationIsQuitting) return;
+		if (ApplicationIsRestarting) return;
+
+		if (onLowMemoryWarning != null)
+		{
+			onLowMemoryWarning();
+		}
+
+		ResourceManager.Purge(120f);
+		Resources.UnloadUnusedAssets();
+		GC.Collect();
+	}
+
+	#endregion
+
+	#region Methods
+
+	internal static bool checkforFacebookSession ()
+	{
+		bool result = false;
+		result = FacebookCombo.isSessionValid ();
+		return result;
+	}
+
+	internal bool isBackgrounded ()
+	{
+		return backgrounded;
+	}
+
+	internal void setBackgrounded (bool arg0)
+	{
+		backgrounded = arg0;
+	}
+
+	internal float retrieveAppBackgroundedTime ()
+	{
+		return appBackgroundedTime;
+	}
+
+	private void OnApplicationPause (bool paused)
+	{
+#if !UNITY_EDITOR
+	if (paused) {
+			NotificationManager.Instance.AddScheduledNotifications();
+	} else {
+			NotificationManager.Instance.CancelScheduledNotifications();
+	}
+#endif
+
+		if (paused) {
+
+			//Application has now paused, record time.
+			backgrounded = true;
+			backgroundedWallTime = Time.realtimeSinceStartup;
+			backgroundedDateTime = NetworkManager.GetServerTime();
+			PirateEventCreator.SessionPaused();
+
+			if (LocalPlayerData != null) {
+
+				if (!string.IsNullOrEmpty (LocalPlayerData.GetPlayerId ())) {
+					Save (true);
+				}
+			}
+		} else {
+			//Application has now unpaused, compare time.
+			appBackgroundedTime = Time.realtimeSinceStartup - backgroundedWallTime;
+			System.TimeSpan timespanBackgrounded = NetworkManager.Instance.GetTimeDifference (NetworkManager.GetServerTime(), backgroundedDateTime);
+
+			bool answer = !skipRestartWhenReturning;
+			skipRestartWhenReturning = false;
+
+			if (answer) {
+
+				//Only restart if this timer was above 60 seconds
+				if (appBackgroundedTime > 60f || timespanBackgrounded.TotalSeconds > 60 || timespanBackgrounded.TotalSeconds < -60) {
+
+					if (LocalPlayerData != null && !string.IsNullOrEmpty (LocalPlayerData.GetPlayerId ())) {
+
+						if (answer && PurchaseManager.appleFormIsOpen)
+							answer = false;
+						if (answer && SocialManager.Instance && SocialManager.Instance.IsFormOpen)
+							answer = false;
+						if (answer && SettingsScreen.kickPopupIsOpen) {
+							answer = false;
+						}
+						if (answer && Adverts.WatchingAd)
+							answer = false;
+
+						//Carriyng on with this new answer
+						if (answer) {
+							Restart ();
+							TenjinWrapper.bannedWarning ();
+						}
+					}
+				}
+			}
+		}
+
+		if (DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance && !DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance.IsUploading) {
+			DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance.Upload();
+		}
+	}
+
+	internal void Restart ()
+	{
+		skipRestartWhenReturning = false;
+
+		if (!ApplicationIsRestarting) {
+			ApplicationIsRestarting = true;
+			StartCoroutine (restarting ());
+		}
+	}
+
+	public static bool PlayerLoaded {
+		get {
+			return _playerLoaded;
+		}
+	}
+
+	private static void setPlayerLoaded (bool arg0)
+	{
+		_playerLoaded = arg0;
+	}
+
+	public bool IsInPlayerStronghold ()
+	{
+		if (CurrentLevel != null)
+			return CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD;
+		return false;
+	}
+
+	public bool IsInEnemyStronghold ()
+	{
+		if (CurrentLevel != null)
+			return CurrentLevel.LevelType == LevelType.ENEMY_STRONGHOLD;
+		return false;
+	}
+
+	public bool IsInPvE ()
+	{
+		if (CurrentLevel != null)
+			return CurrentLevel.LevelType == LevelType.EVIL_PIRATE_CAMP;
+		return false;
+	}
+
+	public Dictionary<StoreCategory, System.Collections.Generic.List<StoreData>> StoreDatas {
+		get {
+			return _storeDatas;
+		}
+	}
+
+	internal bool isInVisitingStronghold ()
+	{
+		return LocalPlayerData.GetIsVisitingStronghold();
+	}
+
+	internal void SetIsInVisitingStronghold (bool isInVisitingStronghold)
+	{
+		LocalPlayerData.SetIsVisitingStronghold (isInVisitingStronghold);
+		Save (false);
+	}
+
+	internal float GetAppLoadingTime ()
+	{
+		return _appLoadingTime;
+	}
+
+	internal float GetAppRealLoadingTime ()
+	{
+		return _appRealLoadingTime;
+	}
+
+	internal bool IsCreatingPlayer ()
+	{
+		return _creatingPlayer;
+	}
+
+	public bool drawsReceived {
+		get {
+			return _drawsReceived;
+		}
+	}
+
+	private void setdrawsReceived (bool arg0)
+	{
+		_drawsReceived = arg0;
+	}
+
+	#region Handling unseen attacks
+
+	internal bool hasUnseenAttacks ()
+	{
+		return _unseenAttackCount > 0;
+	}
+
+	internal void removeUnseenAttacks (int count)
+	{
+		if (_unseenAttackCount <= count) {
+			_unseenAttackCount = 0;
+		} else {
+			_unseenAttackCount -= count;
+		}
+	}
+
+	internal int GetScheduledAttack ()
+	{
+		return _scheduledAttackId;
+	}
+
+	internal int GetTimeScale ()
+	{
+		return TimerScale;
+	}
+
+	internal void SetTimeScale (int arg0)
+	{
+		TimerScale = arg0;
+		UnityEngine.Time.timeScale = (float)TimerScale;
+	}
+
+	internal void increaseTimeScale ()
+	{
+		int b = GetTimeScale () * 2;
+		if (b == 0) {
+			b = backupTimeScale * 2;
+		}
+		if (b >= 8 || b < 1) {
+			b = 1;
+		}
+		if (GetTimeScale () > 0) {
+			SetTimeScale (b);
+		} else {
+			backupTimeScale = b;
+		}
+	}
+
+	internal void pauseTimeScale ()
+	{
+		if (GetTimeScale () > 0) {
+			backupTimeScale = GetTimeScale ();
+			SetTimeScale (0);
+		} else {
+			SetTimeScale (backupTimeScale);
+		}
+	}
+
+	internal DateTime GetAttackEndDateTime ()
+	{
+		return mAttackEndDateTime;
+	}
+
+	internal DateTime GetShieldEndDateTime ()
+	{
+		return mShieldEndDateTime;
+	}
+
+	internal DateTime GetBootyCastleTooltipUpdateTime ()
+	{
+		return mLootCastleTooltipUpdateTime;
+	}
+
+	public LevelData CurrentLevel {
+		get {
+			return activeLevelData;
+		}
+	}
+
+	internal bool CheckPremiumBuildingBucket ()
+	{
+		return true;
+	}
+
+	#endregion
+
+	internal void MarkColonyConquered (ColonyData pCurrentColony)
+	{
+
+		if (pCurrentColony == null) {
+			return;
+		}
+
+		SetTotalConqueredColonies (GetTotalConqueredColonies () + 1);
+		pCurrentColony.IsConquered = true;
+		UnlockConnectedColonies ();
+		SaveColony (pCurrentColony);
+	}
+
+	internal void SetMapNewSectionIds (List<string> pMapNewSectionIds)
+	{
+		_mapNewSectionIds = pMapNewSectionIds;
+	}
+
+	internal void UnlockColonyById (string pColonyId)
+	{
+		if (_visitedColonies == null) {
+			return;
+		}
+
+		if (!_visitedColonies.Contains (pColonyId)) {
+			_visitedColonies.Add (pColonyId);
+
+			IEnumerable<ColonyData> selectedElements = _colonyData.Where (x => x.ColonyId == pColonyId);
+
+			foreach (ColonyData d in selectedElements) {
+				d.IsUnlocked = true;
+				SaveColony (d);
+			}
+		}
+	}
+
+	private void UnlockConnectedColonies ()
+	{
+		if (_mapNewSectionIds == null)
+			return;
+
+		for (int i = 0; i < _mapNewSectionIds.Count; i++) {
+			var uiTestcolony_ = _mapNewSectionIds [i];
+
+			if (!_visitedColonies.Contains (uiTestcolony_)) {
+				_visitedColonies.Add (uiTestcolony_);
+			}
+
+			for (int j = 0; j < _colonyData.Count; j++) {
+				ColonyData pCurrentColony = _colonyData [j];
+				if (pCurrentColony == null)
+					continue;
+				if (pCurrentColony.ColonyId != uiTestcolony_)
+					continue;
+				pCurrentColony.IsUnlocked = true;
+				SaveColony (pCurrentColony);
+			}
+		}
+	}
+
+	internal bool IsColonyUnlocked (string pColonyId)
+	{
+		for (int i = 0; i < _colonyData.Count; i++) {
+			ColonyData pCurrentColony = _colonyData [i];
+			if (pCurrentColony == null) {
+				continue;
+			}
+			if (pCurrentColony.ColonyId != pColonyId) {
+				continue;
+			}
+			return pCurrentColony.IsUnlocked;
+		}
+		return false;
+	}
+
+	internal bool IsColonyConquered (string pColonyId)
+	{
+		for (int i = 0; i < _colonyData.Count; i++) {
+			ColonyData pCurrentColony = _colonyData [i];
+			if (pCurrentColony == null) {
+				continue;
+			}
+			if (pCurrentColony.ColonyId != pColonyId) {
+				continue;
+			}
+			return pCurrentColony.IsConquered;
+		}
+		return false;
+	}
+
+	internal bool IsColonyRetried (string pColonyId)
+	{
+		for (int i = 0; i < _colonyData.Count; i++) {
+			ColonyData pCurrentColony = _colonyData [i];
+			if (pCurrentColony == null) {
+				continue;
+			}
+			if (pCurrentColony.ColonyId != pColonyId) {
+				continue;
+			}
+			return pCurrentColony.Tries > 0;
+		}
+		return false;
+	}
+
+	internal void CollectGoldFromLeaderModule ()
+	{
+		if (LocalPlayerData.GetPendingGold () > 0) {
+			int amountToPutIn = LocalPlayerData.GetPendingGold ();
+			if (BuildingManager.Instance != null) {
+				LocalPlayerData.SetPendingGold (BuildingManager.Instance.AddGoldToStorages (amountToPutIn));
+				if (LocalPlayerData.GetPendingGold () != amountToPutIn) {
+					Save (false);
+				}
+			}
+		}
+	}
+
+	internal int AddGold (int goldToAdd, bool forceAdd)
+	{
+		int res = 0;
+		return AddGold (goldToAdd, forceAdd, ref res);
+	}
+
+	internal int AddGold (int goldToAdd, bool forceAdd, ref int added)
+	{
+		int refunded = 0;
+		if (BuildingManager.Instance != null) {
+			added = BuildingManager.Instance.AddGoldToStorages (goldToAdd);
+			refunded = goldToAdd - added;
+		}
+
+		if (added > 0) {
+			if (forceAdd) {
+				LocalPlayerData.SetPendingGold (LocalPlayerData.GetPendingGold () + added);
+				refunded += added;
+			}
+		}
+
+		LocalPlayerData.SetGoldGained (LocalPlayerData.GetGoldGained () + refunded);
+		if (refunded > 0 && onGoldChanged != null) {
+			onGoldChanged ();
+		}
+
+		return refunded;
+	}
+
+	internal void RemoveGold (int goldToRemove)
+	{
+		LocalPlayerData.SetGoldSpent (LocalPlayerData.GetGoldSpent () + goldToRemove);
+		int goldStillToRemove = goldToRemove;
+
+		if (LocalPlayerData.GetPendingGold () > 0) {
+			if (LocalPlayerData.GetPendingGold () - goldStillToRemove >= 0) {
+				LocalPlayerData.SetPendingGold (LocalPlayerData.GetPendingGold () - goldStillToRemove);
+				goldStillToRemove = 0;
+			} else {
+				goldStillToRemove -= LocalPlayerData.GetPendingGold ();
+				LocalPlayerData.SetPendingGold (0);
+			}
+		}
+
+		if (goldStillToRemove > 0) {
+			if (BuildingManager.Instance != null) {
+				BuildingManager.Instance.RemoveGoldFromStorages (goldStillToRemove);
+			}
+
+			if (onGoldChanged != null) {
+				onGoldChanged ();
+			}
+		}
+	}
+
+	internal int LocalPlayerGoldAmount() {
+		int goldAmount = LocalPlayerData.GetPendingGold();
+		if (BuildingManager.Instance != null) {
+			goldAmount += BuildingManager.Instance.GetGoldAmountInStorages();
+		}
+		return goldAmount;
+	}
+
+	internal int GetFreeGoldSpace() {
+		int spaceLeft = 0;
+		if (BuildingManager.Instance != null) {
+			spaceLeft = BuildingManager.Instance.GoldStorageSpace;
+		}
+
+		return spaceLeft;
+	}
+
+	public int fakeGoldAmount {
+		get {
+			return _fakeGoldAmount;
+		}
+	}
+
+	private void SetFakeGoldAmount (int arg0)
+	{
+		_fakeGoldAmount = arg0;
+	}
+
+	public int fakeRumAmount {
+		get {
+			return _fakeRumAmount;
+		}
+	}
+
+	private void SetFakeRumAmount (int arg0)
+	{
+		_fakeRumAmount = arg0;
+	}
+
+	public int fakeSkullAmount {
+		get {
+			return _fakeSkullAmount;
+		}
+	}
+
+	private void SetFakeSkullAmount (int arg0)
+	{
+		_fakeSkullAmount = arg0;
+	}
+
+	public void ResetFakeResourceAmounts() {
+		SetFakeGoldAmount(0);
+		SetFakeRumAmount(0);
+		SetFakeSkullAmount(0);
+	}
+
+	public void SetFakeResourceAmounts(int gold, int rum, int skulls) {
+		SetFakeGoldAmount(gold);
+		SetFakeRumAmount(rum);
+		SetFakeSkullAmount(skulls);
+	}
+
+	internal void CollectRumFromLeaderModule ()
+	{
+		if (LocalPlayerData.GetPendingRum () > 0) {
+			int amountToPutIn = LocalPlayerData.GetPendingRum ();
+			if (BuildingManager.Instance != null) {
+				LocalPlayerData.SetPendingRum (BuildingManager.Instance.AddRumToStorages (amountToPutIn));
+				if (LocalPlayerData.GetPendingRum () != amountToPutIn) {
+					Save (false);
+				}
+			}
+		}
+	}
+
+	internal int AddRum (int rumToAdd, bool forceAdd)
+	{
+		int res = 0;
+		return AddRum (rumToAdd, forceAdd, ref res);
+	}
+
+	internal int AddRum (int rumToAdd, bool forceAdd, ref int added)
+	{
+		int refunded = 0;
+		if (BuildingManager.Instance != null) {
+			added = BuildingManager.Instance.AddRumToStorages (rumToAdd);
+			refunded = rumToAdd - added;
+		}
+
+		if (added > 0) {
+			if (forceAdd) {
+				LocalPlayerData.SetPendingRum (LocalPlayerData.GetPendingRum () + added);
+				refunded += added;
+			}
+		}
+
+		LocalPlayerData.SetRumGained (LocalPlayerData.GetRumGained () + refunded);
+		if (refunded > 0 && onRumChanged != null) {
+			onRumChanged ();
+		}
+
+		return refunded;
+	}
+
+	internal void RemoveRum (int rumToRemove)
+	{
+		LocalPlayerData.SetRumSpent (LocalPlayerData.GetRumSpent () + rumToRemove);
+		int rumStillToRemove = rumToRemove;
+
+		if (LocalPlayerData.GetPendingRum () > 0) {
+			if (LocalPlayerData.GetPendingRum () - rumStillToRemove >= 0) {
+				LocalPlayerData.SetPendingRum (LocalPlayerData.GetPendingRum () - rumStillToRemove);
+				rumStillToRemove = 0;
+			} else {
+				rumStillToRemove -= LocalPlayerData.GetPendingRum ();
+				LocalPlayerData.SetPendingRum (0);
+			}
+		}
+
+		if (rumStillToRemove > 0) {
+			if (BuildingManager.Instance != null) {
+				BuildingManager.Instance.RemoveRumFromStorages (rumStillToRemove);
+			}
+
+			if (onRumChanged != null) {
+				onRumChanged ();
+			}
+		}
+	}
+
+	internal int LocalPlayerRumAmount() {
+		int rumAmount = LocalPlayerData.GetPendingRum();
+		if (BuildingManager.Instance != null) {
+			rumAmount += BuildingManager.Instance.GetRumAmountInStorages();
+		}
+		return rumAmount;
+	}
+
+	internal int GetFreeRumSpace() {
+		int spaceLeft = 0;
+		if (BuildingManager.Instance != null) {
+			spaceLeft = BuildingManager.Instance.RumStorageSpace;
+		}
+
+		return spaceLeft;
+	}
+
+	internal bool isOutOfFreeTimeout ()
+	{
+		return LeaderManager.Instance.Leader_RespawnTime <= NetworkManager.GetServerTime();
+	}
+
+	internal int GetSkullAmount () {
+		return Mathf.Max(0, this.LocalPlayerData.GetSkulls());
+	}
+
+	internal void SetSkullAmount (int skulls) {
+		int prevSkulls = LocalPlayerData.GetSkulls();
+		LocalPlayerData.SetSkulls(Mathf.Max(0, skulls));
+		int change = this.LocalPlayerData.GetSkulls() - prevSkulls;
+		if (change > 0) {
+			LocalPlayerData.SetSkullsGained (LocalPlayerData.GetSkullsGained () + change);
+			TrackCurrencies.TrackSkullGain(change);
+		} else if (change < 0) {
+			this.LocalPlayerData.SetSkullsLost (this.LocalPlayerData.GetSkullsLost () + Mathf.Abs(change));
+		}
+		this.Save(true);
+		GameManager.CacheUpdateFrame = Time.frameCount;
+		if (HUDPanel.instance) 
+			HUDPanel.instance.forceRefresh = true;
+	}
+
+	internal string getWarState () {
+		return this.LocalPlayerData.GetWarState ();
+	}
+
+	internal void setWarState (string warState) {
+		this.LocalPlayerData.SetWarState(warState);
+		this.Save(false);
+		GameManager.CacheUpdateFrame = Time.frameCount;
+	}
+
+	internal int GetTroopLevel () {
+		return Mathf.Max(0, this.LocalPlayerData.GetTroopLevel());
+	}
+
+	internal void updatePlayerVersusBattleRecord (int changeAmount, GameManager.BattleResult battleresult)
+	{
+		GameManager.BattleResult result = battleresult;
+		switch (result) {
+		case GameManager.BattleResult.BATTLE_RESULT_WON_WITH_THIS_ATTACK:
+		default:
+			this.LocalPlayerData.SetTroopLevel (this.LocalPlayerData.GetTroopLevel () + changeAmount);
+			this.LocalPlayerData.SetAttackWins (this.LocalPlayerData.GetAttackWins () + changeAmount);
+			break;
+		case GameManager.BattleResult.BATTLE_RESULT_WON_WITH_THIS_ATTACK_MULTIPLE_TIMES:
+			this.LocalPlayerData.SetTroopLevel (this.LocalPlayerData.GetTroopLevel () + changeAmount);
+			this.LocalPlayerData.SetRepeatAttackWins (this.LocalPlayerData.GetRepeatAttackWins () + 1);
+			break;
+		case GameManager.BattleResult.BATTLE_RESULT_DEFENSE_WON:
+			this.LocalPlayerData.SetTroopLevel (this.LocalPlayerData.GetTroopLevel () + changeAmount);
+			break;
+		case GameManager.BattleResult.BATTLE_RESULT_LOST:
+			this.LocalPlayerData.SetTroopLevel (this.LocalPlayerData.GetTroopLevel () - changeAmount);
+			this.LocalPlayerData.SetAttackLosses (this.LocalPlayerData.GetAttackLosses () + Mathf.Abs (changeAmount));
+			break;
+		}
+		this.Save(false);
+		GameManager.CacheUpdateFrame = Time.frameCount;
+	}
+
+	internal int GetStreakSkullAmount () {
+		return Mathf.Max(0, this.LocalPlayerData.GetStreakSkulls());
+	}
+
+	internal void SetStreakSkullAmount (int skulls) {
+		int prevSkulls = LocalPlayerData.GetStreakSkulls();
+		LocalPlayerData.SetStreakSkulls(Mathf.Max(0, skulls));
+		int change = this.LocalPlayerData.GetStreakSkulls() - prevSkulls;
+		if (change > 0) {
+			LocalPlayerData.SetStreakSkullsGained (LocalPlayerData.GetStreakSkullsGained () + change);
+		} else if (change < 0) {
+			this.LocalPlayerData.SetStreakSkullsLost (this.LocalPlayerData.GetStreakSkullsLost() + Mathf.Abs(change));
+		}
+		this.Save(false);
+		GameManager.CacheUpdateFrame = Time.frameCount;
+	}
+
+	internal int GetLastVillageVisited () {
+		return this.LocalPlayerData.GetLastVillageVisited();
+	}
+
+	internal void SetLastVillageVisited (int villageId) {
+		this.LocalPlayerData.SetLastVillageVisited(villageId);
+		this.Save(false);
+		GameManager.CacheUpdateFrame = Time.frameCount;
+	}
+
+	internal int GetLastAttackerId () {
+		return this.LocalPlayerData.GetLastAttackerId();
+	}
+
+	internal void SetLastAttackerId (int attackerId) {
+		this.LocalPlayerData.SetLastAttackerId(attackerId);
+		this.Save(false);
+		GameManager.CacheUpdateFrame = Time.frameCount;
+	}
+
+	internal int GetCurrentAttackCount () {
+		return this.LocalPlayerData.GetCurrentAttackCount();
+	}
+
+	internal void SetCurrentAttackCount (int attackCount) {
+		this.LocalPlayerData.SetCurrentAttackCount(attackCount);
+		this.updateNotificationLabels();
+		this.Save(false);
+		GameManager.CacheUpdateFrame = Time.frameCount;
+	}
+
+	internal int getBuilderNumbers () {
+		return this._freeBuilders;
+	}
+
+	internal void setBuildersFree (int builders) {
+		this._freeBuilders = builders;
+	}
+
+	internal int GetActiveDrawID () {
+		if (this.mDraws.ContainsKey(this.LocalPlayerData.GetCurrentDrawId())) {
+			return this.mDraws[this.LocalPlayerData.GetCurrentDrawId()].aim;
+		}
+		return 0;
+	}
+
+	internal int GetCurrentDrawId () {
+		return this.LocalPlayerData.GetCurrentDrawId();
+	}
+
+	internal void SetCurrentDrawId (int newDrawId) {
+		this.LocalPlayerData.SetCurrentDrawId(newDrawId);
+		this.Save(true);
+		if (this.mDraws.ContainsKey(newDrawId + 1)) {
+			DrawData drawData = this.mDraws [newDrawId + 1];
+			int activeDrawID = drawData.aim;
+			this.setBuildersFree (activeDrawID);
+		}
+		GameManager.CacheUpdateFrame = Time.frameCount;
+	}
+
+	internal int getOpponentShieldValue () {
+		return this.LocalPlayerData.GetOpponentShieldValue();
+	}
+
+	internal void SetOpponentShieldValue (int opponentShieldType) {
+		this.LocalPlayerData.SetOpponentShieldValue(opponentShieldType);
+		this.Save(false);
+	}
+
+	internal int GetLeaderModuleLevel () {
+		return this.LocalPlayerData.GetLeaderModuleLevel();
+	}
+
+	internal void SetLeaderModuleLevel (int leaderModuleLevel) {
+		this.LocalPlayerData.SetLeaderModuleLevel(leaderModuleLevel);
+		this.Save(false);
+	}
+
+	internal int GetTotalConqueredColonies () {
+		return this.LocalPlayerData.GetTotalConqueredColonies();
+	}
+
+	internal void SetTotalConqueredColonies (int colonies) {
+		this.LocalPlayerData.SetTotalConqueredColonies(colonies);
+		this.Save(false);
+	}
+
+	public bool HasMapEverBeenLoaded {
+		get {
+			return _hasMapEverBeenLoaded;
+		}
+	}
+
+	internal int GetClientGeoInfo () {
+		return this.LocalPlayerData.GetClientGeoInfo();
+	}
+
+	internal void SetClientGeoInfo (int geo) {
+		this.LocalPlayerData.SetClientGeoInfo (geo);
+		this.Save(false);
+		GameManager.CacheUpdateFrame = Time.frameCount;
+	}
+
+	internal string getTribeId () {
+		return this.LocalPlayerData.GetTribeId ();
+	}
+
+	internal void setTribeId (string tribeId) {
+		this.LocalPlayerData.SetTribeId(tribeId);
+		this.GetMyTribeInfo();
+	}
+
+	internal TribeBasicInfo getTribeBasicInfo () {
+		return LocalPlayerData.GetTribeBasicInfo ();
+	}
+
+	internal string getTribeName () {
+		return this.LocalPlayerData.GetTribeName ();
+	}
+#endregion
+}

@@ -1,0 +1,78 @@
+using Communication;
+using System;
+
+internal sealed class GameParameterRequest : NetworkRequest
+{
+	private bool useLocalValue = true;
+
+	private string parameterName = string.Empty;
+
+	internal GameParameterRequest(string name, Action<string> callback = null, bool useLocal = true)
+	{
+		this.za = "/misc/" + name;
+		this.zb = null;
+		this.zc = false;
+		this.parameterName = name;
+		this.useLocalValue = useLocal;
+		this.zf += callback;
+		this.zh();
+	}
+
+	/// <summary>
+	/// With useLocal on and the name found locally, it answers synchronously and returns -1;
+	/// otherwise it goes to the network.
+	/// </summary>
+	internal override int Fetch()
+	{
+		if (this.useLocalValue)
+		{
+			if (LocalGame.hpi != null)
+			{
+				bool flag = LocalGame.hpi.HasField(this.parameterName);
+				if (flag)
+				{
+					this.RespondWithLocalValue();
+					int result = -1;
+
+					return result;
+				}
+			}
+		}
+		return NetworkManager.Instance.igq(this.za, this.zb, new Action<string>(this.OnResponse), this.zc, false, -1, false);
+	}
+
+	private void RespondWithLocalValue()
+	{
+		// Checked again here because this may run apart from Fetch; a missing name yields a JSON
+		// null value.
+		string name = this.parameterName;
+		JSONObject jsonobject;
+		if (LocalGame.hpi != null && LocalGame.hpi.HasField(name))
+		{
+			jsonobject = LocalGame.hpi.GetField(name);
+		}
+		else
+		{
+			Debug.LogError("LocalGame.GetGameParameterValue NO PARAMETER " + name, 0);
+			jsonobject = new JSONObject(JSONObject.Type.NUL);
+		}
+		// Wraps the value like a server reply: name "x" with value 5 gives {"key":"x", "value":
+		// 5}.
+		string[] array = new string[5];
+		array[0] = "{\"key\":\"";
+		array[1] = this.parameterName;
+		array[2] = "\", \"value\": ";
+		array[3] = jsonobject.Print(false);
+		array[4] = "}";
+		this.OnResponse(string.Concat(array));
+	}
+
+	protected override void OnResponse(string response)
+	{
+		base.OnResponse(response);
+		if (this.zf != null)
+		{
+			this.zf(response);
+		}
+	}
+}

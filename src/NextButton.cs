@@ -1,0 +1,211 @@
+using System;
+using System.Collections;
+using Pathfinding;
+using Pathfinding.Serialization.JsonFx;
+using UnityEngine;
+
+public class NextButton : MonoBehaviour
+{
+	public UIButton _attackButton;
+
+	public BeginAttack _attackScript;
+
+	private GameObject thisObject;
+
+	private int reqListener;
+
+	private int reqListener2;
+
+	private int retries;
+
+	private static string targetName = string.Empty;
+
+	public string scene;
+
+	private static string curName = string.Empty;
+
+	public int priceForNext;
+
+	private string id;
+
+	private void Awake()
+	{
+		this.priceForNext = 0;
+		this.thisObject = base.gameObject;
+	}
+
+	private void OnEnable()
+	{
+		UIEventListener.Get(this.thisObject).onClick = (UIEventListener.VoidDelegate)Delegate.Combine(UIEventListener.Get(this.thisObject).onClick, new UIEventListener.VoidDelegate(this.OnButtonClicked));
+		UIEventListener.Get(this.thisObject).onClick = (UIEventListener.VoidDelegate)Delegate.Combine(UIEventListener.Get(this.thisObject).onClick, new UIEventListener.VoidDelegate(PirateEventCreator.NextOpponent));
+		this.ButtonEnabled();
+	}
+
+	private void OnDisable()
+	{
+		if (NetworkManager.Instance)
+		{
+			NetworkManager.Instance.RemoveMonoListener(this.reqListener);
+			NetworkManager.Instance.RemoveMonoListener(this.reqListener2);
+		}
+		if (this.thisObject != null)
+		{
+			UIEventListener.Get(this.thisObject).onClick = (UIEventListener.VoidDelegate)Delegate.Remove(UIEventListener.Get(this.thisObject).onClick, new UIEventListener.VoidDelegate(this.OnButtonClicked));
+			UIEventListener.Get(this.thisObject).onClick = (UIEventListener.VoidDelegate)Delegate.Remove(UIEventListener.Get(this.thisObject).onClick, new UIEventListener.VoidDelegate(PirateEventCreator.NextOpponent));
+		}
+	}
+
+	private void OnButtonClicked(GameObject btn)
+	{
+		if (this._attackScript != null && !this._attackScript.ClickEnabled)
+		{
+			return;
+		}
+		if (BuildingManager.Instance.IsBuildingBeingMoved())
+		{
+			return;
+		}
+		if (!NetworkManager.m_IsOnline)
+		{
+			string msg = Language.Get("ERROR_DISABLED", "Errors");
+			GUIManager.Instance.ShowImportantMessage(msg);
+			return;
+		}
+		UIButton component = base.GetComponent<UIButton>();
+		if (component != null)
+		{
+			component.isEnabled = false;
+		}
+		if (this._attackButton)
+		{
+			this._attackButton.isEnabled = false;
+		}
+		base.StartCoroutine(this.OnButtonClickedCoroutine());
+		GameManager.Instance.m_levelLocked = false;
+	}
+
+	private void ButtonEnabled()
+	{
+		if (this.thisObject != null)
+		{
+			UIButton component = this.thisObject.GetComponent<UIButton>();
+			if (component)
+			{
+				component.isEnabled = true;
+				component.UpdateColor(false);
+			}
+		}
+		if (this._attackButton)
+		{
+			this._attackButton.isEnabled = true;
+		}
+	}
+
+	private IEnumerator OnButtonClickedCoroutine()
+	{
+		int resources = GameManager.Instance.GetCombinedResources();
+		if (resources < this.priceForNext)
+		{
+			UIPanel notEnoughDialog = GUIManager.Instance.ShowNotEnoughResourcesDialog(0, this.priceForNext - resources);
+			while (GUIManager.Instance.NotEnoughDialogOpen)
+			{
+				yield return null;
+			}
+			if (notEnoughDialog)
+			{
+				UnityEngine.Object.Destroy(notEnoughDialog.gameObject);
+			}
+			resources = GameManager.Instance.GetCombinedResources();
+		}
+		if (resources < this.priceForNext)
+		{
+			string msg = Language.Get("ERROR_OUT_OF_RUM", "Errors");
+			GUIManager.Instance.ShowImportantMessage(msg);
+			this.ButtonEnabled();
+		}
+		else
+		{
+			GameManager.Instance.RemoveCombinedResources(this.priceForNext);
+			this.FindOpponent();
+			yield break;
+		}
+		yield break;
+	}
+
+	private void FindOpponent()
+	{
+		if (RaidManager.Instance._attackType == RaidManager.AttackType.SINGLE_ATTACK)
+		{
+			this.reqListener = NetworkManager.Instance.RequestGameServer(new GenericWWW("/target/" + GameManager.Instance.GetOwnerFacebookId(), null, new Action<string>(this.GetPlayerCallback), false, 0));
+		}
+		else if (RaidManager.Instance._attackType == RaidManager.AttackType.BRAWL_MATCH)
+		{
+			NetworkManager.Instance.RequestBrawlStatus(new DCGEventListener("BRAWL_COMBAT_ENABLED", delegate(string status)
+			{
+				JSONObject statusJson = new JSONObject(status, -2, false, false);
+				if (statusJson["value"].b)
+				{
+					this.reqListener = NetworkManager.Instance.RequestGameServer(new GenericWWW<PlayerFromBrawlResponse>(new Action<string>(this.GetPlayerCallback), null, false));
+				}
+			}, false));
+		}
+	}
+
+	private void GetPlayerCallback(string res)
+	{
+		this.reqListener = -1;
+		JSONObject jsonobject = new JSONObject(res, -2, false, false);
+		if (!jsonobject.HasField("target"))
+		{
+			return;
+		}
+		NextButton.targetName = ((!jsonobject.HasField("name")) ? string.Empty : jsonobject["name"].str);
+		if (NextButton.targetName.Equals(NextButton.curName))
+		{
+			Debug.LogError(base.name + ": Got same player as before!");
+			this.retries++;
+			if (this.retries >= 10)
+			{
+				Debug.LogError(base.name + ": Only one other player available");
+				GUIManager.Instance.ShowNoPlayersAvailableDialog();
+			}
+			else
+			{
+				this.FindOpponent();
+			}
+			return;
+		}
+		NextButton.curName = NextButton.targetName;
+		this.id = jsonobject["target"].str;
+		if (GameManager.Instance.GetOwnerFacebookId() == this.id)
+		{
+			Debug.LogError(base.name + ": Can't visit self!");
+			this.retries++;
+			this.FindOpponent();
+			return;
+		}
+		if (!NetworkManager.IsValidObjectId(this.id))
+		{
+			Debug.LogError(base.name + ": Target '" + this.id + "' is not valid object id!");
+			return;
+		}
+		this.reqListener2 = NetworkManager.Instance.RequestGameServer(new GenericWWW("/playeractive/" + this.id, null, delegate(string response)
+		{
+			GameManager.Instance.RemoveCombinedResources(this.priceForNext);
+			EventManager.Instance.AddEvent(PirateEventCreator.SearchPvPAny(this.retries));
+			GUIManager.Instance.HideAllPanels();
+			GUIManager.Instance.HideHUD();
+			GUIManager.Instance.HideCurrentInGamePanel();
+			GUIManager.Instance.ShowLoadingScreenDialog(false);
+			GameManager.Instance.NewLevel(this.scene, LevelType.FRIEND_STRONGHOLD, this.id, NextButton.targetName);
+			MissionManager.Instance.IncStat(MissionManager.StatsTypes.PLAYERS_VISITED, 1);
+			PirateEventCreator.HowPlayerEndedHere = PirateEventCreator.VisitSource.NextButton;
+			PirateEventCreator.PreviousLevelName = NextButton.targetName;
+		}, false, 0));
+	}
+
+	public static void SetPlayer(string name)
+	{
+		NextButton.curName = name;
+	}
+}

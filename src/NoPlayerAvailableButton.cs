@@ -1,0 +1,11 @@
+using System;
+using Pathfinding.Serialization.JsonFx;
+using UnityEngine;
+
+public class NoPlayerAvailableButton : MonoBehaviour
+{
+	private void OnClick()
+	{
+		UnityEngine.Object.DestroyImmediate(base.transform.parent.parent.gameObject);
+	}
+}

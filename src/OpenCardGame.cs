@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class OpenCardGame : MonoBehaviour 
+{
+	void OnClick()
+    {
+		// Opens the card game and hides its indicator on the same click.
+		GameManager.Instance.ShowCardGame();
+		GUIManager.Instance.HideCardIndicator();
+	}
+}

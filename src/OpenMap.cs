@@ -1,0 +1,49 @@
+using UnityEngine;
+
+public class OpenMap : MonoBehaviour
+{
+	void Awake()
+    {
+        // Guards against a second load; nothing resets it, so each instance opens the map once.
+        flag = false;
+    }
+
+	void Start ()
+    {
+        if (GetComponent<Collider>() != null) 
+        {
+            GetComponent<Collider>().enabled = true;
+        }
+	}
+	 
+	private bool flag;
+
+	void OnClick()
+    {
+		// Multi-touch taps are ignored so pinch gestures don't load the map.
+		if(Input.touchCount > 1)
+			return;
+
+		if(BuildingManager.Instance.IsBuildingBeingMoved()) 
+		{
+            return;
+        }
+
+		if(flag) return;
+		flag = true;
+
+        if (GetComponent<Collider>() != null) 
+        {
+            GetComponent<Collider>().enabled = false;
+        }
+
+		// Hide the current panel.
+		GUIManager.Instance.HideCurrentInGamePanelImmediate();
+		GUIManager.Instance.HideHUD();
+
+        PirateEventCreator.FirstTimeExperience(32);
+		GameManager.Instance.LoadLevel("Map", LevelType.MAP);
+		
+		PirateEventCreator.StartTimetrack("map");
+	}
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class OpenProfilePanel : MonoBehaviour {
+
+    public enum ProfileType {
+        NONE,
+        GANG,
+        PLAYER
+    }
+
+    public ProfileType Type;
+
+    void OnClick()
+    {
+        // Either manager missing makes the click do nothing.
+        if (!GUIManager.Instance || !GameManager.Instance) {
+            return;
+        }
+
+        if (BuildingManager.Instance.IsBuildingBeingMoved()) {
+            return;
+        }
+
+        // NONE opens nothing.
+        switch(Type) {
+        case ProfileType.GANG:            
+            GUIManager.Instance.ShowProfileWindow(GameManager.Instance.GetGangId(), PanelContainer.ContainerID.GANGPROFILE);
+            break;
+        case ProfileType.PLAYER:
+            GUIManager.Instance.ShowProfileWindow(GameManager.Instance.GetPlayerId(), PanelContainer.ContainerID.PLAYERPROFILE);
+            break;
+        }
+    }
+}

@@ -1,0 +1,391 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using System;
+using Prime31;
+
+public partial class PirateEventCreator : MonoBehaviour
+{
+
+	#region Enums
+
+	public enum VisitSource
+	{
+		Unknown = 0,
+		PlayerInfo = 1,
+		BattleLog = 2,
+		Toplist = 3,
+		GlobalChat = 4,
+		TribeChat = 5,
+		TournamentTopList = 6,
+		TournamentMyGroup = 7,
+		Map = 8,
+		RandomBattle = 9,
+		NextButton = 10,
+		FriendList = 11
+	}
+
+	public enum LevelUpType
+	{
+		PlayerLevel = 0,
+		MansionLevel = 1
+	}
+
+	public enum GangActionType
+	{
+		Unknown = 0,
+		Join = 1,
+		Apply = 2,
+		Invite = 3,
+		Create = 4,
+		Left = 5,
+		Rejected = 6
+	}
+
+	public enum LoadingPoint
+	{
+		PRE = 0,
+		POST = 1,
+		START = 2,
+		NONE = 3
+	}
+
+	public enum FirstTimeEvents
+	{
+		//First time
+		FirstPurchase = 1,
+		FirstGoldExchange = 2,
+		FirstRumExchange = 3,
+		FacebookLogin = 4,
+		FirstSkullWindowView = 5,
+		FirstSoftCurrencyWindowView = 6,
+		FirstPremiumItemWindowView = 7,
+		FirstRifleTower = 8,
+		FirstCannonTower = 9,
+		FirstVoodooTower = 10,
+		FirstMine = 11,
+		FirstBombOClock = 12,
+		FirstFreezeTrap = 13,
+		FirstBuffTotem = 14,
+		FirstWall = 15,
+		FirstDefensiveScallywag = 16,
+		FirstDefensiveScoundrel = 17,
+		FirstDefensiveClubber = 18,
+		FirstDefensiveSeadog = 19,
+		FirstFacebookStep0 = 20,
+		FirstFacebookStep1 = 21,
+		FirstFacebookStep2 = 22,
+		FirstFacebookStep3 = 23,
+		FirstGangJoin = 24,
+		FirstLeaderSpawn = 25,
+		FirstLilyOpen = 26,
+		FirstLighthouse = 27,
+	}
+
+	public enum ChestSource {
+		BUILDING_UPGRADE,
+	}
+
+	public enum SkullUseTarget
+	{
+		TotalUsage = 0,
+		Gold = 1,
+		Rum = 2,
+		HealingQueueFinish = 3,
+		UpgradeCard = 4,
+		BuildingFinish = 5,
+		BuildingConstructionInstantFinish = 6,
+		BuildingUpgradeInstantFinish = 7,
+		BuildingUpgradeFinish = 8,
+		ConsumableQueueFinish = 9,
+		ConsumableUpgrade = 10,
+		Carpenter = 11,
+		Immunity = 12,
+		LeaderResurrect = 13,
+		LeaderPurchase = 14,
+		LeaderTalentReset = 15,
+		RaidCampRaid = 16,
+		DailyMissionSwap = 17,
+		PremiumItem = 18,
+		DailyCardGame = 19,
+		GridBlockerUnlocked = 20,
+		DecorativeItem = 21,
+		Shamrocks = 22,
+		Pearls = 23,
+		GridBlockerLocked = 24,
+		Chest = 25
+	}
+
+	public enum CardAction
+	{
+		PURCHASED = 0,
+		UPGRADED = 1,
+		GRANTED = 2,
+		HEALED = 3,
+		DEPLOYED = 4,
+		RETARGETED = 5,
+		DIED = 6,
+		NONE = 7
+	}
+
+	#endregion
+
+	private sealed class TutorialStepTimeSecondsEvent
+	{
+		public int step;
+		public Hashtable gameAnalyticsParams;
+		public Hashtable eventParams;
+		public DateTime completedTime;
+		public float totalTime;
+	}
+
+	#region First Time Events
+
+	/// <summary>
+	/// Each Add* helper ignores a null table and never overwrites an existing key, so a value the
+	/// caller put in first is kept and a repeated call adds nothing.
+	/// </summary>
+	private static void AddMansionUpgradeAds(Hashtable ht)
+	{
+		if (ht != null && !ht.ContainsKey("Ad Decorative buildings")) {
+			ht.Add("Ad Decorative buildings", GameManager.Instance.GetDecoUpgradeAds());
+		}
+	}
+
+	private static void AddRewardVideosWatchedGameAnalytics(Hashtable ht)
+	{
+		if (ht != null && !ht.ContainsKey("Reward Videos watched"))
+			ht.Add("Reward Videos watched", GameManager.Instance.GetRewardVideosCount());
+	}
+
+	private static void AddLevelGameAnalytics(Hashtable ht, string gameMode)
+	{
+		if (ht != null && !ht.ContainsKey(gameMode + " Level"))
+			ht.Add(gameMode + " Level", GameManager.Instance.mCurrentLevel);
+	}
+
+	private static void AddGangJoinedGameAnalytics(Hashtable ht)
+	{
+		if (ht != null && !ht.ContainsKey("Gang Joined"))
+			ht.Add("Gang Joined", GameManager.Instance.GetGangName() != string.Empty ? 1 : 0);
+	}
+
+	private static void AddMansionLevel(Hashtable ht)
+	{
+		if (ht != null && !ht.ContainsKey("Mansion Level"))
+			ht.Add("Mansion Level", GameManager.Instance.GetMansionLevel());
+	}
+
+	private static void AddMultiplayerDefense(Hashtable ht)
+	{
+		if (ht != null && !ht.ContainsKey("Multiplayer Defenses"))
+			ht.Add("Multiplayer Defenses", GameManager.Instance.mSiegeWeapons.GetMultiplayerDefensesCount());
+	}
+
+	private static void AddMultiplayerAttacks(Hashtable ht)
+	{
+		if (ht != null && !ht.ContainsKey("Multiplayer Attacks"))
+			ht.Add("Multiplayer Attacks", GameManager.Instance.GetMultiplayerAttacksCount());
+	}
+
+	private static void AddFirstPurchase(Hashtable ht)
+	{
+		
+		if (ht != null && !ht.ContainsKey("IAP Made"))
+			ht.Add("IAP Made", IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase) ? 1 : 0);
+	}
+
+	private static void AddPurchasesMadeGameAnalytics(Hashtable ht)
+	{
+		if (ht != null && !ht.ContainsKey("IAPs Made"))
+			ht.Add("IAPs Made", GameManager.Instance.GetPurchasesMade());
+	}
+
+	private static void AddInGameLevelTimeSpentGameAnalytics(Hashtable ht)
+	{
+		if (ht != null && !ht.ContainsKey("In-game level time spent"))
+			ht.Add("In-game level time spent", GetGameTimeLevel());
+	}
+
+	private static void AddInGameTotalTimeSpentGameAnalytics(Hashtable ht)
+	{
+		if (ht != null && !ht.ContainsKey("In-game total time spent"))
+			ht.Add("In-game total time spent", GetGameTimeTotal());
+	}
+
+	private static void AddSessionCountGameAnalytics(Hashtable ht)
+	{
+		if (ht != null && !ht.ContainsKey("Session Count"))
+			ht.Add("Session Count", EventManager.Instance.SessionCount);
+	}
+
+	private static void AddSessionCountDailyMissionsGameAnalytics(Hashtable ht)
+	{
+		if (ht != null && !ht.ContainsKey("Session Count Daily Missions"))
+			ht.Add("Session Count Daily Missions", GameManager.Instance.GetSessionCountDailyMissions());
+	}
+
+	private static void AddTournamentGameAnalytics(Hashtable ht)
+	{
+	}
+
+	private static void AddMisssionTimeSpentGameAnalytics(Hashtable ht)
+	{
+		if (ht != null && !ht.ContainsKey("Time Spent in mission"))
+			ht.Add("Time Spent in mission", GetTimeSpentInGameMode());
+	}
+
+	private static void AddFacebookGameAnalytics(Hashtable ht)
+	{
+		if (ht != null && !ht.ContainsKey("Facebook Call completed"))
+			ht.Add("Facebook", string.IsNullOrEmpty(GameManager.Instance.GetFacebookUserId()) ? 0 : 1);
+	}
+
+	private static void AddGameCenterSignIn(Hashtable ht)
+	{
+		if (ht != null && !ht.ContainsKey("GameCenter added"))
+			ht.Add("GameCenter added", SocialManager.Instance.IsLoggedToGameCenter() ? 1 : 0);
+	}
+
+	private static void AddAdParameters(Hashtable ht)
+	{
+		
+		if (ht != null && !ht.ContainsKey("store"))
+			ht.Add("store", (int) Config.GetAdType());
+	}
+
+    /// <summary>
+    /// Will add title and description both.
+    /// </summary>
+    /// <param name="ht"></param>
+    private static void AddDefaultTransactionParameters(Hashtable ht, GooglePurchase purchase, IAPProduct product) {
+        // Keeps a transaction string the caller already set. The values are joined in a fixed
+        // "name: {value}" order, with blank braces where a field has no value.
+        if (ht != null && !ht.ContainsKey("transaction")) {
+			string transactionString = "<Transaction> ";
+            transactionString += "productid: {" + product.productId + "}";
+            transactionString += ", formattedprice: {" + product.price + "}";
+            transactionString += ", currencycode: {" + product.currencyCode + "}";
+            transactionString += ", priceAmountmicros: {" + product.priceAmountMicros + "}";
+            transactionString += ", producttitle: {" + product.title + "}";
+            transactionString += ", productdescription: {" + product.description + "}";
+            transactionString += ", orderid: {" + purchase.orderId + "}";
+            transactionString += ", developerpayload: {" + purchase.developerPayload + "}";
+            transactionString += ", purchasetoken: {" + purchase.purchaseToken + "}";
+            transactionString += ", signature: {" + purchase.signature + "}";
+            transactionString += ", verifyurl: {}";
+
+            ht.Add("transaction", transactionString);
+        }
+    }
+
+	private static void AddDefaultTransactionParameters(Hashtable ht, IAPItem iap) {
+		if (ht != null && !ht.ContainsKey("transaction"))
+		{
+			string ad = string.Empty;
+			// A null item still produces a record: a blank IAPItem is used and the payload is
+			// marked "SF".
+			if (iap == null)
+			{
+				iap = new IAPItem();
+				ad = "SF";
+			}
+
+			// A test store overrides the payload marker, including the "SF" one.
+			if ( Config.IsTestStore() )
+				ad = "Test";
+
+			string transactionString = "<Transaction> ";
+			transactionString += "productid: {" + iap.iapSKU + "}";
+			transactionString += ", formattedprice: {" + iap.iapPriceDisplay + "}";
+			transactionString += ", currencycode: {" + iap.iapCurrencyCode + "}";
+			// Converts the price to micros, e.g. 0.99 gives 990000. The float product may print
+			// with rounding noise.
+			transactionString += ", priceAmountmicros: {" + iap.iapPrice * 1000000f + "}";
+			transactionString += ", producttitle: {" + iap.iapTitle + "}";
+			transactionString += ", productdescription: {" + iap.iapDescription + "}";
+			transactionString += ", orderid: {" + iap.orderId + "}";
+			transactionString += ", developerpayload: {" + ad + "}";
+			transactionString += ", purchasetoken: {}";
+			transactionString += ", signature: {}";
+			transactionString += ", verifyurl: {" + iap.productEvent + "}";
+
+			ht.Add("transaction", transactionString);
+		}
+	}
+
+    #endregion
+
+    #region Tutorial Events
+
+    /// <summary>
+    /// Runs for the whole session, sending queued tutorial step timings one at a time. It sets the
+    /// running flag first so only one loop drains the queue.
+    /// </summary>
+    private static IEnumerator AddStepEvent()
+	{
+		mIsStepEventRunning = true;
+
+		// Nothing is recorded until the analytics player has loaded, so steps queued before that
+		// wait in the queue.
+		while (!NGAnalyticsSender.playerLoaded)
+			yield return null;
+
+		while (true)
+		{
+			// Yields while the queue is empty rather than ending, so steps queued later are still
+			// sent.
+			while (mTutorialStepsEvents.Count == 0)
+				yield return null;
+
+			while (mTutorialStepsEvents.Count > 0)
+			{
+				TutorialStepTimeSecondsEvent stepEvent = mTutorialStepsEvents.Dequeue();
+				// Steps at or below the last sent step are dropped, so duplicates and out-of-order
+				// older steps are never reported twice.
+				if (stepEvent.step <= GameManager.Instance.GetLastSentTutorialStep())
+					continue;
+
+				// The last sent step and its time are stored before sending, so the next step's
+				// gap is measured from this step's completion.
+				GameManager.Instance.SetLastSentTutorialStep(stepEvent.step);
+				// Gap since the previous logged step, e.g. 10:00:05 after 10:00:00 gives 5
+				// seconds.
+				TimeSpan ts = stepEvent.completedTime - GameManager.Instance.GetLastLoggedTutorialStepTime();
+				
+				GameManager.Instance.SetLastLoggedTutorialStepTime(stepEvent.completedTime);
+
+				DeltaDNA.EventBuilder eb = new DeltaDNA.EventBuilder();
+				// Two-digit step number plus its name, e.g. step 3 gives "03 " followed by
+				// TutorialSteps[3].
+				eb.AddParam("tutorialStep", string.Format("{0:00} {1}", stepEvent.step, TutorialSteps[stepEvent.step]));
+				eb.AddParam("sessionCount", EventManager.Instance.SessionCount);
+				// Rounded to whole seconds, e.g. 12.6 gives 13.
+				eb.AddParam("timeBetweenSteps", Mathf.RoundToInt((float) ts.TotalSeconds));
+				eb.AddParam("totalTimeSpent", (int) (GetGameTimeTotal()));
+				eb.AddParam("totalTimeSinceStartup", (int) stepEvent.totalTime);
+				eb.AddParam("clientVersion", DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance.ClientVersion);
+				eb.AddParam("playerName",   GameManager.Instance.GetCurrentPlayerName());
+				eb.AddParam("deviceID",     SystemInfo.deviceUniqueIdentifier);
+
+				DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance.RecordEvent("tutorial_2",eb);
+				// Starts an upload right away so steps are not held back, but only when one is not
+				// already in progress.
+				if ((bool) DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance && !DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance.IsUploading)
+				{
+					DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance.Upload();
+				}
+
+				// This table keeps the unrounded seconds. It is shared with the queued event, so
+				// it must not already hold this key.
+				stepEvent.eventParams.Add("Time spent on each step", ts.TotalSeconds);
+				// Step numbers here use three digits, e.g. 3 gives "003".
+				EventManager.Instance.AddAPIEvent(new EMEvent("Tutorial_1.50", "Completed Step", string.Format("{0:000}", stepEvent.step), stepEvent.eventParams));
+			}
+
+			yield return null;
+		}
+	}
+
+    #endregion
+}

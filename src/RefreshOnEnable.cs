@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class RefreshOnEnable : MonoBehaviour
+{
+	public BaseTribePanel ParentPanel;
+
+	/// <summary>
+	/// Reloads the parent panel each time this object becomes active.
+	/// </summary>
+	private void OnEnable()
+	{
+		if ((bool)this.ParentPanel)
+		{
+			this.ParentPanel.ForceReload(base.gameObject);
+		}
+	}
+}

@@ -1,0 +1,84 @@
+/// <summary>
+/// Element that can be highlighted
+/// Used as key in Hashtable
+/// GameBase.GetElement should return element for this key
+/// </summary>
+public enum eHLElement
+{
+	/// <summary>
+	/// As boxed Hashtable keys, enum values compare by type and value, so a plain int with the same
+	/// number finds no entry.
+	/// </summary>
+	NONE,
+	BUILD_MENU_BUTTON,
+	BUILDING_CATEGORY_BUTTON,
+	BUILD_BUILDING_BUTTON,
+	PLACE_BUILDING_BUTTON,
+	CANCEL_PLACING_BUTTON,
+	BUILDING,
+	INSTANT_FINISH,
+	YES_NO_YES_BUTTON,
+	GUIDE_DISMISSED_BUTTON,
+	FIRST_FOREST,
+	HIRE_UNIT_BUTTON,
+	QUICK_HIRE_UNIT_BUTTON,
+	RADIAL_INFO_BUTTON,
+	FIRST_EVIL_PIRATE_CAMP,
+	MAP_BUTTON,
+	SELECT_UNIT_TO_SQUAD,
+	SPAWN_ZONE,
+	MOVE_BUILDING_BUTTON,
+	UPGRADE_BUILDING_BUTTON,
+	SECOND_EVIL_PIRATE_CAMP,
+	THIRD_EVIL_PIRATE_CAMP,
+	STORE_BUTTON,
+	MAP_MENU_ATTACK_BUTTON,
+	CURRENCY_SKULLS,
+	CURRENCY_GOLD,
+	CURRENCY_RUM,
+	POPULATION,
+	MOVE_UNITS_HERE,
+	RETREAT_BUTTON,
+	NAME_STRONGHOLD_BUTTON,
+	STORE_CATEGORY_BUTTON,
+	STORE_ITEM_BUTTON,
+	COLLECT_GOLD,
+	COLLECT_RUM,
+	CLOSE_WINDOW_BUTTON,
+	DEFENSIVE_POINTS,
+	REMOVE_BUILDING_BUTTON,
+	UNITS_ENTERED,
+	IMMUNITY,
+	MISSION_COLLECT_BUTTON,
+	SETTINGS_BUTTON,
+	DAILYCARD,
+	MISSION_INDICATOR,
+	CARPENTERS,
+	DEFENSIVE_MENU,
+	BATTLE_MENU_BUTTON,
+	SWITCH_BUTTON,
+	ATTACK_PLAYER,
+	CONSUMABLE_INDICATOR,
+	CONSUMABLE_CATEGORY_BUTTON,
+	BREW_CONSUMABLE_BUTTON,
+	GIFT,
+	BATTLE_LOG_BUTTON,
+	SHOW_ME_HOW,
+    TAB_INFO_BUTTON,
+    UNLOCK_BUTTON,
+    REGROW_FOREST,
+    CARD,
+    CARD_SLOT,
+    CARD_HEAL,
+    CARD_APPLY,
+    /// <summary>
+    /// Comes after CARD_HEAL and CARD_APPLY, so its value is not CARD_SLOT + 1.
+    /// </summary>
+    CARD_SLOT2,
+    NOTORIETY,
+    CHEST,
+    /// <summary>
+    /// Every value is implicit, so inserting a member anywhere shifts every later key.
+    /// </summary>
+    SETTINGS_HELP_BUTTON
+}
