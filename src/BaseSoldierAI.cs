@@ -266,7 +266,7 @@ public partial class BaseSoldierAI : MonoBehaviour
         {
             // In campaign and friend stronghold levels every unit counts as defensive; elsewhere
             // only enemies do.
-            if (GameManager.Instance.CurrentLevel.LevelType == LevelType.CAMPAIGN || GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD)
+            if (GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD || GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD)
             {
                 return true;
             }
@@ -405,7 +405,7 @@ public partial class BaseSoldierAI : MonoBehaviour
             cap.radius *= scale;
             cap.isTrigger = true;
             // Unit capsules are disabled in campaign levels.
-            if (GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType == LevelType.CAMPAIGN)
+            if (GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD)
             {
                 cap.enabled = false;
             }

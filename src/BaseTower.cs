@@ -165,7 +165,7 @@ public class BaseTower : MonoBehaviour
 		// In tutorial levels the gun only turns during the FTUE narrative tutorial.
 		if(GameManager.Instance == null || GameManager.Instance.CurrentLevel == null ||
 			(TutorialsManager.Instance.GetCurrentRunningTutorial() !=  TutorialsManager.Tutorial.FTUE_Narrative &&
-				GameManager.Instance.CurrentLevel.LevelType == LevelManager.eLevelTypes.TUTORIAL))
+				GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD))
 		{
 			return;
 		}

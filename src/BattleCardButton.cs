@@ -161,7 +161,7 @@ public class BattleCardButton : MonoBehaviour
 				}
 				foreach (UnitTypes ut in _units)
 				{
-					if (ut == UnitTypes.NO_UNIT)
+					if (ut == UnitTypes.NONE)
 					{
 						Debug.LogError("Failed BC init #3.7 " + _cardName);
 						return false;
@@ -174,7 +174,7 @@ public class BattleCardButton : MonoBehaviour
 			{
 				_units = new List <UnitTypes>();
 				UnitTypes leadUnitType = (_cardData as LeaderCardData).GetLeaderType(_level);
-				if (leadUnitType != UnitTypes.NO_UNIT)
+				if (leadUnitType != UnitTypes.NONE)
 				{
 					_units.Add(leadUnitType);
 				}

@@ -203,7 +203,7 @@ public class BlockerManager : MonoBehaviour
 
 		unblockedGridCountBackend = 0;
 
-		if (data.LevelType == LevelType.BASE)
+		if (data.LevelType == LevelType.PLAYER_STRONGHOLD)
 		{
 			LoadData(GameManager.Instance.PlayerId);
 		}
@@ -276,7 +276,7 @@ public class BlockerManager : MonoBehaviour
 
 		if (GameManager.Instance != null && GameManager.Instance.CurrentLevel != null)
 		{
-			if (GameManager.Instance.CurrentLevel.LevelType == LevelType.BASE && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.PlayerId)
+			if (GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.PlayerId)
 			{
 				unblockedGridCount = 0;
 			}
@@ -310,7 +310,7 @@ public class BlockerManager : MonoBehaviour
 
 		CheckForAutoUnlock();
 
-		if (GameManager.Instance.CurrentLevel.LevelType == LevelType.BASE && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.PlayerId)
+		if (GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.PlayerId)
 		{
 			RequestInitFreeAreas();
 		}
@@ -333,7 +333,7 @@ public class BlockerManager : MonoBehaviour
 
 	void OnBuildingsLoaded(bool loadWaves)
 	{
-		if (GameManager.Instance.CurrentLevel.LevelType == LevelType.BASE && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.PlayerId)
+		if (GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.PlayerId)
 		{
 			_blockersRequested = true;
 			RequestInitFreeAreas();
@@ -343,7 +343,7 @@ public class BlockerManager : MonoBehaviour
 	{
 		// Only the player's own base is saved; unlocks shown while visiting other levels stay
 		// local.
-		if (GameManager.Instance.CurrentLevel.LevelType != LevelType.BASE)
+		if (GameManager.Instance.CurrentLevel.LevelType != LevelType.PLAYER_STRONGHOLD)
 		{
 			return;
 		}
@@ -404,7 +404,7 @@ public class BlockerManager : MonoBehaviour
 		if (!unBlockedBlockerList.Contains(blocker))
 		{
 			unBlockedBlockerList.Add(blocker);
-			if (doIncText && GameManager.Instance.CurrentLevel.LevelType == LevelType.BASE && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.PlayerId)
+			if (doIncText && GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.PlayerId)
 				unblockedGridCount++;
 		}
 
@@ -441,7 +441,7 @@ public class BlockerManager : MonoBehaviour
 		if (unBlockedBlockerList.Contains(blocker))
 		{
 			unBlockedBlockerList.Remove(blocker);
-			if (doDecText && GameManager.Instance.CurrentLevel.LevelType == LevelType.BASE && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.PlayerId)
+			if (doDecText && GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.PlayerId)
 				unblockedGridCount--;
 		}
 	}
@@ -678,7 +678,7 @@ public class BlockerManager : MonoBehaviour
 	/// </summary>
 	public int GetUnlockedGridsAmount()
 	{
-		if (GameManager.Instance != null && GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType == LevelType.BASE && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.PlayerId)
+		if (GameManager.Instance != null && GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.PlayerId)
 			return unblockedGridCount;
 
 		return 0;

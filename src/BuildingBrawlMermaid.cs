@@ -119,7 +119,7 @@ public class BuildingBrawlMermaid: Building
         // The prompt conditions are checked every 2 seconds rather than every frame.
         if (checkTimer > 2)
         {
-            if (!brawlIndicatorVisible() && GameManager.Instance.GetPvPEnergy() > 0 && GameManager.Instance.CurrentLevel.LevelType == LevelType.Player && BuildingManager.Instance.HasLighthouse() && !TutorialsManager.Instance.AnyMainTutorialsLeftToDo())
+            if (!brawlIndicatorVisible() && GameManager.Instance.GetPvPEnergy() > 0 && GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && BuildingManager.Instance.HasLighthouse() && !TutorialsManager.Instance.AnyMainTutorialsLeftToDo())
             {
                 ShowBrawlIndicator(true);
             }
@@ -146,7 +146,7 @@ public class BuildingBrawlMermaid: Building
 
     internal void ShowBrawlIndicator(bool show)
     {
-        if (GameManager.Instance == null || GameManager.Instance.CurrentLevel == null || GameManager.Instance.CurrentLevel.LevelType != LevelType.Player)
+        if (GameManager.Instance == null || GameManager.Instance.CurrentLevel == null || GameManager.Instance.CurrentLevel.LevelType != LevelType.PLAYER_STRONGHOLD)
         {
             return;
         }

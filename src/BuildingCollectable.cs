@@ -8,7 +8,7 @@ public class BuildingCollectable : Building
         base.Start();
         // Outside edit mode the collectable's placement is checked at once; in edit mode it is
         // fixed and cannot be moved.
-        if (GameManager.Instance.CurrentLevel.LevelType != LevelType.EDIT)
+        if (GameManager.Instance.CurrentLevel.LevelType != LevelType.PLAYER_STRONGHOLD)
         {
             this.CheckPlacement();
         }

@@ -149,7 +149,7 @@ public class BuildingInfoHitpoints : MonoBehaviour
 					// elsewhere the factor stays 1.
 					if ( GameManager.Instance != null )
 					{
-						if ( GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType == eLevelType.VILLAGE && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.GetRealPlayerId() )
+						if ( GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.GetRealPlayerId() )
 							adjustedSights = BuffManager.Instance.GetBuffValue( true, BuffID.ADJUST_SIGHTS );
 					}
 
@@ -166,7 +166,7 @@ public class BuildingInfoHitpoints : MonoBehaviour
 
 										// Walls take FORTIFY_WALLS and storages or the raid camp
 										// take BOLSTER_LOCKS, only in the real player's village.
-										if ( GameManager.Instance != null && GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType == eLevelType.VILLAGE && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.GetRealPlayerId() )
+										if ( GameManager.Instance != null && GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.GetRealPlayerId() )
 										{
 												if ( m_BuildingType == eBuildingType.WALL || m_BuildingType == eBuildingType.WALL_CORNER )
 														fortifyWalls = BuffManager.Instance.GetBuffValue ( true, BuffID.FORTIFY_WALLS );

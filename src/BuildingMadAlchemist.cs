@@ -212,7 +212,7 @@ public partial class BuildingMadAlchemist : MonoBehaviour
 		CreateCategoryButtons();
 		// OnEnable may already have started the loop, and the flag stops a second copy here.
 		// OnEnable does not check the flag, so each re-enable starts another copy of the loop.
-		if (!progressRoutineStarted && GUIManager.Instance.GetCurrentLevelType() == GUIManager.LevelType.MENU)
+		if (!progressRoutineStarted && GUIManager.Instance.GetCurrentLevelType() == LevelType.PLAYER_STRONGHOLD)
 		{
 			StartCoroutine(UpdateProgressRoutine());
 		}
@@ -332,7 +332,7 @@ public partial class BuildingMadAlchemist : MonoBehaviour
 
 	private void OnEnable()
 	{
-		if ((bool)GUIManager.Instance && GUIManager.Instance.GetCurrentLevelType() == GUIManager.LevelType.MENU)
+		if ((bool)GUIManager.Instance && GUIManager.Instance.GetCurrentLevelType() == LevelType.PLAYER_STRONGHOLD)
 		{
 			StartCoroutine(UpdateProgressRoutine());
 		}
@@ -348,7 +348,7 @@ public partial class BuildingMadAlchemist : MonoBehaviour
 		progressRoutineStarted = true;
 		while (true)
 		{
-			if ((UnitManager.Instance.IsAnyConsumableBeingBrewed() || UnitManager.Instance.IsAnyConsumableBeingUpgraded()) && GUIManager.Instance.GetCurrentLevelType() == GUIManager.LevelType.MENU && !showingGang)
+			if ((UnitManager.Instance.IsAnyConsumableBeingBrewed() || UnitManager.Instance.IsAnyConsumableBeingUpgraded()) && GUIManager.Instance.GetCurrentLevelType() == LevelType.PLAYER_STRONGHOLD && !showingGang)
 			{
 				HideGangTop();
 				// The icon, bar colour and cancel button are set only when the progress object

@@ -417,7 +417,7 @@ public partial class BuildingManager : MonoBehaviour
         if (GameManager.Instance.CurrentLevel != null)
         {
             // set mansion and lighthouse - we need them
-            if(GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_HOME)
+            if(GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD)
             {
                 if (data.Type == eBuildingType.MANSION && GameManager.Instance.GetMansionLevel() != data.Level)
                     GameManager.Instance.SetMansionLevel(data.Level);
@@ -513,7 +513,7 @@ public partial class BuildingManager : MonoBehaviour
         if (GameManager.Instance.CurrentLevel != null)
         {
             // set mansion and lighthouse - we need them
-            if (GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_HOME)
+            if (GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD)
             {
                 if (building.Type == eBuildingType.MANSION && GameManager.Instance.GetMansionLevel() != building.Level)
                     GameManager.Instance.SetMansionLevel(building.Level);
@@ -810,7 +810,7 @@ public partial class BuildingManager : MonoBehaviour
 
     public Building CreateDefaultBuilding(eBuildingType buildingType, bool setDefaultStats = false, bool setDefaultStorages = false, bool canMove = true, bool placeBuilding = true)
     {
-        if (buildingType == eBuildingType.UnDefined)
+        if (buildingType == eBuildingType.NONE)
             return null;
 
         Vector3 pos = new Vector3();

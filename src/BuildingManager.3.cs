@@ -532,7 +532,7 @@ public partial class BuildingManager : MonoBehaviour
         // set before we try and load with buildings I hope 
         playerStrongholdIsLoaded = false;
 
-        if (type == LevelType.OWN_STRONGHOLD)
+        if (type == LevelType.PLAYER_STRONGHOLD)
         {
             OnOwnStrongholdLoadStarted();
         }
@@ -547,7 +547,7 @@ public partial class BuildingManager : MonoBehaviour
             SetOptimizerRunning(false);
         }
 
-        if (level.LevelType == LevelType.OWN_STRONGHOLD)
+        if (level.LevelType == LevelType.PLAYER_STRONGHOLD)
         {
             SceneScript ss = (SceneScript)FindObjectOfType(typeof(SceneScript));
             if (ss != null && ss.sceneId == 0)

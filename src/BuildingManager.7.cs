@@ -82,7 +82,7 @@ public partial class BuildingManager : MonoBehaviour
 		isReady = true;
 		// This flag is reset on every level type, so it is false whenever the level is not the
 		// player's own stronghold.
-		if (GameManager.Instance.CurrentLevel.LevelType == LevelType.NORMAL_STRONGHOLD)
+		if (GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD)
 		{
 			playerStrongholdIsLoaded = true;
 		}
@@ -97,7 +97,7 @@ public partial class BuildingManager : MonoBehaviour
 		switch (GameManager.Instance.CurrentLevel.LevelType)
 		{
 		case LevelType.FRIEND_STRONGHOLD:
-		case LevelType.NORMAL_STRONGHOLD:
+		case LevelType.PLAYER_STRONGHOLD:
 			break;
 		default:
 			if (onBuildingsLoaded != null)
@@ -186,7 +186,7 @@ public partial class BuildingManager : MonoBehaviour
 		}
 		// This blocks until the level is the player's own stronghold. If the level never becomes
 		// one, the coroutine waits forever.
-		while (GameManager.Instance.CurrentLevel.LevelType != LevelType.NORMAL_STRONGHOLD)
+		while (GameManager.Instance.CurrentLevel.LevelType != LevelType.PLAYER_STRONGHOLD)
 		{
 			yield return null;
 		}

@@ -923,7 +923,7 @@ public partial class BuildingManager : MonoBehaviour
 			// level, or by the level's player name otherwise. For example, "Wall(Clone)" becomes
 			// "Wall_2".
 			newBuilding.name = newBuilding.name.Replace("(Clone)", "_");
-			if (GameManager.Instance.CurrentLevel.LevelType == LevelType.Player)
+			if (GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD)
 			{
 				newBuilding.name += GameManager.Instance.GetCurrentPlayerPortalNumber();
 			} // if

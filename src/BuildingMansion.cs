@@ -93,7 +93,7 @@ public class BuildingMansion : Building
 		}
 		// The card marker is only offered on the player's own stronghold, once the main tutorials
 		// are done and a lighthouse exists.
-		if ((bool)TutorialsManager.Instance && (bool)BuildingManager.Instance && GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType == LevelType.NORMAL_STRONGHOLD && !TutorialsManager.Instance.AnyMainTutorialsLeftToDo() && BuildingManager.Instance.HasLighthouse())
+		if ((bool)TutorialsManager.Instance && (bool)BuildingManager.Instance && GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && !TutorialsManager.Instance.AnyMainTutorialsLeftToDo() && BuildingManager.Instance.HasLighthouse())
 		{
 			StartCoroutine(cardIndicatorWaiter());
 		}
@@ -125,7 +125,7 @@ public class BuildingMansion : Building
 	public override void OnPress()
 	{
 		// While a card game is available, a tap starts it instead of the normal building action.
-		if (GameManager.Instance.CurrentLevel.LevelType == LevelType.NORMAL_STRONGHOLD && !TutorialsManager.Instance.AnyMainTutorialsLeftToDo() && GameManager.Instance.IsCardGameAvailable)
+		if (GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && !TutorialsManager.Instance.AnyMainTutorialsLeftToDo() && GameManager.Instance.IsCardGameAvailable)
 		{
 			GameManager.Instance.requestCardGame();
 			GUIManager.Instance.HideCardIndicator();
@@ -196,7 +196,7 @@ public class BuildingMansion : Building
 	{
 		// When no game manager or current level exists, this check passes, so the marker can still
 		// be created.
-		if (GameManager.Instance != null && GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType != LevelType.NORMAL_STRONGHOLD)
+		if (GameManager.Instance != null && GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType != LevelType.PLAYER_STRONGHOLD)
 		{
 			return;
 		}

@@ -803,7 +803,7 @@ public class BuildingMenu : MonoBehaviour
                 NGUITools.SetActive(shopItem._blackMarketAmount.cachedGameObject, false);
             }
 
-            if (shopItem.currency == StoreCurrency.PREMIUM)
+            if (shopItem.currency == StoreCurrency.SKULLS)
             {
                 if (shopItem.Price)
                 {

@@ -29,9 +29,9 @@ public class ChooseLeaderButton : UnityEngine.MonoBehaviour
 	{
 
         BuyStates leaderState = LeaderManager.Instance.GetLeaderState(leaderType);
-		// UnitTypes.None or coming-soon leaders show a disabled slot with the label text instead
+		// UnitTypes.NONE or coming-soon leaders show a disabled slot with the label text instead
 		// of the sprites.
-		if (leaderType == UnitTypes.None || leaderState == BuyStates.COMINGSOON)
+		if (leaderType == UnitTypes.NONE || leaderState == BuyStates.COMINGSOON)
 		{
 			if (button != null)
 				button.isEnabled = false;
@@ -51,7 +51,7 @@ public class ChooseLeaderButton : UnityEngine.MonoBehaviour
 		// Highlight only when this leader is the tab's selection and is selectable.
 		if (leaderTab.selectedLeader == leaderType 
 			&& leaderState != BuyStates.COMINGSOON 
-			&& leaderType != UnitTypes.None)
+			&& leaderType != UnitTypes.NONE)
 			NGUITools.SetActive(highlight.gameObject, true);
 		else
 			NGUITools.SetActive(highlight.gameObject, false);

@@ -12,7 +12,7 @@ public class DefensiveBuildingCollider : MonoBehaviour
         bool canPlayerInteractWithDefensive = false;
         if (GameManager.Instance)
         {
-            if (GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType != LevelType.HOME_BASE && GameManager.Instance.CurrentLevel.LevelType != LevelType.FRIEND_STRONGHOLD)
+            if (GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType != LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.LevelType != LevelType.FRIEND_STRONGHOLD)
             {
                 canPlayerInteractWithDefensive = true;
             }

@@ -11,7 +11,7 @@ public static class ElementLookup
 	// map the eHUDElement items from the playerModule to a string nice to display on GUI
 	public static Dictionary<eHUDElement, string> elementToString = new Dictionary<eHUDElement, string>
 	{
-		{ eHUDElement.UNKNOWN, string.Empty }
+		{ eHUDElement.NONE, string.Empty }
 	};
 
 

@@ -82,7 +82,7 @@ public class EventAI : TappableAnimal {
 			return;
 		}
 
-		if (GameManager.Instance.CurrentLevel.LevelType != LevelType.Easter) { // Only appear in Easter missions.
+		if (GameManager.Instance.CurrentLevel.LevelType != LevelType.PLAYER_STRONGHOLD) { // Only appear in Easter missions.
 			Destroy(this.gameObject);
 			return;
 		}

@@ -89,7 +89,7 @@ public partial class GameManager : MonoBehaviour
 		// "playerid" field.
 		if (string.IsNullOrEmpty(this.ffo.jfd()))
 		{
-			Debug.LogError("GameManager.SavePlayerData() NOT SAVING SHIT NO PLAYERID", 0);
+			UnityEngine.Debug.LogError("GameManager.SavePlayerData() NOT SAVING SHIT NO PLAYERID", 0);
 			return;
 		}
 		JSONObject jsonobject = new JSONObject(JSONObject.Type.OBJECT);
@@ -189,8 +189,8 @@ public partial class GameManager : MonoBehaviour
 
 	internal void LoadLevel(int level, LevelType type)
 	{
-		// Battle levels default the id to the local player's id. Other types get an empty id.
-		this.LoadLevel(level, type, (type != LevelType.BATTLE) ? string.Empty : Instance.flm(), string.Empty, string.Empty);
+		// The player's stronghold defaults the id to the local player's id. Other types get an empty id.
+		this.LoadLevel(level, type, (type != LevelType.PLAYER_STRONGHOLD) ? string.Empty : Instance.flm(), string.Empty, string.Empty);
 	}
 
 	internal void LoadLevel(int level, LevelType type, string id, string persist, string file_name)
@@ -219,7 +219,7 @@ public partial class GameManager : MonoBehaviour
 
 	internal void LoadLevel(string level, LevelType type)
 	{
-		this.LoadLevel(level, type, (type != LevelType.BATTLE) ? string.Empty : Instance.flm(), string.Empty);
+		this.LoadLevel(level, type, (type != LevelType.PLAYER_STRONGHOLD) ? string.Empty : Instance.flm(), string.Empty);
 	}
 
 	internal void LoadLevel(string level, LevelType type, string id, string persist)
@@ -232,7 +232,7 @@ public partial class GameManager : MonoBehaviour
 			num = BuildScenes.Instance.GetIndexOfLevel(level);
 			if (num == -1)
 			{
-				Debug.LogError("The scene \"" + level + "\" could not be found!", 0);
+				UnityEngine.Debug.LogError("The scene \"" + level + "\" could not be found!", 0);
 			}
 			this.LoadLevel(num, type, id, persist, level);
 		}
@@ -295,9 +295,9 @@ public partial class GameManager : MonoBehaviour
 
 	private bool CanShowUnitIntro()
 	{
-		// Intros play only in a battle level with no tutorial running, no loading screen, and no
+		// Intros play only in the player's stronghold with no tutorial running, no loading screen, and no
 		// in-game window, account dialog, production screen, radial menu or reward panel open.
-		return TutorialsManager.Instance && TutorialsManager.Instance.GetCurrentRunningTutorial() == TutorialType.FIRST_PLAY_NO_TUTORIAL && GUIManager.Instance && !GUIManager.Instance.loadingSreenIsOn && !GUIManager.Instance.AnyInGameWindowVisible && !(SelectAccountDialog.instance) && !(ProductionScreen.instance) && !RadialMenu.current && !RewardPanel.instance && this.CurrentLevel != null && this.CurrentLevel.LevelType == LevelType.BATTLE;
+		return TutorialsManager.Instance && TutorialsManager.Instance.GetCurrentRunningTutorial() == TutorialType.FIRST_PLAY_NO_TUTORIAL && GUIManager.Instance && !GUIManager.Instance.loadingSreenIsOn && !GUIManager.Instance.AnyInGameWindowVisible && !(SelectAccountDialog.instance) && !(ProductionScreen.instance) && !RadialMenu.current && !RewardPanel.instance && this.CurrentLevel != null && this.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD;
 	}
 
 	internal bool IsDailyCardGameActive()
@@ -316,7 +316,7 @@ public partial class GameManager : MonoBehaviour
 			}
 			else
 			{
-				Debug.LogError("LocalGame.GetAppParameterValue NO PARAMETER " + key, 0);
+				UnityEngine.Debug.LogError("LocalGame.GetAppParameterValue NO PARAMETER " + key, 0);
 				field = new JSONObject(JSONObject.Type.NULL);
 			}
 			state = ((!field.b) ? 0 : 1);
@@ -593,7 +593,7 @@ public partial class GameManager : MonoBehaviour
 						StoreCategory category = jsonobject2.GetEnum<StoreCategory>("category", StoreCategory.UNIT_CHEAT);
 						if (category == StoreCategory.UNIT_CHEAT)
 						{
-							Debug.LogError("Invalid store category " + jsonobject2.Print(false), 0);
+							UnityEngine.Debug.LogError("Invalid store category " + jsonobject2.Print(false), 0);
 						}
 						else
 						{
@@ -647,12 +647,12 @@ public partial class GameManager : MonoBehaviour
 			}
 			else
 			{
-				Debug.LogError("Store list empty", 0);
+				UnityEngine.Debug.LogError("Store list empty", 0);
 			}
 		}
 		else
 		{
-			Debug.LogError("Store data invalid", 0);
+			UnityEngine.Debug.LogError("Store data invalid", 0);
 		}
 	}
 

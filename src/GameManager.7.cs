@@ -166,10 +166,10 @@ public partial class GameManager : MonoBehaviour
 	/// </summary>
 	internal void AddReward(RewardEventTypes type, int amount)
 	{
-		// BUNNY and SEAGULL grant fixed amounts held in fields and ignore the amount argument.
+		// RAT and SEAGULL grant fixed amounts held in fields and ignore the amount argument.
 		// CHEST and AD use the amount passed in. Each event reward also increments its own
 		// counter.
-		if (type == RewardEventTypes.BUNNY)
+		if (type == RewardEventTypes.RAT)
 		{
 			fkj(fhe, lw.EVENT_REWARD);
 			fpp(fpo() + 1);

@@ -263,7 +263,7 @@ public partial class GameManager : MonoBehaviour
 			{
 				yield return null;
 			}
-			while (fhn || GUIManager.Instance.GetCurrentLevelType() != ZoneType.StrongHold || string.IsNullOrEmpty(flm()))
+			while (fhn || GUIManager.Instance.GetCurrentLevelType() != LevelType.PLAYER_STRONGHOLD || string.IsNullOrEmpty(flm()))
 			{
 				yield return null;
 			}
@@ -292,7 +292,7 @@ public partial class GameManager : MonoBehaviour
 		ChatTimestampHandler.dil();
 		while (RestartDialog.instance == null)
 		{
-			while (GUIManager.Instance.GetCurrentLevelType() != ZoneType.StrongHold || string.IsNullOrEmpty(flm()) || GUIManager.Instance.loadingSreenIsOn)
+			while (GUIManager.Instance.GetCurrentLevelType() != LevelType.PLAYER_STRONGHOLD || string.IsNullOrEmpty(flm()) || GUIManager.Instance.loadingSreenIsOn)
 			{
 				yield return null;
 			}

@@ -90,7 +90,7 @@ public partial class GameManager : MonoBehaviour
             if (sceneIndex == 0)
                 MusicManager.sharedInstance.PlayMenuMusic();
 
-            if (currentLevel.LevelType == LevelType.MAIN)
+            if (currentLevel.LevelType == LevelType.PLAYER_STRONGHOLD)
             {
                 ReplayManager.Instance.OnPlayerStrongholdComplete(false);
                 InitializeAudioListener(false);
@@ -134,7 +134,7 @@ public partial class GameManager : MonoBehaviour
                     onLevelLoaded(currentLevel);
             }
 
-            if (currentLevel.LevelType == LevelType.MAIN && GUIManager.Instance.CurrentInGamePanelID != PanelContainer.ContainerID.MAP)
+            if (currentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GUIManager.Instance.CurrentInGamePanelID != PanelContainer.ContainerID.MAP)
                 ShowGuiComponents();
 
             // hide loading screen
@@ -142,7 +142,7 @@ public partial class GameManager : MonoBehaviour
             {
                 // Stronghold levels keep the loading screen up here, and an evil pirate camp only
                 // hides it when it has no player name.
-                if (currentLevel.LevelType != LevelType.MAIN
+                if (currentLevel.LevelType != LevelType.PLAYER_STRONGHOLD
                     && currentLevel.LevelType != LevelType.ENEMY_STRONGHOLD
                     && currentLevel.LevelType != LevelType.FRIEND_STRONGHOLD)
                 {

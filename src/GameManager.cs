@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System;
 using System.Collections;
 using System.Linq;
+using Helpshift;
 using Prime31;
 using UnityEngine;
 
@@ -969,4 +970,162 @@ public partial class GameManager : MonoBehaviour
 		return this.LocalPlayerData.GetTribeName ();
 	}
 #endregion
+
+	/// <summary>
+	/// Read-only here. Its value comes only from fhh.
+	/// </summary>
+	public bool CardSystemPlayer
+	{
+		get
+		{
+			return fhh;
+		}
+	}
+
+	/// <summary>
+	/// Keeps one instance across scene loads. A copy created later destroys its own GameObject and
+	/// returns before anything below runs, so it never subscribes to events or starts systems.
+	/// </summary>
+	private void Awake()
+	{
+		if (fex != null)
+		{
+			MonoBehaviour.Destroy(base.gameObject);
+			return;
+		}
+		ToolKit.DontDestroyOnLoad(base.gameObject);
+		fex = this;
+		// Card system, Helpshift flag and Google Play Games start in their off state on every
+		// first load; Helpshift is installed later only through InstallHelpshift.
+		StartCardSystem(false);
+		SetHelpshiftInstalled(false);
+		InitializeGooglePlayGames(false);
+		// The CallStateBridge component is added only outside the editor.
+		if (!UnityEngine.Application.isEditor)
+		{
+			base.gameObject.AddComponent<CallStateBridge>();
+		}
+		SocialManager.onAuthenticated += OnFacebookAuthenticated;
+		SocialManager.onFriendsLoaded += OnFriendsLoaded;
+		// If the network finished before this object woke, the handler is called at once. The
+		// subscription follows, so later onInitialized events also reach it.
+		if (NetworkManager.IsInitialized)
+		{
+			OnNetworkInitialized();
+		}
+		NetworkManager.onInitialized += OnNetworkInitialized;
+		TenjinWrapper.Init();
+	}
+
+	private void OnNetworkInitialized()
+	{
+		// Fresh collections on each call, so a repeated network initialization drops the item
+		// definitions and colony data built by the last one.
+		ffq = new Dictionary<int, ItemDefinition>();
+		TakePlayerDataFromNetwork();
+		TakeShopDataFromNetwork();
+		ffr = new List<ColonyData>();
+		LoadInvitedFriendsData();
+		LoadFriendInvitations();
+		// The coroutines started here run on later frames, so the GameParameters assignment below
+		// happens before any of them resumes.
+		StartCoroutine(GameLoop());
+		if (!fho)
+		{
+			StartCoroutine(LoadReferralKey());
+		}
+		StartCoroutine(LoadAwardData());
+		StartCoroutine(LoadSafeFireballData());
+		Language._miscData = LocalGame.GameParameters;
+	}
+
+	public bool HelpshiftInstalled
+	{
+		get
+		{
+			return fik;
+		}
+	}
+
+	private void SetHelpshiftInstalled(bool value)
+	{
+		fik = value;
+	}
+
+	/// <summary>
+	/// Runs at most once per instance. The flag is set before install(), so if install() throws,
+	/// later calls still return early and do not retry.
+	/// </summary>
+	public void InstallHelpshift()
+	{
+		if (HelpshiftInstalled)
+		{
+			return;
+		}
+		SetHelpshiftInstalled(true);
+		HelpshiftSdk instance = HelpshiftSdk.getInstance();
+		instance.install();
+		instance.setSDKLanguage("en");
+	}
+
+	/// <summary>
+	/// Only the live instance cleans up. A copy destroyed in Awake never subscribed, so it must not
+	/// null the shared instance or clear card data.
+	/// </summary>
+	private void OnDestroy()
+	{
+		if (fex == this)
+		{
+			AdController.Destroy();
+			NetworkManager.onInitialized -= OnNetworkInitialized;
+			SocialManager.onAuthenticated -= OnFacebookAuthenticated;
+			SocialManager.onFriendsLoaded -= OnFriendsLoaded;
+			// Removing a handler that was never added is a no-op for C# events, so these removals
+			// cannot fail whether or not the restart handlers were registered.
+			RestartManager.onRestarted -= ResetSessionData;
+			RestartManager.onRestarted -= ReloadPlayerData;
+			RestartManager.onRestarted -= ReloadInvitedFriendsData;
+			FacebookManager.sessionOpenedEvent -= OnFacebookSessionOpened;
+			StopAllCoroutines();
+			fex = null;
+			// Runs after the instance reference is cleared, which returns the card system to its
+			// off state before its data is cleared.
+			StartCardSystem(false);
+			CardManager.ClearData();
+		}
+	}
+
+	/// <summary>
+	/// Polls every 0.5 seconds until the tutorial manager is WAITING or ALL_COMPLETED. In any other
+	/// mode it keeps rescheduling with no limit.
+	/// </summary>
+	private void StartGame()
+	{
+		if (TutorialsManager.Instance.ManagerMode == TutorialsManager.Mode.WAITING || TutorialsManager.Instance.ManagerMode == TutorialsManager.Mode.ALL_COMPLETED)
+		{
+			TutorialsManager.Instance.StartGame();
+		}
+		else
+		{
+			Invoke("StartGame", 0.5f);
+		}
+	}
+
+	/// <summary>
+	/// Issues one query per parameter key. Every query reports to RepeatedMiscDataTaken, so that
+	/// handler has to tell the keys apart.
+	/// </summary>
+	private void TakeMiscDataFromNetwork()
+	{
+		int num = NetworkManager.Instance.ExecuteQueryAndHandleErrors(new RepeatedMiscDataTakenFromNetworkCommand("1x1_WALLS", RepeatedMiscDataTaken, true));
+		int num2 = NetworkManager.Instance.ExecuteQueryAndHandleErrors(new RepeatedMiscDataTakenFromNetworkCommand("TOPLIST_BROWSE_PRICE_RUM", RepeatedMiscDataTaken, true));
+		num = NetworkManager.Instance.ExecuteQueryAndHandleErrors(new RepeatedMiscDataTakenFromNetworkCommand("FRIEND_INV_POLL_TIME", RepeatedMiscDataTaken, true));
+		num = NetworkManager.Instance.ExecuteQueryAndHandleErrors(new RepeatedMiscDataTakenFromNetworkCommand("PEARL_REWARD_RAT", RepeatedMiscDataTaken, true));
+		num = NetworkManager.Instance.ExecuteQueryAndHandleErrors(new RepeatedMiscDataTakenFromNetworkCommand("PEARL_REWARD_SEAGULL", RepeatedMiscDataTaken, true));
+		num = NetworkManager.Instance.ExecuteQueryAndHandleErrors(new RepeatedMiscDataTakenFromNetworkCommand("PEARL_REWARD_CHEST", RepeatedMiscDataTaken, true));
+		num = NetworkManager.Instance.ExecuteQueryAndHandleErrors(new RepeatedMiscDataTakenFromNetworkCommand("FACEBOOK_FRIEND_INVITE_IMAGE", RepeatedMiscDataTaken, true));
+		num = NetworkManager.Instance.ExecuteQueryAndHandleErrors(new RepeatedMiscDataTakenFromNetworkCommand("FACEBOOK_FRIEND_INVITE_URL", RepeatedMiscDataTaken, true));
+		num = NetworkManager.Instance.ExecuteQueryAndHandleErrors(new RepeatedMiscDataTakenFromNetworkCommand("SFL", RepeatedMiscDataTaken, true));
+		num = NetworkManager.Instance.ExecuteQueryAndHandleErrors(new RepeatedMiscDataTakenFromNetworkCommand("SFH", RepeatedMiscDataTaken, true));
+	}
 }

@@ -105,7 +105,7 @@ public class GameObjectImageGenerator : MonoBehaviour
         else
         {
             Dictionary<UnitTypes, Dictionary<UpgradeType, int>> upgradesByUnitType;
-            if (GameManager.Instance.CurrentLevel.LevelType == LevelType.MAIN)
+            if (GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD)
             {
                 upgradesByUnitType = UnitManager.Instance.PlayerUpgrades;
             }

@@ -86,7 +86,7 @@ public class GangConsumableIndicatorHandler : MonoBehaviour
 	{
 		// Markers appear only in standard levels and never during replay playback.
 		if (	GameManager.Instance == null  || GameManager.Instance.CurrentLevel == null || 
-			    GameManager.Instance.CurrentLevel.LevelType != LevelSettings.LevelTypes.Standard ||
+			    GameManager.Instance.CurrentLevel.LevelType != LevelType.PLAYER_STRONGHOLD ||
 			    ReplayManager.Instance.IsPlayingReplay() ) return false;
 		
 		if( gc_donation_indicator == null )
@@ -148,7 +148,7 @@ public class GangConsumableIndicatorHandler : MonoBehaviour
 		pendingIndicator = false;
 		
 		if( GUIManager.Instance == null || GameManager.Instance == null  || GameManager.Instance.CurrentLevel == null || 
-			    GameManager.Instance.CurrentLevel.LevelType != LevelSettings.LevelTypes.Standard ) return;
+			    GameManager.Instance.CurrentLevel.LevelType != LevelType.PLAYER_STRONGHOLD ) return;
 		
 		GUIManager.Instance.HideGCIndicator();
 		gc_donation_indicator = null;

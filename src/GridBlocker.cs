@@ -527,7 +527,7 @@ public class GridBlocker : TouchableObject
         if (BuildingManager.Instance.IsBuildingBeingMoved())
             return;
 
-        if (GameManager.Instance.CurrentLevel == null || GameManager.Instance.CurrentLevel.LevelType != eSlotTypes.MAIN_SLOT)
+        if (GameManager.Instance.CurrentLevel == null || GameManager.Instance.CurrentLevel.LevelType != LevelType.PLAYER_STRONGHOLD)
             return;
 
         if (UICamera.isOverUI)

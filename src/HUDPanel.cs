@@ -340,7 +340,7 @@ public class HUDPanel : MonoBehaviour
         // Only the first HUD logs no error. A later HUD still takes over the static instance
         // reference.
         if (instance)
-            Debug.LogError("Multiple HUD instances");
+            UnityEngine.Debug.LogError("Multiple HUD instances");
         instance = this;
     }
 
@@ -875,7 +875,7 @@ public class HUDPanel : MonoBehaviour
             return;
         
         if (GameManager.Instance.CurrentLevel == null || 
-            GameManager.Instance.CurrentLevel.LevelType != LevelType.STRONGHOLD)
+            GameManager.Instance.CurrentLevel.LevelType != LevelType.PLAYER_STRONGHOLD)
             return;
 
         bool isBuildingMoved = BuildingManager.Instance.IsBuildingBeingMoved();
@@ -1295,7 +1295,7 @@ public class HUDPanel : MonoBehaviour
                 {
                     if (GameManager.Instance.CurrentLevel != null)
                     {
-                        if (GameManager.Instance.CurrentLevel.LevelType != LevelType.STRONGHOLD)
+                        if (GameManager.Instance.CurrentLevel.LevelType != LevelType.PLAYER_STRONGHOLD)
                         {
                             levelUp = false;
                         }
@@ -1938,7 +1938,7 @@ public class HUDPanel : MonoBehaviour
                 {
                     continue;
                 }
-                if (buildingBaseData.BuildingShopCategory == eBuildingShopCategory.INVISIBLE)
+                if (buildingBaseData.BuildingShopCategory == eBuildingShopCategory.NONE)
                 {
                     continue;
                 }

@@ -37,7 +37,7 @@ public class LeaderStatsBase : MonoBehaviour {
         if (leaderImage != null)
         {
             // With no leader chosen, Walker le Planc's portrait is shown by default.
-            if (leader == UnitTypes.NONE_LIVING)
+            if (leader == UnitTypes.NONE)
             {
                 leaderImage.SetLeaderLoungeUnit(UnitTypes.LEADER_WALKER_LE_PLANC);
             }

@@ -59,7 +59,7 @@ public class LeaderStatsIndicator : MonoBehaviour {
     }
 
     public void Refresh() {
-        if (LeaderManager.Instance.Leader != UnitTypes.NONE_LIVING)
+        if (LeaderManager.Instance.Leader != UnitTypes.NONE)
             Refresh(LeaderManager.Instance.Leader);
         else
             Refresh(UnitTypes.LEADER_WALKER_LE_PLANC);

@@ -19,7 +19,7 @@ public class LeaderTalentIndicator : MonoBehaviour {
 	void OnEnable () {
 		// The indicator is hidden when no leader is chosen or the leader has no remaining skill
 		// points.
-		bool activate = LeaderManager.Instance.Leader != UnitTypes.NONE_LIVING && LeaderManager.Instance.GetLeaderByUnit(LeaderManager.Instance.Leader).RemainingSkillpoint != 0;
+		bool activate = LeaderManager.Instance.Leader != UnitTypes.NONE && LeaderManager.Instance.GetLeaderByUnit(LeaderManager.Instance.Leader).RemainingSkillpoint != 0;
 		if(pointText)
 			pointText.enabled = activate;
 		if(bg)

@@ -28,7 +28,7 @@ public class LoadStronghold : MonoBehaviour
     if (string.IsNullOrEmpty(this.UserId) || this.UserId.Length < 2)
       this.UserId = GameManager.Instance.GetJobID();
     // Own ID gives OWN_STRONGHOLD, any other gives ENEMY_STRONGHOLD.
-    LevelType levelType = !(GameManager.Instance.GetJobID() == this.UserId) ? LevelType.ENEMY_STRONGHOLD : LevelType.OWN_STRONGHOLD;
+    LevelType levelType = !(GameManager.Instance.GetJobID() == this.UserId) ? LevelType.ENEMY_STRONGHOLD : LevelType.PLAYER_STRONGHOLD;
     PirateEventCreator.DidNotFindOpponent("ENEMY_STRONGHOLD");
     PirateEventCreator.LevelLoadingPoint = PirateEventCreator.LoadingPoint.POST;
     GameManager.Instance.LoadLevel(this.scene, levelType, this.UserId);

@@ -252,7 +252,7 @@ public class NetworkManager : MonoBehaviour
                     }
                 }
                 if (!string.IsNullOrEmpty (errors)) {
-                    Debug.LogError ("Ping to host " + ServerURL + " failed with: " + errors, 0);
+                    UnityEngine.Debug.LogError ("Ping to host " + ServerURL + " failed with: " + errors, 0);
                 }
             }
 
@@ -567,7 +567,7 @@ public class NetworkManager : MonoBehaviour
                     }
                 }
             } else {
-                Debug.LogError ("Did not get app_parameters!", 0);
+                UnityEngine.Debug.LogError ("Did not get app_parameters!", 0);
             }
 
             if (auth.HasField ("game_parameters")) {
@@ -591,7 +591,7 @@ public class NetworkManager : MonoBehaviour
                 var key = LocalGame.gameParameters.print (false);
                 LocalGame.gameParameters = new JSONObject (key);
             } else {
-                Debug.LogError ("Did not get game_parameters!", 0);
+                UnityEngine.Debug.LogError ("Did not get game_parameters!", 0);
             }
 
             ApplyParameters ();
@@ -1063,7 +1063,7 @@ public class NetworkManager : MonoBehaviour
                                 eb.AddParam("network_type", PirateEventCreator.NetworkType());
                                 errorEvents.Add (eb);
                             } catch (Exception ex) {
-                                Debug.LogException (ex);
+                                UnityEngine.Debug.LogException (ex);
                             }
                             
                             if (req.getURL () == "/auth" && !retryAuthentication) { 
@@ -1100,7 +1100,7 @@ public class NetworkManager : MonoBehaviour
                         string msg = req.getResults ();
 
                         if (!string.IsNullOrEmpty (req.request.error)) {
-                            Debug.LogError ("UpdateNetworkQueue() Reply carries error: " + req.request.error, 0);
+                            UnityEngine.Debug.LogError ("UpdateNetworkQueue() Reply carries error: " + req.request.error, 0);
                         }
 
                         Dictionary<string, string> d = req.request.responseHeaders;
@@ -1302,7 +1302,7 @@ public class NetworkManager : MonoBehaviour
         try {
             dateTime = DateTime.ParseExact (dateString, "yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
         } catch (Exception e) {
-            Debug.LogError("NetworkManager: Failed to parse date string '" + dateString + "', defaulting to NOW: " + e.Message, 0);
+            UnityEngine.Debug.LogError("NetworkManager: Failed to parse date string '" + dateString + "', defaulting to NOW: " + e.Message, 0);
         }
 
         return dateTime;
@@ -1565,7 +1565,7 @@ public class NetworkManager : MonoBehaviour
             return s;
         }
         try {
-            string t = Convert.ToBase64String (CLZF2.Compress (System.Text.Encoding.ASCII.GetBytes (s)));
+            string t = Convert.ToBase64String (LzfCodec.Compress (System.Text.Encoding.ASCII.GetBytes (s)));
             s = t;
         } catch (System.Exception) {
         }
@@ -1583,7 +1583,7 @@ public class NetworkManager : MonoBehaviour
         try {
             byte[] data2 = Convert.FromBase64String (s);
             byte[] data1 = null;            
-            data1 = CLZF2.Decompress (data2);
+            data1 = LzfCodec.Decompress (data2);
             string res = System.Text.Encoding.ASCII.GetString (data1);
             s = res;
         } catch (System.Exception) {

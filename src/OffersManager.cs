@@ -381,7 +381,7 @@ public class OffersManager : MonoBehaviour
                         // any other error ends the retries at once.
                         bool lastAttemptBeforeGivingUp = !download.error.Contains("403") && !download.error.Contains("404");
 
-                        Debug.LogError("Offer image returned error: " + download.error, 0);
+                        UnityEngine.Debug.LogError("Offer image returned error: " + download.error, 0);
 
                         NetworkManager.KillWWW(download);
                         download = null;
@@ -785,7 +785,7 @@ public class OffersManager : MonoBehaviour
             return;
         if (GameManager.Instance.CurrentLevel == null)
             return;
-        if (GameManager.Instance.CurrentLevel.LevelType != GameManager.LevelType.HOME)
+        if (GameManager.Instance.CurrentLevel.LevelType != LevelType.PLAYER_STRONGHOLD)
             return;
         for (int i = 0; i < m_TokensList.Count; i++)
         {

@@ -102,7 +102,7 @@ public class PearlShopItem : MonoBehaviour
 
 	internal void Buy()
 	{
-		if (this.currency == StoreCurrency.KRF)
+		if (this.currency == StoreCurrency.SKULLS)
 		{
 			int num = (int)this.CalculatePrice();
 			if (GameManager.Instance.skulls >= num)

@@ -83,12 +83,12 @@ public partial class PirateEventCreator : MonoBehaviour
             // Hashtable.Add throws ArgumentException if a key already exists. None of the helpers
             // below may add "Enemy Mansion Level", "Bonus Gold" or "Stars Gained", and no two
             // helpers may add the same key.
-            iww(leaderParameters);
-            ixz(leaderParameters);
-            iyf(leaderParameters);
-            iyb(leaderParameters);
-            iyg(leaderParameters);
-            iyc(leaderParameters);
+            PlayerLevel(leaderParameters);
+            AddMansionLevel(leaderParameters);
+            AddInGameTotalTimeSpentGameAnalytics(leaderParameters);
+            AddMultiplayerAttacks(leaderParameters);
+            AddSessionCountGameAnalytics(leaderParameters);
+            AddFirstPurchase(leaderParameters);
             leaderParameters.Add("Enemy Mansion Level", enemyMansionLevel);
             leaderParameters.Add("Bonus Gold", chestBonusGold + chestBonusGold);
             leaderParameters.Add("Stars Gained", starsGained);
@@ -118,11 +118,11 @@ public partial class PirateEventCreator : MonoBehaviour
         // The helpers run before the named keys are added. A helper that adds any of these keys
         // makes the Add calls below throw.
         var generalParameters = new Hashtable();
-        ixz(generalParameters);
-        iyf(generalParameters);
-        iyb(generalParameters);
-        iyc(generalParameters);
-        iyg(generalParameters);
+        AddMansionLevel(generalParameters);
+        AddInGameTotalTimeSpentGameAnalytics(generalParameters);
+        AddMultiplayerAttacks(generalParameters);
+        AddFirstPurchase(generalParameters);
+        AddSessionCountGameAnalytics(generalParameters);
         generalParameters.Add("Reward Gold", rewardGold);
         generalParameters.Add("Reward Rum", rewardRum);
         generalParameters.Add("Reward Skulls", rewardSkulls);
@@ -406,12 +406,12 @@ public partial class PirateEventCreator : MonoBehaviour
     }
 
     /// <summary>
-    /// Always returns null. The only record made is the "Next Button" click through iwj, so callers
+    /// Always returns null. The only record made is the "Next Button" click through DeltaDNA, so callers
     /// must handle a null event.
     /// </summary>
     public static EMEvent SearchPvPAny(int searchCount)
     {
-        iwj("Click", "Pre-battle", "Next Button", "Button", 0);
+        DeltaDNA("Click", "Pre-battle", "Next Button", "Button", 0);
         EMEvent searchEvent = null;
         return searchEvent;
     }
@@ -453,19 +453,19 @@ public partial class PirateEventCreator : MonoBehaviour
     public static EMEvent Defending(string immunityName, int skullCost)
     {
         var parameters = new Hashtable();
-        iww(parameters);
-        iwz(parameters);
-        ixb(parameters);
-        ixd(parameters);
-        ixe(parameters);
-        ixh(parameters);
-        ixy(parameters);
-        ixz(parameters);
-        iyb(parameters);
-        iyc(parameters);
-        iyf(parameters);
-        iyg(parameters);
-        iya(parameters);
+        PlayerLevel(parameters);
+        RumBalance(parameters);
+        CoinBalance(parameters);
+        Glory(parameters);
+        LeaderString(parameters);
+        SkullBalance(parameters);
+        AddGangJoinedGameAnalytics(parameters);
+        AddMansionLevel(parameters);
+        AddMultiplayerAttacks(parameters);
+        AddFirstPurchase(parameters);
+        AddInGameTotalTimeSpentGameAnalytics(parameters);
+        AddSessionCountGameAnalytics(parameters);
+        AddMultiplayerDefense(parameters);
                 // The balances are read at call time. Whether they already include the skull cost
                 // depends on when the caller invokes this method.
                 DDNA.Instance.RecordEvent("transaction", 
@@ -501,14 +501,14 @@ public partial class PirateEventCreator : MonoBehaviour
         if (GangActionType.None == actionType)
             return null;
         var parameters = new Hashtable();
-        iwy(parameters);
-        iyf(parameters);
-        iyk(parameters);
-        iyg(parameters);
-        ixd(parameters);
-        ixy(parameters);
-        iyc(parameters);
-        ixz(parameters);
+        NumFriends(parameters);
+        AddInGameTotalTimeSpentGameAnalytics(parameters);
+        AddFacebookGameAnalytics(parameters);
+        AddSessionCountGameAnalytics(parameters);
+        Glory(parameters);
+        AddGangJoinedGameAnalytics(parameters);
+        AddFirstPurchase(parameters);
+        AddMansionLevel(parameters);
         // Any action type without a case below is sent to DDNA as the literal "UNKNOW". Both Apply
         // and Invite are reported as "APPLY", so DDNA cannot tell them apart.
         var actionName = "UNKNOW";
@@ -589,16 +589,16 @@ public partial class PirateEventCreator : MonoBehaviour
         // Parameters are collected for both outcomes. No helper here may add a key that another
         // one already added.
         var parameters = new Hashtable();
-        iww(parameters);
-        iwy(parameters);
-        iyl(parameters);
-        ixd(parameters);
-        ixe(parameters);
-        ixh(parameters);
-        ixy(parameters);
-        ixz(parameters);
-        iyb(parameters);
-        iyc(parameters);
+        PlayerLevel(parameters);
+        NumFriends(parameters);
+        AddGameCenterSignIn(parameters);
+        Glory(parameters);
+        LeaderString(parameters);
+        SkullBalance(parameters);
+        AddGangJoinedGameAnalytics(parameters);
+        AddMansionLevel(parameters);
+        AddMultiplayerAttacks(parameters);
+        AddFirstPurchase(parameters);
         return new EMEvent("Facebook Call Completed", "Facebook Integrated", success ? "1" : "0", parameters);
     }
 
@@ -623,18 +623,18 @@ public partial class PirateEventCreator : MonoBehaviour
     public static EMEvent FacebookPost(string postType)
     {
         var parameters = new Hashtable();
-        iww(parameters);
-        iyf(parameters);
-        iyg(parameters);
+        PlayerLevel(parameters);
+        AddInGameTotalTimeSpentGameAnalytics(parameters);
+        AddSessionCountGameAnalytics(parameters);
         return new EMEvent("Facebook", "Action", "Post", parameters);
     }
 
     public static EMEvent FacebookInvite()
     {
         var parameters = new Hashtable();
-        iww(parameters);
-        iyf(parameters);
-        iyg(parameters);
+        PlayerLevel(parameters);
+        AddInGameTotalTimeSpentGameAnalytics(parameters);
+        AddSessionCountGameAnalytics(parameters);
         return new EMEvent("Facebook", "Action", "Invite", parameters);
     }
 
@@ -656,10 +656,10 @@ public partial class PirateEventCreator : MonoBehaviour
     public static EMEvent VisitFriendStronghold(int friendMansionLevel, int type)
     {
         var parameters = new Hashtable();
-        iww(parameters);
-        iwy(parameters);
-        iyf(parameters);
-        iyg(parameters);
+        PlayerLevel(parameters);
+        NumFriends(parameters);
+        AddInGameTotalTimeSpentGameAnalytics(parameters);
+        AddSessionCountGameAnalytics(parameters);
         parameters.Add("Friend level", friendMansionLevel);
         // foh() is read when the event is built. Whether it already counts this visit depends on
         // when the caller updates it.
@@ -671,10 +671,10 @@ public partial class PirateEventCreator : MonoBehaviour
     public static EMEvent SignSet(int friendCount, int friendMansionLevel, string signType)
     {
         var parameters = new Hashtable();
-        iww(parameters);
-        iwy(parameters);
-        iyf(parameters);
-        iyg(parameters);
+        PlayerLevel(parameters);
+        NumFriends(parameters);
+        AddInGameTotalTimeSpentGameAnalytics(parameters);
+        AddSessionCountGameAnalytics(parameters);
         parameters.Add("Friend level", friendMansionLevel);
         return new EMEvent("Sign set", "Friend type", signType, parameters);
     }
@@ -686,10 +686,10 @@ public partial class PirateEventCreator : MonoBehaviour
     public static EMEvent TreasureBuried(string receiverID, int type, int gold, int rum, int skulls)
     {
         var parameters = new Hashtable();
-        iww(parameters);
-        iwy(parameters);
-        iyf(parameters);
-        iyg(parameters);
+        PlayerLevel(parameters);
+        NumFriends(parameters);
+        AddInGameTotalTimeSpentGameAnalytics(parameters);
+        AddSessionCountGameAnalytics(parameters);
         parameters.Add("Gold Sent", gold);
         parameters.Add("Rum Sent", rum);
         parameters.Add("Skulls Sent", skulls);
@@ -728,10 +728,10 @@ public partial class PirateEventCreator : MonoBehaviour
     public static EMEvent TreasureTapped(int friendMansionLevel, string friendID)
     {
         var parameters = new Hashtable();
-        iww(parameters);
-        iwy(parameters);
-        iyf(parameters);
-        iyg(parameters);
+        PlayerLevel(parameters);
+        NumFriends(parameters);
+        AddInGameTotalTimeSpentGameAnalytics(parameters);
+        AddSessionCountGameAnalytics(parameters);
         // The cumulative sent and received counters are read when the event is built, not updated
         // here.
         parameters.Add("Cumulative Treasures Sent", GameManager.Instance.fol());

@@ -35,7 +35,7 @@ public partial class PirateEventCreator : MonoBehaviour {
                 .AddParam("playerName", GameManager.Instance.PlayerName)
                 .AddParam("notoriety", GameManager.Instance.NotorietyLevel)
                 .AddParam("deviceID", SystemInfo.deviceUniqueIdentifier)
-                .AddParam("clientVersion", DeltaDNA.DDNA.Instance.ClientVersion)
+                .AddParam("clientVersion", global::DeltaDNA.DDNA.Instance.ClientVersion)
                 .AddParam("achievementName", capturedAchievementName) //String, events.achievement.achievementName
                 .AddParam("transactionName", "Achievement") //String, events.transaction.transactionName
                 .AddParam("transactionType", "REWARD") //String, events.transaction.transactionType
@@ -50,7 +50,7 @@ public partial class PirateEventCreator : MonoBehaviour {
 
         // The analytics event is recorded here, whether or not the caller uses the returned
         // EMEvent.
-        DeltaDNA.DDNA.Instance.RecordEvent("achievement", eb);
+        global::DeltaDNA.DDNA.Instance.RecordEvent("achievement", eb);
 
         EMEvent emEvent = new EMEvent(
 			"Mission completed",
@@ -112,7 +112,7 @@ public partial class PirateEventCreator : MonoBehaviour {
         DeltaDNA.EventBuilder eb = new DeltaDNA.EventBuilder()
                 .AddParam("userLevel", GameManager.Instance.LeaderLevel) //Int user.level
                 .AddParam("mansionLevel", GameManager.Instance.MansionLevel) //Int player.mansionLevel
-                .AddParam("clientVersion", DeltaDNA.DDNA.Instance.ClientVersion) //String user.clientVersion
+                .AddParam("clientVersion", global::DeltaDNA.DDNA.Instance.ClientVersion) //String user.clientVersion
                 .AddParam("rum", GameManager.Instance.RumAmount) //rum   currency.rum  events.transaction
                 .AddParam("gold", GameManager.Instance.GoldAmount) //gold
                 .AddParam("pearls", GameManager.Instance.inventoryManager.PearlAmount) //pearls
@@ -130,7 +130,7 @@ public partial class PirateEventCreator : MonoBehaviour {
                 .AddParam("productsSpent", new DeltaDNA.ProductBuilder() //events.transaction.productsSpent
                     .AddVirtualCurrency("SKULLS", "PREMIUM", skullCost));
 
-        DeltaDNA.DDNA.Instance.RecordEvent("transaction", eb);
+        global::DeltaDNA.DDNA.Instance.RecordEvent("transaction", eb);
 
         EMEvent emEvent = new EMEvent(
 			"Buy Decorative Item",
@@ -214,7 +214,7 @@ public partial class PirateEventCreator : MonoBehaviour {
         eventData.Add("Swap", swap ? 1 : 0);
 
         eb.AddParam("mansionLevel", GameManager.Instance.MansionLevel)
-                .AddParam("clientVersion", DeltaDNA.DDNA.Instance.ClientVersion)
+                .AddParam("clientVersion", global::DeltaDNA.DDNA.Instance.ClientVersion)
                 .AddParam("totalTimeSpent", (int)GetSessionLengthInSec())
                 .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
                 .AddParam("playerName", GameManager.Instance.PlayerName)
@@ -233,7 +233,7 @@ public partial class PirateEventCreator : MonoBehaviour {
                         .AddParam("rewardName", "Daily Mission") //String, events.transaction.reward.name
                         .AddParam("rewardProducts", new DeltaDNA.ProductBuilder()
                                 .AddVirtualCurrency("SKULLS", "PREMIUM", reward)));
-        DeltaDNA.DDNA.Instance.RecordEvent("dailyMissionCompleted", eb);
+        global::DeltaDNA.DDNA.Instance.RecordEvent("dailyMissionCompleted", eb);
 
         //Create the a/b testing event
         return new EMEvent(
@@ -249,7 +249,7 @@ public partial class PirateEventCreator : MonoBehaviour {
     static public void DailyMissionSwap(BaseQuest quest) {
         DeltaDNA.EventBuilder eb = new DeltaDNA.EventBuilder()
                 .AddParam("mansionLevel", GameManager.Instance.MansionLevel) //Int player.mansionLevel
-                .AddParam("clientVersion", DeltaDNA.DDNA.Instance.ClientVersion) //String user.clientVersion
+                .AddParam("clientVersion", global::DeltaDNA.DDNA.Instance.ClientVersion) //String user.clientVersion
                 .AddParam("sessionCount", EventManager.Instance.SessionCount) //int, player.sessions
                 .AddParam("userLevel", GameManager.Instance.LeaderLevel) // Int, user.level
                 .AddParam("missionName", quest.QuestType.ToString()) //String, events.dailyMission.missionName
@@ -261,7 +261,7 @@ public partial class PirateEventCreator : MonoBehaviour {
                 .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
                 .AddParam("notoriety", GameManager.Instance.NotorietyLevel); //int, user.notoriety
 
-        DeltaDNA.DDNA.Instance.RecordEvent("dailyMissionSwap", eb);
+        global::DeltaDNA.DDNA.Instance.RecordEvent("dailyMissionSwap", eb);
     }
 
     /// <summary>
@@ -887,7 +887,7 @@ public partial class PirateEventCreator : MonoBehaviour {
         DeltaDNA.EventBuilder eb = new DeltaDNA.EventBuilder()
                 .AddParam("userLevel", GameManager.Instance.LeaderLevel)
                 .AddParam("mansionLevel", GameManager.Instance.MansionLevel) //Int player.mansionLevel
-                .AddParam("clientVersion", DeltaDNA.DDNA.Instance.ClientVersion) //String user.clientVersion
+                .AddParam("clientVersion", global::DeltaDNA.DDNA.Instance.ClientVersion) //String user.clientVersion
                 .AddParam("rum", GameManager.Instance.RumAmount) //rum   currency.rum  events.transaction
                 .AddParam("gold", GameManager.Instance.GoldAmount) //gold
                 .AddParam("pearls", GameManager.Instance.inventoryManager.PearlAmount) //pearls
@@ -905,7 +905,7 @@ public partial class PirateEventCreator : MonoBehaviour {
                 .AddParam("productsSpent", new DeltaDNA.ProductBuilder() //events.transaction.productsSpent
                         .AddVirtualCurrency(parametrName, balanceName, pricePaid));
 
-        DeltaDNA.DDNA.Instance.RecordEvent("transaction", eb);
+        global::DeltaDNA.DDNA.Instance.RecordEvent("transaction", eb);
 
         return new EMEvent(eventName,
                 transatctionName,

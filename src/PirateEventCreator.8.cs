@@ -364,16 +364,16 @@ public partial class PirateEventCreator : MonoBehaviour
 				eb.AddParam("timeBetweenSteps", Mathf.RoundToInt((float) ts.TotalSeconds));
 				eb.AddParam("totalTimeSpent", (int) (GetGameTimeTotal()));
 				eb.AddParam("totalTimeSinceStartup", (int) stepEvent.totalTime);
-				eb.AddParam("clientVersion", DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance.ClientVersion);
+				eb.AddParam("clientVersion", global::DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance.ClientVersion);
 				eb.AddParam("playerName",   GameManager.Instance.GetCurrentPlayerName());
 				eb.AddParam("deviceID",     SystemInfo.deviceUniqueIdentifier);
 
-				DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance.RecordEvent("tutorial_2",eb);
+				global::DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance.RecordEvent("tutorial_2",eb);
 				// Starts an upload right away so steps are not held back, but only when one is not
 				// already in progress.
-				if ((bool) DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance && !DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance.IsUploading)
+				if ((bool) global::DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance && !global::DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance.IsUploading)
 				{
-					DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance.Upload();
+					global::DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance.Upload();
 				}
 
 				// This table keeps the unrounded seconds. It is shared with the queued event, so

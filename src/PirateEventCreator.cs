@@ -272,11 +272,11 @@ public partial class PirateEventCreator : MonoBehaviour
 		TrackCurrencies.TrackSkullUsage(target.ToString(), skullsSpent);
 		// Hashtable, hashtable, hashtable, hashtable.
 		Hashtable hashie = new Hashtable();
-		iww( hashie );
-		ixz( hashie );
-		iyf( hashie );
-		iyg( hashie );
-		iyc( hashie );
+		PlayerLevel( hashie );
+		AddMansionLevel( hashie );
+		AddInGameTotalTimeSpentGameAnalytics( hashie );
+		AddSessionCountGameAnalytics( hashie );
+		AddFirstPurchase( hashie );
 		hashie.Add( "Instant finish used", instantFinished ? 1 : 0 );
 		hashie.Add( "Skulls Spent", skullsSpent );
 
@@ -378,11 +378,11 @@ public partial class PirateEventCreator : MonoBehaviour
 		Hashtable hashie = new Hashtable();
 
 		// Apply the base data.
-		iww( hashie );
-		ixz( hashie );
-		iyf( hashie );
-		iyg( hashie );
-		iyc( hashie );
+		PlayerLevel( hashie );
+		AddMansionLevel( hashie );
+		AddInGameTotalTimeSpentGameAnalytics( hashie );
+		AddSessionCountGameAnalytics( hashie );
+		AddFirstPurchase( hashie );
 
 		hashie.Add( "Instant finish used", instantFinished ? 1 : 0 );
 		hashie.Add( "Skulls Spent", skullsSpent );
@@ -514,25 +514,25 @@ public partial class PirateEventCreator : MonoBehaviour
 		quest.iys = ( int )Time.realtimeSinceStartup;
 		quest.iyq = new Hashtable();
 
-		iyf( quest.iyq );
-		iyg( quest.iyq );
-		ixb( quest.iyq );
-		ixc( quest.iyq );
-		iyc( quest.iyq );
-		ixz( quest.iyq );
-		iwz( quest.iyq );
-		ixa( quest.iyq );
-		ixh( quest.iyq );
-		ixi( quest.iyq );
+		AddInGameTotalTimeSpentGameAnalytics( quest.iyq );
+		AddSessionCountGameAnalytics( quest.iyq );
+		CoinBalance( quest.iyq );
+		CoinSpentTotal( quest.iyq );
+		AddFirstPurchase( quest.iyq );
+		AddMansionLevel( quest.iyq );
+		RumBalance( quest.iyq );
+		RumSpentTotal( quest.iyq );
+		SkullBalance( quest.iyq );
+		SkullsSpentTotal( quest.iyq );
 
 		quest.iyp = new Hashtable();
 		quest.iyp.Add( "Step", string.Format( "{0:000}", aStep ) );
-		iyg( quest.iyp );
-		iyf( quest.iyp );
-		ixi( quest.iyp );
-		iyc( quest.iyp );
-		ixz( quest.iyp );
-		iww( quest.iyp );
+		AddSessionCountGameAnalytics( quest.iyp );
+		AddInGameTotalTimeSpentGameAnalytics( quest.iyp );
+		SkullsSpentTotal( quest.iyp );
+		AddFirstPurchase( quest.iyp );
+		AddMansionLevel( quest.iyp );
+		PlayerLevel( quest.iyp );
 
 		firstTimeExperienceQueue.Enqueue( quest );
 		return;

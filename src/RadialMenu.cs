@@ -269,7 +269,7 @@ public class RadialMenu : MonoBehaviour
                 // On the home level the division comes from the player; elsewhere from the statue
                 // level. Both are shifted by one and never drop below 1, so a value of -1 or 0
                 // shows division 1.
-                if (GameManager.Instance.CurrentLevel.LevelType == LevelType.HOME)
+                if (GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD)
                 {
                     int div = GameManager.Instance.PlayerDivision + 1;
                     if (div <= 1) div = 1;
@@ -292,7 +292,7 @@ public class RadialMenu : MonoBehaviour
         {
             if (GameManager.Instance != null && 
                 GameManager.Instance.CurrentLevel != null &&
-                GameManager.Instance.CurrentLevel.LevelType == LevelType.HOME)
+                GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD)
             {
                 bool showCancelButton = false;
 
@@ -334,7 +334,7 @@ public class RadialMenu : MonoBehaviour
         {
             if (m_SelectedBuilding != null && m_SelectedBuilding.buildingType == eBuildingType.TAVERN
                 && GameManager.Instance != null && GameManager.Instance.CurrentLevel != null
-                && GameManager.Instance.CurrentLevel.LevelType == LevelType.HOME)
+                && GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD)
             {
                 if (!TavernUnits.activeInHierarchy)
                 {
@@ -393,7 +393,7 @@ public class RadialMenu : MonoBehaviour
         {
             if (GameManager.Instance != null &&
                 GameManager.Instance.CurrentLevel != null &&
-                GameManager.Instance.CurrentLevel.LevelType == LevelType.HOME) // in own city & home level
+                GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD) // in own city & home level
             {
                 UISprite sprite = infoButton.GetComponentInChildren<UISprite>();
                 bool isRadialMenuState = false;
@@ -479,7 +479,7 @@ public class RadialMenu : MonoBehaviour
     {
         if (GameManager.Instance != null &&
             GameManager.Instance.CurrentLevel != null &&
-            GameManager.Instance.CurrentLevel.LevelType == LevelType.HOME) // in own city & home level
+            GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD) // in own city & home level
         {
             NGUITools.SetActive(brawlButton, m_SelectedBuilding.buildingType == eBuildingType.BRAWL_MERMAID);
             NGUITools.SetActive(specialShopButton, m_SelectedBuilding.buildingType == eBuildingType.SPECIAL_SHOP);
@@ -562,7 +562,7 @@ public class RadialMenu : MonoBehaviour
     {
         if (GameManager.Instance != null &&
             GameManager.Instance.CurrentLevel != null &&
-            GameManager.Instance.CurrentLevel.LevelType == LevelType.HOME) // in own city & home level
+            GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD) // in own city & home level
         {
             bool showMoveButton = m_SelectedBuilding.CanMove();
             NGUITools.SetActive(moveButton, showMoveButton);
@@ -579,7 +579,7 @@ public class RadialMenu : MonoBehaviour
     {
         if (GameManager.Instance != null &&
             GameManager.Instance.CurrentLevel != null &&
-            GameManager.Instance.CurrentLevel.LevelType == LevelType.HOME) // in own city & home level
+            GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD) // in own city & home level
         {
             NGUITools.SetActive(moveRowButton, m_SelectedBuilding.CanMove());
         }
@@ -599,7 +599,7 @@ public class RadialMenu : MonoBehaviour
         {
             if (GameManager.Instance != null &&
                 GameManager.Instance.CurrentLevel != null &&
-                GameManager.Instance.CurrentLevel.LevelType == LevelType.HOME) // in your city & home level
+                GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD) // in your city & home level
             {
                 eBuildingCategory bc = BuildingManager.Instance.GetBuildingCategoryFor(m_SelectedBuilding.buildingType);
                 bool showDestroyButton = bc == eBuildingCategory.DEFENSIVE || bc == eBuildingCategory.NONE;
@@ -631,7 +631,7 @@ public class RadialMenu : MonoBehaviour
     {
         if (GameManager.Instance != null &&
             GameManager.Instance.CurrentLevel != null &&
-            GameManager.Instance.CurrentLevel.LevelType == LevelType.HOME) // in own city & home level
+            GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD) // in own city & home level
         {
             int maxLevel = BuildingManager.Instance.GetBuildingMaxLevel(m_SelectedBuilding.buildingType);
             if (m_SelectedBuilding.Level >= maxLevel)
@@ -836,7 +836,7 @@ public class RadialMenu : MonoBehaviour
 
         if (GameManager.Instance != null &&
             GameManager.Instance.CurrentLevel != null &&
-            GameManager.Instance.CurrentLevel.LevelType == LevelType.HOME) // in your city & home level
+            GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD) // in your city & home level
         {
             if (m_SelectedBuilding.Upgrading)
             {
@@ -1307,7 +1307,7 @@ public class RadialMenu : MonoBehaviour
     {
         if (GameManager.Instance != null &&
             GameManager.Instance.CurrentLevel != null &&
-            GameManager.Instance.CurrentLevel.LevelType == LevelType.HOME) // in own city & home level
+            GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD) // in own city & home level
         {
             List<UnitTypes> unlockedUnits = BuildingManager.Instance.GetHirableUnitsForBuilding(m_SelectedBuilding.buildingType).ToList();
             List<UnitTypes> currentLevelUnits = BuildingManager.Instance.GetHirableUnitsForBuilding(m_SelectedBuilding.buildingType, m_SelectedBuilding.Level).ToList();
@@ -2104,7 +2104,7 @@ public class RadialMenu : MonoBehaviour
 
         if (GameManager.Instance != null &&
             GameManager.Instance.CurrentLevel != null &&
-            GameManager.Instance.CurrentLevel.LevelType == LevelType.HOME)
+            GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD)
         {
             if (m_SelectedBuilding.HasGoldProduction() || m_SelectedBuilding.HasRumProduction())
             {

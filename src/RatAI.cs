@@ -33,7 +33,7 @@ public class RatAI : TappableAnimal
 	{
 		base.Start();
 		// Rats exist only on the home level and are removed anywhere else.
-		if (GameManager.Instance.CurrentLevel.LevelType != LevelData.Type.HOME)
+		if (GameManager.Instance.CurrentLevel.LevelType != LevelType.PLAYER_STRONGHOLD)
 		{
 			Object.Destroy(base.gameObject);
 			return;

@@ -33,7 +33,7 @@ public class ReceiveMessageDialog : MonoBehaviour
 		GUIManager.Instance.HideCurrentInGamePanel();
 		// On the home level the building goes through BuildingManager; elsewhere only its
 		// GameObject is destroyed.
-		if (focusBuilding != null && GameManager.Instance.CurrentLevel.LevelType == LevelData.Type.HOME)
+		if (focusBuilding != null && GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD)
 		{
 			BuildingManager.Instance.DestroyBuilding(focusBuilding);
 		}

@@ -299,7 +299,7 @@ public class ReplayRecord
     // ASCII encoding turns any non-ASCII character in event JSON into '?', so event data must stay
     // ASCII to round-trip.
     byte[] uncompressed = System.Text.Encoding.ASCII.GetBytes(eventJsonList.Print(false));
-    byte[] compressed = CLZF2.Compress(uncompressed);
+    byte[] compressed = LzfCodec.Compress(uncompressed);
     replayRecord.AddField("Events", System.Convert.ToBase64String(compressed));
     
     debugStr.Append("\nUncompressed size: ").Append(uncompressed.Length.ToString());
@@ -339,7 +339,7 @@ public class ReplayRecord
     if (loadVersion >= 2)
     {
       byte[] compressed = System.Convert.FromBase64String(jsonData["Events"].str);
-      byte[] uncompressed = CLZF2.Decompress(compressed); 
+      byte[] uncompressed = LzfCodec.Decompress(compressed); 
       // Replaces the compressed string in the caller's JSON with the parsed list, so the input
       // object is changed by Load.
       jsonData["Events"] = new JSONObject(System.Text.Encoding.ASCII.GetString(uncompressed), -2, false, false);

@@ -64,7 +64,7 @@ public class ResourceBuilding : Building
     base.Update();
 
     // Production, boost effects and collectibles run only in the home base.
-    if (GameManager.Instance == null || GameManager.Instance.CurrentLevel == null || GameManager.Instance.CurrentLevel.LevelType != LevelType.HOME_BASE)
+    if (GameManager.Instance == null || GameManager.Instance.CurrentLevel == null || GameManager.Instance.CurrentLevel.LevelType != LevelType.PLAYER_STRONGHOLD)
       return;
 
     if (this.buffParticle) {

@@ -181,7 +181,7 @@ public class SimpleTooltip : MonoBehaviour
         var tt    = Language.Get(powerup.ToString().ToUpper(), "Text");
         var descr = Language.Get(powerup.ToString().ToUpper() + "_DESC", "Text");
 
-        if (powerup == PowerupType.HealthPotion || powerup == PowerupType.GangBottleOfGrog) {
+        if (powerup == PowerupType.BottleOfGrog || powerup == PowerupType.GangBottleOfGrog) {
             // Only the magnitude is shown, so a negative stored value still prints as a positive
             // amount.
             var val = Mathf.Abs(UnitManager.Instance.GetPowerupValue(powerup));

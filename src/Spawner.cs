@@ -40,7 +40,7 @@ public class Spawner : MonoBehaviour
     {
         // Tap spawning is off for every level type except enemy strongholds and evil pirate camps;
         // other types leave the state as it was.
-        if (pLevelData.LevelType == LevelType.ISLAND)
+        if (pLevelData.LevelType == LevelType.PLAYER_STRONGHOLD)
         {
             enabled = false;
         }
@@ -212,7 +212,7 @@ public class Spawner : MonoBehaviour
             return null;
         }
 
-        UnitTypes unit = UnitTypes.COUNT;
+        UnitTypes unit = UnitTypes.LAST_ITEM;
         GameObject gameObj = null;
         Squad spawnedSquad = builder.m_Squad;
         // Counts per unit type in this squad; they are taken from the player's stock after the

@@ -435,7 +435,7 @@ public class SquadManager : MonoBehaviour
         }
 
         // No orders are given without a current level, or in sandbox levels.
-        if (!GameManager.Instance || GameManager.Instance.CurrentLevel == null || GameManager.Instance.CurrentLevel.LevelType == LevelType.SANDBOX)
+        if (!GameManager.Instance || GameManager.Instance.CurrentLevel == null || GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD)
             return;
 
         if (TouchManager.Instance != null)

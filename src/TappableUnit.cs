@@ -69,7 +69,7 @@ public class TappableUnit : TouchableObject
 	{
 		base.Start();
 		
-		if (GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType == LevelData.MageIslandMode.NORMAL)
+		if (GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD)
 		{
 			StartCoroutine(_StartRoutine(unitType));
 		}

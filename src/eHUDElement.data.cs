@@ -59,7 +59,8 @@ public enum eHUDElement
     OPEN_CHEST,
     GET_CHEST,
     /// <summary>
-    /// ALL is last at 51; adding a member before it changes ALL's value.
+    /// ALL is 51; adding a member before it changes ALL's value.
     /// </summary>
-    ALL
+    ALL,
+    UPKEEP
 }
