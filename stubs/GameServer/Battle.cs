@@ -1,0 +1,310 @@
+// Stand-in for the game's server: targets, attacks, replays, leagues and top lists. Other players
+// are the other player folders the server holds; attacks and replays are kept in
+// <dataDir>/shared/attacks.json and replays.json.
+using System.Globalization;
+using System.Text.Json.Nodes;
+
+namespace GameServer;
+
+internal sealed partial class Server
+{
+    private static readonly TimeSpan OnlineWindow = TimeSpan.FromMinutes(2);
+
+    private bool Online(string pid) => lastSeen.TryGetValue(pid, out DateTime t) && DateTime.UtcNow - t < OnlineWindow;
+
+    /// <summary>What the client shows of another player (friends, members, top lists, search).</summary>
+    private JsonObject PlayerEntry(string pid)
+    {
+        JsonObject p = Profile(pid);
+        return J.Obj(
+            ("_id", pid),
+            ("name", J.Str(p, "name")),
+            ("tribe", J.Str(p, "tribe")),
+            ("notoriety", J.Int(p, "notoriety")),
+            ("lighthouse_level", J.Int(p, "lighthouse_level")),
+            ("xplevel", J.Int(p, "xplevel")),
+            ("mansionlevel", J.Int(p, "mansionlevel")),
+            ("facebook_id", J.Str(p, "facebook_id")),
+            ("online", Online(pid)));
+    }
+
+    /// <summary>Players by notoriety, highest first.</summary>
+    private List<string> Ranked() => store.Players().OrderByDescending(id => J.Int(store.Get(id, "profile"), "notoriety")).ThenBy(id => id, StringComparer.Ordinal).ToList();
+
+    // ---------------------------------------------------------------- finding a target
+
+    /// <summary>
+    /// /target/&lt;id&gt;: {"target","name"} of another player who is not shielded, picked at random; {}
+    /// when there is none. Whether the target is online the client asks /playeractive.
+    /// </summary>
+    private Reply Target(Request r)
+    {
+        string? me = Player(r, r.Arg(1));
+        List<string> candidates = store.Players().Where(id => id != me && !Shielded(id)).ToList();
+        if (candidates.Count == 0)
+            return Reply.Empty();
+        string target = candidates[Random.Shared.Next(candidates.Count)];
+        return Reply.Json(J.Obj(("target", target), ("name", NameOf(target))));
+    }
+
+    private Reply PlayerActive(Request r) => Reply.Json(J.Obj(("active", store.PlayerExists(r.Arg(1)) && Online(r.Arg(1)))));
+
+    private Reply UnderAttack(Request r)
+    {
+        if (store.PlayerExists(r.Arg(1)))
+            SetProfileField(r.Arg(1), "under_attack", J.IsoNow());
+        return Reply.Empty();
+    }
+
+    /// <summary>/availableloot?attacker=&amp;defender=: a fifth of the defender's gold and rum, and the notoriety a win gives.</summary>
+    private Reply AvailableLoot(Request r)
+    {
+        string defender = r.Field("defender") ?? string.Empty;
+        if (!store.PlayerExists(defender))
+            return Reply.Json(J.Obj(("gold", 0), ("rum", 0), ("notoriety", 0)));
+        JsonObject p = Profile(defender);
+        return Reply.Json(J.Obj(("gold", J.Int(p, "gold") / 5), ("rum", J.Int(p, "rum") / 5), ("notoriety", NotorietyFor(3))));
+    }
+
+    private long NotorietyFor(long stars) => stars * J.Int(data.Settings, "notoriety_per_star", 10);
+
+    /// <summary>/available_glory/&lt;attacker&gt;/&lt;defender&gt;: {"values":[loss, 1 star, 2 stars, 3 stars]}.</summary>
+    private Reply AvailableGlory(Request r) =>
+        Reply.Json(J.Obj(("values", J.Arr(new long[] { 0, 1, 2, 3 }.Select(s => (JsonNode?)NotorietyFor(s))))));
+
+    /// <summary>/beginattack/&lt;id&gt; {target}: {"result":1} when the target is a player who is not shielded.</summary>
+    private Reply BeginAttack(Request r)
+    {
+        string target = J.Str(r.Data, "target");
+        bool ok = store.PlayerExists(target) && !Shielded(target);
+        return Reply.Json(J.Obj(("result", ok ? 1 : 0)));
+    }
+
+    /// <summary>/afterattack/&lt;id&gt; {defender, go, rm, sh}: the loot leaves the defender; "sh" gives the defender a shield.</summary>
+    private Reply AfterAttack(Request r)
+    {
+        JsonNode? d = r.Data;
+        string defender = J.Str(d, "defender");
+        if (!store.PlayerExists(defender))
+            return Reply.Empty();
+        JsonObject p = Profile(defender);
+        p["gold"] = Math.Max(0, J.Int(p, "gold") - J.Int(d, "go"));
+        p["rum"] = Math.Max(0, J.Int(p, "rum") - J.Int(d, "rm"));
+        if (J.Int(d, "sh") > 0)
+        {
+            long hours = J.Int(data.Settings, "shield_after_defeat_hours", 12);
+            p["shield"] = (J.UnixNow() + hours * 3600).ToString(CultureInfo.InvariantCulture);
+        }
+        store.Put(defender, "profile", p);
+        return Reply.Empty();
+    }
+
+    /// <summary>/notoriety {attacker, defender, stars}: the attacker's notoriety grows by the stars won.</summary>
+    private Reply Notoriety(Request r)
+    {
+        JsonNode? d = r.Data;
+        string attacker = J.Str(d, "attacker");
+        if (!store.PlayerExists(attacker))
+            return Reply.Empty();
+        long gained = NotorietyFor(J.Int(d, "stars"));
+        JsonObject p = Profile(attacker);
+        long total = J.Int(p, "notoriety") + gained;
+        p["notoriety"] = total;
+        store.Put(attacker, "profile", p);
+        return Reply.Json(J.Obj(("notoriety", total), ("notoriety_gained", gained), ("skull_reward", 0)));
+    }
+
+    /// <summary>/activate_pvp/&lt;id&gt;: {"notoriety", "shield"} of the player.</summary>
+    private Reply ActivatePvp(Request r)
+    {
+        string? pid = Player(r, r.Arg(1));
+        if (pid == null)
+            return Reply.Empty();
+        JsonObject p = Profile(pid);
+        JsonObject reply = J.Obj(("notoriety", J.Int(p, "notoriety")));
+        if (Shielded(pid))
+            reply["shield"] = J.Str(p, "shield");
+        return Reply.Json(reply);
+    }
+
+    // ---------------------------------------------------------------- attacks and replays
+
+    /// <summary>
+    /// POST /attack {attacker, defender, gold, rum, stars …}: the attack is logged, answered
+    /// {"insertId"}. GET /attack/&lt;id&gt;: {"attacks":[attacks on the player not yet seen]};
+    /// GET /attack/&lt;id&gt;/all: all of them. POST /attack/&lt;id&gt;: the player has seen them.
+    /// </summary>
+    private Reply Attack(Request r)
+    {
+        JsonObject all = store.SharedObject("attacks");
+        JsonArray attacks = J.ArrayField(all, "attacks");
+        if (r.Seg.Length == 1)
+        {
+            JsonObject attack = J.ObjectOrNew(r.Data);
+            string id = Store.NewId();
+            attack["_id"] = id;
+            attack["created"] = J.IsoNow();
+            attack["seen"] = false;
+            string attacker = J.Str(attack, "attacker");
+            if (store.PlayerExists(attacker))
+            {
+                attack["attackername"] = NameOf(attacker);
+                attack["attackerlevel"] = J.Int(store.Get(attacker, "profile"), "xplevel");
+            }
+            attacks.Add(attack);
+            store.PutShared("attacks", all);
+            return Reply.Json(J.Obj(("insertId", id)));
+        }
+        string pid = r.Arg(1);
+        if (r.Method == "POST" && r.Arg(2) != "all")
+        {
+            foreach (JsonNode? a in attacks)
+                if (J.Str(a, "defender") == pid)
+                    a!["seen"] = true;
+            store.PutShared("attacks", all);
+            return Reply.Empty();
+        }
+        bool everything = r.Arg(2) == "all";
+        JsonArray mine = J.Arr(attacks
+            .Where(a => J.Str(a, "defender") == pid && (everything || !J.Bool(a, "seen")))
+            .Reverse()
+            .Select(a => J.Clone(a)));
+        return Reply.Json(J.Obj(("attacks", mine)));
+    }
+
+    /// <summary>/attachreplay/&lt;id&gt; {attackId, replayId}: the replay of an attack.</summary>
+    private Reply AttachReplay(Request r)
+    {
+        JsonNode? d = r.Data;
+        JsonObject all = store.SharedObject("attacks");
+        foreach (JsonNode? a in J.ArrayField(all, "attacks"))
+            if (J.Str(a, "_id") == J.Str(d, "attackId"))
+                a!["replayId"] = J.Str(d, "replayId");
+        store.PutShared("attacks", all);
+        return Reply.Empty();
+    }
+
+    /// <summary>/replay/&lt;id&gt; with the recording in "data": kept, answered {"insertId"}.</summary>
+    private Reply SaveReplay(Request r)
+    {
+        JsonNode? record = r.Data;
+        if (record == null)
+            return Reply.Json(J.Obj(("error", "no replay")));
+        string id = Store.NewId();
+        JsonObject replays = store.SharedObject("replays");
+        replays[id] = record;
+        store.PutShared("replays", replays);
+        string attackId = J.Str(record, "AttackId");
+        if (attackId.Length > 0)
+        {
+            JsonObject all = store.SharedObject("attacks");
+            foreach (JsonNode? a in J.ArrayField(all, "attacks"))
+                if (J.Str(a, "_id") == attackId)
+                    a!["replayId"] = id;
+            store.PutShared("attacks", all);
+        }
+        return Reply.Json(J.Obj(("insertId", id)));
+    }
+
+    private Reply ReplayData(Request r) => Reply.Json(J.Clone(store.SharedObject("replays")[r.Arg(1)]) ?? J.Obj(("error", "no such replay")));
+
+    /// <summary>/replayid/&lt;attackId&gt;: {"replayId"} of the attack, empty when it has none.</summary>
+    private Reply ReplayId(Request r)
+    {
+        JsonNode? attack = J.ArrayField(store.SharedObject("attacks"), "attacks").FirstOrDefault(a => J.Str(a, "_id") == r.Arg(1));
+        return Reply.Json(J.Obj(("replayId", J.Str(attack, "replayId"))));
+    }
+
+    // ---------------------------------------------------------------- leagues
+
+    /// <summary>/my_league/&lt;id&gt;, /player_league_info/&lt;id&gt;: the player's brawl league fields and the players of that league.</summary>
+    private Reply League(Request r)
+    {
+        string? pid = Player(r, r.Arg(1));
+        if (pid == null)
+            return Reply.Empty();
+        JsonObject p = Profile(pid);
+        long league = J.Int(p, "brawl_lvl");
+        JsonArray players = J.Arr(Ranked().Where(id => J.Int(store.Get(id, "profile"), "brawl_lvl") == league).Select(id => (JsonNode?)PlayerEntry(id)));
+        return Reply.Json(J.Obj(
+            ("league_id", league),
+            ("brawl_lvl", league),
+            ("brawl_nr", J.Int(p, "brawl_nr", -1)),
+            ("brawl_pts", J.Int(p, "brawl_pts")),
+            ("brawl_skull", J.Int(p, "brawl_skull")),
+            ("players", players)));
+    }
+
+    /// <summary>/random_league_target/&lt;league&gt;/&lt;tier&gt;: a player of that league other than the sender, as /target answers.</summary>
+    private Reply RandomLeagueTarget(Request r)
+    {
+        string? me = Me(r);
+        long league = long.TryParse(r.Arg(1), out long l) ? l : 0;
+        List<string> candidates = store.Players().Where(id => id != me && !Shielded(id) && J.Int(store.Get(id, "profile"), "brawl_lvl") == league).ToList();
+        if (candidates.Count == 0)
+            return Reply.Empty();
+        string target = candidates[Random.Shared.Next(candidates.Count)];
+        return Reply.Json(J.Obj(("target", target), ("name", NameOf(target))));
+    }
+
+    /// <summary>/collect_league_skulls/&lt;id&gt;: the league's skulls ("brawl_skull") move to the player's skulls.</summary>
+    private Reply CollectLeagueSkulls(Request r)
+    {
+        string? pid = Player(r, r.Arg(1));
+        if (pid == null)
+            return Reply.Empty();
+        JsonObject p = Profile(pid);
+        long skulls = J.Int(p, "brawl_skull");
+        p["skulls"] = J.Int(p, "skulls") + skulls;
+        p["brawl_skull"] = 0;
+        store.Put(pid, "profile", p);
+        return Reply.Json(J.Obj(("skulls", skulls)));
+    }
+
+    // ---------------------------------------------------------------- top lists
+
+    /// <summary>
+    /// /players/&lt;id&gt; (form start, limit, getRank): {"toplist":[…], "playerrank", "playerlist":[players
+    /// around the sender]}. Players are ranked by notoriety.
+    /// </summary>
+    private Reply TopList(Request r)
+    {
+        string? pid = Player(r, r.Arg(1));
+        List<string> ranked = Ranked();
+        int start = int.TryParse(r.Field("start"), out int s) ? Math.Max(0, s) : 0;
+        int limit = int.TryParse(r.Field("limit"), out int n) && n > 0 ? n : 20;
+        JsonObject reply = J.Obj(("toplist", RankRows(ranked, start, limit)));
+        int own = pid == null ? -1 : ranked.IndexOf(pid);
+        if (own >= 0 && r.Field("getRank") != "0")
+        {
+            reply["playerrank"] = own + 1;
+            reply["playerlist"] = RankRows(ranked, Math.Max(0, own - 5), 11);
+        }
+        return Reply.Json(reply);
+    }
+
+    private JsonArray RankRows(List<string> ranked, int start, int count)
+    {
+        JsonArray rows = new JsonArray();
+        for (int i = start; i < ranked.Count && i < start + count; i++)
+        {
+            JsonObject row = PlayerEntry(ranked[i]);
+            row["rank"] = i + 1;
+            rows.Add(row);
+        }
+        return rows;
+    }
+
+    /// <summary>/top_local_list/&lt;id&gt;: the server keeps no countries, so no local list is available.</summary>
+    private Reply TopLocalList(Request r) => Reply.Json(J.Obj(("available", false)));
+
+    /// <summary>/prev_players/&lt;id&gt;/&lt;rank&gt;/&lt;list&gt;, /next_players/…: the ten players before or after a rank.</summary>
+    private Reply PlayersAround(Request r)
+    {
+        List<string> ranked = Ranked();
+        int rank = int.TryParse(r.Arg(2), out int k) ? k : 1;
+        int start = r.Arg(0) == "prev_players" ? Math.Max(0, rank - 1 - 10) : Math.Max(0, rank);
+        JsonArray rows = RankRows(ranked, start, 10);
+        return Reply.Json(J.Obj(("players", rows), ("toplist", J.Clone(rows))));
+    }
+}

@@ -1,0 +1,143 @@
+// Stand-in for the game's server: the card system. The card tables come from Data/cardsystem/;
+// each player's cards and battle deck are kept in the player's folder (player_cards.json,
+// player_deck.json). Chests are the fixed card lists of Data/cardsystem/chests.json.
+using System.Text.Json.Nodes;
+
+namespace GameServer;
+
+internal sealed partial class Server
+{
+    private Reply CardSystem(Request r)
+    {
+        string what = r.Arg(1);
+        switch (what)
+        {
+            case "config": return Reply.Json(J.Clone(data.CardConfig));
+            case "all_cards": return Reply.Json(J.Clone(data.AllCards));
+            case "chest_spawns": return Reply.Json(J.Clone(data.ChestSpawns));
+        }
+        string? pid = Player(r, r.Arg(2));
+        if (pid == null)
+            return Reply.Json(new JsonArray());
+        JsonArray cards = store.Get(pid, "player_cards") as JsonArray ?? new JsonArray();
+        JsonNode? posted = r.Data;
+        switch (what)
+        {
+            case "player_cards":
+                return Reply.Json(cards);
+            case "player_deck":
+                if (posted is JsonArray deck)
+                    store.Put(pid, "player_deck", deck);
+                return Reply.Json(store.Get(pid, "player_deck") as JsonArray ?? new JsonArray());
+            case "upgrade":
+                return new Reply(UpgradeCard(pid, cards, J.Str(posted, "card")) ? "true" : "false");
+            case "cards_damaged":
+                foreach (JsonNode? damaged in posted as JsonArray ?? new JsonArray())
+                {
+                    int i = IndexOf(cards, "card", J.Str(damaged, "card"));
+                    if (i >= 0)
+                        cards[i]!["damage"] = J.Clone(damaged?["damage"]) ?? new JsonArray();
+                }
+                store.Put(pid, "player_cards", cards);
+                return Reply.Json(cards);
+            case "card_healed":
+            {
+                int i = IndexOf(cards, "card", J.Str(posted, "card"));
+                if (i >= 0)
+                    cards[i]!["damage"] = new JsonArray();
+                store.Put(pid, "player_cards", cards);
+                return Reply.Json(cards);
+            }
+            case "chest":
+                return Reply.Json(OpenChest(pid, J.Str(posted, "chest_id")));
+            case "ftue":
+                return Reply.Json(OpenChest(pid, "ftue"));
+            case "oldPlayer":
+                return Reply.Json(OpenChest(pid, "old_player"));
+            case "card":
+            {
+                string card = J.Str(posted, "card_id");
+                long amount = J.Int(posted, "amount", 1);
+                if (data.Card(card) == null || amount <= 0)
+                    return Reply.Json(J.Obj(("error", "no such card")));
+                GiveCards(pid, new[] { (card, amount) });
+                return Reply.Json(J.Obj(("chest_id", string.Empty), ("cards", J.Arr(new JsonNode?[] { J.Obj(("card", card), ("amount", amount)) }))));
+            }
+        }
+        Console.WriteLine("unknown path: " + r.Method + " " + r.Path);
+        return Reply.Empty();
+    }
+
+    /// <summary>One level up when the player holds the copies the card config asks for that level; the copies are used up.</summary>
+    private bool UpgradeCard(string pid, JsonArray cards, string name)
+    {
+        int i = IndexOf(cards, "card", name);
+        JsonNode? definition = data.Card(name);
+        if (i < 0 || definition == null)
+            return false;
+        JsonNode card = cards[i]!;
+        long level = J.Int(card, "level", 1);
+        long required = data.CardsRequired(J.Str(definition, "rarity"), level + 1);
+        long amount = J.Int(card, "amount");
+        if (required < 0 || amount < required)
+            return false;
+        card["level"] = level + 1;
+        card["amount"] = amount - required;
+        store.Put(pid, "player_cards", cards);
+        return true;
+    }
+
+    /// <summary>Gives the cards of a chest from chests.json and answers {chest_id, cards:[{card, amount}]}.</summary>
+    private JsonObject OpenChest(string pid, string chestId)
+    {
+        if (data.Chests[chestId]?["cards"] is not JsonArray content)
+            return J.Obj(("error", "no such chest"));
+        List<(string, long)> given = content.Select(c => (J.Str(c, "card"), J.Int(c, "amount", 1))).ToList();
+        GiveCards(pid, given);
+        return J.Obj(
+            ("chest_id", chestId),
+            ("type", J.Clone(data.Chests[chestId]?["type"])),
+            ("cards", J.Arr(given.Select(g => (JsonNode?)J.Obj(("card", g.Item1), ("amount", g.Item2))))));
+    }
+
+    /// <summary>An owned card gains the copies; a new card starts at level 1.</summary>
+    private void GiveCards(string pid, IEnumerable<(string Card, long Amount)> given)
+    {
+        JsonArray cards = store.Get(pid, "player_cards") as JsonArray ?? new JsonArray();
+        foreach (var (card, amount) in given)
+        {
+            int i = IndexOf(cards, "card", card);
+            if (i >= 0)
+                cards[i]!["amount"] = J.Int(cards[i], "amount") + amount;
+            else
+                cards.Add(J.Obj(("card", card), ("level", 1), ("amount", amount), ("damage", new JsonArray())));
+        }
+        store.Put(pid, "player_cards", cards);
+    }
+
+    /// <summary>/cards/&lt;x&gt;: the daily card game's result is logged for the player.</summary>
+    private Reply DailyCardGame(Request r) => Log(r, "card_games");
+
+    /// <summary>
+    /// GET /dailychest/&lt;id&gt;: {"available": not yet taken today (UTC), "chest": "daily"}. A POST
+    /// takes it: the "daily" chest's cards are given and it is unavailable until the next day.
+    /// </summary>
+    private Reply DailyChest(Request r)
+    {
+        string? pid = Player(r, r.Arg(1));
+        if (pid == null)
+            return Reply.Json(J.Obj(("available", false)));
+        JsonObject profile = Profile(pid);
+        string today = DateTime.UtcNow.ToString("yyyy-MM-dd");
+        bool available = J.Str(profile, "daily_chest_taken") != today;
+        if (available && r.Method == "POST")
+        {
+            profile["daily_chest_taken"] = today;
+            store.Put(pid, "profile", profile);
+            JsonObject opened = OpenChest(pid, "daily");
+            opened["available"] = false;
+            return Reply.Json(opened);
+        }
+        return Reply.Json(J.Obj(("available", available), ("chest", "daily")));
+    }
+}
