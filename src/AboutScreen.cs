@@ -14,7 +14,7 @@ public class AboutScreen : MonoBehaviour
 
     string GetVersionText()
     {
-        string returnVersion = NetworkManager.Instance.iib();
+        string returnVersion = NetworkManager.Instance.GetClientVersion();
 
         // A pointer size of 8 bytes means a 64-bit process.
         if (IntPtr.Size == 8)
@@ -66,7 +66,7 @@ public class AboutScreen : MonoBehaviour
         if ((UnityEngine.Object)hashLabel != null)
         {
             // The bundle list shows only when idl or idk is set. Otherwise the label is hidden.
-            if (NetworkManager.idl || NetworkManager.idk)
+            if (Config.IsDevelopmentBuild() || Config.IsDevelopmentBuild())
             {
                 StringBuilder stringBuilder = new StringBuilder();
                 // Writes one line per bundle, such as "name CRC: \t<crc>". Null entries are

@@ -6,20 +6,20 @@ internal sealed class ActivateOnlineRequest : NetworkRequest
 {
 	internal ActivateOnlineRequest(string playerId, Action<string> callback = null)
 	{
-		this.za = "/activate_online/" + playerId;
-		this.zb = new Hashtable();
-		this.zb.Add("plrId", playerId);
-		this.zc = true;
-		this.zf += callback;
-		this.zh();
+		this.Endpoint = "/activate_online/" + playerId;
+		this.Parameters = new Hashtable();
+		this.Parameters.Add("plrId", playerId);
+		this.Silent = true;
+		this.Callback += callback;
+		this.Enqueue();
 	}
 
-	internal override int Fetch()
+	internal override int SendRequest()
 	{
 		// Answers locally with a false result and returns -1; no network call is made here.
 		string text = " Can't sync ONLINE PROFILE: ";
 		Type type = base.GetType();
-		Debug.LogError(type + text + this.za, 0);
+		Debug.LogError(type + text + this.Endpoint, 0);
 		this.OnResponse("{result: \"false\"}");
 		return -1;
 	}
@@ -32,16 +32,16 @@ internal sealed class ActivateOnlineRequest : NetworkRequest
 		// and the callback is not invoked.
 		if (jsonobject.type == JSONObject.Type.NUL || (!jsonobject.HasField("result") || jsonobject["result"].str == "false"))
 		{
-			GUIManager.Instance.fdz(false);
+			GUIManager.Instance.ShowOnlineError(false);
 			return;
 		}
 		// Local keys are changed before Restart is called; the callback runs only after Restart.
 		LocalDB.DeleteKey("offline_id");
 		LocalDB.SaveString("lighthouse_just_built", "built");
 		GameManager.Instance.Restart();
-		if (this.zf != null)
+		if (this.Callback != null)
 		{
-			this.zf(response);
+			this.Callback(response);
 		}
 	}
 }

@@ -66,7 +66,7 @@ public class ActiveBuffContainer
         {
             if (buffID == activeBuffs[i].buff.buffId)
 			{
-				if (activeBuffs[i].endTime > NetworkManager.GetServerTime())
+				if (activeBuffs[i].endTime > NetworkManager.GetCurrentUTCTime())
 				{
 					// Only the first buff with this id is checked; a percentage of 25 gives 1.25,
 					// and an expired match falls through to keep searching.
@@ -88,7 +88,7 @@ public class ActiveBuffContainer
         {
             if (yieldType == activeBuffs[i].buff.yieldType)
 			{
-				if (activeBuffs[i].endTime > NetworkManager.GetServerTime())
+				if (activeBuffs[i].endTime > NetworkManager.GetCurrentUTCTime())
 				{
 					multiplier += ((int)activeBuffs[i].buff.percentage/100f);
 				}
@@ -104,7 +104,7 @@ public class ActiveBuffContainer
         {
             if (buffID == activeBuffs[i].buff.buffId)
 			{
-                if (activeBuffs[i].endTime > NetworkManager.GetServerTime())
+                if (activeBuffs[i].endTime > NetworkManager.GetCurrentUTCTime())
 				{
 					return true;
 				}
@@ -122,7 +122,7 @@ public class ActiveBuffContainer
         {
             if (buffID == activeBuffs[i].buff.buffId)
 			{
-                if (activeBuffs[i].endTime > NetworkManager.GetServerTime())
+                if (activeBuffs[i].endTime > NetworkManager.GetCurrentUTCTime())
 				{
 					return activeBuffs[i];
 				}
@@ -152,7 +152,7 @@ public class ActiveBuffContainer
             return false;
         }
 
-        requestId = NetworkManager.Instance.SendRequest(new BackendRequest("/buffs/" + thePlayer, null, OnActiveBuffsResponse));
+        requestId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/buffs/" + thePlayer, null, OnActiveBuffsResponse));
         pendingRequestId = requestId;
         
         if (thePlayer != GameManager.Instance.GetPlayerId())
@@ -168,7 +168,7 @@ public class ActiveBuffContainer
 
         // Responses not matching the pending id are dropped, so a stale reply cannot overwrite
         // newer state.
-        if (BuffManager.Instance == null || BuffManager.Instance.StaticBuffs == null || pendingRequestId != NetworkManager.Instance.CurrentResponseId)
+        if (BuffManager.Instance == null || BuffManager.Instance.StaticBuffs == null || pendingRequestId != NetworkManager.Instance.lastRequestId)
         {
             return;
         }
@@ -232,7 +232,7 @@ public class ActiveBuffContainer
 				// a failed parse leaves the minimum date, which counts as expired.
 				DateTime.TryParse( field.str, new CultureInfo("fi-FI"), DateTimeStyles.None, out ab.endTime );
                 
-                if (ab.endTime > NetworkManager.GetServerTime())
+                if (ab.endTime > NetworkManager.GetCurrentUTCTime())
                 {
                     activeBuffs.Add(ab);
                 }
@@ -242,7 +242,7 @@ public class ActiveBuffContainer
                 {
                     // Expired local buffs are removed on the server only; the state-changed event
                     // still reports them as active.
-                    if (ab.endTime <= NetworkManager.GetServerTime())
+                    if (ab.endTime <= NetworkManager.GetCurrentUTCTime())
                     {
                         RemoveBuff(ab.buff, false, true);
                     }
@@ -282,7 +282,7 @@ public class ActiveBuffContainer
         {
             if (NetworkManager.Instance != null)
             {
-                NetworkManager.Instance.CancelRequest(pendingRequestId);
+                NetworkManager.Instance.CancelNetworkRequest(pendingRequestId);
                 pendingRequestId = -1;
                 
                 if (isRemotePlayer && BuffManager.OnBuffsCleared != null)
@@ -320,7 +320,7 @@ public class ActiveBuffContainer
 	    ActiveBuff ab = new ActiveBuff();
 	    ab.Init();
 	    ab.buff = sb;
-	    ab.endTime = NetworkManager.GetServerTime() + new TimeSpan(sb.durationHours, 0, 0);
+	    ab.endTime = NetworkManager.GetCurrentUTCTime() + new TimeSpan(sb.durationHours, 0, 0);
 		activeBuffs.Add( ab );
 
 		SendAddBuff(buffID, ab.endTime);
@@ -350,7 +350,7 @@ public class ActiveBuffContainer
 	    ActiveBuff ab = new ActiveBuff();
 	    ab.Init();
 	    ab.buff = sb;
-		ab.endTime = NetworkManager.GetServerTime() + new TimeSpan(sb.durationHours, 0, 0);
+		ab.endTime = NetworkManager.GetCurrentUTCTime() + new TimeSpan(sb.durationHours, 0, 0);
 		activeBuffs.Add(ab);
 		
 		SendAddBuff(buffID, ab.endTime);
@@ -371,7 +371,7 @@ public class ActiveBuffContainer
 		string url = "/buffs/add/" + GameManager.Instance.GetPlayerId();
         Hashtable postData = new Hashtable();
         postData.Add( "data", jsonObject.ToString());
-		m.SendRequest(new BackendRequest(url, postData));
+		m.BeginNetworkRequest(new NetworkRequest(url, postData));
     }
 
     internal void RemoveBuff(StaticBuff buff, bool removeFromContainer, bool removeFromServer)
@@ -400,7 +400,7 @@ public class ActiveBuffContainer
             string url = "/buffs/remove/" + GameManager.Instance.GetPlayerId();
             Hashtable postData = new Hashtable();
             postData.Add( "data", jsonObject.ToString());
-            m.SendRequest(new BackendRequest(url, postData));
+            m.BeginNetworkRequest(new NetworkRequest(url, postData));
         }
 		
 		if(isRemotePlayer && BuffManager.OnBuffsCleared != null)

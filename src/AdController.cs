@@ -67,22 +67,22 @@ public class AdController
 	{
 		// Each request is answered separately, so the values below fill in one by one and in no
 		// fixed order.
-		NetworkManager.Instance.ExecutePost(new GetValueRequest("ANDROID_AD_ZONE_ID_PEARLSHOP", HandleKeyValueResponse, true));
-		NetworkManager.Instance.ExecutePost(new GetValueRequest("ANDROID_AD_ZONE_ID_BATTLE_END", HandleKeyValueResponse, true));
-		NetworkManager.Instance.ExecutePost(new GetValueRequest("ANDROID_AD_ZONE_ID_DAILY_MISSION_SWAP", HandleKeyValueResponse, true));
-		NetworkManager.Instance.ExecutePost(new GetValueRequest("ANDROID_AD_ZONE_ID_INSTANT_FINISH_BUILDING", HandleKeyValueResponse, true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("ANDROID_AD_ZONE_ID_PEARLSHOP", HandleKeyValueResponse, true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("ANDROID_AD_ZONE_ID_BATTLE_END", HandleKeyValueResponse, true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("ANDROID_AD_ZONE_ID_DAILY_MISSION_SWAP", HandleKeyValueResponse, true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("ANDROID_AD_ZONE_ID_INSTANT_FINISH_BUILDING", HandleKeyValueResponse, true));
 		if (!_deregisterCallbacks)
 		{
 			GameManager.onNoAdAvailable += HandleOnNoAdAvailable;
 			_deregisterCallbacks = true;
 		}
-		NetworkManager.Instance.ExecutePost(new GetValueRequest("PEARL_AD_REWARD", HandleKeyValueResponse, true));
-		NetworkManager.Instance.ExecutePost(new GetValueRequest("AD_INSTANT_FINISH_MAX_SEC", HandleKeyValueResponse, true));
-		NetworkManager.Instance.ExecutePost(new GetValueRequest("AD_BATTLE_END_BONUS", HandleKeyValueResponse, true));
-		NetworkManager.Instance.ExecutePost(new GetValueRequest("DAILY_CARD_GAME_SHOW_AD_BUTTON", HandleKeyValueResponse, true));
-		NetworkManager.Instance.ExecutePost(new GetValueRequest("DAILY_CARD_GAME_SHOW_SWAP_BUTTON", HandleKeyValueResponse, true));
-		NetworkManager.Instance.ExecutePost(new GetValueRequest("INSTANT_FINISH_BUILDING_SHOW_AD_BUTTON", HandleKeyValueResponse, true));
-		NetworkManager.Instance.ExecutePost(new GetValueRequest("BATTLE_END_SHOW_AD_BUTTON", HandleKeyValueResponse, true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("PEARL_AD_REWARD", HandleKeyValueResponse, true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("AD_INSTANT_FINISH_MAX_SEC", HandleKeyValueResponse, true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("AD_BATTLE_END_BONUS", HandleKeyValueResponse, true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("DAILY_CARD_GAME_SHOW_AD_BUTTON", HandleKeyValueResponse, true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("DAILY_CARD_GAME_SHOW_SWAP_BUTTON", HandleKeyValueResponse, true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("INSTANT_FINISH_BUILDING_SHOW_AD_BUTTON", HandleKeyValueResponse, true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("BATTLE_END_SHOW_AD_BUTTON", HandleKeyValueResponse, true));
 	}
 
 	/// <summary>
@@ -146,7 +146,7 @@ public class AdController
 		switch (reward)
 		{
 		case RewardType.BATTLE_END_BONUS:
-			adWatchedInfo = new BattleAdWatchedInfo(RaidManager.Instance.GetRaidStartGold(), RaidManager.Instance.GetRaidStartRum());
+			adWatchedInfo = new BattleAdWatchedInfo(RaidManager.Instance.GetGoldCount(), RaidManager.Instance.GetRumCount());
 			break;
 		case RewardType.SWAP_DAILY_MISSION:
 			adWatchedInfo = new AdWatchedInfo();

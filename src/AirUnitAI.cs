@@ -139,7 +139,7 @@ public class AirUnitAI : SquadMemberAI
 			flag2 = false;
 		}
 		// This replay check forces movement on even in Idle or WaitForOrders.
-		if (ReplayManager.Instance.klx ()) {
+		if (ReplayManager.Instance.IsReplaying ()) {
 			flag2 = true;
 		}
 		// Fallback goal far off the map; it is only used if a branch below sets flag2 back to

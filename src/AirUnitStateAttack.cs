@@ -26,7 +26,7 @@ public class AirUnitStateAttack : FSMState<SquadMemberAI, SquadMemberAI.States>
 		if (!this.entity) {
 			return;
 		}
-		if (RaidManager.Instance.kgo (true)) {
+		if (RaidManager.Instance.ConditionToSimulateDestroy(true)) {
 			this.entity.ChangeState (SquadMemberAI.States.FindPath);
 		}
 		if (!this.entity.IsTargetValid () || !this.entity.IsInAttackRange ()) {

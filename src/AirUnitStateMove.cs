@@ -16,12 +16,12 @@ public class AirUnitStateMove : FSMState<SquadMemberAI, SquadMemberAI.States>
 			return;
 		}
 		this.entity.PlayWalk ();
-		if (ReplayManager.Instance.klo ()) {
+		if (ReplayManager.Instance.IsRecording ()) {
 			Squad squad = this.entity.GetSquad ();
 			Squad.TargetObjective target = squad.GetTarget ();
 			if (target != null) {
 				if (target.TargetObjectiveType == Squad.TargetObjective.ObjectiveType.Transform) {
-					ReplayManager.Instance.klt (new MoveToUnitEvent (this.entity.gameObject, target.TargetPosition, true));
+					ReplayManager.Instance.RecordEvent (new MoveToUnitEvent (this.entity.gameObject, target.TargetPosition, true));
 				}
 			}
 		}

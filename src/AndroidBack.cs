@@ -34,16 +34,16 @@ public class AndroidBack : MonoBehaviour
 			switch (androidBackState)
 			{
 				case AndroidBackType.DIALOG:
-					GUIManager.OnBack +=Close;
+					GUIManager.onBackTopMost +=Close;
 					break;
 				case AndroidBackType.TAB:
-					GUIManager.OnBackTab +=Close;
+					GUIManager.onBackPopup +=Close;
 					break;
 				case AndroidBackType.WINDOW:
-					GUIManager.OnBackWindow +=Close;
+					GUIManager.onBackWindow +=Close;
 					break;
 				case AndroidBackType.SCREEN:
-					GUIManager.OnBackScreen +=Close;
+					GUIManager.onBackDefault +=Close;
 					break;
 			}
 
@@ -60,16 +60,16 @@ public class AndroidBack : MonoBehaviour
 		switch (androidBackState)
 		{
 		case AndroidBackType.DIALOG:
-			GUIManager.OnBack -=Close;
+			GUIManager.onBackTopMost -=Close;
 			break;
 		case AndroidBackType.TAB:
-			GUIManager.OnBackTab -=Close;
+			GUIManager.onBackPopup -=Close;
 			break;
 		case AndroidBackType.WINDOW:
-			GUIManager.OnBackWindow -=Close;
+			GUIManager.onBackWindow -=Close;
 			break;
 		case AndroidBackType.SCREEN:
-			GUIManager.OnBackScreen -=Close;
+			GUIManager.onBackDefault -=Close;
 			break;
 		}
 

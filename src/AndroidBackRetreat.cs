@@ -15,12 +15,12 @@ public class AndroidBackRetreat : MonoBehaviour
 		}
 
 		// Screen-level back event, so a back press mid-raid goes to FinishRaid.AndroidBack.
-		GUIManager.OnBackScreen += Close;
+		GUIManager.onBackDefault += Close;
 	}
 
 	void OnDisable()
 	{
-		GUIManager.OnBackScreen -= Close;
+		GUIManager.onBackDefault -= Close;
 	}
 	
 	void Close()

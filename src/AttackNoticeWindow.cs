@@ -28,7 +28,7 @@ public class AttackNoticeWindow : MonoBehaviour
 			UIEventListener.Get(_closeButton).onClick += (GameObject go) =>
             {
 				var data = new JSONObject(JSONObject.Type.OBJECT);
-				NetworkManager.Instance.Send(new P31Session("/attack/"+GameManager.Instance.flm(), new System.Collections.Hashtable() { { "data", data.Print() }}));
+				NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/attack/"+GameManager.Instance.flm(), new System.Collections.Hashtable() { { "data", data.Print() }}));
 			};
 		}
 	}
@@ -61,7 +61,7 @@ public class AttackNoticeWindow : MonoBehaviour
 					if( attackData.HasField("_id"))
 					{
 						// Get replay data and cache it for this widget
-						int connId = NetworkManager.Instance.Send(new P31Session("/replayid/"+attackData["_id"].str, null, (string id) => {
+						int connId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/replayid/"+attackData["_id"].str, null, (string id) => {
 							if (this == null)
 							{
 								return;	
@@ -71,7 +71,7 @@ public class AttackNoticeWindow : MonoBehaviour
 							{
 								if(replayIdData.HasField("replayId") && !string.IsNullOrEmpty(replayIdData["replayId"].str))
 								{
-									int nextConnectionId = NetworkManager.Instance.nextServerId;
+									int nextConnectionId = NetworkManager.Instance.lastRequestId;
 									// The button is looked up by NetworkManager.nextServerId at
 									// reply time, not by the connId captured below, so a reply
 									// reaches the right button only while that field equals the id

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using com.ootii.Messages;
-using LormeTra;
 
 public partial class BaseSoldierAI : MonoBehaviour
 {
@@ -757,14 +755,14 @@ public partial class BaseSoldierAI : MonoBehaviour
             return;
         }
         // No damage is taken once the round is complete.
-        if(RaidManager.Instance.GetIsRoundComplete(true))
+        if(RaidManager.Instance.ConditionToSimulateDestroy(true))
         {
             return;
         }
 
         // While a replay plays back, only calls passed forced=true change health, so live game
         // logic cannot diverge from the recording.
-        if(ReplayManager.Instance.IsReplayRunning() && !forced)
+        if(ReplayManager.Instance.IsReplaying() && !forced)
         {
             return;
         }
@@ -872,16 +870,16 @@ public partial class BaseSoldierAI : MonoBehaviour
         // During replay playback a normal hit is never allowed to kill; only the 99999 value
         // recorded for a killing blow can bring health to zero, so deaths happen exactly where the
         // recording had them.
-        if(ReplayManager.Instance.IsReplayRunning() && m_iHitpoints <= 0 && hitpoints < 99999)
+        if(ReplayManager.Instance.IsReplaying() && m_iHitpoints <= 0 && hitpoints < 99999)
         {
             m_iHitpoints = 1;
         }
         UpdateHealthBar();
-        if(ReplayManager.Instance.IsRecordingReplay())
+        if(ReplayManager.Instance.IsRecording())
         {
             // A killing blow is stored as 99999 rather than the real amount, so playback reaches
             // zero regardless of buffs or mitigation applied differently at playback time.
-            ReplayManager.Instance.StoreReplayEvent(new TakeHitUnitEvent(cachedGameObject, m_iHitpoints <= 0 ? 99999 :hitpoints, weaponType, 0));
+            ReplayManager.Instance.RecordEvent(new TakeHitUnitEvent(cachedGameObject, m_iHitpoints <= 0 ? 99999 :hitpoints, weaponType, 0));
         }
         if (m_iHitpoints <= 0)
         {
@@ -891,12 +889,12 @@ public partial class BaseSoldierAI : MonoBehaviour
             {
                 if (IsEnemy())
                 {
-                    RaidManager.Instance.SetEnemiesKilled(RaidManager.Instance.GetEnemiesKilled() + 1);
-                    RaidManager.Instance.RemoveEnemy(this);
+                    RaidManager.Instance.SetDefeatedDefenders(RaidManager.Instance.GetDefeatedDefenders() + 1);
+                    RaidManager.Instance.EnemyDestroyed(this);
                 }
                 else
                 {
-                    RaidManager.Instance.IncreaseKilledArmy(unitType);
+                    RaidManager.Instance.IncreaseLostUnit(unitType);
                 }
             }
             if (DeathParticle != null)
@@ -940,7 +938,7 @@ public partial class BaseSoldierAI : MonoBehaviour
         // A unit at full health skips the heal entirely, including its sound and replay event.
         if (m_iHitpoints >= maxHitpoints)
             return;
-        if (ReplayManager.Instance && ReplayManager.Instance.IsReplayRunning() && !forced)
+        if (ReplayManager.Instance && ReplayManager.Instance.IsReplaying() && !forced)
         {
             return;
         }
@@ -986,10 +984,10 @@ public partial class BaseSoldierAI : MonoBehaviour
     
         m_iHitpoints = Mathf.Min(m_iHitpoints + hitpoints, maxHitpoints);
         UpdateHealthBar();
-        if (ReplayManager.Instance && ReplayManager.Instance.IsRecordingReplay())
+        if (ReplayManager.Instance && ReplayManager.Instance.IsRecording())
         {
             // Heals are recorded as the resulting absolute health, not the amount healed.
-            ReplayManager.Instance.StoreReplayEvent(new HealUnitEvent(cachedGameObject, m_iHitpoints));
+            ReplayManager.Instance.RecordEvent(new HealUnitEvent(cachedGameObject, m_iHitpoints));
         }
         PlayHealingSound();
     }
@@ -1295,16 +1293,16 @@ public partial class BaseSoldierAI : MonoBehaviour
     /// </summary>
     public virtual void AddHitpoints(int add, bool forced = false)
     {
-        if (ReplayManager.Instance.IsReplayRunning() && !forced)
+        if (ReplayManager.Instance.IsReplaying() && !forced)
         {
             return;
         }
         int val = Mathf.Clamp(m_iHitpoints + add, 0, maxHitpoints);
         m_iHitpoints = val;
 
-        if (ReplayManager.Instance.IsRecordingReplay())
+        if (ReplayManager.Instance.IsRecording())
         {
-            ReplayManager.Instance.StoreReplayEvent(new HealUnitEvent(cachedGameObject, m_iHitpoints));
+            ReplayManager.Instance.RecordEvent(new HealUnitEvent(cachedGameObject, m_iHitpoints));
         }
         UpdateHealthBar();
     }
@@ -1363,11 +1361,27 @@ public partial class BaseSoldierAI : MonoBehaviour
         }
     }
 
+    private float m_StunEndTime;
+
+    /// <summary>
+    /// Holds the unit stunned for the duration; clearing the flag early (UnStun) ends the wait.
+    /// </summary>
+    private System.Collections.IEnumerator C_SetStunned(float duration)
+    {
+        stunned = true;
+        m_StunEndTime = Time.time + duration;
+        while (stunned && Time.time < m_StunEndTime)
+        {
+            yield return null;
+        }
+        stunned = false;
+    }
+
     public virtual void StartCheering()
     {
-        if (ReplayManager.Instance.IsRecordingReplay())
+        if (ReplayManager.Instance.IsRecording())
         {
-            ReplayManager.Instance.StoreReplayEvent(new CheerUnitEvent(cachedGameObject));
+            ReplayManager.Instance.RecordEvent(new CheerUnitEvent(cachedGameObject));
         }
         cheering = true;
         if (anims)
@@ -1443,9 +1457,9 @@ public partial class BaseSoldierAI : MonoBehaviour
             navAgent.Resume();
         }        
 
-        if (ReplayManager.Instance.IsRecordingReplay())
+        if (ReplayManager.Instance.IsRecording())
         {
-            ReplayManager.Instance.StoreReplayEvent(new MoveToUnitEvent(cachedGameObject, dest, isOrder));
+            ReplayManager.Instance.RecordEvent(new MoveToUnitEvent(cachedGameObject, dest, isOrder));
         }
         return hasPath;
     }

@@ -68,9 +68,9 @@ public class BaseStore : MonoBehaviour
 
 	internal void releaseProductDetailsRequest()
 	{
-		if(GUIManager.instance != null)
+		if(GUIManager.Instance != null)
 		{
-			Destroy(GUIManager.instance.gameObject);
+			Destroy(GUIManager.Instance.gameObject);
 		}
 	}
 

@@ -118,7 +118,7 @@ public class BaseTower : MonoBehaviour
 			return;
 		}
 
-		if (RaidManager.Instance.IsFinished(true))
+		if (RaidManager.Instance.ConditionToSimulateDestroy(true))
 		{
 			Target = null;
 			return;

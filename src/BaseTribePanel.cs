@@ -187,7 +187,7 @@ public class BaseTribePanel : MonoBehaviour {
 		promotetribe.AddField("action","promote");
 		promotetribe.AddField("playerid", playerID);
 		promotetribe.AddField("promoter", GameManager.Instance.GetFriendId());
-		NetworkManager.Instance.request( new NetRequest(endpoint, new Hashtable{ {"data", promotetribe.Print()} }, callback, false));
+		NetworkManager.Instance.BeginNetworkRequest( new NetworkRequest(endpoint, new Hashtable{ {"data", promotetribe.Print()} }, callback, false));
 	}
 
 	/// <summary>
@@ -198,7 +198,7 @@ public class BaseTribePanel : MonoBehaviour {
 		promotetribe.AddField("action","demote");
 		promotetribe.AddField("playerid", playerID);
 		promotetribe.AddField("demoter", GameManager.Instance.GetFriendId());
-		NetworkManager.Instance.request( new NetRequest(endpoint, new Hashtable{ {"data", promotetribe.Print()} }, callback, false));
+		NetworkManager.Instance.BeginNetworkRequest( new NetworkRequest(endpoint, new Hashtable{ {"data", promotetribe.Print()} }, callback, false));
 	}
 
 	/// <summary>
@@ -210,7 +210,7 @@ public class BaseTribePanel : MonoBehaviour {
 		promotetribe.AddField("action","leave");
 		promotetribe.AddField("playerid", playerID);
 		promotetribe.AddField("kicker", GameManager.Instance.GetFriendId());
-		NetworkManager.Instance.request( new NetRequest(endpoint, new Hashtable{ {"data", promotetribe.Print()} }, callback, false));
+		NetworkManager.Instance.BeginNetworkRequest( new NetworkRequest(endpoint, new Hashtable{ {"data", promotetribe.Print()} }, callback, false));
 		// Both the list cached under the endpoint and the player's own entry are dropped right
 		// after sending, without waiting for the response.
 		Cache.Remove( endpoint );
@@ -353,8 +353,8 @@ public class BaseTribePanel : MonoBehaviour {
 
 		// Rank is the one-based list position, so the first tribe parsed gets rank 1 regardless of
 		// any rank the server sends.
-		return new TribeData( jsonTribe.GetField( "_id" ).str, (i+1), NetworkManager.fromHTMLEntities(name.str),
-				NetworkManager.fromHTMLText(jsonTribe.GetField("description").str),
+		return new TribeData( jsonTribe.GetField( "_id" ).str, (i+1), NetworkManager.UnEscapeUrl(name.str),
+				NetworkManager.UnEscapeUrl(jsonTribe.GetField("description").str),
 				notoriety, notoriety_req, count, primary, secondary, emblem, t, fastJoin);
 	}
 

@@ -21,7 +21,7 @@ public class BattleAhoiMenu : MonoBehaviour {
         HUDElement.HideAllHudButtons();
         bool _hasLighthouse = BuildingManager.Instance.HasLighthouse();
         NGUITools.SetActive(_pvpButtonLocked, !_hasLighthouse);
-        bool _enableTournaments = NetworkManager.enableTournaments;
+        bool _enableTournaments = NetworkManager.TournamentsEnabled;
         // The tournament lock shows only when the lighthouse exists and tournaments are enabled.
         NGUITools.SetActive(_tournamentButtonLocked, _hasLighthouse && _enableTournaments);
 

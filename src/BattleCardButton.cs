@@ -215,7 +215,7 @@ public class BattleCardButton : MonoBehaviour
 		}
 		if (squadButton != null)
 		{
-			squadButton.parentCard = this;
+			squadButton.m_CardButton = this;
 		}
 		if (itemButton == null)
 		{
@@ -337,9 +337,9 @@ public class BattleCardButton : MonoBehaviour
 			// remove from managers
 			if (_parent != null)
 			{
-				if (_parent.IsSelected(this))
+				if (_parent.IsSelectedCardButton(this))
 				{
-					_parent.RemoveSelections(this);
+					_parent.SelectSquadCardButton(this);
 				}
 			}
 
@@ -380,7 +380,7 @@ public class BattleCardButton : MonoBehaviour
 		if (status == ButtonStatus.Dragging)
 		{
 			// if dragging - release globally
-			BattleControl.isDraggingCard = false;
+			BattleControl.m_dragging = false;
 		}
 	}
 
@@ -450,7 +450,7 @@ public class BattleCardButton : MonoBehaviour
 				{
 					status = ButtonStatus.Pressed;
 					// already selected - clicking deselects this card
-					if (_parent && _parent.IsSelected(this))
+					if (_parent && _parent.IsSelectedCardButton(this))
 					{
 						wasSelectedOnPress = true;
 					}
@@ -464,7 +464,7 @@ public class BattleCardButton : MonoBehaviour
 					{
 						if (_parent != null)
 						{
-							_parent.Selections(this);
+							_parent.SquadSelectedHandler(this);
 						}
 						Activate();
 						// Status goes straight back to Idle after activation, so Pressed only
@@ -485,11 +485,11 @@ public class BattleCardButton : MonoBehaviour
 	{
 		if (squadButton)
 		{
-			squadButton.SelectSquad();
+			squadButton.SelectSquadByReleasingButton();
 		}
 		if (_parent)
 		{
-			_parent.Selections(this);
+			_parent.SquadSelectedHandler(this);
 		}
 	}
 
@@ -497,7 +497,7 @@ public class BattleCardButton : MonoBehaviour
 	{
 		if (_parent != null)
 		{
-			_parent.RemoveSelections(this);
+			_parent.SelectSquadCardButton(this);
 		}
 
 		if (squadButton)
@@ -536,7 +536,7 @@ public class BattleCardButton : MonoBehaviour
 		// we weren't actively clicking, so no selection was made - select this card.
 		if (_parent)
 		{
-			if (!_parent.IsSelected(this))
+			if (!_parent.IsSelectedCardButton(this))
 			{
 				SelectCard();
 				// Selection made by the drag itself must not count as a press-selection. Otherwise
@@ -548,16 +548,16 @@ public class BattleCardButton : MonoBehaviour
 		Activate();
 
 		// globally acknowledge dragging (while allowing release elsewhere to catch card drops)
-		BattleControl.isDraggingCard = true;
+		BattleControl.m_dragging = true;
 
 		if (_parent)
 		{
-			_parent.PwrUpDragBegin(
+			_parent.ShowAndStartDragIndicator(
 				_playerCard,
 				cardImage.spriteName,
 				background.spriteName,
 				background);
-			_parent.ShowDeploymentOverlay();
+			_parent.ShowDragIndicator();
 		}
 	}
 
@@ -565,7 +565,7 @@ public class BattleCardButton : MonoBehaviour
 	{
 		if (_parent)
 		{
-			_parent.UpdateDeploymentOverlay();
+			_parent.UpdateDragIndicator();
 		}
 
 		if (UICamera.isOverUI && UICamera.hoveredObject != null)
@@ -582,8 +582,8 @@ public class BattleCardButton : MonoBehaviour
 	{
 		if (_parent)
 		{
-			_parent.PowerupDragEnd();
-			_parent.HideDeploymentOverlay();
+			_parent.StopDragIndicator();
+			_parent.RemoveDragIndicator();
 		}
 
 		ResetStatus();
@@ -593,7 +593,7 @@ public class BattleCardButton : MonoBehaviour
 	{
 		if (_parent)
 		{
-			_parent.PowerupDragEnd();
+			_parent.StopDragIndicator();
 		}
 	}
 
@@ -606,7 +606,7 @@ public class BattleCardButton : MonoBehaviour
 		status = ButtonStatus.Idle;
 
 		// release globally.
-		BattleControl.isDraggingCard = false;
+		BattleControl.m_dragging = false;
 
 		if (RtsCamera.instance)
 		{
@@ -642,7 +642,7 @@ public class BattleCardButton : MonoBehaviour
 		}
 		if (squadButton != null)
 		{
-			squadButton.Activate();
+			squadButton.OnPush();
 		}
 		else if (itemButton != null)
 		{
@@ -771,6 +771,17 @@ public class BattleCardButton : MonoBehaviour
 		if (_powerupQuantity <= 0)
 		{
 			MarkDead();
+		}
+	}
+
+	/// <summary>
+	/// Sets the squad health bar, e.g. full when the card's squad has just spawned.
+	/// </summary>
+	internal void SetFillAmount (float amount)
+	{
+		if (m_HPBarSpriteFG != null)
+		{
+			m_HPBarSpriteFG.fillAmount = amount;
 		}
 	}
 

@@ -55,7 +55,7 @@ public class BattleControl : MonoBehaviour
             for (int i = 0, c = cards.Count; i < c; i++)
             {
                 BattleCardButton card = cards[i];
-                if (!card.IsDead)
+                if (!card.isDead)
                 {
                     return true;
                 }
@@ -143,9 +143,9 @@ public class BattleControl : MonoBehaviour
         {
             if (m_lastSelectedLeaderButton.squadButton != null)
             {
-                m_lastSelectedLeaderButton.squadButton.LeaderFailed();
+                m_lastSelectedLeaderButton.squadButton.Deactivate();
             }
-            m_lastSelectedLeaderButton.UnSelectCard();
+            m_lastSelectedLeaderButton.Deactivate();
         }
 
         m_lastSelectedLeaderButton = srcCardButton;
@@ -172,9 +172,9 @@ public class BattleControl : MonoBehaviour
             {
                 if (m_lastSelectedLeaderButton.squadButton != null)
                 {
-                    m_lastSelectedLeaderButton.squadButton.LeaderFailed();
+                    m_lastSelectedLeaderButton.squadButton.Deactivate();
                 }
-                m_lastSelectedLeaderButton.UnSelectCard();
+                m_lastSelectedLeaderButton.Deactivate();
             }
         }
 
@@ -213,7 +213,7 @@ public class BattleControl : MonoBehaviour
             // interacted with stays highlighted, because a powerup has no squad yet. If several
             // squads are selected, the last matching card ends up as m_lastSelectedLeaderButton.
             if (!pendingInstantiation && cardButton.squadButton != null && SquadManager.Instance.IsSelected(cardButton.squadButton.m_Squad) ||
-                pendingInstantiation && cardButton.GetCardData() != null && m_lastSelectedLeaderButton == cardButton)	//keep selection of the last card interacted. Needed for powerups!
+                pendingInstantiation && cardButton.GetPlayerCard() != null && m_lastSelectedLeaderButton == cardButton)	//keep selection of the last card interacted. Needed for powerups!
             {
 
                 m_lastSelectedLeaderButton = cardButton;
@@ -426,7 +426,7 @@ public class BattleControl : MonoBehaviour
             }
 
             cardButton.Init(ct.Name, this, displayChance);
-            if (!cardButton.IsValid)
+            if (!cardButton.isInitialized)
             {
                 Destroy(go);
                 continue;
@@ -492,12 +492,12 @@ public class BattleControl : MonoBehaviour
                         {
                             if (cardButton.GetCardType() == eCardType.LEADER)
                             {
-                                cardButton.squadButton.Init(builder, cardButton.GetUnitType());
+                                cardButton.squadButton.Init(builder, cardButton.GetUnits());
                                 leaderButtonToInit = true;
                             }
                             else
                             {
-                                cardButton.squadButton.Init(builder, cardButton.GetUnitType());
+                                cardButton.squadButton.Init(builder, cardButton.GetUnits());
                             }
 
                             cards.Add(cardButton);
@@ -539,7 +539,7 @@ public class BattleControl : MonoBehaviour
 
                 if (ReplayManager.Instance && ReplayManager.Instance.IsRecording())
                 {
-                    ReplayManager.Instance.RecordEvent(new InitCardEvent(cardButton.GetCardData()));
+                    ReplayManager.Instance.RecordEvent(new InitCardEvent(cardButton.GetPlayerCard()));
                 }
             }
             else
@@ -691,7 +691,7 @@ public class BattleControl : MonoBehaviour
         Color referenceColor = Color.green;
         if (m_lastSelectedLeaderButton != null && m_lastSelectedLeaderButton.itemButton != null)
         {
-            currentRange = UnitManager.Instance.GetEffectRange(m_lastSelectedLeaderButton.itemButton.powerupType);
+            currentRange = UnitManager.Instance.GetUnitConsumableRange(m_lastSelectedLeaderButton.itemButton.powerupType);
             referenceColor = m_lastSelectedLeaderButton.itemButton.ReferenceColor;
         }
         StartCoroutine(UpdateReferencePlane(referenceColor, currentRange));
@@ -727,7 +727,7 @@ public class BattleControl : MonoBehaviour
         {
             return;
         }
-        m_lastSelectedLeaderButton.SetCardVisible(true);
+        m_lastSelectedLeaderButton.SetGraphicsActive(true);
     }
 
     private void SetDraggingMinHeight()
@@ -751,7 +751,7 @@ public class BattleControl : MonoBehaviour
         }
 
         m_DragIndicatorFree = false;
-        m_lastSelectedLeaderButton.SetCardVisible(false);
+        m_lastSelectedLeaderButton.SetGraphicsActive(false);
     }
 
     internal void ShowDragIndicator()

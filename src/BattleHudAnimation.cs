@@ -100,11 +100,11 @@ public class BattleHudAnimation : MonoBehaviour
 		UILabel lText = (!(tText != null)) ? null : tText.GetComponent<UILabel>();
 		if (lText)
 		{
-			// The mansion banner is shown once: for progress 1 only when khq() is true, otherwise
+			// The mansion banner is shown once: for progress 1 only when the mansion was destroyed, otherwise
 			// for progress 2.
 			if (progress == 1)
 			{
-				if (RaidManager.Instance.khq())
+				if (RaidManager.Instance.IsConquerAchieved())
 				{
 					lText.text = Language.Get("RAID_PROGRESS_MANSION", "Text");
 					this.mansionMessageShown = true;
@@ -126,6 +126,64 @@ public class BattleHudAnimation : MonoBehaviour
 				}
 			}
 		}
+	}
+
+	/// <summary>
+	/// Readies the HUD for a new battle: the animator goes back to its idle state and the
+	/// progress banner starts over.
+	/// </summary>
+	internal void Initialize()
+	{
+		if (this.anim && !string.IsNullOrEmpty(this.IdleAnim))
+		{
+			this.anim.enabled = true;
+			this.anim.Play(this.IdleAnim);
+			base.StartCoroutine(this.WaitForIdle());
+		}
+		this.InitializeStars();
+	}
+
+	/// <summary>
+	/// No star banner has been shown yet, so the mansion banner may show again.
+	/// </summary>
+	internal void InitializeStars()
+	{
+		this.mansionMessageShown = false;
+		if (this.animProgressAward != null)
+		{
+			this.animProgressAward.enabled = false;
+		}
+	}
+
+	internal void PlayWarning(string text)
+	{
+		if (GUIManager.Instance && !string.IsNullOrEmpty(text))
+		{
+			GUIManager.Instance.ShowImportantMessage(text);
+		}
+	}
+
+	/// <summary>
+	/// Warns that the raid clock is running out by showing the time left, e.g. "00:30".
+	/// </summary>
+	internal void PlayTimeAlert()
+	{
+		if (RaidManager.Instance == null)
+		{
+			return;
+		}
+		System.TimeSpan timeLeft = RaidManager.Instance.GetTimeLeft();
+		this.PlayWarning(string.Format("{0}:{1}", System.Math.Max(0, timeLeft.Minutes).ToString("00"), System.Math.Max(0, timeLeft.Seconds).ToString("00")));
+	}
+
+	internal void GoldCollected()
+	{
+		AudioManager.sharedInstance.PlaySound("SFX/pick_up_money", true);
+	}
+
+	internal void RumCollected()
+	{
+		AudioManager.sharedInstance.PlaySound("SFX/collect_rum", true);
 	}
 
 	internal void HandleHudEventA()

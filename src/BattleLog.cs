@@ -33,7 +33,7 @@ public class BattleLog : MonoBehaviour
 		this.uigrid = this.gridGameObject.GetComponentInChildren<UIGrid>();
 		// The callback sets the id back to -1 first, so OnDestroy does not pass on a finished
 		// request.
-		this.attacksMessageID = NetworkManager.Instance.ign(new h("/attack/" + GameManager.Instance.flm() + "/all", null, delegate(string s)
+		this.attacksMessageID = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/attack/" + GameManager.Instance.flm() + "/all", null, delegate(string s)
 		{
 			this.attacksMessageID = -1;
 			JSONObject jsonobject = new JSONObject(s, -2, false, false);
@@ -55,11 +55,11 @@ public class BattleLog : MonoBehaviour
 		{
 			return;
 		}
-		NetworkManager.Instance.igr(this.attacksMessageID);
+		NetworkManager.Instance.CancelNetworkRequest(this.attacksMessageID);
 		foreach (KeyValuePair<int, GameObject> keyValuePair in this.replayButtonReferences)
 		{
 			// The keys are request ids, so any replay lookups still pending are passed to igr.
-			NetworkManager.Instance.igr(keyValuePair.Key);
+			NetworkManager.Instance.CancelNetworkRequest(keyValuePair.Key);
 		}
 		HUDElement.ShowAllHudButtons();
 	}
@@ -88,7 +88,7 @@ public class BattleLog : MonoBehaviour
 					{
 						// Each row with an _id asks for its replay id; the button stays hidden
 						// until a non-empty id arrives.
-						int requestId = NetworkManager.Instance.ign(new h("/replayid/" + jsonobject["_id"].str, null, delegate(string response)
+						int requestId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/replayid/" + jsonobject["_id"].str, null, delegate(string response)
 						{
 							JSONObject responseJson = new JSONObject(response, -2, false, false);
 							if (!responseJson.HasField("replayId") || string.IsNullOrEmpty(responseJson["replayId"].str))
@@ -97,7 +97,7 @@ public class BattleLog : MonoBehaviour
 							}
 							// ifl is used to find the button for this request id; a response with
 							// no match in the map is ignored.
-							int ifl = NetworkManager.Instance.ifl;
+							int ifl = NetworkManager.Instance.lastRequestId;
 							GameObject button = (!this.replayButtonReferences.ContainsKey(ifl)) ? null : this.replayButtonReferences[ifl];
 							if (button != null)
 							{
@@ -151,7 +151,7 @@ public class BattleLog : MonoBehaviour
 						string text = this.GetString(jsonobject, "attacker");
 						loadStronghold.SetData(text, this.GetString(jsonobject, "attackername"), false, "Stronghold_Var_01");
 						loadStronghold.SetSource(PirateEventCreator.VisitSource.BattleLog);
-						if (!NetworkManager.ihm(text))
+						if (!NetworkManager.IsAValidPlayerId(text))
 						{
 							Debug.LogError(base.name + ": playerId '" + text + "' is not valid object id!");
 							UnityEngine.Object.Destroy(loadStronghold.gameObject);
@@ -165,7 +165,7 @@ public class BattleLog : MonoBehaviour
 					if (showProfile != null)
 					{
 						showProfile.playerId = this.GetString(jsonobject, "attacker");
-						if (!NetworkManager.ihm(showProfile.playerId))
+						if (!NetworkManager.IsAValidPlayerId(showProfile.playerId))
 						{
 							Debug.LogError(base.name + ": playerId '" + showProfile.playerId + "' is not valid object id!");
 							UnityEngine.Object.Destroy(showProfile.gameObject);
@@ -254,7 +254,7 @@ public class BattleLog : MonoBehaviour
 				UISprite component2 = gameObject.GetComponent<UISprite>();
 				if (component2 != null)
 				{
-					component2.spriteName = UnitManager.Instance.ndb(unitTypes);
+					component2.spriteName = UnitManager.Instance.UnitIconTexture(unitTypes);
 					component2.color = Color.gray;
 				}
 			}
@@ -289,7 +289,7 @@ public class BattleLog : MonoBehaviour
 						UISprite component2 = gameObject.GetComponent<UISprite>();
 						if (component2 != null)
 						{
-							component2.spriteName = UnitManager.Instance.ndb(unitType);
+							component2.spriteName = UnitManager.Instance.UnitIconTexture(unitType);
 						}
 					}
 				}
@@ -307,7 +307,7 @@ public class BattleLog : MonoBehaviour
 		{
 			return;
 		}
-		int ifl = NetworkManager.Instance.ifl;
+		int ifl = NetworkManager.Instance.lastRequestId;
 		GameObject gameObject = (!this.replayButtonReferences.ContainsKey(ifl)) ? null : this.replayButtonReferences[ifl];
 		if (gameObject != null)
 		{

@@ -43,7 +43,7 @@ public class BattlelogPanel : MonoBehaviour
 		{
 			// Only one list request is in flight at a time; the id resets to -1 when the reply
 			// arrives, so re-enabling the panel meanwhile does not send a second one.
-			_listenerId = NetworkManager.Instance.SendGet( new BaseWebRequest("/attack/" + GameManager.Instance.GetPlayerID() + "/all",null,
+			_listenerId = NetworkManager.Instance.BeginNetworkRequest( new NetworkRequest("/attack/" + GameManager.Instance.GetPlayerID() + "/all",null,
 					delegate(string a){
 						_listenerId = -1;
 						var json = new JSONObject(a);
@@ -61,10 +61,10 @@ public class BattlelogPanel : MonoBehaviour
 	{
 		if ( NetworkManager.Instance )
 		{
-			NetworkManager.Instance.CancelWebAPIRequest( _listenerId );
+			NetworkManager.Instance.CancelNetworkRequest( _listenerId );
 			foreach ( KeyValuePair<int,GameObject> entry in _replayListeners )
 			{
-				NetworkManager.Instance.CancelWebAPIRequest( entry.Key );
+				NetworkManager.Instance.CancelNetworkRequest( entry.Key );
 			}
 		}
 		HUDElement.ShowAllHudButtons();
@@ -106,12 +106,12 @@ public class BattlelogPanel : MonoBehaviour
 						// Each replay lookup is keyed by its request id; the reply finds its
 						// button through LastWebAPIHandler, which must be the id of the request
 						// being answered.
-						int listenerId = NetworkManager.Instance.SendPost( new BaseWebRequest("/replayid/" + battle["_id"].str,null,
+						int listenerId = NetworkManager.Instance.BeginNetworkRequest( new NetworkRequest("/replayid/" + battle["_id"].str,null,
 						    delegate(string a){
 						    	var json = new JSONObject(a);
 								// With no replay id the button stays hidden, as set below.
 								if (!json.HasField("replayId") || string.IsNullOrEmpty(json["replayId"].str)) return;
-								int replayId = NetworkManager.Instance.LastWebAPIHandler;
+								int replayId = NetworkManager.Instance.lastRequestId;
 								GameObject b = _replayListeners.ContainsKey(replayId) ? _replayListeners[replayId] : null;
 								if ( null != b )
 								{
@@ -141,7 +141,7 @@ public class BattlelogPanel : MonoBehaviour
 				
 				if (battle.HasField("date"))
 				{
-					TimeSpan timeSince = NetworkManager.ClockTime() - NetworkManager.UnixTimeStampToDateTime( battle.GetField("date").str );	
+					TimeSpan timeSince = NetworkManager.GetCurrentUTCTime() - NetworkManager.UnixTimeStampToDateTime( battle.GetField("date").str );	
 					// Total hours are kept whole past a day, so 26h 5m reads as 26 and 5.
 					int hours			= (int)timeSince.TotalHours;
 					int minutes			= timeSince.Minutes;	
@@ -161,7 +161,7 @@ public class BattlelogPanel : MonoBehaviour
 						revengeData.SetData( objId, GetObjStr( battle, "attackername" ), false, "Stronghold_Var_01" );
 						// A revenge button with an invalid attacker id is removed rather than left
 						// to send a bad target.
-						if ( !NetworkManager.IsValidObjectId( objId ) )
+						if ( !NetworkManager.IsAValidPlayerId( objId ) )
 						{
 							Debug.LogError( name + ": playerId '" + objId + "' is not valid object id!" );
 							Destroy( revengeData.gameObject );

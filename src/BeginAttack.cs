@@ -38,7 +38,7 @@ public class BeginAttack : MonoBehaviour
 		}
 				
 		string errorMessage	= string.Empty;
-		if ( !NetworkManager.transactionsActive )
+		if ( !NetworkManager.AttacksEnabled )
 		{
 			errorMessage = Language.Get("ERROR_DISABLED","Errors");
 			GUIManager.Instance.ShowImportantMessage(errorMessage);
@@ -82,7 +82,7 @@ public class BeginAttack : MonoBehaviour
 			return;
 		}
 		
-		if ( !NetworkManager.IsValidObjectId( target ) )
+		if ( !NetworkManager.IsAValidPlayerId( target ) )
 		{
 			Debug.LogError(name + ": Target '" + target + "' is not valid object id!");
 			return;
@@ -100,7 +100,7 @@ public class BeginAttack : MonoBehaviour
 		json.AddField("uudh",UnitManager.unlockedDeckHash);
 		
 		GameManager.Instance.dataLoadedSuccess = false;
-		NetworkManager.Instance.SendPost( new BaseWebRequest( "/beginattack/" + GameManager.Instance.GetPlayerID(),new Hashtable {{"data",json.Print(false)}},
+		NetworkManager.Instance.BeginNetworkRequest( new NetworkRequest( "/beginattack/" + GameManager.Instance.GetPlayerID(),new Hashtable {{"data",json.Print(false)}},
 			this.OnBeginAttackSuccess) );
 	}
 	
@@ -194,7 +194,7 @@ public class BeginAttack : MonoBehaviour
 
 		// Actions that require a different sequence of destroying player's stuff and instantiate enemy's stuff
 		RaidManager.Instance.EnableGrid ();
-		ReplayManager.Instance.StartFingerTrail ();
+		ReplayManager.Instance.StartRecording ();
 
 		if (GameManager.onChangedFromVisitToAttack != null)
 			GameManager.onChangedFromVisitToAttack();

@@ -159,8 +159,8 @@ public class BirdAI : TappableAnimal
 					continue;
 				}
 				
-				follower.t = Random.Range(0,1f);
-				this.cachedTransform.position = Spline.Interp(follower.path.WayPoints,follower.t,EasingType.SineInOut,true,true);
+				follower.Progress = Random.Range(0,1f);
+				this.cachedTransform.position = Spline.Interp(follower.path.WayPoints,follower.Progress,EasingType.SineInOut,true,true);
 				return;
 			}
 		}else

@@ -1,4 +1,3 @@
-using com.p31.bandito.prod;
 using System;
 using System.Collections;
 using System.Collections.Generic; // Required for List<>
@@ -75,10 +74,10 @@ public class BlockerManager : MonoBehaviour
 
 		// If authentication already happened before this object woke up, the event has fired and
 		// is missed, so the handler is called directly.
-		if (NetworkManager.DidSendAuthenticate)
+		if (NetworkManager.m_Initialized)
 			OnNetworkAuthenticated();
 
-		NetworkManager.OnAuthenticated += OnNetworkAuthenticated;
+		NetworkManager.onAuthenticated += OnNetworkAuthenticated;
 	}
 
 	void Cancel()
@@ -87,9 +86,9 @@ public class BlockerManager : MonoBehaviour
 		GameManager.OnLevelLoadRequested -= LevelLoadRequested;
 		BuildingManager.onBuildingsLoaded -= OnBuildingsLoaded;
 		BuildingManager.onBuildingsRequested -= OnBuildingsRequested;
-		NetworkManager.OnAuthenticated -= OnNetworkAuthenticated;
+		NetworkManager.onAuthenticated -= OnNetworkAuthenticated;
 
-		eo.Ad -= DataSetRetreived;
+		DatasetLoader.OnFallback -= DataSetRetreived;
 	}
 
 	public void OnNetworkAuthenticated()
@@ -97,17 +96,17 @@ public class BlockerManager : MonoBehaviour
 		unblockPricesBuilding.Clear();
 		unblockPricesArea.Clear();
 
-		if (eo.IsDataSetRetrieved)
+		if (DatasetLoader.IsLoaded)
 		{
 			DataSetRetreived();
 		}
 		else
 		{
-			eo.Ad += DataSetRetreived;
-			NetworkManager.Instance.AddRequest(new eo("/dataset", false, 1000));
+			DatasetLoader.OnFallback += DataSetRetreived;
+			NetworkManager.Instance.BeginNetworkRequest(new DatasetLoader("/dataset", false, 1000));
 		}
 
-		NetworkManager.Instance.AddRequest(new dx("LOCK_AREAS", OnLocAreasConfigReceived, true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("LOCK_AREAS", OnLocAreasConfigReceived, true));
 	}
 
 	void OnLocAreasConfigReceived(string json)
@@ -130,10 +129,10 @@ public class BlockerManager : MonoBehaviour
 
 	void DataSetRetreived()
 	{
-		eo.Ad -= DataSetRetreived;
+		DatasetLoader.OnFallback -= DataSetRetreived;
 
 		string name = "unlock_price";
-		eo.GetSetAsync(name, OnUnlockPricesReceived);
+		DatasetLoader.RequestDataset(name, OnUnlockPricesReceived);
 	}
 
 	void OnUnlockPricesReceived(string result)
@@ -240,15 +239,15 @@ public class BlockerManager : MonoBehaviour
 			return;
 		}
 
-		int requestId = NetworkManager.Instance.AddRequest(new ei(
-			"/grids/" + playerId,
+		int requestId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(
+			"/grids/" + playerId, null,
 			OnBlockerReceived,
 			false,
 			2000));
 
 		if (LoadingScreen.instance != null)
 		{
-			LoadingScreen.instance.AddTask("BlockersLoaded", requestId);
+			LoadingScreen.instance.TrackNetworkRequest("BlockersLoaded", requestId, 1f);
 		}
 	}
 
@@ -356,10 +355,10 @@ public class BlockerManager : MonoBehaviour
 
 		Hashtable data = new Hashtable() { { "id", GameManager.Instance.PlayerId }, { "data", gridData.Print(false) } };
 
-		aw request = new bh(unlock, GameManager.Instance.PlayerId, data,
+		NetworkRequest request = new GridUnlockRequest(unlock, GameManager.Instance.PlayerId, data,
 			null, false);
 
-		NetworkManager.Instance.AddRequest(request);
+		NetworkManager.Instance.BeginNetworkRequest(request);
 	}
 
 	#endregion

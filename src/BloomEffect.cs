@@ -7,6 +7,20 @@ using UnitySampleAssets.ImageEffects;
 
 [ExecuteInEditMode, RequireComponent(typeof (Camera)), AddComponentMenu("Image Effects/Bloom and Glow/Bloom (Optimized)")]
 internal sealed partial class BloomEffect : UnitySampleAssets.ImageEffects.PostEffectsBase {
+    /// <summary>
+    /// Size of the blur buffer: Low works at a quarter of the screen, High at half.
+    /// </summary>
+    public enum Resolution {
+        Low = 0,
+        High = 1,
+    }
+    /// <summary>
+    /// Standard uses blur passes 2 and 3, Sleek passes 4 and 5.
+    /// </summary>
+    public enum BlurType {
+        Standard = 0,
+        Sleek = 1,
+    }
     private Resolution resolution;
     public BlurType Mode;
     public UnityEngine.Shader BloomShader;

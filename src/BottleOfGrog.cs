@@ -19,14 +19,14 @@ public class BottleOfGrog : PlaceableItem
 
 	public override void ActualAction(Vector3 pos)
 	{
-		if (!ReplayManager.Instance.IsPlayingReplay())
+		if (!ReplayManager.Instance.IsReplaying())
 		{
 			MissionManager.Instance.CMDchangeMissionParameter(PowerupType.BottleOfGrog, 1);
 		}
 		// Abs keeps the heal rate non-negative even if the stored count is negative.
-		stacksToUse = Mathf.Abs(UnitManager.Instance.getPowerupCount(PowerupType.BottleOfGrog));
+		stacksToUse = Mathf.Abs(UnitManager.Instance.GetUnitConsumablePower_STUN(PowerupType.BottleOfGrog));
 		// Replays use the recorded duration so playback matches the original run.
-		timeToUse = ((!ReplayManager.Instance.IsPlayingReplay()) ? UnitManager.Instance.getDurationTime(PowerupType.BottleOfGrog) : durationForReplay);
+		timeToUse = ((!ReplayManager.Instance.IsReplaying()) ? UnitManager.Instance.GetUnitConsumableDuration_ENRAGE(PowerupType.BottleOfGrog) : durationForReplay);
 		location = pos;
 		ApplyTempPower(location, Vector3.zero, timeToUse);
 		UnityEngine.Object original = Resources.Load("Particles/GrogParticleUnit");

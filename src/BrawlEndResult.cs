@@ -54,7 +54,7 @@ public class BrawlEndResult : MonoBehaviour
 
 	public void Collect()
 	{
-		NetworkManager.Instance.RequestCollectLeague(new RequestCallback(new Action<string>(OnCollectRewardLeagueResponse), null, false));
+		NetworkManager.Instance.BeginNetworkRequest(new LeagueSkullsRequest(new Action<string>(OnCollectRewardLeagueResponse), null, false));
 	}
 
 	private void OnCollectRewardLeagueResponse(string response)

@@ -142,7 +142,7 @@ public class BuffManager : MonoBehaviour
         if (!BuildingManager.Instance.HasLighthouse())
             return;
 
-        NetworkManager.Instance.SendGetRequest(new ServerRequest("/buffstats", null,
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/buffstats", null,
             buffStatsCallback, false, 0));
 
         BuildingManager.onBuildingsLoaded -= BuildingsLoaded;
@@ -256,7 +256,7 @@ public class BuffManager : MonoBehaviour
             for (int i = 0; i < playerActiveBuffs.ActiveBuffs.Count; i++)
             {
                 ActiveBuff activeBuff = playerActiveBuffs.ActiveBuffs[i];
-                if (activeBuff.EndTime < NetworkManager.GetServerTime())
+                if (activeBuff.EndTime < NetworkManager.GetCurrentUTCTime())
                 {
                     // Removing while indexing forward skips the element that shifts into slot i.
                     // That element is caught on the next tick, one second later.

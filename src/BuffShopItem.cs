@@ -251,7 +251,7 @@ public class BuffShopItem : MonoBehaviour
 		string timeFormat = Language.Get("UI_TIME", "Text");
 		while (_durationBar.activeSelf)
 		{
-			TimeSpan remaining = activeBuff.app.Subtract(NetworkManager.iha());
+			TimeSpan remaining = activeBuff.app.Subtract(NetworkManager.GetCurrentUTCTime());
 			if ((bool)_durationBarSlider)
 			{
 				float remainingSeconds = (float)remaining.TotalSeconds;

@@ -23,7 +23,7 @@ public class BuildBuildingButton : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The button is enabled only when a manager exists, CanBuild passes and cgv is false.
+	/// The button is enabled only when a manager exists, CanBuild passes and CanAfford is false.
 	/// </summary>
 	public void CheckEnabled()
 	{
@@ -37,7 +37,7 @@ public class BuildBuildingButton : MonoBehaviour
 			}
 			else if (BuildingManager.Instance.CanBuild(buildingType, 0))
 			{
-				if (BuildingManager.Instance.cgv(buildingType, 1))
+				if (BuildingManager.Instance.CanAfford(buildingType, 1))
 				{
 					component.enabled = false;
 					component.UpdateColor(true);
@@ -87,17 +87,17 @@ public class BuildBuildingButton : MonoBehaviour
 			_isBuilding = false;
 			yield break;
 		}
-		// Waits for cgy to finish before cgv is read, since the checks below depend on its
+		// Waits for TryPayForBuild to finish before CanAfford is read, since the checks below depend on its
 		// outcome.
-		yield return StartCoroutine(BuildingManager.Instance.cgy(buildingType, 1));
-		if (canBuild && BuildingManager.Instance.cgv(buildingType, 1))
+		yield return StartCoroutine(BuildingManager.Instance.TryPayForBuild(buildingType, 1));
+		if (canBuild && BuildingManager.Instance.CanAfford(buildingType, 1))
 		{
 			canBuild = BuildingManager.Instance.IsCarpenterAvailable(buildingType);
 			if (!canBuild)
 			{
 				if ((bool)GUIManager.Instance)
 				{
-					GUIManager.Instance.fdo("Stronghold_Carpenters_Busy");
+					GUIManager.Instance.PlayHudAnimation("Stronghold_Carpenters_Busy");
 					GUIManager.Instance.ShowNotEnoughCarpentersDialog();
 					// Polls each frame until the dialog closes, then checks workers again so one
 					// freed from the dialog lets the build continue.
@@ -113,7 +113,7 @@ public class BuildBuildingButton : MonoBehaviour
 		{
 			_isBuilding = false;
 		}
-		else if (!BuildingManager.Instance.cgv(buildingType, 1))
+		else if (!BuildingManager.Instance.CanAfford(buildingType, 1))
 		{
 			_isBuilding = false;
 		}

@@ -165,8 +165,8 @@ public class BuildBuildingPanel : MonoBehaviour
 				}
 			}
 		}
-		bool flag2 = BuildingManager.Instance.cgv(buildingBase.BuildingType, 1);
-		// The entry looks enabled only when CanBuild and cgv both pass and, unless it is a
+		bool flag2 = BuildingManager.Instance.CanAfford(buildingBase.BuildingType, 1);
+		// The entry looks enabled only when CanBuild and CanAfford both pass and, unless it is a
 		// carpenter itself, at least one carpenter is free.
 		bool flag3 = BuildingManager.Instance.CanBuild(buildingBase.BuildingType, 0) && flag2;
 		if (buildingBase.BuildingType != eBuildingType.CARPENTER && BuildingManager.Instance.GetAvailableCarpenters() <= 0)

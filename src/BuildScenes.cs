@@ -108,7 +108,7 @@ public class BuildScenes : MonoBehaviour
 
 	private IEnumerator DownloadInitialAssetBundles()
 	{
-		while (!NetworkManager.IsOnline)
+		while (!NetworkManager.m_Initialized)
 		{
 			yield return null;
 		}
@@ -375,13 +375,13 @@ public class BuildScenes : MonoBehaviour
 
 	private IEnumerator DownloadCatalogRoutine()
 	{
-		while (!NetworkManager.IsOnline)
+		while (!NetworkManager.m_Initialized)
 		{
 			yield return null;
 		}
 
 		// Download catalog from main server
-		string catalogUrl = NetworkManager.AssetBundleDownloadURL +
+		string catalogUrl = NetworkManager.generalURL +
 			AssetBundleRequest.bundleLocation + "catalog.txt";
 
 		if (LoadingScreen.instance)
@@ -393,11 +393,11 @@ public class BuildScenes : MonoBehaviour
 
 		// Each retry gets a longer stall timeout, capped at 60 s. For example, with a 15 s single
 		// timeout, tries wait 15, 30, 45, then 60 s.
-		for (int iRequest=1; iRequest<=NetworkManager.CATALOG_MAX_REQUEST_TRIES; iRequest++)
+		for (int iRequest=1; iRequest<=NetworkManager.MaxErrors; iRequest++)
 		{
 			www = new WWW(catalogUrl);
 
-			float timeOutSec = Mathf.Min(60f, NetworkManager.CATALOG_SINGLE_TIMEOUT_SEC * iRequest);
+			float timeOutSec = Mathf.Min(60f, NetworkManager.TimeoutStep * iRequest);
 			float lastTimeAnyDataReceivedOnCatalog = Time.realtimeSinceStartup;
 			float lastRecordedUploadProgress = 0f;
 			float lastRecordedDownloadProgress = 0f;
@@ -416,7 +416,7 @@ public class BuildScenes : MonoBehaviour
 				{
 					// It's timed out
 					UnityEngine.Debug.LogError("Catalog timed out (" + iRequest + ")");
-					NetworkManager.CloseWWW(www);
+					NetworkManager.DestroyDownload(www);
 					www = null;
 
 					// Load catalog from different sources
@@ -440,7 +440,7 @@ public class BuildScenes : MonoBehaviour
 				// tries again.
 				var stopRetrying = !www.error.Contains("403") && !www.error.Contains("404");
 				Debug.LogError("Catalog returned error: " + www.error);
-				NetworkManager.CloseWWW(www);
+				NetworkManager.DestroyDownload(www);
 				www = null;
 
 				// Load catalog from different sources
@@ -489,7 +489,7 @@ public class BuildScenes : MonoBehaviour
 				}
 			}
 
-			NetworkManager.CloseWWW(www);
+			NetworkManager.DestroyDownload(www);
 		}
 	}
 

@@ -1,7 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using BLOCKS;
-using ExitGames.Client.Photon;
 using System.Collections.Generic;
 
 /// <summary>
@@ -81,7 +79,7 @@ public class BuildSpecialButton : MonoBehaviour
     			// Shows the shortfall. For example, a cost of 50 against 30 pearls shows 20.
     			string desc = Language.Get("NOT_ENOUGH_PEARLS_MESSAGE", "Store").Replace("{X}", (string.Empty + (buildingPearlCost-userPearls)));
     			string button1 = Language.Get("PURCHASE_BUTTON", "Store");
-    			GUIManager.Instance.ShowOkDialog(title, desc, button1, null, null, ModalLayerType.ModalLayerParallel);
+    			GUIManager.Instance.ShowOkDialog(title, desc, button1, null, null);
 		    }
             else
             {
@@ -89,7 +87,7 @@ public class BuildSpecialButton : MonoBehaviour
                 string title = Language.Get("EASTER_NOT_ENOUGH_EGGS_TITLE", "Events");
                 string desc = Language.Get("EASTER_NOT_ENOUGH_EGGS_MESSAGE", "Events").Replace("{X}", (string.Empty + (buildingPearlCost - userPearls)));
                 string button1 = Language.Get("PURCHASE_BUTTON", "Store");
-                GUIManager.Instance.ShowOkDialog(title, desc, button1, null, null, ModalLayerType.ModalLayerParallel);
+                GUIManager.Instance.ShowOkDialog(title, desc, button1, null, null);
             }
 			pendingClick = false;
 			yield break;
@@ -102,7 +100,7 @@ public class BuildSpecialButton : MonoBehaviour
 			if (!isBuildable)
 			{
 				// If not, show error message and waiting spiral
-				GUIManager.Instance.LogNetworkEventForAnalytics("Stronghold_Carpenters_Busy");
+				GUIManager.Instance.PlayHudAnimation("Stronghold_Carpenters_Busy");
 				GUIManager.Instance.ShowNotEnoughCarpentersDialog();
 				// Waits for the dialog to close, then checks again, because a carpenter may have
 				// been freed meanwhile.

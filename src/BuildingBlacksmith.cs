@@ -37,9 +37,9 @@ public class BuildingBlacksmith : Building
 
     public override void OnDestroy()
     {
-        if (upgradeIndicator)
+        if (buildingIndicator)
         {
-            Destroy(upgradeIndicator);
+            Destroy(buildingIndicator);
         }
 
         base.OnDestroy();
@@ -57,25 +57,25 @@ public class BuildingBlacksmith : Building
         if (showUpgradeIndicator)
         {
             // update
-            if (upgradeIndicator)
+            if (buildingIndicator)
             {
                 // The hint is hidden while the building is being moved or upgraded, and otherwise
                 // follows the building on screen 3 units above its origin.
                 if (BuildingManager.Instance.IsBuildingBeingMoved(this) || Upgrading)
                 {
-                    if (NGUITools.GetActive(upgradeIndicator))
+                    if (NGUITools.GetActive(buildingIndicator))
                     {
-                        NGUITools.SetActive(upgradeIndicator, false);
+                        NGUITools.SetActive(buildingIndicator, false);
                     }
                 }
                 else
                 {
-                    if (!NGUITools.GetActive(upgradeIndicator))
+                    if (!NGUITools.GetActive(buildingIndicator))
                     {
-                        NGUITools.SetActive(upgradeIndicator, true);
+                        NGUITools.SetActive(buildingIndicator, true);
                     }
 
-                    upgradeIndicator.transform.localPosition = ToolKit.GetPositionOnScreen(cachedTransform.position + (Vector3.up * 3f));
+                    buildingIndicator.transform.localPosition = ToolKit.GetPositionOnScreen(cachedTransform.position + (Vector3.up * 3f));
                 }
             }
         }
@@ -103,26 +103,26 @@ public class BuildingBlacksmith : Building
 
         if (CardManager.IsAnyCardUpgradeable())
         {
-            if (upgradeIndicator == null)
+            if (buildingIndicator == null)
             {
-                // AddBuildingIndicator is expected to assign upgradeIndicator, which the next line
+                // AddBuildingIndicator is expected to assign buildingIndicator, which the next line
                 // dereferences.
                 GUIManager.Instance.AddBuildingIndicator(this, ref upgradeIndicatorPrefab, true);
-                upgradeIndicator.transform.localPosition = ToolKit.GetPositionOnScreen(cachedTransform.position + Vector3.up * 3f);
+                buildingIndicator.transform.localPosition = ToolKit.GetPositionOnScreen(cachedTransform.position + Vector3.up * 3f);
             }
 
-            if (!NGUITools.GetActive(upgradeIndicator))
+            if (!NGUITools.GetActive(buildingIndicator))
             {
-                NGUITools.SetActive(upgradeIndicator, true);
+                NGUITools.SetActive(buildingIndicator, true);
             }
 
             showUpgradeIndicator = true;
         }
         else
         {
-            if (NGUITools.GetActive(upgradeIndicator))
+            if (NGUITools.GetActive(buildingIndicator))
             {
-                NGUITools.SetActive(upgradeIndicator, false);
+                NGUITools.SetActive(buildingIndicator, false);
             }
 
             showUpgradeIndicator = false;

@@ -91,7 +91,7 @@ public class BuildingBrawlMermaid: Building
         }
 
         /* check ffw */
-        if (NetworkManager.IsConnected && NetworkManager.ServerTime() >= GameManager.Instance.JailFreeTime())
+        if (NetworkManager.m_Initialized && NetworkManager.GetCurrentUTCTime() >= GameManager.Instance.JailFreeTime())
         {
             // When the wsf time is unset or not after the jail free time, ffw is turned off and
             // re-sent at most once every 60 unscaled seconds. Once a later wsf time is reached,
@@ -108,7 +108,7 @@ public class BuildingBrawlMermaid: Building
 
                 ffwTimer -= Time.unscaledDeltaTime;
             }
-            else if (NetworkManager.ServerTime() >= GameManager.Instance.GetWsfTime())
+            else if (NetworkManager.GetCurrentUTCTime() >= GameManager.Instance.GetWsfTime())
             {
                 GameManager.Instance.ResetFFW();
             }

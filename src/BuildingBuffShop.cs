@@ -53,12 +53,12 @@ public class BuildingBuffShop : Building
 		{
 			if (BuffManager.Instance != null)
 			{
-				NGUITools.SetActive(indicatorGameObject, BuffManager.Instance.IsBuffCategoryActive(BuffCategory.BUFF_SHOP_STRONGHOLD));
+				NGUITools.SetActive(buildingIndicator, BuffManager.Instance.IsBuffCategoryActive(BuffCategory.BUFF_SHOP_STRONGHOLD));
 				return;
 			}
 		}
 
-		NGUITools.SetActive(indicatorGameObject, false);
+		NGUITools.SetActive(buildingIndicator, false);
 	}
 
 	public override void OnDestroy()
@@ -81,7 +81,7 @@ public class BuildingBuffShop : Building
 
 		if (friendBuilding || enemyBuilding)
 		{
-			if (GUIManager.Instance != null && indicatorGameObject != null)
+			if (GUIManager.Instance != null && buildingIndicator != null)
 			{
 				GUIManager.Instance.HideBuildingIndicator(this);
 			}

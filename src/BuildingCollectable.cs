@@ -81,7 +81,7 @@ public class BuildingCollectable : Building
         }
         // Start and ready times are equal and build time is zero, so placement finishes instantly
         // with no construction wait.
-        DateTime dateTime = NetworkManager.GetTime();
+        DateTime dateTime = NetworkManager.GetCurrentUTCTime();
         this.ConstructionReady = dateTime;
         this.ConstructionStarted = dateTime;
         this.BuildingTime = 0f;

@@ -23,8 +23,8 @@ public class BuildingData
 	private int hitPoints;
 	private int itemStorageSpace = 100;
 	private float itemAmount = 0;
-	public DateTime ItemCollectedTime = NetworkManager.ServerTime;
-	public DateTime ItemGenNextTime = NetworkManager.ServerTime.AddSeconds(1);
+	public DateTime ItemCollectedTime = NetworkManager.GetCurrentUTCTime();
+	public DateTime ItemGenNextTime = NetworkManager.GetCurrentUTCTime().AddSeconds(1);
 	public DateTime ConstructionStarted;
 	public string messageText = string.Empty;
 	public string messageAuthor = string.Empty;
@@ -119,7 +119,7 @@ public class BuildingData
 			raidMission = new RaidMission();
 			raidMission.data = mission;
 			raidMission.id = mission.Id;
-			raidMission.missionEndTime = NetworkManager.ServerTime.AddHours(mission.Duration);
+			raidMission.missionEndTime = NetworkManager.GetCurrentUTCTime().AddHours(mission.Duration);
 			// SetBuildingData is called only when a BuildingManager exists, which lets this data
 			// change before the manager is set up.
 			if (BuildingManager.Instance)
@@ -163,7 +163,7 @@ public class BuildingData
 				GameManager.Instance.Skulls = GameManager.Instance.Skulls - skulls;
 				// Setting the end time to the current server time makes the remaining time zero,
 				// so the raid counts as finished without waiting.
-				raidMission.missionEndTime = NetworkManager.ServerTime;
+				raidMission.missionEndTime = NetworkManager.GetCurrentUTCTime();
 				if (BuildingManager.Instance)
 				{
 					BuildingManager.Instance.SetBuildingData(this);
@@ -183,22 +183,22 @@ public class BuildingData
 		{
 			return time;
 		}
-		DateTime now = NetworkManager.ServerTime;
+		DateTime now = NetworkManager.GetCurrentUTCTime();
 		DateTime end = now;
 		// The difference is taken against the end time and then rebuilt from the current time, so
 		// the result is always measured from a single reading of the server time.
-		time = NetworkManager.Instance.TimeDifference(raidMission.missionEndTime, NetworkManager.ServerTime);
+		time = NetworkManager.Instance.CalculateTimeSpan(raidMission.missionEndTime, NetworkManager.GetCurrentUTCTime());
 		end = end.AddSeconds(time.TotalSeconds);
-		time = NetworkManager.Instance.TimeDifference(end, now);
+		time = NetworkManager.Instance.CalculateTimeSpan(end, now);
 		return time;
 	}
 
 	public TimeSpan GetRaidTimeTotal(int durationHours)
 	{
-		DateTime now = NetworkManager.ServerTime;
+		DateTime now = NetworkManager.GetCurrentUTCTime();
 		DateTime end = now;
 		end = end.AddHours(durationHours);
-		TimeSpan time = NetworkManager.Instance.TimeDifference(end, now);
+		TimeSpan time = NetworkManager.Instance.CalculateTimeSpan(end, now);
 		return time;
 	}
 
@@ -293,7 +293,7 @@ public class BuildingData
 			else
 			{
 				//show dialog
-				GUIManager.Instance.ShowCloudNotification("Stronghold_Population_Cap_Full");
+				GUIManager.Instance.PlayHudAnimation("Stronghold_Population_Cap_Full");
 
 				GameErrors.Instance.SetError(eGameError.ERROR_POPULATION_CAP_UNITS);
 			}
@@ -419,7 +419,7 @@ public class BuildingData
 			}
 			// With no queue, the next training time is the current server time, and setting a
 			// value is ignored.
-			return NetworkManager.ServerTime;
+			return NetworkManager.GetCurrentUTCTime();
 		}
 		set
 		{
@@ -469,9 +469,9 @@ public class BuildingData
 		{
 			return TimeSpan.MaxValue;
 		}
-		else if (type == eBuildingType.BLACKSMITH && UnitManager.Instance.HasUnitUpgrades())
+		else if (type == eBuildingType.BLACKSMITH && UnitManager.Instance.IsAnyUnitUpgrading())
 		{
-			return TimeSpan.FromSeconds(UnitManager.Instance.GetUnitUpgradeTotalDuration());
+			return TimeSpan.FromSeconds(UnitManager.Instance.GetHighestUpgradingTimeLeft());
 		}
 		return unitQueue.GetTotalQueueTime();
 	}
@@ -722,7 +722,7 @@ public class BuildingData
 			developerData.AddField("messageauthorname", messageAuthorName);
 			// The message text is URL-encoded before saving, while the author fields are saved as
 			// they are.
-			developerData.AddField("messagetext", NetworkManager.Urlencode(messageText));
+			developerData.AddField("messagetext", NetworkManager.EscapeUrl(messageText));
 		}
 
 		// The queue section is written only when the queue exists and returns JSON for it.
@@ -751,6 +751,6 @@ public class BuildingData
 	{
 		public MissionManager.RaidCampMission data;
 		public string id;
-		public DateTime missionEndTime = NetworkManager.ServerTime;
+		public DateTime missionEndTime = NetworkManager.GetCurrentUTCTime();
 	}
 }

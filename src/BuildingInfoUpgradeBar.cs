@@ -56,9 +56,9 @@ public class BuildingInfoUpgradeBar : MonoBehaviour {
 		while (buildingPanel && buildingPanel.ParentBuilding && enabled)
 		{
 			// Once the ready time passes, the loop ends and the bar keeps its last values.
-			if (buildingPanel.ParentBuilding.ConstructionReady > NetworkManager.GetServerTime())
+			if (buildingPanel.ParentBuilding.ConstructionReady > NetworkManager.GetCurrentUTCTime())
 			{
-				TimeSpan ts = buildingPanel.ParentBuilding.ConstructionReady - NetworkManager.GetServerTime();
+				TimeSpan ts = buildingPanel.ParentBuilding.ConstructionReady - NetworkManager.GetCurrentUTCTime();
 				float textRemaning = (float)ts.TotalSeconds;
 				textRemaning = Mathf.Max(textRemaning, 0);
 				// Fraction already elapsed, e.g. 15 s left of 60 gives 0.75; clamped to 1 below if
@@ -81,7 +81,7 @@ public class BuildingInfoUpgradeBar : MonoBehaviour {
                 if (priceLabel)
                 {
                     // TotalMinutes times 60 equals the remaining seconds.
-                    int skulls = NetworkManager.Instance.ConversionToSkulls(ts.TotalMinutes * 60, NetworkManager.ResourceToSkullsType.TIME_BUILDING);
+                    int skulls = NetworkManager.Instance.ResourceToSkulls(NetworkManager.ResourceToSkullsType.TIME_BUILDING, ts.TotalMinutes * 60);
                     if (skulls < 1)
                     {
                         priceLabel.text = Language.Get("LEADER_SELECT_FREE", "Text");

@@ -278,7 +278,7 @@ public partial class BuildingMadAlchemist : MonoBehaviour
 				string title = Language.Get("UI_TITLE_SOCIAL", "Text");
 				string message = Language.Get("ERROR_ONLINE_MESSAGE", "Errors");
 				string okText = Language.Get("PURCHASE_BUTTON", "Store");
-				GUIManager.Instance.ShowOkDialog(title, message, okText, null, null, OkDialog.DialogType.NEUTRAL);
+				GUIManager.Instance.ShowOkDialog(title, message, okText, null, null);
 				return;
 			}
 			if ((bool)GUIManager.Instance)
@@ -289,7 +289,7 @@ public partial class BuildingMadAlchemist : MonoBehaviour
 					MenuWindow component = uIPanel.GetComponent<MenuWindow>();
 					if ((bool)component)
 					{
-						component.SelectTab(2);
+						component.SetTabActive(2);
 					}
 				}
 			}
@@ -307,7 +307,7 @@ public partial class BuildingMadAlchemist : MonoBehaviour
 			string title = Language.Get("UI_TITLE_SOCIAL", "Text");
 			string message = Language.Get("ERROR_ONLINE_MESSAGE", "Errors");
 			string okText = Language.Get("PURCHASE_BUTTON", "Store");
-			GUIManager.Instance.ShowOkDialog(title, message, okText, null, null, OkDialog.DialogType.NEUTRAL);
+			GUIManager.Instance.ShowOkDialog(title, message, okText, null, null);
 		}
 		else
 		{
@@ -319,7 +319,7 @@ public partial class BuildingMadAlchemist : MonoBehaviour
 					MenuWindow component = uIPanel.GetComponent<MenuWindow>();
 					if ((bool)component)
 					{
-						component.SelectTab(2);
+						component.SetTabActive(2);
 					}
 				}
 			}
@@ -522,7 +522,7 @@ public partial class BuildingMadAlchemist : MonoBehaviour
 		}
 		durationLabel.text = ToolKit.GetTimeAsString(timeLeft);
 		// When the price rounds below 1, the label reads "free" and bounces.
-		int instaFinishPriceFromTime = NetworkManager.Instance.GetInstaFinishPriceFromTime(timeLeft.TotalMinutes, false);
+		int instaFinishPriceFromTime = NetworkManager.Instance.ResourceToSkulls(NetworkManager.ResourceToSkullsType.TIME, timeLeft.TotalMinutes * 60);
 		if (instaFinishPriceFromTime < 1)
 		{
 			priceLabel.text = Language.Get("LEADER_SELECT_FREE", "Text");
@@ -579,7 +579,7 @@ public partial class BuildingMadAlchemist : MonoBehaviour
 			{
 				text = text + "\n\n" + Language.Get("UI_NOT_ENOUGH_STORAGE", "Text");
 			}
-			GUIManager.Instance.ShowOkDialog(Language.Get("UI_CONFIRM_CANCEL_TITLE", "Text"), text, Language.Get("UI_CONFIRM", "Text"), OnCancelUpgradeConfirmed, null, OkDialog.DialogType.NEUTRAL);
+			GUIManager.Instance.ShowOkDialog(Language.Get("UI_CONFIRM_CANCEL_TITLE", "Text"), text, Language.Get("UI_CONFIRM", "Text"), OnCancelUpgradeConfirmed, null);
 		}
 	}
 
@@ -619,9 +619,9 @@ public partial class BuildingMadAlchemist : MonoBehaviour
 		// normal category setup.
 		if (category == PowerupCategory.Gang)
 		{
-			if ((bool)GangConsumableIndicatorHandler.Instance)
+			if ((bool)GangConsumableIndicatorHandler.instance)
 			{
-				GangConsumableIndicatorHandler.Instance.Refresh();
+				GangConsumableIndicatorHandler.instance.Refresh();
 			}
 			ShowGangCategory();
 			return;
@@ -711,7 +711,7 @@ public partial class BuildingMadAlchemist : MonoBehaviour
 			while (enumerator.MoveNext())
 			{
 				PowerupType current = enumerator.Current;
-				int num = UnitManager.Instance.GetGangConsumableCount(current);
+				int num = UnitManager.Instance.GetConsumableAmount(current);
 				// i counts all owned gang consumables across types. Each unit gets its own panel.
 				i += num;
 				for (int j = 0; j < num; j++)
@@ -779,13 +779,13 @@ public partial class BuildingMadAlchemist : MonoBehaviour
 		{
 			JSONObject jSONObject = new JSONObject(JSONObject.Type.OBJECT);
 			jSONObject.AddField("tribe", GameManager.Instance.GetGangId());
-			GameManager.Instance.SetLastConsumableRequestTime(NetworkManager.GetServerTime());
+			GameManager.Instance.SetLastConsumableRequestTime(NetworkManager.GetCurrentUTCTime());
 			PirateEventCreator.GangConsumableRequest();
 			NetworkManager instance = NetworkManager.Instance;
 			string url = "/gang_consumable/request/" + GameManager.Instance.GetPlayerId();
 			Hashtable hashtable = new Hashtable();
 			hashtable.Add("data", jSONObject.Print());
-			instance.SendRequest(new ServerRequest(url, hashtable));
+			instance.BeginNetworkRequest(new NetworkRequest(url, hashtable));
 			SelectCategory(PowerupCategory.Gang);
 		}
 	}

@@ -1,10 +1,7 @@
 using System;
-using I2.Loc;
-using P31.ResourceLoader;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using P31RestKit;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
@@ -15,14 +12,14 @@ public partial class BuildingManager : MonoBehaviour
     {
         // Only the first instance survives. Later copies destroy themselves before registering any
         // events.
-        if (cdf != null)
+        if (instance != null)
         {
             Destroy(gameObject);
             return;
         }
 
         ToolKit.DontDestroyOnLoad(gameObject);
-        cdf = this;
+        instance = this;
 
         cdv = false;
         ResourceManager.Preload("Particles/Explosions/Explosion03_Prefab", null);
@@ -55,34 +52,34 @@ public partial class BuildingManager : MonoBehaviour
 
     private void InitBuildingManager()
     {
-        // Loading is skipped entirely when cdg is null, so cdi then stays false and
+        // Loading is skipped entirely when buildings is null, so dataLoaded then stays false and
         // WaitForPlayerData never ends.
-        if (cdg != null)
+        if (buildings != null)
         {
-            cdi = false;
-            if (Database.loaded)
+            dataLoaded = false;
+            if (DatasetLoader.IsLoaded)
             {
                 FetchBuildingStats();
             }
             else
             {
                 // The handler removes itself once it fires, so it runs only once per registration.
-                Database.onDatasetLoaded += FetchBuildingStats;
-                NetworkManager.Instance.Send(new Database("/dataset", false, 1000));
+                DatasetLoader.OnFallback += FetchBuildingStats;
+                NetworkManager.Instance.BeginNetworkRequest(new DatasetLoader("/dataset", false, 1000));
             }
         }
     }
 
     private void FetchBuildingStats()
     {
-        Database.onDatasetLoaded -= FetchBuildingStats;
-        Database.Get("buildings", this.OnBuildingStatsReady);
+        DatasetLoader.OnFallback -= FetchBuildingStats;
+        DatasetLoader.RequestDataset("buildings", this.OnBuildingStatsReady);
     }
 
     public void OnBuildingStatsReady(string buildingsString)
     {
-        cdg.Load(buildingsString);
-        cdi = true;
+        buildings.Load(buildingsString);
+        dataLoaded = true;
     }
 
     private void RegisterEvents()
@@ -92,11 +89,11 @@ public partial class BuildingManager : MonoBehaviour
 
         // If the game is already online, stats are loaded now as well as on later online events,
         // so InitBuildingManager can run more than once.
-        if (NetworkManager.online)
+        if (NetworkManager.m_Initialized)
         {
             DoOnBuildingStatsLoaded();
         }
-        NetworkManager.onOnline += DoOnBuildingStatsLoaded;
+        NetworkManager.onAuthenticated += DoOnBuildingStatsLoaded;
         GameManager.onPlayerLoaded += OnPlayerLoaded;
         // A player that was already loaded before this ran is handled immediately.
         if (GameManager.PlayerLoaded)
@@ -109,18 +106,18 @@ public partial class BuildingManager : MonoBehaviour
     private void UnRegisterEvents()
     {
         BuildingManager.onBuildingsLoaded -= OnBuildingsLoaded;
-        NetworkManager.onOnline -= DoOnBuildingStatsLoaded;
+        NetworkManager.onAuthenticated -= DoOnBuildingStatsLoaded;
         GameManager.onPlayerLoaded -= OnPlayerLoaded;
         GameManager.OnLevelLoaded -= LevelLoaded;
         GameManager.OnLevelLoadRequested -= LevelLoadStarted;
-        Database.onDatasetLoaded -= FetchBuildingStats;
+        DatasetLoader.OnFallback -= FetchBuildingStats;
         BuildingManager.onBuildingDestroyed -= PirateEventCreator.BuildingDestroyed;
         BuildingManager.onBuildingUpgraded -= PirateEventCreator.DefensePlaced;
     }
 
     private IEnumerator WaitForPlayerData()
     {
-        while (!cdi)
+        while (!dataLoaded)
             yield return null;
     }
 
@@ -161,20 +158,20 @@ public partial class BuildingManager : MonoBehaviour
                 Hashtable pars = new Hashtable();
                 pars.Add("id", building.Data.Id);
 
-                NetworkManager.Instance.Post(new PostQueueElement("/removegiftbarrel", pars, null, false, 0));
+                NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/removegiftbarrel", pars, null, false, 0));
             }
             else if (building.Data.Type == eBuildingType.SPECIAL_GIFT)
             {
                 Hashtable pars = new Hashtable();
                 pars.Add("id", building.Data.Id);
 
-                NetworkManager.Instance.Post(new PostQueueElement("/removespecialgift", pars, null, false, 0));
+                NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/removespecialgift", pars, null, false, 0));
             }
             else
             {
                 Hashtable pars = new Hashtable();
                 pars.Add("id", building.Data.Id);
-                NetworkManager.Instance.Post(new DeleteQueueElement(GameManager.Instance.GetPlayerID(), pars, null, false));
+                NetworkManager.Instance.BeginNetworkRequest(new RemoveBuildingRequest(GameManager.Instance.GetPlayerID(), pars, null, false));
             }
         }
 
@@ -208,9 +205,9 @@ public partial class BuildingManager : MonoBehaviour
         if (IsBuildingBeingMoved())
         {
             // do not create a new building, just point to the movable one
-            for (int i = 0; i < cdp.Count; i++)
+            for (int i = 0; i < movedBuildings.Count; i++)
             {
-                var building = cdp[i];
+                var building = movedBuildings[i];
                 if (!building)
                     continue;
                 if (building.buildingType == buildingType)
@@ -298,7 +295,7 @@ public partial class BuildingManager : MonoBehaviour
             data.forceToGrid = false;
         // Spectating a friend skips grid placement and blocking, so stored positions are used as
         // they are.
-        if (data.forceToGrid && !ReplayManager.Instance.IsSpectatingFriend())
+        if (data.forceToGrid && !ReplayManager.Instance.IsReplaying())
         {
             Collider col = building.cachedCollider;
             if (col)
@@ -370,14 +367,14 @@ public partial class BuildingManager : MonoBehaviour
 
         if (building.HasRumStorageSpace())
         {
-            cdm = true;
+            invalidateRumStorageSpace = true;
             if (building.GetRumAmountInStorage() > 0)
                 cef = true;
         }
 
         if (building.HasGoldStorageSpace())
         {
-            cdk = true;
+            invalidateGoldStorageSpace = true;
             if (building.GetGoldAmountInStorage() > 0)
                 ced = true;
         }
@@ -410,7 +407,7 @@ public partial class BuildingManager : MonoBehaviour
 
         dataList.Add(data);
         InvalidateStorages();
-        cei = true;
+        invalidateCarpenterCount = true;
         if (onNewBuildingDataAdded != null)
             onNewBuildingDataAdded(data);
         isSending = false;
@@ -434,7 +431,7 @@ public partial class BuildingManager : MonoBehaviour
 
         var json = data.ToJson();
 
-        NetworkManager.Instance.Enqueue(new BuildingQueueElement(data, new Hashtable {{"id",id}, {"data", json.Print(false)}}, delegate(string buildingString, BuildingData building)
+        NetworkManager.Instance.BeginNetworkRequest(new BuildingsRequest(data, new Hashtable {{"id",id}, {"data", json.Print(false)}}, delegate(string buildingString, BuildingData building)
         {
             // The callback can run after this object is destroyed. The overloaded Unity null check
             // stops it in that case.
@@ -488,7 +485,7 @@ public partial class BuildingManager : MonoBehaviour
 
         // plrId repeats the playerid field added above, so the gift and non-gift rule applies to
         // both.
-        NetworkManager.Instance.Enqueue(new UpdateQueueElement(data.Id, new Hashtable {{"id",data.Id}, {"data", json.Print(false) }, { "plrId", json["playerid"].str }}, (buildingString) =>
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/buildings", new Hashtable {{"id",data.Id}, {"data", json.Print(false) }, { "plrId", json["playerid"].str }}, (buildingString) =>
             {
                 // The reply is dropped unless isSending is set. AddBuildingDataToBackEnd clears
                 // that flag, so a reply arriving after a new add is ignored.
@@ -521,7 +518,7 @@ public partial class BuildingManager : MonoBehaviour
                     GameManager.Instance.SetLighthouseLevel(building.Level);
             }
         }
-        BuildingData buildingData = FindData(building.Id);
+        BuildingData buildingData = GetBuildingDataById(building.Id);
         if (buildingData != null)
         {
             buildingData.Id = building.Id;
@@ -695,7 +692,7 @@ public partial class BuildingManager : MonoBehaviour
         
         // The reply has 20 seconds. An empty reply marks the buildings as received straight away,
         // because there is nothing to spawn.
-        int reqId = NetworkManager.Instance.Enqueue(new NetworkQueueElement("/buildings/" + GameManager.Instance.GetPlayerID(), delegate(string deviceResult)
+        int reqId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/buildings/" + GameManager.Instance.GetPlayerID(), null, delegate(string deviceResult)
         {
             if (this == null)
                 return;
@@ -710,7 +707,7 @@ public partial class BuildingManager : MonoBehaviour
         }, false, 20000));
 
         if (LoadingScreen.instance)
-            LoadingScreen.instance.SetLoadingChunkRequestId("PlayerBuildingsLoaded", reqId, 2.0f);
+            LoadingScreen.instance.TrackNetworkRequest("PlayerBuildingsLoaded", reqId, 2.0f);
     }
 
     public IEnumerator InitPlayerBuildings()
@@ -890,11 +887,11 @@ public partial class BuildingManager : MonoBehaviour
         EnableFriendBuildingsReceived(false);
         // The friend and enemy building requests wait 4 seconds, shorter than the player's
         // 20-second request.
-        NetworkManager.Instance.Send(new NetworkQueueElement("/buildings/" + playerID, OnReceiveFriendBuildings, false, 4000));
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/buildings/" + playerID, null, OnReceiveFriendBuildings, false, 4000));
         // The lore stage is only requested once the main tutorials are done. Enemy visits always
         // request it.
         if (!TutorialsManager.Instance.AnyMainTutorialsLeftToDo())
-            NetworkManager.Instance.Send(new OptionQueueElement(playerID, GetCurrentLoreStageResult, null, false));
+            NetworkManager.Instance.BeginNetworkRequest(new OptionQueueElement(playerID, GetCurrentLoreStageResult, null, false));
     }
 
     public bool FriendBuildingsReceived
@@ -974,8 +971,8 @@ public partial class BuildingManager : MonoBehaviour
         if (GameManager.Instance.CurrentLevel.LevelType != LevelType.ENEMY_STRONGHOLD)
             return;
         EnableEnemyBuildingsReceived(false);
-        NetworkManager.Instance.Send(new OptionQueueElement(playerID, GetCurrentLoreStageResult, null, false));
-        NetworkManager.Instance.Send(new NetworkQueueElement("/buildings/" + playerID, OnReceiveEnemyBuildings, false, 4000));
+        NetworkManager.Instance.BeginNetworkRequest(new OptionQueueElement(playerID, GetCurrentLoreStageResult, null, false));
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/buildings/" + playerID, null, OnReceiveEnemyBuildings, false, 4000));
     }
 
     public bool EnemyBuildingsReceived

@@ -72,7 +72,7 @@ public partial class BuildingManager : MonoBehaviour
         // Initialize replay record with this building layout
 #if UNITY_EDITOR || UNITY_IPHONE || UNITY_ANDROID
         // On desktop we don't need this
-        if (ReplayManager.Instance.mShouldRecord)
+        if (ReplayManager.Instance.NewRecordingExists())
         {
             for (int i = 0, iend = Building.AllInstances.Count; i < iend; i++)
             {
@@ -113,7 +113,7 @@ public partial class BuildingManager : MonoBehaviour
 
     void LoadBuildingDataFromList(ref List<BuildingData> dataListToUse, JSONObject jsonobj)
     {
-        cdj = BuildingsFlags.None;
+        buildingsFlags = BuildingsFlags.None;
 
         int buildingsDataVersion = 0;
         JSONObject buildings = null;
@@ -204,32 +204,32 @@ public partial class BuildingManager : MonoBehaviour
 
             if (data.Type == eBuildingType.LIGHTHOUSE)
             {
-                cdj |= BuildingsFlags.Lighthouse;
+                buildingsFlags |= BuildingsFlags.Lighthouse;
             }
 
             if (data.Type == eBuildingType.CARPENTER)
             {
-                cdj |= BuildingsFlags.Carpenter;
+                buildingsFlags |= BuildingsFlags.Carpenter;
             }
 
             if (data.Type == eBuildingType.MANSION)
             {
-                cdj |= BuildingsFlags.Mansion;
+                buildingsFlags |= BuildingsFlags.Mansion;
             }
 
             if (data.Type == eBuildingType.DISTILLERY)
             {
-                cdj |= BuildingsFlags.Distillery;
+                buildingsFlags |= BuildingsFlags.Distillery;
             }
 
             if (data.Type == eBuildingType.BASIC_BARRACKS)
             {
-                cdj |= BuildingsFlags.Barracks;
+                buildingsFlags |= BuildingsFlags.Barracks;
             }
 
             if (data.Type == eBuildingType.BRAWL_MERMAID)
             {
-                cdj |= BuildingsFlags.Mermaid;
+                buildingsFlags |= BuildingsFlags.Mermaid;
             }
 
             if (buildingObj.HasField("level"))
@@ -331,7 +331,7 @@ public partial class BuildingManager : MonoBehaviour
             
             data.messageAuthor = buildingObj.GetString("messageauthor");
             data.messageAuthorName = buildingObj.GetString("messageauthorname");
-            data.messageText = NetworkManager.sanitizeString(buildingObj.GetString("messagetext"));
+            data.messageText = NetworkManager.SanitizeText(buildingObj.GetString("messagetext"));
 
             string amounts = buildingObj.GetString("giftamounts");
             if (!string.IsNullOrEmpty(amounts))
@@ -368,12 +368,12 @@ public partial class BuildingManager : MonoBehaviour
                 else
                 {
                     Debug.LogError("FAILED TO LOAD CONSTRUCTION START TIME, SHIT WILL HIT THE FAN! Saved value was: " + buildingObj["construction_started"].str);
-                    data.ConstructionStarted = NetworkManager.GetServerTime();
+                    data.ConstructionStarted = NetworkManager.GetCurrentUTCTime();
                 }
             }
             else
             {
-                data.ConstructionStarted = NetworkManager.GetServerTime();
+                data.ConstructionStarted = NetworkManager.GetCurrentUTCTime();
             }
 
             #region NEW ITEM DATA DECODING
@@ -390,7 +390,7 @@ public partial class BuildingManager : MonoBehaviour
                 }
                 else    
                 {
-                    data.ItemCollectedTime = NetworkManager.GetServerTime();
+                    data.ItemCollectedTime = NetworkManager.GetCurrentUTCTime();
                 }
             }
 
@@ -403,7 +403,7 @@ public partial class BuildingManager : MonoBehaviour
                 }
                 else    
                 {
-                    data.ItemGenNextTime = NetworkManager.GetServerTime().AddSeconds(1);
+                    data.ItemGenNextTime = NetworkManager.GetCurrentUTCTime().AddSeconds(1);
                 }
             }
             #endregion
@@ -461,7 +461,7 @@ public partial class BuildingManager : MonoBehaviour
                 }
                 else
                 {
-                    data.ActiveRaidMission.missionEndTime = NetworkManager.GetServerTime();
+                    data.ActiveRaidMission.missionEndTime = NetworkManager.GetCurrentUTCTime();
                 }
 
                 string missionID = raidMission.GetString("id");
@@ -498,7 +498,7 @@ public partial class BuildingManager : MonoBehaviour
                 }
                 else
                 {
-                    barracks.UnitQueueNextTime = NetworkManager.GetServerTime();
+                    barracks.UnitQueueNextTime = NetworkManager.GetCurrentUTCTime();
                 }
             
                 if (!foundUnitQueueBuildings.Contains(barracks))
@@ -573,9 +573,9 @@ public partial class BuildingManager : MonoBehaviour
                 StartLoadingEvilBuildings();
             }        
         }
-        else if (level.LevelType == LevelType.REPLAY && ReplayManager.Instance.isReplayLevel)
+        else if (level.LevelType == LevelType.REPLAY && ReplayManager.Instance.ReplayDataExists())
         {
-            ReplayRecord record = ReplayManager.Instance.currentRecord;
+            ReplayRecord record = ReplayManager.Instance.GetReplayRecord();
             if (record != null && record.m_LevelType == LevelType.EVIL_PIRATE_CAMP)
             {
                 SetReceivedEvilBuildings(false);
@@ -675,7 +675,7 @@ public partial class BuildingManager : MonoBehaviour
                 building.buildingClass = buildingClass;
                 building.ReloadLevelData();
 
-                if (ReplayManager.Instance.mShouldRecord)
+                if (ReplayManager.Instance.NewRecordingExists())
                 {
                     ReplayManager.Instance.RecordEvent(new SpawnBuildingEvent(node, type, level, node.transform.position, node.transform.rotation));
                 }
@@ -686,46 +686,46 @@ public partial class BuildingManager : MonoBehaviour
     // mansion level ===========================================
     public void InvalidateMansionLevel()
     {
-        cdy = true;
+        invalidateMansionLevel = true;
     }
 
     public int GetMansionLevel()
     {
-        if (cdy)
+        if (invalidateMansionLevel)
         {
-            cdx = GetBuildingLevel(eBuildingType.MANSION);
-            if (cdx <= 0)
+            cachedMansionLevel = GetBuildingLevel(eBuildingType.MANSION);
+            if (cachedMansionLevel <= 0)
             {
-                cdx = 1;
+                cachedMansionLevel = 1;
             }
             
-            cdy = false;
+            invalidateMansionLevel = false;
             
             GameManager.CacheUpdateFrame = Time.frameCount;
         }
-        return cdx;
+        return cachedMansionLevel;
     }
 
     public void InvalidateCarpenterLevel()
     {
-        cea = true;
+        invalidateMaxCarpenters = true;
     }
 
     public int GetCarpenterLevel()
     {
-        if (cea)
+        if (invalidateMaxCarpenters)
         {
-            cdz = GetBuildingLevel(eBuildingType.CARPENTER);
-            if (cdz <= 0)
+            cachedMaxCarpenters = GetBuildingLevel(eBuildingType.CARPENTER);
+            if (cachedMaxCarpenters <= 0)
             {
-                cdz = 1;
+                cachedMaxCarpenters = 1;
             }
 
-            cea = false;
+            invalidateMaxCarpenters = false;
 
             GameManager.CacheUpdateFrame = Time.frameCount;
         }
-        return cdz;
+        return cachedMaxCarpenters;
     }
 
     // calculate level based on spawned buildings
@@ -764,7 +764,7 @@ public partial class BuildingManager : MonoBehaviour
         if (type == eBuildingType.BRAWL_MERMAID || type == eBuildingType.SPECIAL_SHOP)
             return false;
 
-        BuildingBaseData building = cdg.GetBuildingByType(type);
+        BuildingBaseData building = buildings.GetBuildingByType(type);
         string t = string.Empty;
         return CanBuild(building, level, ref t, false);
     }
@@ -782,7 +782,7 @@ public partial class BuildingManager : MonoBehaviour
 
     public bool CanBuild(eBuildingType type, int level, ref string reason, bool translate)
     {
-        BuildingBaseData building = cdg.GetBuildingByType(type);
+        BuildingBaseData building = buildings.GetBuildingByType(type);
         return CanBuild(building, level, ref reason, translate);
     }
 
@@ -803,7 +803,7 @@ public partial class BuildingManager : MonoBehaviour
             return false;
         }
 
-        if (type == eBuildingType.LIGHTHOUSE && !NetworkManager.DEBUG_DISABLE_LIGHTHOUSE)
+        if (type == eBuildingType.LIGHTHOUSE && !NetworkManager.LighthouseEnabled)
         {
             if (translate)
             {
@@ -812,7 +812,7 @@ public partial class BuildingManager : MonoBehaviour
             return false;
         }
 
-        List<BuildingRequirement> requirements = cdg.GetBuildingRequirements(building, level);
+        List<BuildingRequirement> requirements = buildings.GetBuildingRequirements(building, level);
         if (requirements == null)
             return false;
 
@@ -945,7 +945,7 @@ public partial class BuildingManager : MonoBehaviour
 
         if (type == eBuildingType.LIGHTHOUSE)
         {
-            if(!NetworkManager.Instance.IsNetworkAvailable())
+            if(!NetworkManager.Instance.InternetReachable())
             {
                 if (translate)
                 {
@@ -975,7 +975,7 @@ public partial class BuildingManager : MonoBehaviour
         }
 
         int amount;
-        if (!ceb.TryGetValue(type, out amount))
+        if (!buildingCountCache.TryGetValue(type, out amount))
         {
             return 0;
         }
@@ -986,7 +986,7 @@ public partial class BuildingManager : MonoBehaviour
     void UpdateBuildingAmounts()
     {
         cec = Time.frameCount;
-        ceb.Clear();
+        buildingCountCache.Clear();
 
         for (int i = 0, iend = dataList.Count; i < iend; i++)
         {
@@ -995,20 +995,20 @@ public partial class BuildingManager : MonoBehaviour
 
             eBuildingType type = data.Type;
 
-            if(!ceb.ContainsKey(type))
+            if(!buildingCountCache.ContainsKey(type))
             {
-                ceb.Add(type, 1);
+                buildingCountCache.Add(type, 1);
             }
             else
             {
-                ceb[type] += 1;
+                buildingCountCache[type] += 1;
             }
         }
     }
 
     bool CheckBuildingMaxAmountByMansionLevel(eBuildingType type, int buildings, int mansionLevel)
     {
-        int max = cdg.GetBuildingMaxAmountByMansionLevel(type, mansionLevel);
+        int max = buildings.GetBuildingMaxAmountByMansionLevel(type, mansionLevel);
         return buildings < max;
     }
 
@@ -1036,7 +1036,7 @@ public partial class BuildingManager : MonoBehaviour
         if (!TutorialsManager.Instance.CanBuildBuilding(type, level))
             return false;
 
-        List<BuildingRequirement> requirements = cdg.GetBuildingRequirements(type, level);
+        List<BuildingRequirement> requirements = buildings.GetBuildingRequirements(type, level);
         if (requirements == null)
             return false;
 

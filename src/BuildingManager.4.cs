@@ -280,45 +280,45 @@ public partial class BuildingManager : MonoBehaviour
     public BuildingLevel GetBuildingLevelDataFor(eBuildingType type, int level)
     {
 
-        // Returns null while cdg is unset. The int and float wrappers below return 0 in that case.
-        return this.cdg?.GetBuildingLevelData(type, level);
+        // Returns null while buildings is unset. The int and float wrappers below return 0 in that case.
+        return this.buildings?.GetBuildingLevelData(type, level);
     }
 
     public IEnumerable<BuildingBaseData> GetBuildingsWithUnitsForHire()
     {
 
-        return this.cdg?.GetBuildingsWithUnitsForHire();
+        return this.buildings?.GetBuildingsWithUnitsForHire();
     }
 
     public IEnumerable<UnitTypes> GetHirableUnitsForBuilding(eBuildingType building_type)
     {
-        return this.cdg?.GetHireableUnits(building_type);
+        return this.buildings?.GetHireableUnits(building_type);
     }
 
     public List<UnitTypes> GetHirableUnits()
     {
 
-        return this.cdg?.GetHireableUnits();
+        return this.buildings?.GetHireableUnits();
     }
 
     public IEnumerable<UnitTypes> GetHirableUnitsForBuilding(eBuildingType building_type, int building_level)
     {
-        return this.cdg?.GetHireableUnits(building_type, building_level);
+        return this.buildings?.GetHireableUnits(building_type, building_level);
     }
 
     public int GetBuildingMaxLevel(eBuildingType type)
     {
-        return this.cdg?.GetBuildingMaxLevel(type) ?? 0;
+        return this.buildings?.GetBuildingMaxLevel(type) ?? 0;
     }
 
     public int GetBuildingHitPointsMax(eBuildingType type, int level)
     {
-        return this.cdg?.GetBuildingHitPointsMax(type, level) ?? 0;
+        return this.buildings?.GetBuildingHitPointsMax(type, level) ?? 0;
     }
 
     public float GetResourceProductionSpeed(eBuildingType building_type, int building_level)
     {
-        return this.cdg?.GetResourceProductionSpeed(building_type, building_level) ?? 0;
+        return this.buildings?.GetResourceProductionSpeed(building_type, building_level) ?? 0;
     }
 
     /// <summary>
@@ -375,9 +375,9 @@ public partial class BuildingManager : MonoBehaviour
             if (GameManager.Instance.IsSitelockHit(type)) return null;
         }
 
-        if (this.cdg != null)
+        if (this.buildings != null)
         {
-            return this.cdg.GetPriceForLevel(type, level);
+            return this.buildings.GetPriceForLevel(type, level);
         }
 
         return null;
@@ -385,17 +385,17 @@ public partial class BuildingManager : MonoBehaviour
 
     public void GetBuildingsByShopCategory(ref List<BuildingBaseData> achived, eBuildingShopCategory category)
     {
-        if (this.cdg != null)
+        if (this.buildings != null)
         {
-            this.cdg.GetBuildingsByShopCategory(ref achived, category);
+            this.buildings.GetBuildingsByShopCategory(ref achived, category);
         }
     }
 
     public List<BuildingBaseData> GetAllBuildings()
     {
-        if (this.cdg != null)
+        if (this.buildings != null)
         {
-            return this.cdg.GetBuildings();
+            return this.buildings.GetBuildings();
         }
 
         return null;
@@ -403,9 +403,9 @@ public partial class BuildingManager : MonoBehaviour
 
     public BuildingBaseData GetBuildingDataByType(eBuildingType type)
     {
-        if (this.cdg != null)
+        if (this.buildings != null)
         {
-            return this.cdg.GetBuildingByType(type);
+            return this.buildings.GetBuildingByType(type);
         }
         return null;
     }
@@ -549,7 +549,7 @@ public partial class BuildingManager : MonoBehaviour
         // row is kept, and its hireBonus comes from that building's own level data. Returns 1 when
         // nothing matches.
         var result = dataList
-            .SelectMany(x => cdg.GetBuildingsWithUnitsForHire(), (data, hirables) => new { data, hirables })
+            .SelectMany(x => buildings.GetBuildingsWithUnitsForHire(), (data, hirables) => new { data, hirables })
             .Where(x => x.hirables.Type == x.data.Type)
             .SelectMany(
                 x => x.hirables.levels,
@@ -578,9 +578,9 @@ public partial class BuildingManager : MonoBehaviour
         {
             BuildingData data = dataList[i];
             if (data == null) continue;
-            // Calls cdg without a null check, unlike the wrappers above, so this throws when cdg
+            // Calls buildings without a null check, unlike the wrappers above, so this throws when buildings
             // is unset.
-            BuildingLevel bl = cdg.GetBuildingLevelData(data.Type, data.Level);
+            BuildingLevel bl = buildings.GetBuildingLevelData(data.Type, data.Level);
             if (bl == null) continue;
             sum += bl.populationcap;
         }
@@ -639,29 +639,29 @@ public partial class BuildingManager : MonoBehaviour
 
     public void InvalidateConstructionCount()
     {
-        cei = true;
+        invalidateCarpenterCount = true;
     }
 
     public int GetPlayerBuildingsBuilding()
     {
         // Counts buildings still upgrading. The cache holds until InvalidateConstructionCount is
         // called, so a started or finished build has to call it.
-        if (cei)
+        if (invalidateCarpenterCount)
         {
-            ceh = 0;
+            cachedCarpenterCount = 0;
             for (int i = 0; i < dataList.Count; i++)
             {
                 BuildingData data = dataList[i];
                 if (data == null) continue;
                 if (data.Upgrading)
                 {
-                    ceh += 1;
+                    cachedCarpenterCount += 1;
                 }
             }
-            cei = false;
+            invalidateCarpenterCount = false;
             GameManager.CacheUpdateFrame = Time.frameCount;
         }
-        return ceh;
+        return cachedCarpenterCount;
     }
 
     public int GetAvailableCarpenters()
@@ -716,8 +716,8 @@ public partial class BuildingManager : MonoBehaviour
 
     public int GetMaxAmountOfBuilding(eBuildingType type)
     {
-        // The allowed count depends on the current mansion level. Calls cdg without a null check.
-        return cdg.GetBuildingMaxAmountByMansionLevel(type, GetMansionLevel());
+        // The allowed count depends on the current mansion level. Calls buildings without a null check.
+        return buildings.GetBuildingMaxAmountByMansionLevel(type, GetMansionLevel());
     }
 
     public BuildingData GetBuildingDataById(string id)
@@ -803,18 +803,18 @@ public partial class BuildingManager : MonoBehaviour
 
     public eBuildingCategory GetBuildingCategoryFor(eBuildingType type)
     {
-        if (this.cdg != null)
+        if (this.buildings != null)
         {
-            return this.cdg.GetBuildingCategoryFor(type);
+            return this.buildings.GetBuildingCategoryFor(type);
         }
         return eBuildingCategory.NONE;
     }
 
     public eBuildingShopCategory GetBuildingShopCategoryFor(eBuildingType type)
     {
-        if (this.cdg != null)
+        if (this.buildings != null)
         {
-            return this.cdg.GetBuildingShopCategoryFor(type);
+            return this.buildings.GetBuildingShopCategoryFor(type);
         }
         return eBuildingShopCategory.NONE;
     }

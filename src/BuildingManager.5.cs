@@ -1,5 +1,3 @@
-using I2.Loc;
-using p31.framework.tools;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,7 +14,7 @@ public partial class BuildingManager : MonoBehaviour
     /// <returns>building class</returns>
     public eBuildingClass GetBuildingClassFor(eBuildingType type)
     {
-        if (cdg != null) return cdg.GetBuildingClassFor(type);
+        if (buildings != null) return buildings.GetBuildingClassFor(type);
         return eBuildingClass.NONE;
     }
 
@@ -27,7 +25,7 @@ public partial class BuildingManager : MonoBehaviour
     /// <returns>building is active event building</returns>
     public bool IsBuildingCurrentEventBuilding(eBuildingType type)
     {
-        if (cdg != null) return cdg.IsBuildingCurrentEventBuilding(type);
+        if (buildings != null) return buildings.IsBuildingCurrentEventBuilding(type);
         return false;
     }
 
@@ -107,11 +105,11 @@ public partial class BuildingManager : MonoBehaviour
     internal void ResetMovedBuildings()
     {
         // Iterate all local instances
-        for (int i = cdp.Count - 1; i >= 0; i--)
+        for (int i = movedBuildings.Count - 1; i >= 0; i--)
         {
             // Walks backwards so entries that MoveTo or PlaceBuilding take out of the moved list
             // do not shift the ones still to visit.
-            Building building = cdp[i];
+            Building building = movedBuildings[i];
             if (!building) continue;
             
             // Move them all to their ORIGINAL place rather than call PlacePressed
@@ -133,7 +131,7 @@ public partial class BuildingManager : MonoBehaviour
     /// <returns>minimum level</returns>
     internal int GetBuildingMinimumLevelFor(eBuildingType type, UnitTypes unitType)
     {
-        if (cdg != null) return cdg.GetMinimumLevelFor(type, unitType);
+        if (buildings != null) return buildings.GetMinimumLevelFor(type, unitType);
         return 0;
     }
 
@@ -196,7 +194,7 @@ public partial class BuildingManager : MonoBehaviour
         List<BuildingBaseData> list = new List<BuildingBaseData>();
 
         // Get all new buildings at this level
-        cdg.GetNewBuildingsUnlocked(ref list, type, level);
+        buildings.GetNewBuildingsUnlocked(ref list, type, level);
         for (int i = 0; i < list.Count; i++)
         {
             BuildingBaseData buildingData = list[i];
@@ -220,10 +218,10 @@ public partial class BuildingManager : MonoBehaviour
             foreach (eBuildingType buildingType in Enum.GetValues(typeof(eBuildingType)))
             {
                 // If it's more allowed than last time then add it
-                int pre_count = cdg.GetBuildingMaxAmountByMansionLevel(buildingType, level - 1);
+                int pre_count = buildings.GetBuildingMaxAmountByMansionLevel(buildingType, level - 1);
                 // Compares the cap at the new mansion level with the one below; e.g. 3 allowed
                 // before and 5 after gives "+2" with the building name.
-                int post_count = cdg.GetBuildingMaxAmountByMansionLevel(buildingType, level);
+                int post_count = buildings.GetBuildingMaxAmountByMansionLevel(buildingType, level);
 
                 if (post_count > pre_count)
                 {
@@ -266,7 +264,7 @@ public partial class BuildingManager : MonoBehaviour
         }
 
         // Get all unlocked units at this level
-        List<UnitTypes> list2 = cdg.GetUnlockedUnitTypes(type, level);
+        List<UnitTypes> list2 = buildings.GetUnlockedUnitTypes(type, level);
         for (int j = 0; j < list2.Count; j++)
         {
             UnitTypes unitTypes = list2[j];
@@ -355,10 +353,10 @@ public partial class BuildingManager : MonoBehaviour
     private void GetExtraMadAlchemistUntls(int level, ref List<UpgradeNoticeItem> itemList)
     {
         // Gather the potions of this level and of the previous one
-        List<PowerupType> thisLevelPowerups = UnitManager.Instance.GetUnlockedPowerupTypes(level);
+        List<PowerupType> thisLevelPowerups = UnitManager.Instance.GetUnlockedPowerups(level);
         // Previous-level potions are fetched by a different lookup than this level's, and are used
         // only to mark items as upgrades.
-        List<PowerupType> lastLevelPowerups = UnitManager.Instance.GetPowerupsForLevel(level - 1);
+        List<PowerupType> lastLevelPowerups = UnitManager.Instance.GetPreviouslyUnlockedPowerups(level - 1);
         thisLevelPowerups = thisLevelPowerups.Distinct().ToList<PowerupType>();
         lastLevelPowerups = lastLevelPowerups.Distinct().ToList<PowerupType>();
 
@@ -612,7 +610,7 @@ public partial class BuildingManager : MonoBehaviour
         for (int i = 0; i < upgradedUnits.Count; i++)
         {
             UnitTypes item = upgradedUnits[i];
-            string unitSprite = UnitManager.Instance.GetUnitIcon(item);
+            string unitSprite = UnitManager.Instance.UnitIconTexture(item);
 
             // Store it, reuse code
             upgradeNoticeItem = new UpgradeNoticeItem();
@@ -634,7 +632,7 @@ public partial class BuildingManager : MonoBehaviour
     /// <returns>reduction percentage</returns>
     internal float GetBuildingUnitDamageModifier(eBuildingType type, UnitTypes opponent)
     {
-        if (cdg != null) return cdg.GetDamageMultiplierAgainst(type, opponent);
+        if (buildings != null) return buildings.GetDamageMultiplierAgainst(type, opponent);
         return 0f;
     }
 
@@ -697,7 +695,7 @@ public partial class BuildingManager : MonoBehaviour
         // Removing the building server side happens a bit differently on the gift barrels and special gifts...
         if (building.Data.Type == eBuildingType.GIFT_BARREL)
         {
-            NetworkManager.Instance.AddNewWebjob(new Webjob("/removegiftbarrel", new Hashtable
+            NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/removegiftbarrel", new Hashtable
             {
                 {
                     "id",
@@ -709,7 +707,7 @@ public partial class BuildingManager : MonoBehaviour
         // Special gifts
         else if (building.Data.Type == eBuildingType.SPECIAL_GIFT)
         {
-            NetworkManager.Instance.AddNewWebjob(new Webjob("/removespecialgift", new Hashtable
+            NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/removespecialgift", new Hashtable
             {
                 {
                     "id",
@@ -721,7 +719,7 @@ public partial class BuildingManager : MonoBehaviour
         // Normal buildings
         else
         {
-            NetworkManager.Instance.AddNewWebjob(new BuildingDelete(GameManager.Instance.GetUrlHash2(), new Hashtable
+            NetworkManager.Instance.BeginNetworkRequest(new RemoveBuildingRequest(GameManager.Instance.GetUrlHash2(), new Hashtable
             {
                 {
                     "id",
@@ -759,10 +757,10 @@ public partial class BuildingManager : MonoBehaviour
         if (!TutorialsManager.Instance.IsBuildingUnlocked(type, 0)) return Language.Get("BUILDING_NOT_AVAILABLE", "Sheet1");
 
         // Unknown building
-        if (cdg.GetBuildingByType(type) == null) return string.Empty;
+        if (buildings.GetBuildingByType(type) == null) return string.Empty;
 
         // Check every requirement
-        List<BuildingRequirement> requirements = cdg.GetBuildingRequirements(type, 0);
+        List<BuildingRequirement> requirements = buildings.GetBuildingRequirements(type, 0);
         if (requirements != null)
         {
             foreach (BuildingRequirement requirement in requirements)
@@ -813,9 +811,9 @@ public partial class BuildingManager : MonoBehaviour
 
                         // Allowed now and at the highest mansion level
                         int mansionLevel = GetMansionLevel();
-                        int allowedAmount = cdg.GetBuildingMaxAmountByMansionLevel(type, mansionLevel);
-                        int maxMansionLevel = cdg.GetBuildingMaxLevel(eBuildingType.MANSION);
-                        int maxAmount = cdg.GetBuildingMaxAmountByMansionLevel(type, maxMansionLevel);
+                        int allowedAmount = buildings.GetBuildingMaxAmountByMansionLevel(type, mansionLevel);
+                        int maxMansionLevel = buildings.GetBuildingMaxLevel(eBuildingType.MANSION);
+                        int maxAmount = buildings.GetBuildingMaxAmountByMansionLevel(type, maxMansionLevel);
 
                         if (amount >= maxAmount) return Language.Get("MAX_AMOUNT_REACHED", "Sheet1");
 
@@ -823,7 +821,7 @@ public partial class BuildingManager : MonoBehaviour
                         {
                             // amount is the number already owned, used to ask which mansion level
                             // allows one more.
-                            int requiredMansionLevel = cdg.GetRequiredMansionLevelFor(type, amount);
+                            int requiredMansionLevel = buildings.GetRequiredMansionLevelFor(type, amount);
                             return Language.Get("BUILDING_MORE_AT_MANSION", "Sheet1").Replace("{X}", requiredMansionLevel.ToString());
                         }
                         break;

@@ -55,7 +55,7 @@ public partial class BuildingManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Tutorial helper: for each currency where the price exceeds the player's amount, cgs is
+	/// Tutorial helper: for each currency where the price exceeds the player's amount, AddMissingCurrencyAmount is
 	/// called with the full price, not the shortfall, and the reward is always logged with the full
 	/// price values.
 	/// </summary>
@@ -75,19 +75,19 @@ public partial class BuildingManager : MonoBehaviour
 		}
 		if (gold > GameManager.Instance.fjt())
 		{
-			cgs(InGameCurrency.GOLD, gold);
+			AddMissingCurrencyAmount(InGameCurrency.GOLD, gold);
 		}
 		if (rum > GameManager.Instance.fkb())
 		{
-			cgs(InGameCurrency.RUM, rum);
+			AddMissingCurrencyAmount(InGameCurrency.RUM, rum);
 		}
 		if (skulls > GameManager.Instance.fke())
 		{
-			cgs(InGameCurrency.SKULLS, skulls);
+			AddMissingCurrencyAmount(InGameCurrency.SKULLS, skulls);
 		}
 		if (pearls > GameManager.Instance.fki())
 		{
-			cgs(InGameCurrency.PEARLS, pearls);
+			AddMissingCurrencyAmount(InGameCurrency.PEARLS, pearls);
 		}
 		PirateEventCreator.CollectReward("Tutorial related", gold, rum, skulls, pearls, 0);
 	}

@@ -368,7 +368,7 @@ public partial class BuildingManager : MonoBehaviour
 				{
 					Building b = buildings[i];
 					// During replay the placeholders are only destroyed, not rebuilt through cgc.
-					if (!ReplayManager.Instance.klx())
+					if (!ReplayManager.Instance.IsReplaying())
 					{
 						this.owner.cgc(b.buildingType, b.evilLevel, b.transform.position, b.transform.rotation, b.transform.localScale, b.buildingClass, b.LoadFromAssetBundle);
 					}

@@ -34,7 +34,7 @@ public partial class BuildingManager : MonoBehaviour
 		yield return StartCoroutine(InitSpecialBuildings(list));
 		// Placement waits here, after the special buildings are set up, until the player's
 		// buildings are marked as loaded.
-		while (!playerBuildingsIsLoaded)
+		while (!PlayerBuildingsReceived)
 		{
 			yield return null;
 		}
@@ -79,7 +79,7 @@ public partial class BuildingManager : MonoBehaviour
 				}
 			}
 		}
-		isReady = true;
+		buildingsCreated = true;
 		// This flag is reset on every level type, so it is false whenever the level is not the
 		// player's own stronghold.
 		if (GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD)
@@ -134,7 +134,7 @@ public partial class BuildingManager : MonoBehaviour
 				GUIManager.Instance.HideLoadingScreen();
 				yield break;
 			}
-			StartFriendBuildings(ref friendList, friendStateArray);
+			LoadBuildingDataFromList(ref friendList, friendStateArray);
 			yield return StartCoroutine(spawnBuildings(friendList));
 			// Every live building is marked as a friend's, not just the ones spawned from
 			// friendList.
@@ -161,7 +161,7 @@ public partial class BuildingManager : MonoBehaviour
 		}
 		// This request is only issued here, and rebuilding does not wait for its answer.
 		// barracksTrainingBoost keeps its previous value until a non-empty list arrives.
-		NetworkManager.Instance.Request(new dx("BARRACKS_TRAINING_BOOST", delegate(string result)
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("BARRACKS_TRAINING_BOOST", delegate(string result)
 		{
 			JSONObject resultObject = new JSONObject(result);
 			string key = resultObject.GetString("key");
@@ -201,7 +201,7 @@ public partial class BuildingManager : MonoBehaviour
 		yield return StartCoroutine(spawnBuildings(dataList));
 		// Default buildings are only created after placement, for each type whose flag is missing.
 		// Their data is appended to dataList so later passes include it.
-		if ((playerBuildingsFlags & BuildingsFlags.Lighthouse) == BuildingsFlags.None)
+		if ((buildingsFlags & BuildingsFlags.Lighthouse) == BuildingsFlags.None)
 		{
 			Building lighthouse = CreateDefaultBuilding(eBuildingType.LIGHTHOUSE, false, true, true);
 			if ((bool)lighthouse && lighthouse.HasData)
@@ -209,7 +209,7 @@ public partial class BuildingManager : MonoBehaviour
 				dataList.Add(lighthouse.Data);
 			}
 		}
-		if ((playerBuildingsFlags & BuildingsFlags.Carpenter) == BuildingsFlags.None)
+		if ((buildingsFlags & BuildingsFlags.Carpenter) == BuildingsFlags.None)
 		{
 			Building carpenter = CreateDefaultBuilding(eBuildingType.CARPENTER);
 			if ((bool)carpenter && carpenter.HasData)
@@ -217,7 +217,7 @@ public partial class BuildingManager : MonoBehaviour
 				dataList.Add(carpenter.Data);
 			}
 		}
-		if ((playerBuildingsFlags & BuildingsFlags.Mansion) == BuildingsFlags.None)
+		if ((buildingsFlags & BuildingsFlags.Mansion) == BuildingsFlags.None)
 		{
 			Building mansion = CreateDefaultBuilding(eBuildingType.MANSION);
 			if ((bool)mansion && mansion.HasData)
@@ -225,7 +225,7 @@ public partial class BuildingManager : MonoBehaviour
 				dataList.Add(mansion.Data);
 			}
 		}
-		if ((playerBuildingsFlags & BuildingsFlags.Distillery) == BuildingsFlags.None)
+		if ((buildingsFlags & BuildingsFlags.Distillery) == BuildingsFlags.None)
 		{
 			Building distillery = CreateDefaultBuilding(eBuildingType.DISTILLERY);
 			if ((bool)distillery && distillery.HasData)
@@ -233,7 +233,7 @@ public partial class BuildingManager : MonoBehaviour
 				dataList.Add(distillery.Data);
 			}
 		}
-		if ((playerBuildingsFlags & BuildingsFlags.Barracks) == 0)
+		if ((buildingsFlags & BuildingsFlags.Barracks) == 0)
 		{
 			Building barracks = CreateDefaultBuilding(eBuildingType.BASIC_BARRACKS);
 			if ((bool)barracks && barracks.HasData)
@@ -253,13 +253,13 @@ public partial class BuildingManager : MonoBehaviour
 		}
 		// The mermaid is only added while a brawl event is available, and its data is not kept in
 		// dataList.
-		if ((playerBuildingsFlags & BuildingsFlags.Mermaid) == 0 && NetworkManager.eventBrawlAvailable)
+		if ((buildingsFlags & BuildingsFlags.Mermaid) == 0 && NetworkManager.TournamentsEnabled)
 		{
 			CreateDefaultBuilding(eBuildingType.BRAWL_MERMAID, false, false, false);
 		}
 		// The special shop depends on the server's reply. It is only created once the main
 		// tutorials are finished and the value is true.
-		NetworkManager.Instance.Request(new dx("SPECIAL_EVENT_RUNNING_ALTERNATE", delegate(string result)
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("SPECIAL_EVENT_RUNNING_ALTERNATE", delegate(string result)
 		{
 			if (!TutorialsManager.Instance.AnyMainTutorialsLeftToDo() && !string.IsNullOrEmpty(result))
 			{
@@ -304,7 +304,7 @@ public partial class BuildingManager : MonoBehaviour
 		{
 			yield break;
 		}
-		setOptimizerState(true);
+		SetOptimizerRunning(true);
 		bool isEvilPirateCamp = GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType == LevelType.EVIL_PIRATE_CAMP;
 		if (isEvilPirateCamp)
 		{
@@ -313,9 +313,9 @@ public partial class BuildingManager : MonoBehaviour
 				yield return null;
 			}
 		}
-		for (int k = 0; k < optimizedBuildings.Count; k++)
+		for (int k = 0; k < with3DModels.Count; k++)
 		{
-			GameObject optimizedBuilding = optimizedBuildings[k];
+			GameObject optimizedBuilding = with3DModels[k];
 			// Unity's overloaded == treats destroyed objects as null, so entries destroyed
 			// elsewhere are skipped.
 			if (!(optimizedBuilding == null))
@@ -323,7 +323,7 @@ public partial class BuildingManager : MonoBehaviour
 				Destroy(optimizedBuilding);
 			}
 		}
-		optimizedBuildings.Clear();
+		with3DModels.Clear();
 		yield return null;
 		List<GameObject> newList = new List<GameObject>();
 		for (int l = 0; l < Building.AllInstances.Count; l++)
@@ -345,11 +345,11 @@ public partial class BuildingManager : MonoBehaviour
 		GameObject obj = new GameObject("Building Optimizer");
 		MeshMerger mesher = obj.AddComponent<MeshMerger>();
 		mesher.OptimizeAnimatedBuildings(newList);
-		optimizedBuildings.Add(obj);
+		with3DModels.Add(obj);
 		// Freeing unused assets and forcing a collection after merging drops the original meshes
 		// that are no longer referenced.
 		Resources.UnloadUnusedAssets();
 		GC.Collect();
-		setOptimizerState(false);
+		SetOptimizerRunning(false);
 	}
 }

@@ -72,6 +72,28 @@ public partial class BuildingManager : MonoBehaviour
 	private int cachedDefenseCount;
 	private bool invalidateDefenseCount = true;
 	private int cachedBuildingCount;
+	private int cdh;
+	private bool cdr;
+	private bool cds;
+	private bool cdt;
+	private bool cdv;
+	private bool cdw;
+	private int cec = -1;
+	private bool ced = true;
+	private int cee;
+	private bool cef = true;
+	private int ceg;
+	private int cej;
+	private bool strongholdSceneLoaded;
+
+	/// <summary>
+	/// Set while the moved building stands where it cannot be placed.
+	/// </summary>
+	public bool buildingInvalidPlacement = false;
+	/// <summary>
+	/// Set once a moved building has been dragged away from where its move began.
+	/// </summary>
+	public bool buildingHasBeenMoved = false;
 		
 	/// <summary>
 	/// Reads one remote setting object. Anything whose "key" is not exactly BARRACKS_TRAINING_BOOST
@@ -262,7 +284,7 @@ public partial class BuildingManager : MonoBehaviour
 		
 		if(!Instance.IsCarpenterAvailable(buildingType))
 		{
-			GUIManager.Instance.SetCarpenter ("Stronghold_Carpenters_Busy");
+			GUIManager.Instance.PlayHudAnimation("Stronghold_Carpenters_Busy");
 			GUIManager.Instance.ShowNotEnoughCarpentersDialog ();
 			return null;
 		}
@@ -318,7 +340,7 @@ public partial class BuildingManager : MonoBehaviour
 
 					// Cost is checked only after the object exists, so on failure the new object
 					// has to be destroyed again.
-					if (CheckCost(buildingType, 1))
+					if (CanAfford(buildingType, 1))
 					{
 						newBuilding.gameObject.transform.Rotate(new Vector3(0, newBuilding.rotationOffset, 0)); // ensure it is rotated properly using offset
 
@@ -335,7 +357,7 @@ public partial class BuildingManager : MonoBehaviour
 
 						// Resources are only taken after the building is created and positioned,
 						// so earlier failures never charge the player.
-						SubtractCost(buildingType, 1);
+						PayForBuilding(buildingType, 1);
 
 						if (forceLevel)
 							RemoveFromMovedBuilding(newBuilding);

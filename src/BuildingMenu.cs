@@ -1,9 +1,7 @@
-using ExitGames.Client.Photon.LoadBalancing;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
 using UnityEngine.Events;
-using DG.Tweening;
 
 
 public class BuildingMenu : MonoBehaviour
@@ -409,8 +407,8 @@ public class BuildingMenu : MonoBehaviour
                     if (!showBuildings)
                     {
                         Debug.Log("Not logged in to store");
-                        if (Config.NativeAppstoreType() != AppType.NONE)
-                            LoginToStoreLabel.text = Language.Get("LOGIN_TO_" + Config.NativeAppstoreType().ToString().ToUpper(), "Store");
+                        if (Config.GetStoreType() != AppType.NONE)
+                            LoginToStoreLabel.text = Language.Get("LOGIN_TO_" + Config.GetStoreType().ToString().ToUpper(), "Store");
                     }
                 }
             }
@@ -470,7 +468,7 @@ public class BuildingMenu : MonoBehaviour
             // call when the reply has no nextDailyChest field.
             nextDailyChest = DateTime.Parse(nextField).ToUniversalTime();
 
-            DateTime currentTime = NetworkManager.GetUTCDateTime();
+            DateTime currentTime = NetworkManager.GetCurrentUTCTime();
 
             TimeSpan remainingTime = nextDailyChest.Subtract(currentTime);
             si.UpdateRewardDate(remainingTime, nextDailyChest);
@@ -479,7 +477,7 @@ public class BuildingMenu : MonoBehaviour
 
     internal static void RequestDailyChest(bool broadcast)
     {
-        NetworkManager.Instance.GetRequestQueue(new HTTPGetRequest("/dailychest/" + GameManager.Instance.GetUserId(), null, (string json) => OnNewDailyChestReceived(json, broadcast), false, 1000));
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/dailychest/" + GameManager.Instance.GetUserId(), null, (string json) => OnNewDailyChestReceived(json, broadcast), false, 1000));
     }
 
     /// <summary>
@@ -834,7 +832,7 @@ public class BuildingMenu : MonoBehaviour
                         // the reply may land after CleanUp has destroyed the card.
                         if (!_dailyChestAvailable)
                         {
-                            NetworkManager.Instance.GetRequestQueue(new HTTPGetRequest("/dailychest/" + GameManager.Instance.GetUserId(), null, (string a) => refreshDailyChest(a, shopItem), false, 1000));
+                            NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/dailychest/" + GameManager.Instance.GetUserId(), null, (string a) => refreshDailyChest(a, shopItem), false, 1000));
                         }
                         else
                         {
@@ -883,10 +881,10 @@ public class BuildingMenu : MonoBehaviour
                             NGUITools.SetActive(shopItem._name.cachedGameObject, false);
 
                             DateTime cooldownEndTime = GameManager.Instance.GetImmunityCooldownEndTime(immunityTimeHours);
-                            shopItem.CooldownRemaining.text = ToolKit.GetTimeAsShortStringLongNames(cooldownEndTime - NetworkManager.GetUTCDateTime());                        
+                            shopItem.CooldownRemaining.text = ToolKit.GetTimeAsShortStringLongNames(cooldownEndTime - NetworkManager.GetCurrentUTCTime());                        
 		
                             string immunityTimeRemainingFormatted  = Language.Get("IMMUNITY_NONE", "Sheet1");
-                            TimeSpan immunityTimeRemaining         = GameManager.Instance.GetLocalPlayerImmunityEndTime() - NetworkManager.GetUTCDateTime();
+                            TimeSpan immunityTimeRemaining         = GameManager.Instance.GetLocalPlayerImmunityEndTime() - NetworkManager.GetCurrentUTCTime();
 				            if (immunityTimeRemaining > TimeSpan.Zero)
 				                immunityTimeRemainingFormatted      = ToolKit.GetTimeAsShortStringLongNames(immunityTimeRemaining);
                             shopItem.ImmunityRemaining.text = immunityTimeRemainingFormatted;
@@ -993,10 +991,10 @@ public class BuildingMenu : MonoBehaviour
                         NGUITools.SetActive(si._name.cachedGameObject, false);
 
                         DateTime cooldownEndTime = GameManager.Instance.GetImmunityCooldownEndTime(immunityTimeHours);
-                        si.CooldownRemaining.text = ToolKit.GetTimeAsString(cooldownEndTime - NetworkManager.GetUTCDateTime());
+                        si.CooldownRemaining.text = ToolKit.GetTimeAsString(cooldownEndTime - NetworkManager.GetCurrentUTCTime());
 
                         string immunityTimeRemainingFormatted = Language.Get("IMMUNITY_NONE", "Sheet1");
-                        TimeSpan immunityTimeRemaining = GameManager.Instance.GetLocalPlayerImmunityEndTime() - NetworkManager.GetUTCDateTime();
+                        TimeSpan immunityTimeRemaining = GameManager.Instance.GetLocalPlayerImmunityEndTime() - NetworkManager.GetCurrentUTCTime();
                         if (immunityTimeRemaining > TimeSpan.Zero)
                             immunityTimeRemainingFormatted = ToolKit.GetTimeAsShortString(immunityTimeRemaining);
                         si.ImmunityRemaining.text = immunityTimeRemainingFormatted;
@@ -1545,7 +1543,7 @@ public class BuildingMenu : MonoBehaviour
 		NGUITools.SetActive(_backButton.gameObject, !active);
 
 		// On small screens the small category bar is always hidden.
-		if (QualitySetter.Instance.GetDeviceScreenSize() == QualitySetter.eDeviceScreenSize.SMALL)
+		if (QualitySetter.Instance.GetDeviceScreenSize() == QualitySetter.DeviceScreenSize.SMALL)
 			active = true;
 
 		NGUITools.SetActive(_attackSmall.gameObject,     !active);

@@ -43,23 +43,23 @@ public class BuildingUnitHiring : Building
 		base.LateUpdate();
 		// Hidden while the building is moved or upgrading, otherwise kept 3 units above it on
 		// screen.
-		if (!showHealIndicator || !(healIndicatorInstance != null))
+		if (!showHealIndicator || !(buildingIndicator != null))
 		{
 			return;
 		}
 		if (BuildingManager.Instance.IsBuildingBeingMoved(this) || Upgrading)
 		{
-			if (NGUITools.GetActive(healIndicatorInstance))
+			if (NGUITools.GetActive(buildingIndicator))
 			{
-				NGUITools.SetActive(healIndicatorInstance, false);
+				NGUITools.SetActive(buildingIndicator, false);
 			}
 			return;
 		}
-		if (!NGUITools.GetActive(healIndicatorInstance))
+		if (!NGUITools.GetActive(buildingIndicator))
 		{
-			NGUITools.SetActive(healIndicatorInstance, true);
+			NGUITools.SetActive(buildingIndicator, true);
 		}
-		healIndicatorInstance.transform.localPosition = ToolKit.GetPositionOnScreen(cachedTransform.position + Vector3.up * 3f);
+		buildingIndicator.transform.localPosition = ToolKit.GetPositionOnScreen(cachedTransform.position + Vector3.up * 3f);
 	}
 
 	private void EvaluteHealIndicator()
@@ -81,22 +81,22 @@ public class BuildingUnitHiring : Building
 		// Shown only while some card is damaged; the indicator is created lazily the first time.
 		if (CardManager.IsCardDamaged())
 		{
-			if (healIndicatorInstance == null)
+			if (buildingIndicator == null)
 			{
 				GUIManager.Instance.AddBuildingIndicator(this, ref healIndicatorPrefab);
-				healIndicatorInstance.transform.localPosition = ToolKit.GetPositionOnScreen(cachedTransform.position + Vector3.up * 3f);
+				buildingIndicator.transform.localPosition = ToolKit.GetPositionOnScreen(cachedTransform.position + Vector3.up * 3f);
 			}
-			if (!NGUITools.GetActive(healIndicatorInstance))
+			if (!NGUITools.GetActive(buildingIndicator))
 			{
-				NGUITools.SetActive(healIndicatorInstance, true);
+				NGUITools.SetActive(buildingIndicator, true);
 			}
 			showHealIndicator = true;
 		}
 		else
 		{
-			if (NGUITools.GetActive(healIndicatorInstance))
+			if (NGUITools.GetActive(buildingIndicator))
 			{
-				NGUITools.SetActive(healIndicatorInstance, false);
+				NGUITools.SetActive(buildingIndicator, false);
 			}
 			showHealIndicator = false;
 		}

@@ -158,9 +158,9 @@ public class BuildingWallCorner : BuildingWall
 
 		if (!freeSpaceFound) yield break;
 
-		yield return StartCoroutine(BuildingManager.Instance._WaitForSpawnSlot(eBuildingType.WALL_CORNER, 1));
+		yield return StartCoroutine(BuildingManager.Instance.TryPayForBuild(eBuildingType.WALL_CORNER, 1));
 
-		if (!placementValid || !BuildingManager.Instance._HasRoomForWalls(eBuildingType.WALL_CORNER, 1))
+		if (!placementValid || !BuildingManager.Instance.CanAfford(eBuildingType.WALL_CORNER, 1))
 		{
 			yield break;
 		}

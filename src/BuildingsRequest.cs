@@ -17,7 +17,7 @@ internal sealed class BuildingsRequest : NetworkRequest {
         Enqueue();
     }
     internal override int SendRequest() {
-        return NetworkManager.Instance.Send(Endpoint, Parameters, new System.Action<string>(OnResponse), Silent, false, 15000, false);
+        return NetworkManager.Instance.BeginNetworkRequest(Endpoint, Parameters, new System.Action<string>(OnResponse), Silent, false, 15000, false);
     }
     protected override void OnResponse(string response) {
         base.OnResponse(response);

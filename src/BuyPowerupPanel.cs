@@ -344,11 +344,11 @@ public class BuyPowerupPanel : MonoBehaviour
             NGUITools.SetActive(m_amount.gameObject, true);
         }
 
-        int buyPrice = UnitManager.Instance.GetBuyPrice(powerupType);
+        int buyPrice = UnitManager.Instance.GetUnitConsumablePrice(powerupType);
         SetPrice(buyPrice);
         if ((bool)m_amount)
         {
-            m_amount.text = UnitManager.Instance.GetConsumableAmount(powerupType) + "/" + UnitManager.Instance.GetConsumableMaxAmount(powerupType);
+            m_amount.text = UnitManager.Instance.GetConsumableAmount(powerupType) + "/" + UnitManager.Instance.GetConsumableMaxCapacity(powerupType);
         }
 
         int consumableLevel = UnitManager.Instance.GetConsumableLevel(powerupType);
@@ -401,7 +401,7 @@ public class BuyPowerupPanel : MonoBehaviour
                 NGUITools.SetActive(m_upgradeNotAvailableButton, false);
             }
 
-            int upgradePrice = UnitManager.Instance.GetUpgradePrice(powerupType);
+            int upgradePrice = UnitManager.Instance.GetConsumableUpgradeCostForNextLevel(powerupType);
             SetUpgradePrice(upgradePrice);
             if ((bool)m_upgradetime)
             {
@@ -418,15 +418,15 @@ public class BuyPowerupPanel : MonoBehaviour
         {
             if (powerupType == PowerupType.FoofPowder || powerupType == PowerupType.ControlBomb)
             {
-                m_effectcurr.text = UnitManager.Instance.GetConsumableFirstStat(powerupType).ToString() + Language.Get("DURATION_SECOND", "Buildings");
+                m_effectcurr.text = UnitManager.Instance.GetUnitConsumableDuration_ENRAGE(powerupType).ToString() + Language.Get("DURATION_SECOND", "Buildings");
             }
             else if (powerupType == PowerupType.EnragePotion)
             {
-                m_effectcurr.text = "+" + UnitManager.Instance.GetConsumableStat(powerupType) + "%";
+                m_effectcurr.text = "+" + UnitManager.Instance.GetUnitConsumablePower_STUN(powerupType) + "%";
             }
             else
             {
-                m_effectcurr.text = UnitManager.Instance.GetConsumableStat(powerupType).ToString();
+                m_effectcurr.text = UnitManager.Instance.GetUnitConsumablePower_STUN(powerupType).ToString();
             }
         }
 
@@ -439,13 +439,13 @@ public class BuyPowerupPanel : MonoBehaviour
                 // For FoofPowder and ControlBomb the effect is a duration taken from the first
                 // stat. Casting to int drops any fractional seconds before the difference is
                 // computed.
-                num2 = (int)UnitManager.Instance.GetConsumableFirstStat(powerupType);
-                num3 = (int)UnitManager.Instance.GetConsumableFirstStatNext(powerupType);
+                num2 = (int)UnitManager.Instance.GetUnitConsumableDuration_ENRAGE(powerupType);
+                num3 = (int)UnitManager.Instance.GetUpgradedUnitConsumableDuration_ENRAGE(powerupType);
             }
             else
             {
-                num2 = UnitManager.Instance.GetConsumableStat(powerupType);
-                num3 = UnitManager.Instance.GetConsumableStatNext(powerupType);
+                num2 = UnitManager.Instance.GetUnitConsumablePower_STUN(powerupType);
+                num3 = UnitManager.Instance.GetUpgradedUnitConsumablePower_STUN(powerupType);
             }
 
             // The difference is shown only when the next level actually improves the stat. A zero
@@ -526,7 +526,7 @@ public class BuyPowerupPanel : MonoBehaviour
 
             if ((bool)m_amount)
             {
-                m_amount.text = UnitManager.Instance.GetConsumableAmount(powerupType) + "/" + UnitManager.Instance.GetConsumableMaxAmount(powerupType);
+                m_amount.text = UnitManager.Instance.GetConsumableAmount(powerupType) + "/" + UnitManager.Instance.GetConsumableMaxCapacity(powerupType);
             }
 
             if ((bool)m_brewFilledBar)
@@ -759,7 +759,7 @@ public class BuyPowerupPanel : MonoBehaviour
         {
             // Only ControlBomb's description has {X} and {Y} placeholders. They are filled with
             // the main stat and the duration respectively.
-            text = text.Replace("{X}", UnitManager.Instance.GetConsumableStat(powerupType).ToString()).Replace("{Y}", UnitManager.Instance.GetConsumableFirstStat(powerupType).ToString());
+            text = text.Replace("{X}", UnitManager.Instance.GetUnitConsumablePower_STUN(powerupType).ToString()).Replace("{Y}", UnitManager.Instance.GetUnitConsumableDuration_ENRAGE(powerupType).ToString());
         }
 
         if ((bool)m_info)
@@ -791,7 +791,7 @@ public class BuyPowerupPanel : MonoBehaviour
         }
 
         m_initBuy = true;
-        int buyPrice = UnitManager.Instance.GetBuyPrice(powerupType);
+        int buyPrice = UnitManager.Instance.GetUnitConsumablePrice(powerupType);
         int doubloons = GameManager.Instance.Doubloons;
         // When the player is short, the dialog is asked to cover exactly the shortfall. For
         // example, a price of 50 with 30 on hand requests 20. The coroutine then waits until the
@@ -851,7 +851,7 @@ public class BuyPowerupPanel : MonoBehaviour
         if (!m_initUpgrade)
         {
             m_initUpgrade = true;
-            int upgradePrice = UnitManager.Instance.GetUpgradePrice(powerupType);
+            int upgradePrice = UnitManager.Instance.GetConsumableUpgradeCostForNextLevel(powerupType);
             int doubloons = GameManager.Instance.Doubloons;
             if (doubloons < upgradePrice)
             {

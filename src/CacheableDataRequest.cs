@@ -16,15 +16,15 @@ internal sealed class CacheableDataRequest : NetworkRequest
 		// entry.
 		this.cacheKey = "cache_" + path.Replace("/", string.Empty);
 		this.cacheDuration = duration;
-		this.za = path;
-		this.zb = parameters;
-		this.zc = flag;
-		this.__n094f0877c8093ea9ccff3c20("data");
-		this.zf += callback;
-		this.zh();
+		this.Endpoint = path;
+		this.Parameters = parameters;
+		this.Silent = flag;
+		this.ProtectParameter("data");
+		this.Callback += callback;
+		this.Enqueue();
 	}
 
-	internal override int Fetch()
+	internal override int SendRequest()
 	{
 		if (Cache.Has(this.cacheKey))
 		{
@@ -32,7 +32,7 @@ internal sealed class CacheableDataRequest : NetworkRequest
 			// A cache hit answers synchronously and returns -1 without a network call.
 			return -1;
 		}
-		return NetworkManager.Instance.igq(this.za, this.zb, new Action<string>(this.OnNetworkResponse), this.zc, false, 0, false);
+		return NetworkManager.Instance.BeginNetworkRequest(this.Endpoint, this.Parameters, new Action<string>(this.OnNetworkResponse), this.Silent, false, 0, false);
 	}
 
 	private void OnNetworkResponse(string response)
@@ -48,9 +48,9 @@ internal sealed class CacheableDataRequest : NetworkRequest
 	protected override void OnResponse(string response)
 	{
 		base.OnResponse(response);
-		if (this.zf != null)
+		if (this.Callback != null)
 		{
-			this.zf(response);
+			this.Callback(response);
 		}
 	}
 }

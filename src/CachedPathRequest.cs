@@ -17,25 +17,25 @@ internal sealed class CachedPathRequest : NetworkRequest
 		// entry.
 		this.cacheKey = "cache_" + path;
 		this.cacheDuration = duration;
-		this.za = "/" + path + "/" + subPath;
-		this.zb = parameters;
-		this.zc = false;
-		this.zf += callback;
-		this.zh();
+		this.Endpoint = "/" + path + "/" + subPath;
+		this.Parameters = parameters;
+		this.Silent = false;
+		this.Callback += callback;
+		this.Enqueue();
 	}
 
 	internal CachedPathRequest(string path, int duration, Action<string> callback)
 	{
 		this.cacheKey = "cache_" + path;
 		this.cacheDuration = duration;
-		this.za = "/" + path;
-		this.zb = null;
-		this.zc = false;
-		this.zf += callback;
-		this.zh();
+		this.Endpoint = "/" + path;
+		this.Parameters = null;
+		this.Silent = false;
+		this.Callback += callback;
+		this.Enqueue();
 	}
 
-	internal override int Fetch()
+	internal override int SendRequest()
 	{
 		if (Cache.Has(this.cacheKey))
 		{
@@ -43,7 +43,7 @@ internal sealed class CachedPathRequest : NetworkRequest
 			return -1;
 		}
 		// A cache hit returns -1 and skips the network.
-		return NetworkManager.Instance.igq(this.za, this.zb, new Action<string>(this.OnNetworkResponse), this.zc, false, 0, false);
+		return NetworkManager.Instance.BeginNetworkRequest(this.Endpoint, this.Parameters, new Action<string>(this.OnNetworkResponse), this.Silent, false, 0, false);
 	}
 
 	private void OnNetworkResponse(string response)
@@ -59,9 +59,9 @@ internal sealed class CachedPathRequest : NetworkRequest
 	protected override void OnResponse(string response)
 	{
 		base.OnResponse(response);
-		if (this.zf != null)
+		if (this.Callback != null)
 		{
-			this.zf(response);
+			this.Callback(response);
 		}
 	}
 }

@@ -15,7 +15,7 @@ public class CancelTalentSelection : MonoBehaviour
 	{
 		if (this.talents)
 		{
-			this.talents.hfx();
+			this.talents.Cancel();
 		}
 	}
 }

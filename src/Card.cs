@@ -215,7 +215,7 @@ public class Card : MonoBehaviour
 		{
 		case CardRewards.SKULL:
 			AudioManager.sharedInstance.PlaySound("general_confirm");
-			GUIManager.Instance.TriggerAchievement("Stronghold_Rum_Collected");
+			GUIManager.Instance.PlayHudAnimation("Stronghold_Rum_Collected");
 			if (parentScreen != null)
 			{
 				particleRes = parentScreen.skullRewardParticleRes;
@@ -224,7 +224,7 @@ public class Card : MonoBehaviour
 			break;
 		case CardRewards.GOLD:
 			AudioManager.sharedInstance.PlaySound("SFX/pick_up_money");
-			GUIManager.Instance.TriggerAchievement("Stronghold_Gold_Collected");
+			GUIManager.Instance.PlayHudAnimation("Stronghold_Gold_Collected");
 			if (parentScreen != null)
 			{
 				particleRes = parentScreen.goldRewardParticleRes;
@@ -233,7 +233,7 @@ public class Card : MonoBehaviour
 			break;
 		case CardRewards.RUM:
 			AudioManager.sharedInstance.PlaySound("SFX/collect_rum");
-			GUIManager.Instance.TriggerAchievement("Stronghold_Rum_Collected");
+			GUIManager.Instance.PlayHudAnimation("Stronghold_Rum_Collected");
 			if (parentScreen != null)
 			{
 				particleRes = parentScreen.rumRewardParticleRes;
@@ -262,7 +262,7 @@ public class Card : MonoBehaviour
 			break;
 		case CardRewards.JACKPOT:
 			AudioManager.sharedInstance.PlaySound("victory_cheering");
-			GUIManager.Instance.TriggerAchievement("Stronghold_Rum_Collected");
+			GUIManager.Instance.PlayHudAnimation("Stronghold_Rum_Collected");
 			if (parentScreen != null)
 			{
 				particleRes = parentScreen.jackpotRewardParticleRes;

@@ -1,4 +1,3 @@
-using I2.Loc;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -86,24 +85,24 @@ public class CardManager
 	{
 		ClearData();
 
-		int instanceID = NetworkManager.Instance.AddCallback(new Callbacks("/cardsystem/config", null, OnReceiveConfig));
+		int instanceID = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cardsystem/config", null, OnReceiveConfig));
 
 		if (LoadingScreen.instance)
 		{
-			LoadingScreen.instance.AddLoadingObject("CardConfig", instanceID);
+			LoadingScreen.instance.TrackNetworkRequest("CardConfig", instanceID, 1f);
 		}
 
-		instanceID = NetworkManager.Instance.AddCallback(new Callbacks("/cardsystem/all_cards", null, OnReceiveAllCards));
+		instanceID = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cardsystem/all_cards", null, OnReceiveAllCards));
 		if (LoadingScreen.instance)
-			LoadingScreen.instance.AddLoadingObject("CardData", instanceID);
+			LoadingScreen.instance.TrackNetworkRequest("CardData", instanceID, 1f);
 
-		instanceID = NetworkManager.Instance.AddCallback(new Callbacks("/cardsystem/player_cards/" + GameManager.Instance.UserID, null, OnReceivePlayerCards));
+		instanceID = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cardsystem/player_cards/" + GameManager.Instance.UserID, null, OnReceivePlayerCards));
 		if (LoadingScreen.instance)
-			LoadingScreen.instance.AddLoadingObject("PlayerCards", instanceID);
+			LoadingScreen.instance.TrackNetworkRequest("PlayerCards", instanceID, 1f);
 
-		instanceID = NetworkManager.Instance.AddCallback(new Callbacks("/cardsystem/player_deck/" + GameManager.Instance.UserID, null, OnReceivePlayerDeck));
+		instanceID = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cardsystem/player_deck/" + GameManager.Instance.UserID, null, OnReceivePlayerDeck));
 		if (LoadingScreen.instance)
-			LoadingScreen.instance.AddLoadingObject("PlayerDeck", instanceID);
+			LoadingScreen.instance.TrackNetworkRequest("PlayerDeck", instanceID, 1f);
 	}
 
 	/// <summary>
@@ -505,7 +504,7 @@ public class CardManager
 		var json = new JSONObject();
 		json.AddField("card", name.ToString());
 
-		NetworkManager.Instance.AddCallback(new Callbacks("/cardsystem/upgrade/" + GameManager.Instance.UserID, new Hashtable() { { "data", json.ToString() } }, delegate (string result)
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cardsystem/upgrade/" + GameManager.Instance.UserID, new Hashtable() { { "data", json.ToString() } }, delegate (string result)
 		{
 			var response = new JSONObject(result);
 			bool success = response.b;
@@ -663,7 +662,7 @@ public class CardManager
 
 		if (results.Count > 0)
 		{
-			NetworkManager.Instance.AddCallback(new Callbacks("/cardsystem/cards_damaged/" + GameManager.Instance.UserID, new Hashtable() { { "data", results.ToString() } }, OnDamagedCardsSent));
+			NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cardsystem/cards_damaged/" + GameManager.Instance.UserID, new Hashtable() { { "data", results.ToString() } }, OnDamagedCardsSent));
 
 			if (OnCardHealthChanged != null)
 				OnCardHealthChanged();
@@ -713,7 +712,7 @@ public class CardManager
 
 		JSONObject json = new JSONObject();
 		json.AddField("card", card.ToString());
-		NetworkManager.Instance.AddCallback(new Callbacks("/cardsystem/card_healed/" + GameManager.Instance.UserID, new Hashtable() { { "data", json.ToString() } }, null));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cardsystem/card_healed/" + GameManager.Instance.UserID, new Hashtable() { { "data", json.ToString() } }, null));
 	}
 
 	public static bool IsCardDamaged()
@@ -743,7 +742,7 @@ public class CardManager
 			results.Add(card);
 		}
 
-		NetworkManager.Instance.AddCallback(new Callbacks("/cardsystem/player_deck/" + GameManager.Instance.UserID, new Hashtable() { { "data", results.ToString() } }, null));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cardsystem/player_deck/" + GameManager.Instance.UserID, new Hashtable() { { "data", results.ToString() } }, null));
 	}
 
 	internal static float GetHealingTime(eCardName member)

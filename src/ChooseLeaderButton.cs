@@ -60,7 +60,7 @@ public class ChooseLeaderButton : UnityEngine.MonoBehaviour
 	void OnClick()
 	{
 		if (leaderTab)
-			leaderTab.SelectLeader_Callback(leaderType);
+			leaderTab.RefreshLeaderModel(leaderType);
 	}
 
 	void EnableSprites(bool value)

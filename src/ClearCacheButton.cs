@@ -5,7 +5,7 @@ public class ClearCacheButton : MonoBehaviour
 	void Awake ()
 	{
 		// Shown only in development builds; hidden otherwise at load.
-		NGUITools.SetActive(this.gameObject, NetworkManager.DEVELOPMENT);
+		NGUITools.SetActive(this.gameObject, Config.IsDevelopmentBuild());
 	}
 	
 	void OnClick ()

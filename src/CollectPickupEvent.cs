@@ -19,6 +19,12 @@ public class CollectPickupEvent : ReplayEvent
 		this.rum = rum;
 	}
 
+	// Built from saved JSON when a downloaded replay is loaded.
+	public CollectPickupEvent(JSONObject json)
+	{
+		Load(json);
+	}
+
 	public override void Execute()
 	{
 		GameObject objectByIndex = this.m_Record.GetObjectByIndex(this.pickupId);

@@ -128,13 +128,13 @@ public class CollectResource : MonoBehaviour
 				this.OwnerBuilding.UpdateData(true, false);
 				this.SpawnCollectMessage(numA, "Grog_icon", new Color(0.91764706f, 0.39607844f, 0.039215688f));
 				MissionManager.Instance.IncStat(MissionManager.StatsTypes.RUM_COLLECTED, numA);
-				GUIManager.Instance.PlayGlobalAudio("Stronghold_Rum_Collected");
+				GUIManager.Instance.PlayHudAnimation("Stronghold_Rum_Collected");
 			}
 		}
 		else
 		{
 			this.ShowStorageFullMsg("RUM_STORAGE_FULL");
-			GUIManager.Instance.PlayGlobalAudio("Stronghold_Rum_Full");
+			GUIManager.Instance.PlayHudAnimation("Stronghold_Rum_Full");
 			HintElement component2 = base.gameObject.GetComponent<HintElement>();
 			if (component2 != null)
 			{
@@ -183,13 +183,13 @@ public class CollectResource : MonoBehaviour
 				this.OwnerBuilding.UpdateData(true, false);
 				this.SpawnCollectMessage(numA, "coin_icon", new Color(0.92941177f, 0.95686275f, 0.13333334f));
 				MissionManager.Instance.IncStat(MissionManager.StatsTypes.GOLD_COLLECTED, numA);
-				GUIManager.Instance.PlayGlobalAudio("Stronghold_Gold_Collected");
+				GUIManager.Instance.PlayHudAnimation("Stronghold_Gold_Collected");
 			}
 		}
 		else
 		{
 			this.ShowStorageFullMsg("GOLD_STORAGE_FULL");
-			GUIManager.Instance.PlayGlobalAudio("Stronghold_Gold_Full");
+			GUIManager.Instance.PlayHudAnimation("Stronghold_Gold_Full");
 			HintElement component2 = base.gameObject.GetComponent<HintElement>();
 			if (component2 != null)
 			{

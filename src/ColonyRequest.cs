@@ -9,28 +9,28 @@ internal sealed class ColonyRequest : NetworkRequest
 {
 	internal ColonyRequest(string colonyId, Hashtable parameters, Action<string> callback = null, bool flag = false)
 	{
-		this.za = "/colonies/" + colonyId;
-		this.zb = parameters;
+		this.Endpoint = "/colonies/" + colonyId;
+		this.Parameters = parameters;
 		// The parameters must be non-null, and must not already hold "colonyId", or Hashtable.Add
 		// throws.
-		this.zb.Add("colonyId", colonyId);
-		this.zc = flag;
-		this.__n094f0877c8093ea9ccff3c20("data");
-		this.zf += callback;
-		this.zh();
+		this.Parameters.Add("colonyId", colonyId);
+		this.Silent = flag;
+		this.ProtectParameter("data");
+		this.Callback += callback;
+		this.Enqueue();
 	}
 
-	internal override int Fetch()
+	internal override int SendRequest()
 	{
-		return NetworkManager.Instance.igq(this.za, this.zb, new Action<string>(this.OnResponse), this.zc, false, 0, false);
+		return NetworkManager.Instance.BeginNetworkRequest(this.Endpoint, this.Parameters, new Action<string>(this.OnResponse), this.Silent, false, 0, false);
 	}
 
 	protected override void OnResponse(string response)
 	{
 		base.OnResponse(response);
-		if (this.zf != null)
+		if (this.Callback != null)
 		{
-			this.zf(response);
+			this.Callback(response);
 		}
 	}
 }

@@ -17,7 +17,7 @@ public class ConfirmTalentSelection : MonoBehaviour {
 	{
 		if (_leaderTalentsScreen)
 		{
-			_leaderTalentsScreen.ConfirmSelection();
+			_leaderTalentsScreen.ApplyPoints(gameObject);
 		}
 	}
 }

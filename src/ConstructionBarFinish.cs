@@ -73,9 +73,9 @@ public class ConstructionBarFinish : MonoBehaviour {
 				UpdateLabel(cost);
 			}
 
-            else if (_building.buildingType == eBuildingType.BLACKSMITH && UnitManager.Instance.IsAnyWeaponBeingUpgraded())
+            else if (_building.buildingType == eBuildingType.BLACKSMITH && UnitManager.Instance.IsAnyUnitUpgrading())
 			{
-				int cost = CalculateInstafinishCost(UnitManager.Instance.GetBlacksmithQueueTimeLeft(),false);
+				int cost = CalculateInstafinishCost(UnitManager.Instance.GetLongestTimeLeftToCompleteUpgradeUpgrading(),false);
 				UpdateLabel(cost);
 			}
 
@@ -84,10 +84,10 @@ public class ConstructionBarFinish : MonoBehaviour {
 
 	int CalculateInstafinishCost(System.TimeSpan timeLeft, bool isConstruction)
 	{
-		NetworkManager.ResourceToSkullsType type = isConstruction ? NetworkManager.ResourceToSkullsType.CONSTRUCTION_TIME : NetworkManager.ResourceToSkullsType.TIME;
+		NetworkManager.ResourceToSkullsType type = isConstruction ? NetworkManager.ResourceToSkullsType.TIME_BUILDING : NetworkManager.ResourceToSkullsType.TIME;
 		// TotalMinutes * 60 equals TotalSeconds, so the cost is converted from seconds;
 		// construction uses its own conversion rate.
-		return NetworkManager.Instance.ConvertResourceToSkulls(type, timeLeft.TotalMinutes * 60d);
+		return NetworkManager.Instance.ResourceToSkulls(type, timeLeft.TotalMinutes * 60d);
 	}
 
 	void UpdateLabel (int cost){

@@ -21,6 +21,12 @@ public class ConsumableEvent : ReplayEvent
 		duration = d;
 	}
 
+	// Built from saved JSON when a downloaded replay is loaded.
+	public ConsumableEvent(JSONObject json)
+	{
+		Load(json);
+	}
+
 	public override void Execute()
 	{
 		switch (type)

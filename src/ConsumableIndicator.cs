@@ -58,7 +58,7 @@ public class ConsumableIndicator : MonoBehaviour
 			return;
 		}
 
-		UIPanel panel = GUIManager.Instance.LoadConsumableHubRadialMenu(true);
+		UIPanel panel = GUIManager.Instance.ShowMapMenu(true);
 		if (!panel)
 		{
 			return;
@@ -90,7 +90,7 @@ public class ConsumableIndicator : MonoBehaviour
 				case MapRadialMenuMode.Enemy:
 					// A badly formed id logs an error and leaves the menu loaded without
 					// activating it.
-					if (!NetworkManager.IsObjectIdFormatCorrect(target))
+					if (!NetworkManager.IsAValidPlayerId(target))
 					{
 						Debug.LogError(name + ": Target '" + target + "' is not valid object id!");
 						return;
@@ -100,7 +100,7 @@ public class ConsumableIndicator : MonoBehaviour
 					break;
 
 				case MapRadialMenuMode.Friend:
-					if (!NetworkManager.IsObjectIdFormatCorrect(target))
+					if (!NetworkManager.IsAValidPlayerId(target))
 					{
 						Debug.LogError(name + ": Target '" + target + "' is not valid object id!");
 						return;

@@ -4,28 +4,28 @@ internal sealed class ConsumableUpgradesRequest : NetworkRequest
 {
     internal ConsumableUpgradesRequest(string _id, Hashtable _data, System.Action<string> _onReceived = null, bool _override = false)
     {
-        pathURL = "/consumable_upgrades/" + _id;
+        Endpoint = "/consumable_upgrades/" + _id;
 
         // This adds "plrId" to the caller's own table. A null table or an existing "plrId" key
         // makes it throw.
-        postData = _data;
-        postData.Add("plrId", _id);
-        doOverrideRequest = _override;
+        Parameters = _data;
+        Parameters.Add("plrId", _id);
+        Silent = _override;
 
-        prxRqs("data");
-        onReceived += _onReceived;
-        Start();
+        ProtectParameter("data");
+        Callback += _onReceived;
+        Enqueue();
     }
 
-    internal override int Send()
+    internal override int SendRequest()
     {
-        return NetworkManager.Instance.igq(pathURL, postData, OnResponse, doOverrideRequest, false, 0, false);
+        return NetworkManager.Instance.BeginNetworkRequest(Endpoint, Parameters, OnResponse, Silent, false, 0, false);
     }
 
     protected override void OnResponse(string _rspns)
     {
         base.OnResponse(_rspns);
-        if (onReceived != null)
-            onReceived(_rspns);
+        if (Callback != null)
+            Callback(_rspns);
     }
 }

@@ -19,7 +19,7 @@ public class ContactSupport : MonoBehaviour
 			+ "\nGraphic infos:    " + SystemInfo.graphicsDeviceID + " / " + SystemInfo.graphicsDeviceName + " / " + SystemInfo.graphicsDeviceVendor + " / " + SystemInfo.graphicsMemorySize + " MB / "
 								 + SystemInfo.maxTextureSize + "\nOS:    " + SystemInfo.operatingSystem
 
-			+ "\nVersion infos:    " + NetworkManager.clientVersion + " / " + Application.bundleIdentifier
+			+ "\nVersion infos:    " + NetworkManager.m_ClientVersion + " / " + Application.bundleIdentifier
 			+ "\n--- Reporter Info ---"
 			+ "\n\n");
 

@@ -20,14 +20,14 @@ public class ControlBomb : PlaceableItem
 	{
 		// Live use only: the item is consumed and its duration read from UnitManager; a replay
 		// uses the recorded duration.
-		if (!ReplayManager.Instance.IsEnabled())
+		if (!ReplayManager.Instance.IsReplaying())
 			MissionManager.Instance.UseConsumable(PowerupType.ControlBomb, 1);
 
-		duration = !ReplayManager.Instance.IsEnabled() ? (float)UnitManager.Instance.GetDurationFor(PowerupType.ControlBomb) : durationForReplay;
+		duration = !ReplayManager.Instance.IsReplaying() ? (float)UnitManager.Instance.GetUnitConsumableDuration_ENRAGE(PowerupType.ControlBomb) : durationForReplay;
 
 		// In replay the tower list and a range of 2 are fixed here instead of coming from the
 		// inspector.
-		if (ReplayManager.Instance.IsEnabled())
+		if (ReplayManager.Instance.IsReplaying())
 		{
 			AffectsBuildings.Add(eBuildingType.ANTI_AIR_TOWER);
 			AffectsBuildings.Add(eBuildingType.ARCHER_TOWER);

@@ -167,7 +167,7 @@ public class CreateGang : BaseTribePanel
 			NGUITools.SetActive(nameBox, false);
 
 			{
-				GetGangInformation getInfo = new GetGangInformation(GameManager.Instance.GetGangId(), false,
+				GetGangInformation getInfo = new TribeRequest(GameManager.Instance.GetGangId(), false,
 					delegate (string result) {
 						// The panel may be destroyed before the response arrives; Unity's
 						// overloaded null check catches that.
@@ -263,7 +263,7 @@ public class CreateGang : BaseTribePanel
 						}
 						if (jsonObject.HasField("description"))
 						{
-							description = NetworkManager.ParseFromValidString(ParseKey(jsonObject, "description"));
+							description = NetworkManager.UnEscapeUrl(ParseKey(jsonObject, "description"));
 							description = NetworkManager.RemoveEmoji(description, "@");
 
 
@@ -286,7 +286,7 @@ public class CreateGang : BaseTribePanel
 						NGUITools.SetActive(this.gameObject, true);
 					});
 
-				NetworkManager.Instance.SendRequest(getInfo);
+				NetworkManager.Instance.BeginNetworkRequest(getInfo);
 			}
 		}
 
@@ -475,7 +475,7 @@ public class CreateGang : BaseTribePanel
 		}
 
 		// An empty name after ParseToValidName counts as no name at all.
-		string name = NetworkManager.ParseToValidName((nameBoxInput != null) ? nameBoxInput.value : string.Empty);
+		string name = NetworkManager.NameSanitized((nameBoxInput != null) ? nameBoxInput.value : string.Empty);
 		if (string.IsNullOrEmpty(name))
 		{
 			string message = Language.Get("ERROR_GANG_NAME_EMPTY", "Errors");
@@ -483,15 +483,15 @@ public class CreateGang : BaseTribePanel
 			return;
 		}
 
-		if (NetworkManager.Instance.ContainsBinWord(name))
+		if (NetworkManager.Instance.HasBadWords(name))
 		{
 			string message = Language.Get("ERROR_GANG_NAME_CONTAINS_BAD_WORDS", "Errors");
 			GUIManager.Instance.ShowImportantMessage(message);
 			return;
 		}
 
-		string description = NetworkManager.ParseToValidString(descBoxText.text);
-		if (NetworkManager.Instance.ContainsBinWord(description))
+		string description = NetworkManager.SanitizeText(descBoxText.text);
+		if (NetworkManager.Instance.HasBadWords(description))
 		{
 			string message = Language.Get("ERROR_GANG_DESCRIPTION_CONTAINS_BAD_WORDS", "Errors");
 			GUIManager.Instance.ShowImportantMessage(message);
@@ -523,8 +523,8 @@ public class CreateGang : BaseTribePanel
 		jsonObject.AddField("fast_join", joinWithoutRequest);
 		jsonObject.AddField("apply_notority_req", value);
 
-		_sendRequestID = NetworkManager.Instance.EnqueueRequest(
-		new NetworkManager.Request("/tribes", new Hashtable {
+		_sendRequestID = NetworkManager.Instance.BeginNetworkRequest(
+		new NetworkRequest("/tribes", new Hashtable {
 
 				{ "id", GameManager.Instance.GetPlayerId() },
 				{ "data", jsonObject.Print(false)}
@@ -587,8 +587,8 @@ public class CreateGang : BaseTribePanel
 		// the rudder shown.
 		NGUITools.SetActive(this.gameObject, false);
 
-		string description = NetworkManager.ParseToValidString(descBoxText.text);
-		if (NetworkManager.Instance.ContainsBinWord(description))
+		string description = NetworkManager.SanitizeText(descBoxText.text);
+		if (NetworkManager.Instance.HasBadWords(description))
 		{
 			string message = Language.Get("ERROR_GANG_DESCRIPTION_CONTAINS_BAD_WORDS", "Errors");
 			GUIManager.Instance.ShowImportantMessage(message);
@@ -621,7 +621,7 @@ public class CreateGang : BaseTribePanel
 		jsonObject.AddField("apply_notority_req", value);
 		jsonObject.AddField("playerid", GameManager.Instance.GetPlayerId());
 
-		NetworkManager.Instance.EnqueueRequest(new GangUpdateRequest(GameManager.Instance.GetGangId(),
+		NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(GameManager.Instance.GetGangId(),
 			new Hashtable {
 
 				{ "id", GameManager.Instance.GetPlayerId() },

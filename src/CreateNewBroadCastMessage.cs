@@ -10,7 +10,7 @@ public class CreateNewBroadCastMessage : MonoBehaviour
 
 	void Start()
 	{
-		if (NetworkManager.DEVELOPMENT_SERVER && GameManager.Instance.flow.GetWorld() != "BENCHMARK")
+		if (Config.IsDevelopmentBuild() && GameManager.Instance.flow.GetWorld() != "BENCHMARK")
 		{
 			NGUITools.SetActive(gameObject, true);
 		}
@@ -22,7 +22,7 @@ public class CreateNewBroadCastMessage : MonoBehaviour
 
 	void OnClick()
 	{
-		if (NetworkManager.DEVELOPMENT_SERVER)
+		if (Config.IsDevelopmentBuild())
 		{
 			JSONObject JSON = new JSONObject(JSONObject.Type.OBJECT);
 
@@ -32,7 +32,7 @@ public class CreateNewBroadCastMessage : MonoBehaviour
 			messageString = messageString.Replace("\n", "/n");
 			JSON.AddField("message", messageString);
 
-			NetworkManager.Instance.SendRequest(new NetworkManager.Request("/create_message/" + GameManager.Instance.GetPlayerId()
+			NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/create_message/" + GameManager.Instance.GetPlayerId()
 				, new Hashtable {
 						{ "data", JSON.Print(false)}
 				}, null, false, 0));

@@ -354,7 +354,7 @@ public class DailyCardGame : MonoBehaviour
 		string url = "/cards/" + GameManager.Instance.Zone2ndage();
 		Hashtable hashtable = new Hashtable();
 		hashtable.Add("data", jsonobject.Print(false));
-		instance.asynchronousPatch(new ConnectionInfo(url, hashtable, null, false, 0));
+		instance.BeginNetworkRequest(new NetworkRequest(url, hashtable, null, false, 0));
 		this.Refresh();
 	}
 
@@ -404,7 +404,7 @@ public class DailyCardGame : MonoBehaviour
 		}
 		if (this.nextLabel)
 		{
-			DateTime dateTime = NetworkManager.GetServerTime();
+			DateTime dateTime = NetworkManager.GetCurrentUTCTime();
 			DateTime dateTime2 = dateTime.AddDays(1.0);
 			// Midnight of the next server day, built by subtracting today's hours and minutes from
 			// now + 1 day. At 22:30 this gives 1 h 30 m; seconds are not removed.

@@ -98,7 +98,7 @@ public class DailyMissionItem : MissionItem {
         if (questCategory == MissionManager.QuestCategory.TIMED) {
             if (_endTimeLabel) {
                 string text = Language.Get("MISSION_END_TIME", "DailyMissions");
-                DateTime now = NetworkManager.GetUTCTime();
+                DateTime now = NetworkManager.GetCurrentUTCTime();
                 // Midnight of the current UTC day plus one day, so tomorrow - now is never zero or
                 // negative.
                 DateTime tomorrow = new DateTime(now.Year, now.Month, now.Day, 0, 0, 0).AddDays(1);
@@ -107,7 +107,7 @@ public class DailyMissionItem : MissionItem {
             }
             if (_emptyContainerLabel) {
                 string text = Language.Get("MISSION_COMPLETED_NEXT_MISSION", "DailyMissions");
-                DateTime now = NetworkManager.GetUTCTime();
+                DateTime now = NetworkManager.GetCurrentUTCTime();
                 DateTime tomorrow = new DateTime(now.Year, now.Month, now.Day, 0, 0, 0).AddDays(1);
                 text = text.Replace("{X}", ToolKit.GetTimeAsString(tomorrow - now));
                 _emptyContainerLabel.text = text;

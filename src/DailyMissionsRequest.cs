@@ -11,24 +11,24 @@ internal sealed class DailyMissionsRequest : NetworkRequest
 		{
 			Debug.LogError("Player id missing", 0);
 		}
-		this.za = "/dailyMissions_v2/" + playerId;
-		this.zb = null;
-		this.zc = flag;
-		this.zf += callback;
-		this.zh();
+		this.Endpoint = "/dailyMissions_v2/" + playerId;
+		this.Parameters = null;
+		this.Silent = flag;
+		this.Callback += callback;
+		this.Enqueue();
 	}
 
-	internal override int Fetch()
+	internal override int SendRequest()
 	{
-		return NetworkManager.Instance.igq(this.za, this.zb, new Action<string>(this.OnResponse), this.zc, false, 0, false);
+		return NetworkManager.Instance.BeginNetworkRequest(this.Endpoint, this.Parameters, new Action<string>(this.OnResponse), this.Silent, false, 0, false);
 	}
 
 	protected override void OnResponse(string response)
 	{
 		base.OnResponse(response);
-		if (this.zf != null)
+		if (this.Callback != null)
 		{
-			this.zf(response);
+			this.Callback(response);
 		}
 	}
 }

@@ -13,7 +13,7 @@ internal sealed class DailyMissionsSwapRequest : NetworkRequest {
         Enqueue();
     }
     internal override int SendRequest() {
-        return NetworkManager.Instance.Send(Endpoint, Parameters, new System.Action<string>(OnResponse), Silent, false, 0, false);
+        return NetworkManager.Instance.BeginNetworkRequest(Endpoint, Parameters, new System.Action<string>(OnResponse), Silent, false, 0, false);
     }
     protected override void OnResponse(string response) {
         base.OnResponse(response);

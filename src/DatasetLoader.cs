@@ -28,14 +28,14 @@ internal sealed partial class DatasetLoader : NetworkRequest
 
     internal DatasetLoader(string _path, bool _rw = false, int _rwt = 0)
     {
-        pathURL = _path;
-        postData = null;
-        doOverrideRequest = _rw;
-        regionWidth = _rwt;
-        Start();
+        Endpoint = _path;
+        Parameters = null;
+        Silent = _rw;
+        Priority = _rwt;
+        Enqueue();
     }
 
-    internal override int Send()
+    internal override int SendRequest()
     {
         // Only local mode loads the archive here. Otherwise the fallback runs and -1 is returned.
         if (IsLocalMode)
@@ -49,21 +49,21 @@ internal sealed partial class DatasetLoader : NetworkRequest
             // Packaged streaming assets are used unless a non-empty ifj differs from ifi; in that
             // case ido is the root.
             bool DatasetURIsSame = true;
-            if (!string.IsNullOrEmpty(NetworkManager.Instance.ifj))
+            if (!string.IsNullOrEmpty(NetworkManager.Instance.datasetHash))
             {
-                DatasetURIsSame = NetworkManager.Instance.ifj == NetworkManager.Instance.ifi;
+                DatasetURIsSame = NetworkManager.Instance.datasetHash == NetworkManager.Instance.currentDatasetHash;
             }
             
-            string rootURL = (DatasetURIsSame) ? UnityEngine.Application.streamingAssetsPath : NetworkManager.ido;
+            string rootURL = (DatasetURIsSame) ? UnityEngine.Application.streamingAssetsPath : NetworkManager.generalURL;
             if (!rootURL.Contains("://"))
                 rootURL = "file://" + rootURL;
 
             // The archive is fetched from root + path + ".zic".
-            int request = NetworkManager.Instance.igq(rootURL + pathURL + ".zic", postData, OnDatasetReceived, doOverrideRequest, true, regionWidth, false);
+            int request = NetworkManager.Instance.BeginNetworkRequest(rootURL + Endpoint + ".zic", Parameters, OnDatasetReceived, Silent, true, Priority, false);
 
             // The bool cast is false for a destroyed loading screen as well as a missing one.
             if ((bool)LoadingScreen.instance)
-                LoadingScreen.instance.hnz("DatasetLoading", request, 1f);
+                LoadingScreen.instance.TrackNetworkRequest("DatasetLoading", request, 1f);
 
             return request;
         }
@@ -139,7 +139,7 @@ internal sealed partial class DatasetLoader : NetworkRequest
         {
             // Outside local mode the set is fetched from the server under "/" + name, and the
             // callback gets the response.
-            NetworkManager.Instance.igq("/" + _path, null, _callback, false, false, 50000, true);
+            NetworkManager.Instance.BeginNetworkRequest("/" + _path, null, _callback, false, false, 50000, true);
         }
     }
 }

@@ -106,7 +106,7 @@ public class DefensiveBuilding : Building
 
         // A null unit means the trap was hit instead of being walked into.
         GameObject obj = (unitTriggering != null) ? unitTriggering.cachedGameObject : null;
-        if (ReplayManager.Instance.GetIsRecording())
+        if (ReplayManager.Instance.IsRecording())
         {
             ReplayManager.Instance.RecordEvent(new DefensiveTriggerEvent(gameObject, obj));
         }

@@ -17,7 +17,7 @@ public class DefensiveStateAttack : FSMState<SquadMemberAI, SquadMemberAI.States
         
         // ChangeState does not return early here, so the rest of Enter still runs after the switch
         // to Idle.
-        if(SquadManager.Instance.RetreatOrderGiven || RaidManager.Instance.ShouldIgnoreAttack())
+        if(SquadManager.Instance.RetreatOrderGiven || RaidManager.Instance.ConditionToSimulateDestroy(false))
 		{
 			entity.ChangeState(SquadMemberAI.States.Idle);
 		}
@@ -46,7 +46,7 @@ public class DefensiveStateAttack : FSMState<SquadMemberAI, SquadMemberAI.States
         if (!entity)
             return;
 
-		if(!SquadManager.Instance || !RaidManager.Instance || SquadManager.Instance.RetreatOrderGiven || RaidManager.Instance.ShouldIgnoreAttack())
+		if(!SquadManager.Instance || !RaidManager.Instance || SquadManager.Instance.RetreatOrderGiven || RaidManager.Instance.ConditionToSimulateDestroy(false))
 		{
 			entity.ChangeState(SquadMemberAI.States.Idle);
 			return;

@@ -83,7 +83,7 @@ public class DefensiveStateFindPath : FSMState<SquadMemberAI, SquadMemberAI.Stat
         }
 
         // Without an early return, a path can still be planned after the switch to Idle.
-        if ((SquadManager.Instance && SquadManager.Instance.RetreatOrderGiven) || (RaidManager.Instance && RaidManager.Instance.ShouldIgnoreAttack()))
+        if ((SquadManager.Instance && SquadManager.Instance.RetreatOrderGiven) || (RaidManager.Instance && RaidManager.Instance.ConditionToSimulateDestroy(false)))
         {
             entity.ChangeState(SquadMemberAI.States.Idle);
         }

@@ -17,7 +17,7 @@ internal sealed class DeleteDailyMissionRequest : NetworkRequest {
         Enqueue();
     }
     internal override int SendRequest() {
-        requestId = NetworkManager.Instance.Send(Endpoint, Parameters, new System.Action<string>(OnResponse), Silent, false, 0, false);
+        requestId = NetworkManager.Instance.BeginNetworkRequest(Endpoint, Parameters, new System.Action<string>(OnResponse), Silent, false, 0, false);
         return requestId;
     }
     protected override void OnResponse(string response) {

@@ -5,6 +5,6 @@ public class DisableIfNotDevelopment : MonoBehaviour
     private void Awake()
     {
         // Kept active only in development builds.
-        gameObject.SetActive(NetworkManager.IsDevelopment);
+        gameObject.SetActive(Config.IsDevelopmentBuild());
     }
 }

@@ -52,8 +52,8 @@ public class DonationItem : MonoBehaviour
         var value = Language.Get(key, "Text");
         if (_type == PowerupType.GangBottleOfGrog)
         {
-            int amount = UnitManager.Instance.GetConsumableGrogAmount(_type);
-            float time = UnitManager.Instance.GetConsumableGrogTime(_type);
+            int amount = UnitManager.Instance.GetUnitConsumablePower_STUN(_type);
+            float time = UnitManager.Instance.GetUnitConsumableDuration_ENRAGE(_type);
             // Fills the {X} and {Y} placeholders with the grog amount and time.
             value = value.Replace("{X}", amount.ToString()).Replace("{Y}", time.ToString());
         }
@@ -62,7 +62,7 @@ public class DonationItem : MonoBehaviour
 
     private void SetPrice()
     {
-        var cost = UnitManager.Instance.GetConsumableCost(_type);
+        var cost = UnitManager.Instance.GetUnitConsumablePrice(_type);
         var sprite = string.Empty;
 
         // An unknown currency leaves the icon sprite empty.
@@ -119,7 +119,7 @@ public class DonationItem : MonoBehaviour
         // asks for 20.
         if (!CanAfford(_type))
         {
-            var neededAmount = UnitManager.Instance.GetConsumableCost(_type);
+            var neededAmount = UnitManager.Instance.GetUnitConsumablePrice(_type);
             InGameCurrency currency = UnitManager.GetConsumableCurrency(_type);
             switch (currency)
             {
@@ -164,13 +164,13 @@ public class DonationItem : MonoBehaviour
         ++GameManager.Instance.EventCount;
         PirateEventCreator.GangConsumableDonate(_type, _senderUnqueId);
 
-        NetworkManager.Instance.ExecuteRequest(new NetworkRequest("/gang_consumable/donate/" + _uniqueId, new Hashtable() { { "data", storeMissionRequest.Print(false) } },
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/gang_consumable/donate/" + _uniqueId, new Hashtable() { { "data", storeMissionRequest.Print(false) } },
                                      DonateConsumableCallback, false, 0));
     }
 
     private bool CanAfford(PowerupType t)
     {
-        var neededAmount = UnitManager.Instance.GetConsumableCost(t);
+        var neededAmount = UnitManager.Instance.GetUnitConsumablePrice(t);
         // An unknown currency leaves the balance at 0, so only a zero cost is affordable.
         var cur = 0;
         InGameCurrency type = UnitManager.GetConsumableCurrency(t);
@@ -196,7 +196,7 @@ public class DonationItem : MonoBehaviour
     /// </summary>
     private void AddResource()
     {
-        var neededAmount = UnitManager.Instance.GetConsumableCost(_type);
+        var neededAmount = UnitManager.Instance.GetUnitConsumablePrice(_type);
         var type = UnitManager.GetConsumableCurrency(_type);
         switch (type)
         {
@@ -223,6 +223,6 @@ public class DonationItem : MonoBehaviour
 
         GUIManager.Instance.HideCurrentInGamePanel();
         // Refreshes the player data after the local balance has been changed.
-        GUIManager.Instance.RefreshPlayerData(true);
+        GUIManager.Instance.SetHUDActive(true);
     }
 }

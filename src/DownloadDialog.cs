@@ -187,7 +187,7 @@ public class DownloadDialog : MonoBehaviour
 	public void Close()
 	{
 		// Cleared before destruction so other GUI code can open a new download.
-		GUIManager.Instance.downloadIsOngoing = false;
+		GUIManager.Instance.downloadDialogOpen = false;
 
 		if (m_onClose != null) m_onClose(this);
 		// Keeps a newer dialog's static reference if another instance replaced this one.

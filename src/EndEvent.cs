@@ -1,5 +1,15 @@
 public class EndEvent : ReplayEvent
 {
+    public EndEvent()
+    {
+    }
+
+    // Built from saved JSON when a downloaded replay is loaded.
+    public EndEvent(JSONObject json)
+    {
+        Load(json);
+    }
+
     /// <summary>
     /// Marks the end of a replay and has no effect when executed.
     /// </summary>

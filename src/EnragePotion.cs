@@ -15,15 +15,15 @@ public class EnragePotion : PlaceableItem {
 	public override void ActualAction(Vector3 pos) {
 
 		// Mission progress is counted only outside replays.
-		if (!ReplayManager.Instance.IsReplay()) {
+		if (!ReplayManager.Instance.IsReplaying()) {
 			MissionManager.Instance.CollectPowerups(PowerupType.EnragePotion, 1);
 		}
 
 		// calculate effects
-		int attackSpeed = UnitManager.Instance.GetAttackSpeedPowerupAmount(PowerupType.EnragePotion);
-		int movementSpeed = UnitManager.Instance.GetMovementSpeedPowerupAmount(PowerupType.EnragePotion);
+		int attackSpeed = UnitManager.Instance.GetUnitConsumablePower_STUN(PowerupType.EnragePotion);
+		int movementSpeed = UnitManager.Instance.GetUnitConsumablePower_ENRAGE(PowerupType.EnragePotion);
 		// Replays use the fixed durationForReplay rather than the duration from UnitManager.
-		float duration = ReplayManager.Instance.IsReplay() ? durationForReplay : UnitManager.Instance.GetEffectDuration(PowerupType.EnragePotion);
+		float duration = ReplayManager.Instance.IsReplaying() ? durationForReplay : UnitManager.Instance.GetUnitConsumableDuration_ENRAGE(PowerupType.EnragePotion);
 
 		// Converts whole percentages to fractions, so 25 becomes 0.25.
 		float attackSpeedPercentage = attackSpeed * 0.01f;

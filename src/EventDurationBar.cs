@@ -79,7 +79,7 @@ public class EventDurationBar : MonoBehaviour
             elapsedTime = 0f;
             TimeSpan pt = endTime.Subtract(startTime);
             float pearlTotalSecs = (float)pt.TotalSeconds;
-            TimeSpan st = endTime.Subtract(NetworkManager.GetDateTimeCurrentTime());
+            TimeSpan st = endTime.Subtract(NetworkManager.GetCurrentUTCTime());
             float diffTotalSecs = (float)st.TotalSeconds;
             // Fill is the fraction of the event elapsed. A 10-hour event with 4 hours left gives 1
             // - 4/10 = 0.6. Clamping keeps 0..1 before the start and after the end.
@@ -137,7 +137,7 @@ public class EventDurationBar : MonoBehaviour
                 TimeSpan pearlTime = endTime.Subtract(startTime);
                 float pearlTotalSecs = (float)pearlTime.TotalSeconds;
 
-                TimeSpan secTime = endTime.Subtract(NetworkManager.GetDateTimeCurrentTime());
+                TimeSpan secTime = endTime.Subtract(NetworkManager.GetCurrentUTCTime());
                 float secTotalSecs = (float)secTime.TotalSeconds;
                 double td = 0;
                 if (secTime.TotalDays >= 1)

@@ -89,7 +89,7 @@ public class EventDurationBarStronghold : MonoBehaviour
             elapsedTime = 0f;
             TimeSpan pt = endTime.Subtract(startTime);
             float pearlTotalSecs = (float)pt.TotalSeconds;
-            TimeSpan st = endTime.Subtract(NetworkManager.GetDateTimeCurrentTime());
+            TimeSpan st = endTime.Subtract(NetworkManager.GetCurrentUTCTime());
             float diffTotalSecs = (float)st.TotalSeconds;
             // Fill is the fraction of the event elapsed. With 6 of 24 hours left it is 0.75.
             // Clamping keeps 0..1 outside the event window.
@@ -146,7 +146,7 @@ public class EventDurationBarStronghold : MonoBehaviour
                 TimeSpan pearlTime = endTime.Subtract(startTime);
                 float pearlTotalSecs = (float)pearlTime.TotalSeconds;
 
-                TimeSpan secTime = endTime.Subtract(NetworkManager.GetDateTimeCurrentTime());
+                TimeSpan secTime = endTime.Subtract(NetworkManager.GetCurrentUTCTime());
                 float secTotalSecs = (float)secTime.TotalSeconds;
                 double td = 0;
                 if (secTime.TotalDays >= 1)
@@ -200,7 +200,7 @@ public class EventDurationBarStronghold : MonoBehaviour
     {
         // endTime stays MaxValue until initialized, so the bar is never hidden before that. After
         // the end it hides and skips positioning.
-        if (endTime < NetworkManager.GetDateTimeCurrentTime())
+        if (endTime < NetworkManager.GetCurrentUTCTime())
         {
             if (container != null && container.activeSelf)
             {

@@ -36,22 +36,22 @@ public class EventPickup : Pickup
 	{
 		// Collection does nothing during replay. When recording, the event is logged before any
 		// counters or currencies change.
-		if (ReplayManager.Instance.isReplaying)
+		if (ReplayManager.Instance.IsReplaying())
 		{
 			return;
 		}
-		if (ReplayManager.Instance.isRecording)
+		if (ReplayManager.Instance.IsRecording())
 		{
-			ReplayManager.Instance.AddEvent(new CollectPickupEvent(base.gameObject, this.m_GoldAmount, this.m_OtherAmount));
+			ReplayManager.Instance.RecordEvent(new CollectPickupEvent(base.gameObject, this.m_GoldAmount, this.m_OtherAmount));
 		}
-		RaidManager.Instance.IncrementCoins();
+		RaidManager.Instance.IncreaseBonusItemsLooted(1);
 		GameManager.Instance.SessionEventPickups++;
 		GameManager.Instance.SessionEventFlowers += GameManager.Instance.EasterFlowerPerCoin;
 		if (this.m_GoldAmount > 0)
 		{
 			if (RaidManager.Instance)
 			{
-				RaidManager.Instance.AddGolds(this.m_GoldAmount);
+				RaidManager.Instance.IncreaseBonusGold(this.m_GoldAmount);
 			}
 			if (MissionManager.Instance)
 			{

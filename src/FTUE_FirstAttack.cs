@@ -180,7 +180,7 @@ public class FTUE_FirstAttack : TutorialBase
         {
             var toSend = new JSONObject();
             toSend.AddField("step", 1);
-            NetworkManager.Instance.SendRequest(new BackendRequest("/cardsystem/ftue/" + GameManager.Instance.GetMyProfileId(), new Hashtable()
+            NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cardsystem/ftue/" + GameManager.Instance.GetMyProfileId(), new Hashtable()
                 {
                     { "data", toSend.ToString() },
 
@@ -387,7 +387,7 @@ public class FTUE_FirstAttack : TutorialBase
         }
         // INHERIT appears to mean no in-game panel is open. The highlight is only added while the
         // production screen is still up.
-        if (GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.INHERIT)
+        if (GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.NONE)
         {
             PirateEventCreator.RecordFTUE("38 - Close panel dialog end");
             AdvanceStep();

@@ -169,8 +169,8 @@ public class FTUE_Tavern : TutorialBase
 			Hashtable urlData = new Hashtable();
 		    urlData.Add("data", objs.ToString());
 		
-		    NetworkManager.Instance.SendDataToServer(
-					new JsonHttpCall("/cardsystem/ftue/" + GameManager.Instance.id, urlData, HandleServerDataCallback));
+		    NetworkManager.Instance.BeginNetworkRequest(
+					new NetworkRequest("/cardsystem/ftue/" + GameManager.Instance.id, urlData, HandleServerDataCallback));
 		}
 		else
 		{

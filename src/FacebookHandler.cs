@@ -28,7 +28,7 @@ public class FacebookHandler : MonoBehaviour
 		{
 			// Non-numeric names are mapped to a Facebook ID first; numeric names are used as IDs
 			// directly.
-			persistentName = NetworkManager.GetFacebookIDFromWormholeID(persistentName);
+			persistentName = NetworkManager.DecodeFromBase64(persistentName);
 		}
 		
 		NGUITools.SetActive(avatar.cachedGameObject,false);

@@ -41,7 +41,7 @@ public class FinishConstruction : MonoBehaviour
             else if (_building.buildingType == eBuildingType.LEADERS_LOUNGE && !GameManager.Instance.IsFTUE()) setPriceLblText(LeaderManager.Instance.LeaderTimespanToRespawn(), false);
 			else if (_building.buildingType == eBuildingType.MAD_ALCHEMIST && UnitManager.Instance.IsAnyConsumableBeingUpgraded()) setPriceLblText(UnitManager.Instance.GetConsumableUpgradeTimeLeft(), false);
 			else if (_building.buildingType == eBuildingType.MAD_ALCHEMIST && UnitManager.Instance.IsAnyConsumableBeingBrewed()) setPriceLblText(UnitManager.Instance.GetBrewQueueTimeLeft(), false);
-			else if (_building.buildingType == eBuildingType.BLACKSMITH && UnitManager.Instance.IsAnyConsumableBeingCrafted()) setPriceLblText(UnitManager.Instance.GetCraftQueueTimeLeft(), false);
+			else if (_building.buildingType == eBuildingType.BLACKSMITH && UnitManager.Instance.IsAnyUnitUpgrading()) setPriceLblText(UnitManager.Instance.GetLongestTimeLeftToCompleteUpgradeUpgrading(), false);
 		}
 	}
 	

@@ -98,7 +98,7 @@ public class FinishRaid : MonoBehaviour
 			SquadManager.Instance.Retreat();
 		}
 		
-		if (ReplayManager.Instance.AnyReplayStored())
+		if (ReplayManager.Instance.NewRecordingExists())
 		{
 			ReplayManager.Instance.RecordEvent(new RetreatEvent());
 		}

@@ -86,7 +86,7 @@ public class FriendItem : MonoBehaviour
         {
 			if(GUIManager.Instance)
 			{
-				UIPanel panel = GUIManager.Instance.ShowProfilePanel(friendID, PanelContainer.ContainerID.PLAYERPROFILE);
+				UIPanel panel = GUIManager.Instance.ShowProfile(friendID, PanelContainer.ContainerID.PLAYERPROFILE);
 			}	
         }
     }
@@ -121,7 +121,7 @@ public class FriendItem : MonoBehaviour
 		// A null tribe passes this check because only the empty string is compared.
 		if (friend.tribe != string.Empty)
 		{
-            NetworkManager.Instance.CmdGetClanData(new TribeStatus(friend.tribe, false, (string result) =>
+            NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(friend.tribe, false, (string result) =>
 			{
                 // The reply can arrive after this item is destroyed; Unity's overloaded == makes
                 // this check catch that.

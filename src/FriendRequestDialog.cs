@@ -133,7 +133,7 @@ public class FriendRequestDialog : MonoBehaviour
         }
 
         //get requesting player info
-        NetworkManager.Instance.CmdGetPlayerData(new PlayerStatus(userID, true, OnWebViewCompleted));
+        NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(userID, true, OnWebViewCompleted));
     }
 
     protected int GetInt(JSONObject json, string key)
@@ -196,7 +196,7 @@ public class FriendRequestDialog : MonoBehaviour
 		{
 			if (NetworkManager.Instance != null)
 			{
-                NetworkManager.Instance.CmdGetClanData(new TribeStatus(tribeId, true, (string result) =>
+                NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(tribeId, true, (string result) =>
                 {
                     if (this == null)
                     {
@@ -288,12 +288,12 @@ public class FriendRequestDialog : MonoBehaviour
             if (NetworkManager.Instance != null && messageInput != null && messageInput.label != null)
             {
                 message_content = messageInput.label.text;
-                message_content = NetworkManager.RemoveHTML(message_content);
+                message_content = NetworkManager.SanitizeText(message_content);
                 //remove emoji
                 message_content = NetworkManager.RemoveEmoji(message_content, string.Empty);
                 // The text is cleaned of markup and emoji and then checked for bad words. Newlines
                 // are swapped for spaces so the check sees one line.
-                NetworkManager.Instance.changeToNoEmoji(ref message_content);
+                message_content = NetworkManager.RemoveEmoji(message_content);
             }
         }
         else
@@ -305,7 +305,7 @@ public class FriendRequestDialog : MonoBehaviour
 
         if (NetworkManager.Instance != null && GUIManager.Instance != null)
         {
-            if (NetworkManager.Instance.isBadWord(with_no_newlines) == true)
+            if (NetworkManager.Instance.HasBadWords(with_no_newlines) == true)
             {
                 string bad_input_message = Language.Get("ERROR_MESSAGE_CONTAINS_BAD_WORDS", "Errors");
 				GUIManager.Instance.ShowImportantMessage(bad_input_message);
@@ -339,7 +339,7 @@ public class FriendRequestDialog : MonoBehaviour
 
         if (GUIManager.Instance)
         {
-			GUIManager.Instance.OkayDialogActive = false;
+			GUIManager.Instance.dialogOpen = false;
 		}
         
         Destroy(this.gameObject);
@@ -360,7 +360,7 @@ public class FriendRequestDialog : MonoBehaviour
     {
         if (GUIManager.Instance)
         {
-            GUIManager.Instance.OkayDialogActive = false;
+            GUIManager.Instance.dialogOpen = false;
         }
 
         Destroy(this.gameObject);

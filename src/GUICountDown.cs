@@ -13,7 +13,7 @@ public class GUICountDown : MonoBehaviour {
 			return;
 		}
 		
-		EndTime = NetworkManager.Now + System.TimeSpan.FromSeconds(AttackTime);
+		EndTime = NetworkManager.GetCurrentUTCTime() + System.TimeSpan.FromSeconds(AttackTime);
 		transform.parent = GUIManager.Instance.uiAnchor.transform;
 		Pos3D = WorldPosition;
 		StartCoroutine(Countdown());
@@ -37,19 +37,19 @@ public class GUICountDown : MonoBehaviour {
 		if( label != null )
 		{
 			// Stops early when the raid state finishes, otherwise runs until the end time passes.
-			while ( EndTime > NetworkManager.Now && !RaidManager.Instance.IsCurrentStateFinished() )
+			while ( EndTime > NetworkManager.GetCurrentUTCTime() && !RaidManager.Instance.ConditionToSimulateDestroy(false) )
 			{
 				Vector3 positionOnScreen = ToolKit.GetPositionOnScreen(Pos3D);
 				
 				go.transform.localPosition = positionOnScreen;
-				label.text = ((float)(EndTime-NetworkManager.Now).TotalMilliseconds/1000).ToString("#0.0");
+				label.text = ((float)(EndTime-NetworkManager.GetCurrentUTCTime()).TotalMilliseconds/1000).ToString("#0.0");
 				yield return null;
 			}
 			Vector3 positionScreen = ToolKit.GetPositionOnScreen(Pos3D);
 			go.transform.localPosition = positionScreen;
 			label.text = "0.0";
 			// Keeps "0.0" visible and tracking the position for a further 0.2 seconds.
-			while ( timer > 0 && !RaidManager.Instance.IsCurrentStateFinished() )
+			while ( timer > 0 && !RaidManager.Instance.ConditionToSimulateDestroy(false) )
 			{
 				go.transform.localPosition = ToolKit.GetPositionOnScreen(Pos3D);
 				timer -= Time.deltaTime;
@@ -59,7 +59,7 @@ public class GUICountDown : MonoBehaviour {
 		
 		Destroy(go );
 		// In a running raid the component lingers 15 seconds before removal.
-		if( RaidManager.Instance.IsCurrentStateFinished() )
+		if( RaidManager.Instance.ConditionToSimulateDestroy(false) )
 			Destroy( this );
 		else
 			Destroy( this , 15f );

@@ -1828,7 +1828,7 @@ public class GUIManager : MonoBehaviour
 					MenuWindow component2 = uIPanel.GetComponent<MenuWindow>();
 					if (component2 != null)
 					{
-						component2.Init(1);
+						component2.SetTabActive(1);
 					}
 				}
 				return uIPanel;
@@ -2640,7 +2640,7 @@ public class GUIManager : MonoBehaviour
 	{
 		if (a.WasApplyClicked)
 		{
-			if (NetworkManager.Instance.IsOnline())
+			if (NetworkManager.Instance.NetworkWorking())
 			{
 				UIPanel uIPanel = ShowInGamePanel(PanelContainer.ContainerID.CONSTRUCTION_MENU);
 				if ((bool)uIPanel)
@@ -2795,7 +2795,7 @@ public class GUIManager : MonoBehaviour
 		string url = $"/cangift/{GameManager.Instance.GetPlayerUID()}?recipient={recipient}";
 		// The gift check is asynchronous, so the dialog opens later, whatever panel is current by
 		// then.
-		NetworkManager.Instance.SendRequest(new ServerRequest(url, null, delegate(string json)
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(url, null, delegate(string json)
 		{
 			JSONObject jSONObject = new JSONObject(json);
 			// The gift dialog opens only when the server returns available equal to "1". Any other
@@ -2864,7 +2864,7 @@ public class GUIManager : MonoBehaviour
 
 	public void ShowConsumableDonation(string a, string gangUID)
 	{
-		NetworkManager.Instance.SendRequest(new ServerRequest("/gang_consumable/can_donate/" + a, null, delegate(string json)
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/gang_consumable/can_donate/" + a, null, delegate(string json)
 		{
 			bool result;
 			// The server reply must parse as the boolean true. Anything else shows the request

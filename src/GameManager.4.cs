@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using System.IO;
-using P31RestKit;
 
 public partial class GameManager : MonoBehaviour
 {
@@ -86,7 +85,7 @@ public partial class GameManager : MonoBehaviour
     {
         // bail?
         JSONObject json = new JSONObject(response);
-        // An unparsable or empty response returns before colonies.Clear(), so the colonies already
+        // An unparsable or empty response returns before _colonyData.Clear(), so the colonies already
         // held stay in place.
         if (json == null || json.Count <= 0)
         {
@@ -105,7 +104,7 @@ public partial class GameManager : MonoBehaviour
         }
 
         // save colonies
-        colonies.Clear();
+        _colonyData.Clear();
         for (int i = 0; i < dataResponse.list.Count; i++)
         {
             JSONObject value = dataResponse[i];
@@ -196,7 +195,7 @@ public partial class GameManager : MonoBehaviour
             }
 
             // add it to our list
-            colonies.Add(colony);
+            _colonyData.Add(colony);
         }
     }
 
@@ -205,7 +204,7 @@ public partial class GameManager : MonoBehaviour
     /// </summary>
     public void LoadColonies()
     {
-        NetworkManager.Instance.AddRequest(new GetJsonRequest("/colonies/" + Instance.GetPlayerIdForBackEnd(), OnColoniesLoaded));
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/colonies/" + Instance.GetPlayerId(), null, OnColoniesLoaded));
     }
 
     /// <summary>
@@ -236,25 +235,25 @@ public partial class GameManager : MonoBehaviour
                 element.GetField (ref pveLevelData.rumAmount, "rum", 0);
                 // The first entry for a level id wins; later duplicates in the dataset are
                 // dropped.
-                if (!levels.ContainsKey(levelIdJ.str))
-                    levels.Add(levelIdJ.str, pveLevelData);
+                if (!_pveLevelsData.ContainsKey(levelIdJ.str))
+                    _pveLevelsData.Add(levelIdJ.str, pveLevelData);
             }
         }
     }
 
     internal void LoadLevelConfig()
     {
-        if (DatasetsManager.HasSingletonInstance)
+        if (DatasetLoader.IsLoaded)
         {
             LoadPveDatasets();
         }
         else
         {
             // something changes? wait for the dataset
-            DatasetsManager.DatasetsLoaded += LoadPveDatasets;
+            DatasetLoader.OnFallback += LoadPveDatasets;
 
             // make sure to load the dataset
-            NetworkManager.Instance.AddRequest(new DatasetsManager("/dataset", false, 1000));
+            NetworkManager.Instance.BeginNetworkRequest(new DatasetLoader("/dataset", false, 1000));
         }
     }
 
@@ -262,21 +261,21 @@ public partial class GameManager : MonoBehaviour
     {
         // Removing the handler first also makes the direct call harmless, since removing a handler
         // that was never added does nothing.
-        DatasetsManager.DatasetsLoaded -= LoadPveDatasets;
-        DatasetsManager.GetDataset("pve_data", LoadLevelData);
+        DatasetLoader.OnFallback -= LoadPveDatasets;
+        DatasetLoader.RequestDataset("pve_data", LoadLevelData);
     }
 
     internal PveLevelData GetLevelData ( string levelID )
     {
-        if( levels.ContainsKey( levelID ) )
-            return levels[ levelID ];
+        if( _pveLevelsData.ContainsKey( levelID ) )
+            return _pveLevelsData[ levelID ];
         else
             return null;
     }
 
     internal List<ColonyData> GetColonies()
     {
-        return colonies;
+        return _colonyData;
     }
 
     /// <summary>
@@ -329,7 +328,7 @@ public partial class GameManager : MonoBehaviour
         eColonyDifficulty colonyDifficulty = GetDifficultyEnum(difficulty);
 
         // get the colony
-        var foundColony = from data in colonies
+        var foundColony = from data in _colonyData
                           where data.ColonyId == colonyID
                           select data;
 
@@ -366,13 +365,13 @@ public partial class GameManager : MonoBehaviour
             jsonData.AddField("tries", 0);
 
             Hashtable postData = new Hashtable();
-            postData.Add("id", Instance.GetPlayerIdForBackEnd());
+            postData.Add("id", Instance.GetPlayerId());
             postData.Add("data", jsonData.Print(false));
-            NetworkManager.Instance.AddRequest(new CreateColonyRequest(postData, null, false));
+            NetworkManager.Instance.BeginNetworkRequest(new CreateColonyRequest(postData, null, false));
         }
 
         // add colony to collection
-        colonies.Add(colony);
+        _colonyData.Add(colony);
         return colony;
     }
 
@@ -381,7 +380,7 @@ public partial class GameManager : MonoBehaviour
     /// </summary>
     internal void ClearColonies()
     {
-        colonies.Clear();
+        _colonyData.Clear();
     }
 
     /// <summary>
@@ -404,9 +403,9 @@ public partial class GameManager : MonoBehaviour
         jsonData.AddField("tries", data.Tries);
 
         Hashtable postData = new Hashtable();
-        postData.Add("id", Instance.GetPlayerIdForBackEnd());
+        postData.Add("id", Instance.GetPlayerId());
         postData.Add("data", jsonData.Print(false));
-        NetworkManager.Instance.AddRequest(new StoreColonyRequest(data.ColonyId, postData, null, false));
+        NetworkManager.Instance.BeginNetworkRequest(new ColonyRequest(data.ColonyId, postData, null, false));
     }
 
     /// <summary>
@@ -414,23 +413,23 @@ public partial class GameManager : MonoBehaviour
     /// </summary>
     internal void LoadXPLevelData()
     {
-        if (DatasetsManager.HasSingletonInstance)
+        if (DatasetLoader.IsLoaded)
         {
             LoadXpLevelDatasets();
         }
         else
         {
-            DatasetsManager.DatasetsLoaded += LoadXpLevelDatasets;
+            DatasetLoader.OnFallback += LoadXpLevelDatasets;
             // The same subscribe-then-request pattern as LoadLevelConfig, here with a larger value
             // for the third argument.
-            NetworkManager.Instance.AddRequest(new DatasetsManager("/dataset", false, 100000));
+            NetworkManager.Instance.BeginNetworkRequest(new DatasetLoader("/dataset", false, 100000));
         }
     }
 
     private void LoadXpLevelDatasets()
     {
-        DatasetsManager.DatasetsLoaded -= LoadXpLevelDatasets;
-        DatasetsManager.GetDataset("xplevels", LoadXPLevelsFromString);
+        DatasetLoader.OnFallback -= LoadXpLevelDatasets;
+        DatasetLoader.RequestDataset("xplevels", LoadXPLevelsFromString);
     }
 
     private void LoadXPLevelsFromString(string response)
@@ -479,9 +478,9 @@ public partial class GameManager : MonoBehaviour
         }
         // The next level's required xp becomes the boundary only if that level is in the table; at
         // the top level the boundary is left as it was.
-        if (xpLevelInfo.ContainsKey(GetBookmarkedLevel() + 1))
+        if (xpLevelInfo.ContainsKey(GetPlayerLevel() + 1))
         {
-            SetNextXpBoundary(xpLevelInfo[GetBookmarkedLevel() + 1].requiredxp);
+            SetNextXpBoundary(xpLevelInfo[GetPlayerLevel() + 1].requiredxp);
         }
         CheckIfUserLevelUp();
     }
@@ -491,7 +490,7 @@ public partial class GameManager : MonoBehaviour
     /// </summary>
     internal void CheckIfUserLevelUp()
     {
-        int currLevel = GetBookmarkedLevel();
+        int currLevel = GetPlayerLevel();
         // A bookmarked level below 1 stops the check, so nothing is queued for such a player.
         if (currLevel < 1)
         {
@@ -534,7 +533,7 @@ public partial class GameManager : MonoBehaviour
                 availableLevelUps.Add(searchLevel);
 
                 // enable levelup icon
-                ShowLevelUpIcon();
+                ShowUnitIntros();
             }
             searchLevel++;
         }
@@ -550,7 +549,7 @@ public partial class GameManager : MonoBehaviour
 	        {
                 // The text shows the bookmarked level, not lvl.xplevel, so the bookmark must
                 // already point at the new level when this is called.
-                levelUpWindow.SetLevelText(Language.Get("LEVEL_UP_LEVEL") + " " + GetBookmarkedLevel());
+                levelUpWindow.SetLevelText(Language.Get("LEVEL_UP_LEVEL") + " " + GetPlayerLevel());
                 levelUpWindow.SetRewards(lvl.rewardgold, lvl.rewardrum, lvl.rewardskulls);
 	        }
         }
@@ -566,15 +565,15 @@ public partial class GameManager : MonoBehaviour
 
         if(!string.IsNullOrEmpty(NetworkManager.Instance.GetMemberKey()))
         {
-            player.SetFacebookID( NetworkManager.Instance.GetMemberKey() );
+            LocalPlayerData.SetLinkedAccountId( NetworkManager.Instance.GetMemberKey() );
         }
         
-        string playerId = NetworkManager.Instance.GetNetworkPlayerId();
-        if(NetworkManager.IsValidId(playerId))
+        string playerId = NetworkManager.Instance.PlayerId();
+        if(NetworkManager.IsAValidPlayerId(playerId))
         {
             // This player is already loaded, so the loading screen and the profile request are
             // both skipped.
-            if(player.GetId() == playerId)
+            if(LocalPlayerData.GetPlayerId() == playerId)
             {
                 return;
             }
@@ -607,7 +606,7 @@ public partial class GameManager : MonoBehaviour
         }
         else
         {
-            NetworkManager.Instance.AddRequest(new GetPlayerIdRequest(OnPlayerIdReceived, true));
+            NetworkManager.Instance.BeginNetworkRequest(new PlayerRequest(OnPlayerIdReceived, true));
         }
     }
 
@@ -635,6 +634,6 @@ public partial class GameManager : MonoBehaviour
         
         // Only the "playerid" string is sent on; the "version" field is kept in the cached file
         // but is not read here.
-        NetworkManager.Instance.AddRequest(new PlayerDataRequest(playerIdObj.str, OnPlayerLoaded, true));
+        NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(playerIdObj.str, true, playerDataReceived));
     }
 }

@@ -38,11 +38,11 @@ public partial class GameManager : MonoBehaviour {
                     File.Delete(idfile);
                 }
                 TutorialsManager.Instance.ForcedStart = true;
-                NetworkManager.Instance.RequestPlayerID(new PlayerIdCallback(new Action<string>(playerIDReceived), true));
+                NetworkManager.Instance.BeginNetworkRequest(new PlayerRequest(new Action<string>(OnPlayerIdReceived), true));
                 return;
             }
-            ffo = new PlayerData();
-            ffo.SetID(id_obj.str);
+            LocalPlayerData = new PlayerData();
+            LocalPlayerData.SetPlayerId(id_obj.str);
             Int32 nCoins = 0, nRum = 0, nSkulls = 0, nPearls = 0, nSpecialEvent = 0;
             jsonObj.GetField(ref nCoins, "gold");
             jsonObj.GetField(ref nRum, "rum");
@@ -50,36 +50,36 @@ public partial class GameManager : MonoBehaviour {
             jsonObj.GetField(ref nPearls, "pearls");
             jsonObj.GetField(ref nSpecialEvent, "special_event_valentine");
             // Negative balances from the server are clamped to zero.
-            ffo.SetCoins(Mathf.Max(0, nCoins));
-            ffo.SetRum(Mathf.Max(0, nRum));
-            ffo.SetSkulls(Mathf.Max(0, nSkulls));
-            ffo.SetPearls(Mathf.Max(0, nPearls));
-            ffo.SetSpecialEventCurrency(Mathf.Max(0, nSpecialEvent));
+            LocalPlayerData.SetGold(Mathf.Max(0, nCoins));
+            LocalPlayerData.SetRum(Mathf.Max(0, nRum));
+            LocalPlayerData.SetSkulls(Mathf.Max(0, nSkulls));
+            LocalPlayerData.SetGems(Mathf.Max(0, nPearls));
+            LocalPlayerData.SetTokens(Mathf.Max(0, nSpecialEvent));
             Int32 level = 0, xp = 0;
             jsonObj.GetField(ref level, "xplevel");
             jsonObj.GetField(ref xp, "xp");
-            ffo.SetLevel(level);
-            ffo.SetXP(xp);
+            LocalPlayerData.SetLevel(level);
+            LocalPlayerData.SetExperience(xp);
             // as getting xp and level from server happens at different times, make sure we've got correct max xp
-            if (ffq.ContainsKey(level + 1)) {
+            if (xpLevelInfo.ContainsKey(level + 1)) {
                 // Level-map keys run one higher than the server level. For example, server level 4
                 // reads the required XP from key 5.
-                SetMaxXP(ffq[level + 1].requiredXP); // indices on level map are one number higher than on server
+                SetNextXpBoundary(xpLevelInfo[level + 1].requiredxp); // indices on level map are one number higher than on server
             }
             JSONObject name_obj = jsonObj.GetField("name");
             if (name_obj && name_obj.IsString) {
-                ffo.SetName(name_obj.str);
+                LocalPlayerData.SetPlayerName(name_obj.str);
             }
             Int32 mansionLevel = 0;
             if (jsonObj.GetField(ref mansionLevel, "mansionlevel", 0)) {
-                ffo.SetMansionLevel(mansionLevel);
+                LocalPlayerData.SetMansionLevel(mansionLevel);
             }
             // "socialId" is read only from profile version 8 or higher. Older replies leave it
             // unset, and a missing version counts as -1.
             if (version >= 8) {
                 JSONObject socialId_obj = jsonObj.GetField("socialId");
                 if (socialId_obj && socialId_obj.IsString) {
-                    ffo.SetSocialID(socialId_obj.str);
+                    LocalPlayerData.SetSocialId(socialId_obj.str);
                 }
             }
             JSONObject rum_buff_time = jsonObj.GetField("rum_buff_end");
@@ -88,100 +88,100 @@ public partial class GameManager : MonoBehaviour {
                 // The server sends dates in Finnish culture format. If parsing fails, TryParse
                 // leaves MinValue, which counts as a boost that has already ended.
                 DateTime.TryParse(rum_buff_time.str, new CultureInfo("fi-FI"), DateTimeStyles.None, out rumBuffTime);
-                ffo.SetRumBoostEndTime(rumBuffTime);
+                LocalPlayerData.SetRumBoostEndTime(rumBuffTime);
             }
             JSONObject gold_buff_time = jsonObj.GetField("gold_buff_end");
             if (gold_buff_time && gold_buff_time.IsString) {
                 DateTime goldBuffTime = DateTime.MinValue;
                 DateTime.TryParse(gold_buff_time.str, new CultureInfo("fi-FI"), DateTimeStyles.None, out goldBuffTime);
-                ffo.SetCoinBoostEndTime(goldBuffTime);
+                LocalPlayerData.SetCoinBoostEndTime(goldBuffTime);
             }
             float coin_buff = 0, rum_buff = 0;
             jsonObj.GetField(ref coin_buff, "gold_buff");
             jsonObj.GetField(ref rum_buff, "rum_buff");
-            ffo.SetCoinBoostAmount(coin_buff);
-            ffo.SetRumBoostAmount(rum_buff);
+            LocalPlayerData.SetCoinBoostAmount(coin_buff);
+            LocalPlayerData.SetRumBoostAmount(rum_buff);
 
             //Special buff : from ads
             JSONObject special_rum_buff_time = jsonObj.GetField("special_rum_buff_end");
             if (special_rum_buff_time && special_rum_buff_time.IsString) {
                 DateTime rumBuffTime = DateTime.MinValue;
                 DateTime.TryParse(special_rum_buff_time.str, new CultureInfo("fi-FI"), DateTimeStyles.None, out rumBuffTime);
-                ffo.SetSpecialRumBoostEndTime(rumBuffTime);
+                LocalPlayerData.SetSpecialRumBoostEndTime(rumBuffTime);
             }
             JSONObject special_gold_buff_time = jsonObj.GetField("special_gold_buff_end");
             if (special_gold_buff_time && special_gold_buff_time.IsString) {
                 DateTime goldBuffTime = DateTime.MinValue;
                 DateTime.TryParse(special_gold_buff_time.str, new CultureInfo("fi-FI"), DateTimeStyles.None, out goldBuffTime);
-                ffo.SetSpecialCoinBoostEndTime(goldBuffTime);
+                LocalPlayerData.SetSpecialCoinBoostEndTime(goldBuffTime);
             }
             float special_coin_buff = 0, special_rum_buff = 0;
             jsonObj.GetField(ref special_coin_buff, "special_gold_buff");
             jsonObj.GetField(ref special_rum_buff, "special_rum_buff");
-            ffo.SetSpecialCoinBoostAmount(special_coin_buff);
-            ffo.SetSpecialRumBoostAmount(special_rum_buff);
+            LocalPlayerData.SetSpecialCoinBoostAmount(special_coin_buff);
+            LocalPlayerData.SetSpecialRumBoostAmount(special_rum_buff);
 
             //Pearl buff
             JSONObject pearl_rum_buff_time = jsonObj.GetField("pearl_rum_buff_end");
             if (pearl_rum_buff_time && pearl_rum_buff_time.IsString) {
                 DateTime rumBuffTime = DateTime.MinValue;
                 DateTime.TryParse(pearl_rum_buff_time.str, new CultureInfo("fi-FI"), DateTimeStyles.None, out rumBuffTime);
-                ffo.SetPearlRumBoostEndTime(rumBuffTime);
+                LocalPlayerData.SetPearlRumBoostEndTime(rumBuffTime);
             }
             JSONObject pearl_gold_buff_time = jsonObj.GetField("pearl_gold_buff_end");
             if (pearl_gold_buff_time && pearl_gold_buff_time.IsString) {
                 DateTime goldBuffTime = DateTime.MinValue;
                 DateTime.TryParse(pearl_gold_buff_time.str, new CultureInfo("fi-FI"), DateTimeStyles.None, out goldBuffTime);
-                ffo.SetPearlCoinBoostEndTime(goldBuffTime);
+                LocalPlayerData.SetPearlCoinBoostEndTime(goldBuffTime);
             }
             JSONObject pearl_leaderxp_buff_time = jsonObj.GetField("pearl_leaderxp_buff_end");
             if (pearl_leaderxp_buff_time && pearl_leaderxp_buff_time.IsString) {
                 DateTime goldBuffTime = DateTime.MinValue;
                 DateTime.TryParse(pearl_leaderxp_buff_time.str, new CultureInfo("fi-FI"), DateTimeStyles.None, out goldBuffTime);
-                ffo.SetPearlLeaderXpBoostEndTime(goldBuffTime);
+                LocalPlayerData.SetPearlLeaderXpBoostEndTime(goldBuffTime);
             }
             float pearl_coin_buff = 0, pearl_rum_buff = 0;
             jsonObj.GetField(ref pearl_coin_buff, "pearl_gold_buff");
             jsonObj.GetField(ref pearl_rum_buff, "pearl_rum_buff");
-            ffo.SetPearlCoinBoostAmount(pearl_coin_buff);
-            ffo.SetPearlRumBoostAmount(pearl_rum_buff);
+            LocalPlayerData.SetPearlCoinBoostAmount(pearl_coin_buff);
+            LocalPlayerData.SetPearlRumBoostAmount(pearl_rum_buff);
             float total_play_time = 0;
             jsonObj.GetField(ref total_play_time, "total_play_time");
-            ffo.SetTotalPlayTime(total_play_time);
+            LocalPlayerData.SetTotalPlayTime(total_play_time);
             Int32 barrels_sent = 0, barrels_recv = 0;
             jsonObj.GetField(ref barrels_sent, "barrels_sent");
             jsonObj.GetField(ref barrels_recv, "barrels_received");
-            ffo.SetBarrelsSent(barrels_sent);
-            ffo.SetBarrelsRecv(barrels_recv);
+            LocalPlayerData.SetBarrelsSent(barrels_sent);
+            LocalPlayerData.SetBarrelsRecv(barrels_recv);
             Int32 pvp_battle_count = 0, col_progress = 0, fame = 0, leaderResetCount = 0;
             jsonObj.GetField(ref pvp_battle_count, "pvp_battle_count");
             jsonObj.GetField(ref col_progress, "colonyprogress");
             jsonObj.GetField(ref fame, "notoriety");
             jsonObj.GetField(ref leaderResetCount, "leader_resets");
-            ffo.SetPvPBattleCount(pvp_battle_count);
-            ffo.SetColonyProgress(col_progress);
-            ffo.SetFame(fame);
-            ffo.SetLeaderResetCount(leaderResetCount);
+            LocalPlayerData.SetPvpBattles(pvp_battle_count);
+            LocalPlayerData.SetLastCampaignCompleted(col_progress);
+            LocalPlayerData.SetTrophies(fame);
+            LocalPlayerData.SetLeaderResetCount(leaderResetCount);
             Int32 towerLevel = 0;
             jsonObj.GetField(ref towerLevel, "lighthouse_level");
-            ffo.SetTowerLevel(towerLevel);
+            LocalPlayerData.SetTowerLevel(towerLevel);
             JSONObject tut_time = jsonObj.GetField("tutorial_started");
             if (tut_time && tut_time.IsString) {
                 DateTime tutStartTime = DateTime.MinValue;
                 DateTime.TryParse(tut_time.str, new CultureInfo("fi-FI"), DateTimeStyles.None, out tutStartTime);
-                ffo.SetTutorialStartTime(tutStartTime);
+                LocalPlayerData.SetTutorialStartTime(tutStartTime);
             }
             string analyticsData = string.Empty;
             string pirateLvlFlags = string.Empty;
             jsonObj.GetField(ref analyticsData, "analytics_data");
             jsonObj.GetField(ref pirateLvlFlags, "pirate_level_flags");
-            ffo.SetAnalyticsData(analyticsData);
-            ffo.SetPirateLevelFlags(pirateLvlFlags);
+            LocalPlayerData.SetAnalyticsData(analyticsData);
+            LocalPlayerData.SetPirateLevelFlags(pirateLvlFlags);
             Int32 failedAttacks = 0, failedDefenses = 0;
             jsonObj.GetField(ref failedAttacks, "failed_attacks_in_row");
             jsonObj.GetField(ref failedDefenses, "failed_defences_in_row");
-            ffo.SetStraightFailedAttacks(failedAttacks);
-            ffo.SetStraightFailedDefenses(failedDefenses);
+            LocalPlayerData.SetStraightFailedAttacks(failedAttacks);
+            LocalPlayerData.SetStraightFailedDefenses(failedDefenses);
 
             JSONObject inviteObj = jsonObj.GetField("invitations");
             if (inviteObj && inviteObj.Count > 0) {
@@ -190,7 +190,7 @@ public partial class GameManager : MonoBehaviour {
                     if (!currentInvite || !currentInvite.IsString)
                         continue;
 
-                    ffo.GetFriendInvites().Add(currentInvite.str);
+                    LocalPlayerData.GetFriendInvites().Add(currentInvite.str);
                 }
             }
 
@@ -199,59 +199,59 @@ public partial class GameManager : MonoBehaviour {
             // A missing "lang" falls back to the current language, and an empty one falls back to
             // "EN".
             if (string.IsNullOrEmpty(lang))
-                ffo.SetLanguage("EN");
+                LocalPlayerData.SetLanguage("EN");
             else
-                ffo.SetLanguage(lang);
+                LocalPlayerData.SetLanguage(lang);
 
             // The language is applied only when it differs from the current one.
-            if (ffo.GetLanguage() != Language.CurrentLanguageString())
-                Language.ApplyLanguage(ffo.GetLanguage());
+            if (LocalPlayerData.GetLanguage() != Language.CurrentLanguageString())
+                Language.ApplyLanguage(LocalPlayerData.GetLanguage());
 
             // A known brawl level triggers a brawl date query. Without one, an existing player
             // (mansion level above 1) has their league fetched separately. New players get
             // neither.
             if (jsonObj.HasField("brawl_lvl")) {
-                ffo.SetBrawlLvl((int)jsonObj["brawl_lvl"].n);
+                LocalPlayerData.SetBrawlLvl((int)jsonObj["brawl_lvl"].n);
                 DoBrawlQuery(true);
             }
-            else if (ffo.GetMansionLevel() > 1) {
+            else if (LocalPlayerData.GetMansionLevel() > 1) {
                 //if player already has mansion level (games detected this is not a new player) fetch the user league properties again
-                NetworkManager.Instance.QueueInstruction(new HttpGetUserLeagueConstruct(Instance.get_player_id(), new Action<string>(playerLeagueReceived), null, false));
+                NetworkManager.Instance.BeginNetworkRequest(new PlayerLeagueInfoRequest(Instance.GetPlayerId(), new Action<string>(playerLeagueReceived), null, false));
             }
 
             // Missing brawl fields get defaults: -1 for the brawl number and 0 for the others.
             // Values from an earlier load are not carried over.
             if (jsonObj.HasField("brawl_nr"))
-                ffo.SetBrawlNr((int)jsonObj["brawl_nr"].n);
+                LocalPlayerData.SetBrawlNr((int)jsonObj["brawl_nr"].n);
             else
-                ffo.SetBrawlNr(-1);
+                LocalPlayerData.SetBrawlNr(-1);
 
             if (jsonObj.HasField("brawl_skull"))
-                ffo.SetBrawlSkull((int)jsonObj["brawl_skull"].n);
+                LocalPlayerData.SetBrawlSkull((int)jsonObj["brawl_skull"].n);
             else
-                ffo.SetBrawlSkull(0);
+                LocalPlayerData.SetBrawlSkull(0);
 
             if (jsonObj.HasField("brawl_prevLVL"))
-                ffo.SetBrawlPrevLvl((int)jsonObj["brawl_prevLVL"].n);
+                LocalPlayerData.SetBrawlPrevLvl((int)jsonObj["brawl_prevLVL"].n);
             else
-                ffo.SetBrawlPrevLvl(0);
+                LocalPlayerData.SetBrawlPrevLvl(0);
 
             if (jsonObj.HasField("brawl_prevPOS"))
-                ffo.SetBrawlPrevPos((int)jsonObj["brawl_prevPOS"].n);
+                LocalPlayerData.SetBrawlPrevPos((int)jsonObj["brawl_prevPOS"].n);
             else
-                ffo.SetBrawlPrevPos(0);
+                LocalPlayerData.SetBrawlPrevPos(0);
 
             if (jsonObj.HasField("brawl_pts"))
-                ffo.SetBrawlPoolPoints((int)jsonObj["brawl_pts"].n);
+                LocalPlayerData.SetBrawlPoolPoints((int)jsonObj["brawl_pts"].n);
             else
-                ffo.SetBrawlPoolPoints(0);
+                LocalPlayerData.SetBrawlPoolPoints(0);
 
             // unirate conditions already returned by the server?
             if (jsonObj.HasField("unirate_conditions"))
-                ffo.SetUniRateConditions(jsonObj["unirate_conditions"].str);
+                LocalPlayerData.SetRatingData(jsonObj["unirate_conditions"].str);
             else {
                 // get it again then
-                ffo.SetUniRateConditions(string.Empty);
+                LocalPlayerData.SetRatingData(string.Empty);
                 // An empty value is stored first, so nothing from earlier is used while the query
                 // runs.
                 DoUniRateQuery(true);
@@ -259,49 +259,49 @@ public partial class GameManager : MonoBehaviour {
 
             // samsung
             if (jsonObj.HasField("samsung_free_used"))
-                ffo.SetSamsungPurchaseUsed(jsonObj["samsung_free_used"].b);
+                LocalPlayerData.SetSamsungPurchaseUsed(jsonObj["samsung_free_used"].b);
             else
-                ffo.SetSamsungPurchaseUsed(false);
+                LocalPlayerData.SetSamsungPurchaseUsed(false);
 
             // offline data login
             if (jsonObj.HasField("_offline_id") && jsonObj["_offline_id"].IsString)
-                ffo.SetOfflineDataLogin(jsonObj["_offline_id"].str);
+                LocalPlayerData.SetOfflineDataLogin(jsonObj["_offline_id"].str);
 
             string retentionReward = string.Empty;
             jsonObj.GetField(ref retentionReward, "retention_id");
-            ffo.SetRetentionReward(retentionReward);
+            LocalPlayerData.SetRetentionReward(retentionReward);
 
             // A missing donation request time becomes MinValue.
             if (jsonObj.HasField("donation_request_time") && jsonObj["donation_request_time"].IsString)
-                ffo.SetTribeDonationRequestTime(NetworkManager.UnixTimeStampToDateTime(jsonObj["donation_request_time"].str));
+                LocalPlayerData.SetLastDonationTime(NetworkManager.UnixTimeStampToDateTime(jsonObj["donation_request_time"].str));
             else
-                ffo.SetTribeDonationRequestTime(DateTime.MinValue);
+                LocalPlayerData.SetLastDonationTime(DateTime.MinValue);
 
             // Social details or friends may have loaded before the profile, so their handlers are
             // run now that player data exists.
             if (SocialManager.Instance.IsAuthenticated())
-                OnMyDetailsReceived();
+                OnFacebookLogin();
             if (SocialManager.Instance.IsFriendsLoaded())
-                OnMyFriendsReceived();
+                OnProfilesLoaded(true);
 
             JSONObject tribe_obj = jsonObj.GetField("tribe");
             if (tribe_obj && tribe_obj.IsString) {
-                SetPlayerTribeId(tribe_obj.str);
+                setTribeId(tribe_obj.str);
             }
 
             JSONObject fb_obj = jsonObj.GetField("facebook_id");
             if (fb_obj && fb_obj.IsString) {
-                ffo.SetFacebookIDHASH(NetworkManager.UnHash(fb_obj.str));
+                LocalPlayerData.SetLinkedAccountId(NetworkManager.DecodeFromBase64(fb_obj.str));
             }
 
             JSONObject tribe_chat_id_obj = jsonObj.GetField("tribechatid");
             if (tribe_chat_id_obj && tribe_chat_id_obj.IsString) {
-                ffo.SetTribeChatID(tribe_chat_id_obj.str);
+                LocalPlayerData.SetTribeChatID(tribe_chat_id_obj.str);
             }
 
             int level_wall = 1;
             jsonObj.GetField(ref level_wall, "walllevel");
-            ffo.SetShieldLevel(level_wall);
+            LocalPlayerData.SetShieldLevel(level_wall);
 
             int inGameSessionCount = 1;
             jsonObj.GetField(ref inGameSessionCount, "_session_count");
@@ -310,11 +310,11 @@ public partial class GameManager : MonoBehaviour {
             int gameStartedDays = -1;
             JSONObject creationObj = jsonObj.GetField("created");
             if (creationObj && creationObj.IsString) {
-                DateTime creationDate = NetworkManager.UTCDateTimeNow();
+                DateTime creationDate = NetworkManager.GetCurrentUTCTime();
                 // Only a parsable creation date gives an age. Otherwise -1 is passed on to the
                 // notification and stronghold code.
                 if (DateTime.TryParse(creationObj.str, out creationDate)) {
-                    TimeSpan diff = NetworkManager.UTCDateTimeNow() - creationDate;
+                    TimeSpan diff = NetworkManager.GetCurrentUTCTime() - creationDate;
                     // The fractional part is cut off. For example, 2.9 days gives 2.
                     gameStartedDays = (int)diff.TotalDays;
                 }
@@ -322,30 +322,30 @@ public partial class GameManager : MonoBehaviour {
 
             JSONObject shield_obj = jsonObj.GetField("shield");
             if (shield_obj && shield_obj.IsString) {
-                ffo.SetShieldEndTimeSeconds(NetworkManager.UnixTimeStampToDateTime(shield_obj.str));
+                LocalPlayerData.SetShieldEndTimeSeconds(NetworkManager.UnixTimeStampToDateTime(shield_obj.str));
             }
             else {
                 // With no shield on the server, the shield ends now, so the player is treated as
                 // unshielded.
-                ffo.SetShieldEndTimeSeconds(NetworkManager.UTCDateTimeNow());
+                LocalPlayerData.SetShieldEndTimeSeconds(NetworkManager.GetCurrentUTCTime());
             }
 
             JSONObject support_id_obj = jsonObj.GetField("support_id");
             if (support_id_obj && support_id_obj.IsString) {
                 // The server id comes first, then a temporary id from NetworkManager, and only
                 // then a fresh GUID. This way an existing id is not replaced.
-                ffo.SetSupportId(support_id_obj.str);
+                LocalPlayerData.SetSupportId(support_id_obj.str);
             }
-            else if (!string.IsNullOrEmpty(NetworkManager.Instance.get_tmp_support_id())) {
-                ffo.SetSupportId(NetworkManager.Instance.get_tmp_support_id());
+            else if (!string.IsNullOrEmpty(NetworkManager.Instance.SupportId())) {
+                LocalPlayerData.SetSupportId(NetworkManager.Instance.SupportId());
             }
             else {
-                ffo.SetSupportId(System.Guid.NewGuid().ToString());
+                LocalPlayerData.SetSupportId(System.Guid.NewGuid().ToString());
             }
 
             int nrOfAttacksDefended = 0;
             jsonObj.GetField(ref nrOfAttacksDefended, "defences_total");
-            ffo.SetNrOfAttacksDefended(nrOfAttacksDefended);
+            LocalPlayerData.SetPvpDefends(nrOfAttacksDefended);
 
             DateTime leaderRespawn_time = DateTime.MinValue;
             JSONObject leader_respawn_time_obj = jsonObj.GetField("leader_respawntime");
@@ -354,24 +354,24 @@ public partial class GameManager : MonoBehaviour {
                 // written, so an old value never survives a reload.
                 DateTime.TryParse(leader_respawn_time_obj.str, new CultureInfo("fi-FI"), DateTimeStyles.None, out leaderRespawn_time);
             }
-            ffo.SetLeaderRespawnTime(leaderRespawn_time);
+            LocalPlayerData.SetLeaderRespawnTime(leaderRespawn_time);
 
             JSONObject last_event_obj = jsonObj.GetField("last_event");
             if (last_event_obj && last_event_obj.IsString) {
                 eEventType lastSetEventType = eEventType.NONE;
                 ToolKit.TryParseEnum<eEventType>(ref lastSetEventType, last_event_obj.str);
-                ffo.SetLastEvent(lastSetEventType);
+                LocalPlayerData.SetCurrentEventType(lastSetEventType);
             }
 
             if (jsonObj.HasField("longest_streak")) {
                 fgc = (int)jsonObj["longest_streak"].n;
                 // Called on both branches so the streak display refreshes even when the server
                 // sent no longest streak.
-                Call_UpdateBrawlStreak(-1); // update with default values, longest winstreak might have been updated
+                SetFreePremiumBuildings(-1); // update with default values, longest winstreak might have been updated
             }
             else {
                 fgc = 0;
-                Call_UpdateBrawlStreak(-1); // update with default values, longest winstreak might have been updated
+                SetFreePremiumBuildings(-1); // update with default values, longest winstreak might have been updated
             }
 
             if (jsonObj.HasField("cardSystem")) {
@@ -393,13 +393,13 @@ public partial class GameManager : MonoBehaviour {
             if (onPlayerLoaded != null)
                 onPlayerLoaded();
 
-            // strongholds
-            get_strongholds(true);
+            // the colonies (evil pirate strongholds)
+            LoadColonies();
 
             AdController.Init();
 
             // apply immunity buff gfx
-            if (NetworkManager.bStats)
+            if (NetworkManager.AdvertsEnabled)
                 Adverts.Instance.Reload_immunity_status();
 
             // load card packages
@@ -407,7 +407,7 @@ public partial class GameManager : MonoBehaviour {
             ChestManager.Init();
 
             // card rewards
-            NetworkManager.Instance.QueueInstruction(new HttpGetCardsGiftIntervalConstruct(Instance.get_player_id(), (string result) => {
+            NetworkManager.Instance.BeginNetworkRequest(new HttpGetCardsGiftIntervalConstruct(Instance.GetPlayerId(), (string result) => {
                 // The object may have been destroyed before the reply arrived. Unity's overloaded
                 // == makes a destroyed object compare equal to null.
                 if (this == null) return;
@@ -464,19 +464,19 @@ public partial class GameManager : MonoBehaviour {
             FacebookCombo.init();
             FacebookAndroid.setSessionLoginBehavior(FacebookSessionLoginBehavior.SSOOnly);
             // Friends are fetched each time a Facebook session opens.
-            FacebookManager.sessionOpenedEvent += Get_friends;
+            FacebookManager.sessionOpenedEvent += OnFacebookLogin;
 
             // check if we've got friends
-            NetworkManager.Instance.AddInstruction(new HttpGetListConstruct("/friends/" + get_player_id(),
+            NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/friends/" + GetPlayerId(),
                 new Hashtable() { { "start", 0 }, { "limit", 100 } },
                 registerFriends, false, 180));
 
             // immunity
-            NetworkManager.Instance.AddInstruction(new HttpGetStandardConstruct("/immunity_cooldown/" + get_player_id(), null,
-                (string result) => { ffo.SetImmunityJSONArray(new JSONObject(result)); }, false, 0));
+            NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/immunity_cooldown/" + GetPlayerId(), null,
+                (string result) => { LocalPlayerData.ReadTimedEndDates(new JSONObject(result)); }, false, 0));
 
             GetMyTribeInfo();
-            checkInbox();
+            RequestMessages();
 
             if (LoadingScreen.instance)
                 LoadingScreen.instance.Finish("PlayerDataLoaded");
@@ -486,22 +486,22 @@ public partial class GameManager : MonoBehaviour {
     public void GetMyTribeInfo() {
         // An empty tribe id means no tribe. The info is reset to default and the listeners are
         // still notified.
-        if (get_player_tribe_id() != string.Empty)
-            NetworkManager.Instance.AddInstruction(new HttpGetTribeBasicInfoConstruct(get_player_tribe_id(), true, tribeInfoReceived));
+        if (getTribeId() != string.Empty)
+            NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(getTribeId(), true, tribeInfoReceived));
         else {
-            ffo.SetTribeBasicInfo(default(TribeBasicInfo));
-            if (fff != null)
-                fff();
+            LocalPlayerData.SetTribe(default(TribeBasicInfo));
+            if (OnGangProfileUpdateEvt != null)
+                OnGangProfileUpdateEvt();
         }
     }
 
     void playerLeagueReceived(string inJsonData) {
         JSONObject jsonObj = new JSONObject(inJsonData);
         if (jsonObj.HasField("brawl_lvl"))
-            ffo.SetBrawlLvl((int)jsonObj["brawl_lvl"].n);
+            LocalPlayerData.SetBrawlLvl((int)jsonObj["brawl_lvl"].n);
 
         if (jsonObj.HasField("brawl_nr"))
-            ffo.SetBrawlNr((int)jsonObj["brawl_nr"].n);
+            LocalPlayerData.SetBrawlNr((int)jsonObj["brawl_nr"].n);
         DoBrawlQuery(true);
     }
 
@@ -513,14 +513,14 @@ public partial class GameManager : MonoBehaviour {
 
         JSONObject tribe_basic_info_json = new JSONObject(tribeDetails);
         TribeBasicInfo newTribeInfo = new TribeBasicInfo(tribe_basic_info_json);
-        ffo.SetTribeBasicInfo(newTribeInfo);
-        if (fff != null)
-            fff();
+        LocalPlayerData.SetTribe(newTribeInfo);
+        if (OnGangProfileUpdateEvt != null)
+            OnGangProfileUpdateEvt();
     }
 
     internal void updatePlayerProps() {
-        if (!string.IsNullOrEmpty(get_player_id()) && NetworkManager.Instance)
-            NetworkManager.Instance.QueueInstruction(new HttpGetUserPropsConstruct(get_player_id(), false, new Action<string>(playerTribeIdReceived)));
+        if (!string.IsNullOrEmpty(GetPlayerId()) && NetworkManager.Instance)
+            NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(GetPlayerId(), false, new Action<string>(playerTribeIdReceived)));
     }
 
     private void playerTribeIdReceived(string json) {
@@ -530,11 +530,11 @@ public partial class GameManager : MonoBehaviour {
 
         JSONObject jsonObj = new JSONObject(json);
         if (jsonObj.HasField("tribe")) {
-            SetPlayerTribeId(jsonObj["tribe"].str);
-            ffo.SetTribeId(get_player_tribe_id());
+            setTribeId(jsonObj["tribe"].str);
+            LocalPlayerData.SetTribeId(getTribeId());
         }
-        if (fff != null)
-            fff();
+        if (OnGangProfileUpdateEvt != null)
+            OnGangProfileUpdateEvt();
     }
 
     // brawl
@@ -550,7 +550,7 @@ public partial class GameManager : MonoBehaviour {
         // -1 means no end-date request is pending. The returned handle stops a second request from
         // being queued while one is outstanding.
         if (fhi == -1 && NetworkManager.Instance)
-            fhi = NetworkManager.Instance.AddInstruction(new HttpGetTimeLeftForEventConstruct("BRAWL_NEXT_END_DATE", new Action<string>(brawlNextEndDateRetrieved), fallback));
+            fhi = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("BRAWL_NEXT_END_DATE", new Action<string>(brawlNextEndDateRetrieved), fallback));
     }
 
     internal void brawlNextEndDateRetrieved(string result) {
@@ -564,7 +564,7 @@ public partial class GameManager : MonoBehaviour {
         if (jsonObj["value"] != null)
             fgg = Convert.ToDateTime(jsonObj["value"].str.Replace("\"", string.Empty)).ToUniversalTime();
         else
-            fgg = NetworkManager.UTCDateTimeNow().ToUniversalTime();
+            fgg = NetworkManager.GetCurrentUTCTime().ToUniversalTime();
 
         // Clearing the handle allows the next tryBrawlEndDate call to queue a new request. A
         // literal "null" reply returns early and leaves the handle set.
@@ -573,8 +573,8 @@ public partial class GameManager : MonoBehaviour {
 
     internal void tryBrawlStartDate(bool fallback) {
         if (fhj == -1 && NetworkManager.Instance) {
-            fhj = NetworkManager.Instance.AddInstruction(
-                new HttpGetTimeLeftForEventConstruct("BRAWL_NEXT_START_DATE", new Action<string>(brawlNextStartDateRetrieved), fallback));
+            fhj = NetworkManager.Instance.BeginNetworkRequest(
+                new GameParameterRequest("BRAWL_NEXT_START_DATE", new Action<string>(brawlNextStartDateRetrieved), fallback));
         }
     }
 
@@ -608,10 +608,10 @@ public partial class GameManager : MonoBehaviour {
         // -1 means no league-data request is pending, so each query is queued at most once at a
         // time.
         if (fhk == -1)
-            fhk = NetworkManager.Instance.AddInstruction(new HttpGetLeaderBrawlDataConstruct(get_player_id(), new Action<string>(leaderBrawlDataReceived), null, false));
+            fhk = NetworkManager.Instance.BeginNetworkRequest(new PlayerLeagueInfoRequest(GetPlayerId(), new Action<string>(leaderBrawlDataReceived), null, false));
 
         if (fhl == -1)
-            fhl = NetworkManager.Instance.AddInstruction(new HttpGetTimeLeftForEventConstruct("BRAWL_COMBAT_ENABLED", new Action<string>(brawlEnabledFlagReceived), false));
+            fhl = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("BRAWL_COMBAT_ENABLED", new Action<string>(brawlEnabledFlagReceived), false));
 
         // MaxValue stands for an unknown end date until brawlNextEndDateRetrieved stores the
         // reply.
@@ -636,32 +636,32 @@ public partial class GameManager : MonoBehaviour {
         }
 
         if (jsonObj.HasField("brawl_lvl"))
-            ffo.SetBrawlLvl((int)jsonObj["brawl_lvl"].n);
+            LocalPlayerData.SetBrawlLvl((int)jsonObj["brawl_lvl"].n);
 
         if (jsonObj.HasField("brawl_nr"))
-            ffo.SetBrawlNr((int)jsonObj["brawl_nr"].n);
+            LocalPlayerData.SetBrawlNr((int)jsonObj["brawl_nr"].n);
         else
-            ffo.SetBrawlNr(-1);
+            LocalPlayerData.SetBrawlNr(-1);
 
         if (jsonObj.HasField("brawl_skull"))
-            ffo.SetBrawlSkull((int)jsonObj["brawl_skull"].n);
+            LocalPlayerData.SetBrawlSkull((int)jsonObj["brawl_skull"].n);
         else
-            ffo.SetBrawlSkull(0);
+            LocalPlayerData.SetBrawlSkull(0);
 
         if (jsonObj.HasField("brawl_prevLVL"))
-            ffo.SetBrawlPrevLvl((int)jsonObj["brawl_prevLVL"].n);
+            LocalPlayerData.SetBrawlPrevLvl((int)jsonObj["brawl_prevLVL"].n);
         else
-            ffo.SetBrawlPrevLvl(0);
+            LocalPlayerData.SetBrawlPrevLvl(0);
 
         if (jsonObj.HasField("brawl_prevPOS"))
-            ffo.SetBrawlPrevPos((int)jsonObj["brawl_prevPOS"].n);
+            LocalPlayerData.SetBrawlPrevPos((int)jsonObj["brawl_prevPOS"].n);
         else
-            ffo.SetBrawlPrevPos(0);
+            LocalPlayerData.SetBrawlPrevPos(0);
 
         if (jsonObj.HasField("brawl_pts"))
-            ffo.SetBrawlPoolPoints((int)jsonObj["brawl_pts"].n);
+            LocalPlayerData.SetBrawlPoolPoints((int)jsonObj["brawl_pts"].n);
         else
-            ffo.SetBrawlPoolPoints(0);
+            LocalPlayerData.SetBrawlPoolPoints(0);
 
         fhk = -1;
     }
@@ -676,14 +676,14 @@ public partial class GameManager : MonoBehaviour {
 
     internal void ActivateBrawl() {
         JSONObject json = new JSONObject(JSONObject.Type.OBJECT);
-        json.AddField("player_id", GameManager.Instance.get_player_id());
-        NetworkManager.Instance.AddInstruction(new HttpGetStandardConstruct("/activate_pvp/" + GameManager.Instance.get_player_id(), new Hashtable() { { "data", json.Print() } },
+        json.AddField("player_id", GameManager.Instance.GetPlayerId());
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/activate_pvp/" + GameManager.Instance.GetPlayerId(), new Hashtable() { { "data", json.Print() } },
             new Action<string>(brawlActivatedWithNotorietyValue), false, 0));
 
         // The forced start coroutine is skipped when that flag is set. The timer coroutines always
         // start.
         if (!fho) {
-            StartCoroutine(ForceBrawlStart());
+            StartCoroutine(DownloadRemotePlayersData());
         }
         StartCoroutine(BrawlTimerCheck());
         StartCoroutine(LighthouseTimerCheck());
@@ -700,14 +700,14 @@ public partial class GameManager : MonoBehaviour {
         int fame = 0;
         jsonObj.GetField(ref fame, "notoriety");
         // A missing notoriety field sets the value to 0.
-        SetNotorietyValue(fame);
+        SetTroopLevel(fame);
 
         // new shield was calculated at the server, update the local time
         JSONObject shield_obj = jsonObj.GetField("shield");
         if (shield_obj && shield_obj.IsString)
-            ffo.SetShieldEndTimeSeconds(NetworkManager.UnixTimeStampToDateTime(shield_obj.str));
+            LocalPlayerData.SetShieldEndTimeSeconds(NetworkManager.UnixTimeStampToDateTime(shield_obj.str));
         else
-            ffo.SetShieldEndTimeSeconds(NetworkManager.UTCDateTimeNow());
+            LocalPlayerData.SetShieldEndTimeSeconds(NetworkManager.GetCurrentUTCTime());
 
         if (BuildingManager.Instance != null)
             BuildingManager.Instance.EnableMovement(eBuildingType.LIGHTHOUSE);
@@ -715,7 +715,7 @@ public partial class GameManager : MonoBehaviour {
 
     internal bool has_player_info(string id) {
         // Returns false while the cache is null rather than throwing.
-        return fez == null ? false : fez.ContainsKey(id);
+        return friendsCache == null ? false : friendsCache.ContainsKey(id);
     }
 
     internal void brawlEnemyUpdateDone(string clear_id) {
@@ -725,7 +725,7 @@ public partial class GameManager : MonoBehaviour {
         Hashtable data = new Hashtable();
         data.Add("start", 0);
         data.Add("limit", 100);
-        NetworkManager.Instance.QueueInstruction(new HttpGetStandardConstruct("/friends/" + get_player_id(), data, new Action<string>(registerFriends), false, 0));
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/friends/" + GetPlayerId(), data, new Action<string>(registerFriends), false, 0));
     }
 
     private void registerFriends(string request) {
@@ -734,7 +734,7 @@ public partial class GameManager : MonoBehaviour {
 
         // The cache is rebuilt from scratch on each reply, so players missing from the reply drop
         // out of it.
-        fez.Clear();
+        friendsCache.Clear();
         JSONObject jobject = new JSONObject(request);
         JSONObject ja = jobject.GetField("results");
         for (int i = 0; i < ja.Count; i++) {
@@ -745,19 +745,19 @@ public partial class GameManager : MonoBehaviour {
             // Entries without an id are skipped, because the id is the dictionary key.
             if (string.IsNullOrEmpty(id)) continue;
 
-            fez.Add(id, new PlayerInfo(id, jo));
+            friendsCache.Add(id, new PlayerInfo(id, jo));
         }
-        fgd = fez.Count;
-        if (ffd != null)
-            ffd();
+        fgd = friendsCache.Count;
+        if (onFriendListChange != null)
+            onFriendListChange();
     }
 
     internal List<PlayerInfo> GetCachedFriends() {
-        return fez.Values.ToList();
+        return friendsCache.Values.ToList();
     }
 
     internal PlayerInfo GetCachedPlayer(string player_id) {
-        foreach (PlayerInfo pp in fez.Values) {
+        foreach (PlayerInfo pp in friendsCache.Values) {
             if (pp.id != player_id)
                 continue;
             return pp;
@@ -775,7 +775,7 @@ public partial class GameManager : MonoBehaviour {
         if (!fhn && NetworkManager.Instance) {
             fhn = true;
 
-            HttpGetStandardConstruct req = new HttpGetStandardConstruct("/friends/request/" + Instance.get_player_id(), null,
+            HttpGetStandardConstruct req = new NetworkRequest("/friends/request/" + Instance.GetPlayerId(), null,
                 new Action<string>((response) => {
                     if (this == null) return;
 
@@ -784,8 +784,8 @@ public partial class GameManager : MonoBehaviour {
                     JSONObject jsonObj = new JSONObject(response);
                     JSONObject requests_obj = jsonObj.GetField("requests");
                     if (requests_obj) {
-                        ffa.Clear();
-                        ffb.Clear();
+                        receivedFriendRequests.Clear();
+                        sentFriendRequests.Clear();
                         for (Int32 i = 0; i < requests_obj.Count; i++) {
                             JSONObject invite_obj = requests_obj[i];
                             if (!invite_obj) continue;
@@ -803,18 +803,18 @@ public partial class GameManager : MonoBehaviour {
 
                                 // Requests this player received go to one list and requests this
                                 // player sent go to the other, decided by the sender id.
-                                if (invite.invite_from != get_player_id()) {
-                                    ffa.Add(invite);
+                                if (invite.invite_from != GetPlayerId()) {
+                                    receivedFriendRequests.Add(invite);
                                 }
                                 else {
-                                    ffb.Add(invite);
+                                    sentFriendRequests.Add(invite);
                                 }
 
                                 // Stop after the first match: removing from the dictionary while
                                 // it is being enumerated would throw on the next step.
-                                foreach (string invite_getter in fez.Keys) {
+                                foreach (string invite_getter in friendsCache.Keys) {
                                     if (invite_getter == invite.invite_from || invite_getter == invite.invite_to) {
-                                        fez.Remove(invite_getter);
+                                        friendsCache.Remove(invite_getter);
                                         refreshFriends = true;
                                         break;
                                     }
@@ -844,12 +844,12 @@ public partial class GameManager : MonoBehaviour {
                     // another check cannot start halfway through.
                     fhn = false;
 
-                    if (ffc != null)
-                        ffc();
+                    if (onSocialInviteCountChanged != null)
+                        onSocialInviteCountChanged();
                 }
                 ), false, 0);
 
-            NetworkManager.Instance.QueueInstruction(req);
+            NetworkManager.Instance.BeginNetworkRequest(req);
         }
     }
 }

@@ -5,13 +5,12 @@ using System.Globalization;
 using System.Text;
 using System.Collections;
 using System.Collections.Generic;
-using Holoville.HOTween.Plugins;
 
 public partial class GameManager : MonoBehaviour
 {
 	internal ChatMessageCountHandler GetChatMessageCountHandler()
 	{
-		return this.ffm;
+		return this._chatMessageCountHandler;
 	}
 
 	internal void OnInventoryDataReceived(string _data)
@@ -22,7 +21,7 @@ public partial class GameManager : MonoBehaviour
 		{
 			return;
 		}
-		this.frw().Clear();
+		this.GetTribeApplications().Clear();
 		JSONObject jsonobject = new JSONObject(_data, -2, false, false);
 		// Only a single-element outer array is read. Any other shape leaves the list cleared, but
 		// fhq is still reset and the event still fires, so listeners must handle an empty list.
@@ -33,14 +32,14 @@ public partial class GameManager : MonoBehaviour
 				while (enumerator.MoveNext())
 				{
 					JSONObject jsonobject2 = enumerator.Current;
-					this.frw().Add(jsonobject2.str);
+					this.GetTribeApplications().Add(jsonobject2.str);
 				}
 			}
 		}
 		this.fhq = false;
-		if (GameManager.ffe != null)
+		if (GameManager.onTribeRequestsChanged != null)
 		{
-			GameManager.ffe();
+			GameManager.onTribeRequestsChanged();
 		}
 	}
 
@@ -51,30 +50,30 @@ public partial class GameManager : MonoBehaviour
 		{
 			return;
 		}
-		this.frw().Clear();
+		this.GetTribeApplications().Clear();
 		JSONObject jsonobject = new JSONObject(_data, -2, false, false);
-		// A missing or non-container "applications" field leaves fry uncalled. fhq is still reset
-		// and fff still raised.
+		// A missing or non-container "applications" field leaves SetTribeRequestNumber uncalled. fhq is still reset
+		// and OnGangProfileUpdateEvt still raised.
 		if (jsonobject["applications"] != null && jsonobject["applications"].isContainer)
 		{
-			this.fry(jsonobject["applications"].list.Count);
+			this.SetTribeRequestNumber(jsonobject["applications"].list.Count);
 		}
 		this.fhq = false;
-		if (GameManager.fff != null)
+		if (GameManager.OnGangProfileUpdateEvt != null)
 		{
-			GameManager.fff();
+			GameManager.OnGangProfileUpdateEvt();
 		}
 	}
 
 	internal bool HasLocalBattleWith(string hashID)
 	{
-		if (this.ffb.Count > 0)
+		if (this.sentFriendRequests.Count > 0)
 		{
-			foreach (cj battle in this.ffb)
+			foreach (FriendInvite battle in this.sentFriendRequests)
 			{
-				// A battle matches in either direction: this player as afi against hashID as afj,
+				// A battle matches in either direction: this player as invite_from against hashID as invite_to,
 				// or the reverse.
-				if ((battle.afj == hashID && battle.afi == this.flm()) || (battle.afj == this.flm() && battle.afi == hashID))
+				if ((battle.invite_to == hashID && battle.invite_from == this.GetPlayerId()) || (battle.invite_to == this.GetPlayerId() && battle.invite_from == hashID))
 				{
 					return true;
 				}
@@ -87,52 +86,52 @@ public partial class GameManager : MonoBehaviour
 	{
 		// Saving is refused without a player id, because the id is both the request key and the
 		// "playerid" field.
-		if (string.IsNullOrEmpty(this.ffo.jfd()))
+		if (string.IsNullOrEmpty(this.LocalPlayerData.GetPlayerId()))
 		{
 			UnityEngine.Debug.LogError("GameManager.SavePlayerData() NOT SAVING SHIT NO PLAYERID", 0);
 			return;
 		}
 		JSONObject jsonobject = new JSONObject(JSONObject.Type.OBJECT);
 		jsonobject.AddField("version", PlayerData.PLAYER_DATA_VERSION);
-		jsonobject.AddField("playerid", this.ffo.jfd());
-		jsonobject.AddField("name", NetworkManager.ihq(this.ffo.jfn()));
-		jsonobject.AddField("facebook_id", NetworkManager.iht(this.ffo.jff()));
-		jsonobject.AddField("gold", this.ffo.jfr());
-		jsonobject.AddField("rum", this.ffo.jft());
-		jsonobject.AddField("skulls", this.ffo.jfv());
-		jsonobject.AddField("pearls", this.ffo.jfx());
-		jsonobject.AddField("special_event_valentine", this.ffo.jfz());
-		jsonobject.AddField("xp", this.ffo.jgf());
-		jsonobject.AddField("xplevel", this.ffo.jgh());
-		jsonobject.AddField("mansionlevel", this.ffo.jgj());
-		jsonobject.AddField("lighthouse_level", this.ffo.joa());
-		jsonobject.AddField("colonyprogress", this.ffo.jgp());
-		jsonobject.AddField("tribechatid", this.ffo.jfl());
-		jsonobject.AddField("gold_buff", this.ffo.jhp());
+		jsonobject.AddField("playerid", this.LocalPlayerData.GetPlayerId());
+		jsonobject.AddField("name", NetworkManager.EscapeUrl(this.LocalPlayerData.GetPlayerName()));
+		jsonobject.AddField("facebook_id", NetworkManager.EncodeToBase64(this.LocalPlayerData.GetLinkedAccountId()));
+		jsonobject.AddField("gold", this.LocalPlayerData.GetGold());
+		jsonobject.AddField("rum", this.LocalPlayerData.GetRum());
+		jsonobject.AddField("skulls", this.LocalPlayerData.GetSkulls());
+		jsonobject.AddField("pearls", this.LocalPlayerData.GetGems());
+		jsonobject.AddField("special_event_valentine", this.LocalPlayerData.GetTokens());
+		jsonobject.AddField("xp", this.LocalPlayerData.GetExperience());
+		jsonobject.AddField("xplevel", this.LocalPlayerData.GetLevel());
+		jsonobject.AddField("mansionlevel", this.LocalPlayerData.GetMansionLevel());
+		jsonobject.AddField("lighthouse_level", this.LocalPlayerData.GetTowerLevel());
+		jsonobject.AddField("colonyprogress", this.LocalPlayerData.GetLastCampaignCompleted());
+		jsonobject.AddField("tribechatid", this.LocalPlayerData.GetTribeChatID());
+		jsonobject.AddField("gold_buff", this.LocalPlayerData.GetCoinBoostAmount());
 		// All dates are written with the fixed fi-FI culture so the text format does not depend on
 		// the device locale. Reading code must parse with the same culture, so change every one of
 		// these together.
-		jsonobject.AddField("gold_buff_end", this.ffo.jhn().ToString(new CultureInfo("fi-FI")));
-		jsonobject.AddField("rum_buff", this.ffo.jif());
-		jsonobject.AddField("rum_buff_end", this.ffo.jid().ToString(new CultureInfo("fi-FI")));
-		jsonobject.AddField("pearl_gold_buff", this.ffo.jht());
-		jsonobject.AddField("pearl_rum_buff", this.ffo.jij());
-		jsonobject.AddField("pearl_rum_buff_end", this.ffo.jih().ToString(new CultureInfo("fi-FI")));
-		jsonobject.AddField("pearl_gold_buff_end", this.ffo.jhr().ToString(new CultureInfo("fi-FI")));
-		jsonobject.AddField("special_gold_buff", this.ffo.jib());
-		jsonobject.AddField("special_rum_buff", this.ffo.jin());
-		jsonobject.AddField("special_gold_buff_end", this.ffo.jhz().ToString(new CultureInfo("fi-FI")));
-		jsonobject.AddField("special_rum_buff_end", this.ffo.jil().ToString(new CultureInfo("fi-FI")));
-		jsonobject.AddField("walllevel", this.ffo.jgl());
-		jsonobject.AddField("total_play_time", this.ffo.jkh());
-		jsonobject.AddField("tutorial_started", this.ffo.jna().ToString(new CultureInfo("fi-FI")));
-		jsonobject.AddField("analytics_data", this.ffo.jmy());
-		jsonobject.AddField("unirate_conditions", this.ffo.jmw());
-		jsonobject.AddField("pirate_level_flags", this.ffo.jln());
-		jsonobject.AddField("support_id", this.ffo.jok());
-		jsonobject.AddField("last_event", this.fgl.ToString());
-		jsonobject.AddField("lang", this.ffo.jom());
-		jsonobject.AddField("retention_id", this.ffo.joq());
+		jsonobject.AddField("gold_buff_end", this.LocalPlayerData.GetCoinBoostEndTime().ToString(new CultureInfo("fi-FI")));
+		jsonobject.AddField("rum_buff", this.LocalPlayerData.GetRumBoostAmount());
+		jsonobject.AddField("rum_buff_end", this.LocalPlayerData.GetRumBoostEndTime().ToString(new CultureInfo("fi-FI")));
+		jsonobject.AddField("pearl_gold_buff", this.LocalPlayerData.GetPearlCoinBoostAmount());
+		jsonobject.AddField("pearl_rum_buff", this.LocalPlayerData.GetPearlRumBoostAmount());
+		jsonobject.AddField("pearl_rum_buff_end", this.LocalPlayerData.GetPearlRumBoostEndTime().ToString(new CultureInfo("fi-FI")));
+		jsonobject.AddField("pearl_gold_buff_end", this.LocalPlayerData.GetPearlCoinBoostEndTime().ToString(new CultureInfo("fi-FI")));
+		jsonobject.AddField("special_gold_buff", this.LocalPlayerData.GetSpecialCoinBoostAmount());
+		jsonobject.AddField("special_rum_buff", this.LocalPlayerData.GetSpecialRumBoostAmount());
+		jsonobject.AddField("special_gold_buff_end", this.LocalPlayerData.GetSpecialCoinBoostEndTime().ToString(new CultureInfo("fi-FI")));
+		jsonobject.AddField("special_rum_buff_end", this.LocalPlayerData.GetSpecialRumBoostEndTime().ToString(new CultureInfo("fi-FI")));
+		jsonobject.AddField("walllevel", this.LocalPlayerData.GetShieldLevel());
+		jsonobject.AddField("total_play_time", this.LocalPlayerData.GetTotalPlayTime());
+		jsonobject.AddField("tutorial_started", this.LocalPlayerData.GetTutorialStartTime().ToString(new CultureInfo("fi-FI")));
+		jsonobject.AddField("analytics_data", this.LocalPlayerData.GetAnalyticsData());
+		jsonobject.AddField("unirate_conditions", this.LocalPlayerData.GetRatingData());
+		jsonobject.AddField("pirate_level_flags", this.LocalPlayerData.GetPirateLevelFlags());
+		jsonobject.AddField("support_id", this.LocalPlayerData.GetSupportId());
+		jsonobject.AddField("last_event", this.specialEventType.ToString());
+		jsonobject.AddField("lang", this.LocalPlayerData.GetLanguage());
+		jsonobject.AddField("retention_id", this.LocalPlayerData.GetRetentionReward());
 		// The push token is sent only when it is non-empty and differs from the last one sent. fhr
 		// records what was sent, so later saves omit it.
 		if (this.fhr != NotificationManager.m_NotificationToken && NotificationManager.m_NotificationToken != string.Empty)
@@ -148,7 +147,7 @@ public partial class GameManager : MonoBehaviour
 			this.fey = null;
 			if (this.fhs != -1)
 			{
-				NetworkManager.Instance.igr(this.fhs);
+				NetworkManager.Instance.CancelNetworkRequest(this.fhs);
 			}
 			GameManager gameManager = this;
 			NetworkManager instance = NetworkManager.Instance;
@@ -156,21 +155,21 @@ public partial class GameManager : MonoBehaviour
 			Hashtable hashtable = new Hashtable();
 			hashtable.Add("id", text);
 			hashtable.Add("data", jsonobject.Print(false));
-			gameManager.fhs = instance.igp(new q(id, hashtable, new Action<string>(this.OnPlayerSaveCallbackReceived), false));
+			gameManager.fhs = instance.BeginNetworkRequest(new PlayerRequest2(id, hashtable, new Action<string>(this.OnPlayerSaveCallbackReceived), false));
 			return;
 		}
 		// fey holds the latest deferred snapshot. The coroutine starts only when none is pending,
 		// so repeated calls replace the payload instead of starting more coroutines.
 		if (this.fey == null)
 		{
-			base.StartCoroutine(this.fuk());
+			base.StartCoroutine(this.WaitForNetworkManager());
 		}
 		GameManager gameManager2 = this;
 		string id2 = text;
 		Hashtable hashtable2 = new Hashtable();
 		hashtable2.Add("id", text);
 		hashtable2.Add("data", jsonobject.Print(false));
-		gameManager2.fey = new q(id2, hashtable2, new Action<string>(this.OnPlayerSaveCallbackReceived), false);
+		gameManager2.fey = new PlayerRequest2(id2, hashtable2, new Action<string>(this.OnPlayerSaveCallbackReceived), false);
 	}
 
 	private void OnPlayerSaveCallbackReceived(string _data)
@@ -181,16 +180,16 @@ public partial class GameManager : MonoBehaviour
 		}
 		// Marks that no safe save is pending, so the next safe save has nothing to cancel.
 		this.fhs = -1;
-		if (GameManager.ffg != null)
+		if (GameManager.accountUpdated != null)
 		{
-			GameManager.ffg();
+			GameManager.accountUpdated();
 		}
 	}
 
 	internal void LoadLevel(int level, LevelType type)
 	{
 		// The player's stronghold defaults the id to the local player's id. Other types get an empty id.
-		this.LoadLevel(level, type, (type != LevelType.PLAYER_STRONGHOLD) ? string.Empty : Instance.flm(), string.Empty, string.Empty);
+		this.LoadLevel(level, type, (type != LevelType.PLAYER_STRONGHOLD) ? string.Empty : Instance.GetPlayerId(), string.Empty, string.Empty);
 	}
 
 	internal void LoadLevel(int level, LevelType type, string id, string persist, string file_name)
@@ -200,26 +199,27 @@ public partial class GameManager : MonoBehaviour
 		// visit counter.
 		if (type == LevelType.FRIEND_STRONGHOLD)
 		{
-			NetworkManager.Instance.igo(new bb(id, true, new Action<string>(delegate(string _www_data)
+			NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(id, true, new Action<string>(delegate(string _www_data)
 			{
 			})));
-			PlayerData player_data = this.ffo;
-			player_data.jkk(player_data.jkj() + 1);
+			PlayerData player_data = this.LocalPlayerData;
+			player_data.SetFriendsVisited(player_data.GetFriendsVisited() + 1);
 		}
-		if (GameManager.fic != null)
+		if (GameManager.OnLevelLoadRequested != null)
 		{
-			GameManager.fic(type);
+			GameManager.OnLevelLoadRequested(type);
 		}
-		// Level data is set before fum starts, since the coroutine works from fgz, fht and fhu.
-		this.fgz = new LevelData(level, type, id, persist);
-		this.fht = file_name;
-		this.fhu = level;
-		base.StartCoroutine(this.fum());
+		// Level data is set before WaitForFirstLoadingScreen starts: the Loader scene it loads is
+		// the trampoline, whose LoadLevelCoroutine pass loads levelToLoad or newDynamicLevelId.
+		this.activeLevelData = new LevelData(level, type, id, persist);
+		this.levelToLoad = file_name;
+		this.newDynamicLevelId = level;
+		base.StartCoroutine(this.WaitForFirstLoadingScreen());
 	}
 
 	internal void LoadLevel(string level, LevelType type)
 	{
-		this.LoadLevel(level, type, (type != LevelType.PLAYER_STRONGHOLD) ? string.Empty : Instance.flm(), string.Empty);
+		this.LoadLevel(level, type, (type != LevelType.PLAYER_STRONGHOLD) ? string.Empty : Instance.GetPlayerId(), string.Empty);
 	}
 
 	internal void LoadLevel(string level, LevelType type, string id, string persist)
@@ -250,32 +250,32 @@ public partial class GameManager : MonoBehaviour
 		}
 		// The handler is removed before loading so this bundle cannot call it again.
 		bundle.OnLoaded -= new AssetBundleRequest.BundleDelegate(this.loadLevelBundle);
-		bundle.LoadResource(this.fhw + "_shared");
+		bundle.LoadResource(this.levelToLoad + "_shared");
 		UnityEngine.Object.Destroy(bundle);
-		// fhv records that the shared part has loaded.
-		this.fhv = true;
+		// sharedBundleLoaded records that the shared part has loaded.
+		this.sharedBundleLoaded = true;
 	}
 
 	private void loadSharedLevelBundle(AssetBundleRequest bundle)
 	{
-		this.fhx = null;
-		bundle.LoadResource(this.fhw);
+		this.assetRequest = null;
+		bundle.LoadResource(this.levelToLoad);
 		bundle.OnLoaded -= new AssetBundleRequest.BundleDelegate(this.loadSharedLevelBundle);
 		UnityEngine.Object.Destroy(bundle);
-		base.StartCoroutine(this.fup());
+		base.StartCoroutine(this.LoadingLevelRoutine());
 	}
 
 	private void OnLevelWasLoaded(int level)
 	{
-		base.StartCoroutine(this.fuq(level));
+		base.StartCoroutine(this.LoadLevelCoroutine(level));
 	}
 
 	internal void LoadLeadersAndTreasures()
 	{
-		Instance.ftd();
+		Instance.LoadLevelConfig();
 		UnitManager.Instance.LoadUnits();
 		Instance.LoadColonies();
-		Instance.fso();
+		Instance.updatePlayerProps();
 	}
 
 	internal void SetLeader(UnitTypes type)
@@ -286,11 +286,11 @@ public partial class GameManager : MonoBehaviour
 	internal void ShowUnitIntros()
 	{
 		// Nothing happens while fhz is set or the intro queue is empty.
-		if (this.fhz || this.ffz.Count == 0)
+		if (this.fhz || this.availableLevelUps.Count == 0)
 		{
 			return;
 		}
-		base.StartCoroutine(this.fuv());
+		base.StartCoroutine(this.HandleXPEvent());
 	}
 
 	private bool CanShowUnitIntro()
@@ -305,14 +305,14 @@ public partial class GameManager : MonoBehaviour
 		// With no app parameter the daily card game counts as active. The parameter is a bool, and
 		// false turns it off.
 		int state = 1;
-		if (LocalGame.hpj != null && LocalGame.hpj.HasField("DailyCardGame"))
+		if (LocalGame.appParameters != null && LocalGame.appParameters.HasField("DailyCardGame"))
 		{
 			string key = "DailyCardGame";
 			JSONObject field;
 			// HasField was already checked above, so this branch always takes the field.
-			if (LocalGame.hpj.HasField(key))
+			if (LocalGame.appParameters.HasField(key))
 			{
-				field = LocalGame.hpj.GetField("DailyCardGame");
+				field = LocalGame.appParameters.GetField("DailyCardGame");
 			}
 			else
 			{
@@ -344,14 +344,14 @@ public partial class GameManager : MonoBehaviour
 		Hashtable hashtable = new Hashtable();
 		JSONObject jsonobject = new JSONObject(JSONObject.Type.OBJECT);
 		jsonobject.AddField("action", "leave");
-		jsonobject.AddField("playerid", Instance.flm());
+		jsonobject.AddField("playerid", Instance.GetPlayerId());
 		NetworkManager instance = NetworkManager.Instance;
 		string hashid = type;
 		Hashtable hashtable2 = hashtable;
 		hashtable.Add("data", jsonobject.Print(false));
-		instance.igo(new bm(hashid, hashtable2, new Action<string>(delegate(string _www_data)
+		instance.BeginNetworkRequest(new OutboundTribeRequest(hashid, hashtable2, new Action<string>(delegate(string _www_data)
 		{
-			this.flg(string.Empty);
+			this.setWarState(string.Empty);
 			GUIManager.Instance.HideCurrentInGamePanelImmediate();
 			UIPanel uipanel = GUIManager.Instance.ShowInGamePanel(PanelContainer.ContainerID.SOCIAL_HUB, true);
 			if (uipanel)
@@ -367,11 +367,11 @@ public partial class GameManager : MonoBehaviour
 
 	internal void RequestAttacks()
 	{
-		if (this.flm() == null)
+		if (this.GetPlayerId() == null)
 		{
 			return;
 		}
-		NetworkManager.Instance.ign(new h("/attack/" + this.flm(), null, new Action<string>(this.OnGetAttackSelfData), true, 0));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/attack/" + this.GetPlayerId(), null, new Action<string>(this.OnGetAttackSelfData), true, 0));
 	}
 
 	private void OnGetAttackSelfData(string www_data)
@@ -388,17 +388,17 @@ public partial class GameManager : MonoBehaviour
 		}
 		if (field.list.Count > 0)
 		{
-			base.StartCoroutine(this.fvc(field));
+			base.StartCoroutine(this.HandleAttackNotice(field));
 		}
 	}
 
 	internal void RequestMessages()
 	{
-		if (this.flm() == null)
+		if (this.GetPlayerId() == null)
 		{
 			return;
 		}
-		NetworkManager.Instance.igp(new h("/messages/" + this.flm(), null, new Action<string>(this.OnGetMessage), false, 1000));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/messages/" + this.GetPlayerId(), null, new Action<string>(this.OnGetMessage), false, 1000));
 	}
 
 	private void OnGetMessage(string www_data)
@@ -413,13 +413,13 @@ public partial class GameManager : MonoBehaviour
 		{
 			return;
 		}
-		base.StartCoroutine(this.fvf(field));
+		base.StartCoroutine(this.HandleDialogBroadcast(field));
 	}
 
 	private void OnGoCardGame(string data)
 	{
-		// fix(true) runs before parsing, so it still runs when the reply cannot be parsed.
-		this.fix(true);
+		// The card game is marked available before parsing, so it still runs when the reply cannot be parsed.
+		this.IsCardGameAvailable = true;
 		JSONObject jsonobject = new JSONObject(data, -2, false, false);
 		if (!jsonobject)
 		{
@@ -436,59 +436,59 @@ public partial class GameManager : MonoBehaviour
 		// The amount is in hundredths and duration in hours. For example, 50 and 24 give +0.5 gold
 		// for 24 hours from server time. Each buff setter saves immediately through the deferred
 		// path.
-		this.flx((float)amount_100th / 100f);
-		this.flv(NetworkManager.iha() + new TimeSpan(duration, 0, 0));
+		this.LocalPlayerData.SetCoinBoostAmount((float)amount_100th / 100f);
+		this.LocalPlayerData.SetCoinBoostEndTime(NetworkManager.GetCurrentUTCTime() + new TimeSpan(duration, 0, 0));
 		this.SavePlayerData(false);
 	}
 
 	internal void SetRumBuff(int amount_100th, int duration)
 	{
-		this.fml((float)amount_100th / 100f);
-		this.fmj(NetworkManager.iha() + new TimeSpan(duration, 0, 0));
+		this.LocalPlayerData.SetRumBoostAmount((float)amount_100th / 100f);
+		this.LocalPlayerData.SetRumBoostEndTime(NetworkManager.GetCurrentUTCTime() + new TimeSpan(duration, 0, 0));
 		this.SavePlayerData(false);
 	}
 
 	internal void SetPearlGoldBuff(int amount_100th, int duration)
 	{
-		this.flz(NetworkManager.iha() + new TimeSpan(duration, 0, 0));
-		this.fmb((float)amount_100th / 100f);
+		this.LocalPlayerData.SetPearlCoinBoostEndTime(NetworkManager.GetCurrentUTCTime() + new TimeSpan(duration, 0, 0));
+		this.LocalPlayerData.SetPearlCoinBoostAmount((float)amount_100th / 100f);
 		this.SavePlayerData(false);
 	}
 
 	internal void SetPearlRumBuff(int amount_100th, int duration)
 	{
-		this.fmn(NetworkManager.iha() + new TimeSpan(duration, 0, 0));
-		this.fmp((float)amount_100th / 100f);
+		this.LocalPlayerData.SetPearlRumBoostEndTime(NetworkManager.GetCurrentUTCTime() + new TimeSpan(duration, 0, 0));
+		this.LocalPlayerData.SetPearlRumBoostAmount((float)amount_100th / 100f);
 		this.SavePlayerData(false);
 	}
 
 	internal void SetSpecialGoldBuff(int amount_100th)
 	{
-		DateTime t = NetworkManager.iha();
+		DateTime t = NetworkManager.GetCurrentUTCTime();
 		// Special buffs take their duration from fgs hours instead of a parameter.
 		DateTime dateTime = t.AddHours((double)Instance.fgs);
-		this.fmf(dateTime);
-		this.fmh((float)amount_100th / 100f);
+		this.LocalPlayerData.SetSpecialCoinBoostEndTime(dateTime);
+		this.LocalPlayerData.SetSpecialCoinBoostAmount((float)amount_100th / 100f);
 		this.SavePlayerData(false);
 	}
 
 	internal void SetSpecialRumBuff(int amount_100th)
 	{
-		DateTime t = NetworkManager.iha();
+		DateTime t = NetworkManager.GetCurrentUTCTime();
 		DateTime dateTime = t.AddHours((double)Instance.fgs);
-		this.fmr(dateTime);
-		this.fmt((float)amount_100th / 100f);
+		this.LocalPlayerData.SetSpecialRumBoostEndTime(dateTime);
+		this.LocalPlayerData.SetSpecialRumBoostAmount((float)amount_100th / 100f);
 		this.SavePlayerData(false);
 	}
 
 	internal bool IsGoldBuffActive()
 	{
-		return this.flu() >= NetworkManager.iha();
+		return this.LocalPlayerData.GetCoinBoostEndTime() >= NetworkManager.GetCurrentUTCTime();
 	}
 
 	internal bool IsRumBuffActive()
 	{
-		return this.fmi() >= NetworkManager.iha();
+		return this.LocalPlayerData.GetRumBoostEndTime() >= NetworkManager.GetCurrentUTCTime();
 	}
 
 	/// <summary>
@@ -499,17 +499,17 @@ public partial class GameManager : MonoBehaviour
 	internal float GetGoldMultiplier()
 	{
 		float num = 1f;
-		if (NetworkManager.iha() < this.flu())
+		if (NetworkManager.GetCurrentUTCTime() < this.LocalPlayerData.GetCoinBoostEndTime())
 		{
-			num += this.flw();
+			num += this.LocalPlayerData.GetCoinBoostAmount();
 		}
-		if (NetworkManager.iha() < this.fme())
+		if (NetworkManager.GetCurrentUTCTime() < this.LocalPlayerData.GetSpecialCoinBoostEndTime())
 		{
-			num += this.fmg();
+			num += this.LocalPlayerData.GetSpecialCoinBoostAmount();
 		}
-		if (NetworkManager.iha() < this.fly())
+		if (NetworkManager.GetCurrentUTCTime() < this.LocalPlayerData.GetPearlCoinBoostEndTime())
 		{
-			num += this.fma();
+			num += this.LocalPlayerData.GetPearlCoinBoostAmount();
 		}
 		if (BuffManager.Instance && BuffManager.Instance.bnq(true, BuffID.OFFER_GOLD_BOOST))
 		{
@@ -524,17 +524,17 @@ public partial class GameManager : MonoBehaviour
 	internal float GetRumMultiplier()
 	{
 		float num = 1f;
-		if (NetworkManager.iha() < this.fmi())
+		if (NetworkManager.GetCurrentUTCTime() < this.LocalPlayerData.GetRumBoostEndTime())
 		{
-			num += this.fmk();
+			num += this.LocalPlayerData.GetRumBoostAmount();
 		}
-		if (NetworkManager.iha() < this.fmq())
+		if (NetworkManager.GetCurrentUTCTime() < this.LocalPlayerData.GetSpecialRumBoostEndTime())
 		{
-			num += this.fms();
+			num += this.LocalPlayerData.GetSpecialRumBoostAmount();
 		}
-		if (NetworkManager.iha() < this.fmm())
+		if (NetworkManager.GetCurrentUTCTime() < this.LocalPlayerData.GetPearlRumBoostEndTime())
 		{
-			num += this.fmo();
+			num += this.LocalPlayerData.GetPearlRumBoostAmount();
 		}
 		if (BuffManager.Instance && BuffManager.Instance.bnq(true, BuffID.OFFER_RUM_BOOST))
 		{
@@ -555,20 +555,20 @@ public partial class GameManager : MonoBehaviour
 		this.ffy = false;
 		// If the server config is already loaded, the store is requested at once. Otherwise the
 		// handler is subscribed before the dataset request so its completion is not missed.
-		if (eo.amp)
+		if (DatasetLoader.IsLoaded)
 		{
 			this.OnServerConfigReady();
 			return;
 		}
-		eo.ani += new Action(this.OnServerConfigReady);
-		NetworkManager.Instance.ign(new eo("/dataset", false, 1000));
+		DatasetLoader.OnFallback += new Action(this.OnServerConfigReady);
+		NetworkManager.Instance.BeginNetworkRequest(new DatasetLoader("/dataset", false, 1000));
 	}
 
 	private void OnServerConfigReady()
 	{
 		// Unsubscribing keeps later config reloads from requesting the store again through this
 		// handler.
-		eo.ani -= new Action(this.OnServerConfigReady);
+		DatasetLoader.OnFallback -= new Action(this.OnServerConfigReady);
 		eo.anm("store", new Action<string>(this.OnStoreConfigReceived));
 	}
 
@@ -630,16 +630,16 @@ public partial class GameManager : MonoBehaviour
 							// Offers are never listed in the store.
 							storeData.showInStore = !storeData.offer;
 							// Entries are grouped by category in server order, and duplicates are
-							// kept. ffv is not cleared here, so a second reply appends to it.
-							if (this.ffv.ContainsKey(category))
+							// kept. _storeDatas is not cleared here, so a second reply appends to it.
+							if (this._storeDatas.ContainsKey(category))
 							{
-								this.ffv[category].Add(storeData);
+								this._storeDatas[category].Add(storeData);
 							}
 							else
 							{
 								List<StoreData> list = new List<StoreData>();
 								list.Add(storeData);
-								this.ffv.Add(category, list);
+								this._storeDatas.Add(category, list);
 							}
 						}
 					}
@@ -658,23 +658,23 @@ public partial class GameManager : MonoBehaviour
 
 	private void GetSpecialEventsData()
 	{
-		// Every key shares the fvw callback, so fvw must tell the replies apart from their
+		// Every key shares the SetServerEventAlternate callback, so SetServerEventAlternate must tell the replies apart from their
 		// content. The replies may arrive in any order.
-		NetworkManager.Instance.ign(new dx("SPECIAL_EVENT_RUNNING_ALTERNATE", new Action<string>(this.fvw), true));
-		NetworkManager.Instance.ign(new dx("SPECIAL_EVENT_NEXT_START_DATE_ALTERNATE", new Action<string>(this.fvw), true));
-		NetworkManager.Instance.ign(new dx("SPECIAL_EVENT_NEXT_END_DATE_ALTERNATE", new Action<string>(this.fvw), true));
-		NetworkManager.Instance.ign(new dx("SPECIAL_EVENT_TYPE_ALTERNATE", new Action<string>(this.fvw), true));
-		NetworkManager.Instance.ign(new dx("SPECIAL_EVENT_NOTIFICATION_1_ALTERNATE", new Action<string>(this.fvw), true));
-		NetworkManager.Instance.ign(new dx("SPECIAL_EVENT_NOTIFICATION_2_ALTERNATE", new Action<string>(this.fvw), true));
-		NetworkManager.Instance.ign(new dx("SPECIAL_EVENT_NOTIFICATION_3_ALTERNATE", new Action<string>(this.fvw), true));
-		NetworkManager.Instance.ign(new dx("SPECIAL_EVENT_NOTIFICATION_4_ALTERNATE", new Action<string>(this.fvw), true));
-		NetworkManager.Instance.ign(new dx("SPECIAL_EVENT_NOTIFICATION_5_ALTERNATE", new Action<string>(this.fvw), true));
-		NetworkManager.Instance.ign(new dx("BUNNY_MIN_RESPAWN_TIME", new Action<string>(this.fvw), true));
-		NetworkManager.Instance.ign(new dx("BUNNY_MAX_RESPAWN_TIME", new Action<string>(this.fvw), true));
-		NetworkManager.Instance.ign(new dx("BUNNY_REWARD_TREASURE", new Action<string>(this.fvw), true));
-		NetworkManager.Instance.ign(new dx("BUNNY_REWARD_CATCH", new Action<string>(this.fvw), true));
-		NetworkManager.Instance.ign(new dx("EASTER_BOOST_DURATION", new Action<string>(this.fvw), true));
-		NetworkManager.Instance.ign(new dx("SHOW_WATCH_AD", new Action<string>(this.fvw), true));
-		NetworkManager.Instance.ign(new dx("WATCH_AD_REWARD", new Action<string>(this.fvw), true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("SPECIAL_EVENT_RUNNING_ALTERNATE", new Action<string>(this.SetServerEventAlternate), true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("SPECIAL_EVENT_NEXT_START_DATE_ALTERNATE", new Action<string>(this.SetServerEventAlternate), true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("SPECIAL_EVENT_NEXT_END_DATE_ALTERNATE", new Action<string>(this.SetServerEventAlternate), true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("SPECIAL_EVENT_TYPE_ALTERNATE", new Action<string>(this.SetServerEventAlternate), true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("SPECIAL_EVENT_NOTIFICATION_1_ALTERNATE", new Action<string>(this.SetServerEventAlternate), true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("SPECIAL_EVENT_NOTIFICATION_2_ALTERNATE", new Action<string>(this.SetServerEventAlternate), true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("SPECIAL_EVENT_NOTIFICATION_3_ALTERNATE", new Action<string>(this.SetServerEventAlternate), true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("SPECIAL_EVENT_NOTIFICATION_4_ALTERNATE", new Action<string>(this.SetServerEventAlternate), true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("SPECIAL_EVENT_NOTIFICATION_5_ALTERNATE", new Action<string>(this.SetServerEventAlternate), true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("BUNNY_MIN_RESPAWN_TIME", new Action<string>(this.SetServerEventAlternate), true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("BUNNY_MAX_RESPAWN_TIME", new Action<string>(this.SetServerEventAlternate), true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("BUNNY_REWARD_TREASURE", new Action<string>(this.SetServerEventAlternate), true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("BUNNY_REWARD_CATCH", new Action<string>(this.SetServerEventAlternate), true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("EASTER_BOOST_DURATION", new Action<string>(this.SetServerEventAlternate), true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("SHOW_WATCH_AD", new Action<string>(this.SetServerEventAlternate), true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("WATCH_AD_REWARD", new Action<string>(this.SetServerEventAlternate), true));
 	}
 }

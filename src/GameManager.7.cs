@@ -37,19 +37,19 @@ public partial class GameManager : MonoBehaviour
 		if ( !obj.HasField("value") || obj["value"].IsNull )
 			return;
 		if ( obj["key"].str == "SPECIAL_EVENT_RUNNING_ALTERNATE" )
-			fgk = obj["value"].b;
+			eventActive = obj["value"].b;
 		else if ( obj["key"].str == "SPECIAL_EVENT_NEXT_START_DATE_ALTERNATE" )
-			fgm = Convert.ToDateTime(obj["value"].str.Replace("\"", string.Empty)).ToUniversalTime();
+			EventSpawnStartBigUtcTime = Convert.ToDateTime(obj["value"].str.Replace("\"", string.Empty)).ToUniversalTime();
 		else if ( obj["key"].str == "SPECIAL_EVENT_NEXT_END_DATE_ALTERNATE" )
 		{
 			// Quotes are stripped before parsing because the date string can arrive wrapped in
 			// quotes. The parsed time is converted to UTC so it compares against the server clock
 			// below.
-			fgn = Convert.ToDateTime(obj["value"].str.Replace("\"", string.Empty)).ToUniversalTime();
+			EventSpawnEndBigUtcTime = Convert.ToDateTime(obj["value"].str.Replace("\"", string.Empty)).ToUniversalTime();
 
 			// Once the event end has passed, the stored "seen" flag is cleared so the next event
 			// can be shown as new.
-			if ( fgn < NetworkManager.iha() )
+			if ( EventSpawnEndBigUtcTime < NetworkManager.GetCurrentUTCTime() )
 			{
 				if ( LocalDB.HasKey("special_event_seen") )
 				{
@@ -62,26 +62,26 @@ public partial class GameManager : MonoBehaviour
 			// Defaults to NONE so an unparseable type string leaves the event type as NONE.
 			eEventType tempType = eEventType.NONE;
 			ToolKit.TryParseEnum<eEventType>(ref tempType, obj["value"].str);
-			fgl = tempType;
+			specialEventType = tempType;
 
 			// The theme is reloaded whenever the event type changes, so this must run after the
 			// type is stored.
-			StartCoroutine(LoadSpecialEventTheme());
+			StartCoroutine(CheckForOldCharacter());
 		}
 		else if ( obj["key"].str == "BUNNY_MIN_RESPAWN_TIME" )
-			fgo = (int)obj["value"].n;
+			easterMoneyDespawnTimeMin = (int)obj["value"].n;
 		else if ( obj["key"].str == "BUNNY_MAX_RESPAWN_TIME" )
-			fgp = (int)obj["value"].n;
+			easterMoneyDespawnTimeMax = (int)obj["value"].n;
 		else if ( obj["key"].str == "BUNNY_REWARD_TREASURE" )
-			fgq = (int)obj["value"].n;
+			EasterFlowerPerCoin = (int)obj["value"].n;
 		else if ( obj["key"].str == "BUNNY_REWARD_CATCH" )
-			fgr = (int)obj["value"].n;
+			EasterCurrencyRewardCount = (int)obj["value"].n;
 		else if ( obj["key"].str == "EASTER_BOOST_DURATION" )
 			fgs = (int)obj["value"].n;
 		else if ( obj["key"].str == "PEARL_BOOST_DURATION" )
 			fgt = (int)obj["value"].n;
 		else if ( obj["key"].str == "SHOW_WATCH_AD" )
-			fgv = obj["value"].b;
+			displayEmporiumBonusAd = obj["value"].b;
 		else if ( obj["key"].str == "WATCH_AD_REWARD" )
 			fgu = (int)obj["value"].n;
 	}
@@ -96,7 +96,7 @@ public partial class GameManager : MonoBehaviour
 		// deleted after the player is known.
 		while ( true )
 		{
-			if ( flm() != string.Empty )
+			if ( GetPlayerId() != string.Empty )
 			{
 				LocalDB.DeleteKey("special_event_seen");
 				break;
@@ -115,7 +115,7 @@ public partial class GameManager : MonoBehaviour
 	{
 		while ( true )
 		{
-			if ( flm() != string.Empty )
+			if ( GetPlayerId() != string.Empty )
 				break;
 			yield return Yielders.EndOfFrame;
 		}
@@ -156,7 +156,7 @@ public partial class GameManager : MonoBehaviour
 		}
 
 		StartGame();
-		fsh();
+		LoadXPLevelData();
 		yield break;
 	}
 	#region Methods
@@ -171,22 +171,22 @@ public partial class GameManager : MonoBehaviour
 		// counter.
 		if (type == RewardEventTypes.RAT)
 		{
-			fkj(fhe, lw.EVENT_REWARD);
-			fpp(fpo() + 1);
+			ChangePearls(pearlPerRat, PearlSource.EVENT_REWARD);
+			ratsCaught++;
 		}
 		if (type == RewardEventTypes.SEAGULL)
 		{
-			fkj(fhf, lw.EVENT_REWARD);
-			fpr(fpq() + 1);
+			ChangePearls(pearlPerSeagull, PearlSource.EVENT_REWARD);
+			seagullsCaught++;
 		}
 		if (type == RewardEventTypes.CHEST)
 		{
-			fkj(amount, lw.EVENT_REWARD);
-			fpt(fps() + 1);
+			ChangePearls(amount, PearlSource.EVENT_REWARD);
+			pearlChestsFound++;
 		}
 		if (type == RewardEventTypes.AD)
 		{
-			fkj(amount, lw.AD_REWARD);
+			ChangePearls(amount, PearlSource.AD_REWARD);
 		}
 	}
 	/// <summary>
@@ -195,14 +195,14 @@ public partial class GameManager : MonoBehaviour
 	/// <param name="date">Date.</param>
 	internal void SetNextSafeFacebookRequest(DateTime date)
 	{
-		ffo.jnz(date);
+		LocalPlayerData.SetNextSafeFacebookRequest(date);
 	}
 	/// <summary>
 	/// Sets the next safe facebook request.
 	/// </summary>
 	internal void SetNextSafeFacebookRequest()
 	{
-		ffo.jnz(NetworkManager.iha());
+		LocalPlayerData.SetNextSafeFacebookRequest(NetworkManager.GetCurrentUTCTime());
 	}
 	/// <summary>
 	/// On FB Login.
@@ -257,10 +257,10 @@ public partial class GameManager : MonoBehaviour
 		FacebookID = result.id;
 		// The stored ID and the save call run only when the Facebook account differs from the
 		// stored one.
-		if (ffo.jff() != FacebookID)
+		if (LocalPlayerData.GetLinkedAccountId() != FacebookID)
 		{
-			ffo.jfg(FacebookID);
-			fui(false);
+			LocalPlayerData.SetLinkedAccountId(FacebookID);
+			SavePlayerData(false);
 		}
 
 		Prime31.Facebook.instance.getFriends(GetFriends);
@@ -271,8 +271,8 @@ public partial class GameManager : MonoBehaviour
 	/// </summary>
 	internal void DisconnectFacebookPlayer()
 	{
-		ffo.jfg(string.Empty);
-		fui(true);
+		LocalPlayerData.SetLinkedAccountId(string.Empty);
+		SavePlayerData(true);
 	}
 
 	/// <summary>
@@ -305,18 +305,18 @@ public partial class GameManager : MonoBehaviour
 		JSONObject ids = new JSONObject(JSONObject.Type.ARRAY);
 		friendsOnFacebook.AddField("ids", ids);
 
-		// Every friend ID is passed through NetworkManager.iht before it is sent, so the server
+		// Every friend ID is passed through NetworkManager.EncodeToBase64 before it is sent, so the server
 		// receives the converted form and not the raw Facebook ID.
 		for (int i = 0; i < friends.data.Count; i++)
 		{
 			FacebookFriend friend = (FacebookFriend)friends.data[i];
-			string friendId = NetworkManager.iht(friend.id);
+			string friendId = NetworkManager.EncodeToBase64(friend.id);
 			ids.Add(friendId);
 		}
 
-		NetworkManager.Instance.igo(new h("/friends/addfacebook/" + Instance.flm(),
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/friends/addfacebook/" + Instance.GetPlayerId(),
             new Hashtable { { "data", friendsOnFacebook.Print() } },
-            ftv, false, 0));
+            brawlEnemyUpdateDone, false, 0));
 	}
 
 	/// <summary>
@@ -332,11 +332,11 @@ public partial class GameManager : MonoBehaviour
 
 		// The opponent is removed locally before the server call, so the local list does not wait
 		// for the response.
-		fez.Remove(opponentID);
+		friendsCache.Remove(opponentID);
 
-		NetworkManager.Instance.igo( new h("/friends/remove/" + Instance.flm(),
+		NetworkManager.Instance.BeginNetworkRequest( new NetworkRequest("/friends/remove/" + Instance.GetPlayerId(),
             new Hashtable { { "friendId", opponentID } },
-            ftv, false, 0));
+            brawlEnemyUpdateDone, false, 0));
 	}
 
 	/// <summary>
@@ -356,22 +356,22 @@ public partial class GameManager : MonoBehaviour
 		request.AddField("to", fromID);
 		request.AddField("message", message);
 
-		cj friendRequest = new cj();
+		FriendInvite friendRequest = new FriendInvite();
 
 		if (friendRequest != null)
 		{
 			// The outgoing request is recorded locally with an empty first field, and the
-			// receiver's ID is stored in afj.
-			friendRequest.afg = string.Empty;
-			friendRequest.afh = message;
-			friendRequest.afi = flm();
-			friendRequest.afj = fromID;
-			ffb.Add(friendRequest);
+			// receiver's ID is stored in invite_to.
+			friendRequest.invite_id = string.Empty;
+			friendRequest.invite_message = message;
+			friendRequest.invite_from = GetPlayerId();
+			friendRequest.invite_to = fromID;
+			sentFriendRequests.Add(friendRequest);
 		}
 
-		NetworkManager.Instance.igo( new h("/friends/request/" + Instance.flm(),
+		NetworkManager.Instance.BeginNetworkRequest( new NetworkRequest("/friends/request/" + Instance.GetPlayerId(),
             new Hashtable { { "data", request.Print() } },
-            fua, false, 0));
+            checkFriendInvites, false, 0));
 	}
 
 	/// <summary>
@@ -386,21 +386,21 @@ public partial class GameManager : MonoBehaviour
 			return;
 		}
 
-		cj friendRequest = null;
+		FriendInvite friendRequest = null;
 		// The loop does not break early, so when several requests share the same sender the last
 		// match wins.
-		for (int i = 0; i < ffa.Count; i++)
+		for (int i = 0; i < receivedFriendRequests.Count; i++)
 		{
-			if (fromID == ffa[i].afg)
+			if (fromID == receivedFriendRequests[i].invite_id)
 			{
-				friendRequest = ffa[i];
+				friendRequest = receivedFriendRequests[i];
 			}
 		}
 
 		if (friendRequest != null)
 		{
 			JSONObject statement = new JSONObject(JSONObject.Type.OBJECT);
-			statement.AddField("from", friendRequest.afi);
+			statement.AddField("from", friendRequest.invite_from);
 
 			string url = "/friends/request/reject/";
 			if (answer)
@@ -409,19 +409,19 @@ public partial class GameManager : MonoBehaviour
 			}
 			// The request is removed from the pending list before the server call, whether the
 			// player accepts or rejects it.
-			ffa.Remove(friendRequest);
+			receivedFriendRequests.Remove(friendRequest);
 
 			if (answer)
 			{
-				NetworkManager.Instance.igo(new h(url + friendRequest.afj,
+				NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(url + friendRequest.invite_to,
                     new Hashtable { { "data", statement.Print() } },
-                    ftv, false, 0));
+                    brawlEnemyUpdateDone, false, 0));
 			}
 			else
 			{
-				NetworkManager.Instance.igo(new h(url + friendRequest.afj,
+				NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(url + friendRequest.invite_to,
                     new Hashtable { { "data", statement.Print() } },
-                    fua, false, 0));
+                    checkFriendInvites, false, 0));
 			}
 		}
 	}
@@ -431,9 +431,9 @@ public partial class GameManager : MonoBehaviour
 	/// </summary>
 	internal void SetLanguage(string language)
 	{
-		ffo.jon(language);
+		LocalPlayerData.SetLanguage(language);
 		
-		fui(false);
+		SavePlayerData(false);
 		
 		Language.ApplyLanguage(language);
 	}
@@ -444,7 +444,7 @@ public partial class GameManager : MonoBehaviour
 	/// <returns>The language.</returns>
 	internal string GetLanguage()
 	{
-		return ffo.jom();
+		return LocalPlayerData.GetLanguage();
 	}
 
 	/// <summary>
@@ -532,7 +532,7 @@ public partial class GameManager : MonoBehaviour
 	/// <param name="response">Response.</param>
 	private void SetCooldowns(string response)
 	{
-		ffo.jos(new JSONObject(response));
+		LocalPlayerData.ReadTimedEndDates(new JSONObject(response));
 	}
 
 	/// <summary>
@@ -631,7 +631,7 @@ public partial class GameManager : MonoBehaviour
 	{
 		// The server response is handled asynchronously. The shield is applied only when "valid"
 		// is present and true, and a missing "valid" counts as a failure.
-		NetworkManager.Instance.igo(new h("/activate_shield/" + Instance.flm(),
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/activate_shield/" + Instance.GetPlayerId(),
             new Hashtable { { "days", packChosen }, { "offer", isFreebie } },
             delegate (string result)
             {
@@ -653,7 +653,7 @@ public partial class GameManager : MonoBehaviour
 
                 if (endResult.HasField("endTime"))
                 {
-                    DateTime newEndTime = NetworkManager.ihd(endResult["endTime"].str);
+                    DateTime newEndTime = NetworkManager.ParseDateTimeString(endResult["endTime"].str);
                     // The shield end time is stored through the same setter that the Facebook
                     // request uses.
                     Instance.SetNextSafeFacebookRequest(newEndTime);
@@ -662,7 +662,7 @@ public partial class GameManager : MonoBehaviour
                 if (endResult.HasField("cooldowns"))
                 {
                     JSONObject cooldowns = endResult["cooldowns"];
-                    ffo.jos(cooldowns);
+                    LocalPlayerData.ReadTimedEndDates(cooldowns);
                 }
 
                 // An open construction menu is refreshed so it shows the new cooldowns.
@@ -685,7 +685,7 @@ public partial class GameManager : MonoBehaviour
 		if (!isFreebie)
 		{
 			EventManager.Instance.AddEvent(PirateEventCreator.Defending(string.Format("{0} hours", 24 * packChosen), relativeArmor));
-			Instance.fqt(Instance.fqs() + 1);
+			Instance.LocalPlayerData.SetShieldPurchased(Instance.LocalPlayerData.GetShieldPurchased() + 1);
 		}
 
 	}
@@ -720,10 +720,10 @@ public partial class GameManager : MonoBehaviour
 		price.TryGetPrice(InGameCurrency.PEARLS, out pearlsCost);
 		
 		// Return if the player can afford it.
-		return goldCost <= Instance.fjt() &&
-			rumCost <= Instance.fkb() &&
-				skullsCost <= Instance.fke() &&
-				pearlsCost <= Instance.fki();
+		return goldCost <= Instance.LocalPlayerGoldAmount() &&
+			rumCost <= Instance.LocalPlayerRumAmount() &&
+				skullsCost <= Instance.GetSkullAmount() &&
+				pearlsCost <= Instance.GetPearls();
 	}
 
 	/// <summary>
@@ -738,16 +738,16 @@ public partial class GameManager : MonoBehaviour
 		switch (type)
 		{
 		case InGameCurrency.GOLD:
-			balance = fjt();
+			balance = LocalPlayerGoldAmount();
 			break;
 		case InGameCurrency.RUM:
-			balance = fkb();
+			balance = LocalPlayerRumAmount();
 			break;
 		case InGameCurrency.PEARLS:
-			balance = fki();
+			balance = GetPearls();
 			break;
 		case InGameCurrency.SKULLS:
-			balance = fke();
+			balance = GetSkullAmount();
 			break;
 		// Any currency not listed here counts as unaffordable.
 		default:
@@ -792,18 +792,18 @@ public partial class GameManager : MonoBehaviour
 		switch (type)
 		{
 		case InGameCurrency.GOLD:
-			fjs(amount);
+			RemoveGold(amount);
 			break;
 		case InGameCurrency.RUM:
-			fka(amount);
+			RemoveRum(amount);
 			break;
 		case InGameCurrency.PEARLS:
-			fkj(amount, lw.PURCHASE);
+			ChangePearls(amount, PearlSource.PURCHASE);
 			break;
 		case InGameCurrency.SKULLS:
 			// Skulls are deducted by writing the new balance directly, whereas the other
 			// currencies go through their own spend calls.
-			fkf(fke() - amount);
+			SetSkullAmount(GetSkullAmount() - amount);
 			break;
 		default:
 			return;

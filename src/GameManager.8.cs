@@ -15,7 +15,7 @@ public partial class GameManager : MonoBehaviour
 		{
 			// The wait budget is counted down by 0.5 per half-second tick, so it is in seconds: a
 			// value of 7 allows about 14 ticks, roughly 7 seconds.
-			PurchaseManager.validateReceiptWait = NetworkManager.idx + 5;
+			PurchaseManager.validateReceiptWait = NetworkManager.TimeoutStep + 5;
 			while (PurchaseManager.validateReceiptInProgress && PurchaseManager.validateReceiptWait > 0)
 			{
 				PurchaseManager.validateReceiptWait -= 0.5f;
@@ -23,7 +23,7 @@ public partial class GameManager : MonoBehaviour
 			}
 			if (fey != null)
 			{
-				fui(true);
+				SavePlayerData(true);
 			}
 			yield return Yielders.Get(0.5f);
 			// The flag is cleared even when the wait timed out, so a stalled check cannot block a
@@ -33,7 +33,7 @@ public partial class GameManager : MonoBehaviour
 		if (PurchaseManager.jui)
 		{
 			// Same bounded wait as above, using the same budget variable reset to a fresh value.
-			PurchaseManager.validateReceiptWait = NetworkManager.idx + 5;
+			PurchaseManager.validateReceiptWait = NetworkManager.TimeoutStep + 5;
 			while (PurchaseManager.jui && PurchaseManager.validateReceiptWait > 0)
 			{
 				PurchaseManager.validateReceiptWait -= 0.5f;
@@ -46,7 +46,7 @@ public partial class GameManager : MonoBehaviour
 		// scene objects are destroyed.
 		GameObject gameObject = ((!original) ? null : (UnityEngine.Object.Instantiate(original) as GameObject));
 		Camera camera = ((!gameObject) ? null : gameObject.GetComponent<Camera>());
-		fjc(1);
+		SetTimeScale(1);
 		// Set before teardown so code reacting to destruction can tell a restart from a normal
 		// shutdown.
 		GameManager.ApplicationIsRestarting = true;
@@ -148,7 +148,7 @@ public partial class GameManager : MonoBehaviour
 		yield return Yielders.EndOfFrame;
 		if (fey != null && (bool)NetworkManager.Instance)
 		{
-			fhs = NetworkManager.Instance.igp(fey);
+			fhs = NetworkManager.Instance.BeginNetworkRequest(fey);
 		}
 		// Cleared whether or not it was sent, so the same data is never sent twice.
 		fey = null;
@@ -156,26 +156,25 @@ public partial class GameManager : MonoBehaviour
 
 	private IEnumerator CheckForOldCharacter()
 	{
-		while (flm() == string.Empty)
+		while (GetPlayerId() == string.Empty)
 		{
 			yield return null;
 		}
-		if (fgl != ffo.jip())
+		if (specialEventType != LocalPlayerData.GetCurrentEventType())
 		{
-			fkl(0);
-			fqd(0);
-			fqb(0);
-			fpz(0);
-			fpx(0);
-			fph(0);
-			fpf(0);
-			fpd(0);
-			fpj(0);
-			fpl(0);
-			fpp(0);
-			fpr(0);
-			fpt(0);
-			fpv(0);
+			SessionEventPickups = 0;
+			SessionEventFlowers = 0;
+			SpecialEvent_NumHeartsGiven = 0;
+			SpecialEvent_NumHeartsReceived = 0;
+			StartingProbeCount = 0;
+			StartingEggPlantAdCount = 0;
+			CurrentMissionReward = 0;
+			PlayerProgressWithCurrentMission = 0;
+			ProgressSpentOnCurrentMission = 0;
+			TreasureChestCollectCnt = 0;
+			ratsCaught = 0;
+			seagullsCaught = 0;
+			pearlChestsFound = 0;
 			fgw = 0;
 		}
 	}
@@ -193,11 +192,11 @@ public partial class GameManager : MonoBehaviour
 		{
 			yield return null;
 		}
-		if (ffz.Count == 0)
+		if (availableLevelUps.Count == 0)
 		{
 			yield break;
 		}
-		while (!fuu())
+		while (!CanShowUnitIntro())
 		{
 			yield return null;
 		}
@@ -205,24 +204,27 @@ public partial class GameManager : MonoBehaviour
 		fhy = true;
 		// The queue is copied and cleared first so levels added while this runs are handled by the
 		// next call.
-		List<int> levels = new List<int>(ffz);
-		ffz.Clear();
+		List<int> levels = new List<int>(availableLevelUps);
+		availableLevelUps.Clear();
 		for (int j = 0; j < levels.Count; j++)
 		{
 			int i = levels[j];
-			ds value;
-			if (!ffq.TryGetValue(i, out value))
+			XpLevel value;
+			if (!xpLevelInfo.TryGetValue(i, out value))
 			{
 				Debug.LogError("XPLevel " + i + " not found", 0);
 				continue;
 			}
-			fkw(i);
-			fjr(value.aio, false);
-			fjz(value.aip, false);
-			fkf(fke() + value.aiq);
-			ffh(j);
-			EventManager.Instance.AddAPIEvent(PirateEventCreator.ReachedLevel(PirateEventCreator.LevelUpType.PlayerLevel, i, value.aiq, value.aio, value.aip));
-			ftc(value);
+			LocalPlayerData.SetLevel(i);
+			AddGold(value.rewardgold, false);
+			AddRum(value.rewardrum, false);
+			SetSkullAmount(GetSkullAmount() + value.rewardskulls);
+			if (OnLevelUp != null)
+			{
+				OnLevelUp(i);
+			}
+			EventManager.Instance.AddAPIEvent(PirateEventCreator.ReachedLevel(PirateEventCreator.LevelUpType.PlayerLevel, i, value.rewardskulls, value.rewardgold, value.rewardrum));
+			ShowLevelUpWindow(value);
 			// Each reward waits for the level-up window to close before the next one is shown.
 			while ((bool)LevelUpWindow.instance)
 			{
@@ -263,7 +265,7 @@ public partial class GameManager : MonoBehaviour
 			{
 				yield return null;
 			}
-			while (fhn || GUIManager.Instance.GetCurrentLevelType() != LevelType.PLAYER_STRONGHOLD || string.IsNullOrEmpty(flm()))
+			while (fhn || GUIManager.Instance.GetCurrentLevelType() != LevelType.PLAYER_STRONGHOLD || string.IsNullOrEmpty(GetPlayerId()))
 			{
 				yield return null;
 			}
@@ -273,9 +275,9 @@ public partial class GameManager : MonoBehaviour
 			{
 				yield break;
 			}
-			fua(string.Empty);
-			ftv(string.Empty);
-			yield return fhd;
+			checkFriendInvites(string.Empty);
+			brawlEnemyUpdateDone(string.Empty);
+			yield return pollInterval;
 		}
 		fho = false;
 	}
@@ -283,26 +285,26 @@ public partial class GameManager : MonoBehaviour
 	private IEnumerator SetupChat()
 	{
 		// A non-null handler means polling is already running; this prevents a second poll loop.
-		if (ffm != null)
+		if (_chatMessageCountHandler != null)
 		{
 			yield break;
 		}
-		ffm = new ChatMessageCountHandler();
-		ffn = new ChatTimestampHandler();
+		_chatMessageCountHandler = new ChatMessageCountHandler();
+		_chatTimestampHandler = new ChatTimestampHandler();
 		ChatTimestampHandler.dil();
 		while (RestartDialog.instance == null)
 		{
-			while (GUIManager.Instance.GetCurrentLevelType() != LevelType.PLAYER_STRONGHOLD || string.IsNullOrEmpty(flm()) || GUIManager.Instance.loadingSreenIsOn)
+			while (GUIManager.Instance.GetCurrentLevelType() != LevelType.PLAYER_STRONGHOLD || string.IsNullOrEmpty(GetPlayerId()) || GUIManager.Instance.loadingSreenIsOn)
 			{
 				yield return null;
 			}
 			NetworkManager networkManager = NetworkManager.Instance;
-			h netData = new h("/count_message/" + flm(), null, new Action<string>(ffm.OnPlayerPollCompleted), false, 0);
-			networkManager.igo(netData);
-			yield return fhd;
+			h netData = new NetworkRequest("/count_message/" + GetPlayerId(), null, new Action<string>(_chatMessageCountHandler.OnPlayerPollCompleted), false, 0);
+			networkManager.BeginNetworkRequest(netData);
+			yield return pollInterval;
 		}
-		ffm = null;
-		ffn = null;
+		_chatMessageCountHandler = null;
+		_chatTimestampHandler = null;
 	}
 
 	private Action<string> CreateVisitFriendStrongholdCallback(string friendId)
@@ -310,10 +312,10 @@ public partial class GameManager : MonoBehaviour
 		return delegate(string json)
 		{
 			JSONObject jSONObject = new JSONObject(json, -2, false, false);
-			bool status = ftu(friendId);
+			bool status = has_player_info(friendId);
 			string item = (((object)jSONObject["tribe"] == null) ? string.Empty : jSONObject["tribe"].str);
 			// An empty tribe never counts as a match, even when both sides are empty.
-			bool flag = item == flf() && item != string.Empty;
+			bool flag = item == getTribeId() && item != string.Empty;
 			int num = 0;
 			// Score: 10 for both conditions, 1 for the status alone, 2 for a tribe match alone,
 			// otherwise 0.
@@ -342,19 +344,19 @@ public partial class GameManager : MonoBehaviour
 	private IEnumerator LoadingLevelRoutine()
 	{
 		GameManager.isLoadingLevel = true;
-		while (!fhv)
+		while (!sharedBundleLoaded)
 		{
 			yield return null;
 		}
 		// Waits one extra frame after the gate opens before starting the async load.
 		yield return null;
-		yield return Application.LoadLevelAsync(fhw);
-		fhw = string.Empty;
+		yield return Application.LoadLevelAsync(levelToLoad);
+		levelToLoad = string.Empty;
 		yield return Resources.UnloadUnusedAssets();
 		GC.Collect();
-		if (GameManager.fib != null)
+		if (GameManager.OnLevelLoaded != null)
 		{
-			GameManager.fib(fgz);
+			GameManager.OnLevelLoaded(activeLevelData);
 		}
 		GameManager.isLoadingLevel = false;
 	}

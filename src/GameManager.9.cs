@@ -45,7 +45,7 @@ public partial class GameManager : MonoBehaviour
                         sharedBundleLoaded = false;
                         var sharedAssetRequest = gameObject.AddComponent<AssetBundleRequest>();
                         sharedAssetRequest.Initialize(sharedAssetBundle);
-                        sharedAssetRequest.OnLoaded += SharedAssetBundleLoaded;
+                        sharedAssetRequest.OnLoaded += loadLevelBundle;
                         sharedAssetRequest.LoadBundleAsync();
                     }
                     else
@@ -57,12 +57,12 @@ public partial class GameManager : MonoBehaviour
                     var assetBundle = BuildScenes.Instance.GetAssetBundleForLevel(currentAssetBundleLevel);
                     assetRequest = gameObject.AddComponent<AssetBundleRequest>();
                     assetRequest.Initialize(assetBundle);
-                    assetRequest.OnLoaded += AssetBundleLoaded;
+                    assetRequest.OnLoaded += loadSharedLevelBundle;
                     assetRequest.LoadBundleAsync();
                 }
                 else
                 {
-                    // An empty name marks a scene level; onLevelLoaded and the loading-screen hide
+                    // An empty name marks a scene level; OnLevelLoaded and the loading-screen hide
                     // below only fire when this is empty.
                     currentAssetBundleLevel = string.Empty;
                     yield return Application.LoadLevelAsync(levelToLoad);
@@ -85,16 +85,16 @@ public partial class GameManager : MonoBehaviour
         levelToLoad = string.Empty;
         newDynamicLevelId = -1;
 
-        if (currentLevel != null)
+        if (activeLevelData != null)
         {
             if (sceneIndex == 0)
                 MusicManager.sharedInstance.PlayMenuMusic();
 
-            if (currentLevel.LevelType == LevelType.PLAYER_STRONGHOLD)
+            if (activeLevelData.LevelType == LevelType.PLAYER_STRONGHOLD)
             {
-                ReplayManager.Instance.OnPlayerStrongholdComplete(false);
+                ReplayManager.Instance.EndAndUploadRecording(false);
                 InitializeAudioListener(false);
-                NetworkManager.Instance.StartCooldownTimerInit(new CooldownTimerInitRequest(GameManager.Instance.GetPlayerId(), OnCooldownTimerInit));
+                NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/immunity_cooldown/" + GameManager.Instance.GetPlayerId(), null, SetCooldowns));
 
                 // Copied to a local before the null check so a handler removed in between cannot
                 // cause a null call.
@@ -102,19 +102,19 @@ public partial class GameManager : MonoBehaviour
                 if (handler != null)
                     handler();
             }
-            else if (currentLevel.LevelType == LevelType.ENEMY_STRONGHOLD || currentLevel.LevelType == LevelType.FRIEND_STRONGHOLD)
+            else if (activeLevelData.LevelType == LevelType.ENEMY_STRONGHOLD || activeLevelData.LevelType == LevelType.FRIEND_STRONGHOLD)
             {
-                ReplayManager.Instance.OnEnemyStrongholdStart();
-                if (currentLevel.LevelType == LevelType.ENEMY_STRONGHOLD)
-                    ReplayManager.Instance.OnPvpLevelStart();
-                if (BuffManager.Instance != null && !string.IsNullOrEmpty(currentLevel.PlayerId))
-                    BuffManager.Instance.RequestBuffsForPlayer(currentLevel.PlayerId);
+                ReplayManager.Instance.NewRecording();
+                if (activeLevelData.LevelType == LevelType.ENEMY_STRONGHOLD)
+                    ReplayManager.Instance.StartRecording();
+                if (BuffManager.Instance != null && !string.IsNullOrEmpty(activeLevelData.PlayerId))
+                    BuffManager.Instance.RequestBuffsForPlayer(activeLevelData.PlayerId);
             }
-            else if (currentLevel.LevelType == LevelType.REPLAY)
+            else if (activeLevelData.LevelType == LevelType.REPLAY)
             {
-                ReplayManager.Instance.OnReplayStart();
-                if (BuffManager.Instance != null && !string.IsNullOrEmpty(currentLevel.PlayerId))
-                    BuffManager.Instance.RequestBuffsForPlayer(currentLevel.PlayerId);
+                ReplayManager.Instance.Playback();
+                if (BuffManager.Instance != null && !string.IsNullOrEmpty(activeLevelData.PlayerId))
+                    BuffManager.Instance.RequestBuffsForPlayer(activeLevelData.PlayerId);
             }
             _mainCamera = Camera.main;
             if (_mainCamera)
@@ -130,31 +130,31 @@ public partial class GameManager : MonoBehaviour
 
             if (currentAssetBundleLevel == string.Empty)
             {
-                if (onLevelLoaded != null)
-                    onLevelLoaded(currentLevel);
+                if (OnLevelLoaded != null)
+                    OnLevelLoaded(activeLevelData);
             }
 
-            if (currentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GUIManager.Instance.CurrentInGamePanelID != PanelContainer.ContainerID.MAP)
-                ShowGuiComponents();
+            if (activeLevelData.LevelType == LevelType.PLAYER_STRONGHOLD && GUIManager.Instance.CurrentInGamePanelID != PanelContainer.ContainerID.MAP)
+                GUIManager.Instance.ShowHUD();
 
             // hide loading screen
             if (sceneIndex != -1)
             {
                 // Stronghold levels keep the loading screen up here, and an evil pirate camp only
                 // hides it when it has no player name.
-                if (currentLevel.LevelType != LevelType.PLAYER_STRONGHOLD
-                    && currentLevel.LevelType != LevelType.ENEMY_STRONGHOLD
-                    && currentLevel.LevelType != LevelType.FRIEND_STRONGHOLD)
+                if (activeLevelData.LevelType != LevelType.PLAYER_STRONGHOLD
+                    && activeLevelData.LevelType != LevelType.ENEMY_STRONGHOLD
+                    && activeLevelData.LevelType != LevelType.FRIEND_STRONGHOLD)
                 {
-                    if (currentLevel.LevelType == LevelType.MAP)
+                    if (activeLevelData.LevelType == LevelType.MAP)
                     {
                         GUIManager.Instance.HideLoadingScreen();
                     }
-                    else if (currentLevel.LevelType == LevelType.REPLAY)
+                    else if (activeLevelData.LevelType == LevelType.REPLAY)
                     {
                         GUIManager.Instance.HideLoadingScreen();
                     }
-                    else if (currentLevel.LevelType == LevelType.EVIL_PIRATE_CAMP && string.IsNullOrEmpty(currentLevel.PlayerName))
+                    else if (activeLevelData.LevelType == LevelType.EVIL_PIRATE_CAMP && string.IsNullOrEmpty(activeLevelData.PlayerName))
                     {
 
                         GUIManager.Instance.HideLoadingScreen();

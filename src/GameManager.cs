@@ -72,20 +72,20 @@ public partial class GameManager : MonoBehaviour
 	{
 		if (!ApplicationIsQuitting)
 		{
-			Save(true);
+			SavePlayerData(true);
 		}
 
 		ApplicationIsQuitting = true;
 	}
 
-	internal PlayerData LocalPlayerData;
+	internal PlayerData LocalPlayerData = new PlayerData();
 	internal string mLocalPlayerId;
-	private Dictionary<int, DrawData> mDraws;
-	private List<ColonyData> _colonyData;
+	private Dictionary<int, DrawData> mDraws = new Dictionary<int, DrawData>();
+	private List<ColonyData> _colonyData = new List<ColonyData>();
 	private List<string> _visitedColonies;
 	private List<string> _mapNewSectionIds;
-	private Dictionary<string, PveLevelData> _pveLevelsData;
-	private Dictionary<StoreCategory, List<StoreData>> _storeDatas;
+	private Dictionary<string, PveLevelData> _pveLevelsData = new Dictionary<string, PveLevelData>();
+	private Dictionary<StoreCategory, List<StoreData>> _storeDatas = new Dictionary<StoreCategory, List<StoreData>>();
 	private float _appLoadingTime;
 	private float _appRealLoadingTime;
 	private bool _creatingPlayer;
@@ -116,7 +116,7 @@ public partial class GameManager : MonoBehaviour
 	internal bool mReferralInviteMode;
 	internal bool mReferralCloseMode;
 	private LevelData activeLevelData;
-	public List<eBuildingType> freePremiumBuildings;
+	public List<eBuildingType> freePremiumBuildings = new List<eBuildingType>();
 	private bool _hasMapEverBeenLoaded;
 	internal static bool SkipEnterMainMap;
 	internal int PopupMessageCount;
@@ -153,6 +153,114 @@ public partial class GameManager : MonoBehaviour
 	private bool _checkIfPlayerNeeded;
 
 	private static bool few = false;
+
+	// Level loading: LoadLevel stores the scene name or build index to load, the trampoline pass of
+	// LoadLevelCoroutine loads it, and bundle levels keep their name in currentAssetBundleLevel.
+	private string levelToLoad = string.Empty;
+	private int newDynamicLevelId = -1;
+	private string currentAssetBundleLevel = string.Empty;
+	private bool sharedBundleLoaded;
+	private AssetBundleRequest assetRequest;
+
+	// XP levels by level number, the level-ups waiting to be shown and the xp of the next level.
+	private Dictionary<int, XpLevel> xpLevelInfo = new Dictionary<int, XpLevel>();
+	private List<int> availableLevelUps = new List<int>();
+	private int nextXpBoundary;
+
+	// Values of the misc data table (OnDatatableFod).
+	private WaitForSeconds pollInterval;
+	internal int topListBrowsePriceRum;
+	internal int pearlPerRat;
+	internal int pearlPerSeagull;
+	internal int pearlPerChest;
+	internal int screenFrequencyLow;
+	internal int screenFrequencyHigh;
+	private bool isConquerAward;
+
+	// Friends of the player by id, and the friend requests received and sent.
+	private Dictionary<string, PlayerInfo> friendsCache = new Dictionary<string, PlayerInfo>();
+	private List<FriendInvite> receivedFriendRequests = new List<FriendInvite>();
+	private List<FriendInvite> sentFriendRequests = new List<FriendInvite>();
+	// Tribe applications of the player's tribe, and how many are waiting.
+	private List<string> tribeApplications = new List<string>();
+	internal int WaitingNewMembers;
+
+	public static System.Action onFriendListChange = null;
+	public static System.Action onSocialInviteCountChanged = null;
+	public static System.Action onTribeRequestsChanged = null;
+	public static System.Action OnGangProfileUpdateEvt = null;
+	public static System.Action accountUpdated = null;
+	public static event Action<int> OnLevelUp;
+
+	// Saving: fey is the deferred save waiting to be sent, fhs the id of the queued safe save
+	// (-1 when none), fhr the push token sent last.
+	private q fey;
+	private int fhs = -1;
+	private string fhr = string.Empty;
+
+	// Store, inventory and the daily card game (fga draws, fgb days).
+	private bool ffy;
+	private bool fhq;
+	private bool fia;
+	private int fga;
+	private int fgb = 1;
+
+	// Special events, from the SPECIAL_EVENT_*_ALTERNATE and bunny keys.
+	internal bool eventActive;
+	internal eEventType specialEventType = eEventType.NONE;
+	internal DateTime EventSpawnStartBigUtcTime = DateTime.MaxValue;
+	internal DateTime EventSpawnEndBigUtcTime = DateTime.MaxValue;
+	internal int easterMoneyDespawnTimeMin;
+	internal int easterMoneyDespawnTimeMax;
+	internal int EasterFlowerPerCoin;
+	internal int EasterCurrencyRewardCount;
+	private int fgs;
+	private int fgt;
+	private int fgu;
+	internal bool displayEmporiumBonusAd;
+
+	// Counters of the running special event; CheckForOldCharacter resets them when the event
+	// changes.
+	private int ratsCaught;
+	private int seagullsCaught;
+	private int pearlChestsFound;
+	internal int SessionEventPickups;
+	internal int SessionEventFlowers;
+	internal int SpecialEvent_NumHeartsGiven;
+	internal int SpecialEvent_NumHeartsReceived;
+	internal int StartingProbeCount;
+	internal int StartingEggPlantAdCount;
+	internal int CurrentMissionReward;
+	internal int PlayerProgressWithCurrentMission;
+	internal int ProgressSpentOnCurrentMission;
+	internal int TreasureChestCollectCnt;
+	internal bool HasGivenLimitedGift;
+	private int fgw;
+
+	// Brawl: fgc longest win streak, fgd number of friends, fgg end of the running brawl, fgi its
+	// start, fgh the next start, fgj whether brawl combat is on, fhm whether the next start date
+	// answers for the running brawl; fhi-fhl the ids of the pending queries (-1 when none).
+	private int fgc;
+	private int fgd;
+	private DateTime fgg = DateTime.MaxValue;
+	private DateTime fgh = DateTime.MaxValue;
+	private DateTime fgi = DateTime.MaxValue;
+	private bool fgj;
+	private bool fhm;
+	private int fhi = -1;
+	private int fhj = -1;
+	private int fhk = -1;
+	private int fhl = -1;
+
+	// fhh card system player, fhn friend requests being checked, fho remote players being polled,
+	// fhy a level-up sequence running, fhz one waiting, fik Helpshift installed.
+	private bool fhh;
+	private bool fhn;
+	private bool fho;
+	private bool fhy;
+	private bool fhz;
+	private bool fik;
+	private bool googlePlayGamesActive;
 
 	#endregion
 
@@ -228,19 +336,19 @@ public partial class GameManager : MonoBehaviour
 			//Application has now paused, record time.
 			backgrounded = true;
 			backgroundedWallTime = Time.realtimeSinceStartup;
-			backgroundedDateTime = NetworkManager.GetServerTime();
+			backgroundedDateTime = NetworkManager.GetCurrentUTCTime();
 			PirateEventCreator.SessionPaused();
 
 			if (LocalPlayerData != null) {
 
 				if (!string.IsNullOrEmpty (LocalPlayerData.GetPlayerId ())) {
-					Save (true);
+					SavePlayerData (true);
 				}
 			}
 		} else {
 			//Application has now unpaused, compare time.
 			appBackgroundedTime = Time.realtimeSinceStartup - backgroundedWallTime;
-			System.TimeSpan timespanBackgrounded = NetworkManager.Instance.GetTimeDifference (NetworkManager.GetServerTime(), backgroundedDateTime);
+			System.TimeSpan timespanBackgrounded = NetworkManager.Instance.CalculateTimeSpan (NetworkManager.GetCurrentUTCTime(), backgroundedDateTime);
 
 			bool answer = !skipRestartWhenReturning;
 			skipRestartWhenReturning = false;
@@ -283,7 +391,7 @@ public partial class GameManager : MonoBehaviour
 
 		if (!ApplicationIsRestarting) {
 			ApplicationIsRestarting = true;
-			StartCoroutine (restarting ());
+			StartCoroutine (WaitForValidationBeforeStarting ());
 		}
 	}
 
@@ -333,7 +441,7 @@ public partial class GameManager : MonoBehaviour
 	internal void SetIsInVisitingStronghold (bool isInVisitingStronghold)
 	{
 		LocalPlayerData.SetIsVisitingStronghold (isInVisitingStronghold);
-		Save (false);
+		SavePlayerData (false);
 	}
 
 	internal float GetAppLoadingTime ()
@@ -458,7 +566,7 @@ public partial class GameManager : MonoBehaviour
 		SetTotalConqueredColonies (GetTotalConqueredColonies () + 1);
 		pCurrentColony.IsConquered = true;
 		UnlockConnectedColonies ();
-		SaveColony (pCurrentColony);
+		PostNewStateOfColonyData (pCurrentColony);
 	}
 
 	internal void SetMapNewSectionIds (List<string> pMapNewSectionIds)
@@ -479,7 +587,7 @@ public partial class GameManager : MonoBehaviour
 
 			foreach (ColonyData d in selectedElements) {
 				d.IsUnlocked = true;
-				SaveColony (d);
+				PostNewStateOfColonyData (d);
 			}
 		}
 	}
@@ -503,7 +611,7 @@ public partial class GameManager : MonoBehaviour
 				if (pCurrentColony.ColonyId != uiTestcolony_)
 					continue;
 				pCurrentColony.IsUnlocked = true;
-				SaveColony (pCurrentColony);
+				PostNewStateOfColonyData (pCurrentColony);
 			}
 		}
 	}
@@ -560,7 +668,7 @@ public partial class GameManager : MonoBehaviour
 			if (BuildingManager.Instance != null) {
 				LocalPlayerData.SetPendingGold (BuildingManager.Instance.AddGoldToStorages (amountToPutIn));
 				if (LocalPlayerData.GetPendingGold () != amountToPutIn) {
-					Save (false);
+					SavePlayerData (false);
 				}
 			}
 		}
@@ -690,7 +798,7 @@ public partial class GameManager : MonoBehaviour
 			if (BuildingManager.Instance != null) {
 				LocalPlayerData.SetPendingRum (BuildingManager.Instance.AddRumToStorages (amountToPutIn));
 				if (LocalPlayerData.GetPendingRum () != amountToPutIn) {
-					Save (false);
+					SavePlayerData (false);
 				}
 			}
 		}
@@ -770,7 +878,7 @@ public partial class GameManager : MonoBehaviour
 
 	internal bool isOutOfFreeTimeout ()
 	{
-		return LeaderManager.Instance.Leader_RespawnTime <= NetworkManager.GetServerTime();
+		return LeaderManager.Instance.Leader_RespawnTime <= NetworkManager.GetCurrentUTCTime();
 	}
 
 	internal int GetSkullAmount () {
@@ -785,9 +893,9 @@ public partial class GameManager : MonoBehaviour
 			LocalPlayerData.SetSkullsGained (LocalPlayerData.GetSkullsGained () + change);
 			TrackCurrencies.TrackSkullGain(change);
 		} else if (change < 0) {
-			this.LocalPlayerData.SetSkullsLost (this.LocalPlayerData.GetSkullsLost () + Mathf.Abs(change));
+			this.LocalPlayerData.SetSkullsSpent (this.LocalPlayerData.GetSkullsSpent () + Mathf.Abs(change));
 		}
-		this.Save(true);
+		this.SavePlayerData(true);
 		GameManager.CacheUpdateFrame = Time.frameCount;
 		if (HUDPanel.instance) 
 			HUDPanel.instance.forceRefresh = true;
@@ -799,12 +907,12 @@ public partial class GameManager : MonoBehaviour
 
 	internal void setWarState (string warState) {
 		this.LocalPlayerData.SetWarState(warState);
-		this.Save(false);
+		this.SavePlayerData(false);
 		GameManager.CacheUpdateFrame = Time.frameCount;
 	}
 
 	internal int GetTroopLevel () {
-		return Mathf.Max(0, this.LocalPlayerData.GetTroopLevel());
+		return Mathf.Max(0, this.LocalPlayerData.GetTrophies());
 	}
 
 	internal void updatePlayerVersusBattleRecord (int changeAmount, GameManager.BattleResult battleresult)
@@ -813,22 +921,22 @@ public partial class GameManager : MonoBehaviour
 		switch (result) {
 		case GameManager.BattleResult.BATTLE_RESULT_WON_WITH_THIS_ATTACK:
 		default:
-			this.LocalPlayerData.SetTroopLevel (this.LocalPlayerData.GetTroopLevel () + changeAmount);
-			this.LocalPlayerData.SetAttackWins (this.LocalPlayerData.GetAttackWins () + changeAmount);
+			this.LocalPlayerData.SetTrophies (this.LocalPlayerData.GetTrophies () + changeAmount);
+			this.LocalPlayerData.SetAttacksWon (this.LocalPlayerData.GetAttacksWon () + changeAmount);
 			break;
 		case GameManager.BattleResult.BATTLE_RESULT_WON_WITH_THIS_ATTACK_MULTIPLE_TIMES:
-			this.LocalPlayerData.SetTroopLevel (this.LocalPlayerData.GetTroopLevel () + changeAmount);
+			this.LocalPlayerData.SetTrophies (this.LocalPlayerData.GetTrophies () + changeAmount);
 			this.LocalPlayerData.SetRepeatAttackWins (this.LocalPlayerData.GetRepeatAttackWins () + 1);
 			break;
 		case GameManager.BattleResult.BATTLE_RESULT_DEFENSE_WON:
-			this.LocalPlayerData.SetTroopLevel (this.LocalPlayerData.GetTroopLevel () + changeAmount);
+			this.LocalPlayerData.SetTrophies (this.LocalPlayerData.GetTrophies () + changeAmount);
 			break;
 		case GameManager.BattleResult.BATTLE_RESULT_LOST:
-			this.LocalPlayerData.SetTroopLevel (this.LocalPlayerData.GetTroopLevel () - changeAmount);
-			this.LocalPlayerData.SetAttackLosses (this.LocalPlayerData.GetAttackLosses () + Mathf.Abs (changeAmount));
+			this.LocalPlayerData.SetTrophies (this.LocalPlayerData.GetTrophies () - changeAmount);
+			this.LocalPlayerData.SetAttacksLost (this.LocalPlayerData.GetAttacksLost () + Mathf.Abs (changeAmount));
 			break;
 		}
-		this.Save(false);
+		this.SavePlayerData(false);
 		GameManager.CacheUpdateFrame = Time.frameCount;
 	}
 
@@ -845,7 +953,7 @@ public partial class GameManager : MonoBehaviour
 		} else if (change < 0) {
 			this.LocalPlayerData.SetStreakSkullsLost (this.LocalPlayerData.GetStreakSkullsLost() + Mathf.Abs(change));
 		}
-		this.Save(false);
+		this.SavePlayerData(false);
 		GameManager.CacheUpdateFrame = Time.frameCount;
 	}
 
@@ -855,7 +963,7 @@ public partial class GameManager : MonoBehaviour
 
 	internal void SetLastVillageVisited (int villageId) {
 		this.LocalPlayerData.SetLastVillageVisited(villageId);
-		this.Save(false);
+		this.SavePlayerData(false);
 		GameManager.CacheUpdateFrame = Time.frameCount;
 	}
 
@@ -865,7 +973,7 @@ public partial class GameManager : MonoBehaviour
 
 	internal void SetLastAttackerId (int attackerId) {
 		this.LocalPlayerData.SetLastAttackerId(attackerId);
-		this.Save(false);
+		this.SavePlayerData(false);
 		GameManager.CacheUpdateFrame = Time.frameCount;
 	}
 
@@ -875,8 +983,9 @@ public partial class GameManager : MonoBehaviour
 
 	internal void SetCurrentAttackCount (int attackCount) {
 		this.LocalPlayerData.SetCurrentAttackCount(attackCount);
-		this.updateNotificationLabels();
-		this.Save(false);
+		if (HUDPanel.instance)
+			HUDPanel.instance.forceRefresh = true;
+		this.SavePlayerData(false);
 		GameManager.CacheUpdateFrame = Time.frameCount;
 	}
 
@@ -890,7 +999,7 @@ public partial class GameManager : MonoBehaviour
 
 	internal int GetActiveDrawID () {
 		if (this.mDraws.ContainsKey(this.LocalPlayerData.GetCurrentDrawId())) {
-			return this.mDraws[this.LocalPlayerData.GetCurrentDrawId()].aim;
+			return this.mDraws[this.LocalPlayerData.GetCurrentDrawId()].activeDrawId;
 		}
 		return 0;
 	}
@@ -901,10 +1010,10 @@ public partial class GameManager : MonoBehaviour
 
 	internal void SetCurrentDrawId (int newDrawId) {
 		this.LocalPlayerData.SetCurrentDrawId(newDrawId);
-		this.Save(true);
+		this.SavePlayerData(true);
 		if (this.mDraws.ContainsKey(newDrawId + 1)) {
 			DrawData drawData = this.mDraws [newDrawId + 1];
-			int activeDrawID = drawData.aim;
+			int activeDrawID = drawData.activeDrawId;
 			this.setBuildersFree (activeDrawID);
 		}
 		GameManager.CacheUpdateFrame = Time.frameCount;
@@ -916,7 +1025,7 @@ public partial class GameManager : MonoBehaviour
 
 	internal void SetOpponentShieldValue (int opponentShieldType) {
 		this.LocalPlayerData.SetOpponentShieldValue(opponentShieldType);
-		this.Save(false);
+		this.SavePlayerData(false);
 	}
 
 	internal int GetLeaderModuleLevel () {
@@ -925,7 +1034,7 @@ public partial class GameManager : MonoBehaviour
 
 	internal void SetLeaderModuleLevel (int leaderModuleLevel) {
 		this.LocalPlayerData.SetLeaderModuleLevel(leaderModuleLevel);
-		this.Save(false);
+		this.SavePlayerData(false);
 	}
 
 	internal int GetTotalConqueredColonies () {
@@ -934,7 +1043,7 @@ public partial class GameManager : MonoBehaviour
 
 	internal void SetTotalConqueredColonies (int colonies) {
 		this.LocalPlayerData.SetTotalConqueredColonies(colonies);
-		this.Save(false);
+		this.SavePlayerData(false);
 	}
 
 	public bool HasMapEverBeenLoaded {
@@ -949,7 +1058,7 @@ public partial class GameManager : MonoBehaviour
 
 	internal void SetClientGeoInfo (int geo) {
 		this.LocalPlayerData.SetClientGeoInfo (geo);
-		this.Save(false);
+		this.SavePlayerData(false);
 		GameManager.CacheUpdateFrame = Time.frameCount;
 	}
 
@@ -963,11 +1072,11 @@ public partial class GameManager : MonoBehaviour
 	}
 
 	internal TribeBasicInfo getTribeBasicInfo () {
-		return LocalPlayerData.GetTribeBasicInfo ();
+		return LocalPlayerData.GetTribe ();
 	}
 
 	internal string getTribeName () {
-		return this.LocalPlayerData.GetTribeName ();
+		return this.LocalPlayerData.GetTribe ().name;
 	}
 #endregion
 
@@ -988,13 +1097,13 @@ public partial class GameManager : MonoBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		if (fex != null)
+		if (_instance != null)
 		{
 			MonoBehaviour.Destroy(base.gameObject);
 			return;
 		}
 		ToolKit.DontDestroyOnLoad(base.gameObject);
-		fex = this;
+		_instance = this;
 		// Card system, Helpshift flag and Google Play Games start in their off state on every
 		// first load; Helpshift is installed later only through InstallHelpshift.
 		StartCardSystem(false);
@@ -1005,37 +1114,37 @@ public partial class GameManager : MonoBehaviour
 		{
 			base.gameObject.AddComponent<CallStateBridge>();
 		}
-		SocialManager.onAuthenticated += OnFacebookAuthenticated;
-		SocialManager.onFriendsLoaded += OnFriendsLoaded;
+		SocialManager.onAuthenticated += OnFacebookLogin;
+		SocialManager.onFriendsLoaded += OnProfilesLoaded;
 		// If the network finished before this object woke, the handler is called at once. The
 		// subscription follows, so later onInitialized events also reach it.
-		if (NetworkManager.IsInitialized)
+		if (NetworkManager.m_Initialized)
 		{
 			OnNetworkInitialized();
 		}
-		NetworkManager.onInitialized += OnNetworkInitialized;
+		NetworkManager.onAuthenticated += OnNetworkInitialized;
 		TenjinWrapper.Init();
 	}
 
 	private void OnNetworkInitialized()
 	{
-		// Fresh collections on each call, so a repeated network initialization drops the item
-		// definitions and colony data built by the last one.
-		ffq = new Dictionary<int, ItemDefinition>();
-		TakePlayerDataFromNetwork();
-		TakeShopDataFromNetwork();
-		ffr = new List<ColonyData>();
-		LoadInvitedFriendsData();
-		LoadFriendInvitations();
+		// Fresh collections on each call, so a repeated network initialization drops the XP
+		// levels and colony data built by the last one.
+		xpLevelInfo = new Dictionary<int, XpLevel>();
+		LoadPlayerData();
+		RequestStoreData();
+		_colonyData = new List<ColonyData>();
+		TakeMiscDataFromNetwork();
+		GetSpecialEventsData();
 		// The coroutines started here run on later frames, so the GameParameters assignment below
 		// happens before any of them resumes.
-		StartCoroutine(GameLoop());
+		StartCoroutine(CheckEventVisibility());
 		if (!fho)
 		{
-			StartCoroutine(LoadReferralKey());
+			StartCoroutine(DownloadRemotePlayersData());
 		}
-		StartCoroutine(LoadAwardData());
-		StartCoroutine(LoadSafeFireballData());
+		StartCoroutine(CheckForOldCharacter());
+		StartCoroutine(SetupChat());
 		Language._miscData = LocalGame.GameParameters;
 	}
 
@@ -1074,20 +1183,20 @@ public partial class GameManager : MonoBehaviour
 	/// </summary>
 	private void OnDestroy()
 	{
-		if (fex == this)
+		if (_instance == this)
 		{
 			AdController.Destroy();
-			NetworkManager.onInitialized -= OnNetworkInitialized;
-			SocialManager.onAuthenticated -= OnFacebookAuthenticated;
-			SocialManager.onFriendsLoaded -= OnFriendsLoaded;
+			NetworkManager.onAuthenticated -= OnNetworkInitialized;
+			SocialManager.onAuthenticated -= OnFacebookLogin;
+			SocialManager.onFriendsLoaded -= OnProfilesLoaded;
 			// Removing a handler that was never added is a no-op for C# events, so these removals
 			// cannot fail whether or not the restart handlers were registered.
-			RestartManager.onRestarted -= ResetSessionData;
-			RestartManager.onRestarted -= ReloadPlayerData;
-			RestartManager.onRestarted -= ReloadInvitedFriendsData;
-			FacebookManager.sessionOpenedEvent -= OnFacebookSessionOpened;
+			RestartManager.onRestarted -= ResetFakeResourceAmounts;
+			RestartManager.onRestarted -= LoadPlayerData;
+			RestartManager.onRestarted -= TakeMiscDataFromNetwork;
+			FacebookManager.sessionOpenedEvent -= OnFacebookLogin;
 			StopAllCoroutines();
-			fex = null;
+			_instance = null;
 			// Runs after the instance reference is cleared, which returns the card system to its
 			// off state before its data is cleared.
 			StartCardSystem(false);
@@ -1112,20 +1221,312 @@ public partial class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Issues one query per parameter key. Every query reports to RepeatedMiscDataTaken, so that
+	/// Issues one query per parameter key. Every query reports to OnDatatableFod, so that
 	/// handler has to tell the keys apart.
 	/// </summary>
 	private void TakeMiscDataFromNetwork()
 	{
-		int num = NetworkManager.Instance.ExecuteQueryAndHandleErrors(new RepeatedMiscDataTakenFromNetworkCommand("1x1_WALLS", RepeatedMiscDataTaken, true));
-		int num2 = NetworkManager.Instance.ExecuteQueryAndHandleErrors(new RepeatedMiscDataTakenFromNetworkCommand("TOPLIST_BROWSE_PRICE_RUM", RepeatedMiscDataTaken, true));
-		num = NetworkManager.Instance.ExecuteQueryAndHandleErrors(new RepeatedMiscDataTakenFromNetworkCommand("FRIEND_INV_POLL_TIME", RepeatedMiscDataTaken, true));
-		num = NetworkManager.Instance.ExecuteQueryAndHandleErrors(new RepeatedMiscDataTakenFromNetworkCommand("PEARL_REWARD_RAT", RepeatedMiscDataTaken, true));
-		num = NetworkManager.Instance.ExecuteQueryAndHandleErrors(new RepeatedMiscDataTakenFromNetworkCommand("PEARL_REWARD_SEAGULL", RepeatedMiscDataTaken, true));
-		num = NetworkManager.Instance.ExecuteQueryAndHandleErrors(new RepeatedMiscDataTakenFromNetworkCommand("PEARL_REWARD_CHEST", RepeatedMiscDataTaken, true));
-		num = NetworkManager.Instance.ExecuteQueryAndHandleErrors(new RepeatedMiscDataTakenFromNetworkCommand("FACEBOOK_FRIEND_INVITE_IMAGE", RepeatedMiscDataTaken, true));
-		num = NetworkManager.Instance.ExecuteQueryAndHandleErrors(new RepeatedMiscDataTakenFromNetworkCommand("FACEBOOK_FRIEND_INVITE_URL", RepeatedMiscDataTaken, true));
-		num = NetworkManager.Instance.ExecuteQueryAndHandleErrors(new RepeatedMiscDataTakenFromNetworkCommand("SFL", RepeatedMiscDataTaken, true));
-		num = NetworkManager.Instance.ExecuteQueryAndHandleErrors(new RepeatedMiscDataTakenFromNetworkCommand("SFH", RepeatedMiscDataTaken, true));
+		int num = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("1x1_WALLS", OnDatatableFod, true));
+		int num2 = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("TOPLIST_BROWSE_PRICE_RUM", OnDatatableFod, true));
+		num = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("FRIEND_INV_POLL_TIME", OnDatatableFod, true));
+		num = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("PEARL_REWARD_RAT", OnDatatableFod, true));
+		num = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("PEARL_REWARD_SEAGULL", OnDatatableFod, true));
+		num = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("PEARL_REWARD_CHEST", OnDatatableFod, true));
+		num = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("FACEBOOK_FRIEND_INVITE_IMAGE", OnDatatableFod, true));
+		num = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("FACEBOOK_FRIEND_INVITE_URL", OnDatatableFod, true));
+		num = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("SFL", OnDatatableFod, true));
+		num = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("SFH", OnDatatableFod, true));
+	}
+
+	/// <summary>
+	/// The id of the local player; empty until the player's profile is loaded.
+	/// </summary>
+	internal string GetPlayerId()
+	{
+		return LocalPlayerData.GetPlayerId();
+	}
+
+	internal string GetPlayerName()
+	{
+		return LocalPlayerData.GetPlayerName();
+	}
+
+	/// <summary>
+	/// The player's XP level. It moves up only when HandleXPEvent hands out a level-up, so it can lag
+	/// behind the level the XP would allow.
+	/// </summary>
+	internal int GetPlayerLevel()
+	{
+		return LocalPlayerData.GetLevel();
+	}
+
+	internal int GetCurrentExperience()
+	{
+		return LocalPlayerData.GetExperience();
+	}
+
+	/// <summary>
+	/// Adds XP and queues the level-ups it reaches.
+	/// </summary>
+	internal void AddExperience(int amount)
+	{
+		LocalPlayerData.SetExperience(LocalPlayerData.GetExperience() + amount);
+		CheckIfUserLevelUp();
+		SavePlayerData(false);
+		GameManager.CacheUpdateFrame = Time.frameCount;
+	}
+
+	private void SetNextXpBoundary(int requiredXp)
+	{
+		nextXpBoundary = requiredXp;
+	}
+
+	/// <summary>
+	/// The XP the next level needs, from the XP table; before the table is loaded, the boundary the
+	/// last load left.
+	/// </summary>
+	internal int GetXPRequiredForNextLevel()
+	{
+		XpLevel next;
+		if (xpLevelInfo.TryGetValue(GetPlayerLevel() + 1, out next))
+		{
+			return next.requiredxp;
+		}
+		return nextXpBoundary;
+	}
+
+	internal int GetXPRequiredForCurrentLevel()
+	{
+		XpLevel current;
+		if (xpLevelInfo.TryGetValue(GetPlayerLevel(), out current))
+		{
+			return current.requiredxp;
+		}
+		return 0;
+	}
+
+	internal int GetMansionLevel()
+	{
+		return LocalPlayerData.GetMansionLevel();
+	}
+
+	internal void SetMansionLevel(int level)
+	{
+		LocalPlayerData.SetMansionLevel(level);
+		SavePlayerData(false);
+		GameManager.CacheUpdateFrame = Time.frameCount;
+	}
+
+	internal int GetLighthouseLevel()
+	{
+		return LocalPlayerData.GetTowerLevel();
+	}
+
+	internal void SetLighthouseLevel(int level)
+	{
+		LocalPlayerData.SetTowerLevel(level);
+		SavePlayerData(false);
+		GameManager.CacheUpdateFrame = Time.frameCount;
+	}
+
+	/// <summary>
+	/// Sets the notoriety (troop level) to the value the server computed.
+	/// </summary>
+	internal void SetTroopLevel(int notoriety)
+	{
+		LocalPlayerData.SetTrophies(notoriety);
+		SavePlayerData(false);
+		GameManager.CacheUpdateFrame = Time.frameCount;
+	}
+
+	internal int GetPearls()
+	{
+		return Mathf.Max(0, LocalPlayerData.GetGems());
+	}
+
+	/// <summary>
+	/// Why the pearl balance changes. Paying for something (PURCHASE, BUILDING, STORE_PURCHASE) takes
+	/// the amount away; every other source adds it.
+	/// </summary>
+	internal enum PearlSource
+	{
+		EVENT_REWARD,
+		AD_REWARD,
+		PURCHASE,
+		BUILDING,
+		STORE_PURCHASE,
+		GIFT
+	}
+
+	internal void ChangePearls(int amount, PearlSource source)
+	{
+		if (source == PearlSource.PURCHASE || source == PearlSource.BUILDING || source == PearlSource.STORE_PURCHASE)
+		{
+			LocalPlayerData.SetGems(LocalPlayerData.GetGems() - amount);
+		}
+		else
+		{
+			LocalPlayerData.SetGems(LocalPlayerData.GetGems() + amount);
+		}
+		SavePlayerData(true);
+		GameManager.CacheUpdateFrame = Time.frameCount;
+		if (HUDPanel.instance)
+			HUDPanel.instance.forceRefresh = true;
+	}
+
+	/// <summary>
+	/// Results of a battle for updatePlayerVersusBattleRecord.
+	/// </summary>
+	internal enum BattleResult
+	{
+		BATTLE_RESULT_WON_WITH_THIS_ATTACK,
+		BATTLE_RESULT_WON_WITH_THIS_ATTACK_MULTIPLE_TIMES,
+		BATTLE_RESULT_DEFENSE_WON,
+		BATTLE_RESULT_LOST
+	}
+
+	internal List<string> GetTribeApplications()
+	{
+		return tribeApplications;
+	}
+
+	private void SetTribeRequestNumber(int count)
+	{
+		WaitingNewMembers = count;
+	}
+
+	/// <summary>
+	/// Shows the raids made on the player while away, once no other window is open.
+	/// </summary>
+	private IEnumerator HandleAttackNotice(JSONObject attacks)
+	{
+		_unseenAttackCount = attacks.list.Count;
+		while (GUIManager.Instance.loadingSreenIsOn || GUIManager.Instance.AnyInGameWindowVisible)
+		{
+			yield return null;
+		}
+		UIPanel uIPanel = GUIManager.Instance.ShowInGamePanel(PanelContainer.ContainerID.ATTACK_NOTICE, true);
+		if ((bool)uIPanel)
+		{
+			WelcomeScreen welcomeScreen = uIPanel.GetComponent<WelcomeScreen>();
+			if ((bool)welcomeScreen)
+			{
+				welcomeScreen.ShowBattleResults(attacks.list);
+			}
+			AttackNoticeWindow attackNotice = uIPanel.GetComponent<AttackNoticeWindow>();
+			if ((bool)attackNotice)
+			{
+				attackNotice.Display(attacks.list);
+			}
+		}
+	}
+
+	private void StartCardSystem(bool on)
+	{
+		fhh = on;
+	}
+
+	private void InitializeGooglePlayGames(bool on)
+	{
+		googlePlayGamesActive = on;
+	}
+
+	/// <summary>
+	/// Sets whether the sounds of the game world are paused.
+	/// </summary>
+	private void InitializeAudioListener(bool paused)
+	{
+		AudioListener.pause = paused;
+	}
+
+	/// <summary>
+	/// Unlocks the colony that follows the given one in the colony list, as far as the list is
+	/// loaded.
+	/// </summary>
+	private void UnlockNextColony(string colonyId)
+	{
+		int index = _colonyData.FindIndex(MatchColonyId(colonyId));
+		if (index >= 0 && index + 1 < _colonyData.Count && _colonyData[index + 1] != null)
+		{
+			_colonyData[index + 1].IsUnlocked = true;
+		}
+	}
+
+	/// <summary>
+	/// Puts the local player into the cache of known players, so looking up the own id finds the
+	/// own name. An entry already there is kept unless replace is set.
+	/// </summary>
+	private void SeedPlayerNamesWithOwnId(bool replace)
+	{
+		string id = GetPlayerId();
+		if (string.IsNullOrEmpty(id) || (friendsCache.ContainsKey(id) && !replace))
+		{
+			return;
+		}
+		PlayerInfo own = default(PlayerInfo);
+		own.id = id;
+		own.name = GetPlayerName();
+		own.tribe = getTribeId();
+		own.notoriety = GetTroopLevel();
+		own.lighthouseLevel = GetLighthouseLevel();
+		friendsCache[id] = own;
+	}
+
+	/// <summary>
+	/// Asks for the player's props again when the profile came without its rating conditions.
+	/// </summary>
+	private void DoUniRateQuery(bool fallback)
+	{
+		if (!string.IsNullOrEmpty(GetPlayerId()) && NetworkManager.Instance)
+		{
+			NetworkManager.Instance.QueueInstruction(new HttpGetUserPropsConstruct(GetPlayerId(), fallback, new Action<string>(uniRateConditionsReceived)));
+		}
+	}
+
+	private void uniRateConditionsReceived(string json)
+	{
+		if (this == null || json == "offline")
+			return;
+
+		JSONObject jsonObj = new JSONObject(json);
+		if (jsonObj.HasField("unirate_conditions") && jsonObj["unirate_conditions"].IsString)
+			LocalPlayerData.SetRatingData(jsonObj["unirate_conditions"].str);
+	}
+
+	/// <summary>
+	/// Waits for the running brawl to end, then asks for the next one.
+	/// </summary>
+	private IEnumerator BrawlTimerCheck()
+	{
+		while (NetworkManager.UTCDateTimeNow() < fgg)
+		{
+			yield return pollInterval;
+		}
+		DoNextBrawlQuery();
+	}
+
+	/// <summary>
+	/// Waits for the player's shield to run out, then lets the lighthouse be moved again.
+	/// </summary>
+	private IEnumerator LighthouseTimerCheck()
+	{
+		while (NetworkManager.UTCDateTimeNow() < LocalPlayerData.GetShieldEndTimeSeconds())
+		{
+			yield return pollInterval;
+		}
+		if (BuildingManager.Instance != null)
+			BuildingManager.Instance.EnableMovement(eBuildingType.LIGHTHOUSE);
+	}
+
+	/// <summary>
+	/// A balance reported by the web payment provider is the player's pearl balance.
+	/// </summary>
+	private static void UpdateStripeBalance(int balance)
+	{
+		if (Instance != null)
+		{
+			Instance.LocalPlayerData.SetGems(balance);
+			GameManager.CacheUpdateFrame = Time.frameCount;
+		}
 	}
 }

@@ -9,26 +9,26 @@ internal sealed class GameParameterRequest : NetworkRequest
 
 	internal GameParameterRequest(string name, Action<string> callback = null, bool useLocal = true)
 	{
-		this.za = "/misc/" + name;
-		this.zb = null;
-		this.zc = false;
+		this.Endpoint = "/misc/" + name;
+		this.Parameters = null;
+		this.Silent = false;
 		this.parameterName = name;
 		this.useLocalValue = useLocal;
-		this.zf += callback;
-		this.zh();
+		this.Callback += callback;
+		this.Enqueue();
 	}
 
 	/// <summary>
 	/// With useLocal on and the name found locally, it answers synchronously and returns -1;
 	/// otherwise it goes to the network.
 	/// </summary>
-	internal override int Fetch()
+	internal override int SendRequest()
 	{
 		if (this.useLocalValue)
 		{
-			if (LocalGame.hpi != null)
+			if (LocalGame.gameParameters != null)
 			{
-				bool flag = LocalGame.hpi.HasField(this.parameterName);
+				bool flag = LocalGame.gameParameters.HasField(this.parameterName);
 				if (flag)
 				{
 					this.RespondWithLocalValue();
@@ -38,18 +38,18 @@ internal sealed class GameParameterRequest : NetworkRequest
 				}
 			}
 		}
-		return NetworkManager.Instance.igq(this.za, this.zb, new Action<string>(this.OnResponse), this.zc, false, -1, false);
+		return NetworkManager.Instance.BeginNetworkRequest(this.Endpoint, this.Parameters, new Action<string>(this.OnResponse), this.Silent, false, -1, false);
 	}
 
 	private void RespondWithLocalValue()
 	{
-		// Checked again here because this may run apart from Fetch; a missing name yields a JSON
+		// Checked again here because this may run apart from SendRequest; a missing name yields a JSON
 		// null value.
 		string name = this.parameterName;
 		JSONObject jsonobject;
-		if (LocalGame.hpi != null && LocalGame.hpi.HasField(name))
+		if (LocalGame.gameParameters != null && LocalGame.gameParameters.HasField(name))
 		{
-			jsonobject = LocalGame.hpi.GetField(name);
+			jsonobject = LocalGame.gameParameters.GetField(name);
 		}
 		else
 		{
@@ -70,9 +70,9 @@ internal sealed class GameParameterRequest : NetworkRequest
 	protected override void OnResponse(string response)
 	{
 		base.OnResponse(response);
-		if (this.zf != null)
+		if (this.Callback != null)
 		{
-			this.zf(response);
+			this.Callback(response);
 		}
 	}
 }

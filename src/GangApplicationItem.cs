@@ -139,7 +139,7 @@ public class GangApplicationItem : MonoBehaviour
 	
 	private void OnInfoClick (GameObject btn)
 	{
-		UIPanel panel = GUIManager.Instance.OpenOverlayContainer(_tribeId, PanelContainer.ContainerID.GANGPROFILE);
+		UIPanel panel = GUIManager.Instance.ShowProfile(_tribeId, PanelContainer.ContainerID.GANGPROFILE);
 	}
 	
 	private void OnCancelClick (GameObject btn)

@@ -36,9 +36,9 @@ public class GangBombardment : PlaceableItem
 	{
 		yield return new WaitForSeconds(Random.Range(0.75f, 2));
 
-		int damage = UnitManager.Instance.GetPowerupValue1(PowerupType.GangBombardment);
+		int damage = UnitManager.Instance.GetUnitConsumablePower_STUN(PowerupType.GangBombardment);
 		// Overwrites the inspector value, so the shell count always comes from the powerup table.
-		ArtillyShells = (int) UnitManager.Instance.GetPowerupValue2(PowerupType.GangBombardment);
+		ArtillyShells = (int) UnitManager.Instance.GetUnitConsumablePower_ENRAGE(PowerupType.GangBombardment);
 
 		GameObject shockWave = Resources.Load("Particles/GangItems/GangBombardmentParticle") as GameObject;
 		

@@ -19,8 +19,8 @@ public class GangBottleOfGrog : PlaceableItem
 		MissionManager.Instance.AddPowerUpOpportunity( PowerupType.GangBottleOfGrog );		
 
 		// Abs keeps a negative table value from turning the heal into damage.
-		healTickHeartsAmount = Mathf.Abs( UnitManager.Instance.GetPowerupValue1( PowerupType.GangBottleOfGrog ) );
-		powerUpDuration = UnitManager.Instance.GetPowerupValue2( PowerupType.GangBottleOfGrog );	
+		healTickHeartsAmount = Mathf.Abs( UnitManager.Instance.GetUnitConsumablePower_STUN(PowerupType.GangBottleOfGrog) );
+		powerUpDuration = UnitManager.Instance.GetUnitConsumablePower_ENRAGE(PowerupType.GangBottleOfGrog);	
 		
 		GameObject effect = null;
 		float sqrRange = (m_Range * m_Range);		

@@ -18,11 +18,11 @@ public class GangClusterBomb : PlaceableItem
 	
 	public override void ActualAction( Vector3 a_position ) 
 	{
-		baseDamage = UnitManager.Instance.GetPowerupValue1( PowerupType.GangClusterBomb);
+		baseDamage = UnitManager.Instance.GetUnitConsumablePower_STUN(PowerupType.GangClusterBomb);
 		clusterBombPiecePrefab = Resources.Load("Misc/ClusterBomb01_Prefab") as GameObject;
 		// The splash range is read from the piece's powerup entry, not from the cluster bomb's
 		// own.
-		clusterBombSplashRange = UnitManager.Instance.GetPowerupValue5(PowerupType.GangClusterBombPiece);	
+		clusterBombSplashRange = UnitManager.Instance.GetUnitConsumableRange(PowerupType.GangClusterBombPiece);	
 		
 		MissionManager.Instance.AddPowerUpOpportunity( PowerupType.GangClusterBomb );
 
@@ -57,8 +57,8 @@ public class GangClusterBomb : PlaceableItem
 	void DoSmallBombs()
 	{
 		// The piece count is read when the pieces spawn, not when the bomb is placed.
-		ArtillyShells = UnitManager.Instance.GetPowerupValue2(PowerupType.GangClusterBomb);
-		int damage = UnitManager.Instance.GetPowerupValue1(PowerupType.GangClusterBombPiece);
+		ArtillyShells = UnitManager.Instance.GetUnitConsumablePower_ENRAGE(PowerupType.GangClusterBomb);
+		int damage = UnitManager.Instance.GetUnitConsumablePower_STUN(PowerupType.GangClusterBombPiece);
 		
 		if( mineShotList != null )
 		{

@@ -87,7 +87,7 @@ public class GangConsumableIndicatorHandler : MonoBehaviour
 		// Markers appear only in standard levels and never during replay playback.
 		if (	GameManager.Instance == null  || GameManager.Instance.CurrentLevel == null || 
 			    GameManager.Instance.CurrentLevel.LevelType != LevelType.PLAYER_STRONGHOLD ||
-			    ReplayManager.Instance.IsPlayingReplay() ) return false;
+			    ReplayManager.Instance.IsReplaying() ) return false;
 		
 		if( gc_donation_indicator == null )
 		{

@@ -79,8 +79,8 @@ public class GangConsumablePanel : MonoBehaviour
 		// powerup table.
 		if( _powerup == PowerupType.GangBottleOfGrog )
 		{
-			int _heal = UnitManager.Instance.GetPowerupValue1(_powerup);
-			float _time = UnitManager.Instance.GetPowerupValue2(_powerup);
+			int _heal = UnitManager.Instance.GetUnitConsumablePower_STUN(_powerup);
+			float _time = UnitManager.Instance.GetUnitConsumablePower_ENRAGE(_powerup);
 
 			// Value1 is shown as it stands, while the heal itself uses its absolute value.
 			text = text.Replace("{X}", _heal.ToString())

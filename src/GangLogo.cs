@@ -138,7 +138,7 @@ public class GangLogo : MonoBehaviour
         }
         else if (NetworkManager.Instance && !string.IsNullOrEmpty(gangId))
         {
-            NetworkManager.Instance.GetProfileInfo(new GetProfileInfoCmd(gangId, false, (string result) => {
+            NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(gangId, false, (string result) => {
 
                 // The reply can arrive after this object is destroyed; Unity's overloaded null
                 // check catches that, so no destroyed widgets are touched.
@@ -169,7 +169,7 @@ public class GangLogo : MonoBehaviour
 
                 if (infoData.HasField("name"))
                 {
-                    gangName = NetworkManager.RemoveTags(infoData["name"].str);                    
+                    gangName = NetworkManager.UnEscapeUrl(infoData["name"].str);                    
                 }
 
                 SetLogo(primaryColor, secondaryColor, emblemSymbol, gangName);

@@ -193,7 +193,7 @@ public class GangProfile : BaseTribePanel
 		
 		// Fetches the player's current tribe at start so the cached tribe id matches the server
 		// before any button state depends on it.
-		_completedWithRequestId = NetworkManager.Instance.fastRequest(new TribeWithPlayerAppGetRequest(GameManager.Instance.GetPlayerId(), false, onPlayerTribeData));
+		_completedWithRequestId = NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(GameManager.Instance.GetPlayerId(), false, onPlayerTribeData));
 		HUDElement.HideAllHudButtons();
 		GameManager.tribePlayerListUpdated += onTribePlayerListUpdated;
 		GameManager.playerChanged += watchCurrentApplicationsStatus;
@@ -218,10 +218,10 @@ public class GangProfile : BaseTribePanel
 		// Stops every tracked request so no callback updates this panel after it is destroyed.
 		if (NetworkManager.Instance)
 		{
-			NetworkManager.Instance.StopRequest(_invitationRequestId);
-			NetworkManager.Instance.StopRequest(_currentApplicationRequestId);
-			NetworkManager.Instance.StopRequest(_completedWithRequestId);
-			NetworkManager.Instance.StopRequest(_currentApplicationWatcherId);
+			NetworkManager.Instance.CancelNetworkRequest(_invitationRequestId);
+			NetworkManager.Instance.CancelNetworkRequest(_currentApplicationRequestId);
+			NetworkManager.Instance.CancelNetworkRequest(_completedWithRequestId);
+			NetworkManager.Instance.CancelNetworkRequest(_currentApplicationWatcherId);
 		}
 
 		HUDElement.ShowAllHudButtons();
@@ -267,7 +267,7 @@ public class GangProfile : BaseTribePanel
 
 		if (_currentApplicationRequestId == -1 && NetworkManager.Instance)
 		{
-			_currentApplicationRequestId = NetworkManager.Instance.Request(new ApiRequest("/tribes/" + GameManager.Instance.GetPlayerId() + "/requests", null, (string currentApplication) =>
+			_currentApplicationRequestId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tribes/" + GameManager.Instance.GetPlayerId() + "/requests", null, (string currentApplication) =>
 			{
 				// The rebuild starts by destroying the existing rows so entries are not duplicated
 				// when the list is fetched again.
@@ -401,7 +401,7 @@ public class GangProfile : BaseTribePanel
 			SetLoading(true);
 			if (_invitationRequestId == -1 && NetworkManager.Instance)
 			{
-				_invitationRequestId = NetworkManager.Instance.fastRequest(new ApiRequest("/player/" + GameManager.Instance.GetPlayerId() + "/invitation", null, new System.Action<string>(onInvitationData), false, 0));
+				_invitationRequestId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/player/" + GameManager.Instance.GetPlayerId() + "/invitation", null, new System.Action<string>(onInvitationData), false, 0));
 			}
 		}
 	}
@@ -412,7 +412,7 @@ public class GangProfile : BaseTribePanel
 		SetLoading(true);
 		if (NetworkManager.Instance)
 		{
-			NetworkManager.Instance.Request(new TribeGetRequest(tribeId, false, onTribeData));
+			NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(tribeId, false, onTribeData));
 		}
 	}
 
@@ -474,7 +474,7 @@ public class GangProfile : BaseTribePanel
 		{
 			_notorietyRequirement = (int)tribeEmblemAttr["apply_notority_req"].n;
 		}
-		string tribeName = NetworkManager.DecodeNameField(GetString(tribeEmblemAttr, "name"));
+		string tribeName = NetworkManager.UnEscapeUrl(GetString(tribeEmblemAttr, "name"));
 		// The player's cached gang info is refreshed only when the loaded gang is their own. The
 		// static color, emblem and role properties read from that cache.
 		if (enrolledTribeId == GameManager.Instance.GetTribeId())
@@ -486,7 +486,7 @@ public class GangProfile : BaseTribePanel
 			this.GangLogo.SetLogo(primaryColor, secondaryColor, emblem, tribeName);
 			this.GangLogo.SetActive(true);
 		}
-		string tribeDescription = NetworkManager.DecodeDescriptionField(GetString(tribeEmblemAttr, "description"));
+		string tribeDescription = NetworkManager.UnEscapeUrl(GetString(tribeEmblemAttr, "description"));
 		
 		tribeDescription = NetworkManager.RemoveEmoji(tribeDescription, "@");
 		if (clanDescription)
@@ -671,7 +671,7 @@ public class GangProfile : BaseTribePanel
 		{
 			if (_completedWithRequestId == -1)
 			{
-				_completedWithRequestId = NetworkManager.Instance.fastRequest(new TribeWithPlayerAppGetRequest(GameManager.Instance.GetPlayerId(), false, onPlayerTribeData));
+				_completedWithRequestId = NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(GameManager.Instance.GetPlayerId(), false, onPlayerTribeData));
 			}
 			// _isWaitingForStatus allows only one polling coroutine at a time even when tribe data
 			// arrives several times; the coroutine clears the flag when it finishes.
@@ -1113,12 +1113,12 @@ public class GangProfile : BaseTribePanel
 			data.Add("data", json.Print(false));
 			// Only this path keeps the request id, so OnDestroy can stop it and a reload follows
 			// once the server confirms.
-			_currentApplicationWatcherId = NetworkManager.Instance.fastRequest(new TribeApplicationPutRequest(tribeId, data, onApplicationRejected, false));
+			_currentApplicationWatcherId = NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(tribeId, data, onApplicationRejected, false));
 			return;
 		}
 		Hashtable requestData = new Hashtable();
 		requestData.Add("data", json.Print(false));
-		NetworkManager.Instance.fastRequest(new TribeApplicationPutRequest(tribeId, requestData, null, false));
+		NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(tribeId, requestData, null, false));
 		if (memberListTable)
 		{
 			memberListTable.repositionNow = true;
@@ -1144,7 +1144,7 @@ public class GangProfile : BaseTribePanel
 	/// </summary>
 	internal override void AcceptApplication(string playerId, GameObject item)
 	{
-		NetworkManager.Instance.Request(new ApiRequest("/tribemembers/" + _currentLoadedTribeId, null, (string data) =>
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tribemembers/" + _currentLoadedTribeId, null, (string data) =>
 		{
 			JSONObject json = new JSONObject(data, -2, false, false);
 			if (json.HasField("results") && json["results"].isContainer)
@@ -1180,7 +1180,7 @@ public class GangProfile : BaseTribePanel
 			}
 			Hashtable data = new Hashtable();
 			data.Add("data", json.Print(false));
-			NetworkManager.Instance.fastRequest(new TribeApplicationPutRequest(_currentLoadedTribeId, data, onApplicationAccepted, false));
+			NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(_currentLoadedTribeId, data, onApplicationAccepted, false));
 		}
 	}
 
@@ -1211,7 +1211,7 @@ public class GangProfile : BaseTribePanel
 
 	internal override void AcceptInvitation(string playerId, string tribeId, GameObject item)
 	{
-		NetworkManager.Instance.Request(new ApiRequest("/tribemembers/" + tribeId, null, (string data) =>
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tribemembers/" + tribeId, null, (string data) =>
 		{
 			JSONObject json = new JSONObject(data, -2, false, false);
 			if (json.HasField("results") && json["results"].isContainer)
@@ -1237,7 +1237,7 @@ public class GangProfile : BaseTribePanel
 		json.AddField("playerid", playerId);
 		Hashtable data = new Hashtable();
 		data.Add("data", json.Print(false));
-		NetworkManager.Instance.fastRequest(new TribeApplicationPutRequest(tribeId, data, onNewGangApplicationButtonClicked, false));
+		NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(tribeId, data, onNewGangApplicationButtonClicked, false));
 		// All pending invitations are removed once one is accepted. The loop index is 1-based, and
 		// removeInvitation also deletes from the list being iterated, so the index and the
 		// shrinking Count interact.
@@ -1258,7 +1258,7 @@ public class GangProfile : BaseTribePanel
 		string path = string.Format("/player/{0}/invitation", playerId);
 		Hashtable data = new Hashtable();
 		data.Add("tribeid", tribeId);
-		NetworkManager.Instance.fastRequest(new ApiRequest(path, data, null, false, 0));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(path, data, null, false, 0));
 		GameManager.Instance.GetTribeInvitations().Remove(tribeId);
 		if (SocialHubMenu.Instance)
 		{
@@ -1285,7 +1285,7 @@ public class GangProfile : BaseTribePanel
 		json.AddField("playerid", playerId);
 		Hashtable data = new Hashtable();
 		data.Add("data", json.Print(false));
-		NetworkManager.Instance.fastRequest(new TribeApplicationPutRequest(_currentLoadedTribeId, data, null, false));
+		NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(_currentLoadedTribeId, data, null, false));
 		if (item != null)
 		{
 			playerListItems.Remove(item);
@@ -1297,7 +1297,7 @@ public class GangProfile : BaseTribePanel
 
 	internal override void ShowPlayerProfile(string playerId)
 	{
-		GUIManager.Instance.ShowProfilePanel(playerId, PanelContainer.ContainerID.PLAYERPROFILE);
+		GUIManager.Instance.ShowProfile(playerId, PanelContainer.ContainerID.PLAYERPROFILE);
 	}
 
 	private void OnEnrollButtonClicked(GameObject go)
@@ -1376,7 +1376,7 @@ public class GangProfile : BaseTribePanel
 				string id = requestedTribeId;
 				Hashtable data = new Hashtable();
 				data.Add("data", json.Print(false));
-				instance.fastRequest(new TribeApplicationPutRequest(id, data, joinRequestAnswer, false));
+				instance.BeginNetworkRequest(new OutboundTribeRequest(id, data, joinRequestAnswer, false));
 			}
 		}
 		else
@@ -1395,7 +1395,7 @@ public class GangProfile : BaseTribePanel
 				string id2 = requestedTribeId;
 				Hashtable data2 = new Hashtable();
 				data2.Add("data", jsonObject.Print(false));
-				instance2.fastRequest(new TribeApplicationPutRequest(id2, data2, onGangJoinAndEnrollButtonClicked, false));
+				instance2.BeginNetworkRequest(new OutboundTribeRequest(id2, data2, onGangJoinAndEnrollButtonClicked, false));
 			}
 		}
 	}

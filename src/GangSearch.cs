@@ -216,7 +216,7 @@ public class GangSearch : BaseTribePanel
 		ShowSearchButtonCallback(null);
 
 		// Check with the server to see if this player has an existing gang
-		myTribeRequestId = NetworkManager.Instance.SendRequest(new GetMyTribeRequest(GameManager.Instance.GetPlayerId(), false, MyTribeResultCallback));
+		myTribeRequestId = NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(GameManager.Instance.GetPlayerId(), false, MyTribeResultCallback));
 	}
 
 	private void Start()
@@ -261,7 +261,7 @@ public class GangSearch : BaseTribePanel
 		}
 
 		fetchingApplications = true;
-		NetworkManager.Instance.QueueRequest(new GetRequest("/tribes", null, MyTribeApplicationsResult, false, 0));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tribes", null, MyTribeApplicationsResult, false, 0));
 	}
 
 	void OnDisable()
@@ -345,8 +345,8 @@ public class GangSearch : BaseTribePanel
 
 		if (NetworkManager.Instance)
 		{
-			NetworkManager.Instance.CancelRequest(rejectRequestId);
-			NetworkManager.Instance.CancelRequest(myTribeRequestId);
+			NetworkManager.Instance.CancelNetworkRequest(rejectRequestId);
+			NetworkManager.Instance.CancelNetworkRequest(myTribeRequestId);
 		}
 		if (tribeBackButton)
 		{
@@ -423,7 +423,7 @@ public class GangSearch : BaseTribePanel
 
 			// The server expects the action payload as a JSON string under a "data" form field;
 			// the other outbound gang requests use the same shape.
-			NetworkManager.Instance.SendRequest(new OutboundTribeRequest(myTribeId, new Hashtable() { { "data", json.Print(false) } }, JoinRequestCallback, false));
+			NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(myTribeId, new Hashtable() { { "data", json.Print(false) } }, JoinRequestCallback, false));
 		}
 	}
 
@@ -432,7 +432,7 @@ public class GangSearch : BaseTribePanel
 		selectedTribeId = tribeId;
 		// Refreshes the player's own gang state every time a gang is opened, so SetTribeInfo and
 		// WaitForMyTribeCheck decide on current data.
-		myTribeRequestId = NetworkManager.Instance.SendRequest(new GetMyTribeRequest(GameManager.Instance.GetPlayerId(), false, MyTribeResultCallback));
+		myTribeRequestId = NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(GameManager.Instance.GetPlayerId(), false, MyTribeResultCallback));
 
 		if (tribeInfo)
 		{
@@ -458,7 +458,7 @@ public class GangSearch : BaseTribePanel
 			rudderVisible = true;
 		}
 
-		NetworkManager.Instance.QueueRequest(new GetTribeRequest(tribeId, false, SetTribeInfo));
+		NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(tribeId, false, SetTribeInfo));
 	}
 
 	private void PopulateMemberList(ref List<MemberEntry> members)
@@ -554,7 +554,7 @@ public class GangSearch : BaseTribePanel
 	{
 		if (rejectRequestId != -1)
 		{
-			NetworkManager.Instance.CancelRequest(rejectRequestId);
+			NetworkManager.Instance.CancelNetworkRequest(rejectRequestId);
 			rejectRequestId = -1;
 		}
 
@@ -585,7 +585,7 @@ public class GangSearch : BaseTribePanel
 		json.AddField("action", "acceptjoin");
 		json.AddField("playerid", playerId);
 
-		NetworkManager.Instance.SendRequest(new OutboundTribeRequest(selectedTribeId, new Hashtable { { "data", json.Print(false) } }, null, false));
+		NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(selectedTribeId, new Hashtable { { "data", json.Print(false) } }, null, false));
 
 		if (button != null)
 		{
@@ -603,7 +603,7 @@ public class GangSearch : BaseTribePanel
 	internal override void ApproveApplication(string playerId, GameObject button)
 	{
 		// Check if there is room for another member
-		NetworkManager.Instance.QueueRequest(new GetRequest("/tribemembers/" + selectedTribeId, null, (x) =>
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tribemembers/" + selectedTribeId, null, (x) =>
 		{
 			JSONObject json = new JSONObject(x, -2, false, false);
 			if (json.HasField("results"))
@@ -633,7 +633,7 @@ public class GangSearch : BaseTribePanel
 		string exceedMembersBody = Language.Get("GANG_FULL_DESC", "Text");
 		string okBtn = Language.Get("IDLE_BUTTON", "Backend");
 		GUIManager.Instance.ShowOkDialog(exceedMembersTitle,
-		exceedMembersBody, okBtn, null, null, UIPanelManager.PanelDepth.INFRONT);
+		exceedMembersBody, okBtn, null, null);
 	}
 
 	internal override void ShowPlayerInfo(string id)
@@ -656,11 +656,11 @@ public class GangSearch : BaseTribePanel
 			memberTable.repositionNow = true;
 			// Only this branch refreshes the gang view afterwards, and it reopens the player's own
 			// gang rather than selectedTribeId.
-			NetworkManager.Instance.SendRequest(new OutboundTribeRequest(selectedTribeId, new Hashtable { { "data", json.Print(false) } }, DeclineCallback, false));
+			NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(selectedTribeId, new Hashtable { { "data", json.Print(false) } }, DeclineCallback, false));
 		}
 		else
 		{
-			NetworkManager.Instance.SendRequest(new OutboundTribeRequest(selectedTribeId, new Hashtable { { "data", json.Print(false) } }, null, false));
+			NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(selectedTribeId, new Hashtable { { "data", json.Print(false) } }, null, false));
 			// Forcibly update
 			ShowPlayerInfo(selectedPlayerId);
 		}
@@ -706,11 +706,11 @@ public class GangSearch : BaseTribePanel
 			memberTable.repositionNow = true;
 			// The id is stored so the back button and OnDestroy can cancel the callback; the go ==
 			// null branch has no callback to cancel.
-			rejectRequestId = NetworkManager.Instance.SendRequest(new OutboundTribeRequest(selectedTribeId, new Hashtable { { "data", json.Print(false) } }, RejectCallback, false));
+			rejectRequestId = NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(selectedTribeId, new Hashtable { { "data", json.Print(false) } }, RejectCallback, false));
 		}
 		else
 		{
-			NetworkManager.Instance.SendRequest(new OutboundTribeRequest(selectedTribeId, new Hashtable { { "data", json.Print(false) } }, null, false));
+			NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(selectedTribeId, new Hashtable { { "data", json.Print(false) } }, null, false));
 		}
 	}
 
@@ -755,7 +755,7 @@ public class GangSearch : BaseTribePanel
 			// so still search even when string is empty
 			string searchTerm = searchLabel ? searchLabel.text : string.Empty;
 
-			NetworkManager.Instance.SendRequest(new GetRequest("/tribes?search=" + WWW.EscapeURL(NetworkManager.EscapeJSONFormat(searchTerm)), null, SearchCallback, false, 0));
+			NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tribes?search=" + WWW.EscapeURL(NetworkManager.EscapeJSONFormat(searchTerm)), null, SearchCallback, false, 0));
 		}
 		// Cleared right away; SearchCallback fills it once results arrive.
 		SearchResultsLabel.text = string.Empty;
@@ -770,7 +770,7 @@ public class GangSearch : BaseTribePanel
 			rudderScript.SetActive(true, 20);
 			rudderVisible = true;
 		}
-		NetworkManager.Instance.SendRequest(new GetRequest("/tribes?search=" + WWW.EscapeURL(NetworkManager.EscapeJSONFormat(searchTerm)), null, SearchCallback, false, 0));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tribes?search=" + WWW.EscapeURL(NetworkManager.EscapeJSONFormat(searchTerm)), null, SearchCallback, false, 0));
 	}
 
 	private void PopulateResultList(List<TribeData> list)
@@ -911,8 +911,8 @@ public class GangSearch : BaseTribePanel
 			notorietyRequirement = (int)loc["apply_notority_req"].n;
 		}
 
-		clanName.text = NetworkManager.Decode(GetJSONVal(loc, "name"));
-		string desc = NetworkManager.DecodeNewLine(GetJSONVal(loc, "description"));
+		clanName.text = NetworkManager.UnEscapeUrl(GetJSONVal(loc, "name"));
+		string desc = NetworkManager.UnEscapeUrl(GetJSONVal(loc, "description"));
 		desc = NetworkManager.RemoveEmoji(desc, "@");
 		clanDescription.text = desc;
 
@@ -1055,7 +1055,7 @@ public class GangSearch : BaseTribePanel
 			// make sure our own gang state is current before offering to join
 			if (myTribeRequestId == -1)
 			{
-				myTribeRequestId = NetworkManager.Instance.SendRequest(new GetMyTribeRequest(GameManager.Instance.GetPlayerId(), false, MyTribeResultCallback));
+				myTribeRequestId = NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(GameManager.Instance.GetPlayerId(), false, MyTribeResultCallback));
 			}
 
 			// Prevents stacking coroutines when SetTribeInfo runs again before the previous check
@@ -1203,7 +1203,7 @@ public class GangSearch : BaseTribePanel
 		{
 			// The gang part is filled in asynchronously; the player fields below are set
 			// immediately and may appear before the emblem.
-			NetworkManager.Instance.QueueRequest(new GetTribeRequest(tribeId, false, (x) =>
+			NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(tribeId, false, (x) =>
 			{
 				if (this == null)
 				{

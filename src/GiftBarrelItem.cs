@@ -31,8 +31,8 @@ public class GiftBarrelItem : Item
             {
                 string url = string.Format("/cangift/{0}?recipient={1}", GameManager.Instance.UserId, GameManager.Instance.CurrentLevel.PlayerId);
 
-                dailyGiftRequestID = NetworkManager.Instance.DownloadStringAsync(
-                    new HTTPRequest(url, null, ProcessDailyGiftAvailabilityResponse));
+                dailyGiftRequestID = NetworkManager.Instance.BeginNetworkRequest(
+                    new NetworkRequest(url, null, ProcessDailyGiftAvailabilityResponse));
             }
         }
     }
@@ -152,7 +152,7 @@ public class GiftBarrelItem : Item
         {
             if (NetworkManager.Instance)
             {
-                NetworkManager.Instance.AbortRequest(dailyGiftRequestID);
+                NetworkManager.Instance.CancelNetworkRequest(dailyGiftRequestID);
             }
         }
 

@@ -169,7 +169,7 @@ public class GiftPopUp : MonoBehaviour
 		{
 			string url = string.Format("/cangift/{0}?recipient={1}", GameManager.Instance.UserId, _giftBackId);
 
-			NetworkManager.Instance.DownloadStringAsync(new HTTPRequest(url, null, CanGiftResponse));
+			NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(url, null, CanGiftResponse));
 		}
 		else
 		{

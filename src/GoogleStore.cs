@@ -73,7 +73,7 @@ public class GoogleStore : BaseStore {
             // calls on it then fail.
             base64EncodedPublicKey = string.Empty;
         }
-        if (Config.IS_DEBUG) {
+        if (Config.IsDevelopmentBuild()) {
             GoogleIAB.enableLogging(true);
         }
         // Reset our variables to be safe.
@@ -218,7 +218,7 @@ public class GoogleStore : BaseStore {
             // Store was not initialized, show GUI error.
             string msg = Language.Get("PURCHASE_FAILED_MESSAGE", "Store");
             this.disableStoreWait();
-            GUIManager.Instance.ShowOkDialog(Language.Get("PURCHASE_FAILED_TITLE", "Store"), msg, Language.Get("IDLE_BUTTON", "Backend"), PurchaseManager.hideOkDialog, PurchaseManager.hideOkDialog, (int)OkDialog.Size.Medium);
+            GUIManager.Instance.ShowOkDialog(Language.Get("PURCHASE_FAILED_TITLE", "Store"), msg, Language.Get("IDLE_BUTTON", "Backend"), PurchaseManager.hideOkDialog, PurchaseManager.hideOkDialog);
         }
     }
 
@@ -228,7 +228,7 @@ public class GoogleStore : BaseStore {
         iapid = this.getIAPIDForProductID(iapid);
         // Buy product.
         if (this.initializationPreviouslySuccesful) {
-            if (Config.IS_DEBUG) {
+            if (Config.IsDevelopmentBuild()) {
                 GoogleIAB.purchaseProduct(iapid, "Test");
             } else {
                 GoogleIAB.purchaseProduct(iapid);
@@ -313,7 +313,7 @@ public class GoogleStore : BaseStore {
         if (string.IsNullOrEmpty(lastPurchase.purchaseToken)) {
             // Error!!!
             this.disableStoreWait();
-            GUIManager.Instance.ShowOkDialog(Language.Get("PURCHASE_FAILED_TITLE", "Store"), "#NG3002", Language.Get("IDLE_BUTTON", "Backend"), PurchaseManager.hideOkDialog, PurchaseManager.hideOkDialog, (int)OkDialog.Size.Medium);
+            GUIManager.Instance.ShowOkDialog(Language.Get("PURCHASE_FAILED_TITLE", "Store"), "#NG3002", Language.Get("IDLE_BUTTON", "Backend"), PurchaseManager.hideOkDialog, PurchaseManager.hideOkDialog);
             return;
         }
         // Save purchased product in stead of received one in case it is different.
@@ -330,7 +330,7 @@ public class GoogleStore : BaseStore {
         string iapid = this.getProductIDForIAPID(lastPurchase.productId);
         // Verify receipt with back end code.
         if (NetworkManager.Instance != null) {
-            NetworkManager.Instance.highPriorityConnectionRequest(new GoogleReceipt(GameManager.Instance.getPlatformHash(), new Hashtable {
+            NetworkManager.Instance.BeginNetworkRequest(new GoogleReceipt(GameManager.Instance.getPlatformHash(), new Hashtable {
                 { "receipt", lastPurchase.purchaseToken },
                 { "productid", lastPurchase.productId },
                 { "iapid", iapid },
@@ -385,7 +385,7 @@ public class GoogleStore : BaseStore {
         } else {
             if (this.transactionConsumeError.Length > 0) {
                 // Show error to user. Transaction failed.
-                GUIManager.Instance.ShowOkDialog(Language.Get("PURCHASE_FAILED_TITLE", "Store"), this.transactionConsumeError, Language.Get("IDLE_BUTTON", "Backend"), PurchaseManager.hideOkDialog, PurchaseManager.hideOkDialog, (int)OkDialog.Size.Medium);
+                GUIManager.Instance.ShowOkDialog(Language.Get("PURCHASE_FAILED_TITLE", "Store"), this.transactionConsumeError, Language.Get("IDLE_BUTTON", "Backend"), PurchaseManager.hideOkDialog, PurchaseManager.hideOkDialog);
             }
         }
         // Reset purchase check variables.
@@ -594,7 +594,7 @@ public class GoogleStore : BaseStore {
         }
         this.disableStoreWait();
         string msg = Language.Get("ERROR_FAIL", "Errors").Replace("{X}", reponseCode + " " + error);
-        GUIManager.Instance.ShowOkDialog(Language.Get("PURCHASE_FAILED_TITLE", "Store"), msg, Language.Get("IDLE_BUTTON", "Backend"), PurchaseManager.hideOkDialog, PurchaseManager.hideOkDialog, (int)OkDialog.Size.Medium);
+        GUIManager.Instance.ShowOkDialog(Language.Get("PURCHASE_FAILED_TITLE", "Store"), msg, Language.Get("IDLE_BUTTON", "Backend"), PurchaseManager.hideOkDialog, PurchaseManager.hideOkDialog);
         PirateEventCreator.InAppPurchaseCanceled();
     }
 

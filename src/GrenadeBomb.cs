@@ -7,7 +7,7 @@ public class GrenadeBomb : PlaceableItem
     public override void ActualAction(Vector3 hitPos)
     {
         // Replays must not award mission progress a second time.
-        if (!ReplayManager.Instance.IsReplayActive())
+        if (!ReplayManager.Instance.IsReplaying())
             MissionManager.Instance.CompleteMissionByType(PowerupType.GrenadeBomb, 1);
         
         Object explosionEffect = Resources.Load("Particles/Explosions/GrenadeBomb");

@@ -604,16 +604,16 @@ public class GridBlocker : TouchableObject
                 if (dialog)
                 {
                     dialog.SetTitleText(Language.Get(blocked ? "UNLOCK_AREA" : "LOCK_AREA", "Sheet1"));
-                    dialog.DisableSoundonBack(blocked ? "radial_unlock_area" : "Forest_regrow_radial");
+                    dialog.SetButtonSprite(blocked ? "radial_unlock_area" : "Forest_regrow_radial");
 
                     unblockCurrency = BlockerManager.Instance.RequiresSkull(UniqueID);
                     if (unblockCurrency)
                     {
-                        dialog.SetPriceText(BlockerManager.Instance.GetNextUnblockPriceSkulls(UniqueID));
+                        dialog.SetPrice(BlockerManager.Instance.GetNextUnblockPriceSkulls(UniqueID));
                     }
                     else
                     {
-                        dialog.SetPriceText(BlockerManager.Instance.GetNextUnblockPrice());
+                        dialog.SetPrice(BlockerManager.Instance.GetNextUnblockPrice());
                     }
                     dialog.Blocker = this;
                     dialog.SetCurrency(unblockCurrency);
@@ -780,6 +780,28 @@ public class GridBlocker : TouchableObject
                 PlayerPrefs.SetInt("RegrowForestCount", forestBlockerIndicatorCount);
             }
         }
+	}
+
+	/// <summary>
+	/// Locks (true) or unlocks (false) the area: its sub grids become Blocked or Free on the
+	/// building grid, the unlock targets show only while locked, and a blocker that is disabled
+	/// when unlocking hides itself.
+	/// </summary>
+	public void Block(bool block)
+	{
+		blocked = block;
+		if(BlockerManager.Instance)
+			BlockerManager.Instance.SetGridBlockStatus(subGrids, block ? AreaGrid.Status.Blocked : AreaGrid.Status.Free);
+		if(UnlockTargets != null)
+		{
+			for(int i = 0; i < UnlockTargets.Count; ++i)
+			{
+				if(UnlockTargets[i])
+					UnlockTargets[i].SetActive(block);
+			}
+		}
+		if(disableWhenUnlocking)
+			gameObject.SetActive(block);
 	}
 
     public void UnBlock()

@@ -328,7 +328,7 @@ public class HUDPanel : MonoBehaviour
     void OnDestroy()
     {
         if (NetworkManager.Instance)
-            NetworkManager.Instance.CancelRequest(tribeInfoRequestId);
+            NetworkManager.Instance.CancelNetworkRequest(tribeInfoRequestId);
 
         GameManager.onWatchAdButtonClicked -= AdWatched;
 
@@ -348,10 +348,10 @@ public class HUDPanel : MonoBehaviour
     {
         // The third argument set to true is shared by both settings requests. Both responses go
         // through the same OnSetting handler, which tells them apart by the "key" field.
-        NetworkManager.Instance.SendRequest(new GetSettingRequest("HUD_SHOW_DEFENSIVE_POINTS",
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("HUD_SHOW_DEFENSIVE_POINTS",
             (ss) => OnSetting(ss), true));
 
-        NetworkManager.Instance.SendRequest(new GetSettingRequest("DAILY_CHEST_POLL",
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("DAILY_CHEST_POLL",
             (ss) => OnSetting(ss), true));
 
         if (TutorialProgress.instance)
@@ -637,7 +637,7 @@ public class HUDPanel : MonoBehaviour
                 // This uses the network clock rather than the local clock. A result of zero or
                 // less shows the "no immunity" text.
                 TimeSpan timeLeft = GameManager.Instance.ImmunityEnds -
-                                    NetworkManager.dateTime;
+                                    NetworkManager.GetCurrentUTCTime();
                 string labelText = Language.Get("IMMUNITY_NONE", "Sheet1");
                 if (timeLeft > TimeSpan.Zero)
                     labelText = timeLeft.GetTimeAsShortString(true);
@@ -657,13 +657,13 @@ public class HUDPanel : MonoBehaviour
                 if (NGUITools.GetActive(raid_progressLabel))
                 {
                     textBuilder.Length = 0;
-                    textBuilder.AppendNumber(RaidManager.Instance.clientPercentageBasedOnStars, false);
+                    textBuilder.AppendNumber(RaidManager.Instance.GetDestructionPercentage(), false);
                     textBuilder.Append('%');
                     raid_progressLabel.text = textBuilder.ToString();
                 }
                 if (NGUITools.GetActive(raid_progressBar))
                 {
-                    float percentageRaw = RaidManager.Instance.clientPercentageBasedOnStars;
+                    float percentageRaw = RaidManager.Instance.GetDestructionPercentage();
                     // The percentage runs from 0 to 100, while fillAmount runs from 0 to 1. For
                     // example, 45 becomes 0.45.
                     raid_progressBar.fillAmount = percentageRaw / 100;
@@ -682,7 +682,7 @@ public class HUDPanel : MonoBehaviour
                         {
                             NGUITools.SetActive(raid_time.cachedGameObject);
                         }
-                        TimeSpan timeLeft = RaidManager.Instance.CalculateRaidTime();
+                        TimeSpan timeLeft = RaidManager.Instance.GetTimeLeft();
                         textBuilder.Length = 0;
                         // Builds mm:ss with zero padding by hand to avoid format allocations. For
                         // example, 3 minutes 7 seconds gives "03:07", and 0 minutes 0 seconds
@@ -724,7 +724,7 @@ public class HUDPanel : MonoBehaviour
 
                 if (raidStars != null)
                 {
-                    int starCount = RaidManager.Instance.clientStarsEarned;
+                    int starCount = RaidManager.Instance.GetEarnedStars();
                     // The star animation plays only for the first and second star. The third star
                     // updates starsShown but relies on the star objects below.
                     if (starCount > starsShown)
@@ -737,7 +737,7 @@ public class HUDPanel : MonoBehaviour
                                 NGUITools.SetActive(progressAward, true);
                             if (battleAnimation != null)
                             {
-                                battleAnimation.PlayStarAwarded(starCount);
+                                battleAnimation.ShowProgressAward(starCount);
                             }
                         }
                     }
@@ -789,20 +789,20 @@ public class HUDPanel : MonoBehaviour
 
                 // In a raid, gold and rum loot are shown and the brawl points row is hidden. In a
                 // brawl match, brawl points are shown and the gold and rum rows are hidden.
-                if (RaidManager.Instance._attackType == RaidManager.AttackType.RAID)
+                if (RaidManager.Instance._attackType == RaidManager.AttackType.REGULAR_PVP_BATTLE)
                 {
                     if (NGUITools.GetActive(availableRumLabel))
                     {
                         textBuilder.Length = 0;
-                        textBuilder.AppendNumber(RaidManager.Instance.availableRum, true);
+                        textBuilder.AppendNumber(RaidManager.Instance.GetRumLeft(), true);
                         availableRumLabel.text = textBuilder.ToString();
                     }
                     if (NGUITools.GetActive(lootRumBar))
                     {
                         // Remaining loot as a fraction of the starting total. For example, 2000
                         // left out of 8000 fills a quarter of the bar.
-                        lootRumBar.fillAmount = RaidManager.Instance.availableRum /
-                                         (float)RaidManager.Instance.availableRumTotal;
+                        lootRumBar.fillAmount = RaidManager.Instance.GetRumLeft() /
+                                         (float)RaidManager.Instance.GetTotalRumInStorages();
                     }
                     if (NGUITools.GetActive(availableBrawlPointsLabel))
                     {
@@ -813,13 +813,13 @@ public class HUDPanel : MonoBehaviour
                     }
                     if (NGUITools.GetActive(lootGoldBar))
                     {
-                        lootGoldBar.fillAmount = RaidManager.Instance.availableGold /
-                                         (float)RaidManager.Instance.availableGoldTotal;
+                        lootGoldBar.fillAmount = RaidManager.Instance.GetGoldLeft() /
+                                         (float)RaidManager.Instance.GetTotalGoldInStorages();
                     }
                     if (NGUITools.GetActive(lootGoldLabel))
                     {
                         textBuilder.Length = 0;
-                        textBuilder.AppendNumber(RaidManager.Instance.availableGold, true);
+                        textBuilder.AppendNumber(RaidManager.Instance.GetGoldLeft(), true);
                         lootGoldLabel.text = textBuilder.ToString();
                     }
                     if (lootGold && !NGUITools.GetActive(lootGold))
@@ -842,7 +842,7 @@ public class HUDPanel : MonoBehaviour
                     if (NGUITools.GetActive(lootBrawlBar))
                     {
                         lootBrawlBar.fillAmount = RaidManager.Instance.availableBrawlPoints /
-                                         (float)RaidManager.Instance.availableBrawlPointsTotal;
+                                         (float)RaidManager.Instance.GetMaxBrawlPointsReward();
                     }
                     if (NGUITools.GetActive(lootGold))
                     {
@@ -1304,7 +1304,7 @@ public class HUDPanel : MonoBehaviour
 
                 // Queues the level-up window on every LateUpdate in which levelUp stays true.
                 if (levelUp)
-                    GUIManager.Instance.AddWindowToDisplayOrder("Stronghold_Leader_Level_Up");
+                    GUIManager.Instance.PlayHudAnimation("Stronghold_Leader_Level_Up");
 
                 if (NGUITools.GetActive(leader_levelUp.gameObject) != levelUp)
                     NGUITools.SetActive(leader_levelUp.gameObject, levelUp);
@@ -1428,7 +1428,7 @@ public class HUDPanel : MonoBehaviour
             if (NGUITools.GetActive(_troops))
                 NGUITools.SetActive(_troops, false);
         }
-        else if (GameManager.Instance.CurrentLevel.ViewMode == ViewMode.ATTACK)
+        else if (GameManager.Instance.CurrentLevel.ViewMode == ViewMode.PREPARE_ATTACK)
         {
             if (!NGUITools.GetActive(_pbPotentialLoot))
                 NGUITools.SetActive(_pbPotentialLoot, true);
@@ -1500,9 +1500,9 @@ public class HUDPanel : MonoBehaviour
                             // owner is not in my tribe by IsPlayerInMyTribe, while
                             // isMemberOfTheSameTribe returns true.
                             if (!(GameManager.Instance.IsPlayerInMyTribe(GameManager.Instance.CurrentLevel.PlayerId)) &&
-                                NetworkManager.isMemberOfTheSameTribe(GameManager.Instance.CurrentLevel.PlayerId))
+                                NetworkManager.IsAValidPlayerId(GameManager.Instance.CurrentLevel.PlayerId))
                             {
-                                playerInfoRequestId = NetworkManager.Instance.SendRequest(new GetPlayerInfoRequest(GameManager.Instance.CurrentLevel.PlayerId, true,
+                                playerInfoRequestId = NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(GameManager.Instance.CurrentLevel.PlayerId, true,
                                     (r) => {
                                         playerInfoRequestId = -1;
                                         JSONObject playerInfo = new JSONObject(r);
@@ -1525,7 +1525,7 @@ public class HUDPanel : MonoBehaviour
                                         // missing. That case takes the "no gang" branch below.
                                         if (tribeId != string.Empty)
                                         {
-                                            tribeInfoRequestId = NetworkManager.Instance.SendRequest(new GetTribeInfoRequest(tribeId, true,
+                                            tribeInfoRequestId = NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(tribeId, true,
                                                 (s) => {
                                                     tribeInfoRequestId = -1;
                                                     JSONObject tribeInfo = new JSONObject(s);
@@ -1582,7 +1582,7 @@ public class HUDPanel : MonoBehaviour
                                                             }
 
                                                             _pbTribeName.text =
-                                                                NetworkManager.addSpecialCharsToText(
+                                                                NetworkManager.UnEscapeUrl(
                                                                     GetString(tribeInfo, "name"));
                                                             _pbTribeBGRight.color =
                                                                 _pbTribeBGCenter.color =
@@ -1620,10 +1620,10 @@ public class HUDPanel : MonoBehaviour
                                     }));
                                 // Loot is fetched only for an attack view, not for a visit. The
                                 // final 0 and false are passed through to GetRequest unchanged.
-                                if (GameManager.Instance.CurrentLevel.ViewMode == ViewMode.ATTACK)
+                                if (GameManager.Instance.CurrentLevel.ViewMode == ViewMode.PREPARE_ATTACK)
                                 {
                                     var url = string.Format("/availableloot?attacker={0}&defender={1}", GameManager.Instance.CurrentPlayerId, GameManager.Instance.CurrentLevel.PlayerId);
-                                    availableLootRequestId = NetworkManager.Instance.SendRequest(new GetRequest(url, null, OnAvailableLootReceived,
+                                    availableLootRequestId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(url, null, OnAvailableLootReceived,
                                         false, 0));
                                 }
                             }
@@ -1634,9 +1634,9 @@ public class HUDPanel : MonoBehaviour
                         // Hiding the friend layer cancels the player-info and loot requests that
                         // are still outstanding.
                         if (availableLootRequestId != -1)
-                            NetworkManager.Instance.CancelRequest(availableLootRequestId);
+                            NetworkManager.Instance.CancelNetworkRequest(availableLootRequestId);
                         if (playerInfoRequestId != -1)
-                            NetworkManager.Instance.CancelRequest(playerInfoRequestId);
+                            NetworkManager.Instance.CancelNetworkRequest(playerInfoRequestId);
                     }
                 }
             }
@@ -1661,7 +1661,7 @@ public class HUDPanel : MonoBehaviour
 
         // Gold and rum are read only for a raid. Any other attack type reports 0 for both, and a
         // missing field also counts as 0.
-        if (RaidManager.Instance._attackType == RaidManager.AttackType.RAID)
+        if (RaidManager.Instance._attackType == RaidManager.AttackType.REGULAR_PVP_BATTLE)
         {
             gold = !jsonAvailableLoot.HasField("gold") ? 0 : (int)jsonAvailableLoot["gold"].n;
             rum = !jsonAvailableLoot.HasField("rum") ? 0 : (int)jsonAvailableLoot["rum"].n;
@@ -1678,7 +1678,7 @@ public class HUDPanel : MonoBehaviour
 
         StringBuilder stringBuilder = new StringBuilder();
 
-        if (RaidManager.Instance._attackType == RaidManager.AttackType.RAID)
+        if (RaidManager.Instance._attackType == RaidManager.AttackType.REGULAR_PVP_BATTLE)
         {
             if (_pbLootGold != null)
                 _pbLootGold.SetActive(true);
@@ -1713,7 +1713,7 @@ public class HUDPanel : MonoBehaviour
             {
                 stringBuilder.Length = 0;
                 // The brawl points shown come from RaidManager, not from the loot response.
-                stringBuilder.AppendNumber(RaidManager.Instance.brawlPointsReward, false);
+                stringBuilder.AppendNumber(RaidManager.Instance.GetMaxBrawlPointsReward(), false);
                 _pbLootBrawlPointsLabel.text = stringBuilder.ToString();
             }
         }
@@ -1781,7 +1781,7 @@ public class HUDPanel : MonoBehaviour
                     LeaderManager.Instance &&
                     LeaderManager.Instance.Leader != UnitTypes.NONE)
                 {
-                    leaderTroop._icon.spriteName = um.GetUnitSpriteIcon(LeaderManager.Instance.Leader);
+                    leaderTroop._icon.spriteName = um.UnitIconTexture(LeaderManager.Instance.Leader);
                     count++;
                 }
             }
@@ -1802,7 +1802,7 @@ public class HUDPanel : MonoBehaviour
             if (amount > 0)
             {
                 AddTroopDisplay(num2 + num4 * (float) (count/NumberOfIconPerRow), num + num3 * (float) (count%NumberOfIconPerRow),
-                    amount, um.GetUnitSpriteIcon(type));
+                    amount, um.UnitIconTexture(type));
                 count++;
             }
         }

@@ -15,6 +15,11 @@ public class HealUnitEvent : ReplayEvent {
 
     }
 
+    // Built from saved JSON when a downloaded replay is loaded.
+    public HealUnitEvent(JSONObject json) {
+        Load(json);
+    }
+
 	override public void Execute() {
 
         GameObject obj = m_Record.GetObjectByIndex(m_iObjIdx);

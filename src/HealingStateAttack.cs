@@ -24,7 +24,7 @@ public class HealingStateAttack : FSMState<SquadMemberAI, SquadMemberAI.States>
 
 		// The state change here does not return, so the path stop and attack setup below still run
 		// after it.
-		if(RaidManager.Instance.IsWaveOver(false))
+		if(RaidManager.Instance.ConditionToSimulateDestroy(false))
 		{
 			entity.ChangeState(SquadMemberAI.States.FindPath);
 		}
@@ -45,7 +45,7 @@ public class HealingStateAttack : FSMState<SquadMemberAI, SquadMemberAI.States>
 
         // Any of wave over, lost target or target out of range sends the healer back to path
         // finding.
-        if(RaidManager.Instance.IsWaveOver(false)) {
+        if(RaidManager.Instance.ConditionToSimulateDestroy(false)) {
 			
 			entity.ChangeState(SquadMemberAI.States.FindPath);
 			return;

@@ -102,7 +102,7 @@ public class HealingUnit : SquadMemberAI
 
 		if (currentTarget.TargetObjectiveType == Squad.TargetObjective.ObjectiveType.Transform)
 		{
-			return IsInRangeOfTarget(currentTarget);
+			return IsTargetInAttackRange(currentTarget);
 		}
 		else
 		{

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
-using TouchScript.Gestures;
 
 /// <summary>
 /// Compares by the enum's integer value, so equal members always hash the same; share the stateless

@@ -46,7 +46,7 @@ public partial class IAPTransaction
 		this.purchasetime = new DateTime((long)purchase.purchaseTime / (long)1000);
 		this.orderid = purchase.orderId;
 		// Outside in-game-store mode the payload is replaced with a fixed marker.
-		if (!Config.IN_GAME_STORE)
+		if (Config.IsDevelopmentBuild())
 		{
 			this.developerpayload = "Test";
 		}
@@ -98,7 +98,7 @@ public partial class IAPTransaction
 		str1 = str;
 		// purchasetime is printed as seconds since the Unix epoch, with both sides converted to
 		// local time.
-		str = string.Concat(new object[] { str1, ", purchasetime: {", NetworkManager.Instance.time_since_epoch(this.purchasetime.ToLocalTime(), (new DateTime(1970, 1, 1, 0, 0, 0, 0)).ToLocalTime()).TotalSeconds, "}" });
+		str = string.Concat(new object[] { str1, ", purchasetime: {", NetworkManager.Instance.CalculateTimeSpan(this.purchasetime.ToLocalTime(), (new DateTime(1970, 1, 1, 0, 0, 0, 0)).ToLocalTime()).TotalSeconds, "}" });
 		str = string.Concat(str, ", orderid: {", this.orderid, "}");
 		str = string.Concat(str, ", developerpayload: {", this.developerpayload, "}");
 		str = string.Concat(str, ", purchasetoken: {", this.purchasetoken, "}");

@@ -16,6 +16,12 @@ public class InitCardEvent : ReplayEvent
 		this.card = card.Name;
 	}
 
+	// Built from saved JSON when a downloaded replay is loaded.
+	public InitCardEvent(JSONObject json)
+	{
+		Load(json);
+	}
+
 	public override void Execute()
 	{
 		CardManager.AddPlayerCard(this.card, this.initialCount, this.initialLevel);
@@ -52,7 +58,7 @@ public class InitCardEvent : ReplayEvent
 			return false;
 		}
 		// N must parse as an eCardName.
-		if (!ToolKit.TryParseEnum<eCardName>(out this.card, dict["N"].str))
+		if (!ToolKit.TryParseEnum<eCardName>(ref this.card, dict["N"].str))
 		{
 			return false;
 		}

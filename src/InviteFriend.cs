@@ -63,7 +63,7 @@ public class InviteFriend : MonoBehaviour
 			else
 			{
 				GameManager.Instance.FriendCodeInstaAccept(true, iD);
-				NetworkManager.Instance.AddFriend(new AddFriendRequestParameterContainer(this.playerId, true, new Action<string>(this.OnAddFriendResponse)));
+				NetworkManager.Instance.BeginNetworkRequest(new AddFriendRequestParameterContainer(this.playerId, true, new Action<string>(this.OnAddFriendResponse)));
 			}
 		}
 	}

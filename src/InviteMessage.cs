@@ -27,7 +27,7 @@ public class InviteMessage : MonoBehaviour
 	/// </summary>
 	private void OnClick()
 	{
-		if (!NetworkManager.emailFriendRequestsEnabled)
+		if (!NetworkManager.EmailFriendRequestsEnabled)
 		{
 			string str = Language.Get("ERROR_DISABLED", "Errors");
 			GUIManager.Instance.ShowImportantMessage(str);

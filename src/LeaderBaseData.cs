@@ -9,6 +9,7 @@ public class LeaderBaseData
     public UnitTypes leaderType;
     internal ObscuredInt baseHitpoints, baseDamage;
     internal ObscuredFloat baseSpeed;
+    internal ObscuredInt unlockPriceMajorUnits;
 
     //stat increse values
     internal ObscuredInt hpIncreasePerLevel;

@@ -164,12 +164,12 @@ public partial class LeaderManager : MonoBehaviour
         if (GameManager.PlayerLoaded)
             OnPlayerLoaded();
 
-        if (NetworkManager.configurationLoaded)
+        if (NetworkManager.m_Initialized)
             LoadConfig();
 
         // Subscribed after the direct call, so config that arrives again later reloads the values
         // too.
-        NetworkManager.OnReceivedAllConfigurations += LoadConfig;
+        NetworkManager.onAuthenticated += LoadConfig;
     }
 
     /// <summary>
@@ -181,10 +181,10 @@ public partial class LeaderManager : MonoBehaviour
         {
             instance = null;
 
-            NetworkManager.OnReceivedAllConfigurations -= LoadConfig;
+            NetworkManager.onAuthenticated -= LoadConfig;
             GameManager.onPlayerLoaded                 -= OnPlayerLoaded;
-            Backend.onLoginSuccessful                  -= LoadLeaderXPLevelsOnLoginSuccesful;
-            Backend.onLoginSuccessful                  -= OnLoginSuccessful;
+            DatasetLoader.OnFallback                  -= LoadLeaderXPLevelsOnLoginSuccesful;
+            DatasetLoader.OnFallback                  -= OnLoginSuccessful;
         }
     }
 
@@ -248,21 +248,21 @@ public partial class LeaderManager : MonoBehaviour
 
         // When the backend is ready the skills load at once; otherwise they load after login,
         // triggered by a dataset request.
-        if (Backend.WaitForBackendInitialization)
+        if (DatasetLoader.IsLoaded)
             OnLoginSuccessful();
         else
         {
-            Backend.onLoginSuccessful += OnLoginSuccessful;
-            NetworkManager.Instance.ReceiveMetaData(new Backend("/dataset", false, 1000));
+            DatasetLoader.OnFallback += OnLoginSuccessful;
+            NetworkManager.Instance.BeginNetworkRequest(new DatasetLoader("/dataset", false, 1000));
         }
     }
 
     private void OnLoginSuccessful()
     {
         // Unsubscribes first so a later login does not reload the skills.
-        Backend.onLoginSuccessful -= OnLoginSuccessful;
+        DatasetLoader.OnFallback -= OnLoginSuccessful;
 
-        Backend.GetDataSetItem("leader_skills", OnLeadersLoaded);
+        DatasetLoader.RequestDataset("leader_skills", OnLeadersLoaded);
     }
 
     /// <summary>
@@ -315,7 +315,7 @@ public partial class LeaderManager : MonoBehaviour
                 JSONObject item = hpData[i];
                 if (item == null)
                     continue;
-                newLeaderData.hitpoints[i] = item.GetInt("amount", 0);
+                newLeaderData.hpIncreaseTable[i] = item.GetInt("amount", 0);
             }
 
             var damageData = skillData.GetField("damage");
@@ -324,7 +324,7 @@ public partial class LeaderManager : MonoBehaviour
                 JSONObject item = damageData[i];
                 if (item == null)
                     continue;
-                newLeaderData.damage[i] = item.GetInt("amount", 0);
+                newLeaderData.damageIncreaseTable[i] = item.GetInt("amount", 0);
             }
 
             var movementSpeedData = skillData.GetField("movementspeed");
@@ -333,7 +333,7 @@ public partial class LeaderManager : MonoBehaviour
                 JSONObject item = movementSpeedData[i];
                 if (item == null)
                     continue;
-                newLeaderData.movementspeed[i] = (float) item.GetInt("amount", 0);
+                newLeaderData.speedIncreaseTable[i] = (float) item.GetInt("amount", 0);
             }
 
             // Slot order is fixed: 0 and 1 are active skills, 2 and 3 passive; Points_skills and
@@ -425,7 +425,7 @@ public partial class LeaderManager : MonoBehaviour
         if (GameManager.Instance.playerData.GetLeader() != UnitTypes.NONE)
             CreateLeaderDataFromOldData();
         else
-            NetworkManager.Instance.PostRequest(new MetaMessage("/leaders/" + playerId, OnPlayerLeaderLoaded, false, 0));
+            NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/leaders/" + playerId, null, OnPlayerLeaderLoaded, false, 0));
     }
 
     private IEnumerator fetchUnitLevelStatData(LeaderBaseData unit)
@@ -439,7 +439,7 @@ public partial class LeaderManager : MonoBehaviour
         {
             unit.baseDamage        = unitData.damage;
             unit.baseHitpoints     = unitData.maxHitpoints;
-            unit.baseMovementSpeed = unitData.walkSpeed;
+            unit.baseSpeed = unitData.walkSpeed;
         }
     }
 
@@ -524,13 +524,13 @@ public partial class LeaderManager : MonoBehaviour
                 if (leaderState.BuyState == BuyStates.BOUGHT)
                 {
                     leaderState.Leader_SkillpointSum    = (int) leaderJsonData["skillpoints"].n;
-                    leaderState.Points_damage    = (int) leaderJsonData["points_damage"].n;
-                    leaderState.Points_hitpoints = (int) leaderJsonData["points_hitpoints"].n;
-                    leaderState.Points_movement  = (int) leaderJsonData["points_movement"].n;
-                    leaderState.Points_skills[0] = (int) leaderJsonData["points_active1"].n;
-                    leaderState.Points_skills[1] = (int) leaderJsonData["points_active2"].n;
-                    leaderState.Points_skills[2] = (int) leaderJsonData["points_passive1"].n;
-                    leaderState.Points_skills[3] = (int) leaderJsonData["points_passive2"].n;
+                    leaderState.skillpointSumDamage    = (int) leaderJsonData["points_damage"].n;
+                    leaderState.skillpointSumHitpoints = (int) leaderJsonData["points_hitpoints"].n;
+                    leaderState.skillpointSumSpeed  = (int) leaderJsonData["points_movement"].n;
+                    leaderState.skillpointSumSpecial[0] = (int) leaderJsonData["points_active1"].n;
+                    leaderState.skillpointSumSpecial[1] = (int) leaderJsonData["points_active2"].n;
+                    leaderState.skillpointSumSpecial[2] = (int) leaderJsonData["points_passive1"].n;
+                    leaderState.skillpointSumSpecial[3] = (int) leaderJsonData["points_passive2"].n;
                     leaderState.LeaderResets    = (int) leaderJsonData["resets"].n;
 
                     try
@@ -539,21 +539,21 @@ public partial class LeaderManager : MonoBehaviour
                         // with that same culture; empty, "null" or unparsable text means the
                         // leader is available now.
                         if (leaderJsonData["respawntime"] != null && !leaderJsonData["respawntime"].str.Equals(string.Empty) && !leaderJsonData["respawntime"].str.Equals("null"))
-                            leaderState.Leader_RespawnTime = Convert.ToDateTime(leaderJsonData["respawntime"].str, new System.Globalization.CultureInfo("fi-FI"));
+                            leaderState.nextAttackFree = Convert.ToDateTime(leaderJsonData["respawntime"].str, new System.Globalization.CultureInfo("fi-FI"));
                         else
-                            leaderState.Leader_RespawnTime = NetworkManager.GetTimeFrom1970();
+                            leaderState.nextAttackFree = NetworkManager.GetCurrentUTCTime();
                     }
                     catch(FormatException e)
                     {
                         Debug.LogError("Format conversion of respawn time failed, setting respawn time to 0. " + e.ToString());
-                        leaderState.Leader_RespawnTime = NetworkManager.GetTimeFrom1970();
+                        leaderState.nextAttackFree = NetworkManager.GetCurrentUTCTime();
                     }
 
 
-                    leaderState.xplevel = (int) leaderJsonData["xplevel"].n;
+                    leaderState.xpLevel = (int) leaderJsonData["xplevel"].n;
                     leaderState.xp      = (int) leaderJsonData["xp"].n;
-                    if (leaderXPLevels.ContainsKey(leaderState.xplevel + 1))
-                        leaderState.xpnext = leaderXPLevels[leaderState.xplevel + 1].requiredxp;
+                    if (leaderXPLevels.ContainsKey(leaderState.xpLevel + 1))
+                        leaderState.xpnext = leaderXPLevels[leaderState.xpLevel + 1].requiredxp;
 
                     // The level and skill point total are computed again from XP, overriding the
                     // loaded xplevel, xpnext and skillpoints.
@@ -574,20 +574,20 @@ public partial class LeaderManager : MonoBehaviour
                     {
                         leaderState.BuyState = BuyStates.BOUGHT;
                         leaderState.Leader_SkillpointSum    = 0;
-                        leaderState.Points_damage    = 0;
-                        leaderState.Points_hitpoints = 0;
-                        leaderState.Points_movement  = 0;
-                        leaderState.Points_skills[0] = 0;
-                        leaderState.Points_skills[1] = 0;
-                        leaderState.Points_skills[2] = 0;
-                        leaderState.Points_skills[3] = 0;
+                        leaderState.skillpointSumDamage    = 0;
+                        leaderState.skillpointSumHitpoints = 0;
+                        leaderState.skillpointSumSpeed  = 0;
+                        leaderState.skillpointSumSpecial[0] = 0;
+                        leaderState.skillpointSumSpecial[1] = 0;
+                        leaderState.skillpointSumSpecial[2] = 0;
+                        leaderState.skillpointSumSpecial[3] = 0;
                         leaderState.LeaderResets    = 0;
-                        leaderState.Leader_RespawnTime = NetworkManager.GetTimeFrom1970();
+                        leaderState.nextAttackFree = NetworkManager.GetCurrentUTCTime();
 
-                        leaderState.xplevel = 1;
+                        leaderState.xpLevel = 1;
                         leaderState.xp      = 0;
-                        if (leaderXPLevels.ContainsKey(leaderState.xplevel + 1))
-                            leaderState.xpnext = leaderXPLevels[leaderState.xplevel + 1].requiredxp;
+                        if (leaderXPLevels.ContainsKey(leaderState.xpLevel + 1))
+                            leaderState.xpnext = leaderXPLevels[leaderState.xpLevel + 1].requiredxp;
 
                         SetLeaderData(GetLevelByExp(leaderState.xp), leaderState.Leader);
                     }
@@ -636,18 +636,18 @@ public partial class LeaderManager : MonoBehaviour
             if (tempData.BuyState == BuyStates.BOUGHT)
             {
                 d.AddField("xp", tempData.xp);
-                d.AddField("xplevel", tempData.xplevel);
+                d.AddField("xplevel", tempData.xpLevel);
                 d.AddField("skillpoints",       (int) tempData.Leader_SkillpointSum);
-                d.AddField("points_damage",     (int) tempData.Points_damage);
-                d.AddField("points_hitpoints",  (int) tempData.Points_hitpoints);
-                d.AddField("points_movement",   (int) tempData.Points_movement);
-                d.AddField("points_active1",     (int) tempData.Points_skills[0]);
-                d.AddField("points_active2",     (int) tempData.Points_skills[1]);
-                d.AddField("points_passive1",    (int) tempData.Points_skills[2]);
-                d.AddField("points_passive2",    (int) tempData.Points_skills[3]);
+                d.AddField("points_damage",     (int) tempData.skillpointSumDamage);
+                d.AddField("points_hitpoints",  (int) tempData.skillpointSumHitpoints);
+                d.AddField("points_movement",   (int) tempData.skillpointSumSpeed);
+                d.AddField("points_active1",     (int) tempData.skillpointSumSpecial[0]);
+                d.AddField("points_active2",     (int) tempData.skillpointSumSpecial[1]);
+                d.AddField("points_passive1",    (int) tempData.skillpointSumSpecial[2]);
+                d.AddField("points_passive2",    (int) tempData.skillpointSumSpecial[3]);
                 d.AddField("resets",            (int) tempData.LeaderResets);
                 // Uses the fi-FI format that laodPlayerLeaderData parses back.
-                d.AddField("respawntime",       tempData.Leader_RespawnTime.ToString(new System.Globalization.CultureInfo("fi-FI")));
+                d.AddField("respawntime",       tempData.nextAttackFree.ToString(new System.Globalization.CultureInfo("fi-FI")));
             }
 
             leadersData.Add(d);
@@ -655,7 +655,7 @@ public partial class LeaderManager : MonoBehaviour
         leaderData.AddField("leaders", leadersData);
 
         // Stores the request id so later saves wait until OnLeaderDataUpdated resets it.
-        newBackendManager_updateLeaderCallback = NetworkManager.Instance.PostRequest(new MetaRequest(GameManager.Instance.GetPlayerId(), new System.Collections.Hashtable()
+        newBackendManager_updateLeaderCallback = NetworkManager.Instance.BeginNetworkRequest(new LeadersRequest(GameManager.Instance.GetPlayerId(), new System.Collections.Hashtable()
         {
             { "data", leaderData.Print() }
         }, OnLeaderDataUpdated, false));
@@ -707,11 +707,11 @@ public partial class LeaderManager : MonoBehaviour
                 // In memory the old XP, level and point sum are kept, but the document sends level
                 // 1 and 0 skill points; the reload after the post recomputes the level from XP.
                 leaderData.xp      = playerXPMajor;
-                leaderData.xplevel = expLevel;
+                leaderData.xpLevel = expLevel;
 
                 leaderData.Leader_SkillpointSum = availableSkillPoints;
 
-                leaderData.Leader_RespawnTime = NetworkManager.GetTimeFrom1970();
+                leaderData.nextAttackFree = NetworkManager.GetCurrentUTCTime();
                 leader                        = oldLeader;
 
                 currentLeader.AddField("lockstate", BuyStates.BOUGHT.ToString());
@@ -726,7 +726,7 @@ public partial class LeaderManager : MonoBehaviour
                 currentLeader.AddField("points_passive1", 0);
                 currentLeader.AddField("points_passive2", 0);
                 currentLeader.AddField("resets", 0);
-                currentLeader.AddField("respawntime", NetworkManager.GetTimeFrom1970().ToString(new System.Globalization.CultureInfo("fi-FI")));
+                currentLeader.AddField("respawntime", NetworkManager.GetCurrentUTCTime().ToString(new System.Globalization.CultureInfo("fi-FI")));
             }
             else
             {
@@ -748,7 +748,7 @@ public partial class LeaderManager : MonoBehaviour
 
         // After the migration post answers, the leader document is fetched again so the stored
         // result is what ends up loaded.
-        lmObject.PostRequest(new MetaRequest(playerId, meLmParamsHashtable,
+        lmObject.BeginNetworkRequest(new LeadersRequest(playerId, meLmParamsHashtable,
             (value) =>
             {
                 // Clears the save guard, which a save queued before this reply may be waiting on.
@@ -761,7 +761,7 @@ public partial class LeaderManager : MonoBehaviour
                     return;
                 }
 
-                NetworkManager.Instance.PostRequest(new MetaMessage("/leaders/" + leaderPlayerId, OnPlayerLeaderLoaded, false, 0));
+                NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/leaders/" + leaderPlayerId, null, OnPlayerLeaderLoaded, false, 0));
             }, false));
 
         // For safety, set all old data points to 0
@@ -774,7 +774,7 @@ public partial class LeaderManager : MonoBehaviour
         pData.SetPointsHitpoints(0);
         pData.SetPlayerXPLevel(1);
 
-        pData.SetLeaderRespawnTime(NetworkManager.GetTimeFrom1970());
+        pData.SetLeaderRespawnTime(NetworkManager.GetCurrentUTCTime());
         pData.SetLeader(UnitTypes.NONE);
 
         GameManager.Instance.UpdatePlayerWithAllData(false);
@@ -805,7 +805,7 @@ public partial class LeaderManager : MonoBehaviour
         }
         leaderData.AddField("leaders", leadersData);
 
-        newBackendManager_updateLeaderCallback = NetworkManager.Instance.PostRequest(new MetaRequest(GameManager.Instance.GetPlayerId(), new System.Collections.Hashtable()
+        newBackendManager_updateLeaderCallback = NetworkManager.Instance.BeginNetworkRequest(new LeadersRequest(GameManager.Instance.GetPlayerId(), new System.Collections.Hashtable()
         {
             { "data", leaderData.Print() }
         }, OnLeaderDataUpdated, false));
@@ -842,19 +842,19 @@ public partial class LeaderManager : MonoBehaviour
     {
         SetLeaderXPLevelsLoaded(false);
 
-        if (Backend.WaitForBackendInitialization)
+        if (DatasetLoader.IsLoaded)
             LoadLeaderXPLevelsOnLoginSuccesful();
         else
         {
-            Backend.onLoginSuccessful += LoadLeaderXPLevelsOnLoginSuccesful;
-            NetworkManager.Instance.ReceiveMetaData(new Backend("/dataset", false, 1000));
+            DatasetLoader.OnFallback += LoadLeaderXPLevelsOnLoginSuccesful;
+            NetworkManager.Instance.BeginNetworkRequest(new DatasetLoader("/dataset", false, 1000));
         }
     }
     private void LoadLeaderXPLevelsOnLoginSuccesful()
     {
-        Backend.onLoginSuccessful -= LoadLeaderXPLevelsOnLoginSuccesful;
+        DatasetLoader.OnFallback -= LoadLeaderXPLevelsOnLoginSuccesful;
 
-        Backend.GetDataSetItem("leaderxplevels", OnLeaderXPLevelsLoaded);
+        DatasetLoader.RequestDataset("leaderxplevels", OnLeaderXPLevelsLoaded);
     }
     /// <summary>
     /// An empty result leaves the flag false, so the leader document coroutine keeps waiting.
@@ -967,7 +967,7 @@ public partial class LeaderManager : MonoBehaviour
         else
             leaders[leaderType].xpnext = leaderXPLevels[nextLevel].requiredxp;
 
-        leaders[leaderType].xplevel   = nextLevel;
+        leaders[leaderType].xpLevel   = nextLevel;
         leaders[leaderType].Leader_SkillpointSum = 1;
 
         for (int i = 0; i < nextLevel; ++i)
@@ -1004,7 +1004,7 @@ public partial class LeaderManager : MonoBehaviour
             leaderJSON.AddField("leader",    value.ToString());
 
 
-            NetworkManager.Instance.PostRequest(new EventMessage("/events/" + GameManager.Instance.GetPlayerId(), new System.Collections.Hashtable
+            NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/events/" + GameManager.Instance.GetPlayerId(), new System.Collections.Hashtable
             {
                 { "data", leaderJSON.Print() }
             }, null, false, 0));
@@ -1032,7 +1032,7 @@ public partial class LeaderManager : MonoBehaviour
 
     public int Leader_XPLevel
     {
-        get { return (leader != UnitTypes.NONE && leaders.TryGetValue(leader, out var leaderData)) ? leaderData.xplevel : 0; }
+        get { return (leader != UnitTypes.NONE && leaders.TryGetValue(leader, out var leaderData)) ? leaderData.xpLevel : 0; }
         set
         {
             // Values above LEADER_MAX_LEVEL are not stored, but xpnext is still updated when the
@@ -1040,7 +1040,7 @@ public partial class LeaderManager : MonoBehaviour
             if (value <= LEADER_MAX_LEVEL)
             {
                 if (leaders.ContainsKey(leader))
-                    leaders[leader].xplevel = value;
+                    leaders[leader].xpLevel = value;
 
                 HUDPanel.instance.forceRefresh = true;
             }
@@ -1075,30 +1075,30 @@ public partial class LeaderManager : MonoBehaviour
 
     public int Leader_Points_Damage
     {
-        get { return (leader != UnitTypes.NONE && leaders.TryGetValue(leader, out var leaderData)) ? (int) leaderData.Points_damage : 0; }
+        get { return (leader != UnitTypes.NONE && leaders.TryGetValue(leader, out var leaderData)) ? (int) leaderData.skillpointSumDamage : 0; }
         set
         {
             if (leaders.ContainsKey(leader))
-                leaders[leader].Points_damage = value;
+                leaders[leader].skillpointSumDamage = value;
         }
     }
 
     public int Leader_Points_Hitpoints
     {
-        get { return (leader != UnitTypes.NONE && leaders.TryGetValue(leader, out var leaderData)) ? (int) leaderData.Points_hitpoints : 0; }
+        get { return (leader != UnitTypes.NONE && leaders.TryGetValue(leader, out var leaderData)) ? (int) leaderData.skillpointSumHitpoints : 0; }
         set
         {
             if (leaders.ContainsKey(leader))
-                leaders[leader].Points_hitpoints = value;
+                leaders[leader].skillpointSumHitpoints = value;
         }
     }
     public int Leader_Points_Movement
     {
-        get { return (leader != UnitTypes.NONE && leaders.TryGetValue(leader, out var leaderData)) ? (int) leaderData.Points_movement : 0; }
+        get { return (leader != UnitTypes.NONE && leaders.TryGetValue(leader, out var leaderData)) ? (int) leaderData.skillpointSumSpeed : 0; }
         set
         {
             if (leaders.ContainsKey(leader))
-                leaders[leader].Points_movement = value;
+                leaders[leader].skillpointSumSpeed = value;
         }
     }
 
@@ -1121,39 +1121,39 @@ public partial class LeaderManager : MonoBehaviour
 
     public int Leader_Points_Active1
     {
-        get { return (leader != UnitTypes.NONE && leaders.TryGetValue(leader, out var leaderData)) ? (int) leaderData.Points_skills[0] : 0; }
+        get { return (leader != UnitTypes.NONE && leaders.TryGetValue(leader, out var leaderData)) ? (int) leaderData.skillpointSumSpecial[0] : 0; }
         set
         {
             if (leaders.ContainsKey(leader))
-                leaders[leader].Points_skills[0] = value;
+                leaders[leader].skillpointSumSpecial[0] = value;
         }
     }
     public int Leader_Points_Active2
     {
-        get { return (leader != UnitTypes.NONE && leaders.TryGetValue(leader, out var leaderData)) ? (int) leaderData.Points_skills[1] : 0; }
+        get { return (leader != UnitTypes.NONE && leaders.TryGetValue(leader, out var leaderData)) ? (int) leaderData.skillpointSumSpecial[1] : 0; }
         set
         {
             if (leaders.ContainsKey(leader))
-                leaders[leader].Points_skills[1] = value;
+                leaders[leader].skillpointSumSpecial[1] = value;
         }
     }
 
     public int Leader_Points_Passive1
     {
-        get { return (leader != UnitTypes.NONE && leaders.TryGetValue(leader, out var leaderData)) ? (int) leaderData.Points_skills[2] : 0; }
+        get { return (leader != UnitTypes.NONE && leaders.TryGetValue(leader, out var leaderData)) ? (int) leaderData.skillpointSumSpecial[2] : 0; }
         set
         {
             if (leaders.ContainsKey(leader))
-                leaders[leader].Points_skills[2] = value;
+                leaders[leader].skillpointSumSpecial[2] = value;
         }
     }
     public int Leader_Points_Passive2
     {
-        get { return (leader != UnitTypes.NONE && leaders.TryGetValue(leader, out var leaderData)) ? (int) leaderData.Points_skills[3] : 0; }
+        get { return (leader != UnitTypes.NONE && leaders.TryGetValue(leader, out var leaderData)) ? (int) leaderData.skillpointSumSpecial[3] : 0; }
         set
         {
             if (leaders.ContainsKey(leader))
-                leaders[leader].Points_skills[3] = value;
+                leaders[leader].skillpointSumSpecial[3] = value;
         }
     }
 
@@ -1171,12 +1171,12 @@ public partial class LeaderManager : MonoBehaviour
     {
         // With no leader this returns MaxValue, so a respawn time check treats the leader as not
         // yet back.
-        get { return (leader != UnitTypes.NONE && leaders.TryGetValue(leader, out var leaderData)) ? leaderData.Leader_RespawnTime : DateTime.MaxValue; }
+        get { return (leader != UnitTypes.NONE && leaders.TryGetValue(leader, out var leaderData)) ? leaderData.nextAttackFree : DateTime.MaxValue; }
 
         set
         {
             if (leaders.ContainsKey(leader))
-                leaders[leader].Leader_RespawnTime = value;
+                leaders[leader].nextAttackFree = value;
         }
     }
 
@@ -1420,17 +1420,17 @@ public partial class LeaderManager : MonoBehaviour
     {
         switch (type)
         {
-            case LeaderTalents.LeaderTalentGroup.DAMAGE: return (int) leaders[leader].Points_damage;
-            case LeaderTalents.LeaderTalentGroup.HEALTH: return (int) leaders[leader].Points_hitpoints;
-            case LeaderTalents.LeaderTalentGroup.SPEED: return (int) leaders[leader].Points_movement;
+            case LeaderTalents.LeaderTalentGroup.DAMAGE: return (int) leaders[leader].skillpointSumDamage;
+            case LeaderTalents.LeaderTalentGroup.HEALTH: return (int) leaders[leader].skillpointSumHitpoints;
+            case LeaderTalents.LeaderTalentGroup.SPEED: return (int) leaders[leader].skillpointSumSpeed;
 
-            case LeaderTalents.LeaderTalentGroup.ACTIVE1: return (int) leaders[leader].Points_skills[0];
+            case LeaderTalents.LeaderTalentGroup.ACTIVE1: return (int) leaders[leader].skillpointSumSpecial[0];
 
-            case LeaderTalents.LeaderTalentGroup.ACTIVE2: return (int) leaders[leader].Points_skills[1];
+            case LeaderTalents.LeaderTalentGroup.ACTIVE2: return (int) leaders[leader].skillpointSumSpecial[1];
 
-            case LeaderTalents.LeaderTalentGroup.PASSIVE1: return (int) leaders[leader].Points_skills[2];
+            case LeaderTalents.LeaderTalentGroup.PASSIVE1: return (int) leaders[leader].skillpointSumSpecial[2];
 
-            case LeaderTalents.LeaderTalentGroup.PASSIVE2: return (int) leaders[leader].Points_skills[3];
+            case LeaderTalents.LeaderTalentGroup.PASSIVE2: return (int) leaders[leader].skillpointSumSpecial[3];
         }
 
         return 0;
@@ -1443,7 +1443,7 @@ public partial class LeaderManager : MonoBehaviour
 
         // Alive once the respawn time is at or before the current server time.
         if (leaders.ContainsKey(unitType))
-            return leaders[unitType].Leader_RespawnTime <= NetworkManager.GetTimeFrom1970();
+            return leaders[unitType].nextAttackFree <= NetworkManager.GetCurrentUTCTime();
 
         return false;
     }

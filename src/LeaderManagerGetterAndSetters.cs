@@ -12,7 +12,7 @@ public partial class LeaderManager : MonoBehaviour
         if (!leaders.ContainsKey(leader))
             return 0;
 
-        return (int) leaders[leader].Points_damage;
+        return (int) leaders[leader].skillpointSumDamage;
     }
 
     public int GetHealthPoints(UnitTypes leader)
@@ -20,7 +20,7 @@ public partial class LeaderManager : MonoBehaviour
         if (!leaders.ContainsKey(leader))
             return 0;
 
-        return (int) leaders[leader].Points_hitpoints;
+        return (int) leaders[leader].skillpointSumHitpoints;
     }
 
     public int GetSpeedPoints(UnitTypes leader)
@@ -28,7 +28,7 @@ public partial class LeaderManager : MonoBehaviour
         if (!leaders.ContainsKey(leader))
             return 0;
 
-        return (int) leaders[leader].Points_movement;
+        return (int) leaders[leader].skillpointSumSpeed;
     }
 
     /// <summary>
@@ -39,7 +39,7 @@ public partial class LeaderManager : MonoBehaviour
         if (!leaders.ContainsKey(leader))
             return 0;
 
-        return (int) leaders[leader].Points_skills[i];
+        return (int) leaders[leader].skillpointSumSpecial[i];
     }
 
     /// <summary>
@@ -53,7 +53,7 @@ public partial class LeaderManager : MonoBehaviour
             {
                 LeaderTypeData leaderData = leaders[leader];
                 // The penalty is in seconds; with 600 the leader comes back 10 minutes from now.
-                leaderData.Leader_RespawnTime = NetworkManager.GetTimeFrom1970().AddSeconds(GetLeaderRespawnPenalty());
+                leaderData.nextAttackFree = NetworkManager.GetCurrentUTCTime().AddSeconds(GetLeaderRespawnPenalty());
             }
 
             SaveLeaderData();
@@ -66,7 +66,7 @@ public partial class LeaderManager : MonoBehaviour
     public double LeaderTimeToRespawnInMinutes()
     {
         if (leader != UnitTypes.NONE && leaders.ContainsKey(leader))
-            return (leaders[leader].Leader_RespawnTime - NetworkManager.GetTimeFrom1970()).TotalMinutes;
+            return (leaders[leader].nextAttackFree - NetworkManager.GetCurrentUTCTime()).TotalMinutes;
 
         return 0;
     }
@@ -88,9 +88,9 @@ public partial class LeaderManager : MonoBehaviour
         if (!leaders.ContainsKey(leader))
             return;
 
-        EventManager.Instance.AddEvent(PirateEventCreator.InstantLeaderRespawned(leader, leaders[leader].xplevel, startedFromAlert));
+        EventManager.Instance.AddEvent(PirateEventCreator.InstantLeaderRespawned(leader, leaders[leader].xpLevel, startedFromAlert));
 
-        leaders[leader].Leader_RespawnTime = NetworkManager.GetTimeFrom1970();
+        leaders[leader].nextAttackFree = NetworkManager.GetCurrentUTCTime();
         SaveLeaderData();
     }
 
@@ -155,8 +155,8 @@ public partial class LeaderManager : MonoBehaviour
 
         // Zero when no leader is given or the respawn time has passed; throws for a type not in
         // leaders.
-        if (leader != UnitTypes.NONE && leaders[leader].Leader_RespawnTime > NetworkManager.GetTimeFrom1970())
-            timeDiff = leaders[leader].Leader_RespawnTime - NetworkManager.GetTimeFrom1970();
+        if (leader != UnitTypes.NONE && leaders[leader].nextAttackFree > NetworkManager.GetCurrentUTCTime())
+            timeDiff = leaders[leader].nextAttackFree - NetworkManager.GetCurrentUTCTime();
 
         return timeDiff;
     }
@@ -261,9 +261,9 @@ public partial class LeaderManager : MonoBehaviour
 
             // primary picks active slot 0 and otherwise slot 1, and only if that slot has points;
             // with -1 no talent applies.
-            if (primary && leaders[leaderType].Points_skills[0] > 0)
+            if (primary && leaders[leaderType].skillpointSumSpecial[0] > 0)
                 talentIndex = 0;
-            else if (!primary && leaders[leaderType].Points_skills[1] > 0)
+            else if (!primary && leaders[leaderType].skillpointSumSpecial[1] > 0)
                 talentIndex = 1;
 
             TalentTypes talent = leaders[leaderType].GetTalentByIndex(talentIndex);
@@ -307,9 +307,9 @@ public partial class LeaderManager : MonoBehaviour
                 int multiplierIndex = -1;
 
                 // The first passive that has points is the one used to modify the active skill.
-                if (leaders[leaderType].Points_skills[2] > 0)
+                if (leaders[leaderType].skillpointSumSpecial[2] > 0)
                     multiplierIndex = 2;
-                else if (leaders[leaderType].Points_skills[3] > 0)
+                else if (leaders[leaderType].skillpointSumSpecial[3] > 0)
                     multiplierIndex = 3;
 
                 TalentTypes multiplierTalent = leaders[leaderType].GetTalentByIndex(multiplierIndex);
@@ -439,7 +439,7 @@ public partial class LeaderManager : MonoBehaviour
     public int GetLevel(UnitTypes type)
     {
         LeaderTypeData data = GetData(type);
-        return data == null ? 1 : data.xplevel;
+        return data == null ? 1 : data.xpLevel;
     }
     public LeaderTypeData GetData(UnitTypes leaderType)
     {
@@ -467,7 +467,7 @@ public partial class LeaderManager : MonoBehaviour
             return 1f;
 
         // At max level there is no next level, so progress is full.
-        if (data.xplevel == LEADER_MAX_LEVEL)
+        if (data.xpLevel == LEADER_MAX_LEVEL)
         {
             return 1f;
         }
@@ -527,13 +527,13 @@ public partial class LeaderManager : MonoBehaviour
         {
             if (level < 1) level = 1;
             // difference in damage of next level to previous one
-            return leaders[leaderType].leaderData.damage[level] - leaders[leaderType].leaderData.damage[level - 1];
+            return leaders[leaderType].leaderData.damageIncreaseTable[level] - leaders[leaderType].leaderData.damageIncreaseTable[level - 1];
         }
 
         if (level < 0)
             level = 0;
 
-        return leaders[leaderType].leaderData.damage[level];
+        return leaders[leaderType].leaderData.damageIncreaseTable[level];
     }
     public int GetHitpointsUpgrade(UnitTypes leaderType, int level, bool difference = false)
     {
@@ -547,13 +547,13 @@ public partial class LeaderManager : MonoBehaviour
         {
             if (level < 1) level = 1;
             // difference in hit points of next level to previous one
-            return leaders[leaderType].leaderData.hitpoints[level] - leaders[leaderType].leaderData.hitpoints[level - 1];
+            return leaders[leaderType].leaderData.hpIncreaseTable[level] - leaders[leaderType].leaderData.hpIncreaseTable[level - 1];
         }
 
         if (level < 0)
             level = 0;
 
-        return leaders[leaderType].leaderData.hitpoints[level];
+        return leaders[leaderType].leaderData.hpIncreaseTable[level];
     }
     public float GetSpeedUpgrade(UnitTypes leaderType, int level, bool difference = false)
     {
@@ -567,13 +567,13 @@ public partial class LeaderManager : MonoBehaviour
         {
             if (level < 1) level = 1;
             // difference in movement speed of next level to previous one
-            return leaders[leaderType].leaderData.movementspeed[level] - leaders[leaderType].leaderData.movementspeed[level - 1];
+            return leaders[leaderType].leaderData.speedIncreaseTable[level] - leaders[leaderType].leaderData.speedIncreaseTable[level - 1];
         }
 
         if (level < 0)
             level = 0;
 
-        return leaders[leaderType].leaderData.movementspeed[level];
+        return leaders[leaderType].leaderData.speedIncreaseTable[level];
     }
     #endregion
 

@@ -66,7 +66,7 @@ public class LeaderShopLeaderTab : LeaderStatsBase
         selectLeaderLabel.text = Language.Get("UI_SELECT", "Text").ToUpper();
         for (int i = 0; i < leaderSelectionButtons.Length; i++) {
             if (leaderSelectionButtons[i] != null)
-                leaderSelectionButtons[i].background.spriteName = UnitManager.Instance.GetUnitSpriteName(leaderSelectionButtons[i].leaderType);
+                leaderSelectionButtons[i].background.spriteName = UnitManager.Instance.UnitIconTexture(leaderSelectionButtons[i].leaderType);
         }
         // The order must match the seven slots of additionalValues: hitpoints, damage, movement,
         // two actives, two passives.
@@ -83,7 +83,7 @@ public class LeaderShopLeaderTab : LeaderStatsBase
         foreach (var talentButton in talentButtons) {
             // Every entry of talentButtons must be assigned, because a null entry throws here.
             UIEventListener.Get(talentButton.gameObject).onPress += talentButton.HandleEvent;
-            talentButton.parentUI = this;
+            talentButton.leaderShopLeaderTab = this;
         }
         leaderImage = GameObject.FindObjectOfType<GameObjectImageGenerator>();
         if (leaderImage) {
@@ -162,7 +162,7 @@ public class LeaderShopLeaderTab : LeaderStatsBase
                 this.statsIND.Refresh(this.selectedLeader);
             leaderDescription.text = GetLeaderDescription(this.selectedLeader);
             textScrollView.ResetPosition();
-            base.RefreshLeaderModel(this.selectedLeader);
+            base.RefreshLeaderPartical(this.selectedLeader);
 
         }
 
@@ -232,10 +232,9 @@ public class LeaderShopLeaderTab : LeaderStatsBase
     }
 
     /// <summary>
-    /// Hides the base method. Callers holding a LeaderStatsBase reference reach the base version
-    /// and skip this refresh.
+    /// Shows the given leader: selects it and rebuilds the tab.
     /// </summary>
-    internal new void RefreshLeaderModel(UnitTypes selectedLeader) {
+    internal void RefreshLeaderModel(UnitTypes selectedLeader) {
         this.selectedLeader = selectedLeader;
         textScrollView.ResetPosition();
         this.OnEnableInternal();

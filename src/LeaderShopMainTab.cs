@@ -50,7 +50,7 @@ public class LeaderShopMainTab : LeaderStatsBase{
     /// </summary>
     void OnEnableInternal() {
         this.InitializeComponents();
-        this.RefreshLeaderModel(LeaderManager.Instance.Leader);
+        this.RefreshLeaderPartical(LeaderManager.Instance.Leader);
         if (this.statsIND != null)
             this.statsIND.Refresh();
         if (this.xpbar != null)

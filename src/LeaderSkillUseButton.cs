@@ -35,7 +35,7 @@ public class LeaderSkillUseButton : Item {
         // The passive talent is reset to NONE in Awake and no setter is called here, so this
         // branch runs only if it was set elsewhere.
         if ((this.m_PassiveTalent) != TalentTypes.NONE) {
-            if ((!ReplayManager.Instance.IsSavingEnabled))
+            if ((!ReplayManager.Instance.IsRecording()))
                 return;
             this.ActualizePassiveTalentReplayHack();
         }
@@ -58,7 +58,7 @@ public class LeaderSkillUseButton : Item {
             m_values.heal = m_REDPercent;
             m_values.talent = this.m_PassiveTalent;
             LeaderSpecialAttackEvent ev = new LeaderSpecialAttackEvent(this.leaderAI.gameObject, Vector3.zero, m_values);
-            ReplayManager.Instance.AddEvent(( ev ));
+            ReplayManager.Instance.RecordEvent(( ev ));
             GrogForAll replayAction = new GameObject("GROG_FOR_ALL").AddComponent<GrogForAll>();
             replayAction.ActualAction(this.leaderAI.gameObject, Vector3.zero, m_values);
         }
@@ -72,7 +72,7 @@ public class LeaderSkillUseButton : Item {
             m_values2.receivedDamage = m_receivedDamageIncPercent;
             m_values2.talent = this.m_PassiveTalent;
             LeaderSpecialAttackEvent ev2 = new LeaderSpecialAttackEvent(this.leaderAI.gameObject, Vector3.zero, m_values2);
-            ReplayManager.Instance.AddEvent(( ev2 ));
+            ReplayManager.Instance.RecordEvent(( ev2 ));
             Tactician replayAction2 = new GameObject("TACTICIAN").AddComponent<Tactician>();
             replayAction2.ActualAction(this.leaderAI.gameObject, Vector3.zero, m_values2);
         }

@@ -305,7 +305,7 @@ public class LeaderTalents : LeaderStatsBase
             talentTooltips[i].leaderTalents = this;
         }
 
-        RefreshLeaderImage(LeaderManager.Instance.Leader);
+        RefreshLeaderPartical(LeaderManager.Instance.Leader);
 
         for (int i = j; i < talentButtons.Length; ++i)
         {
@@ -575,7 +575,7 @@ public class LeaderTalents : LeaderStatsBase
             additionalValues = new int[7];
 
             LeaderManager.Instance.SaveLeaderData();
-            RefreshLeaderImage(LeaderManager.Instance.Leader);
+            RefreshLeaderPartical(LeaderManager.Instance.Leader);
 
             RefreshText();
         }
@@ -656,7 +656,7 @@ public class LeaderTalents : LeaderStatsBase
 
         LeaderManager.Instance.SaveLeaderData();
 
-        RefreshLeaderImage(LeaderManager.Instance.Leader);
+        RefreshLeaderPartical(LeaderManager.Instance.Leader);
 
         BroadcastLevelUpVFX();
 

@@ -28,6 +28,12 @@ public class LeaderTypeData
 
     internal ObscuredInt remainingSkillpoints = 0;
 
+    // Skill points earned so far (saved as "skillpoints"); what is left to spend is this less GivenSkillpointSum.
+    internal ObscuredInt Leader_SkillpointSum = 0;
+    // Experience the next leader level needs.
+    internal int xpnext;
+    internal ObscuredInt LeaderResets = 0;
+
     internal LeaderAccessoryItem[] Items = new LeaderAccessoryItem[4];
     internal LeaderEffectItem[] Effects = new LeaderEffectItem[3];
 
@@ -72,7 +78,7 @@ public class LeaderTypeData
     /// <returns></returns>
     public int GetUnlockPrice()
     {
-        return (int)leaderData._price;
+        return (int)leaderData.unlockPriceMajorUnits;
     }
 
     #region GETTER SETTER

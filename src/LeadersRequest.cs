@@ -9,27 +9,27 @@ internal sealed class LeadersRequest : NetworkRequest
 {
 	internal LeadersRequest(string playerId, Hashtable parameters, Action<string> callback = null, bool flag = false)
 	{
-		this.za = "/leaders/" + playerId;
-		this.zb = parameters;
+		this.Endpoint = "/leaders/" + playerId;
+		this.Parameters = parameters;
 		// The parameters must be non-null, and must not already hold "plrId", or Add throws.
-		this.zb.Add("plrId", playerId);
-		this.zc = flag;
-		this.__n094f0877c8093ea9ccff3c20("data");
-		this.zf += callback;
-		this.zh();
+		this.Parameters.Add("plrId", playerId);
+		this.Silent = flag;
+		this.ProtectParameter("data");
+		this.Callback += callback;
+		this.Enqueue();
 	}
 
-	internal override int Fetch()
+	internal override int SendRequest()
 	{
-		return NetworkManager.Instance.igq(this.za, this.zb, new Action<string>(this.OnResponse), this.zc, false, 0, false);
+		return NetworkManager.Instance.BeginNetworkRequest(this.Endpoint, this.Parameters, new Action<string>(this.OnResponse), this.Silent, false, 0, false);
 	}
 
 	protected override void OnResponse(string response)
 	{
 		base.OnResponse(response);
-		if (this.zf != null)
+		if (this.Callback != null)
 		{
-			this.zf(response);
+			this.Callback(response);
 		}
 	}
 }

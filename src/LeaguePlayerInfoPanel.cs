@@ -53,7 +53,7 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 	{
 		invitePlayer = id;
 
-		NetworkManager.Instance.GetPlayerInfo(new GetPlayerInfo(id, true, UserLeagueResponse));
+		NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(id, true, UserLeagueResponse));
 
 	}
 
@@ -98,7 +98,7 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 		// profile appear together.
 		if(tribe != string.Empty)
 		{
-			NetworkManager.Instance.GetTribeInfo(new GetTribeInfo(tribe, false, TribeCallback));
+			NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(tribe, false, TribeCallback));
 		}
 		else
 		{
@@ -158,7 +158,7 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 				if(ToolKit.TryParseEnum(ref type, obj["leader"].str))
 				{
 					NGUITools.SetActive(leaderSprite.gameObject, true);
-					leaderSprite.spriteName = UnitManager.Instance.GetPortraitSpriteNameForType(type);
+					leaderSprite.spriteName = UnitManager.Instance.UnitStatsRankTexture(type);
 					leaderText.text = Language.Get("UI_RANK", "Text").Replace("{X}", NetworkUtils.GetInt(obj, "leader_xplevel").ToString());
 				}
 				else
@@ -198,7 +198,7 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 
 			// This request is asynchronous, so isOfficerOrLeader below still holds the value from
 			// an earlier response, or false on the first view.
-			NetworkManager.Instance.GetTribeInfo (new GetTribeInfo(GameManager.Instance.GuildID, true, delegate (string data1)	{
+			NetworkManager.Instance.BeginNetworkRequest (new TribeRequest(GameManager.Instance.GuildID, true, delegate (string data1)	{
 				JSONObject obj1 = new JSONObject(data1);
 				BaseTribePanel.TribeRole myrole = TribeRole.UNKNOWN;
 
@@ -227,7 +227,7 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 			// player is already invited.
 			if(isOfficerOrLeader)
 			{
-				NetworkManager.Instance.Get(new NetworkRequest("/is_invited/" + GameManager.Instance.GuildID + "/" + invitePlayer, null,delegate(string data2) {
+				NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/is_invited/" + GameManager.Instance.GuildID + "/" + invitePlayer, null,delegate(string data2) {
 
 				if(this == null)
 				{
@@ -287,7 +287,7 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 		if (imageId.IsBase64String())
 		{
 			// we need to decode the fbid since it was obfuscated
-			imageId = NetworkManager.Base64Decode(imageId);
+			imageId = NetworkManager.DecodeFromBase64(imageId);
 		}
 
 		// Hidden first so an old picture is not shown while the new one loads.

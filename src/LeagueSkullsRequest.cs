@@ -7,24 +7,24 @@ internal sealed class LeagueSkullsRequest : NetworkRequest
 	internal LeagueSkullsRequest(Action<string> callback = null, Hashtable parameters = null, bool flag = false)
 	{
 		// The path segment is read once, at construction, not at each fetch.
-		this.za = "/collect_league_skulls/" + GameManager.Instance.flm();
-		this.zb = parameters;
-		this.zc = flag;
-		this.zf += callback;
-		this.zh();
+		this.Endpoint = "/collect_league_skulls/" + GameManager.Instance.flm();
+		this.Parameters = parameters;
+		this.Silent = flag;
+		this.Callback += callback;
+		this.Enqueue();
 	}
 
-	internal override int Fetch()
+	internal override int SendRequest()
 	{
-		return NetworkManager.Instance.igq(this.za, this.zb, new Action<string>(this.OnResponse), this.zc, false, 0, false);
+		return NetworkManager.Instance.BeginNetworkRequest(this.Endpoint, this.Parameters, new Action<string>(this.OnResponse), this.Silent, false, 0, false);
 	}
 
 	protected override void OnResponse(string response)
 	{
 		// Only the callback is invoked; the base handler is not called.
-		if (this.zf != null)
+		if (this.Callback != null)
 		{
-			this.zf(response);
+			this.Callback(response);
 		}
 	}
 }

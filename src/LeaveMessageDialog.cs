@@ -47,7 +47,7 @@ public class LeaveMessageDialog : MonoBehaviour
 		{
 			message = messageInput.label.text;
 			// since we are placing this in a screen font, repair any invalid glyphs it may produce
-			message = NetworkManager.ScreenFont_Repair(message);
+			message = NetworkManager.RemoveMixedWhitespaces(message);
 			message = NetworkManager.RemoveEmoji(message, "");
 			// ignore certain language extended characters, replace with normal ones
 			NetworkManager.Instance.AlterXlatingCharacters_CK_TO_English(ref message);
@@ -59,7 +59,7 @@ public class LeaveMessageDialog : MonoBehaviour
 
 		// Line breaks become spaces for the word check only; the stored message keeps them.
 		string cleanMessage = message.Replace('\n', ' ');
-		if (NetworkManager.Instance.IdentityCheck_Fails_CK_V1(cleanMessage))
+		if (NetworkManager.Instance.HasBadWords(cleanMessage))
 		{
 			string errMsg = Language.Get("ERROR_MESSAGE_CONTAINS_BAD_WORDS", "Errors");
 			GUIManager.Instance.ShowImportantMessage(errMsg);
@@ -103,7 +103,7 @@ public class LeaveMessageDialog : MonoBehaviour
 		JSONObject jDataGift = new JSONObject(JSONObject.Type.OBJECT);
 		jDataGift.AddField("giver", GameManager.Instance.MyPlayerId);
 		jDataGift.AddField("receiver", GameManager.Instance.CurrentLevel.PlayerId);
-		NetworkManager.Instance.Post(new NetworkRequest("/gift_given_special_event/" + GameManager.Instance.MyPlayerId , new Hashtable() { { "data", jDataGift.Print() } }, null, false, 0));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/gift_given_special_event/" + GameManager.Instance.MyPlayerId , new Hashtable() { { "data", jDataGift.Print() } }, null, false, 0));
 
 
 		//close

@@ -98,7 +98,7 @@ public class LoadColony
 
   private void RequestBundles()
   {
-    DownloadDialog downloadDialog = GUIManager.Instance.StartBossRideRequest();
+    DownloadDialog downloadDialog = GUIManager.Instance.ShowDownloadDialog();
     // Without a dialog no download starts and the click does nothing.
     if (downloadDialog == null)
       return;
@@ -140,10 +140,10 @@ public class LoadColony
     else{
       PirateEventCreator.FirstTimeExperience(34);
 
-      GUIManager.Instance.HideFirstLookPopup();
+      GUIManager.Instance.HideIndicators();
       GUIManager.Instance.HideHUD();
       GUIManager.Instance.HideCurrentInGamePanel();
-      GUIManager.Instance.ShowLoadingScreen(false);
+      GUIManager.Instance.ShowLoadingScreen();
       // Records an empty name when no spawn point is set.
       PirateEventCreator.LastLoadedEvilPirateLevel(!((UnityEngine.Object) m_MVS != (UnityEngine.Object) null) ? string.Empty : m_MVS.name);
       if ((bool) (UnityEngine.Object) TutorialsManager.Instance)
@@ -154,7 +154,7 @@ public class LoadColony
       else
         GameManager.Instance.LoadLevel(m_MVS.levelName, LevelType.EVIL_PIRATE_CAMP, string.Empty, targetName);
       PirateEventCreator.PreviousLevelName = targetName;
-      RaidManager.Instance.SetCurrentColonyID(colonyID);
+      RaidManager.Instance.SetColonyIdAttacking(colonyID);
       // Collects the IDs of maps this camp unlocks, skipping destroyed entries and objects without
       // a MapVillageSpawn.
       if ((UnityEngine.Object) m_MVS != (UnityEngine.Object) null)

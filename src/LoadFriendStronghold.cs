@@ -55,7 +55,7 @@ public class LoadFriendStronghold : MonoBehaviour
     if (ClickCounter)
       return;
     ClickCounter = true;
-    if (!NetworkManager.IsValidId(m_UserID))
+    if (!NetworkManager.IsAValidPlayerId(m_UserID))
     {
       Debug.LogError(this.name + ": Target '" + this.m_UserID + "' is not valid object id!");
     }
@@ -73,7 +73,7 @@ public class LoadFriendStronghold : MonoBehaviour
         {
           GameManager.Instance.CurrentLevel.ViewMode = ViewMode.PREPARE_ATTACK;
           m_ConnectPopup = GUIManager.Instance.ShowPurchaseConnectingDialog();
-          NetworkManager.Instance.WebRequest(new GetDataWebRequest("/playeractive/" + this.m_UserID, (Hashtable) null, new Action<string>((string data) => {
+          NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/playeractive/" + this.m_UserID, (Hashtable) null, new Action<string>((string data) => {
             JSONObject jsonObject = new JSONObject(data, -2, false, false);
             // A missing "active" field is treated as offline and the shield check runs.
             if (jsonObject.HasField("active"))
@@ -86,11 +86,11 @@ public class LoadFriendStronghold : MonoBehaviour
                 string okButtonLable = Language.Get("ONLINE_WARNING_TITLE", "Text");
                 string okdialogText = Language.Get("ONLINE_ERROR", "Errors");
                 string buttonLabel = Language.Get("IMMUNITY_WARNING_BUTTON", "Text");
-                GUIManager.Instance.ShowOkDialog(okButtonLable,  okdialogText, buttonLabel, new System.Action<OkDialog>(this.CancelLoading), new System.Action<OkDialog>(this.CancelLoading), (OkDialog.DialogType.OK | OkDialog.DialogType.CANCEL));
+                GUIManager.Instance.ShowOkDialog(okButtonLable,  okdialogText, buttonLabel, new System.Action<OkDialog>(this.CancelLoading), new System.Action<OkDialog>(this.CancelLoading));
                 return;
               }
             }
-            NetworkManager.Instance.WebRequest(new GetDataWebRequest("/shield/" + this.m_UserID, (Hashtable) null, (System.Action<string>) (response2 =>
+            NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/shield/" + this.m_UserID, (Hashtable) null, (System.Action<string>) (response2 =>
             {
               // The component may have been destroyed while the request was in flight.
               if ((UnityEngine.Object) this == (UnityEngine.Object) null)
@@ -107,7 +107,7 @@ public class LoadFriendStronghold : MonoBehaviour
                   string okButtonLable = Language.Get("IMMUNITY_WARNING_TITLE", "Text");
                   string okdialogText = Language.Get("IMMUNITY_ERROR", "Errors");
                   string buttonLabel = Language.Get("IMMUNITY_WARNING_BUTTON", "Text");
-                  GUIManager.Instance.ShowOkDialog(okButtonLable, okdialogText, buttonLabel, new System.Action<OkDialog>(this.CancelLoading), new System.Action<OkDialog>(this.CancelLoading), (OkDialog.DialogType.OK | OkDialog.DialogType.CANCEL));
+                  GUIManager.Instance.ShowOkDialog(okButtonLable, okdialogText, buttonLabel, new System.Action<OkDialog>(this.CancelLoading), new System.Action<OkDialog>(this.CancelLoading));
                 }
               }
               else
@@ -139,12 +139,12 @@ public class LoadFriendStronghold : MonoBehaviour
   /// </summary>
   private void LoadFriendLevel()
   {
-    this.m_ConnectionId = NetworkManager.Instance.WebRequest(new GetDataWebRequest("/playeractive/" + this.m_UserID, (Hashtable) null, (System.Action<string>) (response =>
+    this.m_ConnectionId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/playeractive/" + this.m_UserID, (Hashtable) null, (System.Action<string>) (response =>
     {
-      GUIManager.Instance.HideFirstLookPopup();
+      GUIManager.Instance.HideIndicators();
       GUIManager.Instance.HideHUD();
       GUIManager.Instance.HideCurrentInGamePanel();
-      GUIManager.Instance.ShowLoadingScreen(false);
+      GUIManager.Instance.ShowLoadingScreen();
       if (this.m_IsQuestMatch)
         RaidManager.Instance._attackType = RaidManager.AttackType.BRAWL_MATCH;
       else
@@ -166,13 +166,13 @@ public class LoadFriendStronghold : MonoBehaviour
     if (!(bool) (UnityEngine.Object) GUIManager.Instance || !(bool) (UnityEngine.Object) GameManager.Instance)
       return;
     GUIManager.Instance.HideCurrentInGamePanelImmediate();
-    TimeSpan timeSpan = GameManager.Instance.GetLastShieldStreetMapEndTime() - NetworkManager.GetTimestampFromStart();
+    TimeSpan timeSpan = GameManager.Instance.GetLastShieldStreetMapEndTime() - NetworkManager.GetCurrentUTCTime();
     if (timeSpan > TimeSpan.Zero)
     {
       string okButtonLable = Language.Get("IMMUNITY_WARNING_TITLE", "Text");
       string okdialogText = Language.Get("IMMUNITY_WARNING_MESSAGE", "Text");
       string buttonLabel = Language.Get("IMMUNITY_WARNING_BUTTON", "Text");
-      GUIManager.Instance.ShowOkDialog(okButtonLable, okdialogText, buttonLabel, new System.Action<OkDialog>(this.Okbutton), new System.Action<OkDialog>(this.CancelLoading), (OkDialog.DialogType.OK | OkDialog.DialogType.CANCEL));
+      GUIManager.Instance.ShowOkDialog(okButtonLable, okdialogText, buttonLabel, new System.Action<OkDialog>(this.Okbutton), new System.Action<OkDialog>(this.CancelLoading));
     }
     else
       this.LoadFriendLevel();

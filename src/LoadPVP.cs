@@ -34,24 +34,24 @@ public class LoadPVP : MonoBehaviour
     }
     else if (target == "PlayerHimSelf")
     {
-      GUIManager.Instance.HideFirstLookPopup();
+      GUIManager.Instance.HideIndicators();
       GUIManager.Instance.HideHUD();
       GUIManager.Instance.HideCurrentInGamePanel();
-      GUIManager.Instance.ShowLoadingScreen(false);
+      GUIManager.Instance.ShowLoadingScreen();
       GameManager.Instance.LoadLevel(this.scene, LevelType.ENEMY_STRONGHOLD, GameManager.Instance.GetJobID(), GameManager.Instance.GetPlayerName());
     }else if (target == string.Empty) {
       if (GameManager.Instance.GetRum() >= (long) price) {
-        NetworkManager.Instance.WebRequest(new GetDataWebRequest("/target/" + GameManager.Instance.GetJobID(), (Hashtable) null, (System.Action<string>) (response => {
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/target/" + GameManager.Instance.GetJobID(), (Hashtable) null, (System.Action<string>) (response => {
           JSONObject jdata = new JSONObject(response, -2, false, false);
           // A response without a target silently does nothing.
           if (!jdata.HasField("target"))
             return;
           target = jdata["target"].str;
           playerName = !jdata.HasField("name") ? string.Empty : jdata["name"].str;
-          if (!NetworkManager.IsValidId(target)) {
+          if (!NetworkManager.IsAValidPlayerId(target)) {
             Debug.LogError(this.name + ": Target '" + this.target + "' is not valid object id!");
           } else {
-            NetworkManager.Instance.QueueWebRequest(new GetDataWebRequest("/playeractive/" + this.target, (Hashtable) null, new System.Action<string>(this.IfTargetOnlineClickAlert)));
+            NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/playeractive/" + this.target, (Hashtable) null, new System.Action<string>(this.IfTargetOnlineClickAlert)));
             // Marks this as a paid search so rum is spent once the load starts.
             m_bSpending = true;
           }
@@ -64,12 +64,12 @@ public class LoadPVP : MonoBehaviour
     }
     else
     {
-      if (!NetworkManager.IsValidId(target))
+      if (!NetworkManager.IsAValidPlayerId(target))
       {
         Debug.LogError(this.name + ": Target '" + this.target + "' is not valid object id!");
       }
       else
-        NetworkManager.Instance.QueueWebRequest(new GetDataWebRequest("/playeractive/" + this.target, (Hashtable) null, new System.Action<string>(this.IfTargetOnlineClickAlert), false, 5000));
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/playeractive/" + this.target, (Hashtable) null, new System.Action<string>(this.IfTargetOnlineClickAlert), false, 5000));
     }
   }
 
@@ -85,7 +85,7 @@ public class LoadPVP : MonoBehaviour
       string message = "Can't attack. Target is online!";
       GUIManager.Instance.ShowImportantMessage(message);
     }else
-      NetworkManager.Instance.QueueWebRequest(new GetDataWebRequest("/shield/" + this.target, (Hashtable) null, (System.Action<string>) (response2 =>
+      NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/shield/" + this.target, (Hashtable) null, (System.Action<string>) (response2 =>
       {
         JSONObject shieldJson = new JSONObject(response2, -2, false, false);
         bool shieldActive = false;
@@ -98,12 +98,12 @@ public class LoadPVP : MonoBehaviour
         }
         else
         {
-          GUIManager.Instance.HideFirstLookPopup();
+          GUIManager.Instance.HideIndicators();
           GUIManager.Instance.HideHUD();
           GUIManager.Instance.HideCurrentInGamePanel();
-          GUIManager.Instance.ShowLoadingScreen(false);
+          GUIManager.Instance.ShowLoadingScreen();
           // Tells the server the target is under attack; the reply is ignored.
-          NetworkManager.Instance.WebRequest(new GetDataWebRequest("/underattack/" + this.target, (Hashtable) null, (System.Action<string>) null));
+          NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/underattack/" + this.target, (Hashtable) null, (System.Action<string>) null));
           GameManager.Instance.LoadLevel(this.scene, LevelType.ENEMY_STRONGHOLD, this.target, this.playerName);
           if (!this.m_bSpending)
             return;

@@ -17,7 +17,7 @@ public class LoadReplay : MonoBehaviour
   /// </summary>
   private void Awake()
   {
-    if (!this.SuicideIfNoReplay || ReplayManager.Instance.IsReplayLoaded())
+    if (!this.SuicideIfNoReplay || ReplayManager.Instance.ReplayDataExists())
       return;
     Object.Destroy((Object) this.gameObject);
   }
@@ -25,17 +25,17 @@ public class LoadReplay : MonoBehaviour
   private void OnClick() {
     // With no ID, whatever replay is already loaded is played.
     if (string.IsNullOrEmpty(this.ReplayId)) {
-      if (!ReplayManager.Instance.IsReplayLoaded()) {
+      if (!ReplayManager.Instance.ReplayDataExists()) {
         Debug.LogError(this.name + ".OnClick() Can't show replay: Replay not loaded and no replay id given!");
       }else
         StartReplay();
 
-    } else if (!ReplayManager.Instance.IsReplayLoadedWithReplayID(this.ReplayId)) {
+    } else if (!ReplayManager.Instance.HasReplayFor(this.ReplayId)) {
       if (this.m_WaitingReplay) {
         Debug.LogError(this.name + ".OnClick() Already waiting for replay to load!");
       }
       else {
-        ReplayManager.Instance.DownLoadReplay(this.ReplayId);
+        ReplayManager.Instance.FetchReplay(this.ReplayId);
         this.StartCoroutine(this.WaitForReplay());
       }
     } else
@@ -49,7 +49,7 @@ public class LoadReplay : MonoBehaviour
   {
     m_WaitingReplay = true;
     float StartTime = Time.time;
-    while (!ReplayManager.Instance.IsReplayLoaded())
+    while (!ReplayManager.Instance.ReplayDataExists())
     {
       if ((double) Time.time - (double) StartTime > 10.0)
       {
@@ -59,22 +59,22 @@ public class LoadReplay : MonoBehaviour
       yield return (object) new WaitForSeconds(0.25f);
     }
     this.m_WaitingReplay = false;
-    if (ReplayManager.Instance.IsReplayLoaded())
+    if (ReplayManager.Instance.ReplayDataExists())
       this.StartReplay();
   }
 
   private void StartReplay() {
-    if (!ReplayManager.Instance.IsReplayLoaded()) {
+    if (!ReplayManager.Instance.ReplayDataExists()) {
       Debug.LogError(this.name + ".StartReplay() Can't start, Replay not loaded");
     }else {
-      GUIManager.Instance.HideFirstLookPopup();
+      GUIManager.Instance.HideIndicators();
       GUIManager.Instance.HideHUD();
       GUIManager.Instance.HideCurrentInGamePanel();
-      GUIManager.Instance.ShowLoadingScreen(false);
+      GUIManager.Instance.ShowLoadingScreen();
       // An ID shorter than 2 characters falls back to the player's own ID.
       if (string.IsNullOrEmpty(this.UserId) || this.UserId.Length < 2)
         this.UserId = GameManager.Instance.GetJobID();
-      string scene = ReplayManager.Instance.GetCurrentLevelString();
+      string scene = ReplayManager.Instance.GetReplaySceneName();
       // The replay's recorded level overrides sceneID when it names one.
       if (scene != string.Empty)
         this.sceneID = BuildScenes.Instance.GetIndexOfLevel(scene);

@@ -21,8 +21,8 @@ public class LoadStronghold : MonoBehaviour
     m_clicked = true;
     GUIManager.Instance.HideHUD();
     GUIManager.Instance.HideCurrentInGamePanel();
-    GUIManager.Instance.HideFirstLookPopup();
-    GUIManager.Instance.ShowLoadingScreen(false);
+    GUIManager.Instance.HideIndicators();
+    GUIManager.Instance.ShowLoadingScreen();
     GameManager.Instance.SyncEnabled = false;
     GameManager.Instance.SetLevelTutorialStatus(1);
     if (string.IsNullOrEmpty(this.UserId) || this.UserId.Length < 2)

@@ -73,7 +73,7 @@ public class Loader : MonoBehaviour
     stopwatch = Stopwatch.StartNew();
     Application.LoadLevelAdditive("Management");
     // Waits until networking is ready, plus one more frame, before clearing the loading flag.
-    while (!NetworkManager.IsInitialized)
+    while (!NetworkManager.m_Initialized)
       yield return (object) null;
     yield return (object) null;
     GameManager.isLoadingLevel = false;

@@ -112,19 +112,19 @@ public class LoadingScreen : MonoBehaviour
 		bool begun = false;
 		while (requestId > -1 && LoadingScreen.instance && lastProgress < 1f)
 		{
-			var message = NetworkManager.Instance.getMessage(requestId);
+			var message = NetworkManager.Instance.GetNetworkRequest(requestId);
 			if (message == null)
 			{
 				break;
 			}
-			if (message.isStarted())
+			if (message.HasContact())
 			{
 				if (!begun)
 				{
 					begun = true;
 					this.Begin(name, LoadingScreen.PendingObject.ObjectType.NETWORK_REQUEST, progressValue);
 				}
-				float progress = message.getProgress();
+				float progress = message.GetDownloadUploadStatus();
 				if (progress != lastProgress)
 				{
 					this.UpdateProgress(name, progress);
@@ -337,7 +337,7 @@ public class LoadingScreen : MonoBehaviour
 			yield return null;
 		}
 		this.UpdateTip();
-		this.versionNumber.text = Language.Get("VERSION_TEXT", "Text").Replace("{X}", NetworkManager.Instance.GetCurrentVersion());
+		this.versionNumber.text = Language.Get("VERSION_TEXT", "Text").Replace("{X}", NetworkManager.Instance.GetClientVersion());
 	}
 
 	private void Awake()

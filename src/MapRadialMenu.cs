@@ -87,9 +87,9 @@ public class MapRadialMenu : MonoBehaviour
 	{
 		if (NetworkManager.Instance)
 		{
-			NetworkManager.Instance.CancelRequest(this.id);
-			NetworkManager.Instance.CancelRequest(this.id_extra2);
-			NetworkManager.Instance.CancelRequest(this.id_extra);
+			NetworkManager.Instance.CancelNetworkRequest(this.id);
+			NetworkManager.Instance.CancelNetworkRequest(this.id_extra2);
+			NetworkManager.Instance.CancelNetworkRequest(this.id_extra);
 		}
 	}
 
@@ -118,7 +118,7 @@ public class MapRadialMenu : MonoBehaviour
 		int availableRum = Mathf.Max(startingRum - rumLooted, 0);
 		this.DrawLootResources(availableGold, availableRum, 0, true);
 		// The unclamped starting totals are passed on, not the remaining amounts.
-		RaidManager.Instance.SetStartingLoot(startingResources, startingRum);
+		RaidManager.Instance.SetEvilPirateCampResources(startingResources, startingRum);
 		if (this.NpcInfoLabel)
 		{
 			this.NpcInfoLabel.text = Language.Get("UI_COLONY", "Text");
@@ -150,7 +150,7 @@ public class MapRadialMenu : MonoBehaviour
 		int availableGold = Mathf.Max(startingResources - goldLooted, 0);
 		int availableRum = Mathf.Max(startingRum - rumLooted, 0);
 		this.DrawLootResources(availableGold, availableRum, 0, false);
-		RaidManager.Instance.SetStartingLoot(startingResources, startingRum);
+		RaidManager.Instance.SetEvilPirateCampResources(startingResources, startingRum);
 		if (this.NpcInfoLabel)
 		{
 			this.NpcInfoLabel.text = Language.Get("UI_REEKING_ROGUES", "Text");
@@ -222,9 +222,9 @@ public class MapRadialMenu : MonoBehaviour
 		{
 			this.NameLabel.text = hisName;
 		}
-		this.id_extra2 = NetworkManager.Instance.New_RequestTool(new OverallLootRequest(levelID, true, new Action<string>(this.HandleRankRequestCallback)));
+		this.id_extra2 = NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(levelID, true, new Action<string>(this.HandleRankRequestCallback)));
 		string endpoint = string.Format("/availableloot?attacker={0}&defender={1}", GameManager.Instance.GetUserID(), levelID);
-		this.id = NetworkManager.Instance.New_RequestTool(new Request(endpoint, null, new Action<string>(this.HandleAvailableLootCallback), false, 0));
+		this.id = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(endpoint, null, new Action<string>(this.HandleAvailableLootCallback), false, 0));
 	}
 
 	internal void FriendRadialInit_FB(string levelID, string hisName, string hisFBID)
@@ -284,10 +284,10 @@ public class MapRadialMenu : MonoBehaviour
 		}
 		// The id is stripped before the emptiness check, so an id that is only the prefix counts
 		// as empty.
-		hisFBID = NetworkManager.RemoveFacebookPrepend(hisFBID);
-		this.id_extra2 = NetworkManager.Instance.New_RequestTool(new OverallLootRequest(levelID, true, new Action<string>(this.HandleRankRequestCallback)));
+		hisFBID = NetworkManager.DecodeFromBase64(hisFBID);
+		this.id_extra2 = NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(levelID, true, new Action<string>(this.HandleRankRequestCallback)));
 		string endpoint = string.Format("/availableloot?attacker={0}&defender={1}", GameManager.Instance.GetUserID(), levelID);
-		this.id = NetworkManager.Instance.New_RequestTool(new Request(endpoint, null, new Action<string>(this.HandleAvailableLootCallback), false, 0));
+		this.id = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(endpoint, null, new Action<string>(this.HandleAvailableLootCallback), false, 0));
 		bool flag = false;
 		flag = FacebookCombo.isSessionValid();
 		// The picture stays hidden until the fetched texture arrives. If the fetch returns null,
@@ -480,7 +480,7 @@ public class MapRadialMenu : MonoBehaviour
 		// tribe.
 		if (field2 != null && !string.IsNullOrEmpty(field2.str))
 		{
-			this.id_extra = NetworkManager.Instance.New_RequestTool(new GetTribeRequest(field2.str, true, delegate(string tribeResponse)
+			this.id_extra = NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(field2.str, true, delegate(string tribeResponse)
 			{
 				this.id_extra = -1;
 				JSONObject jSONObject = new JSONObject(tribeResponse, -2, false, false);
@@ -511,7 +511,7 @@ public class MapRadialMenu : MonoBehaviour
 					{
 						num = (int)jSONObject["symbol"].n;
 					}
-					this.TribeName.text = NetworkManager.RemoveShesAwesomePrepend(this.UserInformationParse(jSONObject, "name"));
+					this.TribeName.text = NetworkManager.UnEscapeUrl(this.UserInformationParse(jSONObject, "name"));
 					// The primary colour tints the background and icon, and the secondary colour
 					// tints the edge and symbol.
 					this.TribeBGRight.color = (this.TribeBGCenter.color = (this.TribeIcon.color = BaseTribePanel.EnumToColor(primarycolor)));

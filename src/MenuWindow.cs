@@ -5,6 +5,14 @@ using UnityEngine;
 /// </summary>
 public class MenuWindow : MonoBehaviour
 {
+	/// <summary>
+	/// Pages of a menu window by tab index.
+	/// </summary>
+	public enum MENU_WINDOW_TYPE
+	{
+		MENU_WINDOW_FACEBOOK_FRIENDS = 0
+	}
+
 	public int _selectedTab;
 
 	public UILabel _headerLabel;

@@ -35,6 +35,43 @@ public partial class MeshMerger : MonoBehaviour
 	}
 	
 	/// <summary>
+	/// Objects under root (root included) that carry a mesh or skinned mesh renderer.
+	/// </summary>
+	public List<GameObject> AllRenderers(Transform root)
+	{
+		List<GameObject> result = new List<GameObject>();
+		if (root == null)
+			return result;
+
+		foreach (Renderer renderer in root.GetComponentsInChildren<Renderer>())
+		{
+			if (!(renderer is MeshRenderer) && !(renderer is SkinnedMeshRenderer))
+				continue;
+			if (!result.Contains(renderer.gameObject))
+				result.Add(renderer.gameObject);
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Merges the meshes under this object. With skinnedOnly, only the skinned meshes are merged
+	/// and static meshes (such as weapons held on a bone) stay where they are.
+	/// </summary>
+	public void OptimizeChildren(bool skinnedOnly)
+	{
+		List<GameObject> allObjects = AllRenderers(this.transform);
+		if (skinnedOnly)
+		{
+			allObjects.RemoveAll(o => o.GetComponent<SkinnedMeshRenderer>() == null);
+			OptimizeAnimatedObjects(allObjects);
+			return;
+		}
+		List<GameObject> allObjectsClone = new List<GameObject>(allObjects);
+		OptimizeAnimatedObjects(allObjects);
+		OptimizeStaticObjects(allObjectsClone);
+	}
+
+	/// <summary>
 	/// Removes child from the group that holds it. When the group becomes empty, the merged
 	/// renderer at the same index is disabled rather than destroyed.
 	/// </summary>

@@ -67,7 +67,7 @@ public class MissionsPanel : MonoBehaviour
         // There is a tiny bug where the Quest button remains ghosted after having been shown up at startup.
         // If that's the case we select the first tab (Quests) to fix it
         if(tabGroup)
-        	tabGroup.SelectTab(0);
+        	tabGroup.OnClickTab(0);
 	}
 
     /// <summary>

@@ -10,25 +10,25 @@ internal sealed class MissionsRequest : NetworkRequest
 	/// </summary>
 	internal MissionsRequest(string missionPath, Hashtable parameters, Action<string> callback = null, bool flag = false)
 	{
-		this.za = "/missions/" + missionPath;
-		this.zb = parameters;
-		this.zc = flag;
-		this.__n094f0877c8093ea9ccff3c20("data");
-		this.zf += callback;
-		this.zh();
+		this.Endpoint = "/missions/" + missionPath;
+		this.Parameters = parameters;
+		this.Silent = flag;
+		this.ProtectParameter("data");
+		this.Callback += callback;
+		this.Enqueue();
 	}
 
-	internal override int Fetch()
+	internal override int SendRequest()
 	{
-		return NetworkManager.Instance.igq(this.za, this.zb, new Action<string>(this.OnResponse), this.zc, false, 0, false);
+		return NetworkManager.Instance.BeginNetworkRequest(this.Endpoint, this.Parameters, new Action<string>(this.OnResponse), this.Silent, false, 0, false);
 	}
 
 	protected override void OnResponse(string response)
 	{
 		base.OnResponse(response);
-		if (this.zf != null)
+		if (this.Callback != null)
 		{
-			this.zf(response);
+			this.Callback(response);
 		}
 	}
 }

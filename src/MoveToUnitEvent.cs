@@ -21,6 +21,12 @@ public class MoveToUnitEvent : ReplayEvent
         running = true;
     }
 
+    // Built from saved JSON when a downloaded replay is loaded.
+    public MoveToUnitEvent(JSONObject json)
+    {
+        Load(json);
+    }
+
     public override void Execute()
     {
         //Get Object

@@ -7,16 +7,16 @@ internal sealed class MyLeagueRequest : NetworkRequest
     /// </summary>
     internal MyLeagueRequest(System.Action<string> _onReceived = null, Hashtable _data = null, bool _override = false)
     {
-        pathURL = "/my_league/" + GameManager.Instance.flm();
-        postData = _data;
-        doOverrideRequest = _override;
-        onReceived += _onReceived;
-        Start();
+        Endpoint = "/my_league/" + GameManager.Instance.flm();
+        Parameters = _data;
+        Silent = _override;
+        Callback += _onReceived;
+        Enqueue();
     }
 
-    internal override int Send()
+    internal override int SendRequest()
     {
-        return NetworkManager.Instance.igq(pathURL, postData, OnResponse, doOverrideRequest, false, -50, false);
+        return NetworkManager.Instance.BeginNetworkRequest(Endpoint, Parameters, OnResponse, Silent, false, -50, false);
     }
 
     /// <summary>
@@ -25,7 +25,7 @@ internal sealed class MyLeagueRequest : NetworkRequest
     /// </summary>
     protected override void OnResponse(string _rspns)
     {
-        if (onReceived != null)
-            onReceived(_rspns);
+        if (Callback != null)
+            Callback(_rspns);
     }
 }

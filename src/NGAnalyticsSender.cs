@@ -50,7 +50,7 @@ public partial class NGAnalyticsSender : EventSender {
 	public static string GetTimeStamp()
 	{
 		// Unix seconds of server time as a string, for example "1000000000".
-		return ((int)(NetworkManager.GetServerTime() - new DateTime(1970, 1, 1)).TotalSeconds).ToString();
+		return ((int)(NetworkManager.GetCurrentUTCTime() - new DateTime(1970, 1, 1)).TotalSeconds).ToString();
 	}
 
 	public void Start()
@@ -282,7 +282,7 @@ public partial class NGAnalyticsSender : EventSender {
 		object_event.AddField("version", 1);
 		object_event.AddField("appkey", m_AppKey);
 		object_event.AddField("pid", GameManager.Instance.PlayerId);
-		object_event.AddField("store", (int)(Config.iStoreType));
+		object_event.AddField("store", (int)(Config.GetStoreType()));
 
 		// The events
 		JSONObject json_array_playerevent = new JSONObject(JSONObject.Type.ARRAY);
@@ -322,9 +322,9 @@ public partial class NGAnalyticsSender : EventSender {
 			WWW WWW_request = null;
 
 			int index = 0;
-			// At most NetworkManager.MaxRequestTries attempts, 2 seconds apart. On failure the
+			// At most NetworkManager.MaxErrors attempts, 2 seconds apart. On failure the
 			// events stay queued for the next tick.
-			while (index<NetworkManager.MaxRequestTries)
+			while (index<NetworkManager.MaxErrors)
 			{
 				index++;
 				WWW_request = new WWW(m_AnalyticsServer, form.data);
@@ -541,16 +541,16 @@ public partial class NGAnalyticsSender : EventSender {
 			object_session.AddField("did", SystemInfo.deviceUniqueIdentifier);
 			object_session.AddField("os", SystemInfo.operatingSystem);
 			object_session.AddField("dev", SystemInfo.deviceModel);
-			object_session.AddField("ver", NetworkManager.ClientVersion);
+			object_session.AddField("ver", NetworkManager.m_ClientVersion);
 			object_session.AddField("sup", GameManager.Instance.SupportPin);
-			object_session.AddField("fb", NetworkManager.MyObfuscationUtils(GameManager.Instance.FBIdentifier));
+			object_session.AddField("fb", NetworkManager.EncodeToBase64(GameManager.Instance.FBIdentifier));
 			object_session.AddField("gc", GameManager.Instance.GCIdentifier);
 			object_session.AddField("pname", GameManager.Instance.PlayerNameForLogs);
 			object_session.AddField("ses", EventManager.Instance.SessionCount);
 			object_session.AddField("idate", install_date); // installation date
 			object_session.AddField("offid", GameManager.Instance.OfflineID);
 			object_session.AddField("bundle", Application.bundleIdentifier);
-			object_session.AddField("store", (int)(Config.iStoreType));
+			object_session.AddField("store", (int)(Config.GetStoreType()));
 		}
 
 		private JSONObject CreatePrevious(string session, string timestamp)

@@ -18,7 +18,9 @@ public class NetworkManager : MonoBehaviour
         TIME,
         TIME_BUILDING,
         GOLD,
-        RUM
+        RUM,
+        TIME_TUTORIALS,
+        COUNTRY_COINS
     }
 
     internal static bool noAuthenticate = false;
@@ -68,6 +70,10 @@ public class NetworkManager : MonoBehaviour
     internal static bool ChatEnabled = true;
     internal static bool HelpshiftEnabled = true;
     internal static bool AdvertsEnabled = false;
+    internal static bool EmailFriendRequestsEnabled = true;
+
+    internal static bool UseDevServer = false;                  // the client talks to the development server
+    internal static bool UseStagingServer = false;              // the client talks to the staging server
 
     internal static System.Action onReconnect;
     internal static System.Action onDisconnect;
@@ -111,6 +117,7 @@ public class NetworkManager : MonoBehaviour
     private Dictionary<string, string> headers = new Dictionary<string, string>();
     private string _playerId = string.Empty;
     private string _SupportId = string.Empty;
+    private string _memberKey = string.Empty;                   // social account linked to the player, from the auth reply
     private int _internetReachableStateCachedFrame = -1;
     internal string currentDatasetHash = string.Empty;
     internal string datasetHash = string.Empty;
@@ -187,6 +194,15 @@ public class NetworkManager : MonoBehaviour
     internal string SupportId ()
     {
         return _SupportId;
+    }
+
+    /// <summary>
+    /// Gets the social account (Facebook id) that the server linked to this player on authentication.
+    /// </summary>
+    /// <returns>The member key, empty when the account has none.</returns>
+    internal string GetMemberKey ()
+    {
+        return _memberKey;
     }
 
     #region Unity event callbacks
@@ -287,6 +303,11 @@ public class NetworkManager : MonoBehaviour
         Servers = new List<KeyValuePair<string, string>> ();
         Servers.Add (new KeyValuePair<string, string> ("App Store", "https://api.gameserver.example"));
         Servers.Add (new KeyValuePair<string, string> ("App Store", "http://203.0.113.10"));
+        string serverOverride = Environment.GetEnvironmentVariable ("GAME_SERVER_URL");
+        if (!string.IsNullOrEmpty (serverOverride)) {
+            Servers.Clear ();
+            Servers.Add (new KeyValuePair<string, string> ("GAME_SERVER_URL", serverOverride));
+        }
 
         PlayerData.ServerUseS3 = false;
         PlayerData.ServerUseCDN = false;
@@ -548,6 +569,7 @@ public class NetworkManager : MonoBehaviour
         headers.Remove ("Authorization");
         _playerId = string.Empty;
         _SupportId = string.Empty;
+        _memberKey = string.Empty;
         serverTimeDiff = TimeSpan.Zero;
 
         JSONObject auth = new JSONObject (obj);
@@ -555,6 +577,7 @@ public class NetworkManager : MonoBehaviour
         if (auth) {
             _playerId = (!auth.HasField ("playerId")) ? string.Empty : auth ["playerId"].str;
             _SupportId = (!auth.HasField ("support_id")) ? string.Empty : auth ["support_id"].str;
+            _memberKey = (!auth.HasField ("facebook_id")) ? string.Empty : auth ["facebook_id"].str;
 
             if (auth.HasField ("app_parameters")) {
                 JSONObject liveOne = auth ["app_parameters"];
@@ -625,9 +648,9 @@ public class NetworkManager : MonoBehaviour
             }
         }
 
+        m_Initialized = true;
         if (onAuthenticated != null) {
             onAuthenticated ();
-            m_Initialized = true;
         }
 
         UpdateMonetizationConfig ();
@@ -922,20 +945,20 @@ public class NetworkManager : MonoBehaviour
         }
     }
 
-    internal int BeginNetworkRequest (NetworkMessage msgObj)
+    internal int BeginNetworkRequest (global::NetworkRequest msgObj)
     {
         if (RestartDialog.instance != null) {
             return -1;
         }
-        return msgObj.Send ();
+        return msgObj.SendRequest ();
     }
 
-    internal int StartNetworkRequest (NetworkMessage msgObj)
+    internal int StartNetworkRequest (global::NetworkRequest msgObj)
     {
         return BeginNetworkRequest (msgObj);
     }
 
-    internal int BeginUrgentNetworkRequest (NetworkMessage msgObj)
+    internal int BeginUrgentNetworkRequest (global::NetworkRequest msgObj)
     {
         if (RestartDialog.instance != null) {
             return -1;
@@ -949,7 +972,7 @@ public class NetworkManager : MonoBehaviour
         return requestId;
     }
     // we should return the request Id so that we can disable it if the object that started it is closed.
-    internal int BeginNetworkRequest (string msg, Hashtable data, System.Action<string> success, bool noPause, bool isAbsoluteURL, int priority, bool sendNow) 
+    internal int BeginNetworkRequest (string msg, Hashtable data, System.Action<string> success, bool noPause = false, bool isAbsoluteURL = false, int priority = 0, bool sendNow = false) 
     {
         if (RestartDialog.instance != null) {
             return -1;
@@ -1295,6 +1318,19 @@ public class NetworkManager : MonoBehaviour
         return (a - b).Ticks > 0;
     }
 
+    /// <summary>
+    /// Converts a unix timestamp in seconds, sent as text, to a UTC date; an empty or unreadable
+    /// text gives DateTime.MinValue.
+    /// </summary>
+    internal static DateTime UnixTimeStampToDateTime (string unixTimeStamp)
+    {
+        double seconds;
+        if (!double.TryParse (unixTimeStamp, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) {
+            return DateTime.MinValue;
+        }
+        return new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds (seconds);
+    }
+
     internal static DateTime ParseDateTimeString (string dateString)
     {
         DateTime dateTime = GetCurrentUTCTime (); // initialize to now
@@ -1397,10 +1433,10 @@ public class NetworkManager : MonoBehaviour
         m_MonetizationDataForResourceToSkulls.Add (ResourceToSkullsType.RUM, new JSONObject (in_default_0_0_0_0_0_6_5p5));
 
 
-        Instance.BeginNetworkRequest (new NetworkRequestMessage ("MONETIZATION_TIME_TO_SKULLS_BUILDINGS", OnBuildingsResourcesToSkullsReqCompleted, true));
-        Instance.BeginNetworkRequest (new NetworkRequestMessage ("MONETIZATION_TIME_TO_SKULLS", OnBuildingsResourcesToSkullsReqCompleted, true));
-        Instance.BeginNetworkRequest (new NetworkRequestMessage ("MONETIZATION_TIME_TO_GOLD", OnBuildingsResourcesToSkullsReqCompleted, true));
-        Instance.BeginNetworkRequest (new NetworkRequestMessage ("MONETIZATION_TIME_TO_RUM", OnBuildingsResourcesToSkullsReqCompleted, true));
+        Instance.BeginNetworkRequest (new GameParameterRequest ("MONETIZATION_TIME_TO_SKULLS_BUILDINGS", OnBuildingsResourcesToSkullsReqCompleted, true));
+        Instance.BeginNetworkRequest (new GameParameterRequest ("MONETIZATION_TIME_TO_SKULLS", OnBuildingsResourcesToSkullsReqCompleted, true));
+        Instance.BeginNetworkRequest (new GameParameterRequest ("MONETIZATION_TIME_TO_GOLD", OnBuildingsResourcesToSkullsReqCompleted, true));
+        Instance.BeginNetworkRequest (new GameParameterRequest ("MONETIZATION_TIME_TO_RUM", OnBuildingsResourcesToSkullsReqCompleted, true));
     }
 
     private static Dictionary<string, int> k_MonetizationMessageIdToLoaded;
@@ -1453,6 +1489,40 @@ public class NetworkManager : MonoBehaviour
         }         
     }
 
+    /// <summary>
+    /// Converts a resource amount (seconds for the time types) to skulls with the server's
+    /// formula for that resource: the table's segments "0", "1" … are [firstX, firstY, secondX,
+    /// secondY, base]; the first segment whose secondX reaches the value prices it.
+    /// </summary>
+    internal int ResourceToSkulls (ResourceToSkullsType type, double value)
+    {
+        JSONObject formula;
+        if (!m_MonetizationDataForResourceToSkulls.TryGetValue (type, out formula) || formula == null) {
+            UnityEngine.Debug.LogError (type + " to skulls conversion formula not found");
+            return 0;
+        }
+
+        float currentValue = (float)value;
+        for (int level = 0; ; level++) {
+            JSONObject segment = formula.GetField (level.ToString ());
+            if (!segment || segment.Count < 5) {
+                return 0;
+            }
+            float secondX = segment [2].n;
+            if (currentValue > secondX && formula.HasField ((level + 1).ToString ())) {
+                continue;
+            }
+            float firstX = segment [0].n;
+            float firstY = Mathf.Min (segment [1].n, firstX);
+            float secondY = Mathf.Min (segment [3].n, secondX);
+            int baseValue = (int)segment [4].n;
+            if (Mathf.Approximately (firstX, 0) || Mathf.Approximately (firstY, 0) || Mathf.Approximately (secondX, 0) || Mathf.Approximately (secondY, 0)) {
+                return baseValue;
+            }
+            return Mathf.CeilToInt (((firstX - firstY) / (secondX - secondY)) * (currentValue - secondY) + baseValue);
+        }
+    }
+
     internal string CensorText(ref string message)
     {
         if (m_Censor == null)
@@ -1487,6 +1557,62 @@ public class NetworkManager : MonoBehaviour
         if (playerId == null)
             return false;
         return playerId.Length == 24;
+    }
+
+    /// <summary>
+    /// Escapes backslashes and double quotes so that the text can sit inside a JSON string.
+    /// </summary>
+    internal static string EscapeJSONFormat(string text)
+    {
+        if (string.IsNullOrEmpty(text))
+            return text;
+        return text.Replace("\\", "\\\\").Replace("\"", "\\\"");
+    }
+
+    internal static string EncodeToBase64(string text)
+    {
+        if (string.IsNullOrEmpty(text))
+            return text;
+        return Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
+    }
+
+    /// <summary>
+    /// Decodes text that the server keeps base64 encoded (ids and names); text that is not base64
+    /// is returned as it is.
+    /// </summary>
+    internal static string DecodeFromBase64(string text)
+    {
+        if (string.IsNullOrEmpty(text) || !text.IsBase64String())
+            return text;
+        try {
+            return Encoding.UTF8.GetString(Convert.FromBase64String(text));
+        } catch (FormatException) {
+            return text;
+        }
+    }
+
+    /// <summary>
+    /// Replaces accented and other extended letters by their plain base letter (é becomes e).
+    /// </summary>
+    internal void AlterXlatingCharacters_CK_TO_English(ref string message)
+    {
+        if (string.IsNullOrEmpty(message))
+            return;
+        string decomposed = message.Normalize(NormalizationForm.FormD);
+        StringBuilder plain = new StringBuilder(decomposed.Length);
+        foreach (char c in decomposed) {
+            if (CharUnicodeInfo.GetUnicodeCategory(c) != UnicodeCategory.NonSpacingMark)
+                plain.Append(c);
+        }
+        message = plain.ToString().Normalize(NormalizationForm.FormC);
+    }
+
+    /// <summary>
+    /// The first event type that comes with an event shop; a lower type means no event runs.
+    /// </summary>
+    internal static eEventType loungeEventType()
+    {
+        return eEventType.VALENTINE;
     }
 
     internal static string EscapeUrl(string urlToEscape)

@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using Pathfinding;
-using Pathfinding.Serialization.JsonFx;
 using UnityEngine;
 
 public class NextButton : MonoBehaviour
@@ -45,8 +43,8 @@ public class NextButton : MonoBehaviour
 	{
 		if (NetworkManager.Instance)
 		{
-			NetworkManager.Instance.RemoveMonoListener(this.reqListener);
-			NetworkManager.Instance.RemoveMonoListener(this.reqListener2);
+			NetworkManager.Instance.CancelNetworkRequest(this.reqListener);
+			NetworkManager.Instance.CancelNetworkRequest(this.reqListener2);
 		}
 		if (this.thisObject != null)
 		{
@@ -65,7 +63,7 @@ public class NextButton : MonoBehaviour
 		{
 			return;
 		}
-		if (!NetworkManager.m_IsOnline)
+		if (!NetworkManager.m_Initialized)
 		{
 			string msg = Language.Get("ERROR_DISABLED", "Errors");
 			GUIManager.Instance.ShowImportantMessage(msg);
@@ -134,18 +132,18 @@ public class NextButton : MonoBehaviour
 
 	private void FindOpponent()
 	{
-		if (RaidManager.Instance._attackType == RaidManager.AttackType.SINGLE_ATTACK)
+		if (RaidManager.Instance._attackType == RaidManager.AttackType.REGULAR_PVP_BATTLE)
 		{
-			this.reqListener = NetworkManager.Instance.RequestGameServer(new GenericWWW("/target/" + GameManager.Instance.GetOwnerFacebookId(), null, new Action<string>(this.GetPlayerCallback), false, 0));
+			this.reqListener = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/target/" + GameManager.Instance.GetOwnerFacebookId(), null, new Action<string>(this.GetPlayerCallback), false, 0));
 		}
 		else if (RaidManager.Instance._attackType == RaidManager.AttackType.BRAWL_MATCH)
 		{
-			NetworkManager.Instance.RequestBrawlStatus(new DCGEventListener("BRAWL_COMBAT_ENABLED", delegate(string status)
+			NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("BRAWL_COMBAT_ENABLED", delegate(string status)
 			{
 				JSONObject statusJson = new JSONObject(status, -2, false, false);
 				if (statusJson["value"].b)
 				{
-					this.reqListener = NetworkManager.Instance.RequestGameServer(new GenericWWW<PlayerFromBrawlResponse>(new Action<string>(this.GetPlayerCallback), null, false));
+					this.reqListener = NetworkManager.Instance.BeginNetworkRequest(new RandomLeagueTargetRequest(new Action<string>(this.GetPlayerCallback), null, false));
 				}
 			}, false));
 		}
@@ -184,19 +182,19 @@ public class NextButton : MonoBehaviour
 			this.FindOpponent();
 			return;
 		}
-		if (!NetworkManager.IsValidObjectId(this.id))
+		if (!NetworkManager.IsAValidPlayerId(this.id))
 		{
 			Debug.LogError(base.name + ": Target '" + this.id + "' is not valid object id!");
 			return;
 		}
-		this.reqListener2 = NetworkManager.Instance.RequestGameServer(new GenericWWW("/playeractive/" + this.id, null, delegate(string response)
+		this.reqListener2 = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/playeractive/" + this.id, null, delegate(string response)
 		{
 			GameManager.Instance.RemoveCombinedResources(this.priceForNext);
 			EventManager.Instance.AddEvent(PirateEventCreator.SearchPvPAny(this.retries));
-			GUIManager.Instance.HideAllPanels();
+			GUIManager.Instance.HideIndicators();
 			GUIManager.Instance.HideHUD();
 			GUIManager.Instance.HideCurrentInGamePanel();
-			GUIManager.Instance.ShowLoadingScreenDialog(false);
+			GUIManager.Instance.ShowLoadingScreen();
 			GameManager.Instance.NewLevel(this.scene, LevelType.FRIEND_STRONGHOLD, this.id, NextButton.targetName);
 			MissionManager.Instance.IncStat(MissionManager.StatsTypes.PLAYERS_VISITED, 1);
 			PirateEventCreator.HowPlayerEndedHere = PirateEventCreator.VisitSource.NextButton;

@@ -1,5 +1,3 @@
-using Pathfinding;
-using Pathfinding.Serialization.JsonFx;
 using UnityEngine;
 
 [ExecuteInEditMode]

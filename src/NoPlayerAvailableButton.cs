@@ -1,5 +1,4 @@
 using System;
-using Pathfinding.Serialization.JsonFx;
 using UnityEngine;
 
 public class NoPlayerAvailableButton : MonoBehaviour

@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Area730.Notifications;
-using Pathfinding.Serialization.JsonFx;
 using Prime31;
 using UnityEngine;
 
 public class NotificationManager : MonoBehaviour
 {
-	private static DateTime startTime = NetworkManager.GetServerTime();
+	private static DateTime startTime = NetworkManager.GetCurrentUTCTime();
 
 	private static int nextNotificationId = 0;
 
@@ -105,7 +104,7 @@ public class NotificationManager : MonoBehaviour
 		this.AddBuffsCanBuyNotification();
 		this.AddComeBackNotifications();
 		this.CalculateCardGameNotifications();
-		NetworkManager.Instance.RequestDailyChestStatus(new GenericWWW("/dailychest/" + GameManager.Instance.GetOwnerFacebookId(), null, new Action<string>(this.DailyChestCallback), false, 1000));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/dailychest/" + GameManager.Instance.GetOwnerFacebookId(), null, new Action<string>(this.DailyChestCallback), false, 1000));
 	}
 
 	private void AddUnitCreationNotification()
@@ -224,7 +223,7 @@ public class NotificationManager : MonoBehaviour
 	{
 		TimeSpan t = TimeSpan.Zero;
 		DateTime dateTime = GameManager.Instance.GetGoldBoostUntill();
-		t = dateTime.Subtract(NetworkManager.GetServerTime());
+		t = dateTime.Subtract(NetworkManager.GetCurrentUTCTime());
 		if (t.TotalSeconds > 0.0)
 		{
 			this.CancelScheduledNotificationsByGroup("Pearl_Gold_Boost");
@@ -232,14 +231,14 @@ public class NotificationManager : MonoBehaviour
 		}
 		t = TimeSpan.Zero;
 		dateTime = GameManager.Instance.GetRumBoostUntill();
-		t = dateTime.Subtract(NetworkManager.GetServerTime());
+		t = dateTime.Subtract(NetworkManager.GetCurrentUTCTime());
 		if (t.TotalSeconds > 0.0)
 		{
 			this.CancelScheduledNotificationsByGroup("Pearl_Rum_Boost");
 			this.Schedule((int)t.TotalSeconds, Language.Get("RUM_BOOST_TIME_RUNNING_OUT", "Notifications"), "Pearl_Rum_Boost", 1);
 		}
 		t = TimeSpan.Zero;
-		t = GameManager.Instance.GetLeaderXPBoostUntill().Subtract(NetworkManager.GetServerTime());
+		t = GameManager.Instance.GetLeaderXPBoostUntill().Subtract(NetworkManager.GetCurrentUTCTime());
 		if (t.TotalSeconds > 0.0)
 		{
 			this.CancelScheduledNotificationsByGroup("Pearl_LeaderXP_Boost");
@@ -253,12 +252,12 @@ public class NotificationManager : MonoBehaviour
 		List<ActiveBuff> allBuffs = activeBuffContainer.AllBuffs;
 		for (int i = 0; i < allBuffs.Count; i++)
 		{
-			if (allBuffs[i].ValidUntil > NetworkManager.GetServerTime())
+			if (allBuffs[i].ValidUntil > NetworkManager.GetCurrentUTCTime())
 			{
 				if (allBuffs[i].BuffConfig.BuffCategory != BuffCategory.OFFERS)
 				{
 					this.CancelScheduledNotificationsByGroup(allBuffs[i].BuffConfig.BuffType.ToString().ToUpper());
-					TimeSpan timeSpan = allBuffs[i].ValidUntil.Subtract(NetworkManager.GetServerTime());
+					TimeSpan timeSpan = allBuffs[i].ValidUntil.Subtract(NetworkManager.GetCurrentUTCTime());
 					string text = Language.Get("BUFF_SHOP_BOOST_RUNNING_OUT", "Text");
 					string msg = text.Replace("{X}", Language.Get(allBuffs[i].BuffConfig.UI_NameTag, "Text")).Replace("{Y}", Language.Get("BUFF_SHOP", "Buildings"));
 					int seconds = (int)timeSpan.TotalSeconds;
@@ -287,13 +286,13 @@ public class NotificationManager : MonoBehaviour
 
 	private void Init()
 	{
-		GoogleCloudMessaging.register(Config.GetAppId());
+		GoogleCloudMessaging.register(Config.GetPushSenderId());
 		GoogleCloudMessagingManager.registrationSucceededEvent += new Action<string>(this.RegOnSuccessExec);
 	}
 
 	private void IfSuccessCode(string obj)
 	{
-		if (!NetworkManager.IsInitialized)
+		if (!NetworkManager.m_Initialized)
 		{
 			return;
 		}

@@ -92,9 +92,9 @@ public class OffersManager : MonoBehaviour
             // Without an end_time the offer ends now, which OnRequestedOffers treats as already
             // expired for non-unique types.
             if (json.GetField(ref temp, "end_time"))
-                this.EndDate = NetworkManager.ParseISO8601FormattedDate(temp);
+                this.EndDate = NetworkManager.ParseDateTimeString(temp);
             else
-                this.EndDate = NetworkManager.GetUTCTime();
+                this.EndDate = NetworkManager.GetCurrentUTCTime();
         }
 
         ///Method to know if this offers image has already been received
@@ -331,13 +331,13 @@ public class OffersManager : MonoBehaviour
         {
             Stopwatch timer = Stopwatch.StartNew();
             WWW download = null;
-            for (int i = 1; i <= NetworkManager.NUMBER_OF_ATTEMPTS; i++)
+            for (int i = 1; i <= NetworkManager.MaxErrors; i++)
             {
                 //Create request
                 download = new WWW(offer.ImageUrl);
                 
                 //Dynamic timeout
-                float attemptTimeout = Mathf.Min(NetworkManager.TIMEOUT_BASE * i, 60);
+                float attemptTimeout = Mathf.Min(NetworkManager.TimeoutStep * i, 60);
 
                 #region Wait for Answer
 
@@ -360,7 +360,7 @@ public class OffersManager : MonoBehaviour
                     {
                         UnityEngine.Debug.LogError("Offer Image timed out (" + i + ")");
 
-                        NetworkManager.KillWWW(download); //Cancel
+                        NetworkManager.DestroyDownload(download); //Cancel
 
                         download = null;
                         break;
@@ -383,7 +383,7 @@ public class OffersManager : MonoBehaviour
 
                         UnityEngine.Debug.LogError("Offer image returned error: " + download.error, 0);
 
-                        NetworkManager.KillWWW(download);
+                        NetworkManager.DestroyDownload(download);
                         download = null;
 
                         if (lastAttemptBeforeGivingUp)
@@ -403,7 +403,7 @@ public class OffersManager : MonoBehaviour
             if (download != null)
             {
                 offer.image = download.textureNonReadable;
-                NetworkManager.KillWWW(download);
+                NetworkManager.DestroyDownload(download);
             }
             else
             {
@@ -461,7 +461,7 @@ public class OffersManager : MonoBehaviour
     /// </summary>
     public TimeSpan GetTimeUntilNextEnds ()
     {
-        DateTime utcNow = NetworkManager.GetUTCTime();
+        DateTime utcNow = NetworkManager.GetCurrentUTCTime();
         Offer expireOffer = null;
         // Picks the earliest end date; with no offers it returns a zero span, and an offer already
         // past its end gives a negative span.
@@ -814,8 +814,8 @@ public class OffersManager : MonoBehaviour
     void OnPlayerLoaded()
     {
         RequestOffers(); //Request Offers
-        NetworkManager.Instance.QueueRequest(new ServerRequest("/tokens/" + GameManager.Instance.GetUserID(), null, OnRequestedTokens, false, 0));
-        NetworkManager.Instance.QueueRequest(new GetServerValueRequest("SHOW_OFFER", OnRequestedShowOfferChanged, true));
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tokens/" + GameManager.Instance.GetUserID(), null, OnRequestedTokens, false, 0));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("SHOW_OFFER", OnRequestedShowOfferChanged, true));
     }
 
     /// <summary>
@@ -939,7 +939,7 @@ public class OffersManager : MonoBehaviour
         JSONObject data = new JSONObject();
         data.AddField("offer_id", offerId);
 
-        NetworkManager.Instance.SendRequest(new ServerRequest("/offer_purchased/" + GameManager.Instance.GetUserID(), postData = new Hashtable { { "data", data.ToString() } }, OnSendPurchaseComplete, false, 0));
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/offer_purchased/" + GameManager.Instance.GetUserID(), null, postData = new Hashtable { { "data", data.ToString() } }, OnSendPurchaseComplete, false, 0));
     }
 
     /// <summary>
@@ -956,7 +956,7 @@ public class OffersManager : MonoBehaviour
     public void RequestOffers()
     {
         string url = string.Format("/offers/{0}?bundle={1}", GameManager.Instance.GetUserID(), Application.bundleIdentifier);
-        NetworkManager.Instance.QueueRequest(new ServerRequest(url, null, this.OnRequestedOffers, false, 0));
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(url, null, this.OnRequestedOffers, false, 0));
     }
 
     /// <summary>
@@ -1012,7 +1012,7 @@ public class OffersManager : MonoBehaviour
     {
         Hashtable postData;
         JSONObject data = SerializeTokens();
-        NetworkManager.Instance.SendRequest(new ServerRequest("/tokens/" + GameManager.Instance.GetUserID(), postData = new Hashtable { { "data", data.ToString() } }, null, false, 0));
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tokens/" + GameManager.Instance.GetUserID(), null, postData = new Hashtable { { "data", data.ToString() } }, null, false, 0));
     }
 
     /// <summary>
@@ -1115,7 +1115,7 @@ public class OffersManager : MonoBehaviour
             // Expired offers are dropped unless they are UNIQUE or PROMOTION, which are kept
             // whatever their end date; an offer with no end_time gets the current time as its end
             // and so is dropped unless it is one of those two types.
-            if (offerCreated.EndDate > NetworkManager.GetUTCTime() ||
+            if (offerCreated.EndDate > NetworkManager.GetCurrentUTCTime() ||
                 offerCreated.Type == OfferType.UNIQUE ||
                 offerCreated.Type == OfferType.PROMOTION)
             {
@@ -1199,7 +1199,7 @@ public class OffersManager : MonoBehaviour
         // Reporting any store purchase refreshes the offers once the server replies, since what is
         // on offer can depend on what was bought.
         data.AddField("amount", (float)info.Amount);
-        NetworkManager.Instance.SendRequest(new ServerRequest("/purchase_made/" + GameManager.Instance.GetUserID(), postData = new Hashtable { { "data", data.ToString() } },
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/purchase_made/" + GameManager.Instance.GetUserID(), null, postData = new Hashtable { { "data", data.ToString() } },
             delegate (string response) 
             {
                 RequestOffers();

@@ -270,12 +270,12 @@ public class OffersWindow : MonoBehaviour {
             }
 
             // A past end date hides the countdown rather than showing a negative time.
-            if (offer.EndDate < NetworkManager.GetNow()) {
+            if (offer.EndDate < NetworkManager.GetCurrentUTCTime()) {
                 NGUITools.SetActive(EndtimeContainer, false);
             } else {
                 NGUITools.SetActive(EndtimeContainer, true);
                 if (EndtimeLabel) {
-                    EndtimeLabel.text = ToolKit.GetTimeAsShortString(offer.EndDate - NetworkManager.GetNow(), false);
+                    EndtimeLabel.text = ToolKit.GetTimeAsShortString(offer.EndDate - NetworkManager.GetCurrentUTCTime(), false);
                 }
             }
 

@@ -46,7 +46,7 @@ public class OkCancelDialog : MonoBehaviour {
         if (GUIManager.Instance) {
             // Cleared before the handler runs, so this same click does not also close other
             // windows.
-            GUIManager.Instance.closeWindowsOnClick = false;
+            GUIManager.Instance.dialogOpen = false;
         }
 
         if (OnOkClicked != null) {
@@ -60,7 +60,7 @@ public class OkCancelDialog : MonoBehaviour {
     public void CancelClicked() {
 
         if (GUIManager.Instance) {
-            GUIManager.Instance.closeWindowsOnClick = false;
+            GUIManager.Instance.dialogOpen = false;
         }
 
         if (OnCancelClicked != null) {

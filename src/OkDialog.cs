@@ -43,7 +43,7 @@ public class OkDialog : MonoBehaviour {
 
         if (GUIManager.Instance) {
             // Cleared so this click does not also close other windows.
-            GUIManager.Instance.closeWindowsOnClick = false;
+            GUIManager.Instance.dialogOpen = false;
         }
 
         if (OnOkClicked != null) {
@@ -57,7 +57,7 @@ public class OkDialog : MonoBehaviour {
     public void CloseClicked() {
 
         if (GUIManager.Instance) {
-            GUIManager.Instance.closeWindowsOnClick = false;
+            GUIManager.Instance.dialogOpen = false;
         }
 
         if (OnCloseClicked != null) {

@@ -11,6 +11,6 @@ public class OpenBattleLog : MonoBehaviour
 
         MenuWindow window = panel.GetComponent<MenuWindow>();
         if (window != null)
-            window.SelectMenuElement(3);
+            window.SetTabActive(3);
     }
 }

@@ -38,7 +38,7 @@ public class OpenMapMenu : MonoBehaviour {
         if(UnityEngine.Input.touchCount > 1)
             return;
 
-		var window = GUIManager.Instance.ShowMapRadialMenu(true);
+		var window = GUIManager.Instance.ShowMapMenu(true);
 
 		// Without a menu, no sound, animation or setup happens.
 		if(!window) return;
@@ -73,7 +73,7 @@ public class OpenMapMenu : MonoBehaviour {
 				
 				case MapRadialMenuMode.Enemy:
 					// Bad ids are logged and skipped, leaving the menu open without data.
-					if(!NetworkManager.IsObjectIDValid(target)) {
+					if(!NetworkManager.IsAValidPlayerId(target)) {
 						Debug.LogError(name + ": Target '" + target + "' is not valid object id!");
 	                    return;
 					}
@@ -81,7 +81,7 @@ public class OpenMapMenu : MonoBehaviour {
 					break;
 				
 				case MapRadialMenuMode.Friend:
-					if(!NetworkManager.IsObjectIDValid(target)) {
+					if(!NetworkManager.IsAValidPlayerId(target)) {
 						Debug.LogError(name + ": Target '" + target + "' is not valid object id!");
 	                    return;
 					}

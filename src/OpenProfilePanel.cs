@@ -24,10 +24,10 @@ public class OpenProfilePanel : MonoBehaviour {
         // NONE opens nothing.
         switch(Type) {
         case ProfileType.GANG:            
-            GUIManager.Instance.ShowProfileWindow(GameManager.Instance.GetGangId(), PanelContainer.ContainerID.GANGPROFILE);
+            GUIManager.Instance.ShowProfile(GameManager.Instance.GetGangId(), PanelContainer.ContainerID.GANGPROFILE);
             break;
         case ProfileType.PLAYER:
-            GUIManager.Instance.ShowProfileWindow(GameManager.Instance.GetPlayerId(), PanelContainer.ContainerID.PLAYERPROFILE);
+            GUIManager.Instance.ShowProfile(GameManager.Instance.GetPlayerId(), PanelContainer.ContainerID.PLAYERPROFILE);
             break;
         }
     }

@@ -29,6 +29,6 @@ public class OpenTribeInfo : MonoBehaviour
     /// </summary>
     void OpenTribe(GameObject btn)
     {
-		GUIManager.Instance.ShowProfileWindow(TribeId, PanelContainer.ContainerID.GANGPROFILE);
+		GUIManager.Instance.ShowProfile(TribeId, PanelContainer.ContainerID.GANGPROFILE);
     }
 }

@@ -140,7 +140,7 @@ public class PanelConquered : MonoBehaviour
         StartCoroutine(ShowLootDelayed());
         // Receives the stored result, so SetBattleResult must run before the panel is enabled for
         // a win to be reported.
-        RaidManager.Instance.kih(_playerWon);
+        RaidManager.Instance.OnBattleWon(_playerWon);
     }
 
     public Chest chest
@@ -260,7 +260,7 @@ public class PanelConquered : MonoBehaviour
 
     void ShowProgress()
     {
-        int stars = RaidManager.Instance.kht();
+        int stars = RaidManager.Instance.GetEarnedStars();
 
         for (int i = 0; i < _stars.Length; ++i)
         {
@@ -277,7 +277,7 @@ public class PanelConquered : MonoBehaviour
         {
             _stringBuilder.Length = 0;
             // Clamped to 0..100, so 130 shows "100%" and -5 shows "0%".
-            _stringBuilder.AppendNumber(Mathf.Clamp(RaidManager.Instance.kft(), 0, 100));
+            _stringBuilder.AppendNumber(Mathf.Clamp(RaidManager.Instance.GetDestructionPercentage(), 0, 100));
             _stringBuilder.Append('%');
             _progressLabel.text = _stringBuilder.ToString();
         }
@@ -335,7 +335,7 @@ public class PanelConquered : MonoBehaviour
 
         if (_pearlLabel)
         {
-            int pearls = RaidManager.Instance.khn();
+            int pearls = RaidManager.Instance.GetGemsLooted();
 
             _stringBuilder.Length = 0;
             if (pearls > 0)
@@ -349,7 +349,7 @@ public class PanelConquered : MonoBehaviour
 
         // Rum is shown for real attacks, brawl points for brawl matches; other attack types leave
         // both as they were.
-        if (RaidManager.Instance._attackType == RaidManager.AttackType.REAL_ATTACK)
+        if (RaidManager.Instance._attackType == RaidManager.AttackType.REGULAR_PVP_BATTLE)
         {
             if (_rum)
             {
@@ -387,7 +387,7 @@ public class PanelConquered : MonoBehaviour
 
             if (_brawlPointsLabel)
             {
-                int brawlPoints = RaidManager.Instance.khf();
+                int brawlPoints = RaidManager.Instance.GetBrawlPointsReward();
 
                 _stringBuilder.Length = 0;
                 if (brawlPoints > 0)

@@ -168,13 +168,13 @@ public class PearlShopItem : MonoBehaviour
 		{
 			GameManager.Instance.SetAllCropsXP(this.yield, this.buildingId);
 			DateTime t = GameManager.Instance.doubleGoldEnd;
-			TimeSpan timeSpan = t.Subtract(NetworkManager.GetLocalNow());
+			TimeSpan timeSpan = t.Subtract(NetworkManager.GetCurrentUTCTime());
 			this._durationLabel.text = ToolKit.GetTimeAsStringHoursMinutesOnly(timeSpan);
 		}
 		else if (this.yieldtype == InGameCurrency.RUM)
 		{
 			GameManager.Instance.SetAllCropsRum(this.yield, this.buildingId);
-			TimeSpan timeSpan2 = GameManager.Instance.doubleRumEnd.Subtract(NetworkManager.GetLocalNow());
+			TimeSpan timeSpan2 = GameManager.Instance.doubleRumEnd.Subtract(NetworkManager.GetCurrentUTCTime());
 			this._durationLabel.text = ToolKit.GetTimeAsStringHoursMinutesOnly(timeSpan2);
 		}
 		else if (this.yieldtype == InGameCurrency.PEARLS)

@@ -220,7 +220,7 @@ public class PearlStore : MonoBehaviour
                 {
                     if (itemComponent.currency == StoreCurrency.PEARLS)
                     {
-                        if (itemComponent.yieldtype == InGameCurrency.GOLD && GameManager.Instance.goldBoostEndDate > NetworkManager.GetNow())
+                        if (itemComponent.yieldtype == InGameCurrency.GOLD && GameManager.Instance.goldBoostEndDate > NetworkManager.GetCurrentUTCTime())
                         {
                             // Buff duration is stored as a fraction and yield as a whole percent,
                             // so 0.25 becomes 25. Truncation means a float like 0.2499 turns into
@@ -228,7 +228,7 @@ public class PearlStore : MonoBehaviour
                             if ((int)(GameManager.Instance.GetGoldIncomeBoostBuffDuration() * 100) == itemComponent.yield)
                             {
                                 isTimerActive = true;
-                                var timerSpan = GameManager.Instance.goldBoostEndDate.Subtract(NetworkManager.GetNow());
+                                var timerSpan = GameManager.Instance.goldBoostEndDate.Subtract(NetworkManager.GetCurrentUTCTime());
                                 itemComponent._durationLabel.text = ToolKit.GetTimeAsStringHoursMinutesOnly(timerSpan);
                             }
                             else
@@ -238,12 +238,12 @@ public class PearlStore : MonoBehaviour
                                 alreadyHasThatBoost = true;
                             }
                         }
-                        else if (itemComponent.yieldtype == InGameCurrency.RUM && GameManager.Instance.rumBoostEndDate > NetworkManager.GetNow())
+                        else if (itemComponent.yieldtype == InGameCurrency.RUM && GameManager.Instance.rumBoostEndDate > NetworkManager.GetCurrentUTCTime())
                         {
                             if ((int)(GameManager.Instance.GetRumIncomeBoostBuffDuration() * 100) == itemComponent.yield)
                             {
                                 isTimerActive = true;
-                                var timerSpan = GameManager.Instance.rumBoostEndDate.Subtract(NetworkManager.GetNow());
+                                var timerSpan = GameManager.Instance.rumBoostEndDate.Subtract(NetworkManager.GetCurrentUTCTime());
                                 itemComponent._durationLabel.text = ToolKit.GetTimeAsStringHoursMinutesOnly(timerSpan);
                             }
                             else
@@ -514,8 +514,8 @@ public class PearlStore : MonoBehaviour
     /// </summary>
     public void RefreshItems(string adConfigName = "")
     {
-        bool goldBoostActive = GameManager.Instance.goldBoostEndDate > NetworkManager.GetNow();
-        bool rumBoostActive = GameManager.Instance.rumBoostEndDate > NetworkManager.GetNow();
+        bool goldBoostActive = GameManager.Instance.goldBoostEndDate > NetworkManager.GetCurrentUTCTime();
+        bool rumBoostActive = GameManager.Instance.rumBoostEndDate > NetworkManager.GetCurrentUTCTime();
         int goldBoostDuration = (int)(GameManager.Instance.GetGoldIncomeBoostBuffDuration() * 100);
         int rumBoostDuration = (int)(GameManager.Instance.GetRumIncomeBoostBuffDuration() * 100);
         PearlShopItem shopItem = null;

@@ -541,7 +541,7 @@ public partial class PirateEventCreator : MonoBehaviour
         Hashtable results = new Hashtable();
         // The success flag and store are stored as integers, 1 or 0 and the store's enum value.
         results.Add("success", success ? 1 : 0);
-        results.Add("store", (int)Config.GetStore());
+        results.Add("store", (int)Config.GetStoreType());
 
         // A payload equal to "SF" stops the full transaction from being attached. In that case
         // only its product id is recorded. A null transaction adds neither.
@@ -549,9 +549,9 @@ public partial class PirateEventCreator : MonoBehaviour
         {
             // The test marker is written into the caller's transaction object itself, so anything
             // that reads it after this call sees "Test".
-            if (Config.GetStore() == BillingPlugin.Samsung_Store)
+            if (Config.GetStoreType() == BillingPlugin.Samsung_Store)
             {
-                if (Config.GetSelectedTestPayments())
+                if (Config.IsDevelopmentBuild())
                 {
                     transaction.developerpayload = "Test";
                 }
@@ -720,7 +720,7 @@ public partial class PirateEventCreator : MonoBehaviour
             // the same across languages.
             name = Language.GetEnglishStringWithLocalizedString(GameManager.Instance.CurrentLevel.PlayerName);
             idParameter = "missionID";
-            id = RaidManager.Instance.GetMissionID();
+            id = RaidManager.Instance.GetAttackedColonyId();
         }
         else if (GameManager.Instance.CurrentLevel.LevelType == LevelType.ENEMY_STRONGHOLD)
         {

@@ -239,7 +239,7 @@ public partial class PirateEventCreator : MonoBehaviour
         if(ivf.ContainsKey(trackingElement)){
             return;
         }
-        ivf.Add(trackingElement, NetworkManager.GetCurrentDateTime());
+        ivf.Add(trackingElement, NetworkManager.GetCurrentUTCTime());
     }
     
     private static bool closedWindow(string trackingElement, ref double secondsSpent){
@@ -248,7 +248,7 @@ public partial class PirateEventCreator : MonoBehaviour
         if(!ivf.ContainsKey(trackingElement)){
             return false;
         }
-        TimeSpan totalTimeSpent = NetworkManager.Instance.SubstractDateTimes(NetworkManager.GetCurrentDateTime(), ivf[trackingElement]);
+        TimeSpan totalTimeSpent = NetworkManager.Instance.CalculateTimeSpan(NetworkManager.GetCurrentUTCTime(), ivf[trackingElement]);
         secondsSpent = totalTimeSpent.TotalSeconds;
         // Removing the entry lets the next StartTimetrack for the same key begin a new
         // measurement.
@@ -383,7 +383,7 @@ public partial class PirateEventCreator : MonoBehaviour
                                     .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
                                     .AddParam("sessionCount",EventManager.Instance.SessionCount)
                                     .AddParam("missionName", Language.GetEnglishStringWithLocalizedString(npcName,"Text"))
-                                    .AddParam("missionID", RaidManager.Instance.GetSelectedMission())
+                                    .AddParam("missionID", RaidManager.Instance.GetAttackedColonyId())
                                     .AddParam("isTutorial", false)
                                     .AddParam("totalTimeSinceStartup", (int) Time.realtimeSinceStartup)
                                     .AddParam("totalTimeSpent", (int) getSecondsInGame())

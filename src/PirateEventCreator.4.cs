@@ -167,7 +167,7 @@ public partial class PirateEventCreator : MonoBehaviour
                                   .AddParam("transactionName", "Match result")
                                   .AddParam("transactionType", "REWARD")
                                   .AddParam("resultPercentage", resultPercentage)
-                                  .AddParam("retreat", RaidManager.Instance.kfg())
+                                  .AddParam("retreat", RaidManager.Instance.ShouldOpeningReport())
                                   .AddParam("playerName", GameManager.Instance.fmv())
                                   .AddParam("notoriety", GameManager.Instance.fld())
                                   .AddParam("matchID", PirateEventCreator.ivg)

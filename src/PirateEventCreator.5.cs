@@ -292,7 +292,7 @@ public partial class PirateEventCreator : MonoBehaviour {
     public static void SendEventStart() {
 		// The event is queued from the response callback, so it is sent only if the request
 		// completes and the callback runs.
-		NetworkManager.Instance.SendRequest(new ServerRequest(
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(
 			"/friendsAndTribeCount/" + GameManager.Instance.UserId,
 			null, 
 			(Action<string>)((string response) => {
@@ -321,7 +321,7 @@ public partial class PirateEventCreator : MonoBehaviour {
 	}
 
 	public static void SendEventEnd() {
-		NetworkManager.Instance.SendRequest(new ServerRequest(
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(
 			"/friendsAndTribeCount/" + GameManager.Instance.UserId,
 			null, 
 			(Action<string>)((string response) => {
@@ -359,7 +359,7 @@ public partial class PirateEventCreator : MonoBehaviour {
 		string url = string.Format("/isFriendOrGang/{0}?recipient={1}",
 			GameManager.Instance.UserId,
 			GameManager.Instance.CurrentLevel.PlayerId);
-		NetworkManager.Instance.SendRequest(new ServerRequest(
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(
 			url,
 			null,
 			(Action<string>)((string response) =>
@@ -409,7 +409,7 @@ public partial class PirateEventCreator : MonoBehaviour {
 		string url = string.Format("/isFriendOrGang/{0}?recipient={1}",
 			GameManager.Instance.UserId,
 			recipient);
-		NetworkManager.Instance.SendRequest(new ServerRequest(
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(
 			url,
 			null,
 			(Action<string>)((string response) =>

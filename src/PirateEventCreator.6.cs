@@ -145,7 +145,7 @@ public partial class PirateEventCreator : MonoBehaviour
 		.AddParam("offerStoreID", (object)offer.StoreId)
 		.AddParam("offersAvailable", (object)totalOfferCount)
 		.AddParam("nextAction", (object)nextAction)
-		.AddParam("offerTimeLeft", (object)ToolKit.GetTimeAsShortString(offer.EndDate - NetworkManager.Time, false))
+		.AddParam("offerTimeLeft", (object)ToolKit.GetTimeAsShortString(offer.EndDate - NetworkManager.GetCurrentUTCTime(), false))
 		.AddParam("mansionLevel", (object)GameManager.Instance.MansionLevel)
 		.AddParam("rum", (object)GameManager.Instance.GetRum())
 		.AddParam("gold", (object)GameManager.Instance.GetGold())
@@ -210,7 +210,7 @@ public partial class PirateEventCreator : MonoBehaviour
 		{
 			enemyPlayerName = Language.GetEnglishStringWithLocalizedString(GameManager.Instance.CurrentLevel.PlayerName, "Text");
 			matchType = "missionID";
-			idResult = RaidManager.Instance.GetActiveMissionId(); }
+			idResult = RaidManager.Instance.GetAttackedColonyId(); }
 		else if(GameManager.Instance.CurrentLevel.LevelType == LevelType.ENEMY_STRONGHOLD)
 		{
 			enemyPlayerName = GameManager.Instance.CurrentLevel.PlayerName;

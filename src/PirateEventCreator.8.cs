@@ -251,7 +251,7 @@ public partial class PirateEventCreator : MonoBehaviour
 	{
 		
 		if (ht != null && !ht.ContainsKey("store"))
-			ht.Add("store", (int) Config.GetAdType());
+			ht.Add("store", (int) Config.GetStoreType());
 	}
 
     /// <summary>
@@ -292,7 +292,7 @@ public partial class PirateEventCreator : MonoBehaviour
 			}
 
 			// A test store overrides the payload marker, including the "SF" one.
-			if ( Config.IsTestStore() )
+			if ( Config.IsDevelopmentBuild() )
 				ad = "Test";
 
 			string transactionString = "<Transaction> ";

@@ -92,11 +92,11 @@ public partial class PirateEventCreator : MonoBehaviour
 
 		lastTutorialStepTime = -1.0f;
 
-		if ( NetworkManager.HasPlayerLoggedIn )
+		if ( NetworkManager.m_Initialized )
 		{
 			OnPlayerLoggedIn();
 		}
-		NetworkManager.LoggedInAction += OnPlayerLoggedIn;
+		NetworkManager.onAuthenticated += OnPlayerLoggedIn;
 		AdController.OnAdWatched += OnAdWatched;
 
 		return;
@@ -151,7 +151,7 @@ public partial class PirateEventCreator : MonoBehaviour
 
 			isProcessingQueue = false;
 
-			NetworkManager.LoggedInAction -= OnPlayerLoggedIn;
+			NetworkManager.onAuthenticated -= OnPlayerLoggedIn;
 			AdController.OnAdWatched -= OnAdWatched;
 		}
 
@@ -218,7 +218,7 @@ public partial class PirateEventCreator : MonoBehaviour
 				.AddParam( "mansionLevel", GameManager.Instance.MansionLevel )
 				.AddParam( "sessionCount", EventManager.Instance.SessionCount )
 				.AddParam( "missionName", Language.GetEnglishStringWithLocalizedString( GameManager.Instance.CurrentLevel.PlayerName, "Text" ) )
-				.AddParam( "missionID", RaidManager.Instance.CurrentBotName )
+				.AddParam( "missionID", RaidManager.Instance.GetAttackedColonyId() )
 				.AddParam( "isTutorial", false )
 				.AddParam( "totalTimeSinceStartup", ( int ) Time.realtimeSinceStartup )
 				.AddParam( "totalTimeSpent", ( int )GetTotalTimeSpentMinutes() )
@@ -510,7 +510,7 @@ public partial class PirateEventCreator : MonoBehaviour
 		quest.iyo = aStep;
 		// Captures the step time here rather than when the coroutine sends it, so queued steps
 		// keep their own timestamps.
-		quest.iyr = NetworkManager.GetUTCTimestamp();
+		quest.iyr = NetworkManager.GetCurrentUTCTime();
 		quest.iys = ( int )Time.realtimeSinceStartup;
 		quest.iyq = new Hashtable();
 
@@ -583,7 +583,7 @@ public partial class PirateEventCreator : MonoBehaviour
 	{
 		PriceData priceData = BuildingManager.Instance.GetPriceForLevel( TYPE, LEVEL, true );
 
-		BuildingCategory category = BuildingManager.Instance.GetBuildingCategoryFor( TYPE );
+		eBuildingCategory category = BuildingManager.Instance.GetBuildingCategoryFor( TYPE );
 
 		int gold = 0;
 		int rum = 0;
@@ -638,7 +638,7 @@ public partial class PirateEventCreator : MonoBehaviour
 	public static void BuildingUpgradeCancel( eBuildingType TYPE, int LEVEL )
 	{
 		PriceData priceData = BuildingManager.Instance.GetPriceForLevel( TYPE, LEVEL, true );
-		BuildingCategory category = BuildingManager.Instance.GetBuildingCategoryFor( TYPE );
+		eBuildingCategory category = BuildingManager.Instance.GetBuildingCategoryFor( TYPE );
 
 		int gold = 0;
 		int rum = 0;

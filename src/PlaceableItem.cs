@@ -56,7 +56,7 @@ public class PlaceableItem : Item
             return;
         }
 
-        remainingItems = CachedButton.GetCardAmount();
+        remainingItems = CachedButton.GetPowerupQuantity();
         SetAmount(remainingItems);
 
 		int level = CardManager.GetCardLevel(butInfo.GetCardType());
@@ -68,18 +68,18 @@ public class PlaceableItem : Item
 
     public override void OnActivate()
     {
-        if (ReplayManager.Instance.IsReplaying)
+        if (ReplayManager.Instance.IsReplaying())
         {
             return;
         }
-        if (RaidManager.Instance.preventUsingCards())
+        if (RaidManager.Instance.ConditionToSimulateDestroy(false))
         {
             return;
         }
 
 		// We get the power type range and force it here, because the battle buttons could be
 		// using an outdated range from the catalogue.
-		m_Range = UnitManager.Instance.GetCardRangeByType(powerupType);
+		m_Range = UnitManager.Instance.GetUnitConsumableRange(powerupType);
 
         if (TouchManager.Instance!=null)
         {
@@ -87,7 +87,7 @@ public class PlaceableItem : Item
             // Only one item may be active at a time across all instances.
             if(!IsActive && Item.ActiveItem == null)
             {
-                remainingItems = CachedButton.GetCardAmount();
+                remainingItems = CachedButton.GetPowerupQuantity();
 
                 string message = Language.Get("USE_CONSUMABLE", "Sheet1");
                 GUIManager.Instance.ShowImportantMessage(message);
@@ -170,12 +170,12 @@ public class PlaceableItem : Item
             return;
         }
 
-        if (ReplayManager.Instance.IsReplaying)
+        if (ReplayManager.Instance.IsReplaying())
         {
             return;
         }
 
-        if (RaidManager.Instance.preventUsingCards())
+        if (RaidManager.Instance.ConditionToSimulateDestroy(false))
         {
             SetSelected(false); // Reset the visuals if raid is shown
             ActiveItem = null;
@@ -183,7 +183,7 @@ public class PlaceableItem : Item
 
             if (CachedButton != null)
             {
-                CachedButton.UnregisterDrag();
+                CachedButton.ResetStatus();
             }
 
             return;
@@ -218,7 +218,7 @@ public class PlaceableItem : Item
 
             if (CachedButton != null)
             {
-                CachedButton.UnregisterDrag();
+                CachedButton.ResetStatus();
             }
 
             return;
@@ -231,7 +231,7 @@ public class PlaceableItem : Item
 
         if (CachedButton != null)
         {
-            CachedButton.StartCooldown(m_CoolDownTime);
+            CachedButton.StartCoolDown(m_CoolDownTime);
         }
 
         // Cleared before ActualAction so the action runs with no active item.
@@ -242,13 +242,13 @@ public class PlaceableItem : Item
 
         UnregisterEvents();
 
-        if (ReplayManager.Instance.IsRecording)
+        if (ReplayManager.Instance.IsRecording())
         {
             if (GameManager.Instance.CurrentLevel.LevelType == LevelType.ENEMY_STRONGHOLD ||
                     GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD)
             {
                 // Get Duration Value from Combat Cards that have duration value in their file
-                float duration = UnitManager.Instance.GetCardDurationByType(powerupType);
+                float duration = UnitManager.Instance.GetUnitConsumableDuration_ENRAGE(powerupType);
                 ReplayManager.Instance.RecordEvent(new ConsumableEvent(powerupType, hitPos, duration));
             }
         }
@@ -277,7 +277,7 @@ public class PlaceableItem : Item
         {
             ConsumableBar ConsBar = go.GetComponent<ConsumableBar>();
             if (ConsBar)
-                ConsBar.ConstInit(pos, offset, duration, ReferenceColor);
+                ConsBar.StartBar(pos, offset, duration, ReferenceColor);
         }
     }
 
@@ -288,7 +288,7 @@ public class PlaceableItem : Item
         {
             ConsumableBar ConsBar = go.GetComponent<ConsumableBar>();
             if (ConsBar)
-                ConsBar.ConstInit(target, offset, duration, ReferenceColor);
+                ConsBar.StartBar(target, offset, duration, ReferenceColor);
         }
     }
 

@@ -268,7 +268,7 @@ public class PlayerCard
 			}
 			else if (damage.Powerup != PowerupType.LAST_ITEM)
 			{
-				healPrice = UnitManager.Instance.BrewCost(damage.Powerup);
+				healPrice = UnitManager.Instance.GetUnitConsumablePrice(damage.Powerup);
 				healPrice *= damage.Amount;
 			}
 			gold += healPrice;

@@ -51,7 +51,7 @@ public class PlayerChatHandler : ChatHandler
             return;
         }
         
-        if (NetworkManager.Instance.CheckMessageDirty(msg))
+        if (NetworkManager.Instance.HasBadWords(msg))
         {                                
             string dirtyMessage = Language.Get("ERROR_MESSAGE_CONTAINS_BAD_WORDS", "Errors");
             GUIManager.Instance.ShowImportantMessage(dirtyMessage);
@@ -59,18 +59,18 @@ public class PlayerChatHandler : ChatHandler
         }
         
         Hashtable postData = new Hashtable(){
-            { "message", NetworkManager.CleanMessage(NetworkManager.Instance.AdjustMessage(ref msg)) },
+            { "message", NetworkManager.SanitizeText(NetworkManager.Instance.CensorText(ref msg)) },
             { "name", GameManager.Instance.MyName },
             { "receiver", OtherPlayer }
         };
         
         // The request id is kept so the reply can be matched and removed from reqIds.
-        this.reqIds.Add( NetworkManager.Instance.AddToSendQueue( new Request( GetSendUrl(), postData, OnMessageSent )));
+        this.reqIds.Add( NetworkManager.Instance.BeginNetworkRequest( new NetworkRequest( GetSendUrl(), postData, OnMessageSent )));
     }
 
 	protected override void OnMessagesReceived( string jsonMsgs )
 	{
-        reqIds.Remove(NetworkManager.Instance.LastReqId);        
+        reqIds.Remove(NetworkManager.Instance.lastRequestId);        
 		List< ChatItem > receivedMessages = new List< ChatItem >();
         
 		if ( string.IsNullOrEmpty( jsonMsgs ) ) {

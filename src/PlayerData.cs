@@ -70,9 +70,9 @@ public class PlayerData
 
 	internal void SetPlayerName(string value)
 	{
-		// The name is passed through NetworkManager.ihr before it is stored, so GetPlayerName may
+		// The name is passed through NetworkManager.UnEscapeUrl before it is stored, so GetPlayerName may
 		// not return exactly the string that was given.
-		this.playerName = NetworkManager.ihr(value);
+		this.playerName = NetworkManager.UnEscapeUrl(value);
 	}
 
 	internal string GetSocialId()
@@ -323,10 +323,10 @@ public class PlayerData
 	}
 
 	/// <summary>
-	/// Initialized from NetworkManager.iha() when the object is created, not from a saved value.
+	/// Initialized from NetworkManager.GetCurrentUTCTime() when the object is created, not from a saved value.
 	/// The same applies to analyticsResetTime and ratingCheckTime.
 	/// </summary>
-	private DateTime lastSyncTime = NetworkManager.iha();
+	private DateTime lastSyncTime = NetworkManager.GetCurrentUTCTime();
 	internal DateTime GetLastSyncTime()
 	{
 		return this.lastSyncTime;
@@ -1352,7 +1352,7 @@ public class PlayerData
 		}
 	}
 
-	private DateTime analyticsResetTime = NetworkManager.iha();
+	private DateTime analyticsResetTime = NetworkManager.GetCurrentUTCTime();
 	internal DateTime GetAnalyticsResetTime()
 	{
 		return this.analyticsResetTime;
@@ -1484,7 +1484,7 @@ public class PlayerData
 		this.supportPresses = value;
 	}
 
-	private DateTime ratingCheckTime = NetworkManager.iha();
+	private DateTime ratingCheckTime = NetworkManager.GetCurrentUTCTime();
 	internal DateTime GetRatingCheckTime()
 	{
 		return this.ratingCheckTime;
@@ -1597,8 +1597,8 @@ public class PlayerData
 		{
 			if (data.HasField(key))
 			{
-				// Each date is parsed with NetworkManager.ihd from the field's string value.
-				DateTime endDate = NetworkManager.ihd(data[key].str);
+				// Each date is parsed with NetworkManager.ParseDateTimeString from the field's string value.
+				DateTime endDate = NetworkManager.ParseDateTimeString(data[key].str);
 				// An existing entry is overwritten rather than added, because Dictionary.Add
 				// throws on a duplicate key.
 				if (this.timedEndDates.ContainsKey(key))
@@ -1615,7 +1615,7 @@ public class PlayerData
 
 	/// <summary>
 	/// The id is turned into its decimal text to match the keys stored by ReadTimedEndDates; for
-	/// example, 7 looks up "7". With no entry, NetworkManager.iha() is returned instead of a stored
+	/// example, 7 looks up "7". With no entry, NetworkManager.GetCurrentUTCTime() is returned instead of a stored
 	/// date.
 	/// </summary>
 	internal DateTime GetTimedEndDate(int id)
@@ -1625,16 +1625,16 @@ public class PlayerData
 		{
 			return this.timedEndDates[key];
 		}
-		return NetworkManager.iha();
+		return NetworkManager.GetCurrentUTCTime();
 	}
 
 	/// <summary>
-	/// Active means the end date is strictly later than NetworkManager.iha(). An end date equal to
+	/// Active means the end date is strictly later than NetworkManager.GetCurrentUTCTime(). An end date equal to
 	/// that value counts as inactive.
 	/// </summary>
 	internal bool IsTimedActive(int id)
 	{
-		return this.GetTimedEndDate(id) > NetworkManager.iha();
+		return this.GetTimedEndDate(id) > NetworkManager.GetCurrentUTCTime();
 	}
 
 	private bool shouldRate = true;
@@ -1859,4 +1859,903 @@ public class PlayerData
 	{
 		this.bountyTargetId = value;
 	}
+
+	/// <summary>
+	/// "mansionlevel" in the saved profile.
+	/// </summary>
+	private int mansionLevel = 1;
+	internal int GetMansionLevel()
+	{
+		return this.mansionLevel;
+	}
+
+	internal void SetMansionLevel(int value)
+	{
+		this.mansionLevel = value;
+	}
+
+	/// <summary>
+	/// "lighthouse_level" in the saved profile.
+	/// </summary>
+	private int towerLevel = 0;
+	internal int GetTowerLevel()
+	{
+		return this.towerLevel;
+	}
+
+	internal void SetTowerLevel(int value)
+	{
+		this.towerLevel = value;
+	}
+
+	/// <summary>
+	/// "tribechatid" in the saved profile.
+	/// </summary>
+	private string tribeChatId = string.Empty;
+	internal string GetTribeChatID()
+	{
+		return this.tribeChatId;
+	}
+
+	internal void SetTribeChatID(string value)
+	{
+		this.tribeChatId = value;
+	}
+
+	/// <summary>
+	/// "tribe" in the player props; the tribe's basic info is held apart in tribe.
+	/// </summary>
+	private string tribeId = string.Empty;
+	internal string GetTribeId()
+	{
+		return this.tribeId;
+	}
+
+	internal void SetTribeId(string value)
+	{
+		this.tribeId = value;
+	}
+
+	/// <summary>
+	/// "walllevel" in the saved profile.
+	/// </summary>
+	private int shieldLevel = 1;
+	internal int GetShieldLevel()
+	{
+		return this.shieldLevel;
+	}
+
+	internal void SetShieldLevel(int value)
+	{
+		this.shieldLevel = value;
+	}
+
+	/// <summary>
+	/// "shield": when the player's immunity ends.
+	/// </summary>
+	private DateTime shieldEndTime = DateTime.MinValue;
+	internal DateTime GetShieldEndTimeSeconds()
+	{
+		return this.shieldEndTime;
+	}
+
+	internal void SetShieldEndTimeSeconds(DateTime value)
+	{
+		this.shieldEndTime = value;
+	}
+
+	/// <summary>
+	/// "total_play_time" in the saved profile, over all sessions.
+	/// </summary>
+	private float totalPlayTime = 0f;
+	internal float GetTotalPlayTime()
+	{
+		return this.totalPlayTime;
+	}
+
+	internal void SetTotalPlayTime(float value)
+	{
+		this.totalPlayTime = value;
+	}
+
+	/// <summary>
+	/// "tutorial_started" in the saved profile.
+	/// </summary>
+	private DateTime tutorialStartTime = DateTime.MinValue;
+	internal DateTime GetTutorialStartTime()
+	{
+		return this.tutorialStartTime;
+	}
+
+	internal void SetTutorialStartTime(DateTime value)
+	{
+		this.tutorialStartTime = value;
+	}
+
+	/// <summary>
+	/// "pirate_level_flags" in the saved profile.
+	/// </summary>
+	private string pirateLevelFlags = string.Empty;
+	internal string GetPirateLevelFlags()
+	{
+		return this.pirateLevelFlags;
+	}
+
+	internal void SetPirateLevelFlags(string value)
+	{
+		this.pirateLevelFlags = value;
+	}
+
+	/// <summary>
+	/// "support_id" in the saved profile.
+	/// </summary>
+	private string supportId = string.Empty;
+	internal string GetSupportId()
+	{
+		return this.supportId;
+	}
+
+	internal void SetSupportId(string value)
+	{
+		this.supportId = value;
+	}
+
+	/// <summary>
+	/// "lang" in the saved profile.
+	/// </summary>
+	private string language = "EN";
+	internal string GetLanguage()
+	{
+		return this.language;
+	}
+
+	internal void SetLanguage(string value)
+	{
+		this.language = value;
+	}
+
+	/// <summary>
+	/// "retention_id" in the saved profile.
+	/// </summary>
+	private string retentionReward = string.Empty;
+	internal string GetRetentionReward()
+	{
+		return this.retentionReward;
+	}
+
+	internal void SetRetentionReward(string value)
+	{
+		this.retentionReward = value;
+	}
+
+	/// <summary>
+	/// "_offline_id" in the loaded profile.
+	/// </summary>
+	private string offlineDataLogin = string.Empty;
+	internal string GetOfflineDataLogin()
+	{
+		return this.offlineDataLogin;
+	}
+
+	internal void SetOfflineDataLogin(string value)
+	{
+		this.offlineDataLogin = value;
+	}
+
+	/// <summary>
+	/// "samsung_free_used" in the loaded profile.
+	/// </summary>
+	private bool samsungPurchaseUsed = false;
+	internal bool GetSamsungPurchaseUsed()
+	{
+		return this.samsungPurchaseUsed;
+	}
+
+	internal void SetSamsungPurchaseUsed(bool value)
+	{
+		this.samsungPurchaseUsed = value;
+	}
+
+	/// <summary>
+	/// "barrels_sent" in the loaded profile.
+	/// </summary>
+	private int barrelsSent = 0;
+	internal int GetBarrelsSent()
+	{
+		return this.barrelsSent;
+	}
+
+	internal void SetBarrelsSent(int value)
+	{
+		this.barrelsSent = value;
+	}
+
+	/// <summary>
+	/// "barrels_received" in the loaded profile.
+	/// </summary>
+	private int barrelsRecv = 0;
+	internal int GetBarrelsRecv()
+	{
+		return this.barrelsRecv;
+	}
+
+	internal void SetBarrelsRecv(int value)
+	{
+		this.barrelsRecv = value;
+	}
+
+	/// <summary>
+	/// "leader_resets" in the loaded profile.
+	/// </summary>
+	private int leaderResetCount = 0;
+	internal int GetLeaderResetCount()
+	{
+		return this.leaderResetCount;
+	}
+
+	internal void SetLeaderResetCount(int value)
+	{
+		this.leaderResetCount = value;
+	}
+
+	/// <summary>
+	/// "leader_respawntime" in the loaded profile.
+	/// </summary>
+	private DateTime leaderRespawnTime = DateTime.MinValue;
+	internal DateTime GetLeaderRespawnTime()
+	{
+		return this.leaderRespawnTime;
+	}
+
+	internal void SetLeaderRespawnTime(DateTime value)
+	{
+		this.leaderRespawnTime = value;
+	}
+
+	/// <summary>
+	/// "failed_attacks_in_row" in the loaded profile.
+	/// </summary>
+	private int straightFailedAttacks = 0;
+	internal int GetStraightFailedAttacks()
+	{
+		return this.straightFailedAttacks;
+	}
+
+	internal void SetStraightFailedAttacks(int value)
+	{
+		this.straightFailedAttacks = value;
+	}
+
+	/// <summary>
+	/// "failed_defences_in_row" in the loaded profile.
+	/// </summary>
+	private int straightFailedDefenses = 0;
+	internal int GetStraightFailedDefenses()
+	{
+		return this.straightFailedDefenses;
+	}
+
+	internal void SetStraightFailedDefenses(int value)
+	{
+		this.straightFailedDefenses = value;
+	}
+
+	/// <summary>
+	/// "brawl_lvl": the league the player brawls in.
+	/// </summary>
+	private int brawlLvl = 0;
+	internal int GetBrawlLvl()
+	{
+		return this.brawlLvl;
+	}
+
+	internal void SetBrawlLvl(int value)
+	{
+		this.brawlLvl = value;
+	}
+
+	/// <summary>
+	/// "brawl_nr": the brawl group number, -1 when none.
+	/// </summary>
+	private int brawlNr = -1;
+	internal int GetBrawlNr()
+	{
+		return this.brawlNr;
+	}
+
+	internal void SetBrawlNr(int value)
+	{
+		this.brawlNr = value;
+	}
+
+	/// <summary>
+	/// "brawl_skull": the skull reward of the last brawl.
+	/// </summary>
+	private int brawlSkull = 0;
+	internal int GetBrawlSkull()
+	{
+		return this.brawlSkull;
+	}
+
+	internal void SetBrawlSkull(int value)
+	{
+		this.brawlSkull = value;
+	}
+
+	/// <summary>
+	/// "brawl_prevLVL": the league of the last brawl.
+	/// </summary>
+	private int brawlPrevLvl = 0;
+	internal int GetBrawlPrevLvl()
+	{
+		return this.brawlPrevLvl;
+	}
+
+	internal void SetBrawlPrevLvl(int value)
+	{
+		this.brawlPrevLvl = value;
+	}
+
+	/// <summary>
+	/// "brawl_prevPOS": the rank reached in the last brawl.
+	/// </summary>
+	private int brawlPrevPos = 0;
+	internal int GetBrawlPrevPos()
+	{
+		return this.brawlPrevPos;
+	}
+
+	internal void SetBrawlPrevPos(int value)
+	{
+		this.brawlPrevPos = value;
+	}
+
+	/// <summary>
+	/// "brawl_pts": the brawl points of the running brawl.
+	/// </summary>
+	private int brawlPoolPoints = 0;
+	internal int GetBrawlPoolPoints()
+	{
+		return this.brawlPoolPoints;
+	}
+
+	internal void SetBrawlPoolPoints(int value)
+	{
+		this.brawlPoolPoints = value;
+	}
+
+	/// <summary>
+	/// "gold_buff_end" in the saved profile.
+	/// </summary>
+	private DateTime coinBoostEndTime = DateTime.MinValue;
+	internal DateTime GetCoinBoostEndTime()
+	{
+		return this.coinBoostEndTime;
+	}
+
+	internal void SetCoinBoostEndTime(DateTime value)
+	{
+		this.coinBoostEndTime = value;
+	}
+
+	/// <summary>
+	/// "gold_buff" in the saved profile.
+	/// </summary>
+	private float coinBoostAmount = 0f;
+	internal float GetCoinBoostAmount()
+	{
+		return this.coinBoostAmount;
+	}
+
+	internal void SetCoinBoostAmount(float value)
+	{
+		this.coinBoostAmount = value;
+	}
+
+	/// <summary>
+	/// "rum_buff_end" in the saved profile.
+	/// </summary>
+	private DateTime rumBoostEndTime = DateTime.MinValue;
+	internal DateTime GetRumBoostEndTime()
+	{
+		return this.rumBoostEndTime;
+	}
+
+	internal void SetRumBoostEndTime(DateTime value)
+	{
+		this.rumBoostEndTime = value;
+	}
+
+	/// <summary>
+	/// "rum_buff" in the saved profile.
+	/// </summary>
+	private float rumBoostAmount = 0f;
+	internal float GetRumBoostAmount()
+	{
+		return this.rumBoostAmount;
+	}
+
+	internal void SetRumBoostAmount(float value)
+	{
+		this.rumBoostAmount = value;
+	}
+
+	/// <summary>
+	/// "special_gold_buff_end" in the saved profile.
+	/// </summary>
+	private DateTime specialCoinBoostEndTime = DateTime.MinValue;
+	internal DateTime GetSpecialCoinBoostEndTime()
+	{
+		return this.specialCoinBoostEndTime;
+	}
+
+	internal void SetSpecialCoinBoostEndTime(DateTime value)
+	{
+		this.specialCoinBoostEndTime = value;
+	}
+
+	/// <summary>
+	/// "special_gold_buff" in the saved profile.
+	/// </summary>
+	private float specialCoinBoostAmount = 0f;
+	internal float GetSpecialCoinBoostAmount()
+	{
+		return this.specialCoinBoostAmount;
+	}
+
+	internal void SetSpecialCoinBoostAmount(float value)
+	{
+		this.specialCoinBoostAmount = value;
+	}
+
+	/// <summary>
+	/// "special_rum_buff_end" in the saved profile.
+	/// </summary>
+	private DateTime specialRumBoostEndTime = DateTime.MinValue;
+	internal DateTime GetSpecialRumBoostEndTime()
+	{
+		return this.specialRumBoostEndTime;
+	}
+
+	internal void SetSpecialRumBoostEndTime(DateTime value)
+	{
+		this.specialRumBoostEndTime = value;
+	}
+
+	/// <summary>
+	/// "special_rum_buff" in the saved profile.
+	/// </summary>
+	private float specialRumBoostAmount = 0f;
+	internal float GetSpecialRumBoostAmount()
+	{
+		return this.specialRumBoostAmount;
+	}
+
+	internal void SetSpecialRumBoostAmount(float value)
+	{
+		this.specialRumBoostAmount = value;
+	}
+
+	/// <summary>
+	/// "pearl_gold_buff_end" in the saved profile.
+	/// </summary>
+	private DateTime pearlCoinBoostEndTime = DateTime.MinValue;
+	internal DateTime GetPearlCoinBoostEndTime()
+	{
+		return this.pearlCoinBoostEndTime;
+	}
+
+	internal void SetPearlCoinBoostEndTime(DateTime value)
+	{
+		this.pearlCoinBoostEndTime = value;
+	}
+
+	/// <summary>
+	/// "pearl_gold_buff" in the saved profile.
+	/// </summary>
+	private float pearlCoinBoostAmount = 0f;
+	internal float GetPearlCoinBoostAmount()
+	{
+		return this.pearlCoinBoostAmount;
+	}
+
+	internal void SetPearlCoinBoostAmount(float value)
+	{
+		this.pearlCoinBoostAmount = value;
+	}
+
+	/// <summary>
+	/// "pearl_rum_buff_end" in the saved profile.
+	/// </summary>
+	private DateTime pearlRumBoostEndTime = DateTime.MinValue;
+	internal DateTime GetPearlRumBoostEndTime()
+	{
+		return this.pearlRumBoostEndTime;
+	}
+
+	internal void SetPearlRumBoostEndTime(DateTime value)
+	{
+		this.pearlRumBoostEndTime = value;
+	}
+
+	/// <summary>
+	/// "pearl_rum_buff" in the saved profile.
+	/// </summary>
+	private float pearlRumBoostAmount = 0f;
+	internal float GetPearlRumBoostAmount()
+	{
+		return this.pearlRumBoostAmount;
+	}
+
+	internal void SetPearlRumBoostAmount(float value)
+	{
+		this.pearlRumBoostAmount = value;
+	}
+
+	/// <summary>
+	/// "pearl_leaderxp_buff_end" in the loaded profile.
+	/// </summary>
+	private DateTime pearlLeaderXpBoostEndTime = DateTime.MinValue;
+	internal DateTime GetPearlLeaderXpBoostEndTime()
+	{
+		return this.pearlLeaderXpBoostEndTime;
+	}
+
+	internal void SetPearlLeaderXpBoostEndTime(DateTime value)
+	{
+		this.pearlLeaderXpBoostEndTime = value;
+	}
+
+	/// <summary>
+	/// When the next Facebook request may be sent.
+	/// </summary>
+	private DateTime nextSafeFacebookRequest = DateTime.MinValue;
+	internal DateTime GetNextSafeFacebookRequest()
+	{
+		return this.nextSafeFacebookRequest;
+	}
+
+	internal void SetNextSafeFacebookRequest(DateTime value)
+	{
+		this.nextSafeFacebookRequest = value;
+	}
+
+	/// <summary>
+	/// Gold that belongs to the player but did not fit into the storages.
+	/// </summary>
+	private int pendingGold = 0;
+	internal int GetPendingGold()
+	{
+		return this.pendingGold;
+	}
+
+	internal void SetPendingGold(int value)
+	{
+		this.pendingGold = value;
+	}
+
+	/// <summary>
+	/// Rum that belongs to the player but did not fit into the storages.
+	/// </summary>
+	private int pendingRum = 0;
+	internal int GetPendingRum()
+	{
+		return this.pendingRum;
+	}
+
+	internal void SetPendingRum(int value)
+	{
+		this.pendingRum = value;
+	}
+
+	/// <summary>
+	/// Gold added to the player in total.
+	/// </summary>
+	private int goldGained = 0;
+	internal int GetGoldGained()
+	{
+		return this.goldGained;
+	}
+
+	internal void SetGoldGained(int value)
+	{
+		this.goldGained = value;
+	}
+
+	/// <summary>
+	/// Rum added to the player in total.
+	/// </summary>
+	private int rumGained = 0;
+	internal int GetRumGained()
+	{
+		return this.rumGained;
+	}
+
+	internal void SetRumGained(int value)
+	{
+		this.rumGained = value;
+	}
+
+	/// <summary>
+	/// Skulls added to the player in total.
+	/// </summary>
+	private int skullsGained = 0;
+	internal int GetSkullsGained()
+	{
+		return this.skullsGained;
+	}
+
+	internal void SetSkullsGained(int value)
+	{
+		this.skullsGained = value;
+	}
+
+	/// <summary>
+	/// Wins against a base the player had already beaten.
+	/// </summary>
+	private int repeatAttackWins = 0;
+	internal int GetRepeatAttackWins()
+	{
+		return this.repeatAttackWins;
+	}
+
+	internal void SetRepeatAttackWins(int value)
+	{
+		this.repeatAttackWins = value;
+	}
+
+	/// <summary>
+	/// The last player who attacked this one.
+	/// </summary>
+	private int lastAttackerId = 0;
+	internal int GetLastAttackerId()
+	{
+		return this.lastAttackerId;
+	}
+
+	internal void SetLastAttackerId(int value)
+	{
+		this.lastAttackerId = value;
+	}
+
+	private int clientGeoInfo = 0;
+	internal int GetClientGeoInfo()
+	{
+		return this.clientGeoInfo;
+	}
+
+	internal void SetClientGeoInfo(int value)
+	{
+		this.clientGeoInfo = value;
+	}
+
+	private int totalConqueredColonies = 0;
+	internal int GetTotalConqueredColonies()
+	{
+		return this.totalConqueredColonies;
+	}
+
+	internal void SetTotalConqueredColonies(int value)
+	{
+		this.totalConqueredColonies = value;
+	}
+
+	private int currentAttackCount = 0;
+	internal int GetCurrentAttackCount()
+	{
+		return this.currentAttackCount;
+	}
+
+	internal void SetCurrentAttackCount(int value)
+	{
+		this.currentAttackCount = value;
+	}
+
+	private int streakSkulls = 0;
+	internal int GetStreakSkulls()
+	{
+		return this.streakSkulls;
+	}
+
+	internal void SetStreakSkulls(int value)
+	{
+		this.streakSkulls = value;
+	}
+
+	private int streakSkullsGained = 0;
+	internal int GetStreakSkullsGained()
+	{
+		return this.streakSkullsGained;
+	}
+
+	internal void SetStreakSkullsGained(int value)
+	{
+		this.streakSkullsGained = value;
+	}
+
+	private int streakSkullsLost = 0;
+	internal int GetStreakSkullsLost()
+	{
+		return this.streakSkullsLost;
+	}
+
+	internal void SetStreakSkullsLost(int value)
+	{
+		this.streakSkullsLost = value;
+	}
+
+	private bool isVisitingStronghold = false;
+	internal bool GetIsVisitingStronghold()
+	{
+		return this.isVisitingStronghold;
+	}
+
+	internal void SetIsVisitingStronghold(bool value)
+	{
+		this.isVisitingStronghold = value;
+	}
+
+	private string warState = string.Empty;
+	internal string GetWarState()
+	{
+		return this.warState;
+	}
+
+	internal void SetWarState(string value)
+	{
+		this.warState = value;
+	}
+
+	private int lastVillageVisited = 0;
+	internal int GetLastVillageVisited()
+	{
+		return this.lastVillageVisited;
+	}
+
+	internal void SetLastVillageVisited(int value)
+	{
+		this.lastVillageVisited = value;
+	}
+
+	private int currentDrawId = 0;
+	internal int GetCurrentDrawId()
+	{
+		return this.currentDrawId;
+	}
+
+	internal void SetCurrentDrawId(int value)
+	{
+		this.currentDrawId = value;
+	}
+
+	private int opponentShieldValue = 0;
+	internal int GetOpponentShieldValue()
+	{
+		return this.opponentShieldValue;
+	}
+
+	internal void SetOpponentShieldValue(int value)
+	{
+		this.opponentShieldValue = value;
+	}
+
+	private int leaderModuleLevel = 0;
+	internal int GetLeaderModuleLevel()
+	{
+		return this.leaderModuleLevel;
+	}
+
+	internal void SetLeaderModuleLevel(int value)
+	{
+		this.leaderModuleLevel = value;
+	}
+
+	/// <summary>
+	/// Leader progress of old profiles, before leaders had a document of their own.
+	/// </summary>
+	private UnitTypes leader = UnitTypes.NONE;
+	internal UnitTypes GetLeader()
+	{
+		return this.leader;
+	}
+
+	internal void SetLeader(UnitTypes value)
+	{
+		this.leader = value;
+	}
+
+	private int playerXPLevel = 1;
+	internal int GetPlayerXPLevel()
+	{
+		return this.playerXPLevel;
+	}
+
+	internal void SetPlayerXPLevel(int value)
+	{
+		this.playerXPLevel = value;
+	}
+
+	private int playerXPMajor = 0;
+	internal int GetPlayerXPMajor()
+	{
+		return this.playerXPMajor;
+	}
+
+	internal void SetPlayerXPMajor(int value)
+	{
+		this.playerXPMajor = value;
+	}
+
+	private int playerXPMinor = 0;
+	internal int GetPlayerXPMinor()
+	{
+		return this.playerXPMinor;
+	}
+
+	internal void SetPlayerXPMinor(int value)
+	{
+		this.playerXPMinor = value;
+	}
+
+	private int pointsDamage = 0;
+	internal int GetPointsDamage()
+	{
+		return this.pointsDamage;
+	}
+
+	internal void SetPointsDamage(int value)
+	{
+		this.pointsDamage = value;
+	}
+
+	private int pointsHitpoints = 0;
+	internal int GetPointsHitpoints()
+	{
+		return this.pointsHitpoints;
+	}
+
+	internal void SetPointsHitpoints(int value)
+	{
+		this.pointsHitpoints = value;
+	}
+
+	private int pointsMovement = 0;
+	internal int GetPointsMovement()
+	{
+		return this.pointsMovement;
+	}
+
+	internal void SetPointsMovement(int value)
+	{
+		this.pointsMovement = value;
+	}
+
+	private int pointsFeast = 0;
+	internal int GetPointsFeast()
+	{
+		return this.pointsFeast;
+	}
+
+	internal void SetPointsFeast(int value)
+	{
+		this.pointsFeast = value;
+	}
+
+	/// <summary>
+	/// "invitations" in the loaded profile: the ids of the tribes that invited the player.
+	/// </summary>
+	private List<string> friendInvites = new List<string>();
+	internal List<string> GetFriendInvites()
+	{
+		return this.friendInvites;
+	}
+
+	/// <summary>
+	/// Where the server keeps the asset bundles; set from the app parameters at authentication.
+	/// </summary>
+	internal static bool ServerUseS3;
+
+	internal static bool ServerUseCDN;
+
+	internal static bool ServerUseCache;
 }

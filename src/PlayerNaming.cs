@@ -124,7 +124,7 @@ public class PlayerNaming : MonoBehaviour
         isValidating = true;
         // Invalid characters are removed before trimming, so a name made only of them and spaces
         // becomes empty and is refused.
-        nameLbl.text = NetworkManager.RemoveInvalidCharacters(nameLbl.text);
+        nameLbl.text = NetworkManager.SanitizeText(nameLbl.text);
         nameLbl.text = nameLbl.text.Trim();
 
         if (string.IsNullOrEmpty(nameLbl.text))
@@ -136,7 +136,7 @@ public class PlayerNaming : MonoBehaviour
 	        return;
 	    }
 
-	    if ( NetworkManager.Instance.DoesStringContainSwearWords( nameLbl.text ) )
+	    if ( NetworkManager.Instance.HasBadWords( nameLbl.text ) )
         {
             isValidating = false;
             string swearWords = Language.Get( "ERROR_PLAYER_NAME_CONTAINS_BAD_WORDS", "Errors" );
@@ -163,7 +163,7 @@ public class PlayerNaming : MonoBehaviour
             SetVisibleStateCommonSpawnPlayerContent(false);
         }
 
-        string encodedName = NetworkManager.EncodeName(nameLbl.text);
+        string encodedName = NetworkManager.EscapeUrl(nameLbl.text);
         JSONObject requestData = new JSONObject(JSONObject.Type.OBJECT);
         requestData.AddField("name", encodedName);
         requestData.AddField("idfa", ToolKit.GetIdfa());
@@ -178,7 +178,7 @@ public class PlayerNaming : MonoBehaviour
         string endpoint = !IsTutorialState() ? "/check_name/" : "/playeridentity/";
         Hashtable parameters = new Hashtable();
         parameters.Add("data", requestData.Print(false));
-        NetworkManager.Instance.SendRequest(new NetworkRequest(endpoint + GameManager.Instance.GetPlayerId(), parameters, OnUsernameCheckCallback, false));
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(endpoint + GameManager.Instance.GetPlayerId(), parameters, OnUsernameCheckCallback, false));
     }
 	#endregion
 

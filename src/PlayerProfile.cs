@@ -230,7 +230,7 @@ public class PlayerProfile : BaseTribePanel
 			return;
 		}
 		// The response can arrive after the panel is gone.
-		NetworkManager.Instance.SendRequest(new PublicRequest("/is_invited/" + GameManager.Instance.GetClanID() + "/" + selectedPlayerId, null, delegate(string t) 
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/is_invited/" + GameManager.Instance.GetClanID() + "/" + selectedPlayerId, null, delegate(string t) 
 		                                                           {
 			//if no callback or the current panel is not synced with the panel that sent the request
 			if(this == null)
@@ -413,7 +413,7 @@ public class PlayerProfile : BaseTribePanel
 			SetActiveLeaderIcon(UnitTypes.NONE, 0);
 		}
 		
-		NetworkManager.Instance.SendRequest(new PlayerGetRequest(playerId, true, delegate(string t) 
+		NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(playerId, true, delegate(string t) 
 		{			
 	        OnPlayerGetRequest(t);																	
     	}));
@@ -494,7 +494,7 @@ public class PlayerProfile : BaseTribePanel
 			playerClanSymbol.spriteName = "Emblem_symbol_1";		
 		
 		if(!string.IsNullOrEmpty(GameManager.Instance.GetClanID()))
-			NetworkManager.Instance.SendRequest(new GangGetFullRequest(GameManager.Instance.GetClanID(), false, delegate(string t) 
+			NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(GameManager.Instance.GetClanID(), false, delegate(string t) 
 		{																		
     		OnGangGetRequestForOwnId(t);																		
 		}));																	
@@ -551,7 +551,7 @@ public class PlayerProfile : BaseTribePanel
 			// The back button returns to tribe info only when we came from a tribe profile and the
 			// player has a tribe. Otherwise its OpenTribeInfo is destroyed and the button just
 			// closes.
-			if(GUIManager.Instance.previousPanel != GUIManager.PanelType.NONE)
+			if(GUIManager.Instance.previousPanel != PanelContainer.ContainerID.NONE)
 			{
 				if(fromGangProfile)
 				{
@@ -582,7 +582,7 @@ public class PlayerProfile : BaseTribePanel
 		
 		if(tribeId != string.Empty)
 		{
-			NetworkManager.Instance.SendRequest(new GangGetFullRequest(tribeId, false, delegate(string tribeResult) 
+			NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(tribeId, false, delegate(string tribeResult) 
       		{																		
 			
 		     		//if no callback or the current panel is not synced with the panel that sent the request
@@ -864,7 +864,7 @@ public class PlayerProfile : BaseTribePanel
 			// tribe of our own. Otherwise that step is marked done immediately.
 			if(selectedPlayerId != GameManager.Instance.GetPlayerId() && tribeId != string.Empty && GameManager.Instance.GetClanID() != string.Empty)
 			{
-				NetworkManager.Instance.SendRequest(new GangGetFullRequest(GameManager.Instance.GetClanID(), true, delegate(string text) 
+				NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(GameManager.Instance.GetClanID(), true, delegate(string text) 
   				{																		
 		     		//if no callback or the current panel is not synced with the panel that sent the request
 	    			if(this == null)
@@ -1245,7 +1245,7 @@ public class PlayerProfile : BaseTribePanel
 					script.ParentPanel = this;
 
 					string apiCall = string.Format("/tribes/{0}/invite", tribeId);
-					NetworkManager.Instance.SendRequest(new PublicRequest(apiCall, new System.Collections.Hashtable()
+					NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(apiCall, new System.Collections.Hashtable()
 					{
 						{"playerid", playerId}
 					}));
@@ -1334,7 +1334,7 @@ public class PlayerProfile : BaseTribePanel
 			}
 			else
 			{
-				GUIManager.Instance.ShowSendPrivateMessageDialog(selectedPlayerId);
+				GUIManager.Instance.ShowPlayerChat(selectedPlayerId);
 			}
 		}
 	}

@@ -13,7 +13,7 @@ internal sealed class PlayerRequest : NetworkRequest {
         Enqueue();
     }
     internal override int SendRequest() {
-        return NetworkManager.Instance.Send(Endpoint, Parameters, new System.Action<string>(OnResponse), Silent, false, 100000, false);
+        return NetworkManager.Instance.BeginNetworkRequest(Endpoint, Parameters, new System.Action<string>(OnResponse), Silent, false, 100000, false);
     }
     protected override void OnResponse(string response) {
         base.OnResponse(response);

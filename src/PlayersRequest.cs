@@ -4,16 +4,16 @@ internal sealed class PlayersRequest : NetworkRequest
 {
     internal PlayersRequest(System.Action<string> _onReceived = null, Hashtable _data = null, bool _override = false)
     {
-        pathURL = "/players/" + GameManager.Instance.flm();
-        postData = _data;
-        doOverrideRequest = _override;
-        onReceived += _onReceived;
-        Start();
+        Endpoint = "/players/" + GameManager.Instance.flm();
+        Parameters = _data;
+        Silent = _override;
+        Callback += _onReceived;
+        Enqueue();
     }
 
-    internal override int Send()
+    internal override int SendRequest()
     {
-        return NetworkManager.Instance.igq(pathURL, postData, OnResponse, doOverrideRequest, false, 0, false);
+        return NetworkManager.Instance.BeginNetworkRequest(Endpoint, Parameters, OnResponse, Silent, false, 0, false);
     }
 
     /// <summary>
@@ -21,7 +21,7 @@ internal sealed class PlayersRequest : NetworkRequest
     /// </summary>
     protected override void OnResponse(string _rspns)
     {
-        if (onReceived != null)
-            onReceived(_rspns);
+        if (Callback != null)
+            Callback(_rspns);
     }
 }

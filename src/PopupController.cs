@@ -4,9 +4,7 @@ using System.Timers;
 
 using UnityEngine;
 
-using TouchScript.Gestures;
 
-using TouchScript.Gestures.TransformGestures;
 
 
 /// <summary>

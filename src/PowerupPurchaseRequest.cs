@@ -16,7 +16,7 @@ internal sealed class PowerupPurchaseRequest : NetworkRequest {
         Enqueue();
     }
     internal override int SendRequest() {
-        return NetworkManager.Instance.Send(Endpoint, Parameters, new System.Action<string>(OnResponse), Silent, false, 5000, false);
+        return NetworkManager.Instance.BeginNetworkRequest(Endpoint, Parameters, new System.Action<string>(OnResponse), Silent, false, 5000, false);
     }
     protected override void OnResponse(string response) {
         base.OnResponse(response);

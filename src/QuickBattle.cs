@@ -21,14 +21,14 @@ public class QuickBattle : MonoBehaviour
 		}
 		// A positive interval means the immunity end time has already passed, so the warning
 		// dialog shows only when that time is in the past.
-		TimeSpan interval = GameManager.Instance.NetTimeNow - NetworkManager.PvpImmunityDateTimeUTC;
+		TimeSpan interval = GameManager.Instance.NetTimeNow - GameManager.Instance.GetLocalPlayerImmunityEndTime();
 		if (interval > TimeSpan.Zero)
 		{
 			string caption = Language.Get("IMMUNITY_WARNING_TITLE", "Text");
 			string message = Language.Get("IMMUNITY_WARNING_MESSAGE", "Text");
 			string button = Language.Get("IMMUNITY_WARNING_BUTTON", "Text");
 			// The search starts only when the player confirms the dialog.
-			GUIManager.Instance.ShowOkDialog(caption, message, button, new Action<OkDialog>(this.OnRebornAgree), null, OkDialog.BackgroundVisiblity.IGNORE_BACKGROUND);
+			GUIManager.Instance.ShowOkDialog(caption, message, button, new Action<OkDialog>(this.OnRebornAgree), null);
 		}
 		else
 		{
@@ -60,7 +60,7 @@ public class QuickBattle : MonoBehaviour
 		}
 		if (NetworkManager.Instance && GameManager.Instance)
 		{
-			NetworkManager.Instance.SendRequest(new HttpRequest("/target/" + GameManager.Instance.SelfID, null, delegate(string resultStr)
+			NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/target/" + GameManager.Instance.SelfID, null, delegate(string resultStr)
 			{
 				// Unity overrides == so a destroyed component compares equal to null; the reply
 				// can arrive after this button is gone.
@@ -81,7 +81,7 @@ public class QuickBattle : MonoBehaviour
 					string caption = Language.Get("NO_TARGET_TITLE", "Text");
 					string message = Language.Get("NO_TARGET_MESSAGE_2", "Text");
 					string button = Language.Get("PURCHASE_BUTTON", "Store");
-					GUIManager.Instance.ShowOkDialog(caption, message, button, null, null, OkDialog.BackgroundVisiblity.IGNORE_BACKGROUND);
+					GUIManager.Instance.ShowOkDialog(caption, message, button, null, null);
 					PirateEventCreator.DidNotFindOpponent("BATTLE_SEARCH");
 					return;
 				}
@@ -96,7 +96,7 @@ public class QuickBattle : MonoBehaviour
 				// The remembered id is updated before validation, so an invalid id still counts as
 				// the last target.
 				this.lastTargetId = this._targetId;
-				if (!NetworkManager.IsValidID(this._targetId))
+				if (!NetworkManager.IsAValidPlayerId(this._targetId))
 				{
 					Debug.LogError(base.name + ": Target '" + this._targetId + "' is not valid object id!", null);
 					return;
@@ -120,10 +120,10 @@ public class QuickBattle : MonoBehaviour
 	{
 		PirateEventCreator.HowPlayerEndedHere = PirateEventCreator.VisitSource.RandomBattle;
 		PirateEventCreator.LevelLoadingPoint = PirateEventCreator.LoadingPoint.PRE;
-		GUIManager.Instance.RemoveSelectedBuilding();
+		GUIManager.Instance.HideIndicators();
 		GUIManager.Instance.HideHUD();
 		GUIManager.Instance.HideCurrentInGamePanel();
-		GUIManager.Instance.FreezeGUI(false);
+		GUIManager.Instance.ShowLoadingScreen();
 		RaidManager.Instance._attackType = RaidManager.AttackType.REGULAR_PVP_BATTLE;
 		GameManager.Instance.JoinLevel(this._sceneName, LevelType.FRIEND_STRONGHOLD, this._targetId, this._targetName);
 		MissionManager.Instance.IncStat(MissionManager.StatsTypes.PLAYERS_VISITED, 1);

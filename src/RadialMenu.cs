@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Pathfinding;
 
 
 public class RadialMenu : MonoBehaviour
@@ -153,7 +152,7 @@ public class RadialMenu : MonoBehaviour
         // On small screens the menu is reparented under a new object scaled by 1.25, so the menu
         // keeps its own local scale and the enlargement lives on the wrapper. OnDestroy removes
         // the wrapper again.
-        if (QualitySetter.Instance && QualitySetter.Instance.GetDeviceScreenSize() == DeviceScreenSize.Small)
+        if (QualitySetter.Instance && QualitySetter.Instance.GetDeviceScreenSize() == QualitySetter.DeviceScreenSize.SMALL)
         {
             GameObject parent = new GameObject("Radial Menu Parent");
             parent.transform.parent = transform.parent;
@@ -196,7 +195,7 @@ public class RadialMenu : MonoBehaviour
 
         // On small screens Start wrapped the menu in a scaled parent; that wrapper is destroyed
         // with the menu so it does not linger in the UI hierarchy.
-        if (QualitySetter.Instance && QualitySetter.Instance.GetDeviceScreenSize() == DeviceScreenSize.Small && transform.parent)
+        if (QualitySetter.Instance && QualitySetter.Instance.GetDeviceScreenSize() == QualitySetter.DeviceScreenSize.SMALL && transform.parent)
         {
             Destroy(transform.parent.gameObject);
         }
@@ -341,7 +340,7 @@ public class RadialMenu : MonoBehaviour
                     NGUITools.SetActive(TavernUnits, true);
                 }
 
-                List<UnitTypes> units = UnitManager.Instance.GetSpawnableUnits();
+                List<UnitTypes> units = UnitManager.Instance.GetUnits();
                 for (int i = 0; i < TUnit.Length; i++)
                 {
                     UISprite us = TUnit[i];
@@ -354,7 +353,7 @@ public class RadialMenu : MonoBehaviour
                                 NGUITools.SetActive(us.cachedGameObject, true);
                             }
 
-                            us.spriteName = UnitManager.Instance.GetUnitSpriteName(units[i]);
+                            us.spriteName = UnitManager.Instance.UnitIconTexture(units[i]);
 
                             if (TUnitAmountLbl[i] != null)
                             {
@@ -880,7 +879,7 @@ public class RadialMenu : MonoBehaviour
                 NGUITools.SetActive(barIcon, false);
             }
             else if (m_SelectedBuilding.buildingType == eBuildingType.BLACKSMITH
-                     && UnitManager.Instance && UnitManager.Instance.IsAnyUpgradeBeingUpgraded())
+                     && UnitManager.Instance && UnitManager.Instance.IsAnyUnitUpgrading())
             {
                 barFill.spriteName = "radial_bar_greenfill";
                 StartCoroutine(RefreshBlacksmithUpgradeTime());
@@ -1021,7 +1020,7 @@ public class RadialMenu : MonoBehaviour
             TimeSpan timeLeft = UnitManager.Instance.GetConsumableUpgradeTimeLeft();
             // The total comes in minutes, so time left is also read in minutes; 15 min left of 60
             // gives 0.75. A total of zero yields a non-finite fill.
-            float upgradeTimeTotal = UnitManager.Instance.GetUpgradeTimeInMinsToNextLevel(UnitManager.Instance.nextConsumableUpgradingType);
+            float upgradeTimeTotal = UnitManager.Instance.GetUpgradeTimeInMinsToNextLevel(UnitManager.Instance.GetConsumableBeingUpgraded());
             float timeLeftMins = (float)timeLeft.TotalMinutes;
             float upgradeFillAmount = 1 - (Mathf.Max(timeLeftMins, 0) / upgradeTimeTotal);
             upgradeFillAmount = Mathf.Clamp01(upgradeFillAmount);
@@ -1096,7 +1095,7 @@ public class RadialMenu : MonoBehaviour
 
             // Time left is measured against server time, so device clock changes do not move the
             // bar.
-            time = NetworkManager.Instance.SubtractDates(unitUpgrade.UpgradingComplete, NetworkManager.svrTime);
+            time = NetworkManager.Instance.CalculateTimeSpan(unitUpgrade.UpgradingComplete, NetworkManager.GetCurrentUTCTime());
             float timeLeft = (float)time.TotalSeconds;
             timeLeft = Mathf.Max(timeLeft, 0);
             // upgradeTime is in seconds here; 30 s left of 120 gives 0.75.
@@ -1162,7 +1161,7 @@ public class RadialMenu : MonoBehaviour
             }
             else
             {
-                var hireTime = NetworkManager.svrTime;
+                var hireTime = NetworkManager.GetCurrentUTCTime();
                 var refreshTime = hireTime.AddDays(1).AddHours(-hireTime.Hour).AddMinutes(-hireTime.Minute);
                 var timeLeft = refreshTime.Subtract(hireTime);
                 float timeLeftSeconds = (float)timeLeft.TotalSeconds;
@@ -1371,7 +1370,7 @@ public class RadialMenu : MonoBehaviour
 
             if (tu.unitImage)
             {
-                tu.unitImage.spriteName = UnitManager.Instance.GetUnitCardSpriteName(unitType);
+                tu.unitImage.spriteName = UnitManager.Instance.UnitButtonTexture(unitType);
                 tu.unitImage.color = !availableToHire ? Color.gray : Color.white;
             }
 
@@ -1630,14 +1629,14 @@ public class RadialMenu : MonoBehaviour
                 if (uio.CurrencyIcon)
                 {
                     NGUITools.SetActive(uio.CurrencyIcon.gameObject, true);
-                    uio.CurrencyIcon.spriteName = UnitManager.Instance.GetUnitCardSpriteName(unitsNextLevel[0]);
+                    uio.CurrencyIcon.spriteName = UnitManager.Instance.UnitButtonTexture(unitsNextLevel[0]);
                     uio.CurrencyIcon.MakePixelPerfect();
                 }
             }
         }
         else if (m_SelectedBuilding.buildingType == eBuildingType.MAD_ALCHEMIST)
         {
-            List<PowerupType> unlocks = UnitManager.Instance.GetConsumablesUnlockedForLevel(nextLevel);
+            List<PowerupType> unlocks = UnitManager.Instance.GetUnlockedPowerups(nextLevel);
             if (unlocks.Count > 0)
             {
                 lastUpgradeInfoPosition++;
@@ -1971,7 +1970,7 @@ public class RadialMenu : MonoBehaviour
 
         if (m_SelectedBuilding.buildingType == eBuildingType.MAD_ALCHEMIST && UnitManager.Instance.IsAnyConsumableBeingUpgraded())
         {
-            PowerUpStat powerUp = UnitManager.Instance.GetConsumableStatsForNextLevel(UnitManager.Instance.nextConsumableUpgradingType);
+            PowerUpStat powerUp = UnitManager.Instance.GetConsumableStatsForNextLevel(UnitManager.Instance.GetConsumableBeingUpgraded());
             if (powerUp != null)
             {
                 // Half the consumable upgrade cost is refunded, rounded down; 75 rum refunds 37.
@@ -1993,7 +1992,7 @@ public class RadialMenu : MonoBehaviour
             return;
         }
 
-        if (m_SelectedBuilding.buildingType == eBuildingType.BLACKSMITH && UnitManager.Instance.IsAnyUpgradeBeingUpgraded())
+        if (m_SelectedBuilding.buildingType == eBuildingType.BLACKSMITH && UnitManager.Instance.IsAnyUnitUpgrading())
         {
             Dictionary<UnitTypes, Dictionary<UpgradeType, int>> playerUpgrades = UnitManager.Instance.PlayerUpgrades;
             UnitUpgrade upgrade = UnitManager.Instance.GetUpgradeUpgrading();
@@ -2071,9 +2070,9 @@ public class RadialMenu : MonoBehaviour
             return;
         }
 
-        if (m_SelectedBuilding.buildingType == eBuildingType.BLACKSMITH && UnitManager.Instance.IsAnyUpgradeBeingUpgraded())
+        if (m_SelectedBuilding.buildingType == eBuildingType.BLACKSMITH && UnitManager.Instance.IsAnyUnitUpgrading())
         {
-            UnitManager.Instance.CancelUpgrade();
+            UnitManager.Instance.CancelUnitUpgradeIfIsUpgrading();
             return;
         }
         

@@ -313,6 +313,25 @@ public partial class RaidCamp : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The row for the mission among the rows under the grid, or null when it has none.
+	/// </summary>
+	private RaidCampMissionItem _getRaidItem(string missionId)
+	{
+		if (this.grid == null)
+		{
+			return null;
+		}
+		foreach (RaidCampMissionItem item in this.grid.GetComponentsInChildren<RaidCampMissionItem>())
+		{
+			if (item != null && item.missionId == missionId)
+			{
+				return item;
+			}
+		}
+		return null;
+	}
+
 	private void _refreshAvailability()
 	{
 		MissionManager.RaidCampMission mission = null;

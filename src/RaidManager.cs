@@ -207,20 +207,20 @@ public class RaidManager : MonoBehaviour
 		// add delegate for levels loaded, spawn enemy colony
 		BuildingManager.onBuildingsLoaded += HandleonBuildingsLoaded;
         
-        if (NetworkManager.isInitialized)
+        if (NetworkManager.m_Initialized)
         {
             SendRaidTimeRequest();
         }
         
         //add delegate to register when the NetworkManager has been initialized
-        NetworkManager.onInitialized += SendRaidTimeRequest;
+        NetworkManager.onAuthenticated += SendRaidTimeRequest;
 	}
 
     void OnDestroy()
     {
         if (RaidManager.instance == this)
         {
-            NetworkManager.onInitialized -= SendRaidTimeRequest;
+            NetworkManager.onAuthenticated -= SendRaidTimeRequest;
             BuildingManager.onBuildingsLoaded -= HandleonBuildingsLoaded;
         }
     
@@ -266,28 +266,28 @@ public class RaidManager : MonoBehaviour
 
     private void SendRaidTimeRequest()
     {
-        NetworkManager.Instance.DoServerAction(new ServerSettingRequest("RAID_TIME_SECONDS", HandleRaidSettingsIntRequest, true));
-        NetworkManager.Instance.DoServerAction(new ServerSettingRequest("XP_PER_DESTROYED_BUILDING", HandleRaidSettingsIntRequest, true));
-        NetworkManager.Instance.DoServerAction(new ServerSettingRequest("BRAWL_POINTS_FOR_1_STAR", HandleRaidSettingsIntRequest, true));
-        NetworkManager.Instance.DoServerAction(new ServerSettingRequest("BRAWL_POINTS_FOR_2_STAR", HandleRaidSettingsIntRequest, true));
-        NetworkManager.Instance.DoServerAction(new ServerSettingRequest("BRAWL_POINTS_FOR_3_STAR", HandleRaidSettingsIntRequest, true));
-        NetworkManager.Instance.DoServerAction(new ServerSettingRequest("BRAWL_POINTS_FOR_LOSS", HandleRaidSettingsIntRequest, true));
-        NetworkManager.Instance.DoServerAction(new ServerSettingRequest("LOOT_PENALTY_4HIGHER", HandleRaidSettingsIntRequest, true));
-        NetworkManager.Instance.DoServerAction(new ServerSettingRequest("LOOT_PENALTY_3HIGHER", HandleRaidSettingsIntRequest, true));
-        NetworkManager.Instance.DoServerAction(new ServerSettingRequest("LOOT_PENALTY_2HIGHER", HandleRaidSettingsIntRequest, true));
-        NetworkManager.Instance.DoServerAction(new ServerSettingRequest("LOOT_PENALTY_1HIGHER", HandleRaidSettingsIntRequest, true));
-        NetworkManager.Instance.DoServerAction(new ServerSettingRequest("LOOT_PENALTY_STANDARD", HandleRaidSettingsIntRequest, true));
-        NetworkManager.Instance.DoServerAction(new ServerSettingRequest("LOOT_PENALTY_1LOWER", HandleRaidSettingsIntRequest, true));
-        NetworkManager.Instance.DoServerAction(new ServerSettingRequest("LOOT_PENALTY_2LOWER", HandleRaidSettingsIntRequest, true));
-        NetworkManager.Instance.DoServerAction(new ServerSettingRequest("LOOT_PENALTY_3LOWER", HandleRaidSettingsIntRequest, true));
-        NetworkManager.Instance.DoServerAction(new ServerSettingRequest("LOOT_PENALTY_4LOWER", HandleRaidSettingsIntRequest, true));
-        NetworkManager.Instance.DoServerAction(new ServerSettingRequest("PRODUCTION_MULTIPLIER", HandleRaidSettingsIntRequest, true));
-        NetworkManager.Instance.DoServerAction(new ServerSettingRequest("STORAGE_MULTIPLIER_BELOW6", HandleRaidSettingsIntRequest, true));
-        NetworkManager.Instance.DoServerAction(new ServerSettingRequest("STORAGE_MULTIPLIER_6", HandleRaidSettingsIntRequest, true));
-        NetworkManager.Instance.DoServerAction(new ServerSettingRequest("STORAGE_MULTIPLIER_7", HandleRaidSettingsIntRequest, true));
-        NetworkManager.Instance.DoServerAction(new ServerSettingRequest("STORAGE_MULTIPLIER_8", HandleRaidSettingsIntRequest, true));
-        NetworkManager.Instance.DoServerAction(new ServerSettingRequest("STORAGE_MULTIPLIER_9", HandleRaidSettingsIntRequest, true));
-        NetworkManager.Instance.DoServerAction(new ServerSettingRequest("STORAGE_MULTIPLIER_10", HandleRaidSettingsIntRequest, true));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("RAID_TIME_SECONDS", HandleRaidSettingsIntRequest, true));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("XP_PER_DESTROYED_BUILDING", HandleRaidSettingsIntRequest, true));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("BRAWL_POINTS_FOR_1_STAR", HandleRaidSettingsIntRequest, true));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("BRAWL_POINTS_FOR_2_STAR", HandleRaidSettingsIntRequest, true));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("BRAWL_POINTS_FOR_3_STAR", HandleRaidSettingsIntRequest, true));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("BRAWL_POINTS_FOR_LOSS", HandleRaidSettingsIntRequest, true));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("LOOT_PENALTY_4HIGHER", HandleRaidSettingsIntRequest, true));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("LOOT_PENALTY_3HIGHER", HandleRaidSettingsIntRequest, true));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("LOOT_PENALTY_2HIGHER", HandleRaidSettingsIntRequest, true));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("LOOT_PENALTY_1HIGHER", HandleRaidSettingsIntRequest, true));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("LOOT_PENALTY_STANDARD", HandleRaidSettingsIntRequest, true));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("LOOT_PENALTY_1LOWER", HandleRaidSettingsIntRequest, true));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("LOOT_PENALTY_2LOWER", HandleRaidSettingsIntRequest, true));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("LOOT_PENALTY_3LOWER", HandleRaidSettingsIntRequest, true));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("LOOT_PENALTY_4LOWER", HandleRaidSettingsIntRequest, true));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("PRODUCTION_MULTIPLIER", HandleRaidSettingsIntRequest, true));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("STORAGE_MULTIPLIER_BELOW6", HandleRaidSettingsIntRequest, true));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("STORAGE_MULTIPLIER_6", HandleRaidSettingsIntRequest, true));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("STORAGE_MULTIPLIER_7", HandleRaidSettingsIntRequest, true));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("STORAGE_MULTIPLIER_8", HandleRaidSettingsIntRequest, true));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("STORAGE_MULTIPLIER_9", HandleRaidSettingsIntRequest, true));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("STORAGE_MULTIPLIER_10", HandleRaidSettingsIntRequest, true));
 	}
     
     private void HandleRaidSettingsIntRequest(string result)
@@ -569,7 +569,7 @@ public class RaidManager : MonoBehaviour
 		bonusItemsLooted = 0;
 		bonusGoldLooted = 0;
 		droppedPearls = 0;
-		startTime = NetworkManager.GetNetworkTime();
+		startTime = NetworkManager.GetCurrentUTCTime();
 		isTimeTickingForAttackTime = true;
 		currentRaidTime = maxRaidTime;
 		shieldGranted = false;
@@ -689,8 +689,8 @@ public class RaidManager : MonoBehaviour
 	
 	private void CalculatePirateConsumableConstraints(List<Building> raidableBuildings)
 	{
-		NetworkManager.Instance.DoServerActionQueued(new PlayerInfoRequest(GameManager.Instance.CurrentLevel.PlayerId, false, Callback_AvailableConsumables));
-		NetworkManager.Instance.DoServerAction(new ServerRequest("/available_glory/" + GameManager.Instance.CurrentPlayerId + "/" + GameManager.Instance.CurrentLevel.PlayerId, null, Callback_AvailableGlories, false, 0));
+		NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(GameManager.Instance.CurrentLevel.PlayerId, false, Callback_AvailableConsumables));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/available_glory/" + GameManager.Instance.CurrentPlayerId + "/" + GameManager.Instance.CurrentLevel.PlayerId, null, Callback_AvailableGlories, false, 0));
 		
 		Building[] buildings = FindObjectsOfType(typeof(Building)) as Building[];
 		
@@ -892,7 +892,7 @@ public class RaidManager : MonoBehaviour
 		TimeSpan duration = new TimeSpan(0,0,0);
 		if (isTimeTickingForAttackTime)
 		{
-			duration = NetworkManager.GetNetworkTime().Subtract(startTime);
+			duration = NetworkManager.GetCurrentUTCTime().Subtract(startTime);
 		}
 		return duration;
 	}
@@ -917,7 +917,7 @@ public class RaidManager : MonoBehaviour
 	
 	internal void SetRaidSimulation()
 	{
-		startTime = NetworkManager.GetNetworkTime();
+		startTime = NetworkManager.GetCurrentUTCTime();
 		isTimeTickingForAttackTime = true;
 
 		StartCoroutine(UpdateAttack());
@@ -1024,7 +1024,7 @@ public class RaidManager : MonoBehaviour
 			return false;
 		}
 	
-		if (ReplayManager.Instance.IsScrubbingNow())
+		if (ReplayManager.Instance.IsReplaying())
 		{
 			return false;
 		}
@@ -1118,7 +1118,7 @@ public class RaidManager : MonoBehaviour
 			
 			Hashtable postData = new Hashtable();
 			postData.Add("data", o0.Print(false));
-			NetworkManager.Instance.DoServerActionQueued(new ServerRequest("/afterattack/" + GameManager.Instance.CurrentPlayerId, postData, null, false, 0));
+			NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/afterattack/" + GameManager.Instance.CurrentPlayerId, postData, null, false, 0));
 			string reason = "Lost in battle";
 			string victimId = GameManager.Instance.CurrentLevel.PlayerId;
 			PirateEventCreator.ResourcesLost(reason, victimId, enemyMansionLevel, goldLooted, rumLooted);
@@ -1148,7 +1148,7 @@ public class RaidManager : MonoBehaviour
 				}
 				Hashtable brawlData = new Hashtable();
 				brawlData.Add("data", json.Print(false));
-                NetworkManager.Instance.DoServerActionQueued(new BrawlResultRequest(brawlData, null, false));
+                NetworkManager.Instance.BeginNetworkRequest(new BrawlResultRequest(brawlData, null, false));
 			}
             
 		}
@@ -1496,7 +1496,7 @@ public class RaidManager : MonoBehaviour
 
 		Hashtable postData = new Hashtable();
 		postData.Add("data", o.Print(false));
-		NetworkManager.Instance.DoServerActionQueued(new ServerRequest("/notoriety", postData, Receive_LeaderBoardPostResult, false, 0));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/notoriety", postData, Receive_LeaderBoardPostResult, false, 0));
 			
 		if(earnedStarsBattle <= 0)
 		{
@@ -1609,7 +1609,7 @@ public class RaidManager : MonoBehaviour
 		
 		Hashtable postData = new Hashtable();
 		postData.Add("data", o.Print(false));
-		NetworkManager.Instance.DoServerActionQueued(new ServerRequest("/attack", postData, Receive_SaveAttackResult, false, 0));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/attack", postData, Receive_SaveAttackResult, false, 0));
 	}
 	
 	private void Receive_SaveAttackResult(string result)
@@ -1629,7 +1629,7 @@ public class RaidManager : MonoBehaviour
 			o0.AddField("replayId", replayId);
 			Hashtable postData = new Hashtable();
 			postData.Add("data", o0.Print(false));
-			NetworkManager.Instance.DoServerActionQueued(new ServerRequest("/attachreplay/"+ GameManager.Instance.CurrentPlayerId, postData, null, false, 0));
+			NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/attachreplay/"+ GameManager.Instance.CurrentPlayerId, postData, null, false, 0));
 		}
 	}
 	
@@ -1720,5 +1720,130 @@ public class RaidManager : MonoBehaviour
 		GameManager.Instance.AddGems(gemsBonus, GameManager.PremiumResourceYieldType.BATTLE_AD);
 
         onBattleAdSeen(goldBonus, rumBonus, gemsBonus);
+	}
+
+	private bool raidRunning;
+	private bool raidRetreated;
+	private int eventCurrencyLooted;
+	
+	/// <summary>
+	/// Starts the raid on the enemy buildings now in place, once the visit has turned into an
+	/// attack; a raid whose attack loop already runs is left as it is.
+	/// </summary>
+	internal void EnableGrid()
+	{
+		if (isAttackUpdateRunning)
+		{
+			return;
+		}
+		FindRaidableBuildings();
+	}
+	
+	/// <summary>
+	/// A retreat waits for SquadManager to call RequestBattleEnd once the squads are extracted;
+	/// any other end asks for the battle end at once. The results follow when the attack loop has
+	/// stopped.
+	/// </summary>
+	internal void EndRaid(bool retreat)
+	{
+		if (retreat)
+		{
+			raidRetreated = true;
+			return;
+		}
+		RequestBattleEnd();
+	}
+	
+	internal bool IsRaidInProgress()
+	{
+		return raidRunning;
+	}
+	
+	/// <summary>
+	/// True when the raid was ended by a retreat.
+	/// </summary>
+	internal bool ShouldOpeningReport()
+	{
+		return raidRetreated;
+	}
+	
+	internal void AddEventCurrency(int amount)
+	{
+		eventCurrencyLooted += amount;
+	}
+	
+	/// <summary>
+	/// Brawl points still to be won: the three-star reward less what the stars earned so far give.
+	/// </summary>
+	internal int availableBrawlPoints
+	{
+		get
+		{
+			int earned = GetEarnedStars() > 0 ? GetBrawlPointsReward() : 0;
+			return Mathf.Max(0, GetMaxBrawlPointsReward() - earned);
+		}
+	}
+	
+	/// <summary>
+	/// Watches the attack loop: a raid counts as running from its first frame, and once the loop
+	/// has stopped and the battle may end, the results are applied and shown once.
+	/// </summary>
+	private void Update()
+	{
+		if (isAttackUpdateRunning)
+		{
+			if (!raidRunning)
+			{
+				raidRunning = true;
+				raidRetreated = false;
+				eventCurrencyLooted = 0;
+			}
+			return;
+		}
+		if (raidRunning && ConditionToSimulateDestroy(!AreAnyAttackersAlive()))
+		{
+			raidRunning = false;
+			FinishBattle();
+		}
+	}
+	
+	private void FinishBattle()
+	{
+		bool won = IsWin();
+		
+		SaveSimulationVarianceData();
+		ApplyBattleResults();
+		UpdateRaidMissions(won);
+		SaveColonyData();
+		if (won && currentColonyData != null && GameManager.Instance.CurrentLevel.LevelType == LevelType.EVIL_PIRATE_CAMP && !currentColonyData.IsConquered)
+		{
+			GameManager.Instance.MarkColonyConquered(currentColonyData);
+		}
+		
+		// The replay is uploaded before the attack is posted, so its id can be attached to the
+		// attack when the server answers.
+		if (ReplayManager.Instance)
+		{
+			ReplayManager.Instance.EndAndUploadRecording(won);
+		}
+		PostToLeaderboard();
+		HaltRaidSimulation();
+		
+		if (SquadManager.Instance)
+		{
+			SquadManager.Instance.ClearRetreat();
+		}
+		
+		if (GUIManager.Instance)
+		{
+			GUIManager.Instance.ShowInGamePanel(PanelContainer.ContainerID.COLONY_CONQUERED, false);
+		}
+		if (PanelConquered.instance)
+		{
+			PanelConquered.instance.SetBattleResult(won);
+			PanelConquered.instance.SetLoot(goldLooted + bonusGoldLooted, rumLooted);
+		}
+		// Chest and card rewards answer this, so it runs once the results panel exists.
+		OnBattleWon(won);
 	}
 }

@@ -122,16 +122,16 @@ public class RandomBattleMenu : MonoBehaviour
         _opponentInfo.SetActive(false);
         NGUITools.SetActive(_loadingWheel, true);
 		
-		if(RaidManager.Instance._attackType == RaidManager.AttackType.RAID)	//Random battle
-        	_nextRequest = NetworkManager.Instance.QueueRequest(new RandomTargetRequest("/target/" + GameManager.Instance.GetPlayerId(), null, new System.Action<string>(RequestTargetSuccess), false, 0));
+		if(RaidManager.Instance._attackType == RaidManager.AttackType.REGULAR_PVP_BATTLE)	//Random battle
+        	_nextRequest = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/target/" + GameManager.Instance.GetPlayerId(), null, new System.Action<string>(RequestTargetSuccess), false, 0));
 		else if(RaidManager.Instance._attackType == RaidManager.AttackType.BRAWL_MATCH)	//Brawl match. MUST BE ENABLED, once disabled fetch new target forever.
 		{
-			NetworkManager.Instance.SendRequest(new CheckGameVarRequest("BRAWL_COMBAT_ENABLED", (string result) => {
+			NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("BRAWL_COMBAT_ENABLED", (string result) => {
 				JSONObject response = new JSONObject(result);
 				
 				if(response["value"].b)	//Brawl is enabled.
 				{
-					_nextRequest = NetworkManager.Instance.QueueRequest(new BrawlMatchRequest(RequestTargetSuccess, null, false));
+					_nextRequest = NetworkManager.Instance.BeginNetworkRequest(new RandomLeagueTargetRequest(RequestTargetSuccess, null, false));
 				}else	//Brawl is disabled.
 				{
 					_nextButton.SetActive(false);
@@ -175,11 +175,11 @@ public class RandomBattleMenu : MonoBehaviour
         else
         {
             _lastTargetId = _currentTargetId;
-            _tribeRequest = NetworkManager.Instance.SendRequest(new PlayerDetailsRequest(_currentTargetId, true, new System.Action<string>(RequestTribeSuccess)));
+            _tribeRequest = NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(_currentTargetId, true, new System.Action<string>(RequestTribeSuccess)));
             string endpoint = string.Format("/availableloot?attacker={0}&defender={1}", GameManager.Instance.GetPlayerId(), _currentTargetId);
-            _lootRequest = NetworkManager.Instance.SendRequest(new RandomTargetRequest(endpoint, null, new System.Action<string>(RequestLootSuccess), false, 0));
+            _lootRequest = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(endpoint, null, new System.Action<string>(RequestLootSuccess), false, 0));
             
-            if (!NetworkManager.IsValidObjectId(_currentTargetId))
+            if (!NetworkManager.IsAValidPlayerId(_currentTargetId))
             {
                 Debug.LogError(name + ": Target '" + _currentTargetId + "' is not valid object id!");
                 return;
@@ -217,7 +217,7 @@ public class RandomBattleMenu : MonoBehaviour
         int gold = 0;
         int rum = 0;
 		
-		if(RaidManager.Instance._attackType == RaidManager.AttackType.RAID)	//Random battle
+		if(RaidManager.Instance._attackType == RaidManager.AttackType.REGULAR_PVP_BATTLE)	//Random battle
 		{
 	        _opponentLootGold.SetActive(true);
 		    _opponentLootRum.SetActive(true);
@@ -239,9 +239,9 @@ public class RandomBattleMenu : MonoBehaviour
 			_opponentLootBrawlPoints1Star.SetActive(true);
 		
 			//Update score displays
-			SetLabel(_opponentLoot3StarLabel, RaidManager.Instance.GetBrawlPointsFor3StarVictory().ToString());
-			SetLabel(_opponentLoot2StarLabel, RaidManager.Instance.GetBrawlPointsFor2StarVictory().ToString());
-			SetLabel(_opponentLoot1StarLabel, RaidManager.Instance.GetBrawlPointsFor1StarVictory().ToString());
+			SetLabel(_opponentLoot3StarLabel, RaidManager.Instance.GetRewardBrawlPointsFor3Stars().ToString());
+			SetLabel(_opponentLoot2StarLabel, RaidManager.Instance.GetRewardBrawlPointsFor2Stars().ToString());
+			SetLabel(_opponentLoot1StarLabel, RaidManager.Instance.GetRewardBrawlPointsFor1Star().ToString());
 
 	        _opponentLootGold.SetActive(false);
 		    _opponentLootRum.SetActive(false);
@@ -276,7 +276,7 @@ public class RandomBattleMenu : MonoBehaviour
         string tribeID = GetString(jsonData, "tribe");
         if (tribeID != string.Empty)
         {
-            _statsRequest = NetworkManager.Instance.SendRequest(new TribeDetailsRequest(tribeID, true, delegate(string result2) {
+            _statsRequest = NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(tribeID, true, delegate(string result2) {
                 if (this == null)
                 {
                     return;
@@ -331,7 +331,7 @@ public class RandomBattleMenu : MonoBehaviour
                         symbol = (int)jsonData2["symbol"].n;
                     }
 
-                    _opponentTribeName.text = NetworkManager.GetActualEncoded(GetString(jsonData2, "name"));
+                    _opponentTribeName.text = NetworkManager.UnEscapeUrl(GetString(jsonData2, "name"));
                     Color color = BaseTribePanel.EnumToColor(primaryColor);
                     _opponentTribeIcon.color = color;
                     _opponentTribeBGCenter.color = color;
@@ -411,7 +411,7 @@ public class RandomBattleMenu : MonoBehaviour
 		{
 			if(lea != UnitTypes.NONE)
 			{
-				col._icon.spriteName = UnitManager.Instance.GetIcon(lea);
+				col._icon.spriteName = UnitManager.Instance.UnitIconTexture(lea);
 				numPositioned++;
 			}
 		}
@@ -471,15 +471,15 @@ public class RandomBattleMenu : MonoBehaviour
         }
 		
 		//CONSUMABLES
-		var bombCount = UnitManager.Instance.GetPlayerCombatConsumableCount(PowerupType.GrenadeBomb);
-        var grogCount = UnitManager.Instance.GetPlayerCombatConsumableCount(PowerupType.BottleOfGrog);
-        var flareCount = UnitManager.Instance.GetPlayerCombatConsumableCount(PowerupType.ShipSupport);
-        var foofCount = UnitManager.Instance.GetPlayerCombatConsumableCount(PowerupType.FoofPowder);
-        var controlCount = UnitManager.Instance.GetPlayerCombatConsumableCount(PowerupType.ControlBomb);
-        var enrageCount = UnitManager.Instance.GetPlayerCombatConsumableCount(PowerupType.EnragePotion);
-        var gangGrogCount = UnitManager.Instance.GetPlayerCombatConsumableCount(PowerupType.GangBottleOfGrog);
-        var gangFlareCount = UnitManager.Instance.GetPlayerCombatConsumableCount(PowerupType.GangBombardment);
-        var gangCargoCount = UnitManager.Instance.GetPlayerCombatConsumableCount(PowerupType.GangClusterBomb);
+		var bombCount = UnitManager.Instance.GetConsumableAmount(PowerupType.GrenadeBomb);
+        var grogCount = UnitManager.Instance.GetConsumableAmount(PowerupType.BottleOfGrog);
+        var flareCount = UnitManager.Instance.GetConsumableAmount(PowerupType.ShipSupport);
+        var foofCount = UnitManager.Instance.GetConsumableAmount(PowerupType.FoofPowder);
+        var controlCount = UnitManager.Instance.GetConsumableAmount(PowerupType.ControlBomb);
+        var enrageCount = UnitManager.Instance.GetConsumableAmount(PowerupType.EnragePotion);
+        var gangGrogCount = UnitManager.Instance.GetConsumableAmount(PowerupType.GangBottleOfGrog);
+        var gangFlareCount = UnitManager.Instance.GetConsumableAmount(PowerupType.GangBombardment);
+        var gangCargoCount = UnitManager.Instance.GetConsumableAmount(PowerupType.GangClusterBomb);
 		
 		numPositioned = 0;
 		posX1 = -50f;
@@ -657,10 +657,10 @@ public class RandomBattleMenu : MonoBehaviour
     {
         if (NetworkManager.Instance)
         {
-            NetworkManager.Instance.CancelRequest(_lootRequest);
-            NetworkManager.Instance.CancelRequest(_tribeRequest);
-            NetworkManager.Instance.CancelRequest(_nextRequest);
-            NetworkManager.Instance.CancelRequest(_statsRequest);
+            NetworkManager.Instance.CancelNetworkRequest(_lootRequest);
+            NetworkManager.Instance.CancelNetworkRequest(_tribeRequest);
+            NetworkManager.Instance.CancelNetworkRequest(_nextRequest);
+            NetworkManager.Instance.CancelNetworkRequest(_statsRequest);
         }
         if (_nextButton != null)
         {

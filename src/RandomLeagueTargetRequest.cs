@@ -12,7 +12,7 @@ internal sealed class RandomLeagueTargetRequest : NetworkRequest {
         Enqueue();
     }
     internal override int SendRequest() {
-        return NetworkManager.Instance.Send(Endpoint, Parameters, new System.Action<string>(OnResponse), Silent, false, 0, false);
+        return NetworkManager.Instance.BeginNetworkRequest(Endpoint, Parameters, new System.Action<string>(OnResponse), Silent, false, 0, false);
     }
     protected override void OnResponse(string response) {
         if (Callback != null) {

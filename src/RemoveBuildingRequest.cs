@@ -4,28 +4,28 @@ internal sealed class RemoveBuildingRequest : NetworkRequest
 {
     internal RemoveBuildingRequest(string _id, Hashtable _data, System.Action<string> _onReceived = null, bool _override = false)
     {
-        pathURL = "/removebuilding/" + _id;
+        Endpoint = "/removebuilding/" + _id;
        
         // The caller's table is changed in place. It must not be null or already hold "plrId",
         // because Hashtable.Add throws on a duplicate key.
-        postData = _data;
-        postData.Add("plrId", _id);
-        doOverrideRequest = _override;
+        Parameters = _data;
+        Parameters.Add("plrId", _id);
+        Silent = _override;
 
-        prxRqs("id");
-        onReceived += _onReceived;
-        Start();
+        ProtectParameter("id");
+        Callback += _onReceived;
+        Enqueue();
     }
 
-    internal override int Send()
+    internal override int SendRequest()
     {
-        return NetworkManager.Instance.igq(pathURL, postData, OnResponse, doOverrideRequest, false, 1000, false);
+        return NetworkManager.Instance.BeginNetworkRequest(Endpoint, Parameters, OnResponse, Silent, false, 1000, false);
     }
 
     protected override void OnResponse(string _rspns)
     {
         base.OnResponse(_rspns);
-        if (onReceived != null)
-            onReceived(_rspns);
+        if (Callback != null)
+            Callback(_rspns);
     }
 }

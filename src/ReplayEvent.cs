@@ -45,7 +45,7 @@ public abstract class ReplayEvent
 	/// </summary>
 	protected ReplayEvent()
 	{
-		m_Record = ReplayManager.Instance.m_CurrentRecord;
+		m_Record = ReplayManager.Instance.GetReplayRecord();
 	}
 
 	public static Type GetTypeByShortName(string abbr)

@@ -156,13 +156,13 @@ public class ReplayManager : MonoBehaviour
 		}
 		JSONObject jSONObject = m_RecordForUpload.Save();
 		jSONObject.AddField("AttackId", RaidManager.Instance.GetLastAttackId());
-		if (NetworkManager.kUseServices)
+		if (NetworkManager.ReplaysEnabled)
 		{
 			NetworkManager instance = NetworkManager.Instance;
 			string text = "/replay/" + GameManager.Instance.Id();
 			Hashtable hashtable = new Hashtable();
 			hashtable.Add("data", jSONObject.Print());
-			instance.PutRequest(new ServerRequest(text, hashtable, OnReplayPosted, false, 0));
+			instance.PutRequest(new NetworkRequest(text, hashtable, OnReplayPosted, false, 0));
 		}
 		// Cleared here and set in OnReplayPosted once the server returns an insertId.
 		m_Id = string.Empty;
@@ -196,7 +196,7 @@ public class ReplayManager : MonoBehaviour
 	{
 		// Cleared first so ReplayDataExists stays false until the download loads successfully.
 		m_RecordForPlayback = null;
-		NetworkManager.Instance.GetRequest(new ServerRequest("/replaydata/" + id, null, OnReplayDataReceived, false, 0));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/replaydata/" + id, null, OnReplayDataReceived, false, 0));
 	}
 	
 	private void OnReplayDataReceived(string s)

@@ -331,7 +331,7 @@ public class ReplayRecord
     LevelType lvlType = LevelType.NONE;
     // LevelType is read without a HasField check; an unparsable value leaves the previous level
     // type unchanged.
-    if (ToolKit.TryParseEnum<LevelType>(out lvlType, jsonData["LevelType"].str))
+    if (ToolKit.TryParseEnum<LevelType>(ref lvlType, jsonData["LevelType"].str))
     {
       m_LevelType = lvlType;
     }

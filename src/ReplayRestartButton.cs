@@ -7,9 +7,9 @@ public class ReplayRestartButton : MonoBehaviour
   /// </summary>
   void OnClick()
   {
-    if (ReplayManager.Instance.IsReplayPlaying())
+    if (ReplayManager.Instance.IsReplaying())
     {
-      ReplayManager.Instance.RestartReplay();
+      ReplayManager.Instance.StopPlaying();
     }
   }
 }

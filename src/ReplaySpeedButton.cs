@@ -12,7 +12,7 @@ public class ReplaySpeedButton : MonoBehaviour
 
   void OnClick()
   {
-    if (ReplayManager.Instance.IsReplayPlaying())
+    if (ReplayManager.Instance.IsReplaying())
     {
       GameManager.Instance.ToggleSpeedMultiplier();
     }

@@ -24,7 +24,7 @@ public class ReplayTimeLeftLabel : MonoBehaviour
     int time = 0;
     while (m_SpeedLabel != null)
     {
-      time = ReplayManager.Instance.getSecondsRemaining();
+      time = ReplayManager.Instance.GetReplayableTimeRemaining();
       m_SpeedLabel.text = string.Format("{0}:{1}", (time / 60).ToString("00"), (time % 60).ToString("00"));
 			yield return new WaitForSeconds(0.2f);
 		}

@@ -36,7 +36,7 @@ public class ResetButton : MonoBehaviour
 		PirateEventCreator.SendResetEvent();
 
 		//reset
-		NetworkManager.Instance.ResetData();
+		NetworkManager.Instance.DeleteAccount();
 
     if (UniRateListener.instance)
       UniRateListener.instance.FullReset();

@@ -81,14 +81,14 @@ public class ResourceBuilding : Building
       return;
 
     // Resource producing code
-    if (BuildingManager.Instance.IsBuildingBeingMoved(this) == false && Upgrading == false && NetworkManager.Now >= Data.ItemGenNextTime)
+    if (BuildingManager.Instance.IsBuildingBeingMoved(this) == false && Upgrading == false && NetworkManager.GetCurrentUTCTime() >= Data.ItemGenNextTime)
     {
       // Must be read before ItemGenNextTime is moved forward, because it is measured from that
       // time.
       float seconds = GetElapsedSeconds();
 
       // Increase resource amount per second starting the next second
-      Data.ItemGenNextTime = NetworkManager.Now.AddSeconds(1);
+      Data.ItemGenNextTime = NetworkManager.GetCurrentUTCTime().AddSeconds(1);
       
       // Make sure we save everything
       UpdateData();
@@ -172,7 +172,7 @@ public class ResourceBuilding : Building
   private float GetElapsedSeconds()
   {
     // Get seconds between timestamps
-    TimeSpan diff = NetworkManager.Now - Data.ItemGenNextTime;
+    TimeSpan diff = NetworkManager.GetCurrentUTCTime() - Data.ItemGenNextTime;
     // Adds one second because ItemGenNextTime lies one second after the last production. When
     // Update runs exactly on time the result is 1 second.
     float seconds = (float)diff.TotalSeconds + 1;

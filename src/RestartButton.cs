@@ -1,13 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// Shown only when NetworkManager.NoResetAtRestart is set.
+/// Shown only when Config.IsDevelopmentBuild() is set.
 /// </summary>
 public class RestartButton : MonoBehaviour {
 
     void Awake()
     {
-        NGUITools.SetActive(this.gameObject, NetworkManager.NoResetAtRestart);
+        NGUITools.SetActive(this.gameObject, Config.IsDevelopmentBuild());
     }
 
 	void OnClick()

@@ -36,7 +36,7 @@ public class RestartDialog : MonoBehaviour
     public void Restart()
     {
         if (_isUpToDate)
-            NetworkManager.Instance.OpenAppStore();
+            NetworkManager.Instance.LaunchExternalStore();
         else
             GameManager.Instance.Restart();
     }

@@ -82,7 +82,7 @@ public class RestoreLastClosedTab : MonoBehaviour
                     MenuWindow socialWindow = base.gameObject.GetComponent<MenuWindow>();
                     if (socialWindow)
                     {
-                        socialWindow.BringMenuToFront(tabIndex);
+                        socialWindow.SetTabActive(tabIndex);
                     }
                     // Index 2 is the social hub tab whose search panel is restored.
                     if (tabIndex == 2 && SocialHubMenu.Instance)

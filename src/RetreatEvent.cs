@@ -5,6 +5,16 @@ using UnityEngine;
 /// </summary>
 public class RetreatEvent: ReplayEvent
 {
+    public RetreatEvent()
+    {
+    }
+
+    // Built from saved JSON when a downloaded replay is loaded.
+    public RetreatEvent(JSONObject json)
+    {
+        Load(json);
+    }
+
     public override void Execute()
     {
     }

@@ -32,7 +32,7 @@ public class ReviveLeaderButton : MonoBehaviour {
             double timeLeftInSeconds = timeLeftInMinutes * 60.0;
 
             NetworkManager.ResourceToSkullsType resourceTypeToSkulls = useTimeToObtainSkulls ? NetworkManager.ResourceToSkullsType.COUNTRY_COINS : NetworkManager.ResourceToSkullsType.TIME;
-            int price = NetworkManager.Instance.GetSkullsAmountFromValue_UsingFormula(resourceTypeToSkulls, timeLeftInSeconds);
+            int price = NetworkManager.Instance.ResourceToSkulls(resourceTypeToSkulls, timeLeftInSeconds);
             // A price under one skull is shown as free.
             if (price < 1)
             {

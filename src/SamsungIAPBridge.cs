@@ -139,7 +139,7 @@ public class SamsungIAPBridge : MonoBehaviour
                 yield break;
         }
 
-        if (Config.dwu()) SamsungIAPBridge.mIAPMode = IAPMode.IAPMode_Success;
+        if (Config.IsDevelopmentBuild()) SamsungIAPBridge.mIAPMode = IAPMode.IAPMode_Success;
         else SamsungIAPBridge.mIAPMode = IAPMode.IAPMode_Commercial;
 
         Log("Samsung Purchase mode set to " + mIAPMode.ToString());

@@ -207,7 +207,7 @@ public class SearchPanel : BaseTribePanel
         }
         if (NetworkManager.Instance)
         {
-            NetworkManager.Instance.CancelRequest(m_SearchId);
+            NetworkManager.Instance.CancelNetworkRequest(m_SearchId);
         }
 
         GameManager.accountUpdated -= UpdateFriendStatus;
@@ -221,7 +221,7 @@ public class SearchPanel : BaseTribePanel
 	{
         if (NetworkManager.Instance)
         {
-            NetworkManager.Instance.CancelRequest(m_SearchId);
+            NetworkManager.Instance.CancelNetworkRequest(m_SearchId);
             m_SearchId = -1;
         }
 	}
@@ -427,7 +427,7 @@ public class SearchPanel : BaseTribePanel
             case eSearchType.GANG:
                 // Crew search: "&open=true" is added for open-only and "&full=true" when full
                 // crews are allowed.
-                m_SearchId = NetworkManager.Instance.Send(new GetRequest("/tribes?search=" + WWW.EscapeURL(m_SearchName)
+                m_SearchId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tribes?search=" + WWW.EscapeURL(m_SearchName)
                                                + (openType == OPENTYPE.JUST_OPENS ? "&open=true" : string.Empty)
                                                + (gangType == GANGTYPE.ALL ? "&full=true" : string.Empty), null, (resp) => {
                     // The callback can arrive after the panel is destroyed; Unity's null check on
@@ -452,7 +452,7 @@ public class SearchPanel : BaseTribePanel
                     return;
                 }
 
-                m_SearchId = NetworkManager.Instance.Send(new GetRequest("/player_search/" + GameManager.Instance.GetPlayerID(), 
+                m_SearchId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/player_search/" + GameManager.Instance.GetPlayerID(), 
                                                new Hashtable { { "name", m_SearchName } }, 
                                                (resp) =>
                     {
@@ -860,7 +860,7 @@ public class SearchPanel : BaseTribePanel
 		param.AddField("action", "fastjoin");
 		param.AddField("playerid", GameManager.Instance.GetPlayerID());
 		if(NetworkManager.Instance) {
-			NetworkManager.Instance.Send(new PutRequest(item.TribeId,
+			NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(item.TribeId,
 			                                            new Hashtable { { "data", param.Print() } }, 
 			                                            OnTribeJoin));
 		}
@@ -874,7 +874,7 @@ public class SearchPanel : BaseTribePanel
             return;
         }
 
-        GUIManager.Instance.OpenTribeProfiler(item.TribeId, PanelContainer.ContainerID.GANGPROFILE);
+        GUIManager.Instance.ShowProfile(item.TribeId, PanelContainer.ContainerID.GANGPROFILE);
     }
 
     /// <summary>
@@ -896,7 +896,7 @@ public class SearchPanel : BaseTribePanel
         }
 
 		if(!string.IsNullOrEmpty(tribeID)){
-            GUIManager.Instance.OpenTribeProfiler(tribeID, PanelContainer.ContainerID.GANGPROFILE);
+            GUIManager.Instance.ShowProfile(tribeID, PanelContainer.ContainerID.GANGPROFILE);
         }
 	}
 

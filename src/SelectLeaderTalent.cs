@@ -32,6 +32,6 @@ public class SelectLeaderTalent : MonoBehaviour
 		if (disabled)
 			return;
 
-		m_LeaderTalents.ShowPreview(talentCategory, talent);
+		m_LeaderTalents.SelectTalent(talentCategory, talent);
 	}
 }

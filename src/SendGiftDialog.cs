@@ -39,12 +39,12 @@ public class SendGiftDialog : MonoBehaviour {
 
 		ConfigureButtons();
 
-		NetworkManager.Instance.RequestWebService("/gift_amounts/" + GameManager.Instance.UserId + "/" + friendId, null,
+		NetworkManager.Instance.BeginNetworkRequest("/gift_amounts/" + GameManager.Instance.UserId + "/" + friendId, null,
 		                                          OnReceiveGiftResult);
 
-		NetworkManager.Instance.RequestWebService(new GetServerGameDataLightRequest(friendId, true, OnReceiveGameData));
+		NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(friendId, true, OnReceiveGameData));
 
-		NetworkManager.Instance.RequestWebService(new GetBootstrapRequest("GIFT_MAX_SKULLS", OnReceiveMaxSkulls, true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("GIFT_MAX_SKULLS", OnReceiveMaxSkulls, true));
 
 		this.OnGiftSent += OnGiftSentResult;
 
@@ -286,7 +286,7 @@ public class SendGiftDialog : MonoBehaviour {
 		Hashtable data = new Hashtable();
 		data.Add ("data", obj.Print ());
 		
-		NetworkManager.Instance.RequestWebService("/give_gift/" + GameManager.Instance.UserId, data, this.OnGiftSent);
+		NetworkManager.Instance.BeginNetworkRequest("/give_gift/" + GameManager.Instance.UserId, data, this.OnGiftSent);
 
 		// The button is disabled right after the request so a further tap cannot send the same
 		// gift twice.
@@ -343,7 +343,7 @@ public class SendGiftDialog : MonoBehaviour {
 		GameManager.Instance.PlayerSkullCountForGifting -= (int)currSkulls;
 
 		GUIManager.Instance.HideCurrentInGamePanel();
-		GUIManager.Instance.ShowStatusBarAgain(true);
+		GUIManager.Instance.SetHUDActive(true);
 
 		string msg = Language.Get( "GIFT_SUCCESS", "Text" );
 		GUIManager.Instance.ShowImportantMessage(msg);

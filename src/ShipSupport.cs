@@ -7,7 +7,7 @@ public class ShipSupport : PlaceableItem
 	internal int BlastCount=5;
 	public override void ActualAction(Vector3 hitPos) {
 		// Replays do not count toward mission powerup progress.
-		if (!ReplayManager.Instance.IsReplaying)
+		if (!ReplayManager.Instance.IsReplaying())
 						MissionManager.Instance.UpdatePowerup (PowerupType.ShipSupport, 1);
 		base.hitPos = hitPos;
 
@@ -34,8 +34,8 @@ public class ShipSupport : PlaceableItem
 	private IEnumerator LaunchHanzo(){
 
 
-		int blastDamage = UnitManager.Instance.GetHanzoDamage(PowerupType.ShipSupport);
-				BlastCount = UnitManager.Instance.GetHanzoCount(PowerupType.ShipSupport);
+		int blastDamage = UnitManager.Instance.GetUnitConsumablePower_STUN(PowerupType.ShipSupport);
+				BlastCount = UnitManager.Instance.GetUnitConsumablePower_ENRAGE(PowerupType.ShipSupport);
 		List<float> delays = new List<float>();
 
 		float totalDuration = 0;

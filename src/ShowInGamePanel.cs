@@ -44,7 +44,7 @@ public class ShowInGamePanel : MonoBehaviour
 		}
 		if (this.panelID == PanelContainer.ContainerID.CHAT_WINDOW)
 		{
-			if (!NetworkManager.hasChat)
+			if (!NetworkManager.ChatEnabled)
 			{
 				string text = Language.Get("ERROR_DISABLED", "Errors");
 				GUIManager.Instance.ShowImportantMessage(text);
@@ -70,7 +70,7 @@ public class ShowInGamePanel : MonoBehaviour
 			{
 				return;
 			}
-			if (!NetworkManager.hasPVP)
+			if (!NetworkManager.AttacksEnabled)
 			{
 				string text3 = Language.Get("ERROR_DISABLED", "Errors");
 				GUIManager.Instance.ShowImportantMessage(text3);
@@ -95,7 +95,7 @@ public class ShowInGamePanel : MonoBehaviour
 				}
 				return;
 			}
-			if (!NetworkManager.hasPVP || !NetworkManager.hasBrawl)
+			if (!NetworkManager.AttacksEnabled || !NetworkManager.TournamentsEnabled)
 			{
 				string text5 = Language.Get("ERROR_DISABLED", "Errors");
 				GUIManager.Instance.ShowImportantMessage(text5);
@@ -106,7 +106,7 @@ public class ShowInGamePanel : MonoBehaviour
 			// send duplicate requests. ReturnBuildingAvailForEventRequest sets it back to -1.
 			if (this._reqID == -1)
 			{
-				this._reqID = NetworkManager.Instance.EventForeRequestCheck(new BuildingAvailabilityForEventRequest("BRAWL_COMBAT_ENABLED", delegate(string a)
+				this._reqID = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("BRAWL_COMBAT_ENABLED", delegate(string a)
 				{
 					this.ReturnBuildingAvailForEventRequest(a, PanelContainer.ContainerID.RANDOM_RANKED_BATTLE);
 				}, false));
@@ -129,11 +129,11 @@ public class ShowInGamePanel : MonoBehaviour
 				string text6 = Language.Get("ERROR_NEEDS_LIGHTHOUSE", "Errors");
 				GUIManager.Instance.ShowImportantMessage(text6);
 			}
-			else if (NetworkManager.hasBrawl)
+			else if (NetworkManager.TournamentsEnabled)
 			{
 				if (this._reqID == -1)
 				{
-					this._reqID = NetworkManager.Instance.EventForeRequestCheck(new BuildingAvailabilityForEventRequest("BRAWL_COMBAT_ENABLED", delegate(string a)
+					this._reqID = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("BRAWL_COMBAT_ENABLED", delegate(string a)
 					{
 						this.ReturnBuildingAvailForEventRequest(a, PanelContainer.ContainerID.LEAGUE_MENU);
 					}, false));
@@ -192,7 +192,7 @@ public class ShowInGamePanel : MonoBehaviour
 				if (component2)
 				{
 					// Page 1 of the social hub menu is the one shown for this button.
-					component2._SetActivePage(1);
+					component2.SetTabActive(1);
 				}
 			}
 		}
@@ -218,7 +218,7 @@ public class ShowInGamePanel : MonoBehaviour
 				MenuWindow component3 = uipanel3.GetComponent<MenuWindow>();
 				if (component3)
 				{
-					component3._SetActivePage(2);
+					component3.SetTabActive(2);
 					SearchPanel componentInChildren = uipanel3.GetComponentInChildren<SearchPanel>();
 					componentInChildren.SetSearchType(SearchPanel.eSearchType.GANG);
 				}
@@ -235,13 +235,13 @@ public class ShowInGamePanel : MonoBehaviour
 				// stronghold, taken from the RevengeDataContainer on this button.
 				UnityEngine.Object.Destroy(squadSelectionScreen.applyButton.GetComponent<UIButton>());
 				SquadSelectionRevenge squadSelectionRevenge = squadSelectionScreen.applyButton.AddComponent<SquadSelectionRevenge>();
-				squadSelectionRevenge.selectionScreen = squadSelectionScreen;
+				squadSelectionRevenge.ParentSquadSelectionScreen = squadSelectionScreen;
 				GameObject gameObject = new GameObject();
 				gameObject.name = "attackScript";
 				gameObject.transform.parent = squadSelectionScreen.applyButton.transform;
-				squadSelectionRevenge._loadFriend = gameObject.AddComponent<LoadFriendStronghold>();
+				squadSelectionRevenge.friendStrongholdParent = gameObject.AddComponent<LoadFriendStronghold>();
 				squadSelectionScreen.applyButton.name = "attackButton";
-				LoadFriendStronghold loadFriendStronghold = squadSelectionRevenge._loadFriend;
+				LoadFriendStronghold loadFriendStronghold = squadSelectionRevenge.friendStrongholdParent;
 				if (loadFriendStronghold != null)
 				{
 					string target = component4.GetTarget();
@@ -249,7 +249,7 @@ public class ShowInGamePanel : MonoBehaviour
 					loadFriendStronghold.SetSource(PirateEventCreator.VisitSource.BattleLog);
 					// The loader is still given the target before the ID is checked; with an ID
 					// that is not valid, the loader object is destroyed again.
-					if (!NetworkManager.IsObjectIdValid(target))
+					if (!NetworkManager.IsAValidPlayerId(target))
 					{
 						Debug.LogError(base.name + ": playerId '" + target + "' is not valid object id!");
 						UnityEngine.Object.Destroy(loadFriendStronghold.gameObject);

@@ -53,7 +53,7 @@ public class ShowLeagueTopListPanel : MonoBehaviour
 		this._rudderDisplay.Init(base.gameObject, new Vector3(900f, 450f, 0f), new Vector3(2f, 2f, 2f));
 		// The same group is requested again by ShowTopFromLeague just below, so two top-list
 		// requests go out on each enable.
-		NetworkManager.Instance.GetTopListRequest(new TopListRequest(GameManager.Instance.GetPlayerMatchmakingGroup(), new Action<string>(this.OnTopListReturn), null, false));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/league_top_list/" + GameManager.Instance.GetPlayerMatchmakingGroup(), null, new Action<string>(this.OnTopListReturn), false));
 		this.SelectButton(GameManager.Instance.GetPlayerMatchmakingGroup());
 		this.ShowTopFromLeague(GameManager.Instance.GetPlayerMatchmakingGroup());
 	}
@@ -143,7 +143,7 @@ public class ShowLeagueTopListPanel : MonoBehaviour
 		// The tier is zero-based, but the division name key is one-based: tier 0 uses
 		// DIVISION_1_NAME.
 		this._topPlayersLabel.text = Language.Get("BRAWL_TOP", "Text").Replace("{X}", Language.Get("DIVISION_" + (tier + 1) + "_NAME", "Text"));
-		NetworkManager.Instance.GetTopListRequest(new TopListRequest(tier, new Action<string>(this.OnTopListReturn), null, false));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/league_top_list/" + tier, null, new Action<string>(this.OnTopListReturn), false));
 		this.SelectButton(tier);
 	}
 

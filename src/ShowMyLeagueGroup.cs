@@ -63,7 +63,7 @@ public class ShowMyLeagueGroup : MonoBehaviour
 
 		// Each enable refetches the list, so the rows always reflect the server after the panel is
 		// reopened.
-		NetworkManager.Instance.GetPlayerListLeague(new GetLeagueData(GameManager.Instance.GetCurrentLeagueIndex(), GameManager.Instance.GetCurrentDivisionId(), OnPlayerListReturn));
+		NetworkManager.Instance.BeginNetworkRequest(new MyLeagueRequest(OnPlayerListReturn));
 
 		// Runs before the reply arrives, hiding the old rows and rewards button behind the loading
 		// display.
@@ -160,7 +160,7 @@ public class ShowMyLeagueGroup : MonoBehaviour
 			{
 				// Only when there is no local league and no join pending; the join callback
 				// requests the list again.
-				m_RetryCountPlayerList = NetworkManager.Instance.AssignAndJoinLeague(new AssignAndJoinLeagueData(GameManager.Instance.GetDeviceId(), OnAssignLeagueSuccess));
+				m_RetryCountPlayerList = NetworkManager.Instance.BeginNetworkRequest(new AssignAndJoinLeagueData(GameManager.Instance.GetDeviceId(), OnAssignLeagueSuccess));
 			}
 			return;
 		}
@@ -171,7 +171,7 @@ public class ShowMyLeagueGroup : MonoBehaviour
 			// The player may not be in a league yet, request it.
 			if (GameManager.Instance.GetCurrentLeagueIndex() < 0 && m_RetryCountPlayerList == -1)
 			{
-				m_RetryCountPlayerList = NetworkManager.Instance.AssignAndJoinLeague(new AssignAndJoinLeagueData(GameManager.Instance.GetDeviceId(), OnAssignLeagueSuccess));
+				m_RetryCountPlayerList = NetworkManager.Instance.BeginNetworkRequest(new AssignAndJoinLeagueData(GameManager.Instance.GetDeviceId(), OnAssignLeagueSuccess));
 			}
 			return;
 		}
@@ -389,7 +389,7 @@ public class ShowMyLeagueGroup : MonoBehaviour
 			DateTime expirationDate = GameManager.Instance.GetLeagueExpirationDate();
 			// Local expiry is converted to UTC and compared to server time so the device clock
 			// does not skew the countdown.
-			timeDisplay = expirationDate.ToUniversalTime() - NetworkManager.GetServerDateTime();
+			timeDisplay = expirationDate.ToUniversalTime() - NetworkManager.GetCurrentUTCTime();
 
 			if (timeDisplay > new TimeSpan(0))
 			{
@@ -445,6 +445,6 @@ public class ShowMyLeagueGroup : MonoBehaviour
 		GameManager.Instance.WriteCacheDataToLocalCache(true);
 
 		// Request the league player list again.
-		NetworkManager.Instance.GetPlayerListLeague(new GetLeagueData(GameManager.Instance.GetCurrentLeagueIndex(), GameManager.Instance.GetCurrentDivisionId(), OnPlayerListReturn));
+		NetworkManager.Instance.BeginNetworkRequest(new MyLeagueRequest(OnPlayerListReturn));
 	}
 }

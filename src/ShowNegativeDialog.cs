@@ -7,6 +7,6 @@ public class ShowNegativeDialog : MonoBehaviour
 	void OnClick()
 	{
 		// Forwards the tap to the rating prompt for the negative answer.
-		if (_parent) _parent.OnNegative();
+		if (_parent) _parent.ShowNoEnjoyWindow();
 	}
 }

@@ -7,12 +7,12 @@ public class ShowPlayerProfile : MonoBehaviour
 	void OnClick()
 	{
 		// Stops invalid ids from reaching the profile request, logging the bad value instead.
-		if (!NetworkManager.IsObjectIdValid(playerId))
+		if (!NetworkManager.IsAValidPlayerId(playerId))
 		{
 			Debug.LogError(name + ": playerId '" + playerId + "' is not valid object id!");
 			return;
 		}
 		
-		GUIManager.Instance.ShowPlayerProfileDialog(playerId);
+		GUIManager.Instance.ShowPlayerProfile(playerId);
 	}
 }

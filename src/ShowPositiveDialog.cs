@@ -7,6 +7,6 @@ public class ShowPositiveDialog : MonoBehaviour
 	void OnClick()
 	{
 		// Forwards the tap to the rating prompt for the positive answer.
-		if (_parent) _parent.OnPositive();
+		if (_parent) _parent.ShowEnjoyWindow();
 	}
 }

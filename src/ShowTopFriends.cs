@@ -10,7 +10,7 @@ public class ShowTopFriends : MonoBehaviour
 		if (BuildingManager.Instance.IsBuildingBeingMoved()) return;
 
 		// Extended top lists can be disabled by the server; the player sees an error message.
-		if (!NetworkManager.extendedTopListAvailable)
+		if (!NetworkManager.ToplistsEnabled)
 		{
 			string message = Language.Get("ERROR_DISABLED", "Errors");
 			GUIManager.Instance.ShowImportantMessage(message);

@@ -184,10 +184,10 @@ public class SimpleTooltip : MonoBehaviour
         if (powerup == PowerupType.BottleOfGrog || powerup == PowerupType.GangBottleOfGrog) {
             // Only the magnitude is shown, so a negative stored value still prints as a positive
             // amount.
-            var val = Mathf.Abs(UnitManager.Instance.GetPowerupValue(powerup));
+            var val = Mathf.Abs(UnitManager.Instance.GetUnitConsumablePower_STUN(powerup));
 
             descr = descr.Replace("{X}", val.ToString())
-                .Replace("{Y}", UnitManager.Instance.GetPowerupTime(powerup).ToString());
+                .Replace("{Y}", UnitManager.Instance.GetUnitConsumableDuration_ENRAGE(powerup).ToString());
         }
         this.SetText(tt, descr);
     }

@@ -12,24 +12,24 @@ internal sealed class SkullTrackRequest : NetworkRequest
         eventData.AddField("change", _change);
         eventData.AddField("type", _type);
 
-        pathURL = "/skull_track/" + GameManager.Instance.flm();
-        postData = new Hashtable();
-        postData.Add("data", eventData.Print());
-        doOverrideRequest = false;
-        prxRqs("data");
+        Endpoint = "/skull_track/" + GameManager.Instance.flm();
+        Parameters = new Hashtable();
+        Parameters.Add("data", eventData.Print());
+        Silent = false;
+        ProtectParameter("data");
         // Start runs last so that the path, body and flags above are already set when it runs.
-        Start();
+        Enqueue();
     }
 
-    internal override int Send()
+    internal override int SendRequest()
     {
-        return NetworkManager.Instance.igq(pathURL, postData, OnResponse, doOverrideRequest, false, 0, false);
+        return NetworkManager.Instance.BeginNetworkRequest(Endpoint, Parameters, OnResponse, Silent, false, 0, false);
     }
 
     protected override void OnResponse(string _rspns)
     {
         base.OnResponse(_rspns);
-        if (onReceived != null)
-            onReceived(_rspns);
+        if (Callback != null)
+            Callback(_rspns);
     }
 }

@@ -23,6 +23,12 @@ public class SpawnBuildingEvent : ReplayEvent
 		m_Rotation = rotation;
 	}
 
+	// Built from saved JSON when a downloaded replay is loaded.
+	public SpawnBuildingEvent(JSONObject json)
+	{
+		Load(json);
+	}
+
 	// Spawns the building in the scene     
 	public override void Execute()
 	{

@@ -16,6 +16,12 @@ public class SpawnPickupEvent : ReplayEvent
 		m_Position = obj.transform.position;
 	}
 
+	// Built from saved JSON when a downloaded replay is loaded.
+	public SpawnPickupEvent(JSONObject json)
+	{
+		Load(json);
+	}
+
 	// Spawns the pickup in the scene     
 	public override void Execute() 
 	{

@@ -29,6 +29,12 @@ public class SpawnUnitEvent : ReplayEvent
 		m_Rotation = rotation;
 	}
 
+	// Built from saved JSON when a downloaded replay is loaded.
+	public SpawnUnitEvent(JSONObject json)
+	{
+		Load(json);
+	}
+
 	// Spawns the unit in the scene     
 	public override void Execute() 
 	{

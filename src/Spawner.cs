@@ -113,7 +113,7 @@ public class Spawner : MonoBehaviour
         var spawnedSquad = SpawnSquad(builder, hit.point);
         if (spawnedSquad)
         {
-            PirateEventCreator.CardDeployment(spawnedSquad.m_SquadCardName.ToString(),
+            PirateEventCreator.CardDeployment(spawnedSquad.m_CardName.ToString(),
                 PirateEventCreator.CardAction.DEPLOYED.ToString(), "GROUND");
             // Squads placed by tapping the ground are flagged as not Lf squads.
             spawnedSquad.m_IsLfSquad = false;
@@ -328,7 +328,7 @@ public class Spawner : MonoBehaviour
                 }
                 // Recorded after position and rotation are set, so the replay gets the final
                 // placement.
-                ReplayManager.Instance.AddNewEvent(new SpawnUnitEvent(gameObj, unit, true, addtionalHitpoint, addtionalDamage, speed, hitpoint, gameObj.transform.position, gameObj.transform.rotation));
+                ReplayManager.Instance.RecordEvent(new SpawnUnitEvent(gameObj, unit, true, addtionalHitpoint, addtionalDamage, speed, hitpoint, gameObj.transform.position, gameObj.transform.rotation));
             }
             gameObj.SetActive(true);
             
@@ -366,7 +366,7 @@ public class Spawner : MonoBehaviour
             // Clears the builder's squad before Reset so the spawned squad isn't reused by the
             // next drop.
             builder.m_Squad = null;
-            spawnedSquad.m_SquadCardName = builder.squadCardName;
+            spawnedSquad.m_CardName = builder.squadCardName;
             spawnedSquad.OnSpawn();
             spawnedSquad.MergeChildren();
         }
@@ -416,7 +416,7 @@ public class Spawner : MonoBehaviour
             onLeaderSpawned();
         }
         
-        RaidManager.Instance.PlayTickle(selectedUnit);
+        RaidManager.Instance.IncreaseSpawnedUnit(selectedUnit);
         return true;
     }
 }

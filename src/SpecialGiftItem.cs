@@ -1,4 +1,3 @@
-using P31RestKit;
 using UnityEngine;
 
 /// <summary>
@@ -26,7 +25,7 @@ public class SpecialGiftItem : Item
         
 		// Hidden until the event check confirms a friend stronghold during the valentine event.
 		NGUITools.SetActive(m_Sprite.gameObject, false);
-        NetworkManager.Instance.execute(new NetworkThreadCall("SPECIAL_EVENT_STPATRICK_RUNNING", OnEventHel, true));
+        NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("SPECIAL_EVENT_STPATRICK_RUNNING", OnEventHel, true));
 
     }
 
@@ -52,7 +51,7 @@ public class SpecialGiftItem : Item
                     // The request id is kept so OnDisable can cancel the call if the item goes
                     // away before the reply.
                     string requestLink = string.Format("/cangiftToFriendOrGang/{0}?recipient={1}", GameManager.Instance.GetPlayerOrGangId(), GameManager.Instance.CurrentLevel.PlayerId);
-                    m_requestId = NetworkManager.Instance.execute(new NetworkRequestLink(requestLink, null, OnCallBackHelp));
+                    m_requestId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(requestLink, null, OnCallBackHelp));
                 }
                 else
                 {
@@ -129,7 +128,7 @@ public class SpecialGiftItem : Item
         }
         if (m_requestId != -1)
         {
-            NetworkManager.Instance.cancelCommand(m_requestId);
+            NetworkManager.Instance.CancelNetworkRequest(m_requestId);
         }
         m_requestId = -1;
     }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using P31RestKit;
 
 public class SpecialShopTab : MonoBehaviour 
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using P31RestKit;
 
 using UnityEngine;
 
@@ -117,18 +116,18 @@ public class SpecialStoreTab : MonoBehaviour
 				{
 					// While a boost is still running, its remaining time shows instead of the buy
 					// button.
-					if(_SIComponent.yieldtype == InGameCurrency.GOLD && GameManager.Instance.Get3XGoldEndingTimer() > NetworkManager.GetServerTime())
+					if(_SIComponent.yieldtype == InGameCurrency.GOLD && GameManager.Instance.Get3XGoldEndingTimer() > NetworkManager.GetCurrentUTCTime())
 					{
 						NGUITools.SetActive(_SIComponent._durationContainer, true);
 						NGUITools.SetActive(_SIComponent._buildButton, false);
-						TimeSpan timeLeft = GameManager.Instance.Get3XGoldEndingTimer().Subtract(NetworkManager.GetServerTime());
+						TimeSpan timeLeft = GameManager.Instance.Get3XGoldEndingTimer().Subtract(NetworkManager.GetCurrentUTCTime());
 						_SIComponent._durationLabel.text = ToolKit.GetTimeAsStringHoursMinutesOnly(timeLeft);
 					}
-					else if(_SIComponent.yieldtype == InGameCurrency.RUM && GameManager.Instance.Get3XRumEndingTimer() > NetworkManager.GetServerTime())
+					else if(_SIComponent.yieldtype == InGameCurrency.RUM && GameManager.Instance.Get3XRumEndingTimer() > NetworkManager.GetCurrentUTCTime())
 					{
 						NGUITools.SetActive(_SIComponent._durationContainer, true);
 						NGUITools.SetActive(_SIComponent._buildButton, false);
-						TimeSpan timeLeft = GameManager.Instance.Get3XRumEndingTimer().Subtract(NetworkManager.GetServerTime());
+						TimeSpan timeLeft = GameManager.Instance.Get3XRumEndingTimer().Subtract(NetworkManager.GetCurrentUTCTime());
 						_SIComponent._durationLabel.text = ToolKit.GetTimeAsStringHoursMinutesOnly(timeLeft);
 					}
 					else

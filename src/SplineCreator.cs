@@ -131,6 +131,74 @@ public partial class SplineCreator : MonoBehaviour
 			roadData.Width = width;
 		}
 	}
+	/// <summary>
+	/// Builds a flat strip mesh along the spline through the child waypoints: Subdivision steps per
+	/// segment, each as wide as the RoadData of the waypoint the step starts from. The mesh is
+	/// drawn with RoadMaterial.
+	/// </summary>
+	public void CreateRoad()
+	{
+		this.needsRebuild = true;
+		this.UpdateSpline();
+		if (!this.IsWayPointCacheValid() || this.wayPoints.Length < 2)
+		{
+			return;
+		}
+		Vector3[] positions = this.GetPositions(this.wayPoints);
+		int segments = positions.Length - 1;
+		int steps = Mathf.Max(1, this.Subdivision) * segments;
+		float totalLength = Mathf.Max(this.GetTotalLength(), 0.0001f);
+		Vector3[] vertices = new Vector3[(steps + 1) * 2];
+		Vector2[] uv = new Vector2[vertices.Length];
+		int[] triangles = new int[steps * 6];
+		for (int i = 0; i <= steps; i++)
+		{
+			float t = (float)i / (float)steps;
+			Vector3 point = Spline.Interp(positions, t);
+			Vector3 forward = Spline.Interp(positions, Mathf.Min(1f, t + 1f / steps)) - Spline.Interp(positions, Mathf.Max(0f, t - 1f / steps));
+			forward.y = 0f;
+			Vector3 side = Vector3.Cross(Vector3.up, forward.normalized);
+			RoadData roadData = this.wayPoints[Mathf.Min(Mathf.FloorToInt(t * segments), segments - 1)].GetComponent(typeof(RoadData)) as RoadData;
+			float halfWidth = ((roadData != null) ? roadData.Width : 2f) * 0.5f;
+			vertices[i * 2] = base.transform.InverseTransformPoint(point - side * halfWidth);
+			vertices[i * 2 + 1] = base.transform.InverseTransformPoint(point + side * halfWidth);
+			float v = t * totalLength / (halfWidth * 2f);
+			uv[i * 2] = new Vector2(0f, v);
+			uv[i * 2 + 1] = new Vector2(1f, v);
+			if (i < steps)
+			{
+				int k = i * 6;
+				triangles[k] = i * 2;
+				triangles[k + 1] = i * 2 + 2;
+				triangles[k + 2] = i * 2 + 1;
+				triangles[k + 3] = i * 2 + 1;
+				triangles[k + 4] = i * 2 + 2;
+				triangles[k + 5] = i * 2 + 3;
+			}
+		}
+		if (this.roadMesh == null)
+		{
+			this.roadMesh = new Mesh();
+			this.roadMesh.name = "Road";
+		}
+		this.roadMesh.Clear();
+		this.roadMesh.vertices = vertices;
+		this.roadMesh.uv = uv;
+		this.roadMesh.triangles = triangles;
+		this.roadMesh.RecalculateNormals();
+		MeshFilter meshFilter = base.GetComponent<MeshFilter>();
+		if (meshFilter == null)
+		{
+			meshFilter = base.gameObject.AddComponent<MeshFilter>();
+		}
+		meshFilter.sharedMesh = this.roadMesh;
+		MeshRenderer meshRenderer = base.GetComponent<MeshRenderer>();
+		if (meshRenderer == null)
+		{
+			meshRenderer = base.gameObject.AddComponent<MeshRenderer>();
+		}
+		meshRenderer.sharedMaterial = this.RoadMaterial;
+	}
 	public void AddWayPoint(Vector3 position, float width = 2f)
 	{
 		GameObject gameObject = new GameObject("RoadPiece");

@@ -10,6 +10,8 @@ public class Squad : MonoBehaviour
     [System.NonSerialized]
     private AttackGroup m_AttackGroup;
     internal eCardName m_CardName;
+    // False for squads placed by tapping the ground.
+    internal bool m_IsLfSquad;
     private SquadMemberAI leaderAI;
     internal bool userTargetChanged = true;
     private int maxHitpoints;
@@ -216,7 +218,7 @@ public class Squad : MonoBehaviour
 
         targetReticle.Type =
             targetObjective.TargetObjectiveType == Squad.TargetObjective.ObjectiveType.Position ?
-            TargetReticle.ReticleType.Ground : TargetReticle.ReticleType.Attack;
+            TargetReticle.ReticleType.MOVE : TargetReticle.ReticleType.ATTACK;
 
         targetReticle.SetColor(SquadColor);
 
@@ -475,7 +477,7 @@ public class Squad : MonoBehaviour
         if (isEnemySquad)
             return;
 
-        if (ReplayManager.Instance.isPlayingBack)
+        if (ReplayManager.Instance.IsReplaying())
             return;
 
         if (!GameManager.Instance.CurrentLevel.IsHostile())
@@ -667,7 +669,7 @@ public class Squad : MonoBehaviour
         CheckForUnitsWaiting();
         // Waiting units are still checked during replay playback, but AI retargeting is skipped so
         // the replay decides targets.
-        if (ReplayManager.Instance.isPlayingBack)
+        if (ReplayManager.Instance.IsReplaying())
             return;
 
         RecalculateAiTarget();
@@ -735,7 +737,7 @@ public class Squad : MonoBehaviour
         if (hitObject == null)
             return;
 
-        if (!GameManager.Instance.CurrentLevel.IsHostile() || ReplayManager.Instance.isPlayingBack || !enabled)
+        if (!GameManager.Instance.CurrentLevel.IsHostile() || ReplayManager.Instance.IsReplaying() || !enabled)
             return;
 
         if (IsDead())
@@ -1068,7 +1070,7 @@ public class Squad : MonoBehaviour
         if (m_Button)
             return;
 
-        if (isEnemySquad || !GameManager.Instance.CurrentLevel.IsHostile() || ReplayManager.Instance.isPlayingBack)
+        if (isEnemySquad || !GameManager.Instance.CurrentLevel.IsHostile() || ReplayManager.Instance.IsReplaying())
             return;
 
         UIGrid panel = EnemyStronghold.instance ? EnemyStronghold.instance.squadButtons : null;

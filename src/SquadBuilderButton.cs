@@ -20,7 +20,7 @@ public class SquadBuilderButton : MonoBehaviour
     [HideInInspector]
     private ObscuredInt m_SquadMemberAmount;
 
-    private BattleCardButton m_CardButton;
+    internal BattleCardButton m_CardButton;
 
     public int AvailableCount => m_SquadMembers.Count;
 
@@ -74,10 +74,27 @@ public class SquadBuilderButton : MonoBehaviour
         }
 
         // Marks the card dead once, on the first squad-removal event after its own squad is dead.
-        if (!m_CardButton.m_IsDead && m_Squad != null && m_Squad.IsDead()) {
+        if (!m_CardButton.isDead && m_Squad != null && m_Squad.IsDead()) {
             m_CardButton.MarkDead();
             PirateEventCreator.CardDie(m_CardButton.GetCardName().ToString(),PirateEventCreator.CardAction.DIED.ToString());
         }
+    }
+
+    /// <summary>
+    /// Drops the plan this card queued with OnPush, so a later tap on the spawn zone does not
+    /// deploy it; a plan queued by another card is left alone.
+    /// </summary>
+    internal void Deactivate()
+    {
+        if (m_SquadBuilder == null || m_CardButton == null) {
+            return;
+        }
+        if (m_SquadBuilder.squadCardName != m_CardButton.GetCardName()) {
+            return;
+        }
+        m_SquadBuilder.RemoveMembers();
+        m_SquadMemberAmount = 0;
+        m_SquadBuilder.onSquadSpawned -= UpdateSquadRefOnSpawned;
     }
 
     internal void SelectSquadByReleasingButton()
@@ -97,7 +114,7 @@ public class SquadBuilderButton : MonoBehaviour
     private void OnSquadButtonReset()
     {
         if (m_CardButton) {
-            m_CardButton.ResetCard();
+            m_CardButton.ResetStatus();
         }
     }
 

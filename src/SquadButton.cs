@@ -208,7 +208,7 @@ public class SquadButton : UIDragDropItem
 				UISprite sprite = go.GetComponentInChildren<UISprite>();
 				if (sprite) 
 				{
-					sprite.spriteName = UnitManager.Instance.GetUnitSpriteName(type);
+					sprite.spriteName = UnitManager.Instance.UnitIconTexture(type);
 				}
 
 				UnitInfo info = new UnitInfo();

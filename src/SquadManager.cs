@@ -681,7 +681,7 @@ public class SquadManager : MonoBehaviour
 
         if (RaidManager.Instance)
         {
-            RaidManager.Instance.kgn();
+            RaidManager.Instance.RequestBattleEnd();
         }
     }
 

@@ -313,11 +313,19 @@ public class SquadMemberAI : BaseSoldierAI
 		{
 			return;
 		}
-		if (ReplayManager.Instance.IsPlayingBack())
+		if (ReplayManager.Instance.IsReplaying())
 		{
 			UpdateReplayAnimation();
 		}
 		FSM.Update(deltaTime);
+	}
+
+	/// <summary>
+	/// Ends a running stun at once.
+	/// </summary>
+	internal void UnStun()
+	{
+		stunned = false;
 	}
 
 	public void ReplayStateChange()
@@ -400,7 +408,7 @@ public class SquadMemberAI : BaseSoldierAI
 
 	public override void Takehit(int damage, eWeaponTypes weaponType, GameObject attacker = null, bool showEffects = true, bool forceHit = false)
 	{
-		if (RaidManager.Instance.IsMultiplayerMP() || m_bDead)
+		if (RaidManager.Instance.IsActiveCondition() || m_bDead)
 		{
 			return;
 		}
@@ -417,10 +425,10 @@ public class SquadMemberAI : BaseSoldierAI
 					LeaderManager.Instance.SetLeaderRespawnTime();
 				}
 			}
-			// An OwningPlayerId of 0 means there is no player card to credit with the loss.
-			if (m_Squad != null && m_Squad.OwningPlayerId != 0)
+			// A squad without a card name has no player card to credit with the loss.
+			if (m_Squad != null && m_Squad.m_CardName != eCardName.NONE)
 			{
-				PlayerCard playerCardById = CardManager.GetPlayerCardById(m_Squad.OwningPlayerId);
+				PlayerCard playerCardById = CardManager.GetPlayerCardWithName(m_Squad.m_CardName);
 				if (playerCardById != null)
 				{
 					playerCardById.AddDamage(unitType, 1);
@@ -692,7 +700,7 @@ public class SquadMemberAI : BaseSoldierAI
 		}
 		if (ReplayManager.Instance.IsRecording() && m_Squad.GetTarget() != null)
 		{
-			ReplayManager.Instance.AddAttackEvent(new AttackUnitEvent(base.cachedGameObject, m_Squad.GetTarget().TargetGameObject));
+			ReplayManager.Instance.RecordEvent(new AttackUnitEvent(base.cachedGameObject, m_Squad.GetTarget().TargetGameObject));
 		}
 	}
 

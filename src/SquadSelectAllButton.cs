@@ -8,7 +8,7 @@ public class SquadSelectAllButton : MonoBehaviour
 		if ((bool) BattleControl.Instance)
 		{
 			SquadManager.Instance.SelectAllSquads(true);
-			BattleControl.Instance.OnDeploySquads();
+			BattleControl.Instance.HandleCardsSelectionEvent();
 		}
 	}
 }

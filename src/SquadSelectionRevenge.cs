@@ -9,7 +9,7 @@ public class SquadSelectionRevenge : MonoBehaviour
     private void OnClick()
     {
         if (ParentSquadSelectionScreen != null)
-            ParentSquadSelectionScreen.OnClickNext();
+            ParentSquadSelectionScreen.StoreBattleDeck();
         if (friendStrongholdParent != null)
             friendStrongholdParent.SquadSelectScreenUp();
     }

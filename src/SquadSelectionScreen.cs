@@ -688,15 +688,13 @@ public class SquadSelectionScreen : MonoBehaviour
 				skullForSeconds += heal_price.Get( InGameCurrency.SKULLS );
 
 				var cost_gold = heal_price.Get( InGameCurrency.GOLD );
-				skullForSeconds += NetworkManager.Instance.ResourceToSkulls(
-					cost_gold,
-					NetworkManager.ResourceToSkullsType.GOLD
+				skullForSeconds += NetworkManager.Instance.ResourceToSkulls(NetworkManager.ResourceToSkullsType.GOLD,
+					cost_gold
 				);
 				
 				var cost_rum = heal_price.Get( InGameCurrency.RUM );
-				skullForSeconds += NetworkManager.Instance.ResourceToSkulls(
-					cost_rum, 
-					NetworkManager.ResourceToSkullsType .RUM
+				skullForSeconds += NetworkManager.Instance.ResourceToSkulls(NetworkManager.ResourceToSkullsType .RUM, 
+					cost_rum
 				);
 			}
 			
@@ -707,10 +705,7 @@ public class SquadSelectionScreen : MonoBehaviour
 			addedCards.Add( cardName );
 		}
 
-		skullForSeconds += NetworkManager.Instance.TimeToSkulls(
-					totalTime.TotalMinutes,
-					false
-				);
+		skullForSeconds += NetworkManager.Instance.ResourceToSkulls(NetworkManager.ResourceToSkullsType.TIME, totalTime.TotalMinutes * 60);
 
 
 		PriceData totalPrice = new PriceData();
@@ -893,15 +888,13 @@ public class SquadSelectionScreen : MonoBehaviour
 						healSkulls += cardPrice.Get(InGameCurrency.SKULLS);
 
 						var cost_gold = cardPrice.Get( InGameCurrency.GOLD );
-						healSkulls += NetworkManager.Instance.ResourceToSkulls(
-							cost_gold,
-							NetworkManager.ResourceToSkullsType.GOLD
+						healSkulls += NetworkManager.Instance.ResourceToSkulls(NetworkManager.ResourceToSkullsType.GOLD,
+							cost_gold
 						);
 						
 						var cost_rum = cardPrice.Get( InGameCurrency.RUM );
-						healSkulls += NetworkManager.Instance.ResourceToSkulls(
-							cost_rum, 
-							NetworkManager.ResourceToSkullsType .RUM
+						healSkulls += NetworkManager.Instance.ResourceToSkulls(NetworkManager.ResourceToSkullsType .RUM, 
+							cost_rum
 						);
 					}
 				}
@@ -931,10 +924,7 @@ public class SquadSelectionScreen : MonoBehaviour
 							
 				// Time cost is added only when the label exists, and the label shows the free text
 				// when the total is zero.
-				healSkulls += NetworkManager.Instance.TimeToSkulls(
-							totalTime.TotalMinutes,
-							false
-				);
+				healSkulls += NetworkManager.Instance.ResourceToSkulls(NetworkManager.ResourceToSkullsType.TIME, totalTime.TotalMinutes * 60);
 				
 				stringCache.Length = 0;
 				if ( healSkulls > 0 )

@@ -53,7 +53,7 @@ public class StartRaidCampMission : MonoBehaviour
 					if(item != null) {
 						if(item.parentPanel != null) {
 							// Call cancel with item
-							item.parentPanel.OnCancelMission(item.missionId, item);
+							item.parentPanel.cancelMission(item.missionId, item);
 						}
 					}
 				
@@ -80,7 +80,7 @@ public class StartRaidCampMission : MonoBehaviour
 				if(item != null) {
 					if(item.parentPanel != null) {
 						// Call start with item
-						item.parentPanel.OnStartMission(item.missionId, item);
+						item.parentPanel.queueMission(item.missionId, item);
 					}
 				}
 			}

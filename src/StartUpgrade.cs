@@ -99,16 +99,16 @@ public class StartUpgrade : MonoBehaviour
 			
 			if(canUpgrade)
 			{
-				yield return StartCoroutine(BuildingManager.Instance.UpgradeMaterials(buliding.buildingType, buliding.Level+1));
+				yield return StartCoroutine(BuildingManager.Instance.TryPayForBuild(buliding.buildingType, buliding.Level+1));
 				
-				if(BuildingManager.Instance.HasResources(buliding.buildingType, buliding.Level+1))
+				if(BuildingManager.Instance.CanAfford(buliding.buildingType, buliding.Level+1))
 				{
 					// Player has the resources but needs a free carpenter
 					canUpgrade = BuildingManager.Instance.IsCarpenterAvailable(buliding.buildingType);	
 				
 					if(!canUpgrade)
 					{
-						GUIManager.Instance.TriggerNotification("Stronghold_Carpenters_Busy");
+						GUIManager.Instance.PlayHudAnimation("Stronghold_Carpenters_Busy");
 						GUIManager.Instance.ShowNotEnoughCarpentersDialog();
 						
 						while(GUIManager.Instance.NotEnoughCarpentersDialogOpen)
@@ -124,7 +124,7 @@ public class StartUpgrade : MonoBehaviour
 					yield break;
 				
 				// check if still has enough resources
-				if(!BuildingManager.Instance.HasResources(buliding.buildingType, buliding.Level+1))
+				if(!BuildingManager.Instance.CanAfford(buliding.buildingType, buliding.Level+1))
 					yield break;
 				
 				// Upgrade building

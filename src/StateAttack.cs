@@ -13,7 +13,7 @@ public class StateAttack : FSMState<SquadMemberAI, SquadMemberAI.States>
 		
 		// if raid is completed from some game logic outside of unit brain, we do not hear the broadcast message
 		// so we need to check once here
-		if(RaidManager.Instance.IsRaidCompleted()) 
+		if(RaidManager.Instance.ConditionToSimulateDestroy(false)) 
 		{
 			entity.ChangeState(SquadMemberAI.States.FindPath);
 		}
@@ -28,7 +28,7 @@ public class StateAttack : FSMState<SquadMemberAI, SquadMemberAI.States>
 		
 		// if raid is completed from some game logic outside of unit brain, we do not hear the broadcast message
 		// so we need to check once here to make sure we can proceed
-		if(RaidManager.Instance.IsRaidCompleted())
+		if(RaidManager.Instance.ConditionToSimulateDestroy(false))
 		{
 			entity.ChangeState(SquadMemberAI.States.FindPath);
 			return;

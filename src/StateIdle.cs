@@ -39,7 +39,7 @@ public class StateIdle : FSMState<SquadMemberAI, SquadMemberAI.States> {
 		if (nav != null && nav.pathPending)
 		{
 			// We'd better wait for path calculation first
-			if (!ReplayManager.Instance.IsPlaying())
+			if (!ReplayManager.Instance.IsReplaying())
 			{
 				entity.ChangeState(SquadMemberAI.States.FindPath);
 			}

@@ -42,7 +42,7 @@ public class StateRetreat : FSMState<SquadMemberAI, SquadMemberAI.States> {
 				Vector3 targetPos = (Vector3)SpawnZone.instance.GetRetreatTargetPoint(entity.cachedTransform.position);
 				// Recorded replay target is lifted 4 units and clamped to a height of 12 to 20.
 				targetPos.y = Mathf.Min(20f, Mathf.Max(12f, targetPos.y + 4f));
-				ReplayManager.Instance.AddEvent(new MoveToUnitEvent(entity.gameObject, targetPos, true));
+				ReplayManager.Instance.RecordEvent(new MoveToUnitEvent(entity.gameObject, targetPos, true));
 			}
 			return;
 		}

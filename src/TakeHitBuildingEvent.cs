@@ -20,6 +20,12 @@ public class TakeHitBuildingEvent : ReplayEvent
 		this.m_AttackerWeapon = attackerWeapon;
 	}
 
+	// Built from saved JSON when a downloaded replay is loaded.
+	public TakeHitBuildingEvent(JSONObject json)
+	{
+		Load(json);
+	}
+
 	/// <summary>
 	///   <para>Play the event.</para>
 	/// </summary>

@@ -18,6 +18,12 @@ public class TakeHitUnitEvent : ReplayEvent
 		m_Force = force;
 	}
 
+	// Built from saved JSON when a downloaded replay is loaded.
+	public TakeHitUnitEvent(JSONObject json)
+	{
+		Load(json);
+	}
+
 	public override void Execute()
 	{
 		GameObject objectByIndex = m_Record.GetObjectByIndex(m_KillerIdx);

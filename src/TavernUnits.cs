@@ -35,7 +35,7 @@ public class TavernUnits : MonoBehaviour
 	{
 		int count = 0;
 		
-		foreach (var unit in UnitManager.Instance.unitDict)
+		foreach (var unit in UnitManager.Instance.mUnitData)
 		{
 			// Only types with a positive count get a slot, but every count goes into the
 			// population total.
@@ -90,7 +90,7 @@ public class TavernUnits : MonoBehaviour
 	          }
 	        if (info.Unit)
 	          {
-	              info.Unit.spriteName = UnitManager.Instance.GetUnitIconNameByType(currType);
+	              info.Unit.spriteName = UnitManager.Instance.UnitTavernTexture(currType);
 	          }
 	        // Cannons and catapults use the big shadow; every other type uses the small one.
 	        bool bUsesBigShadow = (currType == UnitTypes.CANNON_UNIT || currType == UnitTypes.CATAPULT_UNIT);

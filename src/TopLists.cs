@@ -68,7 +68,7 @@ public class TopLists : BaseTribePanel {
 		NGUITools.SetActive(list, true);
 		NGUITools.SetActive(LocalButton, false);
 
-		NetworkManager.Instance.SendRequest(new HttpRequest(
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(
 			"/top_local_list/" + GameManager.Instance.GetPlayerID(),
 			null,
 			OnLocalListInfo,
@@ -120,13 +120,13 @@ public class TopLists : BaseTribePanel {
 	void OnDestroy() {
 		if (pendingRequestId != -1) {
 			if (NetworkManager.Instance) {
-				NetworkManager.Instance.CancelRequest(pendingRequestId);
+				NetworkManager.Instance.CancelNetworkRequest(pendingRequestId);
 			}
 			pendingRequestId = -1;
 		}
 		if (currentRequestId != -1) {
 			if (NetworkManager.Instance) {
-				NetworkManager.Instance.CancelRequest(currentRequestId);
+				NetworkManager.Instance.CancelNetworkRequest(currentRequestId);
 			}
 			currentRequestId = -1;
 		}
@@ -199,7 +199,7 @@ public class TopLists : BaseTribePanel {
 								if (entry.tribeId != string.Empty) {
 									// Each row fetches its emblem separately. The loader keeps the
 									// row so the emblem can be applied when the reply arrives.
-									NetworkManager.Instance.SendRequest(new TribeClanRequest(entry.tribeId, true, loader.OnTribeReceived));
+									NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(entry.tribeId, true, loader.OnTribeReceived));
 								} else {
 									// Rows without a tribe show a placeholder name and a faded
 									// emblem at alpha 0.2.
@@ -315,11 +315,11 @@ public class TopLists : BaseTribePanel {
 
 		// Any earlier list request is cancelled before a new one is sent.
 		if (currentRequestId != -1) {
-			NetworkManager.Instance.CancelRequest(currentRequestId);
+			NetworkManager.Instance.CancelNetworkRequest(currentRequestId);
 		}
 
 		if (type == TopListType.TRIBES) {
-			currentRequestId = NetworkManager.Instance.SendRequest(new TopListRequest(
+			currentRequestId = NetworkManager.Instance.BeginNetworkRequest(new CachedPathRequest(
 				"tribes",
 				120,
 				delegate(string addr) {
@@ -331,7 +331,7 @@ public class TopLists : BaseTribePanel {
 
 					// Responses that are not the most recent request are dropped, so a slow
 					// earlier category load cannot overwrite a newer one.
-					if (currentRequestId != -1 && NetworkManager.Instance.lastrequestid != currentRequestId) {
+					if (currentRequestId != -1 && NetworkManager.Instance.lastRequestId != currentRequestId) {
 						// It's NOT the latest request ... and it's NOT the one we're looking for...
 						return;
 					}
@@ -366,7 +366,7 @@ public class TopLists : BaseTribePanel {
 
 					if (GameManager.Instance.GetTribeID() != string.Empty) {
 						string url = "/triberank/" + GameManager.Instance.GetTribeID();
-						NetworkManager.Instance.SendRequest(new HttpRequest(url, null,
+						NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(url, null,
 						                                        delegate(string obj) {
 
 							JSONObject jsonTribe = new JSONObject(obj);
@@ -391,7 +391,7 @@ public class TopLists : BaseTribePanel {
 			// The player's own rank is requested only when they have a lighthouse.
 			parameters.Add("getRank", BuildingManager.Instance.HasLighthouse() ? "1" : "0");
 
-			currentRequestId = NetworkManager.Instance.SendRequest(new TopListRequest(
+			currentRequestId = NetworkManager.Instance.BeginNetworkRequest(new CachedPathRequest(
 				sRequestPhase,
 				GameManager.Instance.GetPlayerID(),
 				120,
@@ -408,7 +408,7 @@ public class TopLists : BaseTribePanel {
 
 					// Same stale-response guard. Here it runs after the rudder is hidden, so the
 					// spinner stops even for a dropped response.
-					if (currentRequestId != -1 && NetworkManager.Instance.lastrequestid != currentRequestId) {
+					if (currentRequestId != -1 && NetworkManager.Instance.lastRequestId != currentRequestId) {
 						// It's NOT the latest request ... and it's NOT the one we're looking for...
 						return;
 					}
@@ -530,7 +530,7 @@ public class TopLists : BaseTribePanel {
 	}
 
 	void MergeRows() {
-		if (currentRequestId != -1 && NetworkManager.Instance.lastrequestid != currentRequestId) {
+		if (currentRequestId != -1 && NetworkManager.Instance.lastRequestId != currentRequestId) {
 			return;
 		}
 
@@ -587,12 +587,12 @@ public class TopLists : BaseTribePanel {
 			// Every category other than global browses the "local" list.
 			string text = (selectedCategory != TopListType.GLOBAL) ? "local" : "toplist";
 			string addr = string.Format("/prev_players/{0}/{1}/{2}", GameManager.Instance.GetPlayerID(), browseStartRank, text);
-			currentRequestId = NetworkManager.Instance.SendRequest(new BrowseRequest(addr, null, delegate(string arg) {
+			currentRequestId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(addr, null, delegate(string arg) {
 				if (this == null) {
 					return;
 				}
 
-				if (currentRequestId != -1 && NetworkManager.Instance.lastrequestid != currentRequestId) {
+				if (currentRequestId != -1 && NetworkManager.Instance.lastRequestId != currentRequestId) {
 					// It's NOT the latest request ... and it's NOT the one we're looking for...
 					return;
 				}
@@ -628,12 +628,12 @@ public class TopLists : BaseTribePanel {
 		if (PayBrowseEnergy()) {
 			string text = (selectedCategory != TopListType.GLOBAL) ? "local" : "toplist";
 			string addr = string.Format("/next_players/{0}/{1}/{2}", GameManager.Instance.GetPlayerID(), browseEndRank, text);
-			currentRequestId = NetworkManager.Instance.SendRequest(new BrowseRequest(addr, null, delegate(string arg) {
+			currentRequestId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(addr, null, delegate(string arg) {
 				if (this == null) {
 					return;
 				}
 
-				if (currentRequestId != -1 && NetworkManager.Instance.lastrequestid != currentRequestId) {
+				if (currentRequestId != -1 && NetworkManager.Instance.lastRequestId != currentRequestId) {
 					// It's NOT the latest request ... and it's NOT the one we're looking for...
 					return;
 				}
@@ -755,7 +755,7 @@ public class TopLists : BaseTribePanel {
 			// Non-numeric ids are hashed so facebookId always holds either a number string or a
 			// hash.
 			if (!facebookId.IsNumber()) {
-				facebookId = NetworkManager.HashUserId(facebookId);
+				facebookId = NetworkManager.DecodeFromBase64(facebookId);
 			}
 		}
 
@@ -771,7 +771,7 @@ public class TopLists : BaseTribePanel {
 			res.facebookId = eBob["facebook_id"] != null ? eBob["facebook_id"].str : string.Empty;
 
 			if (!res.facebookId.IsNumber()) {
-				res.facebookId = NetworkManager.HashUserId(res.facebookId);
+				res.facebookId = NetworkManager.DecodeFromBase64(res.facebookId);
 			}
 			return res;
 		}

@@ -124,7 +124,7 @@ public class TrainingQueue
         // the cards already there.
         if (mUnitQueue.Count == 0)
         {
-            mUnitQueueNextTime = NetworkManager.getTime().AddSeconds((double)CardManager.GetTrainingTime(type));
+            mUnitQueueNextTime = NetworkManager.GetCurrentUTCTime().AddSeconds((double)CardManager.GetTrainingTime(type));
         }
         bool bAdded = false;
 		// Adds one to the existing item of the same type wherever it sits, so a repeated type does
@@ -215,7 +215,7 @@ public class TrainingQueue
         }
         else
         {
-            mUnitQueueNextTime = NetworkManager.getTime();
+            mUnitQueueNextTime = NetworkManager.GetCurrentUTCTime();
         }
         return true;
     }
@@ -276,7 +276,7 @@ public class TrainingQueue
         }
 
         mUnitQueue.Clear();
-        mUnitQueueNextTime = NetworkManager.getTime();
+        mUnitQueueNextTime = NetworkManager.GetCurrentUTCTime();
         return true;
     }
 
@@ -327,11 +327,11 @@ public class TrainingQueue
                     if (mUnitQueue.Count > 0)
                     {
                         eCardName card_type = mUnitQueue.First.Value.type;
-                        mUnitQueueNextTime = NetworkManager.getTime().AddSeconds(CardManager.GetTrainingTime(card_type));
+                        mUnitQueueNextTime = NetworkManager.GetCurrentUTCTime().AddSeconds(CardManager.GetTrainingTime(card_type));
                     }
                     else
                     {
-                        mUnitQueueNextTime = NetworkManager.getTime();
+                        mUnitQueueNextTime = NetworkManager.GetCurrentUTCTime();
                     }
                 }
                 return true;
@@ -356,14 +356,14 @@ public class TrainingQueue
             return result;
         }
 
-        DateTime now_time = NetworkManager.getTime();
+        DateTime now_time = NetworkManager.GetCurrentUTCTime();
 
         DateTime finish_time = now_time;
 
-        result = NetworkManager.Instance.TimeDifference(this.mUnitQueueNextTime, NetworkManager.getTime());
+        result = NetworkManager.Instance.CalculateTimeSpan(this.mUnitQueueNextTime, NetworkManager.GetCurrentUTCTime());
         finish_time = finish_time.AddSeconds(result.TotalSeconds);
 
-        result = NetworkManager.Instance.TimeDifference(finish_time, now_time);
+        result = NetworkManager.Instance.CalculateTimeSpan(finish_time, now_time);
 
         return result;
     }
@@ -382,7 +382,7 @@ public class TrainingQueue
             return result;
         }
 
-        DateTime now_time = NetworkManager.getTime();
+        DateTime now_time = NetworkManager.GetCurrentUTCTime();
 
         DateTime finish_time = now_time;
 
@@ -395,7 +395,7 @@ public class TrainingQueue
             {
                 if (!force)
                 {
-                    result = NetworkManager.Instance.TimeDifference(this.mUnitQueueNextTime, NetworkManager.getTime());
+                    result = NetworkManager.Instance.CalculateTimeSpan(this.mUnitQueueNextTime, NetworkManager.GetCurrentUTCTime());
                     // A finish time already passed adds nothing instead of a negative amount.
                     if (result.TotalSeconds > 0.0)
                         totalSeconds += result.TotalSeconds;
@@ -426,7 +426,7 @@ public class TrainingQueue
 
         finish_time = now_time.AddSeconds(totalSeconds);
 
-        result = NetworkManager.Instance.TimeDifference(finish_time, now_time);
+        result = NetworkManager.Instance.CalculateTimeSpan(finish_time, now_time);
 
         return result;
     }
@@ -443,7 +443,7 @@ public class TrainingQueue
             return result;
         }
 
-        DateTime now_time = NetworkManager.getTime();
+        DateTime now_time = NetworkManager.GetCurrentUTCTime();
 
         DateTime finish_time = now_time;
 
@@ -453,7 +453,7 @@ public class TrainingQueue
             finish_time = finish_time.AddSeconds((double)UnityEngine.Mathf.Max(0f, time));
         }
 
-        result = NetworkManager.Instance.TimeDifference(finish_time, now_time);
+        result = NetworkManager.Instance.CalculateTimeSpan(finish_time, now_time);
 
         return result;
     }

@@ -60,18 +60,18 @@ public class TreasurePickup : Pickup
     protected override void Collect(TouchableObject touchedObject)
     {
 		// Collecting does nothing while a replay is running, so rewards are not granted again.
-		if(ReplayManager.Instance.IsRunningReplay())
+		if(ReplayManager.Instance.IsReplaying())
 			return;
 	
-        if (ReplayManager.Instance.isPlaying())
+        if (ReplayManager.Instance.IsRecording())
         {
-            ReplayManager.Instance.playbackEvent(new CollectPickupEvent(gameObject, m_GoldAmount, m_OtherAmount));
+            ReplayManager.Instance.RecordEvent(new CollectPickupEvent(gameObject, m_GoldAmount, m_OtherAmount));
         }
         if (this.m_GoldAmount > 0)
         {
             if ((bool)RaidManager.Instance)
             {
-                RaidManager.Instance.collect_gold_in_raid(this.m_GoldAmount);
+                RaidManager.Instance.IncreaseBonusGold(this.m_GoldAmount);
             }
             if ((bool)MissionManager.Instance)
             {
@@ -83,8 +83,8 @@ public class TreasurePickup : Pickup
             GameManager.Instance.GiveReward(RewardEventTypes.CHEST, this.m_OtherAmount);
             // This branch uses GameManager and RaidManager without the presence checks that the
             // gold branch makes.
-            RaidManager.Instance.collect_cash_in_raid(this.m_OtherAmount);
-            RaidManager.Instance.AddCoinsCollectedAfterAttack();
+            RaidManager.Instance.IncreaseGemsLooted(this.m_OtherAmount);
+            RaidManager.Instance.IncreaseDestroyedPearl();
         }
         this.CollectFX(this.m_GoldAmount, this.m_OtherAmount);
         SquadManager.Instance.cancelTouch = true;

@@ -51,7 +51,7 @@ public struct TribeBasicInfo
         _obj.GetField(ref nm, "name");
         // The name arrives Base64-encoded. If the field is absent, the empty string is what gets
         // decoded.
-        name = NetworkManager.Base64Decode(nm);
+        name = NetworkManager.DecodeFromBase64(nm);
         primaryColor = pColor;
         secondaryColor = sColor;
         this.role = role;

@@ -45,7 +45,7 @@ public class TribeChatDonation : MonoBehaviour
     {
         // Hides the button at once so a second click cannot send a duplicate request while the
         // first is pending.
-        NetworkManager.Instance.GetRequest(new NetworkRequest("/gang_consumable/id/" + itemID, null, ModifyRequest, false));
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/gang_consumable/id/" + itemID, null, ModifyRequest, false));
         NGUITools.SetActive(DonateButton, false);
     }
 
@@ -66,8 +66,8 @@ public class TribeChatDonation : MonoBehaviour
         SetLabel(holderTrans, "Name", chatItem.sender);
         StartCoroutine(SetRole(false));
 
-        DateTime sent = NetworkManager.FromUnixTime(chatItem.date);
-        TimeSpan timeLeft = NetworkManager.Now() - sent;
+        DateTime sent = NetworkManager.UnixTimeStampToDateTime(chatItem.date);
+        TimeSpan timeLeft = NetworkManager.GetCurrentUTCTime() - sent;
         StringBuilder timeLeftSB = new StringBuilder();
         ToolKit.TimeLeftToString(timeLeft, ref timeLeftSB);
 

@@ -61,8 +61,8 @@ public class TribeChatHandler : ChatHandler
         {
             roleLoadingCompleted = false;
             // Load all roles.
-            GangRequest request = new GangRequest(GameManager.Instance.GetGang(), false, (m) => ProcessRoles(m));
-            NetworkManager.Instance.AddRequest(request);
+            GangRequest request = new TribeRequest(GameManager.Instance.GetGang(), false, (m) => ProcessRoles(m));
+            NetworkManager.Instance.BeginNetworkRequest(request);
         }
         else
         {
@@ -81,11 +81,11 @@ public class TribeChatHandler : ChatHandler
             roleLoadingCompleted = false;
             powerUpRequestLoadingCompleted = false;
             // Load all roles.
-            GangRequest request = new GangRequest(GameManager.Instance.GetGang(), false, (m) => ProcessRoles(m));
-            NetworkManager.Instance.AddRequest(request);
+            GangRequest request = new TribeRequest(GameManager.Instance.GetGang(), false, (m) => ProcessRoles(m));
+            NetworkManager.Instance.BeginNetworkRequest(request);
             
             // load all request for alchemy from your tribe.
-            NetworkManager.Instance.AddRequest(new Request("/gang_consumable/all/" + GameManager.Instance.GetGang(), null,
+            NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/gang_consumable/all/" + GameManager.Instance.GetGang(), null,
                                         delegate(string result)
                 {
                     // Server callbacks can arrive after this object is destroyed; Unity's
@@ -226,7 +226,7 @@ public class TribeChatHandler : ChatHandler
             
         // On a miss, onResult runs later from the network callback rather than straight away, and
         // the answer is cached under the requested id.
-        NetworkManager.Instance.AddRequest(new Request("/gang_consumable/id/" + id, null, delegate(string result)
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/gang_consumable/id/" + id, null, delegate(string result)
         {
             DonationRequest data = new DonationRequest(new JSONObject(result));
             donationDataStorage[id] = data;
@@ -304,9 +304,9 @@ public class TribeChatHandler : ChatHandler
             // A request with no "sent" field is stamped with the current server time, so its age
             // shows as zero.
             if (string.IsNullOrEmpty(sentDate))
-                sent = NetworkManager.GetServerTime();
+                sent = NetworkManager.GetCurrentUTCTime();
             else
-                sent = NetworkManager.Time(sentDate);
+                sent = NetworkManager.UnixTimeStampToDateTime(sentDate);
 
             donations = new Dictionary<string, PowerupType>();
             if (data["donations"] != null)

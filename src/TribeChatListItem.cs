@@ -112,7 +112,7 @@ public class TribeChatListItem : BaseTribePanel
         JSONObject data = new JSONObject(JSONObject.Type.OBJECT);
         data.AddField("senderid", targetPlayerId);
         data.AddField("message", message);
-        NetworkManager.Instance.AddRequest(new Request("/report/" + GameManager.Instance.GetPlayerId(), new System.Collections.Hashtable { { "data", data.Print(false) } }, null));
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/report/" + GameManager.Instance.GetPlayerId(), new System.Collections.Hashtable { { "data", data.Print(false) } }, null));
         
         if (ReportButton && ReportButtonBackGround)
             ReportButtonBackGround.color = Color.grey;
@@ -128,7 +128,7 @@ public class TribeChatListItem : BaseTribePanel
 
     private void OnPlayerInfoButton(GameObject go)
     {
-        GUIManager.Instance.ShowPlayerInfo(targetPlayerId);// React to player info request.
+        GUIManager.Instance.ShowPlayerProfile(targetPlayerId);// React to player info request.
         
     }
 
@@ -166,7 +166,7 @@ public class TribeChatListItem : BaseTribePanel
             }
             else
             {
-                GUIManager.Instance.ViewGangProfile(GameManager.Instance.GetGang(), PanelContainer.ContainerID.GANGPROFILE);
+                GUIManager.Instance.ShowProfile(GameManager.Instance.GetGang(), PanelContainer.ContainerID.GANGPROFILE);
             }
         }
         else
@@ -310,7 +310,7 @@ public class TribeChatListItem : BaseTribePanel
             {
                 if (NetworkManager.Instance)
                 {
-                    NetworkManager.Instance.AddPlayerDataRequest(new PublicPlayerDataRequest(item.senderId, false, delegate(string result)
+                    NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(item.senderId, false, delegate(string result)
                     {
                         if (this == null) return; // protection against destroyed scene objects getting restarted
 
@@ -530,10 +530,10 @@ public class TribeChatListItem : BaseTribePanel
         StartCoroutine(SetRole(false));
         
         // Create timestamp.
-        DateTime dateCreated = NetworkManager.Time(item.date);
+        DateTime dateCreated = NetworkManager.UnixTimeStampToDateTime(item.date);
         // The age shown is measured against server time rather than device time, so a wrong device
         // clock does not change it.
-        TimeSpan timeSinceAlchemyRequestSent = NetworkManager.GetServerTime() - dateCreated;
+        TimeSpan timeSinceAlchemyRequestSent = NetworkManager.GetCurrentUTCTime() - dateCreated;
         System.Text.StringBuilder str = new System.Text.StringBuilder();
         ToolKit.TimeLeftToString(timeSinceAlchemyRequestSent, ref str);
         SetLabel(chat, "Timestamp", str.ToString());

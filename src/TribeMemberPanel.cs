@@ -43,7 +43,7 @@ public class TribeMemberPanel : MonoBehaviour
 			{
 				if(NetworkManager.Instance)
 				{
-					NetworkManager.Instance.CancelHttpRequest(_playerActiveHttpRequestId);
+					NetworkManager.Instance.CancelNetworkRequest(_playerActiveHttpRequestId);
 				}
 			}
 
@@ -174,7 +174,7 @@ public class TribeMemberPanel : MonoBehaviour
 				{
 					if(NetworkManager.Instance != null)
 					{
-						_playerActiveHttpRequestId = NetworkManager.Instance.BellevexRequest(new BellevexApiRequest("/playeractive/" + PlayerId, null, OnPlayerActiveCallback, false, 0));
+						_playerActiveHttpRequestId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/playeractive/" + PlayerId, null, OnPlayerActiveCallback, false, 0));
 					}
 					// The 30 second wait follows each request; while one is pending the loop
 					// yields every frame until the reply arrives.

@@ -11,14 +11,14 @@ internal sealed class TribeRequest : NetworkRequest
 	{
 		this.tribeId = tribeId;
 		this.useCache = useCache;
-		this.za = "/tribes/" + tribeId;
-		this.zb = null;
-		this.zc = false;
-		this.zf += callback;
-		this.zh();
+		this.Endpoint = "/tribes/" + tribeId;
+		this.Parameters = null;
+		this.Silent = false;
+		this.Callback += callback;
+		this.Enqueue();
 	}
 
-	internal override int Fetch()
+	internal override int SendRequest()
 	{
 		// The key is the bare tribe id, with no "cache_" prefix. useCache only skips reading the
 		// cache.
@@ -27,7 +27,7 @@ internal sealed class TribeRequest : NetworkRequest
 			this.OnResponse(Cache.Get(this.tribeId));
 			return -1;
 		}
-		return NetworkManager.Instance.igq(this.za, this.zb, new Action<string>(this.OnNetworkResponse), this.zc, false, 0, false);
+		return NetworkManager.Instance.BeginNetworkRequest(this.Endpoint, this.Parameters, new Action<string>(this.OnNetworkResponse), this.Silent, false, 0, false);
 	}
 
 	private void OnNetworkResponse(string response)
@@ -44,9 +44,9 @@ internal sealed class TribeRequest : NetworkRequest
 	protected override void OnResponse(string response)
 	{
 		base.OnResponse(response);
-		if (this.zf != null)
+		if (this.Callback != null)
 		{
-			this.zf(response);
+			this.Callback(response);
 		}
 	}
 }

@@ -193,7 +193,7 @@ public partial class Tribes : BaseTribePanel
 
 		// The request id is kept so OnDestroy can cancel it and so the join-button coroutine can
 		// wait on it. OnGetTribeContainerId sets it back to -1 when the answer arrives.
-		this.currentTribeMessageRecieved = NetworkManager.Instance.tribeMessage(new GetContainerItemCount(GameManager.Instance.GetUser(), false, OnGetTribeContainerId));
+		this.currentTribeMessageRecieved = NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(GameManager.Instance.GetUser(), false, OnGetTribeContainerId));
 		SetLanguages();
 	}
 
@@ -276,7 +276,7 @@ public partial class Tribes : BaseTribePanel
 
 		if ((bool)NetworkManager.Instance)
 		{
-			NetworkManager.Instance.cancelTribeMessage(this.currentTribeMessageRecieved);
+			NetworkManager.Instance.CancelNetworkRequest(this.currentTribeMessageRecieved);
 		}
 	}
 
@@ -320,7 +320,7 @@ public partial class Tribes : BaseTribePanel
 			JSONObject jSONObject = new JSONObject(JSONObject.Type.OBJECT);
 			jSONObject.AddField("action", "requestjoin");
 			jSONObject.AddField("playerid", GameManager.Instance.GetUser());
-			NetworkManager.Instance.tribeMessage(new PostTribeItem(tribeId, new Hashtable
+			NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(tribeId, new Hashtable
 			{
 				{
 					"data",
@@ -340,14 +340,14 @@ public partial class Tribes : BaseTribePanel
 		}
 
 		int num = 0;
-		string arg = NetworkManager.CleanText((!(this.nameBoxText != null)) ? string.Empty : this.nameBoxText.text);
+		string arg = NetworkManager.SanitizeText((!(this.nameBoxText != null)) ? string.Empty : this.nameBoxText.text);
 
 		if (string.IsNullOrEmpty(arg))
 		{
 			string title = Language.Get("ERROR_GANG_NAME_EMPTY", "Errors");
 			GUIManager.Instance.ShowImportantMessage(title);
 		}
-		else if (NetworkManager.Instance.ContainsProfanity(arg))
+		else if (NetworkManager.Instance.HasBadWords(arg))
 		{
 			string title2 = Language.Get("ERROR_GANG_NAME_CONTAINS_BAD_WORDS", "Errors");
 			GUIManager.Instance.ShowImportantMessage(title2);
@@ -356,9 +356,9 @@ public partial class Tribes : BaseTribePanel
 		{
 			// The description is URL-encoded before the profanity check and before sending.
 			// OnShowTribeInfo and OnTribeApplicationCallback decode it with UrlDecode.
-			string text = NetworkManager.UrlEncode(GetLabel("CreateTribe/DescriptionBox/Label"));
+			string text = NetworkManager.EscapeUrl(GetLabel("CreateTribe/DescriptionBox/Label"));
 
-			if (NetworkManager.Instance.ContainsProfanity(text))
+			if (NetworkManager.Instance.HasBadWords(text))
 			{
 				string title3 = Language.Get("ERROR_GANG_DESCRIPTION_CONTAINS_BAD_WORDS", "Errors");
 				GUIManager.Instance.ShowImportantMessage(title3);
@@ -390,7 +390,7 @@ public partial class Tribes : BaseTribePanel
 				jSONObject.AddField("apply_notority_req", num);
 
 				// The returned id is what the double-submit guard above checks.
-				currentTribeMessageSent = NetworkManager.Instance.tribeMessage(new TribeRequest("/tribes", new Hashtable
+				currentTribeMessageSent = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tribes", new Hashtable
 				{
 					{ "id", GameManager.Instance.GetUser() },
 					{ "data", jSONObject.Print(false) }
@@ -419,11 +419,11 @@ public partial class Tribes : BaseTribePanel
 		this.currentUpdateNameLabel = text;
 		this.currentUpdateDescLabel = text2;
 
-		string str = NetworkManager.CleanText(text);
+		string str = NetworkManager.SanitizeText(text);
 		if ((bool)this.GangNameLabel)
 		{
 			// fixFormatSymbols takes the string by ref and may change it.
-			this.GangNameLabel.text = NetworkManager.Instance.fixFormatSymbols(ref str);
+			this.GangNameLabel.text = NetworkManager.Instance.CensorText(ref str);
 		}
 	}
 
@@ -497,7 +497,7 @@ public partial class Tribes : BaseTribePanel
 			NGUITools.SetActive(this.cancelButton, true);
 			NGUITools.SetActive(this.nameBox, false);
 			// Loads the current gang settings into the editor through OnTribeApplicationCallback.
-			NetworkManager.Instance.tribeRequest(new GetTribeItem(GameManager.Instance.GetTribeId(), false, OnTribeApplicationCallback));
+			NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(GameManager.Instance.GetTribeId(), false, OnTribeApplicationCallback));
 		}
 		else
 		{
@@ -683,23 +683,23 @@ public partial class Tribes : BaseTribePanel
 	private void OnChangeValuesApply(GameObject go)
 	{
 		string text = (!(this.nameBoxText != null)) ? string.Empty : this.nameBoxText.text;
-		string arg = NetworkManager.CleanText(text);
+		string arg = NetworkManager.SanitizeText(text);
 
 		if (string.IsNullOrEmpty(arg))
 		{
 			string title = Language.Get("ERROR_GANG_NAME_EMPTY", "Errors");
 			GUIManager.Instance.ShowImportantMessage(title);
 		}
-		else if (NetworkManager.Instance.ContainsProfanity(arg))
+		else if (NetworkManager.Instance.HasBadWords(arg))
 		{
 			string title2 = Language.Get("ERROR_GANG_NAME_CONTAINS_BAD_WORDS", "Errors");
 			GUIManager.Instance.ShowImportantMessage(title2);
 		}
 		else
 		{
-			string text2 = NetworkManager.UrlEncode(this.GetLabel("CreateTribe/DescriptionBox/Label"));
+			string text2 = NetworkManager.EscapeUrl(this.GetLabel("CreateTribe/DescriptionBox/Label"));
 
-			if (NetworkManager.Instance.ContainsProfanity(text2))
+			if (NetworkManager.Instance.HasBadWords(text2))
 			{
 				string title3 = Language.Get("ERROR_GANG_DESCRIPTION_CONTAINS_BAD_WORDS", "Errors");
 				GUIManager.Instance.ShowImportantMessage(title3);
@@ -726,7 +726,7 @@ public partial class Tribes : BaseTribePanel
 				jSONObject.AddField("gang_type", this.gangType);
 				jSONObject.AddField("apply_notority_req", num);
 				jSONObject.AddField("playerid", GameManager.Instance.GetUser());
-				NetworkManager.Instance.tribeMessage(new PostTribeItem(this.currentTribeId, new Hashtable
+				NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(this.currentTribeId, new Hashtable
 				{
 					{
 						"id",
@@ -797,13 +797,13 @@ public partial class Tribes : BaseTribePanel
 		}
 		if (jSONObject.HasField("name"))
 		{
-			this.SetLabel(base.cachedTransform, "CreateTribe/NameBox/Label", NetworkManager.CleanText(this.getString(jSONObject, "name")));
+			this.SetLabel(base.cachedTransform, "CreateTribe/NameBox/Label", NetworkManager.SanitizeText(this.getString(jSONObject, "name")));
 		}
 
 		string description;
 		if (jSONObject.HasField("description"))
 		{
-			description = NetworkManager.UrlDecode(this.getString(jSONObject, "description"));
+			description = NetworkManager.UnEscapeUrl(this.getString(jSONObject, "description"));
 			description = NetworkManager.RemoveEmoji(description, "@");
 			this.descBoxText.text = description;
 		}
@@ -930,7 +930,7 @@ public partial class Tribes : BaseTribePanel
 			this.applyWidgets.Remove(go);
 			UnityEngine.Object.DestroyImmediate(go);
 			this.memberListTable.repositionNow = true;
-			NetworkManager.Instance.tribeMessage(new PostTribeItem(this.currentTribeId, new Hashtable
+			NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(this.currentTribeId, new Hashtable
 			{
 				{
 					"data",
@@ -940,7 +940,7 @@ public partial class Tribes : BaseTribePanel
 		}
 		else
 		{
-			NetworkManager.Instance.tribeMessage(new PostTribeItem(this.currentTribeId, new Hashtable
+			NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(this.currentTribeId, new Hashtable
 			{
 				{
 					"data",
@@ -965,7 +965,7 @@ public partial class Tribes : BaseTribePanel
 	{
 		// The member list is fetched again just before accepting. This checks the cap of 50
 		// against the server's current count rather than the count on screen.
-		NetworkManager.Instance.tribeRequest(new TribeRequest("/tribemembers/" + this.currentTribeId, null, delegate(string json)
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tribemembers/" + this.currentTribeId, null, delegate(string json)
 		{
 			JSONObject jSONObject = new JSONObject(json);
 			if (jSONObject.HasField("results"))
@@ -1010,7 +1010,7 @@ public partial class Tribes : BaseTribePanel
 		JSONObject jSONObject = new JSONObject(JSONObject.Type.OBJECT);
 		jSONObject.AddField("action", "acceptjoin");
 		jSONObject.AddField("playerid", newPrimaryTribeID);
-		NetworkManager.Instance.tribeMessage(new PostTribeItem(foreignTribeID, new Hashtable
+		NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(foreignTribeID, new Hashtable
 		{
 			{
 				"data",
@@ -1032,7 +1032,7 @@ public partial class Tribes : BaseTribePanel
 	private void OnChangeTribeMemberCount(string _playerID, string _tribeID)
 	{
 		string value = string.Format("/player/{0}/invitation", _playerID);
-		NetworkManager.Instance.tribeMessage(new TribeRequest(value, new Hashtable
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(value, new Hashtable
 		{
 			{
 				"tribeid",
@@ -1055,7 +1055,7 @@ public partial class Tribes : BaseTribePanel
 		JSONObject jSONObject = new JSONObject(JSONObject.Type.OBJECT);
 		jSONObject.AddField("action", "rejectjoin");
 		jSONObject.AddField("playerid", rejectedPlayerId);
-		NetworkManager.Instance.tribeMessage(new PostTribeItem(this.currentTribeId, new Hashtable
+		NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(this.currentTribeId, new Hashtable
 		{
 			{
 				"data",
@@ -1086,7 +1086,7 @@ public partial class Tribes : BaseTribePanel
 		// empty application list throws.
 		string foreignTribeId = GameManager.Instance.GetTribeApplications()[0];
 		string playerId = GameManager.Instance.GetUser();
-		NetworkManager.Instance.tribeRequest(new TribeRequest("/tribemembers/" + foreignTribeId, null, delegate(string json)
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tribemembers/" + foreignTribeId, null, delegate(string json)
 		{
 			JSONObject jSONObject = new JSONObject(json);
 			if (jSONObject.HasField("results"))
@@ -1165,7 +1165,7 @@ public partial class Tribes : BaseTribePanel
 			this.rudderScript.SetActive(true, 20);
 			this.showingRudder = true;
 		}
-		NetworkManager.Instance.tribeRequest(new GetTribeItem(tribeId, false, OnShowTribeInfo));
+		NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(tribeId, false, OnShowTribeInfo));
 	}
 
 	private void OnShowTribeInfo(string json)
@@ -1201,14 +1201,14 @@ public partial class Tribes : BaseTribePanel
 		{
 			this.reqNotoriety = (int)jSONObject["apply_notority_req"].n;
 		}
-		string text3 = NetworkManager.CleanText(this.getString(jSONObject, "name"));
+		string text3 = NetworkManager.SanitizeText(this.getString(jSONObject, "name"));
 		clanName.text = text3;
 
 		if ((bool)headerName)
 		{
 			headerName.text = text3;
 		}
-		string description = NetworkManager.UrlDecode(this.getString(jSONObject, "description"));
+		string description = NetworkManager.UnEscapeUrl(this.getString(jSONObject, "description"));
 		description = NetworkManager.RemoveEmoji(description, "@");
 		clanDescription.text = description;
 		Color color = BaseTribePanel.EnumToColor(primary);
@@ -1355,7 +1355,7 @@ public partial class Tribes : BaseTribePanel
 			// coroutine then waits on it.
 			if (this.currentTribeMessageRecieved == -1)
 			{
-				this.currentTribeMessageRecieved = NetworkManager.Instance.tribeMessage(new GetContainerItemCount(GameManager.Instance.GetUser(), false, OnGetTribeContainerId));
+				this.currentTribeMessageRecieved = NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(GameManager.Instance.GetUser(), false, OnGetTribeContainerId));
 			}
 			// This flag keeps a single coroutine running at a time.
 			if (!this.UnnaprovedAsActive)

@@ -41,7 +41,7 @@ public class TutorialBombardmentConsumable : TutorialBase
         if( RaidManager.Instance != null )
         {
             // Enemy waves are stopped while the tutorial runs.
-            RaidManager.Instance.StopWavesTutorial();
+            RaidManager.Instance.HaltRaidSimulation();
         }
     }
     
@@ -66,7 +66,7 @@ public class TutorialBombardmentConsumable : TutorialBase
             {
                 if( RaidManager.Instance )
                 {
-                    RaidManager.Instance.ForceDisableEvents();
+                    RaidManager.Instance.HaltRaidSimulation();
                 }
 
                 AdvanceStep();
@@ -261,7 +261,7 @@ public class TutorialBombardmentConsumable : TutorialBase
             {
                 if( RaidManager.Instance )
                 {
-                    RaidManager.Instance.RestoreEvents();
+                    RaidManager.Instance.SetRaidSimulation();
                 }
                 
                 CurrentDisplayedStep = CurrentTutorialStep;

@@ -45,7 +45,7 @@ public class TutorialSea4Consumable : TutorialBase
 		}
 		if (RaidManager.Instance != null)
 		{
-			RaidManager.Instance.khs();
+			RaidManager.Instance.HaltRaidSimulation();
 		}
 	}
 
@@ -66,7 +66,7 @@ public class TutorialSea4Consumable : TutorialBase
 			{
 				if (RaidManager.Instance)
 				{
-					RaidManager.Instance.kgh();
+					RaidManager.Instance.HaltRaidSimulation();
 				}
 				AdvanceStep(1);
 				break;
@@ -260,10 +260,10 @@ public class TutorialSea4Consumable : TutorialBase
 			{
 				if (RaidManager.Instance)
 				{
-					RaidManager.Instance.kgg();
+					RaidManager.Instance.SetRaidSimulation();
 				}
 				// Final step with no exit. Only setting CurrentDisplayedStep keeps
-				// RaidManager.kgg() from being re-triggered by the display guard, although it is
+				// RaidManager.SetRaidSimulation() from being re-triggered by the display guard, although it is
 				// called on every Run.
 				CurrentDisplayedStep = CurrentTutorialStep;
 				break;

@@ -24,9 +24,9 @@ public class TutorialTipBadAttacker : TutorialBase
 		{
 			return false;
 		}
-		// Ready when RaidManager.kgo(false) holds and kgv() does not. No null check on
+		// Ready when the raid is over and was not won. No null check on
 		// RaidManager.Instance is made here.
-		if (RaidManager.Instance.kgo(false) && !RaidManager.Instance.kgv())
+		if (RaidManager.Instance.ConditionToSimulateDestroy(false) && !RaidManager.Instance.IsWin())
 		{
 			return true;
 		}

@@ -260,7 +260,7 @@ public class TutorialTipCardSystem : TutorialBase
                 break;
 
             case 7:
-                if (GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.GENERIC)
+                if (GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.NONE)
                 {
                     result = ShowSpeechBubble("TUTORIAL_CARDSYSTEM_2");
                 }
@@ -323,7 +323,7 @@ public class TutorialTipCardSystem : TutorialBase
                     }
                 }
 
-                if (GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.GENERIC)
+                if (GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.NONE)
                 {
                     AdvanceStep();
                 }
@@ -332,7 +332,7 @@ public class TutorialTipCardSystem : TutorialBase
 
             case 11:
                 // Tutorial line 4
-                if (GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.GENERIC)
+                if (GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.NONE)
                 {
                     result = ShowSpeechBubble("TUTORIAL_CARDSYSTEM_4");
                 }
@@ -354,7 +354,7 @@ public class TutorialTipCardSystem : TutorialBase
                 }
 
                 // Tutorial might be miss-leading, let's backtrack to previous step for a little while!
-                if (GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.GENERIC)
+                if (GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.NONE)
                 {
                     BacktrackStep();
                 }
@@ -381,7 +381,7 @@ public class TutorialTipCardSystem : TutorialBase
                 }
                 // Returning to the generic panel ends the walkthrough and restores every HUD
                 // element locked in case 0.
-                if (GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.GENERIC)
+                if (GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.NONE)
                 {
                     HUDElement.Unlock(eHUDElement.BATTLE_MENU, true);
                     HUDElement.ShowElement(eHUDElement.BATTLE_MENU, true);

@@ -440,10 +440,10 @@ public class TutorialsManager : MonoBehaviour
 		}
 		m_ProgressLoading = true;
 		m_ProgressLoaded = false;
-		int type = NetworkManager.Instance.RequestForRest(new RestGetRequest("/tutorialprogress/" + GameManager.Instance.getPlayerId(), OnGetTutorialProgress, false, 50000));
+		int type = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tutorialprogress/" + GameManager.Instance.getPlayerId(), null, OnGetTutorialProgress, false, 50000));
 		if (LoadingScreen.instance)
 		{
-			LoadingScreen.instance.startLoadingItem("TutorialProgressLoaded", type, 1f);
+			LoadingScreen.instance.TrackNetworkRequest("TutorialProgressLoaded", type, 1f);
 		}
 	}
 
@@ -602,7 +602,7 @@ public class TutorialsManager : MonoBehaviour
 		{
 			Hashtable hashtable = new Hashtable();
 			hashtable.Add("tutorial", tutorialType.ToString());
-			NetworkManager.Instance.RequestForRest(new RestData(GameManager.Instance.getPlayerId(), hashtable, null, false));
+			NetworkManager.Instance.BeginNetworkRequest(new RestData(GameManager.Instance.getPlayerId(), hashtable, null, false));
 			GameDataManager.Instance.SetData(tutorialType.ToString(), true);
 			m_ToDoTutarialsList.Remove(tutorialType);
 			m_CompleteTutarialsList.Add(tutorialType);
@@ -717,7 +717,7 @@ public class TutorialsManager : MonoBehaviour
 		}
 		Hashtable hashtable = new Hashtable();
 		hashtable.Add("tutorial", m_AvaibleHintsList[index].GetHintType().ToString());
-		NetworkManager.Instance.RequestForRest(new RestData(GameManager.Instance.getPlayerId(), hashtable, null, false));
+		NetworkManager.Instance.BeginNetworkRequest(new RestData(GameManager.Instance.getPlayerId(), hashtable, null, false));
 		GameDataManager.Instance.SetData(m_AvaibleHintsList[index].GetHintType().ToString(), true);
 		m_AvaibleHintsList.RemoveAt(index);
 		return true;
@@ -972,7 +972,7 @@ public class TutorialsManager : MonoBehaviour
 		}
 		Hashtable hashtable = new Hashtable();
 		hashtable.Add("tutorial", tutorial.GetTutorialType().ToString());
-		NetworkManager.Instance.RequestForRest(new RestData(GameManager.Instance.getPlayerId(), hashtable, null, false));
+		NetworkManager.Instance.BeginNetworkRequest(new RestData(GameManager.Instance.getPlayerId(), hashtable, null, false));
 		GameDataManager.Instance.SetData(tutorial.GetTutorialType().ToString(), true);
 		if (m_ToDoTutarialsList != null)
 		{

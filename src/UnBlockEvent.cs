@@ -6,6 +6,12 @@ public class UnBlockEvent : ReplayEvent
 
 	public UnBlockEvent(string gridid)
 	{ gridId = gridid; }
+
+	// Built from saved JSON when a downloaded replay is loaded.
+	public UnBlockEvent(JSONObject json)
+	{
+		Load(json);
+	}
 	
 	public override void Execute()
 	{
@@ -14,7 +20,7 @@ public class UnBlockEvent : ReplayEvent
 		BlockerManager.Instance.AddUnBlockedGrid(gridId, true, true); // needs to be set so when grid will change they wont be blocked again
 
 		// Also finds inactive blockers, so hidden ones are unblocked too.
-		GridBlocker[] allBlockers = Resources.FindObjectsOfTypeAll<GridBlocker>();
+		GridBlocker[] allBlockers = UnityEngine.Resources.FindObjectsOfTypeAll<GridBlocker>();
 		foreach(GridBlocker blocker in allBlockers) 
 		{
 			if(blocker.UniqueID == gridId)

@@ -54,7 +54,7 @@ public class UnitInfoScreen : MonoBehaviour
     {
         if (unitSprite)
         {
-            unitSprite.spriteName = UnitManager.Instance.GetSpriteName(unitType);
+            unitSprite.spriteName = UnitManager.Instance.UnitImageTexture(unitType);
         }
 
         if (unitLevelLabel)

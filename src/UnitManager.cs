@@ -221,11 +221,11 @@ public class UnitManager : MonoBehaviour
 		}
 
 		// Networking.
-		if (NetworkManager.IsNetworkingReady)
+		if (NetworkManager.m_Initialized)
 		{
 			OnNetworkingReady();
 		}
-		NetworkManager.OnNetworkingReady += OnNetworkingReady;
+		NetworkManager.onAuthenticated += OnNetworkingReady;
 	}
 
 	private void OnNetworkingReady()
@@ -240,11 +240,11 @@ public class UnitManager : MonoBehaviour
 		if (mInstance == this)
 		{
 			GameManager.onPlayerLoaded -= OnPlayerLoaded;
-			NetworkManager.OnNetworkingReady -= OnNetworkingReady;
+			NetworkManager.onAuthenticated -= OnNetworkingReady;
 			GameManager.OnLevelLoaded -= LevelLoaded;
-			DatasetRequest.OnDatasetLoaded -= OnUnitStatsDatasetLoaded;
-			DatasetRequest.OnDatasetLoaded -= OnUpgradeStatsDatasetLoaded;
-			DatasetRequest.OnDatasetLoaded -= OnPowerupStatsDatasetLoaded;
+			DatasetLoader.OnFallback -= OnUnitStatsDatasetLoaded;
+			DatasetLoader.OnFallback -= OnUpgradeStatsDatasetLoaded;
+			DatasetLoader.OnFallback -= OnPowerupStatsDatasetLoaded;
 		}
 	}
 	#endregion
@@ -266,15 +266,15 @@ public class UnitManager : MonoBehaviour
 		// Flags are cleared before each request. IsDataLoadedFromBackend stays false until every
 		// reply has arrived.
 		mPowerupUpgradesLoaded = false;
-		NetworkManager.Instance.QueueRequest(new GetRequest("/consumable_upgrades/" + playerId, OnLoadConsumableUpgrades, false, 0));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/consumable_upgrades/" + playerId, null, OnLoadConsumableUpgrades, false, 0));
 
 		mUpgradesBrewQueueLoaded = false;
-		NetworkManager.Instance.QueueRequest(new GetRequest("/ongoing_upgrades/" + playerId, OnLoadConUpgradesOngoingLoaded, false, 0));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/ongoing_upgrades/" + playerId, null, OnLoadConUpgradesOngoingLoaded, false, 0));
 
 		mBrewQueueLoaded = false;
-		NetworkManager.Instance.QueueRequest(new GetRequest("/brewing_consumables/" + playerId, OnLoadBrewQueue, false, 0));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/brewing_consumables/" + playerId, null, OnLoadBrewQueue, false, 0));
 
-		NetworkManager.Instance.SendRequest(new GeneralSettingsRequest("CONSUMABLE_REQUEST_TIME", OnRequestCooldownLoaded, true));
+		NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("CONSUMABLE_REQUEST_TIME", OnRequestCooldownLoaded, true));
 	}
 
 	private void OnUpgradeStatsLoaded(string aResult)
@@ -677,7 +677,7 @@ public class UnitManager : MonoBehaviour
 			Debug.LogError(name + ".LoadPlayerUpgrades() No player id!");
 			return;
 		}
-		NetworkManager.Instance.SendRequest(new GetRequest("/upgrades_v2/" + playerId, OnPlayerUpgradesLoaded, false, 0));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/upgrades_v2/" + playerId, null, OnPlayerUpgradesLoaded, false, 0));
 	}
 
 	private void OnPlayerUpgradesLoaded(string aMessage)
@@ -746,28 +746,28 @@ public class UnitManager : MonoBehaviour
 	private void LoadUnitStats()
 	{
 		mUnitStatsLoaded = false;
-		if (DatasetRequest.DatasetLoaded)
+		if (DatasetLoader.IsLoaded)
 		{
 			OnUnitStatsDatasetLoaded();
 		}
 		else
 		{
-			DatasetRequest.OnDatasetLoaded += OnUnitStatsDatasetLoaded;
-			NetworkManager.Instance.SendRequest(new DatasetRequest("/dataset", false, 1000));
+			DatasetLoader.OnFallback += OnUnitStatsDatasetLoaded;
+			NetworkManager.Instance.BeginNetworkRequest(new DatasetLoader("/dataset", false, 1000));
 		}
 	}
 
 	private void OnUnitStatsDatasetLoaded()
 	{
 		// The handler removes itself, so the table is requested only once for each dataset load.
-		DatasetRequest.OnDatasetLoaded -= OnUnitStatsDatasetLoaded;
+		DatasetLoader.OnFallback -= OnUnitStatsDatasetLoaded;
 
 		Action<string> onTableLoaded = (resultString) =>
 		{
 			sUnitStatsDataCode = DataCoder.Encode(resultString);
 			ReadUnitStatsFromJson(new JSONObject(resultString));
 		};
-		DatasetRequest.GetTable("unitstats", onTableLoaded);
+		DatasetLoader.RequestDataset("unitstats", onTableLoaded);
 	}
 
 	private void ReadUnitStatsFromJson(JSONObject aJson)
@@ -809,21 +809,21 @@ public class UnitManager : MonoBehaviour
 	private void LoadUpgradeStats()
 	{
 		mUpgradesLoaded = false;
-		if (DatasetRequest.DatasetLoaded)
+		if (DatasetLoader.IsLoaded)
 		{
 			OnUpgradeStatsDatasetLoaded();
 		}
 		else
 		{
-			DatasetRequest.OnDatasetLoaded += OnUpgradeStatsDatasetLoaded;
-			NetworkManager.Instance.SendRequest(new DatasetRequest("/dataset", false, 1000));
+			DatasetLoader.OnFallback += OnUpgradeStatsDatasetLoaded;
+			NetworkManager.Instance.BeginNetworkRequest(new DatasetLoader("/dataset", false, 1000));
 		}
 	}
 
 	private void OnUpgradeStatsDatasetLoaded()
 	{
-		DatasetRequest.OnDatasetLoaded -= OnUpgradeStatsDatasetLoaded;
-		DatasetRequest.GetTable("upgrades", OnUpgradeStatsLoaded);
+		DatasetLoader.OnFallback -= OnUpgradeStatsDatasetLoaded;
+		DatasetLoader.RequestDataset("upgrades", OnUpgradeStatsLoaded);
 	}
 
 	/// <summary>
@@ -881,7 +881,7 @@ public class UnitManager : MonoBehaviour
 
 		string playerId = GameManager.Instance.GetPlayerId();
 		Hashtable updateParameters = new Hashtable { { "id", playerId }, { "data", jsonData.Print() } };
-		NetworkManager.Instance.SendRequest(new AddUpgradeRequest(playerId, updateParameters, null, false));
+		NetworkManager.Instance.BeginNetworkRequest(new AddUpgradeRequest(playerId, updateParameters, null, false));
 	}
 
 	public bool IsDataLoadedFromBackend()
@@ -976,7 +976,7 @@ public class UnitManager : MonoBehaviour
 		}
 
 		Hashtable postParameters = new Hashtable { { "id", GameManager.Instance.GetPlayerId() }, { "data", jsonData.Print() } };
-		NetworkManager.Instance.QueueRequest(new SaveOngoingUpgradesRequest(GameManager.Instance.GetPlayerId(), postParameters, null, false));
+		NetworkManager.Instance.BeginNetworkRequest(new SaveOngoingUpgradesRequest(GameManager.Instance.GetPlayerId(), postParameters, null, false));
 	}
 
 	private void OnLoadConUpgradesOngoingLoaded(string aMessage)
@@ -1013,7 +1013,7 @@ public class UnitManager : MonoBehaviour
 				Debug.LogError("FAILED TO LOAD UPGRADE END TIME, SHIT WILL HIT THE FAN! Saved value was: " + (upgradeData.HasField("completed_time") ? upgradeData["completed_time"].str : "null"));
 				// If the end time cannot be read, it becomes the current server time, which makes
 				// the upgrade count as already complete.
-				upgrade.UpgradingComplete = NetworkManager.GetServerTime();
+				upgrade.UpgradingComplete = NetworkManager.GetCurrentUTCTime();
 			}
 			if (upgrade.unitType != UnitTypes.NONE)
 			{
@@ -1043,7 +1043,7 @@ public class UnitManager : MonoBehaviour
 			UnitUpgrade upgrade = mUnitUpgradesUpgrading[i];
 			if (upgrade != null)
 			{
-				return NetworkManager.Instance.GetTimeDifference(upgrade.UpgradingComplete, NetworkManager.GetServerTime());
+				return NetworkManager.Instance.CalculateTimeSpan(upgrade.UpgradingComplete, NetworkManager.GetCurrentUTCTime());
 			}
 		}
 		return new TimeSpan(0, 0, 0);
@@ -1070,7 +1070,7 @@ public class UnitManager : MonoBehaviour
 				continue;
 			}
 
-			return NetworkManager.Instance.GetTimeDifference(upgrade.UpgradingComplete, NetworkManager.GetServerTime());
+			return NetworkManager.Instance.CalculateTimeSpan(upgrade.UpgradingComplete, NetworkManager.GetCurrentUTCTime());
 		}
 		return new TimeSpan(0);
 	}
@@ -1167,23 +1167,23 @@ public class UnitManager : MonoBehaviour
 	private void LoadPowerupStats()
 	{
 		mPowerupStatsLoaded = false;
-		if (DatasetRequest.DatasetLoaded)
+		if (DatasetLoader.IsLoaded)
 		{
 			OnPowerupStatsDatasetLoaded();
 		}
 		else
 		{
-			DatasetRequest.OnDatasetLoaded += OnPowerupStatsDatasetLoaded;
-			NetworkManager.Instance.SendRequest(new DatasetRequest("/dataset", false, 1000));
+			DatasetLoader.OnFallback += OnPowerupStatsDatasetLoaded;
+			NetworkManager.Instance.BeginNetworkRequest(new DatasetLoader("/dataset", false, 1000));
 		}
 	}
 
 	private void OnPowerupStatsDatasetLoaded()
 	{
-		DatasetRequest.OnDatasetLoaded -= OnPowerupStatsDatasetLoaded;
+		DatasetLoader.OnFallback -= OnPowerupStatsDatasetLoaded;
 
 		string urlVariable = "powerups";
-		DatasetRequest.GetTable(urlVariable, OnPowerupStatsLoaded);
+		DatasetLoader.RequestDataset(urlVariable, OnPowerupStatsLoaded);
 	}
 
 	private void OnPowerupStatsLoaded(string aResult)
@@ -1247,7 +1247,7 @@ public class UnitManager : MonoBehaviour
 	public void LoadUnlockedConsumables()
 	{
 		mUnlockedPowerupsLoaded = false;
-		NetworkManager.Instance.SendRequest(new GetRequest("/powerups/" + GameManager.Instance.GetPlayerId(), OnUnlockedPowerupsLoaded, false, 0));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/powerups/" + GameManager.Instance.GetPlayerId(), null, OnUnlockedPowerupsLoaded, false, 0));
 	}
 
 	private void OnUnlockedPowerupsLoaded(string aMessage)
@@ -1331,7 +1331,7 @@ public class UnitManager : MonoBehaviour
 		jsonLootAwardData.AddField("level", aLevel);
 		jsonLootAwardData.AddField("count", 0);
 		Hashtable updateParameters = new Hashtable { { "id", GameManager.Instance.GetPlayerId() }, { "data", jsonLootAwardData.Print() } };
-		NetworkManager.Instance.QueueRequest(new UnlockPowerupRequest(GameManager.Instance.GetPlayerId(), updateParameters, null, false));
+		NetworkManager.Instance.BeginNetworkRequest(new UnlockPowerupRequest(GameManager.Instance.GetPlayerId(), updateParameters, null, false));
 	}
 
 	public void AddConsumable(PowerupType aCon, int aAmount)
@@ -1357,7 +1357,7 @@ public class UnitManager : MonoBehaviour
 		jsonLootAwardData.AddField("type", aCon.ToString().ToUpper());
 		jsonLootAwardData.AddField("count", aAmount);
 		Hashtable updateParameters = new Hashtable { { "id", GameManager.Instance.GetPlayerId() }, { "data", jsonLootAwardData.Print() } };
-		NetworkManager.Instance.QueueRequest(new AddPowerupsRequest(GameManager.Instance.GetPlayerId(), updateParameters, null, false));
+		NetworkManager.Instance.BeginNetworkRequest(new PowerupPurchaseRequest(GameManager.Instance.GetPlayerId(), updateParameters, null, false));
 	}
 
 	private void ConsumablePurchased(PowerupType aCon, int aAmount)
@@ -1387,7 +1387,7 @@ public class UnitManager : MonoBehaviour
 		jsonLootAwardData.AddField("type", aCon.ToString().ToUpper());
 		jsonLootAwardData.AddField("count", aAmount);
 		Hashtable updateParameters = new Hashtable { { "id", GameManager.Instance.GetPlayerId() }, { "data", jsonLootAwardData.Print() } };
-		NetworkManager.Instance.QueueRequest(new AddPowerupsRequest(GameManager.Instance.GetPlayerId(), updateParameters, null, false));
+		NetworkManager.Instance.BeginNetworkRequest(new PowerupPurchaseRequest(GameManager.Instance.GetPlayerId(), updateParameters, null, false));
 	}
 
 	public bool ConsumableUsed(PowerupType aCon)
@@ -1409,7 +1409,7 @@ public class UnitManager : MonoBehaviour
 		JSONObject jsonLootAwardData = new JSONObject(JSONObject.Type.OBJECT);
 		jsonLootAwardData.AddField("type", aCon.ToString().ToUpper());
 		Hashtable updateParameters = new Hashtable { { "id", GameManager.Instance.GetPlayerId() }, { "data", jsonLootAwardData.Print() } };
-		NetworkManager.Instance.QueueRequest(new ConsumableUsedRequest(GameManager.Instance.GetPlayerId(), updateParameters, null, false));
+		NetworkManager.Instance.BeginNetworkRequest(new ConsumableUsedRequest(GameManager.Instance.GetPlayerId(), updateParameters, null, false));
 		return true;
 	}
 
@@ -1683,8 +1683,8 @@ public class UnitManager : MonoBehaviour
 		{
 			// The difference of two server-time values is just the configured minutes. A type with
 			// no next level gives TimeSpan.MinValue.
-			DateTime upgradeEnds = NetworkManager.GetServerTime().AddMinutes(powerStat.upgradeToInMin);
-			stats = NetworkManager.Instance.GetTimeDifference(upgradeEnds, NetworkManager.GetServerTime());
+			DateTime upgradeEnds = NetworkManager.GetCurrentUTCTime().AddMinutes(powerStat.upgradeToInMin);
+			stats = NetworkManager.Instance.CalculateTimeSpan(upgradeEnds, NetworkManager.GetCurrentUTCTime());
 		}
 		return stats;
 	}
@@ -1707,8 +1707,8 @@ public class UnitManager : MonoBehaviour
 		if (powerStat != null)
 		{
 			// A type with no stats gives TimeSpan.MinValue.
-			DateTime brewEnds = NetworkManager.GetServerTime().AddSeconds(powerStat.brewtimeInSec);
-			stats = NetworkManager.Instance.GetTimeDifference(brewEnds, NetworkManager.GetServerTime());
+			DateTime brewEnds = NetworkManager.GetCurrentUTCTime().AddSeconds(powerStat.brewtimeInSec);
+			stats = NetworkManager.Instance.CalculateTimeSpan(brewEnds, NetworkManager.GetCurrentUTCTime());
 		}
 		return stats;
 	}
@@ -1740,7 +1740,7 @@ public class UnitManager : MonoBehaviour
 			TimeSpan diff = TimeSpan.MinValue;
 			// Time left on the item at the head of the queue. It is negative if that item is
 			// already past due.
-			diff = NetworkManager.Instance.GetTimeDifference(mBrewQueueItems[0].CompletedTime, NetworkManager.GetServerTime());
+			diff = NetworkManager.Instance.CalculateTimeSpan(mBrewQueueItems[0].CompletedTime, NetworkManager.GetCurrentUTCTime());
 			return (float)diff.TotalSeconds;
 		}
 		return 0;
@@ -1823,7 +1823,7 @@ public class UnitManager : MonoBehaviour
 		ConsumableQueueItem item = new ConsumableQueueItem();
 		item.Type = aType;
 		// The duration from the stats is in minutes. Example: 90 means 1.5 hours from now.
-		item.CompletedTime = NetworkManager.GetServerTime().AddMinutes(stat.upgradeToInMin);
+		item.CompletedTime = NetworkManager.GetCurrentUTCTime().AddMinutes(stat.upgradeToInMin);
 		mPowerupUpgrades.Add(item);
 		if (onConsumableUpgradeStarted != null)
 		{
@@ -1914,7 +1914,7 @@ public class UnitManager : MonoBehaviour
 		}
 		if (item != null)
 		{
-			diff = NetworkManager.Instance.GetTimeDifference(item.CompletedTime, NetworkManager.GetServerTime());
+			diff = NetworkManager.Instance.CalculateTimeSpan(item.CompletedTime, NetworkManager.GetCurrentUTCTime());
 		}
 		return diff;
 	}
@@ -1940,7 +1940,7 @@ public class UnitManager : MonoBehaviour
 
 		if (compareDate > DateTime.MinValue)
 		{
-			longestTimeLeft = NetworkManager.Instance.GetTimeDifference(compareDate, NetworkManager.GetServerTime());
+			longestTimeLeft = NetworkManager.Instance.CalculateTimeSpan(compareDate, NetworkManager.GetCurrentUTCTime());
 		}
 		return longestTimeLeft;
 	}
@@ -1967,7 +1967,7 @@ public class UnitManager : MonoBehaviour
 		{
 			return 0;
 		}
-		if (!NetworkManager.Instance.ResourceToSkullConversionTable.TryGetValue(resourceType, out jsonFormula))
+		if (!NetworkManager.Instance.m_MonetizationDataForResourceToSkulls.TryGetValue(resourceType, out jsonFormula))
 		{
 			Debug.LogError(resourceType + " to skulls conversion formula not found");
 			return 0;
@@ -2053,7 +2053,7 @@ public class UnitManager : MonoBehaviour
 			{
 				// Adds up the remaining minutes of every queued upgrade. Abs makes the order of
 				// the two times in the difference irrelevant.
-				fullUpgradeTime = NetworkManager.Instance.GetTimeDifference(NetworkManager.GetServerTime(), mPowerupUpgrades[i].CompletedTime);
+				fullUpgradeTime = NetworkManager.Instance.CalculateTimeSpan(NetworkManager.GetCurrentUTCTime(), mPowerupUpgrades[i].CompletedTime);
 				totalMinutes += Mathf.Abs((float)fullUpgradeTime.TotalMinutes);
 			}
 		}
@@ -2216,7 +2216,7 @@ public class UnitManager : MonoBehaviour
 		}
 
 		Hashtable postParameters = new Hashtable { { "data", jsonData.Print() } };
-		NetworkManager.Instance.QueueRequest(new SaveConsumableUpgradesRequest(GameManager.Instance.GetPlayerId(), postParameters, null, false));
+		NetworkManager.Instance.BeginNetworkRequest(new ConsumableUpgradesRequest(GameManager.Instance.GetPlayerId(), postParameters, null, false));
 	}
 
 	private void OnLoadConsumableUpgrades(string aMessage)
@@ -2258,7 +2258,7 @@ public class UnitManager : MonoBehaviour
 			else
 			{
 				// An unreadable or missing end time is treated as finishing now.
-				item.CompletedTime = NetworkManager.GetServerTime();
+				item.CompletedTime = NetworkManager.GetCurrentUTCTime();
 			}
 			mPowerupUpgrades.Add(item);
 			if (onConsumableUpgradeStarted != null)
@@ -2386,7 +2386,7 @@ public class UnitManager : MonoBehaviour
 		// 300 s, so the new item completes at 12:05.
 		if (mBrewQueueItems.Count <= 0)
 		{
-			item.CompletedTime = NetworkManager.GetServerTime().AddSeconds(stat.brewtimeInSec);
+			item.CompletedTime = NetworkManager.GetCurrentUTCTime().AddSeconds(stat.brewtimeInSec);
 		}
 		else if (mBrewQueueItems[mBrewQueueItems.Count - 1] != null)
 		{
@@ -2441,7 +2441,7 @@ public class UnitManager : MonoBehaviour
 		}
 		if (lastItem != null)
 		{
-			timeLeft = NetworkManager.Instance.GetTimeDifference(lastItem.CompletedTime, NetworkManager.GetServerTime());
+			timeLeft = NetworkManager.Instance.CalculateTimeSpan(lastItem.CompletedTime, NetworkManager.GetCurrentUTCTime());
 		}
 		return timeLeft;
 	}
@@ -2535,7 +2535,7 @@ public class UnitManager : MonoBehaviour
 		}
 
 		Hashtable postParameters = new Hashtable { { "data", jsonData.Print() } };
-		NetworkManager.Instance.QueueRequest(new SaveBrewQueueRequest(GameManager.Instance.GetPlayerId(), postParameters, null, false));
+		NetworkManager.Instance.BeginNetworkRequest(new SaveBrewQueueRequest(GameManager.Instance.GetPlayerId(), postParameters, null, false));
 	}
 
 	private void OnLoadBrewQueue(string aMessage)
@@ -2596,7 +2596,7 @@ public class UnitManager : MonoBehaviour
 			else
 			{
 				// An unreadable or missing end time is treated as finishing now.
-				item.CompletedTime = NetworkManager.GetServerTime();
+				item.CompletedTime = NetworkManager.GetCurrentUTCTime();
 			}
 			AddBrew(item);
 			if (onConsumableBrewStarted != null)
@@ -2671,7 +2671,7 @@ public class UnitManager : MonoBehaviour
 			Debug.LogError(name + ".LoadUnits() No player id!");
 			return;
 		}
-		NetworkManager.Instance.SendRequest(new GetRequest("/units/" + userId, (string aJsonString) =>
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/units/" + userId, null, (string aJsonString) =>
 		{
 			OnLoadUnits(new JSONObject(aJsonString));
 		}, false, 0));
@@ -2723,7 +2723,7 @@ public class UnitManager : MonoBehaviour
 		RequestedUnitCount += aCount;
 		Instance.InvalidatePopulation();
 		Hashtable updateParameters = new Hashtable { { "id", GameManager.Instance.GetPlayerId() }, { "data", data.Print() } };
-		NetworkManager.Instance.SendRequest(new PostTokenRequest(updateParameters, OnUnitCreated, false));
+		NetworkManager.Instance.BeginNetworkRequest(new PostTokenRequest(updateParameters, OnUnitCreated, false));
 	}
 
 	public void OnUnitCreated(string aMessage)
@@ -2777,7 +2777,7 @@ public class UnitManager : MonoBehaviour
 		jsonF.AddField("units", jsonObj);
 		string playerid = GameManager.Instance.GetPlayerId();
 		Hashtable updateParameters = new Hashtable { { "id", playerid }, { "data", jsonF.Print() } };
-		NetworkManager.Instance.SendRequest(new RemoveUnitsRequest(playerid, updateParameters, null, false));
+		NetworkManager.Instance.BeginNetworkRequest(new MultiUnitRequest(playerid, updateParameters, null, false));
 	}
 
 	public void RemoveUnits(UnitTypes aType, int aCount, bool aSave = true)
@@ -2795,7 +2795,7 @@ public class UnitManager : MonoBehaviour
 			jsonF.AddField("units", jsonObj);
 			string playerid = GameManager.Instance.GetPlayerId();
 			Hashtable updateParameters = new Hashtable { { "id", playerid }, { "data", jsonF.Print() } };
-			NetworkManager.Instance.SendRequest(new RemoveUnitsRequest(playerid, updateParameters, null, false));
+			NetworkManager.Instance.BeginNetworkRequest(new MultiUnitRequest(playerid, updateParameters, null, false));
 		}
 	}
 
@@ -2877,7 +2877,7 @@ public class UnitManager : MonoBehaviour
 		mEnemyUpgrades.Clear();
 
 		// Loads the upgrades of the owner of the current level, not the local player.
-		NetworkManager.Instance.SendRequest(new FriendRequest("/upgrades_v2/" + GameManager.Instance.CurrentLevel.PlayerId, null,
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/upgrades_v2/" + GameManager.Instance.CurrentLevel.PlayerId, null,
 		aMessage =>
 		{
 			OnLoadDefenderUpgrades(new JSONObject(aMessage));
@@ -3199,6 +3199,81 @@ public class UnitManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The category the powerup table gives the type, taken from its first listed level.
+	/// </summary>
+	public PowerupCategory GetCategoryForPowerup(PowerupType aType)
+	{
+		if (!mUnderworldPowerupsStats.ContainsKey(aType))
+		{
+			return PowerupCategory.NONE;
+		}
+		foreach (KeyValuePair<int, PowerUpStat> pair in mUnderworldPowerupsStats[aType])
+		{
+			return pair.Value.category;
+		}
+		return PowerupCategory.NONE;
+	}
+
+	/// <summary>
+	/// Hash of the units the player holds, sent with the attack start so the server can match the
+	/// army it knows; types are listed in enum order so the same army always hashes the same.
+	/// </summary>
+	public static string deckHash
+	{
+		get
+		{
+			StringBuilder sb = new StringBuilder();
+			if (mInstance != null)
+			{
+				foreach (KeyValuePair<UnitTypes, ObscuredInt> pair in mInstance.mUnitData.OrderBy(p => (int)p.Key))
+				{
+					sb.Append(pair.Key).Append(':').Append((int)pair.Value).Append(';');
+				}
+			}
+			return SecurityManager.SHA(sb.ToString());
+		}
+	}
+
+	/// <summary>
+	/// Hash of the battle deck in slot order: card and amount per slot.
+	/// </summary>
+	public static string cardDeckHash
+	{
+		get
+		{
+			StringBuilder sb = new StringBuilder();
+			foreach (Tuple<eCardName, int> card in CardManager.BattleDeck)
+			{
+				if (card == null)
+				{
+					continue;
+				}
+				sb.Append(card.First).Append(':').Append(card.Second).Append(';');
+			}
+			return SecurityManager.SHA(sb.ToString());
+		}
+	}
+
+	/// <summary>
+	/// Hash of the unlocked consumables with their level and count, in enum order.
+	/// </summary>
+	public static string unlockedDeckHash
+	{
+		get
+		{
+			StringBuilder sb = new StringBuilder();
+			if (mInstance != null && mInstance.mUnlockedPowerups != null)
+			{
+				foreach (KeyValuePair<PowerupType, PowerupData> pair in mInstance.mUnlockedPowerups.OrderBy(p => (int)p.Key))
+				{
+					sb.Append(pair.Key).Append(':').Append(pair.Value.Level).Append(':').Append(pair.Value.Count).Append(';');
+				}
+			}
+			return SecurityManager.SHA(sb.ToString());
+		}
+	}
+
+	/// <summary>
 	/// Stuns the squad members in the details defined.
 	/// </summary>
 	/// <param name="aTime"></param>
@@ -3264,7 +3339,7 @@ public class UnitManager : MonoBehaviour
 		List<BaseSoldierAI> enraged = new List<BaseSoldierAI>();
 		if (enrageTime > 0)
 		{
-			if (!RaidManager.Instance.IsRaidSimulationActive(false))
+			if (!RaidManager.Instance.ConditionToSimulateDestroy(false))
 			{
 				// Raid simulations apply no enrage.
 				List<BaseSoldierAI> SoldierAIList = BaseSoldierAI.PlayerInstances;
@@ -3278,7 +3353,7 @@ public class UnitManager : MonoBehaviour
 					// Uses a 2D distance on the ground plane, so height differences are ignored.
 					if (ToolKit.SqrDistance2D(enragePos, member) <= enrageRange)
 					{
-						SoldierAIList[i].SetEnraged(enrageDamageMul, enrageBuildingDamageMul);
+						SoldierAIList[i].SetEnragePotionInc(enrageDamageMul, enrageBuildingDamageMul);
 						enraged.Add(SoldierAIList[i]);
 						if (particle)
 						{
@@ -3297,7 +3372,7 @@ public class UnitManager : MonoBehaviour
 		}
 
 		// Counts down in 0.1 s steps. It ends early if a raid simulation becomes active.
-		while (enrageTime > 0 && !RaidManager.Instance.IsRaidSimulationActive(false))
+		while (enrageTime > 0 && !RaidManager.Instance.ConditionToSimulateDestroy(false))
 		{
 			enrageTime -= 0.1f;
 			yield return cachedWaitForSeconds01;
@@ -3311,7 +3386,7 @@ public class UnitManager : MonoBehaviour
 				continue;
 			}
 
-			enraged[i].SetEnraged(0, 0);
+			enraged[i].SetEnragePotionInc(0, 0);
 		}
 		enrageDamageMul = 0;
 		enrageBuildingDamageMul = 0;
@@ -3687,7 +3762,7 @@ public class UnitManager : MonoBehaviour
 			return;
 		}
 
-		TimeSpan diff = NetworkManager.GetServerTime() - GameManager.Instance.GetGangConsumableRequestTime();
+		TimeSpan diff = NetworkManager.GetCurrentUTCTime() - GameManager.Instance.GetGangConsumableRequestTime();
 		// A new gang consumable request is refused until the cooldown has passed since the last
 		// one.
 		if (diff < new TimeSpan(0, mLocalUnitCap, 0))
@@ -3705,7 +3780,7 @@ public class UnitManager : MonoBehaviour
 
 	public TimeSpan GetTimeUntilNextRequest()
 	{
-		TimeSpan diff = NetworkManager.GetServerTime() - GameManager.Instance.GetGangConsumableRequestTime();
+		TimeSpan diff = NetworkManager.GetCurrentUTCTime() - GameManager.Instance.GetGangConsumableRequestTime();
 		// The result is negative once the cooldown has already passed.
 		TimeSpan nextTime = new TimeSpan(0, mLocalUnitCap, 0) - diff;
 		return nextTime;

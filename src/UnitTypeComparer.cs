@@ -2,9 +2,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using TouchScript.Gestures;
 
-using TouchScript.Gestures.TransformGestures;
 
 /// <summary>
 /// Hash is the member's integer value, so Equals and GetHashCode always agree; reuse the stateless

@@ -1,6 +1,5 @@
 using System.Collections;
 using System;
-using P31RestKit;
 using UnityEngine;
 
 using JsonObject = System.Collections.Hashtable;
@@ -13,28 +12,28 @@ internal sealed class MultiUnitRequest : NetworkRequest
 {
 	internal MultiUnitRequest(string unitIds, Hashtable data, Action<string> complete = null, bool isCheaterSend = false)
 	{
-		Url = $"/units/{unitIds}/multiple";
+		Endpoint = $"/units/{unitIds}/multiple";
 
-		PostData = data;
-		IsSendCheater = isCheaterSend;
-		IsCheaterKey = "data";
+		Parameters = data;
+		Silent = isCheaterSend;
+		ProtectParameter("data");
 
-		// A null callback leaves OnCompleted null, which OnResponse checks before invoking.
-		OnCompleted += complete;
-		Init();
+		// A null callback leaves Callback null, which OnResponse checks before invoking.
+		Callback += complete;
+		Enqueue();
 	}
 
-	internal override int Send()
+	internal override int SendRequest()
 	{
-		return NetworkManager.Instance.Send(Url, PostData, OnResponse, IsSendCheater, false, 2000, false);
+		return NetworkManager.Instance.BeginNetworkRequest(Endpoint, Parameters, OnResponse, Silent, false, 2000, false);
 	}
 
     protected override void OnResponse(string response)
     {
         base.OnResponse(response);
 
-        if (OnCompleted != null)
-            OnCompleted(response);
+        if (Callback != null)
+            Callback(response);
     }
 }
 
@@ -45,20 +44,20 @@ internal sealed class DailyMissionRequest : NetworkRequest
 {
 	internal DailyMissionRequest(string type, Action<string> complete = null, bool isCheaterSend = false)
 	{
-		Url = $"/userDailyMission/{type}";
+		Endpoint = $"/userDailyMission/{type}";
 
-		PostData = null;
-		IsSendCheater = isCheaterSend;
+		Parameters = null;
+		Silent = isCheaterSend;
 
-		OnCompleted += complete;
-		Init();
+		Callback += complete;
+		Enqueue();
 	}
 
-	internal override int Send()
+	internal override int SendRequest()
 	{
         // Timeout 120000 is two minutes per the note below, far longer than the 2000 and 1000 the
         // other requests here use.
-        return NetworkManager.Instance.Send(Url, PostData, OnResponse, IsSendCheater, false, 1000 * 120, false); 
+        return NetworkManager.Instance.BeginNetworkRequest(Endpoint, Parameters, OnResponse, Silent, false, 1000 * 120, false); 
 								//1000 = 1s = 1초, 120000 = 120초
 	}
 
@@ -66,8 +65,8 @@ internal sealed class DailyMissionRequest : NetworkRequest
     {
         base.OnResponse(response);
 
-        if (OnCompleted != null)
-            OnCompleted(response);
+        if (Callback != null)
+            Callback(response);
     }
 }
 
@@ -78,30 +77,30 @@ internal sealed class PlayerRequest2 : NetworkRequest
 {
 	internal PlayerRequest2(string plrId, Hashtable data = null, Action<string> complete = null, bool isCheaterSend = false)
     {
-		Url = $"/player/{plrId}";
+		Endpoint = $"/player/{plrId}";
 
 		// The caller's table is used and changed in place, not copied; Hashtable.Add throws if it
 		// already holds "plrId".
-		PostData = data ?? new Hashtable();
-		PostData.Add("plrId", plrId);
+		Parameters = data ?? new Hashtable();
+		Parameters.Add("plrId", plrId);
 
-		IsSendCheater = isCheaterSend;
-		IsCheaterKey = "data";
+		Silent = isCheaterSend;
+		ProtectParameter("data");
 
-		OnCompleted += complete;
-		Init();
+		Callback += complete;
+		Enqueue();
     }
 
-	internal override int Send()
+	internal override int SendRequest()
 	{
-		return NetworkManager.Instance.Send(Url, PostData, OnResponse, IsSendCheater, false, 1000, false);
+		return NetworkManager.Instance.BeginNetworkRequest(Endpoint, Parameters, OnResponse, Silent, false, 1000, false);
 	}
 
     protected override void OnResponse(string response)
     {
         base.OnResponse(response);
 
-        if (OnCompleted != null)
-            OnCompleted(response);
+        if (Callback != null)
+            Callback(response);
     }
 }

@@ -52,7 +52,7 @@ public class UpgradeBuildingButton : MonoBehaviour
                 }
                 if (BuildingManager.Instance.CanBuild(buildingType, level))
                 {
-                    if (BuildingManager.Instance.HasReachedMaxAmount(buildingType, 1))
+                    if (BuildingManager.Instance.CanAfford(buildingType, 1))
                     {
                         button.enabled = false;
                         button.UpdateColor(true);
@@ -116,18 +116,18 @@ public class UpgradeBuildingButton : MonoBehaviour
         if (canUpgrade)
         {
             //check marketplace level                    
-            yield return StartCoroutine(BuildingManager.Instance.CheckMarketplaceLevel(buildingType, level + 1));
+            yield return StartCoroutine(BuildingManager.Instance.TryPayForBuild(buildingType, level + 1));
         }
 
         //Check carpenters, if moving the building we are always returning carpenters
         // and there are going to be 2 alarms for the same carpenter.
-        if (canUpgrade && BuildingManager.Instance.HasReachedMaxAmount(buildingType, level + 1))
+        if (canUpgrade && BuildingManager.Instance.CanAfford(buildingType, level + 1))
         {
             // check to see there are enough carpenters
             canUpgrade = BuildingManager.Instance.IsCarpenterAvailable(buildingType);
             if (canUpgrade == false)
             {
-                GUIManager.Instance.ShowHint("Stronghold_Carpenters_Busy");
+                GUIManager.Instance.PlayHudAnimation("Stronghold_Carpenters_Busy");
                 GUIManager.Instance.ShowNotEnoughCarpentersDialog();
                 // Waits until the player closes the carpenters dialog, then rechecks, since a
                 // carpenter may have been freed from within it.
@@ -145,7 +145,7 @@ public class UpgradeBuildingButton : MonoBehaviour
             yield break;
         }
         // When the max-amount check fails, the routine stops here without upgrading anything.
-        if (!BuildingManager.Instance.HasReachedMaxAmount(buildingType, level + 1)) //Is building being purchased
+        if (!BuildingManager.Instance.CanAfford(buildingType, level + 1)) //Is building being purchased
         {
 
             isUpgrading = false;

@@ -150,17 +150,17 @@ public class UpgradeButton : MonoBehaviour
         if (canBeUpgraded)
         {
             //check marketplace level            
-           yield return StartCoroutine(BuildingManager.Instance.CheckMarketplaceLevel(_building.buildingType, _building.Level + 1));
+           yield return StartCoroutine(BuildingManager.Instance.TryPayForBuild(_building.buildingType, _building.Level + 1));
 
             //Check carpenters, if moving the building we are always returning carpenters
             // and there are going to be 2 alarms for the same carpenter.
-            if (canBeUpgraded && BuildingManager.Instance.HasReachedMaxAmount(_building.buildingType, _building.Level + 1))
+            if (canBeUpgraded && BuildingManager.Instance.CanAfford(_building.buildingType, _building.Level + 1))
             {
                 // check to see there are enough carpenters
                 canBeUpgraded = BuildingManager.Instance.IsCarpenterAvailable(_building.buildingType);
                 if (canBeUpgraded == false)
                 {
-                    GUIManager.Instance.ShowHint("Stronghold_Carpenters_Busy");
+                    GUIManager.Instance.PlayHudAnimation("Stronghold_Carpenters_Busy");
                     GUIManager.Instance.ShowNotEnoughCarpentersDialog();
                     while (GUIManager.Instance.NotEnoughCarpentersDialogOpen)
                         yield return null;
@@ -170,7 +170,7 @@ public class UpgradeButton : MonoBehaviour
             }
             // enough resources for upgrade
             // and enough carpenters to upgrade to next level
-            if (!canBeUpgraded || !BuildingManager.Instance.HasReachedMaxAmount(_building.buildingType, _building.Level + 1))//Is building being purchased
+            if (!canBeUpgraded || !BuildingManager.Instance.CanAfford(_building.buildingType, _building.Level + 1))//Is building being purchased
                 yield break;
 
             _building.BeginUpgrading(true);

@@ -55,7 +55,7 @@ public class WelcomeScreen : MonoBehaviour
         Hashtable _params = new Hashtable();
         _params.Add("data", attackOutcomes.Print());
 
-        networkManager.AddCommand(new NetworkRequest2(_URLPath, _params, null, false, 0));
+        networkManager.BeginNetworkRequest(new NetworkRequest(_URLPath, _params, null, false, 0));
     }
 
     /// <summary>

@@ -28,7 +28,7 @@ public class YesNoDialog : MonoBehaviour
 
         if(QualitySetter.Instance)
         {
-            if(QualitySetter.Instance.GetDeviceScreenSize() == QualitySetter.Rez.Hi && transform.parent)
+            if(QualitySetter.Instance.GetDeviceScreenSize() == QualitySetter.DeviceScreenSize.BIG && transform.parent)
             {
                 Destroy(transform.parent.gameObject);
             }
@@ -60,7 +60,7 @@ public class YesNoDialog : MonoBehaviour
     /// </summary>
     void Start()
     {
-        if(QualitySetter.Instance.GetDeviceScreenSize() == QualitySetter.Rez.Hi)
+        if(QualitySetter.Instance.GetDeviceScreenSize() == QualitySetter.DeviceScreenSize.BIG)
         {
             GameObject newRoot = new GameObject("YesNoDialog Menu Parent");
             newRoot.transform.parent = transform.parent;

@@ -65,7 +65,7 @@ public class ZombiePowder : TalentEffectBase
 					}
 					
 					// The buff is applied even when the particle resource fails to load.
-					m_SoldierList[i].LeaderBuff(TalentValues.baseDamage, TalentValues.receivedDamage, TalentValues.speedUp, TalentValues.duration);
+					m_SoldierList[i].SetZombiePowderInc(TalentValues.baseDamage, TalentValues.receivedDamage, TalentValues.speedUp, TalentValues.duration);
 					m_Nearby.Add(m_SoldierList[i]);
 				}
 			}

@@ -1,0 +1,21 @@
+// Stands in for NGUI's UITexture: a widget showing a whole texture. Nothing is drawn; the texture
+// and UV rectangle are kept.
+using UnityEngine;
+
+public class UITexture : UIBasicSprite
+{
+	[SerializeField] Texture mTexture;
+	[SerializeField] Rect mRect = new Rect(0f, 0f, 1f, 1f);
+
+	public Texture mainTexture
+	{
+		get { return mTexture; }
+		set { mTexture = value; }
+	}
+
+	public Rect uvRect
+	{
+		get { return mRect; }
+		set { mRect = value; }
+	}
+}

@@ -1,0 +1,58 @@
+// Stand-in for the Unity engine: MonoBehaviour.Invoke / InvokeRepeating scheduling (scaled time).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    internal static class Invokes
+    {
+        sealed class Entry
+        {
+            public MonoBehaviour Target;
+            public string Method;
+            public float Time;
+            public float Repeat;
+            public bool Cancelled;
+        }
+
+        static readonly List<Entry> s_Entries = new List<Entry>();
+
+        internal static void Reset() { s_Entries.Clear(); }
+
+        public static void Add(MonoBehaviour target, string method, float time, float repeat)
+        {
+            if (target == null || string.IsNullOrEmpty(method)) return;
+            s_Entries.Add(new Entry { Target = target, Method = method, Time = UnityEngine.Time.time + time, Repeat = repeat });
+        }
+
+        public static void Cancel(MonoBehaviour target, string method)
+        {
+            foreach (Entry e in s_Entries)
+                if (ReferenceEquals(e.Target, target) && (method == null || e.Method == method)) e.Cancelled = true;
+            s_Entries.RemoveAll(e => e.Cancelled);
+        }
+
+        public static bool IsInvoking(MonoBehaviour target, string method)
+        {
+            foreach (Entry e in s_Entries)
+                if (!e.Cancelled && ReferenceEquals(e.Target, target) && (method == null || e.Method == method)) return true;
+            return false;
+        }
+
+        public static void Run()
+        {
+            if (s_Entries.Count == 0) return;
+            float now = UnityEngine.Time.time;
+            Entry[] snapshot = s_Entries.ToArray();
+            foreach (Entry e in snapshot)
+            {
+                if (e.Cancelled) continue;
+                if (e.Target.m_Destroyed) { e.Cancelled = true; continue; }
+                if (e.Time > now) continue;
+                if (e.Repeat > 0f) e.Time += e.Repeat;
+                else e.Cancelled = true;
+                Messages.InvokeByName(e.Target, e.Method);
+            }
+            s_Entries.RemoveAll(e => e.Cancelled);
+        }
+    }
+}
