@@ -61,7 +61,7 @@ public class AboutScreen : MonoBehaviour
         }
         if ((UnityEngine.Object)supportIdLabel != null)
         {
-            supportIdLabel.text = Language.Get("ERROR_ABOUTID", "Errors") + ": " + GameManager.Instance.frz();
+            supportIdLabel.text = Language.Get("ERROR_ABOUTID", "Errors") + ": " + GameManager.Instance.LocalPlayerData.GetSupportId();
         }
         if ((UnityEngine.Object)hashLabel != null)
         {

@@ -19,7 +19,7 @@ internal sealed class ActivateOnlineRequest : NetworkRequest
 		// Answers locally with a false result and returns -1; no network call is made here.
 		string text = " Can't sync ONLINE PROFILE: ";
 		Type type = base.GetType();
-		Debug.LogError(type + text + this.Endpoint, 0);
+		UnityEngine.Debug.LogError(type + text + this.Endpoint, 0);
 		this.OnResponse("{result: \"false\"}");
 		return -1;
 	}
@@ -30,7 +30,7 @@ internal sealed class ActivateOnlineRequest : NetworkRequest
 		JSONObject jsonobject = new JSONObject(response, -2, false, false);
 		// A reply that fails to parse, has no result, or has result "false" shows the failure UI,
 		// and the callback is not invoked.
-		if (jsonobject.type == JSONObject.Type.NUL || (!jsonobject.HasField("result") || jsonobject["result"].str == "false"))
+		if (jsonobject.type == JSONObject.Type.NULL || (!jsonobject.HasField("result") || jsonobject["result"].str == "false"))
 		{
 			GUIManager.Instance.ShowOnlineError(false);
 			return;

@@ -168,7 +168,7 @@ public class AdController
 			break;
 		}
 		case RewardType.PEARLS:
-			adWatchedInfo = new PearlsAdWatchedInfo(GameManager.Instance.GetPearlCount());
+			adWatchedInfo = new PearlsAdWatchedInfo(GameManager.Instance.GetPearls());
 			break;
 		default:
 			adWatchedInfo = new AdWatchedInfo();
@@ -191,7 +191,7 @@ public class AdController
 		}
 		int num = 0;
 		string text = "SFX/easter_purchase_eggs";
-		GameManager.Instance.TriggerRewardEvent(RewardEventTypes.AD, num);
+		GameManager.Instance.AddReward(RewardEventTypes.AD, num);
 		GameManager instance = GameManager.Instance;
 		// Adds the server-set PEARL_AD_REWARD amount, which is 0 until that response arrives.
 		instance.StartingProbeCount = instance.StartingProbeCount + _skullReward;

@@ -109,7 +109,7 @@ public partial class Adverts : MonoBehaviour
 
     internal static string GetUserId()
     {
-        return GameManager.Instance.GetCurrentPlayerGaiaID();
+        return GameManager.Instance.GetPlayerId();
     }
 
     internal static TimeSpan GetAdvertCooldown()
@@ -359,7 +359,7 @@ public partial class Adverts : MonoBehaviour
                         if (info.Currency == Ev.CurrencyType.Pearl)
                         {
                             {
-                                GameManager.Instance.AddCurrency(info.Amount, GameManager.currencyChangeReason.VideoAd);
+                                GameManager.Instance.ChangePearls(info.Amount, GameManager.PearlSource.AD_REWARD);
                             }
 
                             // Update immediately

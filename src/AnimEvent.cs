@@ -5,6 +5,11 @@ public class AnimAction : MonoBehaviour
 {
     public GameObject Parent;
     public bool BoundToParent;
+    // Components made by AddComponent come through here; Parent is set afterwards.
+    public AnimAction()
+    {
+    }
+
     public AnimAction(GameObject obj, bool boundToParent = true)
     {
         Parent = obj;

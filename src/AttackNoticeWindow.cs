@@ -28,7 +28,7 @@ public class AttackNoticeWindow : MonoBehaviour
 			UIEventListener.Get(_closeButton).onClick += (GameObject go) =>
             {
 				var data = new JSONObject(JSONObject.Type.OBJECT);
-				NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/attack/"+GameManager.Instance.flm(), new System.Collections.Hashtable() { { "data", data.Print() }}));
+				NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/attack/"+GameManager.Instance.GetPlayerId(), new System.Collections.Hashtable() { { "data", data.Print() }}));
 			};
 		}
 	}

@@ -186,7 +186,7 @@ public class BaseTribePanel : MonoBehaviour {
 		JSONObject promotetribe = new JSONObject(JSONObject.Type.OBJECT);
 		promotetribe.AddField("action","promote");
 		promotetribe.AddField("playerid", playerID);
-		promotetribe.AddField("promoter", GameManager.Instance.GetFriendId());
+		promotetribe.AddField("promoter", GameManager.Instance.GetPlayerId());
 		NetworkManager.Instance.BeginNetworkRequest( new NetworkRequest(endpoint, new Hashtable{ {"data", promotetribe.Print()} }, callback, false));
 	}
 
@@ -197,7 +197,7 @@ public class BaseTribePanel : MonoBehaviour {
 		JSONObject promotetribe = new JSONObject(JSONObject.Type.OBJECT);
 		promotetribe.AddField("action","demote");
 		promotetribe.AddField("playerid", playerID);
-		promotetribe.AddField("demoter", GameManager.Instance.GetFriendId());
+		promotetribe.AddField("demoter", GameManager.Instance.GetPlayerId());
 		NetworkManager.Instance.BeginNetworkRequest( new NetworkRequest(endpoint, new Hashtable{ {"data", promotetribe.Print()} }, callback, false));
 	}
 
@@ -209,7 +209,7 @@ public class BaseTribePanel : MonoBehaviour {
 		// Kicks are sent as the "leave" action, with the acting player recorded as "kicker".
 		promotetribe.AddField("action","leave");
 		promotetribe.AddField("playerid", playerID);
-		promotetribe.AddField("kicker", GameManager.Instance.GetFriendId());
+		promotetribe.AddField("kicker", GameManager.Instance.GetPlayerId());
 		NetworkManager.Instance.BeginNetworkRequest( new NetworkRequest(endpoint, new Hashtable{ {"data", promotetribe.Print()} }, callback, false));
 		// Both the list cached under the endpoint and the player's own entry are dropped right
 		// after sending, without waiting for the response.
@@ -402,7 +402,7 @@ public class BaseTribePanel : MonoBehaviour {
 		
 		if( (bool)(UnityEngine.Object)aListItem.MeObject){
 			// The highlight marks the tribe whose id equals the player's own gang id.
-			NGUITools.SetActive(aListItem.MeObject, aData.id == GameManager.Instance.GetGangId());
+			NGUITools.SetActive(aListItem.MeObject, aData.id == GameManager.Instance.getTribeId());
 		}
 		
 		if( (bool)(UnityEngine.Object)aListItem.ClanMemberLabel)
@@ -415,7 +415,7 @@ public class BaseTribePanel : MonoBehaviour {
 		}
 		
 		if( (bool)(UnityEngine.Object)aListItem.BG){
-			aListItem.BG.spriteName = (aData.id == GameManager.Instance.GetGangId()) ? "lists_bg_stripe_me" : "lists_bg_stripe_darkblue";
+			aListItem.BG.spriteName = (aData.id == GameManager.Instance.getTribeId()) ? "lists_bg_stripe_me" : "lists_bg_stripe_darkblue";
 		}
 		
 		//set the colors and number on the clan logo

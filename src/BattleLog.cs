@@ -33,7 +33,7 @@ public class BattleLog : MonoBehaviour
 		this.uigrid = this.gridGameObject.GetComponentInChildren<UIGrid>();
 		// The callback sets the id back to -1 first, so OnDestroy does not pass on a finished
 		// request.
-		this.attacksMessageID = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/attack/" + GameManager.Instance.flm() + "/all", null, delegate(string s)
+		this.attacksMessageID = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/attack/" + GameManager.Instance.GetPlayerId() + "/all", null, delegate(string s)
 		{
 			this.attacksMessageID = -1;
 			JSONObject jsonobject = new JSONObject(s, -2, false, false);

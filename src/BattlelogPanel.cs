@@ -43,7 +43,7 @@ public class BattlelogPanel : MonoBehaviour
 		{
 			// Only one list request is in flight at a time; the id resets to -1 when the reply
 			// arrives, so re-enabling the panel meanwhile does not send a second one.
-			_listenerId = NetworkManager.Instance.BeginNetworkRequest( new NetworkRequest("/attack/" + GameManager.Instance.GetPlayerID() + "/all",null,
+			_listenerId = NetworkManager.Instance.BeginNetworkRequest( new NetworkRequest("/attack/" + GameManager.Instance.GetPlayerId() + "/all",null,
 					delegate(string a){
 						_listenerId = -1;
 						var json = new JSONObject(a);

@@ -13,7 +13,7 @@ public class BeSocialMission : BaseAchievement
 	
 	public override int GetCurrentValue ()
 	{
-		return this.CurrentLevel == 1 ? (BuildingManager.Instance.HasLighthouse() ? 1 : 0) : (GameManager.Instance.GetLoginProvider() != string.Empty ? 1 : 0);
+		return this.CurrentLevel == 1 ? (BuildingManager.Instance.HasLighthouse() ? 1 : 0) : (GameManager.Instance.LocalPlayerData.GetLinkedAccountType() != string.Empty ? 1 : 0);
 	}
 	
 	public override JSONObject SaveJson ()

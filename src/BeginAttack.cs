@@ -94,13 +94,13 @@ public class BeginAttack : MonoBehaviour
 		
 		JSONObject json		= new JSONObject(JSONObject.Type.OBJECT);
 		json.AddField("target",target);
-		json.AddField("key",SecurityManager.SHA(GameManager.Instance.GetPlayerID()+"vs"+target));
+		json.AddField("key",SecurityManager.SHA(GameManager.Instance.GetPlayerId()+"vs"+target));
 		json.AddField("udh",UnitManager.deckHash);
 		json.AddField("cdh",UnitManager.cardDeckHash);
 		json.AddField("uudh",UnitManager.unlockedDeckHash);
 		
 		GameManager.Instance.dataLoadedSuccess = false;
-		NetworkManager.Instance.BeginNetworkRequest( new NetworkRequest( "/beginattack/" + GameManager.Instance.GetPlayerID(),new Hashtable {{"data",json.Print(false)}},
+		NetworkManager.Instance.BeginNetworkRequest( new NetworkRequest( "/beginattack/" + GameManager.Instance.GetPlayerId(),new Hashtable {{"data",json.Print(false)}},
 			this.OnBeginAttackSuccess) );
 	}
 	

@@ -83,7 +83,7 @@ public class BirdAI : TappableAnimal
 		if ( StatType == MissionManager.StatsTypes.BIRDS_POPPED && Random.Range(0f,1f) > 0.25f )
 		{
 			GameManager.Instance.UpdateResourceCounter( RewardEventTypes.SEAGULL, REWARD_SCREEN_ITEM_TYPE.BIG_PEARLS );
-			GUIManager.Instance.ShowCollectMessage3D( GameManager.Instance.PearlAmount,"PearlShop_Pearl_Currency", cachedTransform.position, Color.white );
+			GUIManager.Instance.ShowCollectMessage3D( GameManager.Instance.pearlPerSeagull,"PearlShop_Pearl_Currency", cachedTransform.position, Color.white );
 		}
 		base.OnPress();
 	}

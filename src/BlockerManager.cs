@@ -204,7 +204,7 @@ public class BlockerManager : MonoBehaviour
 
 		if (data.LevelType == LevelType.PLAYER_STRONGHOLD)
 		{
-			LoadData(GameManager.Instance.PlayerId);
+			LoadData(GameManager.Instance.GetPlayerId());
 		}
 		else if (data.LevelType == LevelType.ENEMY_STRONGHOLD || data.LevelType == LevelType.FRIEND_STRONGHOLD)
 		{
@@ -275,7 +275,7 @@ public class BlockerManager : MonoBehaviour
 
 		if (GameManager.Instance != null && GameManager.Instance.CurrentLevel != null)
 		{
-			if (GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.PlayerId)
+			if (GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.GetPlayerId())
 			{
 				unblockedGridCount = 0;
 			}
@@ -309,7 +309,7 @@ public class BlockerManager : MonoBehaviour
 
 		CheckForAutoUnlock();
 
-		if (GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.PlayerId)
+		if (GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.GetPlayerId())
 		{
 			RequestInitFreeAreas();
 		}
@@ -332,7 +332,7 @@ public class BlockerManager : MonoBehaviour
 
 	void OnBuildingsLoaded(bool loadWaves)
 	{
-		if (GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.PlayerId)
+		if (GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.GetPlayerId())
 		{
 			_blockersRequested = true;
 			RequestInitFreeAreas();
@@ -353,9 +353,9 @@ public class BlockerManager : MonoBehaviour
 		gridData.AddField("version", GRID_DATA_VERSION);
 		gridData.AddField("grid", grid);
 
-		Hashtable data = new Hashtable() { { "id", GameManager.Instance.PlayerId }, { "data", gridData.Print(false) } };
+		Hashtable data = new Hashtable() { { "id", GameManager.Instance.GetPlayerId() }, { "data", gridData.Print(false) } };
 
-		NetworkRequest request = new GridUnlockRequest(unlock, GameManager.Instance.PlayerId, data,
+		NetworkRequest request = new GridUnlockRequest(unlock, GameManager.Instance.GetPlayerId(), data,
 			null, false);
 
 		NetworkManager.Instance.BeginNetworkRequest(request);
@@ -403,7 +403,7 @@ public class BlockerManager : MonoBehaviour
 		if (!unBlockedBlockerList.Contains(blocker))
 		{
 			unBlockedBlockerList.Add(blocker);
-			if (doIncText && GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.PlayerId)
+			if (doIncText && GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.GetPlayerId())
 				unblockedGridCount++;
 		}
 
@@ -440,7 +440,7 @@ public class BlockerManager : MonoBehaviour
 		if (unBlockedBlockerList.Contains(blocker))
 		{
 			unBlockedBlockerList.Remove(blocker);
-			if (doDecText && GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.PlayerId)
+			if (doDecText && GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.GetPlayerId())
 				unblockedGridCount--;
 		}
 	}
@@ -677,7 +677,7 @@ public class BlockerManager : MonoBehaviour
 	/// </summary>
 	public int GetUnlockedGridsAmount()
 	{
-		if (GameManager.Instance != null && GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.PlayerId)
+		if (GameManager.Instance != null && GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.GetPlayerId())
 			return unblockedGridCount;
 
 		return 0;

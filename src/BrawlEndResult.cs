@@ -23,12 +23,12 @@ public class BrawlEndResult : MonoBehaviour
 	{
 		header.text = Language.Get("BRAWL_RESULTS_TITLE");
 		// A stored tier higher than the tier change value counts as promotion, lower as demotion.
-		if (GameManager.Instance.GetBrawlTier() > GameManager.Instance.GetBrawlTierChange())
+		if (GameManager.Instance.LocalPlayerData.GetBrawlLvl() > GameManager.Instance.LocalPlayerData.GetBrawlPrevLvl())
 		{
 			message.text = Language.Get("BRAWL_RESULTS_PROMOTE");
 			message.color = Color.green;
 		}
-		else if (GameManager.Instance.GetBrawlTier() < GameManager.Instance.GetBrawlTierChange())
+		else if (GameManager.Instance.LocalPlayerData.GetBrawlLvl() < GameManager.Instance.LocalPlayerData.GetBrawlPrevLvl())
 		{
 			message.text = Language.Get("BRAWL_RESULTS_DEMOTE");
 			message.color = Color.red;
@@ -39,16 +39,16 @@ public class BrawlEndResult : MonoBehaviour
 			message.color = Color.white;
 		}
 		// Tiers are zero-based while division keys start at 1, so tier 0 reads DIVISION_1_NAME.
-		tierLabel.text = Language.Get("DIVISION_" + (GameManager.Instance.GetBrawlTier() + 1) + "_NAME");
+		tierLabel.text = Language.Get("DIVISION_" + (GameManager.Instance.LocalPlayerData.GetBrawlLvl() + 1) + "_NAME");
 		// Rank is shown one-based by replacing the {X} placeholder.
-		rank.text = Language.Get("BRAWL_RESULTS_RANK").Replace("{X}", (GameManager.Instance.GetBrawlRankChange() + 1).ToString());
-		rewardAmount.text = "+" + GameManager.Instance.GetReward();
+		rank.text = Language.Get("BRAWL_RESULTS_RANK").Replace("{X}", (GameManager.Instance.LocalPlayerData.GetBrawlPrevPos() + 1).ToString());
+		rewardAmount.text = "+" + GameManager.Instance.LocalPlayerData.GetBrawlSkull();
 		// Only the trophy pair whose index equals the tier is shown; trophyRight must be at least
 		// as long as trophyLeft.
 		for (int i = 0; i < trophyLeft.Length; i++)
 		{
-			NGUITools.SetActive(trophyLeft[i].gameObject, GameManager.Instance.GetBrawlTier() == i);
-			NGUITools.SetActive(trophyRight[i].gameObject, GameManager.Instance.GetBrawlTier() == i);
+			NGUITools.SetActive(trophyLeft[i].gameObject, GameManager.Instance.LocalPlayerData.GetBrawlLvl() == i);
+			NGUITools.SetActive(trophyRight[i].gameObject, GameManager.Instance.LocalPlayerData.GetBrawlLvl() == i);
 		}
 	}
 
@@ -85,8 +85,8 @@ public class BrawlEndResult : MonoBehaviour
 			}
 			AudioManager.sharedInstance.PlaySound("general_confirm", false);
 			// Currency is credited locally from the same reward value the popup displayed.
-			GameManager.Instance.SetSoftCurrency(GameManager.Instance.GetSoftCurrency() + GameManager.Instance.GetReward());
-			int reward = GameManager.Instance.GetReward();
+			GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() + GameManager.Instance.LocalPlayerData.GetBrawlSkull());
+			int reward = GameManager.Instance.LocalPlayerData.GetBrawlSkull();
 			PirateEventCreator.CollectReward("TOURNAMENT", 0, 0, reward, 0, 0);
 			// Resetting the brawl state marks the reward as collected before the panel refreshes.
 			GameManager.Instance.playerInfo.SetBrawlState(0);

@@ -159,7 +159,7 @@ public class BuildBuildingButton : MonoBehaviour
 						component.Hitpoints = hitpoints;
 						// When fjt returns a negative value the just-requested building is removed
 						// instead of placed.
-						if (GameManager.Instance.fjt() >= 0)
+						if (GameManager.Instance.LocalPlayerGoldAmount() >= 0)
 						{
 							component.gameObject.transform.Rotate(new Vector3(0f, component.rotationOffset, 0f));
 							BuildingManager.Instance.MoveBuilding(component);

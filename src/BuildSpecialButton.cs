@@ -67,7 +67,7 @@ public class BuildSpecialButton : MonoBehaviour
 		{
 			// While the pearl shop panel is open, the balance checked is the default pearls rather
 			// than the current ones.
-			userPearls = GameManager.Instance.GetDefaultPearls();
+			userPearls = GameManager.Instance.GetPearls();
 		}
 
 		if(isBuildable && (buildingPearlCost > userPearls))

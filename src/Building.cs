@@ -1305,12 +1305,12 @@ public class Building : MonoBehaviour
 			}
 			if (skulls > 0)
 			{
-				if (GameManager.Instance.Skulls < skulls)
+				if (GameManager.Instance.GetSkullAmount() < skulls)
 				{
-					GUIManager.Instance.ShowNotEnoughSkullsDialog(skulls - GameManager.Instance.Skulls);
+					GUIManager.Instance.ShowNotEnoughSkullsDialog(skulls - GameManager.Instance.GetSkullAmount());
 					return;
 				}
-				GameManager.Instance.Skulls = GameManager.Instance.Skulls - skulls;
+				GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() - skulls);
 				EventManager.Instance.AddEvent(PirateEventCreator.CurrencyUse(InGameCurrency.SKULLS, skulls, "Building instant finish"));
 			}
 		}
@@ -1601,7 +1601,7 @@ public class Building : MonoBehaviour
 		OpenRadialMenu();
 	}
 
-	private void OpenRadialMenu()
+	internal void OpenRadialMenu()
 	{
 		if (Destroyed || enemyBuilding || friendBuilding || GUIManager.Instance == null)
 		{

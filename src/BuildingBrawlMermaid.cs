@@ -40,7 +40,7 @@ public class BuildingBrawlMermaid: Building
         if (GameManager.Instance && GameManager.Instance.IsInPlayerStronghold())
         {
             //we are in player's stronghold - set statue level to his lighthouse's level + 1
-            Level = GameManager.Instance.getPlayerLighthouseLevel() + 1;
+            Level = GameManager.Instance.GetLighthouseLevel() + 1;
             // In the player's stronghold the statue is one level above the lighthouse; elsewhere
             // it is a friend's copy with its collider turned off.
             friendBuilding = false;
@@ -110,7 +110,7 @@ public class BuildingBrawlMermaid: Building
             }
             else if (NetworkManager.GetCurrentUTCTime() >= GameManager.Instance.GetWsfTime())
             {
-                GameManager.Instance.ResetFFW();
+                GameManager.Instance.DoNextBrawlQuery();
             }
         }
 
@@ -195,7 +195,7 @@ public class BuildingBrawlMermaid: Building
 
             // The flash only plays while the player's lighthouse level is above the current
             // lighthouse level.
-            if (mermaidFlashing && GameManager.Instance.getPlayerLighthouseLevel() > GameManager.Instance.GetLighthouseLevel())
+            if (mermaidFlashing && GameManager.Instance.GetLighthouseLevel() > GameManager.Instance.GetLighthouseLevel())
             {
                 mermaidFlashing.ShowFlash();
             }

@@ -46,6 +46,149 @@ public class BuildingData
 	private RaidMission raidMission;
 	private TrainingQueue unitQueue;
 
+	public BuildingData()
+	{
+	}
+
+	/// <summary>
+	/// Reads a building saved by ToJson: the type from "building" (its name) or else "type" (its
+	/// number), and every field ToJson writes. Dates use the fi-FI format they are written in; a
+	/// date that does not parse becomes the current server time.
+	/// </summary>
+	public BuildingData(JSONObject json)
+	{
+		if (json == null || json.IsNull)
+		{
+			return;
+		}
+		CultureInfo culture = new CultureInfo("fi-FI");
+
+		if (json.HasField("_id"))
+		{
+			Id = json.GetString("_id");
+		}
+		else if (json.HasField("id"))
+		{
+			Id = json.GetString("id");
+		}
+
+		eBuildingType parsedType;
+		JSONObject typeField = json.GetField("type");
+		if (json.HasField("building") && Enum.TryParse(json.GetString("building"), true, out parsedType))
+		{
+			type = parsedType;
+		}
+		else if (typeField != null && typeField.IsNumber)
+		{
+			type = (eBuildingType)(int)typeField.n;
+		}
+
+		level = json.GetInt("level");
+
+		JSONObject dataPosition = json.GetField("position");
+		if (dataPosition != null && !dataPosition.IsNull)
+		{
+			Position = new Vector3(dataPosition.GetFloat("x"), dataPosition.GetFloat("y"), dataPosition.GetFloat("z"));
+		}
+		JSONObject dataRotation = json.GetField("rotation");
+		if (dataRotation != null && !dataRotation.IsNull)
+		{
+			Rotation = new Quaternion(dataRotation.GetFloat("x"), dataRotation.GetFloat("y"), dataRotation.GetFloat("z"), dataRotation.GetFloat("w"));
+		}
+		else
+		{
+			Rotation = Quaternion.identity;
+		}
+		json.GetField(ref forceToGrid, "forceToGrid");
+		rotationOffset = json.GetFloat("rotationoffset");
+		hitPoints = json.GetInt("hitpoints", 100);
+		goldAmount = json.GetInt("goldamount");
+		rumAmount = json.GetInt("rumamount");
+		upgrading = json.GetBool("upgrading");
+		ConstructionStarted = ReadDate(json, "construction_started", culture, NetworkManager.GetServerTime());
+
+		if (BuildingManager.Instance != null)
+		{
+			BuildingLevel levelData = BuildingManager.Instance.GetBuildingLevelDataFor(type, level);
+			if (levelData != null)
+			{
+				goldStorageSpace = levelData.storage1;
+				rumStorageSpace = levelData.storage2;
+			}
+		}
+
+		itemStorageSpace = json.GetInt("item_storage_space", itemStorageSpace);
+		itemAmount = json.GetFloat("item_amount", 0f);
+		ItemCollectedTime = ReadDate(json, "item_collected_time", culture, NetworkManager.GetServerTime());
+		ItemGenNextTime = ReadDate(json, "item_gen_next_time", culture, NetworkManager.GetServerTime().AddSeconds(1));
+
+		messageAuthor = json.GetString("messageauthor");
+		messageAuthorName = json.GetString("messageauthorname");
+		messageText = NetworkManager.sanitizeString(json.GetString("messagetext"));
+		wallConnectionID = json.GetString("wall_connection_id");
+
+		JSONObject unitsQueue = json.GetField("unit_queue_list");
+		if (unitsQueue != null && unitsQueue.Count > 0)
+		{
+			CreateTrainingQueue();
+			for (int k = 0; k < unitsQueue.Count; k++)
+			{
+				JSONObject element = unitsQueue.list[k];
+				eCardName unitName;
+				if (element != null && Enum.TryParse(element.GetString("unit_type"), true, out unitName) && unitName != eCardName.NONE)
+				{
+					AddToQueueWhenLoading(unitName);
+				}
+			}
+			UnitQueueNextTime = ReadDate(json, "unit_queue_next_time", culture, NetworkManager.GetServerTime());
+		}
+
+		JSONObject jsonRaidMission = json.GetField("raidmission");
+		if (jsonRaidMission != null && !jsonRaidMission.IsNull)
+		{
+			raidMission = new RaidMission();
+			raidMission.missionEndTime = ReadDate(jsonRaidMission, "end_time", culture, NetworkManager.GetServerTime());
+			raidMission.id = jsonRaidMission.GetString("id");
+			string missionId = raidMission.id;
+			if (MissionManager.Instance != null && MissionManager.Instance.RaidCampMissions != null)
+			{
+				raidMission.data = MissionManager.Instance.RaidCampMissions.Find(m => string.Equals(m.Id, missionId, StringComparison.Ordinal));
+			}
+		}
+	}
+
+	private static DateTime ReadDate(JSONObject json, string field, CultureInfo culture, DateTime fallback)
+	{
+		DateTime date;
+		if (json.HasField(field) && DateTime.TryParse(json.GetString(field), culture, DateTimeStyles.None, out date))
+		{
+			return date;
+		}
+		return fallback;
+	}
+
+	/// <summary>
+	/// What is left of the building's defence: its hit points, for walls raised by the walls
+	/// health boost of the level's owner when withBuffs is set.
+	/// </summary>
+	public int GetDefense(bool withBuffs)
+	{
+		if (withBuffs && BuffManager.Instance != null && (type == eBuildingType.WALL || type == eBuildingType.WALL_CORNER))
+		{
+			bool isPlayer = GameManager.Instance == null || GameManager.Instance.IsInPlayerStronghold();
+			return (int)(hitPoints * BuffManager.Instance.GetBuffMultiplier(isPlayer, buffYieldType.WALLS_HEALTH));
+		}
+		return hitPoints;
+	}
+
+	/// <summary>
+	/// True while a raid mission hired at this camp is still running.
+	/// </summary>
+	public bool HasActiveHireQueue
+	{
+		get { return raidMission != null && GetRaidTimeLeft() > TimeSpan.Zero; }
+	}
+
 	public eBuildingType BuildingType
 	{
 		get { return type; }
@@ -58,7 +201,7 @@ public class BuildingData
 	public int GetDamage(UnitTypes targetUnit)
 	{
 		if (targetUnit == UnitTypes.NONE) return damage;
-		return (int)(damage * BuildingManager.Instance.RaidCampDamageMultiplier(type, targetUnit));
+		return (int)(damage * BuildingManager.Instance.GetBuildingUnitDamageModifier(type, targetUnit));
 	}
 
 	public void SetDamage(int damage)
@@ -152,7 +295,7 @@ public class BuildingData
 			// The balance is checked before anything changes. When skulls are short, the mission,
 			// its end time and the saved data all stay as they were, and only the shortfall is
 			// shown.
-			if (GameManager.Instance.Skulls >= skulls)
+			if (GameManager.Instance.GetSkullAmount() >= skulls)
 			{
 				EventManager.Instance.AddAPIEvent(PirateEventCreator.SkullSpecific(
 					PirateEventCreator.SkullUseTarget.RaidCampRaid,
@@ -160,7 +303,7 @@ public class BuildingData
 					true,
 					this.raidMission.data.Name));
 
-				GameManager.Instance.Skulls = GameManager.Instance.Skulls - skulls;
+				GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() - skulls);
 				// Setting the end time to the current server time makes the remaining time zero,
 				// so the raid counts as finished without waiting.
 				raidMission.missionEndTime = NetworkManager.GetCurrentUTCTime();
@@ -171,7 +314,7 @@ public class BuildingData
 			}
 			else
 			{
-				GUIManager.Instance.ShowNotEnoughSkullsDialog(skulls - GameManager.Instance.Skulls);
+				GUIManager.Instance.ShowNotEnoughSkullsDialog(skulls - GameManager.Instance.GetSkullAmount());
 			}
 		}
 	}

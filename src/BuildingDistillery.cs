@@ -40,7 +40,7 @@ public class BuildingDistillery : ResourceBuilding
 		protected override float GetBuff ()
 		{
 				// Without a GameManager the buff is 0.
-				return GameManager.Instance ? GameManager.Instance.GetRumBoost () : 0f;
+				return GameManager.Instance ? GameManager.Instance.GetRumMultiplier () : 0f;
 		}
 
 		public override string GetValueString ()

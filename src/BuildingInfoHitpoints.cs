@@ -121,7 +121,7 @@ public class BuildingInfoHitpoints : MonoBehaviour
                 if (Name == "RUMPRODUCTION")
                 {
                     // Boosts multiply the base value; e.g. 100 with boost 1.5 shows 150 in green.
-                    float rumBoost = GameManager.Instance.GetRumBoost();
+                    float rumBoost = GameManager.Instance.GetRumMultiplier();
                     
                     newCurrentValue *= rumBoost;
 
@@ -132,7 +132,7 @@ public class BuildingInfoHitpoints : MonoBehaviour
                 }
                 else if (Name == "GOLDPRODUCTION")
                 {
-                    float goldBoost = GameManager.Instance.GetGoldBoost();
+                    float goldBoost = GameManager.Instance.GetGoldMultiplier();
 
                     newCurrentValue *= goldBoost;
 
@@ -149,7 +149,7 @@ public class BuildingInfoHitpoints : MonoBehaviour
 					// elsewhere the factor stays 1.
 					if ( GameManager.Instance != null )
 					{
-						if ( GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.GetRealPlayerId() )
+						if ( GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.GetPlayerId() )
 							adjustedSights = BuffManager.Instance.GetBuffValue( true, BuffID.ADJUST_SIGHTS );
 					}
 
@@ -166,7 +166,7 @@ public class BuildingInfoHitpoints : MonoBehaviour
 
 										// Walls take FORTIFY_WALLS and storages or the raid camp
 										// take BOLSTER_LOCKS, only in the real player's village.
-										if ( GameManager.Instance != null && GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.GetRealPlayerId() )
+										if ( GameManager.Instance != null && GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.GetPlayerId() )
 										{
 												if ( m_BuildingType == eBuildingType.WALL || m_BuildingType == eBuildingType.WALL_CORNER )
 														fortifyWalls = BuffManager.Instance.GetBuffValue ( true, BuffID.FORTIFY_WALLS );

@@ -571,7 +571,7 @@ public partial class BuildingMadAlchemist : MonoBehaviour
 			// The cancel message uses half the next level's upgrade cost, rounded down. For
 			// example, a cost of 15 gives 7.
 			int num = Mathf.FloorToInt((float)consumableStatsForNextLevel.upgradeCost * 0.5f);
-			int num2 = GameManager.Instance.GetMaxRumStorage() - GameManager.Instance.GetRum();
+			int num2 = GameManager.Instance.GetFreeRumSpace() - GameManager.Instance.LocalPlayerRumAmount();
 			string text = Language.Get("UI_CONFIRM_CANCEL_MESSAGE_RUM", "Text").Replace("{X}", num.ToString());
 			// The storage warning is only added to the text, and the player can still confirm. The
 			// space is the max rum storage minus the current rum.
@@ -684,7 +684,7 @@ public partial class BuildingMadAlchemist : MonoBehaviour
 			// showingGang is set only when NoGangObject exists. Without it, the gang view never
 			// turns on the gang top bar.
 			showingGang = true;
-			if (string.IsNullOrEmpty(GameManager.Instance.GetGangId()))
+			if (string.IsNullOrEmpty(GameManager.Instance.getTribeId()))
 			{
 				NGUITools.SetActive(NoGangObject, state: true);
 				NGUITools.SetActive(RequestDonationButton, state: false);
@@ -778,8 +778,8 @@ public partial class BuildingMadAlchemist : MonoBehaviour
 		if (this != null && readyToRequest)
 		{
 			JSONObject jSONObject = new JSONObject(JSONObject.Type.OBJECT);
-			jSONObject.AddField("tribe", GameManager.Instance.GetGangId());
-			GameManager.Instance.SetLastConsumableRequestTime(NetworkManager.GetCurrentUTCTime());
+			jSONObject.AddField("tribe", GameManager.Instance.getTribeId());
+			GameManager.Instance.LocalPlayerData.SetLastDonationTime(NetworkManager.GetCurrentUTCTime());
 			PirateEventCreator.GangConsumableRequest();
 			NetworkManager instance = NetworkManager.Instance;
 			string url = "/gang_consumable/request/" + GameManager.Instance.GetPlayerId();

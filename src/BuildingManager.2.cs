@@ -171,7 +171,7 @@ public partial class BuildingManager : MonoBehaviour
             {
                 Hashtable pars = new Hashtable();
                 pars.Add("id", building.Data.Id);
-                NetworkManager.Instance.BeginNetworkRequest(new RemoveBuildingRequest(GameManager.Instance.GetPlayerID(), pars, null, false));
+                NetworkManager.Instance.BeginNetworkRequest(new RemoveBuildingRequest(GameManager.Instance.GetPlayerId(), pars, null, false));
             }
         }
 
@@ -423,7 +423,7 @@ public partial class BuildingManager : MonoBehaviour
             }
         }
 
-        string id = GameManager.Instance.GetPlayerID();
+        string id = GameManager.Instance.GetPlayerId();
         // Gift types belong to the owner of the level being viewed, not to the local player, so
         // they are saved under that player's id.
         if (data.Type == eBuildingType.GIFT_SIGN || data.Type == eBuildingType.GIFT_BARREL || data.Type == eBuildingType.SPECIAL_GIFT)
@@ -477,7 +477,7 @@ public partial class BuildingManager : MonoBehaviour
         if (data.Type == eBuildingType.GIFT_SIGN || data.Type == eBuildingType.GIFT_BARREL || data.Type == eBuildingType.SPECIAL_GIFT)
             json.AddField("playerid", GameManager.Instance.CurrentLevel.PlayerId);
         else
-            json.AddField("playerid", GameManager.Instance.GetPlayerID());
+            json.AddField("playerid", GameManager.Instance.GetPlayerId());
 
         // The data is flagged dirty before it is queued, so it is marked changed while the request
         // is pending.
@@ -487,6 +487,8 @@ public partial class BuildingManager : MonoBehaviour
         // both.
         NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/buildings", new Hashtable {{"id",data.Id}, {"data", json.Print(false) }, { "plrId", json["playerid"].str }}, (buildingString) =>
             {
+                // Any reply ends the pending state, so callers waiting on dirty go on.
+                data.dirty = false;
                 // The reply is dropped unless isSending is set. AddBuildingDataToBackEnd clears
                 // that flag, so a reply arriving after a new add is ignored.
                 if (!isSending)
@@ -692,7 +694,7 @@ public partial class BuildingManager : MonoBehaviour
         
         // The reply has 20 seconds. An empty reply marks the buildings as received straight away,
         // because there is nothing to spawn.
-        int reqId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/buildings/" + GameManager.Instance.GetPlayerID(), null, delegate(string deviceResult)
+        int reqId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/buildings/" + GameManager.Instance.GetPlayerId(), null, delegate(string deviceResult)
         {
             if (this == null)
                 return;
@@ -743,14 +745,14 @@ public partial class BuildingManager : MonoBehaviour
             for (int i = 0; i < buildingList.list.Count; i++)
             {
                 JSONObject data = buildingList.list[i] as JSONObject;
-                if (data.HasField("type") == false || data.HasField("level") == false)
+                if (data.HasField("building") == false || data.HasField("level") == false)
                 {
                     buildingsValid = false;
                     break;
                 }
                 else
                 {
-                    eBuildingType type = (eBuildingType)Enum.Parse(typeof(eBuildingType), data["type"].str, true);
+                    eBuildingType type = (eBuildingType)Enum.Parse(typeof(eBuildingType), data["building"].str, true);
                     // A type name that Enum.Parse does not recognise throws rather than returning
                     // -1.
                     if ((int)type == -1)
@@ -775,7 +777,7 @@ public partial class BuildingManager : MonoBehaviour
                 BuildingData buildingData = new BuildingData(data);
                 if (buildingData == null)
                     continue;
-                buildingData.Type = (eBuildingType)Enum.Parse(typeof(eBuildingType), data["type"].str, true);
+                buildingData.Type = (eBuildingType)Enum.Parse(typeof(eBuildingType), data["building"].str, true);
                 buildingData.Level = (int)data["level"].n;
                 if (data.HasField("ruminstorage"))
                     buildingData.RumStorageSpace = (int)data["ruminstorage"].n;
@@ -927,11 +929,11 @@ public partial class BuildingManager : MonoBehaviour
         {
             JSONObject data = buildingList.list[i] as JSONObject;
             BuildingData buildingData = new BuildingData(data);
-            buildingData.Type = (eBuildingType)Enum.Parse(typeof(eBuildingType), data["type"].str, true);
+            buildingData.Type = (eBuildingType)Enum.Parse(typeof(eBuildingType), data["building"].str, true);
             buildingData.Level = (int)data["level"].n;
-            // Unlike the player list, these entries are not validated. A missing type, level or
-            // wallconnection field is read directly.
-            buildingData.wallConnectionID = (int)data["wallconnection"].n;
+            // Unlike the player list, these entries are not validated. A missing building name or
+            // level field is read directly.
+            buildingData.wallConnectionID = data.GetString("wall_connection_id");
             buildingDatas.Add(buildingData);
             // Each new defense lowers every earlier entry of its type to its own hit points. By
             // the end, all defenses of one type share the smallest value.
@@ -1010,9 +1012,9 @@ public partial class BuildingManager : MonoBehaviour
         {
             JSONObject data = buildingList.list[i] as JSONObject;
             BuildingData buildingData = new BuildingData(data);
-            buildingData.Type = (eBuildingType)Enum.Parse(typeof(eBuildingType), data["type"].str, true);
+            buildingData.Type = (eBuildingType)Enum.Parse(typeof(eBuildingType), data["building"].str, true);
             buildingData.Level = (int)data["level"].n;
-            buildingData.wallConnectionID = (int)data["wallconnection"].n;
+            buildingData.wallConnectionID = data.GetString("wall_connection_id");
             buildingDatas.Add(buildingData);
             if (IsDefenseBuilding(buildingData.Type))
             {
@@ -1047,6 +1049,153 @@ public partial class BuildingManager : MonoBehaviour
             return;
         if (GameManager.Instance.CurrentLevel == null)
             return;
-        GetCurrentLoreStage(new JSONObject(jsonResult, -2, false, false));
+        SpawnStatue(new JSONObject(jsonResult, -2, false, false));
+    }
+
+    /// <summary>
+    /// Towers, traps and defensive units: every type of the DEFENCE class.
+    /// </summary>
+    private bool IsDefenseBuilding(eBuildingType type)
+    {
+        return GetBuildingClassFor(type) == eBuildingClass.DEFENCE;
+    }
+
+    /// <summary>
+    /// Walls are many small pieces; everything else counts as a building whose spawn is paced.
+    /// </summary>
+    private bool IsBuilding(eBuildingType type)
+    {
+        return type != eBuildingType.WALL && type != eBuildingType.WALL_CORNER && GetBuildingClassFor(type) != eBuildingClass.WALL;
+    }
+
+    private bool IsDateInFuture(DateTime date)
+    {
+        return date > NetworkManager.GetServerTime();
+    }
+
+    /// <summary>
+    /// Paces spawning: waits a frame, then until every active building spawned so far has
+    /// started.
+    /// </summary>
+    private IEnumerator SpawnBuildingDatasSequenced()
+    {
+        yield return null;
+        bool waiting = true;
+        while (waiting)
+        {
+            waiting = false;
+            for (int i = 0; i < Building.AllInstances.Count; i++)
+            {
+                Building building = Building.AllInstances[i];
+                if (building != null && building.isActiveAndEnabled && !building.Initialized)
+                {
+                    waiting = true;
+                    break;
+                }
+            }
+            if (waiting)
+                yield return null;
+        }
+    }
+
+    /// <summary>
+    /// True when every building of dataList stands in the level.
+    /// </summary>
+    private bool AreDataSpawned()
+    {
+        for (int i = 0; i < dataList.Count; i++)
+        {
+            BuildingData data = dataList[i];
+            if (data == null)
+                continue;
+            bool spawned = false;
+            for (int j = 0; j < Building.AllInstances.Count; j++)
+            {
+                Building building = Building.AllInstances[j];
+                if (building != null && building.Data == data)
+                {
+                    spawned = true;
+                    break;
+                }
+            }
+            if (!spawned)
+                return false;
+        }
+        return true;
+    }
+
+    private IEnumerator DoAfterBuildingSpawn(Action action)
+    {
+        while (!AreDataSpawned())
+            yield return null;
+        if (action != null)
+            action();
+    }
+
+    /// <summary>
+    /// The player's buildings are known: the default-building flags and the caches follow the new
+    /// list. In the player's stronghold the buildings are spawned now; before that scene has
+    /// loaded they are kept in TempStorage for it.
+    /// </summary>
+    private void FinishPlayerBuildingTreeCreation()
+    {
+        buildingsFlags = BuildingsFlags.None;
+        for (int i = 0; i < dataList.Count; i++)
+        {
+            BuildingData data = dataList[i];
+            if (data == null)
+                continue;
+            switch (data.Type)
+            {
+                case eBuildingType.LIGHTHOUSE: buildingsFlags |= BuildingsFlags.Lighthouse; break;
+                case eBuildingType.CARPENTER: buildingsFlags |= BuildingsFlags.Carpenter; break;
+                case eBuildingType.MANSION: buildingsFlags |= BuildingsFlags.Mansion; break;
+                case eBuildingType.DISTILLERY: buildingsFlags |= BuildingsFlags.Distillery; break;
+                case eBuildingType.BASIC_BARRACKS: buildingsFlags |= BuildingsFlags.Barracks; break;
+                case eBuildingType.BRAWL_MERMAID: buildingsFlags |= BuildingsFlags.Mermaid; break;
+            }
+        }
+        InvalidateStorages();
+        InvalidateMansionLevel();
+        InvalidateCarpenterLevel();
+        InvalidateConstructionCount();
+        EnablePlayerBuildingsReceived(true);
+
+        if (!strongholdSceneLoaded)
+        {
+            StorePlayerBuildings();
+            return;
+        }
+        // One spawn per load of the stronghold scene.
+        if (buildingsRequested)
+            return;
+        buildingsRequested = true;
+        StartCoroutine(rebuildBuildings());
+    }
+
+    /// <summary>
+    /// Keeps the player's buildings, as the list of their saved data, in TempStorage until the
+    /// stronghold scene has loaded.
+    /// </summary>
+    private void StorePlayerBuildings()
+    {
+        JSONObject list = new JSONObject(JSONObject.Type.ARRAY);
+        for (int i = 0; i < dataList.Count; i++)
+        {
+            if (dataList[i] != null)
+                list.Add(dataList[i].ToJson());
+        }
+        TempStorage.PushData(TempStorage.KEY_PLAYER_BUILDINGS_STRING, list.Print(false));
+    }
+
+    /// <summary>
+    /// The player's own stronghold is about to load: its buildings pass through TempStorage to
+    /// the new scene, which spawns them once more.
+    /// </summary>
+    private void OnOwnStrongholdLoadStarted()
+    {
+        buildingsRequested = false;
+        if (PlayerBuildingsReceived)
+            StorePlayerBuildings();
     }
 }

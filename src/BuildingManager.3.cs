@@ -531,6 +531,7 @@ public partial class BuildingManager : MonoBehaviour
         }
         // set before we try and load with buildings I hope 
         playerStrongholdIsLoaded = false;
+        strongholdSceneLoaded = false;
 
         if (type == LevelType.PLAYER_STRONGHOLD)
         {
@@ -552,6 +553,7 @@ public partial class BuildingManager : MonoBehaviour
             SceneScript ss = (SceneScript)FindObjectOfType(typeof(SceneScript));
             if (ss != null && ss.sceneId == 0)
             {      
+                strongholdSceneLoaded = true;
                 StartCoroutine(InitPlayerBuildings());
             }
         }
@@ -858,7 +860,7 @@ public partial class BuildingManager : MonoBehaviour
             }
             else if (t == eBuildingRequirementType.PLAYER_LEVEL)
             {
-                if (GameManager.Instance.GetCurrentPlayerLevel() < requirement.RequirementValue)
+                if (GameManager.Instance.GetPlayerLevel() < requirement.RequirementValue)
                 {
                     if (translate)
                     {
@@ -1008,7 +1010,7 @@ public partial class BuildingManager : MonoBehaviour
 
     bool CheckBuildingMaxAmountByMansionLevel(eBuildingType type, int buildings, int mansionLevel)
     {
-        int max = buildings.GetBuildingMaxAmountByMansionLevel(type, mansionLevel);
+        int max = this.buildings.GetBuildingMaxAmountByMansionLevel(type, mansionLevel);
         return buildings < max;
     }
 

@@ -550,7 +550,7 @@ public partial class BuildingManager : MonoBehaviour
         // nothing matches.
         var result = dataList
             .SelectMany(x => buildings.GetBuildingsWithUnitsForHire(), (data, hirables) => new { data, hirables })
-            .Where(x => x.hirables.Type == x.data.Type)
+            .Where(x => x.hirables.BuildingType == x.data.Type)
             .SelectMany(
                 x => x.hirables.levels,
                 (x, hirable) => new

@@ -88,7 +88,7 @@ public partial class BuildingManager : MonoBehaviour
         {
             // Decorations cost special currency only while event time is on and this type is the
             // current event building; after the event they fall back to skulls.
-            if (GameManager.Instance.IsEventTime && IsBuildingCurrentEventBuilding(type)) return InGameCurrency.SPECIAL;
+            if (GameManager.Instance.eventActive && IsBuildingCurrentEventBuilding(type)) return InGameCurrency.SPECIAL;
             return InGameCurrency.SKULLS;
         }
 
@@ -719,7 +719,7 @@ public partial class BuildingManager : MonoBehaviour
         // Normal buildings
         else
         {
-            NetworkManager.Instance.BeginNetworkRequest(new RemoveBuildingRequest(GameManager.Instance.GetUrlHash2(), new Hashtable
+            NetworkManager.Instance.BeginNetworkRequest(new RemoveBuildingRequest(GameManager.Instance.GetPlayerId(), new Hashtable
             {
                 {
                     "id",
@@ -906,7 +906,7 @@ public partial class BuildingManager : MonoBehaviour
             case InGameCurrency.GOLD:
                 if (requiredAmount > 0)
                 {
-                    int amount = GameManager.Instance.GetGold();
+                    int amount = GameManager.Instance.LocalPlayerGoldAmount();
                     if (amount < requiredAmount)
                     {
                         // need is the shortfall only; e.g. 300 required with 120 held adds 180.
@@ -919,7 +919,7 @@ public partial class BuildingManager : MonoBehaviour
             case InGameCurrency.RUM:
                 if (requiredAmount > 0)
                 {
-                    int amount = GameManager.Instance.GetRum();
+                    int amount = GameManager.Instance.LocalPlayerRumAmount();
                     if (amount < requiredAmount)
                     {
                         int need = Mathf.Max(0, requiredAmount - amount);
@@ -931,13 +931,13 @@ public partial class BuildingManager : MonoBehaviour
             case InGameCurrency.SKULLS:
                 if (requiredAmount > 0)
                 {
-                    int amount = GameManager.Instance.GetSkulls();
+                    int amount = GameManager.Instance.GetSkullAmount();
                     if (amount < requiredAmount)
                     {
                         int need = Mathf.Max(0, requiredAmount - amount);
                         // AddSkulls is passed the current total plus the shortfall rather than the
                         // shortfall alone, unlike the other currencies.
-                        GameManager.Instance.AddSkulls(GameManager.Instance.GetSkulls() + need);
+                        GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() + need);
                     }
                 }
                 break;
@@ -1022,6 +1022,187 @@ public partial class BuildingManager : MonoBehaviour
         if (building != null)
         {
             building.canMove = true;
+        }
+    }
+    #endregion
+
+    #region Helpers for menus and tutorials
+    /// <summary>
+    /// Set while a gift building is being moved, or is waiting for its message before it is
+    /// placed.
+    /// </summary>
+    public bool IsInMoveState;
+    public bool IsInPlaceState;
+
+    /// <summary>
+    /// Shows the buildable areas of the grid while buildings are moved.
+    /// </summary>
+    public void ToggleGridOverlay(bool show)
+    {
+        if (isGridOverlayVisible == show) return;
+        isGridOverlayVisible = show;
+        ShowBlocked(show);
+    }
+
+    /// <summary>
+    /// Undoes what the singleton set up when it goes away.
+    /// </summary>
+    private void OnDestroyStatic()
+    {
+        UnRegisterEvents();
+        instance = null;
+    }
+
+    /// <summary>
+    /// Shows the placement circle of the shared visualizer shader while a gift item is being put
+    /// down.
+    /// </summary>
+    public void CreateTransparentCircleShader(bool show)
+    {
+        Shader.SetGlobalFloat("_VisualizerAlpha", show ? 1.0f : 0.0f);
+    }
+
+    /// <summary>
+    /// Shows or hides the indicators of the gift buildings being moved.
+    /// </summary>
+    public void HideGiftSprite(bool visible)
+    {
+        for (int i = 0; i < movedBuildings.Count; i++)
+        {
+            Building building = movedBuildings[i];
+            if (!building || building.buildingIndicator == null) continue;
+            if (building.buildingType == eBuildingType.GIFT_BARREL || building.buildingType == eBuildingType.SPECIAL_GIFT || building.buildingType == eBuildingType.GIFT_SIGN)
+            {
+                NGUITools.SetActive(building.buildingIndicator, visible);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Drops removed buildings from the moved list; move mode ends when none is left.
+    /// </summary>
+    public void RearrangeQueuePostions()
+    {
+        for (int i = movedBuildings.Count - 1; i >= 0; i--)
+        {
+            if (movedBuildings[i] == null || movedBuildings[i].Destroyed)
+            {
+                movedBuildings.RemoveAt(i);
+            }
+        }
+        if (movedBuildings.Count == 0)
+        {
+            MoveBuilding(null);
+        }
+    }
+
+    /// <summary>
+    /// Pays for the new pieces being placed (level 0, not placed yet) that were added without
+    /// payment, such as the walls laid out automatically. A piece the player cannot afford is
+    /// removed again, with a message when showMessage is set.
+    /// </summary>
+    public void CheckPowerTilePurchases(bool showMessage)
+    {
+        for (int i = movedBuildings.Count - 1; i >= 0; i--)
+        {
+            Building building = movedBuildings[i];
+            if (!building || building.Placed || building.Level > 0 || paidNewBuildings.Contains(building)) continue;
+            if (CanAfford(building.buildingType, 1))
+            {
+                PayForBuilding(building.buildingType, 1);
+                paidNewBuildings.Add(building);
+            }
+            else
+            {
+                if (showMessage)
+                {
+                    GUIManager.Instance.ShowImportantMessage(Language.Get("NOT_ENOUGH_GOLD", "Sheet1"));
+                }
+                DestroyBuilding(building, false);
+            }
+        }
+    }
+
+    private HashSet<Building> paidNewBuildings = new HashSet<Building>();
+
+    /// <summary>
+    /// What the mansion unlocks when it reaches the given level.
+    /// </summary>
+    public List<UpgradeNoticeItem> GetMansionUnlocks(int level)
+    {
+        List<UpgradeNoticeItem> items = new List<UpgradeNoticeItem>();
+        GetUnlocks(ref items, eBuildingType.MANSION, level);
+        return items;
+    }
+
+    /// <summary>
+    /// Puts a building of the type at its default place for free, at the given level.
+    /// </summary>
+    public Building GiveBuilding(eBuildingType type, int level)
+    {
+        Building building = CreateDefaultBuilding(type, true, true, true, true);
+        if (building == null) return null;
+        if (level != 1)
+        {
+            building.InitLevel = level;
+            building.ReloadLevelData();
+            building.UpdateData(true, false);
+        }
+        return building;
+    }
+
+    /// <summary>
+    /// Points the tutorial at the building of the type.
+    /// </summary>
+    public void HighlightBuilding(eBuildingType type, int level)
+    {
+        Building building = GetBuildingOfType(type, level);
+        if (building == null || TutorialsManager.Instance == null) return;
+        TutorialElementDescriptor descriptor = new TutorialElementDescriptor();
+        descriptor.element = eHLElement.BUILDING;
+        descriptor.buildingType = type;
+        TutorialsManager.Instance.HighlightElement(ref descriptor, true);
+    }
+
+    /// <summary>
+    /// Opens the radial menu of the building of the type.
+    /// </summary>
+    public void OpenBuildingRadialMenu(eBuildingType type, int level)
+    {
+        Building building = GetBuildingOfType(type, level);
+        if (building != null)
+        {
+            building.OpenRadialMenu();
+        }
+    }
+
+    /// <summary>
+    /// The first building of the type with at least the given level, else the first of the type.
+    /// </summary>
+    private Building GetBuildingOfType(eBuildingType type, int level)
+    {
+        List<Building> all = Building.GetAllBuildingsByType(type);
+        for (int i = 0; i < all.Count; i++)
+        {
+            if (all[i] != null && all[i].Level >= level) return all[i];
+        }
+        return (all.Count > 0) ? all[0] : null;
+    }
+
+    /// <summary>
+    /// Lets a tutorial build the type from the given mansion level on, until the building table
+    /// is loaded again.
+    /// </summary>
+    public void SetTemporaryBuildingRequirement(eBuildingType type, int mansionLevel)
+    {
+        List<BuildingRequirement> requirements = buildings.GetBuildingRequirements(type, 0);
+        if (requirements == null) return;
+        for (int i = 0; i < requirements.Count; i++)
+        {
+            if (requirements[i].RequirementType == eBuildingRequirementType.MANSION_LEVEL)
+            {
+                requirements[i].RequirementValue = mansionLevel;
+            }
         }
     }
     #endregion

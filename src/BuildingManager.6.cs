@@ -26,8 +26,8 @@ public partial class BuildingManager : MonoBehaviour
 			// Integer division rounds down; a price of 1501 gold refunds 750.
 			gold /= 2;
 			rum /= 2;
-			int freeGoldStorage = GameManager.Instance.fju() - GameManager.Instance.fjt();
-			int freeRumStorage = GameManager.Instance.fkc() - GameManager.Instance.fkb();
+			int freeGoldStorage = GameManager.Instance.GetFreeGoldSpace() - GameManager.Instance.LocalPlayerGoldAmount();
+			int freeRumStorage = GameManager.Instance.GetFreeRumSpace() - GameManager.Instance.LocalPlayerRumAmount();
 			string message;
 			// With no gold refund only the rum line is shown, even when the rum refund is also
 			// zero.
@@ -73,19 +73,19 @@ public partial class BuildingManager : MonoBehaviour
 			price.TryGetPrice(InGameCurrency.SKULLS, out skulls);
 			price.TryGetPrice(InGameCurrency.PEARLS, out pearls);
 		}
-		if (gold > GameManager.Instance.fjt())
+		if (gold > GameManager.Instance.LocalPlayerGoldAmount())
 		{
 			AddMissingCurrencyAmount(InGameCurrency.GOLD, gold);
 		}
-		if (rum > GameManager.Instance.fkb())
+		if (rum > GameManager.Instance.LocalPlayerRumAmount())
 		{
 			AddMissingCurrencyAmount(InGameCurrency.RUM, rum);
 		}
-		if (skulls > GameManager.Instance.fke())
+		if (skulls > GameManager.Instance.GetSkullAmount())
 		{
 			AddMissingCurrencyAmount(InGameCurrency.SKULLS, skulls);
 		}
-		if (pearls > GameManager.Instance.fki())
+		if (pearls > GameManager.Instance.GetPearls())
 		{
 			AddMissingCurrencyAmount(InGameCurrency.PEARLS, pearls);
 		}
@@ -110,7 +110,7 @@ public partial class BuildingManager : MonoBehaviour
 		price.TryGetPrice(InGameCurrency.GOLD, out gold);
 		price.TryGetPrice(InGameCurrency.SKULLS, out skulls);
 		price.TryGetPrice(InGameCurrency.PEARLS, out pearls);
-		return gold <= GameManager.Instance.fjt() && rum <= GameManager.Instance.fkb() && skulls <= GameManager.Instance.fke() && pearls <= GameManager.Instance.fki();
+		return gold <= GameManager.Instance.LocalPlayerGoldAmount() && rum <= GameManager.Instance.LocalPlayerRumAmount() && skulls <= GameManager.Instance.GetSkullAmount() && pearls <= GameManager.Instance.GetPearls();
 	}
 
 	/// <summary>
@@ -159,13 +159,13 @@ public partial class BuildingManager : MonoBehaviour
 		case InGameCurrency.GOLD:
 			if (amount > 0)
 			{
-				GameManager.Instance.fjs(amount);
+				GameManager.Instance.RemoveGold(amount);
 			}
 			break;
 		case InGameCurrency.RUM:
 			if (amount > 0)
 			{
-				GameManager.Instance.fka(amount);
+				GameManager.Instance.RemoveRum(amount);
 			}
 			break;
 		case InGameCurrency.SKULLS:
@@ -174,13 +174,13 @@ public partial class BuildingManager : MonoBehaviour
 				GameManager gameManager = GameManager.Instance;
 				// Skulls are set to current minus amount rather than spent by a call, so the
 				// result can go below zero.
-				gameManager.fkf(gameManager.fke() - amount);
+				gameManager.SetSkullAmount(gameManager.GetSkullAmount() - amount);
 			}
 			break;
 		case InGameCurrency.PEARLS:
 			if (amount > 0)
 			{
-				GameManager.Instance.fkj(amount, GameManager.lw.BUILDING);
+				GameManager.Instance.ChangePearls(amount, GameManager.PearlSource.BUILDING);
 			}
 			break;
 		case InGameCurrency.SPECIAL:
@@ -209,8 +209,8 @@ public partial class BuildingManager : MonoBehaviour
 		{
 			if (!BuildingManager.Instance.CanAfford(type, level))
 			{
-				int playerGold = GameManager.Instance.fjt();
-				int playerRum = GameManager.Instance.fkb();
+				int playerGold = GameManager.Instance.LocalPlayerGoldAmount();
+				int playerRum = GameManager.Instance.LocalPlayerRumAmount();
 				// Shortfalls are passed per currency; one of them can be zero or negative when
 				// only the other is short.
 				UIPanel panelGold = GUIManager.Instance.ShowNotEnoughResourcesDialog(gold - playerGold, rum - playerRum);
@@ -227,7 +227,7 @@ public partial class BuildingManager : MonoBehaviour
 		}
 		else
 		{
-			int playerSkulls = GameManager.Instance.fke();
+			int playerSkulls = GameManager.Instance.GetSkullAmount();
 			if (skulls > playerSkulls)
 			{
 				UIPanel panelSkulls = GUIManager.Instance.ShowNotEnoughSkullsDialog(skulls - playerSkulls);
@@ -241,7 +241,7 @@ public partial class BuildingManager : MonoBehaviour
 				}
 				// Skulls are re-read after the dialog, which may have added some, before showing
 				// the shortage note.
-				playerSkulls = GameManager.Instance.fke();
+				playerSkulls = GameManager.Instance.GetSkullAmount();
 				if (skulls > playerSkulls)
 				{
 					note = Language.Get("NOT_ENOUGH_SKULLS_01", "Sheet1");

@@ -90,7 +90,7 @@ public partial class BuildingManager : MonoBehaviour
 		{
 			playerStrongholdIsLoaded = false;
 		}
-		GameManager.Instance.onPlayerStrongholdLoaded();
+		GameManager.onPlayerStrongholdLoaded?.Invoke();
 		yield return null;
 		// Stronghold levels skip this callback here because their calling coroutines raise
 		// onBuildingsLoaded themselves once later setup is done.
@@ -351,5 +351,36 @@ public partial class BuildingManager : MonoBehaviour
 		Resources.UnloadUnusedAssets();
 		GC.Collect();
 		SetOptimizerRunning(false);
+	}
+
+	/// <summary>
+	/// Buildings placed in the scene itself (tavern, statue, special shop) come without data and
+	/// start on their own; placement of the listed buildings waits until they have started.
+	/// </summary>
+	private IEnumerator InitSpecialBuildings(List<BuildingData> list)
+	{
+		for (int i = 0; i < Building.AllInstances.Count; i++)
+		{
+			Building building = Building.AllInstances[i];
+			if (building == null || building.HasData)
+			{
+				continue;
+			}
+			while (building != null && building.isActiveAndEnabled && !building.Initialized)
+			{
+				yield return null;
+			}
+		}
+	}
+
+	/// <summary>
+	/// The friend's boosts are fetched so the friend's buildings show them.
+	/// </summary>
+	private void InitFriendBuildings()
+	{
+		if (BuffManager.Instance != null && GameManager.Instance.CurrentLevel != null)
+		{
+			BuffManager.Instance.RequestActiveBuffsForPlayer(GameManager.Instance.CurrentLevel.PlayerId);
+		}
 	}
 }

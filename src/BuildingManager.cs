@@ -134,7 +134,7 @@ public partial class BuildingManager : MonoBehaviour
 	#region Members 
 	public bool HasLighthouse()
 	{
-		return (GameManager.Instance.GetPlayerPortalLevel() > 1) ? true : false;
+		return (GameManager.Instance.GetLighthouseLevel() > 1) ? true : false;
 	} // func
 	
 	private bool invalidateGoldStorageSpace = true;
@@ -947,7 +947,7 @@ public partial class BuildingManager : MonoBehaviour
 			newBuilding.name = newBuilding.name.Replace("(Clone)", "_");
 			if (GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD)
 			{
-				newBuilding.name += GameManager.Instance.GetCurrentPlayerPortalNumber();
+				newBuilding.name += GameManager.Instance.GetPlayerId();
 			} // if
 			else
 			{

@@ -105,7 +105,7 @@ public class BuildingMansion : Building
 		{
 			yield return null;
 		}
-		if (!GameManager.Instance.canPlayCardGame() || !GameManager.Instance.availableBroadCardGames())
+		if (!GameManager.Instance.IsDailyCardGameActive() || !GameManager.Instance.IsCardGameAvailable)
 		{
 			yield break;
 		}
@@ -172,7 +172,7 @@ public class BuildingMansion : Building
 			{
 				NGUITools.SetActive(missionIndicatorObject, false);
 			}
-			if (!GameManager.Instance.availableBroadCardGames())
+			if (!GameManager.Instance.IsCardGameAvailable)
 			{
 				UnityEngine.Object.Destroy(cardIndicatorUIObject);
 				cardIndicatorUIObject = null;

@@ -220,7 +220,7 @@ public class BuildingMenu : MonoBehaviour
             if (building == null)
                 continue;
 
-            InGameCurrency currency = BuildingManager.Instance.GetPriceType(building.BuildingType);
+            InGameCurrency currency = BuildingManager.Instance.GetActualCurrencyFor(building.BuildingType);
             if (currency == InGameCurrency.SKULLS)
             {
                 continue;
@@ -231,7 +231,7 @@ public class BuildingMenu : MonoBehaviour
 		
             bool userCanAffordBuilding = BuildingManager.Instance.CanBuild(building.BuildingType);
 
-            if (!BuildingManager.Instance.IsBuildingUnlocked(building.BuildingType, 1))
+            if (!TutorialsManager.Instance.IsBuildingUnlocked(building.BuildingType, 1))
             {
                 continue;
             }
@@ -477,7 +477,7 @@ public class BuildingMenu : MonoBehaviour
 
     internal static void RequestDailyChest(bool broadcast)
     {
-        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/dailychest/" + GameManager.Instance.GetUserId(), null, (string json) => OnNewDailyChestReceived(json, broadcast), false, 1000));
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/dailychest/" + GameManager.Instance.GetPlayerId(), null, (string json) => OnNewDailyChestReceived(json, broadcast), false, 1000));
     }
 
     /// <summary>
@@ -832,7 +832,7 @@ public class BuildingMenu : MonoBehaviour
                         // the reply may land after CleanUp has destroyed the card.
                         if (!_dailyChestAvailable)
                         {
-                            NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/dailychest/" + GameManager.Instance.GetUserId(), null, (string a) => refreshDailyChest(a, shopItem), false, 1000));
+                            NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/dailychest/" + GameManager.Instance.GetPlayerId(), null, (string a) => refreshDailyChest(a, shopItem), false, 1000));
                         }
                         else
                         {
@@ -873,18 +873,18 @@ public class BuildingMenu : MonoBehaviour
                     if (category == StoreCategory.SHIELD)
                     {
                         int immunityTimeHours = storeItems[i].yield;
-                        if (GameManager.Instance.IsImmunityOnCooldown(immunityTimeHours))
+                        if (GameManager.Instance.LocalPlayerData.IsTimedActive(immunityTimeHours))
                         {
                             NGUITools.SetActive(shopItem.ImmunityContainer, true);
                             NGUITools.SetActive(shopItem._buildButton, false);
                             NGUITools.SetActive(shopItem._info.cachedGameObject, false);
                             NGUITools.SetActive(shopItem._name.cachedGameObject, false);
 
-                            DateTime cooldownEndTime = GameManager.Instance.GetImmunityCooldownEndTime(immunityTimeHours);
+                            DateTime cooldownEndTime = GameManager.Instance.LocalPlayerData.GetTimedEndDate(immunityTimeHours);
                             shopItem.CooldownRemaining.text = ToolKit.GetTimeAsShortStringLongNames(cooldownEndTime - NetworkManager.GetCurrentUTCTime());                        
 		
                             string immunityTimeRemainingFormatted  = Language.Get("IMMUNITY_NONE", "Sheet1");
-                            TimeSpan immunityTimeRemaining         = GameManager.Instance.GetLocalPlayerImmunityEndTime() - NetworkManager.GetCurrentUTCTime();
+                            TimeSpan immunityTimeRemaining         = GameManager.Instance.LocalPlayerData.GetShieldEndTimeSeconds() - NetworkManager.GetCurrentUTCTime();
 				            if (immunityTimeRemaining > TimeSpan.Zero)
 				                immunityTimeRemainingFormatted      = ToolKit.GetTimeAsShortStringLongNames(immunityTimeRemaining);
                             shopItem.ImmunityRemaining.text = immunityTimeRemainingFormatted;
@@ -909,7 +909,7 @@ public class BuildingMenu : MonoBehaviour
                 // The free-bundle offer applies only on the Samsung store, while the store is
                 // enabled and the bundle is unclaimed. Every item whose dollar price lies within
                 // the configured range is marked free, and SF keeps only the last one marked.
-                if(PurchaseManager.Instance != null && PurchaseManager.GetAppType() == AppType.Samsung_Store && PurchaseManager.IsStoreEnabled() && !GameManager.Instance.HasClaimedFreeBundle())
+                if(PurchaseManager.Instance != null && PurchaseManager.GetAppType() == AppType.Samsung_Store && PurchaseManager.IsStoreEnabled() && !GameManager.Instance.LocalPlayerData.GetSamsungPurchaseUsed())
                 {
                     //Show one of the packages as free
                     if (storeItems[i].dollarPrice >= GameManager.Instance.GetMinDollarPriceForFreeBundle() && storeItems[i].dollarPrice <= GameManager.Instance.GetMaxDollarPriceForFreeBundle() && buildingItem!=null && shopItem!=null)
@@ -983,18 +983,18 @@ public class BuildingMenu : MonoBehaviour
                 else if (_currentCategory == eBuildingShopCategory.IMMUNITY)
                 {
                     int immunityTimeHours = si.yield;
-                    if (GameManager.Instance.IsImmunityOnCooldown(immunityTimeHours))
+                    if (GameManager.Instance.LocalPlayerData.IsTimedActive(immunityTimeHours))
                     {
                         NGUITools.SetActive(si.ImmunityContainer, true);
                         NGUITools.SetActive(si._buildButton, false);
                         NGUITools.SetActive(si._info.cachedGameObject, false);
                         NGUITools.SetActive(si._name.cachedGameObject, false);
 
-                        DateTime cooldownEndTime = GameManager.Instance.GetImmunityCooldownEndTime(immunityTimeHours);
+                        DateTime cooldownEndTime = GameManager.Instance.LocalPlayerData.GetTimedEndDate(immunityTimeHours);
                         si.CooldownRemaining.text = ToolKit.GetTimeAsString(cooldownEndTime - NetworkManager.GetCurrentUTCTime());
 
                         string immunityTimeRemainingFormatted = Language.Get("IMMUNITY_NONE", "Sheet1");
-                        TimeSpan immunityTimeRemaining = GameManager.Instance.GetLocalPlayerImmunityEndTime() - NetworkManager.GetCurrentUTCTime();
+                        TimeSpan immunityTimeRemaining = GameManager.Instance.LocalPlayerData.GetShieldEndTimeSeconds() - NetworkManager.GetCurrentUTCTime();
                         if (immunityTimeRemaining > TimeSpan.Zero)
                             immunityTimeRemainingFormatted = ToolKit.GetTimeAsShortString(immunityTimeRemaining);
                         si.ImmunityRemaining.text = immunityTimeRemainingFormatted;
@@ -1017,7 +1017,7 @@ public class BuildingMenu : MonoBehaviour
         // Once the free bundle has been claimed, the green free look on the remembered card is
         // turned back into a normal priced button. SF can point at a destroyed item after the
         // category changes, and the Unity null check covers that case.
-        if (SF != null && SF.Free.gameObject != null && SF.Free.gameObject.activeSelf && GameManager.Instance.HasClaimedFreeBundle())
+        if (SF != null && SF.Free.gameObject != null && SF.Free.gameObject.activeSelf && GameManager.Instance.LocalPlayerData.GetSamsungPurchaseUsed())
         {
             SF._buttonBG.spriteName = "BUTTON_RectangleButtonGreen";
             NGUITools.SetActive(SF.Free.gameObject, false);
@@ -1097,7 +1097,7 @@ public class BuildingMenu : MonoBehaviour
                 continue;
             }
 
-            if (b.BuildingClass == eBuildingClass.EVENT && GameManager.Instance.CurrentEventType != b.EventType)
+            if (b.BuildingClass == eBuildingClass.EVENT && GameManager.Instance.specialEventType != b.EventType)
             {
                 buildingsNotShown++;
                 continue;
@@ -1280,21 +1280,21 @@ public class BuildingMenu : MonoBehaviour
                 // even when the price includes several.
                 if (goldCost > 0)
 				{
-					hasEnough = goldCost <= GameManager.Instance.GetPlayerGold();
+					hasEnough = goldCost <= GameManager.Instance.LocalPlayerGoldAmount();
 					shopItem._currencyIcon.spriteName = "coin_icon";
 					shopItem._buttonBG.spriteName = "BUTTON_RectangleButtonGreen";
                     amount = goldCost;
                 }
                 else if (rumCost > 0)
                 {
-                    hasEnough = rumCost <= GameManager.Instance.GetPlayerRum();
+                    hasEnough = rumCost <= GameManager.Instance.LocalPlayerRumAmount();
                     shopItem._currencyIcon.spriteName = "rum_icon";
                     shopItem._buttonBG.spriteName = "BUTTON_RectangleButtonGreen";
                     amount = rumCost;
                 }
                 else
                 {
-                    hasEnough = skullCost <= GameManager.Instance.GetPlayerSkulls();
+                    hasEnough = skullCost <= GameManager.Instance.GetSkullAmount();
                     shopItem._currencyIcon.spriteName = "skull_icon";
                     shopItem._buttonBG.spriteName = "BUTTON_RectangleButtonPurple";
                     amount = skullCost;

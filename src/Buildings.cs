@@ -124,7 +124,7 @@ public class Buildings
 		BuildingBaseData buildingByType = this.GetBuildingByType(inPT);
 		// This is true only for an EVENT-class building whose event matches the event currently
 		// running in GameManager.
-		return buildingByType != null && buildingByType.BuildingClass == eBuildingClass.EVENT && buildingByType.EventType == GameManager.Instance.CurrentEvent;
+		return buildingByType != null && buildingByType.BuildingClass == eBuildingClass.EVENT && buildingByType.EventType == GameManager.Instance.specialEventType;
 	}
 
 	public float GetDamageMultiplierAgainst(eBuildingType inType, UnitTypes csvUnitType)

@@ -130,7 +130,7 @@ public class BuyBuffButton : MonoBehaviour
 		if ( _currency == InGameCurrency.GOLD )
 		{
 			int cost = _currencyAmount;
-			int currentMoney = GameManager.Instance.GetGold();
+			int currentMoney = GameManager.Instance.LocalPlayerGoldAmount();
 			if ( cost > currentMoney )
 			{
 				// The shortfall is passed, e.g. cost 50 with 30 gold asks for 20.
@@ -145,10 +145,10 @@ public class BuyBuffButton : MonoBehaviour
 					Destroy( notEnoughPanel );
 			}
 		
-			currentMoney = GameManager.Instance.GetGold();
+			currentMoney = GameManager.Instance.LocalPlayerGoldAmount();
 			if ( cost <= currentMoney )
 			{
-				GameManager.Instance.SpendGold( cost );
+				GameManager.Instance.RemoveGold( cost );
 				EventManager.Instance.AddEvent( PirateEventCreator.CurrencyUse( InGameCurrency.GOLD, cost, "Buy buff item - " + _buffID ) );
 				SetBuffBought();
 			}

@@ -169,7 +169,7 @@ public class Card : MonoBehaviour
 		if ((bool)extraDrawPrice)
 		{
 			extraDrawPrice.text = cost.ToString();
-			extraDrawPrice.color = ((GameManager.Instance.GetCurrentRum() <= cost) ? Color.red : Color.white);
+			extraDrawPrice.color = ((GameManager.Instance.LocalPlayerRumAmount() <= cost) ? Color.red : Color.white);
 		}
 	}
 
@@ -180,7 +180,7 @@ public class Card : MonoBehaviour
 		{
 			// The balance is checked and charged before flipping, so a failed purchase never
 			// grants a reward.
-			if (GameManager.Instance.GetCurrentRum() < m_redrawCost)
+			if (GameManager.Instance.LocalPlayerRumAmount() < m_redrawCost)
 			{
 				string text = Language.Get("NOT_ENOUGH_SKULLS_01", "Store");
 				GUIManager.Instance.ShowImportantMessage(text);
@@ -189,7 +189,7 @@ public class Card : MonoBehaviour
 			// The spend event is queued before the balance is reduced by the same cost.
 			EventManager.Instance.AddAPIEvent(PirateEventCreator.SkullSpecific(PirateEventCreator.SkullUseTarget.DailyCardGame, m_redrawCost));
 			GameManager instance = GameManager.Instance;
-			instance.SetRum(instance.GetCurrentRum() - m_redrawCost);
+			instance.RemoveRum(m_redrawCost);
 			m_flippedThisCard = true;
 			FlipCard(true);
 			if ((bool)extraDrawContainer)
@@ -220,7 +220,7 @@ public class Card : MonoBehaviour
 			{
 				particleRes = parentScreen.skullRewardParticleRes;
 			}
-			GameManager.Instance.SetRum(GameManager.Instance.GetCurrentRum() + m_rewardValue);
+			GameManager.Instance.AddRum(m_rewardValue, false);
 			break;
 		case CardRewards.GOLD:
 			AudioManager.sharedInstance.PlaySound("SFX/pick_up_money");
@@ -229,7 +229,7 @@ public class Card : MonoBehaviour
 			{
 				particleRes = parentScreen.goldRewardParticleRes;
 			}
-			GameManager.Instance.GiveGoldToPlayer(m_rewardValue);
+			GameManager.Instance.AddGold(m_rewardValue, false);
 			break;
 		case CardRewards.RUM:
 			AudioManager.sharedInstance.PlaySound("SFX/collect_rum");
@@ -238,7 +238,7 @@ public class Card : MonoBehaviour
 			{
 				particleRes = parentScreen.rumRewardParticleRes;
 			}
-			GameManager.Instance.GiveRumToPlayer(m_rewardValue);
+			GameManager.Instance.AddRum(m_rewardValue, false);
 			break;
 		case CardRewards.GOLD_PRODUCTION:
 			AudioManager.sharedInstance.PlaySound("general_confirm");
@@ -247,7 +247,7 @@ public class Card : MonoBehaviour
 				particleRes = parentScreen.boostRewardParticleRes;
 			}
 			// Boosts always last 24 here, regardless of the duration computed in Init for display.
-			GameManager.Instance.SetGoldProductionModifier(m_rewardValue, 24);
+			GameManager.Instance.SetGoldBuff(m_rewardValue, 24);
 			break;
 		case CardRewards.RUM_PRODUCTION:
 			AudioManager.sharedInstance.PlaySound("general_confirm");
@@ -255,7 +255,7 @@ public class Card : MonoBehaviour
 			{
 				particleRes = parentScreen.boostRewardParticleRes;
 			}
-			GameManager.Instance.SetRumProductionModifier(m_rewardValue, 24);
+			GameManager.Instance.SetRumBuff(m_rewardValue, 24);
 			break;
 		case CardRewards.DUD:
 			AudioManager.sharedInstance.PlaySound("general_confirm");
@@ -268,7 +268,7 @@ public class Card : MonoBehaviour
 				particleRes = parentScreen.jackpotRewardParticleRes;
 			}
 			// The jackpot is credited to the same balance as skull rewards.
-			GameManager.Instance.SetRum(GameManager.Instance.GetCurrentRum() + m_rewardValue);
+			GameManager.Instance.AddRum(m_rewardValue, false);
 			break;
 		}
 		if (particleRes != null)

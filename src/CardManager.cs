@@ -96,11 +96,11 @@ public class CardManager
 		if (LoadingScreen.instance)
 			LoadingScreen.instance.TrackNetworkRequest("CardData", instanceID, 1f);
 
-		instanceID = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cardsystem/player_cards/" + GameManager.Instance.UserID, null, OnReceivePlayerCards));
+		instanceID = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cardsystem/player_cards/" + GameManager.Instance.GetPlayerId(), null, OnReceivePlayerCards));
 		if (LoadingScreen.instance)
 			LoadingScreen.instance.TrackNetworkRequest("PlayerCards", instanceID, 1f);
 
-		instanceID = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cardsystem/player_deck/" + GameManager.Instance.UserID, null, OnReceivePlayerDeck));
+		instanceID = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cardsystem/player_deck/" + GameManager.Instance.GetPlayerId(), null, OnReceivePlayerDeck));
 		if (LoadingScreen.instance)
 			LoadingScreen.instance.TrackNetworkRequest("PlayerDeck", instanceID, 1f);
 	}
@@ -504,7 +504,7 @@ public class CardManager
 		var json = new JSONObject();
 		json.AddField("card", name.ToString());
 
-		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cardsystem/upgrade/" + GameManager.Instance.UserID, new Hashtable() { { "data", json.ToString() } }, delegate (string result)
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cardsystem/upgrade/" + GameManager.Instance.GetPlayerId(), new Hashtable() { { "data", json.ToString() } }, delegate (string result)
 		{
 			var response = new JSONObject(result);
 			bool success = response.b;
@@ -662,7 +662,7 @@ public class CardManager
 
 		if (results.Count > 0)
 		{
-			NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cardsystem/cards_damaged/" + GameManager.Instance.UserID, new Hashtable() { { "data", results.ToString() } }, OnDamagedCardsSent));
+			NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cardsystem/cards_damaged/" + GameManager.Instance.GetPlayerId(), new Hashtable() { { "data", results.ToString() } }, OnDamagedCardsSent));
 
 			if (OnCardHealthChanged != null)
 				OnCardHealthChanged();
@@ -712,7 +712,7 @@ public class CardManager
 
 		JSONObject json = new JSONObject();
 		json.AddField("card", card.ToString());
-		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cardsystem/card_healed/" + GameManager.Instance.UserID, new Hashtable() { { "data", json.ToString() } }, null));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cardsystem/card_healed/" + GameManager.Instance.GetPlayerId(), new Hashtable() { { "data", json.ToString() } }, null));
 	}
 
 	public static bool IsCardDamaged()
@@ -742,7 +742,7 @@ public class CardManager
 			results.Add(card);
 		}
 
-		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cardsystem/player_deck/" + GameManager.Instance.UserID, new Hashtable() { { "data", results.ToString() } }, null));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cardsystem/player_deck/" + GameManager.Instance.GetPlayerId(), new Hashtable() { { "data", results.ToString() } }, null));
 	}
 
 	internal static float GetHealingTime(eCardName member)

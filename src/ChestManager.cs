@@ -199,7 +199,7 @@ public class ChestManager
 		data.AddField("chest_id", ChestId);
 
         // The player id in the path decides whose inventory the server credits.
-        NetworkManager.Instance.BeginNetworkRequest("/cardsystem/chest/" + GameManager.Instance.GetPlayFabId(), new Hashtable { { "data", data.ToString() } }, delegate (string itemString)
+        NetworkManager.Instance.BeginNetworkRequest("/cardsystem/chest/" + GameManager.Instance.GetPlayerId(), new Hashtable { { "data", data.ToString() } }, delegate (string itemString)
         {
             OnReceivedChest(itemString, fromPurchase, location);
         });
@@ -216,7 +216,7 @@ public class ChestManager
         cardData.AddField("card_id", cardID);
         cardData.AddField("amount", amount);
 
-        NetworkManager.Instance.BeginNetworkRequest(API_SUFFIX + GameManager.Instance.GetPlayFabId(), new Hashtable { { "data", cardData.ToString() } }, delegate (string itemString)
+        NetworkManager.Instance.BeginNetworkRequest(API_SUFFIX + GameManager.Instance.GetPlayerId(), new Hashtable { { "data", cardData.ToString() } }, delegate (string itemString)
         {
             OnReceivedChest(itemString, fromPurchase, location); 
         });
@@ -279,7 +279,7 @@ public class ChestManager
         data.AddField("step", 101);
 
         // The callback is built once and cached, so repeated calls reuse the same delegate.
-        NetworkManager.Instance.BeginNetworkRequest("/cardsystem/ftue/" + GameManager.Instance.GetPlayFabId(), new Hashtable { { "data", data.ToString() } }, OnReceivedFTUE_Callback ?? (OnReceivedFTUE_Callback = delegate (string itemString)
+        NetworkManager.Instance.BeginNetworkRequest("/cardsystem/ftue/" + GameManager.Instance.GetPlayerId(), new Hashtable { { "data", data.ToString() } }, OnReceivedFTUE_Callback ?? (OnReceivedFTUE_Callback = delegate (string itemString)
         {
             OnReceivedChest(itemString, false, string.Empty);
         }));
@@ -330,7 +330,7 @@ public class ChestManager
 				if( BuildingManager.Instance.GetMansionLevel() > 1 || !TutorialsManager.Instance.AnyMainTutorialsLeftToDo())
 				{
 
-					NetworkManager.Instance.BeginNetworkRequest("/cardsystem/oldPlayer/" + GameManager.Instance.GetPlayFabId(), null, OnReceivedOldPlayer_Callback ?? (OnReceivedOldPlayer_Callback = delegate (string itemString)
+					NetworkManager.Instance.BeginNetworkRequest("/cardsystem/oldPlayer/" + GameManager.Instance.GetPlayerId(), null, OnReceivedOldPlayer_Callback ?? (OnReceivedOldPlayer_Callback = delegate (string itemString)
 					{
 						OnReceivedChest(itemString, false, string.Empty);
 					}));

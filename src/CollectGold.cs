@@ -89,7 +89,7 @@ public class CollectGold : TouchableObject
 			// can be tapped again later.
 			if (!BuildingManager.Instance.AreGoldStoragesFull())
 			{
-				goldScore = GameManager.Instance.ModifyPlayerGold (ownerBuilding.RequestCollect (), false);
+				goldScore = GameManager.Instance.AddGold (ownerBuilding.RequestCollect (), false);
 				AudioManager.sharedInstance.PlaySound("SFX/pick_up_money", false);
 				StartCoroutine(MoveToProfile());
 				// StartCoroutine runs MoveToProfile up to its first yield, so this position is

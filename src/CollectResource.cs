@@ -97,7 +97,7 @@ public class CollectResource : MonoBehaviour
 			int num = 0;
 			// num is an out value from CollectRum that is added back to the building's stored
 			// amount below, so the building keeps what was not taken.
-			int numA = GameManager.Instance.CollectRum(this.OwnerBuilding.RequestCollect(), false, ref num);
+			int numA = GameManager.Instance.AddRum(this.OwnerBuilding.RequestCollect(), false, ref num);
 			// Started before the reward handling because PutInCollection nulls OwnerBuilding only
 			// when the coroutine runs its first step; the code below still uses OwnerBuilding in
 			// this same frame.
@@ -158,7 +158,7 @@ public class CollectResource : MonoBehaviour
 			}
 			int num = 0;
 			// Same flow as rum: num is the amount handed back to the building.
-			int numA = GameManager.Instance.CollectGold(this.OwnerBuilding.RequestCollect(), false, ref num);
+			int numA = GameManager.Instance.AddGold(this.OwnerBuilding.RequestCollect(), false, ref num);
 			AudioManager.sharedInstance.PlaySound("SFX/pick_up_money", false);
 			base.StartCoroutine(this.PutInCollection());
 			if (this.goldParticleResource)
@@ -332,7 +332,7 @@ public class CollectResource : MonoBehaviour
 		if (this.type == CollectibleType.Rum)
 		{
 			text = "rum_collectable";
-			if (GameManager.Instance.CurrentRum >= GameManager.Instance.MaxRum)
+			if (GameManager.Instance.LocalPlayerRumAmount() >= GameManager.Instance.GetFreeRumSpace())
 			{
 				flag = true;
 			}
@@ -340,7 +340,7 @@ public class CollectResource : MonoBehaviour
 		else if (this.type == CollectibleType.Gold)
 		{
 			text = "gold_collectable";
-			if (GameManager.Instance.CurrentGold >= GameManager.Instance.MaxGold)
+			if (GameManager.Instance.LocalPlayerGoldAmount() >= GameManager.Instance.GetFreeGoldSpace())
 			{
 				flag = true;
 			}

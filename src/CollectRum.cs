@@ -82,7 +82,7 @@ public class CollectRum : TouchableObject
 		{
 			if (!BuildingManager.Instance.AreRumStoragesFull())
 			{
-				int num = GameManager.Instance.CollectRum(this.ownerBuilding.RequestCollect(), false);
+				int num = GameManager.Instance.AddRum(this.ownerBuilding.RequestCollect(), false);
 				base.StartCoroutine(this.PutInCollection());
 				AudioManager.sharedInstance.PlaySound("SFX/collect_rum", false);
 				GameObject gameObject = null;

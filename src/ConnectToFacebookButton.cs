@@ -13,7 +13,7 @@ public class ConnectToFacebookButton : MonoBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		if (GameManager.IsFacebookConnected())
+		if (GameManager.checkforFacebookSession())
 		{
 			if (HideWhenConnected)
 			{

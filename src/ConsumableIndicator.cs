@@ -85,7 +85,7 @@ public class ConsumableIndicator : MonoBehaviour
 		{
 			switch (type)
 			{
-				case MapRadialMenuMode.EvilPirateCamp: radialMenu.ActivateAsPirateHub(sceneDifficulty, colonyID, colonySceneID, colonySceneString, targetName, MVS); break;
+				case MapRadialMenuMode.EvilPirateCamp: radialMenu.MapRadialInit(sceneDifficulty, colonyID, colonySceneID, colonySceneString, targetName, MVS); break;
 
 				case MapRadialMenuMode.Enemy:
 					// A badly formed id logs an error and leaves the menu loaded without
@@ -96,7 +96,7 @@ public class ConsumableIndicator : MonoBehaviour
 						return;
 					}
 
-					radialMenu.ActivateAsEnemyMode(target, playerName, FacebookId);
+					radialMenu.FriendRadialInit(target, playerName, FacebookId);
 					break;
 
 				case MapRadialMenuMode.Friend:
@@ -106,7 +106,7 @@ public class ConsumableIndicator : MonoBehaviour
 						return;
 					}
 
-					radialMenu.ActivateAsFriendObject(target, playerName, FacebookId);
+					radialMenu.FriendRadialInit_FB(target, playerName, FacebookId);
 					break;
 			}
 		}

@@ -14,7 +14,7 @@ public class ContactSupport : MonoBehaviour
 		string body = SupportURLCoding(
 			"--- Reporter Info ---"
 			+ "\nNick Name:    " + GameManager.Instance.GetPlayerName()
-			+ "\nPlayer infos:    " + GameManager.Instance.PlayerLevel() + " / " + GameManager.Instance.Level()
+			+ "\nPlayer infos:    " + GameManager.Instance.GetPlayerLevel() + " / " + GameManager.Instance.GetPlayerLevel()
 			+ "\nDevice infos:    " + SystemInfo.deviceModel + " / " + SystemInfo.deviceType + " / " + SystemInfo.systemMemorySize + " MB"
 			+ "\nGraphic infos:    " + SystemInfo.graphicsDeviceID + " / " + SystemInfo.graphicsDeviceName + " / " + SystemInfo.graphicsDeviceVendor + " / " + SystemInfo.graphicsMemorySize + " MB / "
 								 + SystemInfo.maxTextureSize + "\nOS:    " + SystemInfo.operatingSystem

@@ -167,7 +167,7 @@ public class CreateGang : BaseTribePanel
 			NGUITools.SetActive(nameBox, false);
 
 			{
-				GetGangInformation getInfo = new TribeRequest(GameManager.Instance.GetGangId(), false,
+				TribeRequest getInfo = new TribeRequest(GameManager.Instance.getTribeId(), false,
 					delegate (string result) {
 						// The panel may be destroyed before the response arrives; Unity's
 						// overloaded null check catches that.
@@ -552,7 +552,7 @@ public class CreateGang : BaseTribePanel
 				if (resultJson.HasField("tribe"))
 				{
 					string tribeID = resultJson["tribe"].str;
-					GameManager.Instance.AddGangId(tribeID);
+					GameManager.Instance.setTribeId(tribeID);
 
 					UpdateAfterServerResponce(tribeID, false);
 
@@ -621,7 +621,7 @@ public class CreateGang : BaseTribePanel
 		jsonObject.AddField("apply_notority_req", value);
 		jsonObject.AddField("playerid", GameManager.Instance.GetPlayerId());
 
-		NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(GameManager.Instance.GetGangId(),
+		NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(GameManager.Instance.getTribeId(),
 			new Hashtable {
 
 				{ "id", GameManager.Instance.GetPlayerId() },
@@ -651,7 +651,7 @@ public class CreateGang : BaseTribePanel
 						SocialHubMenu.Instance.ShowProfile();
 					}
 
-					EventManager.Instance.AddEvent(PirateEventCreator.GangAction(PirateEventCreator.GangActionType.Unknown, GameManager.Instance.GetGangId()));
+					EventManager.Instance.AddEvent(PirateEventCreator.GangAction(PirateEventCreator.GangActionType.Unknown, GameManager.Instance.getTribeId()));
 				}
 			}, false));
 	}

@@ -150,7 +150,7 @@ public class DailyCardGame : MonoBehaviour
 
 	private void ShowRewards()
 	{
-		this.currentRewardBuilding = GameManager.Instance.GetWeeklyReward(this.CurrentDay);
+		this.currentRewardBuilding = GameManager.Instance.GetAvailableFreePremiumBuilding(this.CurrentDay);
 		GameManager.Instance.GetPremiumLevel(this.CurrentDay);
 		if (this.buildingRewardSprite)
 		{
@@ -351,7 +351,7 @@ public class DailyCardGame : MonoBehaviour
 		jsonobject.AddField("used", this.numberOfSelectedCards);
 		jsonobject.AddField("jackpot", flag);
 		NetworkManager instance = NetworkManager.Instance;
-		string url = "/cards/" + GameManager.Instance.Zone2ndage();
+		string url = "/cards/" + GameManager.Instance.GetPlayerId();
 		Hashtable hashtable = new Hashtable();
 		hashtable.Add("data", jsonobject.Print(false));
 		instance.BeginNetworkRequest(new NetworkRequest(url, hashtable, null, false, 0));

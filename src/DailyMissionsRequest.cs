@@ -9,7 +9,7 @@ internal sealed class DailyMissionsRequest : NetworkRequest
 		// "/dailyMissions_v2/".
 		if (string.IsNullOrEmpty(playerId))
 		{
-			Debug.LogError("Player id missing", 0);
+			UnityEngine.Debug.LogError("Player id missing", 0);
 		}
 		this.Endpoint = "/dailyMissions_v2/" + playerId;
 		this.Parameters = null;

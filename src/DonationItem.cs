@@ -124,15 +124,15 @@ public class DonationItem : MonoBehaviour
             switch (currency)
             {
                 case InGameCurrency.GOLD:
-                    GUIManager.Instance.ShowNotEnoughResourcesDialog(neededAmount - GameManager.Instance.GoldCoins, 0);
+                    GUIManager.Instance.ShowNotEnoughResourcesDialog(neededAmount - GameManager.Instance.LocalPlayerGoldAmount(), 0);
                     error = "ERROR_OUT_OF_GOLD";
                     break;
                 case InGameCurrency.RUM:
-                    GUIManager.Instance.ShowNotEnoughResourcesDialog(0, neededAmount - GameManager.Instance.RumCaskets);
+                    GUIManager.Instance.ShowNotEnoughResourcesDialog(0, neededAmount - GameManager.Instance.LocalPlayerRumAmount());
                     error = "ERROR_OUT_OF_RUM";
                     break;
                 case InGameCurrency.SKULLS:
-                    GUIManager.Instance.ShowNotEnoughSkullsDialog(neededAmount - GameManager.Instance.Skulls);
+                    GUIManager.Instance.ShowNotEnoughSkullsDialog(neededAmount - GameManager.Instance.GetSkullAmount());
                     error = "ERROR_OUT_OF_SKULLS";
                     break;
                 default:
@@ -157,7 +157,7 @@ public class DonationItem : MonoBehaviour
 
         // send request to BE
         var storeMissionRequest = new JSONObject(JSONObject.Type.OBJECT);
-        storeMissionRequest.AddField("sender", GameManager.Instance.UniqueId);
+        storeMissionRequest.AddField("sender", GameManager.Instance.GetPlayerId());
         storeMissionRequest.AddField("type", _type.ToString().ToUpper());
 
         // The event counter goes up before the request is sent.
@@ -177,13 +177,13 @@ public class DonationItem : MonoBehaviour
         switch (type)
         {
             case InGameCurrency.GOLD:
-                cur = GameManager.Instance.GoldCoins;
+                cur = GameManager.Instance.LocalPlayerGoldAmount();
                 break;
             case InGameCurrency.RUM:
-                cur = GameManager.Instance.RumCaskets;
+                cur = GameManager.Instance.LocalPlayerRumAmount();
                 break;
             case InGameCurrency.SKULLS:
-                cur = GameManager.Instance.Skulls;
+                cur = GameManager.Instance.GetSkullAmount();
                 break;
         }
 
@@ -208,7 +208,7 @@ public class DonationItem : MonoBehaviour
                 break;
             case InGameCurrency.SKULLS:
                 var playerData = GameManager.Instance;
-                playerData.Skulls = playerData.Skulls - neededAmount;
+                playerData.Skulls = playerData.GetSkullAmount() - neededAmount;
                 break;
         }
     }

@@ -77,7 +77,7 @@ public class EventAI : TappableAnimal {
 	public override void Start() {
 		
 		// These checks run before base.Start, so a discarded animal is never set up.
-		if( !GameManager.Instance.eventActive || GameManager.Instance.eventType != eEventType.EASTER || TutorialsManager.Instance.AnyMainTutorialsLeftToDo()  ){
+		if( !GameManager.Instance.eventActive || GameManager.Instance.specialEventType != eEventType.EASTER || TutorialsManager.Instance.AnyMainTutorialsLeftToDo()  ){
 			Destroy(this.gameObject);
 			return;
 		}
@@ -280,7 +280,7 @@ public class EventAI : TappableAnimal {
 		}
 
 		// The payout is added both to Gold and to the mission's reward tally.
-		GameManager.Instance.Gold += GameManager.Instance.EasterCurrencyRewardCount;
+		GameManager.Instance.AddGold(GameManager.Instance.EasterCurrencyRewardCount, false);
 		GameManager.Instance.CurrentMissionReward += GameManager.Instance.EasterCurrencyRewardCount;
 		if (CollectParticleResource)
 		{

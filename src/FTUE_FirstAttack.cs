@@ -180,7 +180,7 @@ public class FTUE_FirstAttack : TutorialBase
         {
             var toSend = new JSONObject();
             toSend.AddField("step", 1);
-            NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cardsystem/ftue/" + GameManager.Instance.GetMyProfileId(), new Hashtable()
+            NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cardsystem/ftue/" + GameManager.Instance.GetPlayerId(), new Hashtable()
                 {
                     { "data", toSend.ToString() },
 

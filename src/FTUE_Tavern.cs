@@ -170,7 +170,7 @@ public class FTUE_Tavern : TutorialBase
 		    urlData.Add("data", objs.ToString());
 		
 		    NetworkManager.Instance.BeginNetworkRequest(
-					new NetworkRequest("/cardsystem/ftue/" + GameManager.Instance.id, urlData, HandleServerDataCallback));
+					new NetworkRequest("/cardsystem/ftue/" + GameManager.Instance.GetPlayerId(), urlData, HandleServerDataCallback));
 		}
 		else
 		{

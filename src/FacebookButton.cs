@@ -215,10 +215,10 @@ public class FacebookButton : MonoBehaviour
 	void HandleInvitePerEvent()
 	{
 		Hashtable data = new Hashtable();
-		data.Add("Mansion Level", GameManager.Instance.CurrentBankLevel());
-		data.Add("Player Level", GameManager.Instance.CurrentRankLevel());
+		data.Add("Mansion Level", GameManager.Instance.GetMansionLevel());
+		data.Add("Player Level", GameManager.Instance.GetPlayerLevel());
 	
-		if(GameManager.Instance.gangId != string.Empty)
+		if(GameManager.Instance.getTribeId() != string.Empty)
 		{
 			data.Add("Gang Joined", true);
 		}
@@ -227,7 +227,7 @@ public class FacebookButton : MonoBehaviour
 			data.Add("Gang Joined", false);
 		}
 	
-		if(GameManager.Instance.facebookId != string.Empty && FacebookCombo.isSessionValid())
+		if(GameManager.Instance.LocalPlayerData.GetLinkedAccountId() != string.Empty && FacebookCombo.isSessionValid())
 		{
 			data.Add("Facebook", true);
 		}
@@ -246,10 +246,10 @@ public class FacebookButton : MonoBehaviour
 	void HandleSharePerEvent()
 	{
 		Hashtable data = new Hashtable();
-		data.Add("Mansion Level", GameManager.Instance.CurrentBankLevel());
-		data.Add("Player Level", GameManager.Instance.CurrentRankLevel());
+		data.Add("Mansion Level", GameManager.Instance.GetMansionLevel());
+		data.Add("Player Level", GameManager.Instance.GetPlayerLevel());
 	
-		if(GameManager.Instance.gangId != string.Empty)
+		if(GameManager.Instance.getTribeId() != string.Empty)
 		{
 			data.Add("Gang Joined", true);
 		}
@@ -258,7 +258,7 @@ public class FacebookButton : MonoBehaviour
 			data.Add("Gang Joined", false);
 		}
 	
-		if(GameManager.Instance.facebookId != string.Empty && FacebookCombo.isSessionValid())
+		if(GameManager.Instance.LocalPlayerData.GetLinkedAccountId() != string.Empty && FacebookCombo.isSessionValid())
 		{
 			data.Add("Facebook", true);
 		}

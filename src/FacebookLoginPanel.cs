@@ -45,7 +45,7 @@ public class FacebookLoginPanel :  MonoBehaviour
 		// linked yet.
 		if ( facebookSkullReward != null )
 		{
-            NGUITools.SetActive(facebookSkullReward, (GameManager.IsFullAccountDisabled() == false && GameManager.Instance.facebookId == string.Empty));
+            NGUITools.SetActive(facebookSkullReward, (GameManager.IsFullAccountDisabled() == false && GameManager.Instance.LocalPlayerData.GetLinkedAccountId() == string.Empty));
 		}
 	}
 }

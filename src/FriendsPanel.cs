@@ -50,7 +50,7 @@ public class FriendsPanel : MonoBehaviour
 		if(GameManager.Instance)
 		{
 			GameManager.onFriendListChange += Init;
-			GameManager.onPlayerListUpdated += Init;
+			GameManager.onFriendListChange += Init;
 		}
 		
 		if(_rudder)
@@ -72,7 +72,7 @@ public class FriendsPanel : MonoBehaviour
 			UIEventListener.Get(_searchPlayersButton).onClick -= OnSearchPlayersClick;
 		}
 		GameManager.onFriendListChange -= Init;
-		GameManager.onPlayerListUpdated -= Init;
+		GameManager.onFriendListChange -= Init;
 	}
 	
 	public void Init()
@@ -84,7 +84,7 @@ public class FriendsPanel : MonoBehaviour
 		
 		// Counts the GameManager lists, not the rows built, so the empty layer follows the source
 		// data.
-		bool hasFriends = GameManager.Instance.GetFriendsCount() > 0 || GameManager.Instance._inviteFriends.Count > 0;
+		bool hasFriends = GameManager.Instance.GetCachedFriends().Count > 0 || GameManager.Instance._inviteFriends.Count > 0;
 		if(hasFriends)
 			LoadFriends(); 
 		NGUITools.SetActive(_noFriendsLayer, !hasFriends);
@@ -133,7 +133,7 @@ public class FriendsPanel : MonoBehaviour
 			}
 		}
 		
-		List<PlayerInfo> players = GameManager.Instance.GetInvitePlayers();
+		List<PlayerInfo> players = GameManager.Instance.GetCachedFriends();
 		foreach(PlayerInfo info in players)
 		{
 			if(!_friendsAdded.Contains(info.id))
@@ -258,7 +258,7 @@ public class FriendsPanel : MonoBehaviour
 				if(!fItem.isInvite)
 				{
 					// The row's friendID is looked up as a player id to show online state.
-					PlayerInfo info = GameManager.Instance.GetPlayer(fItem.friendID);
+					PlayerInfo info = GameManager.Instance.GetCachedPlayer(fItem.friendID);
 					fItem.IsOnline(info.isOnline);
 				}
 			}

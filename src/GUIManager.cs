@@ -735,7 +735,7 @@ public class GUIManager : MonoBehaviour
 		}
 		if (a == PanelContainer.ContainerID.CONSTRUCTION_MENU && BuildingManager.Instance.IsBuildingBeingMoved())
 		{
-			BuildingManager.Instance.StopMovingBuilding();
+			BuildingManager.Instance.ResetMovedBuildings();
 		}
 		string panelResourceName = GetPanelResourceName(a);
 		// Panels with a resource path replace the current one at once, with no close animation.
@@ -1789,7 +1789,7 @@ public class GUIManager : MonoBehaviour
 	{
 		bool flag = false;
 		// Opening the player's own gang profile shows the social hub instead.
-		if (b == PanelContainer.ContainerID.GANGPROFILE && a == GameManager.Instance.GetGangUID())
+		if (b == PanelContainer.ContainerID.GANGPROFILE && a == GameManager.Instance.getTribeId())
 		{
 			b = PanelContainer.ContainerID.SOCIAL_HUB;
 		}
@@ -2724,7 +2724,7 @@ public class GUIManager : MonoBehaviour
 		{
 			// Not enough skulls leads to the buy-skulls dialog. Otherwise brews are finished
 			// first, and upgrades only when no brew is running.
-			if (a.SkullsNeeded > GameManager.Instance.GetSkulls())
+			if (a.SkullsNeeded > GameManager.Instance.GetSkullAmount())
 			{
 				ShowNotEnoughSkullsDialog(a.SkullsNeeded);
 			}
@@ -2746,7 +2746,7 @@ public class GUIManager : MonoBehaviour
 		// The percentage string is just SkullsNeeded, for example 150 becomes "150 %".
 		if (a.WasApplyClicked && (a.GoldNeeded > 0 || a.RumNeeded > 0))
 		{
-			if (GameManager.Instance.GetSkulls() < a.SkullsNeeded)
+			if (GameManager.Instance.GetSkullAmount() < a.SkullsNeeded)
 			{
 				ShowNotEnoughSkullsDialog(a.SkullsNeeded);
 			}
@@ -2758,7 +2758,7 @@ public class GUIManager : MonoBehaviour
 					EventManager.Instance.AddAPIEvent(PirateEventCreator.ExchangeSkulls(InGameCurrency.GOLD, a.GoldNeeded, a.SkullsNeeded, $"{num * 100f:0} %"));
 					GameManager.Instance.AddGold(a.GoldNeeded, true);
 					GameManager instance = GameManager.Instance;
-					instance.SetSkulls(instance.GetSkulls() - a.SkullsNeeded);
+					instance.SetSkullAmount(instance.GetSkullAmount() - a.SkullsNeeded);
 				}
 				if (a.RumNeeded > 0)
 				{
@@ -2766,7 +2766,7 @@ public class GUIManager : MonoBehaviour
 					EventManager.Instance.AddAPIEvent(PirateEventCreator.ExchangeSkulls(InGameCurrency.RUM, a.RumNeeded, a.SkullsNeeded, $"{num2 * 100f:0} %"));
 					GameManager.Instance.AddRum(a.RumNeeded, true);
 					GameManager instance2 = GameManager.Instance;
-					instance2.SetSkulls(instance2.GetSkulls() - a.SkullsNeeded);
+					instance2.SetSkullAmount(instance2.GetSkullAmount() - a.SkullsNeeded);
 				}
 			}
 		}
@@ -2792,7 +2792,7 @@ public class GUIManager : MonoBehaviour
 
 	public void ShowSendGiftDialog(string recipient)
 	{
-		string url = $"/cangift/{GameManager.Instance.GetPlayerUID()}?recipient={recipient}";
+		string url = $"/cangift/{GameManager.Instance.GetPlayerId()}?recipient={recipient}";
 		// The gift check is asynchronous, so the dialog opens later, whatever panel is current by
 		// then.
 		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(url, null, delegate(string json)

@@ -775,7 +775,7 @@ public partial class GameManager : MonoBehaviour {
         if (!fhn && NetworkManager.Instance) {
             fhn = true;
 
-            HttpGetStandardConstruct req = new NetworkRequest("/friends/request/" + Instance.GetPlayerId(), null,
+            NetworkRequest req = new NetworkRequest("/friends/request/" + Instance.GetPlayerId(), null,
                 new Action<string>((response) => {
                     if (this == null) return;
 

@@ -551,8 +551,8 @@ public partial class GameManager : MonoBehaviour
 
 	private void RequestStoreData()
 	{
-		// ffy stays false until the store reply arrives.
-		this.ffy = false;
+		// isStoreDataLoaded stays false until the store reply arrives.
+		this.isStoreDataLoaded = false;
 		// If the server config is already loaded, the store is requested at once. Otherwise the
 		// handler is subscribed before the dataset request so its completion is not missed.
 		if (DatasetLoader.IsLoaded)
@@ -574,9 +574,9 @@ public partial class GameManager : MonoBehaviour
 
 	private void OnStoreConfigReceived(string _config_data)
 	{
-		// ffy is set even when the data is invalid. It marks that a reply came, not that it was
+		// isStoreDataLoaded is set even when the data is invalid. It marks that a reply came, not that it was
 		// usable.
-		this.ffy = true;
+		this.isStoreDataLoaded = true;
 		JSONObject jsonobject = new JSONObject(_config_data, -2, false, false);
 		if (jsonobject)
 		{

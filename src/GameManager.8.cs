@@ -299,7 +299,7 @@ public partial class GameManager : MonoBehaviour
 				yield return null;
 			}
 			NetworkManager networkManager = NetworkManager.Instance;
-			h netData = new NetworkRequest("/count_message/" + GetPlayerId(), null, new Action<string>(_chatMessageCountHandler.OnPlayerPollCompleted), false, 0);
+			NetworkRequest netData = new NetworkRequest("/count_message/" + GetPlayerId(), null, new Action<string>(_chatMessageCountHandler.OnPlayerPollCompleted), false, 0);
 			networkManager.BeginNetworkRequest(netData);
 			yield return pollInterval;
 		}

@@ -108,13 +108,13 @@ public partial class GameManager : MonoBehaviour
                 if (activeLevelData.LevelType == LevelType.ENEMY_STRONGHOLD)
                     ReplayManager.Instance.StartRecording();
                 if (BuffManager.Instance != null && !string.IsNullOrEmpty(activeLevelData.PlayerId))
-                    BuffManager.Instance.RequestBuffsForPlayer(activeLevelData.PlayerId);
+                    BuffManager.Instance.RequestActiveBuffsForPlayer(activeLevelData.PlayerId);
             }
             else if (activeLevelData.LevelType == LevelType.REPLAY)
             {
                 ReplayManager.Instance.Playback();
                 if (BuffManager.Instance != null && !string.IsNullOrEmpty(activeLevelData.PlayerId))
-                    BuffManager.Instance.RequestBuffsForPlayer(activeLevelData.PlayerId);
+                    BuffManager.Instance.RequestActiveBuffsForPlayer(activeLevelData.PlayerId);
             }
             _mainCamera = Camera.main;
             if (_mainCamera)

@@ -179,7 +179,7 @@ public partial class GameManager : MonoBehaviour
 
 	// Friends of the player by id, and the friend requests received and sent.
 	private Dictionary<string, PlayerInfo> friendsCache = new Dictionary<string, PlayerInfo>();
-	private List<FriendInvite> receivedFriendRequests = new List<FriendInvite>();
+	internal List<FriendInvite> receivedFriendRequests = new List<FriendInvite>();
 	private List<FriendInvite> sentFriendRequests = new List<FriendInvite>();
 	// Tribe applications of the player's tribe, and how many are waiting.
 	private List<string> tribeApplications = new List<string>();
@@ -190,16 +190,17 @@ public partial class GameManager : MonoBehaviour
 	public static System.Action onTribeRequestsChanged = null;
 	public static System.Action OnGangProfileUpdateEvt = null;
 	public static System.Action accountUpdated = null;
+	public static System.Action tribePlayerListUpdated = null;
 	public static event Action<int> OnLevelUp;
 
 	// Saving: fey is the deferred save waiting to be sent, fhs the id of the queued safe save
 	// (-1 when none), fhr the push token sent last.
-	private q fey;
+	private PlayerRequest2 fey;
 	private int fhs = -1;
 	private string fhr = string.Empty;
 
 	// Store, inventory and the daily card game (fga draws, fgb days).
-	private bool ffy;
+	internal bool isStoreDataLoaded;
 	private bool fhq;
 	private bool fia;
 	private int fga;
@@ -221,9 +222,9 @@ public partial class GameManager : MonoBehaviour
 
 	// Counters of the running special event; CheckForOldCharacter resets them when the event
 	// changes.
-	private int ratsCaught;
-	private int seagullsCaught;
-	private int pearlChestsFound;
+	internal int ratsCaught;
+	internal int seagullsCaught;
+	internal int pearlChestsFound;
 	internal int SessionEventPickups;
 	internal int SessionEventFlowers;
 	internal int SpecialEvent_NumHeartsGiven;
@@ -1363,10 +1364,12 @@ public partial class GameManager : MonoBehaviour
 		if (source == PearlSource.PURCHASE || source == PearlSource.BUILDING || source == PearlSource.STORE_PURCHASE)
 		{
 			LocalPlayerData.SetGems(LocalPlayerData.GetGems() - amount);
+			LocalPlayerData.SetGemsSpent(LocalPlayerData.GetGemsSpent() + amount);
 		}
 		else
 		{
 			LocalPlayerData.SetGems(LocalPlayerData.GetGems() + amount);
+			LocalPlayerData.SetGemsEarned(LocalPlayerData.GetGemsEarned() + amount);
 		}
 		SavePlayerData(true);
 		GameManager.CacheUpdateFrame = Time.frameCount;

@@ -53,8 +53,8 @@ internal sealed class GameParameterRequest : NetworkRequest
 		}
 		else
 		{
-			Debug.LogError("LocalGame.GetGameParameterValue NO PARAMETER " + name, 0);
-			jsonobject = new JSONObject(JSONObject.Type.NUL);
+			UnityEngine.Debug.LogError("LocalGame.GetGameParameterValue NO PARAMETER " + name, 0);
+			jsonobject = new JSONObject(JSONObject.Type.NULL);
 		}
 		// Wraps the value like a server reply: name "x" with value 5 gives {"key":"x", "value":
 		// 5}.

@@ -41,9 +41,9 @@ public class GangLogo : MonoBehaviour
         {
             return true;
         }
-        else if (GameManager.Instance && !string.IsNullOrEmpty(GameManager.Instance.GetGangId()))
+        else if (GameManager.Instance && !string.IsNullOrEmpty(GameManager.Instance.getTribeId()))
         {
-            return GameManager.Instance.GetGangId() == gangId;
+            return GameManager.Instance.getTribeId() == gangId;
         }
         else
         {
@@ -124,7 +124,7 @@ public class GangLogo : MonoBehaviour
     {
         if (IsOwnGang())
         {
-            if (GameManager.Instance && !string.IsNullOrEmpty(GameManager.Instance.GetGangId()))
+            if (GameManager.Instance && !string.IsNullOrEmpty(GameManager.Instance.getTribeId()))
             {
                 if (autoDisplay) SetActive(true);
                 SetLogo(GangProfile.PrimaryColor, GangProfile.SecondaryColor, GangProfile.Emblem, GangProfile.GangName);

@@ -43,7 +43,7 @@ public class GangProfile : BaseTribePanel
 		{
 			if (GameManager.Instance)
 			{
-				return GameManager.Instance.CurrentPlayer.GetGang().primaryColor;
+				return GameManager.Instance.getTribeBasicInfo().primaryColor;
 			}
 			return EmblemColor.Silver;
 		}
@@ -55,7 +55,7 @@ public class GangProfile : BaseTribePanel
 		{
 			if (GameManager.Instance)
 			{
-				return GameManager.Instance.CurrentPlayer.GetGang().secondaryColor;
+				return GameManager.Instance.getTribeBasicInfo().secondaryColor;
 			}
 			return EmblemColor.Silver;
 		}
@@ -67,7 +67,7 @@ public class GangProfile : BaseTribePanel
 		{
 			if (GameManager.Instance)
 			{
-				return GameManager.Instance.CurrentPlayer.GetGang().emblem;
+				return GameManager.Instance.getTribeBasicInfo().emblem;
 			}
 			return 1;
 		}
@@ -79,7 +79,7 @@ public class GangProfile : BaseTribePanel
 		{
 			if (GameManager.Instance)
 			{
-				return GameManager.Instance.CurrentPlayer.GetGang().role;
+				return GameManager.Instance.getTribeBasicInfo().role;
 			}
 			return TribeRole.UNKNOWN;
 		}
@@ -91,7 +91,7 @@ public class GangProfile : BaseTribePanel
 		{
 			if (GameManager.Instance)
 			{
-				return GameManager.Instance.CurrentPlayer.GetGang().name;
+				return GameManager.Instance.getTribeBasicInfo().name;
 			}
 			return String.Empty;
 		}
@@ -196,7 +196,7 @@ public class GangProfile : BaseTribePanel
 		_completedWithRequestId = NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(GameManager.Instance.GetPlayerId(), false, onPlayerTribeData));
 		HUDElement.HideAllHudButtons();
 		GameManager.tribePlayerListUpdated += onTribePlayerListUpdated;
-		GameManager.playerChanged += watchCurrentApplicationsStatus;
+		GameManager.OnGangProfileUpdateEvt += watchCurrentApplicationsStatus;
 	}
 
 	private void OnDestroy()
@@ -213,7 +213,7 @@ public class GangProfile : BaseTribePanel
 			UIEventListener.Get(_modifyButton).onClick -= SocialHubMenu.Instance.ModifyGang;
 		}
 		
-		GameManager.playerChanged -= watchCurrentApplicationsStatus;
+		GameManager.OnGangProfileUpdateEvt -= watchCurrentApplicationsStatus;
 
 		// Stops every tracked request so no callback updates this panel after it is destroyed.
 		if (NetworkManager.Instance)
@@ -260,7 +260,7 @@ public class GangProfile : BaseTribePanel
 	/// </summary>
 	void watchCurrentApplicationsStatus()
 	{
-		if (_currentTribeId != GameManager.Instance.GetTribeId())
+		if (_currentTribeId != GameManager.Instance.getTribeId())
 		{
 			return;
 		}
@@ -283,7 +283,7 @@ public class GangProfile : BaseTribePanel
 				GangApplicationItem panel = null;
 
 				JSONObject data = new JSONObject(currentApplication, -2, false, false);
-				List<string> invitedPlayerIDs = GameManager.Instance.CurrentPlayer.GetInvitedPlayers();
+				List<string> invitedPlayerIDs = GameManager.Instance.GetTribeApplications();
 
 				// Entries whose _id is among the player's invited players are shown as
 				// invitations, and every other entry as pending approval. Entries without _id are
@@ -347,7 +347,7 @@ public class GangProfile : BaseTribePanel
 		_currentTribeId = tribeId;
 		if (GameManager.Instance != null)
 		{
-			currentPlayerTribeId = GameManager.Instance.GetTribeId();
+			currentPlayerTribeId = GameManager.Instance.getTribeId();
 		}
 		// An empty tribe id means there is no gang to show, so the no-gang view and the invitation
 		// list are displayed instead.
@@ -372,12 +372,12 @@ public class GangProfile : BaseTribePanel
 	{
 		if (GameManager.Instance != null)
 		{
-			if (currentPlayerTribeId != GameManager.Instance.GetTribeId())
+			if (currentPlayerTribeId != GameManager.Instance.getTribeId())
 			{
-				if ((string.IsNullOrEmpty(_currentTribeId) && !string.IsNullOrEmpty(GameManager.Instance.GetTribeId()))
-					|| (!string.IsNullOrEmpty(_currentTribeId) && _currentTribeId == GameManager.Instance.GetTribeId()))
+				if ((string.IsNullOrEmpty(_currentTribeId) && !string.IsNullOrEmpty(GameManager.Instance.getTribeId()))
+					|| (!string.IsNullOrEmpty(_currentTribeId) && _currentTribeId == GameManager.Instance.getTribeId()))
 				{
-					LoadTribeIntoMe(GameManager.Instance.GetTribeId());
+					LoadTribeIntoMe(GameManager.Instance.getTribeId());
 				}
 			}
 		}
@@ -477,9 +477,9 @@ public class GangProfile : BaseTribePanel
 		string tribeName = NetworkManager.UnEscapeUrl(GetString(tribeEmblemAttr, "name"));
 		// The player's cached gang info is refreshed only when the loaded gang is their own. The
 		// static color, emblem and role properties read from that cache.
-		if (enrolledTribeId == GameManager.Instance.GetTribeId())
+		if (enrolledTribeId == GameManager.Instance.getTribeId())
 		{
-			GameManager.Instance.CurrentPlayer.SetGang(new TribeBasicInfo(tribeEmblemAttr));
+			GameManager.Instance.LocalPlayerData.SetTribe(new TribeBasicInfo(tribeEmblemAttr));
 		}
 		if (this.GangLogo)
 		{
@@ -608,14 +608,14 @@ public class GangProfile : BaseTribePanel
 				// Applications are shown to officers and leaders only when they are viewing their
 				// own gang, and to a player with no gang only for their own application. Insert(0)
 				// puts applicants above the sorted members.
-				if (enrolledTribeId != string.Empty && enrolledTribeId == GameManager.Instance.GetTribeId())
+				if (enrolledTribeId != string.Empty && enrolledTribeId == GameManager.Instance.getTribeId())
 				{
 					if (Role == TribeRole.OFFICER || Role == TribeRole.LEADER)
 					{
 						datas.Insert(0, data);
 					}
 				}
-				else if (GameManager.Instance.GetTribeId() == string.Empty)
+				else if (GameManager.Instance.getTribeId() == string.Empty)
 				{
 					if (id == GameManager.Instance.GetPlayerId())
 					{
@@ -627,7 +627,7 @@ public class GangProfile : BaseTribePanel
 
 		// The TribeApplication prefab is created only once while _shouldUpdate is true; later
 		// reloads re-parent and update the same instance instead of creating another.
-		if (GameManager.Instance.GetTribeInvitations().Contains(enrolledTribeId))
+		if (GameManager.Instance.LocalPlayerData.GetFriendInvites().Contains(enrolledTribeId))
 		{
 			if (_shouldUpdate)
 			{
@@ -648,9 +648,9 @@ public class GangProfile : BaseTribePanel
 			}
 		}
 
-		if (GameManager.Instance.GetTribeId() != string.Empty)
+		if (GameManager.Instance.getTribeId() != string.Empty)
 		{
-			if (enrolledTribeId == GameManager.Instance.GetTribeId())
+			if (enrolledTribeId == GameManager.Instance.getTribeId())
 			{
 				UpdateButtonStatus(TribeStatus.PLAYER_IN_GANG);
 			}
@@ -667,7 +667,7 @@ public class GangProfile : BaseTribePanel
 		{
 			UpdateButtonStatus(TribeStatus.TRIBE_FULL);
 		}
-		else if (_memberSize > 0 && !hasApplied && GameManager.Instance.GetTribeInvitations().Contains(enrolledTribeId) == false && BuildingManager.Instance.GetBuildingLevel(eBuildingType.LIGHTHOUSE) > 1)
+		else if (_memberSize > 0 && !hasApplied && GameManager.Instance.LocalPlayerData.GetFriendInvites().Contains(enrolledTribeId) == false && BuildingManager.Instance.GetBuildingLevel(eBuildingType.LIGHTHOUSE) > 1)
 		{
 			if (_completedWithRequestId == -1)
 			{
@@ -794,7 +794,7 @@ public class GangProfile : BaseTribePanel
 						}
 						if (GameManager.Instance)
 						{
-							member.IsOwnTribe(_currentLoadedTribeId == GameManager.Instance.GetTribeId());
+							member.IsOwnTribe(_currentLoadedTribeId == GameManager.Instance.getTribeId());
 							if (player.id == GameManager.Instance.GetPlayerId())
 							{
 								member.IsSelf();
@@ -872,9 +872,9 @@ public class GangProfile : BaseTribePanel
 		_completedWithRequestId = -1;
 		JSONObject json = new JSONObject(data, -2, false, false);
 		string tribeId = json.HasField("tribe") ? json["tribe"].str : string.Empty;
-		if (GameManager.Instance.GetTribeId() != tribeId)
+		if (GameManager.Instance.getTribeId() != tribeId)
 		{
-			GameManager.Instance.SetTribeId(tribeId);
+			GameManager.Instance.setTribeId(tribeId);
 		}
 	}
 
@@ -886,7 +886,7 @@ public class GangProfile : BaseTribePanel
 		{
 			yield return _intervalCheckDelayWait;
 		}
-		if (GameManager.Instance.GetTribeId() == string.Empty && GameManager.Instance.GetNotoriety() >= _notorietyRequirement)
+		if (GameManager.Instance.getTribeId() == string.Empty && GameManager.Instance.GetTroopLevel() >= _notorietyRequirement)
 		{
 			// gangType 0 is an open gang, and fast_join decides between applying and joining at
 			// once. gangType 1 always shows as invitation only, whatever the player's notoriety.
@@ -1047,9 +1047,9 @@ public class GangProfile : BaseTribePanel
 		if (json["tribe"] != null)
 		{
 			enrolledTribeId = json["tribe"].str;
-			if (GameManager.Instance.GetTribeId() != enrolledTribeId)
+			if (GameManager.Instance.getTribeId() != enrolledTribeId)
 			{
-				GameManager.Instance.SetTribeId(enrolledTribeId);
+				GameManager.Instance.setTribeId(enrolledTribeId);
 			}
 		}
 		UpdateMembers(enrolledTribeId, false);
@@ -1066,7 +1066,7 @@ public class GangProfile : BaseTribePanel
 		if (json["tribe"] != null)
 		{
 			string tribeId = json["tribe"].str;
-			GameManager.Instance.SetTribeId(tribeId);
+			GameManager.Instance.setTribeId(tribeId);
 			UpdateMembers(tribeId, false);
 		}
 	}
@@ -1193,7 +1193,7 @@ public class GangProfile : BaseTribePanel
 		// After accepting, the player's tribe info is refreshed and the panel is reloaded with
 		// their tribe.
 		GameManager.Instance.GetMyTribeInfo();
-		LoadTribeIntoMe(GameManager.Instance.GetTribeId());
+		LoadTribeIntoMe(GameManager.Instance.getTribeId());
 	}
 
 	private void showGangFullDialog()
@@ -1241,9 +1241,9 @@ public class GangProfile : BaseTribePanel
 		// All pending invitations are removed once one is accepted. The loop index is 1-based, and
 		// removeInvitation also deletes from the list being iterated, so the index and the
 		// shrinking Count interact.
-		for (int i = 1; i <= GameManager.Instance.GetTribeInvitations().Count; i++)
+		for (int i = 1; i <= GameManager.Instance.LocalPlayerData.GetFriendInvites().Count; i++)
 		{
-			removeInvitation(playerId, GameManager.Instance.GetTribeInvitations()[i - 1]);
+			removeInvitation(playerId, GameManager.Instance.LocalPlayerData.GetFriendInvites()[i - 1]);
 		}
 		playerListItems.Remove(item);
 		DestroyImmediate(item);
@@ -1259,7 +1259,7 @@ public class GangProfile : BaseTribePanel
 		Hashtable data = new Hashtable();
 		data.Add("tribeid", tribeId);
 		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(path, data, null, false, 0));
-		GameManager.Instance.GetTribeInvitations().Remove(tribeId);
+		GameManager.Instance.LocalPlayerData.GetFriendInvites().Remove(tribeId);
 		if (SocialHubMenu.Instance)
 		{
 			SocialHubMenu.Instance.UpdateGangIndicator();
@@ -1270,7 +1270,7 @@ public class GangProfile : BaseTribePanel
 	{
 		// Only the first invitation in the player's list is removed. The playerId parameter is not
 		// used.
-		removeInvitation(GameManager.Instance.GetPlayerId(), GameManager.Instance.GetTribeInvitations()[0]);
+		removeInvitation(GameManager.Instance.GetPlayerId(), GameManager.Instance.LocalPlayerData.GetFriendInvites()[0]);
 		playerListItems.Remove(item);
 		DestroyImmediate(item);
 		memberListTable.repositionNow = true;
@@ -1341,9 +1341,9 @@ public class GangProfile : BaseTribePanel
 
 		// A player already in a gang can only leave their own gang, after confirming. For any
 		// other gang, only an event is logged.
-		if (GameManager.Instance.GetTribeId() != string.Empty)
+		if (GameManager.Instance.getTribeId() != string.Empty)
 		{
-			if (requestedTribeId != GameManager.Instance.GetTribeId())
+			if (requestedTribeId != GameManager.Instance.getTribeId())
 			{
 				if (EventManager.Instance)
 				{
@@ -1419,7 +1419,7 @@ public class GangProfile : BaseTribePanel
 		SetLoading(true);
 		if (GameManager.Instance)
 		{
-			GameManager.Instance.LeaveTribe(GameManager.Instance.GetTribeId());
+			GameManager.Instance.LeaveTribe(GameManager.Instance.getTribeId());
 		}
 		hasLoadedTribe = false;
 	}

@@ -234,7 +234,7 @@ public class GangSearch : BaseTribePanel
 
 		// Paired with the unsubscribe in OnDestroy; the event is static, so a missing removal
 		// would keep calling into a destroyed panel.
-		GameManager.RosterUpdated += EnsureConsistencyWithTribe;
+		GameManager.tribePlayerListUpdated += EnsureConsistencyWithTribe;
 	}
 
 	/// <summary>
@@ -243,9 +243,9 @@ public class GangSearch : BaseTribePanel
 	/// </summary>
 	void EnsureConsistencyWithTribe()
 	{
-		if (GameManager.Instance != null && lastTribeId != GameManager.Instance.GetTribeId())
+		if (GameManager.Instance != null && lastTribeId != GameManager.Instance.getTribeId())
 		{
-			lastTribeId = GameManager.Instance.GetTribeId();
+			lastTribeId = GameManager.Instance.getTribeId();
 			OnEnable();
 		}
 	}
@@ -341,7 +341,7 @@ public class GangSearch : BaseTribePanel
 
 	void OnDestroy()
 	{
-		GameManager.RosterUpdated -= EnsureConsistencyWithTribe;
+		GameManager.tribePlayerListUpdated -= EnsureConsistencyWithTribe;
 
 		if (NetworkManager.Instance)
 		{
@@ -374,7 +374,7 @@ public class GangSearch : BaseTribePanel
 	{
 		if (tabLabel)
 		{
-			if (GameManager.Instance.GetTribeId() != string.Empty)
+			if (GameManager.Instance.getTribeId() != string.Empty)
 			{
 				tabLabel.text = Language.Get("UI_MY_MOB", "Text");
 			}
@@ -398,18 +398,18 @@ public class GangSearch : BaseTribePanel
 	internal override void JoinTribe(string myTribeId)
 	{
 		// Check to see if we are already in a tribe
-		if (GameManager.Instance.GetTribeId() != string.Empty)
+		if (GameManager.Instance.getTribeId() != string.Empty)
 		{
 			// If we are already in a tribe, and our tribe id differs from the target id,
 			// only record the attempt
-			if (myTribeId != GameManager.Instance.GetTribeId())
+			if (myTribeId != GameManager.Instance.getTribeId())
 			{
 				EventManager.Instance.AddEvent(PirateEventCreator.GangAction(PirateEventCreator.GangActionType.Unknown, myTribeId));
 			}
 			else
 			{
 				EventManager.Instance.AddEvent(PirateEventCreator.GangAction(PirateEventCreator.GangActionType.Left, myTribeId));
-				GameManager.Instance.RemoveTribeMember(myTribeId);
+				GameManager.Instance.LeaveTribe(myTribeId);
 				UpdateTabLabel();
 			}
 		}
@@ -673,7 +673,7 @@ public class GangSearch : BaseTribePanel
 			return;
 		}
 
-		ShowTribeInfo(GameManager.Instance.GetTribeId(), true);
+		ShowTribeInfo(GameManager.Instance.getTribeId(), true);
 	}
 
 	private void PlayerBackButtonCallback(GameObject go)
@@ -997,7 +997,7 @@ public class GangSearch : BaseTribePanel
 				// The player's own application is shown only while they have no gang; appliedHere
 				// then blocks the officer list below.
 				if (pid == GameManager.Instance.GetPlayerId()
-					&& GameManager.Instance.GetTribeId() == string.Empty)
+					&& GameManager.Instance.getTribeId() == string.Empty)
 				{
 					appliedHere = true;
 					added.playerId = pid;
@@ -1013,7 +1013,7 @@ public class GangSearch : BaseTribePanel
 
 		// Only show the applications to the ranked members of the player's own gang
 		if (!appliedHere && tribeId != string.Empty
-			&& tribeId == GameManager.Instance.GetTribeId()
+			&& tribeId == GameManager.Instance.getTribeId()
 			&& actualRole != BaseTribePanel.TribeRole.MEMBER
 			&& actualRole != BaseTribePanel.TribeRole.RECRUIT
 			&& loc["applications"] != null
@@ -1030,7 +1030,7 @@ public class GangSearch : BaseTribePanel
 				pony.GetField(ref added.level, "xplevel");
 				added.isApplication = true;
 
-				if (tribeId != string.Empty && tribeId == GameManager.Instance.GetTribeId())
+				if (tribeId != string.Empty && tribeId == GameManager.Instance.getTribeId())
 				{
 					members.Insert(0, added);
 				}
@@ -1038,10 +1038,10 @@ public class GangSearch : BaseTribePanel
 		}
 
 		// Decide which action the info button offers
-		if (GameManager.Instance.GetTribeId() != string.Empty)
+		if (GameManager.Instance.getTribeId() != string.Empty)
 		{
 			// we have a tribe. if it's our tribe, we can leave it!
-			if (tribeId == GameManager.Instance.GetTribeId())
+			if (tribeId == GameManager.Instance.getTribeId())
 			{
 				SetInfoButtonState(InfoButtonState.JOIN);
 			}
@@ -1091,8 +1091,8 @@ public class GangSearch : BaseTribePanel
 		}
 
 		// only offer to join when we have no gang and enough notoriety
-		if (GameManager.Instance.GetTribeId() == string.Empty
-			&& GameManager.Instance.GetNotoriety() >= notorietyRequirement)
+		if (GameManager.Instance.getTribeId() == string.Empty
+			&& GameManager.Instance.GetTroopLevel() >= notorietyRequirement)
 		{
 			SetInfoButtonState(InfoButtonState.NOTORIETY);
 		}
@@ -1180,9 +1180,9 @@ public class GangSearch : BaseTribePanel
 		}
 
 		string tribeId = json.HasField("tribe") ? json["tribe"].str : string.Empty;
-		if (GameManager.Instance.GetTribeId() != tribeId)
+		if (GameManager.Instance.getTribeId() != tribeId)
 		{
-			GameManager.Instance.PendingTribeUpdate(tribeId);
+			GameManager.Instance.setTribeId(tribeId);
 		}
 	}
 
@@ -1281,7 +1281,7 @@ public class GangSearch : BaseTribePanel
 				playerRankLabel.text = prettyRole;
 
 				// Only display the approve/decline buttons when were the leader, and viewing the gang we're inside of
-				if (actualTribeId == GameManager.Instance.GetTribeId())
+				if (actualTribeId == GameManager.Instance.getTribeId())
 				{
 					bool playerAppliedToOurGang = false;
 					bool playerLookingAtTheirOwnProfile = selectedPlayerId == GameManager.Instance.GetPlayerId();

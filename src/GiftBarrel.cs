@@ -230,7 +230,7 @@ public class GiftBarrel : TouchableObject
             if (_skullAmount > 0)
             {
                 // Skulls are added with no storage cap.
-                GameManager.Instance.SetSkulls(GameManager.Instance.GetSkulls() + _skullAmount);
+                GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() + _skullAmount);
                 cm = GUIManager.Instance.ShowCollectMessage3D(_skullAmount, "radial_skull_icon", cachedTransform.position, Color.white, message);
                 if (cm) cm.SetOffset(offset);
             }

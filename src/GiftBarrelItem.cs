@@ -29,7 +29,7 @@ public class GiftBarrelItem : Item
         {
             if (GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD)
             {
-                string url = string.Format("/cangift/{0}?recipient={1}", GameManager.Instance.UserId, GameManager.Instance.CurrentLevel.PlayerId);
+                string url = string.Format("/cangift/{0}?recipient={1}", GameManager.Instance.GetPlayerId(), GameManager.Instance.CurrentLevel.PlayerId);
 
                 dailyGiftRequestID = NetworkManager.Instance.BeginNetworkRequest(
                     new NetworkRequest(url, null, ProcessDailyGiftAvailabilityResponse));

@@ -167,7 +167,7 @@ public class GiftPopUp : MonoBehaviour
 
 		if(NetworkManager.Instance)
 		{
-			string url = string.Format("/cangift/{0}?recipient={1}", GameManager.Instance.UserId, _giftBackId);
+			string url = string.Format("/cangift/{0}?recipient={1}", GameManager.Instance.GetPlayerId(), _giftBackId);
 
 			NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(url, null, CanGiftResponse));
 		}
@@ -276,12 +276,12 @@ public class GiftPopUp : MonoBehaviour
 		{
 			// The comparison allows filling storage exactly. For example, 900 gold plus 100 with
 			// 1000 storage is accepted.
-			if(_goldAmount > 0 && GameManager.Instance.GetGold()+_goldAmount > GameManager.Instance.GetGoldStorage())
+			if(_goldAmount > 0 && GameManager.Instance.LocalPlayerGoldAmount()+_goldAmount > GameManager.Instance.GetFreeGoldSpace())
 			{
 				haveAllGold = false;
 			}
 
-			if(_rumAmount > 0 && GameManager.Instance.GetRum()+_rumAmount > GameManager.Instance.GetRumStorage())
+			if(_rumAmount > 0 && GameManager.Instance.LocalPlayerRumAmount()+_rumAmount > GameManager.Instance.GetFreeRumSpace())
 			{
 				haveAllRum = false;
 			}
@@ -291,7 +291,7 @@ public class GiftPopUp : MonoBehaviour
 				GameManager.Instance.AddGold(_goldAmount);
 				GameManager.Instance.AddRum(_rumAmount);
 				// Skulls do not take part in the storage check.
-				GameManager.Instance.SetSkulls(GameManager.Instance.GetSkulls()+_skullAmount);
+				GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount()+_skullAmount);
 				if(_gift)
 				{
 					_gift.RemoveBarrel();

@@ -12,7 +12,7 @@ public class GlobalChatHandler : ChatHandler
 
 	protected override string GetSendUrl()
 	{
-		return "/chat/" + GameManager.Instance.UserId;
+		return "/chat/" + GameManager.Instance.GetPlayerId();
 	}
 
 	/// <summary>

@@ -330,7 +330,7 @@ public class GoogleStore : BaseStore {
         string iapid = this.getProductIDForIAPID(lastPurchase.productId);
         // Verify receipt with back end code.
         if (NetworkManager.Instance != null) {
-            NetworkManager.Instance.BeginNetworkRequest(new GoogleReceipt(GameManager.Instance.getPlatformHash(), new Hashtable {
+            NetworkManager.Instance.BeginNetworkRequest(new GoogleReceipt(GameManager.Instance.GetPlayerId(), new Hashtable {
                 { "receipt", lastPurchase.purchaseToken },
                 { "productid", lastPurchase.productId },
                 { "iapid", iapid },

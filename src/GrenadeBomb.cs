@@ -38,7 +38,7 @@ public class GrenadeBomb : PlaceableItem
     {
         yield return new WaitForSeconds(1.5f);
 
-        int level = UnitManager.Instance.GetMaxUnitLevel(PowerupType.GrenadeBomb);
+        int level = UnitManager.Instance.GetConsumableLevel(PowerupType.GrenadeBomb);
 
         new ExplosiveDamage(null, hitPos, m_Range, level, null, 3f, "SFX/explosion_0", true, true, -1f, true);
     }

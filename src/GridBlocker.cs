@@ -681,7 +681,7 @@ public class GridBlocker : TouchableObject
 		if(BlockerManager.Instance.RequiresSkull(UniqueID))
 		{
 			int price = BlockerManager.Instance.GetNextUnblockPriceSkulls(UniqueID);
-			int skulls = GameManager.Instance.GetCurrentPirateSkulls();
+			int skulls = GameManager.Instance.GetSkullAmount();
 			if(skulls < price)
             {
 				Highlight(false);
@@ -692,7 +692,7 @@ public class GridBlocker : TouchableObject
 			{
 				EventManager.Instance.AddAPIEvent(PirateEventCreator.SkullSpecific(blocked ? PirateEventCreator.SkullUseTarget.AreaToUnlock : PirateEventCreator.SkullUseTarget.AreaToLock, price, true));
 
-				GameManager.Instance.SetCurrentPirateSkulls(GameManager.Instance.GetCurrentPirateSkulls() - price);
+				GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() - price);
 				EventManager.Instance.AddEvent(PirateEventCreator.CurrencyUse(InGameCurrency.SKULLS, price, "Grid blocker " + (blocked ? "unlocked" : "locked")));
 				GUIManager.Instance.HideCurrentInGamePanel();
 				if(BlockerManager.Instance)
@@ -722,7 +722,7 @@ public class GridBlocker : TouchableObject
 	private IEnumerator BuyLocked()
 	{
 		int price = BlockerManager.Instance.GetNextUnblockPrice();
-		int currentGold = GameManager.Instance.GetCurrentGold();
+		int currentGold = GameManager.Instance.LocalPlayerGoldAmount();
 		if(price > currentGold)
 		{
 			UIPanel notEnoughPanel = GUIManager.Instance.ShowNotEnoughResourcesDialog(price - currentGold, 0);
@@ -730,7 +730,7 @@ public class GridBlocker : TouchableObject
 				yield return null;
 			if(notEnoughPanel)
 				Destroy(notEnoughPanel.gameObject);
-			currentGold = GameManager.Instance.GetCurrentGold();
+			currentGold = GameManager.Instance.LocalPlayerGoldAmount();
 			if(price > currentGold)
 			{
 				Highlight(false);
@@ -744,7 +744,7 @@ public class GridBlocker : TouchableObject
 			}
 		}
 
-        GameManager.Instance.SpendGold(price);
+        GameManager.Instance.RemoveGold(price);
         EventManager.Instance.AddEvent(PirateEventCreator.CurrencyUse(InGameCurrency.GOLD, price, "Grid blocker" + (blocked ? "unlocked" : "locked")));
 		GUIManager.Instance.HideCurrentInGamePanel();
 		if(BlockerManager.Instance)

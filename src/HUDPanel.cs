@@ -283,7 +283,7 @@ public class HUDPanel : MonoBehaviour
 
         GameManager.onSocialInviteCountChanged += UpdateSocialIndicator;
         GameManager.onTribeRequestsChanged += UpdateSocialIndicator;
-        GameManager.onTribeMemberWaitingCountChanged += UpdateSocialIndicator;
+        GameManager.onTribeRequestsChanged += UpdateSocialIndicator;
     }
 
     private void ShowTutorialAfterLeaderInfo(GameObject go)
@@ -313,7 +313,7 @@ public class HUDPanel : MonoBehaviour
 
         GameManager.onSocialInviteCountChanged -= UpdateSocialIndicator;
         GameManager.onTribeRequestsChanged -= UpdateSocialIndicator;
-        GameManager.onTribeMemberWaitingCountChanged -= UpdateSocialIndicator;
+        GameManager.onTribeRequestsChanged -= UpdateSocialIndicator;
     }
 
     private void ForceRefresh()
@@ -566,7 +566,7 @@ public class HUDPanel : MonoBehaviour
                 if (notorietyLabel && NGUITools.GetActive(notorietyLabel.gameObject))
                 {
                     textBuilder.Length = 0;
-                    textBuilder.AppendNumber(GameManager.Instance.Notoriety, true);
+                    textBuilder.AppendNumber(GameManager.Instance.GetTroopLevel(), true);
                     notorietyLabel.text = textBuilder.ToString();
                     refreshNotoriety = false;
                 }                                        
@@ -636,7 +636,7 @@ public class HUDPanel : MonoBehaviour
             {
                 // This uses the network clock rather than the local clock. A result of zero or
                 // less shows the "no immunity" text.
-                TimeSpan timeLeft = GameManager.Instance.ImmunityEnds -
+                TimeSpan timeLeft = GameManager.Instance.LocalPlayerData.GetShieldEndTimeSeconds() -
                                     NetworkManager.GetCurrentUTCTime();
                 string labelText = Language.Get("IMMUNITY_NONE", "Sheet1");
                 if (timeLeft > TimeSpan.Zero)
@@ -648,7 +648,7 @@ public class HUDPanel : MonoBehaviour
 
             if (playerName && NGUITools.GetActive(playerName.gameObject))
             {
-                playerName.text = GameManager.Instance.PlayerName;
+                playerName.text = GameManager.Instance.GetPlayerName();
             }
 
             if (currentLayer == Layer.ENEMY_STRONGHOLD)
@@ -1015,10 +1015,10 @@ public class HUDPanel : MonoBehaviour
     private void UpdateGold()
     {
         // The fake amounts are added on top of the real balance before the counter animates.
-        int goldAmount = GameManager.Instance.Gold + GameManager.Instance.fakeGoldAmount;
+        int goldAmount = GameManager.Instance.LocalPlayerGoldAmount() + GameManager.Instance.fakeGoldAmount;
         int goldDiff = Mathf.Abs(goldAmount - displayedGold);        
 
-        int maxGoldAmount = GameManager.Instance.GoldGoalMax;
+        int maxGoldAmount = GameManager.Instance.GetFreeGoldSpace();
         bool hasMaxGoldChanged = ( maxGoldAmount != displayedMaxGold );
         
         if ((goldDiff > 0 || (hasMaxGoldChanged || forceRefresh)))
@@ -1059,10 +1059,10 @@ public class HUDPanel : MonoBehaviour
     // Updates rum values and meters.
     private void UpdateRum()
     {
-        int rumAmount = GameManager.Instance.Rum + GameManager.Instance.fakeRumAmount;
+        int rumAmount = GameManager.Instance.LocalPlayerRumAmount() + GameManager.Instance.fakeRumAmount;
         int rumDiff = Mathf.Abs(rumAmount - displayedRum);
         
-        int maxRumAmount = GameManager.Instance.RumGoalMax;
+        int maxRumAmount = GameManager.Instance.GetFreeRumSpace();
         bool hasMaxRumChanged = ( maxRumAmount != displayedMaxRum );        
         
         if ((rumDiff > 0 || (hasMaxRumChanged || forceRefresh)))
@@ -1098,7 +1098,7 @@ public class HUDPanel : MonoBehaviour
     // Updates skulls label.
     private void UpdateSkulls()
     {
-        int skullAmount = GameManager.Instance.Skulls + GameManager.Instance.fakeSkullAmount;
+        int skullAmount = GameManager.Instance.GetSkullAmount() + GameManager.Instance.fakeSkullAmount;
         int skullDiff = Mathf.Abs(skullAmount - displayedSkulls);
         if (skullDiff > 0 || forceRefresh)
         {            
@@ -1158,7 +1158,7 @@ public class HUDPanel : MonoBehaviour
         if (!xpLabel)
             return;
 
-        int level = GameManager.Instance.Level;
+        int level = GameManager.Instance.GetPlayerLevel();
         if (forceRefresh || level != displayedLevel)
         {
             // displayedLevel is updated only while the label is active. An inactive label keeps
@@ -1178,9 +1178,9 @@ public class HUDPanel : MonoBehaviour
                 {
                     // Progress within the current level. For example, with the level starting at
                     // 1000 XP, the next at 2000 and the current XP at 1250, the fill is 0.25.
-                    if (GameManager.Instance.NextLevelXP > 0)
+                    if (GameManager.Instance.GetXPRequiredForNextLevel() > 0)
                     {
-                        float progress = Mathf.Clamp01((GameManager.Instance.XP - GameManager.Instance.CurrentLevelXP) / (float)(GameManager.Instance.NextLevelXP - GameManager.Instance.CurrentLevelXP));
+                        float progress = Mathf.Clamp01((GameManager.Instance.GetCurrentExperience() - GameManager.Instance.GetXPRequiredForCurrentLevel()) / (float)(GameManager.Instance.GetXPRequiredForNextLevel() - GameManager.Instance.GetXPRequiredForCurrentLevel()));
                         xpBar.width = Mathf.RoundToInt(xpBarWidth * progress);
                         NGUITools.SetActive(xpBar.gameObject, (progress != 0));
                     }
@@ -1622,7 +1622,7 @@ public class HUDPanel : MonoBehaviour
                                 // final 0 and false are passed through to GetRequest unchanged.
                                 if (GameManager.Instance.CurrentLevel.ViewMode == ViewMode.PREPARE_ATTACK)
                                 {
-                                    var url = string.Format("/availableloot?attacker={0}&defender={1}", GameManager.Instance.CurrentPlayerId, GameManager.Instance.CurrentLevel.PlayerId);
+                                    var url = string.Format("/availableloot?attacker={0}&defender={1}", GameManager.Instance.GetPlayerId(), GameManager.Instance.CurrentLevel.PlayerId);
                                     availableLootRequestId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(url, null, OnAvailableLootReceived,
                                         false, 0));
                                 }
@@ -1890,11 +1890,11 @@ public class HUDPanel : MonoBehaviour
 
         // The counters snap to the real balances without the fake amounts. This skips the count-up
         // animation after loading.
-        displayedSkulls = GameManager.Instance.Skulls;
-        displayedGold = GameManager.Instance.Gold;
-        displayedRum = GameManager.Instance.Rum;
-        displayedMaxGold = GameManager.Instance.GoldGoalMax;
-        displayedMaxRum = GameManager.Instance.RumGoalMax;
+        displayedSkulls = GameManager.Instance.GetSkullAmount();
+        displayedGold = GameManager.Instance.LocalPlayerGoldAmount();
+        displayedRum = GameManager.Instance.LocalPlayerRumAmount();
+        displayedMaxGold = GameManager.Instance.GetFreeGoldSpace();
+        displayedMaxRum = GameManager.Instance.GetFreeRumSpace();
 
         if (skullLabel)
             skullLabel.text = displayedSkulls.ToString();
@@ -1909,7 +1909,7 @@ public class HUDPanel : MonoBehaviour
         {
             // Only the rum bar gets a fill amount here. The other bars are sized by width in
             // LateUpdate.
-            float progress = Mathf.Clamp01(displayedRum / (float)GameManager.Instance.RumGoalMax);
+            float progress = Mathf.Clamp01(displayedRum / (float)GameManager.Instance.GetFreeRumSpace());
             rumBar.fillAmount = progress;
         }
     }
@@ -1957,11 +1957,11 @@ public class HUDPanel : MonoBehaviour
                     || buildingBaseData.BuildingType == eBuildingType.DECOY_VOODOO_TOWER)
                     continue;
 
-                var currency = buildingManager.GetBuildingCurrency(buildingBaseData.BuildingType);
+                var currency = buildingManager.GetActualCurrencyFor(buildingBaseData.BuildingType);
                 if (currency == InGameCurrency.SKULLS)
                     continue;
 
-                if (!buildingManager.IsBuildingAvailable(buildingBaseData.BuildingType, 1))
+                if (!GameManager.Instance.IsBuildingAvailable(buildingBaseData.BuildingType))
                     continue;
 
                 string reason = string.Empty;
@@ -2136,17 +2136,17 @@ public class HUDPanel : MonoBehaviour
 
         // Social invites always count. Pending gang invites count only without a gang, and waiting
         // members count only for officers and leaders.
-        int numberOfNewItems = GameManager.Instance.SocialInvites.Count;
+        int numberOfNewItems = GameManager.Instance.receivedFriendRequests.Count;
 
-        if (string.IsNullOrEmpty(GameManager.Instance.MyTribeId))
+        if (string.IsNullOrEmpty(GameManager.Instance.getTribeId()))
         {
-            numberOfNewItems += GameManager.Instance.PendingTribeInvites.Count;
+            numberOfNewItems += GameManager.Instance.LocalPlayerData.GetFriendInvites().Count;
         }
         else
         {
-            var tribeInfo = GameManager.Instance.TribePanel.GetTribeBasicInfo();
+            var tribeInfo = GameManager.Instance.getTribeBasicInfo();
             if (tribeInfo.role == BaseTribePanel.TribeRole.OFFICER ||
-                GameManager.Instance.TribePanel.GetTribeBasicInfo().role == BaseTribePanel.TribeRole.LEADER)
+                GameManager.Instance.getTribeBasicInfo().role == BaseTribePanel.TribeRole.LEADER)
             {
                 numberOfNewItems += GameManager.Instance.WaitingNewMembers;
             }

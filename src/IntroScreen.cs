@@ -43,7 +43,7 @@ public class IntroScreen : MonoBehaviour
 		GUIManager.Instance.ShowTutorialBlackScreen(true);
 		yield return new WaitForSeconds(2.5f);
 		GUIManager.Instance.HideCurrentInGamePanelImmediate();
-		GameManager.Instance.PreLoadLevel("Stronghold_Var_01", LevelType.PLAYER_STRONGHOLD);
+		GameManager.Instance.LoadLevel("Stronghold_Var_01", LevelType.PLAYER_STRONGHOLD);
 	}
 
 	private void OnDestroy()

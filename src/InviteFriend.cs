@@ -39,7 +39,7 @@ public class InviteFriend : MonoBehaviour
 	{
 		if (GUIManager.Instance != null && GameManager.Instance != null)
 		{
-			if (GameManager.Instance.playerIsFriendWith(this.playerId))
+			if (GameManager.Instance.has_player_info(this.playerId))
 			{
 				return;
 			}
@@ -47,7 +47,7 @@ public class InviteFriend : MonoBehaviour
 			// If several entries match the current player, the last one's Data is used.
 			for (int i = 0; i < GameManager.Instance.friends.Count; i++)
 			{
-				if (GameManager.Instance.friends[i].ID == GameManager.Instance.GetCurrentPlayerId())
+				if (GameManager.Instance.friends[i].ID == GameManager.Instance.GetPlayerId())
 				{
 					iD = GameManager.Instance.friends[i].Data;
 				}
@@ -62,7 +62,7 @@ public class InviteFriend : MonoBehaviour
 			}
 			else
 			{
-				GameManager.Instance.FriendCodeInstaAccept(true, iD);
+				GameManager.Instance.AnswerPlayerRequest(true, iD);
 				NetworkManager.Instance.BeginNetworkRequest(new AddFriendRequestParameterContainer(this.playerId, true, new Action<string>(this.OnAddFriendResponse)));
 			}
 		}
@@ -95,7 +95,7 @@ public class InviteFriend : MonoBehaviour
 	{
 		if (this.playerId != string.Empty && GameManager.Instance != null)
 		{
-			GameManager.Instance.FriendAccept(this.playerId, temp);
+			GameManager.Instance.AddFriend(this.playerId, temp);
 		}
 		string str = Language.Get("FRIEND_REQUEST_SENT", "Text");
 		if (GameManager.Instance != null)

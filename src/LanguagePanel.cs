@@ -97,11 +97,11 @@ public class LanguagePanel : SettingsPopupPanel
 			currentSelection = button;
 		
 			// An empty string is passed when no button is given.
-			GameManager.Instance.ChangeLanguage(button.language);
+			GameManager.Instance.SetLanguage(button.language);
 		}
 		else
 		{
-			GameManager.Instance.ChangeLanguage(string.Empty);
+			GameManager.Instance.SetLanguage(string.Empty);
 		}
 		
 		if (tabbedPanel)

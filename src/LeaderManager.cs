@@ -422,7 +422,7 @@ public partial class LeaderManager : MonoBehaviour
 
         // A leader stored in old player data means the player is migrated first; otherwise the
         // per-leader document is fetched.
-        if (GameManager.Instance.playerData.GetLeader() != UnitTypes.NONE)
+        if (GameManager.Instance.LocalPlayerData.GetLeader() != UnitTypes.NONE)
             CreateLeaderDataFromOldData();
         else
             NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/leaders/" + playerId, null, OnPlayerLeaderLoaded, false, 0));
@@ -667,13 +667,13 @@ public partial class LeaderManager : MonoBehaviour
     /// </summary>
     public void CreateLeaderDataFromOldData()
     {
-        UnitTypes oldLeader    = GameManager.Instance.playerData.GetLeader();
-        int       playerXPMajor = GameManager.Instance.playerData.GetPlayerXPMajor();
-        int       expLevel      = GameManager.Instance.playerData.GetPlayerXPLevel();
+        UnitTypes oldLeader    = GameManager.Instance.LocalPlayerData.GetLeader();
+        int       playerXPMajor = GameManager.Instance.LocalPlayerData.GetPlayerXPMajor();
+        int       expLevel      = GameManager.Instance.LocalPlayerData.GetPlayerXPLevel();
 
         int availableSkillPoints = 0;
-        availableSkillPoints += GameManager.Instance.playerData.GetPointsDamage();
-        availableSkillPoints += GameManager.Instance.playerData.GetPointsHitpoints() + GameManager.Instance.playerData.GetPointsMovement() + GameManager.Instance.playerData.GetPointsFeast();
+        availableSkillPoints += GameManager.Instance.LocalPlayerData.GetPointsDamage();
+        availableSkillPoints += GameManager.Instance.LocalPlayerData.GetPointsHitpoints() + GameManager.Instance.LocalPlayerData.GetPointsMovement() + GameManager.Instance.LocalPlayerData.GetPointsFeast();
         // These getters read the current in-memory leader, so they add the current leader's skill
         // points, if any, to the sum.
         availableSkillPoints += Leader_Points_Active1 + Leader_Points_Active2 + Leader_Points_Passive1 + Leader_Points_Passive2;
@@ -765,7 +765,7 @@ public partial class LeaderManager : MonoBehaviour
             }, false));
 
         // For safety, set all old data points to 0
-        PlayerData pData = GameManager.Instance.playerData;
+        PlayerData pData = GameManager.Instance.LocalPlayerData;
         pData.SetPlayerXPMinor(0);
         pData.SetPointsDamage(0);
         pData.SetPlayerXPMajor(0);
@@ -777,7 +777,7 @@ public partial class LeaderManager : MonoBehaviour
         pData.SetLeaderRespawnTime(NetworkManager.GetCurrentUTCTime());
         pData.SetLeader(UnitTypes.NONE);
 
-        GameManager.Instance.UpdatePlayerWithAllData(false);
+        GameManager.Instance.SavePlayerData(false);
     }
 
     /// <summary>

@@ -252,8 +252,8 @@ public class LeaderShopLeaderTab : LeaderStatsBase
     /// purchase and analytics events are recorded.
     /// </summary>
     public void UnlockLeader(GameObject go) {
-        if (GameManager.Instance.Skulls < LeaderManager.Instance.GetLeaderUnlockPrice(( this.selectedLeader ))) {
-            GUIManager.Instance.ShowNotEnoughSkullsDialog(LeaderManager.Instance.GetLeaderUnlockPrice(( this.selectedLeader )) - GameManager.Instance.Skulls);
+        if (GameManager.Instance.GetSkullAmount() < LeaderManager.Instance.GetLeaderUnlockPrice(( this.selectedLeader ))) {
+            GUIManager.Instance.ShowNotEnoughSkullsDialog(LeaderManager.Instance.GetLeaderUnlockPrice(( this.selectedLeader )) - GameManager.Instance.GetSkullAmount());
             return;
         }
 
@@ -271,7 +271,7 @@ public class LeaderShopLeaderTab : LeaderStatsBase
         talentIND.UpdateIndicator();
         EventManager.Instance.AddEvent(PirateEventCreator.SkullSpecific(PirateEventCreator.SkullUseTarget.LeaderPurchase, leader_skullPrice, false, this.selectedLeader.ToString(), eBuildingType.NONE, -1, string.Empty));
         EventManager.Instance.AddEvent(PirateEventCreator.CurrencyUse(InGameCurrency.SKULLS, LeaderManager.Instance.GetLeaderUnlockPrice(( this.selectedLeader )), "Unlock leader " + this.selectedLeader.ToString()));
-        GameManager.Instance.Skulls -= leader_skullPrice;
+        GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() - leader_skullPrice);
         this.OnEnableInternal();
     }
 

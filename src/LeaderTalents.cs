@@ -536,10 +536,10 @@ public class LeaderTalents : LeaderStatsBase
 
         int leaderResetCost = LeaderManager.Instance.GetLeaderResetPrice;
 
-        if (GameManager.Instance.Skulls < leaderResetCost)
+        if (GameManager.Instance.GetSkullAmount() < leaderResetCost)
         {
             // Shows only the shortfall, e.g. price 50 with 30 held gives 20.
-            GUIManager.Instance.ShowNotEnoughSkullsDialog(leaderResetCost - GameManager.Instance.Skulls);
+            GUIManager.Instance.ShowNotEnoughSkullsDialog(leaderResetCost - GameManager.Instance.GetSkullAmount());
             return;
         }
         else
@@ -550,7 +550,7 @@ public class LeaderTalents : LeaderStatsBase
             EventManager.Instance.AddEvent(PirateEventCreator.CurrencyUse(InGameCurrency.SKULLS, leaderResetCost, "Reset leader points for " + LeaderManager.Instance.Leader.ToString()));
 
             // Currency is taken after the events are queued and before the points are cleared.
-            GameManager.Instance.Skulls -= leaderResetCost;
+            GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() - leaderResetCost);
 
             LeaderManager.Instance.Leader_Points_Hitpoints = 0;
             LeaderManager.Instance.Leader_Points_Damage = 0;

@@ -522,7 +522,7 @@ public class LeadersLounge : MonoBehaviour
 			NGUITools.SetActive(this.leaderSelectionScreen, false);
 		}
 		
-		GameManager.Instance.LeaderSwitchConfirmed(currentLeader);
+		GameManager.Instance.SetLeader(currentLeader);
 		
 		if (this.currentLeader == UnitTypes.LEADER_CAPTAIN_JACK_BARREL)
 		{
@@ -556,7 +556,7 @@ public class LeadersLounge : MonoBehaviour
 		
 		// The leader is switched before the skulls are taken, but only after the balance check
 		// above.
-		GameManager.Instance.LeaderSwitchConfirmed(currentLeader);
+		GameManager.Instance.SetLeader(currentLeader);
 		
 		//Make api call
 		EventManager.Instance.AddAPIEvent(
@@ -600,7 +600,7 @@ public class LeadersLounge : MonoBehaviour
 		
 		// The counter goes up before the charge, and the next call to GetLeaderResetPrice may read
 		// it.
-		GameManager.Instance.SetLeaderResetCounter(GameManager.Instance.GetLeaderResetCounter() + 1);
+		GameManager.Instance.LocalPlayerData.SetLeaderResetCount(GameManager.Instance.LocalPlayerData.GetLeaderResetCount() + 1);
 
 		//Make api call
 		EventManager.Instance.AddAPIEvent(PirateEventCreator.SkullSpecific(

@@ -116,7 +116,7 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 		hasLH2 = NetworkUtils.GetInt(obj, "lighthouse_level") > 1;
 
 		// Visiting is also off for legendary mode and for the player's own profile.
-		if(!hasLH2 || GameManager.Instance.IsLegendary || invitePlayer == GameManager.Instance.MyPlayerId)
+		if(!hasLH2 || GameManager.Instance.IsLegendary || invitePlayer == GameManager.Instance.GetPlayerId())
 		{
 			if(visitButton)
 			{
@@ -186,9 +186,9 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 		}
 
 		// Handles and shows invite button
-		if(invitePlayer != GameManager.Instance.MyPlayerId &&
+		if(invitePlayer != GameManager.Instance.GetPlayerId() &&
 			tribe == string.Empty &&
-			GameManager.Instance.GuildID != string.Empty)
+			GameManager.Instance.getTribeId() != string.Empty)
 		{
 			invite = this.transform.FindChild("PlayerInfo/Invite");
 			if (invite != null && invite.gameObject != null)
@@ -198,20 +198,20 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 
 			// This request is asynchronous, so isOfficerOrLeader below still holds the value from
 			// an earlier response, or false on the first view.
-			NetworkManager.Instance.BeginNetworkRequest (new TribeRequest(GameManager.Instance.GuildID, true, delegate (string data1)	{
+			NetworkManager.Instance.BeginNetworkRequest (new TribeRequest(GameManager.Instance.getTribeId(), true, delegate (string data1)	{
 				JSONObject obj1 = new JSONObject(data1);
 				BaseTribePanel.TribeRole myrole = TribeRole.UNKNOWN;
 
-				if(GameManager.Instance.GuildID != null)
+				if(GameManager.Instance.getTribeId() != null)
 				{
-					if(GameManager.Instance.GuildID != string.Empty)
+					if(GameManager.Instance.getTribeId() != string.Empty)
 					{
 						if(obj1 ["members"] != null && obj1 ["members"].isContainer)
 						{
 							foreach(JSONObject j in obj1 ["members"].list)
 							{
 								string nid = NetworkUtils.GetStr(j, "id");
-								if(nid == GameManager.Instance.MyPlayerId)
+								if(nid == GameManager.Instance.GetPlayerId())
 								{
 									// Enum.Parse throws if the role string is empty or unknown.
 									myrole  = (TribeRole)System.Enum.Parse(typeof(TribeRole), NetworkUtils.GetStr(j, "role"), true);
@@ -227,7 +227,7 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 			// player is already invited.
 			if(isOfficerOrLeader)
 			{
-				NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/is_invited/" + GameManager.Instance.GuildID + "/" + invitePlayer, null,delegate(string data2) {
+				NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/is_invited/" + GameManager.Instance.getTribeId() + "/" + invitePlayer, null,delegate(string data2) {
 
 				if(this == null)
 				{
@@ -237,7 +237,7 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 				JSONObject obj2 = new JSONObject(data2);
 				bool isInvited = obj2.HasField("invited") && obj2["invited"].b;
 				
-				if (GameManager.Instance.GuildID != null && GameManager.Instance.GuildID != string.Empty) {
+				if (GameManager.Instance.getTribeId() != null && GameManager.Instance.getTribeId() != string.Empty) {
 					
 					Transform traibeInvitation = this.transform.FindChild ("PlayerInfo/Invite");
 					if (traibeInvitation != null && traibeInvitation.gameObject != null && !isInvited) {						
@@ -390,7 +390,7 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 			{
 				string id = NetworkUtils.GetStr(member, "id");
 				
-				if(id == GameManager.Instance.MyPlayerId)
+				if(id == GameManager.Instance.GetPlayerId())
 				{
 					role  = (TribeRole)System.Enum.Parse(typeof(TribeRole), NetworkUtils.GetStr(member, "role"), true);
 					// Veterans count here for approving applications, unlike the invite check
@@ -411,10 +411,10 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 		
 		// Approve and decline apply only to our own tribe, to someone else, who has a pending
 		// application, when we are veteran or above.
-		if(tribeId == GameManager.Instance.GuildID)
+		if(tribeId == GameManager.Instance.getTribeId())
 		{
 			bool inTribe = false;
-			bool notUs = invitePlayer != GameManager.Instance.MyPlayerId;
+			bool notUs = invitePlayer != GameManager.Instance.GetPlayerId();
 			
 			if(notUs && obj["applications"] != null && obj["applications"].isContainer)
 			{
@@ -449,16 +449,16 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 		JSONObject obj2 = new JSONObject(data2);
 		BaseTribePanel.TribeRole myrole = TribeRole.UNKNOWN;
 
-		if(GameManager.Instance.GuildID != null)
+		if(GameManager.Instance.getTribeId() != null)
 		{
-			if(GameManager.Instance.GuildID != string.Empty)
+			if(GameManager.Instance.getTribeId() != string.Empty)
 			{
 				if(obj2 ["members"] != null && obj2 ["members"].isContainer)
 				{
 					foreach(JSONObject j in obj2 ["members"].list)
 					{
 						string nid = NetworkUtils.GetStr(j, "id");
-						if(nid == GameManager.Instance.MyPlayerId)
+						if(nid == GameManager.Instance.GetPlayerId())
 						{
 							myrole  = (TribeRole)System.Enum.Parse(typeof(TribeRole), NetworkUtils.GetStr(j, "role"), true);
 							isOfficerOrLeader = myrole == TribeRole.LEADER || myrole == TribeRole.OFFICER;
@@ -482,7 +482,7 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 		JSONObject obj2 = new JSONObject(isInvitedString);
 		bool isInvited = obj2.HasField("invited") && obj2["invited"].b;
 		
-		if(GameManager.Instance.GuildID != null && GameManager.Instance.GuildID != string.Empty)
+		if(GameManager.Instance.getTribeId() != null && GameManager.Instance.getTribeId() != string.Empty)
 		{
 			Transform traibeInvitation   = this.transform.FindChild("PlayerInfo/Invite");
 			if( traibeInvitation != null && traibeInvitation.gameObject != null && !isInvited )

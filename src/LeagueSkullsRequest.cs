@@ -7,7 +7,7 @@ internal sealed class LeagueSkullsRequest : NetworkRequest
 	internal LeagueSkullsRequest(Action<string> callback = null, Hashtable parameters = null, bool flag = false)
 	{
 		// The path segment is read once, at construction, not at each fetch.
-		this.Endpoint = "/collect_league_skulls/" + GameManager.Instance.flm();
+		this.Endpoint = "/collect_league_skulls/" + GameManager.Instance.GetPlayerId();
 		this.Parameters = parameters;
 		this.Silent = flag;
 		this.Callback += callback;

@@ -101,9 +101,9 @@ public class LeaveMessageDialog : MonoBehaviour
 		parentBuilding.canMove = false;
 
 		JSONObject jDataGift = new JSONObject(JSONObject.Type.OBJECT);
-		jDataGift.AddField("giver", GameManager.Instance.MyPlayerId);
+		jDataGift.AddField("giver", GameManager.Instance.GetPlayerId());
 		jDataGift.AddField("receiver", GameManager.Instance.CurrentLevel.PlayerId);
-		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/gift_given_special_event/" + GameManager.Instance.MyPlayerId , new Hashtable() { { "data", jDataGift.Print() } }, null, false, 0));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/gift_given_special_event/" + GameManager.Instance.GetPlayerId() , new Hashtable() { { "data", jDataGift.Print() } }, null, false, 0));
 
 
 		//close

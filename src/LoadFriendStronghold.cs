@@ -166,7 +166,7 @@ public class LoadFriendStronghold : MonoBehaviour
     if (!(bool) (UnityEngine.Object) GUIManager.Instance || !(bool) (UnityEngine.Object) GameManager.Instance)
       return;
     GUIManager.Instance.HideCurrentInGamePanelImmediate();
-    TimeSpan timeSpan = GameManager.Instance.GetLastShieldStreetMapEndTime() - NetworkManager.GetCurrentUTCTime();
+    TimeSpan timeSpan = GameManager.Instance.LocalPlayerData.GetShieldEndTimeSeconds() - NetworkManager.GetCurrentUTCTime();
     if (timeSpan > TimeSpan.Zero)
     {
       string okButtonLable = Language.Get("IMMUNITY_WARNING_TITLE", "Text");

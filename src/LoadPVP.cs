@@ -38,10 +38,10 @@ public class LoadPVP : MonoBehaviour
       GUIManager.Instance.HideHUD();
       GUIManager.Instance.HideCurrentInGamePanel();
       GUIManager.Instance.ShowLoadingScreen();
-      GameManager.Instance.LoadLevel(this.scene, LevelType.ENEMY_STRONGHOLD, GameManager.Instance.GetJobID(), GameManager.Instance.GetPlayerName());
+      GameManager.Instance.LoadLevel(this.scene, LevelType.ENEMY_STRONGHOLD, GameManager.Instance.GetPlayerId(), GameManager.Instance.GetPlayerName());
     }else if (target == string.Empty) {
-      if (GameManager.Instance.GetRum() >= (long) price) {
-        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/target/" + GameManager.Instance.GetJobID(), (Hashtable) null, (System.Action<string>) (response => {
+      if (GameManager.Instance.LocalPlayerRumAmount() >= (long) price) {
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/target/" + GameManager.Instance.GetPlayerId(), (Hashtable) null, (System.Action<string>) (response => {
           JSONObject jdata = new JSONObject(response, -2, false, false);
           // A response without a target silently does nothing.
           if (!jdata.HasField("target"))
@@ -107,7 +107,7 @@ public class LoadPVP : MonoBehaviour
           GameManager.Instance.LoadLevel(this.scene, LevelType.ENEMY_STRONGHOLD, this.target, this.playerName);
           if (!this.m_bSpending)
             return;
-          GameManager.Instance.SpendRum(price);
+          GameManager.Instance.RemoveRum(price);
         }
       })));
   }

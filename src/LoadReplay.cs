@@ -73,7 +73,7 @@ public class LoadReplay : MonoBehaviour
       GUIManager.Instance.ShowLoadingScreen();
       // An ID shorter than 2 characters falls back to the player's own ID.
       if (string.IsNullOrEmpty(this.UserId) || this.UserId.Length < 2)
-        this.UserId = GameManager.Instance.GetJobID();
+        this.UserId = GameManager.Instance.GetPlayerId();
       string scene = ReplayManager.Instance.GetReplaySceneName();
       // The replay's recorded level overrides sceneID when it names one.
       if (scene != string.Empty)

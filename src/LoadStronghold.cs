@@ -26,9 +26,9 @@ public class LoadStronghold : MonoBehaviour
     GameManager.Instance.SyncEnabled = false;
     GameManager.Instance.SetLevelTutorialStatus(1);
     if (string.IsNullOrEmpty(this.UserId) || this.UserId.Length < 2)
-      this.UserId = GameManager.Instance.GetJobID();
+      this.UserId = GameManager.Instance.GetPlayerId();
     // Own ID gives OWN_STRONGHOLD, any other gives ENEMY_STRONGHOLD.
-    LevelType levelType = !(GameManager.Instance.GetJobID() == this.UserId) ? LevelType.ENEMY_STRONGHOLD : LevelType.PLAYER_STRONGHOLD;
+    LevelType levelType = !(GameManager.Instance.GetPlayerId() == this.UserId) ? LevelType.ENEMY_STRONGHOLD : LevelType.PLAYER_STRONGHOLD;
     PirateEventCreator.DidNotFindOpponent("ENEMY_STRONGHOLD");
     PirateEventCreator.LevelLoadingPoint = PirateEventCreator.LoadingPoint.POST;
     GameManager.Instance.LoadLevel(this.scene, levelType, this.UserId);

@@ -291,7 +291,7 @@ public class LoadingScreen : MonoBehaviour
 
 	private void Update()
 	{
-		if (Singleton<DDNA>.Instance && Singleton<DDNA>.Instance.IsInitialised && !string.IsNullOrEmpty(GameManager.Instance.GetUserID()) && this.pendingEvents.Count > 0)
+		if (Singleton<DDNA>.Instance && Singleton<DDNA>.Instance.IsInitialised && !string.IsNullOrEmpty(GameManager.Instance.GetPlayerId()) && this.pendingEvents.Count > 0)
 		{
 			for (int i = 0; i < this.pendingEvents.Count; i++)
 			{

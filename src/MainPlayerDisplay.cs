@@ -13,7 +13,7 @@ public class MainPlayerDisplay : MonoBehaviour {
 		for (int i = 0; i<_trophy.Length; i++) {
 			// Icon i is shown only when its index equals fmw(); with no match, every icon is
 			// hidden.
-			NGUITools.SetActive (_trophy [i].gameObject, GameManager.Instance.fmw () == i);
+			NGUITools.SetActive (_trophy [i].gameObject, GameManager.Instance.LocalPlayerData.GetBrawlLvl () == i);
 		}
 	}
 }

@@ -98,7 +98,7 @@ public class MapRadialMenu : MonoBehaviour
 		this.setupRadial(difficulty, ColonyUID, colonySceneID, colonySceneString, targetName, mvs);
 		int goldLooted = 0;
 		int rumLooted = 0;
-		ColonyData colonyData = GameManager.Instance.GetLocalPlayerColonies().Find((ColonyData x) => x.ColonyId == ColonyUID);
+		ColonyData colonyData = GameManager.Instance.GetColonies().Find((ColonyData x) => x.ColonyId == ColonyUID);
 		if (colonyData != null)
 		{
 			goldLooted = colonyData.GoldLooted;
@@ -106,7 +106,7 @@ public class MapRadialMenu : MonoBehaviour
 		}
 		int startingResources = 0;
 		int startingRum = 0;
-		GameManager.PveLevelData pveLevelData = GameManager.Instance.GetPveLevelData(ColonyUID);
+		GameManager.PveLevelData pveLevelData = GameManager.Instance.GetLevelData(ColonyUID);
 		if (pveLevelData != null)
 		{
 			startingResources = pveLevelData.goldAmount;
@@ -133,7 +133,7 @@ public class MapRadialMenu : MonoBehaviour
 		this.setupRadial(difficulty, ColonyUID, colonySceneID, colonySceneString, targetName, mvs);
 		int goldLooted = 0;
 		int rumLooted = 0;
-		ColonyData colonyData = GameManager.Instance.GetLocalPlayerColonies().Find((ColonyData x) => x.ColonyId == ColonyUID);
+		ColonyData colonyData = GameManager.Instance.GetColonies().Find((ColonyData x) => x.ColonyId == ColonyUID);
 		if (colonyData != null)
 		{
 			goldLooted = colonyData.GoldLooted;
@@ -141,7 +141,7 @@ public class MapRadialMenu : MonoBehaviour
 		}
 		int startingResources = 0;
 		int startingRum = 0;
-		GameManager.PveLevelData pveLevelData = GameManager.Instance.GetPveLevelData(ColonyUID);
+		GameManager.PveLevelData pveLevelData = GameManager.Instance.GetLevelData(ColonyUID);
 		if (pveLevelData != null)
 		{
 			startingResources = pveLevelData.goldAmount;
@@ -223,7 +223,7 @@ public class MapRadialMenu : MonoBehaviour
 			this.NameLabel.text = hisName;
 		}
 		this.id_extra2 = NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(levelID, true, new Action<string>(this.HandleRankRequestCallback)));
-		string endpoint = string.Format("/availableloot?attacker={0}&defender={1}", GameManager.Instance.GetUserID(), levelID);
+		string endpoint = string.Format("/availableloot?attacker={0}&defender={1}", GameManager.Instance.GetPlayerId(), levelID);
 		this.id = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(endpoint, null, new Action<string>(this.HandleAvailableLootCallback), false, 0));
 	}
 
@@ -286,7 +286,7 @@ public class MapRadialMenu : MonoBehaviour
 		// as empty.
 		hisFBID = NetworkManager.DecodeFromBase64(hisFBID);
 		this.id_extra2 = NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(levelID, true, new Action<string>(this.HandleRankRequestCallback)));
-		string endpoint = string.Format("/availableloot?attacker={0}&defender={1}", GameManager.Instance.GetUserID(), levelID);
+		string endpoint = string.Format("/availableloot?attacker={0}&defender={1}", GameManager.Instance.GetPlayerId(), levelID);
 		this.id = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(endpoint, null, new Action<string>(this.HandleAvailableLootCallback), false, 0));
 		bool flag = false;
 		flag = FacebookCombo.isSessionValid();
@@ -434,7 +434,7 @@ public class MapRadialMenu : MonoBehaviour
 				this.AttackColony.m_MVS = mvs;
 			}
 		}
-		ColonyData tempColonyData = GameManager.Instance.GetLocalPlayerColonies().Find((ColonyData x) => x.ColonyId == ColonyUID);
+		ColonyData tempColonyData = GameManager.Instance.GetColonies().Find((ColonyData x) => x.ColonyId == ColonyUID);
 		if (tempColonyData != null)
 		{
 			this.SetupStars(tempColonyData.Stars, tempColonyData.Percentage);

@@ -11,7 +11,7 @@ public class MapTreasure : MonoBehaviour
 	{
 		AudioManager.sharedInstance.PlaySound("SFX/pick_up_money", true);
 		int num = 500;
-		GameManager.Instance.PutGoldInBank(num, false);
+		GameManager.Instance.AddGold(num, false);
 		GUIManager.Instance.ShowCollectMessage3D(num, "gold_icon", base.transform.position, Color.white, string.Empty, true);
 		MissionManager.Instance.IncStat(MissionManager.StatsTypes.GOLD_COLLECTED, num);
 		UnityEngine.Object.Destroy(base.gameObject);

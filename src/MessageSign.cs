@@ -59,7 +59,7 @@ public class MessageSign : MonoBehaviour
 		{
 			// Sender mode when the sign has no author yet or the current player wrote it; everyone
 			// else only reads.
-			_isSender = string.IsNullOrEmpty(ParentBuilding.Data.messageAuthor) || ParentBuilding.Data.messageAuthor == GameManager.Instance.GetMyPlayerID();
+			_isSender = string.IsNullOrEmpty(ParentBuilding.Data.messageAuthor) || ParentBuilding.Data.messageAuthor == GameManager.Instance.GetPlayerId();
 			InitUI();
 		}
 	}
@@ -122,9 +122,9 @@ public class MessageSign : MonoBehaviour
 	        }
 
 	        if (m_AuthorLabel != null)
-		        m_AuthorLabel.text = GameManager.Instance.GetMyName();
+		        m_AuthorLabel.text = GameManager.Instance.GetPlayerName();
 
-	        _author = GameManager.Instance.GetMyPlayerID();
+	        _author = GameManager.Instance.GetPlayerId();
 			// Only a sign with no stored author counts as just created, so editing an existing
 			// note never refunds or destroys it.
 			_justCreated = string.IsNullOrEmpty(ParentBuilding.Data.messageAuthor);
@@ -149,8 +149,8 @@ public class MessageSign : MonoBehaviour
 		{
 			// Saved from the label, which the input displays, not from the input's value.
 			ParentBuilding.Data.messageText = m_MessageLabel.text;
-			ParentBuilding.Data.messageAuthorName = GameManager.Instance.GetMyName();
-			ParentBuilding.Data.messageAuthor = GameManager.Instance.GetMyPlayerID();
+			ParentBuilding.Data.messageAuthorName = GameManager.Instance.GetPlayerName();
+			ParentBuilding.Data.messageAuthor = GameManager.Instance.GetPlayerId();
 
 			ParentBuilding.UpdateData(true, false);
 		}

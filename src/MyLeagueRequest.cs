@@ -7,7 +7,7 @@ internal sealed class MyLeagueRequest : NetworkRequest
     /// </summary>
     internal MyLeagueRequest(System.Action<string> _onReceived = null, Hashtable _data = null, bool _override = false)
     {
-        Endpoint = "/my_league/" + GameManager.Instance.flm();
+        Endpoint = "/my_league/" + GameManager.Instance.GetPlayerId();
         Parameters = _data;
         Silent = _override;
         Callback += _onReceived;

@@ -40,7 +40,7 @@ public partial class NGAnalyticsSender : EventSender {
 	{
 		playerLoaded = false;
 		// Each launch gets a new session id from the device id plus the current server second.
-		m_Session = UtilitiesManager.CalculateMD5Hash(SystemInfo.deviceUniqueIdentifier + GetTimeStamp());
+		m_Session = GeneralTools.CalculateMD5Hash(SystemInfo.deviceUniqueIdentifier + GetTimeStamp());
 		// Loads events left from the last run before anything new is queued, so old events are
 		// sent first.
 		LoadCachedData();
@@ -171,7 +171,7 @@ public partial class NGAnalyticsSender : EventSender {
 			yield return null;
 		}
 
-		if(string.IsNullOrEmpty(GameManager.Instance.RetentionUUID))
+		if(string.IsNullOrEmpty(GameManager.Instance.LocalPlayerData.GetRetentionReward()))
 		{
 			string retention_uuid = string.Empty;
 
@@ -179,7 +179,7 @@ public partial class NGAnalyticsSender : EventSender {
 			while (m_WaitTime > 0 && !string.IsNullOrEmpty(m_AnalyticsServer))
 			{
 				WWWForm form = new WWWForm();
-				form.AddField("pid", GameManager.Instance.PlayerId);
+				form.AddField("pid", GameManager.Instance.GetPlayerId());
 
 				WWW WWW_request = new WWW(m_AnalyticsServer + "/retention", form);
 				//wait for responce
@@ -207,7 +207,7 @@ public partial class NGAnalyticsSender : EventSender {
 			{
 				yield break;
 			}
-			GameManager.Instance.RetentionUUID = json_data["rid"].str;
+			GameManager.Instance.LocalPlayerData.SetRetentionReward(json_data["rid"].str);
 		}
 
 		yield return StartCoroutine(SendSessionData());
@@ -244,7 +244,7 @@ public partial class NGAnalyticsSender : EventSender {
 		{
 			WWWForm form = new WWWForm();
 			form.AddField("data", object_data.Print());
-			form.AddField("_chk", UtilitiesManager.CalculateMD5Hash(session.ToString() + "AnalyticData"));
+			form.AddField("_chk", GeneralTools.CalculateMD5Hash(session.ToString() + "AnalyticData"));
 
 			WWW WWW_request = new WWW(m_AnalyticsServer, form.data);
 			//wait for responce
@@ -281,7 +281,7 @@ public partial class NGAnalyticsSender : EventSender {
 
 		object_event.AddField("version", 1);
 		object_event.AddField("appkey", m_AppKey);
-		object_event.AddField("pid", GameManager.Instance.PlayerId);
+		object_event.AddField("pid", GameManager.Instance.GetPlayerId());
 		object_event.AddField("store", (int)(Config.GetStoreType()));
 
 		// The events
@@ -317,7 +317,7 @@ public partial class NGAnalyticsSender : EventSender {
 			form.AddField("data",datastring);
 			// The checksum is the MD5 of the exact posted text plus a fixed suffix, so data and
 			// _chk must come from the same string.
-			form.AddField("_chk",UtilitiesManager.CalculateMD5Hash(datastring + "AnalyticData") );
+			form.AddField("_chk",GeneralTools.CalculateMD5Hash(datastring + "AnalyticData") );
 
 			WWW WWW_request = null;
 
@@ -533,8 +533,8 @@ public partial class NGAnalyticsSender : EventSender {
 				// "prev" is added only when a previous session was restored from the cache.
 				object_session.AddField("prev", CreatePrevious(previous_session, previous_timestamp));
 			}
-			object_session.AddField("pid", GameManager.Instance.PlayerId);
-			object_session.AddField("rid", GameManager.Instance.RetentionUUID);
+			object_session.AddField("pid", GameManager.Instance.GetPlayerId());
+			object_session.AddField("rid", GameManager.Instance.LocalPlayerData.GetRetentionReward());
 			object_session.AddField("_s", session);
 			object_session.AddField("_ts", GetTimeStamp());
 			object_session.AddField("idfa", ToolKit.GetIdfa());
@@ -542,13 +542,13 @@ public partial class NGAnalyticsSender : EventSender {
 			object_session.AddField("os", SystemInfo.operatingSystem);
 			object_session.AddField("dev", SystemInfo.deviceModel);
 			object_session.AddField("ver", NetworkManager.m_ClientVersion);
-			object_session.AddField("sup", GameManager.Instance.SupportPin);
-			object_session.AddField("fb", NetworkManager.EncodeToBase64(GameManager.Instance.FBIdentifier));
-			object_session.AddField("gc", GameManager.Instance.GCIdentifier);
-			object_session.AddField("pname", GameManager.Instance.PlayerNameForLogs);
+			object_session.AddField("sup", GameManager.Instance.LocalPlayerData.GetSupportId());
+			object_session.AddField("fb", NetworkManager.EncodeToBase64(GameManager.Instance.LocalPlayerData.GetLinkedAccountId()));
+			object_session.AddField("gc", GameManager.Instance.LocalPlayerData.GetSocialId());
+			object_session.AddField("pname", GameManager.Instance.GetPlayerName());
 			object_session.AddField("ses", EventManager.Instance.SessionCount);
 			object_session.AddField("idate", install_date); // installation date
-			object_session.AddField("offid", GameManager.Instance.OfflineID);
+			object_session.AddField("offid", GameManager.Instance.LocalPlayerData.GetOfflineDataLogin());
 			object_session.AddField("bundle", Application.bundleIdentifier);
 			object_session.AddField("store", (int)(Config.GetStoreType()));
 		}

@@ -611,7 +611,7 @@ public class NetworkManager : MonoBehaviour
                         }
                     }
                 }
-                var key = LocalGame.gameParameters.print (false);
+                var key = LocalGame.gameParameters.Print (false);
                 LocalGame.gameParameters = new JSONObject (key);
             } else {
                 UnityEngine.Debug.LogError ("Did not get game_parameters!", 0);
@@ -1346,7 +1346,7 @@ public class NetworkManager : MonoBehaviour
 
     internal void DeleteAccount ()
     {
-        if (GameManager.Instance.PlayerId () == string.Empty || !NetworkWorking ()) {
+        if (GameManager.Instance.GetPlayerId () == string.Empty || !NetworkWorking ()) {
             GUIManager.Instance.ShowImportantMessage ("Can't reset yet: no player id received or offline.");
             return;
         }
@@ -1354,7 +1354,7 @@ public class NetworkManager : MonoBehaviour
         GameManager.Instance.DeletePreferencesAndCaches ();
         LocalDB.DeleteAll ();
 
-        string request = "/reset/" + GameManager.Instance.PlayerId ();
+        string request = "/reset/" + GameManager.Instance.GetPlayerId ();
         Hashtable query = new Hashtable ();
         query.Add ("d", SystemInfo.deviceUniqueIdentifier);
         BeginNetworkRequest (request, query, OnDeletedAccount, false, false, 0, false);

@@ -134,7 +134,7 @@ public class NextButton : MonoBehaviour
 	{
 		if (RaidManager.Instance._attackType == RaidManager.AttackType.REGULAR_PVP_BATTLE)
 		{
-			this.reqListener = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/target/" + GameManager.Instance.GetOwnerFacebookId(), null, new Action<string>(this.GetPlayerCallback), false, 0));
+			this.reqListener = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/target/" + GameManager.Instance.GetPlayerId(), null, new Action<string>(this.GetPlayerCallback), false, 0));
 		}
 		else if (RaidManager.Instance._attackType == RaidManager.AttackType.BRAWL_MATCH)
 		{
@@ -175,7 +175,7 @@ public class NextButton : MonoBehaviour
 		}
 		NextButton.curName = NextButton.targetName;
 		this.id = jsonobject["target"].str;
-		if (GameManager.Instance.GetOwnerFacebookId() == this.id)
+		if (GameManager.Instance.GetPlayerId() == this.id)
 		{
 			Debug.LogError(base.name + ": Can't visit self!");
 			this.retries++;
@@ -195,7 +195,7 @@ public class NextButton : MonoBehaviour
 			GUIManager.Instance.HideHUD();
 			GUIManager.Instance.HideCurrentInGamePanel();
 			GUIManager.Instance.ShowLoadingScreen();
-			GameManager.Instance.NewLevel(this.scene, LevelType.FRIEND_STRONGHOLD, this.id, NextButton.targetName);
+			GameManager.Instance.LoadLevel(this.scene, LevelType.FRIEND_STRONGHOLD, this.id, NextButton.targetName);
 			MissionManager.Instance.IncStat(MissionManager.StatsTypes.PLAYERS_VISITED, 1);
 			PirateEventCreator.HowPlayerEndedHere = PirateEventCreator.VisitSource.NextButton;
 			PirateEventCreator.PreviousLevelName = NextButton.targetName;

@@ -104,7 +104,7 @@ public class NotificationManager : MonoBehaviour
 		this.AddBuffsCanBuyNotification();
 		this.AddComeBackNotifications();
 		this.CalculateCardGameNotifications();
-		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/dailychest/" + GameManager.Instance.GetOwnerFacebookId(), null, new Action<string>(this.DailyChestCallback), false, 1000));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/dailychest/" + GameManager.Instance.GetPlayerId(), null, new Action<string>(this.DailyChestCallback), false, 1000));
 	}
 
 	private void AddUnitCreationNotification()
@@ -158,7 +158,7 @@ public class NotificationManager : MonoBehaviour
 		DateTime first;
 		DateTime second;
 		DateTime third;
-		if (now.Hour < 10 && GameManager.Instance.PlayerCardGame())
+		if (now.Hour < 10 && GameManager.Instance.IsCardGameAvailable)
 		{
 			first = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 10, 0, 0);
 			second = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 10, 0, 0).AddDays(1.0);
@@ -222,7 +222,7 @@ public class NotificationManager : MonoBehaviour
 	private void AddPearlBoosterNotifications()
 	{
 		TimeSpan t = TimeSpan.Zero;
-		DateTime dateTime = GameManager.Instance.GetGoldBoostUntill();
+		DateTime dateTime = GameManager.Instance.LocalPlayerData.GetCoinBoostEndTime();
 		t = dateTime.Subtract(NetworkManager.GetCurrentUTCTime());
 		if (t.TotalSeconds > 0.0)
 		{
@@ -230,7 +230,7 @@ public class NotificationManager : MonoBehaviour
 			this.Schedule((int)t.TotalSeconds, Language.Get("GOLD_BOOST_TIME_RUNNING_OUT", "Notifications"), "Pearl_Gold_Boost", 1);
 		}
 		t = TimeSpan.Zero;
-		dateTime = GameManager.Instance.GetRumBoostUntill();
+		dateTime = GameManager.Instance.LocalPlayerData.GetRumBoostEndTime();
 		t = dateTime.Subtract(NetworkManager.GetCurrentUTCTime());
 		if (t.TotalSeconds > 0.0)
 		{
@@ -238,7 +238,7 @@ public class NotificationManager : MonoBehaviour
 			this.Schedule((int)t.TotalSeconds, Language.Get("RUM_BOOST_TIME_RUNNING_OUT", "Notifications"), "Pearl_Rum_Boost", 1);
 		}
 		t = TimeSpan.Zero;
-		t = GameManager.Instance.GetLeaderXPBoostUntill().Subtract(NetworkManager.GetCurrentUTCTime());
+		t = GameManager.Instance.LocalPlayerData.GetPearlLeaderXpBoostEndTime().Subtract(NetworkManager.GetCurrentUTCTime());
 		if (t.TotalSeconds > 0.0)
 		{
 			this.CancelScheduledNotificationsByGroup("Pearl_LeaderXP_Boost");

@@ -9,7 +9,7 @@ public class NotorietyMission : BaseAchievement
 
 	public override int GetCurrentValue()
 	{
-		return (!(GameManager.Instance != null)) ? 0 : GameManager.Instance.GetNotorietyLevel();
+		return (!(GameManager.Instance != null)) ? 0 : GameManager.Instance.GetTroopLevel();
 	}
 
 	public override JSONObject SaveJson()

@@ -7,6 +7,11 @@ public class ObjectEventBase : MonoBehaviour
 
 	public bool BoundToParent;
 
+	// Components made by AddComponent come through here; Parent is set afterwards.
+	public ObjectEventBase()
+	{
+	}
+
 	public ObjectEventBase(GameObject parent, bool isParentBind = true)
 	{
 		this.Parent = parent;

@@ -212,14 +212,14 @@ public class OffersManager : MonoBehaviour
             switch (this.Type)
             {
                 case RewardType.SKULLS:
-                    GameManager.Instance.SetSkulls(GameManager.Instance.GetSkulls() + (int)this.m_Amount);
+                    GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() + (int)this.m_Amount);
                     break;
                 case RewardType.FILL_UP:
                     // Fills food and rum to their maximum by adding the missing amount; at or
                     // above the maximum the amount added is zero or negative.
                     int iFoodToGive = GameManager.Instance.GetMaxFood() - GameManager.Instance.GetFood();
                     GameManager.Instance.AddFood(iFoodToGive, false);
-                    int iRumToGive = GameManager.Instance.GetMaxRum() - GameManager.Instance.GetRum();
+                    int iRumToGive = GameManager.Instance.GetFreeRumSpace() - GameManager.Instance.LocalPlayerRumAmount();
                     GameManager.Instance.AddRum(iRumToGive, false);
                     break;
                 case RewardType.BUILDING_UPGRADE:
@@ -248,7 +248,7 @@ public class OffersManager : MonoBehaviour
                         BuffManager.Instance.AddBuff(BuffID.OFFER_RUM_BOOST, m_Duration * 24);
                     break;
                 case RewardType.IMMUNITY:
-                    GameManager.Instance.ActivateImmunity((int)this.m_Duration, true, 0);
+                    GameManager.Instance.ActivateShield((int)this.m_Duration, true, 0);
                     break;
 
                 //Droppables
@@ -814,7 +814,7 @@ public class OffersManager : MonoBehaviour
     void OnPlayerLoaded()
     {
         RequestOffers(); //Request Offers
-        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tokens/" + GameManager.Instance.GetUserID(), null, OnRequestedTokens, false, 0));
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tokens/" + GameManager.Instance.GetPlayerId(), null, OnRequestedTokens, false, 0));
         NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("SHOW_OFFER", OnRequestedShowOfferChanged, true));
     }
 
@@ -939,7 +939,7 @@ public class OffersManager : MonoBehaviour
         JSONObject data = new JSONObject();
         data.AddField("offer_id", offerId);
 
-        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/offer_purchased/" + GameManager.Instance.GetUserID(), null, postData = new Hashtable { { "data", data.ToString() } }, OnSendPurchaseComplete, false, 0));
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/offer_purchased/" + GameManager.Instance.GetPlayerId(), null, postData = new Hashtable { { "data", data.ToString() } }, OnSendPurchaseComplete, false, 0));
     }
 
     /// <summary>
@@ -955,7 +955,7 @@ public class OffersManager : MonoBehaviour
     /// </summary>
     public void RequestOffers()
     {
-        string url = string.Format("/offers/{0}?bundle={1}", GameManager.Instance.GetUserID(), Application.bundleIdentifier);
+        string url = string.Format("/offers/{0}?bundle={1}", GameManager.Instance.GetPlayerId(), Application.bundleIdentifier);
         NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(url, null, this.OnRequestedOffers, false, 0));
     }
 
@@ -1012,7 +1012,7 @@ public class OffersManager : MonoBehaviour
     {
         Hashtable postData;
         JSONObject data = SerializeTokens();
-        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tokens/" + GameManager.Instance.GetUserID(), null, postData = new Hashtable { { "data", data.ToString() } }, null, false, 0));
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tokens/" + GameManager.Instance.GetPlayerId(), null, postData = new Hashtable { { "data", data.ToString() } }, null, false, 0));
     }
 
     /// <summary>
@@ -1149,7 +1149,7 @@ public class OffersManager : MonoBehaviour
             yield return null;
 
         //Wait until we are in the home state
-        while (!GameManager.Instance.IsInHomeState())
+        while (!GameManager.Instance.IsInPlayerStronghold())
             yield return null;
 
         // Players with main tutorials left or the card-system tip pending never see the window
@@ -1199,7 +1199,7 @@ public class OffersManager : MonoBehaviour
         // Reporting any store purchase refreshes the offers once the server replies, since what is
         // on offer can depend on what was bought.
         data.AddField("amount", (float)info.Amount);
-        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/purchase_made/" + GameManager.Instance.GetUserID(), null, postData = new Hashtable { { "data", data.ToString() } },
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/purchase_made/" + GameManager.Instance.GetPlayerId(), null, postData = new Hashtable { { "data", data.ToString() } },
             delegate (string response) 
             {
                 RequestOffers();

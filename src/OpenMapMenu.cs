@@ -68,7 +68,7 @@ public class OpenMapMenu : MonoBehaviour {
 			switch (menuMode) {
 				
 				case MapRadialMenuMode.EvilPirateCamp:
-                    quickView.Init(sceneDifficulty, colonyID, colonySceneID, colonySceneString, targetName, m_MVS);
+                    quickView.MapRadialInit(sceneDifficulty, colonyID, colonySceneID, colonySceneString, targetName, m_MVS);
 					break;
 				
 				case MapRadialMenuMode.Enemy:
@@ -77,7 +77,7 @@ public class OpenMapMenu : MonoBehaviour {
 						Debug.LogError(name + ": Target '" + target + "' is not valid object id!");
 	                    return;
 					}
-					quickView.InitEnemy(target, playerName, FacebookId);
+					quickView.FriendRadialInit(target, playerName, FacebookId);
 					break;
 				
 				case MapRadialMenuMode.Friend:
@@ -85,7 +85,7 @@ public class OpenMapMenu : MonoBehaviour {
 						Debug.LogError(name + ": Target '" + target + "' is not valid object id!");
 	                    return;
 					}
-					quickView.InitFriend(target, playerName, FacebookId);
+					quickView.FriendRadialInit_FB(target, playerName, FacebookId);
 					break;
 				}
 			}

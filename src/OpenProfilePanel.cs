@@ -24,7 +24,7 @@ public class OpenProfilePanel : MonoBehaviour {
         // NONE opens nothing.
         switch(Type) {
         case ProfileType.GANG:            
-            GUIManager.Instance.ShowProfile(GameManager.Instance.GetGangId(), PanelContainer.ContainerID.GANGPROFILE);
+            GUIManager.Instance.ShowProfile(GameManager.Instance.getTribeId(), PanelContainer.ContainerID.GANGPROFILE);
             break;
         case ProfileType.PLAYER:
             GUIManager.Instance.ShowProfile(GameManager.Instance.GetPlayerId(), PanelContainer.ContainerID.PLAYERPROFILE);

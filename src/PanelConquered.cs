@@ -220,7 +220,7 @@ public class PanelConquered : MonoBehaviour
         {
             Tuple<eCardName, int> cardTuple = CardManager.BattleDeck[i];
 
-            if (cardTuple == null || cardTuple.First == eCardName.NULL)
+            if (cardTuple == null || cardTuple.First == eCardName.NONE)
                 continue;
 
             PlayerCard card = CardManager.ddk(cardTuple.First);

@@ -17,7 +17,7 @@ public class PearlPanel : MonoBehaviour
 	{
 		HUDElement.HideHud(false);
 		this.titleLabel.text = Language.Get("PEARLSHOP_TITLE", "Store");
-		this.currencyAmountLabel.text = GameManager.Instance.pearlStore.ToString();
+		this.currencyAmountLabel.text = GameManager.Instance.GetPearls().ToString();
 		if (this.infoButton)
 		{
 			UIEventListener.Get(this.infoButton).onClick += new UIEventListener.VoidDelegate(this.OnSelectInfo);
@@ -62,7 +62,7 @@ public class PearlPanel : MonoBehaviour
 
 	public void Refresh()
 	{
-		this.currencyAmountLabel.text = GameManager.Instance.pearlStore.ToString();
+		this.currencyAmountLabel.text = GameManager.Instance.GetPearls().ToString();
 		PearlStore componentInChildren = base.GetComponentInChildren<PearlStore>();
 		if (componentInChildren)
 		{

@@ -105,12 +105,12 @@ public class PearlShopItem : MonoBehaviour
 		if (this.currency == StoreCurrency.SKULLS)
 		{
 			int num = (int)this.CalculatePrice();
-			if (GameManager.Instance.skulls >= num)
+			if (GameManager.Instance.GetSkullAmount() >= num)
 			{
 				if (this.yieldtype == InGameCurrency.PEARLS)
 				{
 					GameManager instance = GameManager.Instance;
-					instance.pearls = instance.pearls + 1;
+					instance.ChangePearls(1, GameManager.PearlSource.GIFT);
 					EventManager.Instance.AddAPIEvent(PirateEventCreator.SkullSpecific(PirateEventCreator.SkullUseTarget.Pearls, num, false, string.Empty, eBuildingType.NONE, -1, string.Empty));
 				}
 				EventManager.Instance.AddEvent(PirateEventCreator.CurrencyUse(InGameCurrency.SKULLS, num, "Buy premium item - " + this.category));
@@ -119,18 +119,18 @@ public class PearlShopItem : MonoBehaviour
 					EventManager.Instance.AddAPIEvent(PirateEventCreator.PearlShopPurchase(this.category, this.yieldtype, this.itemCount, num));
 				}
 				GameManager instance2 = GameManager.Instance;
-				instance2.skulls = instance2.skulls - num;
+				instance2.SetSkullAmount(instance2.GetSkullAmount() - num);
 				this.DoPurchase();
 			}
 			else
 			{
-				GUIManager.Instance.ShowNotEnoughSkullsDialog(num - GameManager.Instance.skulls);
+				GUIManager.Instance.ShowNotEnoughSkullsDialog(num - GameManager.Instance.GetSkullAmount());
 			}
 		}
 		else if (this.currency == StoreCurrency.PEARLS)
 		{
 			int num2 = (int)this.price;
-			if (GameManager.Instance.pearlStore >= num2)
+			if (GameManager.Instance.GetPearls() >= num2)
 			{
 				if (this.yieldtype != InGameCurrency.DECORATIVE && this.itemCount > 0)
 				{
@@ -142,7 +142,7 @@ public class PearlShopItem : MonoBehaviour
 			else
 			{
 				string title = Language.Get("NOT_ENOUGH_PEARLS_TITLE", "Store");
-				string body = Language.Get("NOT_ENOUGH_PEARLS_MESSAGE", "Store").Replace("{X}", string.Empty + (num2 - GameManager.Instance.pearlStore));
+				string body = Language.Get("NOT_ENOUGH_PEARLS_MESSAGE", "Store").Replace("{X}", string.Empty + (num2 - GameManager.Instance.GetPearls()));
 				string ok = Language.Get("PURCHASE_BUTTON", "Store");
 				GUIManager.Instance.ShowOkDialog(title, body, ok, null, null, 4);
 			}
@@ -166,15 +166,15 @@ public class PearlShopItem : MonoBehaviour
 	{
 		if (this.yieldtype == InGameCurrency.GOLD)
 		{
-			GameManager.Instance.SetAllCropsXP(this.yield, this.buildingId);
-			DateTime t = GameManager.Instance.doubleGoldEnd;
+			GameManager.Instance.SetPearlGoldBuff(this.yield, this.buildingId);
+			DateTime t = GameManager.Instance.LocalPlayerData.GetPearlCoinBoostEndTime();
 			TimeSpan timeSpan = t.Subtract(NetworkManager.GetCurrentUTCTime());
 			this._durationLabel.text = ToolKit.GetTimeAsStringHoursMinutesOnly(timeSpan);
 		}
 		else if (this.yieldtype == InGameCurrency.RUM)
 		{
-			GameManager.Instance.SetAllCropsRum(this.yield, this.buildingId);
-			TimeSpan timeSpan2 = GameManager.Instance.doubleRumEnd.Subtract(NetworkManager.GetCurrentUTCTime());
+			GameManager.Instance.SetPearlRumBuff(this.yield, this.buildingId);
+			TimeSpan timeSpan2 = GameManager.Instance.LocalPlayerData.GetPearlRumBoostEndTime().Subtract(NetworkManager.GetCurrentUTCTime());
 			this._durationLabel.text = ToolKit.GetTimeAsStringHoursMinutesOnly(timeSpan2);
 		}
 		else if (this.yieldtype == InGameCurrency.PEARLS)

@@ -220,15 +220,15 @@ public class PearlStore : MonoBehaviour
                 {
                     if (itemComponent.currency == StoreCurrency.PEARLS)
                     {
-                        if (itemComponent.yieldtype == InGameCurrency.GOLD && GameManager.Instance.goldBoostEndDate > NetworkManager.GetCurrentUTCTime())
+                        if (itemComponent.yieldtype == InGameCurrency.GOLD && GameManager.Instance.LocalPlayerData.GetCoinBoostEndTime() > NetworkManager.GetCurrentUTCTime())
                         {
                             // Buff duration is stored as a fraction and yield as a whole percent,
                             // so 0.25 becomes 25. Truncation means a float like 0.2499 turns into
                             // 24 and fails the match.
-                            if ((int)(GameManager.Instance.GetGoldIncomeBoostBuffDuration() * 100) == itemComponent.yield)
+                            if ((int)(GameManager.Instance.LocalPlayerData.GetPearlCoinBoostAmount() * 100) == itemComponent.yield)
                             {
                                 isTimerActive = true;
-                                var timerSpan = GameManager.Instance.goldBoostEndDate.Subtract(NetworkManager.GetCurrentUTCTime());
+                                var timerSpan = GameManager.Instance.LocalPlayerData.GetCoinBoostEndTime().Subtract(NetworkManager.GetCurrentUTCTime());
                                 itemComponent._durationLabel.text = ToolKit.GetTimeAsStringHoursMinutesOnly(timerSpan);
                             }
                             else
@@ -238,12 +238,12 @@ public class PearlStore : MonoBehaviour
                                 alreadyHasThatBoost = true;
                             }
                         }
-                        else if (itemComponent.yieldtype == InGameCurrency.RUM && GameManager.Instance.rumBoostEndDate > NetworkManager.GetCurrentUTCTime())
+                        else if (itemComponent.yieldtype == InGameCurrency.RUM && GameManager.Instance.LocalPlayerData.GetRumBoostEndTime() > NetworkManager.GetCurrentUTCTime())
                         {
-                            if ((int)(GameManager.Instance.GetRumIncomeBoostBuffDuration() * 100) == itemComponent.yield)
+                            if ((int)(GameManager.Instance.LocalPlayerData.GetPearlRumBoostAmount() * 100) == itemComponent.yield)
                             {
                                 isTimerActive = true;
-                                var timerSpan = GameManager.Instance.rumBoostEndDate.Subtract(NetworkManager.GetCurrentUTCTime());
+                                var timerSpan = GameManager.Instance.LocalPlayerData.GetRumBoostEndTime().Subtract(NetworkManager.GetCurrentUTCTime());
                                 itemComponent._durationLabel.text = ToolKit.GetTimeAsStringHoursMinutesOnly(timerSpan);
                             }
                             else
@@ -410,7 +410,7 @@ public class PearlStore : MonoBehaviour
                         itemComponent._currencyIcon.spriteName = "skull_icon";
                         itemComponent._buttonBG.spriteName = "BUTTON_RectangleButtonPurple";
                         itemComponent.Price.text = itemComponent.price.ToString();
-                        if (itemComponent.price > GameManager.Instance.GetSkulls())
+                        if (itemComponent.price > GameManager.Instance.GetSkullAmount())
                         {
                             itemComponent.Price.color = Color.red;
                         }
@@ -514,10 +514,10 @@ public class PearlStore : MonoBehaviour
     /// </summary>
     public void RefreshItems(string adConfigName = "")
     {
-        bool goldBoostActive = GameManager.Instance.goldBoostEndDate > NetworkManager.GetCurrentUTCTime();
-        bool rumBoostActive = GameManager.Instance.rumBoostEndDate > NetworkManager.GetCurrentUTCTime();
-        int goldBoostDuration = (int)(GameManager.Instance.GetGoldIncomeBoostBuffDuration() * 100);
-        int rumBoostDuration = (int)(GameManager.Instance.GetRumIncomeBoostBuffDuration() * 100);
+        bool goldBoostActive = GameManager.Instance.LocalPlayerData.GetCoinBoostEndTime() > NetworkManager.GetCurrentUTCTime();
+        bool rumBoostActive = GameManager.Instance.LocalPlayerData.GetRumBoostEndTime() > NetworkManager.GetCurrentUTCTime();
+        int goldBoostDuration = (int)(GameManager.Instance.LocalPlayerData.GetPearlCoinBoostAmount() * 100);
+        int rumBoostDuration = (int)(GameManager.Instance.LocalPlayerData.GetPearlRumBoostAmount() * 100);
         PearlShopItem shopItem = null;
         foreach (GameObject container in productContainers)
         {

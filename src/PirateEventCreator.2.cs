@@ -122,20 +122,20 @@ public partial class PirateEventCreator : MonoBehaviour
         // first build of a building reports "Building Constructed".
         string transaction_name = level > 1 ? "Building Upgraded" : "Building Constructed";
         parameters = new DeltaDNA.EventBuilder()
-                .AddParam("userLevel", GameManager.Instance.GetUserLevel())
+                .AddParam("userLevel", GameManager.Instance.GetPlayerLevel())
                 .AddParam("clientVersion", DDNA.Instance.ClientVersion)
                 .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
-                .AddParam("rum", GameManager.Instance.GetRum())
-                .AddParam("gold", GameManager.Instance.GetGold())
-                .AddParam("pearls", GameManager.Instance.CurrencyManager.GetBankAmount())
-                .AddParam("skulls", GameManager.Instance.CurrencyManager.GetPremiumBankAmount())
+                .AddParam("rum", GameManager.Instance.LocalPlayerRumAmount())
+                .AddParam("gold", GameManager.Instance.LocalPlayerGoldAmount())
+                .AddParam("pearls", GameManager.Instance.GetPearls())
+                .AddParam("skulls", GameManager.Instance.GetSkullAmount())
                 .AddParam("transactionName", transaction_name)
                 .AddParam("transactionType", "TRADE")
                 .AddParam("totalTimeSpent", (int)GetTotalTimeUsed())
                 .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
                 .AddParam("iapDone", IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase))
                 .AddParam("playerName", GameManager.Instance.GetPlayerName())
-                .AddParam("notoriety", GameManager.Instance.GetNotoriety())
+                .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
                 .AddParam("deviceID", SystemInfo.deviceUniqueIdentifier)
                 .AddParam("sessionCount", EventManager.Instance.SessionCount)
                 .AddParam("productsReceived", new DeltaDNA.ProductBuilder()
@@ -202,14 +202,14 @@ public partial class PirateEventCreator : MonoBehaviour
         EventManager.Instance.AddEvent(CurrencyUse(InGameCurrency.RUM, cost, "Consumable - " + name.ToString()));
 
         DeltaDNA.EventBuilder transaction = new DeltaDNA.EventBuilder()
-            .AddParam("userLevel", GameManager.Instance.GetUserLevel())
+            .AddParam("userLevel", GameManager.Instance.GetPlayerLevel())
             .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
             .AddParam("clientVersion", DDNA.Instance.ClientVersion)
-            .AddParam("rum", GameManager.Instance.GetRum())
-            .AddParam("gold", GameManager.Instance.GetGold())
-            .AddParam("pearls", GameManager.Instance.CurrencyManager.GetBankAmount())
-            .AddParam("skulls", GameManager.Instance.CurrencyManager.GetPremiumBankAmount())
-            .AddParam("notoriety", GameManager.Instance.GetNotoriety())
+            .AddParam("rum", GameManager.Instance.LocalPlayerRumAmount())
+            .AddParam("gold", GameManager.Instance.LocalPlayerGoldAmount())
+            .AddParam("pearls", GameManager.Instance.GetPearls())
+            .AddParam("skulls", GameManager.Instance.GetSkullAmount())
+            .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
             .AddParam("transactionName", "Buy Consumable")
             .AddParam("transactionType", "TRADE")
             .AddParam("playerName", GameManager.Instance.GetPlayerName())
@@ -260,15 +260,15 @@ public partial class PirateEventCreator : MonoBehaviour
             product.AddVirtualCurrency("SKULLS", "PREMIUM", skullsSpent);
 
         DeltaDNA.EventBuilder unitEvent = new DeltaDNA.EventBuilder()
-            .AddParam("userLevel", GameManager.Instance.GetUserLevel())
+            .AddParam("userLevel", GameManager.Instance.GetPlayerLevel())
             .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
             .AddParam("clientVersion", DDNA.Instance.ClientVersion)
             .AddParam("playerName", GameManager.Instance.GetPlayerName())
-            .AddParam("rum", GameManager.Instance.GetRum())
-            .AddParam("gold", GameManager.Instance.GetGold())
-            .AddParam("pearls", GameManager.Instance.CurrencyManager.GetBankAmount())
-            .AddParam("skulls", GameManager.Instance.CurrencyManager.GetPremiumBankAmount())
-            .AddParam("notoriety", GameManager.Instance.GetNotoriety())
+            .AddParam("rum", GameManager.Instance.LocalPlayerRumAmount())
+            .AddParam("gold", GameManager.Instance.LocalPlayerGoldAmount())
+            .AddParam("pearls", GameManager.Instance.GetPearls())
+            .AddParam("skulls", GameManager.Instance.GetSkullAmount())
+            .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
             .AddParam("transactionName", "Train Unit")
             .AddParam("transactionType", "TRADE")
             .AddParam("iapDone", IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase))
@@ -297,15 +297,15 @@ public partial class PirateEventCreator : MonoBehaviour
         // Analytics 2.0
         DeltaDNA.ProductBuilder product = new DeltaDNA.ProductBuilder().AddItem(buildingType.ToString(), "BUILDING", 1);
         DeltaDNA.EventBuilder buildingEvent = new DeltaDNA.EventBuilder()
-            .AddParam("userLevel", GameManager.Instance.GetUserLevel())
+            .AddParam("userLevel", GameManager.Instance.GetPlayerLevel())
             .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
             .AddParam("clientVersion", DDNA.Instance.ClientVersion)
             .AddParam("playerName", GameManager.Instance.GetPlayerName())
-            .AddParam("rum", GameManager.Instance.GetRum())
-            .AddParam("gold", GameManager.Instance.GetGold())
-            .AddParam("pearls", GameManager.Instance.CurrencyManager.GetBankAmount())
-            .AddParam("skulls", GameManager.Instance.CurrencyManager.GetPremiumBankAmount())
-            .AddParam("notoriety", GameManager.Instance.GetNotoriety())
+            .AddParam("rum", GameManager.Instance.LocalPlayerRumAmount())
+            .AddParam("gold", GameManager.Instance.LocalPlayerGoldAmount())
+            .AddParam("pearls", GameManager.Instance.GetPearls())
+            .AddParam("skulls", GameManager.Instance.GetSkullAmount())
+            .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
             .AddParam("transactionName", "Building instafinish")
             .AddParam("transactionType", "TRADE")
             .AddParam("iapDone", IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase))
@@ -381,15 +381,15 @@ public partial class PirateEventCreator : MonoBehaviour
             product.AddItem("CALICO_KONG", "UNIT", kongs);
 
         DeltaDNA.EventBuilder unitEvent = new DeltaDNA.EventBuilder()
-            .AddParam("userLevel", GameManager.Instance.GetUserLevel())
+            .AddParam("userLevel", GameManager.Instance.GetPlayerLevel())
             .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
             .AddParam("clientVersion", DDNA.Instance.ClientVersion)
             .AddParam("playerName", GameManager.Instance.GetPlayerName())
-            .AddParam("rum", GameManager.Instance.GetRum())
-            .AddParam("gold", GameManager.Instance.GetGold())
-            .AddParam("pearls", GameManager.Instance.CurrencyManager.GetBankAmount())
-            .AddParam("skulls", GameManager.Instance.CurrencyManager.GetPremiumBankAmount())
-            .AddParam("notoriety", GameManager.Instance.GetNotoriety())
+            .AddParam("rum", GameManager.Instance.LocalPlayerRumAmount())
+            .AddParam("gold", GameManager.Instance.LocalPlayerGoldAmount())
+            .AddParam("pearls", GameManager.Instance.GetPearls())
+            .AddParam("skulls", GameManager.Instance.GetSkullAmount())
+            .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
             .AddParam("transactionName", "Train Unit")
             .AddParam("transactionType", "TRADE")
             .AddParam("iapDone", IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase))
@@ -409,18 +409,18 @@ public partial class PirateEventCreator : MonoBehaviour
     public static void InAppPurchaseCanceled()
     {
         DeltaDNA.EventBuilder cancelEvent = new DeltaDNA.EventBuilder()
-            .AddParam("userLevel", GameManager.Instance.GetUserLevel())
+            .AddParam("userLevel", GameManager.Instance.GetPlayerLevel())
             .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
             .AddParam("clientVersion", DDNA.Instance.ClientVersion)
-            .AddParam("rum", GameManager.Instance.GetRum())
-            .AddParam("gold", GameManager.Instance.GetGold())
-            .AddParam("pearls", GameManager.Instance.CurrencyManager.GetBankAmount())
-            .AddParam("skulls", GameManager.Instance.CurrencyManager.GetPremiumBankAmount())
+            .AddParam("rum", GameManager.Instance.LocalPlayerRumAmount())
+            .AddParam("gold", GameManager.Instance.LocalPlayerGoldAmount())
+            .AddParam("pearls", GameManager.Instance.GetPearls())
+            .AddParam("skulls", GameManager.Instance.GetSkullAmount())
             .AddParam("iapDone", IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase))
             .AddParam("totalTimeSpent", (int)GetTotalTimeUsed())
             .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
             .AddParam("playerName", GameManager.Instance.GetPlayerName())
-            .AddParam("notoriety", GameManager.Instance.GetNotoriety())
+            .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
             .AddParam("deviceID", UnityEngine.SystemInfo.deviceUniqueIdentifier);
 
         DDNA.Instance.RecordEvent("iapCancel", cancelEvent);
@@ -445,7 +445,7 @@ public partial class PirateEventCreator : MonoBehaviour
         results.Add("Skulls possessed", skullsHas);
 
         // The label is the player level padded to three digits.
-        return new EMEvent("IAPMenuTap", "Player level", string.Format("{0:000}", GameManager.Instance.GetUserLevel()), results);
+        return new EMEvent("IAPMenuTap", "Player level", string.Format("{0:000}", GameManager.Instance.GetPlayerLevel()), results);
     }
 
     public static EMEvent InAppPurchase( StoreData storeData, string purchaseData )
@@ -511,13 +511,13 @@ public partial class PirateEventCreator : MonoBehaviour
 
         // Analytics 2.0
         DeltaDNA.EventBuilder transactionEvent = new DeltaDNA.EventBuilder()
-                .AddParam("userLevel", GameManager.Instance.GetUserLevel())
+                .AddParam("userLevel", GameManager.Instance.GetPlayerLevel())
                 .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
                 .AddParam("clientVersion", DDNA.Instance.ClientVersion)
-                .AddParam("rum", GameManager.Instance.GetRum())
-                .AddParam("gold", GameManager.Instance.GetGold())
-                .AddParam("pearls", GameManager.Instance.CurrencyManager.GetBankAmount())
-                .AddParam("skulls", GameManager.Instance.CurrencyManager.GetPremiumBankAmount())
+                .AddParam("rum", GameManager.Instance.LocalPlayerRumAmount())
+                .AddParam("gold", GameManager.Instance.LocalPlayerGoldAmount())
+                .AddParam("pearls", GameManager.Instance.GetPearls())
+                .AddParam("skulls", GameManager.Instance.GetSkullAmount())
                 .AddParam("iapDone", IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase))
                 .AddParam("transactionName", "IAP - " + transaction.productdescription)
                 .AddParam("transactionType", "PURCHASE")
@@ -528,7 +528,7 @@ public partial class PirateEventCreator : MonoBehaviour
                 .AddParam("transactionServer", "GOOGLE")
                 .AddParam("transactionReceipt", transaction.purchasetoken)
                 .AddParam("playerName", GameManager.Instance.GetPlayerName())
-                .AddParam("notoriety", GameManager.Instance.GetNotoriety())
+                .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
                 .AddParam("deviceID", SystemInfo.deviceUniqueIdentifier)
                 .AddParam("productsReceived", new DeltaDNA.ProductBuilder().AddVirtualCurrency("SKULLS", "PREMIUM", transaction.@yield))
                 .AddParam("productsSpent", new DeltaDNA.ProductBuilder().AddRealCurrency(transaction.currencycode, price));
@@ -605,20 +605,20 @@ public partial class PirateEventCreator : MonoBehaviour
 
         // Analytics 2.0
         DeltaDNA.EventBuilder exchangeEvent = new DeltaDNA.EventBuilder()
-          .AddParam("userLevel", GameManager.Instance.GetUserLevel())
+          .AddParam("userLevel", GameManager.Instance.GetPlayerLevel())
           .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
           .AddParam("clientVersion", DDNA.Instance.ClientVersion)
-          .AddParam("rum", GameManager.Instance.GetRum())
-          .AddParam("gold", GameManager.Instance.GetGold())
-          .AddParam("pearls", GameManager.Instance.CurrencyManager.GetBankAmount())
-          .AddParam("skulls", GameManager.Instance.CurrencyManager.GetPremiumBankAmount())
+          .AddParam("rum", GameManager.Instance.LocalPlayerRumAmount())
+          .AddParam("gold", GameManager.Instance.LocalPlayerGoldAmount())
+          .AddParam("pearls", GameManager.Instance.GetPearls())
+          .AddParam("skulls", GameManager.Instance.GetSkullAmount())
           .AddParam("transactionName", "Skull Exchange")
           .AddParam("transactionType", "TRADE")
           .AddParam("iapDone", IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase))
           .AddParam("totalTimeSpent", (int)GetTotalTimeUsed())
           .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
           .AddParam("playerName", GameManager.Instance.GetPlayerName())
-          .AddParam("notoriety", GameManager.Instance.GetNotoriety())
+          .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
           .AddParam("deviceID", UnityEngine.SystemInfo.deviceUniqueIdentifier)
           .AddParam("productsReceived", new DeltaDNA.ProductBuilder().AddVirtualCurrency(events.ToUpper(), "GRIND", amountGet))
           .AddParam("productsSpent", new DeltaDNA.ProductBuilder().AddVirtualCurrency("SKULLS", "PREMIUM", skullsSpent));
@@ -652,7 +652,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         // The level and current currencies are registered before the analytics data is collected.
         EventManager.Instance.ReachedLevel(level);
-        EventManager.Instance.RegisterCurrencies(GameManager.Instance.GetRum(), GameManager.Instance.GetGold(), GameManager.Instance.GetPremiumAmount(), GameManager.Instance.GetPearls());
+        EventManager.Instance.RegisterCurrencies(GameManager.Instance.LocalPlayerRumAmount(), GameManager.Instance.LocalPlayerGoldAmount(), GameManager.Instance.GetSkullAmount(), GameManager.Instance.GetPearls());
 
         // Setup Results for Analytics.
         Hashtable results = new Hashtable();
@@ -753,7 +753,7 @@ public partial class PirateEventCreator : MonoBehaviour
             .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
             .AddParam("totalTimeSpent", (int)GetTotalTimeUsed())
             .AddParam("playerName", GameManager.Instance.GetPlayerName())
-            .AddParam("notoriety", GameManager.Instance.GetNotoriety())
+            .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
             .AddParam("deviceID", SystemInfo.deviceUniqueIdentifier)
             .AddParam("clientVersion", DDNA.Instance.ClientVersion);
         // Optional parameters are added only when a level type set them.

@@ -10,17 +10,17 @@ public partial class PirateEventCreator : MonoBehaviour
         if(DDNA.Instance != null && DDNA.Instance.IsInitialised){
             EventBuilder evBuilder = new EventBuilder()
 					                .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
-                                    .AddParam("rum", GameManager.Instance.GetRum())
-                                    .AddParam("gold", GameManager.Instance.GetGold())
-                                    .AddParam("pearls", GameManager.Instance.PirateData.GetCurrentPremiumCurrency()) 
-                                    .AddParam("skulls", GameManager.Instance.PirateData.GetCurrentSkullCurrency())
+                                    .AddParam("rum", GameManager.Instance.LocalPlayerRumAmount())
+                                    .AddParam("gold", GameManager.Instance.LocalPlayerGoldAmount())
+                                    .AddParam("pearls", GameManager.Instance.GetPearls()) 
+                                    .AddParam("skulls", GameManager.Instance.GetSkullAmount())
                                     .AddParam("totalCarpenters",BuildingManager.Instance.GetCarpenterLevel())
                                     .AddParam("availableCarpenters",BuildingManager.Instance.GetAvailableCarpenters())
                                     .AddParam("totalTimeSinceStartup", (int) Time.realtimeSinceStartup)
                                     .AddParam("totalTimeSpent", (int) getSecondsInGame())
                                     .AddParam("clientVersion", DDNA.Instance.ClientVersion)
-                                    .AddParam("playerName",GameManager.Instance.GetPirateName())
-                                    .AddParam("notoriety",GameManager.Instance.GetNotoriety())
+                                    .AddParam("playerName",GameManager.Instance.GetPlayerName())
+                                    .AddParam("notoriety",GameManager.Instance.GetTroopLevel())
                                     .AddParam("deviceID",SystemInfo.deviceUniqueIdentifier)
                                     .AddParam("sessionCount", EventManager.Instance.SessionCount);
             // Upload is called right after recording, so the pause event is sent immediately
@@ -48,20 +48,20 @@ public partial class PirateEventCreator : MonoBehaviour
         // The transaction is recorded with no null or initialisation check on DDNA.Instance,
         // unlike SessionPaused.
         EventBuilder evBuilder = new EventBuilder()
-                                .AddParam("userLevel", GameManager.Instance.getPlayerLevel())
+                                .AddParam("userLevel", GameManager.Instance.GetPlayerLevel())
                                 .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
                                 .AddParam("clientVersion", DDNA.Instance.ClientVersion)
-                                .AddParam("rum", GameManager.Instance.GetRum())
-                                .AddParam("gold", GameManager.Instance.GetGold())
-                                .AddParam("pearls", GameManager.Instance.PirateData.GetCurrentPremiumCurrency()) 
-                                .AddParam("skulls", GameManager.Instance.PirateData.GetCurrentSkullCurrency()) 
-                                .AddParam("notoriety", GameManager.Instance.GetNotoriety())
+                                .AddParam("rum", GameManager.Instance.LocalPlayerRumAmount())
+                                .AddParam("gold", GameManager.Instance.LocalPlayerGoldAmount())
+                                .AddParam("pearls", GameManager.Instance.GetPearls()) 
+                                .AddParam("skulls", GameManager.Instance.GetSkullAmount()) 
+                                .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
                                 .AddParam("transactionName", transactionName)
                                 .AddParam("transactionType", "REWARD")
                                 .AddParam("iapDone", IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase))
                                 .AddParam("totalTimeSpent", (int) getSecondsInGame())
                                 .AddParam("totalTimeSinceStartup", (int) Time.realtimeSinceStartup)
-                                .AddParam("playerName",GameManager.Instance.GetPirateName())
+                                .AddParam("playerName",GameManager.Instance.GetPlayerName())
                                 .AddParam("productsReceived", productsReceived)
                                 .AddParam("deviceID",SystemInfo.deviceUniqueIdentifier)
                                 .AddParam("productsSpent", productsSpent);
@@ -81,27 +81,27 @@ public partial class PirateEventCreator : MonoBehaviour
                                 .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
                                 .AddParam("transactionName", transactionName)
                                 .AddParam("transactionType", "LOST")
-                                .AddParam("playerName",GameManager.Instance.GetPirateName())
+                                .AddParam("playerName",GameManager.Instance.GetPlayerName())
                                 .AddParam("deviceID",SystemInfo.deviceUniqueIdentifier)
                                 .AddParam("productsReceived",new ProductBuilder() )
                                 .AddParam("totalTimeSpent", (int) getSecondsInGame())
                                 .AddParam("totalTimeSinceStartup", (int) Time.realtimeSinceStartup)
                                 .AddParam("productsSpent", productsSpent)
-                                .AddParam("notoriety", GameManager.Instance.GetNotoriety());
+                                .AddParam("notoriety", GameManager.Instance.GetTroopLevel());
         DDNA.Instance.RecordEvent("transaction", evBuilder);
     }
     public static void SendResetEvent(){
         EventBuilder evBuilder = new EventBuilder()
 					                .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
-                                    .AddParam("rum", GameManager.Instance.GetRum())
-                                    .AddParam("gold", GameManager.Instance.GetGold())
-                                    .AddParam("pearls", GameManager.Instance.PirateData.GetCurrentPremiumCurrency()) 
-                                    .AddParam("skulls", GameManager.Instance.PirateData.GetCurrentSkullCurrency())
+                                    .AddParam("rum", GameManager.Instance.LocalPlayerRumAmount())
+                                    .AddParam("gold", GameManager.Instance.LocalPlayerGoldAmount())
+                                    .AddParam("pearls", GameManager.Instance.GetPearls()) 
+                                    .AddParam("skulls", GameManager.Instance.GetSkullAmount())
                                     .AddParam("totalTimeSinceStartup", (int) Time.realtimeSinceStartup)
                                     .AddParam("deviceID",SystemInfo.deviceUniqueIdentifier)
                                     .AddParam("totalTimeSpent", (int) getSecondsInGame())
                                     .AddParam("clientVersion", DDNA.Instance.ClientVersion)
-                                    .AddParam("notoriety", GameManager.Instance.GetNotoriety());
+                                    .AddParam("notoriety", GameManager.Instance.GetTroopLevel());
         DDNA.Instance.RecordEvent("gameReset", evBuilder);
     }
 
@@ -121,8 +121,8 @@ public partial class PirateEventCreator : MonoBehaviour
         // The fill level is a percentage of storage capacity, for example 2500 gold in a 10000
         // storage gives 25. The divide is floating point, so a zero maximum gives Infinity or NaN
         // rather than an exception.
-        float goldInPercentage = 100 * ((float)GameManager.Instance.GetGold()/(float)GameManager.Instance.GetGoldStorageMax());
-        float rumInPercentage = 100 * ((float)GameManager.Instance.GetRum()/(float)GameManager.Instance.GetRumStorageMax());
+        float goldInPercentage = 100 * ((float)GameManager.Instance.LocalPlayerGoldAmount()/(float)GameManager.Instance.GetFreeGoldSpace());
+        float rumInPercentage = 100 * ((float)GameManager.Instance.LocalPlayerRumAmount()/(float)GameManager.Instance.GetFreeRumSpace());
         parameters.Add("Current rum storage", rumInPercentage);
         parameters.Add("Current gold storage", goldInPercentage);
         
@@ -303,7 +303,7 @@ public partial class PirateEventCreator : MonoBehaviour
     internal static void DeltaDNA(string action, string location, string trackingTarget, string type, double secondsSpent){
         EventBuilder evBuilder = new EventBuilder()
                                 .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
-                                .AddParam("userLevel", GameManager.Instance.getPlayerLevel())
+                                .AddParam("userLevel", GameManager.Instance.GetPlayerLevel())
                                 .AddParam("UIAction", action)
                                 .AddParam("UIName", trackingTarget)
                                 .AddParam("UIType", type)
@@ -312,7 +312,7 @@ public partial class PirateEventCreator : MonoBehaviour
                                 .AddParam("deviceID",SystemInfo.deviceUniqueIdentifier)
                                 .AddParam("sessionCount", EventManager.Instance.SessionCount)
                                 .AddParam("clientVersion", DDNA.Instance.ClientVersion)
-                                .AddParam("notoriety", GameManager.Instance.GetNotoriety())
+                                .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
                                 ;
         // A duration of zero or less leaves timeWindowViewed out. The cast cuts off the fraction,
         // so 0.9 seconds is sent as 0.
@@ -341,7 +341,7 @@ public partial class PirateEventCreator : MonoBehaviour
             productsSpent.AddItem(lostUnit.Key.ToString(), "UNIT", lostUnit.Value);
         }
         EventBuilder evBuilder = new EventBuilder()
-                                .AddParam("userLevel", GameManager.Instance.getPlayerLevel())
+                                .AddParam("userLevel", GameManager.Instance.GetPlayerLevel())
                                 .AddParam("clientVersion", DDNA.Instance.ClientVersion)
                                 .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
                                 .AddParam("transactionName", "Units lost in battle")
@@ -350,11 +350,11 @@ public partial class PirateEventCreator : MonoBehaviour
                                 .AddParam("totalTimeSinceStartup", (int) Time.realtimeSinceStartup)
                                 .AddParam("iapDone", IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase))
                                 .AddParam("deviceID",SystemInfo.deviceUniqueIdentifier)
-                                .AddParam("playerName",GameManager.Instance.GetPirateName())
+                                .AddParam("playerName",GameManager.Instance.GetPlayerName())
                                 .AddParam("sessionCount", EventManager.Instance.SessionCount)
                                 .AddParam("productsReceived",new ProductBuilder() )
                                 .AddParam("productsSpent", productsSpent)
-                                .AddParam("notoriety", GameManager.Instance.GetNotoriety());
+                                .AddParam("notoriety", GameManager.Instance.GetTroopLevel());
         DDNA.Instance.RecordEvent("transaction", evBuilder);
     }
 
@@ -379,7 +379,7 @@ public partial class PirateEventCreator : MonoBehaviour
                                     .AddParam("matchDuration", (int) time_spent)
                                     .AddParam("resultPercentage", outcome)
                                     .AddParam("retreat", RaidManager.Instance.ShouldOpeningReport())
-                                    .AddParam("userLevel", GameManager.Instance.getPlayerLevel())
+                                    .AddParam("userLevel", GameManager.Instance.GetPlayerLevel())
                                     .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
                                     .AddParam("sessionCount",EventManager.Instance.SessionCount)
                                     .AddParam("missionName", Language.GetEnglishStringWithLocalizedString(npcName,"Text"))
@@ -387,8 +387,8 @@ public partial class PirateEventCreator : MonoBehaviour
                                     .AddParam("isTutorial", false)
                                     .AddParam("totalTimeSinceStartup", (int) Time.realtimeSinceStartup)
                                     .AddParam("totalTimeSpent", (int) getSecondsInGame())
-                                    .AddParam("playerName",GameManager.Instance.GetPirateName())
-                                    .AddParam("notoriety", GameManager.Instance.GetNotoriety())
+                                    .AddParam("playerName",GameManager.Instance.GetPlayerName())
+                                    .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
                                     .AddParam("deviceID",SystemInfo.deviceUniqueIdentifier)
                                     .AddParam("clientVersion", DDNA.Instance.ClientVersion)
                                     ;

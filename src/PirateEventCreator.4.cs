@@ -63,7 +63,7 @@ public partial class PirateEventCreator : MonoBehaviour
             }
             // "{0:000}" pads to at least three digits, so 7 becomes "007". Values of 1000 or more
             // print in full, so 1234 stays "1234".
-            EventManager.Instance.AddEvent(new EMEvent("PvP Used", "Consumabled Used", string.Format("Mansion Level {0:000}", GameManager.Instance.fkx()), consumables));
+            EventManager.Instance.AddEvent(new EMEvent("PvP Used", "Consumabled Used", string.Format("Mansion Level {0:000}", GameManager.Instance.GetMansionLevel()), consumables));
         }
         if (unitsSpawned != null && unitsSpawned.Count > 0)
         {
@@ -74,7 +74,7 @@ public partial class PirateEventCreator : MonoBehaviour
             {
                 units.Add(unit.Key.ToString(), unit.Value);
             }
-            EventManager.Instance.AddEvent(new EMEvent("PvP Used", "Units Spawned", string.Format("Mansion Level {0:000}", GameManager.Instance.fkx()), units));
+            EventManager.Instance.AddEvent(new EMEvent("PvP Used", "Units Spawned", string.Format("Mansion Level {0:000}", GameManager.Instance.GetMansionLevel()), units));
         }
         // The leader event is skipped when Leader holds the enum's default value.
         if (default(UnitTypes) != LeaderManager.Instance.Leader)
@@ -157,10 +157,10 @@ public partial class PirateEventCreator : MonoBehaviour
                 new EventBuilder().AddParam("totalTimeSpent", (int)ivv())
                     .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
                                   .AddParam("deviceID", SystemInfo.deviceUniqueIdentifier)
-                                  .AddParam("mansionLevel", GameManager.Instance.fkx())
+                                  .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
                                   .AddParam("clientVersion", DDNA.Instance.ClientVersion)
                                   .AddParam("sessionCount", EventManager.Instance.SessionCount)
-                                  .AddParam("userLevel", GameManager.Instance.fkv())
+                                  .AddParam("userLevel", GameManager.Instance.GetPlayerLevel())
                                   .AddParam("defenderMansionLevel", enemyMansionLevel)
                                   .AddParam("matchDuration", attackDuration.TotalSeconds)
                                   .AddParam("leaderDead", !leaderAlive)
@@ -168,8 +168,8 @@ public partial class PirateEventCreator : MonoBehaviour
                                   .AddParam("transactionType", "REWARD")
                                   .AddParam("resultPercentage", resultPercentage)
                                   .AddParam("retreat", RaidManager.Instance.ShouldOpeningReport())
-                                  .AddParam("playerName", GameManager.Instance.fmv())
-                                  .AddParam("notoriety", GameManager.Instance.fld())
+                                  .AddParam("playerName", GameManager.Instance.GetPlayerName())
+                                  .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
                                   .AddParam("matchID", PirateEventCreator.ivg)
                                   .AddParam("matchName", GameManager.Instance.CurrentLevel.PlayerName)
                                   .AddParam("matchType", RaidManager.AttackType.BRAWL_MATCH.ToString())
@@ -179,7 +179,7 @@ public partial class PirateEventCreator : MonoBehaviour
                                            )
             );
         // The returned event is labelled with fkv() padded to three digits, so 5 becomes "005".
-        return new EMEvent("Attack PvP General", won ? "Win" : "Defeat", string.Format("{0:000}", GameManager.Instance.fkv()), generalParameters);
+        return new EMEvent("Attack PvP General", won ? "Win" : "Defeat", string.Format("{0:000}", GameManager.Instance.GetPlayerLevel()), generalParameters);
     }
 
     /// <summary>
@@ -469,18 +469,18 @@ public partial class PirateEventCreator : MonoBehaviour
                 // The balances are read at call time. Whether they already include the skull cost
                 // depends on when the caller invokes this method.
                 DDNA.Instance.RecordEvent("transaction", 
-                new EventBuilder().AddParam("userLevel", GameManager.Instance.fkv())
-                             .AddParam("mansionLevel", GameManager.Instance.fkx()).AddParam("clientVersion", DDNA.Instance.ClientVersion)
-                             .AddParam("rum", GameManager.Instance.fkb())
-                             .AddParam("gold", GameManager.Instance.fjt())
-                             .AddParam("pearls", GameManager.Instance.ffo.jfx())
-                             .AddParam("skulls", GameManager.Instance.ffo.jfv())
-                             .AddParam("notoriety", GameManager.Instance.fld())
+                new EventBuilder().AddParam("userLevel", GameManager.Instance.GetPlayerLevel())
+                             .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel()).AddParam("clientVersion", DDNA.Instance.ClientVersion)
+                             .AddParam("rum", GameManager.Instance.LocalPlayerRumAmount())
+                             .AddParam("gold", GameManager.Instance.LocalPlayerGoldAmount())
+                             .AddParam("pearls", GameManager.Instance.LocalPlayerData.jfx())
+                             .AddParam("skulls", GameManager.Instance.LocalPlayerData.jfv())
+                             .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
                              .AddParam("transactionName", "Immunity Purchased")
                              .AddParam("transactionType", "TRADE")
                              .AddParam("iapDone", IsFirstTimeEventDone(PirateEventCreator.FirstTimeEvents.FirstPurchase))
                              .AddParam("totalTimeSpent", (int)ivv())
-                             .AddParam("playerName", GameManager.Instance.fmv())
+                             .AddParam("playerName", GameManager.Instance.GetPlayerName())
                              .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
                              .AddParam("deviceID", SystemInfo.deviceUniqueIdentifier)
                              .AddParam("productsReceived", new ProductBuilder()
@@ -544,16 +544,16 @@ public partial class PirateEventCreator : MonoBehaviour
         }
         DDNA.Instance.RecordEvent("group", 
             new EventBuilder()
-                         .AddParam("mansionLevel", GameManager.Instance.fkx())
+                         .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
                          .AddParam("deviceID", SystemInfo.deviceUniqueIdentifier)
                          .AddParam("clientVersion", DDNA.Instance.ClientVersion)
-                         .AddParam("userLevel", GameManager.Instance.fkv())
+                         .AddParam("userLevel", GameManager.Instance.GetPlayerLevel())
                          .AddParam("groupAction", actionName)
                          .AddParam("groupName", gangName)
-                         .AddParam("playerName", GameManager.Instance.fmv())
+                         .AddParam("playerName", GameManager.Instance.GetPlayerName())
                          .AddParam("totalTimeSpent", (int)ivv())
                          .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
-                         .AddParam("notoriety", GameManager.Instance.fld())
+                         .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
                          .AddParam("firstTime", firstTime)
         );
         // The EMEvent label uses the enum name, not the DDNA actionName. For example, Create
@@ -570,7 +570,7 @@ public partial class PirateEventCreator : MonoBehaviour
         string userId;
         if (success)
         {
-            userId = GameManager.Instance.flp();
+            userId = GameManager.Instance.GetPlayerId();
             // EventManager.FacebookLogin runs at most once, guarded by the persisted first-time
             // flag. It only runs when flp() returns a non-empty id. A success with an empty id
             // never sets the flag, so a later login can still trigger it.
@@ -608,12 +608,12 @@ public partial class PirateEventCreator : MonoBehaviour
     public static void FacebookShare(string socialType)
     {
         DDNA.Instance.RecordEvent("social", new EventBuilder()
-                         .AddParam("mansionLevel", GameManager.Instance.fkx())
+                         .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
                          .AddParam("sessionCount", EventManager.Instance.SessionCount)
-                         .AddParam("userLevel", GameManager.Instance.fkv())
+                         .AddParam("userLevel", GameManager.Instance.GetPlayerLevel())
                          .AddParam("totalTimeSpent", (int)ivv())
                          .AddParam("socialType", socialType)
-                         .AddParam("playerName", GameManager.Instance.fmv())
+                         .AddParam("playerName", GameManager.Instance.GetPlayerName())
         );
     }
 
@@ -663,7 +663,7 @@ public partial class PirateEventCreator : MonoBehaviour
         parameters.Add("Friend level", friendMansionLevel);
         // foh() is read when the event is built. Whether it already counts this visit depends on
         // when the caller updates it.
-        parameters.Add("Cumulative visited strongholds", GameManager.Instance.foh());
+        parameters.Add("Cumulative visited strongholds", GameManager.Instance.LocalPlayerData.GetFriendsVisited());
         // type is padded to three digits, so 2 becomes "002".
         return new EMEvent("Visit stronghold", "Friend type", string.Format("{0:000}", type), parameters);
     }
@@ -703,9 +703,9 @@ public partial class PirateEventCreator : MonoBehaviour
         if (skulls > 0)
             productBuilder.AddVirtualCurrency("SKULLS", "PREMIUM", skulls);
         DDNA.Instance.RecordEvent("giftSent", 
-            new EventBuilder().AddParam("mansionLevel", GameManager.Instance.fkx())
+            new EventBuilder().AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
                          .AddParam("sessionCount", EventManager.Instance.SessionCount)
-                         .AddParam("userLevel", GameManager.Instance.fkv())
+                         .AddParam("userLevel", GameManager.Instance.GetPlayerLevel())
                          .AddParam("recipientID", receiverID)
                          .AddParam("gift", new
             EventBuilder().AddParam("giftName", "GIFT")
@@ -714,8 +714,8 @@ public partial class PirateEventCreator : MonoBehaviour
                          .AddParam("transactionName", "GIFT")
                          .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
                          .AddParam("totalTimeSpent", (int)ivv())
-                         .AddParam("playerName", GameManager.Instance.fmv())
-                         .AddParam("notoriety", GameManager.Instance.fld())
+                         .AddParam("playerName", GameManager.Instance.GetPlayerName())
+                         .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
                          .AddParam("deviceID", SystemInfo.deviceUniqueIdentifier)
                          .AddParam("clientVersion", DDNA.Instance.ClientVersion)
         );
@@ -734,8 +734,8 @@ public partial class PirateEventCreator : MonoBehaviour
         AddSessionCountGameAnalytics(parameters);
         // The cumulative sent and received counters are read when the event is built, not updated
         // here.
-        parameters.Add("Cumulative Treasures Sent", GameManager.Instance.fol());
-        parameters.Add("Cumulative Treasures Received", GameManager.Instance.fon());
+        parameters.Add("Cumulative Treasures Sent", GameManager.Instance.LocalPlayerData.GetBarrelsSent());
+        parameters.Add("Cumulative Treasures Received", GameManager.Instance.LocalPlayerData.GetBarrelsRecv());
         parameters.Add("Friend level", friendMansionLevel);
         // The friend id is used directly as the event label, so each friend gets a separate label
         // value.
@@ -758,17 +758,17 @@ public partial class PirateEventCreator : MonoBehaviour
             rtn.AddVirtualCurrency("SKULLS", "PREMIUM", skulls);
 
         DDNA.Instance.RecordEvent("giftReceived", 
-            new EventBuilder().AddParam("mansionLevel", GameManager.Instance.fkx())
+            new EventBuilder().AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
                          .AddParam("sessionCount", EventManager.Instance.SessionCount)
-                         .AddParam("userLevel", GameManager.Instance.fkv())
+                         .AddParam("userLevel", GameManager.Instance.GetPlayerLevel())
                          .AddParam("senderID", senderID)
                          .AddParam("giftAccepted", true)
                          .AddParam("transactionType", "REWARD")
                          .AddParam("transactionName", "GIFT")
                          .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
                          .AddParam("totalTimeSpent", (int)ivv())
-                         .AddParam("playerName", GameManager.Instance.fmv())
-                         .AddParam("notoriety", GameManager.Instance.fld())
+                         .AddParam("playerName", GameManager.Instance.GetPlayerName())
+                         .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
                          .AddParam("deviceID", SystemInfo.deviceUniqueIdentifier)
                          .AddParam("clientVersion", DDNA.Instance.ClientVersion)
                          .AddParam("gift", new EventBuilder()

@@ -32,17 +32,17 @@ public partial class PirateEventCreator : MonoBehaviour {
         DeltaDNA.EventBuilder eb = new DeltaDNA.EventBuilder()
                 .AddParam("totalTimeSpent", (int)GetSessionLengthInSec())
                 .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
-                .AddParam("playerName", GameManager.Instance.PlayerName)
-                .AddParam("notoriety", GameManager.Instance.NotorietyLevel)
+                .AddParam("playerName", GameManager.Instance.GetPlayerName())
+                .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
                 .AddParam("deviceID", SystemInfo.deviceUniqueIdentifier)
                 .AddParam("clientVersion", global::DeltaDNA.DDNA.Instance.ClientVersion)
                 .AddParam("achievementName", capturedAchievementName) //String, events.achievement.achievementName
                 .AddParam("transactionName", "Achievement") //String, events.transaction.transactionName
                 .AddParam("transactionType", "REWARD") //String, events.transaction.transactionType
                 .AddParam("achievementID", achievement.Id) //Int, events.achievement.achievementID
-                .AddParam("mansionLevel", GameManager.Instance.MansionLevel)
+                .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
                 .AddParam("sessionCount", EventManager.Instance.SessionCount) //int, player.sessions
-                .AddParam("userLevel", GameManager.Instance.LeaderLevel) // Int, user.level
+                .AddParam("userLevel", GameManager.Instance.GetPlayerLevel()) // Int, user.level
                 .AddParam("reward", new DeltaDNA.EventBuilder()  //events.achievement.reward
                     .AddParam("rewardName", capturedAchievementName) //String, events.achievement.reward.name
                     .AddParam("rewardProducts", new DeltaDNA.ProductBuilder()
@@ -110,20 +110,20 @@ public partial class PirateEventCreator : MonoBehaviour {
         eventData.Add("Skull Cost", skullCost);
 
         DeltaDNA.EventBuilder eb = new DeltaDNA.EventBuilder()
-                .AddParam("userLevel", GameManager.Instance.LeaderLevel) //Int user.level
-                .AddParam("mansionLevel", GameManager.Instance.MansionLevel) //Int player.mansionLevel
+                .AddParam("userLevel", GameManager.Instance.GetPlayerLevel()) //Int user.level
+                .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel()) //Int player.mansionLevel
                 .AddParam("clientVersion", global::DeltaDNA.DDNA.Instance.ClientVersion) //String user.clientVersion
-                .AddParam("rum", GameManager.Instance.RumAmount) //rum   currency.rum  events.transaction
-                .AddParam("gold", GameManager.Instance.GoldAmount) //gold
-                .AddParam("pearls", GameManager.Instance.inventoryManager.PearlAmount) //pearls
-                .AddParam("skulls", GameManager.Instance.inventoryManager.SkullAmount) //skulls
+                .AddParam("rum", GameManager.Instance.LocalPlayerRumAmount()) //rum   currency.rum  events.transaction
+                .AddParam("gold", GameManager.Instance.LocalPlayerGoldAmount()) //gold
+                .AddParam("pearls", GameManager.Instance.GetPearls()) //pearls
+                .AddParam("skulls", GameManager.Instance.GetSkullAmount()) //skulls
                 .AddParam("transactionName", "Buy Decorative Item") //String events.transaction.transactionName
                 .AddParam("transactionType", "TRADE") //String events.transaction.transactionType
                 .AddParam("iapDone", IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase)) //Bool user.iapDone
                 .AddParam("totalTimeSpent", (int)GetSessionLengthInSec()) //real session time
                 .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
-                .AddParam("playerName", GameManager.Instance.PlayerName)
-                .AddParam("notoriety", GameManager.Instance.NotorietyLevel)
+                .AddParam("playerName", GameManager.Instance.GetPlayerName())
+                .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
                 .AddParam("deviceID", SystemInfo.deviceUniqueIdentifier)
                 .AddParam("productsReceived", new DeltaDNA.ProductBuilder() //events.transaction.productsReceived
                     .AddItem(itemName, "Decorative Item", 1))
@@ -202,7 +202,7 @@ public partial class PirateEventCreator : MonoBehaviour {
         EventManager.Instance.AddAPIEvent(new EMEvent(
             "Daily Mission",
             "Mansion Level",
-            string.Format("{0:000}", GameManager.Instance.MansionLevel),
+            string.Format("{0:000}", GameManager.Instance.GetMansionLevel()),
             eventData));
 
         //Create the delta dna event
@@ -213,17 +213,17 @@ public partial class PirateEventCreator : MonoBehaviour {
         eventData.Add("Skull reward claimed", reward);
         eventData.Add("Swap", swap ? 1 : 0);
 
-        eb.AddParam("mansionLevel", GameManager.Instance.MansionLevel)
+        eb.AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
                 .AddParam("clientVersion", global::DeltaDNA.DDNA.Instance.ClientVersion)
                 .AddParam("totalTimeSpent", (int)GetSessionLengthInSec())
                 .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
-                .AddParam("playerName", GameManager.Instance.PlayerName)
+                .AddParam("playerName", GameManager.Instance.GetPlayerName())
                 .AddParam("transactionName", valueParameter)
                 .AddParam("transactionType", "REWARD")
-                .AddParam("notoriety", GameManager.Instance.NotorietyLevel)
+                .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
                 .AddParam("deviceID", SystemInfo.deviceUniqueIdentifier)
                 .AddParam("sessionCount", EventManager.Instance.SessionCount) //int, player.sessions
-                .AddParam("userLevel", GameManager.Instance.LeaderLevel) // Int, user.level
+                .AddParam("userLevel", GameManager.Instance.GetPlayerLevel()) // Int, user.level
                 .AddParam(typeParameter, missionName)
                 .AddParam("missionName", missionName) //String, events.dailyMission.missionName
                 .AddParam("missionType", quest.QuestType.ToString()) //String, events.dailyMission.missionType
@@ -239,7 +239,7 @@ public partial class PirateEventCreator : MonoBehaviour {
         return new EMEvent(
             "Daily Mission",
             "Player Level",
-            string.Format("{0:000}", GameManager.Instance.LeaderLevel),
+            string.Format("{0:000}", GameManager.Instance.GetPlayerLevel()),
             eventData);
     }
 
@@ -248,18 +248,18 @@ public partial class PirateEventCreator : MonoBehaviour {
     /// </summary>
     static public void DailyMissionSwap(BaseQuest quest) {
         DeltaDNA.EventBuilder eb = new DeltaDNA.EventBuilder()
-                .AddParam("mansionLevel", GameManager.Instance.MansionLevel) //Int player.mansionLevel
+                .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel()) //Int player.mansionLevel
                 .AddParam("clientVersion", global::DeltaDNA.DDNA.Instance.ClientVersion) //String user.clientVersion
                 .AddParam("sessionCount", EventManager.Instance.SessionCount) //int, player.sessions
-                .AddParam("userLevel", GameManager.Instance.LeaderLevel) // Int, user.level
+                .AddParam("userLevel", GameManager.Instance.GetPlayerLevel()) // Int, user.level
                 .AddParam("missionName", quest.QuestType.ToString()) //String, events.dailyMission.missionName
                 .AddParam("missionID", quest.ID) //Int, events.dailyMission.missionID
                 .AddParam("isTutorial", false) //Bool, events.dailyMission.isTutorial
-                .AddParam("playerName", GameManager.Instance.PlayerName) //String user.playerName
+                .AddParam("playerName", GameManager.Instance.GetPlayerName()) //String user.playerName
                 .AddParam("deviceID", SystemInfo.deviceUniqueIdentifier) //String user.deviceID
                 .AddParam("totalTimeSpent", (int)GetSessionLengthInSec()) //int, player.totalTimePlayed
                 .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
-                .AddParam("notoriety", GameManager.Instance.NotorietyLevel); //int, user.notoriety
+                .AddParam("notoriety", GameManager.Instance.GetTroopLevel()); //int, user.notoriety
 
         global::DeltaDNA.DDNA.Instance.RecordEvent("dailyMissionSwap", eb);
     }
@@ -293,7 +293,7 @@ public partial class PirateEventCreator : MonoBehaviour {
 		// The event is queued from the response callback, so it is sent only if the request
 		// completes and the callback runs.
 		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(
-			"/friendsAndTribeCount/" + GameManager.Instance.UserId,
+			"/friendsAndTribeCount/" + GameManager.Instance.GetPlayerId(),
 			null, 
 			(Action<string>)((string response) => {
 			
@@ -322,7 +322,7 @@ public partial class PirateEventCreator : MonoBehaviour {
 
 	public static void SendEventEnd() {
 		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(
-			"/friendsAndTribeCount/" + GameManager.Instance.UserId,
+			"/friendsAndTribeCount/" + GameManager.Instance.GetPlayerId(),
 			null, 
 			(Action<string>)((string response) => {
 
@@ -357,7 +357,7 @@ public partial class PirateEventCreator : MonoBehaviour {
 		ivr = wasRegift;
 
 		string url = string.Format("/isFriendOrGang/{0}?recipient={1}",
-			GameManager.Instance.UserId,
+			GameManager.Instance.GetPlayerId(),
 			GameManager.Instance.CurrentLevel.PlayerId);
 		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(
 			url,
@@ -375,7 +375,7 @@ public partial class PirateEventCreator : MonoBehaviour {
 						// ContainsKey guards always pass. "Facebook" is a bool here but an int in
 						// AddGangMemberCount.
 						if(!eventData.ContainsKey("Facebook")) {
-							eventData.Add("Facebook", GameManager.Instance.FacebookId != string.Empty);
+							eventData.Add("Facebook", GameManager.Instance.LocalPlayerData.GetLinkedAccountId() != string.Empty);
 						}
 
 						if(!eventData.ContainsKey("Message added")) {
@@ -407,7 +407,7 @@ public partial class PirateEventCreator : MonoBehaviour {
 		ivq = wasSpecialGift;
 
 		string url = string.Format("/isFriendOrGang/{0}?recipient={1}",
-			GameManager.Instance.UserId,
+			GameManager.Instance.GetPlayerId(),
 			recipient);
 		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(
 			url,
@@ -422,7 +422,7 @@ public partial class PirateEventCreator : MonoBehaviour {
 						AddIsGangMember(eventData, response);
 
 						if(!eventData.ContainsKey("Facebook")) {
-							eventData.Add("Facebook", GameManager.Instance.FacebookId != string.Empty);
+							eventData.Add("Facebook", GameManager.Instance.LocalPlayerData.GetLinkedAccountId() != string.Empty);
 						}
 
 						if(!eventData.ContainsKey("Message added")) {
@@ -451,7 +451,7 @@ public partial class PirateEventCreator : MonoBehaviour {
 				// The gang count is reported only when the player has a gang id and the response
 				// carries "tribeMembers"; otherwise it is 0. The value is the raw JSON number, not
 				// cast to int.
-				if(GameManager.Instance.GangId != string.Empty && response_object.HasField("tribeMembers")) {
+				if(GameManager.Instance.getTribeId() != string.Empty && response_object.HasField("tribeMembers")) {
 					emEventData.Add("Gang Members", response_object["tribeMembers"].n);
 				}
 				else {
@@ -461,7 +461,7 @@ public partial class PirateEventCreator : MonoBehaviour {
 			
 			//Add facebook friends
 			if(!emEventData.ContainsKey("Facebook")) {
-				if(GameManager.Instance.FacebookId != string.Empty && response_object.HasField("friends")) {
+				if(GameManager.Instance.LocalPlayerData.GetLinkedAccountId() != string.Empty && response_object.HasField("friends")) {
 					emEventData.Add("Facebook", 1);
 					
 					// The friend count is truncated to int. Exactly one of the five bucket flags
@@ -514,7 +514,7 @@ public partial class PirateEventCreator : MonoBehaviour {
 			if(!emEventData.ContainsKey("Friend status")) {
 				// The relationship is read only when the player has a gang id; otherwise, or with
 				// no response, ivs[0] is used.
-				if(GameManager.Instance.GangId != string.Empty && response_object.HasField("value")) {
+				if(GameManager.Instance.getTribeId() != string.Empty && response_object.HasField("value")) {
 					emEventData.Add("Friend status", ivs[(int)response_object["value"].n]);
 				}
 				else {
@@ -533,7 +533,7 @@ public partial class PirateEventCreator : MonoBehaviour {
         {
             if (!(emEventData.ContainsKey("Hearts Received")))
             {
-                emEventData.Add("Hearts Received", GameManager.Instance.HeartsReceived);
+                emEventData.Add("Hearts Received", GameManager.Instance.SpecialEvent_NumHeartsReceived);
             }
         }
     }
@@ -544,7 +544,7 @@ public partial class PirateEventCreator : MonoBehaviour {
         {
             if (!(emEventData.ContainsKey("Hearts Sent")))
             {
-                emEventData.Add("Hearts Sent", GameManager.Instance.HeartsSent);
+                emEventData.Add("Hearts Sent", GameManager.Instance.SpecialEvent_NumHeartsGiven);
             }
         }
     }
@@ -563,21 +563,21 @@ public partial class PirateEventCreator : MonoBehaviour {
         {
             if (!(eventData.ContainsKey("Eggs collected")))
             {
-                eventData.Add("Eggs collected", GameManager.Instance.TotalEggsCollected);
+                eventData.Add("Eggs collected", GameManager.Instance.SessionEventPickups);
             }
         }
         if (eventData != null)
         {
             if (!(eventData.ContainsKey("Eggs bought")))
             {
-                eventData.Add("Eggs bought", GameManager.Instance.TotalEggsPurchased);
+                eventData.Add("Eggs bought", GameManager.Instance.LocalPlayerData.GetEventCurrencyBought());
             }
         }
         if (eventData != null)
         {
             if (!(eventData.ContainsKey("Reward Videos watched")))
             {
-                eventData.Add("Reward Videos watched", GameManager.Instance.TotalRewardVideos);
+                eventData.Add("Reward Videos watched", GameManager.Instance.LocalPlayerData.GetVideosWatched());
             }
         }
         AddEventData_Rum(eventData);
@@ -611,7 +611,7 @@ public partial class PirateEventCreator : MonoBehaviour {
             EventManager.Instance.AddAPIEvent(new EMEvent(
                 "Reward Video",
                 "Mansion Level",
-                GameManager.Instance.MansionLevel.ToString(),
+                GameManager.Instance.GetMansionLevel().ToString(),
                 eventData));
         }
         else if (storeType == StoreCategory.EVENT_EASTER)
@@ -621,7 +621,7 @@ public partial class PirateEventCreator : MonoBehaviour {
             {
                 if (!(eventData.ContainsKey("Reward Videos watched")))
                 {
-                    eventData.Add("Reward Videos watched", GameManager.Instance.TotalRewardVideos);
+                    eventData.Add("Reward Videos watched", GameManager.Instance.LocalPlayerData.GetVideosWatched());
                 }
             }
 
@@ -791,8 +791,8 @@ public partial class PirateEventCreator : MonoBehaviour {
         eventData.Add("Bonus Gold", bonusGold);
         eventData.Add("Bonus Skulls", bonusSkulls);
         // The brawl count comes from GameManager, not from the TotalBrawlsDone parameter.
-        eventData.Add("# of Brawl Battles Fought", GameManager.Instance.NumBrawlBattlesFought);
-        eventData.Add("Brawl Division", GameManager.Instance.CurrentBrawlLeague);
+        eventData.Add("# of Brawl Battles Fought", GameManager.Instance.LocalPlayerData.GetBrawlBattleCount());
+        eventData.Add("Brawl Division", GameManager.Instance.LocalPlayerData.GetBrawlLvl());
         eventData.Add("Outcome", outcome);
         eventData.Add("Stars Gained", starsGained);
 
@@ -885,19 +885,19 @@ public partial class PirateEventCreator : MonoBehaviour {
 
 		string balanceName = parametrName == "SKULLS" ? "PREMIUM" : "PREMIUM_GRIND";
         DeltaDNA.EventBuilder eb = new DeltaDNA.EventBuilder()
-                .AddParam("userLevel", GameManager.Instance.LeaderLevel)
-                .AddParam("mansionLevel", GameManager.Instance.MansionLevel) //Int player.mansionLevel
+                .AddParam("userLevel", GameManager.Instance.GetPlayerLevel())
+                .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel()) //Int player.mansionLevel
                 .AddParam("clientVersion", global::DeltaDNA.DDNA.Instance.ClientVersion) //String user.clientVersion
-                .AddParam("rum", GameManager.Instance.RumAmount) //rum   currency.rum  events.transaction
-                .AddParam("gold", GameManager.Instance.GoldAmount) //gold
-                .AddParam("pearls", GameManager.Instance.inventoryManager.PearlAmount) //pearls
-                .AddParam("skulls", GameManager.Instance.inventoryManager.SkullAmount) //skulls
+                .AddParam("rum", GameManager.Instance.LocalPlayerRumAmount()) //rum   currency.rum  events.transaction
+                .AddParam("gold", GameManager.Instance.LocalPlayerGoldAmount()) //gold
+                .AddParam("pearls", GameManager.Instance.GetPearls()) //pearls
+                .AddParam("skulls", GameManager.Instance.GetSkullAmount()) //skulls
                 .AddParam("transactionName", eventName) //String events.transaction.transactionName
                 .AddParam("transactionType", "TRADE") //String events.transaction.transactionType
                 .AddParam("iapDone", IsFirstTimeEventDone(PirateEventCreator.FirstTimeEvents.FirstPurchase)) //Bool user.iapDone
                 .AddParam("totalTimeSpent", (int)GetSessionLengthInSec()) //real session time
-                .AddParam("playerName", GameManager.Instance.PlayerName)
-                .AddParam("notoriety", GameManager.Instance.NotorietyLevel)
+                .AddParam("playerName", GameManager.Instance.GetPlayerName())
+                .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
                 .AddParam("deviceID", SystemInfo.deviceUniqueIdentifier)
                 .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
                 .AddParam("productsReceived", new DeltaDNA.ProductBuilder() //events.transaction.productsReceived

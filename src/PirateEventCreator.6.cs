@@ -16,7 +16,7 @@ public partial class PirateEventCreator : MonoBehaviour
 		eventArgs.Add("Mad Alchemist Level", BuildingManager.Instance.GetBuildingLevel(eBuildingType.MAD_ALCHEMIST));
 		AddGangRelatedInformation(eventArgs);
 		AddGangMemberInformation(eventArgs);
-		eventArgs.Add("Consumables Donated", GameManager.Instance.consumablesDonated);
+		eventArgs.Add("Consumables Donated", GameManager.Instance.LocalPlayerData.ConsumablesDonated);
 		AddShrineLevel(eventArgs);
 
 		// A donation is reported twice: to EventManager as "Gang Consumable Donate", and to
@@ -30,15 +30,15 @@ public partial class PirateEventCreator : MonoBehaviour
 
 		// Requested DDNA Parameters
 		giftSentEventParams
-		.AddParam("userLevel", (object)GameManager.Instance.PirateLevel)
-		.AddParam("mansionLevel", (object)GameManager.Instance.MansionLevel)
+		.AddParam("userLevel", (object)GameManager.Instance.GetPlayerLevel())
+		.AddParam("mansionLevel", (object)GameManager.Instance.GetMansionLevel())
 		.AddParam("sessionCount", (object)EventManager.Instance.SessionCount)
 		.AddParam("recipientID", (object)recipientID)
 		.AddParam("totalTimeSpent", (object)(int)TotalTimeSpentInSecond)
 		.AddParam("totalTimeSinceStartup", (object)(int)Time.realtimeSinceStartup)
 		.AddParam("clientVersion", (object)DDNA.Instance.ClientVersion)
-		.AddParam("playerName", (object)GameManager.Instance.GetMyName())
-		.AddParam("notoriety", (object)GameManager.Instance.GetNotoriety())
+		.AddParam("playerName", (object)GameManager.Instance.GetPlayerName())
+		.AddParam("notoriety", (object)GameManager.Instance.GetTroopLevel())
 		.AddParam("deviceID", (object)SystemInfo.deviceUniqueIdentifier)
 		.AddParam("gift", (object)new EventBuilder()
 		.AddParam("giftName", (object)"GANG_CONSUMABLE")
@@ -54,13 +54,13 @@ public partial class PirateEventCreator : MonoBehaviour
 		eventArgs.Add("Mad Alchemist Level", BuildingManager.Instance.GetBuildingLevel(eBuildingType.MAD_ALCHEMIST));
 		AddGangRelatedInformation(eventArgs);
 		AddGangMemberInformation(eventArgs);
-		eventArgs.Add("Consumables Donated", GameManager.Instance.consumablesDonated);
+		eventArgs.Add("Consumables Donated", GameManager.Instance.LocalPlayerData.ConsumablesDonated);
 		AddPlayerInformation(eventArgs);
 		AddShrineLevel(eventArgs);
 
 		// "{0:00}" pads the mansion level to at least two digits: 7 becomes "07", 12 stays "12",
 		// and 123 is not cut.
-		EventManager.Instance.AddAPIEvent(new EMEvent("Gang Consumable Request", "Mansion Level",  string.Format("{0:00}", GameManager.Instance.MansionLevel),  eventArgs));
+		EventManager.Instance.AddAPIEvent(new EMEvent("Gang Consumable Request", "Mansion Level",  string.Format("{0:00}", GameManager.Instance.GetMansionLevel()),  eventArgs));
 	}
 
 	public static void UnlockArea(string featureIdentifier, int unlockNumber)
@@ -121,16 +121,16 @@ public partial class PirateEventCreator : MonoBehaviour
 
 		// Requested DDNA Parameters
 		featureUnlockedEventParams
-		.AddParam("mansionLevel", (object)GameManager.Instance.MansionLevel)
+		.AddParam("mansionLevel", (object)GameManager.Instance.GetMansionLevel())
 		.AddParam("sessionCount", (object)EventManager.Instance.SessionCount)
 		.AddParam("featureName", (object)featureNameEnglish)
 		.AddParam("featureType", (object)"AREA")
 		.AddParam("totalTimeSpent", (object)(int)TotalTimeSpentInSecond)
 		.AddParam("totalTimeSinceStartup", (object)(int)Time.realtimeSinceStartup)
-		.AddParam("playerName", (object)GameManager.Instance.GetMyName())
+		.AddParam("playerName", (object)GameManager.Instance.GetPlayerName())
 		.AddParam("deviceID", (object)SystemInfo.deviceUniqueIdentifier)
 		.AddParam("clientVersion", (object)DDNA.Instance.ClientVersion)
-		.AddParam("notoriety", (object)GameManager.Instance.GetNotoriety());
+		.AddParam("notoriety", (object)GameManager.Instance.GetTroopLevel());
 
 		DDNA.Instance.RecordEvent("featureUnlocked", (EventBuilder)featureUnlockedEventParams);
 	}
@@ -146,18 +146,18 @@ public partial class PirateEventCreator : MonoBehaviour
 		.AddParam("offersAvailable", (object)totalOfferCount)
 		.AddParam("nextAction", (object)nextAction)
 		.AddParam("offerTimeLeft", (object)ToolKit.GetTimeAsShortString(offer.EndDate - NetworkManager.GetCurrentUTCTime(), false))
-		.AddParam("mansionLevel", (object)GameManager.Instance.MansionLevel)
-		.AddParam("rum", (object)GameManager.Instance.GetRum())
-		.AddParam("gold", (object)GameManager.Instance.GetGold())
+		.AddParam("mansionLevel", (object)GameManager.Instance.GetMansionLevel())
+		.AddParam("rum", (object)GameManager.Instance.LocalPlayerRumAmount())
+		.AddParam("gold", (object)GameManager.Instance.LocalPlayerGoldAmount())
 		.AddParam("pearls", (object)GameManager.Instance.GetPearls())
-		.AddParam("skulls", (object)GameManager.Instance.GetSkulls())
+		.AddParam("skulls", (object)GameManager.Instance.GetSkullAmount())
 		.AddParam("totalTimeSpent", (object)(int)TotalTimeSpentInSecond)
 		.AddParam("totalTimeSinceStartup", (object)(int)Time.realtimeSinceStartup)
-		.AddParam("playerName", (object)GameManager.Instance.GetMyName())
+		.AddParam("playerName", (object)GameManager.Instance.GetPlayerName())
 		.AddParam("sessionCount", (object)EventManager.Instance.SessionCount)
 		.AddParam("deviceID", (object)SystemInfo.deviceUniqueIdentifier)
 		.AddParam("clientVersion", (object)DDNA.Instance.ClientVersion)
-		.AddParam("notoriety", (object)GameManager.Instance.GetNotoriety());
+		.AddParam("notoriety", (object)GameManager.Instance.GetTroopLevel());
 
 		DDNA.Instance.RecordEvent("offerOpened", (EventBuilder)offerOpenedEventParams);
 	}
@@ -236,19 +236,19 @@ public partial class PirateEventCreator : MonoBehaviour
 
 		EventBuilder battleEventParams = new EventBuilder();
 		var consumablesUsedEvent = battleEventParams
-			.AddParam("mansionLevel", (object)GameManager.Instance.MansionLevel)
+			.AddParam("mansionLevel", (object)GameManager.Instance.GetMansionLevel())
             .AddParam("deviceID", (object)SystemInfo.deviceUniqueIdentifier)
             .AddParam(matchType, (object)idResult)
             .AddParam("clientVersion", (object)DDNA.Instance.ClientVersion)
 			.AddParam("sessionCount", (object)EventManager.Instance.SessionCount)
 			.AddParam("transactionName", (object)"Consumables used in battle")
             .AddParam("transactionType", (object)"SPAWN")
-            .AddParam("playerName", (object)GameManager.Instance.GetMyName())
+            .AddParam("playerName", (object)GameManager.Instance.GetPlayerName())
             .AddParam("totalTimeSpent", (object)(int)TotalTimeSpentInSecond)
 			.AddParam("totalTimeSinceStartup", (object)(int)Time.realtimeSinceStartup)
             .AddParam("productsReceived", (object)new ProductBuilder())
 			.AddParam("productsSpent", (object)instantsReceived)
-        .AddParam("notoriety", (object)GameManager.Instance.GetNotoriety());
+        .AddParam("notoriety", (object)GameManager.Instance.GetTroopLevel());
 		DDNA.Instance.RecordEvent("transaction", (EventBuilder)consumablesUsedEvent);
 	}
 
@@ -272,7 +272,7 @@ public partial class PirateEventCreator : MonoBehaviour
 		// ConsumablesUsed, although both use transactionType "SPAWN".
 		EventBuilder unitSpawnedEventParams = new EventBuilder();
 		var defenseDeployedEvent = unitSpawnedEventParams
-			.AddParam("mansionLevel", (object)GameManager.Instance.MansionLevel)
+			.AddParam("mansionLevel", (object)GameManager.Instance.GetMansionLevel())
 			.AddParam("deviceID", (object)SystemInfo.deviceUniqueIdentifier)
 			 .AddParam("clientVersion", (object)DDNA.Instance.ClientVersion)
 			.AddParam("sessionCount", (object)EventManager.Instance.SessionCount)
@@ -280,10 +280,10 @@ public partial class PirateEventCreator : MonoBehaviour
 			.AddParam("totalTimeSinceStartup", (object)(int)Time.realtimeSinceStartup)
 			.AddParam("transactionName", (object)"Unit used in battle")
 			.AddParam("transactionType", (object)"SPAWN")
-			.AddParam("playerName", (object)GameManager.Instance.GetMyName())
+			.AddParam("playerName", (object)GameManager.Instance.GetPlayerName())
 			.AddParam("productsReceived", (object)unitsSpawned)
             .AddParam("productsSpent", (object)new ProductBuilder())
-        .AddParam("notoriety", (object)GameManager.Instance.GetNotoriety());
+        .AddParam("notoriety", (object)GameManager.Instance.GetTroopLevel());
         DDNA.Instance.RecordEvent("transaction", (EventBuilder)defenseDeployedEvent);
 	}
 
@@ -291,14 +291,14 @@ public partial class PirateEventCreator : MonoBehaviour
 	{
 		EventBuilder didNotFindOpponentEvent = new EventBuilder();
 		var cantFindOpponent = didNotFindOpponentEvent.AddParam("totalTimeSpent", (object)(int)TotalTimeSpentInSecond).AddParam("totalTimeSinceStartup", (object)(int)Time.realtimeSinceStartup)
-			.AddParam("mansionLevel", (object)GameManager.Instance.MansionLevel)
+			.AddParam("mansionLevel", (object)GameManager.Instance.GetMansionLevel())
 			.AddParam("sessionCount", (object)EventManager.Instance.SessionCount)
-			.AddParam("userLevel", (object)GameManager.Instance.PirateLevel)
+			.AddParam("userLevel", (object)GameManager.Instance.GetPlayerLevel())
 			.AddParam("UILocation", (object)triggerButtonLocation)
 			.AddParam("opponentSkipped", (object)_opponentSkipped)
 			.AddParam("deviceID", (object)SystemInfo.deviceUniqueIdentifier)
 			.AddParam("clientVersion", (object)DDNA.Instance.ClientVersion)
-         .AddParam("notoriety", (object)GameManager.Instance.GetNotoriety());
+         .AddParam("notoriety", (object)GameManager.Instance.GetTroopLevel());
 		DDNA.Instance.RecordEvent("cantFindOpponent", (EventBuilder)cantFindOpponent);
 		// This runs only after the event is recorded, so the event carries the _opponentSkipped
 		// value from before the reset.
@@ -317,14 +317,14 @@ public partial class PirateEventCreator : MonoBehaviour
 
 		stepsParams.AddParam("totalTimeSpent", (object)(int)TotalTimeSpentInSecond)
 			.AddParam("totalTimeSinceStartup", (object)(int)Time.realtimeSinceStartup)
-			.AddParam("mansionLevel", (object)GameManager.Instance.MansionLevel)
+			.AddParam("mansionLevel", (object)GameManager.Instance.GetMansionLevel())
 			.AddParam("sessionCount", (object)EventManager.Instance.SessionCount)
-			.AddParam("userLevel", (object)GameManager.Instance.PirateLevel)
+			.AddParam("userLevel", (object)GameManager.Instance.GetPlayerLevel())
 			.AddParam("deviceID", (object)SystemInfo.deviceUniqueIdentifier)
 			.AddParam("clientVersion", (object)DDNA.Instance.ClientVersion)
 			.AddParam("action", (object)action)
 			.AddParam("afterTutorialStepNumber", (object)afterTutorialStepNumber)
-		.AddParam("notoriety", (object)GameManager.Instance.GetNotoriety());
+		.AddParam("notoriety", (object)GameManager.Instance.GetTroopLevel());
 
 		// The number is bumped after the builder is filled, so each call carries the number it was
 		// made with and the next call carries one more.
@@ -371,9 +371,9 @@ public partial class PirateEventCreator : MonoBehaviour
 
 				nextStepsParams.AddParam("totalTimeSpent", (object)(int)TotalTimeSpentInSecond)
 					.AddParam("totalTimeSinceStartup", (object)(int)Time.realtimeSinceStartup)
-					.AddParam("mansionLevel", (object)GameManager.Instance.MansionLevel)
+					.AddParam("mansionLevel", (object)GameManager.Instance.GetMansionLevel())
 					.AddParam("sessionCount", (object)EventManager.Instance.SessionCount)
-					.AddParam("userLevel", (object)GameManager.Instance.PirateLevel)
+					.AddParam("userLevel", (object)GameManager.Instance.GetPlayerLevel())
 					.AddParam("deviceID", (object)SystemInfo.deviceUniqueIdentifier)
 					.AddParam("clientVersion", (object)DDNA.Instance.ClientVersion)
 					.AddParam("triggerAction", (object)it.Key.ToString())
@@ -399,8 +399,8 @@ public partial class PirateEventCreator : MonoBehaviour
 		cardUpgrade.AddParam("card_action", action);
 		cardUpgrade.AddParam("card_new_level", newLevel);
 		cardUpgrade.AddParam("clientVersion", DDNA.Instance.ClientVersion);
-		cardUpgrade.AddParam("mansionLevel", GameManager.Instance.MansionLevel);
-		cardUpgrade.AddParam("notoriety", GameManager.Instance.GetNotoriety());
+		cardUpgrade.AddParam("mansionLevel", GameManager.Instance.GetMansionLevel());
+		cardUpgrade.AddParam("notoriety", GameManager.Instance.GetTroopLevel());
 		cardUpgrade.AddParam("sessionCount", EventManager.Instance.SessionCount);
 		cardUpgrade.AddParam("totalTimeSpent", (int)TotalTimeSpentInSecond);
 		cardUpgrade.AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup);
@@ -424,17 +424,17 @@ public partial class PirateEventCreator : MonoBehaviour
 		// The pearls and skulls balances come from goldPremiumSystem, while rum and gold come from
 		// GameManager directly.
 		var cardUpgradeEventParams = new EventBuilder()
-			.AddParam("userLevel", GameManager.Instance.PirateLevel)
-			.AddParam("mansionLevel", GameManager.Instance.MansionLevel)
+			.AddParam("userLevel", GameManager.Instance.GetPlayerLevel())
+			.AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
 			.AddParam("clientVersion", (object)DDNA.Instance.ClientVersion)
-			.AddParam("rum", (object)GameManager.Instance.GetRum())
-			.AddParam("gold", (object)GameManager.Instance.GetGold())
-            .AddParam("pearls", GameManager.Instance.goldPremiumSystem.GetFreePearls())
-			.AddParam("skulls", (object)GameManager.Instance.goldPremiumSystem.getPremiumCurrency())
-			.AddParam("notoriety", (object)GameManager.Instance.GetNotoriety())
+			.AddParam("rum", (object)GameManager.Instance.LocalPlayerRumAmount())
+			.AddParam("gold", (object)GameManager.Instance.LocalPlayerGoldAmount())
+            .AddParam("pearls", GameManager.Instance.GetPearls())
+			.AddParam("skulls", (object)GameManager.Instance.GetSkullAmount())
+			.AddParam("notoriety", (object)GameManager.Instance.GetTroopLevel())
 			.AddParam("transactionName", (object)"Card Upgrade")
 			.AddParam("transactionType", (object)"TRADE")
-			.AddParam("playerName", (object)GameManager.Instance.GetMyName())
+			.AddParam("playerName", (object)GameManager.Instance.GetPlayerName())
 			.AddParam("iapDone", (object)IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase))
 			.AddParam("totalTimeSpent", (object)(int)TotalTimeSpentInSecond)
 			.AddParam("totalTimeSinceStartup", (object)(int)Time.realtimeSinceStartup)
@@ -486,8 +486,8 @@ public partial class PirateEventCreator : MonoBehaviour
 			cardBroughtToBattle.AddParam("level_id", levelId);
 			cardBroughtToBattle.AddParam(matchType, levelName);
 			cardBroughtToBattle.AddParam("clientVersion", DDNA.Instance.ClientVersion);
-			cardBroughtToBattle.AddParam("mansionLevel", GameManager.Instance.MansionLevel);
-			cardBroughtToBattle.AddParam("notoriety", GameManager.Instance.GetNotoriety());
+			cardBroughtToBattle.AddParam("mansionLevel", GameManager.Instance.GetMansionLevel());
+			cardBroughtToBattle.AddParam("notoriety", GameManager.Instance.GetTroopLevel());
 			cardBroughtToBattle.AddParam("sessionCount", EventManager.Instance.SessionCount);
 			cardBroughtToBattle.AddParam("totalTimeSpent", (int)TotalTimeSpentInSecond);
 			cardBroughtToBattle.AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup);
@@ -534,8 +534,8 @@ public partial class PirateEventCreator : MonoBehaviour
 		cardDeployment.AddParam("levelType", battleType);
 		cardDeployment.AddParam(matchType, levelName);
 		cardDeployment.AddParam("clientVersion", DDNA.Instance.ClientVersion);
-		cardDeployment.AddParam("mansionLevel", GameManager.Instance.MansionLevel);
-		cardDeployment.AddParam("notoriety", GameManager.Instance.GetNotoriety());
+		cardDeployment.AddParam("mansionLevel", GameManager.Instance.GetMansionLevel());
+		cardDeployment.AddParam("notoriety", GameManager.Instance.GetTroopLevel());
 		cardDeployment.AddParam("sessionCount", EventManager.Instance.SessionCount);
 		cardDeployment.AddParam("totalTimeSpent", (int)TotalTimeSpentInSecond);
 		cardDeployment.AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup);
@@ -577,8 +577,8 @@ public partial class PirateEventCreator : MonoBehaviour
 		cardRetargeting.AddParam("levelType", battleType);
 		cardRetargeting.AddParam("clientVersion", DDNA.Instance.ClientVersion);
 		cardRetargeting.AddParam(matchType, levelName);
-		cardRetargeting.AddParam("mansionLevel", GameManager.Instance.MansionLevel);
-		cardRetargeting.AddParam("notoriety", GameManager.Instance.GetNotoriety());
+		cardRetargeting.AddParam("mansionLevel", GameManager.Instance.GetMansionLevel());
+		cardRetargeting.AddParam("notoriety", GameManager.Instance.GetTroopLevel());
 		cardRetargeting.AddParam("sessionCount", EventManager.Instance.SessionCount);
 		cardRetargeting.AddParam("totalTimeSpent", (int)TotalTimeSpentInSecond);
 		cardRetargeting.AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup);
@@ -606,8 +606,8 @@ public partial class PirateEventCreator : MonoBehaviour
 		// whatever value was last stored there.
 		cardHealing.AddParam("UILocation", instantFinishLocation);
 		cardHealing.AddParam("clientVersion", DDNA.Instance.ClientVersion);
-		cardHealing.AddParam("mansionLevel", GameManager.Instance.MansionLevel);
-		cardHealing.AddParam("notoriety", GameManager.Instance.GetNotoriety());
+		cardHealing.AddParam("mansionLevel", GameManager.Instance.GetMansionLevel());
+		cardHealing.AddParam("notoriety", GameManager.Instance.GetTroopLevel());
 		cardHealing.AddParam("sessionCount", EventManager.Instance.SessionCount);
 		cardHealing.AddParam("totalTimeSpent", (int)TotalTimeSpentInSecond);
 		cardHealing.AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup);
@@ -636,17 +636,17 @@ public partial class PirateEventCreator : MonoBehaviour
 		// The heal is reported as a TRADE that receives one unit of the card at its current level,
 		// using the same naming as CardUpgrade.
 		var cardUpgradeEventParams = new EventBuilder()
-			.AddParam("userLevel", GameManager.Instance.PirateLevel)
-			.AddParam("mansionLevel", GameManager.Instance.MansionLevel)
+			.AddParam("userLevel", GameManager.Instance.GetPlayerLevel())
+			.AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
 			.AddParam("clientVersion", (object)DDNA.Instance.ClientVersion)
-			.AddParam("rum", (object)GameManager.Instance.GetRum())
-			.AddParam("gold", (object)GameManager.Instance.GetGold())
-			.AddParam("pearls", (object)GameManager.Instance.goldPremiumSystem.GetFreePearls())
-			.AddParam("skulls", (object)GameManager.Instance.goldPremiumSystem.getPremiumCurrency())
-			.AddParam("notoriety", (object)GameManager.Instance.GetNotoriety())
+			.AddParam("rum", (object)GameManager.Instance.LocalPlayerRumAmount())
+			.AddParam("gold", (object)GameManager.Instance.LocalPlayerGoldAmount())
+			.AddParam("pearls", (object)GameManager.Instance.GetPearls())
+			.AddParam("skulls", (object)GameManager.Instance.GetSkullAmount())
+			.AddParam("notoriety", (object)GameManager.Instance.GetTroopLevel())
 			.AddParam("transactionName", (object)"Card Healed")
 			.AddParam("transactionType", (object)"TRADE")
-			.AddParam("playerName", (object)GameManager.Instance.GetMyName())
+			.AddParam("playerName", (object)GameManager.Instance.GetPlayerName())
 			.AddParam("iapDone", (object)IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase))
 			.AddParam("totalTimeSpent", (object)(int)TotalTimeSpentInSecond)
 			.AddParam("totalTimeSinceStartup", (object)(int)Time.realtimeSinceStartup)

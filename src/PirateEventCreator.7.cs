@@ -8,7 +8,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         // Every event casts total time and Time.realtimeSinceStartup to int, so fractions of a
         // second are dropped. For example, 12.9 s is sent as 12.
-        EventBuilder eventBuilder = new EventBuilder().AddParam("building_id", building.buildingType.ToString()).AddParam("clientVersion", Singleton<DDNA>.Instance.ClientVersion).AddParam("mansionLevel", GameManager.Instance.GetCurrentTownHallLevel()).AddParam("notoriety", GameManager.Instance.GetNotoriety()).AddParam("sessionCount", EventManager.Instance.SessionCount).AddParam("totalTimeSpent", (int)GetTotalTime()).AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup);
+        EventBuilder eventBuilder = new EventBuilder().AddParam("building_id", building.buildingType.ToString()).AddParam("clientVersion", Singleton<DDNA>.Instance.ClientVersion).AddParam("mansionLevel", GameManager.Instance.GetMansionLevel()).AddParam("notoriety", GameManager.Instance.GetTroopLevel()).AddParam("sessionCount", EventManager.Instance.SessionCount).AddParam("totalTimeSpent", (int)GetTotalTime()).AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup);
         Singleton<DDNA>.Instance.RecordEvent("buildingDestroyed", eventBuilder);
     }
 
@@ -47,8 +47,8 @@ public partial class PirateEventCreator : MonoBehaviour
         // empty-named parameter is added.
         eventBuilder.AddParam(levelKey, levelValue);
         eventBuilder.AddParam("clientVersion", Singleton<DDNA>.Instance.ClientVersion);
-        eventBuilder.AddParam("mansionLevel", GameManager.Instance.GetCurrentTownHallLevel());
-        eventBuilder.AddParam("notoriety", GameManager.Instance.GetNotoriety());
+        eventBuilder.AddParam("mansionLevel", GameManager.Instance.GetMansionLevel());
+        eventBuilder.AddParam("notoriety", GameManager.Instance.GetTroopLevel());
         eventBuilder.AddParam("sessionCount", EventManager.Instance.SessionCount);
         eventBuilder.AddParam("totalTimeSpent", (int)GetTotalTime());
         eventBuilder.AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup);
@@ -87,8 +87,8 @@ public partial class PirateEventCreator : MonoBehaviour
         cardEventBuilder.AddParam ("card_action", cardAction);
         cardEventBuilder.AddParam ("chest_name", chestName);
         cardEventBuilder.AddParam ("clientVersion", Singleton<DDNA>.Instance.ClientVersion);
-        cardEventBuilder.AddParam ("mansionLevel", GameManager.Instance.GetCurrentTownHallLevel ());
-        cardEventBuilder.AddParam ("notoriety", GameManager.Instance.GetNotoriety ());
+        cardEventBuilder.AddParam ("mansionLevel", GameManager.Instance.GetMansionLevel ());
+        cardEventBuilder.AddParam ("notoriety", GameManager.Instance.GetTroopLevel ());
         cardEventBuilder.AddParam ("sessionCount", EventManager.Instance.SessionCount);
         cardEventBuilder.AddParam ("totalTimeSpent", (int)PirateEventCreator.GetTotalTime());
         cardEventBuilder.AddParam ("totalTimeSinceStartup", (int)Time.realtimeSinceStartup);
@@ -101,14 +101,14 @@ public partial class PirateEventCreator : MonoBehaviour
         ProductBuilder productBuilder = new ProductBuilder();
 
         EventBuilder eventBuilder = new EventBuilder()
-                .AddParam("userLevel", GameManager.Instance.GetUserLevel())
-                .AddParam("mansionLevel", GameManager.Instance.GetCurrentTownHallLevel())
+                .AddParam("userLevel", GameManager.Instance.GetPlayerLevel())
+                .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
                 .AddParam("clientVersion", Singleton<DDNA>.Instance.ClientVersion)
-                .AddParam("rum", GameManager.Instance.GetRumBalance())
-                .AddParam("gold", GameManager.Instance.GetCoinBalance())
-                .AddParam("pearls", GameManager.Instance.IAPMaster.GetPearlsBalance())
-                .AddParam("skulls", GameManager.Instance.IAPMaster.GetSkullsBalance())
-                .AddParam("notoriety", GameManager.Instance.GetNotoriety())
+                .AddParam("rum", GameManager.Instance.LocalPlayerRumAmount())
+                .AddParam("gold", GameManager.Instance.LocalPlayerGoldAmount())
+                .AddParam("pearls", GameManager.Instance.GetPearls())
+                .AddParam("skulls", GameManager.Instance.GetSkullAmount())
+                .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
                 .AddParam("transactionName", "Card Received")
                 .AddParam("transactionType", transactionType)
                 .AddParam("iapDone", IsFirstTimeEventDone(PirateEventCreator.FirstTimeEvents.FirstPurchase))
@@ -141,7 +141,7 @@ public partial class PirateEventCreator : MonoBehaviour
             result = GameManager.Instance.CurrentLevel.PlayerId;
             levelType = "PVP"; 
         }
-		EventBuilder eventBuilder = new EventBuilder().AddParam("battle_result", battleResult).AddParam("level_id", result).AddParam("levelType", levelType).AddParam("notoriety", GameManager.Instance.GetNotoriety()).AddParam("totalTimeSpent", (int)PirateEventCreator.GetTotalTime()).AddParam("sessionCount", EventManager.Instance.SessionCount).AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup).AddParam("mansionLevel", GameManager.Instance.GetCurrentTownHallLevel()).AddParam("clientVersion", Singleton<DDNA>.Instance.ClientVersion);
+		EventBuilder eventBuilder = new EventBuilder().AddParam("battle_result", battleResult).AddParam("level_id", result).AddParam("levelType", levelType).AddParam("notoriety", GameManager.Instance.GetTroopLevel()).AddParam("totalTimeSpent", (int)PirateEventCreator.GetTotalTime()).AddParam("sessionCount", EventManager.Instance.SessionCount).AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup).AddParam("mansionLevel", GameManager.Instance.GetMansionLevel()).AddParam("clientVersion", Singleton<DDNA>.Instance.ClientVersion);
 		Singleton<DDNA>.Instance.RecordEvent("battleResult", eventBuilder);
 	}
 
@@ -257,7 +257,7 @@ public partial class PirateEventCreator : MonoBehaviour
         // harmless and never throws on a duplicate key.
         if (hashtable != null && !hashtable.ContainsKey("Player Level"))
         {
-            hashtable.Add("Player Level", GameManager.Instance.GetUserLevel());
+            hashtable.Add("Player Level", GameManager.Instance.GetPlayerLevel());
         }
     }
 
@@ -273,7 +273,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         if (hashtable != null && !hashtable.ContainsKey("Friends"))
         {
-            hashtable.Add("Friends", GameManager.Instance.GetTotalFriends());
+            hashtable.Add("Friends", GameManager.Instance.GetCachedFriends().Count);
         }
     }
 
@@ -281,7 +281,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         if (hashtable != null && !hashtable.ContainsKey("Rum Balance"))
         {
-            hashtable.Add("Rum Balance", GameManager.Instance.GetRumBalance());
+            hashtable.Add("Rum Balance", GameManager.Instance.LocalPlayerRumAmount());
         }
     }
 
@@ -289,7 +289,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         if (hashtable != null && !hashtable.ContainsKey("Rum Spent"))
         {
-            hashtable.Add("Rum Spent", GameManager.Instance.GetTotalRumSpent());
+            hashtable.Add("Rum Spent", GameManager.Instance.LocalPlayerData.GetRumSpent());
         }
     }
 
@@ -297,7 +297,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         if (hashtable != null && !hashtable.ContainsKey("Coin Balance"))
         {
-            hashtable.Add("Coin Balance", GameManager.Instance.GetCoinBalance());
+            hashtable.Add("Coin Balance", GameManager.Instance.LocalPlayerGoldAmount());
         }
     }
 
@@ -305,7 +305,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         if (hashtable != null && !hashtable.ContainsKey("Coins Spent"))
         {
-            hashtable.Add("Coins Spent", GameManager.Instance.GetTotalCoinsSpent());
+            hashtable.Add("Coins Spent", GameManager.Instance.LocalPlayerData.GetGoldSpent());
         }
     }
 
@@ -313,7 +313,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         if (hashtable != null && !hashtable.ContainsKey("Glory"))
         {
-            hashtable.Add("Glory", GameManager.Instance.GetNotoriety());
+            hashtable.Add("Glory", GameManager.Instance.GetTroopLevel());
         }
     }
 
@@ -338,7 +338,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         if (hashtable != null && !hashtable.ContainsKey("Campaign Last Completed"))
         {
-            hashtable.Add("Campaign Last Completed", GameManager.Instance.GetCampaignProgress());
+            hashtable.Add("Campaign Last Completed", GameManager.Instance.LocalPlayerData.GetLastCampaignCompleted());
         }
     }
 
@@ -346,7 +346,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         if (hashtable != null && !hashtable.ContainsKey("Skull Balance"))
         {
-            hashtable.Add("Skull Balance", GameManager.Instance.GetSkullBalance());
+            hashtable.Add("Skull Balance", GameManager.Instance.GetSkullAmount());
         }
     }
 
@@ -354,7 +354,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         if (hashtable != null && !hashtable.ContainsKey("Skulls Spent"))
         {
-            hashtable.Add("Skulls Spent", GameManager.Instance.GetTotalSkullsSpent());
+            hashtable.Add("Skulls Spent", GameManager.Instance.LocalPlayerData.GetSkullsSpent());
         }
     }
 
@@ -366,7 +366,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         if (hashtable != null && !hashtable.ContainsKey(key + " Balance"))
         {
-            hashtable.Add(key + " Balance", GameManager.Instance.GetTotalPearlsBoughthistory());
+            hashtable.Add(key + " Balance", GameManager.Instance.LocalPlayerData.GetEventCurrencyBought());
         }
     }
 
@@ -379,7 +379,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         if (hashtable != null && !hashtable.ContainsKey(key + " Spent"))
         {
-            hashtable.Add(key + " Spent", GameManager.Instance.GetTotalItemsSpent());
+            hashtable.Add(key + " Spent", GameManager.Instance.LocalPlayerData.GetEventCurrencySpent());
         }
     }
 
@@ -387,7 +387,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         if (hashtable != null && !hashtable.ContainsKey(key + " Caught"))
         {
-            hashtable.Add(key + " Caught", GameManager.Instance.GetItemsCaught());
+            hashtable.Add(key + " Caught", GameManager.Instance.LocalPlayerData.GetEventAnimalCatch());
         }
     }
 
@@ -395,7 +395,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         if (hashtable != null && !hashtable.ContainsKey(key + " Found"))
         {
-            hashtable.Add(key + " Found", GameManager.Instance.GetItemsFound());
+            hashtable.Add(key + " Found", GameManager.Instance.LocalPlayerData.GetEventCurrencyCollected());
         }
     }
 
@@ -403,7 +403,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         if (hashtable != null && !hashtable.ContainsKey("Packs bought"))
         {
-            hashtable.Add("Packs bought", GameManager.Instance.CoinPacksBought());
+            hashtable.Add("Packs bought", GameManager.Instance.LocalPlayerData.GetPacksBought());
         }
     }
 
@@ -411,7 +411,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         if (hashtable != null && !hashtable.ContainsKey("Pearls Bought"))
         {
-            hashtable.Add ("Pearls Bought", GameManager.Instance.GetPearlsBoughthistory());
+            hashtable.Add ("Pearls Bought", GameManager.Instance.LocalPlayerData.GetGemsEarned());
         }
     }
 
@@ -419,7 +419,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         if (hashtable != null && !hashtable.ContainsKey("Pearls Spent"))
         {
-            hashtable.Add("Pearls Spent", GameManager.Instance.PearlsSpent());
+            hashtable.Add("Pearls Spent", GameManager.Instance.LocalPlayerData.GetGemsSpent());
         }
     }
 
@@ -427,7 +427,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         if (hashtable != null && !hashtable.ContainsKey("Pearls Earned"))
         {
-            hashtable.Add("Pearls Earned", GameManager.Instance.PearlsEarned());
+            hashtable.Add("Pearls Earned", GameManager.Instance.LocalPlayerData.GetGemsEarned());
         }
     }
 
@@ -435,7 +435,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         if (hashtable != null && !hashtable.ContainsKey("Pearl Balance"))
         {
-            hashtable.Add("Pearl Balance", GameManager.Instance.GetPearlBalance());
+            hashtable.Add("Pearl Balance", GameManager.Instance.GetPearls());
         }
     }
 
@@ -443,7 +443,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         if (hashtable != null && !hashtable.ContainsKey("Rats Caught"))
         {
-            hashtable.Add("Rats Caught", GameManager.Instance.RatsCaught());
+            hashtable.Add("Rats Caught", GameManager.Instance.ratsCaught);
         }
     }
 
@@ -451,7 +451,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         if (hashtable != null && !hashtable.ContainsKey("Seagulls Caught"))
         {
-            hashtable.Add("Seagulls Caught", GameManager.Instance.SeagullsCaught());
+            hashtable.Add("Seagulls Caught", GameManager.Instance.seagullsCaught);
         }
     }
 
@@ -459,7 +459,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         if (hashtable != null && !hashtable.ContainsKey("Pearl Chests Found"))
         {
-            hashtable.Add("Pearl Chests Found", GameManager.Instance.PearlChestsFound());
+            hashtable.Add("Pearl Chests Found", GameManager.Instance.pearlChestsFound);
         }
     }
     #endregion

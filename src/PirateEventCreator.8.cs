@@ -155,19 +155,19 @@ public partial class PirateEventCreator : MonoBehaviour
 	private static void AddRewardVideosWatchedGameAnalytics(Hashtable ht)
 	{
 		if (ht != null && !ht.ContainsKey("Reward Videos watched"))
-			ht.Add("Reward Videos watched", GameManager.Instance.GetRewardVideosCount());
+			ht.Add("Reward Videos watched", GameManager.Instance.LocalPlayerData.GetVideosWatched());
 	}
 
 	private static void AddLevelGameAnalytics(Hashtable ht, string gameMode)
 	{
 		if (ht != null && !ht.ContainsKey(gameMode + " Level"))
-			ht.Add(gameMode + " Level", GameManager.Instance.mCurrentLevel);
+			ht.Add(gameMode + " Level", GameManager.Instance.GetPlayerLevel());
 	}
 
 	private static void AddGangJoinedGameAnalytics(Hashtable ht)
 	{
 		if (ht != null && !ht.ContainsKey("Gang Joined"))
-			ht.Add("Gang Joined", GameManager.Instance.GetGangName() != string.Empty ? 1 : 0);
+			ht.Add("Gang Joined", GameManager.Instance.getTribeName() != string.Empty ? 1 : 0);
 	}
 
 	private static void AddMansionLevel(Hashtable ht)
@@ -179,13 +179,13 @@ public partial class PirateEventCreator : MonoBehaviour
 	private static void AddMultiplayerDefense(Hashtable ht)
 	{
 		if (ht != null && !ht.ContainsKey("Multiplayer Defenses"))
-			ht.Add("Multiplayer Defenses", GameManager.Instance.mSiegeWeapons.GetMultiplayerDefensesCount());
+			ht.Add("Multiplayer Defenses", GameManager.Instance.LocalPlayerData.GetPvpDefends());
 	}
 
 	private static void AddMultiplayerAttacks(Hashtable ht)
 	{
 		if (ht != null && !ht.ContainsKey("Multiplayer Attacks"))
-			ht.Add("Multiplayer Attacks", GameManager.Instance.GetMultiplayerAttacksCount());
+			ht.Add("Multiplayer Attacks", GameManager.Instance.LocalPlayerData.GetPvpBattles());
 	}
 
 	private static void AddFirstPurchase(Hashtable ht)
@@ -198,7 +198,7 @@ public partial class PirateEventCreator : MonoBehaviour
 	private static void AddPurchasesMadeGameAnalytics(Hashtable ht)
 	{
 		if (ht != null && !ht.ContainsKey("IAPs Made"))
-			ht.Add("IAPs Made", GameManager.Instance.GetPurchasesMade());
+			ht.Add("IAPs Made", GameManager.Instance.LocalPlayerData.GetIapMade());
 	}
 
 	private static void AddInGameLevelTimeSpentGameAnalytics(Hashtable ht)
@@ -222,7 +222,7 @@ public partial class PirateEventCreator : MonoBehaviour
 	private static void AddSessionCountDailyMissionsGameAnalytics(Hashtable ht)
 	{
 		if (ht != null && !ht.ContainsKey("Session Count Daily Missions"))
-			ht.Add("Session Count Daily Missions", GameManager.Instance.GetSessionCountDailyMissions());
+			ht.Add("Session Count Daily Missions", GameManager.Instance.LocalPlayerData.GetDailyMissionSessionCount());
 	}
 
 	private static void AddTournamentGameAnalytics(Hashtable ht)
@@ -238,7 +238,7 @@ public partial class PirateEventCreator : MonoBehaviour
 	private static void AddFacebookGameAnalytics(Hashtable ht)
 	{
 		if (ht != null && !ht.ContainsKey("Facebook Call completed"))
-			ht.Add("Facebook", string.IsNullOrEmpty(GameManager.Instance.GetFacebookUserId()) ? 0 : 1);
+			ht.Add("Facebook", string.IsNullOrEmpty(GameManager.Instance.LocalPlayerData.GetLinkedAccountId()) ? 0 : 1);
 	}
 
 	private static void AddGameCenterSignIn(Hashtable ht)
@@ -365,7 +365,7 @@ public partial class PirateEventCreator : MonoBehaviour
 				eb.AddParam("totalTimeSpent", (int) (GetGameTimeTotal()));
 				eb.AddParam("totalTimeSinceStartup", (int) stepEvent.totalTime);
 				eb.AddParam("clientVersion", global::DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance.ClientVersion);
-				eb.AddParam("playerName",   GameManager.Instance.GetCurrentPlayerName());
+				eb.AddParam("playerName",   GameManager.Instance.GetPlayerName());
 				eb.AddParam("deviceID",     SystemInfo.deviceUniqueIdentifier);
 
 				global::DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance.RecordEvent("tutorial_2",eb);

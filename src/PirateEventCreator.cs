@@ -40,12 +40,12 @@ public partial class PirateEventCreator : MonoBehaviour
 
 	private static float GetTotalTimeSpentMinutes()
 	{
-		return GameManager.Instance.PlayerStat_TotalTimePlaySession / 60.0f;
+		return GameManager.Instance.LocalPlayerData.GetSessionPlayTime() / 60.0f;
 	}
 
 	private static float GetTotalPlayTimeMinutes()
 	{
-		return GameManager.Instance.PlayerStat_TotalPlayTime / 60.0f;
+		return GameManager.Instance.LocalPlayerData.GetTotalPlayTime() / 60.0f;
 	}
 
 	private static float GetTrackedTimeMinutes()
@@ -110,7 +110,7 @@ public partial class PirateEventCreator : MonoBehaviour
 	private void OnAdWatched(AdController.AdWatchedInfo data)
 	{
 		EventBuilder evt = new EventBuilder()
-			.AddParam("mansionLevel", GameManager.Instance.MansionLevel)
+			.AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
 			.AddParam("sessionCount", EventManager.Instance.SessionCount)
 			.AddParam("adPoint", data.Reward.ToString())
 			.AddParam("adProvider", data.AdProvider)
@@ -120,8 +120,8 @@ public partial class PirateEventCreator : MonoBehaviour
 			.AddParam("adType", data.AdType)
 			.AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
 			.AddParam("totalTimeSpent", (int)GetTotalTimeSpentMinutes())
-			.AddParam("playerName", GameManager.Instance.PlayerName)
-			.AddParam("notoriety", GameManager.Instance.Notoriety)
+			.AddParam("playerName", GameManager.Instance.GetPlayerName())
+			.AddParam("notoriety", GameManager.Instance.GetTroopLevel())
 			.AddParam("deviceID", SystemInfo.deviceUniqueIdentifier)
 			.AddParam("clientVersion", Singleton<DDNA>.Instance.ClientVersion);
 		Singleton<DDNA>.Instance.RecordEvent("adShow", evt);
@@ -129,7 +129,7 @@ public partial class PirateEventCreator : MonoBehaviour
 		if (!string.IsNullOrEmpty(data.EventName))
 		{
 			EventBuilder evt2 = new EventBuilder()
-				.AddParam("mansionLevel", GameManager.Instance.MansionLevel)
+				.AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
 				.AddParam("sessionCount", EventManager.Instance.SessionCount);
 			// This replaces evt2 with data built from the adShow builder, so the two fields set
 			// just above are not sent.
@@ -193,8 +193,8 @@ public partial class PirateEventCreator : MonoBehaviour
 		if ( null == GameDataManager.Instance ) return;
 		if ( null == GameManager.Instance ) return;
 
-		GameManager.Instance.PlayerStat_TotalPlayTime += RealTime.deltaTime;
-		GameManager.Instance.PlayerStat_TotalTimePlaySession += RealTime.deltaTime;
+		GameManager.Instance.LocalPlayerData.SetTotalPlayTime(GameManager.Instance.LocalPlayerData.GetTotalPlayTime() + RealTime.deltaTime);
+		GameManager.Instance.LocalPlayerData.SetSessionPlayTime(GameManager.Instance.LocalPlayerData.GetSessionPlayTime() + RealTime.deltaTime);
 		return;
 	}
 	#endregion
@@ -214,16 +214,16 @@ public partial class PirateEventCreator : MonoBehaviour
 		if ( LevelType.EVIL_PIRATE_CAMP == type )
 		{
 			EventBuilder evt = new EventBuilder()
-				.AddParam( "userLevel", GameManager.Instance.UserLevel )
-				.AddParam( "mansionLevel", GameManager.Instance.MansionLevel )
+				.AddParam( "userLevel", GameManager.Instance.GetPlayerLevel() )
+				.AddParam( "mansionLevel", GameManager.Instance.GetMansionLevel() )
 				.AddParam( "sessionCount", EventManager.Instance.SessionCount )
 				.AddParam( "missionName", Language.GetEnglishStringWithLocalizedString( GameManager.Instance.CurrentLevel.PlayerName, "Text" ) )
 				.AddParam( "missionID", RaidManager.Instance.GetAttackedColonyId() )
 				.AddParam( "isTutorial", false )
 				.AddParam( "totalTimeSinceStartup", ( int ) Time.realtimeSinceStartup )
 				.AddParam( "totalTimeSpent", ( int )GetTotalTimeSpentMinutes() )
-				.AddParam( "playerName", GameManager.Instance.PlayerName )
-				.AddParam( "notoriety", GameManager.Instance.Notoriety )
+				.AddParam( "playerName", GameManager.Instance.GetPlayerName() )
+				.AddParam( "notoriety", GameManager.Instance.GetTroopLevel() )
 				.AddParam( "deviceID", SystemInfo.deviceUniqueIdentifier )
 				.AddParam( "clientVersion", Singleton<DDNA>.Instance.ClientVersion );
 			Singleton< DDNA >.Instance.RecordEvent( "missionStarted", evt );
@@ -236,15 +236,15 @@ public partial class PirateEventCreator : MonoBehaviour
 			EventBuilder evt = new EventBuilder()
 				.AddParam( "totalTimeSpent", (int)GetTotalTimeSpentMinutes())
 				.AddParam( "totalTimeSinceStartup", ( int ) Time.realtimeSinceStartup )
-				.AddParam( "mansionLevel", GameManager.Instance.MansionLevel )
+				.AddParam( "mansionLevel", GameManager.Instance.GetMansionLevel() )
 				.AddParam( "sessionCount", EventManager.Instance.SessionCount )
-				.AddParam( "userLevel", GameManager.Instance.UserLevel )
+				.AddParam( "userLevel", GameManager.Instance.GetPlayerLevel() )
 				.AddParam( "defenderMansionLevel", defenderMansionLevel )
 				.AddParam( "opponentSkipped", opponentsSkipped )
 				.AddParam( "matchID", currentMatchId )
 				.AddParam( "matchName", GameManager.Instance.CurrentLevel.PlayerName )
-				.AddParam( "playerName", GameManager.Instance.PlayerName )
-				.AddParam( "notoriety", GameManager.Instance.Notoriety )
+				.AddParam( "playerName", GameManager.Instance.GetPlayerName() )
+				.AddParam( "notoriety", GameManager.Instance.GetTroopLevel() )
 				.AddParam( "deviceID", SystemInfo.deviceUniqueIdentifier )
 				.AddParam( "matchType", RaidManager.Instance._attackType.ToString() )
 				.AddParam( "clientVersion", Singleton<DDNA>.Instance.ClientVersion );
@@ -351,20 +351,20 @@ public partial class PirateEventCreator : MonoBehaviour
 
 		// Now the main part.
 		EventBuilder evt = new EventBuilder()
-			.AddParam( "userLevel", GameManager.Instance.UserLevel )
-			.AddParam( "mansionLevel", GameManager.Instance.MansionLevel )
+			.AddParam( "userLevel", GameManager.Instance.GetPlayerLevel() )
+			.AddParam( "mansionLevel", GameManager.Instance.GetMansionLevel() )
 			.AddParam( "clientVersion", Singleton<DDNA>.Instance.ClientVersion )
-			.AddParam( "rum", GameManager.Instance.CurrentRum )
-			.AddParam( "gold", GameManager.Instance.CurrentGold )
-			.AddParam( "pearls", GameManager.Instance.Pearls )
-			.AddParam( "skulls", GameManager.Instance.Skulls )
+			.AddParam( "rum", GameManager.Instance.LocalPlayerRumAmount() )
+			.AddParam( "gold", GameManager.Instance.LocalPlayerGoldAmount() )
+			.AddParam( "pearls", GameManager.Instance.GetPearls() )
+			.AddParam( "skulls", GameManager.Instance.GetSkullAmount() )
 			.AddParam( "transactionName", "SkullEconomy" )
 			.AddParam( "transactionType", "TRADE" )
 			.AddParam( "iapDone", IsFirstTimeEventDone( FirstTimeEvents.FirstPurchase ) )
 			.AddParam( "totalTimeSpent", ( int )GetTotalTimeSpentMinutes() )
 			.AddParam( "totalTimeSinceStartup", ( int ) Time.realtimeSinceStartup )
-			.AddParam( "playerName", GameManager.Instance.PlayerName )
-			.AddParam( "notoriety", GameManager.Instance.Notoriety )
+			.AddParam( "playerName", GameManager.Instance.GetPlayerName() )
+			.AddParam( "notoriety", GameManager.Instance.GetTroopLevel() )
 			.AddParam( "deviceID", SystemInfo.deviceUniqueIdentifier )
 			.AddParam( "productsReceived", receive)
 			.AddParam( "productsSpent", new ProductBuilder().AddVirtualCurrency( "SKULLS", "PREMIUM", skullsSpent ) );
@@ -564,7 +564,7 @@ public partial class PirateEventCreator : MonoBehaviour
 			.AddParam( "totalTimeSpent", ( int )GetTotalTimeSpentMinutes() )
 			.AddParam( "totalTimeSinceStartup", Mathf.RoundToInt( totalSeconds ) )
 			.AddParam( "clientVersion", Singleton<DDNA>.Instance.ClientVersion )
-			.AddParam( "playerName", GameManager.Instance.PlayerName )
+			.AddParam( "playerName", GameManager.Instance.GetPlayerName() )
 			.AddParam( "deviceID", SystemInfo.deviceUniqueIdentifier );
 		Singleton< DDNA >.Instance.RecordEvent( "tutorial_3", evt );
 
@@ -610,20 +610,20 @@ public partial class PirateEventCreator : MonoBehaviour
 			spent.AddVirtualCurrency( "SKULLS", "PREMIUM", skulls );
 
 		EventBuilder evt = new EventBuilder()
-			.AddParam( "userLevel", GameManager.Instance.UserLevel )
+			.AddParam( "userLevel", GameManager.Instance.GetPlayerLevel() )
 			.AddParam( "clientVersion", Singleton<DDNA>.Instance.ClientVersion )
-			.AddParam( "mansionLevel", GameManager.Instance.MansionLevel )
-			.AddParam( "rum", GameManager.Instance.CurrentRum )
-			.AddParam( "gold", GameManager.Instance.CurrentGold )
-			.AddParam( "pearls", GameManager.Instance.Pearls )
-			.AddParam( "skulls", GameManager.Instance.Skulls )
+			.AddParam( "mansionLevel", GameManager.Instance.GetMansionLevel() )
+			.AddParam( "rum", GameManager.Instance.LocalPlayerRumAmount() )
+			.AddParam( "gold", GameManager.Instance.LocalPlayerGoldAmount() )
+			.AddParam( "pearls", GameManager.Instance.GetPearls() )
+			.AddParam( "skulls", GameManager.Instance.GetSkullAmount() )
 			.AddParam( "transactionName", "Building upgrade started" )
 			.AddParam( "transactionType", "TRADE" )
 			.AddParam( "totalTimeSpent", ( int )GetTotalTimeSpentMinutes() )
 			.AddParam( "totalTimeSinceStartup", ( int ) Time.realtimeSinceStartup )
 			.AddParam( "iapDone", IsFirstTimeEventDone( FirstTimeEvents.FirstPurchase ) )
-			.AddParam( "playerName", GameManager.Instance.PlayerName )
-			.AddParam( "notoriety", GameManager.Instance.Notoriety )
+			.AddParam( "playerName", GameManager.Instance.GetPlayerName() )
+			.AddParam( "notoriety", GameManager.Instance.GetTroopLevel() )
 			.AddParam( "deviceID", SystemInfo.deviceUniqueIdentifier )
 			.AddParam( "sessionCount", EventManager.Instance.SessionCount )
 			.AddParam( "productsReceived", new ProductBuilder() )
@@ -657,19 +657,19 @@ public partial class PirateEventCreator : MonoBehaviour
 			refund.AddVirtualCurrency( "RUM", "GRIND", rum / 2 );
 
 		EventBuilder evt = new EventBuilder()
-			.AddParam( "userLevel", GameManager.Instance.UserLevel )
+			.AddParam( "userLevel", GameManager.Instance.GetPlayerLevel() )
 			.AddParam( "clientVersion", Singleton<DDNA>.Instance.ClientVersion )
-			.AddParam( "mansionLevel", GameManager.Instance.MansionLevel )
-			.AddParam( "rum", GameManager.Instance.CurrentRum )
-			.AddParam( "gold", GameManager.Instance.CurrentGold )
-			.AddParam( "pearls", GameManager.Instance.Pearls )
-			.AddParam( "skulls", GameManager.Instance.Skulls )
+			.AddParam( "mansionLevel", GameManager.Instance.GetMansionLevel() )
+			.AddParam( "rum", GameManager.Instance.LocalPlayerRumAmount() )
+			.AddParam( "gold", GameManager.Instance.LocalPlayerGoldAmount() )
+			.AddParam( "pearls", GameManager.Instance.GetPearls() )
+			.AddParam( "skulls", GameManager.Instance.GetSkullAmount() )
 			.AddParam( "transactionName", "Building upgrade canceled" )
 			.AddParam( "transactionType", "TRADE" )
 			.AddParam( "totalTimeSpent", ( int )GetTotalTimeSpentMinutes() )
 			.AddParam( "totalTimeSinceStartup", ( int ) Time.realtimeSinceStartup )
 			.AddParam( "iapDone", IsFirstTimeEventDone( FirstTimeEvents.FirstPurchase ) )
-			.AddParam( "playerName", GameManager.Instance.PlayerName )
+			.AddParam( "playerName", GameManager.Instance.GetPlayerName() )
 			.AddParam( "deviceID", SystemInfo.deviceUniqueIdentifier )
 			.AddParam( "sessionCount", EventManager.Instance.SessionCount )
 			.AddParam( "productsReceived", refund )

@@ -153,7 +153,7 @@ public class PlayerCard
 			this.damaged.Add(new Damage(type, amount));
 		if (upload)
 		{
-			PlayerPrefs.SetString("damagedCard_" + Name.ToString(), GetDamagedCards().print(false));
+			PlayerPrefs.SetString("damagedCard_" + Name.ToString(), GetDamagedCards().Print(false));
 			PlayerPrefs.Save();
 		}
 	}
@@ -175,7 +175,7 @@ public class PlayerCard
 			this.damaged.Add(new Damage(type, amount));
 		if (upload)
 		{
-			PlayerPrefs.SetString("damagedCard_" + Name.ToString(), GetDamagedCards().print(false));
+			PlayerPrefs.SetString("damagedCard_" + Name.ToString(), GetDamagedCards().Print(false));
 			PlayerPrefs.Save();
 		}
 	}

@@ -14,12 +14,12 @@ public class PlayerChatHandler : ChatHandler
 
 	protected override string GetRequestUrl()
 	{
-		return "/get_message/" + GameManager.Instance.GetMyFB();
+		return "/get_message/" + GameManager.Instance.GetPlayerId();
 	}
 
 	protected override string GetSendUrl()
 	{
-		return "/send_message/" + GameManager.Instance.GetMyFB();
+		return "/send_message/" + GameManager.Instance.GetPlayerId();
 	}
 
 	/// <summary>
@@ -60,7 +60,7 @@ public class PlayerChatHandler : ChatHandler
         
         Hashtable postData = new Hashtable(){
             { "message", NetworkManager.SanitizeText(NetworkManager.Instance.CensorText(ref msg)) },
-            { "name", GameManager.Instance.MyName },
+            { "name", GameManager.Instance.GetPlayerName() },
             { "receiver", OtherPlayer }
         };
         

@@ -2141,9 +2141,9 @@ public class PlayerData
 	}
 
 	/// <summary>
-	/// "brawl_lvl": the league the player brawls in.
+	/// "brawl_lvl": the league the player brawls in, -1 before one is assigned.
 	/// </summary>
-	private int brawlLvl = 0;
+	private int brawlLvl = -1;
 	internal int GetBrawlLvl()
 	{
 		return this.brawlLvl;
@@ -2758,4 +2758,29 @@ public class PlayerData
 	internal static bool ServerUseCDN;
 
 	internal static bool ServerUseCache;
+
+	/// <summary>
+	/// Pearls the player has gained and spent in total.
+	/// </summary>
+	private int gemsEarned = 0;
+	internal int GetGemsEarned()
+	{
+		return this.gemsEarned;
+	}
+
+	internal void SetGemsEarned(int value)
+	{
+		this.gemsEarned = value;
+	}
+
+	private int gemsSpent = 0;
+	internal int GetGemsSpent()
+	{
+		return this.gemsSpent;
+	}
+
+	internal void SetGemsSpent(int value)
+	{
+		this.gemsSpent = value;
+	}
 }

@@ -82,7 +82,7 @@ public class PlayerNaming : MonoBehaviour
         }
         if (nameLbl != null)
         {
-            nameLbl.text = GameManager.Instance.GetNameForTutorial();
+            nameLbl.text = GameManager.Instance.GetPlayerName();
         }
 
         if (header != null)
@@ -237,7 +237,7 @@ public class PlayerNaming : MonoBehaviour
         
         // Outside the tutorial, resubmitting the current name is treated like an unavailable one,
         // so no purchase is made for an unchanged name.
-        if (available && (availableName != GameManager.Instance.player.GetPlayerName() ||
+        if (available && (availableName != GameManager.Instance.LocalPlayerData.GetPlayerName() ||
                 IsTutorialState()))
         {
             if (!IsTutorialState())
@@ -251,7 +251,7 @@ public class PlayerNaming : MonoBehaviour
             }
             else
             {
-                GameManager.Instance.player.ChangePlayerName(availableName);
+                GameManager.Instance.LocalPlayerData.ChangePlayerName(availableName);
                 // The object is destroyed here but the lines below still run, because Destroy
                 // takes effect at the end of the frame.
                 Destroy(gameObject);

@@ -136,8 +136,8 @@ public class PlayerProfile : BaseTribePanel
 		if(MSGButton != null)
 			UIEventListener.Get(MSGButton).onClick += OnPlayerMessageButtonClicked;
 		
-		GameManager.PlayerFriendAdded +=UpdateInfoAfterFriendListChange;
-		GameManager.PlayerFriendRemoved +=UpdateInfoAfterFriendListChange;
+		GameManager.onFriendListChange +=UpdateInfoAfterFriendListChange;
+		GameManager.onFriendListChange +=UpdateInfoAfterFriendListChange;
 	}
 	
 	/// <summary>
@@ -170,8 +170,8 @@ public class PlayerProfile : BaseTribePanel
 		if(MSGButton != null)
 			UIEventListener.Get(MSGButton).onClick -= OnPlayerMessageButtonClicked;
 		
-		GameManager.PlayerFriendAdded -=UpdateInfoAfterFriendListChange;
-		GameManager.PlayerFriendRemoved -=UpdateInfoAfterFriendListChange;
+		GameManager.onFriendListChange -=UpdateInfoAfterFriendListChange;
+		GameManager.onFriendListChange -=UpdateInfoAfterFriendListChange;
 		HUDElement.ShowAllHudButtons();
 	}
 	
@@ -213,7 +213,7 @@ public class PlayerProfile : BaseTribePanel
 		
 		// Without managers or a tribe of our own there is nothing to ask. The info step counts as
 		// done so the panel can still open.
-		if(GameManager.Instance == null || NetworkManager.Instance == null || string.IsNullOrEmpty(GameManager.Instance.GetClanID()))
+		if(GameManager.Instance == null || NetworkManager.Instance == null || string.IsNullOrEmpty(GameManager.Instance.getTribeId()))
 		{
 			playerInfoLoaded = true;
 			LoadPlayerDataChecks();
@@ -230,7 +230,7 @@ public class PlayerProfile : BaseTribePanel
 			return;
 		}
 		// The response can arrive after the panel is gone.
-		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/is_invited/" + GameManager.Instance.GetClanID() + "/" + selectedPlayerId, null, delegate(string t) 
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/is_invited/" + GameManager.Instance.getTribeId() + "/" + selectedPlayerId, null, delegate(string t) 
 		                                                           {
 			//if no callback or the current panel is not synced with the panel that sent the request
 			if(this == null)
@@ -256,7 +256,7 @@ public class PlayerProfile : BaseTribePanel
 	{
 		if(this == null)
 			return;
-		if(GameManager.Instance != null && GameManager.Instance.IsPlayerAFriend(selectedPlayerId))
+		if(GameManager.Instance != null && GameManager.Instance.has_player_info(selectedPlayerId))
 		{
 			NGUITools.SetActive(pendingFriendRequest,false);
 			
@@ -272,7 +272,7 @@ public class PlayerProfile : BaseTribePanel
 		{
 			bool showInviteButton = false;
 			if(GameManager.Instance != null)
-				showInviteButton = GameManager.Instance.PlayerHasPendingRequest(selectedPlayerId);
+				showInviteButton = GameManager.Instance.HasLocalBattleWith(selectedPlayerId);
 			NGUITools.SetActive(pendingFriendRequest,showInviteButton);
 			
 			if(inviteFriendScript != null)
@@ -340,7 +340,7 @@ public class PlayerProfile : BaseTribePanel
 
 			// XP is shown relative to the current level. For example, 1500 total XP with 1000
 			// needed for this level and 2000 for the next gives 500 / 1000 and a half-filled bar.
-			int curXP = GameManager.Instance.GetXP() - GameManager.Instance.GetXPRequiredForCurrentLevel();
+			int curXP = GameManager.Instance.GetCurrentExperience() - GameManager.Instance.GetXPRequiredForCurrentLevel();
 			int maxXP = GameManager.Instance.GetXPRequiredForNextLevel() - GameManager.Instance.GetXPRequiredForCurrentLevel();
 			if(XPLabel != null)
 			{
@@ -375,7 +375,7 @@ public class PlayerProfile : BaseTribePanel
 		if(playerInviteButton)
 			NGUITools.SetActive(playerInviteButton, false);
 		
-		if(GameManager.Instance != null && GameManager.Instance.IsPlayerAFriend(selectedPlayerId))
+		if(GameManager.Instance != null && GameManager.Instance.has_player_info(selectedPlayerId))
 		{
 			NGUITools.SetActive(pendingFriendRequest,false);
 			
@@ -390,7 +390,7 @@ public class PlayerProfile : BaseTribePanel
 		{
 			bool showInviteButton = false;
 			if(GameManager.Instance != null)
-				showInviteButton = GameManager.Instance.PlayerHasPendingRequest(selectedPlayerId);
+				showInviteButton = GameManager.Instance.HasLocalBattleWith(selectedPlayerId);
 			NGUITools.SetActive(pendingFriendRequest, showInviteButton);
 			
 			if(inviteFriendScript != null)
@@ -424,7 +424,7 @@ public class PlayerProfile : BaseTribePanel
 			{
 				// Only in-game friends can be removed here. Facebook, Game Center and unknown
 				// friend types hide the remove button.
-				FriendType type = GameManager.Instance.GetFriendById(playerId).friendType;
+				FriendType type = GameManager.Instance.GetCachedPlayer(playerId).friendType;
 				switch(type)
 				{
 					case FriendType.UNKNOWN:
@@ -493,8 +493,8 @@ public class PlayerProfile : BaseTribePanel
 		if(playerClanSymbol != null)
 			playerClanSymbol.spriteName = "Emblem_symbol_1";		
 		
-		if(!string.IsNullOrEmpty(GameManager.Instance.GetClanID()))
-			NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(GameManager.Instance.GetClanID(), false, delegate(string t) 
+		if(!string.IsNullOrEmpty(GameManager.Instance.getTribeId()))
+			NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(GameManager.Instance.getTribeId(), false, delegate(string t) 
 		{																		
     		OnGangGetRequestForOwnId(t);																		
 		}));																	
@@ -698,7 +698,7 @@ public class PlayerProfile : BaseTribePanel
 					ownProfile = selectedPlayerId == GameManager.Instance.GetPlayerId();
 				// Promote, demote and kick need the viewed player to be in our tribe and not be
 				// us. The block below hides all three in every other case.
-				if(GameManager.Instance != null && gangId == GameManager.Instance.GetClanID() && !ownProfile)
+				if(GameManager.Instance != null && gangId == GameManager.Instance.getTribeId() && !ownProfile)
 				{
 					if(promoteButton)
 					{
@@ -741,7 +741,7 @@ public class PlayerProfile : BaseTribePanel
 						}
 					}
 				}
-				if(gangId != GameManager.Instance.GetClanID() || ownProfile)
+				if(gangId != GameManager.Instance.getTribeId() || ownProfile)
 				{
 					if(promoteButton)
 					{
@@ -862,9 +862,9 @@ public class PlayerProfile : BaseTribePanel
 		{
 			// Invites need a viewed player who is not us, a tribe id on the viewed player and a
 			// tribe of our own. Otherwise that step is marked done immediately.
-			if(selectedPlayerId != GameManager.Instance.GetPlayerId() && tribeId != string.Empty && GameManager.Instance.GetClanID() != string.Empty)
+			if(selectedPlayerId != GameManager.Instance.GetPlayerId() && tribeId != string.Empty && GameManager.Instance.getTribeId() != string.Empty)
 			{
-				NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(GameManager.Instance.GetClanID(), true, delegate(string text) 
+				NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(GameManager.Instance.getTribeId(), true, delegate(string text) 
   				{																		
 		     		//if no callback or the current panel is not synced with the panel that sent the request
 	    			if(this == null)
@@ -875,7 +875,7 @@ public class PlayerProfile : BaseTribePanel
 					playerRole = BaseTribePanel.TribeRole.UNKNOWN;
 					if(GameManager.Instance != null)
 					{
-						if(GameManager.Instance.GetClanID() != null && GameManager.Instance.GetClanID() != string.Empty)
+						if(GameManager.Instance.getTribeId() != null && GameManager.Instance.getTribeId() != string.Empty)
 						{
 							minNotorietyForApplication = (dataJson.HasField("apply_notority_req") == false ? 0 : (int)dataJson["apply_notority_req"].n);
 							provateName = GetString(dataJson, "name");
@@ -1087,7 +1087,7 @@ public class PlayerProfile : BaseTribePanel
 		bool ownProfile = false;
 		if(GameManager.Instance != null)
 			ownProfile = selectedPlayerId == GameManager.Instance.GetPlayerId();
-		if(GameManager.Instance != null && tribeId == GameManager.Instance.GetClanID() && !ownProfile)
+		if(GameManager.Instance != null && tribeId == GameManager.Instance.getTribeId() && !ownProfile)
 		{
 			if(promoteButton)
 			{
@@ -1127,7 +1127,7 @@ public class PlayerProfile : BaseTribePanel
 				}
 			}
 		}
-		if(tribeId != GameManager.Instance.GetClanID() || ownProfile)
+		if(tribeId != GameManager.Instance.getTribeId() || ownProfile)
 		{
 			if(promoteButton)
 			{
@@ -1162,7 +1162,7 @@ public class PlayerProfile : BaseTribePanel
 		playerRole = BaseTribePanel.TribeRole.UNKNOWN;
 		if(GameManager.Instance != null)
 		{
-			if(GameManager.Instance.GetClanID() != null && GameManager.Instance.GetClanID() != string.Empty)
+			if(GameManager.Instance.getTribeId() != null && GameManager.Instance.getTribeId() != string.Empty)
 			{
 				// A missing requirement means no notoriety threshold.
 				minNotorietyForApplication = (dataJson.HasField("apply_notority_req") == false ? 0 : (int)dataJson["apply_notority_req"].n);
@@ -1225,7 +1225,7 @@ public class PlayerProfile : BaseTribePanel
 		if(applicantHasEnoughNotoriety && playerHasStronghold)
 		{
 			string playerId = selectedPlayerId;
-			string tribeId = GameManager.Instance.GetClanID();
+			string tribeId = GameManager.Instance.getTribeId();
 
 			string title = Language.Get("INVITE_SEND_TITLE", "Text");
 			string mainText = Language.Get("INVITE_SEND_TEXT", "Text").Replace("{X}", applicantName).Replace("{Y}", provateName);

@@ -4,7 +4,7 @@ internal sealed class PlayersRequest : NetworkRequest
 {
     internal PlayersRequest(System.Action<string> _onReceived = null, Hashtable _data = null, bool _override = false)
     {
-        Endpoint = "/players/" + GameManager.Instance.flm();
+        Endpoint = "/players/" + GameManager.Instance.GetPlayerId();
         Parameters = _data;
         Silent = _override;
         Callback += _onReceived;

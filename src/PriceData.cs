@@ -97,7 +97,7 @@ public class PriceData
 			case InGameCurrency.SKULLS:
 				if (includePremium)
 				{
-					GameManager.Instance.Skulls = GameManager.Instance.Skulls + amount;
+					GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() + amount);
 				}
 				break;
 			case InGameCurrency.PEARLS:
@@ -128,13 +128,13 @@ public class PriceData
 			switch (currency)
 			{
 			case InGameCurrency.GOLD:
-				balance = GameManager.Instance.GetGold();
+				balance = GameManager.Instance.LocalPlayerGoldAmount();
 				break;
 			case InGameCurrency.RUM:
-				balance = GameManager.Instance.GetRum();
+				balance = GameManager.Instance.LocalPlayerRumAmount();
 				break;
 			case InGameCurrency.SKULLS:
-				balance = GameManager.Instance.GetSkulls();
+				balance = GameManager.Instance.GetSkullAmount();
 				break;
 			case InGameCurrency.PEARLS:
 				balance = GameManager.Instance.GetPearls();

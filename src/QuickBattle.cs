@@ -21,7 +21,7 @@ public class QuickBattle : MonoBehaviour
 		}
 		// A positive interval means the immunity end time has already passed, so the warning
 		// dialog shows only when that time is in the past.
-		TimeSpan interval = GameManager.Instance.NetTimeNow - GameManager.Instance.GetLocalPlayerImmunityEndTime();
+		TimeSpan interval = GameManager.Instance.NetTimeNow - GameManager.Instance.LocalPlayerData.GetShieldEndTimeSeconds();
 		if (interval > TimeSpan.Zero)
 		{
 			string caption = Language.Get("IMMUNITY_WARNING_TITLE", "Text");
@@ -60,7 +60,7 @@ public class QuickBattle : MonoBehaviour
 		}
 		if (NetworkManager.Instance && GameManager.Instance)
 		{
-			NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/target/" + GameManager.Instance.SelfID, null, delegate(string resultStr)
+			NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/target/" + GameManager.Instance.GetPlayerId(), null, delegate(string resultStr)
 			{
 				// Unity overrides == so a destroyed component compares equal to null; the reply
 				// can arrive after this button is gone.
@@ -125,7 +125,7 @@ public class QuickBattle : MonoBehaviour
 		GUIManager.Instance.HideCurrentInGamePanel();
 		GUIManager.Instance.ShowLoadingScreen();
 		RaidManager.Instance._attackType = RaidManager.AttackType.REGULAR_PVP_BATTLE;
-		GameManager.Instance.JoinLevel(this._sceneName, LevelType.FRIEND_STRONGHOLD, this._targetId, this._targetName);
+		GameManager.Instance.LoadLevel(this._sceneName, LevelType.FRIEND_STRONGHOLD, this._targetId, this._targetName);
 		MissionManager.Instance.IncStat(MissionManager.StatsTypes.PLAYERS_VISITED, 1);
 		PirateEventCreator.SendEvent("Button clicked", string.Empty, "Quick battle", "Button", 0.0);
 	}

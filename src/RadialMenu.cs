@@ -243,7 +243,7 @@ public class RadialMenu : MonoBehaviour
         {
             if (m_SelectedBuilding.buildingType == eBuildingType.SPECIAL_SHOP)
             {
-                nameLabel.text = Language.Get(GameManager.Instance.EventID.ToString().ToUpper() + "_BUILDING_TITLE", "Events");
+                nameLabel.text = Language.Get(GameManager.Instance.specialEventType.ToString().ToUpper() + "_BUILDING_TITLE", "Events");
             }
             else
             {
@@ -270,7 +270,7 @@ public class RadialMenu : MonoBehaviour
                 // shows division 1.
                 if (GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD)
                 {
-                    int div = GameManager.Instance.PlayerDivision + 1;
+                    int div = GameManager.Instance.LocalPlayerData.GetBrawlLvl() + 1;
                     if (div <= 1) div = 1;
                     levelLabel.text = Language.Get("DIVISION_" + div + "_NAME", "Text");
                 }
@@ -1315,11 +1315,11 @@ public class RadialMenu : MonoBehaviour
             if (unlockedUnits.Count >= 3)
             {
                 NGUITools.SetActive(unitButton1, true);
-                SetUnitButtonProperties(unlockedUnits[0], unitButton1, buildingCanHealCards && m_SelectedBuilding.Level >= BuildingManager.Instance.GetLevelUnitLock(m_SelectedBuilding.buildingType, unlockedUnits[0]));
+                SetUnitButtonProperties(unlockedUnits[0], unitButton1, buildingCanHealCards && m_SelectedBuilding.Level >= BuildingManager.Instance.GetBuildingMinimumLevelFor(m_SelectedBuilding.buildingType, unlockedUnits[0]));
                 NGUITools.SetActive(unitButton2, true);
-                SetUnitButtonProperties(unlockedUnits[1], unitButton2, buildingCanHealCards && m_SelectedBuilding.Level >= BuildingManager.Instance.GetLevelUnitLock(m_SelectedBuilding.buildingType, unlockedUnits[1]));
+                SetUnitButtonProperties(unlockedUnits[1], unitButton2, buildingCanHealCards && m_SelectedBuilding.Level >= BuildingManager.Instance.GetBuildingMinimumLevelFor(m_SelectedBuilding.buildingType, unlockedUnits[1]));
                 NGUITools.SetActive(unitButton3, true);
-                SetUnitButtonProperties(unlockedUnits[2], unitButton3, buildingCanHealCards && m_SelectedBuilding.Level >= BuildingManager.Instance.GetLevelUnitLock(m_SelectedBuilding.buildingType, unlockedUnits[2]));
+                SetUnitButtonProperties(unlockedUnits[2], unitButton3, buildingCanHealCards && m_SelectedBuilding.Level >= BuildingManager.Instance.GetBuildingMinimumLevelFor(m_SelectedBuilding.buildingType, unlockedUnits[2]));
                 SetUnitCount(unitButton1);
                 SetUnitCount(unitButton2);
                 SetUnitCount(unitButton3);
@@ -1607,7 +1607,7 @@ public class RadialMenu : MonoBehaviour
             {
                 // Only units whose unlock level equals the next level count, and only the first
                 // one's card is shown.
-                if (BuildingManager.Instance.GetLevelUnitLock(m_SelectedBuilding.buildingType, h) == nextLevel)
+                if (BuildingManager.Instance.GetBuildingMinimumLevelFor(m_SelectedBuilding.buildingType, h) == nextLevel)
                 {
                     unitsNextLevel.Add(h);
                 }
@@ -1975,7 +1975,7 @@ public class RadialMenu : MonoBehaviour
             {
                 // Half the consumable upgrade cost is refunded, rounded down; 75 rum refunds 37.
                 int rumRefund = Mathf.FloorToInt(powerUp.upgradeCost * 0.5f);
-                int availablerum = GameManager.Instance.GetMaxRum() - GameManager.Instance.GetCurrentRum();
+                int availablerum = GameManager.Instance.GetFreeRumSpace() - GameManager.Instance.LocalPlayerRumAmount();
                 string text = Language.Get("UI_CONFIRM_CANCEL_MESSAGE_RUM", "Text").Replace("{X}", rumRefund.ToString());
                 // The storage warning is added when the refund exceeds free space.
                 if (rumRefund > availablerum)
@@ -2021,8 +2021,8 @@ public class RadialMenu : MonoBehaviour
                 rumRefund = Mathf.FloorToInt(rumRefund * 0.5f);
                 goldRefund = Mathf.FloorToInt(goldRefund * 0.5f);
 
-                int availableRum = GameManager.Instance.GetMaxRum() - GameManager.Instance.GetCurrentRum();
-                int availableGold = GameManager.Instance.GetMaxGold() - GameManager.Instance.GetCurrentGold();
+                int availableRum = GameManager.Instance.GetFreeRumSpace() - GameManager.Instance.LocalPlayerRumAmount();
+                int availableGold = GameManager.Instance.GetFreeGoldSpace() - GameManager.Instance.LocalPlayerGoldAmount();
                 string text = string.Empty;
                 if (rumRefund > 0)
                 {
@@ -2050,7 +2050,7 @@ public class RadialMenu : MonoBehaviour
             return;
         }
 
-        BuildingManager.Instance.OnCancel(m_SelectedBuilding, OnCancelConfirmed);
+        BuildingManager.Instance.ShowCancelUpgradeDialog(m_SelectedBuilding, OnCancelConfirmed);
     }
 
     /// <summary>
@@ -2115,7 +2115,7 @@ public class RadialMenu : MonoBehaviour
                     // A building with both kinds uses the gold boost. The shown rate is the base
                     // times the boost, truncated, and coloured by whether the boost is above,
                     // below or at 1.
-                    float boost = m_SelectedBuilding.HasGoldProduction() ? GameManager.Instance.goldBoost : GameManager.Instance.rumBoost;
+                    float boost = m_SelectedBuilding.HasGoldProduction() ? GameManager.Instance.GetGoldMultiplier() : GameManager.Instance.GetRumMultiplier();
                     productionSpeed = productionSpeed * boost;
 
                     string boostColor = boost > 1f ? buffColor : boost < 1f ? nerfColor : normalColor;

@@ -275,7 +275,7 @@ public partial class RaidCamp : MonoBehaviour
 			yield break;
 		}
 		int price = mission.Price;
-		int rum = GameManager.Instance.GetRum();
+		int rum = GameManager.Instance.LocalPlayerRumAmount();
 		if (rum < price)
 		{
 			// Offers to make up the shortfall and waits until that dialog closes before checking
@@ -291,7 +291,7 @@ public partial class RaidCamp : MonoBehaviour
 			}
 		}
 		// Read again because the player may have bought rum in the dialog.
-		rum = GameManager.Instance.GetRum();
+		rum = GameManager.Instance.LocalPlayerRumAmount();
 		if (rum < price)
 		{
 			string message = Language.Get("ERROR_OUT_OF_RUM", "Errors");

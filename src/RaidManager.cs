@@ -510,7 +510,7 @@ public class RaidManager : MonoBehaviour
 		
 		if(GameManager.Instance != null)
 		{
-			currentColonyData = GameManager.Instance.Colonies.Find(x => x.ColonyId == colonyId);		
+			currentColonyData = GameManager.Instance.GetColonies().Find(x => x.ColonyId == colonyId);		
 		}
 	}
 	
@@ -690,7 +690,7 @@ public class RaidManager : MonoBehaviour
 	private void CalculatePirateConsumableConstraints(List<Building> raidableBuildings)
 	{
 		NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(GameManager.Instance.CurrentLevel.PlayerId, false, Callback_AvailableConsumables));
-		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/available_glory/" + GameManager.Instance.CurrentPlayerId + "/" + GameManager.Instance.CurrentLevel.PlayerId, null, Callback_AvailableGlories, false, 0));
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/available_glory/" + GameManager.Instance.GetPlayerId() + "/" + GameManager.Instance.CurrentLevel.PlayerId, null, Callback_AvailableGlories, false, 0));
 		
 		Building[] buildings = FindObjectsOfType(typeof(Building)) as Building[];
 		
@@ -713,10 +713,10 @@ public class RaidManager : MonoBehaviour
         
 		if (BuffManager.Instance)
 		{
-			stashMultiplier = 1 / BuffManager.Instance.GetBuffMultiplier(true, BuffID.HIDDEN_STASH);
+			stashMultiplier = 1 / BuffManager.Instance.GetBuffValue(true, BuffID.HIDDEN_STASH);
 			if (GameManager.Instance.CurrentLevel.LevelType == LevelType.ENEMY_STRONGHOLD)
 			{
-				stashMultiplier *= BuffManager.Instance.GetBuffMultiplier(false, BuffID.HIDDEN_STASH);
+				stashMultiplier *= BuffManager.Instance.GetBuffValue(false, BuffID.HIDDEN_STASH);
 			}
 			
 		}
@@ -935,7 +935,7 @@ public class RaidManager : MonoBehaviour
 			SquadManager.Instance.ClearRetreat();
 		}
 		
-		if (GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.CurrentPlayerId)
+		if (GameManager.Instance.CurrentLevel.PlayerId == GameManager.Instance.GetPlayerId())
 		{
 			foreach (var pair in spawnedUnits)
 			{
@@ -1114,11 +1114,11 @@ public class RaidManager : MonoBehaviour
 			o0.AddField("go", goldLooted);
 			o0.AddField("sh", shieldEarned);
 			o0.AddField("key", GeneralTools.CalculateMD5Hash(
-				GameManager.Instance.CurrentPlayerId + "vs" + GameManager.Instance.CurrentLevel.PlayerId + rumLooted + goldLooted + shieldEarned));
+				GameManager.Instance.GetPlayerId() + "vs" + GameManager.Instance.CurrentLevel.PlayerId + rumLooted + goldLooted + shieldEarned));
 			
 			Hashtable postData = new Hashtable();
 			postData.Add("data", o0.Print(false));
-			NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/afterattack/" + GameManager.Instance.CurrentPlayerId, postData, null, false, 0));
+			NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/afterattack/" + GameManager.Instance.GetPlayerId(), postData, null, false, 0));
 			string reason = "Lost in battle";
 			string victimId = GameManager.Instance.CurrentLevel.PlayerId;
 			PirateEventCreator.ResourcesLost(reason, victimId, enemyMansionLevel, goldLooted, rumLooted);
@@ -1126,8 +1126,8 @@ public class RaidManager : MonoBehaviour
 			if (RaidManager.Instance._attackType == AttackType.BRAWL_MATCH)
 			{
 				JSONObject json = new JSONObject(JSONObject.Type.OBJECT);
-				json.AddField("league_id", GameManager.Instance.BattleLeagueId);
-				json.AddField("brawl_nr", GameManager.Instance.BrawlNr);
+				json.AddField("league_id", GameManager.Instance.LocalPlayerData.GetBrawlLvl());
+				json.AddField("brawl_nr", GameManager.Instance.LocalPlayerData.GetBrawlNr());
 				switch(GetEarnedStars())
 				{
 				case 1:
@@ -1188,7 +1188,7 @@ public class RaidManager : MonoBehaviour
 		GameManager.Instance.AddRum(rumTotal, false);
 		MissionManager.Instance.IncStat(MissionManager.StatsTypes.RUM_LOOTED, rumTotal);
 		
-		GameManager.Instance.Skulls += skullsLooted;
+		GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() + skullsLooted);
 		
 		PirateEventCreator.ConsumablesUsed();
 		PirateEventCreator.BattleResult(IsWin());
@@ -1433,7 +1433,7 @@ public class RaidManager : MonoBehaviour
 		}
 		else 
 		{
-			GameManager.Instance.SaveColony(currentColonyData);
+			GameManager.Instance.PostNewStateOfColonyData(currentColonyData);
 		}
 	}
 	
@@ -1452,7 +1452,7 @@ public class RaidManager : MonoBehaviour
 		
 		currentColonyData.Tries = 1;
 		
-		GameManager.Instance.SaveColony(currentColonyData);
+		GameManager.Instance.PostNewStateOfColonyData(currentColonyData);
 	}
 	
 	internal int GetEarnedStars()
@@ -1480,7 +1480,7 @@ public class RaidManager : MonoBehaviour
 			return;
 		}
 		
-		if (GameManager.Instance.CurrentPlayerId == GameManager.Instance.CurrentLevel.PlayerId) 
+		if (GameManager.Instance.GetPlayerId() == GameManager.Instance.CurrentLevel.PlayerId) 
 		{
 			return;
 		}
@@ -1488,7 +1488,7 @@ public class RaidManager : MonoBehaviour
 		int earnedStarsBattle = Instance.GetEarnedStars();
 		
 		JSONObject o = new JSONObject(JSONObject.Type.OBJECT);
-		o.AddField("attacker", GameManager.Instance.CurrentPlayerId);
+		o.AddField("attacker", GameManager.Instance.GetPlayerId());
 		o.AddField("defender", GameManager.Instance.CurrentLevel.PlayerId);
 		o.AddField("percent", Instance.GetDestructionPercentage()/100f);
 		o.AddField("main_building", Instance.IsConquerAchieved());
@@ -1535,13 +1535,13 @@ public class RaidManager : MonoBehaviour
 		
 		if (notoJson.HasField("notoriety"))
 		{
-			GameManager.Instance.SetNotoriety((int)notoJson["notoriety"].n);
+			GameManager.Instance.SetTroopLevel((int)notoJson["notoriety"].n);
 		}
 		
 		if (notoJson.HasField("notoriety") && notoJson.HasField("notoriety_gained") )
 		{
 			int notoGained = (int)(notoJson["notoriety"].n - notoJson["notoriety_gained"].n);
-			notorietyForAttack = GameManager.Instance.Notoriety - notoGained;
+			notorietyForAttack = GameManager.Instance.GetTroopLevel() - notoGained;
 		}
 		
 		int skullReward = 0;
@@ -1564,7 +1564,7 @@ public class RaidManager : MonoBehaviour
 		
 		JSONObject o = new JSONObject(JSONObject.Type.OBJECT);
 
-		o.AddField("attacker", GameManager.Instance.CurrentPlayerId);
+		o.AddField("attacker", GameManager.Instance.GetPlayerId());
 		o.AddField("defender", GameManager.Instance.CurrentLevel.PlayerId);
 		o.AddField("percent", Instance.GetDestructionPercentage());
 		o.AddField("notoriety", notoriety4Attack);
@@ -1624,12 +1624,12 @@ public class RaidManager : MonoBehaviour
 		if (replayId.Length > 5)
 		{
 			JSONObject o0 = new JSONObject(JSONObject.Type.OBJECT);
-			o0.AddField("attacker", GameManager.Instance.CurrentPlayerId);
+			o0.AddField("attacker", GameManager.Instance.GetPlayerId());
 			o0.AddField("attackId", lastAttackId);
 			o0.AddField("replayId", replayId);
 			Hashtable postData = new Hashtable();
 			postData.Add("data", o0.Print(false));
-			NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/attachreplay/"+ GameManager.Instance.CurrentPlayerId, postData, null, false, 0));
+			NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/attachreplay/"+ GameManager.Instance.GetPlayerId(), postData, null, false, 0));
 		}
 	}
 	
@@ -1717,7 +1717,7 @@ public class RaidManager : MonoBehaviour
 		GameManager.Instance.AddGold(goldBonus, false);
 		GameManager.Instance.AddRum(rumBonus, false);
 		hasBeenShown = true;
-		GameManager.Instance.AddGems(gemsBonus, GameManager.PremiumResourceYieldType.BATTLE_AD);
+		GameManager.Instance.ChangePearls(gemsBonus, GameManager.PearlSource.AD_REWARD);
 
         onBattleAdSeen(goldBonus, rumBonus, gemsBonus);
 	}

@@ -10,7 +10,7 @@ public class RaidPveDailyMission : BaseQuest
 			}
 			// Progress is 1 if the level was ever completed, else 0, and is recomputed on every
 			// read.
-			int num = ((!GameManager.Instance.IsLevelCompleted(LevelId)) ? 0 : 1);
+			int num = ((!GameManager.Instance.IsColonyConquered(LevelId)) ? 0 : 1);
 			if (_progress != num)
 			{
 				_progress = num;

@@ -72,7 +72,7 @@ public class RandomBattleMenu : MonoBehaviour
 
     IEnumerator DeductResourcesForNextOpponent()
     {
-		int availableRum = GameManager.Instance.getPlayerRum();
+		int availableRum = GameManager.Instance.LocalPlayerRumAmount();
 		if(availableRum < priceForNext)
 		{
 			UIPanel panel = GUIManager.Instance.ShowNotEnoughResourcesDialog(0, (priceForNext - availableRum));
@@ -86,7 +86,7 @@ public class RandomBattleMenu : MonoBehaviour
 			}
 		}
 		
-		availableRum = GameManager.Instance.getPlayerRum();
+		availableRum = GameManager.Instance.LocalPlayerRumAmount();
 		if(availableRum < priceForNext)
 		{
 			string s = Language.Get("ERROR_OUT_OF_RUM", "Errors");
@@ -95,7 +95,7 @@ public class RandomBattleMenu : MonoBehaviour
 			yield break; //Stop. Can't afford it.
 		}
 
-		GameManager.Instance.setPlayerRum(priceForNext);	//Deduct resources
+		GameManager.Instance.RemoveRum(priceForNext);	//Deduct resources
 
 		//Reset panels to loading
 		RequestTarget();
@@ -611,8 +611,8 @@ public class RandomBattleMenu : MonoBehaviour
         SetLabel(_notAvailableTitle, Language.Get("LIGHTHOUSE_NEEDED_TITLE", "Sheet1"));
         SetLabel(_notAvailableText, Language.Get("LIGHTHOUSE_NEEDED_RANDOMBATTLE", "Sheet1"));
 
-        SetLabel(_playerName, GameManager.Instance.getPlayerName());
-        SetLabel(_playerNotoriety, GameManager.Instance.getPlayerNotoriety().ToString());
+        SetLabel(_playerName, GameManager.Instance.GetPlayerName());
+        SetLabel(_playerNotoriety, GameManager.Instance.GetTroopLevel().ToString());
 
         bool hasLighthouse = BuildingManager.Instance.HasLighthouse();
 		

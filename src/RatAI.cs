@@ -178,9 +178,9 @@ public class RatAI : TappableAnimal
 		{
 			if (StatType == MissionManager.StatsTypes.RATS_POPPED)
 			{
-				GameManager.Instance.RewardEvent(RewardEventTypes.RAT, 0);
+				GameManager.Instance.AddReward(RewardEventTypes.RAT, 0);
 			}
-			GUIManager.Instance.ShowCollectMessage3D(GameManager.Instance.PearlPickup, "PearlShop_Pearl_Currency", cachedTransform.position, Color.white, string.Empty, true);
+			GUIManager.Instance.ShowCollectMessage3D(GameManager.Instance.pearlPerRat, "PearlShop_Pearl_Currency", cachedTransform.position, Color.white, string.Empty, true);
 			base.OnPress();
 		}
 	}

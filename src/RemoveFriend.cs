@@ -48,7 +48,7 @@ public class RemoveFriend : MonoBehaviour
 	{
 		if ((bool)GameManager.Instance)
 		{
-			GameManager.Instance.FriendManagerRemoveFriend(removeUserId);
+			GameManager.Instance.RemoveOpponent(removeUserId);
 		}
 		// The list refresh runs after the removal request, even if GameManager is missing.
 		if (RefreshCallback != null)

@@ -61,8 +61,8 @@ public class ReplayManager : MonoBehaviour
 	internal void NewRecording()
 	{
 		m_RecordForUpload = new ReplayRecord();
-		m_RecordForUpload.m_AttackerId = GameManager.Instance.Id();
-		m_RecordForUpload.m_AttackerName = GameManager.Instance.GenericName();
+		m_RecordForUpload.m_AttackerId = GameManager.Instance.GetPlayerId();
+		m_RecordForUpload.m_AttackerName = GameManager.Instance.GetPlayerName();
 		m_RecordForUpload.m_VictimId = GameManager.Instance.CurrentLevel.PlayerId;
 		m_RecordForUpload.m_VictimName = GameManager.Instance.CurrentLevel.PlayerName;
 		m_RecordForUpload.m_SceneName = BuildScenes.Instance.GetSceneNameByID(GameManager.Instance.CurrentLevel.LevelIdx);
@@ -159,7 +159,7 @@ public class ReplayManager : MonoBehaviour
 		if (NetworkManager.ReplaysEnabled)
 		{
 			NetworkManager instance = NetworkManager.Instance;
-			string text = "/replay/" + GameManager.Instance.Id();
+			string text = "/replay/" + GameManager.Instance.GetPlayerId();
 			Hashtable hashtable = new Hashtable();
 			hashtable.Add("data", jSONObject.Print());
 			instance.PutRequest(new NetworkRequest(text, hashtable, OnReplayPosted, false, 0));

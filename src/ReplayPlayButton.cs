@@ -18,7 +18,7 @@ public class ReplayPlayButton : MonoBehaviour
 	{
 		if (ReplayManager.Instance.IsReplaying())
 		{
-			GameManager.Instance.TogglePause();
+			GameManager.Instance.pauseTimeScale();
 		}
 		UpdateLabel();
 	}

@@ -14,7 +14,7 @@ public class ReplaySpeedButton : MonoBehaviour
   {
     if (ReplayManager.Instance.IsReplaying())
     {
-      GameManager.Instance.ToggleSpeedMultiplier();
+      GameManager.Instance.increaseTimeScale();
     }
     UpdateLabel();
   }
@@ -25,6 +25,6 @@ public class ReplaySpeedButton : MonoBehaviour
   /// </summary>
   public void UpdateLabel()
   {
-    m_SpeedLabel.text = "X" + (GameManager.Instance.getReplaySpeedMulti() > 0 ? GameManager.Instance.getReplaySpeedMulti() : GameManager.Instance.m_SpeedMultiplier);
+    m_SpeedLabel.text = "X" + (GameManager.Instance.GetTimeScale() > 0 ? GameManager.Instance.GetTimeScale() : GameManager.Instance.backupTimeScale);
   }
 }

@@ -29,7 +29,7 @@ public class ReturnHome : MonoBehaviour
         // closes and the player stays in the current level.
         if (!string.IsNullOrEmpty(currentMapString) && currentMapString.Length > 2)
         {
-            GameManager.Instance.TravelTo("Stronghold_Var_01", LevelType.PLAYER_STRONGHOLD, currentMapString, string.Empty);
+            GameManager.Instance.LoadLevel("Stronghold_Var_01", LevelType.PLAYER_STRONGHOLD, currentMapString, string.Empty);
         }
         
         if (AudioManager.sharedInstance)

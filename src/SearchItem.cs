@@ -70,7 +70,7 @@ public class SearchItem : MonoBehaviour
 		// hidden.
 		if (GameManager.Instance)
 		{
-			var type = GameManager.Instance.PlayerDataFromCache(_pid).friendType;
+			var type = GameManager.Instance.GetCachedPlayer(_pid).friendType;
 			switch (type)
 			{
 				case FriendType.UNKNOWN:
@@ -114,7 +114,7 @@ public class SearchItem : MonoBehaviour
 			case FriendStatus.ADD:
 				// A request already pending to this player blocks a second one, even though the
 				// button still shows ADD.
-				if (GameManager.Instance != null && GameManager.Instance.HasPendingInGameRequestTo(_pid))
+				if (GameManager.Instance != null && GameManager.Instance.HasLocalBattleWith(_pid))
 					return;
 				
 				var title = Language.Get("UI_TITLE_FRIEND_REQUEST").ToUpper();
@@ -142,7 +142,7 @@ public class SearchItem : MonoBehaviour
 	{   
 		if (GameManager.Instance)
 		{
-			GameManager.Instance.RemoveLocalFriend(_pid);
+			GameManager.Instance.RemoveOpponent(_pid);
 			// The button goes back to ADD only when the local removal ran.
 			Status = FriendStatus.ADD;
 		}
@@ -153,7 +153,7 @@ public class SearchItem : MonoBehaviour
 		if (_pid != string.Empty
             && GameManager.Instance != null)
 		{
-            GameManager.Instance.SendFriendRequest(_pid, requestMessage);
+            GameManager.Instance.AddFriend(_pid, requestMessage);
 		}
 
         var message = Language.Get("FRIEND_REQUEST_SENT");

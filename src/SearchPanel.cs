@@ -164,7 +164,7 @@ public class SearchPanel : BaseTribePanel
         if (_averageGloryInputLabel && _averageGloryInput && GameManager.Instance)
         {
             // Starts the glory filter at the player's own glory.
-            _averageGloryInput.value = _averageGloryInputLabel.text = GameManager.Instance.getGlory().ToString();
+            _averageGloryInput.value = _averageGloryInputLabel.text = GameManager.Instance.GetTroopLevel().ToString();
         }
 
         ChangeAverageGlory();
@@ -452,7 +452,7 @@ public class SearchPanel : BaseTribePanel
                     return;
                 }
 
-                m_SearchId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/player_search/" + GameManager.Instance.GetPlayerID(), 
+                m_SearchId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/player_search/" + GameManager.Instance.GetPlayerId(), 
                                                new Hashtable { { "name", m_SearchName } }, 
                                                (resp) =>
                     {
@@ -635,7 +635,7 @@ public class SearchPanel : BaseTribePanel
                 int ii = 0;
                 bool hasLastTribe = false;
                 // A player already in a crew gets only the info button, never quick join.
-                if (!string.IsNullOrEmpty(GameManager.Instance.GetTribe()))
+                if (!string.IsNullOrEmpty(GameManager.Instance.getTribeId()))
                 {
                     hasLastTribe = true;
                 }
@@ -717,7 +717,7 @@ public class SearchPanel : BaseTribePanel
                     NGUITools.SetActive(s._gangObject, false);
                     NGUITools.SetActive(s._playerObject, true);
                     s.SetPlayerId(result.playerId);
-                    s.IsSelf(result.playerId == GameManager.Instance.GetPlayerID());
+                    s.IsSelf(result.playerId == GameManager.Instance.GetPlayerId());
                     if (go != null)
                     {
                         ii++;
@@ -787,7 +787,7 @@ public class SearchPanel : BaseTribePanel
             itemlogo.SetID(p_Result.tribeId, true);
         }
 
-        bool self = p_Result.playerId == GameManager.Instance.GetPlayerID();
+        bool self = p_Result.playerId == GameManager.Instance.GetPlayerId();
         if (item.BGGrey)
         {
             NGUITools.SetActive(item.BGGrey, !self);
@@ -858,7 +858,7 @@ public class SearchPanel : BaseTribePanel
 
 		JSONObject param = new JSONObject(JSONObject.Type.OBJECT);
 		param.AddField("action", "fastjoin");
-		param.AddField("playerid", GameManager.Instance.GetPlayerID());
+		param.AddField("playerid", GameManager.Instance.GetPlayerId());
 		if(NetworkManager.Instance) {
 			NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(item.TribeId,
 			                                            new Hashtable { { "data", param.Print() } }, 
@@ -889,9 +889,9 @@ public class SearchPanel : BaseTribePanel
 		var js = new JSONObject(resp);
 		if(js["tribe"] != null) {
 			tribeID = js["tribe"].str;
-			if(GameManager.Instance.GetTribe() != tribeID)
+			if(GameManager.Instance.getTribeId() != tribeID)
             {
-				GameManager.Instance.SetTribe(tribeID);
+				GameManager.Instance.setTribeId(tribeID);
             }
         }
 

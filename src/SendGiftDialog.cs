@@ -39,7 +39,7 @@ public class SendGiftDialog : MonoBehaviour {
 
 		ConfigureButtons();
 
-		NetworkManager.Instance.BeginNetworkRequest("/gift_amounts/" + GameManager.Instance.UserId + "/" + friendId, null,
+		NetworkManager.Instance.BeginNetworkRequest("/gift_amounts/" + GameManager.Instance.GetPlayerId() + "/" + friendId, null,
 		                                          OnReceiveGiftResult);
 
 		NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(friendId, true, OnReceiveGameData));
@@ -182,7 +182,7 @@ public class SendGiftDialog : MonoBehaviour {
 	private void OnSkullButtonPressed(GameObject go, bool isPressed) {
 		// Players with fewer than 10 skulls cannot gift skulls at all; the press is refused before
 		// the limit checks and no long press starts.
-		if( GameManager.Instance.PlayerSkullCount < 10 ) {
+		if( GameManager.Instance.GetSkullAmount() < 10 ) {
 			var msg = Language.Get("GIFT_ERROR_SKULL", "Text");
 			GUIManager.Instance.ShowImportantMessage(msg);
 			return;
@@ -237,8 +237,8 @@ public class SendGiftDialog : MonoBehaviour {
 	/// Adding is allowed only while the amount is below both the server limit and the player's
 	/// balance; a max of 0 blocks adding entirely.
 	/// </summary>
-	private bool CanAddGold() { return (int)currGold < maxGold && (int)currGold < GameManager.Instance.GoldAmount; }
-	private bool CanAddRum() { return (int)currRum < maxRum && (int)currRum < GameManager.Instance.RumAmount; }
+	private bool CanAddGold() { return (int)currGold < maxGold && (int)currGold < GameManager.Instance.LocalPlayerGoldAmount(); }
+	private bool CanAddRum() { return (int)currRum < maxRum && (int)currRum < GameManager.Instance.LocalPlayerRumAmount(); }
 	/// <summary>
 	/// The skull cap uses PlayerSkullCountForGifting, not PlayerSkullCount, which is only used for
 	/// the minimum-10 gate above.
@@ -250,7 +250,7 @@ public class SendGiftDialog : MonoBehaviour {
 		// Gold grows in steps of 100, clamped first to the server limit and then to what the
 		// player owns. With maxGold 250 and 1000 owned: 100, 200, 250.
 		currGold = Mathf.Min(maxGold, (int)currGold + 100);
-		if( (int)currGold > GameManager.Instance.GoldAmount ) { currGold = GameManager.Instance.GoldAmount; }
+		if( (int)currGold > GameManager.Instance.LocalPlayerGoldAmount() ) { currGold = GameManager.Instance.LocalPlayerGoldAmount(); }
 
 		UpdateLabelGold();
 	}
@@ -258,7 +258,7 @@ public class SendGiftDialog : MonoBehaviour {
 	private void IncreaseRum() {
 		AudioManager.sharedInstance.PlaySound("general_confirm");
 		currRum = Mathf.Min(maxRum, (int)currRum + 100);
-		if( (int)currRum > GameManager.Instance.RumAmount ) { currRum = GameManager.Instance.RumAmount; }
+		if( (int)currRum > GameManager.Instance.LocalPlayerRumAmount() ) { currRum = GameManager.Instance.LocalPlayerRumAmount(); }
 
 		UpdateLabelRum();
 	}
@@ -276,7 +276,7 @@ public class SendGiftDialog : MonoBehaviour {
 		if( string.IsNullOrEmpty( recipientId ) ) { return; }
 
 		JSONObject obj = new JSONObject();
-		obj.AddField("sender_name", GameManager.Instance.DisplayName);
+		obj.AddField("sender_name", GameManager.Instance.GetPlayerName());
 		obj.AddField("receiver", recipientId);
 		obj.AddField("gold", (int)currGold);
 		obj.AddField("rum", (int)currRum);
@@ -286,7 +286,7 @@ public class SendGiftDialog : MonoBehaviour {
 		Hashtable data = new Hashtable();
 		data.Add ("data", obj.Print ());
 		
-		NetworkManager.Instance.BeginNetworkRequest("/give_gift/" + GameManager.Instance.UserId, data, this.OnGiftSent);
+		NetworkManager.Instance.BeginNetworkRequest("/give_gift/" + GameManager.Instance.GetPlayerId(), data, this.OnGiftSent);
 
 		// The button is disabled right after the request so a further tap cannot send the same
 		// gift twice.
@@ -297,8 +297,8 @@ public class SendGiftDialog : MonoBehaviour {
 		bool isPlayerAdmin = GameManager.Instance.IsPlayerAdmin(this.recipientId);
 		// An empty own tribe id never counts as a match, so two players without tribes are not
 		// treated as tribe mates.
-		bool isBothInSameTribe = !string.IsNullOrEmpty( GameManager.Instance.TribeId ) && 
-			GameManager.Instance.TribeId == this.receiverTribeId;
+		bool isBothInSameTribe = !string.IsNullOrEmpty( GameManager.Instance.getTribeId() ) && 
+			GameManager.Instance.getTribeId() == this.receiverTribeId;
 		
 		// The type code passed to the event: 10 when the recipient is an admin in the same tribe,
 		// 1 admin only, 2 same tribe only, 0 otherwise.
@@ -338,8 +338,8 @@ public class SendGiftDialog : MonoBehaviour {
 	/// dialog fields.
 	/// </summary>
 	private void OnGiftSentResult(string response) {
-		GameManager.Instance.SpendGold((int)currGold);
-		GameManager.Instance.SpendRum((int)currRum);
+		GameManager.Instance.RemoveGold((int)currGold);
+		GameManager.Instance.RemoveRum((int)currRum);
 		GameManager.Instance.PlayerSkullCountForGifting -= (int)currSkulls;
 
 		GUIManager.Instance.HideCurrentInGamePanel();

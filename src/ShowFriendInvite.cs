@@ -31,14 +31,14 @@ public class ShowFriendInvite : MonoBehaviour
 				{
 					// Both the accept and decline callbacks remove the invite row, even when
 					// GameManager is missing and no server call is made.
-					GameManager.Instance.FriendFunction(true, this.acceptID);
+					GameManager.Instance.AnswerPlayerRequest(true, this.acceptID);
 				}
 				this.RemoveFriendInvite();
 			}, delegate
 			{
 				if (GameManager.Instance != null)
 				{
-					GameManager.Instance.FriendFunction(false, this.acceptID);
+					GameManager.Instance.AnswerPlayerRequest(false, this.acceptID);
 				}
 				this.RemoveFriendInvite();
 			});

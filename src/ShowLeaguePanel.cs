@@ -52,7 +52,7 @@ public class ShowLeaguePanel : MonoBehaviour
 		}
 		// A positive last brawl result shows the end-of-season result alone, with tabs, my brawl
 		// and divisions hidden. Otherwise the group tab is selected.
-		if (GameManager.Instance.GetMyLastBrawlResult() > 0)
+		if (GameManager.Instance.LocalPlayerData.GetBrawlSkull() > 0)
 		{
 			this.ShowResult();
 		}

@@ -46,16 +46,16 @@ public class ShowLeagueTopListPanel : MonoBehaviour
 	private void OnEnable()
 	{
 		this._mainPlayer._playerName.text = GameManager.Instance.GetPlayerName();
-		this._mainPlayer._brawlPoints.text = GameManager.Instance.GetPlayerBrawlPoints().ToString();
-		this._mainPlayer.ShowTrophy(GameManager.Instance.GetPlayerMatchmakingGroup());
+		this._mainPlayer._brawlPoints.text = GameManager.Instance.LocalPlayerData.GetBrawlPoolPoints().ToString();
+		this._mainPlayer.ShowTrophy(GameManager.Instance.LocalPlayerData.GetBrawlLvl());
 		this.header.text = Language.Get("BRAWL_DIVISIONS", "Text");
 		// Shows the loading rudder until OnTopListReturn hides it.
 		this._rudderDisplay.Init(base.gameObject, new Vector3(900f, 450f, 0f), new Vector3(2f, 2f, 2f));
 		// The same group is requested again by ShowTopFromLeague just below, so two top-list
 		// requests go out on each enable.
-		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/league_top_list/" + GameManager.Instance.GetPlayerMatchmakingGroup(), null, new Action<string>(this.OnTopListReturn), false));
-		this.SelectButton(GameManager.Instance.GetPlayerMatchmakingGroup());
-		this.ShowTopFromLeague(GameManager.Instance.GetPlayerMatchmakingGroup());
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/league_top_list/" + GameManager.Instance.LocalPlayerData.GetBrawlLvl(), null, new Action<string>(this.OnTopListReturn), false));
+		this.SelectButton(GameManager.Instance.LocalPlayerData.GetBrawlLvl());
+		this.ShowTopFromLeague(GameManager.Instance.LocalPlayerData.GetBrawlLvl());
 	}
 
 	public void OnTopListReturn(string res)

@@ -36,7 +36,7 @@ public class ShowMyLeagueGroup : MonoBehaviour
 		
 		// Set the brawl data
 
-		int li = GameManager.Instance.GetCurrentLeagueIndex() + 1; // +1: Because of arrays starting at zero.
+		int li = GameManager.Instance.LocalPlayerData.GetBrawlLvl() + 1; // +1: Because of arrays starting at zero.
 		// GetCurrentLeagueIndex returns a negative value when the player is in no league yet;
 		// clamping keeps the key at DIVISION_1_NAME.
 		if (li < 1)
@@ -51,7 +51,7 @@ public class ShowMyLeagueGroup : MonoBehaviour
 		{
 			// Only the icon whose array position equals the zero-based league index stays active;
 			// with no league, all are hidden.
-			NGUITools.SetActive(_leftBrawlIcon[i].gameObject, GameManager.Instance.GetCurrentLeagueIndex() == i);
+			NGUITools.SetActive(_leftBrawlIcon[i].gameObject, GameManager.Instance.LocalPlayerData.GetBrawlLvl() == i);
 		}
 	}
 
@@ -156,11 +156,11 @@ public class ShowMyLeagueGroup : MonoBehaviour
 		if (string.IsNullOrEmpty(response) || response == "null")
 		{
 			// The player may not be in a league yet, request it.
-			if (GameManager.Instance.GetCurrentLeagueIndex() < 0 && m_RetryCountPlayerList == -1)
+			if (GameManager.Instance.LocalPlayerData.GetBrawlLvl() < 0 && m_RetryCountPlayerList == -1)
 			{
 				// Only when there is no local league and no join pending; the join callback
 				// requests the list again.
-				m_RetryCountPlayerList = NetworkManager.Instance.BeginNetworkRequest(new AssignAndJoinLeagueData(GameManager.Instance.GetDeviceId(), OnAssignLeagueSuccess));
+				m_RetryCountPlayerList = NetworkManager.Instance.BeginNetworkRequest(new AssignAndJoinLeagueData(GameManager.Instance.GetPlayerId(), OnAssignLeagueSuccess));
 			}
 			return;
 		}
@@ -169,9 +169,9 @@ public class ShowMyLeagueGroup : MonoBehaviour
 		if (leagueResponse == null || leagueResponse.IsNull || !leagueResponse.HasField("league_data"))
 		{
 			// The player may not be in a league yet, request it.
-			if (GameManager.Instance.GetCurrentLeagueIndex() < 0 && m_RetryCountPlayerList == -1)
+			if (GameManager.Instance.LocalPlayerData.GetBrawlLvl() < 0 && m_RetryCountPlayerList == -1)
 			{
-				m_RetryCountPlayerList = NetworkManager.Instance.BeginNetworkRequest(new AssignAndJoinLeagueData(GameManager.Instance.GetDeviceId(), OnAssignLeagueSuccess));
+				m_RetryCountPlayerList = NetworkManager.Instance.BeginNetworkRequest(new AssignAndJoinLeagueData(GameManager.Instance.GetPlayerId(), OnAssignLeagueSuccess));
 			}
 			return;
 		}
@@ -442,7 +442,7 @@ public class ShowMyLeagueGroup : MonoBehaviour
 			GameManager.Instance.spawnedDataCache.SetIndex((int)responseObject["brawl_nr"].n);
 		}
 		// Persists the assignment so it is kept across sessions.
-		GameManager.Instance.WriteCacheDataToLocalCache(true);
+		GameManager.Instance.SavePlayerData(true);
 
 		// Request the league player list again.
 		NetworkManager.Instance.BeginNetworkRequest(new MyLeagueRequest(OnPlayerListReturn));

@@ -121,7 +121,7 @@ public class SimpleTooltip : MonoBehaviour
         if (type == eHUDElement.GOLD)
         {
             float flow    = BuildingManager.Instance.GetFlow(eBuildingType.RAID_CAMP);
-            var goldBoost = GameManager.Instance.GetRaidCampBuff();
+            var goldBoost = GameManager.Instance.GetGoldMultiplier();
 
             // The value stays a float until display, and the cast below truncates it. A flow of
             // 125 with a 1.1 buff shows 137.
@@ -144,7 +144,7 @@ public class SimpleTooltip : MonoBehaviour
         else if (type == eHUDElement.RUM)
         {
             var flow      = (float)BuildingManager.Instance.GetFlow(eBuildingType.DISTILLERY);
-            var rumBoost   = GameManager.Instance.GetDistilleryBuff();
+            var rumBoost   = GameManager.Instance.GetRumMultiplier();
 
             flow *= rumBoost;
 

@@ -12,7 +12,7 @@ internal sealed class SkullTrackRequest : NetworkRequest
         eventData.AddField("change", _change);
         eventData.AddField("type", _type);
 
-        Endpoint = "/skull_track/" + GameManager.Instance.flm();
+        Endpoint = "/skull_track/" + GameManager.Instance.GetPlayerId();
         Parameters = new Hashtable();
         Parameters.Add("data", eventData.Print());
         Silent = false;

@@ -349,7 +349,7 @@ public class Spawner : MonoBehaviour
         }
 
         // Marks the level as not the player's own, so stock is taken off under replay rules.
-        var replay = GameManager.Instance != null && GameManager.Instance.CurrentLevel.PlayerId != GameManager.Instance.PlayerID;
+        var replay = GameManager.Instance != null && GameManager.Instance.CurrentLevel.PlayerId != GameManager.Instance.GetPlayerId();
 
         if (UnitManager.Instance)
         {

@@ -38,19 +38,19 @@ public class SpecialGiftItem : Item
             NGUITools.SetActive(gameObject, false);
             return;
         }
-        GameManager.Instance.EventActive = rsp["value"].b;
+        GameManager.Instance.eventActive = rsp["value"].b;
         if (rsp["value"].b)
 		{
             // With no current level nothing is hidden or requested, so the item keeps its base
             // state.
             if (GameManager.Instance.CurrentLevel != null)
             {
-                if (GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD && GameManager.Instance.EventType == eEventType.VALENTINE)
+                if (GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD && GameManager.Instance.specialEventType == eEventType.VALENTINE)
                 {
                     NGUITools.SetActive(m_Sprite.gameObject, true);
                     // The request id is kept so OnDisable can cancel the call if the item goes
                     // away before the reply.
-                    string requestLink = string.Format("/cangiftToFriendOrGang/{0}?recipient={1}", GameManager.Instance.GetPlayerOrGangId(), GameManager.Instance.CurrentLevel.PlayerId);
+                    string requestLink = string.Format("/cangiftToFriendOrGang/{0}?recipient={1}", GameManager.Instance.GetPlayerId(), GameManager.Instance.CurrentLevel.PlayerId);
                     m_requestId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(requestLink, null, OnCallBackHelp));
                 }
                 else
@@ -171,8 +171,8 @@ public class SpecialGiftItem : Item
             {
                 // The building keeps this item so it can refer back to the gift while being moved.
                 builging.gift = this;
-                builging.Data.messageAuthorName = GameManager.Instance.GetMyPlayerName();
-                builging.Data.messageAuthor = GameManager.Instance.GetPlayerOrGangId();
+                builging.Data.messageAuthorName = GameManager.Instance.GetPlayerName();
+                builging.Data.messageAuthor = GameManager.Instance.GetPlayerId();
                 builging.StartMove();
             }
         }

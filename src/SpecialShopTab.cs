@@ -52,7 +52,7 @@ public class SpecialShopTab : MonoBehaviour
 		foreach(BuildingBaseData event_B in events)
 		{
 			// The first decorative EVENT building matching the current event type wins.
-			if(event_B.BuildingClass == eBuildingClass.EVENT && event_B.EventType == GameManager.Instance.EventType)
+			if(event_B.BuildingClass == eBuildingClass.EVENT && event_B.EventType == GameManager.Instance.specialEventType)
 			{
 				baseBuilding = event_B;
 				break;
@@ -61,7 +61,7 @@ public class SpecialShopTab : MonoBehaviour
 		foreach(Building building in Building.AllInstances)
 		{	
 			
-			if(building.buildingClass == eBuildingClass.EVENT && building.buildingEvent == GameManager.Instance.EventType)
+			if(building.buildingClass == eBuildingClass.EVENT && building.buildingEvent == GameManager.Instance.specialEventType)
 			{
 				m_building = building;
 				break;
@@ -69,7 +69,7 @@ public class SpecialShopTab : MonoBehaviour
 		}
 		if(maxReachedLabel)
 		{
-			maxReachedLabel.text = Language.Get ("MAX_LEVEL_REACHED_EASTER","Events").Replace("{X}", GameManager.Instance.GetMyPlayerName()).Replace("{Y}", GameManager.Instance.GetMyPlayerName());
+			maxReachedLabel.text = Language.Get ("MAX_LEVEL_REACHED_EASTER","Events").Replace("{X}", GameManager.Instance.GetPlayerName()).Replace("{Y}", GameManager.Instance.GetPlayerName());
 
 			NGUITools.SetActive(maxReachedLabel.gameObject, false);
 		}

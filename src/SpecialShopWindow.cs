@@ -37,8 +37,8 @@ public class SpecialShopWindow : MonoBehaviour {
 		
 		// Title key is built from the event type, e.g. an event VALENTINE uses
 		// "VALENTINE_BUILDING_TITLE".
-		titleLabel.text = Language.Get (GameManager.Instance.EventType.ToString().ToUpper() + "_BUILDING_TITLE", "Events");
-		currencyAmountLabel.text = GameManager.Instance.GetCurrency().ToString();
+		titleLabel.text = Language.Get (GameManager.Instance.specialEventType.ToString().ToUpper() + "_BUILDING_TITLE", "Events");
+		currencyAmountLabel.text = GameManager.Instance.LocalPlayerData.GetTokens().ToString();
 	}
 	
 	void OnDestroy()
@@ -48,7 +48,7 @@ public class SpecialShopWindow : MonoBehaviour {
 	
 	public void Refresh()
 	{
-		currencyAmountLabel.text = GameManager.Instance.GetCurrency().ToString();
+		currencyAmountLabel.text = GameManager.Instance.LocalPlayerData.GetTokens().ToString();
 	}
 	
 	public void ShowInfo(){

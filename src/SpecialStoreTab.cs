@@ -116,18 +116,18 @@ public class SpecialStoreTab : MonoBehaviour
 				{
 					// While a boost is still running, its remaining time shows instead of the buy
 					// button.
-					if(_SIComponent.yieldtype == InGameCurrency.GOLD && GameManager.Instance.Get3XGoldEndingTimer() > NetworkManager.GetCurrentUTCTime())
+					if(_SIComponent.yieldtype == InGameCurrency.GOLD && GameManager.Instance.LocalPlayerData.GetPearlCoinBoostEndTime() > NetworkManager.GetCurrentUTCTime())
 					{
 						NGUITools.SetActive(_SIComponent._durationContainer, true);
 						NGUITools.SetActive(_SIComponent._buildButton, false);
-						TimeSpan timeLeft = GameManager.Instance.Get3XGoldEndingTimer().Subtract(NetworkManager.GetCurrentUTCTime());
+						TimeSpan timeLeft = GameManager.Instance.LocalPlayerData.GetPearlCoinBoostEndTime().Subtract(NetworkManager.GetCurrentUTCTime());
 						_SIComponent._durationLabel.text = ToolKit.GetTimeAsStringHoursMinutesOnly(timeLeft);
 					}
-					else if(_SIComponent.yieldtype == InGameCurrency.RUM && GameManager.Instance.Get3XRumEndingTimer() > NetworkManager.GetCurrentUTCTime())
+					else if(_SIComponent.yieldtype == InGameCurrency.RUM && GameManager.Instance.LocalPlayerData.GetPearlRumBoostEndTime() > NetworkManager.GetCurrentUTCTime())
 					{
 						NGUITools.SetActive(_SIComponent._durationContainer, true);
 						NGUITools.SetActive(_SIComponent._buildButton, false);
-						TimeSpan timeLeft = GameManager.Instance.Get3XRumEndingTimer().Subtract(NetworkManager.GetCurrentUTCTime());
+						TimeSpan timeLeft = GameManager.Instance.LocalPlayerData.GetPearlRumBoostEndTime().Subtract(NetworkManager.GetCurrentUTCTime());
 						_SIComponent._durationLabel.text = ToolKit.GetTimeAsStringHoursMinutesOnly(timeLeft);
 					}
 					else
@@ -197,7 +197,7 @@ public class SpecialStoreTab : MonoBehaviour
 					_SIComponent.Price.text = _SIComponent.price.ToString();
 					// MONEY prices are checked against money, SPECIAL prices against the event
 					// currency, and red marks unaffordable ones.
-					if(_SIComponent.price > GameManager.Instance.GetMoney())
+					if(_SIComponent.price > GameManager.Instance.LocalPlayerGoldAmount())
 						_SIComponent.Price.color = Color.red;
 					else
 						_SIComponent.Price.color = Color.white;
@@ -210,7 +210,7 @@ public class SpecialStoreTab : MonoBehaviour
 					_SIComponent._currencyIcon.spriteName = "Easter_Currency_Icon";
 					_SIComponent._buttonBG.spriteName = "BUTTON_RectangleButtonGreen";
 					_SIComponent.Price.text = _SIComponent.price.ToString();
-					if(_SIComponent.price > GameManager.Instance.GetCurrency())
+					if(_SIComponent.price > GameManager.Instance.LocalPlayerData.GetTokens())
 						_SIComponent.Price.color = Color.red;
 					else
 						_SIComponent.Price.color = Color.white;
@@ -275,7 +275,7 @@ public class SpecialStoreTab : MonoBehaviour
             sc = item.GetComponent<ShopItem>();
             if (sc != null && sc.currency == StoreCurrency.SPECIAL && sc.Price != null)
             {
-                if (sc.price > GameManager.Instance.GetCurrency())
+                if (sc.price > GameManager.Instance.LocalPlayerData.GetTokens())
                     sc.Price.color = Color.red;
                 else
                     sc.Price.color = Color.white;

@@ -418,7 +418,7 @@ public class SquadMemberAI : BaseSoldierAI
 			HideSpecialRange();
 			// The leader respawn timer is set only when the current level belongs to another
 			// player and is not a replay.
-			if (GameManager.Instance.CurrentLevel.PlayerId != GameManager.Instance.GetCurrentPlayerID())
+			if (GameManager.Instance.CurrentLevel.PlayerId != GameManager.Instance.GetPlayerId())
 			{
 				if (IsLeader() && GameManager.Instance.CurrentLevel.LevelType != LevelType.REPLAY)
 				{

@@ -69,7 +69,7 @@ public class TopLists : BaseTribePanel {
 		NGUITools.SetActive(LocalButton, false);
 
 		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(
-			"/top_local_list/" + GameManager.Instance.GetPlayerID(),
+			"/top_local_list/" + GameManager.Instance.GetPlayerId(),
 			null,
 			OnLocalListInfo,
 			false,
@@ -265,7 +265,7 @@ public class TopLists : BaseTribePanel {
 
 		// Only the current player's row gets the highlighted background; all others get the grey
 		// one.
-		bool weKnowTheUserAndItIsTheUser = (srLine.playerId == GameManager.Instance.GetPlayerID());
+		bool weKnowTheUserAndItIsTheUser = (srLine.playerId == GameManager.Instance.GetPlayerId());
 
 		if (topListItem.BGGrey) {
 			NGUITools.SetActive(topListItem.BGGrey, !weKnowTheUserAndItIsTheUser);
@@ -364,8 +364,8 @@ public class TopLists : BaseTribePanel {
 						tribes [i] = ptd;
 					}
 
-					if (GameManager.Instance.GetTribeID() != string.Empty) {
-						string url = "/triberank/" + GameManager.Instance.GetTribeID();
+					if (GameManager.Instance.getTribeId() != string.Empty) {
+						string url = "/triberank/" + GameManager.Instance.getTribeId();
 						NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(url, null,
 						                                        delegate(string obj) {
 
@@ -393,7 +393,7 @@ public class TopLists : BaseTribePanel {
 
 			currentRequestId = NetworkManager.Instance.BeginNetworkRequest(new CachedPathRequest(
 				sRequestPhase,
-				GameManager.Instance.GetPlayerID(),
+				GameManager.Instance.GetPlayerId(),
 				120,
 				parameters,
 				delegate(string addr) {
@@ -452,7 +452,7 @@ public class TopLists : BaseTribePanel {
 								if (json2 == null || !json2.HasField("_id")) {
 									continue;
 								}
-								if (json2["_id"].str == GameManager.Instance.GetPlayerID()) {
+								if (json2["_id"].str == GameManager.Instance.GetPlayerId()) {
 									ownIndex = i;
 								}
 								nearbyPlayers.Add(TopListEntry.FromJson(json2, i + i));
@@ -586,7 +586,7 @@ public class TopLists : BaseTribePanel {
 		if (PayBrowseEnergy()) {
 			// Every category other than global browses the "local" list.
 			string text = (selectedCategory != TopListType.GLOBAL) ? "local" : "toplist";
-			string addr = string.Format("/prev_players/{0}/{1}/{2}", GameManager.Instance.GetPlayerID(), browseStartRank, text);
+			string addr = string.Format("/prev_players/{0}/{1}/{2}", GameManager.Instance.GetPlayerId(), browseStartRank, text);
 			currentRequestId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(addr, null, delegate(string arg) {
 				if (this == null) {
 					return;
@@ -627,7 +627,7 @@ public class TopLists : BaseTribePanel {
 	public void BrowseDownNearbyPlayers() {
 		if (PayBrowseEnergy()) {
 			string text = (selectedCategory != TopListType.GLOBAL) ? "local" : "toplist";
-			string addr = string.Format("/next_players/{0}/{1}/{2}", GameManager.Instance.GetPlayerID(), browseEndRank, text);
+			string addr = string.Format("/next_players/{0}/{1}/{2}", GameManager.Instance.GetPlayerId(), browseEndRank, text);
 			currentRequestId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest(addr, null, delegate(string arg) {
 				if (this == null) {
 					return;

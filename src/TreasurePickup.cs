@@ -15,7 +15,7 @@ public class TreasurePickup : Pickup
     {
         base.Start();
 
-        m_OtherAmount = GameManager.Instance ? GameManager.Instance.daily_gift_amount : 0;
+        m_OtherAmount = GameManager.Instance ? GameManager.Instance.pearlPerChest : 0;
 
         // Range with int arguments excludes the upper bound, so the level is 1, 2 or 3.
         m_ItemLevel = UnityEngine.Random.Range(1, 4);
@@ -80,7 +80,7 @@ public class TreasurePickup : Pickup
         }
         if (this.m_OtherAmount > 0)
         {
-            GameManager.Instance.GiveReward(RewardEventTypes.CHEST, this.m_OtherAmount);
+            GameManager.Instance.AddReward(RewardEventTypes.CHEST, this.m_OtherAmount);
             // This branch uses GameManager and RaidManager without the presence checks that the
             // gold branch makes.
             RaidManager.Instance.IncreaseGemsLooted(this.m_OtherAmount);

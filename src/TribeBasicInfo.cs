@@ -38,7 +38,7 @@ public struct TribeBasicInfo
                 if (jso.HasField("id"))
                 {
                     string jsId = jso["id"].str;
-                    if (jsId == GameManager.Instance.PlayerTrueId() && jso.HasField("role"))
+                    if (jsId == GameManager.Instance.GetPlayerId() && jso.HasField("role"))
                     {
                         ToolKit.TryParseEnum(ref role, jso["role"].str);
                     }

@@ -83,11 +83,11 @@ public class TribeChatDonation : MonoBehaviour
         {
             if (DonateButton)
             {
-                bool donated = currentDonation.HasPlayerDonated(GameManager.Instance.PlayerTrueId());
+                bool donated = currentDonation.HasPlayerDonated(GameManager.Instance.GetPlayerId());
 
                 // Donating is allowed only if the request is not full, was not sent by the local
                 // player, and the local player has not donated yet.
-                bool active = (!currentDonation.IsFull() && !currentDonation.IsSentBy(GameManager.Instance.PlayerTrueId()) && !donated);
+                bool active = (!currentDonation.IsFull() && !currentDonation.IsSentBy(GameManager.Instance.GetPlayerId()) && !donated);
                 NGUITools.SetActive(DonateButton, active);
                 NGUITools.SetActive(DonatedLabel.gameObject, donated);
                 if (active)

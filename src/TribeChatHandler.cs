@@ -57,11 +57,11 @@ public class TribeChatHandler : ChatHandler
     {
         // Only the role flag is reset here; donation state is left as it is so a role refresh does
         // not hide loaded donations.
-        if (GameManager.Instance.GetGang() != string.Empty)
+        if (GameManager.Instance.getTribeId() != string.Empty)
         {
             roleLoadingCompleted = false;
             // Load all roles.
-            GangRequest request = new TribeRequest(GameManager.Instance.GetGang(), false, (m) => ProcessRoles(m));
+            TribeRequest request = new TribeRequest(GameManager.Instance.getTribeId(), false, (m) => ProcessRoles(m));
             NetworkManager.Instance.BeginNetworkRequest(request);
         }
         else
@@ -76,16 +76,16 @@ public class TribeChatHandler : ChatHandler
     /// </summary>
     public void Reload()
     {
-        if (GameManager.Instance.GetGang() != string.Empty)
+        if (GameManager.Instance.getTribeId() != string.Empty)
         {
             roleLoadingCompleted = false;
             powerUpRequestLoadingCompleted = false;
             // Load all roles.
-            GangRequest request = new TribeRequest(GameManager.Instance.GetGang(), false, (m) => ProcessRoles(m));
+            TribeRequest request = new TribeRequest(GameManager.Instance.getTribeId(), false, (m) => ProcessRoles(m));
             NetworkManager.Instance.BeginNetworkRequest(request);
             
             // load all request for alchemy from your tribe.
-            NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/gang_consumable/all/" + GameManager.Instance.GetGang(), null,
+            NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/gang_consumable/all/" + GameManager.Instance.getTribeId(), null,
                                         delegate(string result)
                 {
                     // Server callbacks can arrive after this object is destroyed; Unity's
@@ -140,11 +140,11 @@ public class TribeChatHandler : ChatHandler
         {        
             // lastId works as a paging cursor; ToggleFilter clears it so the new feed starts from
             // the beginning rather than from the old feed's position.
-            return string.Format("/tribechat/{0}/{1}/donations?from={2}", GameManager.Instance.GetPlayerId(), GameManager.Instance.GetGang(), lastId);
+            return string.Format("/tribechat/{0}/{1}/donations?from={2}", GameManager.Instance.GetPlayerId(), GameManager.Instance.getTribeId(), lastId);
         }
         else
         {
-            return string.Format("/tribechat/{0}/{1}?from={2}", GameManager.Instance.GetPlayerId(), GameManager.Instance.GetGang(), lastId);
+            return string.Format("/tribechat/{0}/{1}?from={2}", GameManager.Instance.GetPlayerId(), GameManager.Instance.getTribeId(), lastId);
         }
     }
     
@@ -154,7 +154,7 @@ public class TribeChatHandler : ChatHandler
     /// <returns>The send URL.</returns>
     protected override string GetSendUrl()
     {
-        return "/tribechat/" + GameManager.Instance.GetGang() + "/" + GameManager.Instance.GetPlayerId();
+        return "/tribechat/" + GameManager.Instance.getTribeId() + "/" + GameManager.Instance.GetPlayerId();
     }
 
     /// <summary>

@@ -166,7 +166,7 @@ public class TribeChatListItem : BaseTribePanel
             }
             else
             {
-                GUIManager.Instance.ShowProfile(GameManager.Instance.GetGang(), PanelContainer.ContainerID.GANGPROFILE);
+                GUIManager.Instance.ShowProfile(GameManager.Instance.getTribeId(), PanelContainer.ContainerID.GANGPROFILE);
             }
         }
         else
@@ -305,7 +305,7 @@ public class TribeChatListItem : BaseTribePanel
             // Own messages use the local tribe id with no request; others need a public player
             // data lookup.
             if (item.senderId == GameManager.Instance.GetPlayerId())
-                Logo.SetID(GameManager.Instance.GetGang());
+                Logo.SetID(GameManager.Instance.getTribeId());
             else
             {
                 if (NetworkManager.Instance)

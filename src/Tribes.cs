@@ -193,13 +193,13 @@ public partial class Tribes : BaseTribePanel
 
 		// The request id is kept so OnDestroy can cancel it and so the join-button coroutine can
 		// wait on it. OnGetTribeContainerId sets it back to -1 when the answer arrives.
-		this.currentTribeMessageRecieved = NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(GameManager.Instance.GetUser(), false, OnGetTribeContainerId));
+		this.currentTribeMessageRecieved = NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(GameManager.Instance.GetPlayerId(), false, OnGetTribeContainerId));
 		SetLanguages();
 	}
 
 	private void Start()
 	{
-		if (GameManager.Instance.GetTribeId() != string.Empty && GameManager.Instance.GetTribeId() != string.Empty)
+		if (GameManager.Instance.getTribeId() != string.Empty && GameManager.Instance.getTribeId() != string.Empty)
 		{
 			Transform transform = GUIManager.Instance.GetCurrentInGameWindow().transform;
 			if ((bool)transform)
@@ -284,7 +284,7 @@ public partial class Tribes : BaseTribePanel
 	{
 		if ((bool)this.tabLabel)
 		{
-			if (GameManager.Instance.GetTribeId() != string.Empty)
+			if (GameManager.Instance.getTribeId() != string.Empty)
 			{
 				this.tabLabel.text = Language.Get("TAB_MY_GANG", "Text");
 			}
@@ -297,11 +297,11 @@ public partial class Tribes : BaseTribePanel
 
 	internal override void OnApplyToTribe(string tribeId)
 	{
-		if (GameManager.Instance.GetTribeId() != string.Empty)
+		if (GameManager.Instance.getTribeId() != string.Empty)
 		{
 			// Applying to another gang while already in one only logs an event. The same button on
 			// the player's own gang means leave.
-			if (tribeId != GameManager.Instance.GetTribeId())
+			if (tribeId != GameManager.Instance.getTribeId())
 			{
 				EventManager.Instance.AddEvent(PirateEventCreator.GangAction(PirateEventCreator.GangActionType.Unknown, tribeId));
 				return;
@@ -319,7 +319,7 @@ public partial class Tribes : BaseTribePanel
 			EventManager.Instance.AddEvent(PirateEventCreator.GangAction(PirateEventCreator.GangActionType.Apply, tribeId));
 			JSONObject jSONObject = new JSONObject(JSONObject.Type.OBJECT);
 			jSONObject.AddField("action", "requestjoin");
-			jSONObject.AddField("playerid", GameManager.Instance.GetUser());
+			jSONObject.AddField("playerid", GameManager.Instance.GetPlayerId());
 			NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(tribeId, new Hashtable
 			{
 				{
@@ -392,7 +392,7 @@ public partial class Tribes : BaseTribePanel
 				// The returned id is what the double-submit guard above checks.
 				currentTribeMessageSent = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tribes", new Hashtable
 				{
-					{ "id", GameManager.Instance.GetUser() },
+					{ "id", GameManager.Instance.GetPlayerId() },
 					{ "data", jSONObject.Print(false) }
 				}, OnCreateTribeCallback, false, 0));
 			}
@@ -447,7 +447,7 @@ public partial class Tribes : BaseTribePanel
 		if (jSONObject.HasField("tribe"))
 		{
 			string text = jSONObject["tribe"].str;
-			GameManager.Instance.SetTribeId(text);
+			GameManager.Instance.setTribeId(text);
 			ShowTribeInfo(text, false);
 			SetPlayTabButtonLabel();
 			EventManager.Instance.AddEvent(PirateEventCreator.GangAction(PirateEventCreator.GangActionType.Create, text));
@@ -464,9 +464,9 @@ public partial class Tribes : BaseTribePanel
 
 	private void OnBackFromInfoClicked(GameObject go)
 	{
-		if (GameManager.Instance.GetTribeId() != string.Empty)
+		if (GameManager.Instance.getTribeId() != string.Empty)
 		{
-			ShowTribeInfo(GameManager.Instance.GetTribeId(), false);
+			ShowTribeInfo(GameManager.Instance.getTribeId(), false);
 		}
 		else if (GameManager.Instance.GetTribeApplications().Count != 0)
 		{
@@ -497,7 +497,7 @@ public partial class Tribes : BaseTribePanel
 			NGUITools.SetActive(this.cancelButton, true);
 			NGUITools.SetActive(this.nameBox, false);
 			// Loads the current gang settings into the editor through OnTribeApplicationCallback.
-			NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(GameManager.Instance.GetTribeId(), false, OnTribeApplicationCallback));
+			NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(GameManager.Instance.getTribeId(), false, OnTribeApplicationCallback));
 		}
 		else
 		{
@@ -677,7 +677,7 @@ public partial class Tribes : BaseTribePanel
 
 	private void OnChangeValuesCancel(GameObject go)
 	{
-		this.ShowTribeInfo(GameManager.Instance.GetTribeId(), false);
+		this.ShowTribeInfo(GameManager.Instance.getTribeId(), false);
 	}
 
 	private void OnChangeValuesApply(GameObject go)
@@ -725,12 +725,12 @@ public partial class Tribes : BaseTribePanel
 				jSONObject.AddField("symbol", this.tribeSymbol);
 				jSONObject.AddField("gang_type", this.gangType);
 				jSONObject.AddField("apply_notority_req", num);
-				jSONObject.AddField("playerid", GameManager.Instance.GetUser());
+				jSONObject.AddField("playerid", GameManager.Instance.GetPlayerId());
 				NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(this.currentTribeId, new Hashtable
 				{
 					{
 						"id",
-						GameManager.Instance.GetUser()
+						GameManager.Instance.GetPlayerId()
 					},
 					{
 						"data",
@@ -757,7 +757,7 @@ public partial class Tribes : BaseTribePanel
 		if (jSONObject.HasField("tribe"))
 		{
 			string arg = jSONObject["tribe"].str;
-			this.ShowTribeInfo(GameManager.Instance.GetTribeId(), false);
+			this.ShowTribeInfo(GameManager.Instance.getTribeId(), false);
 			this.SetPlayTabButtonLabel();
 			// The event uses the id from the reply, but the view reloads the player's stored gang.
 			EventManager.Instance.AddEvent(PirateEventCreator.GangAction(PirateEventCreator.GangActionType.Unknown, arg));
@@ -849,7 +849,7 @@ public partial class Tribes : BaseTribePanel
 						component.LevelLabel.text = Language.Get("LEVEL_X", "Buildings").Replace("{X}", playerData.level.ToString());
 						// The local player's own application row gets the self-application
 						// controls instead of the leader's reject controls.
-						if (playerData.id == GameManager.Instance.GetUser())
+						if (playerData.id == GameManager.Instance.GetPlayerId())
 						{
 							component.SetLocalPlayerAllowedToApply();
 						}
@@ -958,7 +958,7 @@ public partial class Tribes : BaseTribePanel
 			return;
 		}
 
-		this.ShowTribeInfo(GameManager.Instance.GetTribeId(), false);
+		this.ShowTribeInfo(GameManager.Instance.getTribeId(), false);
 	}
 
 	internal override void OnAcceptMember(string newMemberId, GameObject go)
@@ -1085,7 +1085,7 @@ public partial class Tribes : BaseTribePanel
 		// Always the first pending application, whatever _tribeID holds. Calling this with an
 		// empty application list throws.
 		string foreignTribeId = GameManager.Instance.GetTribeApplications()[0];
-		string playerId = GameManager.Instance.GetUser();
+		string playerId = GameManager.Instance.GetPlayerId();
 		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tribemembers/" + foreignTribeId, null, delegate(string json)
 		{
 			JSONObject jSONObject = new JSONObject(json);
@@ -1110,7 +1110,7 @@ public partial class Tribes : BaseTribePanel
 	internal override void RejectForeignTribeInfoWidget(string _tribeID, GameObject WidgetToChange)
 	{
 		// Also uses the first pending application only.
-		this.OnChangeTribeMemberCount(GameManager.Instance.GetUser(), GameManager.Instance.GetTribeApplications()[0]);
+		this.OnChangeTribeMemberCount(GameManager.Instance.GetPlayerId(), GameManager.Instance.GetTribeApplications()[0]);
 		this.applyWidgets.Remove(WidgetToChange);
 		UnityEngine.Object.DestroyImmediate(WidgetToChange);
 		this.memberListTable.repositionNow = true;
@@ -1245,7 +1245,7 @@ public partial class Tribes : BaseTribePanel
 				string text4 = this.getString(item, "id");
 				playerData.id = text4;
 				string text5 = this.getString(item, "role");
-				if (text4 == GameManager.Instance.GetUser())
+				if (text4 == GameManager.Instance.GetPlayerId())
 				{
 					// Enum.Parse throws if the role string is not a TribeRole name. Matching
 					// ignores case.
@@ -1297,20 +1297,20 @@ public partial class Tribes : BaseTribePanel
 				applicant.notoriety = this.GetInt(item2, "notoriety");
 				item2.GetField(ref applicant.level, "xplevel");
 				applicant.applicant = true;
-				if (text6 == GameManager.Instance.GetUser())
+				if (text6 == GameManager.Instance.GetPlayerId())
 				{
 					flag2 = true;
 				}
 				// When viewing the player's own gang, applicants are listed only if the player's
 				// role is neither the value 0 nor MEMBER.
-				if (text != string.Empty && text == GameManager.Instance.GetTribeId())
+				if (text != string.Empty && text == GameManager.Instance.getTribeId())
 				{
 					if (tribeRole != 0 && tribeRole != BaseTribePanel.TribeRole.MEMBER)
 					{
 						list.Insert(0, applicant);
 					}
 				}
-				else if (GameManager.Instance.GetTribeId() == string.Empty && text6 == GameManager.Instance.GetUser())
+				else if (GameManager.Instance.getTribeId() == string.Empty && text6 == GameManager.Instance.GetPlayerId())
 				{
 					list.Insert(0, applicant);
 				}
@@ -1338,9 +1338,9 @@ public partial class Tribes : BaseTribePanel
 		}
 		// In a gang, the player gets Leave on their own gang. Any other gang maps to APPLY, which
 		// ShowInfoJoinButton hides.
-		if (GameManager.Instance.GetTribeId() != string.Empty)
+		if (GameManager.Instance.getTribeId() != string.Empty)
 		{
-			if (text == GameManager.Instance.GetTribeId())
+			if (text == GameManager.Instance.getTribeId())
 			{
 				this.ShowInfoJoinButton(InfoJoinButtonMode.LEAVE);
 			}
@@ -1355,7 +1355,7 @@ public partial class Tribes : BaseTribePanel
 			// coroutine then waits on it.
 			if (this.currentTribeMessageRecieved == -1)
 			{
-				this.currentTribeMessageRecieved = NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(GameManager.Instance.GetUser(), false, OnGetTribeContainerId));
+				this.currentTribeMessageRecieved = NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(GameManager.Instance.GetPlayerId(), false, OnGetTribeContainerId));
 			}
 			// This flag keeps a single coroutine running at a time.
 			if (!this.UnnaprovedAsActive)
@@ -1389,7 +1389,7 @@ public partial class Tribes : BaseTribePanel
 		// The Join button appears only if the player still has no gang and meets the gang's
 		// notoriety requirement. For example, 300 notoriety against a requirement of 250 shows it,
 		// and 200 against 250 hides it.
-		if (GameManager.Instance.GetTribeId() == string.Empty && GameManager.Instance.GetNotoriety() >= this.reqNotoriety)
+		if (GameManager.Instance.getTribeId() == string.Empty && GameManager.Instance.GetTroopLevel() >= this.reqNotoriety)
 		{
 			this.ShowInfoJoinButton(InfoJoinButtonMode.JOIN);
 		}
@@ -1447,9 +1447,9 @@ public partial class Tribes : BaseTribePanel
 		}
 		// A reply without a gang stores an empty id, which marks the player as having no gang.
 		string text = (!jSONObject.HasField("tribe")) ? string.Empty : jSONObject["tribe"].str;
-		if (GameManager.Instance.GetTribeId() != text)
+		if (GameManager.Instance.getTribeId() != text)
 		{
-			GameManager.Instance.SetTribeId(text);
+			GameManager.Instance.setTribeId(text);
 		}
 	}
 

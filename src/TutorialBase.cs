@@ -224,7 +224,7 @@ public abstract class TutorialBase
         // Check that we have enough gold
         if( gold > 0 )
         {
-            int gloc = GameManager.Instance.GetGoldBalance();
+            int gloc = GameManager.Instance.LocalPlayerGoldAmount();
             
             if( gloc < gold )
             {
@@ -237,7 +237,7 @@ public abstract class TutorialBase
         // And that we have enough rum
         if( rum > 0 )
         {
-            int rloc = GameManager.Instance.GetRumBalance();
+            int rloc = GameManager.Instance.LocalPlayerRumAmount();
             
             if( rloc < rum )
             {

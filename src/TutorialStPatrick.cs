@@ -22,7 +22,7 @@ public class TutorialStPatrick : TutorialBase
 			return false;
 		}
 		// Runs only while GameManager reports the ST_PATRICK event through fgk and fgl.
-		if (!GameManager.Instance.fgk || GameManager.Instance.fgl != eEventType.ST_PATRICK)
+		if (!GameManager.Instance.eventActive || GameManager.Instance.specialEventType != eEventType.ST_PATRICK)
 		{
 			return false;
 		}

@@ -30,7 +30,7 @@ public class TutorialTipBadDefender : TutorialBase
 			return false;
 		}
 		// Shown when GameManager.frf() is at least 2.
-		if (GameManager.Instance.frf() >= 2)
+		if (GameManager.Instance.LocalPlayerData.GetStraightFailedDefenses() >= 2)
 		{
 			return true;
 		}

@@ -35,7 +35,7 @@ public class TutorialTipBuyMoreSkulls : TutorialBase
         }
 
         // The threshold is inclusive, so 49 skulls can start the tip while 50 cannot.
-        if (GameManager.Instance.GetPlayerSkulls() >= 50)
+        if (GameManager.Instance.GetSkullAmount() >= 50)
         {
             return false;
         }

@@ -248,9 +248,9 @@ public class TutorialTipFacebook : TutorialBase
 
 		// Skulls are granted only while the user alias is empty; the alias is read before
 		// SetFacebookLogged runs.
-		if (GameManager.Instance.GetUserAlias() == "")
+		if (GameManager.Instance.GetPlayerName() == "")
 		{
-			GameManager.Instance.SetUserSkulls(GameManager.Instance.GetUserSkulls() + 30);
+			GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() + 30);
 			PirateEventCreator.CollectReward("Facebook Skulls", 0, 0, 30, 0, 0);
 		}
 

@@ -21,7 +21,7 @@ public class TutorialTipGainGlory : TutorialBase
 			return false;
 
 		// Shown only once glory is above 1000; exactly 1000 does not qualify.
-		if (GameManager.Instance.GetUserGlory() <= 1000)
+		if (GameManager.Instance.GetTroopLevel() <= 1000)
 			return false;
 
 		return true;

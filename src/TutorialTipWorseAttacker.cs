@@ -36,7 +36,7 @@ public class TutorialTipWorseAttacker : TutorialBase
 		{
 			return false;
 		}
-		if (GameManager.Instance.frd() >= 5)
+		if (GameManager.Instance.LocalPlayerData.GetStraightFailedAttacks() >= 5)
 		{
 			return true;
 		}

@@ -35,7 +35,7 @@ public class TutorialTipWorseDefender : TutorialBase
 		{
 			return false;
 		}
-		if (GameManager.Instance.frf() >= 5)
+		if (GameManager.Instance.LocalPlayerData.GetStraightFailedDefenses() >= 5)
 		{
 			return true;
 		}

@@ -38,7 +38,7 @@ public class TutorialTipWorstAttacker : TutorialBase
 		{
 			return false;
 		}
-		if (GameManager.Instance.frd() >= 7)
+		if (GameManager.Instance.LocalPlayerData.GetStraightFailedAttacks() >= 7)
 		{
 			return true;
 		}

@@ -38,7 +38,7 @@ public class TutorialTipWorstDefender : TutorialBase
 		{
 			return false;
 		}
-		if (GameManager.Instance.frf() >= 7)
+		if (GameManager.Instance.LocalPlayerData.GetStraightFailedDefenses() >= 7)
 		{
 			return true;
 		}

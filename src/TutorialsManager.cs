@@ -440,7 +440,7 @@ public class TutorialsManager : MonoBehaviour
 		}
 		m_ProgressLoading = true;
 		m_ProgressLoaded = false;
-		int type = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tutorialprogress/" + GameManager.Instance.getPlayerId(), null, OnGetTutorialProgress, false, 50000));
+		int type = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tutorialprogress/" + GameManager.Instance.GetPlayerId(), null, OnGetTutorialProgress, false, 50000));
 		if (LoadingScreen.instance)
 		{
 			LoadingScreen.instance.TrackNetworkRequest("TutorialProgressLoaded", type, 1f);
@@ -602,7 +602,7 @@ public class TutorialsManager : MonoBehaviour
 		{
 			Hashtable hashtable = new Hashtable();
 			hashtable.Add("tutorial", tutorialType.ToString());
-			NetworkManager.Instance.BeginNetworkRequest(new RestData(GameManager.Instance.getPlayerId(), hashtable, null, false));
+			NetworkManager.Instance.BeginNetworkRequest(new RestData(GameManager.Instance.GetPlayerId(), hashtable, null, false));
 			GameDataManager.Instance.SetData(tutorialType.ToString(), true);
 			m_ToDoTutarialsList.Remove(tutorialType);
 			m_CompleteTutarialsList.Add(tutorialType);
@@ -717,7 +717,7 @@ public class TutorialsManager : MonoBehaviour
 		}
 		Hashtable hashtable = new Hashtable();
 		hashtable.Add("tutorial", m_AvaibleHintsList[index].GetHintType().ToString());
-		NetworkManager.Instance.BeginNetworkRequest(new RestData(GameManager.Instance.getPlayerId(), hashtable, null, false));
+		NetworkManager.Instance.BeginNetworkRequest(new RestData(GameManager.Instance.GetPlayerId(), hashtable, null, false));
 		GameDataManager.Instance.SetData(m_AvaibleHintsList[index].GetHintType().ToString(), true);
 		m_AvaibleHintsList.RemoveAt(index);
 		return true;
@@ -972,7 +972,7 @@ public class TutorialsManager : MonoBehaviour
 		}
 		Hashtable hashtable = new Hashtable();
 		hashtable.Add("tutorial", tutorial.GetTutorialType().ToString());
-		NetworkManager.Instance.BeginNetworkRequest(new RestData(GameManager.Instance.getPlayerId(), hashtable, null, false));
+		NetworkManager.Instance.BeginNetworkRequest(new RestData(GameManager.Instance.GetPlayerId(), hashtable, null, false));
 		GameDataManager.Instance.SetData(tutorial.GetTutorialType().ToString(), true);
 		if (m_ToDoTutarialsList != null)
 		{
@@ -1464,12 +1464,12 @@ public class TutorialsManager : MonoBehaviour
 		// FTUE_Narrative has it completed here, so the intro does not replay.
 		if (m_CompleteTutarialsList != null && m_CompleteTutarialsList.Count <= 0)
 		{
-			Nanigans.TrackInstall(GameManager.Instance.getPlayerId());
+			Nanigans.TrackInstall(GameManager.Instance.GetPlayerId());
 			FreshBeginning = true;
 		}
 		else
 		{
-			Nanigans.TrackDau(GameManager.Instance.getPlayerId());
+			Nanigans.TrackDau(GameManager.Instance.GetPlayerId());
 			if (m_ToDoTutarialsList != null && m_ToDoTutarialsList.Contains(Tutorial.FTUE_Narrative))
 			{
 				FreshBeginning = false;

@@ -1381,7 +1381,7 @@ public class UnitManager : MonoBehaviour
 		}
 
 		// Instant-brewed items are added to the burned-gold consumable statistic.
-		GameManager.Instance.SetBurnedGoldForConsumablesCount(GameManager.Instance.GetBurnedGoldForConsumablesCount() + aAmount);
+		GameManager.Instance.LocalPlayerData.SetConsumablesBrewed(GameManager.Instance.LocalPlayerData.GetConsumablesBrewed() + aAmount);
 		mUnlockedPowerups[aCon].Count = mUnlockedPowerups[aCon].Count + aAmount;
 		JSONObject jsonLootAwardData = new JSONObject(JSONObject.Type.OBJECT);
 		jsonLootAwardData.AddField("type", aCon.ToString().ToUpper());
@@ -1880,7 +1880,7 @@ public class UnitManager : MonoBehaviour
 		}
 
 		// The counter increases even when the level is already at its maximum.
-		GameManager.Instance.SetUpgradedConsumablesCount(GameManager.Instance.GetUpgradedConsumablesCount() + 1);
+		GameManager.Instance.LocalPlayerData.SetConsumablesUpgraded(GameManager.Instance.LocalPlayerData.GetConsumablesUpgraded() + 1);
 		// A type with no entry is unlocked at level 1, not raised.
 		if (!mUnlockedPowerups.ContainsKey(aType))
 		{
@@ -2062,7 +2062,7 @@ public class UnitManager : MonoBehaviour
 
 
 		// Instant finish upgrades.
-		if (GameManager.Instance.GetSkullResource() >= price)
+		if (GameManager.Instance.GetSkullAmount() >= price)
 		{
 			EventManager.Instance.AddAPIEvent(PirateEventCreator.SkullSpecific(PirateEventCreator.SkullUseTarget.ConsumableUpgrade, price, true, mPowerupUpgrades[0] == null ? string.Empty : mPowerupUpgrades[0].Type.ToString(), eBuildingType.NONE, -1, string.Empty));
 
@@ -2092,7 +2092,7 @@ public class UnitManager : MonoBehaviour
 			}
 
 			// Skulls are deducted once, for the whole batch, after every item is finished.
-			GameManager.Instance.SetSkullResource(GameManager.Instance.GetSkullResource() - price);
+			GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() - price);
 
 			if (hadUpgrades)
 			{
@@ -2102,7 +2102,7 @@ public class UnitManager : MonoBehaviour
 		else
 		{
 			// Shows the shortfall: price minus the skulls the player has.
-			GUIManager.Instance.ShowNotEnoughSkullsDialog(price - GameManager.Instance.GetSkullResource());
+			GUIManager.Instance.ShowNotEnoughSkullsDialog(price - GameManager.Instance.GetSkullAmount());
 		}
 	}
 
@@ -2126,7 +2126,7 @@ public class UnitManager : MonoBehaviour
 						// Cancelling refunds half the next-level upgrade cost in gold, rounded
 						// down. Example: a cost of 15 refunds 7.
 						int refund = Mathf.FloorToInt(stats.upgradeCost * 0.5f);
-						GameManager.Instance.AddGoldResource(refund, false);
+						GameManager.Instance.AddGold(refund, false);
 					}
 					if (onConsumableUpgradeFinished != null)
 					{
@@ -2465,7 +2465,7 @@ public class UnitManager : MonoBehaviour
 		int price = GetSkullPriceForTime(totalMinutes, false);
 
 		// Instant finish brews.
-		if (GameManager.Instance.GetSkullResource() >= price)
+		if (GameManager.Instance.GetSkullAmount() >= price)
 		{
 			EventManager.Instance.AddAPIEvent(PirateEventCreator.SkullSpecific(PirateEventCreator.SkullUseTarget.ConsumableQueueFinish, price, true, string.Empty, eBuildingType.NONE, -1, string.Empty));
 
@@ -2492,7 +2492,7 @@ public class UnitManager : MonoBehaviour
 				}
 			}
 
-			GameManager.Instance.SetSkullResource(GameManager.Instance.GetSkullResource() - price);
+			GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() - price);
 
 			if (hadBrews)
 			{
@@ -2501,7 +2501,7 @@ public class UnitManager : MonoBehaviour
 		}
 		else
 		{
-			GUIManager.Instance.ShowNotEnoughSkullsDialog(price - GameManager.Instance.GetSkullResource());
+			GUIManager.Instance.ShowNotEnoughSkullsDialog(price - GameManager.Instance.GetSkullAmount());
 		}
 	}
 
@@ -2820,17 +2820,17 @@ public class UnitManager : MonoBehaviour
 			price = GetSkullPriceForTime(totalMinutes, false);
 
 
-			if (GameManager.Instance.GetSkullResource() >= price)
+			if (GameManager.Instance.GetSkullAmount() >= price)
 			{
 				EventManager.Instance.AddAPIEvent(PirateEventCreator.SkullSpecific(PirateEventCreator.SkullUseTarget.HealingQueueFinish, price, true, string.Empty, eBuildingType.NONE, -1, string.Empty));
 				EventManager.Instance.AddEvent(PirateEventCreator.CurrencyUse(InGameCurrency.SKULLS, price, "Instant Hire Units"));
 
-				GameManager.Instance.SetSkullResource(GameManager.Instance.GetSkullResource() - price);
+				GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() - price);
 				PirateEventCreator.instantFinishLocation = aTutorialIdentifier;
 			}
 			else
 			{
-				GUIManager.Instance.ShowNotEnoughSkullsDialog(price - GameManager.Instance.GetSkullResource());
+				GUIManager.Instance.ShowNotEnoughSkullsDialog(price - GameManager.Instance.GetSkullAmount());
 				return false;
 			}
 		}
@@ -3762,7 +3762,7 @@ public class UnitManager : MonoBehaviour
 			return;
 		}
 
-		TimeSpan diff = NetworkManager.GetCurrentUTCTime() - GameManager.Instance.GetGangConsumableRequestTime();
+		TimeSpan diff = NetworkManager.GetCurrentUTCTime() - GameManager.Instance.LocalPlayerData.GetLastDonationTime();
 		// A new gang consumable request is refused until the cooldown has passed since the last
 		// one.
 		if (diff < new TimeSpan(0, mLocalUnitCap, 0))
@@ -3780,7 +3780,7 @@ public class UnitManager : MonoBehaviour
 
 	public TimeSpan GetTimeUntilNextRequest()
 	{
-		TimeSpan diff = NetworkManager.GetCurrentUTCTime() - GameManager.Instance.GetGangConsumableRequestTime();
+		TimeSpan diff = NetworkManager.GetCurrentUTCTime() - GameManager.Instance.LocalPlayerData.GetLastDonationTime();
 		// The result is negative once the cooldown has already passed.
 		TimeSpan nextTime = new TimeSpan(0, mLocalUnitCap, 0) - diff;
 		return nextTime;

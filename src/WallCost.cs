@@ -16,7 +16,7 @@ public class WallCost : MonoBehaviour
         {
             if (GameManager.Instance != null)
             {
-                if (GameManager.Instance.GetGold() < _cost)
+                if (GameManager.Instance.LocalPlayerGoldAmount() < _cost)
                 {
                     GoldCost.color = Color.red;
                 }

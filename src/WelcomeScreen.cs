@@ -51,7 +51,7 @@ public class WelcomeScreen : MonoBehaviour
         JSONObject attackOutcomes = new JSONObject(JSONObject.Type.OBJECT);
 
         NetworkManager networkManager = NetworkManager.Instance;
-        string _URLPath = "/attack/" + GameManager.Instance.GetPlayerID();
+        string _URLPath = "/attack/" + GameManager.Instance.GetPlayerId();
         Hashtable _params = new Hashtable();
         _params.Add("data", attackOutcomes.Print());
 

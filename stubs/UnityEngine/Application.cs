@@ -218,6 +218,8 @@ namespace UnityEngine
         internal static void LoadNow(int index, bool additive)
         {
             SceneEntry scene = s_Scenes[index];
+            // Unity sends OnLevelWasLoaded for levels loaded after start-up, not for the first one
+            bool firstLoad = s_LoadedLevel < 0;
             if (!additive)
             {
                 Engine.DestroySceneObjects();
@@ -227,7 +229,7 @@ namespace UnityEngine
                 Engine.CurrentSceneHandle++;
             }
             Engine.BuildDeferred(() => scene.Build?.Invoke());
-            if (!additive) Engine.BroadcastLevelWasLoaded(index);
+            if (!additive && !firstLoad) Engine.BroadcastLevelWasLoaded(index);
         }
 
         internal static void ProcessPendingLoads()

@@ -257,6 +257,31 @@ namespace UnityEngine
             switch (channel) { case 0: uv = a; break; case 1: uv2 = a; break; case 2: uv3 = a; break; default: uv4 = a; break; }
         }
         public void SetColors(List<Color> inColors) => colors = inColors?.ToArray() ?? new Color[0];
+        public void SetColors(List<Color32> inColors) => colors32 = inColors?.ToArray() ?? new Color32[0];
+        public void SetTangents(List<Vector4> inTangents) => tangents = inTangents?.ToArray() ?? new Vector4[0];
+        public void SetUVs(int channel, List<Vector3> uvs)
+        {
+            List<Vector2> flat = new List<Vector2>();
+            if (uvs != null) foreach (Vector3 v in uvs) flat.Add(v);
+            SetUVs(channel, flat);
+        }
+        public void SetUVs(int channel, List<Vector4> uvs)
+        {
+            List<Vector2> flat = new List<Vector2>();
+            if (uvs != null) foreach (Vector4 v in uvs) flat.Add(v);
+            SetUVs(channel, flat);
+        }
+        public void GetNormals(List<Vector3> result) { result.Clear(); result.AddRange(normals); }
+        public void GetColors(List<Color> result) { result.Clear(); result.AddRange(colors); }
+        public void GetColors(List<Color32> result) { result.Clear(); result.AddRange(colors32); }
+        public void GetTangents(List<Vector4> result) { result.Clear(); result.AddRange(tangents); }
+        public void GetUVs(int channel, List<Vector2> result)
+        {
+            result.Clear();
+            switch (channel) { case 0: result.AddRange(uv); break; case 1: result.AddRange(uv2); break; case 2: result.AddRange(uv3); break; default: result.AddRange(uv4); break; }
+        }
+        public void GetTriangles(List<int> result, int submesh) { result.Clear(); result.AddRange(GetTriangles(submesh)); }
+        public void GetIndices(List<int> result, int submesh) { result.Clear(); result.AddRange(GetTriangles(submesh)); }
         public void GetVertices(List<Vector3> result) { result.Clear(); result.AddRange(m_Vertices); }
 
         public void Clear() => Clear(true);

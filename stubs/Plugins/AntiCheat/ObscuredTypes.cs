@@ -3,7 +3,6 @@
 // sit in memory, and converts to and from the plain type both ways. Arithmetic and comparisons
 // run on the plain value through those conversions; ++ and -- are defined here.
 using System;
-using System.Globalization;
 using System.Threading;
 
 namespace CodeStage.AntiCheat.ObscuredTypes
@@ -201,7 +200,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
 		public static implicit operator string(ObscuredString value)
 		{
-			return value == null ? null : value.Value;
+			return ReferenceEquals(value, null) ? null : value.Value;
 		}
 
 		public static bool operator ==(ObscuredString a, ObscuredString b)
@@ -222,7 +221,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public override bool Equals(object obj)
 		{
 			ObscuredString other = obj as ObscuredString;
-			if (other != null)
+			if (!ReferenceEquals(other, null))
 			{
 				return Equals(other);
 			}

@@ -1,5 +1,5 @@
 // Stand-in for the DeltaDNA SDK's Singleton<T>: the one component of type T, found in the scene or
-// created on a kept-alive GameObject at first use; none once the application is quitting.
+// created on a kept-alive GameObject at first use (again after it was destroyed).
 using UnityEngine;
 
 namespace DeltaDNA
@@ -8,16 +8,11 @@ namespace DeltaDNA
 	{
 		private static T _instance;
 		private static readonly object _lock = new object();
-		private static bool applicationIsQuitting;
 
 		public static T Instance
 		{
 			get
 			{
-				if (applicationIsQuitting)
-				{
-					return null;
-				}
 				lock (_lock)
 				{
 					if (_instance == null)
@@ -32,14 +27,6 @@ namespace DeltaDNA
 					}
 					return _instance;
 				}
-			}
-		}
-
-		public virtual void OnDestroy()
-		{
-			if (_instance == this)
-			{
-				applicationIsQuitting = true;
 			}
 		}
 	}

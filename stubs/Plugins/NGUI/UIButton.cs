@@ -24,12 +24,9 @@ public class UIButton : UIButtonColor
 		{
 			if (isEnabled == value) return;
 			Collider col = GetComponent<Collider>();
-			if (col != null)
-			{
-				col.enabled = value;
-				SetState(value ? State.Normal : State.Disabled, false);
-			}
+			if (col != null) col.enabled = value;
 			else enabled = value;
+			SetState(value ? State.Normal : State.Disabled, false);
 		}
 	}
 

@@ -6,15 +6,16 @@
 //   UICamera.Press(go)          a finger goes down on go: OnPress(true), then OnSelect (false to the
 //                               object selected before, true to go).
 //   UICamera.DragTo(surface)    the held finger moves over surface: OnDragStart (first move), OnDrag(delta).
-//   UICamera.Release()          the finger lifts: OnDragEnd and OnDrop(dragged) on the surface after a drag,
-//                               OnPress(false), and OnClick when it lifts without a drag.
+//   UICamera.Release()          the finger lifts: OnDragEnd (after a drag), OnPress(false), then OnClick
+//                               (no drag) or OnDrop(dragged) to the surface (after a drag).
 //   UICamera.Drag(go, surface)  Press, DragTo and Release in one go.
 //
 // UIEventListener delegates and UIButton onClick lists are reached through those messages. An
 // object that is inactive, whose collider is off, or that holds a UIButton with isEnabled false
 // gets nothing (Tap and Press return false), as a touch would miss it. Around each delivery,
-// currentTouch, currentTouchID (0, the first finger), current, currentCamera and hoveredObject
-// are set; lastEventPosition, lastWorldPosition and lastHit keep the touch's last place. Between
+// currentTouch, currentTouchID (0, the first finger), current and currentCamera are set;
+// hoveredObject is the object under the finger until it lifts (isOverUI: one under a UIRoot);
+// lastEventPosition, lastWorldPosition and lastHit keep the touch's last place. Between
 // Press and DragTo the host may run frames, so press-and-hold drags (UIDragDropItem) can start.
 using System.Collections.Generic;
 using UnityEngine;

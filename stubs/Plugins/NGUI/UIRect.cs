@@ -64,7 +64,10 @@ public abstract class UIRect : MonoBehaviour
 		UpdateAnchors();
 	}
 
-	/// <summary>Drops anchor targets that were destroyed.</summary>
+	/// <summary>
+	/// Anchor targets are looked up afresh on each update, so nothing is cached to reset; targets
+	/// that were destroyed are dropped.
+	/// </summary>
 	public void ResetAnchors ()
 	{
 		if (!leftAnchor.target) leftAnchor.target = null;

@@ -51,7 +51,6 @@ namespace Prime31
 		{
 			if (shareDialogFailedEvent != null) shareDialogFailedEvent(error);
 		}
-
 	}
 
 	public static class FacebookAndroid

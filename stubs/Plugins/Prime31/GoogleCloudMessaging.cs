@@ -15,7 +15,6 @@ namespace Prime31
 		{
 			if (registrationFailedEvent != null) registrationFailedEvent(error);
 		}
-
 	}
 
 	public static class GoogleCloudMessaging

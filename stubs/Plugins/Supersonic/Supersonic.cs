@@ -58,6 +58,7 @@ public class SupersonicEvents : MonoBehaviour
 	public static event Action onRewardedVideoAdClosedEvent;
 	public static event Action onVideoStartEvent;
 	public static event Action onVideoEndEvent;
+	public static event Action<SupersonicPlacement> onRewardedVideoAdRewardedEvent;
 
 	internal static void InterstitialInitSuccess()
 	{
@@ -196,6 +197,12 @@ public class Supersonic
 	public void showRewardedVideo()
 	{
 		showRewardedVideo(null);
+	}
+
+	// The stand-in is given no placement settings, so no placement is known.
+	public SupersonicPlacement getPlacementInfo(string placementName)
+	{
+		return null;
 	}
 
 	public void showRewardedVideo(string placementName)
