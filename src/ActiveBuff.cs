@@ -43,15 +43,15 @@ public class ActiveBuffContainer
 		
         for (int i = 0; i < activeBuffs.Count; i++)
 		{
-            if (cat == activeBuffs[i].buff.category)
+            if (cat == activeBuffs[i].buff.buffCategory)
 			{
                 return true;
             }
             
             if (contains &&
-                (activeBuffs[i].buff.category == BuffCategory.BUFF_SHOP_STRONGHOLD ||
-                activeBuffs[i].buff.category == BuffCategory.BUFF_SHOP_TACTICS ||
-                activeBuffs[i].buff.category == BuffCategory.BUFF_SHOP_UNITS))
+                (activeBuffs[i].buff.buffCategory == BuffCategory.BUFF_SHOP_STRONGHOLD ||
+                activeBuffs[i].buff.buffCategory == BuffCategory.BUFF_SHOP_TACTICS ||
+                activeBuffs[i].buff.buffCategory == BuffCategory.BUFF_SHOP_UNITS))
             {
                 return true;
             }
@@ -70,7 +70,7 @@ public class ActiveBuffContainer
 				{
 					// Only the first buff with this id is checked; a percentage of 25 gives 1.25,
 					// and an expired match falls through to keep searching.
-					return 1 + ((int)activeBuffs[i].buff.percentage / 100f);
+					return 1 + ((int)activeBuffs[i].buff.buffYield / 100f);
 				}
             }
         }
@@ -90,7 +90,7 @@ public class ActiveBuffContainer
 			{
 				if (activeBuffs[i].endTime > NetworkManager.GetCurrentUTCTime())
 				{
-					multiplier += ((int)activeBuffs[i].buff.percentage/100f);
+					multiplier += ((int)activeBuffs[i].buff.buffYield/100f);
 				}
             }
         }
@@ -147,7 +147,7 @@ public class ActiveBuffContainer
             return false;
         }
 
-        if (BuffManager.Instance == null || !BuffManager.Instance.BuffsEnabled)
+        if (BuffManager.Instance == null || !BuffManager.Instance.StaticBuffListReceived)
         {
             return false;
         }
@@ -168,7 +168,7 @@ public class ActiveBuffContainer
 
         // Responses not matching the pending id are dropped, so a stale reply cannot overwrite
         // newer state.
-        if (BuffManager.Instance == null || BuffManager.Instance.StaticBuffs == null || pendingRequestId != NetworkManager.Instance.lastRequestId)
+        if (BuffManager.Instance == null || BuffManager.Instance._staticBuffList == null || pendingRequestId != NetworkManager.Instance.lastRequestId)
         {
             return;
         }
@@ -210,7 +210,7 @@ public class ActiveBuffContainer
                 continue;
             }
             
-		    foreach (var sb in BuffManager.Instance.StaticBuffs)
+		    foreach (var sb in BuffManager.Instance._staticBuffList)
 		    {
 		        if (sb.buffId == buffID)
                 {
@@ -268,9 +268,9 @@ public class ActiveBuffContainer
             RemoveBuff(activeBuffs[i].buff, true, removeFromServer);
         }
 
-        if (isRemotePlayer && BuffManager.OnBuffsCleared != null)
+        if (isRemotePlayer && BuffManager.OnBuffListChanged != null)
         {
-            BuffManager.OnBuffsCleared();
+            BuffManager.OnBuffListChanged();
         }
 
         activeBuffs.Clear();
@@ -285,12 +285,39 @@ public class ActiveBuffContainer
                 NetworkManager.Instance.CancelNetworkRequest(pendingRequestId);
                 pendingRequestId = -1;
                 
-                if (isRemotePlayer && BuffManager.OnBuffsCleared != null)
+                if (isRemotePlayer && BuffManager.OnBuffListChanged != null)
                 {
-                    BuffManager.OnBuffsCleared();
+                    BuffManager.OnBuffListChanged();
                 }
             }
         }
+    }
+
+    /// <summary>
+    /// When each boost can be bought again.
+    /// </summary>
+    private Dictionary<BuffID, DateTime> cooldownEnds = new Dictionary<BuffID, DateTime>();
+
+    /// <summary>
+    /// Starts the cooldown of a boost: it lasts as long as the boost itself.
+    /// </summary>
+    internal void ResetCoolDown(BuffID buffID)
+    {
+        StaticBuff sb = new StaticBuff();
+        sb.Init();
+        if (BuffManager.Instance != null)
+        {
+            BuffManager.Instance.GetStaticBuffByID(buffID, ref sb);
+        }
+        cooldownEnds[buffID] = NetworkManager.GetCurrentUTCTime() + new TimeSpan(sb.buffDuration, 0, 0);
+    }
+
+    /// <summary>
+    /// Sets the cooldown of a boost to end after the given seconds.
+    /// </summary>
+    internal void ResetCoolDown(BuffID buffID, int cooldownExpires)
+    {
+        cooldownEnds[buffID] = NetworkManager.GetCurrentUTCTime().AddSeconds(cooldownExpires);
     }
 
 	protected string GetString(JSONObject buffObject, string field)
@@ -312,7 +339,7 @@ public class ActiveBuffContainer
         StaticBuff sb = new StaticBuff();
         sb.Init();
 
-		if (!BuffManager.Instance.TryGetStaticBuff(buffID, ref sb))
+		if (!BuffManager.Instance.GetStaticBuffByID(buffID, ref sb))
         {
             return;
         }
@@ -320,7 +347,7 @@ public class ActiveBuffContainer
 	    ActiveBuff ab = new ActiveBuff();
 	    ab.Init();
 	    ab.buff = sb;
-	    ab.endTime = NetworkManager.GetCurrentUTCTime() + new TimeSpan(sb.durationHours, 0, 0);
+	    ab.endTime = NetworkManager.GetCurrentUTCTime() + new TimeSpan(sb.buffDuration, 0, 0);
 		activeBuffs.Add( ab );
 
 		SendAddBuff(buffID, ab.endTime);
@@ -340,17 +367,17 @@ public class ActiveBuffContainer
 
 		StaticBuff sb = new StaticBuff();
         sb.Init();
-		if (!BuffManager.Instance.TryGetStaticBuff(buffID, ref sb))
+		if (!BuffManager.Instance.GetStaticBuffByID(buffID, ref sb))
         {
             return;
         }
 		
         // Overrides the duration only on this local copy of the static buff.
-        sb.durationHours = noOfHours;
+        sb.buffDuration = noOfHours;
 	    ActiveBuff ab = new ActiveBuff();
 	    ab.Init();
 	    ab.buff = sb;
-		ab.endTime = NetworkManager.GetCurrentUTCTime() + new TimeSpan(sb.durationHours, 0, 0);
+		ab.endTime = NetworkManager.GetCurrentUTCTime() + new TimeSpan(sb.buffDuration, 0, 0);
 		activeBuffs.Add(ab);
 		
 		SendAddBuff(buffID, ab.endTime);
@@ -403,9 +430,9 @@ public class ActiveBuffContainer
             m.BeginNetworkRequest(new NetworkRequest(url, postData));
         }
 		
-		if(isRemotePlayer && BuffManager.OnBuffsCleared != null)
+		if(isRemotePlayer && BuffManager.OnBuffListChanged != null)
 		{
-			BuffManager.OnBuffsCleared();
+			BuffManager.OnBuffListChanged();
 		}
 		
 		if(BuffManager.OnBuffStateChanged != null)

@@ -8,7 +8,7 @@ public class AddExperience : UnityEngine.MonoBehaviour
 	private void OnClick()
 	{
 		GameManager gameManager = GameManager.Instance;
-		int experienceCount = gameManager.ExperienceCount;
-		gameManager.ExperienceCount = experienceCount + Amount;
+		int experienceCount = gameManager.GetCurrentExperience();
+		gameManager.AddExperience(Amount);
 	}
 }

@@ -122,6 +122,37 @@ public partial class Adverts : MonoBehaviour
         return BoostAdvertCooldown;
     }
 
+    /// <summary>
+    /// The longest time left that the building-time formula already finishes for free: below it an
+    /// advert to speed up would gain nothing.
+    /// </summary>
+    internal static TimeSpan GetMinAdTime()
+    {
+        double freeSeconds = 0;
+        JSONObject formula;
+        if (NetworkManager.Instance != null && NetworkManager.Instance.m_MonetizationDataForResourceToSkulls.TryGetValue(NetworkManager.ResourceToSkullsType.TIME_BUILDING, out formula) && formula != null)
+        {
+            for (int level = 0; ; level++)
+            {
+                JSONObject segment = formula.GetField(level.ToString());
+                if (!segment || segment.Count < 5 || segment[0].n > 0 || segment[4].n > 0)
+                {
+                    break;
+                }
+                freeSeconds = segment[2].n;
+            }
+        }
+        return TimeSpan.FromSeconds(freeSeconds);
+    }
+
+    /// <summary>
+    /// The longest time left that an advert may finish; the server sets it (AD_INSTANT_FINISH_MAX_SEC).
+    /// </summary>
+    internal static TimeSpan GetMaxAdTime()
+    {
+        return TimeSpan.FromSeconds(AdController._maxSeconds);
+    }
+
     //-- Instance Methods
 
     public void Validate()
@@ -320,7 +351,7 @@ public partial class Adverts : MonoBehaviour
 
         // If GameManager exists but is not ready, the whole reward is dropped. That includes the
         // listener callbacks and the watching-ad reset.
-        if (GameManager.Instance && !GameManager.Instance.isReady)
+        if (GameManager.Instance && !GameManager.PlayerLoaded)
         {
             // Level is not ready, why would we get this reward callback?
             return;
@@ -352,7 +383,7 @@ public partial class Adverts : MonoBehaviour
                     break;
 
                 case "Emporium":
-                    if (GameManager.Instance && GameManager.Instance.isReady)
+                    if (GameManager.Instance && GameManager.PlayerLoaded)
                     {
                         // Only Pearl rewards are credited. Any other currency on this placement is
                         // ignored.
@@ -381,7 +412,7 @@ public partial class Adverts : MonoBehaviour
                 case "BuildUpgradeSpeedUp":
                     // No upgrade is granted before the tutorial is complete. The pending building
                     // is then kept for a later reward.
-                    if (pendingUpgradeBuilding && GameManager.CompletedTutorial)
+                    if (pendingUpgradeBuilding && GameManager.Instance.IsMainTutorialCompleted())
                     {
                         pendingUpgradeBuilding.InstantFinishUpgrade(true);
                         // Clearing the building makes each reward finish exactly one upgrade.
@@ -636,7 +667,7 @@ public partial class Adverts : MonoBehaviour
         {
             // Both callers check for null first, so this conversion is only reached with a
             // non-null placement.
-            var r = new Ev(rw);
+            var r = new Ev(rw.getPlacementName(), rw.getRewardName(), rw.getRewardAmount());
             return r;
         }
     }

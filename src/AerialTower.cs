@@ -63,7 +63,7 @@ public class AerialTower : BaseTower
 				// multiplier of 1.
 				if( BaseBuilding && BaseBuilding.enemyBuilding )
 				{
-					cViewMod = BuffManager.Instance.CombineBuffsOfType( false, BuffID.ADJUST_SIGHTS );
+					cViewMod = BuffManager.Instance.GetBuffValue( false, BuffID.ADJUST_SIGHTS );
 				}
 
 				if( proj != null )

@@ -12,7 +12,7 @@ public class AirUnitStateFindPath : FSMState<SquadMemberAI, SquadMemberAI.States
 	public override void Enter ()
 	{
 		if (!this.entity) {
-			Debug.LogError ("Entity is invalid");
+			UnityEngine.Debug.LogError ("Entity is invalid");
 			return;
 		}
 		this.entity.PlayIdle ();
@@ -35,7 +35,7 @@ public class AirUnitStateFindPath : FSMState<SquadMemberAI, SquadMemberAI.States
 	public override void Execute (float a)
 	{
 		if (!this.entity) {
-			Debug.LogError ("Entity is invalid");
+			UnityEngine.Debug.LogError ("Entity is invalid");
 			return;
 		}
 		if (!this.entity.isAlive) {

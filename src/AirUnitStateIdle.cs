@@ -23,7 +23,7 @@ public class AirUnitStateIdle : FSMState<SquadMemberAI, SquadMemberAI.States>
 	public override void Execute (float a)
 	{
 		if (!this.entity) {
-			Debug.LogError ("Entity is invalid");
+			UnityEngine.Debug.LogError ("Entity is invalid");
 			return;
 		}
 		if (!this.entity.isAlive) {

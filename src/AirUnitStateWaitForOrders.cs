@@ -15,7 +15,7 @@ public class AirUnitStateWaitForOrders : FSMState<SquadMemberAI, SquadMemberAI.S
 	public override void Enter ()
 	{
 		if (!this.entity) {
-			Debug.LogError ("Entity is invalid");
+			UnityEngine.Debug.LogError ("Entity is invalid");
 			return;
 		}
 		this.entity.PlayIdle ();

@@ -411,7 +411,7 @@ public partial class BaseSoldierAI : MonoBehaviour
 
         // Unsubscribed in OnDestroy; without that the static event would keep calling into
         // destroyed soldiers.
-        BuffManager.OnBuffWithHistoryComplete += CompleteHandler;
+        BuffManager.OnBuffStateChanged += CompleteHandler;
     }
 
     internal void CompleteHandler(BuffID id, bool friendly, bool forceAll)
@@ -589,7 +589,7 @@ public partial class BaseSoldierAI : MonoBehaviour
 
     protected virtual void OnDestroy()
     {
-        BuffManager.OnBuffWithHistoryComplete -= CompleteHandler;
+        BuffManager.OnBuffStateChanged -= CompleteHandler;
         if (healthBar)
         {
             if (GUIManager.Instance)

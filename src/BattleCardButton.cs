@@ -223,7 +223,7 @@ public class BattleCardButton : MonoBehaviour
 		}
 		if (itemButton != null)
 		{
-			itemButton.parentCard = this;
+			itemButton.CachedButton = this;
 		}
 	}
 

@@ -183,7 +183,7 @@ public class BeginAttack : MonoBehaviour
 		}
 
 		// Destroy player's stuff and instantiate all enemy's stuff and loot
-		GameManager.Instance.BeginAttack();
+		if (GameManager.onChangedFromVisitToAttack != null) GameManager.onChangedFromVisitToAttack();
 		// The level type is set after BeginAttack so birds and other checks see an enemy
 		// stronghold.
 		if (GameManager.Instance != null && GameManager.Instance.CurrentLevel != null)

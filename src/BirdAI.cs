@@ -82,7 +82,7 @@ public class BirdAI : TappableAnimal
 		// Only the pearl-giving type pays out, on about three taps in four.
 		if ( StatType == MissionManager.StatsTypes.BIRDS_POPPED && Random.Range(0f,1f) > 0.25f )
 		{
-			GameManager.Instance.UpdateResourceCounter( RewardEventTypes.SEAGULL, REWARD_SCREEN_ITEM_TYPE.BIG_PEARLS );
+			GameManager.Instance.AddReward( RewardEventTypes.SEAGULL, 0 );
 			GUIManager.Instance.ShowCollectMessage3D( GameManager.Instance.pearlPerSeagull,"PearlShop_Pearl_Currency", cachedTransform.position, Color.white );
 		}
 		base.OnPress();

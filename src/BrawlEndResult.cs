@@ -89,7 +89,7 @@ public class BrawlEndResult : MonoBehaviour
 			int reward = GameManager.Instance.LocalPlayerData.GetBrawlSkull();
 			PirateEventCreator.CollectReward("TOURNAMENT", 0, 0, reward, 0, 0);
 			// Resetting the brawl state marks the reward as collected before the panel refreshes.
-			GameManager.Instance.playerInfo.SetBrawlState(0);
+			GameManager.Instance.LocalPlayerData.SetBrawlSkull(0);
 			if ((bool)panel)
 			{
 				panel.ShowBrawl();

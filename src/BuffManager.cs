@@ -207,7 +207,7 @@ public class BuffManager : MonoBehaviour
 
         if (_staticBuffList != null && _staticBuffList.Count > 0 && GameManager.Instance != null &&
             playerActiveBuffs != null &&
-            !playerActiveBuffs.RequestBuffCount(GameManager.Instance.GetPlayerId(), ref playerActiveBuffContainerTicket))
+            !playerActiveBuffs.RequestActiveBuffs(GameManager.Instance.GetPlayerId(), ref playerActiveBuffContainerTicket))
         {
             StaticBuffListReceived = false;
         }
@@ -253,14 +253,14 @@ public class BuffManager : MonoBehaviour
         {
             yield return coroutineUpdateTimer;
 
-            for (int i = 0; i < playerActiveBuffs.ActiveBuffs.Count; i++)
+            for (int i = 0; i < playerActiveBuffs.activeBuffs.Count; i++)
             {
-                ActiveBuff activeBuff = playerActiveBuffs.ActiveBuffs[i];
-                if (activeBuff.EndTime < NetworkManager.GetCurrentUTCTime())
+                ActiveBuff activeBuff = playerActiveBuffs.activeBuffs[i];
+                if (activeBuff.endTime < NetworkManager.GetCurrentUTCTime())
                 {
                     // Removing while indexing forward skips the element that shifts into slot i.
                     // That element is caught on the next tick, one second later.
-                    playerActiveBuffs.RemoveActiveBuff(playerActiveBuffs.ActiveBuffs[i].BuffID, true, true);
+                    playerActiveBuffs.RemoveBuff(playerActiveBuffs.activeBuffs[i].buff, true, true);
                 }
             }
         }
@@ -273,7 +273,7 @@ public class BuffManager : MonoBehaviour
         if (_staticBuffList != null && _staticBuffList.Count > 0 && GameManager.Instance != null &&
             friendActiveBuffs != null && GameManager.Instance.CurrentLevel != null)
         {
-            friendActiveBuffs.RequestBuffCount(GameManager.Instance.CurrentLevel.PlayerId, ref friendActiveBuffContainerTicket);
+            friendActiveBuffs.RequestActiveBuffs(GameManager.Instance.CurrentLevel.PlayerId, ref friendActiveBuffContainerTicket);
         }
     }
 
@@ -284,7 +284,7 @@ public class BuffManager : MonoBehaviour
     {
         if (friendActiveBuffs != null)
         {
-            return friendActiveBuffs.CanApplyToPlayerBuff(cat);
+            return friendActiveBuffs.HasBuffInCategory(cat);
         }
         return false;
     }
@@ -300,12 +300,12 @@ public class BuffManager : MonoBehaviour
         {
             if (playerActiveBuffs != null)
             {
-                return playerActiveBuffs.GetBuffValueByType(buffId);
+                return playerActiveBuffs.GetBuffMultiplier(buffId);
             }
         }
         else if (friendActiveBuffs != null)
         {
-            return friendActiveBuffs.GetBuffValueByType(buffId);
+            return friendActiveBuffs.GetBuffMultiplier(buffId);
         }
         return 1f;
     }
@@ -322,12 +322,12 @@ public class BuffManager : MonoBehaviour
         {
             if (playerActiveBuffs != null)
             {
-                multiplier += playerActiveBuffs.GetBuffMultiplierForYieldType(buffId) - 1f;
+                multiplier += playerActiveBuffs.GetYieldMultiplier(buffId) - 1f;
             }
         }
         else if (friendActiveBuffs != null)
         {
-            multiplier += friendActiveBuffs.GetBuffMultiplierForYieldType(buffId) - 1f;
+            multiplier += friendActiveBuffs.GetYieldMultiplier(buffId) - 1f;
         }
 
         return multiplier;
@@ -421,13 +421,73 @@ public class BuffManager : MonoBehaviour
 
         if (GameManager.Instance != null && GameManager.Instance.CurrentLevel != null)
         {
-            friendActiveBuffs.RequestBuffs(false);
+            friendActiveBuffs.RequestActiveBuffs(GameManager.Instance.CurrentLevel.PlayerId, ref friendActiveBuffContainerTicket);
         }
     }
 
     internal ActiveBuffContainer GetPlayerActiveBuffs()
     {
         return playerActiveBuffs;
+    }
+
+    /// <summary>
+    /// Gives the player a boost for the given hours (offers).
+    /// </summary>
+    internal void AddBuff(BuffID buffID, int hours)
+    {
+        if (playerActiveBuffs != null)
+        {
+            playerActiveBuffs.AddBuff(buffID, hours);
+            ShowCooldownTimer();
+        }
+    }
+
+    /// <summary>
+    /// A boost bought in the buff shop: it runs for its own duration and its cooldown starts.
+    /// </summary>
+    internal void AddBoughtBuffItem(BuffID buffID)
+    {
+        if (playerActiveBuffs == null)
+            return;
+
+        playerActiveBuffs.AddBuff(buffID);
+        StartCooldownOnBuffType(buffID);
+        ShowCooldownTimer();
+    }
+
+    /// <summary>
+    /// The attacked player's buff shop is gone: the boosts it gave that player's buildings end,
+    /// locally only.
+    /// </summary>
+    internal void DisableBuffShopOutposts()
+    {
+        if (friendActiveBuffs == null)
+            return;
+
+        for (int i = friendActiveBuffs.activeBuffs.Count - 1; i >= 0; i--)
+        {
+            StaticBuff buff = friendActiveBuffs.activeBuffs[i].buff;
+            if (buff.buffCategory == BuffCategory.BUFF_SHOP_STRONGHOLD || buff.buffCategory == BuffCategory.BUFF_SHOP_TACTICS || buff.buffCategory == BuffCategory.BUFF_SHOP_UNITS)
+            {
+                friendActiveBuffs.RemoveBuff(buff, true, false);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Whether the buff shop has boosts of the category on offer.
+    /// </summary>
+    internal bool IsAvaliableBuffShop(BuffCategory category)
+    {
+        if (!StaticBuffListReceived || _staticBuffList == null)
+            return false;
+
+        for (int i = 0; i < _staticBuffList.Count; i++)
+        {
+            if (_staticBuffList[i].buffCategory == category)
+                return true;
+        }
+        return false;
     }
 
     protected string GetString(JSONObject json, string input)

@@ -109,7 +109,7 @@ public class BuffShop : MonoBehaviour
                     {
                         buffItem.buffShop = this;
 
-                        buffItem.UpdateBuffData(buffList[index].buffId);
+                        buffItem.Setup(buffList[index].buffId);
                         ++index;
                     }
                     else
@@ -118,7 +118,7 @@ public class BuffShop : MonoBehaviour
 
                         if (buffItemHeader != null)
                         {
-                            buffItemHeader.UpdateBuffHeader(buffList[index].buffCategory);
+                            buffItemHeader.SetCategory(buffList[index].buffCategory);
                         }
                     }
 

@@ -43,12 +43,12 @@ public class BuffShopItem : MonoBehaviour
 	{
 		// Subscribed for the whole object lifetime so the row re-enables or disables itself
 		// whenever this boost starts or ends.
-		BuffManager.bnd += new Action<BuffID, bool, bool>(OnBuffStateChanged);
+		BuffManager.OnBuffStateChanged += new Action<BuffID, bool, bool>(OnBuffStateChanged);
 	}
 
 	private void OnDestroy()
 	{
-		BuffManager.bnd -= new Action<BuffID, bool, bool>(OnBuffStateChanged);
+		BuffManager.OnBuffStateChanged -= new Action<BuffID, bool, bool>(OnBuffStateChanged);
 		// StopCoroutine with a fresh enumerator does not match the running UpdateDuration
 		// instance, so the loop ends on its own when the duration bar goes inactive or the object
 		// is destroyed.
@@ -62,7 +62,7 @@ public class BuffShopItem : MonoBehaviour
 	internal void Setup(BuffID buffID)
 	{
 		_buffID = buffID;
-		if (_buffID == BuffID.none)
+		if (_buffID == BuffID.NONE)
 		{
 			Destroy(gameObject);
 			return;
@@ -71,18 +71,18 @@ public class BuffShopItem : MonoBehaviour
 		staticBuff.Init();
 		if (BuffManager.Instance != null)
 		{
-			_inUse = BuffManager.Instance.bnq(true, _buffID);
-			if (BuffManager.Instance.bnt(_buffID, ref staticBuff))
+			_inUse = BuffManager.Instance.GetIsBuffActive(true, _buffID);
+			if (BuffManager.Instance.GetStaticBuffByID(_buffID, ref staticBuff))
 			{
-				_currency = staticBuff.lsp;
-				_duration = (int)staticBuff.lsq;
-				_levelRequirement = (int)staticBuff.lst;
-				_nameLocalization = staticBuff.lsr;
-				_currencyAmount = (int)staticBuff.lso;
-				_priority = staticBuff.lss;
-				_yield = (int)staticBuff.lsn;
-				_yieldType = staticBuff.lsm;
-				_category = staticBuff.lsl;
+				_currency = staticBuff.resourceType;
+				_duration = (int)staticBuff.buffDuration;
+				_levelRequirement = (int)staticBuff.levelReq;
+				_nameLocalization = staticBuff.buffNameLocalizationId;
+				_currencyAmount = (int)staticBuff.buffPriceResource;
+				_priority = staticBuff.buffPriority;
+				_yield = (int)staticBuff.buffYield;
+				_yieldType = staticBuff.yieldType;
+				_category = staticBuff.buffCategory;
 			}
 			else
 			{
@@ -97,7 +97,7 @@ public class BuffShopItem : MonoBehaviour
 		}
 		if (_buttonScript != null)
 		{
-			_buttonScript.csr(this, _buffID, _currency, _currencyAmount);
+			_buttonScript.Init(this, _buffID, _currency, _currencyAmount);
 		}
 		if (_nameLabel != null)
 		{
@@ -107,8 +107,8 @@ public class BuffShopItem : MonoBehaviour
 		// icon.
 		if ((bool)BuffManager.Instance)
 		{
-			BuffManager.Instance.boa(_yieldType, _buffSprite, true);
-			BuffManager.Instance.boa(_yieldType, _buffSpriteSmall, false);
+			BuffManager.Instance.SetActiveBuffIcon(_yieldType, _buffSprite, true);
+			BuffManager.Instance.SetActiveBuffIcon(_yieldType, _buffSpriteSmall, false);
 		}
 		string text;
 		if (_yieldAmountLabel != null)
@@ -139,7 +139,7 @@ public class BuffShopItem : MonoBehaviour
 	{
 		// The this == null test catches rows that Unity has destroyed but that are still
 		// subscribed; ignore-flagged notifications leave the row unchanged.
-		if (!(this == null) && buffID == _buffID && _buffID != BuffID.none && !ignore)
+		if (!(this == null) && buffID == _buffID && _buffID != BuffID.NONE && !ignore)
 		{
 			SetEnabled(!active);
 		}
@@ -153,7 +153,7 @@ public class BuffShopItem : MonoBehaviour
 		_locked = true;
 		if ((bool)_buttonScript)
 		{
-			_buttonScript.cst();
+			_buttonScript.GrayOut();
 		}
 		if ((bool)_nameLabel)
 		{
@@ -211,7 +211,7 @@ public class BuffShopItem : MonoBehaviour
 		}
 		if ((bool)_buttonScript)
 		{
-			_buttonScript.css(isEnabled);
+			_buttonScript.SetBought(isEnabled);
 		}
 		NGUITools.SetActive(_durationBar, !isEnabled);
 		NGUITools.SetActive(_descriptionLabel.gameObject, isEnabled);
@@ -229,7 +229,7 @@ public class BuffShopItem : MonoBehaviour
 
 	private System.Collections.IEnumerator UpdateDuration()
 	{
-		if (this == null || _buffID == BuffID.none)
+		if (this == null || _buffID == BuffID.NONE)
 		{
 			yield break;
 		}
@@ -237,21 +237,21 @@ public class BuffShopItem : MonoBehaviour
 		activeBuff.Init();
 		if ((bool)BuffManager.Instance)
 		{
-			activeBuff = BuffManager.Instance.bnr(true, _buffID);
+			activeBuff = BuffManager.Instance.GetActiveBuff(true, _buffID);
 		}
 		// Stops when no active entry exists for this boost, leaving the bar static.
-		if (activeBuff.apo.lsk != _buffID)
+		if (activeBuff.buff.buffId != _buffID)
 		{
 			yield break;
 		}
 		// The configured duration is treated as hours here, for example 2 gives 7200 seconds as
 		// the full bar length.
-		TimeSpan total = new TimeSpan((int)activeBuff.apo.lsq, 0, 0);
+		TimeSpan total = new TimeSpan((int)activeBuff.buff.buffDuration, 0, 0);
 		float totalSeconds = (float)total.TotalSeconds;
 		string timeFormat = Language.Get("UI_TIME", "Text");
 		while (_durationBar.activeSelf)
 		{
-			TimeSpan remaining = activeBuff.app.Subtract(NetworkManager.GetCurrentUTCTime());
+			TimeSpan remaining = activeBuff.endTime.Subtract(NetworkManager.GetCurrentUTCTime());
 			if ((bool)_durationBarSlider)
 			{
 				float remainingSeconds = (float)remaining.TotalSeconds;

@@ -9,7 +9,7 @@ public class BuffShopItemHeader : MonoBehaviour
 		if ((bool)_header && (bool)BuffManager.Instance)
 		{
 			// The header text comes from the manager, so it stays empty when no manager exists.
-			_header.text = BuffManager.Instance.bnz(category);
+			_header.text = BuffManager.Instance.GetCategoryIcon(category);
 		}
 	}
 }

@@ -170,7 +170,7 @@ public class BuildBuildingWindow : MonoBehaviour
             // DECORATIVE needs at least 2 mission zones, and shows a requirement of 2 until then.
             if(buildingshopcats[i] == "DECORATIVE")
             {
-                if (GameManager.Instance.GetMissionZoneCount() >= 2)
+                if (GameManager.Instance.LocalPlayerData.GetTotalConqueredColonies() >= 2)
                 {
                     unlocked = false;
                 }
@@ -472,8 +472,8 @@ public class BuildBuildingWindow : MonoBehaviour
 
     private int SortWithAvailability(BuildingBaseData a, BuildingBaseData b)
     {
-        bool aBuildable = BuildingManager.Instance.CanBuild(a.BuildingType);
-        bool bBuildable = BuildingManager.Instance.CanBuild(b.BuildingType);
+        bool aBuildable = BuildingManager.Instance.CanBuild(a.BuildingType, 0);
+        bool bBuildable = BuildingManager.Instance.CanBuild(b.BuildingType, 0);
 
         // Subtraction compares correctly only while the difference of the Priority values fits in
         // an int.

@@ -23,7 +23,7 @@ public class BuildButton : MonoBehaviour
                 return;
             }
 
-            if (BuildingManager.Instance.CanBuild(buildingID))
+            if (BuildingManager.Instance.CanBuild(buildingID, 0))
             {
                 button.enabled = true;
                 button.UpdateColor(true);

@@ -20,7 +20,7 @@ public class BuildingBuffShop : Building
 	{
 		base.Start();
 
-		BuffManager.onBuffActivated += OnBuffActivated;
+		BuffManager.OnBuffStateChanged += OnBuffActivated;
 		BuildingManager.onBuildingDestroyed += OnBuildingDestroyed;
 
 		// Own buildings never run the one-shot buff pass in Update; enemy ones wait a frame so
@@ -32,14 +32,14 @@ public class BuildingBuffShop : Building
 		}
 		else
 		{
-			BuffManager.onBuffsChanged += OnBuffsChanged;
+			BuffManager.OnBuffListChanged += OnBuffsChanged;
 		}
 
 		if (friendBuilding || enemyBuilding)
 		{
 			if (GUIManager.Instance != null
 				&& BuffManager.Instance != null
-				&& BuffManager.Instance.IsBuffCategoryActive(BuffCategory.BUFF_SHOP_STRONGHOLD)
+				&& BuffManager.Instance.HasBuffCategoryActive(BuffCategory.BUFF_SHOP_STRONGHOLD)
 				&& indicatorPrefab != null)
 			{
 				GUIManager.Instance.AddBuildingIndicator(this, ref indicatorPrefab, false);
@@ -53,7 +53,7 @@ public class BuildingBuffShop : Building
 		{
 			if (BuffManager.Instance != null)
 			{
-				NGUITools.SetActive(buildingIndicator, BuffManager.Instance.IsBuffCategoryActive(BuffCategory.BUFF_SHOP_STRONGHOLD));
+				NGUITools.SetActive(buildingIndicator, BuffManager.Instance.HasBuffCategoryActive(BuffCategory.BUFF_SHOP_STRONGHOLD));
 				return;
 			}
 		}
@@ -65,12 +65,12 @@ public class BuildingBuffShop : Building
 	{
 		if (!Destroyed)
 		{
-			BuffManager.onBuffActivated -= OnBuffActivated;
+			BuffManager.OnBuffStateChanged -= OnBuffActivated;
 			BuildingManager.onBuildingDestroyed -= OnBuildingDestroyed;
 
 			if (friendBuilding || enemyBuilding)
 			{
-				BuffManager.onBuffsChanged -= OnBuffsChanged;
+				BuffManager.OnBuffListChanged -= OnBuffsChanged;
 			}
 		}
 
@@ -97,12 +97,12 @@ public class BuildingBuffShop : Building
 			return;
 		}
 
-		BuffManager.onBuffActivated -= OnBuffActivated;
+		BuffManager.OnBuffStateChanged -= OnBuffActivated;
 		BuildingManager.onBuildingDestroyed -= OnBuildingDestroyed;
 
 		if (friendBuilding || enemyBuilding)
 		{
-			BuffManager.onBuffsChanged -= OnBuffsChanged;
+			BuffManager.OnBuffListChanged -= OnBuffsChanged;
 		}
 
 		if (enemyBuilding)
@@ -194,13 +194,13 @@ public class BuildingBuffShop : Building
 		{
 			if (building.buildingType == eBuildingType.WALL || building.buildingType == eBuildingType.WALL_CORNER)
 			{
-				mult = BuffManager.Instance.GetBoostDamage_AffectsWalls(m_bmInAttackOutpost, BuffID.FORTIFY_WALLS);
-				BuffManager.Instance.TryGetStaticBuff(BuffID.FORTIFY_WALLS, ref sb);
+				mult = BuffManager.Instance.GetBuffValue(m_bmInAttackOutpost, BuffID.FORTIFY_WALLS);
+				BuffManager.Instance.GetStaticBuffByID(BuffID.FORTIFY_WALLS, ref sb);
 			}
 			else if (building.buildingType == eBuildingType.DISTILLERY || building.buildingType == eBuildingType.RUM_STORAGE || building.buildingType == eBuildingType.GOLD_STORAGE || building.buildingType == eBuildingType.RAID_CAMP)
 			{
-				mult = BuffManager.Instance.GetBoostDamage_AffectsWalls(m_bmInAttackOutpost, BuffID.BOLSTER_LOCKS);
-				BuffManager.Instance.TryGetStaticBuff(BuffID.BOLSTER_LOCKS, ref sb);
+				mult = BuffManager.Instance.GetBuffValue(m_bmInAttackOutpost, BuffID.BOLSTER_LOCKS);
+				BuffManager.Instance.GetStaticBuffByID(BuffID.BOLSTER_LOCKS, ref sb);
 			}
 			else
 			{

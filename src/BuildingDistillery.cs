@@ -32,7 +32,7 @@ public class BuildingDistillery : ResourceBuilding
 				// Taps collect only when the distillery's own collectible shows and rum storages
 				// have room; otherwise the base press behaviour runs.
 				if (collectibleScript != null && CanCollect () && !BuildingManager.Instance.AreRumStoragesFull()) {
-						collectibleScript.OnPress ();
+						collectibleScript.OnCollectRum ();
 				} else
 						base.OnPress ();
 		}

@@ -957,7 +957,7 @@ public partial class BuildingManager : MonoBehaviour
             }
         }
 
-        if(!GameManager.Instance.IsBuildingAvailable(type))
+        if(!GameManager.Instance.IsPremiumBuildingValid(type))
         {
             if (translate)
             {

@@ -372,7 +372,7 @@ public partial class BuildingManager : MonoBehaviour
                     return null; // This makes it free in the UI
                 }
             }
-            if (GameManager.Instance.IsSitelockHit(type)) return null;
+            if (GameManager.Instance.CanBuildingBeBuilt(type)) return null;
         }
 
         if (this.buildings != null)
@@ -545,22 +545,22 @@ public partial class BuildingManager : MonoBehaviour
     public float GetPlayerBuildingUnitHireTime(UnitTypes type)
     {
         // Pairs every player building with every hire definition of the same type, then one row
-        // per hire level once the building's level reaches unlockedAtLevel. Only the last matching
-        // row is kept, and its hireBonus comes from that building's own level data. Returns 1 when
+        // per hire level once the building's level reaches that level. Only the last matching
+        // row is kept, and its training speed buff comes from that building's own level data. Returns 1 when
         // nothing matches.
         var result = dataList
             .SelectMany(x => buildings.GetBuildingsWithUnitsForHire(), (data, hirables) => new { data, hirables })
             .Where(x => x.hirables.BuildingType == x.data.Type)
             .SelectMany(
-                x => x.hirables.levels,
+                x => x.hirables.GetLevels(),
                 (x, hirable) => new
                 {
                     x.data,
                     x.hirables,
                     hirable
                 })
-            .Where(x => x.data.Level >= x.hirables.unlockedAtLevel)
-            .Select(x => GetBuildingLevelDataFor(x.data.Type, x.data.Level).hireBonus)
+            .Where(x => x.data.Level >= x.hirable.level)
+            .Select(x => GetBuildingLevelDataFor(x.data.Type, x.data.Level).unitTrainingSpeedBuff)
             .DefaultIfEmpty(1f)
             .Last();
 

@@ -858,7 +858,7 @@ public partial class BuildingManager : MonoBehaviour
         }
 
         // Not available in the current game mode
-        if (!GameManager.Instance.IsBuildingAvailable(type)) return Language.Get("NOT_AVAILABLE", "CardGame");
+        if (!GameManager.Instance.IsPremiumBuildingValid(type)) return Language.Get("NOT_AVAILABLE", "CardGame");
 
         return string.Empty;
     }
@@ -949,7 +949,7 @@ public partial class BuildingManager : MonoBehaviour
                     if (amount < requiredAmount)
                     {
                         int need = Mathf.Max(0, requiredAmount - amount);
-                        GameManager.Instance.AddPearls(need);
+                        GameManager.Instance.ChangePearls(need, GameManager.PearlSource.GIFT);
                     }
                 }
                 break;

@@ -23,7 +23,7 @@ public class BuildingMansion : Building
 
 	public override string GetValueString()
 	{
-		return Language.Get("STORAGE_SPACE","Buildings").Replace("{X}", Data.GoldAmount.ToString()).Replace("{Y}", Data.GetGoldStorageSpace().ToString());
+		return Language.Get("STORAGE_SPACE","Buildings").Replace("{X}", Data.GoldAmount.ToString()).Replace("{Y}", Data.GetGoldStorageSpace(true).ToString());
 	}
 
 	public override float GetValueMin()
@@ -33,7 +33,7 @@ public class BuildingMansion : Building
 
 	public override float GetValueMax()
 	{
-		return Data.GetGoldStorageSpace();
+		return Data.GetGoldStorageSpace(true);
 	}
 
 	public override float GetValueCurrent()
@@ -48,13 +48,13 @@ public class BuildingMansion : Building
 
 	public override int GetGoldStorageMaxSpace()
 	{
-		return Data.GetGoldStorageSpace();
+		return Data.GetGoldStorageSpace(true);
 	}
 
 	public override int GetGoldStorageSpaceLeft()
 	{
 		// This can go negative if the stored gold exceeds capacity.
-		return Data.GetGoldStorageSpace() - Data.GoldAmount;
+		return Data.GetGoldStorageSpace(true) - Data.GoldAmount;
 	}
 
 	public override int GetGoldAmountInStorage()

@@ -106,7 +106,7 @@ public class BuildingMenu : MonoBehaviour
 
 		// Switching is deferred until a refresh has completed, so the lists are built from current
 		// store and building data.
-		if(_currentCategory != _expectedCategory && GameManager.Instance.IsRefreshCompleted())
+		if(_currentCategory != _expectedCategory && GameManager.Instance.isStoreDataLoaded)
         {
             SetCategory(_expectedCategory);
 
@@ -229,7 +229,7 @@ public class BuildingMenu : MonoBehaviour
             int currentAmount = BuildingManager.Instance.GetAmountOfBuilding(building.BuildingType);
             int buildingCap = BuildingManager.Instance.GetMaxAmountOfBuilding(building.BuildingType);
 		
-            bool userCanAffordBuilding = BuildingManager.Instance.CanBuild(building.BuildingType);
+            bool userCanAffordBuilding = BuildingManager.Instance.CanBuild(building.BuildingType, 0);
 
             if (!TutorialsManager.Instance.IsBuildingUnlocked(building.BuildingType, 1))
             {
@@ -269,22 +269,22 @@ public class BuildingMenu : MonoBehaviour
             chestCounter = (_dailyChestAvailable ? 1 : 0);
 
 		
-		_attack.SetAmount(walletCounter);
-		_defense.SetAmount(resourceCounter);
-		_production.SetAmount(immunityCounter);
-		_decorative.SetAmount(0);
-		_currency.SetAmount(0);
-		_immunity.SetAmount(0);
-		_skulls.SetAmount(0);
-		_chest.SetAmount(chestCounter);
-		_attackSmall.SetAmount(walletCounter);
-		_defenseSmall.SetAmount(resourceCounter);
-		_productionSmall.SetAmount(immunityCounter);
-		_decorativeSmall.SetAmount(0);
-		_currencySmall.SetAmount(0);
-		_immunitySmall.SetAmount(0);
-		_skullsSmall.SetAmount(0);
-		_chestSmall.SetAmount(chestCounter);
+		_attack.SetBuildsAvailable(walletCounter);
+		_defense.SetBuildsAvailable(resourceCounter);
+		_production.SetBuildsAvailable(immunityCounter);
+		_decorative.SetBuildsAvailable(0);
+		_currency.SetBuildsAvailable(0);
+		_immunity.SetBuildsAvailable(0);
+		_skulls.SetBuildsAvailable(0);
+		_chest.SetBuildsAvailable(chestCounter);
+		_attackSmall.SetBuildsAvailable(walletCounter);
+		_defenseSmall.SetBuildsAvailable(resourceCounter);
+		_productionSmall.SetBuildsAvailable(immunityCounter);
+		_decorativeSmall.SetBuildsAvailable(0);
+		_currencySmall.SetBuildsAvailable(0);
+		_immunitySmall.SetBuildsAvailable(0);
+		_skullsSmall.SetBuildsAvailable(0);
+		_chestSmall.SetBuildsAvailable(chestCounter);
 	}
 
 	/// <summary>
@@ -312,12 +312,12 @@ public class BuildingMenu : MonoBehaviour
         {
             if (TutorialsManager.Instance.GetCurrentRunningTutorial() == TutorialsManager.Tutorial.FTUE_Storages && cat == eBuildingShopCategory.PRODUCTION)
 			{
-				PirateEventCreator.FirstTimeExperience(PirateEventCreator.FTUECheckpoint.FTUE_STEP_G_UNLOCK_STORAGES);
+				PirateEventCreator.FirstTimeExperience((int)PirateEventCreator.FTUECheckpoint.FTUE_STEP_G_UNLOCK_STORAGES);
 			}
 
             if (TutorialsManager.Instance.GetCurrentRunningTutorial() == TutorialsManager.Tutorial.FTUE_Tavern && cat == eBuildingShopCategory.ATTACK)
 			{
-				PirateEventCreator.FirstTimeExperience(PirateEventCreator.FTUECheckpoint.FTUE_STEP_U_BUY_GOLD);
+				PirateEventCreator.FirstTimeExperience((int)PirateEventCreator.FTUECheckpoint.FTUE_STEP_U_BUY_GOLD);
 			}
         }
 

@@ -27,7 +27,7 @@ public class BuildingTavern : Building
 		{
 			yield return null;
 		}
-		if (!GameManager.Instance.CardsReceived() || !GameManager.Instance.IsInPlayerStronghold())
+		if (!CardManager.CardsLoaded || !GameManager.Instance.IsInPlayerStronghold())
 		{
 			yield break;
 		}

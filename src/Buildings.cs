@@ -354,6 +354,26 @@ public class Buildings
 		return result;
 	}
 
+	/// <summary>
+	/// The lowest mansion level at which more than owned buildings of the type are allowed, from
+	/// the same level-0 rules; 0 when no mansion level allows more.
+	/// </summary>
+	public int GetRequiredMansionLevelFor(eBuildingType building, int owned)
+	{
+		System.Collections.Generic.List<BuildingRequirement> list = new System.Collections.Generic.List<BuildingRequirement>();
+		this.GetBuildingRequirementsOfType(ref list, building, 0, eBuildingRequirementType.MAX_AMOUNT_BY_MANSION_LEVEL);
+		int result = 0;
+		for (int i = 0; i < list.Count; i++)
+		{
+			BuildingRequirement buildingRequirement = list[i];
+			if (buildingRequirement != null && buildingRequirement.RequirementValue2 > owned && (result == 0 || buildingRequirement.RequirementValue < result))
+			{
+				result = buildingRequirement.RequirementValue;
+			}
+		}
+		return result;
+	}
+
 	public void GetNewBuildingsUnlocked(ref System.Collections.Generic.List<BuildingBaseData> pNewBuildings, eBuildingType upgradingBuilding, int newLevel)
 	{
 		// Only barracks and mansion upgrades can unlock buildings. Any other type returns at once

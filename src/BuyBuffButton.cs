@@ -26,7 +26,7 @@ public class BuyBuffButton : MonoBehaviour
 		_currency = currency;
 		_currencyAmount = amount;
 
-		if ( _buffID == BuffID.B_NONE )
+		if ( _buffID == BuffID.NONE )
 		{
 			NGUITools.SetActive( this.gameObject, false );
 			return;
@@ -48,7 +48,7 @@ public class BuyBuffButton : MonoBehaviour
 	/// </summary>
 	protected void OnClick()
 	{
-		if ( _buffID == BuffID.B_NONE )
+		if ( _buffID == BuffID.NONE )
 			return;
 
 		// The collider is disabled so repeated clicks cannot start a second purchase while this
@@ -156,7 +156,7 @@ public class BuyBuffButton : MonoBehaviour
 		else if ( _currency == InGameCurrency.RUM )
 		{
 			int cost = _currencyAmount;
-			int currentLowCorn = GameManager.Instance.GetLowCornCount();
+			int currentLowCorn = GameManager.Instance.LocalPlayerRumAmount();
 			if ( cost > currentLowCorn )
 			{
 				// Rum shortfall goes in the second argument, with zero for gold.
@@ -171,10 +171,10 @@ public class BuyBuffButton : MonoBehaviour
 					Destroy( notEnoughPanel );
 			}
 
-			currentLowCorn = GameManager.Instance.GetLowCornCount();
+			currentLowCorn = GameManager.Instance.LocalPlayerRumAmount();
 			if ( cost <= currentLowCorn )
 			{
-				GameManager.Instance.SpendLowCorn( cost );
+				GameManager.Instance.RemoveRum( cost );
 				SetBuffBought();
 			}
 		}

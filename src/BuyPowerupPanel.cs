@@ -738,7 +738,7 @@ public class BuyPowerupPanel : MonoBehaviour
         {
             // The price turns red when it exceeds the current doubloons. Invariant culture keeps
             // the digits free of locale grouping.
-            m_price.color = ((p > GameManager.Instance.Doubloons) ? Color.red : Color.white);
+            m_price.color = ((p > GameManager.Instance.LocalPlayerRumAmount()) ? Color.red : Color.white);
             m_price.text = p.ToString(CultureInfo.InvariantCulture);
         }
     }
@@ -747,7 +747,7 @@ public class BuyPowerupPanel : MonoBehaviour
     {
         if ((bool)m_priceupgrade)
         {
-            m_priceupgrade.color = ((p > GameManager.Instance.Doubloons) ? Color.red : Color.white);
+            m_priceupgrade.color = ((p > GameManager.Instance.LocalPlayerRumAmount()) ? Color.red : Color.white);
             m_priceupgrade.text = p.ToString(CultureInfo.InvariantCulture);
         }
     }
@@ -792,7 +792,7 @@ public class BuyPowerupPanel : MonoBehaviour
 
         m_initBuy = true;
         int buyPrice = UnitManager.Instance.GetUnitConsumablePrice(powerupType);
-        int doubloons = GameManager.Instance.Doubloons;
+        int doubloons = GameManager.Instance.LocalPlayerRumAmount();
         // When the player is short, the dialog is asked to cover exactly the shortfall. For
         // example, a price of 50 with 30 on hand requests 20. The coroutine then waits until the
         // dialog closes.
@@ -812,7 +812,7 @@ public class BuyPowerupPanel : MonoBehaviour
 
         // The balance is read again here because the player may have bought currency in the
         // dialog.
-        doubloons = GameManager.Instance.Doubloons;
+        doubloons = GameManager.Instance.LocalPlayerRumAmount();
         if (doubloons < buyPrice)
         {
             if ((bool)GameErrors.Instance)
@@ -828,7 +828,7 @@ public class BuyPowerupPanel : MonoBehaviour
         // nothing.
         if (UnitManager.Instance.StartBrewingConsumable(powerupType))
         {
-            GameManager.Instance.RemoveDoubloons(buyPrice);
+            GameManager.Instance.RemoveRum(buyPrice);
             EventManager.Instance.AddEvent(PirateEventCreator.BuyConsumable(powerupType.ToString(), buyPrice));
         }
 
@@ -852,7 +852,7 @@ public class BuyPowerupPanel : MonoBehaviour
         {
             m_initUpgrade = true;
             int upgradePrice = UnitManager.Instance.GetConsumableUpgradeCostForNextLevel(powerupType);
-            int doubloons = GameManager.Instance.Doubloons;
+            int doubloons = GameManager.Instance.LocalPlayerRumAmount();
             if (doubloons < upgradePrice)
             {
                 UIPanel confirmPanel = GUIManager.Instance.ShowNotEnoughResourcesDialog(ResourceType.DOUBLOONS, upgradePrice - doubloons);
@@ -869,7 +869,7 @@ public class BuyPowerupPanel : MonoBehaviour
 
             // The balance is rechecked after the dialog. Unlike buying, the upgrade is charged
             // before StartUpgradingConsumable runs and does not depend on what that call returns.
-            doubloons = GameManager.Instance.Doubloons;
+            doubloons = GameManager.Instance.LocalPlayerRumAmount();
             if (doubloons < upgradePrice)
             {
                 string error = Language.Get("ERROR_OUT_OF_RUM", "Errors");
@@ -878,7 +878,7 @@ public class BuyPowerupPanel : MonoBehaviour
             }
             else
             {
-                GameManager.Instance.RemoveDoubloons(upgradePrice);
+                GameManager.Instance.RemoveRum(upgradePrice);
                 UnitManager.Instance.StartUpgradingConsumable(powerupType);
                 Refresh();
                 m_initUpgrade = false;

@@ -74,7 +74,7 @@ public class CannonTower : BaseTower
 						if (isEnemyControl)
 						{
 							// The sight buff scales damage only for enemy buildings.
-							factor = BuffManager.Instance.bno(false, BuffID.ADJUST_SIGHTS);
+							factor = BuffManager.Instance.GetBuffValue(false, BuffID.ADJUST_SIGHTS);
 						}
 						// True exactly when IsControlled differs from enemyBuilding.
 						component.DamagePlayerUnits = ((!this.BaseBuilding.IsControlled || !this.BaseBuilding.enemyBuilding) && (this.BaseBuilding.IsControlled || this.BaseBuilding.enemyBuilding));

@@ -13,7 +13,7 @@ public class ConstructionBarFinish : MonoBehaviour {
 	private int _cachedValue = -715517;
 	private void Awake(){
 		// disable the instant button when on wild
-		if(!GameManager.HomeModeActive)
+		if(!GameManager.Instance.IsInPlayerStronghold())
 			NGUITools.SetActive(gameObject,false);
 
 	}
@@ -57,7 +57,7 @@ public class ConstructionBarFinish : MonoBehaviour {
                 UpdateLabel(cost);	
             }
 
-            else if (_building.buildingType == eBuildingType.LEADERS_LOUNGE && !GameManager.Instance.SurvivalModeActive())
+            else if (_building.buildingType == eBuildingType.LEADERS_LOUNGE && !GameManager.Instance.IsInEnemyStronghold())
             {
                 int cost = CalculateInstafinishCost(LeaderManager.Instance.LeaderTimespanToRespawn(), false);
                 UpdateLabel(cost);

@@ -10,7 +10,7 @@ public class CreateNewBroadCastMessage : MonoBehaviour
 
 	void Start()
 	{
-		if (Config.IsDevelopmentBuild() && GameManager.Instance.flow.GetWorld() != "BENCHMARK")
+		if (Config.IsDevelopmentBuild() && Application.loadedLevelName != "BENCHMARK")
 		{
 			NGUITools.SetActive(gameObject, true);
 		}

@@ -151,7 +151,7 @@ public class DailyCardGame : MonoBehaviour
 	private void ShowRewards()
 	{
 		this.currentRewardBuilding = GameManager.Instance.GetAvailableFreePremiumBuilding(this.CurrentDay);
-		GameManager.Instance.GetPremiumLevel(this.CurrentDay);
+		GameManager.Instance.GetAvailableFreePremiumBuilding(this.CurrentDay);
 		if (this.buildingRewardSprite)
 		{
 			this.buildingRewardSprite.spriteName = this.currentRewardBuilding.ToString().ToLower() + "_icon";

@@ -161,7 +161,7 @@ public class DonationItem : MonoBehaviour
         storeMissionRequest.AddField("type", _type.ToString().ToUpper());
 
         // The event counter goes up before the request is sent.
-        ++GameManager.Instance.EventCount;
+        ++GameManager.Instance.LocalPlayerData.ConsumablesDonated;
         PirateEventCreator.GangConsumableDonate(_type, _senderUnqueId);
 
         NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/gang_consumable/donate/" + _uniqueId, new Hashtable() { { "data", storeMissionRequest.Print(false) } },
@@ -201,14 +201,14 @@ public class DonationItem : MonoBehaviour
         switch (type)
         {
             case InGameCurrency.GOLD:
-                GameManager.Instance.AddCoins(neededAmount);
+                GameManager.Instance.AddGold(neededAmount, false);
                 break;
             case InGameCurrency.RUM:
-                GameManager.Instance.AddRum(neededAmount);
+                GameManager.Instance.AddRum(neededAmount, false);
                 break;
             case InGameCurrency.SKULLS:
                 var playerData = GameManager.Instance;
-                playerData.Skulls = playerData.GetSkullAmount() - neededAmount;
+                playerData.SetSkullAmount(playerData.GetSkullAmount() - neededAmount);
                 break;
         }
     }

@@ -35,7 +35,7 @@ public class DragTarget : UIDragDropContainer
 	{
 		if (!dragObj)
 		{
-			Debug.LogError ("Current item is null" );
+			UnityEngine.Debug.LogError ("Current item is null" );
 			return;
 		}
 

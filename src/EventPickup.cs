@@ -61,7 +61,7 @@ public class EventPickup : Pickup
 		if (this.m_OtherAmount > 0)
 		{
 			RaidManager.Instance.AddEventCurrency(this.m_OtherAmount);
-			GameManager.Instance.ChocoHand += this.m_OtherAmount;
+			GameManager.Instance.LocalPlayerData.SetTokens(GameManager.Instance.LocalPlayerData.GetTokens() + this.m_OtherAmount);
 		}
 		this.CollectFX(this.m_GoldAmount, this.m_OtherAmount);
 		SquadManager.Instance.cancelTouch = true;

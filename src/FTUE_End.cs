@@ -111,9 +111,9 @@ public class FTUE_End : TutorialBase
 	public override void OnComplete()
 	{
 		HUDElement.UnlockAll();
-		HUDElement.Unlock(eHUDElement.PLAYER_NAME, GameManager.Instance.isHiddenWorldMap());
+		HUDElement.Unlock(eHUDElement.PLAYER_NAME, GameManager.Instance.IsPlayerNameEntered());
 		HUDElement.ShowHud();
-		HUDElement.ShowElement(eHUDElement.PLAYER_NAME, GameManager.Instance.isHiddenWorldMap());
+		HUDElement.ShowElement(eHUDElement.PLAYER_NAME, GameManager.Instance.IsPlayerNameEntered());
 		if ((bool)TutorialProgress.instance)
 		{
 			TutorialProgress.instance.Set(5);

@@ -205,7 +205,7 @@ public class FTUE_FirstAttack : TutorialBase
 
         // When that earlier tutorial was already finished and the player is at home, every dialog
         // is skipped and the run starts at the closing step 16.
-        if (GameManager.Instance.TutorialWasFinishedBefore("a1009d6d-cf35-4b7f-98d0-a3c00b7c989d") && TutorialsManager.Instance.InPlayerStronghold())
+        if (GameManager.Instance.IsColonyConquered("a1009d6d-cf35-4b7f-98d0-a3c00b7c989d") && TutorialsManager.Instance.InPlayerStronghold())
             start_from = 16;
 
 

@@ -38,7 +38,7 @@ public class FinishConstruction : MonoBehaviour
 			if (_building.Upgrading) setPriceLblText(_building.GetConstructionTimeLeft(), true);
 			else  if (_building.CanHealCards()) setPriceLblText(_building.Data.GetTotalQueueTimeLeft(false), false);
             else if (_building.Data != null && _building.Data.ActiveRaidMission != null) setPriceLblText(_building.Data.GetRaidTimeLeft(), false);
-            else if (_building.buildingType == eBuildingType.LEADERS_LOUNGE && !GameManager.Instance.IsFTUE()) setPriceLblText(LeaderManager.Instance.LeaderTimespanToRespawn(), false);
+            else if (_building.buildingType == eBuildingType.LEADERS_LOUNGE && GameManager.Instance.IsMainTutorialCompleted()) setPriceLblText(LeaderManager.Instance.LeaderTimespanToRespawn(), false);
 			else if (_building.buildingType == eBuildingType.MAD_ALCHEMIST && UnitManager.Instance.IsAnyConsumableBeingUpgraded()) setPriceLblText(UnitManager.Instance.GetConsumableUpgradeTimeLeft(), false);
 			else if (_building.buildingType == eBuildingType.MAD_ALCHEMIST && UnitManager.Instance.IsAnyConsumableBeingBrewed()) setPriceLblText(UnitManager.Instance.GetBrewQueueTimeLeft(), false);
 			else if (_building.buildingType == eBuildingType.BLACKSMITH && UnitManager.Instance.IsAnyUnitUpgrading()) setPriceLblText(UnitManager.Instance.GetLongestTimeLeftToCompleteUpgradeUpgrading(), false);

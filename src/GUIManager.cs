@@ -2105,7 +2105,7 @@ public class GUIManager : MonoBehaviour
 			SetFirstRun(false);
 			float num = Time.realtimeSinceStartup - Loader.StartupTime;
 			PirateEventCreator.ColdStartTime(num);
-			PirateEventCreator.FirstTimeExperience(FunnelData.EventTypeNumber.GAME_Session_Start);
+			PirateEventCreator.FirstTimeExperience((int)PirateEventCreator.FTUECheckpoint.GAME_Session_Start);
 			if ((bool)TutorialsManager.Instance && !TutorialsManager.Instance.AnyMainTutorialsLeftToDo())
 			{
 				Adverts.Instance.Validate();
@@ -2115,7 +2115,7 @@ public class GUIManager : MonoBehaviour
 		{
 			if ((bool)TutorialsManager.Instance && TutorialsManager.Instance.AnyMainTutorialsLeftToDo() && TutorialsManager.Instance.GetCurrentRunningTutorial() == TutorialsManager.Tutorial.FTUE_FirstAttack && (bool)GameManager.Instance && GameManager.Instance.IsInPvE())
 			{
-				PirateEventCreator.FirstTimeExperience(FunnelData.EventTypeNumber.ATTACK_Getting_Ready);
+				PirateEventCreator.FirstTimeExperience((int)PirateEventCreator.FTUECheckpoint.ATTACK_Getting_Ready);
 			}
 		}
 		if ((bool)HUDPanel.instance)
@@ -2710,7 +2710,7 @@ public class GUIManager : MonoBehaviour
 			{
 				component.SetText(Language.Get("UI_UPGRADE_IN_PROGRESS", "Text"));
 				component.SetInstruction(Language.Get("UI_INSTA_FINISH_UPGRADE2", "Text"));
-				double minutes = UnitManager.Instance.GetUpgradeTimeLeft().TotalMinutes;
+				double minutes = UnitManager.Instance.GetLongestTimeLeftToCompleteUpgradeUpgrading().TotalMinutes;
 				component.Setup(0, 0, minutes);
 				notEnoughDialogOpen = true;
 			}

@@ -390,6 +390,7 @@ public partial class GameManager : MonoBehaviour {
             PirateEventCreator.StrongholdAgeDays = gameStartedDays;
 
             // invoke event
+            setPlayerLoaded(true);
             if (onPlayerLoaded != null)
                 onPlayerLoaded();
 
@@ -400,7 +401,7 @@ public partial class GameManager : MonoBehaviour {
 
             // apply immunity buff gfx
             if (NetworkManager.AdvertsEnabled)
-                Adverts.Instance.Reload_immunity_status();
+                Adverts.Instance.Validate();
 
             // load card packages
             CardManager.LoadAllCards();

@@ -511,11 +511,11 @@ public partial class GameManager : MonoBehaviour
 		{
 			num += this.LocalPlayerData.GetPearlCoinBoostAmount();
 		}
-		if (BuffManager.Instance && BuffManager.Instance.bnq(true, BuffID.OFFER_GOLD_BOOST))
+		if (BuffManager.Instance && BuffManager.Instance.GetIsBuffActive(true, BuffID.OFFER_GOLD_BOOST))
 		{
 			// The offer boost is stored as a full multiplier, so 1 is subtracted to turn it into a
 			// bonus.
-			float num2 = BuffManager.Instance.bno(true, BuffID.OFFER_GOLD_BOOST) - 1f;
+			float num2 = BuffManager.Instance.GetBuffValue(true, BuffID.OFFER_GOLD_BOOST) - 1f;
 			num += num2;
 		}
 		return num;
@@ -536,9 +536,9 @@ public partial class GameManager : MonoBehaviour
 		{
 			num += this.LocalPlayerData.GetPearlRumBoostAmount();
 		}
-		if (BuffManager.Instance && BuffManager.Instance.bnq(true, BuffID.OFFER_RUM_BOOST))
+		if (BuffManager.Instance && BuffManager.Instance.GetIsBuffActive(true, BuffID.OFFER_RUM_BOOST))
 		{
-			float num2 = BuffManager.Instance.bno(true, BuffID.OFFER_RUM_BOOST) - 1f;
+			float num2 = BuffManager.Instance.GetBuffValue(true, BuffID.OFFER_RUM_BOOST) - 1f;
 			num += num2;
 		}
 		return num;

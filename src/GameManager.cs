@@ -1482,7 +1482,7 @@ public partial class GameManager : MonoBehaviour
 	{
 		if (!string.IsNullOrEmpty(GetPlayerId()) && NetworkManager.Instance)
 		{
-			NetworkManager.Instance.QueueInstruction(new HttpGetUserPropsConstruct(GetPlayerId(), fallback, new Action<string>(uniRateConditionsReceived)));
+			NetworkManager.Instance.BeginNetworkRequest(new PlayerDataRequest(GetPlayerId(), fallback, new Action<string>(uniRateConditionsReceived)));
 		}
 	}
 
@@ -1501,7 +1501,7 @@ public partial class GameManager : MonoBehaviour
 	/// </summary>
 	private IEnumerator BrawlTimerCheck()
 	{
-		while (NetworkManager.UTCDateTimeNow() < fgg)
+		while (NetworkManager.GetCurrentUTCTime() < fgg)
 		{
 			yield return pollInterval;
 		}
@@ -1513,7 +1513,7 @@ public partial class GameManager : MonoBehaviour
 	/// </summary>
 	private IEnumerator LighthouseTimerCheck()
 	{
-		while (NetworkManager.UTCDateTimeNow() < LocalPlayerData.GetShieldEndTimeSeconds())
+		while (NetworkManager.GetCurrentUTCTime() < LocalPlayerData.GetShieldEndTimeSeconds())
 		{
 			yield return pollInterval;
 		}
@@ -1530,6 +1530,389 @@ public partial class GameManager : MonoBehaviour
 		{
 			Instance.LocalPlayerData.SetGems(balance);
 			GameManager.CacheUpdateFrame = Time.frameCount;
+		}
+	}
+
+	public static System.Action OnApplicationQuitEvent = null;
+
+	/// <summary>
+	/// Whether spending skulls to finish a building is on (game parameter BUILDING_SKULL_FINISH).
+	/// </summary>
+	internal static bool buildingSkullsEnabled;
+
+	internal List<FriendInfo> _inviteFriends = new List<FriendInfo>();
+	internal string nameForTutorial = string.Empty;
+	internal bool IsLegendary;
+	internal bool SyncEnabled = true;
+	internal bool dataLoadedSuccess;
+	internal bool hasLeagueMap;
+	internal bool specialShopCreated;
+	internal bool foodRaceIsRunning;
+	internal bool recieveMessageDestroy;
+	internal bool m_levelLocked;
+	internal bool trainingCampEventAvailable;
+	internal bool _playedSpecialEvent;
+	internal bool canSkipCardTutorial;
+	internal bool tutorialInProgress;
+	internal int _statueLevel;
+	internal int NumPearlDecoBoughtThisTrip;
+	internal int leaderUpgradeCount;
+	private int socialOwnership;
+	private int levelTutorialStatus;
+	private int miniShipBuildingResourceIndex;
+	private int giftSignAmount;
+	private int selectedLandId;
+	private bool timeBonus;
+	private float timeBonusSeconds;
+	private float rescueLimitStarted;
+	private int lastTimeLocation;
+	private string lastChatMessageId = string.Empty;
+	private int lastSentTutorialStep = -1;
+	private DateTime lastLoggedTutorialStepTime = DateTime.MinValue;
+
+	internal bool IsMe(string playerId)
+	{
+		return !string.IsNullOrEmpty(playerId) && playerId == GetPlayerId();
+	}
+
+	internal bool IsMainTutorialCompleted()
+	{
+		return TutorialsManager.Instance != null && !TutorialsManager.Instance.AnyMainTutorialsLeftToDo();
+	}
+
+	/// <summary>
+	/// A player who has not built the mansion past level 1 counts as new.
+	/// </summary>
+	internal bool isNewPlayer()
+	{
+		return LocalPlayerData.GetMansionLevel() <= 1;
+	}
+
+	internal bool IsPlayerNameEntered()
+	{
+		return !string.IsNullOrEmpty(GetPlayerName());
+	}
+
+	internal bool CheckAccountIsPayer()
+	{
+		return LocalPlayerData.GetIapMade() > 0;
+	}
+
+	internal bool IsCurrentLevelFriendsStronghold()
+	{
+		return CurrentLevel != null && CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD;
+	}
+
+	/// <summary>
+	/// Whether the given player belongs to the local player's tribe, as far as the friends list
+	/// knows the other player's tribe.
+	/// </summary>
+	internal bool IsPlayerInMyTribe(string playerId)
+	{
+		PlayerInfo info;
+		return !string.IsNullOrEmpty(getTribeId()) && friendsCache.TryGetValue(playerId, out info) && info.tribe == getTribeId();
+	}
+
+	/// <summary>
+	/// The own stronghold and those of tribe mates cannot be attacked.
+	/// </summary>
+	internal bool DisableAttackEnemyStronghold(string playerId)
+	{
+		return IsMe(playerId) || IsPlayerInMyTribe(playerId);
+	}
+
+	/// <summary>
+	/// Leaving the tribe clears the local player's tribe id.
+	/// </summary>
+	internal void LeaveTribe(string tribeId)
+	{
+		if (getTribeId() == tribeId)
+		{
+			setTribeId(string.Empty);
+		}
+	}
+
+	/// <summary>
+	/// Stores the tribe invitations of an "/invitation" reply: tribe ids, either plain or as the
+	/// "tribe" field of each entry.
+	/// </summary>
+	internal void UpdateInvitationDataBasedOnRequestAnswer(string data)
+	{
+		JSONObject json = new JSONObject(data);
+		JSONObject invitations = json.IsArray ? json : json.GetField("invitations");
+		if (invitations == null || invitations.list == null)
+			return;
+
+		List<string> invites = LocalPlayerData.GetFriendInvites();
+		invites.Clear();
+		for (int i = 0; i < invitations.list.Count; i++)
+		{
+			JSONObject invite = invitations.list[i];
+			if (invite == null)
+				continue;
+			if (invite.IsString)
+				invites.Add(invite.str);
+			else if (invite.HasField("tribe") && invite["tribe"].IsString)
+				invites.Add(invite["tribe"].str);
+		}
+		if (onTribeRequestsChanged != null)
+			onTribeRequestsChanged();
+	}
+
+	/// <summary>
+	/// Saves the player, then tells the quit handlers that the game is about to close.
+	/// </summary>
+	internal void PrepareQuit(bool save)
+	{
+		if (save && !string.IsNullOrEmpty(GetPlayerId()))
+		{
+			SavePlayerData(true);
+		}
+		if (OnApplicationQuitEvent != null)
+		{
+			OnApplicationQuitEvent();
+		}
+	}
+
+	/// <summary>
+	/// Forgets the cached player id and the stored preferences, so the next start creates a new
+	/// player.
+	/// </summary>
+	internal void DeletePreferencesAndCaches()
+	{
+		PlayerPrefs.DeleteAll();
+		string idFile = System.IO.Path.Combine(Application.persistentDataPath, "playerId.json");
+		if (System.IO.File.Exists(idFile))
+		{
+			System.IO.File.Delete(idFile);
+		}
+	}
+
+	/// <summary>
+	/// Adds a colony the player raided to the colony list, and stores it on the server.
+	/// </summary>
+	internal void AddColony(ColonyData colony)
+	{
+		if (!_colonyData.Contains(colony))
+		{
+			_colonyData.Add(colony);
+		}
+		PostNewStateOfColonyData(colony);
+	}
+
+	/// <summary>
+	/// The store packages between these prices can be offered as the free bundle: the cheapest
+	/// package of the store.
+	/// </summary>
+	internal float GetMinDollarPriceForFreeBundle()
+	{
+		float min = float.MaxValue;
+		foreach (List<StoreData> datas in _storeDatas.Values)
+		{
+			for (int i = 0; i < datas.Count; i++)
+			{
+				if (datas[i].showInStore && datas[i].dollarPrice > 0f && datas[i].dollarPrice < min)
+					min = datas[i].dollarPrice;
+			}
+		}
+		return min;
+	}
+
+	internal float GetMaxDollarPriceForFreeBundle()
+	{
+		return GetMinDollarPriceForFreeBundle();
+	}
+
+	/// <summary>
+	/// The longest brawl win streak; every third day of it unlocks a free premium building.
+	/// </summary>
+	internal int GetBestLoginStreak()
+	{
+		return fgc;
+	}
+
+	/// <summary>
+	/// Uses up daily card game draws.
+	/// </summary>
+	internal void PickedCardGameToday(int picks)
+	{
+		fga = Mathf.Max(0, fga - picks);
+	}
+
+	/// <summary>
+	/// Asks the server for today's card game; OnGoCardGame stores the draws and days it gives.
+	/// </summary>
+	internal void requestCardGame()
+	{
+		NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/cards/" + GetPlayerId(), null, new Action<string>(OnGoCardGame)));
+	}
+
+	internal void skipCardTutorial()
+	{
+		canSkipCardTutorial = false;
+		tutorialInProgress = false;
+	}
+
+	internal DateTime GetLeagueExpirationDate()
+	{
+		return fgg;
+	}
+
+	/// <summary>
+	/// When the running brawl started; brawl fights are open from then on.
+	/// </summary>
+	internal DateTime JailFreeTime()
+	{
+		return fgi;
+	}
+
+	/// <summary>
+	/// When the next brawl starts.
+	/// </summary>
+	internal DateTime GetWsfTime()
+	{
+		return fgh;
+	}
+
+	internal void SetFFW(bool enabled)
+	{
+		fgj = enabled;
+	}
+
+	/// <summary>
+	/// One brawl fight is open while brawl combat is on and the brawl is running.
+	/// </summary>
+	internal int GetPvPEnergy()
+	{
+		DateTime now = NetworkManager.GetCurrentUTCTime();
+		return (fgj && now >= fgi && now < fgg) ? 1 : 0;
+	}
+
+	internal int GetTimesVisitedStronghold()
+	{
+		return LocalPlayerData.GetFriendsVisited();
+	}
+
+	internal void SetTimesVisitedStronghold(int times, bool save)
+	{
+		LocalPlayerData.SetFriendsVisited(times);
+		if (save)
+			SavePlayerData(false);
+	}
+
+	/// <summary>
+	/// The player is busy in one of the in-game windows.
+	/// </summary>
+	internal bool IsUserPromoting()
+	{
+		return GUIManager.Instance != null && GUIManager.Instance.AnyInGameWindowVisible;
+	}
+
+	internal void SetSocialOwnership(int ownership)
+	{
+		socialOwnership = ownership;
+	}
+
+	internal void SetLevelTutorialStatus(int status)
+	{
+		levelTutorialStatus = status;
+	}
+
+	internal int GetMiniShipBuildingResourceIndex()
+	{
+		return miniShipBuildingResourceIndex;
+	}
+
+	internal void SetMiniShipBuildingResourceIndex(int index)
+	{
+		miniShipBuildingResourceIndex = index;
+	}
+
+	internal int GetGiftSignAmount()
+	{
+		return giftSignAmount;
+	}
+
+	internal void SetGiftSignAmount(int amount)
+	{
+		giftSignAmount = amount;
+	}
+
+	internal int GetSelectedLandID()
+	{
+		return selectedLandId;
+	}
+
+	internal bool IsTimeBonus()
+	{
+		return timeBonus;
+	}
+
+	internal void SetTimeBonus(bool on)
+	{
+		timeBonus = on;
+	}
+
+	internal float GetTimeBonusSeconds()
+	{
+		return timeBonusSeconds;
+	}
+
+	internal void SetRescueLimitStarted(float time)
+	{
+		rescueLimitStarted = time;
+	}
+
+	internal void SetLastTimeLocation(int levelIndex)
+	{
+		lastTimeLocation = levelIndex;
+	}
+
+	/// <summary>
+	/// The id of the newest chat message read.
+	/// </summary>
+	internal void SetLastId(string messageId)
+	{
+		lastChatMessageId = messageId;
+	}
+
+	internal int GetLastSentTutorialStep()
+	{
+		return lastSentTutorialStep;
+	}
+
+	internal void SetLastSentTutorialStep(int step)
+	{
+		lastSentTutorialStep = step;
+	}
+
+	internal DateTime GetLastLoggedTutorialStepTime()
+	{
+		return lastLoggedTutorialStepTime;
+	}
+
+	internal void SetLastLoggedTutorialStepTime(DateTime time)
+	{
+		lastLoggedTutorialStepTime = time;
+	}
+
+	/// <summary>
+	/// Full accounts are linked Facebook accounts; linking is off while there is no Facebook
+	/// session.
+	/// </summary>
+	internal static bool IsFullAccountDisabled()
+	{
+		return !checkforFacebookSession();
+	}
+
+	/// <summary>
+	/// Closes the gang profile that a list row opened.
+	/// </summary>
+	internal void DeactivateOverlay()
+	{
+		if (GUIManager.Instance != null && GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.GANGPROFILE)
+		{
+			GUIManager.Instance.HideCurrentInGamePanelImmediate();
 		}
 	}
 }

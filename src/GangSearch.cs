@@ -1050,7 +1050,7 @@ public class GangSearch : BaseTribePanel
 				SetInfoButtonState(InfoButtonState.OTHER_GANG);
 			}
 		}
-		else if (memberCount > 0 && memberCount <= 50 && !appliedHere && GameManager.Instance.GetRoguePirateGangs().Count == 0 && BuildingManager.Instance.GetBuildingLevel(eBuildingType.LIGHTHOUSE) > 1 && gangType != 1)
+		else if (memberCount > 0 && memberCount <= 50 && !appliedHere && GameManager.Instance.LocalPlayerData.GetFriendInvites().Count == 0 && BuildingManager.Instance.GetBuildingLevel(eBuildingType.LIGHTHOUSE) > 1 && gangType != 1)
 		{
 			// make sure our own gang state is current before offering to join
 			if (myTribeRequestId == -1)
@@ -1363,7 +1363,7 @@ public class GangSearch : BaseTribePanel
 		if (visitButton)
 		{
 			visitUiButton = visitButton.GetComponent<UIButton>();
-			if (canVisit && !GameManager.Instance.IsPrivateStronghold(selectedPlayerId))
+			if (canVisit && !GameManager.Instance.IsMe(selectedPlayerId))
 			{
 				if (visitUiButton)
 				{

@@ -1452,7 +1452,7 @@ public class HUDPanel : MonoBehaviour
                 NGUITools.SetActive(_pbAttackButton, true);
 
             // The leader slot needs both an active leader and HasImageBeenSelected to be true.
-            bool showLeader = LeaderManager.Instance.Leader != UnitTypes.NONE && GameManager.Instance.HasImageBeenSelected ();
+            bool showLeader = LeaderManager.Instance.Leader != UnitTypes.NONE && GameManager.Instance.isOutOfFreeTimeout ();
 
             if (NGUITools.GetActive(_pbLeader) != showLeader)
                 NGUITools.SetActive(_pbLeader, showLeader);
@@ -1770,7 +1770,7 @@ public class HUDPanel : MonoBehaviour
         var count = 0;
         if (_pbLeader)
         {
-            bool enabled = GameManager.Instance.HasImageBeenSelected ();
+            bool enabled = GameManager.Instance.isOutOfFreeTimeout ();
 
             NGUITools.SetActive(_pbLeader, enabled);
             if (enabled)
@@ -1961,7 +1961,7 @@ public class HUDPanel : MonoBehaviour
                 if (currency == InGameCurrency.SKULLS)
                     continue;
 
-                if (!GameManager.Instance.IsBuildingAvailable(buildingBaseData.BuildingType))
+                if (!GameManager.Instance.IsPremiumBuildingValid(buildingBaseData.BuildingType))
                     continue;
 
                 string reason = string.Empty;

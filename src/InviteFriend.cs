@@ -45,11 +45,11 @@ public class InviteFriend : MonoBehaviour
 			}
 			string iD = string.Empty;
 			// If several entries match the current player, the last one's Data is used.
-			for (int i = 0; i < GameManager.Instance.friends.Count; i++)
+			for (int i = 0; i < GameManager.Instance.receivedFriendRequests.Count; i++)
 			{
-				if (GameManager.Instance.friends[i].ID == GameManager.Instance.GetPlayerId())
+				if (GameManager.Instance.receivedFriendRequests[i].invite_from == GameManager.Instance.GetPlayerId())
 				{
-					iD = GameManager.Instance.friends[i].Data;
+					iD = GameManager.Instance.receivedFriendRequests[i].invite_id;
 				}
 			}
 			// With no data, a request dialog is shown. OnFriendRequestSent runs once a request

@@ -35,7 +35,7 @@ public class LeaderSkillUseButton : Item {
         // The passive talent is reset to NONE in Awake and no setter is called here, so this
         // branch runs only if it was set elsewhere.
         if ((this.m_PassiveTalent) != TalentTypes.NONE) {
-            if ((!ReplayManager.Instance.IsRecording()))
+            if (ReplayManager.Instance.IsReplaying())
                 return;
             this.ActualizePassiveTalentReplayHack();
         }

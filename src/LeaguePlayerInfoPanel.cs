@@ -92,7 +92,7 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 
 		Transform invite = null;
 		
-		string tribe = NetworkUtils.GetStr(obj, "tribe");
+		string tribe = obj.GetString( "tribe");
 		
 		// With a tribe, the panel stays hidden until TribeCallback shows it, so the emblem and
 		// profile appear together.
@@ -106,14 +106,14 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 		}
 
 		// player info
-		string name = NetworkUtils.GetStr(obj, "name");
+		string name = obj.GetString( "name");
 		playerName.text = name;
-		playerLevel.text = Language.Get("UI_LVL", "Text").Replace("{X}", NetworkUtils.GetInt(obj, "xplevel").ToString());
-		playerNotoriety.text = NetworkUtils.GetInt(obj, "notoriety").ToString();
+		playerLevel.text = Language.Get("UI_LVL", "Text").Replace("{X}", obj.GetInt( "xplevel").ToString());
+		playerNotoriety.text = obj.GetInt( "notoriety").ToString();
 
 		// Visiting needs lighthouse level 2 or more; level 1 or a missing field disables the visit
 		// button.
-		hasLH2 = NetworkUtils.GetInt(obj, "lighthouse_level") > 1;
+		hasLH2 = obj.GetInt( "lighthouse_level") > 1;
 
 		// Visiting is also off for legendary mode and for the player's own profile.
 		if(!hasLH2 || GameManager.Instance.IsLegendary || invitePlayer == GameManager.Instance.GetPlayerId())
@@ -159,7 +159,7 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 				{
 					NGUITools.SetActive(leaderSprite.gameObject, true);
 					leaderSprite.spriteName = UnitManager.Instance.UnitStatsRankTexture(type);
-					leaderText.text = Language.Get("UI_RANK", "Text").Replace("{X}", NetworkUtils.GetInt(obj, "leader_xplevel").ToString());
+					leaderText.text = Language.Get("UI_RANK", "Text").Replace("{X}", obj.GetInt( "leader_xplevel").ToString());
 				}
 				else
 				{
@@ -171,7 +171,7 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 		}
 
 		// handle facebook image
-		string fb = NetworkUtils.GetStr(obj, "facebook_id");
+		string fb = obj.GetString( "facebook_id");
 		bool gotImage = false;
 		if(fbImage != null && !string.IsNullOrEmpty(fb))
 		{
@@ -210,11 +210,11 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 						{
 							foreach(JSONObject j in obj1 ["members"].list)
 							{
-								string nid = NetworkUtils.GetStr(j, "id");
+								string nid = j.GetString( "id");
 								if(nid == GameManager.Instance.GetPlayerId())
 								{
 									// Enum.Parse throws if the role string is empty or unknown.
-									myrole  = (TribeRole)System.Enum.Parse(typeof(TribeRole), NetworkUtils.GetStr(j, "role"), true);
+									myrole  = (TribeRole)System.Enum.Parse(typeof(TribeRole), j.GetString( "role"), true);
 									isOfficerOrLeader = myrole == TribeRole.LEADER || myrole == TribeRole.OFFICER;
 								}
 							}
@@ -367,7 +367,7 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 		// Symbol 3 gives sprite "Emblem_symbol_3".
 		clanSymbol.spriteName = "Emblem_symbol_" + symbol;
 		
-		string tribeId = NetworkUtils.GetStr(obj, "_id");
+		string tribeId = obj.GetString( "_id");
 
 		NGUITools.SetActive(tribeContainer, true);
 		
@@ -388,11 +388,11 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 		{
 			foreach (JSONObject member in obj["members"].list)
 			{
-				string id = NetworkUtils.GetStr(member, "id");
+				string id = member.GetString( "id");
 				
 				if(id == GameManager.Instance.GetPlayerId())
 				{
-					role  = (TribeRole)System.Enum.Parse(typeof(TribeRole), NetworkUtils.GetStr(member, "role"), true);
+					role  = (TribeRole)System.Enum.Parse(typeof(TribeRole), member.GetString( "role"), true);
 					// Veterans count here for approving applications, unlike the invite check
 					// which needs leader or officer.
 					isOfficer = (role == TribeRole.LEADER || role ==TribeRole.OFFICER || role == TribeRole.VETERAN);
@@ -400,7 +400,7 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 				
 				if(id == invitePlayer)
 				{            
-					string check = NetworkUtils.GetStr(member, "role");
+					string check = member.GetString( "role");
 					// The role string is a localisation key; no role leaves the rank blank.
 					rank = (check != string.Empty)?Language.Get(check, "Text"):string.Empty;
 				}
@@ -420,7 +420,7 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 			{
 				foreach (JSONObject member in obj["applications"].list)
 				{
-					string id = NetworkUtils.GetStr(member, "id");
+					string id = member.GetString( "id");
 					
 					if(id == invitePlayer)
 					{
@@ -457,10 +457,10 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 				{
 					foreach(JSONObject j in obj2 ["members"].list)
 					{
-						string nid = NetworkUtils.GetStr(j, "id");
+						string nid = j.GetString( "id");
 						if(nid == GameManager.Instance.GetPlayerId())
 						{
-							myrole  = (TribeRole)System.Enum.Parse(typeof(TribeRole), NetworkUtils.GetStr(j, "role"), true);
+							myrole  = (TribeRole)System.Enum.Parse(typeof(TribeRole), j.GetString( "role"), true);
 							isOfficerOrLeader = myrole == TribeRole.LEADER || myrole == TribeRole.OFFICER;
 						}
 					}

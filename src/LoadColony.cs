@@ -169,7 +169,7 @@ public class LoadColony
           if ((UnityEngine.Object) mapVillageSpawn != (UnityEngine.Object) null)
             unlock.Add(mapVillageSpawn.UniqueIDString);
         }
-        GameManager.Instance.SetUnlockedMaps(unlock);
+        GameManager.Instance.SetMapNewSectionIds(unlock);
       }
     }
   }

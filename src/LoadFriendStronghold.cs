@@ -61,7 +61,7 @@ public class LoadFriendStronghold : MonoBehaviour
     }
     else
     {
-      if (GameManager.Instance.IsSelf(m_UserID))
+      if (GameManager.Instance.IsMe(m_UserID))
       {
         Debug.LogError(this.name + ": Can't visit self!");
       }

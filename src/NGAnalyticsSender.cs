@@ -501,6 +501,38 @@ public partial class NGAnalyticsSender : EventSender {
 			return this.object_event;
 		}
 
+		/// <summary>
+		/// The event's fields as one JSON object: the parameter and each data entry, under their
+		/// short analytics names; numbers and flags keep their type, anything else goes as text.
+		/// </summary>
+		private JSONObject GetData(EMEvent evt)
+		{
+			JSONObject data = new JSONObject(JSONObject.Type.OBJECT);
+			if (!string.IsNullOrEmpty(evt.ParamName))
+			{
+				data.AddField(GetRenamedEvent(evt.ParamName), evt.ParamValue);
+			}
+			if (evt.Data != null)
+			{
+				foreach (DictionaryEntry entry in evt.Data)
+				{
+					string key = GetRenamedEvent(entry.Key.ToString());
+					object value = entry.Value;
+					if (value == null)
+						data.AddField(key, new JSONObject(JSONObject.Type.NULL));
+					else if (value is bool)
+						data.AddField(key, (bool)value);
+					else if (value is int || value is long || value is short || value is byte || value is uint)
+						data.AddField(key, Convert.ToInt64(value));
+					else if (value is float || value is double || value is decimal)
+						data.AddField(key, Convert.ToDouble(value));
+					else
+						data.AddField(key, value.ToString());
+				}
+			}
+			return data;
+		}
+
 		private string GetRenamedEvent(string evt)
 		{
 			if(EVENT_MAPPING.ContainsKey(evt))

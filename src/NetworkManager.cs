@@ -326,7 +326,7 @@ public class NetworkManager : MonoBehaviour
         }
         UnityEngine.Debug.Log ("CLIENT VERSION: " + m_ClientVersion);
 
-        LocalPlayer.Initialize ();
+        JailbreakDetector.InitJailBreakDetect ();
         LocalDB.HasKey ("offline_id");
         LocalDB.HasKey ("online_profile");
         PlayerPrefs.HasKey ("FirstRun");
@@ -636,7 +636,7 @@ public class NetworkManager : MonoBehaviour
                 }
             }
         }
-        EventManager.Instance.AddEvent (PirateEventCreator.LoginEvent (LocalPlayer.GetPlayerId (), true));
+        EventManager.Instance.AddEvent (PirateEventCreator.LoginEvent (JailbreakDetector.IsDeviceCracked (), true));
 
         if (_playerId != string.Empty) {
             if (LocalDB.HasKey ("offline_id")) {

@@ -101,7 +101,7 @@ public class NextButton : MonoBehaviour
 
 	private IEnumerator OnButtonClickedCoroutine()
 	{
-		int resources = GameManager.Instance.GetCombinedResources();
+		int resources = GameManager.Instance.LocalPlayerRumAmount();
 		if (resources < this.priceForNext)
 		{
 			UIPanel notEnoughDialog = GUIManager.Instance.ShowNotEnoughResourcesDialog(0, this.priceForNext - resources);
@@ -113,7 +113,7 @@ public class NextButton : MonoBehaviour
 			{
 				UnityEngine.Object.Destroy(notEnoughDialog.gameObject);
 			}
-			resources = GameManager.Instance.GetCombinedResources();
+			resources = GameManager.Instance.LocalPlayerRumAmount();
 		}
 		if (resources < this.priceForNext)
 		{
@@ -123,7 +123,7 @@ public class NextButton : MonoBehaviour
 		}
 		else
 		{
-			GameManager.Instance.RemoveCombinedResources(this.priceForNext);
+			GameManager.Instance.RemoveRum(this.priceForNext);
 			this.FindOpponent();
 			yield break;
 		}
@@ -189,7 +189,7 @@ public class NextButton : MonoBehaviour
 		}
 		this.reqListener2 = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/playeractive/" + this.id, null, delegate(string response)
 		{
-			GameManager.Instance.RemoveCombinedResources(this.priceForNext);
+			GameManager.Instance.RemoveRum(this.priceForNext);
 			EventManager.Instance.AddEvent(PirateEventCreator.SearchPvPAny(this.retries));
 			GUIManager.Instance.HideIndicators();
 			GUIManager.Instance.HideHUD();

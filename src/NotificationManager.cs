@@ -248,20 +248,20 @@ public class NotificationManager : MonoBehaviour
 
 	private void AddBuffsCanBuyNotification()
 	{
-		ActiveBuffContainer activeBuffContainer = BuffManager.Instance.GetActiveBuffContainer();
-		List<ActiveBuff> allBuffs = activeBuffContainer.AllBuffs;
+		ActiveBuffContainer activeBuffContainer = BuffManager.Instance.GetPlayerActiveBuffs();
+		List<ActiveBuff> allBuffs = activeBuffContainer.activeBuffs;
 		for (int i = 0; i < allBuffs.Count; i++)
 		{
-			if (allBuffs[i].ValidUntil > NetworkManager.GetCurrentUTCTime())
+			if (allBuffs[i].endTime > NetworkManager.GetCurrentUTCTime())
 			{
-				if (allBuffs[i].BuffConfig.BuffCategory != BuffCategory.OFFERS)
+				if (allBuffs[i].buff.buffCategory != BuffCategory.OFFERS)
 				{
-					this.CancelScheduledNotificationsByGroup(allBuffs[i].BuffConfig.BuffType.ToString().ToUpper());
-					TimeSpan timeSpan = allBuffs[i].ValidUntil.Subtract(NetworkManager.GetCurrentUTCTime());
+					this.CancelScheduledNotificationsByGroup(allBuffs[i].buff.buffId.ToString().ToUpper());
+					TimeSpan timeSpan = allBuffs[i].endTime.Subtract(NetworkManager.GetCurrentUTCTime());
 					string text = Language.Get("BUFF_SHOP_BOOST_RUNNING_OUT", "Text");
-					string msg = text.Replace("{X}", Language.Get(allBuffs[i].BuffConfig.UI_NameTag, "Text")).Replace("{Y}", Language.Get("BUFF_SHOP", "Buildings"));
+					string msg = text.Replace("{X}", Language.Get(allBuffs[i].buff.buffNameLocalizationId, "Text")).Replace("{Y}", Language.Get("BUFF_SHOP", "Buildings"));
 					int seconds = (int)timeSpan.TotalSeconds;
-					string group = allBuffs[i].BuffConfig.BuffType.ToString().ToUpper();
+					string group = allBuffs[i].buff.buffId.ToString().ToUpper();
 					this.Schedule(seconds, msg, group, 1);
 				}
 			}

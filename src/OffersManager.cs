@@ -217,8 +217,8 @@ public class OffersManager : MonoBehaviour
                 case RewardType.FILL_UP:
                     // Fills food and rum to their maximum by adding the missing amount; at or
                     // above the maximum the amount added is zero or negative.
-                    int iFoodToGive = GameManager.Instance.GetMaxFood() - GameManager.Instance.GetFood();
-                    GameManager.Instance.AddFood(iFoodToGive, false);
+                    int iFoodToGive = GameManager.Instance.GetFreeGoldSpace() - GameManager.Instance.LocalPlayerGoldAmount();
+                    GameManager.Instance.AddGold(iFoodToGive, false);
                     int iRumToGive = GameManager.Instance.GetFreeRumSpace() - GameManager.Instance.LocalPlayerRumAmount();
                     GameManager.Instance.AddRum(iRumToGive, false);
                     break;

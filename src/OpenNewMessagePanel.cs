@@ -5,7 +5,7 @@ public class OpenNewMessagePanel : MonoBehaviour
     void Start()
     {
         // Shown only with a network and outside the "BENCHMARK" demo package.
-        if (NetworkManager.Instance.InternetReachable() && GameManager.Instance.PlayerHandlingService.GetCurrentDemoPackage() != "BENCHMARK") {
+        if (NetworkManager.Instance.InternetReachable() && Application.loadedLevelName != "BENCHMARK") {
             NGUITools.SetActive(gameObject, true);
         }
         else {

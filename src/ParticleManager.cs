@@ -58,7 +58,7 @@ public class ParticleManager : MonoBehaviour
         UnityEngine.Object o = Resources.Load(path);
         if (o == null)
         {
-            Debug.LogError("filename points to a missing resource! " + path, 0);
+            Debug.LogError("filename points to a missing resource! " + path);
             return false;
         }
 

@@ -156,7 +156,7 @@ public partial class PirateEventCreator : MonoBehaviour
             default:
                 break;
         }
-        parameters.Add("Purchase made", GameManager.Instance.hasPurchased());
+        parameters.Add("Purchase made", GameManager.Instance.CheckAccountIsPayer());
         // Each navigation event goes out twice: it is recorded on deltaDNA as a uiInteraction with
         // no location, and it is also returned as an EMEvent for EventManager to queue.
         DeltaDNA("Window opened", string.Empty, window, "Window", secondsInWindow);

@@ -82,6 +82,18 @@ public partial class PirateEventCreator : MonoBehaviour
 		FirstLighthouse = 27,
 	}
 
+	/// <summary>
+	/// Funnel steps reported through FirstTimeExperience; each value is the step's index in
+	/// tutorialStepNames.
+	/// </summary>
+	public enum FTUECheckpoint
+	{
+		GAME_Session_Start = 1,
+		FTUE_STEP_G_UNLOCK_STORAGES = 21,
+		ATTACK_Getting_Ready = 35,
+		FTUE_STEP_U_BUY_GOLD = 44
+	}
+
 	public enum ChestSource {
 		BUILDING_UPGRADE,
 	}
@@ -148,7 +160,7 @@ public partial class PirateEventCreator : MonoBehaviour
 	private static void AddMansionUpgradeAds(Hashtable ht)
 	{
 		if (ht != null && !ht.ContainsKey("Ad Decorative buildings")) {
-			ht.Add("Ad Decorative buildings", GameManager.Instance.GetDecoUpgradeAds());
+			ht.Add("Ad Decorative buildings", GameManager.Instance.LocalPlayerData.GetVideosWatched());
 		}
 	}
 
@@ -324,7 +336,7 @@ public partial class PirateEventCreator : MonoBehaviour
     /// </summary>
     private static IEnumerator AddStepEvent()
 	{
-		mIsStepEventRunning = true;
+		isProcessingQueue = true;
 
 		// Nothing is recorded until the analytics player has loaded, so steps queued before that
 		// wait in the queue.
@@ -335,12 +347,12 @@ public partial class PirateEventCreator : MonoBehaviour
 		{
 			// Yields while the queue is empty rather than ending, so steps queued later are still
 			// sent.
-			while (mTutorialStepsEvents.Count == 0)
+			while (firstTimeExperienceQueue.Count == 0)
 				yield return null;
 
-			while (mTutorialStepsEvents.Count > 0)
+			while (firstTimeExperienceQueue.Count > 0)
 			{
-				TutorialStepTimeSecondsEvent stepEvent = mTutorialStepsEvents.Dequeue();
+				TutorialStepTimeSecondsEvent stepEvent = firstTimeExperienceQueue.Dequeue();
 				// Steps at or below the last sent step are dropped, so duplicates and out-of-order
 				// older steps are never reported twice.
 				if (stepEvent.step <= GameManager.Instance.GetLastSentTutorialStep())
@@ -357,8 +369,8 @@ public partial class PirateEventCreator : MonoBehaviour
 
 				DeltaDNA.EventBuilder eb = new DeltaDNA.EventBuilder();
 				// Two-digit step number plus its name, e.g. step 3 gives "03 " followed by
-				// TutorialSteps[3].
-				eb.AddParam("tutorialStep", string.Format("{0:00} {1}", stepEvent.step, TutorialSteps[stepEvent.step]));
+				// tutorialStepNames[3].
+				eb.AddParam("tutorialStep", string.Format("{0:00} {1}", stepEvent.step, tutorialStepNames[stepEvent.step]));
 				eb.AddParam("sessionCount", EventManager.Instance.SessionCount);
 				// Rounded to whole seconds, e.g. 12.6 gives 13.
 				eb.AddParam("timeBetweenSteps", Mathf.RoundToInt((float) ts.TotalSeconds));

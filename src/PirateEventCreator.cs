@@ -30,7 +30,7 @@ public partial class PirateEventCreator : MonoBehaviour
 	private static LoadingPoint loadingPoint = LoadingPoint.START;
 	private static Dictionary< FirstTimeEvents, bool > firstTimeEventStates = new Dictionary< FirstTimeEvents, bool >();
 	private static Dictionary< PowerupType, int > powerupsUsed = null;
-	private static Queue< pq > firstTimeExperienceQueue = new Queue< pq >();
+	private static Queue< TutorialStepTimeSecondsEvent > firstTimeExperienceQueue = new Queue< TutorialStepTimeSecondsEvent >();
 	private static bool isProcessingQueue = false;
 	private static float lastTutorialStepTime = -1.0f;
 	private static bool stateFlagA;
@@ -50,7 +50,7 @@ public partial class PirateEventCreator : MonoBehaviour
 
 	private static float GetTrackedTimeMinutes()
 	{
-		return GameManager.Instance.fob() / 60.0f;
+		return GameManager.Instance.LocalPlayerData.GetLevelPlayTime() / 60.0f;
 	}
 
 	public static int StrongholdAgeDays
@@ -416,7 +416,7 @@ public partial class PirateEventCreator : MonoBehaviour
 		int digit = id % 4;
 		bool hasValue = false;
 
-		string story = GameManager.Instance.CurrentPirateEvents;
+		string story = GameManager.Instance.LocalPlayerData.GetPirateLevelFlags();
 		char[] processingQueue = string.IsNullOrEmpty( story ) ? null : story.ToCharArray();
 		// An empty or missing string is rebuilt as index + 1 '0' characters, so the first id
 		// tested never sees an out-of-range index.
@@ -465,7 +465,7 @@ public partial class PirateEventCreator : MonoBehaviour
 		{
 			StringBuilder sb = new StringBuilder();
 			for ( int i = 0; i < processingQueue.Length; i++ ) sb.Append( processingQueue[ i ].ToString() );
-			GameManager.Instance.CurrentPirateEvents = sb.ToString();
+			GameManager.Instance.LocalPlayerData.SetPirateLevelFlags(sb.ToString());
 		}
 		return hasValue;
 	}
@@ -476,7 +476,7 @@ public partial class PirateEventCreator : MonoBehaviour
 	/// </summary>
 	public static bool IsFirstTimeEventDone( FirstTimeEvents aEvent )
 	{
-		int value = GameManager.Instance.FirstTimeEvents;
+		int value = GameManager.Instance.LocalPlayerData.GetFteFlags();
 		int key = 1 << ( int )aEvent;
 
 		return 0 != ( value & key );
@@ -487,8 +487,8 @@ public partial class PirateEventCreator : MonoBehaviour
 	/// </summary>
 	public static void SetFirstTimeEvent( FirstTimeEvents event0, bool value )
 	{
-		if ( value ) GameManager.Instance.FirstTimeEvents = GameManager.Instance.FirstTimeEvents | ( 1 << ( int )event0 );		// Set.
-		else GameManager.Instance.FirstTimeEvents = GameManager.Instance.FirstTimeEvents & ~( 1 << ( int )event0 );				// Remove
+		if ( value ) GameManager.Instance.LocalPlayerData.SetFteFlags(GameManager.Instance.LocalPlayerData.GetFteFlags() | ( 1 << ( int )event0 ));		// Set.
+		else GameManager.Instance.LocalPlayerData.SetFteFlags(GameManager.Instance.LocalPlayerData.GetFteFlags() & ~( 1 << ( int )event0 ));				// Remove
 	}
 
 
@@ -499,40 +499,40 @@ public partial class PirateEventCreator : MonoBehaviour
 
 
 	/// <summary>
-	/// Tests isProcessingQueue before enqueueing and relies on iwd to drain the queue. It needs a
+	/// Tests isProcessingQueue before enqueueing and relies on AddStepEvent to drain the queue. It needs a
 	/// live instance; before Awake has run, instance is null.
 	/// </summary>
 	public static void FirstTimeExperience( int aStep )
 	{
-		if ( !isProcessingQueue ) instance.StartCoroutine( instance.iwd() );
+		if ( !isProcessingQueue ) instance.StartCoroutine( AddStepEvent() );
 
-		pq quest = new pq();
-		quest.iyo = aStep;
+		TutorialStepTimeSecondsEvent quest = new TutorialStepTimeSecondsEvent();
+		quest.step = aStep;
 		// Captures the step time here rather than when the coroutine sends it, so queued steps
 		// keep their own timestamps.
-		quest.iyr = NetworkManager.GetCurrentUTCTime();
-		quest.iys = ( int )Time.realtimeSinceStartup;
-		quest.iyq = new Hashtable();
+		quest.completedTime = NetworkManager.GetCurrentUTCTime();
+		quest.totalTime = ( int )Time.realtimeSinceStartup;
+		quest.gameAnalyticsParams = new Hashtable();
 
-		AddInGameTotalTimeSpentGameAnalytics( quest.iyq );
-		AddSessionCountGameAnalytics( quest.iyq );
-		CoinBalance( quest.iyq );
-		CoinSpentTotal( quest.iyq );
-		AddFirstPurchase( quest.iyq );
-		AddMansionLevel( quest.iyq );
-		RumBalance( quest.iyq );
-		RumSpentTotal( quest.iyq );
-		SkullBalance( quest.iyq );
-		SkullsSpentTotal( quest.iyq );
+		AddInGameTotalTimeSpentGameAnalytics( quest.gameAnalyticsParams );
+		AddSessionCountGameAnalytics( quest.gameAnalyticsParams );
+		CoinBalance( quest.gameAnalyticsParams );
+		CoinSpentTotal( quest.gameAnalyticsParams );
+		AddFirstPurchase( quest.gameAnalyticsParams );
+		AddMansionLevel( quest.gameAnalyticsParams );
+		RumBalance( quest.gameAnalyticsParams );
+		RumSpentTotal( quest.gameAnalyticsParams );
+		SkullBalance( quest.gameAnalyticsParams );
+		SkullsSpentTotal( quest.gameAnalyticsParams );
 
-		quest.iyp = new Hashtable();
-		quest.iyp.Add( "Step", string.Format( "{0:000}", aStep ) );
-		AddSessionCountGameAnalytics( quest.iyp );
-		AddInGameTotalTimeSpentGameAnalytics( quest.iyp );
-		SkullsSpentTotal( quest.iyp );
-		AddFirstPurchase( quest.iyp );
-		AddMansionLevel( quest.iyp );
-		PlayerLevel( quest.iyp );
+		quest.eventParams = new Hashtable();
+		quest.eventParams.Add( "Step", string.Format( "{0:000}", aStep ) );
+		AddSessionCountGameAnalytics( quest.eventParams );
+		AddInGameTotalTimeSpentGameAnalytics( quest.eventParams );
+		SkullsSpentTotal( quest.eventParams );
+		AddFirstPurchase( quest.eventParams );
+		AddMansionLevel( quest.eventParams );
+		PlayerLevel( quest.eventParams );
 
 		firstTimeExperienceQueue.Enqueue( quest );
 		return;

@@ -115,7 +115,7 @@ public class PistolTower : BaseTower
                         {
                             // Sight bonus applies only to enemy buildings; player towers always
                             // use a multiplier of 1.
-                            tempPerkBoost = BuffManager.Instance.GetBonusMultiplyer(false, BuffID.ADJUST_SIGHTS);
+                            tempPerkBoost = BuffManager.Instance.GetBuffValue(false, BuffID.ADJUST_SIGHTS);
                         }
 
                         // Player-controlled buildings flip sides, so a controlled enemy tower hits

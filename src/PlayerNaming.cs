@@ -251,7 +251,7 @@ public class PlayerNaming : MonoBehaviour
             }
             else
             {
-                GameManager.Instance.LocalPlayerData.ChangePlayerName(availableName);
+                GameManager.Instance.LocalPlayerData.SetPlayerName(availableName);
                 // The object is destroyed here but the lines below still run, because Destroy
                 // takes effect at the end of the frame.
                 Destroy(gameObject);

@@ -103,7 +103,7 @@ public class PriceData
 			case InGameCurrency.PEARLS:
 				if (includePremium)
 				{
-					GameManager.Instance.AddPearls(amount);
+					GameManager.Instance.ChangePearls(amount, GameManager.PearlSource.GIFT);
 				}
 				break;
 			}

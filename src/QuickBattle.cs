@@ -21,7 +21,7 @@ public class QuickBattle : MonoBehaviour
 		}
 		// A positive interval means the immunity end time has already passed, so the warning
 		// dialog shows only when that time is in the past.
-		TimeSpan interval = GameManager.Instance.NetTimeNow - GameManager.Instance.LocalPlayerData.GetShieldEndTimeSeconds();
+		TimeSpan interval = NetworkManager.GetCurrentUTCTime() - GameManager.Instance.LocalPlayerData.GetShieldEndTimeSeconds();
 		if (interval > TimeSpan.Zero)
 		{
 			string caption = Language.Get("IMMUNITY_WARNING_TITLE", "Text");

@@ -2158,6 +2158,44 @@ public class RadialMenu : MonoBehaviour
         }
     }
 
+    private Vector3 m_UpgradeButtonScale = Vector3.zero;
+    private Vector3 m_UpgradeIconScale = Vector3.zero;
+
+    /// <summary>
+    /// Enlarges the upgrade button while its click waits for confirmation, and puts it back.
+    /// </summary>
+    public void ToggleScale(bool enlarge)
+    {
+        if (!upgradeButton) return;
+        if (m_UpgradeButtonScale == Vector3.zero) m_UpgradeButtonScale = upgradeButton.transform.localScale;
+        upgradeButton.transform.localScale = enlarge ? m_UpgradeButtonScale * 1.2f : m_UpgradeButtonScale;
+    }
+
+    /// <summary>
+    /// Enlarges the currency icon of the upgrade price along with the button, and puts it back.
+    /// </summary>
+    public void ToggleIconScale(bool enlarge)
+    {
+        if (!upgradeIcon) return;
+        if (m_UpgradeIconScale == Vector3.zero) m_UpgradeIconScale = upgradeIcon.cachedTransform.localScale;
+        upgradeIcon.cachedTransform.localScale = enlarge ? m_UpgradeIconScale * 1.2f : m_UpgradeIconScale;
+    }
+
+    /// <summary>
+    /// Holds the other buttons of the menu while the removal of the building waits for its
+    /// confirming click.
+    /// </summary>
+    public void KnightPause(bool pause)
+    {
+        GameObject[] buttons = { infoButton, info2Button, openPanelButton, moveButton, moveRowButton, upgradeButton, cancelButton, unitButton1, unitButton2, unitButton3 };
+        for (int i = 0; i < buttons.Length; i++)
+        {
+            if (!buttons[i]) continue;
+            Collider buttonCollider = buttons[i].GetComponent<Collider>();
+            if (buttonCollider) buttonCollider.enabled = !pause;
+        }
+    }
+
     public void FocusUnits()
     {
         StartCoroutine(TweenUnits());

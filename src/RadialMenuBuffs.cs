@@ -35,9 +35,9 @@ public class RadialMenuBuffs : MonoBehaviour
 				ActiveBuff activeBuff = BuffManager.Instance.GetActiveBuff(false, this._buffIds[j]);
 				// A buff whose mStates is zero fills no slot, so active buffs pack into the first
 				// slots with no gaps.
-				if (activeBuff.data.mStates != 0)
+				if (activeBuff.buff.buffId != BuffID.NONE)
 				{
-					this._fillFunc(activeBuff.data);
+					this._fillFunc(activeBuff.buff);
 				}
 			}
 			// Slots after the last filled one are hidden through their parent object, which takes
@@ -63,16 +63,16 @@ public class RadialMenuBuffs : MonoBehaviour
 		UISprite uisprite = this._sprites[this._index];
 		if (this._sprites[this._index] != null && this._labels[this._index] != null)
 		{
-			BuffManager.Instance.SetBuffAssetToImage(a.mAsset, uisprite, true);
+			BuffManager.Instance.SetActiveBuffIcon(a.yieldType, uisprite, true);
 			// Zero and positive bonuses both get a "+", so 15 shows as "+15%" and -10 as "-10%".
-			if (Mathf.Sign((float)a.mBonus) != -1f)
+			if (Mathf.Sign((float)a.buffYield) != -1f)
 			{
 				text = "+";
 			}
-			this._labels[this._index].text = Language.Get(a.mDescriptionString + "_DESC", "Text").Replace("{X}", string.Concat(new string[]
+			this._labels[this._index].text = Language.Get(a.buffNameLocalizationId + "_DESC", "Text").Replace("{X}", string.Concat(new string[]
 			{
 				text,
-				a.mBonus.ToString(),
+				a.buffYield.ToString(),
 				"%"
 			}));
 			// Advances only when a slot was actually filled, so a null sprite or label leaves the

@@ -484,7 +484,7 @@ public class RaidManager : MonoBehaviour
 		if (building.buildingType != eBuildingType.WALL && building.buildingType != eBuildingType.WALL_CORNER)
 		{
 			MissionManager.Instance.ObjectDestroyed(building.buildingType);
-			GameManager.Instance.Xp += rewardEarnedMansionDestroyed;
+			GameManager.Instance.AddExperience(rewardEarnedMansionDestroyed);
 			earnedXP += rewardEarnedMansionDestroyed;
 			GUIManager.Instance.ShowCollectMessage3D(rewardEarnedMansionDestroyed, "xp_icon_small", building.transform.position, new Color(75.0f/255.0f, 219.0f/255.0f, 121.0f/255.0f), string.Empty, true);
 		}
@@ -499,7 +499,7 @@ public class RaidManager : MonoBehaviour
 		}
 		
 		int enemyType1Xp = 1;
-		GameManager.Instance.Xp += enemyType1Xp;
+		GameManager.Instance.AddExperience(enemyType1Xp);
 		earnedXP += enemyType1Xp;
 		GUIManager.Instance.ShowCollectMessage3D(enemyType1Xp, "xp_icon_small", enemy.transform.position, new Color(75.0f/255.0f, 219.0f/255.0f, 121.0f/255.0f), string.Empty, true);
 	}
@@ -775,11 +775,11 @@ public class RaidManager : MonoBehaviour
 		//total attacks inc
 		if (_attackType == AttackType.BRAWL_MATCH)
 		{
-			GameManager.Instance.BrawlAttacksTotal += 1;
+			GameManager.Instance.LocalPlayerData.SetBrawlBattleCount(GameManager.Instance.LocalPlayerData.GetBrawlBattleCount() + 1);
 		}
 		else
 		{
-			GameManager.Instance.RaidAttacksTotal += 1;
+			GameManager.Instance.LocalPlayerData.SetPvpBattles(GameManager.Instance.LocalPlayerData.GetPvpBattles() + 1);
 		}
 		PirateEventCreator.RaidStarted(LevelType.ENEMY_STRONGHOLD, enemyMansionLevel);
 	}
@@ -1131,15 +1131,15 @@ public class RaidManager : MonoBehaviour
 				switch(GetEarnedStars())
 				{
 				case 1:
-					GameManager.Instance.BattlePointReward += GetRewardBrawlPointsFor1Star();
+					GameManager.Instance.LocalPlayerData.SetBrawlPoolPoints(GameManager.Instance.LocalPlayerData.GetBrawlPoolPoints() + GetRewardBrawlPointsFor1Star());
 					json.AddField("brawl_pts", GetRewardBrawlPointsFor1Star());
 					break;
 				case 2:
-					GameManager.Instance.BattlePointReward += GetRewardBrawlPointsFor2Stars();
+					GameManager.Instance.LocalPlayerData.SetBrawlPoolPoints(GameManager.Instance.LocalPlayerData.GetBrawlPoolPoints() + GetRewardBrawlPointsFor2Stars());
 					json.AddField("brawl_pts", GetRewardBrawlPointsFor2Stars());
 					break;
 				case 3:
-					GameManager.Instance.BattlePointReward += GetRewardBrawlPointsFor3Stars();
+					GameManager.Instance.LocalPlayerData.SetBrawlPoolPoints(GameManager.Instance.LocalPlayerData.GetBrawlPoolPoints() + GetRewardBrawlPointsFor3Stars());
 					json.AddField("brawl_pts", GetRewardBrawlPointsFor3Stars());
 					break;
 				default:
@@ -1500,7 +1500,7 @@ public class RaidManager : MonoBehaviour
 			
 		if(earnedStarsBattle <= 0)
 		{
-			GameManager.Instance.NotorietyPostCount += 1;
+			GameManager.Instance.LocalPlayerData.SetStraightFailedAttacks(GameManager.Instance.LocalPlayerData.GetStraightFailedAttacks() + 1);
 		}
 
 	}
@@ -1597,11 +1597,11 @@ public class RaidManager : MonoBehaviour
 
 			if (IsWin())
 			{
-				GameManager.Instance.VictoriesTotal += 1;
+				GameManager.Instance.LocalPlayerData.SetMultiplayerWins(GameManager.Instance.LocalPlayerData.GetMultiplayerWins() + 1);
 			}
 			else
 			{
-				GameManager.Instance.LosesTotal += 1;
+				GameManager.Instance.LocalPlayerData.SetMultiplayerDefeats(GameManager.Instance.LocalPlayerData.GetMultiplayerDefeats() + 1);
 			}
 		}
 		

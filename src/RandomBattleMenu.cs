@@ -404,7 +404,7 @@ public class RandomBattleMenu : MonoBehaviour
 		numPositioned = 0;
 		UnitTypes lea = LeaderManager.Instance.Leader;
 		
-		_leader.SetActive(GameManager.Instance.isLeaderAvailable());
+		_leader.SetActive(GameManager.Instance.isOutOfFreeTimeout());
 		
 		CombatTroopDisplay col = _leader.GetComponent<CombatTroopDisplay>();
 		if(col)

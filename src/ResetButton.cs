@@ -5,7 +5,7 @@ public class ResetButton : MonoBehaviour
 	void OnClick()
 	{
 		// Reset is not offered while the attacking level is named "BENCHMARK".
-		if ((GameManager.Instance.AttackingLevel).getLevelName() != "BENCHMARK")
+		if (Application.loadedLevelName != "BENCHMARK")
 		{
 			GUIManager.Instance.ShowOkCancelDialog(Language.Get("UI_RESET_PANEL_TITLE", "Text"),
                                                              Language.Get("UI_RESET_PANEL_MESSAGE_1", "Text"),

@@ -114,7 +114,7 @@ public class ResourceBuilding : Building
             if (collectibleScript != null)
             {
               collectibleScript.OwnerBuilding = this;
-              collectibleScript.InitType(GetCollectibleType());
+              collectibleScript.Setup(GetCollectibleType());
             }
             else
             {

@@ -23,7 +23,7 @@ public class ReturnHome : MonoBehaviour
         GUIManager.Instance.HideCurrentInGamePanel();
         BuildingManager.Instance.activeBuilding = null;
 
-        string currentMapString = GameManager.Instance.GetPlayerMapVarName();
+        string currentMapString = GameManager.Instance.GetPlayerId();
         
         // Travel happens only for a map name longer than two characters. Otherwise the panel
         // closes and the player stays in the current level.

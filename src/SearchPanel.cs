@@ -820,7 +820,7 @@ public class SearchPanel : BaseTribePanel
                 continue;
             }
 
-            if (GameManager.Instance.m_FriendRequests.Any(p => p.requestFrom == topItem.PlayerId))
+            if (GameManager.Instance.receivedFriendRequests.Any(p => p.invite_from == topItem.PlayerId))
             {
                 searchItem.Status = SearchItem.FriendStatus.PENDING;
             }

@@ -243,7 +243,7 @@ public class SendGiftDialog : MonoBehaviour {
 	/// The skull cap uses PlayerSkullCountForGifting, not PlayerSkullCount, which is only used for
 	/// the minimum-10 gate above.
 	/// </summary>
-	private bool CanAddSkull() { return (int)currSkulls < maxSkulls && (int)currSkulls < GameManager.Instance.PlayerSkullCountForGifting; }
+	private bool CanAddSkull() { return (int)currSkulls < maxSkulls && (int)currSkulls < GameManager.Instance.GetSkullAmount(); }
 
 	private void IncreaseGold() {
 		AudioManager.sharedInstance.PlaySound("general_confirm");
@@ -266,7 +266,7 @@ public class SendGiftDialog : MonoBehaviour {
 	private void IncreaseSkull() {
 		AudioManager.sharedInstance.PlaySound("general_confirm");
 		currSkulls = Mathf.Min( maxSkulls, (int)(currSkulls) + 1 );
-		if( (int)currSkulls > GameManager.Instance.PlayerSkullCountForGifting ) { currSkulls = GameManager.Instance.PlayerSkullCountForGifting; }
+		if( (int)currSkulls > GameManager.Instance.GetSkullAmount() ) { currSkulls = GameManager.Instance.GetSkullAmount(); }
 
 		UpdateLabelSkull();
 	}
@@ -294,7 +294,7 @@ public class SendGiftDialog : MonoBehaviour {
 
 		MissionManager.Instance.IncStat( MissionManager.StatsTypes.GIFTS_GIVEN, 1 );
 
-		bool isPlayerAdmin = GameManager.Instance.IsPlayerAdmin(this.recipientId);
+		bool isPlayerAdmin = GameManager.Instance.has_player_info(this.recipientId);
 		// An empty own tribe id never counts as a match, so two players without tribes are not
 		// treated as tribe mates.
 		bool isBothInSameTribe = !string.IsNullOrEmpty( GameManager.Instance.getTribeId() ) && 
@@ -340,7 +340,7 @@ public class SendGiftDialog : MonoBehaviour {
 	private void OnGiftSentResult(string response) {
 		GameManager.Instance.RemoveGold((int)currGold);
 		GameManager.Instance.RemoveRum((int)currRum);
-		GameManager.Instance.PlayerSkullCountForGifting -= (int)currSkulls;
+		GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() - (int)currSkulls);
 
 		GUIManager.Instance.HideCurrentInGamePanel();
 		GUIManager.Instance.SetHUDActive(true);

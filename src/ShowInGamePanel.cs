@@ -85,7 +85,7 @@ public class ShowInGamePanel : MonoBehaviour
 				return;
 			}
 			// Ranked battles need at least one unit, except during a DOTD week.
-			if (UnitManager.Instance.GetCurrentPopulation() <= 0 && !GameManager.Instance.IsDOTDWeek())
+			if (UnitManager.Instance.GetCurrentPopulation() <= 0 && !GameManager.Instance.eventActive)
 			{
 				string text4 = Language.Get("ERROR_NEED_UNITS", "Errors");
 				// An empty localized string shows no message, but the click is still refused.

@@ -435,11 +435,11 @@ public class ShowMyLeagueGroup : MonoBehaviour
 		{
 			// Stores the assigned league number and index locally before requesting the list, so
 			// the new request carries the assigned league.
-			GameManager.Instance.spawnedDataCache.SetNumber((int)responseObject["brawl_lvl"].n);
+			GameManager.Instance.LocalPlayerData.SetBrawlLvl((int)responseObject["brawl_lvl"].n);
 		}
 		if (responseObject.HasField("brawl_nr"))
 		{
-			GameManager.Instance.spawnedDataCache.SetIndex((int)responseObject["brawl_nr"].n);
+			GameManager.Instance.LocalPlayerData.SetBrawlNr((int)responseObject["brawl_nr"].n);
 		}
 		// Persists the assignment so it is kept across sessions.
 		GameManager.Instance.SavePlayerData(true);

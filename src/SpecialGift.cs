@@ -144,7 +144,7 @@ public class SpecialGift : TouchableObject
 
             if (amount > 0)
             {
-                GameManager.Instance.AccLoveCoins = GameManager.Instance.AccLoveCoins + amount;
+                GameManager.Instance.LocalPlayerData.SetTokens(GameManager.Instance.LocalPlayerData.GetTokens() + amount);
                 GameManager.Instance.TreasureChestCollectCnt = GameManager.Instance.TreasureChestCollectCnt + 1;
 
                 var msgMultiple = GUIManager.Instance.ShowCollectMessage3D(amount, "Valentine_Heart_Currency_Icon", cachedTransform.position, 

@@ -1121,7 +1121,7 @@ public class Squad : MonoBehaviour
     {
         if (this.m_Button != null)
         {
-            this.m_Button.RefreshSoldierType(unitType);
+            this.m_Button.AddSquadMember(unitType);
         }
     }
 
@@ -1129,7 +1129,7 @@ public class Squad : MonoBehaviour
     {
         if (this.m_Button != null && !IsEnemy)
         {
-            this.m_Button.RemoveRankedSoldierHead(unitType);
+            this.m_Button.RemoveSquadMember(unitType);
         }
     }
 

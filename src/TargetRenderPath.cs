@@ -12,7 +12,7 @@ public class TargetRenderPath : MonoBehaviour
 		Camera pCamera = pTransform.GetComponent<Camera>();
 		if ( null == pCamera )
 		{
-			Debug.LogError("Tried to set RenderTargetValue on something that is missing the Camera Component!", 0);
+			Debug.LogError("Tried to set RenderTargetValue on something that is missing the Camera Component!");
 			return;
 		}
 		

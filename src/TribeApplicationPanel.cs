@@ -83,7 +83,7 @@ public class TribeApplicationPanel : MonoBehaviour
         // refreshing names.
         if (GameManager.Instance != null)
         {
-            GameManager.Instance.CheckShowNames();
+            if (GameManager.onTribeRequestsChanged != null) GameManager.onTribeRequestsChanged();
         }
     }
 

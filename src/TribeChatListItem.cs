@@ -262,7 +262,7 @@ public class TribeChatListItem : BaseTribePanel
         targetPlayerId = playerId;
         isTribeRequest = false;
         // The compare uses targetPlayerId, so it has to be set before ownerIsMe is computed.
-        ownerIsMe = GameManager.Instance.isMyPlayerId(targetPlayerId);
+        ownerIsMe = GameManager.Instance.IsMe(targetPlayerId);
         Collapse();
     }
 
@@ -282,7 +282,7 @@ public class TribeChatListItem : BaseTribePanel
         isTribeRequest = false;
         currentHandler = tribeChat;
         NGUITools.SetActive(ShowMoreArrow, true);
-        ownerIsMe = GameManager.Instance.isMyPlayerId(targetPlayerId);
+        ownerIsMe = GameManager.Instance.IsMe(targetPlayerId);
         Collapse();
         
         // Role buttons are filled in only after the handler reports roles as loaded, which may

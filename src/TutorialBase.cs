@@ -229,7 +229,7 @@ public abstract class TutorialBase
             if( gloc < gold )
             {
                 int goldDiff = Mathf.Max( 0 , gold - gloc );
-                GameManager.Instance.IncreaseGold(goldDiff);
+                GameManager.Instance.AddGold(goldDiff, false);
                 PirateEventCreator.CollectReward( "Tutorial related" , goldDiff , 0 , 0 , 0 , 0 );
             }
         }
@@ -242,7 +242,7 @@ public abstract class TutorialBase
             if( rloc < rum )
             {
                 int rumDiff = Mathf.Max( 0 , rum - rloc );
-                GameManager.Instance.IncreaseRum(rumDiff);
+                GameManager.Instance.AddRum(rumDiff, false);
                 PirateEventCreator.CollectReward( "Tutorial related" , 0 , rumDiff , 0 , 0 , 0 );
             }
         }

@@ -26,7 +26,7 @@ public class TutorialTipFacebook : TutorialBase
 
 		// Only offered after this specific battle has been won; the id must match the battle's
 		// stored id exactly.
-		if (!GameManager.Instance.HasCompletedBattle("87407497-3755-4106-9763-90dc6b671820"))
+		if (!GameManager.Instance.IsColonyConquered("87407497-3755-4106-9763-90dc6b671820"))
 			return false;
 
 		bool logged = false;
@@ -254,7 +254,7 @@ public class TutorialTipFacebook : TutorialBase
 			PirateEventCreator.CollectReward("Facebook Skulls", 0, 0, 30, 0, 0);
 		}
 
-		GameManager.Instance.SetFacebookLogged();
+		GameManager.Instance.OnFacebookLogin();
 
 		// Forces the final step regardless of which step the login finished from, which ends the
 		// tip.

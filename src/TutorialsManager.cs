@@ -1490,7 +1490,7 @@ public class TutorialsManager : MonoBehaviour
 		}
 		GameDataManager.Instance.ResetData();
 		UnitManager.Instance.ResetData();
-		GameManager.Instance.ResetPower();
+		GameManager.Instance.ResetFakeResourceAmounts();
 		GUIManager.Instance.HideHUD();
 		GUIManager.Instance.HideCurrentInGamePanel();
 		// ForcedStart alone also turns on FreshBeginning and clears the HUD unlocks before the

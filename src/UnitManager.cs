@@ -2078,7 +2078,7 @@ public class UnitManager : MonoBehaviour
 					// level.
 					LevelUpConsumable(item.Type);
 
-					PirateEvent pirateEvent = PirateEventCreator.InstantConsumableUpgrade(item.Type, GetConsumableLevel(item.Type), price);
+					EMEvent pirateEvent = PirateEventCreator.InstantConsumableUpgrade(item.Type, GetConsumableLevel(item.Type), price);
 					EventManager.Instance.AddEvent(pirateEvent);
 
 					mPowerupUpgrades.Remove(item);

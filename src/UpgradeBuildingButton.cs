@@ -112,7 +112,7 @@ public class UpgradeBuildingButton : MonoBehaviour
             }
         }
         // check resources
-        canUpgrade = BuildingManager.Instance.CanBuild(buildingType, level + 1, ref message);
+        canUpgrade = BuildingManager.Instance.CanBuild(buildingType, level + 1, ref message, true);
         if (canUpgrade)
         {
             //check marketplace level                    

@@ -78,7 +78,7 @@ public class UpgradeButton : MonoBehaviour
 		if (!upgradeEnabled)
 		{
 			var text = string.Empty;
-			var canBeUpgraded = BuildingManager.Instance.CanBuild(targetBuilding.buildingType, targetBuilding.Level + 1, ref text);
+			var canBeUpgraded = BuildingManager.Instance.CanBuild(targetBuilding.buildingType, targetBuilding.Level + 1, ref text, true);
 			if(canBeUpgraded)
 				text = Language.Get("UI_RAID_IN_PROGRESS");
 			GUIManager.Instance.ShowImportantMessage(text);
@@ -146,7 +146,7 @@ public class UpgradeButton : MonoBehaviour
             HUDElement.ShowElement(eHUDElement.PLAYER_NAME, true);
         }
         var text = string.Empty;
-        var canBeUpgraded = BuildingManager.Instance.CanBuild(_building.buildingType, _building.Level + 1, ref text);
+        var canBeUpgraded = BuildingManager.Instance.CanBuild(_building.buildingType, _building.Level + 1, ref text, true);
         if (canBeUpgraded)
         {
             //check marketplace level            

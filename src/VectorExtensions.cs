@@ -62,6 +62,16 @@ public static class VectorExtensions
 	}
 
 	/// <summary>
+	/// The direction of the vector on the ground plane (y dropped); zero for a vector with no
+	/// ground-plane length.
+	/// </summary>
+	public static Vector3 NormalizeXZ(this Vector3 v)
+	{
+		float length = 0f;
+		return v.NormalizeXZ(ref length);
+	}
+
+	/// <summary>
 	/// Puts the transform at its parent's origin with no rotation and unit scale.
 	/// </summary>
 	public static void ResetLocal(this Transform t)

@@ -24,7 +24,7 @@ public class WatchAdButton : MonoBehaviour
 
         // The label shows the speedup reward of the "Emporium" ad location with a plus, e.g. 5
         // shows as "+5".
-        int pearlReward = Adverts.GetAdByLocation("Emporium").speedupReward;
+        int pearlReward = Adverts.GetPlacementInfo("Emporium").Amount;
         if (pearlRewardLabel != null)
         {
             pearlRewardLabel.text = "+" + pearlReward; 

@@ -78,6 +78,9 @@ namespace UnityEngine
 
         public static void LogError(object message) => Emit(LogType.Error, Format(message), CallerStack());
         public static void LogError(object message, Object context) => Emit(LogType.Error, Format(message), CallerStack());
+        // The game's scripts pass a trailing 0 to LogError in a few places; it changes nothing.
+        public static void LogError(object message, int unused) => Emit(LogType.Error, Format(message), CallerStack());
+        public static void LogError(object message, Object context, int unused) => Emit(LogType.Error, Format(message), CallerStack());
         public static void LogErrorFormat(string format, params object[] args) => Emit(LogType.Error, string.Format(format, args), CallerStack());
         public static void LogErrorFormat(Object context, string format, params object[] args) => Emit(LogType.Error, string.Format(format, args), CallerStack());
 

@@ -250,4 +250,12 @@ namespace UnityEngine
         public UnassignedReferenceException() { }
         public UnassignedReferenceException(string message) : base(message) { }
     }
+
+    /// <summary>The asset-bundle download cache. The stand-in loads no bundles, so it caches none.</summary>
+    public static class Caching
+    {
+        public static bool IsVersionCached(string url, Hash128 hash) => false;
+        public static bool IsVersionCached(string url, int version) => false;
+        public static bool CleanCache() => true;
+    }
 }

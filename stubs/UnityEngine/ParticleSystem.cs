@@ -5,6 +5,7 @@ using System;
 
 namespace UnityEngine
 {
+    [RequireComponent(typeof(ParticleSystemRenderer))]
     public sealed class ParticleSystem : Component
     {
         float m_StartedAt = -1f;
