@@ -95,7 +95,7 @@ public class ActionFireProjectile : AnimAction
                     Molotov molotov = bProj as Molotov;
                     if (molotov)
                     {
-                        molotov.duration = effectDuration;
+                        molotov.timerToExplode = effectDuration;
                     }
 				}
 			}

@@ -429,7 +429,7 @@ public class AirUnitAI : SquadMemberAI
 					molotov.DamageBuildings = !this.IsEnemy ();
 					molotov.Damage = base.GetDamage (a);
 					molotov.SplashRadius = this.area;
-					molotov.hyh = this.duration;
+					molotov.timerToExplode = this.duration;
 				}
 				UnityEngine.Object.Destroy (x, 5f);
 			}

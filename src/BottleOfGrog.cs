@@ -28,7 +28,7 @@ public class BottleOfGrog : PlaceableItem
 		// Replays use the recorded duration so playback matches the original run.
 		timeToUse = ((!ReplayManager.Instance.IsReplaying()) ? UnitManager.Instance.GetUnitConsumableDuration_ENRAGE(PowerupType.BottleOfGrog) : durationForReplay);
 		location = pos;
-		ApplyTempPower(location, Vector3.zero, timeToUse);
+		CallDurationBar(location, Vector3.zero, timeToUse);
 		UnityEngine.Object original = Resources.Load("Particles/GrogParticleUnit");
 		playerUnits = BaseSoldierAI.PlayerInstances;
 		if (playerUnits.Count > 0)

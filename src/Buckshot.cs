@@ -10,13 +10,13 @@ public class Buckshot : TalentEffectBase
 
 	public override void ActualAction(GameObject caster, Vector3 targetLocation, LeaderTalentValues skillValues)
 	{
-		leader = caster;
+		leaderObject = caster;
 		leaderTalentValues = skillValues;
-		if (!AllowedToCast())
+		if (!IsLeaderValid())
 		{
-			if ((bool)leaderInst)
+			if ((bool)leaderSquadMember)
 			{
-				leaderInst.StopSpecialAttack();
+				leaderSquadMember.StopSpecialAttack();
 			}
 			return;
 		}
@@ -27,9 +27,9 @@ public class Buckshot : TalentEffectBase
 			cachedTransform.LookAt(targetLocation);
 			targetPos = targetLocation;
 		}
-		if ((bool)leaderInst)
+		if ((bool)leaderSquadMember)
 		{
-			leaderInst.StopSpecialAttack();
+			leaderSquadMember.StopSpecialAttack();
 		}
 		// The special attack is stopped before the shot resolves, and again after damage.
 		base.StartCoroutine(BuckshotDamage());
@@ -40,7 +40,7 @@ public class Buckshot : TalentEffectBase
 		Object original = ResourceManager.Load("Particles/BuckshotParticleLeader");
 		if ((bool)original)
 		{
-			GameObject gameObject = Object.Instantiate(original, leader.transform.position, leader.transform.rotation) as GameObject;
+			GameObject gameObject = Object.Instantiate(original, leaderObject.transform.position, leaderObject.transform.rotation) as GameObject;
 			if ((bool)gameObject)
 			{
 				Object.Destroy(gameObject, 2f);
@@ -49,7 +49,7 @@ public class Buckshot : TalentEffectBase
 		original = ResourceManager.Load("Particles/BuckshotParticleArea");
 		if ((bool)original)
 		{
-			GameObject gameObject2 = Object.Instantiate(original, targetPos, leader.transform.rotation) as GameObject;
+			GameObject gameObject2 = Object.Instantiate(original, targetPos, leaderObject.transform.rotation) as GameObject;
 			if ((bool)gameObject2)
 			{
 				Object.Destroy(gameObject2, 2f);
@@ -60,10 +60,10 @@ public class Buckshot : TalentEffectBase
 		// visuals.
 		yield return new WaitForSeconds(1f);
 		// Uses leaderInst without a check, so the leader must still exist after the delay.
-		new ExplosiveDamage(leaderInst.cachedGameObject, targetPos, leaderTalentValues.area, leaderTalentValues.finalDamage, null, 1f, "walker_buckshot", true, true, -1f, true);
-		if ((bool)leaderInst)
+		new ExplosiveDamage(leaderSquadMember.cachedGameObject, targetPos, leaderTalentValues.area, leaderTalentValues.finalDamage, null, 1f, "walker_buckshot", true, true, -1f, true);
+		if ((bool)leaderSquadMember)
 		{
-			leaderInst.StopSpecialAttack();
+			leaderSquadMember.StopSpecialAttack();
 		}
 	}
 }

@@ -344,20 +344,12 @@ public class Building : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The saved state of the building. Setting it takes over the level the data holds when the
-	/// building has no level yet.
+	/// The saved state of the building; UpdateData copies the building's state into it.
 	/// </summary>
 	public BuildingData Data
 	{
 		get { return data; }
-		set
-		{
-			data = value;
-			if (data != null && level <= 0 && data.Level > 0 && !Initialized)
-			{
-				level = data.Level;
-			}
-		}
+		set { data = value; }
 	}
 
 	public bool HasData
@@ -1098,8 +1090,9 @@ public class Building : MonoBehaviour
 
 	/// <summary>
 	/// Sets the building down where it was moved to. A new building (level 0 and not being built)
-	/// starts its construction; otherwise the new spot is stored, and sent to the server when
-	/// toServer is set. A building that cannot stand where it is stays in move mode.
+	/// placed for the server is paid for (level 1 price) and starts its construction; otherwise
+	/// the new spot is stored, and sent to the server when toServer is set. A building that cannot
+	/// stand where it is stays in move mode.
 	/// </summary>
 	public virtual void PlaceBuilding(bool snapToGrid = false, bool toServer = false)
 	{
@@ -1116,6 +1109,17 @@ public class Building : MonoBehaviour
 			return;
 		}
 
+		bool newBuilding = level <= 0 && !m_bUpgrading && toServer;
+		if (newBuilding && !BuildingManager.Instance.PayForNewBuilding(this))
+		{
+			if (GUIManager.Instance != null)
+			{
+				GUIManager.Instance.ShowImportantMessage(Language.Get("NOT_ENOUGH_GOLD", "Sheet1"));
+			}
+			BuildingManager.Instance.DestroyBuilding(this, false);
+			return;
+		}
+
 		bool construction = false;
 		buildingStarted = true;
 		Placed = true;
@@ -1126,7 +1130,7 @@ public class Building : MonoBehaviour
 		{
 			BlockerManager.Instance.MarkBuildingAreaAsOccupied(this);
 		}
-		if (level <= 0 && !m_bUpgrading && toServer)
+		if (newBuilding)
 		{
 			if (AudioManager.sharedInstance != null && !string.IsNullOrEmpty(constructionSound))
 			{
@@ -1726,7 +1730,7 @@ public class Building : MonoBehaviour
 	/// Takes damage in a raid. The loot of the building goes to the raid in step with the hit
 	/// points lost; at zero the building is destroyed.
 	/// </summary>
-	public virtual void Takehit(int dmg, GameObject attacker, eWeaponTypes weapon = eWeaponTypes.NONE, bool isUsingSpecialPower = false)
+	public virtual void Takehit(int dmg, GameObject attacker = null, eWeaponTypes weapon = eWeaponTypes.NONE, bool isUsingSpecialPower = false)
 	{
 		if (Destroyed || Hitpoints <= 0 || dmg <= 0)
 		{

@@ -105,7 +105,7 @@ public class BuildingData
 		goldAmount = json.GetInt("goldamount");
 		rumAmount = json.GetInt("rumamount");
 		upgrading = json.GetBool("upgrading");
-		ConstructionStarted = ReadDate(json, "construction_started", culture, NetworkManager.GetServerTime());
+		ConstructionStarted = ReadDate(json, "construction_started", culture, NetworkManager.GetCurrentUTCTime());
 
 		if (BuildingManager.Instance != null)
 		{
@@ -119,12 +119,12 @@ public class BuildingData
 
 		itemStorageSpace = json.GetInt("item_storage_space", itemStorageSpace);
 		itemAmount = json.GetFloat("item_amount", 0f);
-		ItemCollectedTime = ReadDate(json, "item_collected_time", culture, NetworkManager.GetServerTime());
-		ItemGenNextTime = ReadDate(json, "item_gen_next_time", culture, NetworkManager.GetServerTime().AddSeconds(1));
+		ItemCollectedTime = ReadDate(json, "item_collected_time", culture, NetworkManager.GetCurrentUTCTime());
+		ItemGenNextTime = ReadDate(json, "item_gen_next_time", culture, NetworkManager.GetCurrentUTCTime().AddSeconds(1));
 
 		messageAuthor = json.GetString("messageauthor");
 		messageAuthorName = json.GetString("messageauthorname");
-		messageText = NetworkManager.sanitizeString(json.GetString("messagetext"));
+		messageText = NetworkManager.SanitizeText(json.GetString("messagetext"));
 		wallConnectionID = json.GetString("wall_connection_id");
 
 		JSONObject unitsQueue = json.GetField("unit_queue_list");
@@ -140,14 +140,14 @@ public class BuildingData
 					AddToQueueWhenLoading(unitName);
 				}
 			}
-			UnitQueueNextTime = ReadDate(json, "unit_queue_next_time", culture, NetworkManager.GetServerTime());
+			UnitQueueNextTime = ReadDate(json, "unit_queue_next_time", culture, NetworkManager.GetCurrentUTCTime());
 		}
 
 		JSONObject jsonRaidMission = json.GetField("raidmission");
 		if (jsonRaidMission != null && !jsonRaidMission.IsNull)
 		{
 			raidMission = new RaidMission();
-			raidMission.missionEndTime = ReadDate(jsonRaidMission, "end_time", culture, NetworkManager.GetServerTime());
+			raidMission.missionEndTime = ReadDate(jsonRaidMission, "end_time", culture, NetworkManager.GetCurrentUTCTime());
 			raidMission.id = jsonRaidMission.GetString("id");
 			string missionId = raidMission.id;
 			if (MissionManager.Instance != null && MissionManager.Instance.RaidCampMissions != null)

@@ -736,6 +736,9 @@ public partial class BuildingManager : MonoBehaviour
 
     private IEnumerator InitPlayerBuildings(JSONObject buildingList)
     {
+        // The building stats give each level's storages, so the list is read once they are in.
+        while (!dataLoaded)
+            yield return null;
         // An empty list skips validation and spawning but still finishes tree creation.
         if (buildingList.Count > 0)
         {
@@ -1070,7 +1073,7 @@ public partial class BuildingManager : MonoBehaviour
 
     private bool IsDateInFuture(DateTime date)
     {
-        return date > NetworkManager.GetServerTime();
+        return date > NetworkManager.GetCurrentUTCTime();
     }
 
     /// <summary>

@@ -1106,13 +1106,8 @@ public partial class BuildingManager : MonoBehaviour
         for (int i = movedBuildings.Count - 1; i >= 0; i--)
         {
             Building building = movedBuildings[i];
-            if (!building || building.Placed || building.Level > 0 || paidNewBuildings.Contains(building)) continue;
-            if (CanAfford(building.buildingType, 1))
-            {
-                PayForBuilding(building.buildingType, 1);
-                paidNewBuildings.Add(building);
-            }
-            else
+            if (!building || building.Placed || building.Level > 0) continue;
+            if (!PayForNewBuilding(building))
             {
                 if (showMessage)
                 {
@@ -1123,7 +1118,23 @@ public partial class BuildingManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// New buildings whose level 1 price has been taken.
+    /// </summary>
     private HashSet<Building> paidNewBuildings = new HashSet<Building>();
+
+    /// <summary>
+    /// Takes the level 1 price of a new building once. True when it is paid, now or before; false
+    /// when the player cannot afford it.
+    /// </summary>
+    internal bool PayForNewBuilding(Building building)
+    {
+        if (paidNewBuildings.Contains(building)) return true;
+        if (!CanAfford(building.buildingType, 1)) return false;
+        PayForBuilding(building.buildingType, 1);
+        paidNewBuildings.Add(building);
+        return true;
+    }
 
     /// <summary>
     /// What the mansion unlocks when it reaches the given level.

@@ -358,6 +358,7 @@ public partial class BuildingManager : MonoBehaviour
 						// Resources are only taken after the building is created and positioned,
 						// so earlier failures never charge the player.
 						PayForBuilding(buildingType, 1);
+						paidNewBuildings.Add(newBuilding);
 
 						if (forceLevel)
 							RemoveFromMovedBuilding(newBuilding);

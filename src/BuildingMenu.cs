@@ -517,6 +517,27 @@ public class BuildingMenu : MonoBehaviour
         return _dailyChestAvailable;
     }
 
+    /// <summary>
+    /// Whether every carpenter was busy at the last check of the main construction queue.
+    /// </summary>
+    protected static bool _mainQueueFull = false;
+
+    /// <summary>
+    /// Checks the main construction queue now from the free carpenters; with updateIndicator the
+    /// HUD badge follows the result.
+    /// </summary>
+    internal static void SetMainQueueFreeFast(bool updateIndicator)
+    {
+        _mainQueueFull = BuildingManager.Instance != null && BuildingManager.Instance.PlayerBuildingsReceived && BuildingManager.Instance.GetAvailableCarpenters() <= 0;
+        if (updateIndicator && HUDPanel.instance != null)
+            HUDPanel.instance.UpdateQueueShopIndicator();
+    }
+
+    internal static bool IsQueueShopFull()
+    {
+        return _mainQueueFull;
+    }
+
     internal bool PopulateBuyPremiumPanel(eBuildingShopCategory cat)
 	{
         if (_shopItemPrefab == null)

@@ -609,7 +609,7 @@ public class BuyPowerupPanel : MonoBehaviour
             {
                 requestResult = 0;
             }
-            else if (!instance.resourceToSkullsFormulas.TryGetValue(skullsType, out value))
+            else if (!instance.m_MonetizationDataForResourceToSkulls.TryGetValue(skullsType, out value))
             {
                 Debug.LogError(skullsType.ToString() + " to skulls conversion formula not found");
                 requestResult = 0;

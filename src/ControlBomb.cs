@@ -41,7 +41,7 @@ public class ControlBomb : PlaceableItem
 
 		AudioManager.sharedInstance.PlaySound("control_doll_01", true);
 
-		CreateDust(position, Vector3.zero, duration);
+		CallDurationBar(position, Vector3.zero, duration);
 
 		for (int i = 0; i < Building.AllInstances.Count; i++)
 		{

@@ -16,12 +16,12 @@ public class CursedGround : TalentEffectBase {
 	}
 
 	public override void ActualAction (GameObject caller, Vector3 spawnPos, LeaderTalentValues tv) {
-		_caller = caller;
+		leaderObject = caller;
 		_spawnPos = spawnPos;
 		// A failed caller check still releases the leader from its special attack.
-		if(!checkCaller()) {
-			if(_callerLeaderAI)
-				_callerLeaderAI.StopSpecialAttack();
+		if(!IsLeaderValid()) {
+			if(leaderSquadMember)
+				leaderSquadMember.StopSpecialAttack();
 			return;
 		}
 		_tv = tv;
@@ -90,8 +90,8 @@ public class CursedGround : TalentEffectBase {
 		AudioManager.sharedInstance.PlaySound("SFX/witch_doctor_cursedland", true);
 		// Caster stays in its special attack for 1.1 s before being released.
 		yield return new WaitForSeconds(1.1f);
-		if(_callerLeaderAI)
-			_callerLeaderAI.StopSpecialAttack();
+		if(leaderSquadMember)
+			leaderSquadMember.StopSpecialAttack();
 		
 		// Damage starts only after the 1.1 s wind-up, so the damage window ends about 1.1 s after
 		// the particles spawned with the same duration are destroyed.
@@ -106,14 +106,14 @@ public class CursedGround : TalentEffectBase {
 				if (ToolKit.SqrDistance2D(_spawnPos, _enemyList[t].cachedTransform.position) <= sqrArea) {
 					// Damage per tick is damage per second times 0.2, truncated to int: damage 12
 					// gives 2 per tick, and any damage below 5 gives 0.
-					_enemyList[t].Takehit((int)(_tv.damage * tick), eWeaponTypes.NONE, _caller, true, false);
+					_enemyList[t].Takehit((int)(_tv.damage * tick), eWeaponTypes.NONE, leaderObject, true, false);
 				}
 			}
 			for(int t = _enemyBuildsList.Count-1; t >= 0; t--) {
 				if(_enemyBuildsList[t] == null)
 					continue;
 				if (ToolKit.SqrDistance2D(_spawnPos, _enemyBuildsList[t].cachedTransform.position) <= sqrArea) {
-					_enemyBuildsList[t].Takehit((int)(_tv.damage * tick), _caller, eWeaponTypes.NONE, false);
+					_enemyBuildsList[t].Takehit((int)(_tv.damage * tick), leaderObject, eWeaponTypes.NONE, false);
 				}
 			}
 			// Uses the literal 0.2 rather than tick; the two must stay equal or damage per second

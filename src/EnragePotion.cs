@@ -31,7 +31,7 @@ public class EnragePotion : PlaceableItem {
 		// Squared so units can be tested against squared distances without a square root.
 		float sqrRange = m_Range * m_Range;
 
-		EnableRender(pos, Vector3.zero, duration);
+		CallDurationBar(pos, Vector3.zero, duration);
 
 		AudioManager.sharedInstance.PlaySound("enrage_potion_01", true);
 

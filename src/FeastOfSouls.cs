@@ -19,10 +19,10 @@ public class FeastOfSouls : TalentEffectBase
     /// </summary>
     public override void ActualAction(GameObject ownerGameObject, Vector3 buffTargetPos, LeaderTalentValues talentValues)
     {		
-		aiBaseClass = ownerGameObject;
+		leaderObject = ownerGameObject;
 		bufferTalentValues = talentValues;
 		
-		if (!IsAIValid()) return;
+		if (!IsLeaderValid()) return;
 		
 		units = ownerGameObject.GetComponent<BaseSoldierAI>();
 		
@@ -40,7 +40,7 @@ public class FeastOfSouls : TalentEffectBase
 		if (tmpParticle)
 		{
 			// Spawn the particle at the leader's feat, so he doesn't look overly OP
-			particles = Instantiate(tmpParticle, aiBaseClass.transform.position, Quaternion.identity) as GameObject;
+			particles = Instantiate(tmpParticle, leaderObject.transform.position, Quaternion.identity) as GameObject;
 			if ( particles )
 			{
 				particles.transform.parent = ownerGameObject.transform;

@@ -16,10 +16,10 @@ public class FeastOfVitality : TalentEffectBase
 
 	public override void ActualAction(GameObject leader, Vector3 p, LeaderTalentValues values)
 	{
-		squad = leader;
+		leaderObject = leader;
 		this.values = values;
 
-		if (!IsAvailable()) return;
+		if (!IsLeaderValid()) return;
 
 		squadLeaderAI = leader.GetComponent<BaseSoldierAI>();
 		if (squadLeaderAI == null) return;
@@ -32,7 +32,7 @@ public class FeastOfVitality : TalentEffectBase
 		
 		if (particlePrefab)
 		{
-			particle = Instantiate(particlePrefab, squad.transform.position, Quaternion.identity) as GameObject;
+			particle = Instantiate(particlePrefab, leaderObject.transform.position, Quaternion.identity) as GameObject;
 			if (particle)
 			{
 				particle.transform.parent = leader.transform;

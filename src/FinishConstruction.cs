@@ -57,13 +57,13 @@ public class FinishConstruction : MonoBehaviour
 			double seconds = minutes * 60;
 			NetworkManager.ResourceToSkullsType type = NetworkManager.ResourceToSkullsType.TIME;
 			// While main tutorials remain, the price is forced to 0, which shows the free label.
-			skullsNecessary = (TutorialsManager.Instance && TutorialsManager.Instance.AnyMainTutorialsLeftToDo()) ? 0 : nwm.GetSkullsNecessaryToFinishBuildingQueueConstruction(type, (float)seconds);
+			skullsNecessary = (TutorialsManager.Instance && TutorialsManager.Instance.AnyMainTutorialsLeftToDo()) ? 0 : nwm.ResourceToSkulls(type, seconds);
 		}
 		else
 		{
 			double seconds = minutes * 60;
 			NetworkManager.ResourceToSkullsType type = NetworkManager.ResourceToSkullsType.TIME;
-			skullsNecessary = (TutorialsManager.Instance && TutorialsManager.Instance.AnyMainTutorialsLeftToDo()) ? 0 : nwm.GetSkullsNecessaryToFinishBuildingQueueConstruction(type, (float)seconds);
+			skullsNecessary = (TutorialsManager.Instance && TutorialsManager.Instance.AnyMainTutorialsLeftToDo()) ? 0 : nwm.ResourceToSkulls(type, seconds);
 		}
 		
 		// The blacksmith tip tutorial with a scoundrel level upgrade running is also free.

@@ -3,8 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// Leader talent that scatters m_Values.amount exploding pieces around the leader while it is
-/// berserk.
+/// Leader talent that scatters m_Values.amount exploding pieces around the leader.
 /// </summary>
 public class FruitBasket : TalentEffectBase {
 	
@@ -17,12 +16,12 @@ public class FruitBasket : TalentEffectBase {
 	{
 		m_PiecesPrefab = Resources.Load ( "Projectiles/FruitPiece" ) as GameObject;
 		
-		fruitPos = Leader;
+		leaderObject = Leader;
 		m_Values = Values;
-		// Without berserk no pieces are launched and the special attack ends at once.
-		if (!IsLeaderBerserk()){
-			if (fruit != null)
-				fruit.StopSpecialAttack();
+		// Without a valid leader no pieces are launched and the special attack ends at once.
+		if (!IsLeaderValid()){
+			if (leaderSquadMember != null)
+				leaderSquadMember.StopSpecialAttack();
 			return;
 		}
 		StartCoroutine ( FruitBasketLaunch() );
@@ -34,7 +33,7 @@ public class FruitBasket : TalentEffectBase {
 		{
 			for ( int i = 0 ; i < m_Values.amount ; ++i )
 			{
-				GameObject obj = (GameObject)ObjectPoolManager.CreatePooled (m_PiecesPrefab , fruitPos.transform.position , Quaternion.identity);
+				GameObject obj = (GameObject)ObjectPoolManager.CreatePooled (m_PiecesPrefab , leaderObject.transform.position , Quaternion.identity);
 				if ( obj != null )
 					obj.transform.rotation = Random.rotation;
 					
@@ -45,7 +44,7 @@ public class FruitBasket : TalentEffectBase {
 				}
 		
 				m_PiecesList.Add ( piece );
-				piece.Go ( fruitPos , fruitPos.transform.position , m_Values.range , m_Values.area , m_Values.finalDamage );
+				piece.Go ( leaderObject , leaderObject.transform.position , m_Values.range , m_Values.area , m_Values.finalDamage );
 			}
 		}
 		
@@ -55,7 +54,7 @@ public class FruitBasket : TalentEffectBase {
 		// times.
 		yield return new WaitForSeconds(1f);
 		
-		if ( fruit != null )
-			fruit.StopSpecialAttack ();
+		if ( leaderSquadMember != null )
+			leaderSquadMember.StopSpecialAttack ();
 	}
 }

@@ -550,7 +550,7 @@ public partial class GameManager : MonoBehaviour
                 // The text shows the bookmarked level, not lvl.xplevel, so the bookmark must
                 // already point at the new level when this is called.
                 levelUpWindow.SetLevelText(Language.Get("LEVEL_UP_LEVEL") + " " + GetPlayerLevel());
-                levelUpWindow.SetRewards(lvl.rewardgold, lvl.rewardrum, lvl.rewardskulls);
+                levelUpWindow.SetRewardTexts(lvl.rewardgold, lvl.rewardrum, lvl.rewardskulls);
 	        }
         }
     }

@@ -423,7 +423,7 @@ public partial class GameManager : MonoBehaviour {
 
                 // The list is replaced, not appended to, so each reply gives a fresh card set.
                 // Entries that are null are skipped.
-                DailyCardGameParams.cards = new List<DailyCardGame.CardDetails>(cards.list.Count);
+                DailyCardGameParams.CardRewards = new List<DailyCardGame.CardDetails>(cards.list.Count);
                 for (int idx = 0; idx < cards.list.Count; idx++) {
                     JSONObject card = cards.list[idx];
                     if (!card) continue;
@@ -435,7 +435,7 @@ public partial class GameManager : MonoBehaviour {
                         ToolKit.TryParseEnum<CardRewards>(ref details.reward, type.str);
 
                     card.GetField(ref details.amount, "amount");
-                    DailyCardGameParams.cards.Add(details);
+                    DailyCardGameParams.CardRewards.Add(details);
                 }
 
                 JSONObject jackpot = jsonObject.GetField("jackpot");
@@ -443,7 +443,7 @@ public partial class GameManager : MonoBehaviour {
                 // Otherwise earlier values stay.
                 if (jackpot != null && jackpot.isContainer) {
                     jackpot.GetField(ref DailyCardGameParams.jackpotChance, "chance");
-                    jackpot.GetField(ref DailyCardGameParams.jackpotValue, "reward");
+                    jackpot.GetField(ref DailyCardGameParams.JackpotRumAmount, "reward");
                     jackpot.GetField(ref DailyCardGameParams.jackpotCost, "cost");
                     jackpot.GetField(ref DailyCardGameParams.jackpotPool, "pool");
                 }

@@ -359,7 +359,7 @@ public partial class GameManager : MonoBehaviour
 				MenuWindow component = uipanel.GetComponent<MenuWindow>();
 				if (component)
 				{
-					component.__nd12db43d5e9c604e526fcef0(MenuWindow.MENU_WINDOW_TYPE.MENU_WINDOW_FACEBOOK_FRIENDS);
+					component.SetTabActive((int) MenuWindow.MENU_WINDOW_TYPE.MENU_WINDOW_FACEBOOK_FRIENDS);
 				}
 			}
 		}), false));

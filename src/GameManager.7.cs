@@ -207,7 +207,7 @@ public partial class GameManager : MonoBehaviour
 	/// <summary>
 	/// On FB Login.
 	/// </summary>
-	private void OnFacebookLogin()
+	internal void OnFacebookLogin()
 	{
 		if (FacebookCombo.isSessionValid())
 		{
@@ -469,11 +469,11 @@ public partial class GameManager : MonoBehaviour
 		// One premium building is unlocked per 3 counted buildings, in the order of the array. For
 		// example, a count of 7 unlocks entries 0 and 1, because 7 >= 3 and 7 >= 6 but 7 < 9. The
 		// loop stops at the first threshold that is not met.
-		for (int i = 0; i < DailyCardGameParams.edj.Length; i++)
+		for (int i = 0; i < DailyCardGameParams.WeeklyReward.Length; i++)
 		{
 			if (count >= (i * 3) + 3)
 			{
-				freePremiumBuildings.Add(DailyCardGameParams.edj[i]);
+				freePremiumBuildings.Add(DailyCardGameParams.WeeklyReward[i]);
 			}
 			else
 			{
@@ -496,7 +496,7 @@ public partial class GameManager : MonoBehaviour
 			return eBuildingType.NONE;
 		}
 
-		return DailyCardGameParams.edj[(buildingCount / 3) - 1];
+		return DailyCardGameParams.WeeklyReward[(buildingCount / 3) - 1];
 	}
 
 	/// <summary>
@@ -507,9 +507,9 @@ public partial class GameManager : MonoBehaviour
 	internal bool IsPremiumBuildingValid(eBuildingType buildingToCheck)
 	{
 		bool isPremiumBuilding = false;
-		for (int i = 0, max = DailyCardGameParams.edj.Length; i < max; i++)
+		for (int i = 0, max = DailyCardGameParams.WeeklyReward.Length; i < max; i++)
 		{
-			if (DailyCardGameParams.edj[i] == buildingToCheck)
+			if (DailyCardGameParams.WeeklyReward[i] == buildingToCheck)
 			{
 				isPremiumBuilding = true;
 				break;
@@ -577,7 +577,7 @@ public partial class GameManager : MonoBehaviour
 		
 		// Each call replaces the whole card list. Entries that are null or missing are skipped. A
 		// card whose type cannot be parsed keeps the default reward value.
-		DailyCardGameParams.edk = new List<DailyCardGame.CardDetails>(cards.list.Count);
+		DailyCardGameParams.CardRewards = new List<DailyCardGame.CardDetails>(cards.list.Count);
 		
 		for(int i=0; i<cards.list.Count; i++)
 		{
@@ -595,7 +595,7 @@ public partial class GameManager : MonoBehaviour
 			
 			card.GetField(ref cardData.amount, "amount");
 			
-			DailyCardGameParams.edk.Add(cardData);
+			DailyCardGameParams.CardRewards.Add(cardData);
 		}
 		
 		
@@ -604,17 +604,17 @@ public partial class GameManager : MonoBehaviour
 		JSONObject jackpot = json.GetField("jackpot");
 		if( jackpot != null && jackpot.isContainer )
 		{
-			jackpot.GetField(ref DailyCardGameParams.edl, "chance");
-			jackpot.GetField(ref DailyCardGameParams.edn, "reward");
-			jackpot.GetField(ref DailyCardGameParams.edo, "cost");
-			jackpot.GetField(ref DailyCardGameParams.edm, "pool");
+			jackpot.GetField(ref DailyCardGameParams.jackpotChance, "chance");
+			jackpot.GetField(ref DailyCardGameParams.JackpotRumAmount, "reward");
+			jackpot.GetField(ref DailyCardGameParams.jackpotCost, "cost");
+			jackpot.GetField(ref DailyCardGameParams.jackpotPool, "pool");
 		}
 		
 		JSONObject config = json.GetField("config");
 		if( config != null && config.isContainer )
 		{
-			config.GetField(ref DailyCardGameParams.edp, "extra_draw_cost");
-			config.GetField(ref DailyCardGameParams.edq, "min_reward");
+			config.GetField(ref DailyCardGameParams.extraDrawCost, "extra_draw_cost");
+			config.GetField(ref DailyCardGameParams.minReward, "min_reward");
 		}
 	}
 
@@ -672,7 +672,7 @@ public partial class GameManager : MonoBehaviour
 
                     if (currentInGameMenu)
                     {
-                        currentInGameMenu.cmn();
+                        currentInGameMenu.Update_buyPremiumItems();
                     }
                 }
 

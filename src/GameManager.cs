@@ -1393,7 +1393,7 @@ public partial class GameManager : MonoBehaviour
 		return tribeApplications;
 	}
 
-	private void SetTribeRequestNumber(int count)
+	internal void SetTribeRequestNumber(int count)
 	{
 		WaitingNewMembers = count;
 	}

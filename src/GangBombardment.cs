@@ -57,7 +57,7 @@ public class GangBombardment : PlaceableItem
 			list.Add(artillyShellTime);
 		}
 
-		ScheduleDespawn(hitPos, Vector3.zero, time);
+		CallDurationBar(hitPos, Vector3.zero, time);
 		
 		for( int i = 0; i < ArtillyShells; ++i)
 		{ 

@@ -26,7 +26,7 @@ public class GangBottleOfGrog : PlaceableItem
 		float sqrRange = (m_Range * m_Range);		
 		explosionCenter = a_position;
 		
-		ScheduleDespawn(a_position, Vector3.zero, powerUpDuration);
+		CallDurationBar(a_position, Vector3.zero, powerUpDuration);
 		Object unitEffect = Resources.Load("Particles/GrogParticleUnit");
 		
 		// This is the live shared list, so soldiers spawned or removed during the heal are seen by

@@ -136,7 +136,7 @@ public class GoogleStore : BaseStore {
         }
         // Check if store has loaded and formatted our prices. This triggers once after
         // the store loads.
-        if (this.initializationPreviouslySuccesful && storeInitializationInProgress && !this.validationPreviouslySuccesful && GameManager.Instance.isStoreDataLoaded()) {
+        if (this.initializationPreviouslySuccesful && storeInitializationInProgress && !this.validationPreviouslySuccesful && GameManager.Instance.isStoreDataLoaded) {
             this.validateAndFormatProductData();
         }
         // Mark the store as ready once the product data has been validated.
@@ -511,7 +511,7 @@ public class GoogleStore : BaseStore {
             if (EventManager.Instance != null) {
                 // Set event so that events are posted.
                 IAPTransaction transaction = new IAPTransaction(this.purchasingProduct, iapProduct, iconId);
-                EventManager.Instance.AddIAPEvent(PirateEventCreator.inAppPurchase(transaction, rewarded));
+                EventManager.Instance.AddIAPEvent(PirateEventCreator.InAppTransactionRestKit(transaction, rewarded));
                 if (rewarded) {
                     PirateEventCreator.InAppTransactionGoogleDDNA(transaction);
                 }

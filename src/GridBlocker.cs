@@ -690,7 +690,7 @@ public class GridBlocker : TouchableObject
 			}
 			else
 			{
-				EventManager.Instance.AddAPIEvent(PirateEventCreator.SkullSpecific(blocked ? PirateEventCreator.SkullUseTarget.AreaToUnlock : PirateEventCreator.SkullUseTarget.AreaToLock, price, true));
+				EventManager.Instance.AddAPIEvent(PirateEventCreator.SkullSpecific(blocked ? PirateEventCreator.SkullUseTarget.GridBlockerUnlocked : PirateEventCreator.SkullUseTarget.GridBlockerLocked, price, true));
 
 				GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() - price);
 				EventManager.Instance.AddEvent(PirateEventCreator.CurrencyUse(InGameCurrency.SKULLS, price, "Grid blocker " + (blocked ? "unlocked" : "locked")));

@@ -66,7 +66,7 @@ public partial class LeaderManager : MonoBehaviour
     /// One entry per leader type from the "leader_skills" dataset, plus an optional NONE entry used
     /// as a coming soon placeholder.
     /// </summary>
-    private Dictionary<UnitTypes, LeaderTypeData>   leaders = new Dictionary<UnitTypes, LeaderTypeData>(UnitTypesComparer.Instance);
+    private Dictionary<UnitTypes, LeaderTypeData>   leaders = new Dictionary<UnitTypes, LeaderTypeData>(UnitTypeComparer.Instance);
     private LeaderResetData                         m_ResetData = new LeaderResetData();
     /// <summary>
     /// Id of a pending save request, or -1 when none is in flight; saveLeaderData waits while it is
@@ -108,7 +108,7 @@ public partial class LeaderManager : MonoBehaviour
             { TalentTypes.GUNPOWDER,           "Battle_leader_skill_gunpowder"        }
         };
 
-        LeaderTypeSpriteNamesPerType = new Dictionary<UnitTypes, string>(UnitTypesComparer.Instance)
+        LeaderTypeSpriteNamesPerType = new Dictionary<UnitTypes, string>(UnitTypeComparer.Instance)
         {
             { UnitTypes.NONE,                  string.Empty              },
             { UnitTypes.LEADER_WALKER_LE_PLANC,    "walker_de_planc_face"    },

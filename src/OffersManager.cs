@@ -939,7 +939,7 @@ public class OffersManager : MonoBehaviour
         JSONObject data = new JSONObject();
         data.AddField("offer_id", offerId);
 
-        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/offer_purchased/" + GameManager.Instance.GetPlayerId(), null, postData = new Hashtable { { "data", data.ToString() } }, OnSendPurchaseComplete, false, 0));
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/offer_purchased/" + GameManager.Instance.GetPlayerId(), postData = new Hashtable { { "data", data.ToString() } }, OnSendPurchaseComplete, false, 0));
     }
 
     /// <summary>
@@ -1012,7 +1012,7 @@ public class OffersManager : MonoBehaviour
     {
         Hashtable postData;
         JSONObject data = SerializeTokens();
-        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tokens/" + GameManager.Instance.GetPlayerId(), null, postData = new Hashtable { { "data", data.ToString() } }, null, false, 0));
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tokens/" + GameManager.Instance.GetPlayerId(), postData = new Hashtable { { "data", data.ToString() } }, null, false, 0));
     }
 
     /// <summary>
@@ -1199,7 +1199,7 @@ public class OffersManager : MonoBehaviour
         // Reporting any store purchase refreshes the offers once the server replies, since what is
         // on offer can depend on what was bought.
         data.AddField("amount", (float)info.Amount);
-        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/purchase_made/" + GameManager.Instance.GetPlayerId(), null, postData = new Hashtable { { "data", data.ToString() } },
+        NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/purchase_made/" + GameManager.Instance.GetPlayerId(), postData = new Hashtable { { "data", data.ToString() } },
             delegate (string response) 
             {
                 RequestOffers();

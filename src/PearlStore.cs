@@ -297,7 +297,7 @@ public class PearlStore : MonoBehaviour
                             BuildSpecialButton specialButton = itemComponent._buildButton.AddComponent<BuildSpecialButton>();
                             if (specialButton)
                             {
-                                specialButton.parentPearlShopItem = itemComponent;
+                                specialButton.shopItem = itemComponent;
                                 if (itemComponent.localizationKey == ((eBuildingType)eBuildingType.MINIATURE_SHIP2).ToString())
                                 {
                                     specialButton.buildingType = eBuildingType.MINIATURE_SHIP2;

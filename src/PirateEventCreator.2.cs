@@ -44,9 +44,9 @@ public partial class PirateEventCreator : MonoBehaviour
                 AddUserXPData(results);
                 AddLeaderAdviceReceivedData(results);
                 AddPowerupData(results);
-                AddDynamicBaseBuildingData(results);
+                NumBuilders(results);
                 AddLeaderAbilityData(results);
-                AddDynamicDragonData(results);
+                LeaderString(results);
                 results.Add("Insta Finish Used", instafinish ? 1 : 0);
 
                 finishtype = category == eBuildingCategory.MILITARY ? "Military" : "Support";
@@ -95,8 +95,8 @@ public partial class PirateEventCreator : MonoBehaviour
                         AddUserXPData(results);
                         AddLeaderAdviceReceivedData(results);
                         AddPowerupData(results);
-                        AddDynamicBaseBuildingData(results);
-                        AddDynamicDragonData(results);
+                        NumBuilders(results);
+                        LeaderString(results);
                         results.Add("Insta Finish Used", instafinish ? 1 : 0);
 
                         EventManager.Instance.AddAPIEvent(new EMEvent("Base Progression", "Defensive", String.Format("{0}_{1:000}", type.ToString(), level), results));
@@ -114,8 +114,8 @@ public partial class PirateEventCreator : MonoBehaviour
         AddUserXPData(base_construction_data);
         AddPowerupData(base_construction_data);
         AddDynamicEconomyData(base_construction_data);
-        AddDynamicBaseBuildingData(base_construction_data);
-        AddDynamicDragonData(base_construction_data);
+        NumBuilders(base_construction_data);
+        LeaderString(base_construction_data);
         base_construction_data.Add("Insta Finish Used", instafinish ? 1 : 0);
 
         // A level of 1 counts as a new construction and any higher level as an upgrade, so the
@@ -131,7 +131,7 @@ public partial class PirateEventCreator : MonoBehaviour
                 .AddParam("skulls", GameManager.Instance.GetSkullAmount())
                 .AddParam("transactionName", transaction_name)
                 .AddParam("transactionType", "TRADE")
-                .AddParam("totalTimeSpent", (int)GetTotalTimeUsed())
+                .AddParam("totalTimeSpent", (int)GetTotalTime())
                 .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
                 .AddParam("iapDone", IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase))
                 .AddParam("playerName", GameManager.Instance.GetPlayerName())
@@ -164,7 +164,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         Hashtable results = new Hashtable();
         AddUserXPData(results);
-        AddDynamicBaseBuildingData(results);
+        NumBuilders(results);
         results.Add("Gold lost", goldLost);
 
         // The building name is passed through as given and used as the event label.
@@ -189,7 +189,7 @@ public partial class PirateEventCreator : MonoBehaviour
         Hashtable results = new Hashtable();
         AddUserXPData(results);
         AddDynamicEconomyData(results);
-        AddDynamicBaseBuildingData(results);
+        NumBuilders(results);
         AddPowerupData(results);
         results.Add("Spend amount", amountUsed);
         return new EMEvent( "Use " + currencyType.ToString(), "Item", item, results );
@@ -214,7 +214,7 @@ public partial class PirateEventCreator : MonoBehaviour
             .AddParam("transactionType", "TRADE")
             .AddParam("playerName", GameManager.Instance.GetPlayerName())
             .AddParam("iapDone", IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase))
-            .AddParam("totalTimeSpent", (int)GetTotalTimeUsed())
+            .AddParam("totalTimeSpent", (int)GetTotalTime())
             .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
             .AddParam("deviceID", UnityEngine.SystemInfo.deviceUniqueIdentifier)
             .AddParam("productsReceived", new DeltaDNA.ProductBuilder().AddItem(name, "CONSUMABLE", 1))
@@ -231,15 +231,15 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         // Counts each use of a powerup type, starting from 1 the first time it is seen. Nothing is
         // counted when the table is null.
-        if (ivl != null)
+        if (powerupsUsed != null)
         {
-            if (ivl.ContainsKey(type))
+            if (powerupsUsed.ContainsKey(type))
             {
-                ivl[type] = ivl[type] + 1;
+                powerupsUsed[type] = powerupsUsed[type] + 1;
             }
             else
             {
-                ivl.Add(type, 1);
+                powerupsUsed.Add(type, 1);
             }
         }
 
@@ -272,7 +272,7 @@ public partial class PirateEventCreator : MonoBehaviour
             .AddParam("transactionName", "Train Unit")
             .AddParam("transactionType", "TRADE")
             .AddParam("iapDone", IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase))
-            .AddParam("totalTimeSpent", (int)GetTotalTimeUsed())
+            .AddParam("totalTimeSpent", (int)GetTotalTime())
             .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
             .AddParam("deviceID", UnityEngine.SystemInfo.deviceUniqueIdentifier)
             .AddParam("productsReceived", new DeltaDNA.ProductBuilder().AddItem(unitName, "UNIT", 1))
@@ -283,7 +283,7 @@ public partial class PirateEventCreator : MonoBehaviour
         Hashtable results = new Hashtable();
         AddUserXPData(results);
         AddDynamicEconomyData(results);
-        AddDynamicBaseBuildingData(results);
+        NumBuilders(results);
 
         results.Add("Rum spent", rumSpent);
         results.Add("Skulls spent", skullsSpent);
@@ -309,7 +309,7 @@ public partial class PirateEventCreator : MonoBehaviour
             .AddParam("transactionName", "Building instafinish")
             .AddParam("transactionType", "TRADE")
             .AddParam("iapDone", IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase))
-            .AddParam("totalTimeSpent", (int)GetTotalTimeUsed())
+            .AddParam("totalTimeSpent", (int)GetTotalTime())
             .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
             .AddParam("deviceID", UnityEngine.SystemInfo.deviceUniqueIdentifier)
             .AddParam("productsReceived", product)
@@ -340,7 +340,7 @@ public partial class PirateEventCreator : MonoBehaviour
         Hashtable base_progression_tracking_data = new Hashtable();
 
         AddDynamicEconomyData(base_progression_tracking_data);
-        AddDynamicBaseBuildingData(base_progression_tracking_data);
+        NumBuilders(base_progression_tracking_data);
         base_progression_tracking_data.Add("Unit amount", unitCount);
         base_progression_tracking_data.Add("Scallywags", scallywags);
         base_progression_tracking_data.Add("Scoundrels", scoundrells);
@@ -393,7 +393,7 @@ public partial class PirateEventCreator : MonoBehaviour
             .AddParam("transactionName", "Train Unit")
             .AddParam("transactionType", "TRADE")
             .AddParam("iapDone", IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase))
-            .AddParam("totalTimeSpent", (int)GetTotalTimeUsed())
+            .AddParam("totalTimeSpent", (int)GetTotalTime())
             .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
             .AddParam("deviceID", UnityEngine.SystemInfo.deviceUniqueIdentifier)
             .AddParam("productsReceived", product)
@@ -417,7 +417,7 @@ public partial class PirateEventCreator : MonoBehaviour
             .AddParam("pearls", GameManager.Instance.GetPearls())
             .AddParam("skulls", GameManager.Instance.GetSkullAmount())
             .AddParam("iapDone", IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase))
-            .AddParam("totalTimeSpent", (int)GetTotalTimeUsed())
+            .AddParam("totalTimeSpent", (int)GetTotalTime())
             .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
             .AddParam("playerName", GameManager.Instance.GetPlayerName())
             .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
@@ -453,14 +453,14 @@ public partial class PirateEventCreator : MonoBehaviour
         string iapName = "NaN";
 
         // Set IAPName from the product id.
-        for (int i = 0; i < ivp.Length; ++i)
+        for (int i = 0; i < skullPackNames.Length; ++i)
         {
             // Every match overwrites the name, so the highest matching index wins: a product id
             // ending in "12" matches both 2 and 12 and ends with index 12. If nothing matches, the
             // name stays "NaN".
             if (storeData.productId.EndsWith(i.ToString()))
             {
-                iapName = ivp[i];
+                iapName = skullPackNames[i];
             }
         }
 
@@ -478,23 +478,23 @@ public partial class PirateEventCreator : MonoBehaviour
 
         Hashtable results = new Hashtable();
         AddUserXPData(results);
-        AddFirstPurchaseStepAndTime(results);
+        AddFirstPurchase(results);
         AddTrainingLevel(results);
-        AddTimeUsage(results);
+        AddInGameTotalTimeSpentGameAnalytics(results);
         AddPVPScoreAndLeaderboard(results);
-        AddReplayAndReceivedAttacks(results);
+        AddMultiplayerDefense(results);
         AddAdviceSendData(results);
         AddLeaderAdviceReceivedData(results);
-        AddDynamicSessionData(results);
-        AddPVPData(results);
-        AddPVEData(results);
+        AddSessionCountGameAnalytics(results);
+        AddMultiplayerAttacks(results);
+        CampaignLastCompleted(results);
         AddPowerupData(results);
         AddLeaderAbilityData(results);
-        AddDynamicDragonData(results);
+        LeaderString(results);
         AddDynamicEconomyData(results);
-        AddDynamicBaseBuildingData(results);
+        NumBuilders(results);
         AddDynamicRaidData(results);
-        AddPurchaseHistoryData(results);
+        AddPurchasesMadeGameAnalytics(results);
 
         return new EMEvent("IAP Purchased", "IAP Name", iapName, results);
     }
@@ -521,7 +521,7 @@ public partial class PirateEventCreator : MonoBehaviour
                 .AddParam("iapDone", IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase))
                 .AddParam("transactionName", "IAP - " + transaction.productdescription)
                 .AddParam("transactionType", "PURCHASE")
-                .AddParam("totalTimeSpent", (int)GetTotalTimeUsed())
+                .AddParam("totalTimeSpent", (int)GetTotalTime())
                 .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
                 .AddParam("transactionID", transaction.orderid)
                 .AddParam("productID", transaction.productid)
@@ -549,7 +549,7 @@ public partial class PirateEventCreator : MonoBehaviour
         {
             // The test marker is written into the caller's transaction object itself, so anything
             // that reads it after this call sees "Test".
-            if (Config.GetStoreType() == BillingPlugin.Samsung_Store)
+            if (Config.GetStoreType() == StoreType.Samsung_Store)
             {
                 if (Config.IsDevelopmentBuild())
                 {
@@ -615,7 +615,7 @@ public partial class PirateEventCreator : MonoBehaviour
           .AddParam("transactionName", "Skull Exchange")
           .AddParam("transactionType", "TRADE")
           .AddParam("iapDone", IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase))
-          .AddParam("totalTimeSpent", (int)GetTotalTimeUsed())
+          .AddParam("totalTimeSpent", (int)GetTotalTime())
           .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
           .AddParam("playerName", GameManager.Instance.GetPlayerName())
           .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
@@ -628,21 +628,21 @@ public partial class PirateEventCreator : MonoBehaviour
         // API submission
         Hashtable results = new Hashtable();
         AddUserXPData(results);
-        AddFirstPurchaseStepAndTime(results);
+        AddFirstPurchase(results);
         AddTrainingLevel(results);
-        AddTimeUsage(results);
+        AddInGameTotalTimeSpentGameAnalytics(results);
         AddPVPScoreAndLeaderboard(results);
-        AddReplayAndReceivedAttacks(results);
+        AddMultiplayerDefense(results);
         AddAdviceSendData(results);
-        AddDynamicBaseBuildingData(results);
+        NumBuilders(results);
         AddDynamicEconomyData(results);
         AddLeaderAdviceReceivedData(results);
-        AddDynamicSessionData(results);
-        AddPVPData(results);
-        AddPVEData(results);
+        AddSessionCountGameAnalytics(results);
+        AddMultiplayerAttacks(results);
+        CampaignLastCompleted(results);
         AddPowerupData(results);
         AddLeaderAbilityData(results);
-        AddDynamicDragonData(results);
+        LeaderString(results);
 
         return new EMEvent("Soft currency", events, buyMethod, results);
 
@@ -656,28 +656,28 @@ public partial class PirateEventCreator : MonoBehaviour
 
         // Setup Results for Analytics.
         Hashtable results = new Hashtable();
-        AddFirstPurchaseStepAndTime(results);
+        AddFirstPurchase(results);
         AddTrainingLevel(results);
-        AddTimeUsage(results);
+        AddInGameTotalTimeSpentGameAnalytics(results);
         AddFirstExchangeDataForFirstPurchase(results);
         AddPVPScoreAndLeaderboard(results);
         AddFirstExchangeStepAndTime(results);
-        AddReplayAndReceivedAttacks(results);
+        AddMultiplayerDefense(results);
         AddAdviceSendData(results);
         AddLeaderAdviceReceivedData(results);
-        AddDynamicSessionData(results);
-        AddPVPData(results);
-        AddPVEData(results);
+        AddSessionCountGameAnalytics(results);
+        AddMultiplayerAttacks(results);
+        CampaignLastCompleted(results);
         AddPowerupData(results);
         AddUnitTrainingData(results);
         AddLeaderAbilityData(results);
-        AddDynamicDragonData(results);
-        AddDynamicSocialData(results);
+        LeaderString(results);
+        NumFriends(results);
         AddDynamicEconomyData(results);
-        AddDynamicBaseBuildingData(results);
-        AddDynamicNavalData(results);
+        NumBuilders(results);
+        CampaignLastCompleted(results);
         AddDynamicRaidData(results);
-        AddDynamicLeaderData(results);
+        Leader(results);
 
         // The rescue limit timer is reset only on a mansion level-up.
         if (type == LevelUpType.MansionLevel)
@@ -685,7 +685,7 @@ public partial class PirateEventCreator : MonoBehaviour
             GameManager.Instance.SetRescueLimitStarted(0f);
         }
 
-        if( type == LevelUpType.UserLevel )
+        if( type == LevelUpType.PlayerLevel )
         {
             // Analytics 2.0: report collecting level up bonus, skulls earned on level up
             CollectReward("LevelUp", rumUsed, goldUsed, skullsUsed, 0, 0);
@@ -729,13 +729,13 @@ public partial class PirateEventCreator : MonoBehaviour
             idParameter = "matchID";
             // When there is no id, the method returns before the first-spawn flag is set. A
             // skipped spawn therefore does not use up the player's "firstTime" report.
-            if (string.IsNullOrEmpty(ivg))
+            if (string.IsNullOrEmpty(currentMatchId))
             {
-                Debug.LogError("PirateEventCreator Error: _matchId is null or empty, not sending event data!");
+                Debug.LogError("PirateEventCreator Error: currentMatchId is null or empty, not sending event data!");
                 return;
             }
 
-            id = ivg;
+            id = currentMatchId;
         }
 
         // Only the first leader spawn that reaches this point reports firstTime as true. Every
@@ -751,7 +751,7 @@ public partial class PirateEventCreator : MonoBehaviour
             .AddParam("firstTime", firstTime)
             .AddParam("sessionCount", EventManager.Instance.SessionCount)
             .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
-            .AddParam("totalTimeSpent", (int)GetTotalTimeUsed())
+            .AddParam("totalTimeSpent", (int)GetTotalTime())
             .AddParam("playerName", GameManager.Instance.GetPlayerName())
             .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
             .AddParam("deviceID", SystemInfo.deviceUniqueIdentifier)

@@ -17,7 +17,7 @@ public partial class PirateEventCreator : MonoBehaviour
                                     .AddParam("totalCarpenters",BuildingManager.Instance.GetCarpenterLevel())
                                     .AddParam("availableCarpenters",BuildingManager.Instance.GetAvailableCarpenters())
                                     .AddParam("totalTimeSinceStartup", (int) Time.realtimeSinceStartup)
-                                    .AddParam("totalTimeSpent", (int) getSecondsInGame())
+                                    .AddParam("totalTimeSpent", (int) GetTotalTime())
                                     .AddParam("clientVersion", DDNA.Instance.ClientVersion)
                                     .AddParam("playerName",GameManager.Instance.GetPlayerName())
                                     .AddParam("notoriety",GameManager.Instance.GetTroopLevel())
@@ -59,7 +59,7 @@ public partial class PirateEventCreator : MonoBehaviour
                                 .AddParam("transactionName", transactionName)
                                 .AddParam("transactionType", "REWARD")
                                 .AddParam("iapDone", IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase))
-                                .AddParam("totalTimeSpent", (int) getSecondsInGame())
+                                .AddParam("totalTimeSpent", (int) GetTotalTime())
                                 .AddParam("totalTimeSinceStartup", (int) Time.realtimeSinceStartup)
                                 .AddParam("playerName",GameManager.Instance.GetPlayerName())
                                 .AddParam("productsReceived", productsReceived)
@@ -84,7 +84,7 @@ public partial class PirateEventCreator : MonoBehaviour
                                 .AddParam("playerName",GameManager.Instance.GetPlayerName())
                                 .AddParam("deviceID",SystemInfo.deviceUniqueIdentifier)
                                 .AddParam("productsReceived",new ProductBuilder() )
-                                .AddParam("totalTimeSpent", (int) getSecondsInGame())
+                                .AddParam("totalTimeSpent", (int) GetTotalTime())
                                 .AddParam("totalTimeSinceStartup", (int) Time.realtimeSinceStartup)
                                 .AddParam("productsSpent", productsSpent)
                                 .AddParam("notoriety", GameManager.Instance.GetTroopLevel());
@@ -99,7 +99,7 @@ public partial class PirateEventCreator : MonoBehaviour
                                     .AddParam("skulls", GameManager.Instance.GetSkullAmount())
                                     .AddParam("totalTimeSinceStartup", (int) Time.realtimeSinceStartup)
                                     .AddParam("deviceID",SystemInfo.deviceUniqueIdentifier)
-                                    .AddParam("totalTimeSpent", (int) getSecondsInGame())
+                                    .AddParam("totalTimeSpent", (int) GetTotalTime())
                                     .AddParam("clientVersion", DDNA.Instance.ClientVersion)
                                     .AddParam("notoriety", GameManager.Instance.GetTroopLevel());
         DDNA.Instance.RecordEvent("gameReset", evBuilder);
@@ -117,7 +117,7 @@ public partial class PirateEventCreator : MonoBehaviour
         AddNavigationDefaultParameters(parameters);
         AddPlayerBonusesParameters(parameters);
         AddGemBonusParameters(parameters);
-        AddNavigationSessionCountParameters(parameters);
+        AddSessionCountGameAnalytics(parameters);
         // The fill level is a percentage of storage capacity, for example 2500 gold in a 10000
         // storage gives 25. The divide is floating point, so a zero maximum gives Infinity or NaN
         // rather than an exception.
@@ -126,7 +126,7 @@ public partial class PirateEventCreator : MonoBehaviour
         parameters.Add("Current rum storage", rumInPercentage);
         parameters.Add("Current gold storage", goldInPercentage);
         
-        parameters.Add("In-game time spent", getSecondsInGame());
+        parameters.Add("In-game time spent", GetTotalTime());
         parameters.Add("Session count",EventManager.Instance.SessionCount);
         parameters.Add("In-game time spent on window", secondsInWindow);
         switch (window) {
@@ -236,23 +236,23 @@ public partial class PirateEventCreator : MonoBehaviour
         
         // Only the first start is kept; a second start for a key still open is ignored, so the
         // time runs from the earliest start until the window is closed.
-        if(ivf.ContainsKey(trackingElement)){
+        if(eventTimestamps.ContainsKey(trackingElement)){
             return;
         }
-        ivf.Add(trackingElement, NetworkManager.GetCurrentUTCTime());
+        eventTimestamps.Add(trackingElement, NetworkManager.GetCurrentUTCTime());
     }
     
     private static bool closedWindow(string trackingElement, ref double secondsSpent){
         // Returns false and leaves secondsSpent as it was when the key was never started or was
         // already closed, which keeps each start from being reported more than once.
-        if(!ivf.ContainsKey(trackingElement)){
+        if(!eventTimestamps.ContainsKey(trackingElement)){
             return false;
         }
-        TimeSpan totalTimeSpent = NetworkManager.Instance.CalculateTimeSpan(NetworkManager.GetCurrentUTCTime(), ivf[trackingElement]);
+        TimeSpan totalTimeSpent = NetworkManager.Instance.CalculateTimeSpan(NetworkManager.GetCurrentUTCTime(), eventTimestamps[trackingElement]);
         secondsSpent = totalTimeSpent.TotalSeconds;
         // Removing the entry lets the next StartTimetrack for the same key begin a new
         // measurement.
-        ivf.Remove(trackingElement);
+        eventTimestamps.Remove(trackingElement);
         return true;
     } 
 
@@ -308,7 +308,7 @@ public partial class PirateEventCreator : MonoBehaviour
                                 .AddParam("UIName", trackingTarget)
                                 .AddParam("UIType", type)
                                 .AddParam("totalTimeSinceStartup", (int) Time.realtimeSinceStartup)
-                                .AddParam("totalTimeSpent", (int) getSecondsInGame())
+                                .AddParam("totalTimeSpent", (int) GetTotalTime())
                                 .AddParam("deviceID",SystemInfo.deviceUniqueIdentifier)
                                 .AddParam("sessionCount", EventManager.Instance.SessionCount)
                                 .AddParam("clientVersion", DDNA.Instance.ClientVersion)
@@ -346,7 +346,7 @@ public partial class PirateEventCreator : MonoBehaviour
                                 .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
                                 .AddParam("transactionName", "Units lost in battle")
                                 .AddParam("transactionType", "LOST")
-                                .AddParam("totalTimeSpent", (int) getSecondsInGame())
+                                .AddParam("totalTimeSpent", (int) GetTotalTime())
                                 .AddParam("totalTimeSinceStartup", (int) Time.realtimeSinceStartup)
                                 .AddParam("iapDone", IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase))
                                 .AddParam("deviceID",SystemInfo.deviceUniqueIdentifier)
@@ -365,7 +365,7 @@ public partial class PirateEventCreator : MonoBehaviour
         
         AddPlayerBonusesParameters(customParams);
         AddSkulTotemParameters(customParams);
-        AddEquippedSkullParameters( customParams);
+        SkullBalance( customParams);
         
         return new EMEvent( "Attack colony - " + colonyType,"Bonuses", remoteIP, customParams);
     }
@@ -386,7 +386,7 @@ public partial class PirateEventCreator : MonoBehaviour
                                     .AddParam("missionID", RaidManager.Instance.GetAttackedColonyId())
                                     .AddParam("isTutorial", false)
                                     .AddParam("totalTimeSinceStartup", (int) Time.realtimeSinceStartup)
-                                    .AddParam("totalTimeSpent", (int) getSecondsInGame())
+                                    .AddParam("totalTimeSpent", (int) GetTotalTime())
                                     .AddParam("playerName",GameManager.Instance.GetPlayerName())
                                     .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
                                     .AddParam("deviceID",SystemInfo.deviceUniqueIdentifier)
@@ -401,7 +401,7 @@ public partial class PirateEventCreator : MonoBehaviour
         // Return data to Amplitude.
         Hashtable customParams = new Hashtable();   
         AddSkulTotemParameters(customParams);
-        AddEquippedSkullParameters(customParams);
+        SkullBalance(customParams);
         AddGemBonusParameters(customParams);
         AddPlayerBonusesParameters(customParams);
         // The helpers above run before these keys are added, so none of them may already have
@@ -415,16 +415,16 @@ public partial class PirateEventCreator : MonoBehaviour
         customParams.Add("Stars gained",starsEarned);
         customParams.Add("Time spent on level",time_spent);
 
-        // The map comes from the static ivc and is turned into a report code; a name with no case
+        // The map comes from the static currentLocation and is turned into a report code; a name with no case
         // below is reported as "Error 404".
-        string reportedMap = getReportedMap(ivc);
+        string reportedMap = getAmplitudeMap(currentLocation);
         string navigationAction = "Attack PvE Camp";
         string status = win ? "Win" : "Loss";
         return new EMEvent(navigationAction, status, reportedMap, customParams);
     }
 
     internal static string getEquipedMap() {
-        return getAmplitudeMap(ivc);
+        return getAmplitudeMap(currentLocation);
     }
 
     /// <summary>

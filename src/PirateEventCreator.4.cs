@@ -17,12 +17,12 @@ public partial class PirateEventCreator : MonoBehaviour
         Dictionary<UnitTypes, int> unitsSpawned, 
         int unusedCount, int resultPercentage)
     {
-        // The consumables event is sent whenever ivl has entries. If none of them is one of the
+        // The consumables event is sent whenever powerupsUsed has entries. If none of them is one of the
         // six named powerups, it still goes out with an empty table.
-        if (ivl != null && ivl.Count > 0)
+        if (powerupsUsed != null && powerupsUsed.Count > 0)
         {
             var consumables = new Hashtable();
-            foreach (var powerup in ivl)
+            foreach (var powerup in powerupsUsed)
             {
                 // Only six powerup types get an entry. The types listed with a bare break and the
                 // ones caught by default both add nothing. Hashtable.Add throws on a duplicate
@@ -154,7 +154,7 @@ public partial class PirateEventCreator : MonoBehaviour
                 // The DDNA event name depends on the outcome: "matchWon" or "matchLost". Both
                 // carry the same parameter set.
                 DDNA.Instance.RecordEvent(won ? "matchWon" : "matchLost", 
-                new EventBuilder().AddParam("totalTimeSpent", (int)ivv())
+                new EventBuilder().AddParam("totalTimeSpent", (int)GetTotalTime())
                     .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
                                   .AddParam("deviceID", SystemInfo.deviceUniqueIdentifier)
                                   .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
@@ -170,7 +170,7 @@ public partial class PirateEventCreator : MonoBehaviour
                                   .AddParam("retreat", RaidManager.Instance.ShouldOpeningReport())
                                   .AddParam("playerName", GameManager.Instance.GetPlayerName())
                                   .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
-                                  .AddParam("matchID", PirateEventCreator.ivg)
+                                  .AddParam("matchID", PirateEventCreator.currentMatchId)
                                   .AddParam("matchName", GameManager.Instance.CurrentLevel.PlayerName)
                                   .AddParam("matchType", RaidManager.AttackType.BRAWL_MATCH.ToString())
                                   .AddParam("reward", new EventBuilder()
@@ -479,7 +479,7 @@ public partial class PirateEventCreator : MonoBehaviour
                              .AddParam("transactionName", "Immunity Purchased")
                              .AddParam("transactionType", "TRADE")
                              .AddParam("iapDone", IsFirstTimeEventDone(PirateEventCreator.FirstTimeEvents.FirstPurchase))
-                             .AddParam("totalTimeSpent", (int)ivv())
+                             .AddParam("totalTimeSpent", (int)GetTotalTime())
                              .AddParam("playerName", GameManager.Instance.GetPlayerName())
                              .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
                              .AddParam("deviceID", SystemInfo.deviceUniqueIdentifier)
@@ -494,11 +494,11 @@ public partial class PirateEventCreator : MonoBehaviour
     }
 
     /// <summary>
-    /// GangActionType.None returns null before anything is recorded. Callers must check for null.
+    /// GangActionType.Unknown returns null before anything is recorded. Callers must check for null.
     /// </summary>
     public static EMEvent GangAction(GangActionType actionType, string gangName)
     {
-        if (GangActionType.None == actionType)
+        if (GangActionType.Unknown == actionType)
             return null;
         var parameters = new Hashtable();
         NumFriends(parameters);
@@ -551,7 +551,7 @@ public partial class PirateEventCreator : MonoBehaviour
                          .AddParam("groupAction", actionName)
                          .AddParam("groupName", gangName)
                          .AddParam("playerName", GameManager.Instance.GetPlayerName())
-                         .AddParam("totalTimeSpent", (int)ivv())
+                         .AddParam("totalTimeSpent", (int)GetTotalTime())
                          .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
                          .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
                          .AddParam("firstTime", firstTime)
@@ -611,7 +611,7 @@ public partial class PirateEventCreator : MonoBehaviour
                          .AddParam("mansionLevel", GameManager.Instance.GetMansionLevel())
                          .AddParam("sessionCount", EventManager.Instance.SessionCount)
                          .AddParam("userLevel", GameManager.Instance.GetPlayerLevel())
-                         .AddParam("totalTimeSpent", (int)ivv())
+                         .AddParam("totalTimeSpent", (int)GetTotalTime())
                          .AddParam("socialType", socialType)
                          .AddParam("playerName", GameManager.Instance.GetPlayerName())
         );
@@ -668,7 +668,7 @@ public partial class PirateEventCreator : MonoBehaviour
         return new EMEvent("Visit stronghold", "Friend type", string.Format("{0:000}", type), parameters);
     }
 
-    public static EMEvent SignSet(int friendCount, int friendMansionLevel, string signType)
+    public static EMEvent SignSet(int friendCount = 0, int friendMansionLevel = 0, string signType = "")
     {
         var parameters = new Hashtable();
         PlayerLevel(parameters);
@@ -713,7 +713,7 @@ public partial class PirateEventCreator : MonoBehaviour
                          .AddParam("transactionType", "TRADE")
                          .AddParam("transactionName", "GIFT")
                          .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
-                         .AddParam("totalTimeSpent", (int)ivv())
+                         .AddParam("totalTimeSpent", (int)GetTotalTime())
                          .AddParam("playerName", GameManager.Instance.GetPlayerName())
                          .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
                          .AddParam("deviceID", SystemInfo.deviceUniqueIdentifier)
@@ -725,7 +725,7 @@ public partial class PirateEventCreator : MonoBehaviour
 
     }
 
-    public static EMEvent TreasureTapped(int friendMansionLevel, string friendID)
+    public static EMEvent TreasureTapped(int friendMansionLevel = 0, string friendID = "")
     {
         var parameters = new Hashtable();
         PlayerLevel(parameters);
@@ -766,7 +766,7 @@ public partial class PirateEventCreator : MonoBehaviour
                          .AddParam("transactionType", "REWARD")
                          .AddParam("transactionName", "GIFT")
                          .AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup)
-                         .AddParam("totalTimeSpent", (int)ivv())
+                         .AddParam("totalTimeSpent", (int)GetTotalTime())
                          .AddParam("playerName", GameManager.Instance.GetPlayerName())
                          .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
                          .AddParam("deviceID", SystemInfo.deviceUniqueIdentifier)

@@ -18,12 +18,12 @@ public partial class PirateEventCreator : MonoBehaviour {
         }
 
         Hashtable eventData = new Hashtable();
-        AddEventData_NotorietyLevel(eventData);
-        AddEventData_MansionLevel(eventData);
-        AddEventData_Rum(eventData);
-        AddEventData_PlayerGold(eventData);
-        AddEventData_PlayerLevel(eventData);
-        AddEventData_GameVariant(eventData);
+        Glory(eventData);
+        AddMansionLevel(eventData);
+        RumBalance(eventData);
+        CoinBalance(eventData);
+        PlayerLevel(eventData);
+        AddAdParameters(eventData);
 
         // Example: "Collect Gold" at level 3 becomes "Collect Gold 3". The same string is the
         // achievement name, the reward name and the EMEvent value.
@@ -66,7 +66,7 @@ public partial class PirateEventCreator : MonoBehaviour {
     /// </summary>
     public static EMEvent ReviewPopupServed(string titleKey, string descriptionKey) {
         Hashtable eventData = new Hashtable();
-        AddEventData_NotorietyLevel(eventData);
+        Glory(eventData);
 
         EMEvent emEvent = new EMEvent(
 			"Review pop-up served",
@@ -82,8 +82,8 @@ public partial class PirateEventCreator : MonoBehaviour {
     /// </summary>
     public static EMEvent ReviewPopupTapped(string action, int popupsServed) {
         Hashtable eventData = new Hashtable();
-        AddEventData_NotorietyLevel(eventData);
-        AddEventData_MansionLevel(eventData);
+        Glory(eventData);
+        AddMansionLevel(eventData);
         eventData.Add("Amount of pop-ups served", popupsServed);
 
         EMEvent emEvent = new EMEvent(
@@ -101,12 +101,12 @@ public partial class PirateEventCreator : MonoBehaviour {
     /// </summary>
     public static EMEvent DecorativeItems(string itemName, int skullCost) {
         Hashtable eventData = new Hashtable();
-        AddEventData_PlayerSkulls(eventData);
-        AddEventData_PlayerLevel(eventData);
-        AddEventData_MansionLevel(eventData);
-        AddEventData_Rum(eventData);
+        SkullBalance(eventData);
+        PlayerLevel(eventData);
+        AddMansionLevel(eventData);
+        RumBalance(eventData);
         AddEventData_ClientVersion(eventData);
-        AddEventData_NotorietyLevel(eventData);
+        Glory(eventData);
         eventData.Add("Skull Cost", skullCost);
 
         DeltaDNA.EventBuilder eb = new DeltaDNA.EventBuilder()
@@ -196,7 +196,7 @@ public partial class PirateEventCreator : MonoBehaviour {
         eventData = new Hashtable();
         // A new Hashtable is used for each event because the previous one has already been handed
         // to an EMEvent.
-        AddEventData_MansionLevel(eventData);
+        AddMansionLevel(eventData);
         eventData.Add("Skull reward claimed", reward);
         eventData.Add("Swap", swap ? 1 : 0);
         EventManager.Instance.AddAPIEvent(new EMEvent(
@@ -209,7 +209,7 @@ public partial class PirateEventCreator : MonoBehaviour {
         eventData = new Hashtable();
         // This table is not passed to the analytics builder; it becomes the data of the returned
         // A/B event.
-        AddEventData_MansionLevel(eventData);
+        AddMansionLevel(eventData);
         eventData.Add("Skull reward claimed", reward);
         eventData.Add("Swap", swap ? 1 : 0);
 
@@ -269,10 +269,10 @@ public partial class PirateEventCreator : MonoBehaviour {
     /// </summary>
     static public EMEvent DailyMissionLog(BaseQuest quest, int slot, bool fromTimerFinish) {
         Hashtable eventData = new Hashtable();
-        AddEventData_MansionLevel(eventData);
-        AddEventData_Rum(eventData);
-        AddEventData_PlayerLevel(eventData);
-        AddEventData_NotorietyLevel(eventData);
+        AddMansionLevel(eventData);
+        RumBalance(eventData);
+        PlayerLevel(eventData);
+        Glory(eventData);
 
         // The two flags are exclusive: a timer finish gives "From timer" 0 and "From swap" 1, and
         // the reverse when fromTimerFinish is false.
@@ -298,8 +298,8 @@ public partial class PirateEventCreator : MonoBehaviour {
 			(Action<string>)((string response) => {
 			
 				Hashtable eventData = new Hashtable();
-				AddEventData_PlayerLevel(eventData);
-				AddEventData_LeaderLevel(eventData);
+				PlayerLevel(eventData);
+				Leader(eventData);
 				// A freshly constructed Hashtable is never null, so this block always runs.
 				if(eventData != null) {
 					
@@ -327,8 +327,8 @@ public partial class PirateEventCreator : MonoBehaviour {
 			(Action<string>)((string response) => {
 
 				Hashtable eventData = new Hashtable();
-				AddEventData_PlayerLevel(eventData);
-				AddEventData_LeaderLevel(eventData);
+				PlayerLevel(eventData);
+				Leader(eventData);
 				if(eventData != null) {
 					
 					//Add gang members count
@@ -350,11 +350,11 @@ public partial class PirateEventCreator : MonoBehaviour {
 
 	//Sends the event regarding hearts
 	public static void SendSentSpecialGiftEvent(bool wasSpecialGift, bool wasRegift) {
-		// ivq and ivr are static and are read later inside the response callback, so a second call
+		// stateFlagA and stateFlagB are static and are read later inside the response callback, so a second call
 		// made before the first response arrives overwrites the values the first event will
 		// report.
-		ivq = wasSpecialGift;
-		ivr = wasRegift;
+		stateFlagA = wasSpecialGift;
+		stateFlagB = wasRegift;
 
 		string url = string.Format("/isFriendOrGang/{0}?recipient={1}",
 			GameManager.Instance.GetPlayerId(),
@@ -365,8 +365,8 @@ public partial class PirateEventCreator : MonoBehaviour {
 			(Action<string>)((string response) =>
 				{
 					Hashtable eventData = new Hashtable();
-					AddEventData_PlayerLevel(eventData);
-					AddEventData_LeaderLevel(eventData);
+					PlayerLevel(eventData);
+					Leader(eventData);
 					if(eventData != null) {
 						//Get whether player is in same gang as recipent
 						AddIsGangMember(eventData, response);
@@ -379,11 +379,11 @@ public partial class PirateEventCreator : MonoBehaviour {
 						}
 
 						if(!eventData.ContainsKey("Message added")) {
-							eventData.Add("Message added", ivq ? 1 : 0);
+							eventData.Add("Message added", stateFlagA ? 1 : 0);
 						}
 
 						if(!eventData.ContainsKey("Regift")) {
-							eventData.Add("Regift", ivr ? 1 : 0);
+							eventData.Add("Regift", stateFlagB ? 1 : 0);
 						}
 
 						// "Regift" is added and then removed straight away, so it never reaches
@@ -395,16 +395,16 @@ public partial class PirateEventCreator : MonoBehaviour {
 					}
 					
 					//Event
-					EventManager.Instance.AddEvent(new EMEvent("Valentines Hearts", "Gifting", ivr ? "Regift" : "Send", eventData));		
+					EventManager.Instance.AddEvent(new EMEvent("Valentines Hearts", "Gifting", stateFlagB ? "Regift" : "Send", eventData));		
 				}),
 		false, 
 		0));
 	}
 
 	public static void SendReceivedSpecialGiftEvent(bool wasSpecialGift, string recipient) {
-		// Only ivq is set here; ivr keeps whatever the last send call left, but this method does
+		// Only stateFlagA is set here; stateFlagB keeps whatever the last send call left, but this method does
 		// not read it.
-		ivq = wasSpecialGift;
+		stateFlagA = wasSpecialGift;
 
 		string url = string.Format("/isFriendOrGang/{0}?recipient={1}",
 			GameManager.Instance.GetPlayerId(),
@@ -415,8 +415,8 @@ public partial class PirateEventCreator : MonoBehaviour {
 			(Action<string>)((string response) =>
 				{
 					Hashtable eventData = new Hashtable();
-					AddEventData_PlayerLevel(eventData);
-					AddEventData_LeaderLevel(eventData);
+					PlayerLevel(eventData);
+					Leader(eventData);
 					if(eventData != null) {
 						//Get whether player is in same gang as recipent
 						AddIsGangMember(eventData, response);
@@ -426,7 +426,7 @@ public partial class PirateEventCreator : MonoBehaviour {
 						}
 
 						if(!eventData.ContainsKey("Message added")) {
-							eventData.Add("Message added", ivq ? 1 : 0);
+							eventData.Add("Message added", stateFlagA ? 1 : 0);
 						}
 					}
 					
@@ -506,24 +506,24 @@ public partial class PirateEventCreator : MonoBehaviour {
 		}
 
 		if(response != null && response != string.Empty) {
-			// "value" is cast to int and used as an index into ivs, so an out-of-range value
+			// "value" is cast to int and used as an index into socialRelationNames, so an out-of-range value
 			// throws when the event is built.
 			JSONObject response_object = new JSONObject(response, -2, false, false);
 
 			//Add relationship
 			if(!emEventData.ContainsKey("Friend status")) {
 				// The relationship is read only when the player has a gang id; otherwise, or with
-				// no response, ivs[0] is used.
+				// no response, socialRelationNames[0] is used.
 				if(GameManager.Instance.getTribeId() != string.Empty && response_object.HasField("value")) {
-					emEventData.Add("Friend status", ivs[(int)response_object["value"].n]);
+					emEventData.Add("Friend status", socialRelationNames[(int)response_object["value"].n]);
 				}
 				else {
-					emEventData.Add("Friend status", ivs[0]);
+					emEventData.Add("Friend status", socialRelationNames[0]);
 				}
 			}
 		}
 		else {
-			emEventData.Add("Friend status", ivs[0]);
+			emEventData.Add("Friend status", socialRelationNames[0]);
 		}
 	}
 
@@ -552,12 +552,12 @@ public partial class PirateEventCreator : MonoBehaviour {
     public static void SendSpecialBuildingEvent(int tier)
     {
         Hashtable eventData = new Hashtable();
-        AddEventData_PlayerLevel(eventData);
-        AddEventData_LeaderLevel(eventData);
-        AddEventData_PlayerSkulls(eventData);
+        PlayerLevel(eventData);
+        Leader(eventData);
+        SkullBalance(eventData);
         // The bunny and egg totals are added only if the key is missing, so data added earlier
         // wins over these values.
-        AddEventData_BunnyCount(eventData, "Bunnies");
+        PearlCaught(eventData, "Bunnies");
         AddEventData_BunnyInactiveCount(eventData, "Bunnies");
         if (eventData != null)
         {
@@ -580,7 +580,7 @@ public partial class PirateEventCreator : MonoBehaviour {
                 eventData.Add("Reward Videos watched", GameManager.Instance.LocalPlayerData.GetVideosWatched());
             }
         }
-        AddEventData_Rum(eventData);
+        RumBalance(eventData);
 
         EventManager.Instance.AddAPIEvent(new EMEvent(
             "Easter Statue",
@@ -592,13 +592,13 @@ public partial class PirateEventCreator : MonoBehaviour {
     public static void SendRewardedAdEvent(StoreCategory storeType)
     {
         Hashtable eventData = new Hashtable();
-        AddEventData_PlayerLevel(eventData);
-        AddEventData_GameVariant(eventData);
+        PlayerLevel(eventData);
+        AddAdParameters(eventData);
         AddEventData_ClientVersion(eventData);
 
         if (storeType == StoreCategory.PEARL)
         {
-            AddEventData_PlayerPearls(eventData);
+            PearlBalance(eventData);
             AddEventData_TimeRemaining_Gold(eventData);
 
             // The mansion level is removed from the data because it is sent as the event value
@@ -607,7 +607,7 @@ public partial class PirateEventCreator : MonoBehaviour {
             {
                 eventData.Remove("Mansion Level");
             }
-            AddEventData_Duration(eventData);
+            AddInGameLevelTimeSpentGameAnalytics(eventData);
             EventManager.Instance.AddAPIEvent(new EMEvent(
                 "Reward Video",
                 "Mansion Level",
@@ -616,7 +616,7 @@ public partial class PirateEventCreator : MonoBehaviour {
         }
         else if (storeType == StoreCategory.EVENT_EASTER)
         {
-            AddEventData_EggRuntime(eventData, "Egg");
+            PearlsFound(eventData, "Egg");
             if (eventData != null)
             {
                 if (!(eventData.ContainsKey("Reward Videos watched")))
@@ -637,14 +637,14 @@ public partial class PirateEventCreator : MonoBehaviour {
     {
 
         Hashtable eventData = new Hashtable();
-        AddEventData_PlayerLevel(eventData);
+        PlayerLevel(eventData);
         AddEventData_EggBalance(eventData);
-        AddEventData_EggRuntime(eventData, "Egg");
-        AddEventData_BunnyCount(eventData, "Bunnies");
+        PearlsFound(eventData, "Egg");
+        PearlCaught(eventData, "Bunnies");
         AddEventData_BunnyInactiveCount(eventData, "Bunnies");
         AddEventData_IncomeQuanity(eventData);
         AddEventData_BuidlingTier(eventData, "Easter Statue");
-        AddEventData_EggPurchaseCount(eventData, "Eggs");
+        PearlsBought(eventData, "Eggs");
 
         // "Eggs Spent" is dropped so that only the purchase count fields remain.
         if (eventData.ContainsKey("Eggs Spent"))
@@ -675,16 +675,16 @@ public partial class PirateEventCreator : MonoBehaviour {
     {
 
         Hashtable eventData = new Hashtable();
-        AddEventData_PlayerLevel(eventData);
-        AddEventData_NotorietyLevel(eventData);
+        PlayerLevel(eventData);
+        Glory(eventData);
         AddEventData_EggBalance(eventData);
         AddEventData_ClientVersion(eventData);
-        AddEventData_BunnyCount(eventData, "Bunnies");
+        PearlCaught(eventData, "Bunnies");
         AddEventData_BunnyInactiveCount(eventData, "Bunnies");
         AddEventData_IncomeQuanity(eventData);
-        AddEventData_Rum(eventData);
-        AddEventData_EggRuntime(eventData, "Egg");
-        AddEventData_EggPurchaseCount(eventData, "Eggs");
+        RumBalance(eventData);
+        PearlsFound(eventData, "Egg");
+        PearlsBought(eventData, "Eggs");
 
         // "Egg Balance" and "Eggs Spent" are dropped after they have been added so that they are
         // not sent with pack events.
@@ -783,10 +783,10 @@ public partial class PirateEventCreator : MonoBehaviour {
     public static EMEvent AttackBrawl(int bonusGold, int bonusSkulls, int TotalBrawlsDone, int outcome, int starsGained)
     {
         Hashtable eventData = new Hashtable();
-        AddEventData_MansionLevel(eventData);
-        AddEventData_Rum(eventData);
-        AddEventData_PlayerLevel(eventData);
-        AddEventData_GameVariant(eventData);
+        AddMansionLevel(eventData);
+        RumBalance(eventData);
+        PlayerLevel(eventData);
+        AddAdParameters(eventData);
 
         eventData.Add("Bonus Gold", bonusGold);
         eventData.Add("Bonus Skulls", bonusSkulls);
@@ -813,7 +813,7 @@ public partial class PirateEventCreator : MonoBehaviour {
         // "PREMIUM", and everything else gives "PREMIUM_GRIND".
         string parametrName = "PEARLS";
         Hashtable eventData = new Hashtable();
-        AddEventData_PlayerLevel(eventData);
+        PlayerLevel(eventData);
 
         if (storeType == StoreCategory.PEARL) {
 			if (currency == InGameCurrency.GOLD || currency == InGameCurrency.RUM || currency == InGameCurrency.LEADERXP) {
@@ -822,9 +822,9 @@ public partial class PirateEventCreator : MonoBehaviour {
 				AddEventData_TimeRemaining_Rum(eventData);
 				AddEventData_TimeRemaining_LeaderXP(eventData);
 				AddEventData_TimeRemaining_Egg(eventData);
-				AddEventData_PlayerPearls(eventData);
-				AddEventData_FirstPurchaseTime_Total(eventData);
-				AddEventData_Duration(eventData);
+				PearlBalance(eventData);
+				AddFirstPurchase(eventData);
+				AddInGameLevelTimeSpentGameAnalytics(eventData);
 				AddEventData_Server_PearlLeaderEvent(eventData);
 
 				switch (currency) {
@@ -851,14 +851,14 @@ public partial class PirateEventCreator : MonoBehaviour {
 			}
 			else if (currency == InGameCurrency.DECORATIVE) {
 				eventName = "Ad_Decoratives";
-				AddEventData_LeaderLevel(eventData);
-				AddEventData_PlayerSkulls(eventData);
-				AddEventData_PlayerPearls(eventData);
-				AddEventData_FirstPurchaseTime_Total(eventData);
+				Leader(eventData);
+				SkullBalance(eventData);
+				PearlBalance(eventData);
+				AddFirstPurchase(eventData);
 				AddEventData_TimeRemaining_Rum(eventData);
 				AddEventData_TimeRemaining_LeaderXP(eventData);
 				AddEventData_TimeRemaining_Egg(eventData);
-				AddEventData_Rum(eventData);
+				RumBalance(eventData);
 
 				transatctionName = "Decorative";
 				// Example: a pack size of 5 gives "Decorative5"; the Pack branch gives "Pack 5",
@@ -868,14 +868,14 @@ public partial class PirateEventCreator : MonoBehaviour {
 			}
 			else if (currency == InGameCurrency.SKULLS) {
 				eventName = "Pearl Packs";
-				AddEventData_NotorietyLevel(eventData);
+				Glory(eventData);
 				AddEventData_EggBalance(eventData);
-				AddEventData_Rum(eventData);
+				RumBalance(eventData);
 				AddEventData_TimeRemaining_Rum(eventData);
 				AddEventData_TimeRemaining_LeaderXP(eventData);
 				AddEventData_TimeRemaining_Egg(eventData);
 				AddEventData_ClientVersion(eventData);
-				AddEventData_PlayerPearls(eventData);
+				PearlBalance(eventData);
 
 				transatctionName = "Pack name";
 				transactionType = "Pack " + packSize;
@@ -917,11 +917,11 @@ public partial class PirateEventCreator : MonoBehaviour {
     public static void NextOpponent(GameObject gameObject) {
         // This counts how many times next-opponent is pressed, until ResetNextButtonClicked sets
         // the count back to zero.
-        ivi++;
+        opponentsSkipped++;
     }
     
     public static void ResetNextButtonClicked() {
-        ivi = 0;
+        opponentsSkipped = 0;
     }
 
     public static void ColdStartTime(float secTotalTime)

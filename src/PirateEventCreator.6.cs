@@ -14,8 +14,8 @@ public partial class PirateEventCreator : MonoBehaviour
 		AddMadAlchemistInformation(eventArgs);
 		AddUpgradeLevelData(eventArgs);
 		eventArgs.Add("Mad Alchemist Level", BuildingManager.Instance.GetBuildingLevel(eBuildingType.MAD_ALCHEMIST));
-		AddGangRelatedInformation(eventArgs);
-		AddGangMemberInformation(eventArgs);
+		AddGangJoinedGameAnalytics(eventArgs);
+		AddGangJoinedGameAnalytics(eventArgs);
 		eventArgs.Add("Consumables Donated", GameManager.Instance.LocalPlayerData.ConsumablesDonated);
 		AddShrineLevel(eventArgs);
 
@@ -34,7 +34,7 @@ public partial class PirateEventCreator : MonoBehaviour
 		.AddParam("mansionLevel", (object)GameManager.Instance.GetMansionLevel())
 		.AddParam("sessionCount", (object)EventManager.Instance.SessionCount)
 		.AddParam("recipientID", (object)recipientID)
-		.AddParam("totalTimeSpent", (object)(int)TotalTimeSpentInSecond)
+		.AddParam("totalTimeSpent", (object)(int)GetTotalTime())
 		.AddParam("totalTimeSinceStartup", (object)(int)Time.realtimeSinceStartup)
 		.AddParam("clientVersion", (object)DDNA.Instance.ClientVersion)
 		.AddParam("playerName", (object)GameManager.Instance.GetPlayerName())
@@ -52,8 +52,8 @@ public partial class PirateEventCreator : MonoBehaviour
 		Hashtable eventArgs = new Hashtable();
 		AddUpgradeLevelData(eventArgs);
 		eventArgs.Add("Mad Alchemist Level", BuildingManager.Instance.GetBuildingLevel(eBuildingType.MAD_ALCHEMIST));
-		AddGangRelatedInformation(eventArgs);
-		AddGangMemberInformation(eventArgs);
+		AddGangJoinedGameAnalytics(eventArgs);
+		AddGangJoinedGameAnalytics(eventArgs);
 		eventArgs.Add("Consumables Donated", GameManager.Instance.LocalPlayerData.ConsumablesDonated);
 		AddPlayerInformation(eventArgs);
 		AddShrineLevel(eventArgs);
@@ -111,7 +111,7 @@ public partial class PirateEventCreator : MonoBehaviour
 		// The same English zone name goes to EventManager and, as featureName, to DeltaDNA.
 		Hashtable eventArgs = new Hashtable();
 		AddMissionLevel(eventArgs);
-		AddGangMemberInformation(eventArgs);
+		AddGangJoinedGameAnalytics(eventArgs);
 		AddProgressInformation(eventArgs);
 		eventArgs.Add("Unlock Number", unlockNumber);
 
@@ -125,7 +125,7 @@ public partial class PirateEventCreator : MonoBehaviour
 		.AddParam("sessionCount", (object)EventManager.Instance.SessionCount)
 		.AddParam("featureName", (object)featureNameEnglish)
 		.AddParam("featureType", (object)"AREA")
-		.AddParam("totalTimeSpent", (object)(int)TotalTimeSpentInSecond)
+		.AddParam("totalTimeSpent", (object)(int)GetTotalTime())
 		.AddParam("totalTimeSinceStartup", (object)(int)Time.realtimeSinceStartup)
 		.AddParam("playerName", (object)GameManager.Instance.GetPlayerName())
 		.AddParam("deviceID", (object)SystemInfo.deviceUniqueIdentifier)
@@ -151,7 +151,7 @@ public partial class PirateEventCreator : MonoBehaviour
 		.AddParam("gold", (object)GameManager.Instance.LocalPlayerGoldAmount())
 		.AddParam("pearls", (object)GameManager.Instance.GetPearls())
 		.AddParam("skulls", (object)GameManager.Instance.GetSkullAmount())
-		.AddParam("totalTimeSpent", (object)(int)TotalTimeSpentInSecond)
+		.AddParam("totalTimeSpent", (object)(int)GetTotalTime())
 		.AddParam("totalTimeSinceStartup", (object)(int)Time.realtimeSinceStartup)
 		.AddParam("playerName", (object)GameManager.Instance.GetPlayerName())
 		.AddParam("sessionCount", (object)EventManager.Instance.SessionCount)
@@ -192,12 +192,12 @@ public partial class PirateEventCreator : MonoBehaviour
 
 	/// <summary>
 	/// Reporting consumables to transaction key
-	/// ATTENTION!!!!! - Be sure set _matchId field!!!!
+	/// ATTENTION!!!!! - Be sure set currentMatchId field!!!!
 	/// </summary>
 	public static void ConsumablesUsed()
 	{
 		// A battle with no consumables recorded sends no event at all.
-		if(_instantUsedDictionary.Count == 0) return;
+		if(powerupsUsed.Count == 0) return;
 
 		var matchType = string.Empty;
 		var idResult = string.Empty;
@@ -205,7 +205,7 @@ public partial class PirateEventCreator : MonoBehaviour
 		var enemyPlayerName = "";
 
 		// The id parameter's key depends on the level type: enemy camps report a mission id under
-		// "missionID", strongholds report _matchId under "matchID".
+		// "missionID", strongholds report currentMatchId under "matchID".
 		if(GameManager.Instance.CurrentLevel.LevelType == LevelType.EVIL_PIRATE_CAMP)
 		{
 			enemyPlayerName = Language.GetEnglishStringWithLocalizedString(GameManager.Instance.CurrentLevel.PlayerName, "Text");
@@ -217,19 +217,19 @@ public partial class PirateEventCreator : MonoBehaviour
 			matchType = "matchID";
 			// A stronghold battle without a match id logs an error and returns, so that battle's
 			// consumables are never reported.
-			if(String.IsNullOrEmpty(_matchId))
+			if(String.IsNullOrEmpty(currentMatchId))
 			{
-				Debug.LogError("PirateEventCreator Error: _matchId is null or empty, not sending event data!");
+				Debug.LogError("PirateEventCreator Error: currentMatchId is null or empty, not sending event data!");
 				return;
 			}
-			idResult = _matchId;
+			idResult = currentMatchId;
 		}
 
 		var instantsReceived = new ProductBuilder();
 
 		// Consumables go under productsSpent, with productsReceived left empty.
 		// UnitsSpawnedInBattle does the opposite.
-		foreach (var pair in _instantUsedDictionary)
+		foreach (var pair in powerupsUsed)
 		{
 			instantsReceived.AddItem(pair.Key.ToString(), "CONSUMABLE", pair.Value);
 		}
@@ -244,7 +244,7 @@ public partial class PirateEventCreator : MonoBehaviour
 			.AddParam("transactionName", (object)"Consumables used in battle")
             .AddParam("transactionType", (object)"SPAWN")
             .AddParam("playerName", (object)GameManager.Instance.GetPlayerName())
-            .AddParam("totalTimeSpent", (object)(int)TotalTimeSpentInSecond)
+            .AddParam("totalTimeSpent", (object)(int)GetTotalTime())
 			.AddParam("totalTimeSinceStartup", (object)(int)Time.realtimeSinceStartup)
             .AddParam("productsReceived", (object)new ProductBuilder())
 			.AddParam("productsSpent", (object)instantsReceived)
@@ -276,7 +276,7 @@ public partial class PirateEventCreator : MonoBehaviour
 			.AddParam("deviceID", (object)SystemInfo.deviceUniqueIdentifier)
 			 .AddParam("clientVersion", (object)DDNA.Instance.ClientVersion)
 			.AddParam("sessionCount", (object)EventManager.Instance.SessionCount)
-			.AddParam("totalTimeSpent", (object)(int)TotalTimeSpentInSecond)
+			.AddParam("totalTimeSpent", (object)(int)GetTotalTime())
 			.AddParam("totalTimeSinceStartup", (object)(int)Time.realtimeSinceStartup)
 			.AddParam("transactionName", (object)"Unit used in battle")
 			.AddParam("transactionType", (object)"SPAWN")
@@ -290,17 +290,17 @@ public partial class PirateEventCreator : MonoBehaviour
 	public static void DidNotFindOpponent(string triggerButtonLocation)
 	{
 		EventBuilder didNotFindOpponentEvent = new EventBuilder();
-		var cantFindOpponent = didNotFindOpponentEvent.AddParam("totalTimeSpent", (object)(int)TotalTimeSpentInSecond).AddParam("totalTimeSinceStartup", (object)(int)Time.realtimeSinceStartup)
+		var cantFindOpponent = didNotFindOpponentEvent.AddParam("totalTimeSpent", (object)(int)GetTotalTime()).AddParam("totalTimeSinceStartup", (object)(int)Time.realtimeSinceStartup)
 			.AddParam("mansionLevel", (object)GameManager.Instance.GetMansionLevel())
 			.AddParam("sessionCount", (object)EventManager.Instance.SessionCount)
 			.AddParam("userLevel", (object)GameManager.Instance.GetPlayerLevel())
 			.AddParam("UILocation", (object)triggerButtonLocation)
-			.AddParam("opponentSkipped", (object)_opponentSkipped)
+			.AddParam("opponentSkipped", (object)opponentsSkipped)
 			.AddParam("deviceID", (object)SystemInfo.deviceUniqueIdentifier)
 			.AddParam("clientVersion", (object)DDNA.Instance.ClientVersion)
          .AddParam("notoriety", (object)GameManager.Instance.GetTroopLevel());
 		DDNA.Instance.RecordEvent("cantFindOpponent", (EventBuilder)cantFindOpponent);
-		// This runs only after the event is recorded, so the event carries the _opponentSkipped
+		// This runs only after the event is recorded, so the event carries the opponentsSkipped
 		// value from before the reset.
 		ResetNextButtonClicked();
 	}
@@ -315,7 +315,7 @@ public partial class PirateEventCreator : MonoBehaviour
 		if(afterTutorialStepNumber > 100) return;
 		EventBuilder stepsParams = new EventBuilder();
 
-		stepsParams.AddParam("totalTimeSpent", (object)(int)TotalTimeSpentInSecond)
+		stepsParams.AddParam("totalTimeSpent", (object)(int)GetTotalTime())
 			.AddParam("totalTimeSinceStartup", (object)(int)Time.realtimeSinceStartup)
 			.AddParam("mansionLevel", (object)GameManager.Instance.GetMansionLevel())
 			.AddParam("sessionCount", (object)EventManager.Instance.SessionCount)
@@ -340,13 +340,13 @@ public partial class PirateEventCreator : MonoBehaviour
 		// An existing key is overwritten either way, so passing false switches a step off. A
 		// missing key is added only when tracking is true, so switching off an unknown step never
 		// adds an entry.
-		if(_eventDictionary.Count > 0 && _eventDictionary.ContainsKey(sendNexStep))
+		if(firstTimeEventStates.Count > 0 && firstTimeEventStates.ContainsKey(sendNexStep))
 		{
-			_eventDictionary[sendNexStep] = tracking;
+			firstTimeEventStates[sendNexStep] = tracking;
 		}
 		else if(tracking)
 		{
-			_eventDictionary.Add(sendNexStep, tracking);
+			firstTimeEventStates.Add(sendNexStep, tracking);
 		}
 	}
 
@@ -358,18 +358,18 @@ public partial class PirateEventCreator : MonoBehaviour
 	{
 		// Entries set to false stay in the dictionary and are skipped below. An empty dictionary
 		// sends nothing.
-		if(_eventDictionary.Count > 0)
+		if(firstTimeEventStates.Count > 0)
 		{
-			// The loop calls StartNextStepTracking, which writes to _eventDictionary. Changing a
+			// The loop calls StartNextStepTracking, which writes to firstTimeEventStates. Changing a
 			// Dictionary while enumerating it throws InvalidOperationException, so the loop walks
 			// a copy.
-			var clone = new Dictionary<FirstTimeEvents, bool>(_eventDictionary);
+			var clone = new Dictionary<FirstTimeEvents, bool>(firstTimeEventStates);
 			foreach (var it in clone)
             {
 				if(!it.Value) continue;
 				EventBuilder nextStepsParams = new EventBuilder();
 
-				nextStepsParams.AddParam("totalTimeSpent", (object)(int)TotalTimeSpentInSecond)
+				nextStepsParams.AddParam("totalTimeSpent", (object)(int)GetTotalTime())
 					.AddParam("totalTimeSinceStartup", (object)(int)Time.realtimeSinceStartup)
 					.AddParam("mansionLevel", (object)GameManager.Instance.GetMansionLevel())
 					.AddParam("sessionCount", (object)EventManager.Instance.SessionCount)
@@ -402,7 +402,7 @@ public partial class PirateEventCreator : MonoBehaviour
 		cardUpgrade.AddParam("mansionLevel", GameManager.Instance.GetMansionLevel());
 		cardUpgrade.AddParam("notoriety", GameManager.Instance.GetTroopLevel());
 		cardUpgrade.AddParam("sessionCount", EventManager.Instance.SessionCount);
-		cardUpgrade.AddParam("totalTimeSpent", (int)TotalTimeSpentInSecond);
+		cardUpgrade.AddParam("totalTimeSpent", (int)GetTotalTime());
 		cardUpgrade.AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup);
 		// A card upgrade sends two events: cardUpgrade with card details, then a TRADE transaction
 		// with the cost.
@@ -436,7 +436,7 @@ public partial class PirateEventCreator : MonoBehaviour
 			.AddParam("transactionType", (object)"TRADE")
 			.AddParam("playerName", (object)GameManager.Instance.GetPlayerName())
 			.AddParam("iapDone", (object)IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase))
-			.AddParam("totalTimeSpent", (object)(int)TotalTimeSpentInSecond)
+			.AddParam("totalTimeSpent", (object)(int)GetTotalTime())
 			.AddParam("totalTimeSinceStartup", (object)(int)Time.realtimeSinceStartup)
 			.AddParam("deviceID", (object)SystemInfo.deviceUniqueIdentifier)
 			.AddParam("productsReceived", (object)new ProductBuilder()
@@ -489,7 +489,7 @@ public partial class PirateEventCreator : MonoBehaviour
 			cardBroughtToBattle.AddParam("mansionLevel", GameManager.Instance.GetMansionLevel());
 			cardBroughtToBattle.AddParam("notoriety", GameManager.Instance.GetTroopLevel());
 			cardBroughtToBattle.AddParam("sessionCount", EventManager.Instance.SessionCount);
-			cardBroughtToBattle.AddParam("totalTimeSpent", (int)TotalTimeSpentInSecond);
+			cardBroughtToBattle.AddParam("totalTimeSpent", (int)GetTotalTime());
 			cardBroughtToBattle.AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup);
 			DDNA.Instance.RecordEvent("cardBroughtToBattle", cardBroughtToBattle);
 		}
@@ -537,7 +537,7 @@ public partial class PirateEventCreator : MonoBehaviour
 		cardDeployment.AddParam("mansionLevel", GameManager.Instance.GetMansionLevel());
 		cardDeployment.AddParam("notoriety", GameManager.Instance.GetTroopLevel());
 		cardDeployment.AddParam("sessionCount", EventManager.Instance.SessionCount);
-		cardDeployment.AddParam("totalTimeSpent", (int)TotalTimeSpentInSecond);
+		cardDeployment.AddParam("totalTimeSpent", (int)GetTotalTime());
 		cardDeployment.AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup);
 		DDNA.Instance.RecordEvent("cardDeployment", cardDeployment);
 	}
@@ -580,7 +580,7 @@ public partial class PirateEventCreator : MonoBehaviour
 		cardRetargeting.AddParam("mansionLevel", GameManager.Instance.GetMansionLevel());
 		cardRetargeting.AddParam("notoriety", GameManager.Instance.GetTroopLevel());
 		cardRetargeting.AddParam("sessionCount", EventManager.Instance.SessionCount);
-		cardRetargeting.AddParam("totalTimeSpent", (int)TotalTimeSpentInSecond);
+		cardRetargeting.AddParam("totalTimeSpent", (int)GetTotalTime());
 		cardRetargeting.AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup);
 		DDNA.Instance.RecordEvent("cardRetargeting", cardRetargeting);
 	}
@@ -609,7 +609,7 @@ public partial class PirateEventCreator : MonoBehaviour
 		cardHealing.AddParam("mansionLevel", GameManager.Instance.GetMansionLevel());
 		cardHealing.AddParam("notoriety", GameManager.Instance.GetTroopLevel());
 		cardHealing.AddParam("sessionCount", EventManager.Instance.SessionCount);
-		cardHealing.AddParam("totalTimeSpent", (int)TotalTimeSpentInSecond);
+		cardHealing.AddParam("totalTimeSpent", (int)GetTotalTime());
 		cardHealing.AddParam("totalTimeSinceStartup", (int)Time.realtimeSinceStartup);
 
 		// Card Healed Event
@@ -648,7 +648,7 @@ public partial class PirateEventCreator : MonoBehaviour
 			.AddParam("transactionType", (object)"TRADE")
 			.AddParam("playerName", (object)GameManager.Instance.GetPlayerName())
 			.AddParam("iapDone", (object)IsFirstTimeEventDone(FirstTimeEvents.FirstPurchase))
-			.AddParam("totalTimeSpent", (object)(int)TotalTimeSpentInSecond)
+			.AddParam("totalTimeSpent", (object)(int)GetTotalTime())
 			.AddParam("totalTimeSinceStartup", (object)(int)Time.realtimeSinceStartup)
 			.AddParam("deviceID", (object)SystemInfo.deviceUniqueIdentifier)
 			.AddParam("productsReceived", (object)new ProductBuilder()

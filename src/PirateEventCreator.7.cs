@@ -168,17 +168,17 @@ public partial class PirateEventCreator : MonoBehaviour
         SkullsSpentTotal(hashtable);
         // The ExtraEventData helpers run after the base statistics, so they cannot replace any key
         // that is already set.
-        ExtraEventData1(hashtable);
-        ExtraEventData2(hashtable);
-        ExtraEventData3(hashtable);
-        ExtraEventData4(hashtable);
-        ExtraEventData5(hashtable);
-        ExtraEventData6(hashtable);
-        ExtraEventData7(hashtable);
-        ExtraEventData8(hashtable);
-        ExtraEventData9(hashtable);
-        ExtraEventData10(hashtable);
-        ExtraEventData11(hashtable);
+        PlayerLevel(hashtable);
+        PacksBuyed(hashtable);
+        PearlsBought(hashtable);
+        PearlSpentTotal(hashtable);
+        PearlsEarned(hashtable);
+        PearlBalance(hashtable);
+        RatsCaught(hashtable);
+        SeagullsCaught(hashtable);
+        PearlChestsFound(hashtable);
+        AddMansionLevel(hashtable);
+        AddSessionCountGameAnalytics(hashtable);
 	    return hashtable;
 	}
 
@@ -186,7 +186,7 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         get
         {
-            return ivd;
+            return lastEvilPirateLevel;
         }
         set
         {
@@ -195,14 +195,14 @@ public partial class PirateEventCreator : MonoBehaviour
             // an empty string for a non-empty input.
             if (Language.CurrentLanguage() != LanguageCode.EN)
             {
-                ivd = Language.GetEnglishStringWithLocalizedString (value, "Text");
+                lastEvilPirateLevel = Language.GetEnglishStringWithLocalizedString (value, "Text");
             }
             else
             {
-                ivd = value;
+                lastEvilPirateLevel = value;
             }
-            if ( string.IsNullOrEmpty (ivd))
-                ivd = value;
+            if ( string.IsNullOrEmpty (lastEvilPirateLevel))
+                lastEvilPirateLevel = value;
         }
     }
     public static string NetworkType()
@@ -244,11 +244,11 @@ public partial class PirateEventCreator : MonoBehaviour
     {
         get
         {
-            return ivj;
+            return loadingPoint;
         }
         set
         {
-            ivj = value;
+            loadingPoint = value;
         }
     }
     private static void PlayerLevel(Hashtable hashtable)

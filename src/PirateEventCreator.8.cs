@@ -216,13 +216,13 @@ public partial class PirateEventCreator : MonoBehaviour
 	private static void AddInGameLevelTimeSpentGameAnalytics(Hashtable ht)
 	{
 		if (ht != null && !ht.ContainsKey("In-game level time spent"))
-			ht.Add("In-game level time spent", GetGameTimeLevel());
+			ht.Add("In-game level time spent", GetTrackedTimeMinutes());
 	}
 
 	private static void AddInGameTotalTimeSpentGameAnalytics(Hashtable ht)
 	{
 		if (ht != null && !ht.ContainsKey("In-game total time spent"))
-			ht.Add("In-game total time spent", GetGameTimeTotal());
+			ht.Add("In-game total time spent", GetTotalTime());
 	}
 
 	private static void AddSessionCountGameAnalytics(Hashtable ht)
@@ -244,7 +244,7 @@ public partial class PirateEventCreator : MonoBehaviour
 	private static void AddMisssionTimeSpentGameAnalytics(Hashtable ht)
 	{
 		if (ht != null && !ht.ContainsKey("Time Spent in mission"))
-			ht.Add("Time Spent in mission", GetTimeSpentInGameMode());
+			ht.Add("Time Spent in mission", GetTrackedTimeMinutes());
 	}
 
 	private static void AddFacebookGameAnalytics(Hashtable ht)
@@ -265,6 +265,253 @@ public partial class PirateEventCreator : MonoBehaviour
 		if (ht != null && !ht.ContainsKey("store"))
 			ht.Add("store", (int) Config.GetStoreType());
 	}
+
+	#region Event data
+
+	/// <summary>
+	/// Puts a value under a key unless the table is null or already holds the key, the rule that
+	/// every event data helper follows.
+	/// </summary>
+	private static void AddEventValue(Hashtable ht, string key, object value)
+	{
+		if (ht != null && !ht.ContainsKey(key))
+			ht.Add(key, value);
+	}
+
+	/// <summary>Whole seconds left until the given UTC end, 0 when it has passed.</summary>
+	private static int SecondsLeft(DateTime endTime)
+	{
+		double seconds = (endTime - NetworkManager.GetCurrentUTCTime()).TotalSeconds;
+		return seconds > 0 ? (int)seconds : 0;
+	}
+
+	/// <summary>Total time the player has played, in seconds.</summary>
+	public static float GetTotalTime()
+	{
+		return GameManager.Instance.LocalPlayerData.GetTotalPlayTime();
+	}
+
+	/// <summary>Time played in this session, in seconds.</summary>
+	private static float GetSessionLengthInSec()
+	{
+		return GameManager.Instance.LocalPlayerData.GetSessionPlayTime();
+	}
+
+	private static string GetLeaderNameForLeaderSpawned(UnitTypes leader)
+	{
+		return leader.ToString();
+	}
+
+	/// <summary>The player's first in-app purchase, labelled with the pack bought.</summary>
+	private static EMEvent FirstPurchaseEvent(string iapName, int skullsBought)
+	{
+		Hashtable results = new Hashtable();
+		results.Add("Skulls bought", skullsBought);
+		AddUserXPData(results);
+		AddSessionCountGameAnalytics(results);
+		AddInGameTotalTimeSpentGameAnalytics(results);
+		return new EMEvent("First purchase", "Pack", iapName, results);
+	}
+
+	private static void AddUserXPData(Hashtable ht)
+	{
+		PlayerLevel(ht);
+		AddEventValue(ht, "User XP", GameManager.Instance.LocalPlayerData.GetExperience());
+	}
+
+	private static void AddEventData_ClientVersion(Hashtable ht)
+	{
+		AddEventValue(ht, "Client Version", NetworkManager.m_ClientVersion);
+	}
+
+	private static void AddDynamicEconomyData(Hashtable ht)
+	{
+		CoinBalance(ht);
+		RumBalance(ht);
+		SkullBalance(ht);
+		PearlBalance(ht);
+	}
+
+	private static void AddPowerupData(Hashtable ht)
+	{
+		AddEventValue(ht, "Consumables Brewed", GameManager.Instance.LocalPlayerData.GetConsumablesBrewed());
+		AddEventValue(ht, "Consumables Upgraded", GameManager.Instance.LocalPlayerData.GetConsumablesUpgraded());
+	}
+
+	private static void AddMadAlchemistInformation(Hashtable ht)
+	{
+		AddEventValue(ht, "Mad Alchemist Level", BuildingManager.Instance.GetBuildingLevel(eBuildingType.MAD_ALCHEMIST));
+		AddPowerupData(ht);
+	}
+
+	private static void AddUpgradeLevelData(Hashtable ht)
+	{
+		AddEventValue(ht, "Blacksmith Level", BuildingManager.Instance.GetBuildingLevel(eBuildingType.BLACKSMITH));
+	}
+
+	private static void AddTrainingLevel(Hashtable ht)
+	{
+		AddEventValue(ht, "Barracks Level", BuildingManager.Instance.GetBuildingLevel(eBuildingType.BASIC_BARRACKS));
+	}
+
+	private static void AddUnitTrainingData(Hashtable ht)
+	{
+		AddTrainingLevel(ht);
+		AddEventValue(ht, "Tavern Level", BuildingManager.Instance.GetBuildingLevel(eBuildingType.TAVERN));
+	}
+
+	private static void AddShrineLevel(Hashtable ht)
+	{
+		AddEventValue(ht, "Lighthouse Level", GameManager.Instance.GetLighthouseLevel());
+	}
+
+	private static void AddSkulTotemParameters(Hashtable ht)
+	{
+		AddEventValue(ht, "Hitpoint Totem", BuildingManager.Instance.GetAmountOfBuilding(eBuildingType.BUFF_TOTEM));
+	}
+
+	private static void AddLeaderAbilityData(Hashtable ht)
+	{
+		AddEventValue(ht, "Leader Level", LeaderManager.Instance.GetLevel(LeaderManager.Instance.Leader));
+	}
+
+	/// <summary>Treasures (gift barrels) the player was sent by friends.</summary>
+	private static void AddLeaderAdviceReceivedData(Hashtable ht)
+	{
+		AddEventValue(ht, "Cumulative Treasures Received", GameManager.Instance.LocalPlayerData.GetBarrelsRecv());
+	}
+
+	/// <summary>Treasures (gift barrels) the player sent to friends.</summary>
+	private static void AddAdviceSendData(Hashtable ht)
+	{
+		AddEventValue(ht, "Cumulative Treasures Sent", GameManager.Instance.LocalPlayerData.GetBarrelsSent());
+	}
+
+	private static void AddPVPScoreAndLeaderboard(Hashtable ht)
+	{
+		Glory(ht);
+		AddEventValue(ht, "Leaderboard Rank", GameManager.Instance.LocalPlayerData.GetLeaderboardRank());
+	}
+
+	private static void AddDynamicRaidData(Hashtable ht)
+	{
+		AddEventValue(ht, "Raids Completed", GameManager.Instance.LocalPlayerData.GetRaidsCompleted());
+	}
+
+	private static void AddMissionLevel(Hashtable ht)
+	{
+		AddEventValue(ht, "Completed Daily Missions", GameManager.Instance.LocalPlayerData.GetCompletedDailies());
+	}
+
+	private static void AddEventData_MissionProgress(Hashtable ht)
+	{
+		AddMissionLevel(ht);
+	}
+
+	private static void AddEventData_MissionProgressSpent(Hashtable ht)
+	{
+		AddEventValue(ht, "Daily Mission Time Spent", GameManager.Instance.LocalPlayerData.GetDailyMissionPlayTime());
+	}
+
+	private static void AddPlayerInformation(Hashtable ht)
+	{
+		PlayerLevel(ht);
+		AddMansionLevel(ht);
+		Glory(ht);
+	}
+
+	private static void AddProgressInformation(Hashtable ht)
+	{
+		AddPlayerInformation(ht);
+		CampaignLastCompleted(ht);
+	}
+
+	private static void AddNavigationDefaultParameters(Hashtable ht)
+	{
+		PlayerLevel(ht);
+		AddMansionLevel(ht);
+		AddInGameTotalTimeSpentGameAnalytics(ht);
+	}
+
+	/// <summary>The gold and rum boosts the player has running, as their multiplier.</summary>
+	private static void AddPlayerBonusesParameters(Hashtable ht)
+	{
+		PlayerData player = GameManager.Instance.LocalPlayerData;
+		AddEventValue(ht, "Gold Boost", player.GetCoinBoostEndTime() > NetworkManager.GetCurrentUTCTime() ? player.GetCoinBoostAmount() : 0);
+		AddEventValue(ht, "Rum Boost", player.GetRumBoostEndTime() > NetworkManager.GetCurrentUTCTime() ? player.GetRumBoostAmount() : 0);
+	}
+
+	/// <summary>The boosts bought with pearls that are running, as their multiplier.</summary>
+	private static void AddGemBonusParameters(Hashtable ht)
+	{
+		PlayerData player = GameManager.Instance.LocalPlayerData;
+		AddEventValue(ht, "Pearl Gold Boost", player.GetPearlCoinBoostEndTime() > NetworkManager.GetCurrentUTCTime() ? player.GetPearlCoinBoostAmount() : 0);
+		AddEventValue(ht, "Pearl Rum Boost", player.GetPearlRumBoostEndTime() > NetworkManager.GetCurrentUTCTime() ? player.GetPearlRumBoostAmount() : 0);
+	}
+
+	private static void AddEventData_TimeRemaining_Gold(Hashtable ht)
+	{
+		AddEventValue(ht, "Gold Boost Time Remaining", SecondsLeft(GameManager.Instance.LocalPlayerData.GetCoinBoostEndTime()));
+	}
+
+	private static void AddEventData_TimeRemaining_Rum(Hashtable ht)
+	{
+		AddEventValue(ht, "Rum Boost Time Remaining", SecondsLeft(GameManager.Instance.LocalPlayerData.GetRumBoostEndTime()));
+	}
+
+	private static void AddEventData_TimeRemaining_LeaderXP(Hashtable ht)
+	{
+		AddEventValue(ht, "Leader XP Boost Time Remaining", SecondsLeft(GameManager.Instance.LocalPlayerData.GetPearlLeaderXpBoostEndTime()));
+	}
+
+	/// <summary>Seconds until the running special event ends.</summary>
+	private static void AddEventData_TimeRemaining_Egg(Hashtable ht)
+	{
+		AddEventValue(ht, "Event Time Remaining", SecondsLeft(GameManager.Instance.EventSpawnEndBigUtcTime));
+	}
+
+	private static void AddEventData_Server_PearlLeaderEvent(Hashtable ht)
+	{
+		AddEventValue(ht, "Leader XP Boost", GameManager.Instance.LocalPlayerData.GetPearlLeaderXpBoostEndTime() > NetworkManager.GetCurrentUTCTime() ? 1 : 0);
+	}
+
+	/// <summary>The special event currency the player holds.</summary>
+	private static void AddEventData_EggBalance(Hashtable ht)
+	{
+		AddEventValue(ht, "Event Currency Balance", GameManager.Instance.LocalPlayerData.GetTokens());
+	}
+
+	private static void AddEventData_IncomeQuanity(Hashtable ht)
+	{
+		AddEventValue(ht, "Gold Gained", GameManager.Instance.LocalPlayerData.GetGoldGained());
+		AddEventValue(ht, "Rum Gained", GameManager.Instance.LocalPlayerData.GetRumGained());
+	}
+
+	/// <summary>Event animals that ran off with their treasure, under "&lt;key&gt; Inactive".</summary>
+	private static void AddEventData_BunnyInactiveCount(Hashtable ht, string key)
+	{
+		AddEventValue(ht, key + " Inactive", GameManager.Instance.LocalPlayerData.GetEventAnimalTreasure());
+	}
+
+	/// <summary>The level of the event's decorative building (the Easter statue), under "&lt;key&gt; Tier".</summary>
+	private static void AddEventData_BuidlingTier(Hashtable ht, string key)
+	{
+		AddEventValue(ht, key + " Tier", BuildingManager.Instance.GetBuildingLevel(eBuildingType.EASTER_DECORATIVE));
+	}
+
+	private static void AddFirstExchangeDataForFirstPurchase(Hashtable ht)
+	{
+		AddEventValue(ht, "First Gold Exchange", IsFirstTimeEventDone(FirstTimeEvents.FirstGoldExchange) ? 1 : 0);
+		AddEventValue(ht, "First Rum Exchange", IsFirstTimeEventDone(FirstTimeEvents.FirstRumExchange) ? 1 : 0);
+	}
+
+	private static void AddFirstExchangeStepAndTime(Hashtable ht)
+	{
+		AddFirstExchangeDataForFirstPurchase(ht);
+		AddInGameTotalTimeSpentGameAnalytics(ht);
+	}
+
+	#endregion
 
     /// <summary>
     /// Will add title and description both.
@@ -374,7 +621,7 @@ public partial class PirateEventCreator : MonoBehaviour
 				eb.AddParam("sessionCount", EventManager.Instance.SessionCount);
 				// Rounded to whole seconds, e.g. 12.6 gives 13.
 				eb.AddParam("timeBetweenSteps", Mathf.RoundToInt((float) ts.TotalSeconds));
-				eb.AddParam("totalTimeSpent", (int) (GetGameTimeTotal()));
+				eb.AddParam("totalTimeSpent", (int) (GetTotalTime()));
 				eb.AddParam("totalTimeSinceStartup", (int) stepEvent.totalTime);
 				eb.AddParam("clientVersion", global::DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance.ClientVersion);
 				eb.AddParam("playerName",   GameManager.Instance.GetPlayerName());

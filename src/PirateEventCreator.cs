@@ -161,7 +161,7 @@ public partial class PirateEventCreator : MonoBehaviour
 
 	private void OnPlayerLoggedIn()
 	{
-		EventManager.Instance.SetUserID( NetworkManager.Instance.PlayerId, string.Empty, string.Empty );
+		EventManager.Instance.SetUserID( NetworkManager.Instance.PlayerId(), string.Empty, string.Empty );
 		return;
 	}
 
@@ -266,7 +266,7 @@ public partial class PirateEventCreator : MonoBehaviour
 	/// Records the skull spend in three places: the currency tracker, an API event built from the
 	/// tier, and a DeltaDNA transaction. The returned EMEvent is left for the caller to send.
 	/// </summary>
-	public static EMEvent SkullSpecific( SkullUseTarget target, int skullsSpent, bool instantFinished, string chestType,
+	public static EMEvent SkullSpecific( SkullUseTarget target, int skullsSpent, bool instantFinished = false, string chestType = "",
 		eBuildingType buildingType = eBuildingType.NONE, int buildingId = -1, string buildingLevel = "" )
 	{
 		TrackCurrencies.TrackSkullUsage(target.ToString(), skullsSpent);

@@ -127,7 +127,7 @@ public class QuickBattle : MonoBehaviour
 		RaidManager.Instance._attackType = RaidManager.AttackType.REGULAR_PVP_BATTLE;
 		GameManager.Instance.LoadLevel(this._sceneName, LevelType.FRIEND_STRONGHOLD, this._targetId, this._targetName);
 		MissionManager.Instance.IncStat(MissionManager.StatsTypes.PLAYERS_VISITED, 1);
-		PirateEventCreator.SendEvent("Button clicked", string.Empty, "Quick battle", "Button", 0.0);
+		PirateEventCreator.DeltaDNA("Button clicked", string.Empty, "Quick battle", "Button", 0.0);
 	}
 
 	private string _targetId;

@@ -668,8 +668,8 @@ public class RaidManager : MonoBehaviour
 		}
 		unitsSpawned = 0;
 		
-		spawnedUnits = new Dictionary<UnitTypes, int>(CustomEqualityComparer.sUnitTypeComparer);
-		lostUnits = new Dictionary<UnitTypes, int>(CustomEqualityComparer.sUnitTypeComparer);
+		spawnedUnits = new Dictionary<UnitTypes, int>(UnitTypeComparer.Instance);
+		lostUnits = new Dictionary<UnitTypes, int>(UnitTypeComparer.Instance);
 		
 		PlayerPrefs.DeleteKey("lostUnits");
 		
@@ -945,7 +945,7 @@ public class RaidManager : MonoBehaviour
 			return;
 		}
 		
-		Dictionary<UnitTypes, int> aliveUnits = new Dictionary<UnitTypes, int>(CustomEqualityComparer.sUnitTypeComparer);
+		Dictionary<UnitTypes, int> aliveUnits = new Dictionary<UnitTypes, int>(UnitTypeComparer.Instance);
 		SquadMemberAI[] squadMembers = FindObjectsOfType<SquadMemberAI>();
 		foreach (SquadMemberAI member in squadMembers)
 		{
@@ -1424,7 +1424,7 @@ public class RaidManager : MonoBehaviour
 		
 		if (GameManager.Instance.IsInPvE() && currentColonyData.Tries == 1)
 		{
-			TenjinWrapper.SendEventPVE(PirateEventCreator.GetPVEBattlePosition());
+			TenjinWrapper.SendEventPVE(PirateEventCreator.getEquipedMap());
 		}
 		
 		if (currentColonyData.Stars > 0 && GameManager.Instance.CurrentLevel.LevelType == LevelType.EVIL_PIRATE_CAMP)

@@ -162,7 +162,7 @@ public class ReplayManager : MonoBehaviour
 			string text = "/replay/" + GameManager.Instance.GetPlayerId();
 			Hashtable hashtable = new Hashtable();
 			hashtable.Add("data", jSONObject.Print());
-			instance.PutRequest(new NetworkRequest(text, hashtable, OnReplayPosted, false, 0));
+			instance.BeginNetworkRequest(new NetworkRequest(text, hashtable, OnReplayPosted, false, 0));
 		}
 		// Cleared here and set in OnReplayPosted once the server returns an insertId.
 		m_Id = string.Empty;

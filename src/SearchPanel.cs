@@ -814,7 +814,7 @@ public class SearchPanel : BaseTribePanel
                 continue;
             }
 
-            if (GameManager.Instance.GetFriends().Any(fr => fr.id == topItem.PlayerId))
+            if (GameManager.Instance.GetCachedFriends().Any(fr => fr.id == topItem.PlayerId))
             {
                 searchItem.Status = SearchItem.FriendStatus.REMOVE;
                 continue;

@@ -48,7 +48,7 @@ public class ShipSupport : PlaceableItem
 			totalDuration += nextDelay;
 			delays.Add(nextDelay);
 		}
-		ShowTargetArea(hitPos, Vector3.zero, totalDuration);
+		CallDurationBar(hitPos, Vector3.zero, totalDuration);
 		yield return new WaitForSeconds(initialDelay);
 		for(int currentBlast = 0 ; currentBlast < BlastCount ; currentBlast++)
 		{

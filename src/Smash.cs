@@ -12,15 +12,15 @@ public class Smash : TalentEffectBase
 
 	public override void ActualAction(GameObject leader, Vector3 targetPosition, LeaderTalentValues values)
 	{
-		lyj = leader;
+		leaderObject = leader;
 		leaderValues = values;
-		// When lyl() fails no coroutine runs, so the special attack must be stopped here or it
+		// When IsLeaderValid() fails no coroutine runs, so the special attack must be stopped here or it
 		// would never end.
-		if (!lyl())
+		if (!IsLeaderValid())
 		{
-			if (lyk)
+			if (leaderSquadMember)
 			{
-				lyk.StopSpecialAttack();
+				leaderSquadMember.StopSpecialAttack();
 			}
 		}
 		else
@@ -31,23 +31,23 @@ public class Smash : TalentEffectBase
 
 	private IEnumerator SmashRoutine()
 	{
-		if (!lyk || !lyj)
+		if (!leaderSquadMember || !leaderObject)
 		{
 			yield break;
 		}
 		bool handMissing = false;
-		Squad.TargetObjective objective = lyk.GetSquad().GetTarget();
+		Squad.TargetObjective objective = leaderSquadMember.GetSquad().GetTarget();
 		GameObject target = (objective != null) ? objective.TargetGameObject : null;
 		if (target)
 		{
-			lyj.transform.LookAt(target.transform.position);
+			leaderObject.transform.LookAt(target.transform.position);
 		}
 		// The particle effect is optional: a missing resource skips it without aborting the
 		// attack.
 		UnityEngine.Object leaderParticlePrefab = Resources.Load("Particles/SmashParticleLeader");
 		if (leaderParticlePrefab)
 		{
-			GameObject leaderParticles = UnityEngine.Object.Instantiate(leaderParticlePrefab, lyj.transform.position, Quaternion.identity) as GameObject;
+			GameObject leaderParticles = UnityEngine.Object.Instantiate(leaderParticlePrefab, leaderObject.transform.position, Quaternion.identity) as GameObject;
 			if (leaderParticles)
 			{
 				if (target)
@@ -59,13 +59,13 @@ public class Smash : TalentEffectBase
 		}
 		// Weapon particles attach to this forearm bone; if the rig lacks it the special attack is
 		// ended here so the leader does not stay stuck in it.
-		Transform hand = lyj.transform.FindChild("Bip02/Bip02 Spine/Bip02 Spine1/Bip02 R UpperArm/Bip02 R Forearm");
+		Transform hand = leaderObject.transform.FindChild("Bip02/Bip02 Spine/Bip02 Spine1/Bip02 R UpperArm/Bip02 R Forearm");
 		if (hand == null)
 		{
 			Debug.LogError("Can't find hand of a leader");
-			if (lyk)
+			if (leaderSquadMember)
 			{
-				lyk.StopSpecialAttack();
+				leaderSquadMember.StopSpecialAttack();
 			}
 			handMissing = true;
 		}
@@ -107,9 +107,9 @@ public class Smash : TalentEffectBase
 				building.Takehit(leaderValues.finalDamage, null, eWeaponTypes.NONE, false);
 			}
 		}
-		if (lyk)
+		if (leaderSquadMember)
 		{
-			lyk.StopSpecialAttack();
+			leaderSquadMember.StopSpecialAttack();
 		}
 	}
 }

@@ -9,7 +9,7 @@ public class Spawner : MonoBehaviour
 {
     bool alreadySpawnedLeader = false;
     SquadBuilder builder;
-    Dictionary<UnitTypes, int> unitCountDict = new Dictionary<UnitTypes, int>(default(UnitTypesComparer));
+    Dictionary<UnitTypes, int> unitCountDict = new Dictionary<UnitTypes, int>(default(UnitTypeComparer));
 
     public static event System.Action onLeaderSpawned;
 

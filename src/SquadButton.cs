@@ -21,7 +21,7 @@ public class SquadButton : UIDragDropItem
 	/// <summary>
 	/// One icon per unit type with a count, so repeated types show as "xN" instead of extra icons.
 	/// </summary>
-	private Dictionary<UnitTypes, UnitInfo> m_UnitMembers = new Dictionary<UnitTypes, UnitInfo>(UnitTypesComparer.Instance);
+	private Dictionary<UnitTypes, UnitInfo> m_UnitMembers = new Dictionary<UnitTypes, UnitInfo>(UnitTypeComparer.Instance);
 	private SquadButton m_DragDropReplacement;
 
 	protected override void Awake()

@@ -29,8 +29,8 @@ public static class TenjinWrapper
 		instance.Connect();
 	}
 
-	/// <summary>A PvE camp attacked for the first time; the event name carries the camp's position.</summary>
-	public static void SendEventPVE(int battlePosition)
+	/// <summary>A PvE camp attacked for the first time; the event name carries the camp's map code.</summary>
+	public static void SendEventPVE(string battlePosition)
 	{
 		SendEvent("pve_battle_" + battlePosition);
 	}

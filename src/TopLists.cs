@@ -573,12 +573,12 @@ public class TopLists : BaseTribePanel {
 	bool PayBrowseEnergy() {
 		// Energy is checked before anything is deducted. The dialog is given the shortfall, for
 		// example 3 when the cost is 5 and the player has 2.
-		if (GameManager.Instance.LocalPlayerRumAmount() < GameManager.Instance.topListBrowsePriceRum()) {
-			int num = GameManager.Instance.topListBrowsePriceRum() - GameManager.Instance.LocalPlayerRumAmount();
+		if (GameManager.Instance.LocalPlayerRumAmount() < GameManager.Instance.topListBrowsePriceRum) {
+			int num = GameManager.Instance.topListBrowsePriceRum - GameManager.Instance.LocalPlayerRumAmount();
 			GUIManager.Instance.ShowNotEnoughResourcesDialog(0, num);
 			return false;
 		}
-		GameManager.Instance.RemoveRum(GameManager.Instance.topListBrowsePriceRum());
+		GameManager.Instance.RemoveRum(GameManager.Instance.topListBrowsePriceRum);
 		return true;
 	}
 

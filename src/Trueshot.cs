@@ -16,25 +16,25 @@ public class Trueshot : TalentEffectBase
     /// </summary>
     public override void ActualAction( GameObject skilledUnit , Vector3 location , LeaderTalentValues ltv )
     {
-        this.activator = skilledUnit;
+        this.leaderObject = skilledUnit;
         this.talentValues = ltv;
 
-        if( !IsActivatorValid() )
+        if( !IsLeaderValid() )
         {
-            if( activatorActions )
+            if( leaderSquadMember )
             {
-                activatorActions.StopSpecialAttack( );
+                leaderSquadMember.StopSpecialAttack( );
             }
 
             return;
         }
 
-        Squad.TargetObjective target = activatorActions.GetSquad().GetTarget();
+        Squad.TargetObjective target = leaderSquadMember.GetSquad().GetTarget();
 
         // Check that we have a valid target
         if( target == null || target.IsValid == false )
         {
-            activatorActions.StopSpecialAttack( );
+            leaderSquadMember.StopSpecialAttack( );
 
             return;
         }
@@ -54,13 +54,13 @@ public class Trueshot : TalentEffectBase
     /// </summary>
     private IEnumerator DoShoot()
     {
-        SquadMemberAI squadMemberAI = activator.GetComponent<SquadMemberAI>();
+        SquadMemberAI squadMemberAI = leaderObject.GetComponent<SquadMemberAI>();
 
         if( squadMemberAI == null )
         {
-            if( activatorActions )
+            if( leaderSquadMember )
             {
-                activatorActions.StopSpecialAttack( );
+                leaderSquadMember.StopSpecialAttack( );
             }
             
             yield break;
@@ -71,9 +71,9 @@ public class Trueshot : TalentEffectBase
         // Check that we have a valid target
         if( target == null || target.IsValid == false )
         {
-            if( activatorActions )
+            if( leaderSquadMember )
             {
-                activatorActions.StopSpecialAttack( );
+                leaderSquadMember.StopSpecialAttack( );
             }
             
             yield break;
@@ -106,7 +106,7 @@ public class Trueshot : TalentEffectBase
 
             if( hitMePrefab )
             {
-                GameObject hitMeObj = Instantiate( hitMePrefab , activator.transform.position , Quaternion.identity ) as GameObject;
+                GameObject hitMeObj = Instantiate( hitMePrefab , leaderObject.transform.position , Quaternion.identity ) as GameObject;
 
                 if( hitMeObj )
                 {
@@ -136,15 +136,15 @@ public class Trueshot : TalentEffectBase
 
                 if( building )
                 {
-                    building.Takehit( talentValues.finalDamage );
+                    building.Takehit( talentValues.finalDamage , null );
                 }
             }
         }
         
         // Also reached when the target transform is null, in which case no damage is dealt.
-        if( activatorActions )
+        if( leaderSquadMember )
         {
-            activatorActions.StopSpecialAttack( );
+            leaderSquadMember.StopSpecialAttack( );
         }
     }
 }

@@ -66,7 +66,7 @@ public class UnitManager : MonoBehaviour
 		}
 	}
 
-	private Dictionary<UnitTypes, Dictionary<UpgradeType, Dictionary<int, UpgradeStat>>> mUpgradeStats = new Dictionary<UnitTypes, Dictionary<UpgradeType, Dictionary<int, UpgradeStat>>>(UnitTypesEqualityComparer.Default);
+	private Dictionary<UnitTypes, Dictionary<UpgradeType, Dictionary<int, UpgradeStat>>> mUpgradeStats = new Dictionary<UnitTypes, Dictionary<UpgradeType, Dictionary<int, UpgradeStat>>>(UnitTypeComparer.Instance);
 	public Dictionary<UnitTypes, Dictionary<UpgradeType, Dictionary<int, UpgradeStat>>> UpgradeStats
 	{
 		get
@@ -79,7 +79,7 @@ public class UnitManager : MonoBehaviour
 		}
 	}
 
-	private Dictionary<UnitTypes, Dictionary<UpgradeType, int>> mUnitUpgrades = new Dictionary<UnitTypes, Dictionary<UpgradeType, int>>(UnitTypesEqualityComparer.Default);
+	private Dictionary<UnitTypes, Dictionary<UpgradeType, int>> mUnitUpgrades = new Dictionary<UnitTypes, Dictionary<UpgradeType, int>>(UnitTypeComparer.Instance);
 
 	private List<UnitUpgrade> mUnitUpgradesUpgrading = new List<UnitUpgrade>();
 
@@ -91,7 +91,7 @@ public class UnitManager : MonoBehaviour
 
 	private Dictionary<UnitTypes, UnitStat> mUnitStats;
 
-	internal Dictionary<UnitTypes, ObscuredInt> mUnitData = new Dictionary<UnitTypes, ObscuredInt>(UnitTypesEqualityComparer.Default);
+	internal Dictionary<UnitTypes, ObscuredInt> mUnitData = new Dictionary<UnitTypes, ObscuredInt>(UnitTypeComparer.Instance);
 
 	private bool mUnitDataInvalidated = true;
 	private int mCachedTotalPopulation;
@@ -202,7 +202,7 @@ public class UnitManager : MonoBehaviour
 			return;
 		}
 
-		mUnitStats = new Dictionary<UnitTypes, UnitStat>(UnitTypesEqualityComparer.Default);
+		mUnitStats = new Dictionary<UnitTypes, UnitStat>(UnitTypeComparer.Instance);
 
 		ResourceManager.Preload("Units/Defensive/Defensive_Basic_Melee");
 		ResourceManager.Preload("Units/Defensive/Defensive_Basic_Ranged");
@@ -330,7 +330,7 @@ public class UnitManager : MonoBehaviour
 					UpgradeType upgradeType = upgradeTypes[k];
 					if (!mUpgradeStats.ContainsKey(unitType))
 					{
-						mUpgradeStats.Add(unitType, new Dictionary<UpgradeType, Dictionary<int, UpgradeStat>>(UpgradeTypeEqualityComparer.Default));
+						mUpgradeStats.Add(unitType, new Dictionary<UpgradeType, Dictionary<int, UpgradeStat>>(UpgradeTypeComparer.Instance));
 					}
 					if (!mUpgradeStats[unitType].ContainsKey(upgradeType))
 					{
@@ -720,7 +720,7 @@ public class UnitManager : MonoBehaviour
 			Dictionary<UpgradeType, int> unitLevels;
 			if (!mUnitUpgrades.TryGetValue(unitType, out unitLevels))
 			{
-				unitLevels = new Dictionary<UpgradeType, int>(UpgradeTypeEqualityComparer.Default);
+				unitLevels = new Dictionary<UpgradeType, int>(UpgradeTypeComparer.Instance);
 				unitLevels.Add(upgradeType, level);
 				mUnitUpgrades.Add(unitType, unitLevels);
 			}
@@ -735,7 +735,7 @@ public class UnitManager : MonoBehaviour
 		Dictionary<UpgradeType, int> scallywagLevels;
 		if (!mUnitUpgrades.TryGetValue(UnitTypes.SCALLYWAG, out scallywagLevels))
 		{
-			scallywagLevels = new Dictionary<UpgradeType, int>(UpgradeTypeEqualityComparer.Default);
+			scallywagLevels = new Dictionary<UpgradeType, int>(UpgradeTypeComparer.Instance);
 			scallywagLevels.Add(UpgradeType.Level, 1);
 			mUnitUpgrades.Add(UnitTypes.SCALLYWAG, scallywagLevels);
 			AddUpgrade(UnitTypes.SCALLYWAG, UpgradeType.Level, 1);
@@ -2872,7 +2872,7 @@ public class UnitManager : MonoBehaviour
 
 		if (mEnemyUpgrades == null)
 		{
-			mEnemyUpgrades = new Dictionary<UnitTypes, Dictionary<UpgradeType, int>>(UnitTypesEqualityComparer.Default);
+			mEnemyUpgrades = new Dictionary<UnitTypes, Dictionary<UpgradeType, int>>(UnitTypeComparer.Instance);
 		}
 		mEnemyUpgrades.Clear();
 
@@ -2917,7 +2917,7 @@ public class UnitManager : MonoBehaviour
 			int level = (int)message["level"].n;
 			if (!mEnemyUpgrades.ContainsKey(unitType))
 			{
-				mEnemyUpgrades.Add(unitType, new Dictionary<UpgradeType, int>(UpgradeTypeEqualityComparer.Default));
+				mEnemyUpgrades.Add(unitType, new Dictionary<UpgradeType, int>(UpgradeTypeComparer.Instance));
 			}
 			mEnemyUpgrades[unitType][upgradeType] = level;
 		}

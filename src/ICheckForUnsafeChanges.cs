@@ -1,0 +1,6 @@
+/// <summary>
+/// Implemented by editor helper components whose settings change many objects at once.
+/// </summary>
+public interface ICheckForUnsafeChanges
+{
+}
