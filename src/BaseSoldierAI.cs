@@ -1037,8 +1037,8 @@ public partial class BaseSoldierAI : MonoBehaviour
             {
                 continue;
             }
-            // Defensive units ignore units that are themselves in the defensive state.
-            if (isDefensiveUnit && unit.GetCurrentState() == SquadMemberState.DEFENSIVE)
+            // Defensive units ignore defensive units waiting for a target (their Idle state).
+            if (isDefensiveUnit && unit.isDefensiveUnit && unit.GetCurrentState() == SquadMemberAI.States.Idle)
             {
                 continue;
             }

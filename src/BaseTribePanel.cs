@@ -21,7 +21,9 @@ public class BaseTribePanel : MonoBehaviour {
 		LightGreen,
 		Orange,
 		Silver,
-		Cyan
+		Cyan,
+		Gold,
+		Ivory
 	}
 	
 	/// <summary>
@@ -113,6 +115,8 @@ public class BaseTribePanel : MonoBehaviour {
 		case EmblemColor.Orange:return new Color(1f, 0.62352943f, 0.09803922f);
 		case EmblemColor.Silver:return new Color(0.91764706f,0.8745098f,0.8745098f);
 		case EmblemColor.Cyan:return new Color(0.38431373f,0.9411765f,0.8627451f);
+		case EmblemColor.Gold:return new Color(1f, 0.84313726f, 0f);
+		case EmblemColor.Ivory:return new Color(1f, 1f, 0.9411765f);
 		// Values outside the enum fall back to white.
 		default: return Color.white;
 		}
@@ -181,7 +185,7 @@ public class BaseTribePanel : MonoBehaviour {
 	/// <summary>
 	/// Sends a promote request for the given player.
 	/// </summary>
-	protected virtual void promoteMember( string playerID, string endpoint, Action<string> callback)
+	protected internal virtual void promoteMember( string playerID, string endpoint, Action<string> callback)
 	{
 		JSONObject promotetribe = new JSONObject(JSONObject.Type.OBJECT);
 		promotetribe.AddField("action","promote");
@@ -193,7 +197,7 @@ public class BaseTribePanel : MonoBehaviour {
 	/// <summary>
 	/// Sends a demote request for the given player.
 	/// </summary>
-	protected virtual void demoteMember( string playerID, string endpoint, Action<string> callback){
+	protected internal virtual void demoteMember( string playerID, string endpoint, Action<string> callback){
 		JSONObject promotetribe = new JSONObject(JSONObject.Type.OBJECT);
 		promotetribe.AddField("action","demote");
 		promotetribe.AddField("playerid", playerID);
@@ -204,7 +208,7 @@ public class BaseTribePanel : MonoBehaviour {
 	/// <summary>
 	/// Sends a kick request for the given player and drops the cached entries.
 	/// </summary>
-	protected virtual void kickMember ( string playerID, string endpoint, Action<string> callback){
+	protected internal virtual void kickMember ( string playerID, string endpoint, Action<string> callback){
 		JSONObject promotetribe = new JSONObject(JSONObject.Type.OBJECT);
 		// Kicks are sent as the "leave" action, with the acting player recorded as "kicker".
 		promotetribe.AddField("action","leave");
@@ -228,6 +232,204 @@ public class BaseTribePanel : MonoBehaviour {
 
 	protected virtual void OnCustomByName( GameObject sender ){
 	}
+	
+	#region Panel steps
+	// The steps below are what the rows and buttons of the lounge (TribeApplicationPanel,
+	// GangApplicationItem, RefreshOnEnable, InviteMessage, the member buttons) ask of the panel they
+	// sit in. Each panel overrides the steps it shows. The same row serves panels that name a step
+	// differently (GangProfile accepts an application, GangSearch approves it, Tribes accepts the
+	// member), so a step that a panel leaves alone goes on to the next name of the same step.
+
+	/// <summary>
+	/// Shows the given tribe in the panel.
+	/// </summary>
+	internal virtual void LoadTribeIntoMe( string tribeId ){
+	}
+
+	/// <summary>
+	/// Fetches the tribe again. When it is the player's own tribe, its emblem, name and the player's
+	/// role are kept as the player's tribe info. With refresh the cached copy is not used.
+	/// </summary>
+	internal virtual void UpdateMembers( string tribeId, bool refresh ){
+		if( string.IsNullOrEmpty( tribeId ) || !NetworkManager.Instance )
+			return;
+		NetworkManager.Instance.BeginNetworkRequest( new TribeRequest( tribeId, !refresh, delegate( string result ){
+			if( result == null || result == "offline" || result == string.Empty || GameManager.Instance == null )
+				return;
+			JSONObject tribe = new JSONObject( result );
+			if( getProperty( tribe, "_id" ) == GameManager.Instance.getTribeId() ){
+				GameManager.Instance.LocalPlayerData.SetTribe( new TribeBasicInfo( tribe ) );
+				if( GameManager.tribePlayerListUpdated != null )
+					GameManager.tribePlayerListUpdated();
+			}
+		}));
+	}
+
+	/// <summary>
+	/// Joins or leaves the given tribe, depending on whether the player is in it.
+	/// </summary>
+	internal virtual void EnrollOrLeaveTribe( string requestedTribeId ){
+	}
+
+	/// <summary>
+	/// Joins, applies to or leaves the given tribe.
+	/// </summary>
+	internal virtual void JoinTribe( string myTribeId ){
+	}
+
+	/// <summary>
+	/// Applies to the given tribe, or leaves it when it is the player's own.
+	/// </summary>
+	internal virtual void OnApplyToTribe( string tribeId ){
+	}
+
+	/// <summary>
+	/// Shows the details of a tribe.
+	/// </summary>
+	internal virtual void ShowTribeInfo( string tribeId, bool showBackButton ){
+	}
+
+	/// <summary>
+	/// Reloads what the panel shows; go is the part of the panel that became active.
+	/// </summary>
+	internal virtual void OnRefresh( GameObject go ){
+	}
+
+	/// <summary>
+	/// Called when a subpanel (such as the invite message) is left.
+	/// </summary>
+	internal virtual void ExitSubpanel( GameObject button ){
+	}
+
+	/// <summary>
+	/// Fills the panel with the details of the given player.
+	/// </summary>
+	internal virtual void PopulateWithPlayerDetails( string playerId ){
+	}
+
+	/// <summary>
+	/// Entry point of panels that open on a player id.
+	/// </summary>
+	protected virtual void LeaveClicked( string id ){
+	}
+
+	/// <summary>
+	/// Opens the profile of a player.
+	/// </summary>
+	internal virtual void ShowPlayerProfile( string playerId ){
+		ShowPlayerInfo( playerId );
+	}
+
+	internal virtual void ShowPlayerInfo( string id ){
+		OpenPlayerProfile( id );
+	}
+
+	internal virtual void OpenPlayerProfile( string playerId ){
+		GUIManager.Instance.ShowProfile( playerId, PanelContainer.ContainerID.PLAYERPROFILE );
+	}
+
+	/// <summary>
+	/// Accepts a player's application to the tribe; item is the row that showed it.
+	/// </summary>
+	internal virtual void AcceptApplication( string playerId, GameObject item ){
+		ApproveApplication( playerId, item );
+	}
+
+	internal virtual void ApproveApplication( string playerId, GameObject button ){
+		OnAcceptMember( playerId, button );
+	}
+
+	/// <summary>
+	/// Without a panel of its own, the applicant joins the player's tribe.
+	/// </summary>
+	internal virtual void OnAcceptMember( string newMemberId, GameObject go ){
+		JSONObject accept = new JSONObject(JSONObject.Type.OBJECT);
+		accept.AddField("action", "acceptjoin");
+		accept.AddField("playerid", newMemberId);
+		NetworkManager.Instance.BeginNetworkRequest( new OutboundTribeRequest( GameManager.Instance.getTribeId(), new Hashtable{ {"data", accept.Print(false)} }, null, false ));
+	}
+
+	/// <summary>
+	/// Rejects a player's application to the tribe; item is the row that showed it.
+	/// </summary>
+	internal virtual void RejectApplicant( string playerId, GameObject item ){
+		DeclineApplication( playerId, item );
+	}
+
+	internal virtual void DeclineApplication( string playerId, GameObject go ){
+		OnRejectMember( playerId, go );
+	}
+
+	/// <summary>
+	/// The panels call this before they send the rejection: one application fewer waits for an
+	/// answer.
+	/// </summary>
+	internal virtual void OnRejectMember( string rejectedPlayerId, GameObject go ){
+		if( GameManager.Instance != null && GameManager.Instance.WaitingNewMembers > 0 )
+			GameManager.Instance.SetTribeRequestNumber( GameManager.Instance.WaitingNewMembers - 1 );
+	}
+
+	/// <summary>
+	/// Takes back the player's own application; item is the row that showed it.
+	/// </summary>
+	internal virtual void RemoveApplication( string playerId, GameObject go ){
+		OnRemoveMember( playerId, go );
+	}
+
+	internal virtual void OnRemoveMember( string rejectedPlayerId, GameObject go ){
+		RejectApplication( rejectedPlayerId, go );
+	}
+
+	/// <summary>
+	/// Drops an application row of the shown tribe.
+	/// </summary>
+	internal virtual void RejectApplication( string playerId, GameObject item ){
+		RemovedForeignTribeInfoWidget( playerId, item );
+	}
+
+	/// <summary>
+	/// Takes the player's application to the given tribe back.
+	/// </summary>
+	internal virtual void RejectApplication( string playerId, string tribeId, GameObject item ){
+		JSONObject reject = new JSONObject(JSONObject.Type.OBJECT);
+		reject.AddField("action", "rejectjoin");
+		reject.AddField("playerid", playerId);
+		NetworkManager.Instance.BeginNetworkRequest( new OutboundTribeRequest( tribeId, new Hashtable{ {"data", reject.Print(false)} }, null, false ));
+	}
+
+	/// <summary>
+	/// Accepts the invitation of a tribe; item is the row that showed it.
+	/// </summary>
+	internal virtual void AcceptInvitation( string playerId, GameObject item ){
+		CreateForeignTribeInfoWidget( playerId, item );
+	}
+
+	/// <summary>
+	/// Joins the given tribe that invited the player.
+	/// </summary>
+	internal virtual void AcceptInvitation( string playerId, string tribeId, GameObject item ){
+		JSONObject accept = new JSONObject(JSONObject.Type.OBJECT);
+		accept.AddField("action", "acceptjoin");
+		accept.AddField("playerid", playerId);
+		NetworkManager.Instance.BeginNetworkRequest( new OutboundTribeRequest( tribeId, new Hashtable{ {"data", accept.Print(false)} }, null, false ));
+	}
+
+	/// <summary>
+	/// Declines the invitation of a tribe; item is the row that showed it.
+	/// </summary>
+	internal virtual void DeclineInvitation( string playerId, GameObject item ){
+		RejectForeignTribeInfoWidget( playerId, item );
+	}
+
+	internal virtual void CreateForeignTribeInfoWidget( string _tribeID, GameObject WidgetToChange ){
+	}
+
+	internal virtual void RejectForeignTribeInfoWidget( string _tribeID, GameObject WidgetToChange ){
+	}
+
+	internal virtual void RemovedForeignTribeInfoWidget( string _tribeID, GameObject WidgetToChange ){
+	}
+	#endregion
 	
 	/// <summary>
 	/// This is a helper; used during parsing to skip writing out if missing fields

@@ -758,7 +758,7 @@ public class BattleCardButton : MonoBehaviour
 			}
 			else if (HUDPanel.instance)
 			{
-				HUDPanel.instance.PlayAnimation(itemButton.ReadyAnimationName);
+				GUIManager.Instance.PlayHudAnimation(itemButton.ReadyAnimationName);
 			}
 		}
 		canActivate = true;

@@ -21,7 +21,7 @@ public class BottleOfGrog : PlaceableItem
 	{
 		if (!ReplayManager.Instance.IsReplaying())
 		{
-			MissionManager.Instance.CMDchangeMissionParameter(PowerupType.BottleOfGrog, 1);
+			MissionManager.Instance.UseConsumable(PowerupType.BottleOfGrog, 1);
 		}
 		// Abs keeps the heal rate non-negative even if the stored count is negative.
 		stacksToUse = Mathf.Abs(UnitManager.Instance.GetUnitConsumablePower_STUN(PowerupType.BottleOfGrog));

@@ -1,5 +1,13 @@
 public partial class BuildLeaderLoungeDailyMission : BaseQuest
 {
+    public BuildLeaderLoungeDailyMission()
+    {
+    }
+
+    public BuildLeaderLoungeDailyMission(BaseQuest other) : base(other)
+    {
+    }
+
     public override bool Completed()
     {
         return BuildingManager.Instance.GetBuildingLevel(eBuildingType.LEADERS_LOUNGE) > 0;

@@ -157,22 +157,25 @@ public class Building : MonoBehaviour
 	public Transform centerAnchor;
 
 	public float rotationOffset;
+	/// <summary>
+	/// Turn of the level model around the building's up axis, in degrees.
+	/// </summary>
 	public float levelRotation;
 
 	public bool buildable = true;
 	public bool canMove = true;
 
-	public string constructionSound = "construction";
+	public string constructionSound = string.Empty;
 	public GameObject ConstructionFinishedEffect;
 
-	public string animTraining = "Training";
+	public string animTraining = string.Empty;
 	public bool AllowAnimationCulling = true;
 	public bool bPlayRandomAnimations = true;
 
 	/// <summary>
 	/// Height above the pivot where the bars of the building are shown.
 	/// </summary>
-	public float barHeight = 4f;
+	public float barHeight = 3.5f;
 
 	#endregion
 
@@ -330,8 +333,8 @@ public class Building : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The collider units aim at: the one named "AiCollider" in the level model, or the building's
-	/// own collider.
+	/// The collider units aim at: the collider of the level model, or the building's own collider
+	/// while there is no model.
 	/// </summary>
 	public Collider AiCollider
 	{
@@ -435,10 +438,6 @@ public class Building : MonoBehaviour
 
 	public virtual void Start()
 	{
-		if (levelRotation != 0f)
-		{
-			cachedTransform.rotation = Quaternion.Euler(0f, levelRotation, 0f) * cachedTransform.rotation;
-		}
 		SwitchModel(level);
 		InitConstructionVisualizerPlane();
 		if (m_bUpgrading && buildingClass != eBuildingClass.WALL)
@@ -551,18 +550,9 @@ public class Building : MonoBehaviour
 		Transform modelTransform = model.transform;
 		modelTransform.parent = cachedTransform;
 		modelTransform.localPosition = Vector3.zero;
-		modelTransform.localRotation = Quaternion.identity;
+		modelTransform.localRotation = Quaternion.Euler(0f, levelRotation, 0f);
 
-		aiCollider = null;
-		Collider[] colliders = model.GetComponentsInChildren<Collider>(true);
-		for (int i = 0; i < colliders.Length; i++)
-		{
-			if (colliders[i].name == "AiCollider")
-			{
-				aiCollider = colliders[i];
-				break;
-			}
-		}
+		aiCollider = model.GetComponentInChildren<Collider>();
 
 		levelAnimation = model.GetComponentInChildren<Animation>();
 		if (levelAnimation != null)
@@ -874,12 +864,11 @@ public class Building : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The buildings of an evil pirate camp are enemies that belong to no player.
+	/// The buildings of an evil pirate camp are enemies to every player.
 	/// </summary>
 	public void SetEvil()
 	{
 		SetEnemy();
-		IsControlled = false;
 	}
 
 	public void SetFriend()
@@ -1639,10 +1628,6 @@ public class Building : MonoBehaviour
 		SetTrainingBarVisible(false);
 		SetRaidMissionBarVisible(false);
 		menu.Init(this);
-		if (AudioManager.sharedInstance != null)
-		{
-			AudioManager.sharedInstance.PlaySound("radial_menu_open", true);
-		}
 	}
 
 	/// <summary>
@@ -1690,17 +1675,13 @@ public class Building : MonoBehaviour
 
 	#region Combat
 
-	public virtual bool Attackable(bool ignoreWalls = false)
+	/// <summary>
+	/// Every standing building can be attacked; buildings that are never targets say no whatever
+	/// the caller forces.
+	/// </summary>
+	public virtual bool Attackable(bool forceAttackAllBuildings = false)
 	{
-		if (Destroyed || Hitpoints <= 0)
-		{
-			return false;
-		}
-		if (!ignoreWalls && buildingClass == eBuildingClass.WALL && IsControlled)
-		{
-			return false;
-		}
-		return true;
+		return !Destroyed && Hitpoints > 0;
 	}
 
 	public virtual bool IsDefensiveTrap()

@@ -795,7 +795,7 @@ public partial class BuildingManager : MonoBehaviour
 
         eBuildingType type = building.BuildingType;
 
-        if (!TutorialsManager.Instance.CanBuildBuilding(type, level))
+        if (!TutorialsManager.Instance.AllowConstruction(type, level))
         {
             if (translate)
             {
@@ -1035,7 +1035,7 @@ public partial class BuildingManager : MonoBehaviour
 
     public bool CanUpgradeToLevel(eBuildingType type, int level)
     {
-        if (!TutorialsManager.Instance.CanBuildBuilding(type, level))
+        if (!TutorialsManager.Instance.AllowConstruction(type, level))
             return false;
 
         List<BuildingRequirement> requirements = buildings.GetBuildingRequirements(type, level);

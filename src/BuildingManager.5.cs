@@ -568,7 +568,7 @@ public partial class BuildingManager : MonoBehaviour
         int required = level;
         // Only missions whose required raid camp level equals this level count; null entries are
         // ignored.
-        int count = MissionManager.Instance.RaidCampMissions.Where(m => m != null && m.RequiredRaidCampLevel == required).Count();
+        int count = MissionManager.Instance.RaidCampMissions.Where(m => m != null && m.LevelRequirement == required).Count();
         // However many missions unlock, a single notice item is added.
         if (count > 0)
         {
@@ -754,7 +754,7 @@ public partial class BuildingManager : MonoBehaviour
     public string GetDisabledReason(eBuildingType type)
     {
         // Not available yet
-        if (!TutorialsManager.Instance.IsBuildingUnlocked(type, 0)) return Language.Get("BUILDING_NOT_AVAILABLE", "Sheet1");
+        if (!TutorialsManager.Instance.AllowConstruction(type, 0)) return Language.Get("BUILDING_NOT_AVAILABLE", "Sheet1");
 
         // Unknown building
         if (buildings.GetBuildingByType(type) == null) return string.Empty;

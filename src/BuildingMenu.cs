@@ -231,7 +231,7 @@ public class BuildingMenu : MonoBehaviour
 		
             bool userCanAffordBuilding = BuildingManager.Instance.CanBuild(building.BuildingType, 0);
 
-            if (!TutorialsManager.Instance.IsBuildingUnlocked(building.BuildingType, 1))
+            if (!TutorialsManager.Instance.AllowConstruction(building.BuildingType, 1))
             {
                 continue;
             }

@@ -1,5 +1,13 @@
 public partial class CollectChestDailyMission : BaseQuest
 {
+    public CollectChestDailyMission()
+    {
+    }
+
+    public CollectChestDailyMission(BaseQuest other) : base(other)
+    {
+    }
+
     public override bool Completed()
 	{
 		if (Progress >= 1)

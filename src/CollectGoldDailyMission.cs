@@ -1,5 +1,13 @@
 public partial class CollectGoldDailyMission : BaseQuest
 {
+    public CollectGoldDailyMission()
+    {
+    }
+
+    public CollectGoldDailyMission(BaseQuest other) : base(other)
+    {
+    }
+
     public override bool Completed()
     {
         if (_progress >= Rarity._requirement)

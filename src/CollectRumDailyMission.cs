@@ -1,5 +1,13 @@
 public partial class CollectRumDailyMission : BaseQuest
 {
+	public CollectRumDailyMission()
+	{
+	}
+
+	public CollectRumDailyMission(BaseQuest other) : base(other)
+	{
+	}
+
 	/// <summary>
 	/// A quest counting rum collected toward the rarity's requirement.
 	/// </summary>

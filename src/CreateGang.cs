@@ -259,11 +259,11 @@ public class CreateGang : BaseTribePanel
 
 						if (jsonObject.HasField("name"))
 						{
-							bannerNameText.text = ParseKey(jsonObject, "name");
+							bannerNameText.text = getProperty(jsonObject, "name");
 						}
 						if (jsonObject.HasField("description"))
 						{
-							description = NetworkManager.UnEscapeUrl(ParseKey(jsonObject, "description"));
+							description = NetworkManager.UnEscapeUrl(getProperty(jsonObject, "description"));
 							description = NetworkManager.RemoveEmoji(description, "@");
 
 
@@ -554,7 +554,7 @@ public class CreateGang : BaseTribePanel
 					string tribeID = resultJson["tribe"].str;
 					GameManager.Instance.setTribeId(tribeID);
 
-					UpdateAfterServerResponce(tribeID, false);
+					UpdateMembers(tribeID, false);
 
 					EventManager.Instance.AddEvent(PirateEventCreator.GangAction(PirateEventCreator.GangActionType.Create, tribeID));
 				}

@@ -9,7 +9,7 @@ public class DeclineJoin : MonoBehaviour {
     /// </summary>
     private void OnClick() {
         if (ParentPanel) {
-            ParentPanel.DeclineTribeInvite(PlayerId);
+            ParentPanel.RejectApplication(PlayerId, null);
         }
     }
 }

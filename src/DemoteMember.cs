@@ -12,6 +12,11 @@ public class DemoteMember : MonoBehaviour {
     internal string MjPlayerID;
     internal string PlayerName;
     internal System.Action DemoteAction;
+    internal string TribeId;
+    /// <summary>
+    /// The role the player is put down to.
+    /// </summary>
+    internal string LowerRole;
 
     private void OnClick()
     {
@@ -27,7 +32,7 @@ public class DemoteMember : MonoBehaviour {
 
     public void OKClicked(OkDialog dialog)
     {
-        ParentPanel.PromoteDemotePlayerTribe(PlayerID, MjPlayerID, OKDemoteCallback);
+        ParentPanel.demoteMember(PlayerID, "/tribes/" + TribeId, OKDemoteCallback);
         // Hidden right away so it cannot be clicked again while the request is pending.
         NGUITools.SetActive(this.gameObject, false);
     }

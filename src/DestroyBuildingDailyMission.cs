@@ -2,6 +2,14 @@ using UnityEngine;
 
 public partial class DestroyBuildingDailyMission : BaseQuest
 {
+    public DestroyBuildingDailyMission()
+    {
+    }
+
+    public DestroyBuildingDailyMission(BaseQuest other) : base(other)
+    {
+    }
+
     public override bool Completed()
     {
         // Done once progress reaches the rarity's requirement; overshooting still counts.

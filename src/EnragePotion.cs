@@ -16,7 +16,7 @@ public class EnragePotion : PlaceableItem {
 
 		// Mission progress is counted only outside replays.
 		if (!ReplayManager.Instance.IsReplaying()) {
-			MissionManager.Instance.CollectPowerups(PowerupType.EnragePotion, 1);
+			MissionManager.Instance.UseConsumable(PowerupType.EnragePotion, 1);
 		}
 
 		// calculate effects

@@ -1,5 +1,4 @@
 using System;
-using Multiplayer;
 using UnityEngine;
 
 public class EventPickup : Pickup

@@ -105,7 +105,7 @@ public class FTUE_End : TutorialBase
 		{
 			BuildingManager.Instance.CreateDefaultBuilding(eBuildingType.BLACKSMITH);
 		}
-		NextStepDelay();
+		NextStepDelay(1f);
 	}
 
 	public override void OnComplete()
@@ -208,7 +208,7 @@ public class FTUE_End : TutorialBase
 		HUDElement.HideAllHudButtons();
 		HUDElement.ShowElement(eHUDElement.ALL, false);
 		PirateEventCreator.RecordFTUE("86 - Collect reward dialog end");
-		NextStepDelay();
+		NextStepDelay(1f);
 		AdvanceStep();
 	}
 

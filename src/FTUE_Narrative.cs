@@ -422,7 +422,7 @@ public class FTUE_Narrative : TutorialBase
 				continue;
 			}
 			
-			GameObject g = TutorialsManager.Instance.SpawnPrefab(p, spawnPosition);
+			GameObject g = TutorialsManager.Instance.PlayFoamAnimationsAtPosition(p, spawnPosition);
 			
 			if (g == null)
 			{

@@ -297,7 +297,7 @@ public partial class GameManager : MonoBehaviour
 	{
 		// Intros play only in the player's stronghold with no tutorial running, no loading screen, and no
 		// in-game window, account dialog, production screen, radial menu or reward panel open.
-		return TutorialsManager.Instance && TutorialsManager.Instance.GetCurrentRunningTutorial() == TutorialType.FIRST_PLAY_NO_TUTORIAL && GUIManager.Instance && !GUIManager.Instance.loadingSreenIsOn && !GUIManager.Instance.AnyInGameWindowVisible && !(SelectAccountDialog.instance) && !(ProductionScreen.instance) && !RadialMenu.current && !RewardPanel.instance && this.CurrentLevel != null && this.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD;
+		return TutorialsManager.Instance && TutorialsManager.Instance.GetCurrentRunningTutorial() == TutorialsManager.Tutorial.NONE && GUIManager.Instance && !GUIManager.Instance.loadingSreenIsOn && !GUIManager.Instance.AnyInGameWindowVisible && !(SelectAccountDialog.instance) && !(ProductionScreen.instance) && !RadialMenu.current && !RewardPanel.instance && this.CurrentLevel != null && this.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD;
 	}
 
 	internal bool IsDailyCardGameActive()
@@ -569,7 +569,7 @@ public partial class GameManager : MonoBehaviour
 		// Unsubscribing keeps later config reloads from requesting the store again through this
 		// handler.
 		DatasetLoader.OnFallback -= new Action(this.OnServerConfigReady);
-		eo.anm("store", new Action<string>(this.OnStoreConfigReceived));
+		DatasetLoader.RequestDataset("store", new Action<string>(this.OnStoreConfigReceived));
 	}
 
 	private void OnStoreConfigReceived(string _config_data)

@@ -146,7 +146,7 @@ public class GangApplicationItem : MonoBehaviour
 	{
 		if (_tribePanelBase)
 		{
-			_tribePanelBase.AbortApplyingToCrew(GameManager.Instance.GetPlayerId(), _tribeId, this.gameObject);
+			_tribePanelBase.RejectApplication(GameManager.Instance.GetPlayerId(), _tribeId, this.gameObject);
 		}
 	}
 	
@@ -155,7 +155,7 @@ public class GangApplicationItem : MonoBehaviour
 		if (_tribePanelBase)
 		{
 			// Declining sends no crew id, only the player and this row.
-			_tribePanelBase.DeclineInvitationToCrew(GameManager.Instance.GetPlayerId(), this.gameObject);
+			_tribePanelBase.DeclineInvitation(GameManager.Instance.GetPlayerId(), this.gameObject);
 		}
 	}
 	
@@ -163,7 +163,7 @@ public class GangApplicationItem : MonoBehaviour
 	{
 		if (_tribePanelBase)
 		{
-			_tribePanelBase.AcceptInvitationToCrew(GameManager.Instance.GetPlayerId(), _tribeId, this.gameObject);
+			_tribePanelBase.AcceptInvitation(GameManager.Instance.GetPlayerId(), _tribeId, this.gameObject);
 		}
 	}
 }

@@ -13,7 +13,7 @@ public class GangBombardment : PlaceableItem
 	
 	public override void ActualAction( Vector3 a_position ) 
 	{
-		MissionManager.Instance.AddPowerUpOpportunity( PowerupType.GangBombardment );
+		MissionManager.Instance.UseConsumable( PowerupType.GangBombardment, 1 );
 		
 		hitPos = a_position;
 		

@@ -16,7 +16,7 @@ public class GangBottleOfGrog : PlaceableItem
 
 	public override void ActualAction( Vector3 a_position ) 
 	{
-		MissionManager.Instance.AddPowerUpOpportunity( PowerupType.GangBottleOfGrog );		
+		MissionManager.Instance.UseConsumable( PowerupType.GangBottleOfGrog, 1 );		
 
 		// Abs keeps a negative table value from turning the heal into damage.
 		healTickHeartsAmount = Mathf.Abs( UnitManager.Instance.GetUnitConsumablePower_STUN(PowerupType.GangBottleOfGrog) );

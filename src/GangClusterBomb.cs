@@ -24,7 +24,7 @@ public class GangClusterBomb : PlaceableItem
 		// own.
 		clusterBombSplashRange = UnitManager.Instance.GetUnitConsumableRange(PowerupType.GangClusterBombPiece);	
 		
-		MissionManager.Instance.AddPowerUpOpportunity( PowerupType.GangClusterBomb );
+		MissionManager.Instance.UseConsumable( PowerupType.GangClusterBomb, 1 );
 
 		hitPos = a_position;
 		

@@ -437,7 +437,7 @@ public class GangProfile : BaseTribePanel
 		NGUITools.SetActive(tribeListTitle, true);
 		
 		JSONObject tribeEmblemAttr = new JSONObject(TribeEmblemAttr, -2, false, false);
-		enrolledTribeId = GetString(tribeEmblemAttr, "_id");
+		enrolledTribeId = getProperty(tribeEmblemAttr, "_id");
 		int gangType = 0;
 		EmblemColor primaryColor = EmblemColor.Silver;
 		EmblemColor secondaryColor = EmblemColor.Silver;
@@ -474,7 +474,7 @@ public class GangProfile : BaseTribePanel
 		{
 			_notorietyRequirement = (int)tribeEmblemAttr["apply_notority_req"].n;
 		}
-		string tribeName = NetworkManager.UnEscapeUrl(GetString(tribeEmblemAttr, "name"));
+		string tribeName = NetworkManager.UnEscapeUrl(getProperty(tribeEmblemAttr, "name"));
 		// The player's cached gang info is refreshed only when the loaded gang is their own. The
 		// static color, emblem and role properties read from that cache.
 		if (enrolledTribeId == GameManager.Instance.getTribeId())
@@ -486,7 +486,7 @@ public class GangProfile : BaseTribePanel
 			this.GangLogo.SetLogo(primaryColor, secondaryColor, emblem, tribeName);
 			this.GangLogo.SetActive(true);
 		}
-		string tribeDescription = NetworkManager.UnEscapeUrl(GetString(tribeEmblemAttr, "description"));
+		string tribeDescription = NetworkManager.UnEscapeUrl(getProperty(tribeEmblemAttr, "description"));
 		
 		tribeDescription = NetworkManager.RemoveEmoji(tribeDescription, "@");
 		if (clanDescription)
@@ -508,11 +508,11 @@ public class GangProfile : BaseTribePanel
 				_memberSize = tribeEmblemAttr["members"].list.Count;
 				PlayerData data = default(PlayerData);
 				
-				data.name = GetString(player, "name");
+				data.name = getProperty(player, "name");
 
-				string id = GetString(player, "id");
+				string id = getProperty(player, "id");
 				data.id = id;
-				string role = GetString(player, "role");
+				string role = getProperty(player, "role");
 				data.rank = role;
 				data.applicant = false;
 
@@ -594,9 +594,9 @@ public class GangProfile : BaseTribePanel
 			foreach (JSONObject player in tribeEmblemAttr["applications"].list)
 			{
 				PlayerData data = default(PlayerData);
-				string id = GetString(player, "id");
+				string id = getProperty(player, "id");
 				data.id = id;
-				data.name = GetString(player, "name");
+				data.name = getProperty(player, "name");
 				data.notoriety = GetInt(player, "notoriety");
 				player.GetField(ref data.level, "xplevel");
 				data.applicant = true;
@@ -643,7 +643,7 @@ public class GangProfile : BaseTribePanel
 				submit.TribeId = enrolledTribeId;
 				// The limit is inclusive, so invitations stay enabled at exactly 50 members, while
 				// the status check further down treats 50 as full.
-				submit.SetInvitationEnabled(_memberSize <= 50);
+				submit.OnInvite(_memberSize <= 50);
 				submit.ParentPanel = this;
 			}
 		}
@@ -752,11 +752,11 @@ public class GangProfile : BaseTribePanel
 						{
 							if (player.id == GameManager.Instance.GetPlayerId())
 							{
-								application.ShowOwnApplication();
+								application.OnPlayer();
 							}
 							else
 							{
-								application.SetAcceptEnabled(_memberSize <= 50);
+								application.OnApplication(_memberSize <= 50);
 							}
 						}
 					}

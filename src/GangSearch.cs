@@ -516,13 +516,13 @@ public class GangSearch : BaseTribePanel
 
 						if (member.playerId == GameManager.Instance.GetPlayerId())
 						{
-							script.SetAsOwnApplication();
+							script.OnPlayer();
 						}
 						else
 						{
 							// Member count from the last SetTribeInfo; 50 is the gang size cap
 							// used throughout this panel.
-							script.SetCanApprove(memberCount <= 50);
+							script.OnApplication(memberCount <= 50);
 						}
 					}
 				}
@@ -638,7 +638,7 @@ public class GangSearch : BaseTribePanel
 
 	internal override void ShowPlayerInfo(string id)
 	{
-		GUIManager.Instance.ShowPanel(id, PanelContainer.ContainerID.PLAYERPROFILE);
+		GUIManager.Instance.ShowProfile(id, PanelContainer.ContainerID.PLAYERPROFILE);
 	}
 
 	internal override void DeclineApplication(string playerId, GameObject go)
@@ -875,7 +875,7 @@ public class GangSearch : BaseTribePanel
 			}
 		}
 
-		string tribeId = GetJSONVal(loc, "_id");
+		string tribeId = getProperty(loc, "_id");
 
 		var color = BaseTribePanel.EmblemColor.DarkBlue;
 		var color2 = BaseTribePanel.EmblemColor.LightGreen;
@@ -911,8 +911,8 @@ public class GangSearch : BaseTribePanel
 			notorietyRequirement = (int)loc["apply_notority_req"].n;
 		}
 
-		clanName.text = NetworkManager.UnEscapeUrl(GetJSONVal(loc, "name"));
-		string desc = NetworkManager.UnEscapeUrl(GetJSONVal(loc, "description"));
+		clanName.text = NetworkManager.UnEscapeUrl(getProperty(loc, "name"));
+		string desc = NetworkManager.UnEscapeUrl(getProperty(loc, "description"));
 		desc = NetworkManager.RemoveEmoji(desc, "@");
 		clanDescription.text = desc;
 
@@ -937,11 +937,11 @@ public class GangSearch : BaseTribePanel
 
 				MemberEntry added = new MemberEntry();
 
-				added.name = GetJSONVal(pony, "name");
+				added.name = getProperty(pony, "name");
 
-				string pid = GetJSONVal(pony, "id");
+				string pid = getProperty(pony, "id");
 				added.playerId = pid;
-				string role = GetJSONVal(pony, "role");
+				string role = getProperty(pony, "role");
 
 				if (pid == GameManager.Instance.GetPlayerId())
 				{
@@ -993,7 +993,7 @@ public class GangSearch : BaseTribePanel
 			{
 				MemberEntry added = new MemberEntry();
 
-				string pid = GetJSONVal(pony, "id");
+				string pid = getProperty(pony, "id");
 				// The player's own application is shown only while they have no gang; appliedHere
 				// then blocks the officer list below.
 				if (pid == GameManager.Instance.GetPlayerId()
@@ -1001,7 +1001,7 @@ public class GangSearch : BaseTribePanel
 				{
 					appliedHere = true;
 					added.playerId = pid;
-					added.name = GetJSONVal(pony, "name");
+					added.name = getProperty(pony, "name");
 					added.notoriety = GetInt(pony, "notoriety");
 					pony.GetField(ref added.level, "xplevel");
 					added.isApplication = true;
@@ -1015,7 +1015,7 @@ public class GangSearch : BaseTribePanel
 		if (!appliedHere && tribeId != string.Empty
 			&& tribeId == GameManager.Instance.getTribeId()
 			&& actualRole != BaseTribePanel.TribeRole.MEMBER
-			&& actualRole != BaseTribePanel.TribeRole.RECRUIT
+			&& actualRole != BaseTribePanel.TribeRole.UNKNOWN
 			&& loc["applications"] != null
 			&& loc["applications"].isContainer)
 		{
@@ -1023,9 +1023,9 @@ public class GangSearch : BaseTribePanel
 			{
 				MemberEntry added = new MemberEntry();
 
-				string pid = GetJSONVal(pony, "id");
+				string pid = getProperty(pony, "id");
 				added.playerId = pid;
-				added.name = GetJSONVal(pony, "name");
+				added.name = getProperty(pony, "name");
 				added.notoriety = GetInt(pony, "notoriety");
 				pony.GetField(ref added.level, "xplevel");
 				added.isApplication = true;
@@ -1198,7 +1198,7 @@ public class GangSearch : BaseTribePanel
 		var color2 = BaseTribePanel.EmblemColor.LightGreen;
 		int symbol = 1;
 
-		string tribeId = GetJSONVal(json, "tribe");
+		string tribeId = getProperty(json, "tribe");
 		if (tribeId != string.Empty)
 		{
 			// The gang part is filled in asynchronously; the player fields below are set
@@ -1228,12 +1228,12 @@ public class GangSearch : BaseTribePanel
 					symbol = (int)tribeJson["symbol"].n;
 				}
 
-				playerClanName.text = GetJSONVal(tribeJson, "name");
+				playerClanName.text = getProperty(tribeJson, "name");
 				playerClanBGLeft.color = playerClanIcon.color = playerClanBGCenter.color = playerClanBGRight.color = BaseTribePanel.EnumToColor(color);
 				playerClanSymbol.color = playerClanEdge.color = BaseTribePanel.EnumToColor(color2);
 				playerClanSymbol.spriteName = "Emblem_symbol_" + symbol;
 
-				string actualTribeId = GetJSONVal(tribeJson, "_id");
+				string actualTribeId = getProperty(tribeJson, "_id");
 				var openTribeInfo = default(OpenTribeInfo);
 
 				if (playerTribe)
@@ -1258,11 +1258,11 @@ public class GangSearch : BaseTribePanel
 
 					foreach (JSONObject member in tribeJson["members"].list)
 					{
-						string id = GetJSONVal(member, "id");
+						string id = getProperty(member, "id");
 
 						if (id == GameManager.Instance.GetPlayerId())
 						{
-							role = (BaseTribePanel.TribeRole)Enum.Parse(typeof(BaseTribePanel.TribeRole), GetJSONVal(member, "role"), true);
+							role = (BaseTribePanel.TribeRole)Enum.Parse(typeof(BaseTribePanel.TribeRole), getProperty(member, "role"), true);
 							// Leader, officer and veteran count as leadership for application
 							// handling.
 							leadership = ((role == BaseTribePanel.TribeRole.LEADER
@@ -1272,7 +1272,7 @@ public class GangSearch : BaseTribePanel
 
 						if (id == selectedPlayerId)
 						{
-							string rolePlayer = GetJSONVal(member, "role");
+							string rolePlayer = getProperty(member, "role");
 							prettyRole = (rolePlayer != string.Empty ? Language.Get(rolePlayer, "Text") : string.Empty);
 						}
 					}
@@ -1290,7 +1290,7 @@ public class GangSearch : BaseTribePanel
 					{
 						foreach (JSONObject application in tribeJson["applications"].list)
 						{
-							string userId = GetJSONVal(application, "id");
+							string userId = getProperty(application, "id");
 
 							if (userId == selectedPlayerId)
 							{
@@ -1351,7 +1351,7 @@ public class GangSearch : BaseTribePanel
 		}
 
 		// player stuff
-		string myName = GetJSONVal(json, "name");
+		string myName = getProperty(json, "name");
 		playerText.text = myName;
 		playerLevel.text = Language.Get("UI_LVL", "Text").Replace("{X}", GetInt(json, "xplevel").ToString());
 		playerNotoriety.text = GetInt(json, "notoriety").ToString();

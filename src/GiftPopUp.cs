@@ -234,7 +234,7 @@ public class GiftPopUp : MonoBehaviour
 
 		if(GUIManager.Instance)
 		{
-			GUIManager.Instance.ShowPlayerProfile(_giftBackId, PanelContainer.ContainerID.PLAYERPROFILE);
+			GUIManager.Instance.ShowProfile(_giftBackId, PanelContainer.ContainerID.PLAYERPROFILE);
 		}
 	}
 

@@ -1,5 +1,13 @@
 public partial class GiftingDailyMission : BaseQuest
 {
+	public GiftingDailyMission()
+	{
+	}
+
+	public GiftingDailyMission(BaseQuest other) : base(other)
+	{
+	}
+
 	/// <summary>
 	/// Complete once progress reaches the rarity requirement. Overshooting still counts.
 	/// </summary>

@@ -8,7 +8,7 @@ public class GrenadeBomb : PlaceableItem
     {
         // Replays must not award mission progress a second time.
         if (!ReplayManager.Instance.IsReplaying())
-            MissionManager.Instance.CompleteMissionByType(PowerupType.GrenadeBomb, 1);
+            MissionManager.Instance.UseConsumable(PowerupType.GrenadeBomb, 1);
         
         Object explosionEffect = Resources.Load("Particles/Explosions/GrenadeBomb");
 

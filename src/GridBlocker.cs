@@ -545,7 +545,7 @@ public class GridBlocker : TouchableObject
 
         ForestIndicator.RemoveAllIndicators();
 
-        if (TutorialsManager.Instance != null && TutorialsManager.Instance.CanSelectArea() == false)
+        if (TutorialsManager.Instance != null && TutorialsManager.Instance.CanUnblockArea() == false)
         {
             Highlight(false);
             return;

@@ -680,7 +680,7 @@ public class HUDPanel : MonoBehaviour
 
                         if (!NGUITools.GetActive(raid_time))
                         {
-                            NGUITools.SetActive(raid_time.cachedGameObject);
+                            NGUITools.SetActive(raid_time.cachedGameObject, true);
                         }
                         TimeSpan timeLeft = RaidManager.Instance.GetTimeLeft();
                         textBuilder.Length = 0;
@@ -2237,6 +2237,31 @@ public class HUDPanel : MonoBehaviour
 
         icon.transform.localScale = Vector3.one;
 
+    }
+
+    /// <summary>
+    /// New chests arrived: the chest button is brought up to date at once and pulses if shown.
+    /// </summary>
+    public void UpdateGotNewChestsNotification()
+    {
+        forceRefresh = true;
+        if (ChestButton == null || !NGUITools.GetActive(ChestButton))
+            return;
+
+        if (ChestButton.GetComponent<TweenScale>() != null)
+            return;
+
+        StartCoroutine(PulseIcon(ChestButton));
+    }
+
+    /// <summary>
+    /// The squad leader fell: its health bar drops to empty, since the refresh only follows a
+    /// living leader.
+    /// </summary>
+    public void OnSquadLeaderDeath()
+    {
+        if (leaderHealthbar)
+            leaderHealthbar.fillAmount = 0f;
     }
 
     internal void InitStarsAnimation()

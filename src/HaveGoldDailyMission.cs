@@ -1,6 +1,14 @@
 using UnityEngine;
 
 public partial class HaveGoldDailyMission : BaseQuest {
+	public HaveGoldDailyMission()
+	{
+	}
+
+	public HaveGoldDailyMission(BaseQuest other) : base(other)
+	{
+	}
+
 
 
 	public override bool Completed()

@@ -1,6 +1,14 @@
 using UnityEngine;
 
 public partial class HaveRumDailyMission : BaseQuest {
+	public HaveRumDailyMission()
+	{
+	}
+
+	public HaveRumDailyMission(BaseQuest other) : base(other)
+	{
+	}
+
 
 	public override bool Completed()
 	{

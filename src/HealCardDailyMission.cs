@@ -1,6 +1,14 @@
 using UnityEngine;
 
 public partial class HealCardDailyMission : BaseQuest {
+	public HealCardDailyMission()
+	{
+	}
+
+	public HealCardDailyMission(BaseQuest other) : base(other)
+	{
+	}
+
 
 	public override bool Completed()
 	{
@@ -21,8 +29,8 @@ public partial class HealCardDailyMission : BaseQuest {
 	public override void AddCardHealed(eCardName card, int amount) {
 		if(!_visible) return;
 		
-		// eCardName.Any counts heals of every card; otherwise only the matching card counts.
-		if(CardName == eCardName.Any || card == CardName)
+		// eCardName.NONE counts heals of every card; otherwise only the matching card counts.
+		if(CardName == eCardName.NONE || card == CardName)
 		{
 			Modified = true;
 			_progress += amount;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using Types;
 
 /// <summary>
 /// HealingUnit can exclusively heal et. al

@@ -42,7 +42,7 @@ public class InviteMessage : MonoBehaviour
 	{
 		if (this.ParentPanel)
 		{
-			this.ParentPanel.HideInviteMessage(null);
+			this.ParentPanel.ExitSubpanel(null);
 		}
 		// Clearing ParentPanel stops this message from opening the dialog again.
 		this.ParentPanel = null;

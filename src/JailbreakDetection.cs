@@ -12,25 +12,25 @@ internal sealed class AdServiceListener : UnityEngine.AndroidJavaProxy {
     internal AdServiceListener(DeltaDNA.Ads owner) : base("com.deltadna.android.sdk.ads.AdServiceListener") {
         ads = owner;
     }
-    private void afs() {
+    private void onRegisteredForAds() {
         ads.HandleRegisteredForAds();
     }
-    private void aft(string reason) {
+    private void onFailedToRegisterForAds(string reason) {
         ads.HandleFailedToRegisterForAds(reason);
     }
-    private void afu() {
+    private void onAdOpened() {
         ads.HandleAdOpened();
     }
-    private void afv() {
+    private void onAdFailedToOpen() {
         ads.HandleAdFailedToOpen();
     }
-    private void afw() {
+    private void onAdClosed() {
         ads.HandleAdClosed();
     }
-    private string afx() {
+    private string toString() {
         return "AdListener";
     }
-    private void afy(string eventName, string json) {
+    private void onRecordEvent(string eventName, string json) {
         // A payload that is not a JSON object yields null, which is passed on as the parameters.
         System.Collections.Generic.Dictionary<string, object> parameters = DeltaDNA.MiniJSON.Json.Deserialize(json) as System.Collections.Generic.Dictionary<string, object>;
         ads.HandleRecordEvent(eventName, parameters);

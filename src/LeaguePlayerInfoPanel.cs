@@ -351,7 +351,7 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 			symbol = (int)obj["symbol"].n;
 		}
 		
-		SetLabel(t, "PlayerInfo/Clan/Name", GetStr(obj, "name"));
+		SetLabel(t, "PlayerInfo/Clan/Name", getProperty(obj, "name"));
 		
 		SetColor(t, "PlayerInfo/Clan/BackgroundLeft", EnumToColor(primary));
 		SetColor(t, "PlayerInfo/Clan/BackgroundCenter", EnumToColor(primary));
@@ -359,7 +359,7 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 		SetColor(t, "PlayerInfo/Clan/Icon", EnumToColor(primary));
 		SetColor(t, "PlayerInfo/Clan/Icon/Edge", EnumToColor(secondary));
 		
-		clanName.text = GetStr(obj, "name");
+		clanName.text = getProperty(obj, "name");
 		
 		backLeft.color = backRight.color = backCenter.color = clanIcon.color = EnumToColor(primary);
 		clanEdge.color = clanSymbol.color = EnumToColor(secondary);

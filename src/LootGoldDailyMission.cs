@@ -1,5 +1,13 @@
 	public partial class LootGoldDailyMission : BaseQuest
 	{
+		public LootGoldDailyMission()
+		{
+		}
+
+		public LootGoldDailyMission(BaseQuest other) : base(other)
+		{
+		}
+
 		public override bool Completed()
 		{
 			return this._progress >= base.Rarity._requirement;

@@ -1,5 +1,13 @@
 	public partial class LootRumDailyMission : BaseQuest
 	{
+		public LootRumDailyMission()
+		{
+		}
+
+		public LootRumDailyMission(BaseQuest other) : base(other)
+		{
+		}
+
 		public override bool Completed()
 		{
 			return this._progress >= base.Rarity._requirement;

@@ -1,4 +1,3 @@
-using Communication;
 using System;
 using System.Collections;
 

@@ -1435,8 +1435,8 @@ public class NetworkManager : MonoBehaviour
 
         Instance.BeginNetworkRequest (new GameParameterRequest ("MONETIZATION_TIME_TO_SKULLS_BUILDINGS", OnBuildingsResourcesToSkullsReqCompleted, true));
         Instance.BeginNetworkRequest (new GameParameterRequest ("MONETIZATION_TIME_TO_SKULLS", OnBuildingsResourcesToSkullsReqCompleted, true));
-        Instance.BeginNetworkRequest (new GameParameterRequest ("MONETIZATION_TIME_TO_GOLD", OnBuildingsResourcesToSkullsReqCompleted, true));
-        Instance.BeginNetworkRequest (new GameParameterRequest ("MONETIZATION_TIME_TO_RUM", OnBuildingsResourcesToSkullsReqCompleted, true));
+        Instance.BeginNetworkRequest (new GameParameterRequest ("MONETIZATION_GOLD_TO_SKULLS", OnBuildingsResourcesToSkullsReqCompleted, true));
+        Instance.BeginNetworkRequest (new GameParameterRequest ("MONETIZATION_RUM_TO_SKULLS", OnBuildingsResourcesToSkullsReqCompleted, true));
     }
 
     private static Dictionary<string, int> k_MonetizationMessageIdToLoaded;

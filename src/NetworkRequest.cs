@@ -3,9 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;
 
-// The namespace that the request files import; the requests themselves live at the top level.
-namespace Communication { }
-
 /// <summary>
 /// One call to the game server. A request is built with its path, its form fields (none makes it
 /// a GET, any makes it a POST), its silent flag and its callback, then handed to

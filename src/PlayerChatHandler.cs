@@ -97,19 +97,19 @@ public class PlayerChatHandler : ChatHandler
 			
 			// The first element is taken as the newest message, and its id becomes the offset for
 			// the next request.
-			lastId = GetString( messagesJSON[ 0 ], "_id" );
+			lastId = messagesJSON[ 0 ].GetString( "_id" );
             GameManager.Instance.SetLastId(lastId);
             
 			// Walks the list backwards so listeners get the messages oldest first.
 			for (int i = messagesJSON.Count - 1; i >= 0; i--) {
 				JSONObject msg = messagesJSON[ i ];
 				ChatItem chatItem = new ChatItem();
-				chatItem.date = GetString( msg, "created" );
-				chatItem.sender = GetString( msg, "sender_name" );
-                chatItem.senderId = GetString( msg, "sender_id" );
-				chatItem.message = GetString( msg, "message" );
-				chatItem.id = GetString( msg, "_id" );
-                chatItem.tribe = GetString( msg, "tribe" );
+				chatItem.date = msg.GetString( "created" );
+				chatItem.sender = msg.GetString( "sender_name" );
+                chatItem.senderId = msg.GetString( "sender_id" );
+				chatItem.message = msg.GetString( "message" );
+				chatItem.id = msg.GetString( "_id" );
+                chatItem.tribe = msg.GetString( "tribe" );
                 
 				receivedMessages.Add( chatItem );	
 			}

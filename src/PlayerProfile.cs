@@ -116,7 +116,7 @@ public class PlayerProfile : BaseTribePanel
 			promoteScript.PromoteResponse+=RefreshData;
 		
 		if(demoteScript != null)
-			demoteScript.DemoteResponse+=RefreshData;
+			demoteScript.DemoteAction+=RefreshData;
 		
 		if(kickScript != null)
 			kickScript.KickResponse+=RefreshData;
@@ -150,7 +150,7 @@ public class PlayerProfile : BaseTribePanel
 			promoteScript.PromoteResponse-=RefreshData;
 		
 		if(demoteScript != null)
-			demoteScript.DemoteResponse-=RefreshData;
+			demoteScript.DemoteAction-=RefreshData;
 		
 		if(kickScript != null)
 			kickScript.KickResponse-=RefreshData;
@@ -539,7 +539,7 @@ public class PlayerProfile : BaseTribePanel
 			return;
 		
 		JSONObject data = new JSONObject(textResult);
-		string tribeId = GetString(data, "tribe");
+		string tribeId = getProperty(data, "tribe");
 		// ownTribeId holds the viewed player's tribe, not ours. allowInvites later requires it to
 		// be empty.
 		ownTribeId = tribeId;
@@ -617,7 +617,7 @@ public class PlayerProfile : BaseTribePanel
 				}
 				
 				if(playerClanName != null)
-					playerClanName.text = GetString(tribeData, "name");
+					playerClanName.text = getProperty(tribeData, "name");
 				
 				if(playerClanBGCenter != null && playerClanBGLeft != null && playerClanBGRight != null
 				   && playerClanIcon != null)
@@ -637,7 +637,7 @@ public class PlayerProfile : BaseTribePanel
 					playerClanSymbol.spriteName = "Emblem_symbol_" + symbol;
 				}
 				
-				string gangId = GetString(tribeData, "_id");
+				string gangId = getProperty(tribeData, "_id");
 				
 				OpenTribeInfo openTribeInfo =  null;
 				
@@ -665,16 +665,16 @@ public class PlayerProfile : BaseTribePanel
 					foreach(JSONObject member in tribeData["members"].list)
 					{
 						memberCount = tribeData["members"].list.Count;
-						string playerId = GetString(member, "id");
+						string playerId = getProperty(member, "id");
 						
 						if(GameManager.Instance != null && playerId == GameManager.Instance.GetPlayerId())
 						{
-							string role = GetString(member, "role");
+							string role = getProperty(member, "role");
 							playerRole = (BaseTribePanel.TribeRole) Enum.Parse(typeof(BaseTribePanel.TribeRole), role, true);
 						}
 						if(playerId == selectedPlayerId)
 						{
-							string role = GetString(member, "role");
+							string role = getProperty(member, "role");
 							selectedRole = (BaseTribePanel.TribeRole) Enum.Parse(typeof(BaseTribePanel.TribeRole), role, true);
 						}
 						if(notCalculateNotority)
@@ -722,7 +722,7 @@ public class PlayerProfile : BaseTribePanel
 						if(canDemote && demoteScript)
 						{
 							demoteScript.ParentPanel = this;
-							demoteScript.Player = selectedPlayerId;
+							demoteScript.PlayerID = selectedPlayerId;
 							demoteScript.TribeId = gangId;
 							// Same ordering assumption, one rank down.
 							demoteScript.LowerRole = ((BaseTribePanel.TribeRole)(selectedRole - 1)).ToString();//we assume that the demoted role its the immediately inferior
@@ -768,7 +768,7 @@ public class PlayerProfile : BaseTribePanel
 		}
 		
 		
-		string name = GetString(data, "name");
+		string name = getProperty(data, "name");
 		applicantName = name;
 		if(playerText != null)
 			playerText.text = name;
@@ -826,7 +826,7 @@ public class PlayerProfile : BaseTribePanel
 		}
 		
 		int selectedNotoriety = GetInt(data,"notoriety");
-		string facebookId = GetString(data,"facebook_id");
+		string facebookId = getProperty(data,"facebook_id");
 		
 		bool display = false;
 		if(_facebookImage != null)
@@ -878,16 +878,16 @@ public class PlayerProfile : BaseTribePanel
 						if(GameManager.Instance.getTribeId() != null && GameManager.Instance.getTribeId() != string.Empty)
 						{
 							minNotorietyForApplication = (dataJson.HasField("apply_notority_req") == false ? 0 : (int)dataJson["apply_notority_req"].n);
-							provateName = GetString(dataJson, "name");
+							provateName = getProperty(dataJson, "name");
 							if(dataJson["members"] != null && dataJson["members"].isContainer)
 							{
 								ownTribeMemberCount = dataJson["members"].list.Count;
 								foreach(JSONObject memberData in dataJson["members"].list)
 								{
-									string playerId = GetString(memberData, "id");
+									string playerId = getProperty(memberData, "id");
 									if(GameManager.Instance != null && playerId == GameManager.Instance.GetPlayerId())
 									{
-										playerRole = (BaseTribePanel.TribeRole) Enum.Parse(typeof(BaseTribePanel.TribeRole), GetString(memberData, "role"), true);
+										playerRole = (BaseTribePanel.TribeRole) Enum.Parse(typeof(BaseTribePanel.TribeRole), getProperty(memberData, "role"), true);
 										// Invites are allowed only for a leader or officer, only
 										// to a tribeless player, and only while our tribe has no
 										// more than 50 members.
@@ -1010,7 +1010,7 @@ public class PlayerProfile : BaseTribePanel
 		}
 		
 		if(playerClanName != null)
-			playerClanName.text = GetString(dataJson, "name");
+			playerClanName.text = getProperty(dataJson, "name");
 		
 		if(playerClanBGCenter != null && playerClanBGLeft != null && playerClanBGRight != null
 		   && playerClanIcon != null)
@@ -1030,7 +1030,7 @@ public class PlayerProfile : BaseTribePanel
 			playerClanSymbol.spriteName = "Emblem_symbol_" + symbol;
 		}
 		
-		string tribeId = GetString(dataJson,"_id");
+		string tribeId = getProperty(dataJson,"_id");
 		
 		OpenTribeInfo openTribeInfo =  null;
 		
@@ -1057,16 +1057,16 @@ public class PlayerProfile : BaseTribePanel
 			foreach(JSONObject member in dataJson["members"].list)
 			{
 				memberCount = dataJson["members"].list.Count;
-				string playerId = GetString(member, "id");
+				string playerId = getProperty(member, "id");
 				
 				if(GameManager.Instance != null && playerId == GameManager.Instance.GetPlayerId())
 				{
-					string role = GetString(member, "role");
+					string role = getProperty(member, "role");
 					playerRole = (BaseTribePanel.TribeRole) Enum.Parse(typeof(BaseTribePanel.TribeRole), role, true);
 				}
 				if(playerId == selectedPlayerId)
 				{
-					string role = GetString(member, "role");
+					string role = getProperty(member, "role");
 					selectedRole = (BaseTribePanel.TribeRole) Enum.Parse(typeof(BaseTribePanel.TribeRole), role, true);
 				}
 				if(notCalculateNotority)
@@ -1109,7 +1109,7 @@ public class PlayerProfile : BaseTribePanel
 				if(canDemote && demoteScript)
 				{
 					demoteScript.ParentPanel = this;
-					demoteScript.Player = selectedPlayerId;
+					demoteScript.PlayerID = selectedPlayerId;
 					demoteScript.TribeId = tribeId;
 					demoteScript.LowerRole = ((BaseTribePanel.TribeRole)(selectedRole - 1)).ToString();//we assume that the demoted role its the immediately inferior
 				}
@@ -1166,16 +1166,16 @@ public class PlayerProfile : BaseTribePanel
 			{
 				// A missing requirement means no notoriety threshold.
 				minNotorietyForApplication = (dataJson.HasField("apply_notority_req") == false ? 0 : (int)dataJson["apply_notority_req"].n);
-				provateName = GetString(dataJson, "name");
+				provateName = getProperty(dataJson, "name");
 				if(dataJson["members"] != null && dataJson["members"].isContainer)
 				{
 					ownTribeMemberCount = dataJson["members"].list.Count;
 					foreach(JSONObject memberData in dataJson["members"].list)
 					{
-						string playerId = GetString(memberData, "id");
+						string playerId = getProperty(memberData, "id");
 						if(GameManager.Instance != null && playerId == GameManager.Instance.GetPlayerId())
 						{
-							playerRole = (BaseTribePanel.TribeRole) Enum.Parse(typeof(BaseTribePanel.TribeRole), GetString(memberData, "role"), true);
+							playerRole = (BaseTribePanel.TribeRole) Enum.Parse(typeof(BaseTribePanel.TribeRole), getProperty(memberData, "role"), true);
 							allowInvites = (playerRole == BaseTribePanel.TribeRole.LEADER || playerRole == BaseTribePanel.TribeRole.OFFICER) && string.IsNullOrEmpty(ownTribeId) && !(ownTribeMemberCount > 50) ;
 						}
 					}

@@ -452,7 +452,7 @@ public class RaidManager : MonoBehaviour
 	{
 		if (TutorialsManager.Instance != null)
 		{
-			TutorialsManager.Instance.OnBuildingDestroyed(building.buildingType);
+			TutorialsManager.Instance.RegisterBuildingDestroyed(building.buildingType);
 			if (!TutorialsManager.Instance.AllowRaidToEnd())
 			{
 				return;

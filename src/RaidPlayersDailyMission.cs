@@ -1,5 +1,13 @@
 public class RaidPlayersDailyMission : BaseQuest
 {
+	public RaidPlayersDailyMission()
+	{
+	}
+
+	public RaidPlayersDailyMission(BaseQuest other) : base(other)
+	{
+	}
+
 	public override bool Completed()
 	{
 		if (_progress >= Rarity._requirement)

@@ -1,5 +1,13 @@
 public class RaidPveDailyMission : BaseQuest
 {
+	public RaidPveDailyMission()
+	{
+	}
+
+	public RaidPveDailyMission(BaseQuest other) : base(other)
+	{
+	}
+
 	public override int Progress
 	{
 		get

@@ -11,7 +11,7 @@ public class RefreshOnEnable : MonoBehaviour
 	{
 		if ((bool)this.ParentPanel)
 		{
-			this.ParentPanel.ForceReload(base.gameObject);
+			this.ParentPanel.OnRefresh(base.gameObject);
 		}
 	}
 }

@@ -1,5 +1,13 @@
 public partial class RepairLighthouseDailyMission : BaseQuest
 {
+	public RepairLighthouseDailyMission()
+	{
+	}
+
+	public RepairLighthouseDailyMission(BaseQuest other) : base(other)
+	{
+	}
+
 	/// <summary>
 	/// Rechecked on every call, so completion follows whether a lighthouse exists right now.
 	/// </summary>

@@ -8,7 +8,7 @@ public class ShipSupport : PlaceableItem
 	public override void ActualAction(Vector3 hitPos) {
 		// Replays do not count toward mission powerup progress.
 		if (!ReplayManager.Instance.IsReplaying())
-						MissionManager.Instance.UpdatePowerup (PowerupType.ShipSupport, 1);
+						MissionManager.Instance.UseConsumable(PowerupType.ShipSupport, 1);
 		base.hitPos = hitPos;
 
 		Object smokeFX = Resources.Load ("Particles/InsultingSword");

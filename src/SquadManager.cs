@@ -504,7 +504,7 @@ public class SquadManager : MonoBehaviour
         BaseSoldierAI baseSoldierAi1 = null;
         for (int index = 0; index < playerInstances.Count; ++index)
         {
-            // Only living SquadMemberAI units that are not in the DIE state are considered. Other
+            // Only living SquadMemberAI units still active in the scene are considered. Other
             // player units are ignored.
             SquadMemberAI squadMemberAi = playerInstances[index] as SquadMemberAI;
             if (squadMemberAi == null)
@@ -513,7 +513,7 @@ public class SquadManager : MonoBehaviour
             if (!squadMemberAi.isAlive)
                 continue;
 
-            if (squadMemberAi.GetCurrentState() == SquadMemberAI.State.DIE)
+            if (!squadMemberAi.cachedGameObject.activeInHierarchy)
                 continue;
 
             float num2 = ToolKit.SqrDistance2D(pos, squadMemberAi.cachedTransform.position);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using AssemblyCSharp;
 
 /// <summary>
 /// NONE is last, not 0, so a default StoreType value is App_Store.

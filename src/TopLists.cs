@@ -670,7 +670,7 @@ public class TopLists : BaseTribePanel {
 	}
 
 	internal override void OpenPlayerProfile(string playerId) {
-		GUIManager.Instance.ShowPanel(playerId, PanelContainer.ContainerID.PLAYERPROFILE);
+		GUIManager.Instance.ShowProfile(playerId, PanelContainer.ContainerID.PLAYERPROFILE);
 	}
 
 	void ShowTribes(TribeData? ownTribe) {

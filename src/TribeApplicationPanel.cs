@@ -25,6 +25,10 @@ public class TribeApplicationPanel : MonoBehaviour
     public UILabel GloryLabel;
     string playerId;
     internal string applicationId = string.Empty;
+    /// <summary>
+    /// The tribe whose invitation the row shows.
+    /// </summary>
+    internal string TribeId;
     public string PlayerId
     {
         get { return playerId; }
@@ -135,49 +139,49 @@ public class TribeApplicationPanel : MonoBehaviour
         // A row with no ParentPanel ignores every click.
         if (ParentPanel)
         {
-            ParentPanel.RegectApplication(PlayerId, gameObject);
+            ParentPanel.RejectApplication(PlayerId, gameObject);
         }
     }
     void OnAllow(GameObject _go)
     {
         if (ParentPanel)
         {
-            ParentPanel.AllowApplication(PlayerId, gameObject);
+            ParentPanel.AcceptApplication(PlayerId, gameObject);
         }
     }
     void OnJoin(GameObject _go)
     {
         if (ParentPanel)
         {
-            ParentPanel.AcceptInvite(PlayerId, gameObject);
+            ParentPanel.AcceptInvitation(PlayerId, gameObject);
         }
     }
     void OnRejectJoin(GameObject _go)
     {
         if (ParentPanel)
         {
-            ParentPanel.RejectInvite(PlayerId, gameObject);
+            ParentPanel.DeclineInvitation(PlayerId, gameObject);
         }
     }
     void OnReject(GameObject _go)
     {
         if (ParentPanel)
         {
-            ParentPanel.AllowMoreApplication(PlayerId, gameObject);
+            ParentPanel.RejectApplicant(PlayerId, gameObject);
         }
     }
     void OnMore(GameObject _go)
     {
         if (ParentPanel)
         {
-            ParentPanel.Cancel(PlayerId);
+            ParentPanel.ShowPlayerProfile(PlayerId);
         }
     }
     void OnCancel(GameObject _go)
     {
         if (ParentPanel)
         {
-            ParentPanel.RemoveNonPlayerTribeMember(PlayerId, gameObject);
+            ParentPanel.RemoveApplication(PlayerId, gameObject);
         }
     }
 

@@ -262,10 +262,10 @@ public class TribeChatHandler : ChatHandler
                 for (int i = 0; i < jsonTribe["members"].list.Count; ++i)
                 {
                     member = jsonTribe["members"].list[i];
-                    tribeMemberId = GetString(member, "id");
+                    tribeMemberId = member.GetString("id");
                     // Enum.Parse ignores case here but throws on a role name the enum lacks, which
                     // aborts the loop before roleLoadingCompleted is set.
-                    BaseTribePanel.TribeRole role = (BaseTribePanel.TribeRole)System.Enum.Parse(typeof(BaseTribePanel.TribeRole), GetString(member, "role"), true);
+                    BaseTribePanel.TribeRole role = (BaseTribePanel.TribeRole)System.Enum.Parse(typeof(BaseTribePanel.TribeRole), member.GetString("role"), true);
                     
                     // Roles already known are overwritten in place, so members who left stay in
                     // the table with their last role.

@@ -411,7 +411,7 @@ public class TribeChatListItem : BaseTribePanel
         if (PromoteButton) 
         {
             // Get visibility.
-            bool canDo = CanShowPromote(myTribeLevel, childTribeLevel);
+            bool canDo = CanPromote(myTribeLevel, childTribeLevel);
             
             NGUITools.SetActive(PromoteButton, canDo);
             if (canDo)
@@ -420,12 +420,12 @@ public class TribeChatListItem : BaseTribePanel
                 if (promote) 
                 {
                     promote.ParentPanel = this;
-                    promote.id = targetPlayerId;
-                    promote.tribeId = targetTribeId;
+                    promote.Player = targetPlayerId;
+                    promote.TribeId = targetTribeId;
                     // The next role is the enum's next integer, so TribeRole must be declared in
                     // rank order, with the lowest rank first.
-                    promote.newRole = (BaseTribePanel.TribeRole)((int)childTribeLevel + 1);
-                    promote.callback = new Action(CallUpdate);
+                    promote.Role = (BaseTribePanel.TribeRole)((int)childTribeLevel + 1);
+                    promote.PromoteResponse = new Action(CallUpdate);
                 }
             }
         }
@@ -437,7 +437,7 @@ public class TribeChatListItem : BaseTribePanel
         if (DemoteButton) 
         {
             // Get visibility.
-            bool canDo = CanShowDemote(myTribeLevel, childTribeLevel);
+            bool canDo = CanDemote(myTribeLevel, childTribeLevel);
             
             NGUITools.SetActive(DemoteButton, canDo);
             if (canDo)
@@ -446,11 +446,11 @@ public class TribeChatListItem : BaseTribePanel
                 if (demote) 
                 {
                     demote.ParentPanel = this;
-                    demote.playerId = targetPlayerId;
-                    demote.tribeId = targetTribeId;
+                    demote.PlayerID = targetPlayerId;
+                    demote.TribeId = targetTribeId;
                     // Demote passes the role name as a string, again one step down in enum order.
-                    demote.newTribeLevel = ((BaseTribePanel.TribeRole)((int)childTribeLevel - 1)).ToString();
-                    demote.callback = new Action(CallUpdate);
+                    demote.LowerRole = ((BaseTribePanel.TribeRole)((int)childTribeLevel - 1)).ToString();
+                    demote.DemoteAction = new Action(CallUpdate);
                 }
             }
         }
@@ -462,7 +462,7 @@ public class TribeChatListItem : BaseTribePanel
         if (KickButton) 
         {
             // Get visibility.
-            bool canDo = CanShowKick(myTribeLevel, childTribeLevel);
+            bool canDo = CanKick(myTribeLevel, childTribeLevel);
             
             NGUITools.SetActive(KickButton, canDo);
             if (canDo)
@@ -471,9 +471,9 @@ public class TribeChatListItem : BaseTribePanel
                 if (kick) 
                 {
                     kick.ParentPanel = this;
-                    kick.playerId = targetPlayerId;
-                    kick.tribeId = targetTribeId;
-                    kick.callback = new Action(CallUpdate);
+                    kick.Player = targetPlayerId;
+                    kick.TribeId = targetTribeId;
+                    kick.KickResponse = new Action(CallUpdate);
                 }
             }
         }

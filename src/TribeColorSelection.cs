@@ -24,7 +24,7 @@ public class TribeColorSelection : MonoBehaviour
 
 		if (type == Type.Symbol)
 		{
-			parentPanel.SetEmblem(emblem);
+			parentPanel.SetEmblemSymbol(emblem);
 		}
 		else if (type == Type.PrimaryColor)
 		{

@@ -51,7 +51,7 @@ public class TribeListItem : BaseTribePanel
 		UIEventListener.Get(MoreButton).onClick += new UIEventListener.VoidDelegate(
 			delegate(GameObject go)
 		{
-			GUIManager.Instance.ShowPanel(TribeId, PanelContainer.ContainerID.GANGPROFILE);// when click more button.
+			GUIManager.Instance.ShowProfile(TribeId, PanelContainer.ContainerID.GANGPROFILE);// when click more button.
 		});
 		if(top3Icon != null)
 		{

@@ -112,7 +112,7 @@ public class TribeMemberPanel : MonoBehaviour
 		if (GUIManager.Instance)
 		{
 			// Show the player profile panel
-			GUIManager.Instance.ShowPanel(PlayerId, PanelContainer.ContainerID.PLAYERPROFILE);
+			GUIManager.Instance.ShowProfile(PlayerId, PanelContainer.ContainerID.PLAYERPROFILE);
 		}
 	}
 

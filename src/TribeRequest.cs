@@ -1,5 +1,4 @@
 using System;
-using Communication;
 
 internal sealed class TribeRequest : NetworkRequest
 {

@@ -797,13 +797,13 @@ public partial class Tribes : BaseTribePanel
 		}
 		if (jSONObject.HasField("name"))
 		{
-			this.SetLabel(base.cachedTransform, "CreateTribe/NameBox/Label", NetworkManager.SanitizeText(this.getString(jSONObject, "name")));
+			this.SetLabel(base.cachedTransform, "CreateTribe/NameBox/Label", NetworkManager.SanitizeText(this.getProperty(jSONObject, "name")));
 		}
 
 		string description;
 		if (jSONObject.HasField("description"))
 		{
-			description = NetworkManager.UnEscapeUrl(this.getString(jSONObject, "description"));
+			description = NetworkManager.UnEscapeUrl(this.getProperty(jSONObject, "description"));
 			description = NetworkManager.RemoveEmoji(description, "@");
 			this.descBoxText.text = description;
 		}
@@ -851,12 +851,12 @@ public partial class Tribes : BaseTribePanel
 						// controls instead of the leader's reject controls.
 						if (playerData.id == GameManager.Instance.GetPlayerId())
 						{
-							component.SetLocalPlayerAllowedToApply();
+							component.OnPlayer();
 						}
 						else
 						{
 							// Rejecting is offered only while the gang has at most 50 members.
-							component.SetRejectAllowed(this.nMemberCount <= 50);
+							component.OnApplication(this.nMemberCount <= 50);
 						}
 					}
 				}
@@ -1176,7 +1176,7 @@ public partial class Tribes : BaseTribePanel
 		}
 
 		JSONObject jSONObject = new JSONObject(json);
-		string text = this.getString(jSONObject, "_id");
+		string text = this.getProperty(jSONObject, "_id");
 		EmblemColor primary = EmblemColor.DarkBlue;
 		EmblemColor secondary = EmblemColor.LightGreen;
 		int num = 1;
@@ -1201,14 +1201,14 @@ public partial class Tribes : BaseTribePanel
 		{
 			this.reqNotoriety = (int)jSONObject["apply_notority_req"].n;
 		}
-		string text3 = NetworkManager.SanitizeText(this.getString(jSONObject, "name"));
+		string text3 = NetworkManager.SanitizeText(this.getProperty(jSONObject, "name"));
 		clanName.text = text3;
 
 		if ((bool)headerName)
 		{
 			headerName.text = text3;
 		}
-		string description = NetworkManager.UnEscapeUrl(this.getString(jSONObject, "description"));
+		string description = NetworkManager.UnEscapeUrl(this.getProperty(jSONObject, "description"));
 		description = NetworkManager.RemoveEmoji(description, "@");
 		clanDescription.text = description;
 		Color color = BaseTribePanel.EnumToColor(primary);
@@ -1241,10 +1241,10 @@ public partial class Tribes : BaseTribePanel
 				// Only one assignment is needed here; the count is the same on every pass.
 				this.nMemberCount = jSONObject["members"].list.Count;
 				PlayerData playerData = default(PlayerData);
-				playerData.name = this.getString(item, "name");
-				string text4 = this.getString(item, "id");
+				playerData.name = this.getProperty(item, "name");
+				string text4 = this.getProperty(item, "id");
 				playerData.id = text4;
-				string text5 = this.getString(item, "role");
+				string text5 = this.getProperty(item, "role");
 				if (text4 == GameManager.Instance.GetPlayerId())
 				{
 					// Enum.Parse throws if the role string is not a TribeRole name. Matching
@@ -1291,9 +1291,9 @@ public partial class Tribes : BaseTribePanel
 			foreach (JSONObject item2 in jSONObject["applications"].list)
 			{
 				PlayerData applicant = default(PlayerData);
-				string text6 = this.getString(item2, "id");
+				string text6 = this.getProperty(item2, "id");
 				applicant.id = text6;
-				applicant.name = this.getString(item2, "name");
+				applicant.name = this.getProperty(item2, "name");
 				applicant.notoriety = this.GetInt(item2, "notoriety");
 				item2.GetField(ref applicant.level, "xplevel");
 				applicant.applicant = true;
@@ -1332,7 +1332,7 @@ public partial class Tribes : BaseTribePanel
 				this.tribeApplicationPanelSelfWidget.transform.localPosition = Vector3.zero;
 				this.tribeApplicationPanelSelfWidget.transform.localScale = Vector3.one;
 				// Allowed while the shown gang has at most 50 members.
-				component.SetForeignTribeAllowed(this.nMemberCount <= 50);
+				component.OnInvite(this.nMemberCount <= 50);
 				component.ParentPanel = this;
 			}
 		}

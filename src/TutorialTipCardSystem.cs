@@ -308,7 +308,7 @@ public class TutorialTipCardSystem : TutorialBase
                         BlacksmithScreen.instance.DeactivateParticles();
                     }
                 }
-                else if (result == SpeechResult.WAIT)
+                else if (result == SpeechResult.IDLE)
                 {
                     if (BlacksmithScreen.instance)
                     {

@@ -51,6 +51,16 @@ public class TutorialTipUpgradeCarpenter : TutorialBase
 		return true;
 	}
 
+	public  override bool IsComplete()
+	{
+		// Done once the speech of step 0 was dismissed in the stronghold.
+		if (!TutorialsManager.Instance.InPlayerStronghold())
+		{
+			return false;
+		}
+		return CurrentTutorialStep >= 1;
+	}
+
 	public  override void PrepareFirstRun()
 	{
 		// Zero delay, unlike the loss tips, which wait one second.

@@ -45,6 +45,24 @@ public class TutorialTipWorstAttacker : TutorialBase
 		return false;
 	}
 
+	public  override bool IsComplete()
+	{
+		// Done once the guide was dismissed (step 2 reached and shown) in the stronghold.
+		if (!TutorialsManager.Instance.InPlayerStronghold())
+		{
+			return false;
+		}
+		if (CurrentTutorialStep < 2)
+		{
+			return false;
+		}
+		if (CurrentDisplayedStep < 2)
+		{
+			return false;
+		}
+		return true;
+	}
+
 	public  override void PrepareFirstRun()
 	{
 		StartDelay = 1f;

@@ -1409,7 +1409,7 @@ public class TutorialsManager : MonoBehaviour
 				GuideScreen.Flip();
 			}
 			string text = WordWrapLanguage(message);
-			GuideScreen.SetText(text, flip);
+			GuideScreen.Setup(text, flip);
 			if (!string.IsNullOrEmpty(soundFX))
 			{
 				AudioManager.sharedInstance.PlaySound(soundFX, true);

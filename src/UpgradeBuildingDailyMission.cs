@@ -2,6 +2,14 @@ using UnityEngine;
 
 public partial class UpgradeBuildingDailyMission : BaseQuest
 {
+    public UpgradeBuildingDailyMission()
+    {
+    }
+
+    public UpgradeBuildingDailyMission(BaseQuest other) : base(other)
+    {
+    }
+
 
 
     /// <summary>

@@ -3,6 +3,14 @@ using UnityEngine;
 //Upgrading a card to next level will increase the progress of this daily mission.
 public partial class UpgradeCardDailyMission : BaseQuest
 {
+	public UpgradeCardDailyMission()
+	{
+	}
+
+	public UpgradeCardDailyMission(BaseQuest other) : base(other)
+	{
+	}
+
 	public override bool Completed()
 	{
 		return Progress >= Rarity._requirement;

@@ -1,5 +1,13 @@
 public partial class UseConsumableDailyMission : BaseQuest
 {
+	public UseConsumableDailyMission()
+	{
+	}
+
+	public UseConsumableDailyMission(BaseQuest other) : base(other)
+	{
+	}
+
 	public override bool Completed ()
 	{
 		if (_progress >= Rarity._requirement)
