@@ -53,7 +53,7 @@ public class BattleCardButton : MonoBehaviour
 	protected int _level;					// level of the card
 	protected CardData _cardData;			// TCData for this card, by level
 	protected PlayerCard _playerCard;		// PlayerCard for this card
-	protected eCardType _cardType = eCardType.NO_TYPE;
+	protected eCardType _cardType = eCardType.NONE;
 	protected internal eCardName _cardName;
 	protected internal eCardRarity _cardRarity;
 
@@ -102,7 +102,7 @@ public class BattleCardButton : MonoBehaviour
 		_cardName = cardName;
 
 		// get card data for the card (base case)
-		_cardData = CardManager.GetCardData(cardName);
+		_cardData = CardManager.GetCardDataWithName(cardName);
 		if (_cardData == null)
 		{
 			Debug.LogError("Failed BC init #3.1 " + _cardName);
@@ -110,7 +110,7 @@ public class BattleCardButton : MonoBehaviour
 		}
 
 		// get player data for the card to determine level
-		_playerCard = CardManager.GetPlayerCopy(cardName);
+		_playerCard = CardManager.GetPlayerCardWithName(cardName);
 		if (_playerCard == null)
 		{
 			Debug.LogError("Failed BC init #3.2 " + _cardName);
@@ -119,10 +119,10 @@ public class BattleCardButton : MonoBehaviour
 
 		// set internal card values.
 		_level = _playerCard.Level;
-		_cardType = _cardData.TypeCard();
+		_cardType = _cardData.GetCardType();
 		_cardRarity = _cardData.Rarity;
 
-		if (_cardType == eCardType.NO_TYPE)
+		if (_cardType == eCardType.NONE)
 		{
 			Debug.LogError("Failed BC init #3.3 " + _cardName);
 			return false;

@@ -378,7 +378,7 @@ public class BattleControl : MonoBehaviour
         for (int i = 0, c = CardManager.BattleDeck.Count; i < c; i++)
         {
             var elem = CardManager.BattleDeck[i];
-            CardData data = CardManager.GetCardDataById(elem.First);
+            CardData data = CardManager.GetCardDataWithName(elem.First);
             if(data == null)
             {
                 continue;

@@ -326,9 +326,9 @@ public class BlacksmithScreen : MonoBehaviour
 		for (int i = 0; i < CardManager.AllCards.Count; i++)
 		{
 			CardData cardData = CardManager.AllCards[i];
-			if (!cards.Contains(cardData.dbb()))
+			if (!cards.Contains(cardData.GetCardName()))
 			{
-				cards.Add(cardData.dbb());
+				cards.Add(cardData.GetCardName());
 			}
 		}
 
@@ -349,7 +349,7 @@ public class BlacksmithScreen : MonoBehaviour
 			ProductItem productItem = item.GetComponent<ProductItem>();
 			if (productItem)
 			{
-				productItem.Init(productTemplate, CardManager.ddk(productTemplate));
+				productItem.Init(productTemplate, CardManager.GetPlayerCardWithName(productTemplate));
 			}
 
 			allProductItems[pageIndex].Add(productItem);
@@ -385,8 +385,8 @@ public class BlacksmithScreen : MonoBehaviour
 
 	private void OnCardUpdated (eCardName cardType)
 	{
-		// NoCard has no item to refresh.
-		if (cardType == eCardName.NoCard)
+		// NONE has no item to refresh.
+		if (cardType == eCardName.NONE)
 		{
 			return;
 		}
@@ -399,7 +399,7 @@ public class BlacksmithScreen : MonoBehaviour
 				continue;
 			}
 
-			productItem.Init(cardType, CardManager.ddk(cardType));
+			productItem.Init(cardType, CardManager.GetPlayerCardWithName(cardType));
 			// Only the first item with this card name is refreshed; names are unique across pages.
 			break;
 		}

@@ -527,7 +527,7 @@ public class BuildingData
 		{
 			return 0;
 		}
-		return CardManager.GetPrice(cardName);
+		return CardManager.GetHealingTime(cardName);
 	}
 
 	/// <summary>

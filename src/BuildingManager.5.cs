@@ -302,7 +302,7 @@ public partial class BuildingManager : MonoBehaviour
             // Only reward names that parse as an eCardName produce an item; others are ignored.
             if (ToolKit.TryParseEnum(ref eCardName, rewardCardForBuilding))
             {
-                CardData cardData = CardManager.GetCardDataByCardName(eCardName);
+                CardData cardData = CardManager.GetCardDataWithName(eCardName);
                 
                 // Store the item
                 upgradeNoticeItem = new UpgradeNoticeItem();

@@ -695,7 +695,7 @@ public class BuildingMenu : MonoBehaviour
                     if (shopItem._chestGuaranteedType)
                     {
                         shopItem._chestGuaranteedType.text = Language.Get("CARD_RARITY_" + s.chestDetails.rarityGuaranteeType.ToString(), "Cards");
-                        shopItem._chestGuaranteedType.color = CardManager.GetColorByRarity(s.chestDetails.rarityGuaranteeType);
+                        shopItem._chestGuaranteedType.color = CardManager.GetColorForRarity(s.chestDetails.rarityGuaranteeType);
                     }
                     if (shopItem._chestGuaranteedTypeAmount)
                         shopItem._chestGuaranteedTypeAmount.text = s.chestDetails.rarityGuaranteeAmount.ToString();

@@ -62,14 +62,14 @@ public class CardBuffControl : MonoBehaviour
 			return;
 		}
 
-		LeaderCardData leader = CardManager.ddo(card) as LeaderCardData;
+		LeaderCardData leader = CardManager.GetCardDataWithName(card) as LeaderCardData;
 		if (leader == null
 		||	leader.GetCardType() != eCardType.LEADER)
 		{
 			return;
 		}
 		
-		PlayerCard entity = CardManager.ddk(card);
+		PlayerCard entity = CardManager.GetPlayerCardWithName(card);
 		if (entity == null)
 		{
 			return;

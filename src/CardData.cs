@@ -7,6 +7,7 @@ public abstract class CardData
     private eCardType _type;
     private eCardName _name;
     private int _priority;
+    private int _arena;
     protected System.Collections.Generic.List<CardLevelData> _levels;
     #endregion
     #region Constructors
@@ -28,6 +29,13 @@ public abstract class CardData
 
 	internal int GetPriority() { return _priority; }
 	internal void SetPriority(int a) { _priority=a; }
+
+	/// <summary>
+	/// The arena where the card is first found; player cards of one level sort by it.
+	/// </summary>
+	public int Arena {
+		get { return _arena; }
+	}
 	#endregion
 	
 	/// <summary>
@@ -51,6 +59,7 @@ public abstract class CardData
 		data.SetCardName(json.GetEnum<eCardName>("_id", eCardName.NONE));
 		data.Rarity = json.GetEnum<eCardRarity>("rarity", eCardRarity.NONE);
 		data.SetPriority(json.GetInt("priority", 0));
+		data._arena = json.GetInt("arena", 0);
 		
 		return data;
 	}

@@ -27,6 +27,11 @@ public class CardManager
 	private static bool deckReceived = false;
 	private static bool replayDeckReceived = false;
 
+	/// <summary>
+	/// Set when the replay deck changed; the replay card panel rebuilds its cards and clears it.
+	/// </summary>
+	internal static bool IsReplayCardDirty = false;
+
 	public static List<CardData> AllCards { get { return allCards; } }
 	public static List<PlayerCard> PlayersCards { get { return playersCards; } }
 	public static List<PlayerCard> ReplayCards { get { return replayCards; } }
@@ -149,7 +154,7 @@ public class CardManager
 				bool isAlreadyCreated = false;
 				for (int a = 0; a < allCards.Count; ++a)
 				{
-					if (allCards[a].Name == data.Name)
+					if (allCards[a].GetCardName() == data.GetCardName())
 					{
 						isAlreadyCreated = true;
 						break;
@@ -171,8 +176,8 @@ public class CardManager
 	}
 
 	/// <summary>
-	/// Player cards are deduplicated with Matches. After that, damage saved locally in PlayerPrefs
-	/// under "damagedCard_&lt;name&gt;" is applied back onto each card.
+	/// A repeated player card is merged into the first with UpdateFrom. After that, damage saved
+	/// locally in PlayerPrefs under "damagedCard_&lt;name&gt;" is applied back onto each card.
 	/// </summary>
 	private static void OnReceivePlayerCards(string obj)
 	{
@@ -191,7 +196,7 @@ public class CardManager
 			bool isAlreadyCreated = false;
 			for (int a = 0; a < playersCards.Count; ++a)
 			{
-				isAlreadyCreated = playersCards[a].Matches(playerCard);
+				isAlreadyCreated = playersCards[a].UpdateFrom(playerCard);
 				if (isAlreadyCreated)
 					break;
 			}
@@ -396,7 +401,7 @@ public class CardManager
 		for (int i = 0, iend = allCards.Count; i < iend; ++i)
 		{
 			CardData data = allCards[i];
-			if (data.Name == name)
+			if (data.GetCardName() == name)
 				return data;
 		}
 
@@ -773,6 +778,33 @@ public class CardManager
 	}
 
 	/// <summary>
+	/// Tells the card views that cards were added; with replayDeck set, the replay card panel
+	/// rebuilds on its next frame.
+	/// </summary>
+	internal static void UpdatePlayersCardData(bool replayDeck)
+	{
+		if (replayDeck)
+			IsReplayCardDirty = true;
+	}
+
+	/// <summary>
+	/// Flags the cards that are ready for battle, those with no damage left, as new, so the card
+	/// views point them out; listeners are told.
+	/// </summary>
+	internal static void HighlightTempCards()
+	{
+		for (int i = 0, iend = playersCards.Count; i < iend; ++i)
+		{
+			PlayerCard card = playersCards[i];
+			if (card != null && !card.IsDamaged())
+				card.IsNew = true;
+		}
+
+		if (OnPlayerCardsChanged != null)
+			OnPlayerCardsChanged();
+	}
+
+	/// <summary>
 	/// Re-sorts after every add: leaders first, then units, then powerups, then by name within each
 	/// group. Every replay card must have a definition, or the comparer dereferences null.
 	/// </summary>
@@ -787,17 +819,17 @@ public class CardManager
 			CardData leftData = CardManager.GetCardDataWithName(left.Name);
 			CardData rightData = CardManager.GetCardDataWithName(right.Name);
 
-			if ((leftData.Type != rightData.Type))
+			if ((leftData.GetCardType() != rightData.GetCardType()))
 			{
-				if (leftData.Type == eCardType.LEADER)
+				if (leftData.GetCardType() == eCardType.LEADER)
 					return -1;
-				else if ((leftData.Type == eCardType.UNIT) && (rightData.Type == eCardType.POWERUP))
+				else if ((leftData.GetCardType() == eCardType.UNIT) && (rightData.GetCardType() == eCardType.POWERUP))
 					return -1;
 				else
 					return 1;
 			}
 
-			return leftData.Name.CompareTo(rightData.Name);
+			return leftData.GetCardName().CompareTo(rightData.GetCardName());
 		});
 	}
 

@@ -114,7 +114,7 @@ public class CardUpgradePanel : MonoBehaviour
             }
         }
 
-        int level = CardManager.GetCardLevel(_cardName_);
+        int level = CardManager.GetPlayerCardLevel(_cardName_);
         int requirement = CardManager.GetLevelAmountRequirement(_cardName_, level);
 
         float val = requirement;
@@ -229,7 +229,7 @@ public class CardUpgradePanel : MonoBehaviour
         // it runs, not when it is created, so it still sees the rows built below.
         _updateInfo.Clear();
 
-        eCardRarity rarity = CardManager.GetCardData(_cardName_) == null ? eCardRarity.COMMON : CardManager.GetCardData(_cardName_).Rarity;
+        eCardRarity rarity = CardManager.GetCardDataWithName(_cardName_) == null ? eCardRarity.COMMON : CardManager.GetCardDataWithName(_cardName_).Rarity;
 
         _cardIcon.spriteName = CardManager.GetCardSprite(_cardName_);
         _cardFrame.spriteName = CardManager.GetCardBackground(rarity);
@@ -238,7 +238,7 @@ public class CardUpgradePanel : MonoBehaviour
 
         _cardName.text = Language.Get("CARD_" + _cardName_.ToString(), "Cards");
 
-        int level = CardManager.GetCardLevel(_cardName_);
+        int level = CardManager.GetPlayerCardLevel(_cardName_);
 
         int requirement = CardManager.GetLevelAmountRequirement(_cardName_, level);
         SetCardAmountValue(1.0f, requirement, requirement);
@@ -353,7 +353,7 @@ public class CardUpgradePanel : MonoBehaviour
 
     void SetupCardType()
     {
-        CardData card = CardManager.GetCardData(_cardName_);
+        CardData card = CardManager.GetCardDataWithName(_cardName_);
 
         // Card types not listed here get no stat rows, so the confirm buttons are enabled right
         // away.
@@ -580,8 +580,8 @@ public class CardUpgradePanel : MonoBehaviour
 
     void SetupUnitCard()
     {
-        int level = CardManager.GetCardLevel(_cardName_);
-        UnitCardData data = (UnitCardData)CardManager.GetCardData(_cardName_);
+        int level = CardManager.GetPlayerCardLevel(_cardName_);
+        UnitCardData data = (UnitCardData)CardManager.GetCardDataWithName(_cardName_);
 
         int currentDamage = data.GetDamage(level - 1);
         int newDamage = data.GetDamage(level);
@@ -602,8 +602,8 @@ public class CardUpgradePanel : MonoBehaviour
 
     void SetupLeaderCard()
     {
-        int level = CardManager.GetCardLevel(_cardName_);
-        LeaderCardData data = (LeaderCardData)CardManager.GetCardData(_cardName_);
+        int level = CardManager.GetPlayerCardLevel(_cardName_);
+        LeaderCardData data = (LeaderCardData)CardManager.GetCardDataWithName(_cardName_);
 
         int currentDamage = data.GetDamage(level - 1);
         int newDamage = data.GetDamage(level);
@@ -626,8 +626,8 @@ public class CardUpgradePanel : MonoBehaviour
 
     void SetupPowerupCard()
     {
-        int level = CardManager.GetCardLevel(_cardName_);
-        PowerupCardData data = (PowerupCardData)CardManager.GetCardData(_cardName_);
+        int level = CardManager.GetPlayerCardLevel(_cardName_);
+        PowerupCardData data = (PowerupCardData)CardManager.GetCardDataWithName(_cardName_);
 
         int currentDamage = data.GetDamage(level - 1);
         int newDamage = data.GetDamage(level);

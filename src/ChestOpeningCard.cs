@@ -57,7 +57,7 @@ public partial class ChestOpeningCard : MonoBehaviour
                 //Do we have the particles in this prefab?
                 if (_cardParticles != null)
                 {
-                    _cardParticles.PlayParticlesForRarity(this.transform, currentRarity);
+                    _cardParticles.UpdateParticles(this.transform, currentRarity);
                 }
 
                 StartCoroutine(AmountDown());
@@ -139,7 +139,7 @@ public partial class ChestOpeningCard : MonoBehaviour
                 AudioManager.sharedInstance.PlaySound("chat_menu_button");
             }
 
-            var currentLevel = CardManager.GetCurrentCardLevel(currentName);
+            var currentLevel = CardManager.GetPlayerCardAmount(currentName);
 
             var upgradeExp = CardManager.GetNextLevelAmountRequirement(currentName);
 			
@@ -158,7 +158,7 @@ public partial class ChestOpeningCard : MonoBehaviour
 			}
             if (_cardParticles != null)
             {
-                _cardParticles.StopParticles();
+                _cardParticles.HideAllParticles();
             }
 		}
 	}
@@ -269,7 +269,7 @@ public partial class ChestOpeningCard : MonoBehaviour
 	/// </summary>
 	IEnumerator AmountDown()
 	{
-		var num = CardManager.GetCurrentCardLevel(currentName);
+		var num = CardManager.GetPlayerCardAmount(currentName);
 		var max = CardManager.GetNextLevelAmountRequirement(currentName);
 
 

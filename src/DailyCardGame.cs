@@ -238,12 +238,12 @@ public class DailyCardGame : MonoBehaviour
 			{
 				if (i < CardRewards.Count)
 				{
-					this.cards[i].SetData(CardRewards[i].reward, CardRewards[i].amount, this.increaser, false, DailyCardGameParams.Luxury, DailyCardGameParams.Marine);
+					this.cards[i].Init(CardRewards[i].reward, CardRewards[i].amount, this.increaser, false, DailyCardGameParams.Luxury, DailyCardGameParams.Marine);
 					this.cards[i].Hasdata = true;
 				}
 				else
 				{
-					this.cards[i].SetData(CardRewards[0].reward, CardRewards[0].amount, this.increaser, false, DailyCardGameParams.Luxury, DailyCardGameParams.Marine);
+					this.cards[i].Init(CardRewards[0].reward, CardRewards[0].amount, this.increaser, false, DailyCardGameParams.Luxury, DailyCardGameParams.Marine);
 					this.cards[i].Hasdata = true;
 				}
 				// Card numbers are 1-based.
@@ -356,6 +356,40 @@ public class DailyCardGame : MonoBehaviour
 		hashtable.Add("data", jsonobject.Print(false));
 		instance.BeginNetworkRequest(new NetworkRequest(url, hashtable, null, false, 0));
 		this.Refresh();
+	}
+
+	/// <summary>
+	/// A free draw was taken from the given card (1-based). Once no free draw is left, the cards
+	/// not yet taken stop answering taps and offer the paid extra draw instead.
+	/// </summary>
+	internal void TriggerCard(int cardNumber)
+	{
+		this.PerformCardPicked(cardNumber);
+		this.OfferExtraDrawsWhenNoneLeft();
+	}
+
+	/// <summary>
+	/// A paid extra draw was taken from the given card; it is reported as a jackpot pick.
+	/// </summary>
+	internal void TriggerPremiumCard(int cardNumber)
+	{
+		this.PerformCardPicked(-cardNumber);
+		this.OfferExtraDrawsWhenNoneLeft();
+	}
+
+	private void OfferExtraDrawsWhenNoneLeft()
+	{
+		if (this.GetCardsLeftToDraw() > 0)
+		{
+			return;
+		}
+		for (int i = 0; i < this.cards.Length; i++)
+		{
+			if (this.cards[i])
+			{
+				this.cards[i].UpdateScreenForFree(true);
+			}
+		}
 	}
 
 	private void FlipCards(bool cardFaceUp)

@@ -26,6 +26,23 @@ public class DailyCardGameParams
 
 	internal static int JackpotRumAmount = 1000;
 
+	/// <summary>
+	/// Jackpot settings from the server's "jackpot" object: the chance of drawing it, its price and
+	/// the pool it is paid from.
+	/// </summary>
+	internal static float jackpotChance;
+
+	internal static int jackpotCost;
+
+	internal static int jackpotPool;
+
+	/// <summary>
+	/// From the server's "config" object: the price of an extra draw and the smallest reward.
+	/// </summary>
+	internal static int extraDrawCost;
+
+	internal static int minReward;
+
 	internal static int NumerOfPossibleDraws = 2;
 
 	internal static int Marine = 8;

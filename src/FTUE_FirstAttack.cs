@@ -161,7 +161,7 @@ public class FTUE_FirstAttack : TutorialBase
                 return;
 
             // donor ends up holding the last card added from the response.
-            donor = CardManager.AddCard(name, amount);
+            donor = CardManager.AddCardToPlayer(name, amount);
             if (!donor.IsDamaged())
                 donor.AddDamage(UnitTypes.SCALLYWAG, 1, true);
         }
@@ -175,7 +175,7 @@ public class FTUE_FirstAttack : TutorialBase
         int start_from = 0;
 
         //we have no cards - ask for donor card
-        donor = CardManager.GetShownCardWithName(eCardName.SQUAD1);
+        donor = CardManager.GetPlayerCardWithName(eCardName.SQUAD1);
         if (donor == null)
         {
             var toSend = new JSONObject();
@@ -298,7 +298,7 @@ public class FTUE_FirstAttack : TutorialBase
             PirateEventCreator.RecordFTUE("32 - Use some rum speech end");
 
             // Resources are topped up to the heal price before the player is sent to heal.
-            PriceData priceList = CardManager.GetHealPrice(donor);
+            PriceData priceList = CardManager.GetHealingCost(donor);
             EnsureEnoughResources(priceList);
 
             // The card is damaged again here if it is no longer damaged, so step 1 always has a

@@ -146,7 +146,7 @@ public class FTUE_Tavern : TutorialBase
 				return;
 			}
 			// _cardSquad1 ends up holding the card from the last entry that was applied.
-			_cardSquad1 = CardManager.CreatePlayerCardAndAdd(cardID, cardAmount);
+			_cardSquad1 = CardManager.AddCardToPlayer(cardID, cardAmount);
 		}
 	}
 	
@@ -155,7 +155,7 @@ public class FTUE_Tavern : TutorialBase
 		ShouldAbort = false;
 		CurrentTutorialStep = 0;
 		
-		_cardSquad1 = CardManager.GetPlayerCard(eCardName.SQUAD1);
+		_cardSquad1 = CardManager.GetPlayerCardWithName(eCardName.SQUAD1);
 		_scallywagUpgradeCost = CardManager.GetLevelAmountRequirement(eCardName.SQUAD1, 2);
 		
 		// Only the shortfall is requested. With a requirement of 2 and 1 card held, toAsk is 1;
@@ -187,7 +187,7 @@ public class FTUE_Tavern : TutorialBase
 		{
 			CurrentTutorialStep = 4;
 
-			int upgradeLevel = CardManager.GetPlayerCardUpgradeLevel(eCardName.SQUAD1);
+			int upgradeLevel = CardManager.GetPlayerCardLevel(eCardName.SQUAD1);
 			if ( upgradeLevel >= 2 )
 			{
 				CurrentTutorialStep = 10;
@@ -422,7 +422,7 @@ public class FTUE_Tavern : TutorialBase
 	protected void UpgradeScallywag()
 	{
 		// Checked before the panel test, so an upgrade finished anywhere still advances.
-		int cardLevel = CardManager.GetPlayerCardUpgradeLevel(eCardName.SQUAD1);
+		int cardLevel = CardManager.GetPlayerCardLevel(eCardName.SQUAD1);
 		
 		if ( cardLevel >= 2 )
 		{
@@ -443,14 +443,14 @@ public class FTUE_Tavern : TutorialBase
 			CurrentDisplayedStep = CurrentTutorialStep;
 			
 			int cardLevelReq = CardManager.GetLevelAmountRequirement(eCardName.SQUAD1, 2);
-			int cardAmount = CardManager.GetPlayerCardCurrentAmount(eCardName.SQUAD1);
+			int cardAmount = CardManager.GetPlayerCardAmount(eCardName.SQUAD1);
 			
 			// Tops the player up locally to the level-2 requirement in case the server top-up fell
 			// short. With a requirement of 2 and 0 held, 2 cards are added.
 			int getAmount = cardLevelReq - cardAmount;
 			if ( getAmount > 0 )
 			{
-				CardManager.CreatePlayerCardAndAdd(eCardName.SQUAD1, getAmount);
+				CardManager.AddCardToPlayer(eCardName.SQUAD1, getAmount);
 			}
 			
 			toHighlight.Clear();
@@ -507,7 +507,7 @@ public class FTUE_Tavern : TutorialBase
 		
 		if ( CardUpgradePanel.instance == null )
 		{
-			int cardLevel = CardManager.GetPlayerCardUpgradeLevel(eCardName.SQUAD1);
+			int cardLevel = CardManager.GetPlayerCardLevel(eCardName.SQUAD1);
 			
 			// if they didnt upgrade, it will reset the loop
 			if ( cardLevel == 1 )

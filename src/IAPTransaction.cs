@@ -33,6 +33,13 @@ public partial class IAPTransaction
 	public int Index;
 
 	/// <summary>
+	/// A blank record, filled field by field from a stored transaction.
+	/// </summary>
+	public IAPTransaction()
+	{
+	}
+
+	/// <summary>
 	/// Builds a record from a Google Play purchase plus store product data. qty is kept in Index.
 	/// </summary>
 	public IAPTransaction(Prime31.GooglePurchase purchase, IAPProduct product, int qty)

@@ -24,7 +24,7 @@ public class InitCardEvent : ReplayEvent
 
 	public override void Execute()
 	{
-		CardManager.AddPlayerCard(this.card, this.initialCount, this.initialLevel);
+		CardManager.AddCardToReplayDeck(this.card, this.initialCount, this.initialLevel);
 		CardManager.UpdatePlayersCardData(true);
 	}
 

@@ -2,6 +2,10 @@ using UnityEngine;
 
 public class LeaderCardLevelData : CardLevelData
 {
+	public LeaderCardLevelData(JSONObject levelObj) : base(levelObj)
+	{
+	}
+
 	/// <summary>
 	/// A level without an "items" field logs an error and keeps no items.
 	/// </summary>

@@ -223,7 +223,7 @@ public class PanelConquered : MonoBehaviour
             if (cardTuple == null || cardTuple.First == eCardName.NONE)
                 continue;
 
-            PlayerCard card = CardManager.ddk(cardTuple.First);
+            PlayerCard card = CardManager.GetPlayerCardWithName(cardTuple.First);
 
             if (card == null)
                 continue;

@@ -530,7 +530,7 @@ public partial class PirateEventCreator : MonoBehaviour
                 .AddParam("playerName", GameManager.Instance.GetPlayerName())
                 .AddParam("notoriety", GameManager.Instance.GetTroopLevel())
                 .AddParam("deviceID", SystemInfo.deviceUniqueIdentifier)
-                .AddParam("productsReceived", new DeltaDNA.ProductBuilder().AddVirtualCurrency("SKULLS", "PREMIUM", transaction.@yield))
+                .AddParam("productsReceived", new DeltaDNA.ProductBuilder().AddVirtualCurrency("SKULLS", "PREMIUM", transaction.Index))
                 .AddParam("productsSpent", new DeltaDNA.ProductBuilder().AddRealCurrency(transaction.currencycode, price));
 
         DDNA.Instance.RecordEvent("transaction", transactionEvent);

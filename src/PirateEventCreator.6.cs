@@ -625,7 +625,7 @@ public partial class PirateEventCreator : MonoBehaviour
 		if(skullsPric != 0) spentProducts.AddVirtualCurrency("SKULLS", "PREMIUM", skullsPric);
 
 		// Need to find the level to include it in the purchase event
-		var card = CardManager.GetCardWithName(name);
+		var card = CardManager.GetPlayerCardWithName(name);
 		// If no card matches the name, the level is 0 and the product name ends in "_000".
 		int level = 0;
 		if(card != null)

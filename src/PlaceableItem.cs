@@ -59,8 +59,8 @@ public class PlaceableItem : Item
         remainingItems = CachedButton.GetPowerupQuantity();
         SetAmount(remainingItems);
 
-		int level = CardManager.GetCardLevel(butInfo.GetCardType());
-        CardData data = CardManager.GetCardDataByType(butInfo.GetCardType());
+		int level = CardManager.GetPlayerCardLevel(butInfo.GetCardName());
+        CardData data = CardManager.GetCardDataWithName(butInfo.GetCardName());
 		// Cooldown comes from the card's current level, not the button.
 		m_CoolDownTime = data.GetCooldown(level);
 

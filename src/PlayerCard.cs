@@ -53,7 +53,7 @@ public class PlayerCard
 	[System.NonSerialized]
 	public bool IsNew;
 
-	public PlayerCard(eCardName cardName, int level, int amount)
+	public PlayerCard(eCardName cardName, int amount, int level)
 	{
 		this.cardName = cardName;
 		this.amount = amount;
@@ -257,7 +257,7 @@ public class PlayerCard
 			Damage damage = this.damaged[i];
 			if (damage.Unit != 0)
 			{
-				CardData cardData = CardManager.GetCardData(this.Name);
+				CardData cardData = CardManager.GetCardDataWithName(this.Name);
 				if (cardData != null)
 					cardData.GetUnitLevel(damage.Unit, this.Level);
 				PriceData price = UnitManager.Instance.GetUnitPrice(damage.Unit, 1);
@@ -291,7 +291,7 @@ public class PlayerCard
 			float result2 = 0;
 			if (damage.Unit != 0)
 			{
-				CardData cardData = CardManager.GetCardData(this.Name);
+				CardData cardData = CardManager.GetCardDataWithName(this.Name);
 				if (cardData != null)
 				{
 					int level = cardData.GetUnitLevel(damage.Unit, Level);
@@ -343,8 +343,8 @@ public class PlayerCard
 	{
 		if (a.level != b.level)
 			return b.level.CompareTo(a.level);
-		CardData aCardData = CardManager.GetCardData(a.cardName);
-		CardData bCardData = CardManager.GetCardData(b.cardName);
+		CardData aCardData = CardManager.GetCardDataWithName(a.cardName);
+		CardData bCardData = CardManager.GetCardDataWithName(b.cardName);
 		if (aCardData != null && bCardData != null)
 		{
 			if (aCardData.Arena != bCardData.Arena)

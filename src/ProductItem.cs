@@ -188,7 +188,7 @@ public class ProductItem : UIDragDropItem {
 	public void InfoClicked()
 	{
 		// Remove new flag
-		PlayerCard playerCard = CardManager.GetPlayerCardByName(cardName);
+		PlayerCard playerCard = CardManager.GetPlayerCardWithName(cardName);
 		if (playerCard && playerCard.IsNew)
 		{
 			playerCard.IsNew = false;
@@ -411,7 +411,7 @@ public class ProductItem : UIDragDropItem {
 				if (slot)
 				{
 					// If something is already in it, swap the two
-					if (slot.cardName != eCardName.None)
+					if (slot.cardName != eCardName.NONE)
 					{
 						ProductItem SlotItem;
 						SlotItem = slot.GetComponentInChildren<ProductItem>();
@@ -674,7 +674,7 @@ public class ProductItem : UIDragDropItem {
 	{
 		cardName = aCardName;
 
-		CardData aCardData = CardManager.GetCardDataByName(aCardName);
+		CardData aCardData = CardManager.GetCardDataWithName(aCardName);
 		if (aCardData != null)
 			cardType = aCardData.GetCardType();
 
@@ -750,7 +750,7 @@ public class ProductItem : UIDragDropItem {
 		SetHealingIcon(isDamaged);
 		
 		//---------------------------------------------------------------------------
-		int starsAmount = CardManager.GetCardLevel(aCardName);
+		int starsAmount = CardManager.GetPlayerCardLevel(aCardName);
 		if (progressBar && proressBarLabel)
 		{
 			if (aPlayerCard != null) // inventory card

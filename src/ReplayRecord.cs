@@ -147,7 +147,7 @@ public class ReplayRecord
     m_ObjectRecords.Clear();
     m_ObjectRecordCounter = 0;
     m_EventTimerRunning = false;
-    CardManager.ResetCounters();
+    CardManager.ClearReplayDeck();
   }
 
   /// <summary>

@@ -179,7 +179,7 @@ public class RewardPanel : MonoBehaviour {
 			// chest is cleared right after, so the cards are added once even if this runs again.
 			foreach (var item in chest.dip) {
 
-				CardManager.AddCard (item.First, item.Second);
+				CardManager.AddCardToPlayer (item.First, item.Second);
 			}
 			chest = null;
 		}
@@ -310,7 +310,7 @@ public class RewardPanel : MonoBehaviour {
 
 		if (_cardRarity) {
 
-			var cardData = CardManager.GetCardData (cardName);
+			var cardData = CardManager.GetCardDataWithName (cardName);
 
 			if (cardData != null) {
 				if (!NGUITools.GetActive (_cardRarity)) {
@@ -318,7 +318,7 @@ public class RewardPanel : MonoBehaviour {
 				}
 
 				_cardRarity.text = Language.Get ("CARD_RARITY_" + cardData.Rarity.ToString (), "Cards");
-				_cardRarity.color = CardManager.GetCardRarityColor (cardData.Rarity);
+				_cardRarity.color = CardManager.GetColorForRarity (cardData.Rarity);
 			}
 		}
 	}

@@ -198,11 +198,11 @@ public class SquadBuilder : MonoBehaviour
     private void _spawnUnitsInStorage(List<UnitTypes> types, eCardName name)
     {
         var i = default(int);
-        var cardData = CardManager.GetCardDataForName(name);
+        var cardData = CardManager.GetCardDataWithName(name);
         for (i = 0; i < types.Count; ++i) {
             var poolObject = default(GameObject);
-            var unitLevel = null == cardData ? 1 : cardData.GetUnitLevel(types[i], CardManager.GetCardLevelForName(name));
-            var amount = null == cardData ? 1 : cardData.GetUnitAmount(types[i], CardManager.GetCardLevelForName(name));
+            var unitLevel = null == cardData ? 1 : cardData.GetUnitLevel(types[i], CardManager.GetPlayerCardLevel(name));
+            var amount = null == cardData ? 1 : cardData.GetUnitAmount(types[i], CardManager.GetPlayerCardLevel(name));
             for (var m = 0; m < amount; m++) {
                 var level = default(int);
                 var weaponLevel = level = unitLevel;

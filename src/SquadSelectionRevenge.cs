@@ -19,7 +19,7 @@ public class SquadSelectionRevenge : MonoBehaviour
         if (SelectionSlots.instance == null) return;
 
         // Clear first so cards from an earlier deck don't linger.
-        CardManager.ClearSelectedCards();
+        CardManager.EmptyBattleDeck();
 
         for (int i = 0, imax = SelectionSlots.instance.slots.Length; i < imax; ++i)
         {
@@ -28,10 +28,10 @@ public class SquadSelectionRevenge : MonoBehaviour
             // than shifting later cards.
             if (slot.cardName == 0) continue;
 
-            CardManager.AddSelectedCard(slot.cardName, i);
+            CardManager.SetSlot(slot.cardName, i);
         }
 
         // Runs once after every slot is added.
-        CardManager.SaveChanges();
+        CardManager.SavePlayerDeck();
     }
 }

@@ -152,7 +152,7 @@ public class SquadSelectionScreen : MonoBehaviour
 		{
 			var cell = ProductItem.allInstances[i];
 			if (cell.cardName != name) continue;
-			cell.Init( name, CardManager.GetPlayerCard( name ) );
+			cell.Init( name, CardManager.GetPlayerCardWithName( name ) );
 			break;
 		}
 	}
@@ -338,7 +338,7 @@ public class SquadSelectionScreen : MonoBehaviour
 			if (m_pageCards.Contains( playerCard.Name ))
 				continue;
 
-			var cardData = CardManager.GetCardData( playerCard.Name );
+			var cardData = CardManager.GetCardDataWithName( playerCard.Name );
 			if (cardData == null)
 				continue;
 
@@ -407,7 +407,7 @@ public class SquadSelectionScreen : MonoBehaviour
 				{
 					p.originalParent = parentTr;
 					p.originalScale = itemTransform.localScale;
-					var cd = CardManager.GetPlayerCard( cardName );
+					var cd = CardManager.GetPlayerCardWithName( cardName );
 					p.Init( cardName, cd );
 
 					p.interactable = true;
@@ -570,7 +570,7 @@ public class SquadSelectionScreen : MonoBehaviour
 				CardManager.BattleDeck.RemoveAt( i );
 				continue;
 			}
-			var playerCard = CardManager.GetPlayerCard(cardName);
+			var playerCard = CardManager.GetPlayerCardWithName(cardName);
 			if (playerCard == null)
 			{
 				CardManager.BattleDeck.RemoveAt( i );
@@ -634,16 +634,16 @@ public class SquadSelectionScreen : MonoBehaviour
 			return;
 		// The deck is rebuilt from the slot contents. The slot array index is stored as the slot
 		// id that KillIncorrectCards reads back.
-		CardManager.BattleDeck_Clear();
+		CardManager.EmptyBattleDeck();
 		for (int i = 0, imax = SelectionSlots.instance.slots.Length; i < imax; ++i)
 		{
 			var cell = SelectionSlots.instance.slots[i];
 			if (cell.cardName == eCardName.NONE)
 				continue;
-			CardManager.BattleDeck_Add( cell.cardName, i );
+			CardManager.SetSlot( cell.cardName, i );
 		}
 
-		CardManager.BattleDeck_Finish();
+		CardManager.SavePlayerDeck();
 	}
 
 	internal void PlayBattle()
@@ -673,7 +673,7 @@ public class SquadSelectionScreen : MonoBehaviour
 		{
 			var cell = SelectionSlots.instance.slots[i];
 			var cardName = cell.cardName;	
-			var pc = CardManager.GetPlayerCard( cardName ) ;
+			var pc = CardManager.GetPlayerCardWithName( cardName ) ;
             if (pc == null)
             {
                 continue;
@@ -682,7 +682,7 @@ public class SquadSelectionScreen : MonoBehaviour
 			if (isCardDamaged == false) continue;
 			if ( mainBarracks.Data.IsTraining( cardName ) ) continue;
 
-			var heal_price = CardManager.GetRepairPrice( cardName );
+			var heal_price = CardManager.GetHealingCost( cardName );
 			if ( heal_price != null )
 			{		
 				skullForSeconds += heal_price.Get( InGameCurrency.SKULLS );
@@ -699,7 +699,7 @@ public class SquadSelectionScreen : MonoBehaviour
 			}
 			
 			// Heal time is rounded up to whole seconds.
-			var healTime = new TimeSpan( 0, 0, Mathf.CeilToInt(CardManager.GetCardHealTime(cardName))) ;
+			var healTime = new TimeSpan( 0, 0, Mathf.CeilToInt(CardManager.GetHealingTime(cardName))) ;
 			totalTime = totalTime.Add(healTime);
 
 			addedCards.Add( cardName );
@@ -868,7 +868,7 @@ public class SquadSelectionScreen : MonoBehaviour
 			var cardName = cell.cardName;			
 			if (cardName == eCardName.NONE) continue;
 			
-			var pc = CardManager.GetPlayerCard( cardName ) ;
+			var pc = CardManager.GetPlayerCardWithName( cardName ) ;
             if (pc == null)
             {
                 continue;
@@ -878,11 +878,11 @@ public class SquadSelectionScreen : MonoBehaviour
 				hasToHeal = true;
 				if ( mainBarracks.Data.IsTraining( cardName ) == false )
 				{
-					var healTime = new TimeSpan( 0, 0, Mathf.CeilToInt(CardManager.GetCardHealTime(cardName))) ;
+					var healTime = new TimeSpan( 0, 0, Mathf.CeilToInt(CardManager.GetHealingTime(cardName))) ;
 					totalTime = totalTime.Add(healTime);
 					
 					// Calculate costs
-					var cardPrice = CardManager.GetRepairPrice(cardName);
+					var cardPrice = CardManager.GetHealingCost(cardName);
 					if (cardPrice != null) {
 
 						healSkulls += cardPrice.Get(InGameCurrency.SKULLS);
@@ -942,7 +942,7 @@ public class SquadSelectionScreen : MonoBehaviour
 		for (int i = 0, imax = ProductItem.allInstances.Count; i < imax; ++i)
 		{
 			var cell = ProductItem.allInstances[i];
-			var pc = CardManager.GetPlayerCard( cell.cardName ) ;
+			var pc = CardManager.GetPlayerCardWithName( cell.cardName ) ;
             if (pc == null)
             {
                 continue;

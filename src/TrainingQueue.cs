@@ -114,7 +114,7 @@ public class TrainingQueue
         UnitManager.Instance.InvalidatePopulation();
         if (spend_currency && building_type != eBuildingType.TAVERN)
         {
-            PriceData price = CardManager.GetTrainingPrice(type);
+            PriceData price = CardManager.GetHealingCost(type);
             if (price != null)
             {
                 price.Use();
@@ -124,7 +124,7 @@ public class TrainingQueue
         // the cards already there.
         if (mUnitQueue.Count == 0)
         {
-            mUnitQueueNextTime = NetworkManager.GetCurrentUTCTime().AddSeconds((double)CardManager.GetTrainingTime(type));
+            mUnitQueueNextTime = NetworkManager.GetCurrentUTCTime().AddSeconds((double)CardManager.GetHealingTime(type));
         }
         bool bAdded = false;
 		// Adds one to the existing item of the same type wherever it sits, so a repeated type does
@@ -184,7 +184,7 @@ public class TrainingQueue
 
         MissionManager.Instance.IncStat(MissionManager.StatsTypes.CARDS_HEALED, 1);
         // The gold and rum prices are only read for the healed event. Nothing is charged here.
-        PriceData price = CardManager.GetTrainingPrice(card_name);
+        PriceData price = CardManager.GetHealingCost(card_name);
         int num = 0;
         int num2 = 0;
         if (price != null)
@@ -194,7 +194,7 @@ public class TrainingQueue
         }
         PirateEventCreator.instantFinishLocation = "Barracks";
         PirateEventCreator.CardHealed(card_name, PirateEventCreator.CardAction.HEALED.ToString(), false, num, num2);
-        CardManager.DeleteCard(card_name);
+        CardManager.HealCard(card_name);
         type = card_name;
 
         // Dequeue
@@ -211,7 +211,7 @@ public class TrainingQueue
         if (mUnitQueue.Count > 0)
         {
             eCardName card_type = mUnitQueue.First.Value.type;
-            mUnitQueueNextTime = mUnitQueueNextTime.AddSeconds((double)((float)CardManager.GetTrainingTime(card_type)));
+            mUnitQueueNextTime = mUnitQueueNextTime.AddSeconds((double)((float)CardManager.GetHealingTime(card_type)));
         }
         else
         {
@@ -250,7 +250,7 @@ public class TrainingQueue
         foreach (QueueItem qi in mUnitQueue)
         {
             eCardName card_name = qi.type;
-            PriceData price = CardManager.GetTrainingPrice(card_name);
+            PriceData price = CardManager.GetHealingCost(card_name);
             int num = 0;
             int num2 = 0;
             if (price != null)
@@ -261,7 +261,7 @@ public class TrainingQueue
             PirateEventCreator.CardHealed(qi.type, PirateEventCreator.CardAction.HEALED.ToString(), true, num, num2);
             MissionManager.Instance.OnCollectCard(qi.type, qi.amount);
             MissionManager.Instance.IncStat(MissionManager.StatsTypes.CARDS_HEALED, qi.amount);
-            CardManager.DeleteCard(qi.type);
+            CardManager.HealCard(qi.type);
 
             // Types are already merged in the queue, so this add-or-sum is there in case a type
             // appears twice.
@@ -304,7 +304,7 @@ public class TrainingQueue
             if (wrapper.type == type)
             {
 
-                PriceData price = CardManager.GetTrainingPrice(wrapper.type);
+                PriceData price = CardManager.GetHealingCost(wrapper.type);
                 if (price != null)
                 {
                     price.Refund(1.0f, false);
@@ -327,7 +327,7 @@ public class TrainingQueue
                     if (mUnitQueue.Count > 0)
                     {
                         eCardName card_type = mUnitQueue.First.Value.type;
-                        mUnitQueueNextTime = NetworkManager.GetCurrentUTCTime().AddSeconds(CardManager.GetTrainingTime(card_type));
+                        mUnitQueueNextTime = NetworkManager.GetCurrentUTCTime().AddSeconds(CardManager.GetHealingTime(card_type));
                     }
                     else
                     {
@@ -402,21 +402,21 @@ public class TrainingQueue
                 }
                 else
                 {
-                    float time = CardManager.GetTrainingTime(wrapper.type);
+                    float time = CardManager.GetHealingTime(wrapper.type);
                     if (time > 0f)
                         totalSeconds += time;
                 }
 
                 if (wrapper.amount > 1)
                 {
-                    float time = CardManager.GetTrainingTime(wrapper.type) * (wrapper.amount - 1);
+                    float time = CardManager.GetHealingTime(wrapper.type) * (wrapper.amount - 1);
                     if (time > 0f)
                         totalSeconds += time;
                 }
             }
             else
             {
-                float time = CardManager.GetTrainingTime(wrapper.type) * wrapper.amount;
+                float time = CardManager.GetHealingTime(wrapper.type) * wrapper.amount;
                 if (time > 0f)
                     totalSeconds += time;
             }
@@ -449,7 +449,7 @@ public class TrainingQueue
 
 		foreach (QueueItem wrapper in mUnitQueue)
 		{
-			var time = CardManager.GetTrainingTime(wrapper.type) * wrapper.amount;
+			var time = CardManager.GetHealingTime(wrapper.type) * wrapper.amount;
             finish_time = finish_time.AddSeconds((double)UnityEngine.Mathf.Max(0f, time));
         }
 

@@ -88,7 +88,7 @@ public class TutorialTipNewCardSlotAvailable : TutorialBase
 					// Slot index 4 is the slot checked for a filled unit card; a missing slots
 					// instance counts as not filled.
 					SelectionSlot slot = (SelectionSlots.instance) ? SelectionSlots.instance.GetSlotAt(4) : null;
-					if (slot && slot.cardName != CardName.NONE)
+					if (slot && slot.cardName != eCardName.NONE)
 						AdvanceStep(1);
 				}
 

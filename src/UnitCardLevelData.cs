@@ -7,6 +7,10 @@ using UnityEngine;
 /// </summary>
 public class UnitCardLevelData : CardLevelData
 {
+    public UnitCardLevelData(JSONObject levelObj) : base(levelObj)
+    {
+    }
+
     public override void LoadItems(JSONObject levelObj)
     {
         JSONObject itemsObj = levelObj.GetField("items");

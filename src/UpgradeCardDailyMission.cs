@@ -25,7 +25,7 @@ public partial class UpgradeCardDailyMission : BaseQuest
 			if(CardName != eCardName.NONE) //This mission is based on a specific card so we have to count progress from 0
 			{
 				// Mathf.Max keeps progress from dropping if the stored value is already higher.
-				int progress = Mathf.Max(_progress, CardManager.GetCardLevel(CardName));
+				int progress = Mathf.Max(_progress, CardManager.GetPlayerCardLevel(CardName));
 				if(_progress != progress)
 				{
                     Modified = true;

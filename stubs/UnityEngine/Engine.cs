@@ -89,6 +89,7 @@ namespace UnityEngine
 
         internal static void RegisterGameObject(GameObject go)
         {
+            if (Prefabs.s_Building) { go.m_IsAsset = true; return; }
             s_GameObjects.Add(go);
             s_GameObjectsDirty = true;
             s_Roots.Add(go.m_Transform);
@@ -117,6 +118,7 @@ namespace UnityEngine
 
         internal static void OnRootChanged(Transform t, bool isRoot)
         {
+            if (t.m_GameObject != null && t.m_GameObject.m_IsAsset) return;
             if (isRoot) { if (!t.m_Destroyed) s_Roots.Add(t); }
             else s_Roots.Remove(t);
         }

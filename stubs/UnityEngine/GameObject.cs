@@ -14,6 +14,8 @@ namespace UnityEngine
         internal int m_Layer;
         internal string m_Tag = "Untagged";
         internal int m_SceneHandle;
+        // A prefab asset: outside every scene, never awake, only cloned.
+        internal bool m_IsAsset;
 
         public GameObject() : this("New Game Object") { }
 
@@ -78,7 +80,7 @@ namespace UnityEngine
             {
                 if (m_Destroyed) return false;
                 for (Transform t = m_Transform; t != null; t = t.m_Parent)
-                    if (!t.m_GameObject.m_ActiveSelf) return false;
+                    if (!t.m_GameObject.m_ActiveSelf || t.m_GameObject.m_IsAsset) return false;
                 return true;
             }
         }
