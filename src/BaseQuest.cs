@@ -14,15 +14,10 @@ public class BaseQuest
 	/// </summary>
 	public class QuestRarityData
 	{
-		public enum QuestRarity
-		{
-			COMMON,
-			UNCOMMON,
-			RARE,
-			EPIC
-		}
-
-		public QuestRarity _rarity;
+		/// <summary>
+		/// Missions take the card rarities (and their colours) from COMMON to EPIC.
+		/// </summary>
+		public eCardRarity _rarity = eCardRarity.COMMON;
 
 		/// <summary>
 		/// The count the progress must reach; for a chest mission the chest type.

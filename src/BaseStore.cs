@@ -14,6 +14,18 @@ public class BaseStore : MonoBehaviour
 	internal bool itemDetailsReceived;
 	internal eInitializationState initializationState = eInitializationState.NONE;
 
+	/// <summary>
+	/// The billing platform this backend sells through; sent along with receipts.
+	/// </summary>
+	internal StoreType store = StoreType.NONE;
+	/// <summary>
+	/// Set once the products are known and priced, so purchases can be made.
+	/// </summary>
+	internal bool storeInitialized;
+	internal bool storeInitializationInProgress;
+	internal bool purchasesRestored;
+	internal bool purchasesRestorationInProgress;
+
     public BaseStore()
     {
     }
@@ -76,5 +88,56 @@ public class BaseStore : MonoBehaviour
 
 	internal virtual void Refresh()
 	{
+	}
+
+	/// <summary>
+	/// Starts the platform's billing; PurchaseManager calls it once the backend is added.
+	/// </summary>
+	internal virtual void InitializeStore()
+	{
+	}
+
+	internal virtual void Poll()
+	{
+	}
+
+	internal virtual void Check()
+	{
+	}
+
+	/// <summary>
+	/// Called every frame by PurchaseManager to move a running purchase or start-up along.
+	/// </summary>
+	internal virtual void UpdateStore()
+	{
+	}
+
+	/// <summary>
+	/// Called every frame by PurchaseManager; a backend that restores purchases adds their product
+	/// ids to result.
+	/// </summary>
+	internal virtual void UpdateRestore(ref List<string> result)
+	{
+	}
+
+	/// <summary>
+	/// Buys the product with the given store product id through the platform.
+	/// </summary>
+	internal virtual void ConfirmPurchase(string productID)
+	{
+	}
+
+	/// <summary>
+	/// The platform has answered the purchase: the store no longer waits for the player, and the
+	/// connecting dialog goes away.
+	/// </summary>
+	internal void disableStoreWait()
+	{
+		PurchaseManager.jui = false;
+		if (GUIManager.purchaseConnectingDialog != null)
+		{
+			Destroy(GUIManager.purchaseConnectingDialog.gameObject);
+			GUIManager.purchaseConnectingDialog = null;
+		}
 	}
 }

@@ -241,9 +241,11 @@ public class BaseTribePanel : MonoBehaviour {
 	// member), so a step that a panel leaves alone goes on to the next name of the same step.
 
 	/// <summary>
-	/// Shows the given tribe in the panel.
+	/// The panel's entry point when it opens on an id (GUIManager.ShowProfile): a tribe panel shows
+	/// that tribe; a panel on players goes on to show the player.
 	/// </summary>
 	internal virtual void LoadTribeIntoMe( string tribeId ){
+		PopulateWithPlayerDetails( tribeId );
 	}
 
 	/// <summary>
@@ -305,10 +307,11 @@ public class BaseTribePanel : MonoBehaviour {
 	/// Fills the panel with the details of the given player.
 	/// </summary>
 	internal virtual void PopulateWithPlayerDetails( string playerId ){
+		LeaveClicked( playerId );
 	}
 
 	/// <summary>
-	/// Entry point of panels that open on a player id.
+	/// Entry point of the league's player panel.
 	/// </summary>
 	protected virtual void LeaveClicked( string id ){
 	}

@@ -65,9 +65,10 @@ public class Building : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The standing buildings whose position lies within range of center on the ground plane.
+	/// The standing buildings whose position lies within range of center on the ground plane;
+	/// true when there is any.
 	/// </summary>
-	public static void GetBuildingsInRange(out List<Building> results, Vector3 center, float range)
+	public static bool GetBuildingsInRange(out List<Building> results, Vector3 center, float range)
 	{
 		results = new List<Building>();
 		float rangeSquared = range * range;
@@ -83,6 +84,7 @@ public class Building : MonoBehaviour
 				results.Add(building);
 			}
 		}
+		return results.Count > 0;
 	}
 
 	private static bool rangeIndicatorsActive;

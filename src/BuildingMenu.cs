@@ -407,7 +407,7 @@ public class BuildingMenu : MonoBehaviour
                     if (!showBuildings)
                     {
                         Debug.Log("Not logged in to store");
-                        if (Config.GetStoreType() != AppType.NONE)
+                        if (Config.GetStoreType() != StoreType.NONE)
                             LoginToStoreLabel.text = Language.Get("LOGIN_TO_" + Config.GetStoreType().ToString().ToUpper(), "Store");
                     }
                 }
@@ -930,7 +930,7 @@ public class BuildingMenu : MonoBehaviour
                 // The free-bundle offer applies only on the Samsung store, while the store is
                 // enabled and the bundle is unclaimed. Every item whose dollar price lies within
                 // the configured range is marked free, and SF keeps only the last one marked.
-                if(PurchaseManager.Instance != null && PurchaseManager.GetAppType() == AppType.Samsung_Store && PurchaseManager.IsStoreEnabled() && !GameManager.Instance.LocalPlayerData.GetSamsungPurchaseUsed())
+                if(PurchaseManager.Instance != null && PurchaseManager.GetAppType() == StoreType.Samsung_Store && PurchaseManager.IsStoreEnabled() && !GameManager.Instance.LocalPlayerData.GetSamsungPurchaseUsed())
                 {
                     //Show one of the packages as free
                     if (storeItems[i].dollarPrice >= GameManager.Instance.GetMinDollarPriceForFreeBundle() && storeItems[i].dollarPrice <= GameManager.Instance.GetMaxDollarPriceForFreeBundle() && buildingItem!=null && shopItem!=null)

@@ -191,13 +191,13 @@ public class DailyMissionItem : MissionItem {
             // Uncommon, rare and epic each have their own effect; every other rarity uses the
             // generic collect effect.
             switch (_quest.Rarity._rarity) {
-                case BaseQuest.QuestRarityData.QuestRarity.UNCOMMON:
+                case eCardRarity.UNCOMMON:
                     effect = Instantiate(Resources.Load("Particles/DailyMissions/DailyMissions_TapUncommonCard")) as GameObject;
                     break;
-                case BaseQuest.QuestRarityData.QuestRarity.RARE:
+                case eCardRarity.RARE:
                     effect = Instantiate(Resources.Load("Particles/DailyMissions/DailyMissions_TapRareCard")) as GameObject;
                     break;
-                case BaseQuest.QuestRarityData.QuestRarity.EPIC:
+                case eCardRarity.EPIC:
                     effect = Instantiate(Resources.Load("Particles/DailyMissions/DailyMissions_TapEpicCard")) as GameObject;
                     break;
                 default:
@@ -322,32 +322,32 @@ public class DailyMissionItem : MissionItem {
             // The rarity label and the glow share one color per rarity; other rarities keep the
             // previous color.
             switch (_quest.Rarity._rarity) {
-                case BaseQuest.QuestRarityData.QuestRarity.COMMON:
+                case eCardRarity.COMMON:
                     _rarityLabel.color = Color.white;
                     break;
-                case BaseQuest.QuestRarityData.QuestRarity.UNCOMMON:
+                case eCardRarity.UNCOMMON:
                     _rarityLabel.color = new Color(30f / 255f, 1f, 0f);
                     break;
-                case BaseQuest.QuestRarityData.QuestRarity.RARE:
+                case eCardRarity.RARE:
                     _rarityLabel.color = new Color(0f, 112f / 255f, 221f / 255f);
                     break;
-                case BaseQuest.QuestRarityData.QuestRarity.EPIC:
+                case eCardRarity.EPIC:
                     _rarityLabel.color = new Color(163f / 255f, 53f / 255f, 238f / 255f);
                     break;
             }
         }
         if (_glowSprite) {
             switch (_quest.Rarity._rarity) {
-                case BaseQuest.QuestRarityData.QuestRarity.COMMON:
+                case eCardRarity.COMMON:
                     _glowSprite.color = Color.white;
                     break;
-                case BaseQuest.QuestRarityData.QuestRarity.UNCOMMON:
+                case eCardRarity.UNCOMMON:
                     _glowSprite.color = new Color(30f / 255f, 1f, 0f);
                     break;
-                case BaseQuest.QuestRarityData.QuestRarity.RARE:
+                case eCardRarity.RARE:
                     _glowSprite.color = new Color(0f, 112f / 255f, 221f / 255f);
                     break;
-                case BaseQuest.QuestRarityData.QuestRarity.EPIC:
+                case eCardRarity.EPIC:
                     _glowSprite.color = new Color(163f / 255f, 53f / 255f, 238f / 255f);
                     break;
             }

@@ -5,7 +5,7 @@ public class DeclineJoin : MonoBehaviour {
     public string PlayerId;
 
     /// <summary>
-    /// Declines the invite for PlayerId via the parent panel; does nothing if none is set.
+    /// Declines PlayerId's request to join via the parent panel; does nothing if none is set.
     /// </summary>
     private void OnClick() {
         if (ParentPanel) {

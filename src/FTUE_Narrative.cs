@@ -442,7 +442,7 @@ public class FTUE_Narrative : TutorialBase
 			// The AI stays off until the squad target is set, so the units wait in place during
 			// the speech.
 			s.m_AutoStartAI = false;
-			s.LoadStats(UnitTypes.EVIL_SCALLYWAG);
+			s.LoadStats(UnitTypes.EVIL_SCALLYWAG, false);
 
 			// Stats are loaded first and then replaced: no damage and 5 hit points make a raid the
 			// tower always wins.

@@ -36,7 +36,7 @@ public class FiniteStateMachine<T, U>
 		FSMState<T, U> nextState;
 		if (!states.TryGetValue(stateID, out nextState))
 		{
-			UnityEngine.Debug.LogError("State " + stateID + " is not registered");
+			UnityEngine.Debug.LogWarning("State " + stateID + " is not registered");
 			return;
 		}
 		if (currentState != null)

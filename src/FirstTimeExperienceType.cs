@@ -1,6 +1,3 @@
-// The namespace that some tutorial tips import; the tutorial types themselves live at the top level.
-namespace TutorialEnums { }
-
 /// <summary>
 /// Steps of the first-time-experience funnel that PirateEventCreator.FirstTimeExperience reports,
 /// for the places that send a step by name rather than by number.

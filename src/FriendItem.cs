@@ -60,7 +60,7 @@ public class FriendItem : MonoBehaviour
         // The picture only loads when a face texture exists and a Facebook id is set.
         if (facebookFace != null && !string.IsNullOrEmpty(info.facebookId))
         {
-            FacebookHandler.LoadPicDir(info.facebookId, facebookFace);
+            FacebookHandler.FetchAvatar(info.facebookId, facebookFace);
         }
         if (visitScript)
         {
@@ -91,6 +91,20 @@ public class FriendItem : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Shows a Facebook friend who plays the game as an invitation row.
+    /// </summary>
+    internal void InitFacebookFriend(FriendInfo info)
+    {
+        Friend friend = new Friend();
+        friend.id = info.NGUser;
+        friend.name = info.name;
+        friend.displayName = info.name;
+        friend.faceImageURL = info.pictureUrl;
+        friend.tribe = info.tribe;
+        setInvite(friend);
+    }
+
     internal void setInvite(Friend friend)
     {
 		setInvite(true);
@@ -108,7 +122,7 @@ public class FriendItem : MonoBehaviour
 
         if(showInviteScript)
         {
-            showInviteScript.Init(friend.displayName, friend.id, friend.faceImageURL);
+            showInviteScript.SetName(friend.id, friend.id, friend.displayName);
         }
         
         if ( infoPosition != null && objectGroupInfo != null && objectGroupInfo.transform != null )

@@ -151,7 +151,7 @@ public class FriendsPanel : MonoBehaviour
 					FriendItem item = go.GetComponent<FriendItem>();
 					if(item)
 					{
-						item.InitPlayer(info);
+						item.setInfo(info);
 					}
 				}
 			}

@@ -1819,7 +1819,7 @@ public class GUIManager : MonoBehaviour
 			BaseTribePanel component = uIPanel.GetComponent<BaseTribePanel>();
 			if (component != null)
 			{
-				component.Init(a);
+				component.LoadTribeIntoMe(a);
 			}
 			if (b == PanelContainer.ContainerID.SOCIAL_HUB)
 			{
@@ -2472,14 +2472,14 @@ public class GUIManager : MonoBehaviour
 			FriendRequestDialog component = uIPanel.GetComponent<FriendRequestDialog>();
 			if ((bool)component)
 			{
-				component.Setup(a, b, d, e);
+				component.Init(a, b, d, e);
 				if (g != null)
 				{
-					component.sendFriendRequest += g;
+					component.ok += g;
 				}
 				if (i != null)
 				{
-					component.closeFriendRequest += i;
+					component.cancel += i;
 				}
 			}
 		}

@@ -250,7 +250,7 @@ public partial class GameManager : MonoBehaviour
 				BroadcastMessagesPanel component = uIPanel.GetComponent<BroadcastMessagesPanel>();
 				if ((bool)component)
 				{
-					component.bmd(message);
+					component.SetMessage(message);
 				}
 			}
 		}

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Soldiers.AI;
 
 /// <summary>
 /// Drops a random number of shells at random points within m_Range of the target, each after a

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Soldiers.AI;
 
 /// <summary>
 /// Heals player soldiers standing inside m_Range every half second for the powerup's duration.

@@ -189,7 +189,7 @@ public class GiftBarrel : TouchableObject
                 // removed at the end.
                 if (!BuildingManager.Instance.AreGoldStoragesFull())
                 {
-                    GameManager.Instance.AddGold(_goldAmount);
+                    GameManager.Instance.AddGold(_goldAmount, false);
                     if (MissionManager.Instance) MissionManager.Instance.IncStat(MissionManager.StatsTypes.GOLD_COLLECTED, _goldAmount);
                     cm = GUIManager.Instance.ShowCollectMessage3D(_goldAmount, "coin_icon", cachedTransform.position, Color.white, message);
                 }
@@ -210,7 +210,7 @@ public class GiftBarrel : TouchableObject
             {
                 if (!BuildingManager.Instance.AreRumStoragesFull())
                 {
-                    GameManager.Instance.AddRum(_rumAmount);
+                    GameManager.Instance.AddRum(_rumAmount, false);
                     if (MissionManager.Instance) MissionManager.Instance.IncStat(MissionManager.StatsTypes.RUM_COLLECTED, _rumAmount);
                     cm = GUIManager.Instance.ShowCollectMessage3D(_rumAmount, "radial_rum_icon", cachedTransform.position, Color.white, message);
                 }

@@ -288,8 +288,8 @@ public class GiftPopUp : MonoBehaviour
 
 			if(haveAllGold && haveAllRum)
 			{
-				GameManager.Instance.AddGold(_goldAmount);
-				GameManager.Instance.AddRum(_rumAmount);
+				GameManager.Instance.AddGold(_goldAmount, false);
+				GameManager.Instance.AddRum(_rumAmount, false);
 				// Skulls do not take part in the storage check.
 				GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount()+_skullAmount);
 				if(_gift)

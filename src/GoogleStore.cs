@@ -47,7 +47,7 @@ public class GoogleStore : BaseStore {
     #region Private: Awake
 
     private void Awake() {
-        store = GameConstants.Platform.Store.ID.Google_Play_Store;
+        store = StoreType.Google_Play_Store;
     }
 
     #endregion
@@ -61,6 +61,15 @@ public class GoogleStore : BaseStore {
     internal override void InitializeStore() {
         // Setup the event handlers.
         this.subscribeToEvents();
+        // The products sold for money, in store data order.
+        this.itemIds = new List<string>();
+        foreach (List<StoreData> categoryItems in GameManager.Instance.StoreDatas.Values) {
+            foreach (StoreData data in categoryItems) {
+                if (data.currency == StoreCurrency.MONEY && !this.itemIds.Contains(data.productId)) {
+                    this.itemIds.Add(data.productId);
+                }
+            }
+        }
         // Setup the key.
         if (Application.bundleIdentifier == "YOUR_PROD_BUNDLE_IDENTIFIER") {
             base64EncodedPublicKey = "YOUR_GOOGLE_PLAY_PUBLIC_KEY_PROD";
@@ -69,9 +78,9 @@ public class GoogleStore : BaseStore {
             base64EncodedPublicKey = "YOUR_GOOGLE_PLAY_PUBLIC_KEY_TEST";
             iapids = iapidsTEST;
         } else {
-            // An unknown bundle identifier leaves iapids unassigned. The later lookups and ToArray
-            // calls on it then fail.
+            // Any other bundle sells each product under its own product id.
             base64EncodedPublicKey = string.Empty;
+            iapids = itemIds;
         }
         if (Config.IsDevelopmentBuild()) {
             GoogleIAB.enableLogging(true);

@@ -78,7 +78,7 @@ public class LoadReplay : MonoBehaviour
       // The replay's recorded level overrides sceneID when it names one.
       if (scene != string.Empty)
         this.sceneID = BuildScenes.Instance.GetIndexOfLevel(scene);
-      GameManager.Instance.LoadLevel(this.sceneID, LevelType.REPLAY, this.UserId);
+      GameManager.Instance.LoadLevel(this.sceneID, LevelType.REPLAY, this.UserId, string.Empty, string.Empty);
     }
   }
 }

@@ -31,6 +31,6 @@ public class LoadStronghold : MonoBehaviour
     LevelType levelType = !(GameManager.Instance.GetPlayerId() == this.UserId) ? LevelType.ENEMY_STRONGHOLD : LevelType.PLAYER_STRONGHOLD;
     PirateEventCreator.DidNotFindOpponent("ENEMY_STRONGHOLD");
     PirateEventCreator.LevelLoadingPoint = PirateEventCreator.LoadingPoint.POST;
-    GameManager.Instance.LoadLevel(this.scene, levelType, this.UserId);
+    GameManager.Instance.LoadLevel(this.scene, levelType, this.UserId, string.Empty);
   }
 }

@@ -9,6 +9,6 @@ public class LoadStrongholdSpar : MonoBehaviour
   {
     GUIManager.Instance.HideHUD();
     GUIManager.Instance.HideCurrentInGamePanel();
-    GameManager.Instance.LoadLevel("Stronghold_Var_01", LevelType.ENEMY_STRONGHOLD, GameManager.Instance.GetPlayerId());
+    GameManager.Instance.LoadLevel("Stronghold_Var_01", LevelType.ENEMY_STRONGHOLD, GameManager.Instance.GetPlayerId(), string.Empty);
   }
 }

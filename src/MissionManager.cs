@@ -56,6 +56,16 @@ public class MissionManager : MonoBehaviour
 		UPGRADE
 	}
 
+	/// <summary>
+	/// What a collect achievement counts.
+	/// </summary>
+	public enum CollectType
+	{
+		NONE,
+		GOLD,
+		RUM
+	}
+
 	public enum QuestTypes
 	{
 		BUILD_LEADER_LOUNGE,
@@ -77,16 +87,10 @@ public class MissionManager : MonoBehaviour
 		USE_CONSUMABLES
 	}
 
-	public enum CollectType
-	{
-		NONE,
-		GOLD,
-		RUM
-	}
-
 	/// <summary>
 	/// A mission the raid camp can send its crew on: it costs rum, lasts Duration hours and brings
-	/// back skulls between Skullmin and Skullmax. The raid camp must be at LevelRequirement.
+	/// back Gold and, with Skullchance (1 for always), skulls between Skullmin and Skullmax. The raid
+	/// camp must be at LevelRequirement.
 	/// </summary>
 	public class RaidCampMission
 	{
@@ -103,13 +107,17 @@ public class MissionManager : MonoBehaviour
 
 		public int LevelRequirement;
 
+		public int Gold;
+
+		public float Skullchance;
+
 		public int Skullmin;
 
 		public int Skullmax;
 
 		/// <summary>
-		/// Reads "_id" (or "id"), "name", "price", "duration", "level_requirement", "skull_min",
-		/// "skull_max".
+		/// Reads "_id" (or "id"), "name", "price", "duration", "level_requirement", "gold",
+		/// "skull_chance", "skull_min", "skull_max".
 		/// </summary>
 		public RaidCampMission(JSONObject json)
 		{
@@ -118,6 +126,8 @@ public class MissionManager : MonoBehaviour
 			Price = json.GetInt("price");
 			Duration = json.GetInt("duration");
 			LevelRequirement = json.GetInt("level_requirement");
+			Gold = json.GetInt("gold");
+			Skullchance = json.GetFloat("skull_chance");
 			Skullmin = json.GetInt("skull_min");
 			Skullmax = json.GetInt("skull_max");
 		}
@@ -336,6 +346,12 @@ public class MissionManager : MonoBehaviour
 			return;
 		}
 		m_loading = true;
+		// A player loaded again (after a restart) starts from the saved statistics alone; before the
+		// first load, events already counted are added to the saved ones.
+		if (m_dataLoaded)
+		{
+			m_stats.Clear();
+		}
 		m_dataLoaded = false;
 		if (LocalGame.HasGameParameter("SWAP_SKULL_COST"))
 		{
@@ -365,7 +381,6 @@ public class MissionManager : MonoBehaviour
 	{
 		m_saved = ParseObject(response);
 		JSONObject stats = m_saved.GetField("stats");
-		m_stats.Clear();
 		if (stats != null && stats.keys != null)
 		{
 			for (int i = 0; i < stats.keys.Count; i++)
@@ -373,7 +388,7 @@ public class MissionManager : MonoBehaviour
 				StatsTypes type = StatsTypes.NONE;
 				if (ToolKit.TryParseEnum(ref type, stats.keys[i]))
 				{
-					m_stats[type] = stats.GetInt(stats.keys[i]);
+					m_stats[type] = GetStat(type) + stats.GetInt(stats.keys[i]);
 				}
 			}
 		}
@@ -537,6 +552,11 @@ public class MissionManager : MonoBehaviour
 		quest.Load(json);
 		quest.QuestType = type;
 		quest.Category = category;
+		// A general mission is on show from the start; a daily one once the player opens it.
+		if (category == QuestCategory.GENERAL)
+		{
+			quest.Visible = true;
+		}
 		JSONObject saved = FindSaved("quests", quest.ID);
 		if (saved != null)
 		{

@@ -146,7 +146,7 @@ public class OffersWindow : MonoBehaviour {
 
         OffersManager.Instance.SendPendingEvent("Purchased");
 
-        PurchaseManager.Instance.Request(purchaseId);
+        PurchaseManager.Instance.BuyProduct(purchaseId);
     }
 
 
@@ -206,7 +206,7 @@ public class OffersWindow : MonoBehaviour {
 
         } else {
 
-            var storeInfo = PurchaseManager.Instance.GetStoreInfoByStoreId(offer.StoreId);
+            var storeInfo = PurchaseManager.Instance.getStoreDataByItemID(offer.StoreId);
 
             // Without store info, the price, reward items and Prev/Next buttons keep their old
             // state.

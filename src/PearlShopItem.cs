@@ -50,6 +50,11 @@ public class PearlShopItem : MonoBehaviour
 
 	internal int itemCount;
 
+	/// <summary>
+	/// How many hours a gold or rum boost bought here lasts.
+	/// </summary>
+	internal int boostDurationHour;
+
 	public string Name
 	{
 		get
@@ -149,8 +154,8 @@ public class PearlShopItem : MonoBehaviour
 		}
 		else
 		{
-			this.DoPurchase();
-			PurchaseManager.Instance.BuyProduct(this.productId);
+			// Paid for with money: the item is given once the store reports the payment.
+			PurchaseManager.Instance.BuyProduct(this.productId, this.DoPurchase);
 		}
 	}
 
@@ -166,14 +171,14 @@ public class PearlShopItem : MonoBehaviour
 	{
 		if (this.yieldtype == InGameCurrency.GOLD)
 		{
-			GameManager.Instance.SetPearlGoldBuff(this.yield, this.buildingId);
+			GameManager.Instance.SetPearlGoldBuff(this.yield, this.boostDurationHour);
 			DateTime t = GameManager.Instance.LocalPlayerData.GetPearlCoinBoostEndTime();
 			TimeSpan timeSpan = t.Subtract(NetworkManager.GetCurrentUTCTime());
 			this._durationLabel.text = ToolKit.GetTimeAsStringHoursMinutesOnly(timeSpan);
 		}
 		else if (this.yieldtype == InGameCurrency.RUM)
 		{
-			GameManager.Instance.SetPearlRumBuff(this.yield, this.buildingId);
+			GameManager.Instance.SetPearlRumBuff(this.yield, this.boostDurationHour);
 			TimeSpan timeSpan2 = GameManager.Instance.LocalPlayerData.GetPearlRumBoostEndTime().Subtract(NetworkManager.GetCurrentUTCTime());
 			this._durationLabel.text = ToolKit.GetTimeAsStringHoursMinutesOnly(timeSpan2);
 		}
@@ -219,6 +224,16 @@ public class PearlShopItem : MonoBehaviour
 		{
 			GUIManager.Instance.ShowPurchaseResults(true, null);
 		}
+	}
+
+	/// <summary>
+	/// The decorative building bought here has been placed; its pearls are paid by the placement,
+	/// so only the purchase is recorded and the item shown as built.
+	/// </summary>
+	internal void BuildItemClicked()
+	{
+		EventManager.Instance.AddAPIEvent(PirateEventCreator.PearlShopPurchase(this.category, this.yieldtype, this.itemCount, (int)this.price));
+		this.DoPurchase();
 	}
 
 	internal float CalculatePrice()

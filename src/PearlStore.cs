@@ -54,11 +54,11 @@ public class PearlStore : MonoBehaviour
             if (BuildingManager.Instance != null && BuildingManager.Instance.HasLighthouse())
             {
                 GameManager.Instance.SetMiniShipBuildingResourceIndex(0);
-                if (!BuildingManager.Instance.CanBuild(eBuildingType.MINIATURE_SHIP2))
+                if (!BuildingManager.Instance.CanBuild(eBuildingType.MINIATURE_SHIP2, 0))
                 {
                     GameManager.Instance.SetMiniShipBuildingResourceIndex(GameManager.Instance.GetMiniShipBuildingResourceIndex() + 1);
                 }
-                if (!BuildingManager.Instance.CanBuild(eBuildingType.MINIATURE_SHIP3))
+                if (!BuildingManager.Instance.CanBuild(eBuildingType.MINIATURE_SHIP3, 0))
                 {
                     GameManager.Instance.SetMiniShipBuildingResourceIndex(GameManager.Instance.GetMiniShipBuildingResourceIndex() + 1);
                 }
@@ -164,33 +164,33 @@ public class PearlStore : MonoBehaviour
 
                     itemComponent.boostDurationHour = sds[i].duration;
 
-                    // Level is derived only once, from substrings of the key; LESSER, BASKET and
-                    // MINIATURE_SHIP2 give 1, and GREATER, SACK and MINIATURE_SHIP3 give 2.
-                    if (itemComponent.m_ItemLevel == 0)
+                    // The pack size is derived only once, from substrings of the key; LESSER,
+                    // BASKET and MINIATURE_SHIP2 give 1, and GREATER, SACK and MINIATURE_SHIP3 give 2.
+                    if (itemComponent.itemCount == 0)
                     {
                         if (itemComponent.localizationKey.Contains("LESSER"))
                         {
-                            itemComponent.m_ItemLevel = 1;
+                            itemComponent.itemCount = 1;
                         }
                         else if (itemComponent.localizationKey.Contains("GREATER"))
                         {
-                            itemComponent.m_ItemLevel = 2;
+                            itemComponent.itemCount = 2;
                         }
                         else if (itemComponent.localizationKey.Contains("BASKET"))
                         {
-                            itemComponent.m_ItemLevel = 1;
+                            itemComponent.itemCount = 1;
                         }
                         else if (itemComponent.localizationKey.Contains("SACK"))
                         {
-                            itemComponent.m_ItemLevel = 2;
+                            itemComponent.itemCount = 2;
                         }
                         else if (itemComponent.localizationKey.Contains(((eBuildingType)eBuildingType.MINIATURE_SHIP2).ToString()))
                         {
-                            itemComponent.m_ItemLevel = 1;
+                            itemComponent.itemCount = 1;
                         }
                         else if (itemComponent.localizationKey.Contains(((eBuildingType)eBuildingType.MINIATURE_SHIP3).ToString()))
                         {
-                            itemComponent.m_ItemLevel = 2;
+                            itemComponent.itemCount = 2;
                         }
                     }
                 }
@@ -268,9 +268,9 @@ public class PearlStore : MonoBehaviour
                                 Destroy(itemComponent);
                                 continue;
                             }
-                            itemComponent.buildingId = buildingType;
+                            itemComponent.buildingType = buildingType;
 
-                            if (!BuildingManager.Instance.CanBuild(buildingType))
+                            if (!BuildingManager.Instance.CanBuild(buildingType, 0))
                             {
                                 NGUITools.SetActive(itemComponent._durationContainer, false);
                                 NGUITools.SetActive(itemComponent._buildButton, false);

@@ -72,7 +72,7 @@ public class PlayerNaming : MonoBehaviour
             
             if (_outOfTutorialOkLabel != null && PurchaseManager.Instance != null)
             {
-                StoreData info = PurchaseManager.Instance.GetItemInfoByVirtualItem(_outOfTutorialVirtualItemKey);
+                StoreData info = PurchaseManager.Instance.getStoreDataByItemID(_outOfTutorialVirtualItemKey);
                 
                 if (info != null)
                 {

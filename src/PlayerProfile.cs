@@ -122,7 +122,7 @@ public class PlayerProfile : BaseTribePanel
 			kickScript.KickResponse+=RefreshData;
 		
 		if(inviteFriendScript != null)
-			inviteFriendScript.InviteAccept+= OnInviteAccept;
+			inviteFriendScript.onSent+= OnInviteAccept;
 		
 		if(removeFriendScript != null)
 			removeFriendScript.RefreshCallback+= OnRefreshCallback;
@@ -156,7 +156,7 @@ public class PlayerProfile : BaseTribePanel
 			kickScript.KickResponse-=RefreshData;
 		
 		if(inviteFriendScript != null)
-			inviteFriendScript.InviteAccept-= OnInviteAccept;
+			inviteFriendScript.onSent-= OnInviteAccept;
 		
 		if(removeFriendScript != null)
 			removeFriendScript.RefreshCallback-= OnRefreshCallback;
@@ -366,10 +366,10 @@ public class PlayerProfile : BaseTribePanel
 		{
 			// Friend buttons are bound to the viewed id only for other players.
 			if(inviteFriendScript != null) 
-				inviteFriendScript.SetData(playerId);
+				inviteFriendScript.SetTargetPlayerId(playerId);
 			
 			if(removeFriendScript != null) 
-				removeFriendScript.SetData(playerId);
+				removeFriendScript.SetFriendName(playerId);
 			
 		}
 		if(playerInviteButton)
@@ -834,7 +834,7 @@ public class PlayerProfile : BaseTribePanel
 			
 			if(!string.IsNullOrEmpty(facebookId) )
 			{
-				display = FacebookHandler.GetProfileTexture(facebookId, _facebookImage);
+				display = FacebookHandler.FetchAvatar(facebookId, _facebookImage);
 			}
 			
 			// The Game Center picture is a fallback for our own profile only, and only when

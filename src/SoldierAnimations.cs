@@ -1,8 +1,5 @@
 using UnityEngine;
 
-// The namespace that some gang consumables import; the soldier classes themselves live at the top level.
-namespace Soldiers.AI { }
-
 /// <summary>
 /// Plays a soldier's legacy animations by role and drives the AnimEvents below it, so their
 /// actions (damage, projectiles, particles, sounds) fire at their frame of the playing clip.

@@ -11,7 +11,7 @@ public class SquadSelectionRevenge : MonoBehaviour
         if (ParentSquadSelectionScreen != null)
             ParentSquadSelectionScreen.StoreBattleDeck();
         if (friendStrongholdParent != null)
-            friendStrongholdParent.SquadSelectScreenUp();
+            friendStrongholdParent.HandleClick();
     }
 
     protected void ApplyBattleDeck()

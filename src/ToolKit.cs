@@ -123,17 +123,28 @@ public static class ToolKit
 	/// </summary>
 	public static bool GetPositionOnScreenClamped(Vector3 worldPosition, ref Vector3 positionOnScreen, float edgeOffset = 0f)
 	{
+		return GetPositionOnScreenClamped(worldPosition, ref positionOnScreen, new Vector4(-edgeOffset, -edgeOffset, -edgeOffset, -edgeOffset));
+	}
+
+	/// <summary>
+	/// GetPositionOnScreenClamped with an offset per edge (x left, y right, z top, w bottom); each
+	/// moves its edge outward, so a negative one keeps the point further inside.
+	/// </summary>
+	public static bool GetPositionOnScreenClamped(Vector3 worldPosition, ref Vector3 positionOnScreen, Vector4 edgeOffsets)
+	{
 		positionOnScreen = GetPositionOnScreen(worldPosition);
 		Vector3 corner = ScreenToUI(new Vector3(Screen.width, Screen.height, 0f));
-		float maxX = Mathf.Max(0f, corner.x - edgeOffset);
-		float maxY = Mathf.Max(0f, corner.y - edgeOffset);
+		float minX = Mathf.Min(0f, -corner.x - edgeOffsets.x);
+		float maxX = Mathf.Max(0f, corner.x + edgeOffsets.y);
+		float maxY = Mathf.Max(0f, corner.y + edgeOffsets.z);
+		float minY = Mathf.Min(0f, -corner.y - edgeOffsets.w);
 		bool behind = positionOnScreen.z < 0f;
 		if (behind)
 		{
 			positionOnScreen.x = -positionOnScreen.x;
 			positionOnScreen.y = -positionOnScreen.y;
 		}
-		bool outside = positionOnScreen.x > maxX || positionOnScreen.x < -maxX || positionOnScreen.y > maxY || positionOnScreen.y < -maxY;
+		bool outside = positionOnScreen.x > maxX || positionOnScreen.x < minX || positionOnScreen.y > maxY || positionOnScreen.y < minY;
 		if (!behind && !outside)
 		{
 			return false;
@@ -141,13 +152,13 @@ public static class ToolKit
 		if (positionOnScreen.x == 0f && positionOnScreen.y == 0f)
 		{
 			// Straight behind the camera: the marker goes to the bottom edge.
-			positionOnScreen.y = -maxY;
+			positionOnScreen.y = minY;
 			return true;
 		}
 		// Scales the point along the line from the centre until it touches the nearer edge: down
 		// for a point outside the screen, out for a mirrored point behind the camera.
-		float scaleX = (positionOnScreen.x == 0f) ? float.MaxValue : maxX / Mathf.Abs(positionOnScreen.x);
-		float scaleY = (positionOnScreen.y == 0f) ? float.MaxValue : maxY / Mathf.Abs(positionOnScreen.y);
+		float scaleX = (positionOnScreen.x == 0f) ? float.MaxValue : ((positionOnScreen.x > 0f) ? maxX : minX) / positionOnScreen.x;
+		float scaleY = (positionOnScreen.y == 0f) ? float.MaxValue : ((positionOnScreen.y > 0f) ? maxY : minY) / positionOnScreen.y;
 		float scale = Mathf.Min(scaleX, scaleY);
 		positionOnScreen.x *= scale;
 		positionOnScreen.y *= scale;

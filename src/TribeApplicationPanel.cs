@@ -131,8 +131,9 @@ public class TribeApplicationPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// The handler names do not match the calls they make. For example, OK declines the request and
-    /// reject allows more, so check the ParentPanel method, not the handler name, before rewiring.
+    /// The handler names do not match the calls they make. For example, OK rejects the application
+    /// and more opens the player's profile, so check the ParentPanel method, not the handler name,
+    /// before rewiring.
     /// </summary>
     void OnOK(GameObject _go)
     {

@@ -155,7 +155,8 @@ public class TribeChatListItem : BaseTribePanel
                 BuildingPanel p = b.OpenBuildingPanel();
                 if (!p) return; // Problem with server request.
                 
-                UITab tab = p.SelectTab(2);
+                p.SelectTab(2);
+                UITab tab = p.GetSelectedTab();
                 BuildingMadAlchemist alchemist = tab.GetComponentInChildren<BuildingMadAlchemist>();
                 if (alchemist)
                 {

@@ -1074,6 +1074,19 @@ public partial class Tribes : BaseTribePanel
 		}
 	}
 
+	/// <summary>
+	/// Shows the tribe again after a member was accepted or rejected without a row; the member's
+	/// cached data is dropped first.
+	/// </summary>
+	private void RefreshTribe(string memberId)
+	{
+		if (!string.IsNullOrEmpty(memberId))
+		{
+			Cache.Remove(memberId);
+		}
+		this.ShowTribeInfo(this.currentTribeId, false);
+	}
+
 	private void OnShowTribeClick(GameObject go)
 	{
 		NGUITools.SetActive(this.tribeInfo, true);

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The namespace that TutorialsManager imports; the tutorial classes themselves live at the top level.
-namespace Tutorials { }
-
 /// <summary>
 /// Put on a UI element a tutorial can point at (a button, a card, a shop row). The descriptor says
 /// what the element is. While TutorialsManager asks for that descriptor to be highlighted, the
@@ -25,9 +22,11 @@ public class TutorialElement : MonoBehaviour
 	private static Dictionary<Tuple<TutorialElementDescriptor, TutorialElementDescriptor>, GameObject> s_buildingHighlights = new Dictionary<Tuple<TutorialElementDescriptor, TutorialElementDescriptor>, GameObject>();
 
 	/// <summary>
-	/// The object the current highlight is registered under in GUIManager (this element, or the
-	/// paired target), null while none is shown.
+	/// The highlight this element shows, and the object it is registered under in GUIManager (this
+	/// element, or the paired target); null while none is shown.
 	/// </summary>
+	private Tuple<TutorialElementDescriptor, TutorialElementDescriptor> m_highlight;
+
 	private GameObject m_highlighted;
 
 	private void OnEnable()
@@ -99,13 +98,12 @@ public class TutorialElement : MonoBehaviour
 	{
 		TutorialElementDescriptor source = descriptor;
 		Tuple<TutorialElementDescriptor, TutorialElementDescriptor> highlight = TutorialsManager.Instance.ShouldHighlight(ref source);
-		if (highlight == null)
+		if (highlight == m_highlight)
 		{
-			RemoveHighlight();
 			return;
 		}
-		// A highlight the arrow destroyed itself (target disabled) is put back.
-		if (m_highlighted != null && GUIManager.Instance.IsHighlightedByTutorial(m_highlighted.GetInstanceID()))
+		RemoveHighlight();
+		if (highlight == null)
 		{
 			return;
 		}
@@ -113,6 +111,7 @@ public class TutorialElement : MonoBehaviour
 		GameObject from = null;
 		if (highlight.Second != null)
 		{
+			// The finger waits until the element it moves to exists.
 			TutorialElement targetElement = Find(highlight.Second);
 			if (targetElement == null)
 			{
@@ -121,6 +120,7 @@ public class TutorialElement : MonoBehaviour
 			target = targetElement.gameObject;
 			from = gameObject;
 		}
+		m_highlight = highlight;
 		int clicksLeft = Mathf.Max(0, highlight.First.requiredAmount - highlight.First.clickAmount);
 		if (GUIManager.Instance.AddTutorialHighlight(target, from, highlight.First.DestroyOnDisable, highlight.First.hlBehaviour, clicksLeft) != null)
 		{
@@ -130,6 +130,7 @@ public class TutorialElement : MonoBehaviour
 
 	private void RemoveHighlight()
 	{
+		m_highlight = null;
 		if (m_highlighted == null)
 		{
 			return;

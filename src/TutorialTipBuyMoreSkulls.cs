@@ -1,5 +1,4 @@
 using UnityEngine;
-using TutorialEnums;
 
 /// <summary>
 /// Tip that points at the skull currency when the player is low on skulls, then finishes once the

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using TutorialEnums;
 
 /// <summary>
 /// Card system walkthrough: build a blacksmith if none exists, claim the chest reward, open the

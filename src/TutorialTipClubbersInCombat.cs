@@ -1,5 +1,4 @@
 using UnityEngine;
-using TutorialEnums;
 
 /// <summary>
 /// One-shot tip shown in the evil pirate camp. IsComplete is always true, so completion rests on

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TutorialEnums;
 
 /// <summary>
 /// Wall placement tip. can_advance lets a player who already has two or more wall corners pass

@@ -146,10 +146,10 @@ public static class Language
 	}
 
 	/// <summary>The entry of the current language, else the key itself.</summary>
-	public static string Get(string key, string sheetTitle)
+	public static string Get(string key, string sheet)
 	{
 		string value;
-		return Lookup(CurrentLanguage(), sheetTitle, key, out value) ? value : key;
+		return Lookup(CurrentLanguage(), sheet, key, out value) ? value : key;
 	}
 
 	public static bool HasKey(string key, string sheetTitle)
