@@ -261,11 +261,39 @@ public partial class BuildingMadAlchemist : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Takes the category tabs the left grid holds, one per category, and makes each select its
+	/// category on this panel.
+	/// </summary>
+	private void CreateCategoryButtons()
+	{
+		categoryEntries.Clear();
+		ConsumableSelectionButton[] buttons = leftGridObject.GetComponentsInChildren<ConsumableSelectionButton>(true);
+		for (int i = 0; i < buttons.Length; i++)
+		{
+			ConsumableSelectionButton button = buttons[i];
+			if (button == null || button.category == PowerupCategory.NONE || categoryEntries.ContainsKey(button.category))
+			{
+				continue;
+			}
+			button.ParentPanel = this;
+			CategoryEntry entry = new CategoryEntry();
+			entry.ButtonObject = button.gameObject;
+			entry.Category = button.category;
+			entry.Button = button;
+			categoryEntries.Add(button.category, entry);
+		}
+		if ((bool)leftGrid)
+		{
+			leftGrid.repositionNow = true;
+		}
+	}
+
 	private void OnRequestDonationClicked(GameObject go)
 	{
 		if ((bool)UnitManager.Instance)
 		{
-			UnitManager.Instance.CanRequestConsumable(showDialog: true, OnRequestConsumableReady);
+			UnitManager.Instance.CanRequestConsumable(true, OnRequestConsumableReady);
 		}
 	}
 
@@ -443,7 +471,7 @@ public partial class BuildingMadAlchemist : MonoBehaviour
 		{
 			// The sprite and label are checked again inside the callback because it may run after
 			// this screen has been destroyed.
-			UnitManager.Instance.CanRequestConsumable(showDialog: false, delegate(bool readyToRequest)
+			UnitManager.Instance.CanRequestConsumable(false, delegate(bool readyToRequest)
 			{
 				if (readyToRequest)
 				{

@@ -117,7 +117,7 @@ public class BuyPowerupButton : UIButton
 
         if(parentPanel)
 		{
-			parentPanel.ShowParentPanel();
+			parentPanel.UpgradeButtonPressed();
 		}
 	}
 	

@@ -798,7 +798,7 @@ public class BuyPowerupPanel : MonoBehaviour
         // dialog closes.
         if (doubloons < buyPrice)
         {
-            UIPanel confirmPanel = GUIManager.Instance.ShowNotEnoughResourcesDialog(ResourceType.DOUBLOONS, buyPrice - doubloons);
+            UIPanel confirmPanel = GUIManager.Instance.ShowNotEnoughResourcesDialog(0, buyPrice - doubloons);
             while (GUIManager.Instance.NotEnoughDialogOpen)
             {
                 yield return null;
@@ -855,7 +855,7 @@ public class BuyPowerupPanel : MonoBehaviour
             int doubloons = GameManager.Instance.LocalPlayerRumAmount();
             if (doubloons < upgradePrice)
             {
-                UIPanel confirmPanel = GUIManager.Instance.ShowNotEnoughResourcesDialog(ResourceType.DOUBLOONS, upgradePrice - doubloons);
+                UIPanel confirmPanel = GUIManager.Instance.ShowNotEnoughResourcesDialog(0, upgradePrice - doubloons);
                 while (GUIManager.Instance.NotEnoughDialogOpen)
                 {
                     yield return null;
@@ -892,6 +892,35 @@ public class BuyPowerupPanel : MonoBehaviour
         {
             m_level.text = Language.Get("UI_LVL", "Text").Replace("{X}", l.ToString());
         }
+    }
+
+    /// <summary>
+    /// First step of an upgrade: confirm mode shows what the next level adds; the next press
+    /// confirms it.
+    /// </summary>
+    internal void StartUpgrade()
+    {
+        InConfirmUpgradeMode = true;
+        if ((bool)m_effectdiff)
+        {
+            NGUITools.SetActive(m_effectdiff.gameObject, true);
+        }
+        Refresh();
+    }
+
+    /// <summary>
+    /// Second step: confirm mode ends and the upgrade is started, paid in rum and refused when
+    /// short; its timer then runs in UnitManager.
+    /// </summary>
+    internal void CancelUpgrade()
+    {
+        InConfirmUpgradeMode = false;
+        if ((bool)m_effectdiff)
+        {
+            NGUITools.SetActive(m_effectdiff.gameObject, false);
+        }
+        UpgradeUpgradeButtonPressed();
+        Refresh();
     }
 
     /// <summary>

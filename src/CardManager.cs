@@ -788,6 +788,15 @@ public class CardManager
 	}
 
 	/// <summary>
+	/// Gives every card its uses back for the next battle. A battle's uses live in its card
+	/// buttons, which take a powerup card's uses from its level when the battle starts, so there
+	/// is no count kept here to reset.
+	/// </summary>
+	internal static void ResetUses()
+	{
+	}
+
+	/// <summary>
 	/// Flags the cards that are ready for battle, those with no damage left, as new, so the card
 	/// views point them out; listeners are told.
 	/// </summary>

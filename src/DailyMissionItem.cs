@@ -412,7 +412,7 @@ public class DailyMissionItem : MissionItem {
         if (panel) {
             UseSkullsDialog dialog = panel.GetComponent<UseSkullsDialog>();
             if (dialog) {
-                dialog.Init(0, 0, 1f);
+                dialog.Setup(0, 0, 1f);
                 dialog.SetTitleText(title);
                 dialog.SetText(title);
                 dialog.SetInstruction(description);
@@ -423,10 +423,10 @@ public class DailyMissionItem : MissionItem {
                         return;
                     }
 
-                    if (GameManager.Instance.GetSkulls() < MissionManager.Instance.SWAP_SKULL_COST) {
+                    if (GameManager.Instance.GetSkullAmount() < MissionManager.Instance.SWAP_SKULL_COST) {
                         // The dialog is given the shortfall, e.g. a cost of 20 with 12 skulls
                         // passes 8.
-                        GUIManager.Instance.ShowNotEnoughSkullsDialog(MissionManager.Instance.SWAP_SKULL_COST - GameManager.Instance.GetSkulls());
+                        GUIManager.Instance.ShowNotEnoughSkullsDialog(MissionManager.Instance.SWAP_SKULL_COST - GameManager.Instance.GetSkullAmount());
                         return;
                     }
 

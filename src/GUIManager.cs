@@ -250,7 +250,8 @@ public class GUIManager : MonoBehaviour
 		{
 			if (!GameManager.ApplicationIsQuitting && !GameManager.ApplicationIsRestarting)
 			{
-				if (HUDPanel.instance == null)
+				// The HUD is the first panel that the scene gives; without it there is no HUD to show.
+				if (HUDPanel.instance == null && panels != null && panels.Length > 0)
 				{
 					GameObject gameObject = UnityEngine.Object.Instantiate(panels[0].panel.cachedGameObject) as GameObject;
 					UIPanel component = gameObject.GetComponent<UIPanel>();

@@ -137,6 +137,18 @@ public class GangConsumableIndicatorHandler : MonoBehaviour
 	}
 	
 	
+	/// <summary>
+	/// Redraws the donation marker from the pending state: shown while a donation waits, hidden
+	/// otherwise.
+	/// </summary>
+	internal void Refresh()
+	{
+		if( pendingIndicator )
+			ShowIcon(pendingType , pendingDescription );
+		else
+			HideIcon();
+	}
+	
 	internal void HideIcon()
 	{
 		// The Unity null check covers an Invoke that arrives after this handler has been

@@ -291,7 +291,7 @@ public class LoadingScreen : MonoBehaviour
 
 	private void Update()
 	{
-		if (Singleton<DDNA>.Instance && Singleton<DDNA>.Instance.IsInitialised && !string.IsNullOrEmpty(GameManager.Instance.GetPlayerId()) && this.pendingEvents.Count > 0)
+		if (Singleton<DDNA>.Instance && Singleton<DDNA>.Instance.IsInitialised && GameManager.Instance && !string.IsNullOrEmpty(GameManager.Instance.GetPlayerId()) && this.pendingEvents.Count > 0)
 		{
 			for (int i = 0; i < this.pendingEvents.Count; i++)
 			{
@@ -337,7 +337,8 @@ public class LoadingScreen : MonoBehaviour
 			yield return null;
 		}
 		this.UpdateTip();
-		this.versionNumber.text = Language.Get("VERSION_TEXT", "Text").Replace("{X}", NetworkManager.Instance.GetClientVersion());
+		if (this.versionNumber)
+			this.versionNumber.text = Language.Get("VERSION_TEXT", "Text").Replace("{X}", NetworkManager.Instance.GetClientVersion());
 	}
 
 	private void Awake()

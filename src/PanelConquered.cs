@@ -248,7 +248,7 @@ public class PanelConquered : MonoBehaviour
                 // A very large hold delay so the press-and-hold action never fires on these
                 // display-only items.
                 item.pressAndHoldDelay = 10000000;
-                item.jrr();
+                item.DisablePressAndHold();
             }
         }
 

@@ -229,6 +229,46 @@ public class ProductItem : UIDragDropItem {
 		}
 	}
 
+	/// <summary>
+	/// Turns off the press-and-hold action, so holding the card no longer queues it for healing.
+	/// </summary>
+	public void DisablePressAndHold()
+	{
+		if (_longPress != null)
+		{
+			Destroy(_longPress);
+			_longPress = null;
+		}
+	}
+
+	/// <summary>
+	/// Shows the card's stat panel over it for a moment, for instance after the card could not be
+	/// queued for healing.
+	/// </summary>
+	public void StartTooltip()
+	{
+		if (!cardInfo || !NGUITools.GetActive(this))
+			return;
+		StopCoroutine("HideTooltip");
+		ShowCardInfo(true);
+		StartCoroutine("HideTooltip");
+	}
+
+	private System.Collections.IEnumerator HideTooltip()
+	{
+		yield return new WaitForSeconds(2f);
+		ShowCardInfo(false);
+	}
+
+	/// <summary>
+	/// The damage alert, the healing icon, is shown while the card is damaged.
+	/// </summary>
+	public void UpdateShowHideAlertAnimation()
+	{
+		PlayerCard playerCard = CardManager.GetPlayerCardWithName(cardName);
+		SetHealingIcon(playerCard != null && playerCard.IsDamaged());
+	}
+
 	public void CloseInfo()
 	{
 		if (detailsPanelObject)

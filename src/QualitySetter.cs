@@ -362,7 +362,9 @@ public UIAtlas RenderAtlas;
 		LoadAtlas(GetCardGameResourcePath(), CardGameReferenceAtlas);
 		LoadAtlas(GetUnitsResourcePath(), UnitsReferenceAtlas);
 		
-		StartCoroutine(LoadResources());
+		// The atlases are the scene's; without them there are no atlas textures to load.
+		if (UITexturesAtlas)
+			StartCoroutine(LoadResources());
 	}
 
 	/// <summary>

@@ -14,6 +14,11 @@ public class SelectionSlot : DragTarget
 
 	public eCardType cardType;
 
+	/// <summary>
+	/// When set, presses on a card in this slot stay with the card instead of going to the slot.
+	/// </summary>
+	public bool LockPressEvent;
+
 	public SelectionSlots parentSlot;
 
 	private TweenScale m_TweenScale;

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Two-step upgrade button for a power-up: the first click enters confirm mode on the parent panel,
-/// and the second click cancels it.
+/// and the second click leaves it and starts the upgrade.
 /// </summary>
 public class UpgradePowerupButton : UIButton 
 {

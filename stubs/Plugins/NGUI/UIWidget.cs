@@ -154,6 +154,9 @@ public class UIWidget : UIRect
 	/// <summary>Nothing is cached for drawing, so there is nothing to recompute.</summary>
 	public void Invalidate (bool includeChildren) { }
 
+	/// <summary>Asks for the widget to be drawn again; nothing is drawn, so there is nothing to do.</summary>
+	public void SetDirty () { }
+
 	/// <summary>Rounds the position to whole pixels.</summary>
 	public virtual void MakePixelPerfect ()
 	{
