@@ -394,8 +394,8 @@ public partial class GameManager : MonoBehaviour {
             if (onPlayerLoaded != null)
                 onPlayerLoaded();
 
-            // the colonies (evil pirate strongholds)
-            LoadColonies();
+            // the level config, units, colonies (evil pirate strongholds) and player props
+            LoadLeadersAndTreasures();
 
             AdController.Init();
 

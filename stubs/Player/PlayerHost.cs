@@ -1,0 +1,173 @@
+// Stands in for the Unity player: sets the player's folders, fills the engine's table of scenes,
+// loads the first scene and runs frames at a steady rate; input lines from the host ("tap Name")
+// reach the game as a finger's touch would, through the NGUI and Input.Touches stand-ins.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+
+namespace PlayerStandIn
+{
+	public static class PlayerHost
+	{
+		/// <summary>Frames per second of the player's steady frame loop.</summary>
+		public const int FrameRate = 30;
+		public const float FrameTime = 1f / FrameRate;
+
+		/// <summary>Input steps waiting for the next frames: each runs before one frame.</summary>
+		static readonly Queue<Action> s_InputSteps = new Queue<Action>();
+		static readonly Stopwatch s_Clock = new Stopwatch();
+		static double s_NextFrame;
+
+		/// <summary>
+		/// A clean engine, the player's folders under runDir (persistentData, streamingAssets),
+		/// the table of scenes, and the first scene loaded. log, when given, hears every log
+		/// message from the first one on.
+		/// </summary>
+		public static void Start(string runDir, Application.LogCallback log = null)
+		{
+			EngineHost.Reset();
+			if (log != null)
+				Application.logMessageReceived += log;
+			string persistent = Path.GetFullPath(Path.Combine(runDir, "persistentData"));
+			string streaming = Path.GetFullPath(Path.Combine(runDir, "streamingAssets"));
+			Directory.CreateDirectory(persistent);
+			Directory.CreateDirectory(streaming);
+			EngineHost.PersistentDataPath = persistent;
+			EngineHost.StreamingAssetsPath = streaming;
+			s_InputSteps.Clear();
+			Scenes.Register();
+			s_Clock.Restart();
+			s_NextFrame = 0;
+			EngineHost.LoadFirstScene();
+		}
+
+		/// <summary>One frame at the steady rate: waits for its time, runs the next input step, steps the engine.</summary>
+		public static void Frame()
+		{
+			s_NextFrame += FrameTime;
+			double wait = s_NextFrame - s_Clock.Elapsed.TotalSeconds;
+			if (wait > 0)
+				Thread.Sleep(TimeSpan.FromSeconds(wait));
+			else if (wait < -1.0)
+				s_NextFrame = s_Clock.Elapsed.TotalSeconds; // fell behind: don't rush to catch up
+			if (s_InputSteps.Count > 0)
+				s_InputSteps.Dequeue()();
+			EngineHost.Step(FrameTime);
+		}
+
+		/// <summary>Runs frames until until() holds, the game quits or the time (seconds of play) is up. Returns until().</summary>
+		public static bool RunUntil(Func<bool> until, double seconds)
+		{
+			double end = s_Clock.Elapsed.TotalSeconds + seconds;
+			while (!until())
+			{
+				if (EngineHost.QuitRequested || s_Clock.Elapsed.TotalSeconds >= end)
+					return until();
+				Frame();
+			}
+			return true;
+		}
+
+		/// <summary>The player is closed: Application.Quit, and the frame that handles it.</summary>
+		public static void Stop()
+		{
+			if (!EngineHost.QuitRequested)
+				Application.Quit();
+			EngineHost.Step(FrameTime);
+		}
+
+		/// <summary>
+		/// One input line from the host. "tap Name": a finger touches the active object named Name
+		/// and lifts over the next frame. Returns false (and says why) for a line it can't deliver.
+		/// </summary>
+		public static bool Input(string line)
+		{
+			line = (line ?? string.Empty).Trim();
+			if (line.Length == 0)
+				return true;
+			int space = line.IndexOf(' ');
+			string verb = space < 0 ? line : line.Substring(0, space);
+			string arg = space < 0 ? string.Empty : line.Substring(space + 1).Trim();
+			if (verb != "tap")
+			{
+				Console.Error.WriteLine("[player] unknown input '" + line + "' (known: tap ObjectName)");
+				return false;
+			}
+			GameObject go = GameObject.Find(arg);
+			if (go == null)
+			{
+				Console.Error.WriteLine("[player] tap: no active object named '" + arg + "'");
+				return false;
+			}
+			Tap(go);
+			return true;
+		}
+
+		/// <summary>
+		/// A finger on go: the touch begins (Input.touches, the gesture event, NGUI's press for an
+		/// object of the UI), then ends over the next frame (NGUI's release and click), then lifts.
+		/// </summary>
+		static void Tap(GameObject go)
+		{
+			bool ui = NGUITools.FindInParents<UIRoot>(go) != null;
+			Vector2 pos = ScreenPoint(go, ui);
+			s_InputSteps.Enqueue(() =>
+			{
+				if (go == null)
+					return;
+				EngineHost.SetTouches(FingerTouch(pos, TouchPhase.Began));
+				Gesture.Mouse1Down(pos);
+				if (ui)
+					UICamera.Press(go);
+			});
+			s_InputSteps.Enqueue(() =>
+			{
+				EngineHost.SetTouches(FingerTouch(pos, TouchPhase.Ended));
+				if (ui)
+					UICamera.Release();
+			});
+			s_InputSteps.Enqueue(() => EngineHost.SetTouches());
+		}
+
+		static Touch FingerTouch(Vector2 pos, TouchPhase phase)
+		{
+			Touch t = new Touch();
+			t.fingerId = 0;
+			t.position = pos;
+			t.rawPosition = pos;
+			t.phase = phase;
+			t.tapCount = 1;
+			t.pressure = 1f;
+			t.maximumPossiblePressure = 1f;
+			t.type = TouchType.Direct;
+			return t;
+		}
+
+		/// <summary>Where go is on the screen: through a UI camera for the UI, else the main camera.</summary>
+		static Vector2 ScreenPoint(GameObject go, bool ui)
+		{
+			Camera cam = null;
+			if (ui)
+			{
+				foreach (UICamera uic in UICamera.list)
+				{
+					Camera c = uic.cachedCamera;
+					if (c != null && (c.cullingMask & (1 << go.layer)) != 0)
+					{
+						cam = c;
+						break;
+					}
+				}
+			}
+			else
+			{
+				cam = Camera.main;
+			}
+			Vector3 pos = go.transform.position;
+			return cam != null ? (Vector2)cam.WorldToScreenPoint(pos) : new Vector2(pos.x, pos.y);
+		}
+	}
+}

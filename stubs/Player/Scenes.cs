@@ -1,0 +1,94 @@
+// Stands in for the Unity player's build: the table of scenes (build settings order) and, for
+// each scene, its root objects with the project's own components that the code expects there.
+// Only the start path's scenes are here, and no level content: art, panels and the references
+// that a scene or prefab would set are left out, so the code's own null checks decide.
+using System;
+using System.Linq;
+using UnityEngine;
+
+namespace PlayerStandIn
+{
+	public static class Scenes
+	{
+		public const string Loader = "Loader";
+		public const string Management = "Management";
+		public const string Stronghold = "Stronghold_Var_01";
+
+		/// <summary>Fills the engine's table of scenes; the first one is the one the player starts.</summary>
+		public static void Register()
+		{
+			EngineHost.RegisterScene(Loader, Logged(Loader, BuildLoader));
+			EngineHost.RegisterScene(Management, Logged(Management, BuildManagement));
+			EngineHost.RegisterScene(Stronghold, Logged(Stronghold, BuildStronghold));
+		}
+
+		/// <summary>The scene's build, saying in the log that the player loads it.</summary>
+		static Action Logged(string name, Action build)
+		{
+			return () =>
+			{
+				Debug.Log("[player] loading scene " + name);
+				build();
+			};
+		}
+
+		/// <summary>
+		/// The first scene. GUIManager wakes first: Loader's routine shows the loading screen
+		/// through it at once. LoadingScreen lives on the GUI object, which GUIManager keeps
+		/// across scene loads.
+		/// </summary>
+		static void BuildLoader()
+		{
+			GameObject gui = new GameObject("GUIManager");
+			gui.AddComponent<GUIManager>();
+			gui.AddComponent<LoadingScreen>();
+			new GameObject("Loader").AddComponent<Loader>();
+		}
+
+		/// <summary>Loaded additively by Loader: the singletons, each registering itself in Awake.</summary>
+		static void BuildManagement()
+		{
+			One(typeof(NetworkManager));
+			One(typeof(GameManager));
+			One(typeof(GameDataManager));
+			One(typeof(TutorialsManager));
+			One(typeof(BuildingManager));
+			One(typeof(UnitManager));
+			One(typeof(LeaderManager));
+			One(typeof(BlockerManager));
+			One(typeof(BuffManager));
+			One(typeof(MusicManager), typeof(AudioSource));
+			One(typeof(QualitySetter));
+			One(typeof(ReplayManager));
+			One(typeof(RaidManager));
+			One(typeof(SquadManager));
+			One(typeof(ParticleManager));
+			One(typeof(NotificationManager));
+			One(typeof(OffersManager));
+			One(typeof(GameErrors));
+			One(typeof(PirateEventCreator));
+			One(typeof(NGAnalyticsSender));
+			One(typeof(MissionManager));
+			// The build's scene list, which the game looks level names up in.
+			GameObject scenes = new GameObject("BuildScenes");
+			scenes.AddComponent<BuildScenes>().scenes = EngineHost.SceneNames.ToArray();
+		}
+
+		/// <summary>The player's own stronghold: its SceneScript (scene id 0) and the touch input of the level.</summary>
+		static void BuildStronghold()
+		{
+			One(typeof(SceneScript));
+			One(typeof(TouchManager));
+		}
+
+		/// <summary>A root object named after the component, holding it (and the engine components it reads beside it).</summary>
+		static GameObject One(Type component, params Type[] beside)
+		{
+			GameObject go = new GameObject(component.Name);
+			foreach (Type t in beside)
+				go.AddComponent(t);
+			go.AddComponent(component);
+			return go;
+		}
+	}
+}
