@@ -20,6 +20,7 @@ namespace PlayerStandIn
 		static readonly Queue<Action> s_InputSteps = new Queue<Action>();
 		static readonly Stopwatch s_Clock = new Stopwatch();
 		static double s_NextFrame;
+		static string s_BuildingsSaid = string.Empty;
 
 		/// <summary>
 		/// A clean engine, the player's folders under runDir (persistentData, streamingAssets),
@@ -37,7 +38,10 @@ namespace PlayerStandIn
 			Directory.CreateDirectory(streaming);
 			EngineHost.PersistentDataPath = persistent;
 			EngineHost.StreamingAssetsPath = streaming;
+			// The game's resources folder, which its build copies beside the game's assembly.
+			EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 			s_InputSteps.Clear();
+			s_BuildingsSaid = string.Empty;
 			Scenes.Register();
 			s_Clock.Restart();
 			s_NextFrame = 0;
@@ -56,6 +60,20 @@ namespace PlayerStandIn
 			if (s_InputSteps.Count > 0)
 				s_InputSteps.Dequeue()();
 			EngineHost.Step(FrameTime);
+			SayBuildings();
+		}
+
+		/// <summary>Says which building objects the level holds, whenever that changes.</summary>
+		static void SayBuildings()
+		{
+			System.Text.StringBuilder said = new System.Text.StringBuilder();
+			foreach (Building b in Building.AllInstances)
+				if (b != null)
+					said.Append(said.Length > 0 ? ", " : string.Empty).Append(b.buildingType);
+			if (said.ToString() == s_BuildingsSaid)
+				return;
+			s_BuildingsSaid = said.ToString();
+			Console.WriteLine("[player] buildings in " + Application.loadedLevelName + ": " + (s_BuildingsSaid.Length > 0 ? s_BuildingsSaid : "none"));
 		}
 
 		/// <summary>Runs frames until until() holds, the game quits or the time (seconds of play) is up. Returns until().</summary>
@@ -110,7 +128,7 @@ namespace PlayerStandIn
 		/// A finger on go: the touch begins (Input.touches, the gesture event, NGUI's press for an
 		/// object of the UI), then ends over the next frame (NGUI's release and click), then lifts.
 		/// </summary>
-		static void Tap(GameObject go)
+		public static void Tap(GameObject go)
 		{
 			bool ui = NGUITools.FindInParents<UIRoot>(go) != null;
 			Vector2 pos = ScreenPoint(go, ui);
