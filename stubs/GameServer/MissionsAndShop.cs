@@ -1,5 +1,5 @@
 // Stand-in for the game's server: daily missions, missions progress, offers and purchases. Daily
-// missions are drawn from the daily_missions table and kept per player (daily_missions.json).
+// missions are taken from the daily_missions table in turn and kept per player (daily_missions.json).
 // A purchase receipt is never valid: this stand-in sells nothing for money.
 using System.Text.Json.Nodes;
 
@@ -9,33 +9,38 @@ internal sealed partial class Server
 {
     private const int DailyMissionCount = 3;
 
-    private JsonArray DailyMissionTable() => data.Tables.TryGetValue("daily_missions", out JsonNode? t) && t["daily_missions"] is JsonArray a ? a : new JsonArray();
+    /// <summary>The rows of the daily_missions table that are handed out as daily missions (not the GENERAL chain).</summary>
+    private List<JsonNode?> DailyMissionTable() =>
+        (data.Tables.TryGetValue("daily_missions", out JsonNode? t) && t["daily_missions"] is JsonArray a ? a : new JsonArray())
+        .Where(row => J.Str(row, "category") != "GENERAL").ToList();
 
-    /// <summary>The player's daily missions, topped up from the table to three, none held twice.</summary>
+    /// <summary>
+    /// The player's daily missions, topped up to three. New ones are taken in table order from where
+    /// the last one was taken ("next"), so a mission done with comes back only once the table has
+    /// gone round; one the player holds is not handed out twice. replaceAll: the held ones make way.
+    /// </summary>
     private JsonObject HeldDailyMissions(string pid, bool replaceAll)
     {
         JsonObject doc = store.Get(pid, "daily_missions") as JsonObject ?? J.Obj(("missions", new JsonArray()));
         JsonArray held = J.ArrayField(doc, "missions");
-        HashSet<string> previous = held.Select(m => J.Str(m, "mission")).ToHashSet();
         if (replaceAll)
             held.Clear();
-        List<JsonNode?> pool = DailyMissionTable()
-            .Where(t => !held.Any(m => J.Str(m, "mission") == J.Str(t, "_id")) && !(replaceAll && previous.Contains(J.Str(t, "_id"))))
-            .OrderBy(_ => Random.Shared.Next())
-            .ToList();
-        if (replaceAll && pool.Count < DailyMissionCount)
-            pool.AddRange(DailyMissionTable().Where(t => previous.Contains(J.Str(t, "_id"))));
-        foreach (JsonNode? mission in pool)
+        List<JsonNode?> table = DailyMissionTable();
+        int next = (int)J.Int(doc, "next");
+        for (int tries = 0; held.Count < DailyMissionCount && tries < table.Count; tries++)
         {
-            if (held.Count >= DailyMissionCount)
-                break;
-            JsonObject instance = (JsonObject)J.Clone(mission)!;
-            instance["mission"] = J.Str(mission, "_id");
+            JsonNode? row = table[next % table.Count];
+            next = (next + 1) % table.Count;
+            if (held.Any(m => J.Str(m, "mission") == J.Str(row, "_id")))
+                continue;
+            JsonObject instance = (JsonObject)J.Clone(row)!;
+            instance["mission"] = J.Str(row, "_id");
             instance["_id"] = Store.NewId();
             instance["progress"] = 0;
             instance["created"] = J.IsoNow();
             held.Add(instance);
         }
+        doc["next"] = next;
         store.Put(pid, "daily_missions", doc);
         return doc;
     }
@@ -46,7 +51,7 @@ internal sealed partial class Server
         string? pid = Player(r, r.Arg(1));
         if (pid == null)
             return Reply.Json(J.Obj(("missions", new JsonArray())));
-        return Reply.Json(HeldDailyMissions(pid, false));
+        return Reply.Json(J.Obj(("missions", J.Clone(HeldDailyMissions(pid, false)["missions"]))));
     }
 
     /// <summary>/dailyMissionsSwap_v2/&lt;id&gt;: the held missions are replaced by others.</summary>
@@ -55,7 +60,7 @@ internal sealed partial class Server
         string? pid = Player(r, r.Arg(1));
         if (pid == null)
             return Reply.Json(J.Obj(("missions", new JsonArray())));
-        return Reply.Json(HeldDailyMissions(pid, true));
+        return Reply.Json(J.Obj(("missions", J.Clone(HeldDailyMissions(pid, true)["missions"]))));
     }
 
     /// <summary>/deleteDailyMission/&lt;missionId&gt;: that mission (of the sender) is done with.</summary>
@@ -70,7 +75,7 @@ internal sealed partial class Server
         if (i >= 0)
             held.RemoveAt(i);
         store.Put(pid, "daily_missions", doc);
-        return Reply.Json(doc);
+        return Reply.Json(J.Obj(("missions", J.Clone(held))));
     }
 
     /// <summary>/userDailyMission/&lt;type&gt;: the sender's held missions of that type.</summary>
@@ -83,20 +88,21 @@ internal sealed partial class Server
         return Reply.Json(J.Obj(("missions", J.Arr(held.Where(m => string.Equals(J.Str(m, "type"), r.Arg(1), StringComparison.OrdinalIgnoreCase)).Select(m => J.Clone(m))))));
     }
 
-    /// <summary>/missions/&lt;path…&gt;: the sender's missions progress, one document per path; a POST with "data" replaces it.</summary>
+    /// <summary>
+    /// /missions/&lt;id&gt;: the player's saved missions progress {stats, achievements, quests,
+    /// seen_daily_mission}; a POST with "data" replaces it.
+    /// </summary>
     private Reply Missions(Request r)
     {
         string? pid = Player(r, r.Arg(1));
         if (pid == null)
             return Reply.Empty();
-        string key = string.Join("/", r.Seg.Skip(1).Where(s => s != pid));
-        JsonObject doc = store.Get(pid, "missions") as JsonObject ?? new JsonObject();
-        if (r.Data is JsonNode posted)
+        if (r.Data is JsonObject posted)
         {
-            doc[key] = posted;
-            store.Put(pid, "missions", doc);
+            store.Put(pid, "missions", posted);
+            return Reply.Json(posted);
         }
-        return Reply.Json(J.Clone(doc[key]) ?? new JsonObject());
+        return Reply.Json(store.Get(pid, "missions") as JsonObject ?? new JsonObject());
     }
 
     /// <summary>/offers/&lt;id&gt;?bundle=: the offers of Data/offers.json that the player has not bought.</summary>
