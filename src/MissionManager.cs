@@ -242,6 +242,24 @@ public class MissionManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// A reward waits to be collected: the daily or general mission on show is completed, or an
+	/// achievement's level is.
+	/// </summary>
+	public bool HasRewardToCollect
+	{
+		get
+		{
+			BaseQuest timed = CurrentActiveTimedQuest;
+			BaseQuest general = CurrentActiveGeneralQuest;
+			if ((timed != null && timed.Completed()) || (general != null && general.Completed()))
+			{
+				return true;
+			}
+			return m_achievements.Exists(a => a.Completed && !a.FullyCompleted);
+		}
+	}
+
+	/// <summary>
 	/// The player has seen the reveal of the daily mission on show.
 	/// </summary>
 	public bool CurrentActiveTimedMissionSeen
@@ -293,6 +311,7 @@ public class MissionManager : MonoBehaviour
 		BuildingManager.onBuildingUpgraded += OnBuildingUpgraded;
 		CardManager.onCardUpdated += OnCardUpgraded;
 		ChestManager.onChestReceived += OnChestReceived;
+		BuildingManager.onBuildingsLoaded += OnBuildingsLoaded;
 		if (GameManager.PlayerLoaded)
 		{
 			OnPlayerLoaded();
@@ -310,6 +329,7 @@ public class MissionManager : MonoBehaviour
 		BuildingManager.onBuildingUpgraded -= OnBuildingUpgraded;
 		CardManager.onCardUpdated -= OnCardUpgraded;
 		ChestManager.onChestReceived -= OnChestReceived;
+		BuildingManager.onBuildingsLoaded -= OnBuildingsLoaded;
 		DatasetLoader.OnFallback -= RequestTables;
 	}
 
@@ -477,10 +497,7 @@ public class MissionManager : MonoBehaviour
 			m_dataLoaded = true;
 			m_loading = false;
 			CheckAllProgress();
-			if (HUDPanel.instance)
-			{
-				HUDPanel.instance.UpdateIcons();
-			}
+			RefreshIndicators();
 		}
 	}
 
@@ -526,9 +543,9 @@ public class MissionManager : MonoBehaviour
 		{
 			LoadDone();
 		}
-		else if (HUDPanel.instance)
+		else
 		{
-			HUDPanel.instance.UpdateIcons();
+			RefreshIndicators();
 		}
 	}
 
@@ -787,6 +804,10 @@ public class MissionManager : MonoBehaviour
 		case StatsTypes.ENEMIES_RAIDED:
 			ForEachQuest(q => q.PlayerRaided(amount));
 			break;
+		default:
+			// The achievements count the statistic.
+			RefreshIndicators();
+			break;
 		}
 	}
 
@@ -812,6 +833,30 @@ public class MissionManager : MonoBehaviour
 	public void OnCollectCard(eCardName card, int amount = 1)
 	{
 		ForEachQuest(q => q.AddCardHealed(card, amount));
+	}
+
+	/// <summary>
+	/// The HUD's mission icon and the marker over the mansion show whether a reward waits.
+	/// </summary>
+	private void RefreshIndicators()
+	{
+		if (HUDPanel.instance)
+		{
+			HUDPanel.instance.UpdateIcons();
+		}
+		BuildingMansion mansion = Building.GetBuilding(eBuildingType.MANSION) as BuildingMansion;
+		if (mansion != null)
+		{
+			mansion.setMissionIndicatorState(HasRewardToCollect);
+		}
+	}
+
+	private void OnBuildingsLoaded(bool success)
+	{
+		if (m_dataLoaded)
+		{
+			RefreshIndicators();
+		}
 	}
 
 	private void OnBuildingUpgraded(Building building)
@@ -852,6 +897,7 @@ public class MissionManager : MonoBehaviour
 		{
 			MarkDirty();
 		}
+		RefreshIndicators();
 	}
 
 	#endregion
@@ -896,10 +942,7 @@ public class MissionManager : MonoBehaviour
 			NetworkManager.Instance.BeginNetworkRequest(new DeleteDailyMissionRequest(quest.ID, parameters, OnDailyMissionDeleted, true));
 		}
 		SaveQuestsData(false);
-		if (HUDPanel.instance)
-		{
-			HUDPanel.instance.UpdateIcons();
-		}
+		RefreshIndicators();
 	}
 
 	private void OnDailyMissionDeleted(string response, int requestId)
@@ -946,10 +989,7 @@ public class MissionManager : MonoBehaviour
 		achievement.AdvanceLevel();
 		MarkDirty();
 		SaveQuestsData(false);
-		if (HUDPanel.instance)
-		{
-			HUDPanel.instance.UpdateIcons();
-		}
+		RefreshIndicators();
 	}
 
 	#endregion

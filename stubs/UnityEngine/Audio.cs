@@ -23,6 +23,18 @@ namespace UnityEngine
             return c;
         }
 
+        /// <summary>A silent clip as long as the sound data says (a WAV header); empty for other data.</summary>
+        internal static AudioClip FromAudioBytes(byte[] data)
+        {
+            if (data.Length < 44 || data[0] != 'R' || data[1] != 'I' || data[2] != 'F' || data[3] != 'F')
+                return Create(string.Empty, 0, 1, 44100, false);
+            int channels = Math.Max(1, (int)BitConverter.ToInt16(data, 22));
+            int frequency = BitConverter.ToInt32(data, 24);
+            int bytesPerSample = Math.Max(1, BitConverter.ToInt16(data, 34) / 8);
+            int samples = BitConverter.ToInt32(data, 40) / (bytesPerSample * channels);
+            return Create(string.Empty, samples, channels, frequency, false);
+        }
+
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
             => Create(name, lengthSamples, channels, frequency, stream);
 

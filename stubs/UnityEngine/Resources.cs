@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: Resources (assets from the folder the host names in
-// EngineHost.ResourcesPath: text/json/bytes files as TextAsset, images as blank Texture2D; null
-// for a missing asset, as Unity answers; prefabs from .prefab files, see Prefabs.cs), AsyncOperation, ResourceRequest, AssetBundle (a bundle
+// EngineHost.ResourcesPath: text/json/bytes files as TextAsset, images as blank Texture2D, sounds
+// as silent AudioClip; null for a missing asset, as Unity answers; prefabs from .prefab files, see Prefabs.cs), AsyncOperation, ResourceRequest, AssetBundle (a bundle
 // can't be loaded here: null, as Unity gives for a missing one), TextAsset.
 using System;
 using System.Collections.Generic;
@@ -86,6 +86,8 @@ namespace UnityEngine
             { ".txt", ".json", ".bytes", ".xml", ".csv", ".html", ".htm", ".yaml", ".fnt", ".md" };
         static readonly HashSet<string> s_ImageExt = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
             { ".png", ".jpg", ".jpeg", ".tga", ".psd", ".gif", ".bmp", ".tif", ".tiff", ".exr", ".hdr" };
+        static readonly HashSet<string> s_AudioExt = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+            { ".wav", ".ogg", ".mp3", ".aif", ".aiff" };
 
         internal static void ClearCache()
         {
@@ -126,6 +128,7 @@ namespace UnityEngine
             try
             {
                 if (s_ImageExt.Contains(ext)) asset = Texture2D.FromImageBytes(File.ReadAllBytes(file));
+                else if (s_AudioExt.Contains(ext)) asset = AudioClip.FromAudioBytes(File.ReadAllBytes(file));
                 else if (string.Equals(ext, ".prefab", StringComparison.OrdinalIgnoreCase)) asset = Prefabs.Load(file);
                 else if (s_TextExt.Contains(ext)) asset = new TextAsset(File.ReadAllBytes(file));
             }
