@@ -449,6 +449,7 @@ public class DailyMissionItem : MissionItem {
         if (_quest == null) {
             return;
         }
+        AdController.ShowAd(AdController.RewardType.SWAP_DAILY_MISSION, this);
     }
 
     public void ShowMeHowClicked() {

@@ -172,7 +172,8 @@ public class TutorialElement : MonoBehaviour
 				{
 					continue;
 				}
-				if (highlight.First.level != -1 && candidate.Level < highlight.First.level)
+				// A level is the one an upgrade is to reach: the building to show is one below it.
+				if (highlight.First.level != -1 && candidate.Level >= highlight.First.level)
 				{
 					continue;
 				}

@@ -1,7 +1,7 @@
 // Stands in for the Unity player's build: the table of scenes (build settings order) and, for
 // each scene, its root objects with the project's own components that the code expects there.
-// Only the start path's scenes are here, and no level content: art, panels and the references
-// that a scene or prefab would set are left out, so the code's own null checks decide.
+// Only the start path's scenes and the intro are here, and no level content: art, panels and the
+// references that a scene or prefab would set are left out, so the code's own null checks decide.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -13,6 +13,7 @@ namespace PlayerStandIn
 		public const string Loader = "Loader";
 		public const string Management = "Management";
 		public const string Stronghold = "Stronghold_Var_01";
+		public const string Intro = "Intro";
 
 		/// <summary>Fills the engine's table of scenes; the first one is the one the player starts.</summary>
 		public static void Register()
@@ -20,6 +21,7 @@ namespace PlayerStandIn
 			EngineHost.RegisterScene(Loader, Logged(Loader, BuildLoader));
 			EngineHost.RegisterScene(Management, Logged(Management, BuildManagement));
 			EngineHost.RegisterScene(Stronghold, Logged(Stronghold, BuildStronghold));
+			EngineHost.RegisterScene(Intro, Logged(Intro, BuildIntro));
 		}
 
 		/// <summary>The scene's build, saying in the log that the player loads it.</summary>
@@ -69,6 +71,7 @@ namespace PlayerStandIn
 			One(typeof(PirateEventCreator));
 			One(typeof(NGAnalyticsSender));
 			One(typeof(MissionManager));
+			One(typeof(ShowMeHowManager));
 			// The build's scene list, which the game looks level names up in.
 			GameObject scenes = new GameObject("BuildScenes");
 			scenes.AddComponent<BuildScenes>().scenes = EngineHost.SceneNames.ToArray();
@@ -79,6 +82,13 @@ namespace PlayerStandIn
 		{
 			One(typeof(SceneScript));
 			One(typeof(TouchManager));
+		}
+
+		/// <summary>The intro cinematic (replayed from the settings): its IntroScreen with the music's AudioSource.</summary>
+		static void BuildIntro()
+		{
+			GameObject intro = One(typeof(IntroScreen), typeof(AudioSource));
+			intro.GetComponent<IntroScreen>().IntroMusic = intro.GetComponent<AudioSource>();
 		}
 
 		/// <summary>A root object named after the component, holding it (and the engine components it reads beside it).</summary>

@@ -53,6 +53,84 @@ public class MissionsJobsTests
 		Gui.ClosePanel(world);
 	}
 
+	[Fact]
+	public void DailyMissionClaimedPaysItsRewardAndASwapForSkullsBringsNewMissions()
+	{
+		Gui.EnsureRoot();
+		// The first daily mission handed out (the mansion at level 1) is completed from the start.
+		Assert.True(world.RunUntil(() => Gui.Marker() != null, 10), "no mission marker over the mansion");
+		world.Tap(Gui.Marker());
+		DailyMissionItem card = Gui.MissionCard(GUIManager.Instance.GetCurrentInGameWindow().transform, MissionManager.QuestCategory.TIMED);
+		Assert.True(world.RunUntil(() => card._claim.activeSelf, 5), "the daily mission card offers no claim");
+		BaseQuest claimed = MissionManager.Instance.CurrentActiveTimedQuest;
+		Assert.Equal(MissionManager.QuestTypes.UPGRADE_BUILDING, claimed.QuestType);
+		Assert.Contains(claimed.ID, HeldDailyMissions());
+		int skulls = GameManager.Instance.GetSkullAmount();
+		int xp = GameManager.Instance.LocalPlayerData.GetExperience();
+
+		world.Tap(card._claim);
+		Assert.Equal(skulls + 5, GameManager.Instance.GetSkullAmount());
+		Assert.Equal(xp + 10, GameManager.Instance.LocalPlayerData.GetExperience());
+		// The server is done with it and hands out the next; the card shows the next, not completed.
+		Assert.True(world.RunUntil(() => !HeldDailyMissions().Contains(claimed.ID) && HeldDailyMissions().Count == 3
+			&& MissionManager.Instance.CurrentTimedQuests.Select(q => q.ID).SequenceEqual(HeldDailyMissions())
+			&& card._skipWithSkulls.activeSelf, 5), "the claimed mission was not replaced");
+		Assert.False(card._claim.activeSelf);
+		// A swap for a video is not offered (the card keeps that button hidden).
+		Assert.False(card._skipWithAds.activeSelf);
+		skulls += 5;
+		string[] before = HeldDailyMissions().ToArray();
+
+		// A swap that the skulls can't pay is refused: nothing is spent and nothing is swapped.
+		int cost = MissionManager.Instance.SWAP_SKULL_COST;
+		GameManager.Instance.SetSkullAmount(cost - 1);
+		world.Tap(card._skipWithSkulls);
+		world.Tap(Gui.DialogButton<UseSkullsDialog>("ApplyClicked"));
+		Assert.NotNull(GUIManager.Instance.uiAnchor.GetComponentInChildren<BuySkullsDialog>());
+		world.Frames(10);
+		Assert.Equal(cost - 1, GameManager.Instance.GetSkullAmount());
+		Assert.Equal(before, HeldDailyMissions());
+		world.Tap(Gui.DialogButton<BuySkullsDialog>("CloseClicked"));
+
+		// Paid: the skulls go and the server hands out other missions in place of the held ones.
+		GameManager.Instance.SetSkullAmount(skulls);
+		world.Tap(card._skipWithSkulls);
+		world.Tap(Gui.DialogButton<UseSkullsDialog>("ApplyClicked"));
+		Assert.Equal(skulls - cost, GameManager.Instance.GetSkullAmount());
+		Assert.True(world.RunUntil(() => HeldDailyMissions().Count == 3 && !HeldDailyMissions().Intersect(before).Any()
+			&& MissionManager.Instance.CurrentTimedQuests.Select(q => q.ID).SequenceEqual(HeldDailyMissions()), 5), "the missions were not swapped");
+		Assert.True(world.RunUntil(() => (int)world.ServerDoc("profile")["skulls"] == skulls - cost, 5));
+		world.AssertNoExceptions();
+		Gui.ClosePanel(world);
+	}
+
+	[Fact]
+	public void ShowMeHowOfAnUpgradeMissionPointsAtTheBuildingToUpgrade()
+	{
+		Gui.EnsureRoot();
+		GUIManager.Instance.ShowInGamePanel(PanelContainer.ContainerID.MISSIONS_PANEL, false);
+		// The general mission on show: the mansion (level 1) to level 4.
+		DailyMissionItem card = Gui.MissionCard(GUIManager.Instance.GetCurrentInGameWindow().transform, MissionManager.QuestCategory.GENERAL);
+		Assert.True(world.RunUntil(() => card._showMe.activeSelf, 5), "the general mission card offers no guide");
+		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
+
+		world.Tap(card._showMe);
+		// The panel makes way and the guide puts the highlight on the mansion.
+		Assert.True(world.RunUntil(() => GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.NONE
+			&& mansion.transform.Find("CFXM3_BuildingHighlight(Clone)") != null, 5), "the mansion was not highlighted");
+		world.AssertNoExceptions();
+		TutorialsManager.Instance.ClearHighlights();
+		world.Frames(2);
+		Assert.Null(mansion.transform.Find("CFXM3_BuildingHighlight(Clone)"));
+	}
+
+	/// <summary>The ids of the daily missions the server holds for the player.</summary>
+	System.Collections.Generic.List<string> HeldDailyMissions()
+	{
+		JsonArray held = (world.ServerDoc("daily_missions") as JsonObject)?["missions"] as JsonArray;
+		return held == null ? new System.Collections.Generic.List<string>() : held.Select(m => (string)m["_id"]).ToList();
+	}
+
 	int SavedLevel(string id)
 	{
 		JsonArray saved = (world.ServerDoc("missions") as JsonObject)?["achievements"] as JsonArray;
@@ -132,6 +210,37 @@ static class Gui
 		list._achievementItemPrefab = template;
 		tab.SetActive(true);
 		return list;
+	}
+
+	/// <summary>
+	/// A mission card of the missions panel (daily or general): its labels, containers and the
+	/// claim, swap (skulls, video) and 'show me how' buttons.
+	/// </summary>
+	public static DailyMissionItem MissionCard(Transform panel, MissionManager.QuestCategory category)
+	{
+		GameObject go = new GameObject(category + "Mission");
+		go.SetActive(false);
+		go.transform.parent = panel;
+		DailyMissionItem card = go.AddComponent<DailyMissionItem>();
+		card.questCategory = category;
+		card._name = Child("Name", go.transform).AddComponent<UILabel>();
+		card._description = Child("Description", go.transform).AddComponent<UILabel>();
+		card._progressLabel = Child("Progress", go.transform).AddComponent<UILabel>();
+		card._missionContainer = Child("Mission", go.transform).AddComponent<UIWidget>();
+		card._emptyContainer = Child("Empty", go.transform).AddComponent<UIWidget>();
+		card._claim = Button("Claim", go.transform, card, "ClaimMissionClicked");
+		card._skipWithSkulls = Button("SwapWithSkulls", go.transform, card, "SkipDailyMissionWithSkullsClicked");
+		card._skipWithAds = Button("SwapWithVideo", go.transform, card, "SkipDailyMissionWithAdClicked");
+		card._showMe = Button("ShowMeHow", go.transform, card, "ShowMeHowClicked");
+		go.SetActive(true);
+		return card;
+	}
+
+	/// <summary>The button of the dialog the game has just opened (T on it) that calls its method.</summary>
+	public static GameObject DialogButton<T>(string method) where T : MonoBehaviour
+	{
+		T dialog = GUIManager.Instance.uiAnchor.GetComponentsInChildren<T>().Last();
+		return Button(method, dialog.transform, dialog, method);
 	}
 
 	static GameObject Child(string name, Transform parent)
