@@ -139,6 +139,152 @@ public class MissionsJobsTests
 	}
 }
 
+[Collection("Game")]
+public class TutorialJobsTests
+{
+	readonly GameWorld world;
+
+	public TutorialJobsTests(GameWorld world)
+	{
+		this.world = world;
+	}
+
+	[Fact]
+	public void IntroReplayedFromTheSettingsPlaysAndASkipReturnsToTheStronghold()
+	{
+		Gui.EnsureRoot();
+		GameObject replay = Gui.Child("PlayIntro", GUIManager.Instance.uiAnchor.transform);
+		replay.AddComponent<BoxCollider>();
+		replay.AddComponent<PlayIntro>();
+
+		world.Tap(replay);
+		Assert.True(world.RunUntil(() => Application.loadedLevelName == PlayerStandIn.Scenes.Intro && IntroScreen() != null
+			&& !GUIManager.Instance.loadingSreenIsOn, 20), "the intro did not load");
+		IntroScreen intro = IntroScreen();
+		Assert.Equal(PanelContainer.ContainerID.INTRO, GUIManager.Instance.CurrentInGamePanelID);
+		// A first tap offers the skip, a second one skips: the stronghold loads again.
+		world.Tap(intro.gameObject);
+		world.Tap(intro.gameObject);
+		Assert.True(world.RunUntil(() => world.AtHome() && Building.AllInstances.Count > 0 && !GUIManager.Instance.loadingSreenIsOn, 30), "the stronghold did not load after the intro");
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void FirstTimeTutorialChapterEndsSavedAndTheNextGuidesThePlayer()
+	{
+		// A player who has not done the first-time tutorial (the server holds no progress).
+		Tutorial.Restart(world, new string[0], new string[0]);
+		try
+		{
+			TutorialsManager tutorials = TutorialsManager.Instance;
+			Assert.True(tutorials.AnyMainTutorialsLeftToDo());
+			Assert.True(tutorials.FreshBeginning);
+			Assert.False(HUDElement.IsUnlocked(eHUDElement.GOLD));
+			// The HUD's parts the tutorial waits for: the battle control and the chapter track.
+			Tutorial.BattleHud();
+			TutorialProgress track = Tutorial.ProgressTrack();
+
+			// The stronghold is past the opening story (its gold store stands): the story ends at
+			// once, saved with its reward, and the storages chapter speaks from the distillery part.
+			Assert.True(world.RunUntil(() => tutorials.GetCurrentRunningTutorial() == TutorialsManager.Tutorial.FTUE_Storages
+				&& tutorials.GuideScreen != null, 10), "the storages chapter did not start");
+			Assert.False(tutorials.FreshBeginning);
+			Assert.True(world.RunUntil(() => Tutorial.ServerProgress(world, "tutorial").Contains("FTUE_Narrative")
+				&& Tutorial.ServerProgress(world, "rewards").Contains("0"), 5), "the story's end was not saved");
+			Assert.True(track.rewardMarkers[0].activeSelf);
+			Assert.False(track.rewardMarkers[1].activeSelf);
+			Assert.True(HUDElement.IsUnlocked(eHUDElement.GOLD));
+			Assert.False(HUDElement.IsUnlocked(eHUDElement.CONSTRUCTION));
+			Building distillery = Building.GetBuilding(eBuildingType.DISTILLERY);
+			Assert.NotNull(distillery.transform.Find("CFXM3_BuildingHighlight(Clone)"));
+			TutorialElementDescriptor rum = new TutorialElementDescriptor { element = eHLElement.CURRENCY_RUM };
+			Assert.NotNull(tutorials.ShouldHighlight(ref rum));
+
+			// The player taps the guide: it goes, and the chapter moves on to the distillery itself.
+			world.Tap(tutorials.GuideScreen.gameObject);
+			Assert.True(world.RunUntil(() => tutorials.GuideScreen == null && tutorials.ShouldHighlight(ref rum) == null, 5), "the guide did not move on");
+			TutorialElementDescriptor building = new TutorialElementDescriptor { element = eHLElement.BUILDING, buildingType = eBuildingType.DISTILLERY };
+			Assert.NotNull(tutorials.ShouldHighlight(ref building));
+			Assert.Equal(TutorialsManager.Tutorial.FTUE_Storages, tutorials.GetCurrentRunningTutorial());
+			world.AssertNoExceptions();
+		}
+		finally
+		{
+			Tutorial.Restart(world, Tutorial.FirstTimeChapters, Tutorial.ChapterRewards);
+		}
+		Assert.False(TutorialsManager.Instance.AnyMainTutorialsLeftToDo());
+	}
+
+	static IntroScreen IntroScreen()
+	{
+		return UnityEngine.Object.FindObjectOfType<IntroScreen>();
+	}
+}
+
+static class Tutorial
+{
+	public static readonly string[] FirstTimeChapters = { "FTUE_Narrative", "FTUE_Storages", "FTUE_FirstAttack", "FTUE_Tavern", "FTUE_End" };
+	public static readonly string[] ChapterRewards = { "0", "1", "2", "3", "4", "5" };
+
+	/// <summary>
+	/// The server holds the given tutorial progress and the game restarts (as after an account
+	/// reset), back to the player's stronghold with the progress loaded.
+	/// </summary>
+	public static void Restart(GameWorld world, string[] done, string[] rewards)
+	{
+		SetServerProgress(world, done, rewards);
+		GameManager.Instance.Restart();
+		world.Frames(5);
+		Assert.True(world.RunUntil(() => world.AtHome() && Building.AllInstances.Count > 0 && !GUIManager.Instance.loadingSreenIsOn
+			&& TutorialsManager.Instance != null && TutorialsManager.Instance.m_ProgressLoaded, 60), "the restart did not reach the stronghold");
+	}
+
+	/// <summary>A list of the tutorial progress the server holds ("tutorial" or "rewards").</summary>
+	public static System.Collections.Generic.List<string> ServerProgress(GameWorld world, string list)
+	{
+		JsonArray items = (world.ServerDoc("tutorialprogress") as JsonObject)?[list] as JsonArray;
+		return items == null ? new System.Collections.Generic.List<string>() : items.Select(i => (string)i).ToList();
+	}
+
+	/// <summary>The HUD's track of the first-time tutorial's chapters, one marker per chapter reward.</summary>
+	public static TutorialProgress ProgressTrack()
+	{
+		GameObject go = new GameObject("TutorialProgress");
+		go.SetActive(false);
+		go.transform.parent = GUIManager.Instance.uiAnchor.transform;
+		TutorialProgress track = go.AddComponent<TutorialProgress>();
+		track.rewardMarkers = Enumerable.Range(0, 6).Select(i => Gui.Child("Reward" + i, go.transform)).ToArray();
+		go.SetActive(true);
+		return track;
+	}
+
+	/// <summary>What the server holds of the player's tutorial progress: the tutorials done and the chapter rewards collected.</summary>
+	public static void SetServerProgress(GameWorld world, string[] done, string[] rewards)
+	{
+		JsonObject doc = new JsonObject { ["tutorial"] = new JsonArray(done.Select(d => (JsonNode)d).ToArray()), ["rewards"] = new JsonArray(rewards.Select(d => (JsonNode)d).ToArray()) };
+		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+		{
+			var form = new System.Net.Http.FormUrlEncodedContent(new[] { new System.Collections.Generic.KeyValuePair<string, string>("data", doc.ToJsonString()) });
+			http.PostAsync(world.Server.Url + "/tutorialprogress/" + world.PlayerId, form).Result.EnsureSuccessStatusCode();
+		}
+	}
+
+	/// <summary>The battle HUD's control (part of the GUI scene), which the first-time tutorial waits for.</summary>
+	public static BattleControl BattleHud()
+	{
+		Gui.EnsureRoot();
+		if (BattleControl.Instance != null)
+			return BattleControl.Instance;
+		GameObject go = new GameObject("BattleControl");
+		go.SetActive(false);
+		go.transform.parent = GUIManager.Instance.transform;
+		BattleControl control = go.AddComponent<BattleControl>();
+		control.itemButtonResources = new System.Collections.Generic.List<BattleControl.ConsumableButtonPrefab>();
+		go.SetActive(true);
+		return control;
+	}
+}
+
 /// <summary>
 /// The parts of the GUI that the game's scenes and panel prefabs hold (with their references), built
 /// as they hold them: the UI root under the GUI manager with the anchor for panels and the panel for
@@ -243,7 +389,7 @@ static class Gui
 		return Button(method, dialog.transform, dialog, method);
 	}
 
-	static GameObject Child(string name, Transform parent)
+	public static GameObject Child(string name, Transform parent)
 	{
 		GameObject go = new GameObject(name);
 		go.transform.parent = parent;
