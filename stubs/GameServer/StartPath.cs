@@ -127,11 +127,14 @@ internal sealed partial class Server
         return Reply.Empty();
     }
 
-    /// <summary>/check_name and /playeridentity: a name is free unless another player has it; playeridentity also sets it.</summary>
+    /// <summary>
+    /// /check_name and /playeridentity {name (URL-escaped, as the client sends it)}: a name is free
+    /// unless another player has it; playeridentity also sets it.
+    /// </summary>
     private Reply CheckName(Request r, bool set)
     {
         string? pid = Player(r, r.Arg(1));
-        string name = J.Str(r.Data, "name");
+        string name = Unescape(J.Str(r.Data, "name"));
         bool taken = store.Players().Any(other => other != pid && NameOf(other) == name);
         bool available = name.Length > 0 && !taken;
         if (available && set && pid != null)

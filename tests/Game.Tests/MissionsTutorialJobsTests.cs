@@ -215,6 +215,86 @@ public class TutorialJobsTests
 		Assert.False(TutorialsManager.Instance.AnyMainTutorialsLeftToDo());
 	}
 
+	[Fact]
+	public void PirateNamedInTheTutorialIsSetOnTheServerAndTheTutorialGoesOn()
+	{
+		Tutorial.Restart(world, new string[0], new string[0]);
+		try
+		{
+			Assert.Equal(string.Empty, GameManager.Instance.GetPlayerName());
+			// The naming screen, as the stronghold's first upgrade opens it for a pirate with no name.
+			PlayerNaming naming = GUIManager.Instance.ShowTutorialPlayerNaming().GetComponent<PlayerNaming>();
+			GameObject ok = Tutorial.NamingScreen(naming);
+			TutorialElementDescriptor named = new TutorialElementDescriptor { element = eHLElement.NAME_STRONGHOLD_BUTTON };
+
+			// Refused at once, with nothing sent: an empty name, and one taken for the staff's.
+			foreach (string refused in new[] { "  ", "Admin Jack" })
+			{
+				naming.nameLbl.text = refused;
+				world.Tap(ok);
+				world.Frames(10);
+				Assert.Equal(string.Empty, GameManager.Instance.GetPlayerName());
+				Assert.Equal(string.Empty, (string)world.ServerDoc("profile")["name"] ?? string.Empty);
+				Assert.False(TutorialsManager.Instance.IsElementClicked(ref named));
+			}
+
+			naming.nameLbl.text = " Jolly Roger ";
+			world.Tap(ok);
+			Assert.True(world.RunUntil(() => naming == null, 5), "the naming screen did not close");
+			Assert.Equal("Jolly Roger", GameManager.Instance.GetPlayerName());
+			Assert.Equal("Jolly Roger", (string)world.ServerDoc("profile")["name"]);
+			// The tutorial step waiting for the name goes on.
+			Assert.True(TutorialsManager.Instance.IsElementClicked(ref named));
+			world.AssertNoExceptions();
+		}
+		finally
+		{
+			// The game's own profile saves go out first; then the pirate has no name again.
+			world.Frames(60);
+			Tutorial.SetServerProfile(world, "name", string.Empty);
+			Tutorial.Restart(world, Tutorial.FirstTimeChapters, Tutorial.ChapterRewards);
+		}
+		Assert.Equal(string.Empty, GameManager.Instance.GetPlayerName());
+	}
+
+	[Fact]
+	public void TipsAfterLostDefencesComeByPriorityAndHintsEndWithATap()
+	{
+		// The server's record of a pirate whose last five defences were lost.
+		Tutorial.SetServerProfile(world, "failed_defences_in_row", 5);
+		Tutorial.Restart(world, Tutorial.FirstTimeChapters, Tutorial.ChapterRewards);
+		try
+		{
+			TutorialsManager tutorials = TutorialsManager.Instance;
+			// Both the tip for two lost defences and the one for five are ready: the first comes first.
+			foreach (TutorialsManager.Tutorial tip in new[] { TutorialsManager.Tutorial.TipBadDefender, TutorialsManager.Tutorial.TipWorseDefender })
+			{
+				Assert.True(world.RunUntil(() => tutorials.GetCurrentRunningTutorial() == tip && tutorials.GuideScreen != null, 10), "no " + tip);
+				world.Tap(tutorials.GuideScreen.gameObject);
+				Assert.True(world.RunUntil(() => tutorials.IsTutorialCompelete(tip) && Tutorial.ServerProgress(world, "tutorial").Contains(tip.ToString()), 5), tip + " was not done");
+			}
+			Assert.False(tutorials.TodoContains(TutorialsManager.Tutorial.TipBadDefender));
+
+			// The hint to collect rum, on the rum icon over the distillery: a hand points at it until it is tapped.
+			GameObject rumIcon = Gui.Child("Collectible", GUIManager.Instance.indicatorPanel.transform);
+			rumIcon.AddComponent<BoxCollider>();
+			HintElement hint = rumIcon.AddComponent<HintElement>();
+			hint.AssosiatedHint = TutorialsManager.Hint.CollectRum;
+			hint.style = TutorialsManager.HintStyle.TAP;
+			world.Frames(2);
+			Assert.True(tutorials.ShouldHighlight(TutorialsManager.Hint.CollectRum));
+			TutorialHint hand = UnityEngine.Object.FindObjectsOfType<TutorialHint>().Single(h => h.ToHighlight == rumIcon);
+			world.Tap(rumIcon);
+			Assert.True(world.RunUntil(() => hand == null && Tutorial.ServerProgress(world, "tutorial").Contains("CollectRum"), 5), "the hint did not end");
+			Assert.False(tutorials.ShouldHighlight(TutorialsManager.Hint.CollectRum));
+			world.AssertNoExceptions();
+		}
+		finally
+		{
+			Tutorial.SetServerProfile(world, "failed_defences_in_row", 0);
+		}
+	}
+
 	static IntroScreen IntroScreen()
 	{
 		return UnityEngine.Object.FindObjectOfType<IntroScreen>();
@@ -228,7 +308,7 @@ static class Tutorial
 
 	/// <summary>
 	/// The server holds the given tutorial progress and the game restarts (as after an account
-	/// reset), back to the player's stronghold with the progress loaded.
+	/// reset), back to the player's stronghold with the progress loaded (and the GUI root rebuilt).
 	/// </summary>
 	public static void Restart(GameWorld world, string[] done, string[] rewards)
 	{
@@ -237,6 +317,7 @@ static class Tutorial
 		world.Frames(5);
 		Assert.True(world.RunUntil(() => world.AtHome() && Building.AllInstances.Count > 0 && !GUIManager.Instance.loadingSreenIsOn
 			&& TutorialsManager.Instance != null && TutorialsManager.Instance.m_ProgressLoaded, 60), "the restart did not reach the stronghold");
+		Gui.EnsureRoot();
 	}
 
 	/// <summary>A list of the tutorial progress the server holds ("tutorial" or "rewards").</summary>
@@ -244,6 +325,31 @@ static class Tutorial
 	{
 		JsonArray items = (world.ServerDoc("tutorialprogress") as JsonObject)?[list] as JsonArray;
 		return items == null ? new System.Collections.Generic.List<string>() : items.Select(i => (string)i).ToList();
+	}
+
+	/// <summary>A field of the player's profile as the server keeps it.</summary>
+	public static void SetServerProfile(GameWorld world, string field, JsonNode value)
+	{
+		Post(world, "/player/" + world.PlayerId, new JsonObject { [field] = value });
+	}
+
+	static void Post(GameWorld world, string path, JsonObject data)
+	{
+		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+		{
+			var form = new System.Net.Http.FormUrlEncodedContent(new[] { new System.Collections.Generic.KeyValuePair<string, string>("data", data.ToJsonString()) });
+			http.PostAsync(world.Server.Url + path, form).Result.EnsureSuccessStatusCode();
+		}
+	}
+
+	/// <summary>The naming screen's parts: the name label, the input, the notice of a taken name and the OK button.</summary>
+	public static GameObject NamingScreen(PlayerNaming naming)
+	{
+		naming.nameLbl = Gui.Child("Name", naming.transform).AddComponent<UILabel>();
+		naming.InputScript = Gui.Child("Input", naming.transform).AddComponent<UIInput>();
+		naming._alreadyInUse = Gui.Child("AlreadyInUse", naming.transform);
+		naming._alreadyInUse.SetActive(false);
+		return Gui.Button("Ok", naming.transform, naming, "OkClicked");
 	}
 
 	/// <summary>The HUD's track of the first-time tutorial's chapters, one marker per chapter reward.</summary>
@@ -262,11 +368,7 @@ static class Tutorial
 	public static void SetServerProgress(GameWorld world, string[] done, string[] rewards)
 	{
 		JsonObject doc = new JsonObject { ["tutorial"] = new JsonArray(done.Select(d => (JsonNode)d).ToArray()), ["rewards"] = new JsonArray(rewards.Select(d => (JsonNode)d).ToArray()) };
-		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
-		{
-			var form = new System.Net.Http.FormUrlEncodedContent(new[] { new System.Collections.Generic.KeyValuePair<string, string>("data", doc.ToJsonString()) });
-			http.PostAsync(world.Server.Url + "/tutorialprogress/" + world.PlayerId, form).Result.EnsureSuccessStatusCode();
-		}
+		Post(world, "/tutorialprogress/" + world.PlayerId, doc);
 	}
 
 	/// <summary>The battle HUD's control (part of the GUI scene), which the first-time tutorial waits for.</summary>
