@@ -153,11 +153,7 @@ public class TutorialJobsTests
 	public void IntroReplayedFromTheSettingsPlaysAndASkipReturnsToTheStronghold()
 	{
 		Gui.EnsureRoot();
-		GameObject replay = Gui.Child("PlayIntro", GUIManager.Instance.uiAnchor.transform);
-		replay.AddComponent<BoxCollider>();
-		replay.AddComponent<PlayIntro>();
-
-		world.Tap(replay);
+		world.Tap(Tutorial.PlayIntroButton());
 		Assert.True(world.RunUntil(() => Application.loadedLevelName == PlayerStandIn.Scenes.Intro && IntroScreen() != null
 			&& !GUIManager.Instance.loadingSreenIsOn, 20), "the intro did not load");
 		IntroScreen intro = IntroScreen();
@@ -206,6 +202,11 @@ public class TutorialJobsTests
 			TutorialElementDescriptor building = new TutorialElementDescriptor { element = eHLElement.BUILDING, buildingType = eBuildingType.DISTILLERY };
 			Assert.NotNull(tutorials.ShouldHighlight(ref building));
 			Assert.Equal(TutorialsManager.Tutorial.FTUE_Storages, tutorials.GetCurrentRunningTutorial());
+
+			// The intro can't be replayed before the tutorial is done.
+			world.Tap(Tutorial.PlayIntroButton());
+			world.Frames(10);
+			Assert.True(world.AtHome() && !GUIManager.Instance.loadingSreenIsOn);
 			world.AssertNoExceptions();
 		}
 		finally
@@ -350,6 +351,15 @@ static class Tutorial
 		naming._alreadyInUse = Gui.Child("AlreadyInUse", naming.transform);
 		naming._alreadyInUse.SetActive(false);
 		return Gui.Button("Ok", naming.transform, naming, "OkClicked");
+	}
+
+	/// <summary>The settings' button that replays the intro.</summary>
+	public static GameObject PlayIntroButton()
+	{
+		GameObject button = Gui.Child("PlayIntro", GUIManager.Instance.uiAnchor.transform);
+		button.AddComponent<BoxCollider>();
+		button.AddComponent<PlayIntro>();
+		return button;
 	}
 
 	/// <summary>The HUD's track of the first-time tutorial's chapters, one marker per chapter reward.</summary>
