@@ -1198,6 +1198,7 @@ public partial class GameManager : MonoBehaviour
 			FacebookManager.sessionOpenedEvent -= OnFacebookLogin;
 			StopAllCoroutines();
 			_instance = null;
+			setPlayerLoaded(false);
 			// Runs after the instance reference is cleared, which returns the card system to its
 			// off state before its data is cleared.
 			StartCardSystem(false);

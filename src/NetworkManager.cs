@@ -284,6 +284,7 @@ public class NetworkManager : MonoBehaviour
                     ServerURL = Servers [ServerIdInUse ()].Value;
                 } else {
                     Instance.ThrowErrorDialog ("CONNECTION_ERROR", string.Empty);
+                    yield break;
                 }
                 yield return null;
             }

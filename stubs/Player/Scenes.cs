@@ -35,12 +35,19 @@ namespace PlayerStandIn
 		/// <summary>
 		/// The first scene. GUIManager wakes first: Loader's routine shows the loading screen
 		/// through it at once. LoadingScreen lives on the GUI object, which GUIManager keeps
-		/// across scene loads.
+		/// across scene loads, as it keeps the scene's UI root and the anchor it puts its panels
+		/// and dialogs under.
 		/// </summary>
 		static void BuildLoader()
 		{
+			GameObject root = new GameObject("UI Root");
+			root.AddComponent<UIRoot>();
+			GameObject anchor = new GameObject("Anchor");
+			anchor.transform.parent = root.transform;
 			GameObject gui = new GameObject("GUIManager");
-			gui.AddComponent<GUIManager>();
+			GUIManager manager = gui.AddComponent<GUIManager>();
+			manager.uiRoot = root.GetComponent<UIRoot>();
+			manager.uiAnchor = anchor;
 			gui.AddComponent<LoadingScreen>();
 			new GameObject("Loader").AddComponent<Loader>();
 		}

@@ -81,6 +81,13 @@ public class EventDelegate
 			mCachedCallback();
 			return true;
 		}
+		if (mMethod == null && mTarget != null && !string.IsNullOrEmpty(mMethodName))
+		{
+			// A serialized handler (a prefab's or scene's target and method name) finds its method on the first call.
+			Parameter[] kept = mParameters;
+			Set(mTarget, mMethodName);
+			if (kept != null && kept.Length == mParameters.Length) mParameters = kept;
+		}
 		if (mMethod == null || mTarget == null) return false;
 		object[] args = null;
 		if (mParameters.Length > 0)
