@@ -43,12 +43,20 @@ internal sealed class GameData
 
     private static JsonNode? Read(string path) => J.Parse(File.ReadAllText(path));
 
-    /// <summary>The {"_id","value"} list the client reads on /auth from a name → value object.</summary>
-    internal static JsonArray IdValueList(JsonObject values)
+    /// <summary>
+    /// The {"_id","value"} list the client reads on /auth from a name → value object; "{server}"
+    /// in a text value becomes origin (the server's own address).
+    /// </summary>
+    internal static JsonArray IdValueList(JsonObject values, string origin = "")
     {
         JsonArray list = new JsonArray();
         foreach (var pair in values)
-            list.Add(J.Obj(("_id", pair.Key), ("value", J.Clone(pair.Value))));
+        {
+            JsonNode? value = J.Clone(pair.Value);
+            if (value is JsonValue text && text.TryGetValue(out string? s) && s.Contains("{server}"))
+                value = s.Replace("{server}", origin);
+            list.Add(J.Obj(("_id", pair.Key), ("value", value)));
+        }
         return list;
     }
 

@@ -18,6 +18,8 @@ internal sealed class Request
     internal readonly Dictionary<string, string> Form = new Dictionary<string, string>(StringComparer.Ordinal);
     internal string? Token;
     internal string? DeviceId;
+    /// <summary>This server's own address as the client reached it, e.g. http://127.0.0.1:5000.</summary>
+    internal string Origin = string.Empty;
 
     internal string Arg(int index) => index < Seg.Length ? Seg[index] : string.Empty;
 
@@ -101,6 +103,7 @@ internal sealed partial class Server
     {
         Request r = new Request { Method = http.HttpMethod.ToUpperInvariant() };
         Uri url = http.Url!;
+        r.Origin = url.Scheme + "://" + url.Authority;
         r.Path = url.AbsolutePath;
         r.Seg = url.AbsolutePath.Split('/', StringSplitOptions.RemoveEmptyEntries).Select(Uri.UnescapeDataString).ToArray();
         ParsePairs(url.Query.TrimStart('?'), r.Query);
@@ -190,6 +193,8 @@ internal sealed partial class Server
         switch (head)
         {
             case "ping": return new Reply(string.Empty);
+            case "content": return Content(r);
+            case "analytics": return Analytics(r);
             case "auth": return Auth(r);
             case "player": return PlayerPath(r);
             case "login":

@@ -34,7 +34,7 @@ internal sealed partial class Server
         Reply reply = Reply.Json(J.Obj(
             ("playerId", pid),
             ("support_id", J.Str(profile, "support_id")),
-            ("app_parameters", GameData.IdValueList(data.AppParameters)),
+            ("app_parameters", GameData.IdValueList(data.AppParameters, r.Origin)),
             ("game_parameters", GameData.IdValueList(data.GameParameters)),
             ("srvclk", J.IsoNow())));
         reply.Headers["X-CS-AUTH"] = "success=" + token;

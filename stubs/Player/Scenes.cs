@@ -74,7 +74,6 @@ namespace PlayerStandIn
 			One(typeof(OffersManager));
 			One(typeof(GameErrors));
 			One(typeof(PirateEventCreator));
-			One(typeof(NGAnalyticsSender));
 			One(typeof(MissionManager));
 			// The build's scene list, which the game looks level names up in.
 			GameObject scenes = new GameObject("BuildScenes");

@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
+using System.Text;
 using System.Text.Json.Nodes;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -32,6 +35,111 @@ static class SystemWorld
 	public static int Sessions(GameWorld world)
 	{
 		return (int)world.ServerDoc("profile")["_session_count"];
+	}
+}
+
+/// <summary>
+/// A server in front of the game-server stand-in that passes every request on, except those a rule
+/// answers itself with a fault (a status, headers, a body): how a real server's error replies reach
+/// the game.
+/// </summary>
+sealed class FaultyServer : IDisposable
+{
+	public sealed class Fault
+	{
+		public int Status = 500;
+		public string Body = "{}";
+		public Dictionary<string, string> Headers = new Dictionary<string, string>();
+	}
+
+	readonly HttpListener listener = new HttpListener();
+	readonly HttpClient client = new HttpClient();
+	readonly string target;
+	readonly Func<string, string, Fault> rule;
+	/// <summary>Every request that came in: method and path.</summary>
+	public readonly List<string> Seen = new List<string>();
+	public readonly string Url;
+
+	/// <summary>rule(method, path) gives the fault to answer with, or null to pass the request on to target.</summary>
+	public FaultyServer(string target, Func<string, string, Fault> rule)
+	{
+		this.target = target;
+		this.rule = rule;
+		Url = "http://127.0.0.1:" + SystemWorld.ClosedPort();
+		listener.Prefixes.Add(Url + "/");
+		listener.Start();
+		new Thread(Serve) { IsBackground = true }.Start();
+	}
+
+	void Serve()
+	{
+		while (listener.IsListening)
+		{
+			HttpListenerContext context;
+			try { context = listener.GetContext(); }
+			catch (Exception) { return; }
+			ThreadPool.QueueUserWorkItem(_ => Answer(context));
+		}
+	}
+
+	void Answer(HttpListenerContext context)
+	{
+		try
+		{
+			HttpListenerRequest request = context.Request;
+			string path = request.Url.AbsolutePath;
+			lock (Seen) Seen.Add(request.HttpMethod + " " + path);
+			Fault fault = rule(request.HttpMethod, path);
+			int status;
+			byte[] body;
+			Dictionary<string, string> headers = new Dictionary<string, string>();
+			if (fault != null)
+			{
+				status = fault.Status;
+				body = Encoding.UTF8.GetBytes(fault.Body);
+				headers = fault.Headers;
+			}
+			else
+			{
+				HttpRequestMessage pass = new HttpRequestMessage(new HttpMethod(request.HttpMethod), target + request.Url.PathAndQuery);
+				foreach (string name in new[] { "X-CS-Auth", "Authorization", "Cookie" })
+					if (request.Headers[name] != null)
+						pass.Headers.TryAddWithoutValidation(name, request.Headers[name]);
+				if (request.HasEntityBody)
+				{
+					using MemoryStream copy = new MemoryStream();
+					request.InputStream.CopyTo(copy);
+					pass.Content = new ByteArrayContent(copy.ToArray());
+					pass.Content.Headers.TryAddWithoutValidation("Content-Type", request.ContentType);
+				}
+				using HttpResponseMessage reply = client.Send(pass);
+				status = (int)reply.StatusCode;
+				body = reply.Content.ReadAsByteArrayAsync().Result;
+				foreach (var h in reply.Headers)
+					headers[h.Key] = string.Join(", ", h.Value);
+			}
+			context.Response.StatusCode = status;
+			foreach (var h in headers)
+				context.Response.Headers[h.Key] = h.Value;
+			context.Response.ContentLength64 = body.Length;
+			context.Response.OutputStream.Write(body, 0, body.Length);
+			context.Response.Close();
+		}
+		catch (Exception)
+		{
+			try { context.Response.Abort(); } catch (Exception) { }
+		}
+	}
+
+	public int Count(string methodAndPath)
+	{
+		lock (Seen) return Seen.Count(s => s == methodAndPath);
+	}
+
+	public void Dispose()
+	{
+		listener.Close();
+		client.Dispose();
 	}
 }
 
@@ -71,6 +179,93 @@ public class StartUpJobsTests
 		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 60), string.Join("\n", world.Exceptions));
 		Assert.Null(RestartDialog.instance);
 		Assert.Equal(sessions + 1, SystemWorld.Sessions(world));
+		world.AssertNoExceptions();
+	}
+}
+
+/// <summary>Authentication, the network queue's retries and the server's error replies.</summary>
+[Collection("Game")]
+public class NetworkJobsTests
+{
+	readonly GameWorld world;
+
+	public NetworkJobsTests(GameWorld world)
+	{
+		this.world = world;
+	}
+
+	[Fact]
+	public void AnAuthenticationRefusedAsOutdatedSendsThePlayerToTheStoreInsteadOfRestarting()
+	{
+		const string store = "https://store.example/update";
+		FaultyServer.Fault outdated = new FaultyServer.Fault { Status = 426 };
+		outdated.Headers["UPDATE-URL"] = store;
+		using (FaultyServer server = new FaultyServer(world.Server.Url, (method, path) => path == "/auth" ? outdated : null))
+		{
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
+			try
+			{
+				GameManager.Instance.Restart();
+				Assert.True(world.RunUntil(() => RestartDialog.instance != null, 30), string.Join("\n", world.Exceptions));
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("GAME_SERVER_URL", world.Server.Url);
+			}
+			Assert.Equal(1, server.Count("POST /auth"));
+		}
+		Assert.Equal(Language.Get("UPDATE_AVAILABLE_TITLE", "Backend"), RestartDialog.instance.m_Title.text);
+		Assert.False(NetworkManager.m_Initialized);
+
+		world.Tap(RestartDialog.instance.RestartButton);
+		Assert.Contains(store, EngineHost.OpenedUrls);
+		Assert.False(GameManager.ApplicationIsRestarting);
+		Assert.NotNull(RestartDialog.instance);
+
+		// The player comes back with an up-to-date game.
+		GameManager.Instance.Restart();
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 60), string.Join("\n", world.Exceptions));
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void AFailedRequestIsSentAgainUntilMaxErrorsFailuresThenTheConnectionErrorStopsTheQueue()
+	{
+		// A key that only this test asks the server for.
+		const string key = "NETWORK_RETRY_PROBE";
+		const string path = "/misc/" + key;
+		int failures = 2;
+		using FaultyServer server = new FaultyServer(world.Server.Url, (method, p) =>
+			p == path && Interlocked.Decrement(ref failures) >= 0 ? new FaultyServer.Fault { Status = 500 } : null);
+		string serverUrl = NetworkManager.ServerURL;
+		NetworkManager.ServerURL = server.Url;
+		try
+		{
+			// Two failures: the request goes out again, and its callback gets the third reply.
+			string reply = null;
+			NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest(key, r => reply = r, false));
+			Assert.True(world.RunUntil(() => reply != null, 10));
+			Assert.Equal(3, server.Count("GET " + path));
+			Assert.Equal(key, new JSONObject(reply).GetString("key", string.Empty));
+			Assert.Null(RestartDialog.instance);
+
+			// Failing every time: after MaxErrors failures the connection error shows, the callback never runs.
+			failures = int.MaxValue;
+			reply = null;
+			NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest(key, r => reply = r, false));
+			Assert.True(world.RunUntil(() => RestartDialog.instance != null, 20));
+			Assert.Equal(3 + NetworkManager.MaxErrors, server.Count("GET " + path));
+			Assert.Null(reply);
+			Assert.Equal(Language.Get("CONNECTION_ERROR_TITLE", "Backend"), RestartDialog.instance.m_Title.text);
+			Assert.False(NetworkManager.Instance.NetworkWorking());
+			Assert.Equal(-1, NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest(key, r => reply = r, false)));
+		}
+		finally
+		{
+			NetworkManager.ServerURL = serverUrl;
+		}
+		world.Tap(RestartDialog.instance.RestartButton);
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 60), string.Join("\n", world.Exceptions));
 		world.AssertNoExceptions();
 	}
 }
