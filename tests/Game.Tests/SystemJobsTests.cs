@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading;
+using Area730.Notifications;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -266,6 +267,93 @@ public class NetworkJobsTests
 		}
 		world.Tap(RestartDialog.instance.RestartButton);
 		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 60), string.Join("\n", world.Exceptions));
+		world.AssertNoExceptions();
+	}
+}
+
+/// <summary>The app going to the background and back: device notifications, and the restart after a long absence.</summary>
+[Collection("Game")]
+public class BackgroundJobsTests
+{
+	readonly GameWorld world;
+
+	public BackgroundJobsTests(GameWorld world)
+	{
+		this.world = world;
+	}
+
+	[Fact]
+	public void WhileTheFirstTutorialsRemainPausingSchedulesNoNotifications()
+	{
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 30));
+		Assert.True(TutorialsManager.Instance.AnyMainTutorialsLeftToDo());
+		List<Notification> before = AndroidNotifications.ScheduledNotifications.ToList();
+		EngineHost.SendApplicationPause(true);
+		world.Frames(10);
+		Assert.Equal(before, AndroidNotifications.ScheduledNotifications);
+		EngineHost.SendApplicationPause(false);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void PausingSchedulesTheDeviceNotificationsAndResumingSoonCancelsThemWithoutARestart()
+	{
+		// A player past the first tutorials: the server holds them as done, and the game starts again.
+		string file = Path.Combine(world.ServerData, "players", world.PlayerId, "tutorialprogress.json");
+		string saved = File.Exists(file) ? File.ReadAllText(file) : null;
+		JsonObject progress = (JsonObject)(JsonNode.Parse(saved ?? "{}") ?? new JsonObject());
+		progress["tutorial"] = new JsonArray(Enum.GetNames(typeof(TutorialsManager.Tutorial)).Where(t => t.StartsWith("FTUE_")).Select(t => (JsonNode)t).ToArray());
+		progress["rewards"] ??= new JsonArray();
+		File.WriteAllText(file, progress.ToJsonString());
+		try
+		{
+			GameManager.Instance.Restart();
+			Assert.True(world.RunUntil(() => SystemWorld.Home(world), 60), string.Join("\n", world.Exceptions));
+			Assert.False(TutorialsManager.Instance.AnyMainTutorialsLeftToDo());
+
+			EngineHost.SendApplicationPause(true);
+			// The daily chest's answer schedules its notification too.
+			string chestText = Language.Get("NOTIFICATION_DAILYCHEST_AVAILABLE", "Notifications");
+			Assert.True(world.RunUntil(() => AndroidNotifications.ScheduledNotifications.Any(n => n.Body == chestText), 10));
+			List<Notification> scheduled = AndroidNotifications.ScheduledNotifications.ToList();
+			// Come back after one, three and seven days.
+			foreach ((int days, string key) in new[] { (1, "NOTIFICATION_COME_BACK_1"), (3, "NOTIFICATION_COME_BACK_2"), (7, "NOTIFICATION_COME_BACK_3") })
+				Assert.Contains(scheduled, n => n.Delay == TimeSpan.FromDays(days) && n.Body == Language.Get(key, "Notifications"));
+			Assert.Equal(3, scheduled.Count(n => n.Body == Language.Get("NOTIFICATION_DAILYCARDGAME_OLD", "Notifications")));
+			// The daily chest comes at the next noon (UTC).
+			DateTime noon = DateTime.UtcNow.Date.AddHours(DateTime.Now.Hour < 12 ? 12 : 36);
+			Assert.InRange(scheduled.Single(n => n.Body == chestText).DueTime, noon.AddSeconds(-5), noon.AddSeconds(5));
+
+			EngineHost.SendApplicationPause(false);
+			Assert.Empty(AndroidNotifications.ScheduledNotifications);
+			world.Frames(5);
+			Assert.False(GameManager.ApplicationIsRestarting);
+			Assert.True(SystemWorld.Home(world));
+			world.AssertNoExceptions();
+		}
+		finally
+		{
+			if (saved != null)
+				File.WriteAllText(file, saved);
+			else
+				File.Delete(file);
+			GameManager.Instance.Restart();
+			Assert.True(world.RunUntil(() => SystemWorld.Home(world), 60), string.Join("\n", world.Exceptions));
+		}
+	}
+
+	[Fact]
+	public void ComingBackAfterMoreThanAMinuteInTheBackgroundRestartsTheGame()
+	{
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 30));
+		int sessions = SystemWorld.Sessions(world);
+		EngineHost.SendApplicationPause(true);
+		// The device keeps the game in the background for 61 seconds.
+		EngineHost.Step(61f);
+		EngineHost.SendApplicationPause(false);
+		Assert.True(GameManager.ApplicationIsRestarting);
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 60), string.Join("\n", world.Exceptions));
+		Assert.Equal(sessions + 1, SystemWorld.Sessions(world));
 		world.AssertNoExceptions();
 	}
 }
