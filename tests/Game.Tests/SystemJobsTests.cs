@@ -357,3 +357,78 @@ public class BackgroundJobsTests
 		world.AssertNoExceptions();
 	}
 }
+
+/// <summary>The dataset and the player's state as the start loads them.</summary>
+[Collection("Game")]
+public class LoadingJobsTests
+{
+	readonly GameWorld world;
+
+	public LoadingJobsTests(GameWorld world)
+	{
+		this.world = world;
+	}
+
+	/// <summary>A dataset table as the server stand-in serves it.</summary>
+	JsonNode Table(string name)
+	{
+		using HttpClient http = new HttpClient();
+		return JsonNode.Parse(http.GetStringAsync(world.Server.Url + "/" + name).Result);
+	}
+
+	[Fact]
+	public void TheDatasetTablesTheServerHoldsFillTheGamesTables()
+	{
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 30));
+		foreach (JsonNode building in Table("buildings").AsArray())
+		{
+			eBuildingType type = Enum.Parse<eBuildingType>((string)building["building_type"]);
+			foreach (JsonNode row in building["building_levels"].AsArray().Where(l => l["buildingtime"] != null))
+			{
+				BuildingLevel level = BuildingManager.Instance.GetBuildingLevelDataFor(type, (int)row["level"]);
+				Assert.NotNull(level);
+				Assert.Equal((float)row["buildingtime"], level.buildingtime);
+				Assert.Equal((int?)row["hitpoints"] ?? 0, level.hitpoints);
+				Assert.Equal((int?)row["price"]?["GOLD"] ?? 0, level.price.Get(InGameCurrency.GOLD));
+			}
+		}
+		foreach (JsonNode unit in Table("unitstats")["units"].AsArray())
+		{
+			UnitStat stat = UnitManager.Instance.GetUnitStats(Enum.Parse<UnitTypes>((string)unit["_unit"]));
+			Assert.NotNull(stat);
+			foreach (JsonNode row in unit["unit_levels"].AsArray().Where(l => l["maxhitpoints"] != null))
+				Assert.Equal((int)row["maxhitpoints"], stat.GetLevelStats((int)row["level"]).maxHitpoints);
+		}
+		Assert.Equal(Table("leaderxplevels")["leaderxplevels"].AsArray().Count, LeaderManager.Instance.leaderXPLevels.Count);
+	}
+
+	[Fact]
+	public void AnErrorReplyToThePlayersProfileStopsTheLoadingBeforeThePlayerIsLoaded()
+	{
+		string profile = "/player/" + world.PlayerId;
+		using (FaultyServer server = new FaultyServer(world.Server.Url, (method, path) =>
+			method == "GET" && path == profile ? new FaultyServer.Fault { Status = 200, Body = "{\"error\":\"player locked\"}" } : null))
+		{
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
+			try
+			{
+				GameManager.Instance.Restart();
+				Assert.True(world.RunUntil(() => server.Count("GET " + profile) > 0, 30));
+				world.Frames(30);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("GAME_SERVER_URL", world.Server.Url);
+			}
+			Assert.True(NetworkManager.m_Initialized);
+			Assert.False(GameManager.PlayerLoaded);
+			Assert.True(string.IsNullOrEmpty(GameManager.Instance.LocalPlayerData.GetPlayerId()));
+			Assert.Equal("Loader", Application.loadedLevelName);
+			Assert.Empty(Building.AllInstances);
+			Assert.Contains("Error GameManager.OnPlayerDataReceived: player locked", world.Log);
+		}
+		GameManager.Instance.Restart();
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 60), string.Join("\n", world.Exceptions));
+		world.AssertNoExceptions();
+	}
+}
