@@ -638,7 +638,7 @@ public UIAtlas RenderAtlas;
 	public bool LoadQualityLevel()
 	{
 		// SafeMode still being 1 means the last change or load never reached its reset. The
-		// minimum settings are applied here.
+		// minimum settings are applied and saved here, so the reload below keeps them.
 		if(PlayerPrefs.HasKey("SafeMode") && PlayerPrefs.GetInt("SafeMode") == 1)
 		{	
 			QualitySettings.SetQualityLevel(QualitySetter.iPhone4);
@@ -647,6 +647,7 @@ public UIAtlas RenderAtlas;
 			DynamicShadows = false;
 			mShaderLOD = QualitySetter.ShaderLODLowest;
 			SetShaderLOD(mShaderLOD);
+			SaveQualityLevel();
 			PlayerPrefs.SetInt("SafeMode", 0);
 			PlayerPrefs.Save();
 			return (this.LoadQualityLevel());

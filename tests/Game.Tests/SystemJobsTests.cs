@@ -432,3 +432,284 @@ public class LoadingJobsTests
 		world.AssertNoExceptions();
 	}
 }
+
+/// <summary>Level loading and the content packs, and the debug tools beside them.</summary>
+[Collection("Game")]
+public class LevelJobsTests
+{
+	readonly GameWorld world;
+
+	public LevelJobsTests(GameWorld world)
+	{
+		this.world = world;
+	}
+
+	[Fact]
+	public void TheSparButtonLoadsThePlayersOwnLayoutAsAnEnemyStronghold()
+	{
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 30));
+		List<string> home = Building.AllInstances.Select(b => b.buildingType.ToString()).OrderBy(t => t).ToList();
+		GameObject root = new GameObject("UI Root (debug)");
+		root.AddComponent<UIRoot>();
+		GameObject button = new GameObject("LoadStrongholdSpar");
+		button.transform.parent = root.transform;
+		button.AddComponent<BoxCollider>();
+		button.AddComponent<LoadStrongholdSpar>();
+		world.Tap(button);
+		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType == LevelType.ENEMY_STRONGHOLD
+			&& Building.AllInstances.Count >= home.Count && !GameManager.isLoadingLevel, 30), string.Join("\n", world.Exceptions));
+		Assert.Equal(home, Building.AllInstances.Select(b => b.buildingType.ToString()).OrderBy(t => t).ToList());
+		Assert.Equal(world.PlayerId, GameManager.Instance.CurrentLevel.PlayerId);
+
+		GameManager.Instance.LoadLevel("Stronghold_Var_01", LevelType.PLAYER_STRONGHOLD);
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world) && !GameManager.isLoadingLevel, 30), string.Join("\n", world.Exceptions));
+		world.AssertNoExceptions();
+	}
+}
+
+/// <summary>Analytics, device quality, text filtering, and music and sound.</summary>
+[Collection("Game")]
+public class DeviceJobsTests
+{
+	readonly GameWorld world;
+
+	public DeviceJobsTests(GameWorld world)
+	{
+		this.world = world;
+	}
+
+	[Fact]
+	public void TheGamesEventsAndSessionReachTheAnalyticsServerWithTheirChecksum()
+	{
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 30));
+		string session = Object.FindObjectOfType<NGAnalyticsSender>().m_Session;
+		// The login of this session, and the session itself with the player's retention id.
+		Assert.True(world.RunUntil(() => world.ServerDoc("analytics_events").AsArray().Any(e => (string)e["_s"] == session && (string)e["event"] == "Login"), 20),
+			world.ServerDoc("analytics_events").ToJsonString());
+		JsonNode sent = world.ServerDoc("analytics_sessions").AsArray().Last(s => (string)s["_s"] == session);
+		Assert.Equal(world.PlayerId, (string)sent["pid"]);
+		Assert.Equal((string)world.ServerDoc("profile")["retention_id"], (string)sent["rid"]);
+		Assert.Equal(GameManager.Instance.LocalPlayerData.GetRetentionReward(), (string)sent["rid"]);
+	}
+
+	[Fact]
+	public void TheQualityChosenIsKeptOverARestartAndOneLeftHalfChangedFallsBackToTheLowest()
+	{
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 30));
+		// This device (no Android API level) starts at the lowest quality at 30 frames a second.
+		Assert.Equal(QualitySetter.iPhone4, QualitySetter.Instance.GetQualityLevel());
+		Assert.Equal(30, Application.targetFrameRate);
+		QualitySetter.Instance.SetQuality(QualitySetter.iPad4);
+		GameManager.Instance.Restart();
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 60), string.Join("\n", world.Exceptions));
+		Assert.Equal(QualitySetter.iPad4, QualitySetter.Instance.GetQualityLevel());
+
+		// The game was killed in the middle of a change: the next start takes the lowest settings.
+		PlayerPrefs.SetInt("SafeMode", 1);
+		PlayerPrefs.Save();
+		GameManager.Instance.Restart();
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 60), string.Join("\n", world.Exceptions));
+		Assert.Equal(QualitySetter.iPhone4, QualitySetter.Instance.GetQualityLevel());
+		Assert.Equal(0, PlayerPrefs.GetInt("SafeMode"));
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void AMessageStartingWithAListedWordIsRefusedAndALaterOneIsMaskedBeforeItIsSent()
+	{
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 30));
+		// Another player to write to: a second device.
+		string other;
+		using (HttpClient http = new HttpClient())
+		{
+			FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string> { { "d", Guid.NewGuid().ToString("N") } });
+			other = (string)JsonNode.Parse(http.PostAsync(world.Server.Url + "/auth", form).Result.Content.ReadAsStringAsync().Result)["playerId"];
+		}
+		PlayerChatHandler chat = new GameObject("PlayerChat").AddComponent<PlayerChatHandler>();
+		chat.OtherPlayer = other;
+		string file = Path.Combine(world.ServerData, "shared", "private_messages.json");
+		Func<List<string>> sent = () => File.Exists(file)
+			? JsonNode.Parse(File.ReadAllText(file))["lines"].AsArray().Where(l => (string)l["receiver"] == other).Select(l => (string)l["message"]).ToList()
+			: new List<string>();
+
+		chat.SubmitMessage("BASTARD, give back my gold");
+		world.Frames(30);
+		Assert.Empty(sent());
+
+		chat.SubmitMessage("Give back my gold, you bastard");
+		Assert.True(world.RunUntil(() => sent().Count == 1, 10));
+		Assert.Equal("Give back my gold, you *******", sent().Single());
+		Object.Destroy(chat.gameObject);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void APhoneCallSilencesTheMusicAndTheSoundsUntilItEnds()
+	{
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 30));
+		AudioSource music = MusicManager.sharedInstance.GetComponent<AudioSource>();
+		Assert.Equal(MusicManager.MAX_MUSIC_VOLUME, music.volume);
+		// The phone's call state, as the device plug-in sends it to the game's manager object.
+		GameManager.Instance.gameObject.SendMessage("OnCallStateChange", "RINGING");
+		world.Frames(2);
+		Assert.Equal(0f, music.volume);
+		Assert.True(AudioManager.sharedInstance.muteAllSound);
+		Assert.True(AudioListener.pause);
+
+		GameManager.Instance.gameObject.SendMessage("OnCallStateChange", "IDLE");
+		world.Frames(2);
+		Assert.Equal(MusicManager.MAX_MUSIC_VOLUME, music.volume);
+		Assert.False(AudioManager.sharedInstance.muteAllSound);
+		Assert.False(AudioListener.pause);
+		world.AssertNoExceptions();
+	}
+}
+
+/// <summary>The debug tools that work at runtime: the buttons of the debug panel, built as the panel holds them.</summary>
+[Collection("Game")]
+public class DebugToolJobsTests
+{
+	readonly GameWorld world;
+
+	public DebugToolJobsTests(GameWorld world)
+	{
+		this.world = world;
+	}
+
+	/// <summary>A button of the debug panel under the scene's UI anchor, holding T.</summary>
+	static GameObject Button<T>(string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = GUIManager.Instance.uiAnchor.transform;
+		go.AddComponent<BoxCollider>();
+		go.AddComponent<T>();
+		return go;
+	}
+
+	[Fact]
+	public void TheDevelopmentToolsShowOnlyInADevelopmentBuildAndTheRestartButtonRestarts()
+	{
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 30));
+		int sessions = SystemWorld.Sessions(world);
+		List<GameObject> release = new List<GameObject> { Button<RestartButton>("Restart"), Button<ClearCacheButton>("ClearCache"), Button<DisableIfNotDevelopment>("DevOnly") };
+		Assert.All(release, go => Assert.False(go.activeSelf));
+		NetworkManager.UseDevServer = true;
+		List<GameObject> development;
+		try
+		{
+			development = new List<GameObject> { Button<RestartButton>("Restart"), Button<ClearCacheButton>("ClearCache"), Button<DisableIfNotDevelopment>("DevOnly") };
+		}
+		finally
+		{
+			NetworkManager.UseDevServer = false;
+		}
+		Assert.All(development, go => Assert.True(go.activeSelf));
+
+		world.Tap(development[0]);
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 60), string.Join("\n", world.Exceptions));
+		Assert.Equal(sessions + 1, SystemWorld.Sessions(world));
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TheExperienceButtonAddsItsAmountAndTheServerKeepsIt()
+	{
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 30));
+		int before = GameManager.Instance.GetCurrentExperience();
+		GameObject button = Button<AddExperience>("AddExperience");
+		button.GetComponent<AddExperience>().Amount = 3;
+		world.Tap(button);
+		Assert.Equal(before + 3, GameManager.Instance.GetCurrentExperience());
+		Assert.True(world.RunUntil(() => (int?)world.ServerDoc("profile")["xp"] == before + 3, 10));
+		Object.Destroy(button);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TheCheatAddsUnitsOrTopsThemUpToACount()
+	{
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 30));
+		int before = UnitManager.Instance.GetUnitCountByType(UnitTypes.SCALLYWAG);
+		UnitManager.Instance.CheatUnit(UnitTypes.SCALLYWAG, 2);
+		Assert.True(world.RunUntil(() => UnitManager.Instance.GetUnitCountByType(UnitTypes.SCALLYWAG) == before + 2, 10));
+		// Keeping a count adds only what is missing, and nothing when there are enough.
+		UnitManager.Instance.CheatUnit(UnitTypes.SCALLYWAG, before + 3, true);
+		Assert.True(world.RunUntil(() => UnitManager.Instance.GetUnitCountByType(UnitTypes.SCALLYWAG) == before + 3, 10));
+		UnitManager.Instance.CheatUnit(UnitTypes.SCALLYWAG, 1, true);
+		world.Frames(30);
+		Assert.Equal(before + 3, UnitManager.Instance.GetUnitCountByType(UnitTypes.SCALLYWAG));
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TheLeaderSwitchTogglesBetweenTheTwoLeadersAndSavesTheChoice()
+	{
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 30));
+		UnitTypes first = LeaderManager.Instance.Leader;
+		GameObject button = Button<SwitchLeader>("SwitchLeader");
+		world.Tap(button);
+		UnitTypes other = first == UnitTypes.LEADER_WALKER_LE_PLANC ? UnitTypes.LEADER_CAPTAIN_JACK_BARREL : UnitTypes.LEADER_WALKER_LE_PLANC;
+		Assert.Equal(other, LeaderManager.Instance.Leader);
+		Assert.True(world.RunUntil(() => world.ServerDoc("leaders").ToJsonString().Contains("\"selected_leader\":\"" + other + "\""), 10), world.ServerDoc("leaders").ToJsonString());
+		world.Tap(button);
+		Assert.Equal(UnitTypes.LEADER_WALKER_LE_PLANC == other ? UnitTypes.LEADER_CAPTAIN_JACK_BARREL : UnitTypes.LEADER_WALKER_LE_PLANC, LeaderManager.Instance.Leader);
+		Object.Destroy(button);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TheResetButtonAsksTwiceThenTheServerStartsThePlayerOver()
+	{
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 30));
+		GameObject button = Button<ResetButton>("Reset");
+		// Cancelled at the second question: nothing happens.
+		world.Tap(button);
+		world.Tap(Object.FindObjectOfType<OkCancelDialog>().transform.Find("OkButton").gameObject);
+		world.Tap(Object.FindObjectOfType<OkCancelDialog>().transform.Find("CancelButton").gameObject);
+		world.Frames(10);
+		Assert.Null(Object.FindObjectOfType<OkCancelDialog>());
+		Assert.False(GameManager.ApplicationIsRestarting);
+		Assert.True(SystemWorld.Sessions(world) > 0);
+
+		world.Tap(button);
+		world.Tap(Object.FindObjectOfType<OkCancelDialog>().transform.Find("OkButton").gameObject);
+		world.Tap(Object.FindObjectOfType<OkCancelDialog>().transform.Find("OkButton").gameObject);
+		Assert.True(world.RunUntil(() => GameManager.ApplicationIsRestarting, 10));
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 60), string.Join("\n", world.Exceptions));
+		// The same player, started over: its first session.
+		Assert.Equal(world.PlayerId, GameManager.Instance.GetPlayerId());
+		Assert.Equal(1, SystemWorld.Sessions(world));
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TheBroadcastButtonSendsItsMessageOnlyFromADevelopmentBuild()
+	{
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 30));
+		string file = Path.Combine(world.ServerData, "shared", "broadcasts.json");
+		Func<int> kept = () => File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file))["messages"].AsArray().Count : 0;
+		int before = kept();
+		GameObject button = Button<CreateNewBroadCastMessage>("Broadcast");
+		CreateNewBroadCastMessage broadcast = button.GetComponent<CreateNewBroadCastMessage>();
+		broadcast._message = new GameObject("Message").AddComponent<UILabel>();
+		broadcast._message.transform.parent = button.transform;
+		broadcast._message.text = "Storm ahead\r\nStay in port";
+		world.Frames(2);
+		Assert.False(button.activeSelf);
+
+		NetworkManager.UseDevServer = true;
+		try
+		{
+			button.SetActive(true);
+			world.Tap(button);
+			Assert.True(world.RunUntil(() => kept() == before + 1, 10));
+		}
+		finally
+		{
+			NetworkManager.UseDevServer = false;
+		}
+		Assert.Contains("Storm ahead/nStay in port", File.ReadAllText(file));
+		Object.Destroy(button);
+		world.AssertNoExceptions();
+	}
+}
