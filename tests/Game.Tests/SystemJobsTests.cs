@@ -176,10 +176,13 @@ public class StartUpJobsTests
 		Assert.False(NetworkManager.m_Initialized);
 		Assert.Equal(sessions, SystemWorld.Sessions(world));
 
+		int logged = world.Log.Count;
 		world.Tap(RestartDialog.instance.RestartButton);
 		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 60), string.Join("\n", world.Exceptions));
 		Assert.Null(RestartDialog.instance);
 		Assert.Equal(sessions + 1, SystemWorld.Sessions(world));
+		// The managers wait for the new start's player, as on the first start.
+		Assert.DoesNotContain(world.Log.Skip(logged), l => l.StartsWith("Error") && l.Contains("No player id"));
 		world.AssertNoExceptions();
 	}
 }
