@@ -436,7 +436,7 @@ public class LoadingJobsTests
 	}
 }
 
-/// <summary>Level loading and the content packs, and the debug tools beside them.</summary>
+/// <summary>Level loading and the content catalog.</summary>
 [Collection("Game")]
 public class LevelJobsTests
 {
@@ -451,6 +451,10 @@ public class LevelJobsTests
 	public void TheSparButtonLoadsThePlayersOwnLayoutAsAnEnemyStronghold()
 	{
 		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 30));
+		// The content catalog came from the content host the server named (it lists no packs here).
+		Assert.Equal(world.Server.Url + "/content/", NetworkManager.generalURL);
+		Assert.True(BuildScenes.HasLoadedCatalog);
+		Assert.DoesNotContain(world.Log, l => l.Contains("Failed to load catalog"));
 		List<string> home = Building.AllInstances.Select(b => b.buildingType.ToString()).OrderBy(t => t).ToList();
 		GameObject root = new GameObject("UI Root (debug)");
 		root.AddComponent<UIRoot>();
