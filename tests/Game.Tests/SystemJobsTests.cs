@@ -288,14 +288,31 @@ public class BackgroundJobsTests
 	[Fact]
 	public void WhileTheFirstTutorialsRemainPausingSchedulesNoNotifications()
 	{
-		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 30));
-		Assert.True(TutorialsManager.Instance.AnyMainTutorialsLeftToDo());
-		List<Notification> before = AndroidNotifications.ScheduledNotifications.ToList();
-		EngineHost.SendApplicationPause(true);
-		world.Frames(10);
-		Assert.Equal(before, AndroidNotifications.ScheduledNotifications);
-		EngineHost.SendApplicationPause(false);
-		world.AssertNoExceptions();
+		// A player still in the first tutorials: the server holds none as done, and the game starts again.
+		string file = Path.Combine(world.ServerData, "players", world.PlayerId, "tutorialprogress.json");
+		string saved = File.Exists(file) ? File.ReadAllText(file) : null;
+		File.WriteAllText(file, "{\"tutorial\":[],\"rewards\":[]}");
+		try
+		{
+			GameManager.Instance.Restart();
+			Assert.True(world.RunUntil(() => SystemWorld.Home(world), 60), string.Join("\n", world.Exceptions));
+			Assert.True(TutorialsManager.Instance.AnyMainTutorialsLeftToDo());
+			List<Notification> before = AndroidNotifications.ScheduledNotifications.ToList();
+			EngineHost.SendApplicationPause(true);
+			world.Frames(10);
+			Assert.Equal(before, AndroidNotifications.ScheduledNotifications);
+			EngineHost.SendApplicationPause(false);
+			world.AssertNoExceptions();
+		}
+		finally
+		{
+			if (saved != null)
+				File.WriteAllText(file, saved);
+			else
+				File.Delete(file);
+			GameManager.Instance.Restart();
+			world.RunUntil(() => SystemWorld.Home(world), 60);
+		}
 	}
 
 	[Fact]
