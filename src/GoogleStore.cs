@@ -327,6 +327,8 @@ public class GoogleStore : BaseStore {
         }
         // Save purchased product in stead of received one in case it is different.
         this.purchasingProduct = lastPurchase;
+        // Consume it, so it can be bought again; its consume result is awaited with the receipt check.
+        GoogleIAB.consumeProduct(lastPurchase.productId);
         // Read original purchase info JSON from receipt.
         receipt = lastPurchase.originalJson;
         // Convert string to Base64 encoded data..

@@ -38,6 +38,8 @@ namespace PlayerStandIn
 			Directory.CreateDirectory(streaming);
 			EngineHost.PersistentDataPath = persistent;
 			EngineHost.StreamingAssetsPath = streaming;
+			// The build's bundle identifier: a Google Play build (Config picks the store from it).
+			EngineHost.BundleIdentifier = "com.selvatia.gopdev";
 			// The game's resources folder, which its build copies beside the game's assembly.
 			EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 			s_InputSteps.Clear();

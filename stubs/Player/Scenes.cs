@@ -65,6 +65,7 @@ namespace PlayerStandIn
 			One(typeof(ParticleManager));
 			One(typeof(NotificationManager));
 			One(typeof(OffersManager));
+			One(typeof(PurchaseManager));
 			One(typeof(GameErrors));
 			One(typeof(PirateEventCreator));
 			One(typeof(NGAnalyticsSender));
