@@ -9,6 +9,6 @@ public class BuyGoldButton : MonoBehaviour
 	void OnClick()
 	{
 		// The returned value is not used; Amount is set in the inspector.
-		int value = GameManager.Instance.AddGold( Amount, false );
+		int value = GameManager.Instance.BuyGold( Amount );
 	}
 }

@@ -2660,7 +2660,7 @@ public class GUIManager : MonoBehaviour
 		}
 		// Only the dialog component is destroyed here, not its GameObject.
 		UnityEngine.Object.Destroy(a);
-		buySkullsDialogOpen = false;
+		notEnoughDialogOpen = false;
 	}
 
 	public UIPanel ShowFinishConsumableBrew()
@@ -2743,8 +2743,8 @@ public class GUIManager : MonoBehaviour
 
 	private void OnUseSkullsDialogClosed(UseSkullsDialog a)
 	{
-		// When both gold and rum are needed, the full SkullsNeeded is deducted once per currency.
-		// The percentage string is just SkullsNeeded, for example 150 becomes "150 %".
+		// SkullsNeeded prices the missing gold and rum together, so it is paid once. The
+		// percentage string is just SkullsNeeded, for example 150 becomes "150 %".
 		if (a.WasApplyClicked && (a.GoldNeeded > 0 || a.RumNeeded > 0))
 		{
 			if (GameManager.Instance.GetSkullAmount() < a.SkullsNeeded)
@@ -2758,17 +2758,15 @@ public class GUIManager : MonoBehaviour
 					float num = (float)a.SkullsNeeded / 100f;
 					EventManager.Instance.AddAPIEvent(PirateEventCreator.ExchangeSkulls(InGameCurrency.GOLD, a.GoldNeeded, a.SkullsNeeded, $"{num * 100f:0} %"));
 					GameManager.Instance.AddGold(a.GoldNeeded, true);
-					GameManager instance = GameManager.Instance;
-					instance.SetSkullAmount(instance.GetSkullAmount() - a.SkullsNeeded);
 				}
 				if (a.RumNeeded > 0)
 				{
 					float num2 = (float)a.SkullsNeeded / 100f;
 					EventManager.Instance.AddAPIEvent(PirateEventCreator.ExchangeSkulls(InGameCurrency.RUM, a.RumNeeded, a.SkullsNeeded, $"{num2 * 100f:0} %"));
 					GameManager.Instance.AddRum(a.RumNeeded, true);
-					GameManager instance2 = GameManager.Instance;
-					instance2.SetSkullAmount(instance2.GetSkullAmount() - a.SkullsNeeded);
 				}
+				GameManager instance = GameManager.Instance;
+				instance.SetSkullAmount(instance.GetSkullAmount() - a.SkullsNeeded);
 			}
 		}
 		notEnoughDialogOpen = false;

@@ -654,9 +654,7 @@ public partial class GameManager : MonoBehaviour
                 if (endResult.HasField("endTime"))
                 {
                     DateTime newEndTime = NetworkManager.ParseDateTimeString(endResult["endTime"].str);
-                    // The shield end time is stored through the same setter that the Facebook
-                    // request uses.
-                    Instance.SetNextSafeFacebookRequest(newEndTime);
+                    LocalPlayerData.SetShieldEndTimeSeconds(newEndTime);
                 }
 
                 if (endResult.HasField("cooldowns"))

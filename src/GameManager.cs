@@ -704,6 +704,27 @@ public partial class GameManager : MonoBehaviour
 		return refunded;
 	}
 
+	/// <summary>
+	/// Buys gold with skulls: as much of amount as the storages still hold, at the server's gold to
+	/// skulls price. Short of skulls, the buy-skulls dialog is shown and nothing is bought. Returns
+	/// the gold bought.
+	/// </summary>
+	internal int BuyGold (int amount)
+	{
+		int gold = Mathf.Min (amount, GetFreeGoldSpace () - BuildingManager.Instance.GetGoldAmountInStorages ());
+		if (gold <= 0) {
+			return 0;
+		}
+		int skulls = NetworkManager.Instance.ResourceToSkulls (NetworkManager.ResourceToSkullsType.GOLD, gold);
+		if (!CanAfford (InGameCurrency.SKULLS, skulls)) {
+			GUIManager.Instance.ShowNotEnoughSkullsDialog (skulls - GetSkullAmount ());
+			return 0;
+		}
+		Pay (InGameCurrency.SKULLS, skulls);
+		AddGold (gold, false);
+		return gold;
+	}
+
 	internal void RemoveGold (int goldToRemove)
 	{
 		LocalPlayerData.SetGoldSpent (LocalPlayerData.GetGoldSpent () + goldToRemove);

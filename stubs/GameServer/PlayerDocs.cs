@@ -234,12 +234,12 @@ internal sealed partial class Server
         return Reply.Json(doc);
     }
 
-    /// <summary>/immunity_cooldown/&lt;id&gt;: the shield cooldowns, a list of {hours, end}.</summary>
+    /// <summary>/immunity_cooldown/&lt;id&gt;: the shield cooldowns, {"&lt;days of the pack&gt;": end}.</summary>
     private Reply ImmunityCooldown(Request r)
     {
         string? pid = Player(r, r.Arg(1));
-        JsonArray list = pid == null ? new JsonArray() : store.Get(pid, "immunity_cooldown") as JsonArray ?? new JsonArray();
-        return Reply.Json(list);
+        JsonObject cooldowns = pid == null ? new JsonObject() : store.Get(pid, "immunity_cooldown") as JsonObject ?? new JsonObject();
+        return Reply.Json(cooldowns);
     }
 
     // ---------------------------------------------------------------- leaders, tutorial, grids, colonies
@@ -363,38 +363,29 @@ internal sealed partial class Server
 
     /// <summary>
     /// /activate_shield/&lt;id&gt; with "days" and "offer": the shield pack of the store's SHIELD
-    /// entries whose yield is that many hours, paid in skulls from the profile (a free offer only
-    /// when its cooldown is over). Answers {valid, endTime, cooldowns}.
+    /// entries whose yield is that many days, refused while its cooldown runs. The client pays the
+    /// pack and saves its balance itself. Answers {valid, endTime, cooldowns}.
     /// </summary>
     private Reply ActivateShield(Request r)
     {
         string? pid = Player(r, r.Arg(1));
         long days = long.TryParse(r.Field("days"), out long d) ? d : 0;
-        bool free = J.FormBool(r.Field("offer"));
-        long hours = days * 24;
         JsonNode? pack = (data.Tables["store"]["store"] as JsonArray ?? new JsonArray())
-            .FirstOrDefault(s => J.Str(s, "category") == "SHIELD" && J.Int(s, "yield") == hours);
+            .FirstOrDefault(s => J.Str(s, "category") == "SHIELD" && J.Int(s, "yield") == days);
         if (pid == null || pack == null)
             return Reply.Json(J.Obj(("valid", false)));
 
         JsonObject profile = Profile(pid);
-        JsonArray cooldowns = store.Get(pid, "immunity_cooldown") as JsonArray ?? new JsonArray();
-        int cd = IndexOf(cooldowns, "hours", hours.ToString(CultureInfo.InvariantCulture));
+        JsonObject cooldowns = store.Get(pid, "immunity_cooldown") as JsonObject ?? new JsonObject();
+        string key = days.ToString(CultureInfo.InvariantCulture);
         DateTime now = DateTime.UtcNow;
-        if (cd >= 0 && DateTime.TryParse(J.Str(cooldowns[cd], "end"), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out DateTime cdEnd) && cdEnd > now)
-            return Reply.Json(J.Obj(("valid", false), ("cooldowns", J.Clone(cooldowns))));
-        long price = free ? 0 : J.Int(pack, "price");
-        long skulls = J.Int(profile, "skulls");
-        if (skulls < price)
+        if (DateTime.TryParse(J.Str(cooldowns, key), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out DateTime cdEnd) && cdEnd > now)
             return Reply.Json(J.Obj(("valid", false), ("cooldowns", J.Clone(cooldowns))));
 
-        long shieldEnd = Math.Max(J.UnixNow(), long.TryParse(J.Str(profile, "shield"), out long s) ? s : 0) + hours * 3600;
-        profile["skulls"] = skulls - price;
+        long shieldEnd = Math.Max(J.UnixNow(), long.TryParse(J.Str(profile, "shield"), out long s) ? s : 0) + days * 24 * 3600;
         profile["shield"] = shieldEnd.ToString(CultureInfo.InvariantCulture);
         store.Put(pid, "profile", profile);
-        if (cd >= 0)
-            cooldowns.RemoveAt(cd);
-        cooldowns.Add(J.Obj(("hours", hours), ("end", J.Iso(now.AddSeconds(J.Int(pack, "cooldown"))))));
+        cooldowns[key] = J.Iso(now.AddSeconds(J.Int(pack, "cooldown")));
         store.Put(pid, "immunity_cooldown", cooldowns);
         return Reply.Json(J.Obj(
             ("valid", true),

@@ -256,3 +256,206 @@ public class StoreIapJobsTests : IDisposable
 		world.AssertNoExceptions();
 	}
 }
+
+/// <summary>Player state the tests read and set up: currencies, here and on the server.</summary>
+static class Wallet
+{
+	public static int Skulls { get { return GameManager.Instance.GetSkullAmount(); } }
+	public static int Gold { get { return GameManager.Instance.LocalPlayerGoldAmount(); } }
+	public static int Rum { get { return GameManager.Instance.LocalPlayerRumAmount(); } }
+
+	public static int ServerSkulls(GameWorld world)
+	{
+		return (int)world.ServerDoc("profile")["skulls"];
+	}
+
+	/// <summary>The gold the server holds in the player's buildings.</summary>
+	public static int ServerGold(GameWorld world)
+	{
+		return world.ServerDoc("buildings").AsArray().Sum(b => (int?)b["goldamount"] ?? 0);
+	}
+
+	/// <summary>The player holds this many skulls (a test's starting point), saved as the game saves it.</summary>
+	public static void SetSkulls(GameWorld world, int skulls)
+	{
+		GameManager.Instance.SetSkullAmount(skulls);
+		world.RunUntil(() => ServerSkulls(world) == skulls, 5);
+	}
+
+	/// <summary>The storages are emptied of gold and rum (a test's starting point).</summary>
+	public static void EmptyStorages(GameWorld world)
+	{
+		GameManager.Instance.RemoveGold(Gold);
+		GameManager.Instance.RemoveRum(Rum);
+		world.Frames(2);
+	}
+
+	public static void CloseDialogs(GameWorld world)
+	{
+		foreach (OkDialog d in Object.FindObjectsOfType<OkDialog>())
+			d.CloseClicked();
+		foreach (UseSkullsDialog d in Object.FindObjectsOfType<UseSkullsDialog>())
+			d.CloseClicked();
+		foreach (BuySkullsDialog d in Object.FindObjectsOfType<BuySkullsDialog>())
+			d.CloseClicked();
+		foreach (PurchaseResultsDialog d in Object.FindObjectsOfType<PurchaseResultsDialog>())
+			d.ButtonClicked();
+		world.Frames(2);
+	}
+}
+
+/// <summary>Store &amp; economy: skulls spent on gold and rum, in the store and on a shortfall.</summary>
+[Collection("Game")]
+public class StoreSkullSpendingJobsTests : IDisposable
+{
+	readonly GameWorld world;
+
+	public StoreSkullSpendingJobsTests(GameWorld world)
+	{
+		this.world = world;
+		SceneUi.Anchor();
+	}
+
+	public void Dispose()
+	{
+		Wallet.CloseDialogs(world);
+	}
+
+	[Fact]
+	public void AGoldPackOfTheStoreIsPaidInSkullsAndFillsTheStorages()
+	{
+		Wallet.EmptyStorages(world);
+		Wallet.SetSkulls(world, 50);
+		int price;
+		using (StoreMenu store = new StoreMenu())
+		{
+			world.Frames(2);
+			world.Tap(store.Menu._currency.gameObject);
+			Assert.True(world.RunUntil(() => store.Item("gold_small") != null, 5));
+			ShopItem pack = store.Item("gold_small");
+			price = (int)pack.GetDiscountedPrice();
+			int room = GameManager.Instance.GetFreeGoldSpace();
+			Assert.True(price > 0 && room > 0);
+			world.Tap(pack._buildButton);
+			Assert.Equal(50 - price, Wallet.Skulls);
+			Assert.Equal(Math.Min(pack.yield, room), Wallet.Gold);
+			Assert.NotNull(SceneUi.Dialog<PurchaseResultsDialog>());
+			Assert.True(SceneUi.Dialog<PurchaseResultsDialog>().isSuccessFull);
+		}
+		Assert.True(world.RunUntil(() => Wallet.ServerSkulls(world) == 50 - price && Wallet.ServerGold(world) == Wallet.Gold, 5),
+			"server: skulls " + Wallet.ServerSkulls(world) + " gold " + Wallet.ServerGold(world));
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void AStorePackThatCostsMoreSkullsThanHeldIsRefused()
+	{
+		Wallet.EmptyStorages(world);
+		Wallet.SetSkulls(world, 5);
+		using (StoreMenu store = new StoreMenu())
+		{
+			world.Frames(2);
+			world.Tap(store.Menu._currency.gameObject);
+			Assert.True(world.RunUntil(() => store.Item("gold_small") != null, 5));
+			int price = (int)store.Item("gold_small").GetDiscountedPrice();
+			world.Tap(store.Item("gold_small")._buildButton);
+			Assert.NotNull(SceneUi.Dialog<BuySkullsDialog>());
+			Assert.Equal(price - 5, SceneUi.Dialog<BuySkullsDialog>().SkullsNeeded);
+			Assert.True(GUIManager.Instance.NotEnoughDialogOpen);
+			SceneUi.Dialog<BuySkullsDialog>().CloseClicked();
+			world.Frames(2);
+			// Closed: whatever waited for the dialog goes on.
+			Assert.False(GUIManager.Instance.NotEnoughDialogOpen);
+		}
+		Assert.Equal(5, Wallet.Skulls);
+		Assert.Equal(0, Wallet.Gold);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TheBuyGoldButtonPaysSkullsForGold()
+	{
+		Wallet.EmptyStorages(world);
+		Wallet.SetSkulls(world, 50);
+		BuyGoldButton button = SceneUi.Child(null, "BuyGold").AddComponent<BuyGoldButton>();
+		button.Amount = 100;
+		int price = NetworkManager.Instance.ResourceToSkulls(NetworkManager.ResourceToSkullsType.GOLD, 100);
+		Assert.True(price > 0);
+		world.Tap(button.gameObject);
+		Object.Destroy(button.gameObject);
+		Assert.Equal(100, Wallet.Gold);
+		Assert.Equal(50 - price, Wallet.Skulls);
+		Assert.True(world.RunUntil(() => Wallet.ServerSkulls(world) == 50 - price, 5));
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>
+	/// A purchase the player is short of gold for (a production boost) offers the missing gold
+	/// for skulls; once paid, the purchase goes on.
+	/// </summary>
+	[Fact]
+	public void AGoldShortfallIsPaidInSkullsAndThePurchaseGoesOn()
+	{
+		Wallet.EmptyStorages(world);
+		Wallet.SetSkulls(world, 50);
+		BuyBuffButton buff = SceneUi.Widgets(SceneUi.Child(null, "BuyBuff").AddComponent<BuyBuffButton>());
+		buff.Init(null, BuffID.OFFER_GOLD_BOOST, InGameCurrency.GOLD, 100);
+		buff.SetBought(true);
+		world.Tap(buff.gameObject);
+		UseSkullsDialog dialog = SceneUi.Dialog<UseSkullsDialog>();
+		Assert.NotNull(dialog);
+		Assert.Equal(100, dialog.GoldNeeded);
+		int price = dialog.SkullsNeeded;
+		Assert.True(price > 0 && price <= 50);
+		dialog.ApplyClicked();
+		world.Frames(4);
+		Assert.Equal(50 - price, Wallet.Skulls);
+		// The gold bought paid for the boost.
+		Assert.Equal(0, Wallet.Gold);
+		Assert.True(NGUITools.GetActive(buff._bought));
+		Object.Destroy(buff.gameObject);
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>Gold and rum missing together are priced together and paid once.</summary>
+	[Fact]
+	public void AShortfallOfGoldAndRumIsPaidOnce()
+	{
+		Wallet.EmptyStorages(world);
+		Wallet.SetSkulls(world, 50);
+		UseSkullsDialog dialog = GUIManager.Instance.ShowNotEnoughResourcesDialog(50, 50).GetComponent<UseSkullsDialog>();
+		int price = dialog.SkullsNeeded;
+		Assert.True(price > 0 && price <= 50);
+		dialog.ApplyClicked();
+		world.Frames(2);
+		Assert.Equal(50 - price, Wallet.Skulls);
+		Assert.Equal(50, Wallet.Gold);
+		Assert.Equal(50, Wallet.Rum);
+		Assert.False(GUIManager.Instance.NotEnoughDialogOpen);
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>Without the skulls for the shortfall, the buy-skulls dialog follows and nothing is bought.</summary>
+	[Fact]
+	public void AShortfallThatCostsMoreSkullsThanHeldIsRefused()
+	{
+		Wallet.EmptyStorages(world);
+		Wallet.SetSkulls(world, 0);
+		BuyBuffButton buff = SceneUi.Widgets(SceneUi.Child(null, "BuyBuff").AddComponent<BuyBuffButton>());
+		buff.Init(null, BuffID.OFFER_RUM_BOOST, InGameCurrency.RUM, 100);
+		buff.SetBought(true);
+		world.Tap(buff.gameObject);
+		SceneUi.Dialog<UseSkullsDialog>().ApplyClicked();
+		world.Frames(2);
+		BuySkullsDialog more = SceneUi.Dialog<BuySkullsDialog>();
+		Assert.NotNull(more);
+		Assert.True(more.SkullsNeeded > 0);
+		more.CloseClicked();
+		world.Frames(2);
+		Assert.False(GUIManager.Instance.NotEnoughDialogOpen);
+		Assert.Equal(0, Wallet.Rum);
+		Assert.False(NGUITools.GetActive(buff._bought));
+		Object.Destroy(buff.gameObject);
+		world.AssertNoExceptions();
+	}
+}
