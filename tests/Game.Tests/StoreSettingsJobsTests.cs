@@ -459,3 +459,81 @@ public class StoreSkullSpendingJobsTests : IDisposable
 		world.AssertNoExceptions();
 	}
 }
+
+/// <summary>Store &amp; economy: an immunity shield bought in the store.</summary>
+[Collection("Game")]
+public class StoreShieldJobsTests : IDisposable
+{
+	readonly GameWorld world;
+	readonly int lighthouse;
+
+	public StoreShieldJobsTests(GameWorld world)
+	{
+		this.world = world;
+		SceneUi.Anchor();
+		lighthouse = GameManager.Instance.GetLighthouseLevel();
+	}
+
+	public void Dispose()
+	{
+		GameManager.Instance.SetLighthouseLevel(lighthouse);
+		Wallet.CloseDialogs(world);
+	}
+
+	[Fact]
+	public void AShieldBoughtWithSkullsProtectsThePlayerAndItsPackCoolsDown()
+	{
+		// A repaired lighthouse opens the immunity store.
+		GameManager.Instance.SetLighthouseLevel(2);
+		Wallet.SetSkulls(world, 150);
+		DateTime before = NetworkManager.GetCurrentUTCTime();
+		using (StoreMenu store = new StoreMenu())
+		{
+			world.Frames(2);
+			world.Tap(store.Menu._immunity.gameObject);
+			Assert.True(world.RunUntil(() => store.Item("shield_2d") != null, 5));
+			ShopItem pack = store.Item("shield_2d");
+			Assert.Equal(100, (int)pack.GetDiscountedPrice());
+			world.Tap(pack._buildButton);
+			Assert.Equal(50, Wallet.Skulls);
+			Assert.True(world.RunUntil(() => GameManager.Instance.LocalPlayerData.GetShieldEndTimeSeconds() > before.AddDays(1), 5), "no shield");
+		}
+		DateTime end = GameManager.Instance.LocalPlayerData.GetShieldEndTimeSeconds();
+		Assert.InRange((end - before).TotalHours, 47.9, 48.1);
+		// The server refuses attacks on the player while the shield holds.
+		JsonNode shield = JsonNode.Parse(new System.Net.Http.HttpClient().GetStringAsync(world.Server.Url + "/shield/" + world.PlayerId).Result);
+		Assert.True((bool)shield["active"]);
+		Assert.True(world.RunUntil(() => Wallet.ServerSkulls(world) == 50, 5));
+		Wallet.CloseDialogs(world);
+
+		// The pack cools down: the store offers it again only when its cooldown is over.
+		using (StoreMenu store = new StoreMenu())
+		{
+			world.Frames(2);
+			world.Tap(store.Menu._immunity.gameObject);
+			Assert.True(world.RunUntil(() => store.Item("shield_2d") != null, 5));
+			Assert.False(NGUITools.GetActive(store.Item("shield_2d")._buildButton));
+			Assert.True(NGUITools.GetActive(store.Item("shield_2d").ImmunityContainer));
+			Assert.True(NGUITools.GetActive(store.Item("shield_7d")._buildButton));
+		}
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TheImmunityStoreIsClosedUntilTheLighthouseIsRepaired()
+	{
+		GameManager.Instance.SetLighthouseLevel(1);
+		ImportantMessage shown = Object.FindObjectOfType<ImportantMessage>();
+		if (shown != null)
+			shown.textLabel.text = string.Empty;
+		using (StoreMenu store = new StoreMenu())
+		{
+			world.Frames(2);
+			world.Tap(store.Menu._immunity.gameObject);
+			world.Frames(4);
+			Assert.Empty(store.Items);
+			Assert.Equal("REPAIR_LIGHTHOUSE", Object.FindObjectOfType<ImportantMessage>().textLabel.text);
+		}
+		world.AssertNoExceptions();
+	}
+}
