@@ -155,11 +155,14 @@ public partial class Adverts : MonoBehaviour
 
     //-- Instance Methods
 
+    /// <summary>
+    /// Makes sure the ad services run: the first call starts the SDK and its ad units.
+    /// </summary>
     public void Validate()
     {
         if (!started)
         {
-            return;
+            Initialize();
         }
     }
 

@@ -220,7 +220,7 @@ public class PearlStore : MonoBehaviour
                 {
                     if (itemComponent.currency == StoreCurrency.PEARLS)
                     {
-                        if (itemComponent.yieldtype == InGameCurrency.GOLD && GameManager.Instance.LocalPlayerData.GetCoinBoostEndTime() > NetworkManager.GetCurrentUTCTime())
+                        if (itemComponent.yieldtype == InGameCurrency.GOLD && GameManager.Instance.LocalPlayerData.GetPearlCoinBoostEndTime() > NetworkManager.GetCurrentUTCTime())
                         {
                             // Buff duration is stored as a fraction and yield as a whole percent,
                             // so 0.25 becomes 25. Truncation means a float like 0.2499 turns into
@@ -228,7 +228,7 @@ public class PearlStore : MonoBehaviour
                             if ((int)(GameManager.Instance.LocalPlayerData.GetPearlCoinBoostAmount() * 100) == itemComponent.yield)
                             {
                                 isTimerActive = true;
-                                var timerSpan = GameManager.Instance.LocalPlayerData.GetCoinBoostEndTime().Subtract(NetworkManager.GetCurrentUTCTime());
+                                var timerSpan = GameManager.Instance.LocalPlayerData.GetPearlCoinBoostEndTime().Subtract(NetworkManager.GetCurrentUTCTime());
                                 itemComponent._durationLabel.text = ToolKit.GetTimeAsStringHoursMinutesOnly(timerSpan);
                             }
                             else
@@ -238,12 +238,12 @@ public class PearlStore : MonoBehaviour
                                 alreadyHasThatBoost = true;
                             }
                         }
-                        else if (itemComponent.yieldtype == InGameCurrency.RUM && GameManager.Instance.LocalPlayerData.GetRumBoostEndTime() > NetworkManager.GetCurrentUTCTime())
+                        else if (itemComponent.yieldtype == InGameCurrency.RUM && GameManager.Instance.LocalPlayerData.GetPearlRumBoostEndTime() > NetworkManager.GetCurrentUTCTime())
                         {
                             if ((int)(GameManager.Instance.LocalPlayerData.GetPearlRumBoostAmount() * 100) == itemComponent.yield)
                             {
                                 isTimerActive = true;
-                                var timerSpan = GameManager.Instance.LocalPlayerData.GetRumBoostEndTime().Subtract(NetworkManager.GetCurrentUTCTime());
+                                var timerSpan = GameManager.Instance.LocalPlayerData.GetPearlRumBoostEndTime().Subtract(NetworkManager.GetCurrentUTCTime());
                                 itemComponent._durationLabel.text = ToolKit.GetTimeAsStringHoursMinutesOnly(timerSpan);
                             }
                             else
@@ -514,8 +514,8 @@ public class PearlStore : MonoBehaviour
     /// </summary>
     public void RefreshItems(string adConfigName = "")
     {
-        bool goldBoostActive = GameManager.Instance.LocalPlayerData.GetCoinBoostEndTime() > NetworkManager.GetCurrentUTCTime();
-        bool rumBoostActive = GameManager.Instance.LocalPlayerData.GetRumBoostEndTime() > NetworkManager.GetCurrentUTCTime();
+        bool goldBoostActive = GameManager.Instance.LocalPlayerData.GetPearlCoinBoostEndTime() > NetworkManager.GetCurrentUTCTime();
+        bool rumBoostActive = GameManager.Instance.LocalPlayerData.GetPearlRumBoostEndTime() > NetworkManager.GetCurrentUTCTime();
         int goldBoostDuration = (int)(GameManager.Instance.LocalPlayerData.GetPearlCoinBoostAmount() * 100);
         int rumBoostDuration = (int)(GameManager.Instance.LocalPlayerData.GetPearlRumBoostAmount() * 100);
         PearlShopItem shopItem = null;

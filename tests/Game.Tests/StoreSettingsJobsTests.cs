@@ -16,6 +16,17 @@ using Object = UnityEngine.Object;
 /// </summary>
 static class SceneUi
 {
+	/// <summary>
+	/// The start's flood of requests has been answered (no download in flight for a while), so
+	/// the server's settings and prices are in; then the UI root.
+	/// </summary>
+	public static GameObject Ready(GameWorld world)
+	{
+		int quiet = 0;
+		world.RunUntil(() => (quiet = EngineHost.PendingRequests == 0 ? quiet + 1 : 0) >= 10, 20);
+		return Anchor();
+	}
+
 	/// <summary>The Loader scene's UI root and the anchor GUIManager parents its panels to.</summary>
 	public static GameObject Anchor()
 	{
@@ -38,6 +49,22 @@ static class SceneUi
 		go.transform.parent = (parent ?? Anchor()).transform;
 		go.transform.localScale = Vector3.one;
 		return go;
+	}
+
+	/// <summary>
+	/// An object under parent (the anchor when null) holding T as a scene or prefab holds it:
+	/// its fields (widgets filled in, then setup) are set before it wakes.
+	/// </summary>
+	public static T Build<T>(GameObject parent, string name, Action<T> setup = null) where T : Component
+	{
+		GameObject go = Child(parent, name);
+		go.SetActive(false);
+		T c = go.AddComponent<T>();
+		Widgets(c);
+		if (setup != null)
+			setup(c);
+		go.SetActive(true);
+		return c;
 	}
 
 	/// <summary>A panel object under the anchor holding T, its widgets filled in.</summary>
@@ -109,6 +136,7 @@ sealed class StoreMenu : IDisposable
 		Menu._chestSmall = Category("ChestSmall", eBuildingShopCategory.CHEST);
 		Menu._backButton = Category("Back", eBuildingShopCategory.NONE);
 		GameObject scroll = SceneUi.Child(go, "Scroll");
+		scroll.AddComponent<UIPanel>();
 		Menu._buildingScrollPanel = scroll.AddComponent<UIDraggablePanel>();
 		Menu._buildingListGrid = SceneUi.Child(scroll, "Grid").AddComponent<UIGrid>();
 		// The card prefab: an asset, not a live object; here it waits under an inactive holder.
@@ -182,7 +210,7 @@ public class StoreIapJobsTests : IDisposable
 	public StoreIapJobsTests(GameWorld world)
 	{
 		this.world = world;
-		SceneUi.Anchor();
+		SceneUi.Ready(world);
 	}
 
 	public void Dispose()
@@ -282,6 +310,18 @@ static class Wallet
 		world.RunUntil(() => ServerSkulls(world) == skulls, 5);
 	}
 
+	public static int Pearls { get { return GameManager.Instance.GetPearls(); } }
+
+	/// <summary>The player holds this many pearls (a test's starting point).</summary>
+	public static void SetPearls(int pearls)
+	{
+		int change = pearls - Pearls;
+		if (change > 0)
+			GameManager.Instance.ChangePearls(change, GameManager.PearlSource.GIFT);
+		else if (change < 0)
+			GameManager.Instance.ChangePearls(-change, GameManager.PearlSource.PURCHASE);
+	}
+
 	/// <summary>The storages are emptied of gold and rum (a test's starting point).</summary>
 	public static void EmptyStorages(GameWorld world)
 	{
@@ -313,7 +353,7 @@ public class StoreSkullSpendingJobsTests : IDisposable
 	public StoreSkullSpendingJobsTests(GameWorld world)
 	{
 		this.world = world;
-		SceneUi.Anchor();
+		SceneUi.Ready(world);
 	}
 
 	public void Dispose()
@@ -470,7 +510,7 @@ public class StoreShieldJobsTests : IDisposable
 	public StoreShieldJobsTests(GameWorld world)
 	{
 		this.world = world;
-		SceneUi.Anchor();
+		SceneUi.Ready(world);
 		lighthouse = GameManager.Instance.GetLighthouseLevel();
 	}
 
@@ -534,6 +574,132 @@ public class StoreShieldJobsTests : IDisposable
 			Assert.Empty(store.Items);
 			Assert.Equal("REPAIR_LIGHTHOUSE", Object.FindObjectOfType<ImportantMessage>().textLabel.text);
 		}
+		world.AssertNoExceptions();
+	}
+}
+
+/// <summary>
+/// The pearl shop window (GUI/Panels/PearlWindow) as its prefab holds it: the panel with its
+/// pearl counter, the shop list and its card prefab, and the watch-an-ad button.
+/// </summary>
+sealed class PearlWindow : IDisposable
+{
+	public readonly PearlPanel Panel;
+	public readonly PearlStore Store;
+	public readonly WatchAdButton WatchAd;
+
+	public PearlWindow()
+	{
+		Panel = SceneUi.Build<PearlPanel>(null, "PearlWindow", p => p.gameObject.AddComponent<UIPanel>());
+		GameObject templates = SceneUi.Child(Panel.gameObject, "Prefabs");
+		templates.SetActive(false);
+		PearlShopItem card = SceneUi.Widgets(SceneUi.Child(templates, "PearlShopItem").AddComponent<PearlShopItem>());
+		Store = SceneUi.Build<PearlStore>(Panel.shopContainer, "PearlStore", s =>
+		{
+			GameObject scroll = SceneUi.Child(s.gameObject, "Scroll");
+			scroll.AddComponent<UIPanel>();
+			s._buildingScrollPanel = scroll.AddComponent<UIDraggablePanel>();
+			s._buildingGrid = SceneUi.Child(scroll, "Grid").AddComponent<UIGrid>();
+			s._shopItemPrefab = card.gameObject;
+		});
+		WatchAd = SceneUi.Build<WatchAdButton>(Panel.shopContainer, "WatchAd");
+	}
+
+	public PearlShopItem Item(string productId)
+	{
+		return Store._buildingGrid.GetComponentsInChildren<PearlShopItem>().FirstOrDefault(i => i.productId == productId);
+	}
+
+	public void Dispose()
+	{
+		Object.Destroy(Panel.gameObject);
+	}
+}
+
+/// <summary>Store &amp; economy: the pearl shop.</summary>
+[Collection("Game")]
+public class PearlShopJobsTests : IDisposable
+{
+	readonly GameWorld world;
+
+	public PearlShopJobsTests(GameWorld world)
+	{
+		this.world = world;
+		SceneUi.Ready(world);
+	}
+
+	public void Dispose()
+	{
+		Wallet.CloseDialogs(world);
+	}
+
+	[Fact]
+	public void AGoldBoostBoughtWithPearlsRunsItsTimerAndIsShownInUse()
+	{
+		GameManager.Instance.LocalPlayerData.SetPearlCoinBoostEndTime(NetworkManager.GetCurrentUTCTime());
+		Wallet.SetPearls(12);
+		DateTime before = NetworkManager.GetCurrentUTCTime();
+		using (PearlWindow window = new PearlWindow())
+		{
+			world.Frames(2);
+			PearlShopItem boost = window.Item("pearl_gold");
+			Assert.NotNull(boost);
+			Assert.True(NGUITools.GetActive(boost._buildButton));
+			world.Tap(boost._buildButton);
+			Assert.Equal(7, Wallet.Pearls);
+			Assert.True(SceneUi.Dialog<PurchaseResultsDialog>().isSuccessFull);
+			Assert.False(NGUITools.GetActive(boost._buildButton));
+		}
+		DateTime end = GameManager.Instance.LocalPlayerData.GetPearlCoinBoostEndTime();
+		Assert.InRange((end - before).TotalMinutes, 59, 61);
+		Assert.Equal(0.25f, GameManager.Instance.LocalPlayerData.GetPearlCoinBoostAmount());
+		Assert.True(world.RunUntil(() => (int)world.ServerDoc("profile")["pearls"] == 7, 5));
+		Wallet.CloseDialogs(world);
+
+		// Opened again while the boost runs, the shop shows it in use instead of selling it.
+		using (PearlWindow window = new PearlWindow())
+		{
+			world.Frames(2);
+			PearlShopItem boost = window.Item("pearl_gold");
+			Assert.False(NGUITools.GetActive(boost._buildButton));
+			Assert.True(NGUITools.GetActive(boost._durationContainer));
+		}
+		GameManager.Instance.LocalPlayerData.SetPearlCoinBoostEndTime(NetworkManager.GetCurrentUTCTime());
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void ABoostThatCostsMorePearlsThanHeldIsRefused()
+	{
+		GameManager.Instance.LocalPlayerData.SetPearlCoinBoostEndTime(NetworkManager.GetCurrentUTCTime());
+		Wallet.SetPearls(2);
+		using (PearlWindow window = new PearlWindow())
+		{
+			world.Frames(2);
+			world.Tap(window.Item("pearl_gold")._buildButton);
+			Assert.NotNull(SceneUi.Dialog<OkDialog>());
+			Assert.Null(SceneUi.Dialog<PurchaseResultsDialog>());
+		}
+		Assert.Equal(2, Wallet.Pearls);
+		Assert.True(GameManager.Instance.LocalPlayerData.GetPearlCoinBoostEndTime() <= NetworkManager.GetCurrentUTCTime());
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>The ad network has no video: watching one for pearls tells so and gives nothing.</summary>
+	[Fact]
+	public void PearlsForAVideoAreNotGivenWhenNoVideoIsAvailable()
+	{
+		Assert.True(Adverts.Initialized, "the ad services did not start");
+		Wallet.SetPearls(3);
+		using (PearlWindow window = new PearlWindow())
+		{
+			world.Frames(2);
+			Assert.NotNull(window.WatchAd);
+			world.Tap(window.WatchAd.gameObject);
+			Assert.NotNull(SceneUi.Dialog<OkDialog>());
+		}
+		world.Frames(4);
+		Assert.Equal(3, Wallet.Pearls);
 		world.AssertNoExceptions();
 	}
 }
