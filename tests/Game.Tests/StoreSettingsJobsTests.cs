@@ -703,3 +703,80 @@ public class PearlShopJobsTests : IDisposable
 		world.AssertNoExceptions();
 	}
 }
+
+/// <summary>Store &amp; economy: the special offers window.</summary>
+[Collection("Game")]
+public class SpecialOfferJobsTests : IDisposable
+{
+	readonly GameWorld world;
+
+	public SpecialOfferJobsTests(GameWorld world)
+	{
+		this.world = world;
+		SceneUi.Ready(world);
+	}
+
+	public void Dispose()
+	{
+		Wallet.CloseDialogs(world);
+	}
+
+	/// <summary>The offers window (GUI/Panels/OffersWindow) as its prefab holds it, showing the offer with this id.</summary>
+	OffersWindow Open(string offerId)
+	{
+		OffersWindow window = SceneUi.Build<OffersWindow>(null, "OffersWindow", w => w.gameObject.AddComponent<UIPanel>());
+		world.Frames(2);
+		for (int i = 0; i < 10 && OffersManager.Instance.GetOfferAt(Index(window)).Id != offerId; i++)
+			world.Tap(window.NextButton);
+		Assert.Equal(offerId, OffersManager.Instance.GetOfferAt(Index(window)).Id);
+		return window;
+	}
+
+	static bool Offered(string offerId)
+	{
+		return Enumerable.Range(0, OffersManager.Instance.GetNumberOfOffers()).Any(i => OffersManager.Instance.GetOfferAt(i).Id == offerId);
+	}
+
+	static int Index(OffersWindow window)
+	{
+		return (int)typeof(OffersWindow).GetField("offerIndex", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window);
+	}
+
+	[Fact]
+	public void AnOfferBoughtWithSkullsGivesItsRewardsAndIsNotOfferedAgain()
+	{
+		Assert.True(world.RunUntil(() => OffersManager.Instance.HasOffers(), 10), "no offers");
+		Wallet.SetSkulls(world, 50);
+		Chest chest = null;
+		Action<Chest> received = c => chest = c;
+		ChestManager.onChestReceived += received;
+		OffersWindow window = Open("offer_1");
+		Assert.Equal("20", window.PriceLabel.text);
+		world.Tap(window.BuyButton);
+		Object.Destroy(window.gameObject);
+		// 20 skulls paid, 10 given back with a chest.
+		Assert.Equal(40, Wallet.Skulls);
+		bool got = world.RunUntil(() => chest != null, 5);
+		ChestManager.onChestReceived -= received;
+		Assert.True(got, "no chest");
+		Assert.True(world.RunUntil(() => world.ServerDoc("offers_bought").AsArray().Any(o => (string)o == "offer_1"), 5));
+		Assert.True(world.RunUntil(() => !Offered("offer_1"), 5), "the offer is still offered");
+		Assert.True(world.RunUntil(() => Wallet.ServerSkulls(world) == 40, 5));
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void AnOfferThatCostsMoreThanHeldIsNotSold()
+	{
+		Assert.True(world.RunUntil(() => OffersManager.Instance.HasOffers(), 10), "no offers");
+		Wallet.EmptyStorages(world);
+		int skulls = Wallet.Skulls;
+		OffersWindow window = Open("offer_2");
+		world.Tap(window.BuyButton);
+		Object.Destroy(window.gameObject);
+		world.Frames(10);
+		Assert.Equal(skulls, Wallet.Skulls);
+		Assert.DoesNotContain(world.ServerDoc("offers_bought").AsArray(), o => (string)o == "offer_2");
+		world.AssertNoExceptions();
+	}
+}
