@@ -780,3 +780,135 @@ public class SpecialOfferJobsTests : IDisposable
 		world.AssertNoExceptions();
 	}
 }
+
+/// <summary>
+/// The game's resources with this test's own tiny language data (Languages/&lt;CODE&gt;_&lt;Sheet&gt;.xml)
+/// beside them, in a temporary folder that the engine reads for as long as this is held.
+/// </summary>
+sealed class LanguageResources : IDisposable
+{
+	readonly string before = EngineHost.ResourcesPath;
+	readonly string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jstore-res-" + Guid.NewGuid().ToString("N"));
+
+	public LanguageResources(params (string code, string sheet, string key, string text)[] entries)
+	{
+		Copy(before, folder);
+		string languages = System.IO.Path.Combine(folder, "Languages");
+		System.IO.Directory.CreateDirectory(languages);
+		foreach (var file in entries.GroupBy(e => e.code + "_" + e.sheet))
+			System.IO.File.WriteAllText(System.IO.Path.Combine(languages, file.Key + ".xml"),
+				"<entries>" + string.Concat(file.Select(e => "<entry name=\"" + e.key + "\">" + e.text + "</entry>")) + "</entries>");
+		EngineHost.ResourcesPath = folder;
+		// The language data is read afresh, as at a start with these resources.
+		Language.LoadLanguageData(Language.CurrentLanguage(), false);
+	}
+
+	static void Copy(string from, string to)
+	{
+		System.IO.Directory.CreateDirectory(to);
+		foreach (string file in System.IO.Directory.GetFiles(from))
+			System.IO.File.Copy(file, System.IO.Path.Combine(to, System.IO.Path.GetFileName(file)));
+		foreach (string dir in System.IO.Directory.GetDirectories(from))
+			Copy(dir, System.IO.Path.Combine(to, System.IO.Path.GetFileName(dir)));
+	}
+
+	public void Dispose()
+	{
+		EngineHost.ResourcesPath = before;
+		Language.LoadLanguageData(LanguageCode.EN, true);
+		try { System.IO.Directory.Delete(folder, true); } catch (System.IO.IOException) { }
+	}
+}
+
+/// <summary>Settings &amp; help: language, graphics, help pages, legal pages, back button, rating.</summary>
+[Collection("Game")]
+public class SettingsJobsTests : IDisposable
+{
+	readonly GameWorld world;
+
+	public SettingsJobsTests(GameWorld world)
+	{
+		this.world = world;
+		SceneUi.Ready(world);
+	}
+
+	public void Dispose()
+	{
+		Wallet.CloseDialogs(world);
+	}
+
+	/// <summary>The settings window's language tab, as the tab's prefab holds it, with a button per language.</summary>
+	static LanguagePanel LanguageTab(GameObject window, params string[] languages)
+	{
+		return SceneUi.Build<LanguagePanel>(window, "LanguagePanel", panel =>
+		{
+			foreach (string code in languages)
+			{
+				LanguageButton button = SceneUi.Build<LanguageButton>(panel.gameObject, "Language" + code, b => b.language = code);
+				button.languagePanel = panel;
+				panel.languageButtons.Add(button);
+			}
+		});
+	}
+
+	[Fact]
+	public void ChoosingALanguageRelabelsTheGameAndIsKept()
+	{
+		using (new LanguageResources(("EN", "Text", "SETTINGS", "en settings"), ("DE", "Text", "SETTINGS", "de settings")))
+		{
+			// The settings window as OpenSettings opens it: its tabs set up, then its title.
+			TabbedPanel window = SceneUi.Build<TabbedPanel>(null, "SettingsWindow", w =>
+			{
+				// The tabs' own prefabs (not placeholders here: the language tab is built below).
+				w.tab1prefab = "GUI/Settings/About";
+				w.tab2prefab = "GUI/Settings/Settings";
+				w.tab3prefab = "GUI/Settings/Languages";
+			});
+			UILabel title = SceneUi.Child(window.gameObject, "Title Label").AddComponent<UILabel>();
+			GameObject tabs = SceneUi.Child(window.gameObject, "Tabs");
+			tabs.AddComponent<UITabGroup>();
+			foreach (string tab in new[] { "Tab1", "Tab2", "Tab3" })
+				SceneUi.Child(tabs, tab).AddComponent<UITab>();
+			window.Init();
+			window.SetTitle(Language.Get("SETTINGS", "Text"));
+			Assert.Equal("EN SETTINGS", title.text);
+			LanguagePanel panel = LanguageTab(window.gameObject, "EN", "DE");
+			LabelLanguageChanger label = SceneUi.Build<LabelLanguageChanger>(null, "SomeLabel", l =>
+			{
+				l.myLabel = l.gameObject.AddComponent<UILabel>();
+				l.findText = "SETTINGS";
+			});
+			world.Frames(2);
+			Assert.Equal("en settings", label.myLabel.text);
+			Assert.Same(panel.languageButtons[0], panel.currentSelection);
+
+			world.Tap(panel.languageButtons[1].gameObject);
+			Assert.Equal(LanguageCode.DE, Language.CurrentLanguage());
+			Assert.Equal("de settings", label.myLabel.text);
+			Assert.Equal("DE SETTINGS", title.text);
+			Assert.Same(panel.languageButtons[1], panel.currentSelection);
+			Assert.False(panel.languageButtons[0].selected);
+			Assert.Equal("DE", PlayerPrefs.GetString("language"));
+			Assert.True(world.RunUntil(() => (string)world.ServerDoc("profile")["lang"] == "DE", 5), "the choice is not saved");
+			Object.Destroy(window.gameObject);
+			Object.Destroy(label.gameObject);
+			GameManager.Instance.SetLanguage("EN");
+		}
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>A language the game holds no text for is not offered.</summary>
+	[Fact]
+	public void ALanguageWithoutTextIsNotOffered()
+	{
+		using (new LanguageResources(("EN", "Text", "SETTINGS", "en settings")))
+		{
+			LanguagePanel panel = LanguageTab(null, "EN", "FR");
+			world.Frames(2);
+			Assert.True(panel.languageButtons[0].gameObject.activeSelf);
+			Assert.False(panel.languageButtons[1].gameObject.activeSelf);
+			Object.Destroy(panel.gameObject);
+		}
+		world.AssertNoExceptions();
+	}
+}
