@@ -35,13 +35,19 @@ namespace PlayerStandIn
 		/// <summary>
 		/// The first scene. GUIManager wakes first: Loader's routine shows the loading screen
 		/// through it at once. LoadingScreen lives on the GUI object, which GUIManager keeps
-		/// across scene loads.
+		/// across scene loads, as it keeps its UI root with the panels' anchor.
 		/// </summary>
 		static void BuildLoader()
 		{
 			GameObject gui = new GameObject("GUIManager");
-			gui.AddComponent<GUIManager>();
+			GUIManager manager = gui.AddComponent<GUIManager>();
 			gui.AddComponent<LoadingScreen>();
+			// The UI root and the anchor that GUIManager puts its panels and dialogs under.
+			GameObject root = new GameObject("UI Root");
+			manager.uiRoot = root.AddComponent<UIRoot>();
+			GameObject anchor = new GameObject("Anchor");
+			anchor.transform.parent = root.transform;
+			manager.uiAnchor = anchor;
 			new GameObject("Loader").AddComponent<Loader>();
 		}
 

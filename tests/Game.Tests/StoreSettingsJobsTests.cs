@@ -33,8 +33,9 @@ static class SceneUi
 		if (GUIManager.Instance.uiAnchor == null)
 		{
 			GameObject root = new GameObject("UI Root");
-			root.AddComponent<UIRoot>();
-			Object.DontDestroyOnLoad(root);
+			GUIManager.Instance.uiRoot = root.AddComponent<UIRoot>();
+			// Kept over level loads as GUIManager keeps its UI root (and dropped on a restart).
+			ToolKit.DontDestroyOnLoad(root);
 			GameObject anchor = new GameObject("Anchor");
 			anchor.transform.parent = root.transform;
 			GUIManager.Instance.uiAnchor = anchor;
@@ -782,41 +783,26 @@ public class SpecialOfferJobsTests : IDisposable
 }
 
 /// <summary>
-/// The game's resources with this test's own tiny language data (Languages/&lt;CODE&gt;_&lt;Sheet&gt;.xml)
-/// beside them, in a temporary folder that the engine reads for as long as this is held.
+/// This test's own tiny language data (&lt;CODE&gt;_&lt;Sheet&gt;.xml) in a temporary folder under the
+/// resources' Languages folder, for as long as this is held; the game reads it as at a start.
 /// </summary>
 sealed class LanguageResources : IDisposable
 {
-	readonly string before = EngineHost.ResourcesPath;
-	readonly string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jstore-res-" + Guid.NewGuid().ToString("N"));
+	readonly string folder = System.IO.Path.Combine(EngineHost.ResourcesPath, "Languages", "test-" + Guid.NewGuid().ToString("N"));
 
 	public LanguageResources(params (string code, string sheet, string key, string text)[] entries)
 	{
-		Copy(before, folder);
-		string languages = System.IO.Path.Combine(folder, "Languages");
-		System.IO.Directory.CreateDirectory(languages);
+		System.IO.Directory.CreateDirectory(folder);
 		foreach (var file in entries.GroupBy(e => e.code + "_" + e.sheet))
-			System.IO.File.WriteAllText(System.IO.Path.Combine(languages, file.Key + ".xml"),
+			System.IO.File.WriteAllText(System.IO.Path.Combine(folder, file.Key + ".xml"),
 				"<entries>" + string.Concat(file.Select(e => "<entry name=\"" + e.key + "\">" + e.text + "</entry>")) + "</entries>");
-		EngineHost.ResourcesPath = folder;
-		// The language data is read afresh, as at a start with these resources.
 		Language.LoadLanguageData(Language.CurrentLanguage(), false);
-	}
-
-	static void Copy(string from, string to)
-	{
-		System.IO.Directory.CreateDirectory(to);
-		foreach (string file in System.IO.Directory.GetFiles(from))
-			System.IO.File.Copy(file, System.IO.Path.Combine(to, System.IO.Path.GetFileName(file)));
-		foreach (string dir in System.IO.Directory.GetDirectories(from))
-			Copy(dir, System.IO.Path.Combine(to, System.IO.Path.GetFileName(dir)));
 	}
 
 	public void Dispose()
 	{
-		EngineHost.ResourcesPath = before;
-		Language.LoadLanguageData(LanguageCode.EN, true);
 		try { System.IO.Directory.Delete(folder, true); } catch (System.IO.IOException) { }
+		Language.LoadLanguageData(LanguageCode.EN, true);
 	}
 }
 
@@ -894,6 +880,38 @@ public class SettingsJobsTests : IDisposable
 			Object.Destroy(label.gameObject);
 			GameManager.Instance.SetLanguage("EN");
 		}
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>
+	/// Graphics settings: the pending choice is shown and Apply turns on, while the game keeps
+	/// its settings until Apply. (Apply stores them and restarts the game; a restart of the shared
+	/// game would start a second session under the other tests, so it is not pressed here.)
+	/// </summary>
+	[Fact]
+	public void AGraphicsChoiceWaitsForApply()
+	{
+		int quality = QualitySettings.GetQualityLevel();
+		int wanted = quality > 0 ? quality - 1 : quality + 1;
+		GraphicsSettingsPanel panel = SceneUi.Build<GraphicsSettingsPanel>(null, "GraphicsPanel", p =>
+		{
+			p.applyButton = SceneUi.Build<GraphicsApplyButton>(p.gameObject, "Apply", a => a.button = a.gameObject.AddComponent<UISprite>());
+		});
+		world.Frames(2);
+		Assert.False(panel.Changed());
+		Assert.Equal(Color.grey, panel.applyButton.button.color);
+		// Apply with nothing changed does nothing.
+		world.Tap(panel.applyButton.gameObject);
+		Assert.False(GameManager.ApplicationIsRestarting);
+
+		world.Tap(wanted < quality ? panel.decreaseQualityButton.gameObject : panel.increaseQualityButton.gameObject);
+		Assert.True(panel.Changed());
+		Assert.Equal(Color.white, panel.applyButton.button.color);
+		Assert.Equal("SETTINGS_QUALITY_" + QualitySetter.Instance.SettingsName[wanted], panel.qualityLabel.text);
+		Assert.Equal(quality, QualitySettings.GetQualityLevel());
+		Object.Destroy(panel.gameObject);
+		world.Frames(2);
+		Assert.Equal(quality, QualitySettings.GetQualityLevel());
 		world.AssertNoExceptions();
 	}
 
