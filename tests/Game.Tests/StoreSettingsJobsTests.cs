@@ -915,6 +915,145 @@ public class SettingsJobsTests : IDisposable
 		world.AssertNoExceptions();
 	}
 
+	[Fact]
+	public void ContactSupportOpensAMailWithThePlayersReport()
+	{
+		int opened = EngineHost.OpenedUrls.Count;
+		ContactSupport button = SceneUi.Build<ContactSupport>(null, "ContactSupport");
+		world.Tap(button.gameObject);
+		Object.Destroy(button.gameObject);
+		string mail = EngineHost.OpenedUrls.Skip(opened).Single();
+		Assert.StartsWith("mailto:", mail);
+		string body = Uri.UnescapeDataString(mail.Substring(mail.IndexOf("&body=", StringComparison.Ordinal) + 6));
+		Assert.Contains(GameManager.Instance.GetPlayerName(), body);
+		Assert.Contains(Application.bundleIdentifier, body);
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>The about tab opens the licence, terms and privacy pages in the browser, and shows the player's support id.</summary>
+	[Fact]
+	public void TheAboutTabOpensTheLegalPages()
+	{
+		int opened = EngineHost.OpenedUrls.Count;
+		AboutScreen about = SceneUi.Build<AboutScreen>(null, "About", a => a.PopupWindow = SceneUi.Build<AboutPopupWindow>(a.gameObject, "Popup"));
+		world.Frames(2);
+		Assert.Contains(GameManager.Instance.LocalPlayerData.GetSupportId(), about.supportIdLabel.text);
+		world.Tap(about.EULAButton);
+		world.Tap(about.TOSButton);
+		world.Tap(about.PPButton);
+		world.RunUntil(() => EngineHost.OpenedUrls.Count >= opened + 3, 3);
+		Object.Destroy(about.gameObject);
+		string[] pages = EngineHost.OpenedUrls.Skip(opened).ToArray();
+		Assert.Equal(3, pages.Length);
+		Assert.EndsWith("-eula/", pages[0]);
+		Assert.EndsWith("-tos/", pages[1]);
+		Assert.EndsWith("-pacp/", pages[2]);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TheHelpPagesTurnAroundAndCreditsAreShown()
+	{
+		HalpScreen help = SceneUi.Build<HalpScreen>(null, "Help", h => h.pages = new Texture[] { new Texture2D(2, 2), new Texture2D(2, 2), new Texture2D(2, 2) });
+		world.Frames(2);
+		Assert.Same(help.pages[0], help.currentPage.mainTexture);
+		Assert.Equal("HELPSCREEN_TITLE_UNITS", help.Title.text);
+		help.PrevPage();
+		Assert.Same(help.pages[2], help.currentPage.mainTexture);
+		Assert.Equal("HELPSCREEN_TITLE_BUILDINGS", help.Title.text);
+		help.NextPage();
+		help.NextPage();
+		Assert.Same(help.pages[1], help.currentPage.mainTexture);
+		Assert.Equal("HELPSCREEN_TITLE_TOWERS", help.Title.text);
+		Object.Destroy(help.gameObject);
+
+		int opened = EngineHost.OpenedUrls.Count;
+		OpenLink link = SceneUi.Build<OpenLink>(null, "Link", l => l.url = "https://example.org/community");
+		world.Tap(link.gameObject);
+		Assert.Equal("https://example.org/community", EngineHost.OpenedUrls.Skip(opened).Single());
+		Object.Destroy(link.gameObject);
+
+		CreditsPanel credits = SceneUi.Build<CreditsPanel>(null, "Credits");
+		world.Frames(2);
+		Assert.Equal("GAME_CREDITS", credits.creditsLabel.text);
+		Object.Destroy(credits.gameObject);
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>
+	/// The back button closes the top window first; on the stronghold itself it asks whether to
+	/// quit, and cancelling keeps the game running. (Confirming quits the player, which would end
+	/// the shared game, so it is not pressed here.)
+	/// </summary>
+	[Fact]
+	public void TheBackButtonClosesTheTopWindowThenAsksToQuit()
+	{
+		AndroidQuit quit = SceneUi.Build<AndroidQuit>(null, "Quit", q => q.gameObject.AddComponent<AndroidBack>().androidBackState = AndroidBackType.SCREEN);
+		GameObject window = SceneUi.Child(null, "SomeWindow");
+		GameObject close = SceneUi.Child(window, "Close");
+		close.SetActive(false);
+		close.AddComponent<AndroidBack>().androidBackState = AndroidBackType.WINDOW;
+		close.AddComponent<DestroyOnClick>().toDestroy = new[] { window };
+		close.SetActive(true);
+		world.Frames(2);
+
+		Back();
+		Assert.True(window == null, "the window is still open");
+		Assert.Null(SceneUi.Dialog<OkCancelDialog>());
+
+		Back();
+		OkCancelDialog ask = SceneUi.Dialog<OkCancelDialog>();
+		Assert.NotNull(ask);
+		ask.CancelClicked();
+		world.Frames(2);
+		Assert.False(EngineHost.QuitRequested);
+		Assert.False(GUIManager.Instance.dialogOpen);
+
+		// Asked again on the next press.
+		Back();
+		Assert.NotNull(SceneUi.Dialog<OkCancelDialog>());
+		SceneUi.Dialog<OkCancelDialog>().CancelClicked();
+		Object.Destroy(quit.gameObject);
+		world.Frames(2);
+		Assert.False(EngineHost.QuitRequested);
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>The device's back key, pressed and let go.</summary>
+	void Back()
+	{
+		EngineHost.SetKey(KeyCode.Escape, true);
+		world.Frames(1);
+		EngineHost.SetKey(KeyCode.Escape, false);
+		world.Frames(2);
+	}
+
+	[Fact]
+	public void TheRatingPromptAnswersAndOpensTheRatePage()
+	{
+		RateGamePrompt prompt = SceneUi.Build<RateGamePrompt>(null, "RateGamePrompt", p => p.gameObject.AddComponent<UIPanel>());
+		ShowPositiveDialog yes = SceneUi.Build<ShowPositiveDialog>(prompt._initialPrompt, "Yes", b => b._parent = prompt);
+		ShowNegativeDialog no = SceneUi.Build<ShowNegativeDialog>(prompt._initialPrompt, "No", b => b._parent = prompt);
+		OpenRatePage rate = SceneUi.Build<OpenRatePage>(prompt._positiveFeedback, "Rate");
+		world.Frames(2);
+		Assert.Equal("RATE_ME_FIRST_WINDOW_HEADER", prompt._title.text);
+		Assert.False(prompt._positiveFeedback.activeSelf);
+
+		world.Tap(no.gameObject);
+		Assert.True(prompt._negativeFeedback.activeSelf);
+		Assert.False(prompt._initialPrompt.activeSelf);
+		Assert.Equal("RATE_ME_NOENJOY_WINDOW_HEADER", prompt._title.text);
+
+		prompt._initialPrompt.SetActive(true);
+		world.Tap(yes.gameObject);
+		Assert.True(prompt._positiveFeedback.activeSelf);
+		Assert.Equal("RATE_ME_ENJOY_WINDOW_HEADER", prompt._title.text);
+		world.Tap(rate.gameObject);
+		Assert.True(UniRate.Instance.ratedThisVersion);
+		Object.Destroy(prompt.gameObject);
+		world.AssertNoExceptions();
+	}
+
 	/// <summary>A language the game holds no text for is not offered.</summary>
 	[Fact]
 	public void ALanguageWithoutTextIsNotOffered()
