@@ -227,6 +227,29 @@ public class StoreIapJobsTests : IDisposable
 		return (int)world.ServerDoc("profile")["skulls"];
 	}
 
+	/// <summary>
+	/// In-app purchase plumbing, from the start: the store backend starts once the store data is
+	/// in, takes the device store's product data and prices the money packs with it.
+	/// </summary>
+	[Fact]
+	public void TheStoreStartsWithTheDeviceStoresPrices()
+	{
+		Assert.Equal(StoreType.Google_Play_Store, PurchaseManager.GetAppType());
+		Assert.True(world.RunUntil(PurchaseManager.IsStoreEnabled, 10), "the store did not start");
+		StoreData pack = PurchaseManager.Instance.getStoreDataByItemID("skulls_large");
+		Assert.Equal("$9.99", pack.formattedPrice);
+		Assert.Equal("USD", pack.currencyCode);
+		Assert.Equal(9.99f, pack.price, 3);
+		using (StoreMenu store = new StoreMenu())
+		{
+			world.Frames(2);
+			world.Tap(store.Menu._skulls.gameObject);
+			Assert.True(world.RunUntil(() => store.Item("skulls_large") != null, 5));
+			Assert.Equal("$9.99", store.Item("skulls_large").Price.text);
+		}
+		world.AssertNoExceptions();
+	}
+
 	/// <summary>The skulls category lists the money packs; the store answers unpaid, so nothing is given.</summary>
 	[Fact]
 	public void BuyingSkullsForMoneyShowsTheStoreFailureAndGivesNothing()
@@ -1066,6 +1089,38 @@ public class SettingsJobsTests : IDisposable
 			Assert.False(panel.languageButtons[1].gameObject.activeSelf);
 			Object.Destroy(panel.gameObject);
 		}
+		world.AssertNoExceptions();
+	}
+}
+
+/// <summary>Non-player jobs: the support SDK and the ad services, set up from the start.</summary>
+[Collection("Game")]
+public class ServicesJobsTests
+{
+	readonly GameWorld world;
+
+	public ServicesJobsTests(GameWorld world)
+	{
+		this.world = world;
+		SceneUi.Ready(world);
+	}
+
+	[Fact]
+	public void TheSupportSdkIsInstalledWhenTheServerTurnsItOn()
+	{
+		Assert.True(NetworkManager.HelpshiftEnabled);
+		Assert.True(GameManager.Instance.HelpshiftInstalled);
+		Assert.True(Helpshift.HelpshiftSdk.getInstance().Installed);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TheAdServicesStartAndAskTheServerForTheirZones()
+	{
+		Assert.True(NetworkManager.AdvertsEnabled);
+		Assert.True(Adverts.Initialized);
+		Assert.False(Adverts.RewardVideoAvailable);
+		Assert.True(world.Server.Log.Contains("/misc/PEARL_AD_REWARD"));
 		world.AssertNoExceptions();
 	}
 }
