@@ -279,8 +279,8 @@ public class EventAI : TappableAnimal {
 			return;
 		}
 
-		// The payout is added both to Gold and to the mission's reward tally.
-		GameManager.Instance.AddGold(GameManager.Instance.EasterCurrencyRewardCount, false);
+		// The payout is added both to the event currency and to the mission's reward tally.
+		GameManager.Instance.LocalPlayerData.SetTokens(GameManager.Instance.LocalPlayerData.GetTokens() + GameManager.Instance.EasterCurrencyRewardCount);
 		GameManager.Instance.CurrentMissionReward += GameManager.Instance.EasterCurrencyRewardCount;
 		if (CollectParticleResource)
 		{

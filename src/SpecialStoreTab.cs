@@ -116,18 +116,18 @@ public class SpecialStoreTab : MonoBehaviour
 				{
 					// While a boost is still running, its remaining time shows instead of the buy
 					// button.
-					if(_SIComponent.yieldtype == InGameCurrency.GOLD && GameManager.Instance.LocalPlayerData.GetPearlCoinBoostEndTime() > NetworkManager.GetCurrentUTCTime())
+					if(_SIComponent.yieldtype == InGameCurrency.GOLD && GameManager.Instance.LocalPlayerData.GetSpecialCoinBoostEndTime() > NetworkManager.GetCurrentUTCTime())
 					{
 						NGUITools.SetActive(_SIComponent._durationContainer, true);
 						NGUITools.SetActive(_SIComponent._buildButton, false);
-						TimeSpan timeLeft = GameManager.Instance.LocalPlayerData.GetPearlCoinBoostEndTime().Subtract(NetworkManager.GetCurrentUTCTime());
+						TimeSpan timeLeft = GameManager.Instance.LocalPlayerData.GetSpecialCoinBoostEndTime().Subtract(NetworkManager.GetCurrentUTCTime());
 						_SIComponent._durationLabel.text = ToolKit.GetTimeAsStringHoursMinutesOnly(timeLeft);
 					}
-					else if(_SIComponent.yieldtype == InGameCurrency.RUM && GameManager.Instance.LocalPlayerData.GetPearlRumBoostEndTime() > NetworkManager.GetCurrentUTCTime())
+					else if(_SIComponent.yieldtype == InGameCurrency.RUM && GameManager.Instance.LocalPlayerData.GetSpecialRumBoostEndTime() > NetworkManager.GetCurrentUTCTime())
 					{
 						NGUITools.SetActive(_SIComponent._durationContainer, true);
 						NGUITools.SetActive(_SIComponent._buildButton, false);
-						TimeSpan timeLeft = GameManager.Instance.LocalPlayerData.GetPearlRumBoostEndTime().Subtract(NetworkManager.GetCurrentUTCTime());
+						TimeSpan timeLeft = GameManager.Instance.LocalPlayerData.GetSpecialRumBoostEndTime().Subtract(NetworkManager.GetCurrentUTCTime());
 						_SIComponent._durationLabel.text = ToolKit.GetTimeAsStringHoursMinutesOnly(timeLeft);
 					}
 					else

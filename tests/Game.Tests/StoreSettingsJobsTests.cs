@@ -1124,3 +1124,159 @@ public class ServicesJobsTests
 		world.AssertNoExceptions();
 	}
 }
+
+/// <summary>Store &amp; economy: the seasonal event (the server runs an Easter event).</summary>
+[Collection("Game")]
+public class SeasonalEventJobsTests : IDisposable
+{
+	readonly GameWorld world;
+
+	public SeasonalEventJobsTests(GameWorld world)
+	{
+		this.world = world;
+		SceneUi.Ready(world);
+	}
+
+	public void Dispose()
+	{
+		Wallet.CloseDialogs(world);
+	}
+
+	static int Tokens
+	{
+		get { return GameManager.Instance.LocalPlayerData.GetTokens(); }
+		set { GameManager.Instance.LocalPlayerData.SetTokens(value); }
+	}
+
+	/// <summary>The event shop window (SPECIAL_SHOP) as its prefab holds it: its tabs and the store tab's list.</summary>
+	static SpecialShopWindow EventShop(out SpecialStoreTab store)
+	{
+		SpecialStoreTab tab = null;
+		SpecialShopWindow window = SceneUi.Build<SpecialShopWindow>(null, "SpecialShopWindow", w =>
+		{
+			w.gameObject.AddComponent<UIPanel>();
+			w.TabGroup = SceneUi.Child(w.gameObject, "Tabs").AddComponent<UITabGroup>();
+			w.Tab1 = SceneUi.Child(w.TabGroup.gameObject, "Tab1").AddComponent<UITab>();
+			w.Tab2 = SceneUi.Child(w.TabGroup.gameObject, "Tab2").AddComponent<UITab>();
+			w.Tab3 = SceneUi.Child(w.TabGroup.gameObject, "Tab3").AddComponent<UITab>();
+			GameObject templates = SceneUi.Child(w.gameObject, "Prefabs");
+			templates.SetActive(false);
+			ShopItem card = SceneUi.Widgets(SceneUi.Child(templates, "ShopItem").AddComponent<ShopItem>());
+			tab = SceneUi.Build<SpecialStoreTab>(w.Tab2.gameObject, "Store", s =>
+			{
+				GameObject scroll = SceneUi.Child(s.gameObject, "Scroll");
+				scroll.AddComponent<UIPanel>();
+				s._buildingScrollPanel = scroll.AddComponent<UIDraggablePanel>();
+				s._buildingGrid = SceneUi.Child(scroll, "Grid").AddComponent<UIGrid>();
+				s._shopItemPrefab = card.gameObject;
+			});
+		});
+		store = tab;
+		return window;
+	}
+
+	static ShopItem Item(SpecialStoreTab store, string productId)
+	{
+		return store._buildingGrid.GetComponentsInChildren<ShopItem>().FirstOrDefault(i => i.productId == productId);
+	}
+
+	[Fact]
+	public void CatchingAnEventCreatureRaisesTheEventCurrency()
+	{
+		Assert.True(GameManager.Instance.eventActive);
+		Assert.Equal(eEventType.EASTER, GameManager.Instance.specialEventType);
+		// A new player meets no creature while the main tutorial is not done.
+		Assert.True(TutorialsManager.Instance.AnyMainTutorialsLeftToDo());
+		GameObject early = new GameObject("EventCreature");
+		early.AddComponent<EventAI>();
+		world.Frames(2);
+		Assert.True(early == null, "a creature stays during the tutorial");
+
+		// A player past the main tutorial (its to-do list emptied here, and given back after).
+		FieldInfo todoField = typeof(TutorialsManager).GetField("m_ToDoTutarialsList", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+		System.Collections.IList todo = (System.Collections.IList)todoField.GetValue(TutorialsManager.Instance);
+		object[] kept = todo.Cast<object>().ToArray();
+		todo.Clear();
+		try
+		{
+			CatchOne();
+		}
+		finally
+		{
+			foreach (object t in kept)
+				todo.Add(t);
+		}
+	}
+
+	void CatchOne()
+	{
+		int tokens = Tokens;
+		// A creature of the stronghold scene, as the scene holds it.
+		GameObject go = new GameObject("EventCreature");
+		go.SetActive(false);
+		go.AddComponent<BoxCollider>();
+		EventAI creature = go.AddComponent<EventAI>();
+		go.SetActive(true);
+		world.Frames(2);
+		Assert.True(creature != null, "the creature left the stronghold");
+		Assert.True(world.RunUntil(() => !creature.Sleeping, 5), "the creature does not wake");
+		world.Frames(1);
+		creature.OnPress();
+		Assert.Equal(tokens + GameManager.Instance.EasterCurrencyRewardCount, Tokens);
+		Assert.True(GameManager.Instance.EasterCurrencyRewardCount > 0);
+		// Caught, it sleeps again: a second tap at once catches nothing.
+		Assert.True(creature.Sleeping);
+		creature.OnPress();
+		Assert.Equal(tokens + GameManager.Instance.EasterCurrencyRewardCount, Tokens);
+		Object.Destroy(creature.gameObject);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void AnEventBoostIsBoughtWithEventCurrencyAndShownRunning()
+	{
+		GameManager.Instance.LocalPlayerData.SetSpecialCoinBoostEndTime(NetworkManager.GetCurrentUTCTime());
+		Tokens = 25;
+		DateTime before = NetworkManager.GetCurrentUTCTime();
+		SpecialStoreTab store;
+		SpecialShopWindow window = EventShop(out store);
+		world.Frames(2);
+		Assert.Equal("25", window.currencyAmountLabel.text);
+		ShopItem boost = Item(store, "easter_gold_boost");
+		Assert.NotNull(boost);
+		world.Tap(boost._buildButton);
+		Assert.Equal(15, Tokens);
+		Assert.True(SceneUi.Dialog<PurchaseResultsDialog>().isSuccessFull);
+		Object.Destroy(window.gameObject);
+		Assert.InRange((GameManager.Instance.LocalPlayerData.GetSpecialCoinBoostEndTime() - before).TotalMinutes, 59, 61);
+		Assert.Equal(0.5f, GameManager.Instance.LocalPlayerData.GetSpecialCoinBoostAmount());
+		Assert.True(world.RunUntil(() => (int)world.ServerDoc("profile")["special_event_valentine"] == 15, 5));
+		Wallet.CloseDialogs(world);
+
+		// While it runs, the shop shows its time left instead of selling it again.
+		window = EventShop(out store);
+		world.Frames(2);
+		Assert.False(NGUITools.GetActive(Item(store, "easter_gold_boost")._buildButton));
+		Assert.True(NGUITools.GetActive(Item(store, "easter_gold_boost")._durationContainer));
+		Object.Destroy(window.gameObject);
+		GameManager.Instance.LocalPlayerData.SetSpecialCoinBoostEndTime(NetworkManager.GetCurrentUTCTime());
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void AnEventItemThatCostsMoreThanHeldIsRefused()
+	{
+		GameManager.Instance.LocalPlayerData.SetSpecialCoinBoostEndTime(NetworkManager.GetCurrentUTCTime());
+		Tokens = 3;
+		SpecialStoreTab store;
+		SpecialShopWindow window = EventShop(out store);
+		world.Frames(2);
+		world.Tap(Item(store, "easter_gold_boost")._buildButton);
+		Object.Destroy(window.gameObject);
+		Assert.Equal(3, Tokens);
+		Assert.NotNull(SceneUi.Dialog<OkDialog>());
+		Assert.Null(SceneUi.Dialog<PurchaseResultsDialog>());
+		Assert.True(GameManager.Instance.LocalPlayerData.GetSpecialCoinBoostEndTime() <= NetworkManager.GetCurrentUTCTime());
+		world.AssertNoExceptions();
+	}
+}
