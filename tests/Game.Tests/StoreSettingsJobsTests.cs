@@ -1077,6 +1077,36 @@ public class SettingsJobsTests : IDisposable
 		world.AssertNoExceptions();
 	}
 
+	/// <summary>
+	/// The settings screen's tabs: a tab hides the open popups; the linking popup opens from its
+	/// button with its status text. (Signing in to a social account is not available: the
+	/// Facebook stand-in stays logged out.)
+	/// </summary>
+	[Fact]
+	public void TheSettingsTabsSwitchBetweenTheirPopups()
+	{
+		SettingsScreen screen = SceneUi.Build<SettingsScreen>(null, "SettingsScreen", sc =>
+		{
+			sc.languagePanel = SceneUi.Build<LanguagePanel>(sc.gameObject, "Languages");
+			sc.linkingPanel = SceneUi.Build<LinkingPanel>(sc.gameObject, "Linking");
+			sc.creditsPanel = SceneUi.Build<CreditsPanel>(sc.gameObject, "Credits");
+		});
+		LanguagePanelTab tab = SceneUi.Build<LanguagePanelTab>(null, "Tab");
+		world.Frames(2);
+		world.Tap(tab.gameObject);
+		Assert.False(screen.languagePanel.guiContainer.activeSelf);
+		Assert.False(screen.linkingPanel.guiContainer.activeSelf);
+		Assert.False(screen.creditsPanel.guiContainer.activeSelf);
+
+		world.Tap(screen.linkingPanel.openButton);
+		Assert.True(screen.linkingPanel.guiContainer.activeSelf);
+		Assert.Equal("LINKING_INFO", screen.linkingPanel.linkingLabel.text);
+		Assert.False(screen.languagePanel.guiContainer.activeSelf);
+		Object.Destroy(screen.gameObject);
+		Object.Destroy(tab.gameObject);
+		world.AssertNoExceptions();
+	}
+
 	/// <summary>A language the game holds no text for is not offered.</summary>
 	[Fact]
 	public void ALanguageWithoutTextIsNotOffered()
