@@ -27,7 +27,7 @@ static class SceneUi
 		return Anchor();
 	}
 
-	/// <summary>The Loader scene's UI root and the anchor GUIManager parents its panels to.</summary>
+	/// <summary>The anchor GUIManager parents its panels to (the Loader scene holds it; made here if missing).</summary>
 	public static GameObject Anchor()
 	{
 		if (GUIManager.Instance.uiAnchor == null)
