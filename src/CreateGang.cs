@@ -609,9 +609,8 @@ public class CreateGang : BaseTribePanel
 		JSONObject jsonObject = new JSONObject(JSONObject.Type.OBJECT);
 
 		jsonObject.AddField("action", "updateinfo");
-		// The name sent here is the member `name` of this component, not the text box, because the
-		// name box is hidden during an update.
-		jsonObject.AddField("name", name);
+		// The name box is hidden during an update: the banner keeps the tribe's name.
+		jsonObject.AddField("name", bannerNameText.text);
 		jsonObject.AddField("description", description);
 		jsonObject.AddField("primary_color", emblemPrimaryColor.ToString());
 		jsonObject.AddField("secondary_color", emblemSecondaryColor.ToString());

@@ -1622,12 +1622,14 @@ public partial class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Leaving the tribe clears the local player's tribe id.
+	/// Leaving the tribe: the leave goes to the server (LeaveAttack) and the local player's tribe id
+	/// is cleared.
 	/// </summary>
 	internal void LeaveTribe(string tribeId)
 	{
 		if (getTribeId() == tribeId)
 		{
+			LeaveAttack(tribeId);
 			setTribeId(string.Empty);
 		}
 	}

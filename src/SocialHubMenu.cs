@@ -24,8 +24,16 @@ public class SocialHubMenu : MonoBehaviour
 		Instance = this;
 	}
 
+	/// <summary>
+	/// The hub opened on the tribe tab shows the player's tribe.
+	/// </summary>
 	private void Start()
 	{
+		if (_gangProfile && _gangProfile.gameObject.activeInHierarchy)
+		{
+			ShowProfile();
+			return;
+		}
 		UpdateGangIndicator();
 	}
 

@@ -376,8 +376,10 @@ internal sealed partial class Server
     /// <summary>
     /// GET /tribes: {"tribes","results"} all tribes; ?search= by name. POST /tribes {name, …}
     /// (form id): a new tribe led by that player, answered {"tribe"}. GET /tribes/&lt;id&gt;: the
-    /// tribe. POST /tribes/&lt;id&gt; {action, playerid …}: requestjoin, acceptjoin, rejectjoin,
-    /// leave, kick, updateinfo. /tribes/&lt;id&gt;/invite {playerid}; /tribes/&lt;id&gt;/requests: applications.
+    /// tribe. POST /tribes/&lt;id&gt; {action, playerid …}: requestjoin, fastjoin, acceptjoin,
+    /// rejectjoin, leave, kick, promote (promoter), demote (demoter), updateinfo; answered with the
+    /// tribe and its id as "tribe". /tribes/&lt;id&gt;/invite (form playerid); /tribes/&lt;player&gt;/requests:
+    /// the applications to the player's tribe, as a list of players.
     /// </summary>
     private Reply Tribes(Request r)
     {
@@ -425,10 +427,10 @@ internal sealed partial class Server
         JsonArray applications = J.ArrayField(tribe, "applications");
         JsonArray invitations = J.ArrayField(tribe, "invitations");
         if (r.Arg(2) == "requests")
-            return Reply.Json(J.Obj(("applications", J.Arr(applications.Select(a => (JsonNode?)(store.PlayerExists(a?.ToString()) ? PlayerEntry(a!.ToString()) : null)).Where(a => a != null)))));
+            return Reply.Json(J.Arr(applications.Select(a => (JsonNode?)(store.PlayerExists(a?.ToString()) ? PlayerEntry(a!.ToString()) : null)).Where(a => a != null)));
 
         JsonNode? posted = r.Data;
-        string player = J.Str(posted, "playerid");
+        string player = J.Str(posted, "playerid", r.Field("playerid") ?? string.Empty);
         if (r.Arg(2) == "invite")
         {
             if (store.PlayerExists(player) && !invitations.Any(i => i?.ToString() == player))
@@ -441,6 +443,7 @@ internal sealed partial class Server
             switch (J.Str(action, "action"))
             {
                 case "requestjoin":
+                case "fastjoin":
                     if (!store.PlayerExists(player))
                         break;
                     if (J.Bool(tribe, "fast_join") || invitations.Any(i => i?.ToString() == player))
@@ -462,6 +465,10 @@ internal sealed partial class Server
                     if (J.Str(store.Get(player, "profile"), "tribe") == tribeId)
                         SetTribe(player, string.Empty);
                     break;
+                case "promote":
+                case "demote":
+                    ChangeRole(tribe, player, J.Str(action, action["promoter"] != null ? "promoter" : "demoter"), J.Str(action, "action") == "promote" ? 1 : -1);
+                    break;
                 case "updateinfo":
                     foreach (var field in action.Where(f => f.Key is not ("action" or "playerid" or "members" or "applications" or "invitations" or "_id" or "leader")))
                         tribe[field.Key] = J.Clone(field.Value);
@@ -470,9 +477,39 @@ internal sealed partial class Server
             if (members.Count == 0)
                 tribes.Remove(tribeId);
             store.PutShared("tribes", tribes);
-            return Reply.Json(tribes.ContainsKey(tribeId) ? TribeView(tribe) : J.Obj(("tribe", string.Empty)));
+            if (!tribes.ContainsKey(tribeId))
+                return Reply.Json(J.Obj(("tribe", string.Empty)));
+            JsonObject answer = TribeView(tribe);
+            answer["tribe"] = tribeId;
+            return Reply.Json(answer);
         }
         return Reply.Json(TribeView(tribe));
+    }
+
+    private static readonly string[] Roles = { "MEMBER", "VETERAN", "OFFICER", "LEADER" };
+
+    /// <summary>
+    /// A member one rank up (step 1) or down (-1), by a member of a higher rank. A member made
+    /// leader takes over the tribe and the old leader becomes an officer.
+    /// </summary>
+    private void ChangeRole(JsonObject tribe, string player, string by, int step)
+    {
+        JsonArray members = J.ArrayField(tribe, "members");
+        int target = IndexOf(members, "id", player);
+        int actor = IndexOf(members, "id", by);
+        if (target < 0 || actor < 0)
+            return;
+        int rank = Array.IndexOf(Roles, J.Str(members[target], "role", "MEMBER"));
+        int actorRank = Array.IndexOf(Roles, J.Str(members[actor], "role", "MEMBER"));
+        int next = rank + step;
+        if (next < 0 || next >= Roles.Length || rank >= actorRank || next > actorRank)
+            return;
+        members[target]!["role"] = Roles[next];
+        if (Roles[next] == "LEADER")
+        {
+            members[actor]!["role"] = "OFFICER";
+            tribe["leader"] = player;
+        }
     }
 
     private static void RemoveValue(JsonArray list, string value)
@@ -521,14 +558,24 @@ internal sealed partial class Server
         return Reply.Json(J.Obj(("results", results)));
     }
 
-    /// <summary>/player/&lt;id&gt;/invitation: {"results":[tribes that invited the player]}.</summary>
+    /// <summary>
+    /// GET /player/&lt;id&gt;/invitation: {"invitations":[ids of the tribes that invited the player]};
+    /// POST (form tribeid): that tribe's invitation is declined.
+    /// </summary>
     private Reply TribeInvitations(Request r)
     {
         string id = r.Arg(1);
-        JsonArray results = J.Arr(TribesDoc()
+        JsonObject tribes = TribesDoc();
+        string? declined = r.Field("tribeid");
+        if (declined != null && Tribe(tribes, declined) is JsonObject tribe)
+        {
+            RemoveValue(J.ArrayField(tribe, "invitations"), id);
+            store.PutShared("tribes", tribes);
+        }
+        JsonArray invitations = J.Arr(tribes
             .Where(t => (t.Value?["invitations"] as JsonArray ?? new JsonArray()).Any(i => i?.ToString() == id))
-            .Select(t => (JsonNode?)TribeView((JsonObject)t.Value!)));
-        return Reply.Json(J.Obj(("results", results)));
+            .Select(t => (JsonNode?)t.Key));
+        return Reply.Json(J.Obj(("invitations", invitations)));
     }
 
     /// <summary>/is_invited/&lt;tribe&gt;/&lt;player&gt;: {"invited"}.</summary>

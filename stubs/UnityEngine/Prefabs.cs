@@ -5,6 +5,9 @@
 //   { "name": "Mansion", "layer": 0, "tag": "Untagged",
 //     "components": [ { "type": "BoxCollider", "size": [4, 2, 4] }, { "type": "BuildingMansion" } ],
 //     "children": [ { "name": "Model" } ] }
+// A field that refers to an object of the same prefab, as Unity keeps such references, is given
+// as {"ref": "Child/Path"}: the object at that path under the prefab's root ("" is the root), or
+// its component of the field's type; a list of them as an array of such values.
 // No art: a prefab placeholder holds no meshes or textures.
 using System;
 using System.Collections.Generic;
@@ -17,20 +20,27 @@ namespace UnityEngine
     internal static class Prefabs
     {
         internal static bool s_Building;
+        /// <summary>The references of the prefab being built, set once its whole tree is there.</summary>
+        static List<Action<GameObject>> s_Refs;
 
         internal static GameObject Load(string file)
         {
             using JsonDocument doc = JsonDocument.Parse(System.IO.File.ReadAllText(file),
                 new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });
             bool outer = s_Building;
+            List<Action<GameObject>> outerRefs = s_Refs;
             s_Building = true;
+            s_Refs = new List<Action<GameObject>>();
             try
             {
-                return Build(doc.RootElement, null, System.IO.Path.GetFileNameWithoutExtension(file));
+                GameObject root = Build(doc.RootElement, null, System.IO.Path.GetFileNameWithoutExtension(file));
+                foreach (Action<GameObject> set in s_Refs) set(root);
+                return root;
             }
             finally
             {
                 s_Building = outer;
+                s_Refs = outerRefs;
             }
         }
 
@@ -87,11 +97,48 @@ namespace UnityEngine
             {
                 const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
                 FieldInfo f = t.GetField(name, flags);
-                if (f != null) { f.SetValue(target, Convert(value, f.FieldType)); return; }
+                if (f != null)
+                {
+                    if (IsRef(value)) s_Refs.Add(root => f.SetValue(target, Resolve(root, value.Clone(), f.FieldType)));
+                    else f.SetValue(target, Convert(value, f.FieldType));
+                    return;
+                }
                 PropertyInfo p = t.GetProperty(name, flags);
-                if (p != null && p.CanWrite) { p.SetValue(target, Convert(value, p.PropertyType)); return; }
+                if (p != null && p.CanWrite)
+                {
+                    if (IsRef(value)) s_Refs.Add(root => p.SetValue(target, Resolve(root, value.Clone(), p.PropertyType)));
+                    else p.SetValue(target, Convert(value, p.PropertyType));
+                    return;
+                }
             }
             Debug.LogWarning("Prefab: " + target.GetType().Name + " has no member " + name);
+        }
+
+        static bool IsRef(JsonElement v)
+        {
+            if (v.ValueKind == JsonValueKind.Array)
+                foreach (JsonElement x in v.EnumerateArray()) return IsRef(x);
+            return v.ValueKind == JsonValueKind.Object && v.TryGetProperty("ref", out _);
+        }
+
+        /// <summary>The object (or list of objects) of the prefab that a {"ref"} value names, as type.</summary>
+        static object Resolve(GameObject root, JsonElement v, Type type)
+        {
+            if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
+            {
+                Type item = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+                List<object> items = new List<object>();
+                foreach (JsonElement x in v.EnumerateArray()) items.Add(Resolve(root, x, item));
+                System.Collections.IList list = type.IsArray ? Array.CreateInstance(item, items.Count) : (System.Collections.IList)Activator.CreateInstance(type);
+                for (int i = 0; i < items.Count; i++)
+                    if (type.IsArray) list[i] = items[i]; else list.Add(items[i]);
+                return list;
+            }
+            string path = v.GetProperty("ref").GetString();
+            Transform t = string.IsNullOrEmpty(path) ? root.m_Transform : root.m_Transform.Find(path);
+            if (t == null) { Debug.LogWarning("Prefab " + root.name + ": no object at " + path); return null; }
+            if (type == typeof(GameObject)) return t.gameObject;
+            return t.gameObject.GetComponent(type);
         }
 
         static object Convert(JsonElement v, Type type)

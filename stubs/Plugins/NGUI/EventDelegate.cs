@@ -54,18 +54,7 @@ public class EventDelegate
 		mCachedCallback = null;
 		mTarget = target;
 		mMethodName = methodName;
-		mMethod = null;
-		for (System.Type t = (target != null) ? target.GetType() : null; t != null && mMethod == null; t = t.BaseType)
-		{
-			foreach (MethodInfo m in t.GetMethods(Flags | BindingFlags.DeclaredOnly))
-			{
-				if (m.Name == methodName && m.ReturnType == typeof(void))
-				{
-					mMethod = m;
-					break;
-				}
-			}
-		}
+		mMethod = FindMethod(target, methodName);
 		ParameterInfo[] info = (mMethod != null) ? mMethod.GetParameters() : new ParameterInfo[0];
 		mParameters = new Parameter[info.Length];
 		for (int i = 0; i < info.Length; ++i) mParameters[i] = new Parameter();
@@ -73,7 +62,17 @@ public class EventDelegate
 			Debug.LogError("Could not find method '" + methodName + "' on " + target.GetType());
 	}
 
-	/// <summary>Calls the handler; false when there is nothing to call.</summary>
+	static MethodInfo FindMethod (MonoBehaviour target, string methodName)
+	{
+		for (System.Type t = (target != null) ? target.GetType() : null; t != null; t = t.BaseType)
+			foreach (MethodInfo m in t.GetMethods(Flags | BindingFlags.DeclaredOnly))
+				if (m.Name == methodName && m.ReturnType == typeof(void))
+					return m;
+		return null;
+	}
+
+	/// <summary>Calls the handler; false when there is nothing to call. A handler copied with its
+	/// object (a prefab's button) finds its method by name, as NGUI does.</summary>
 	public bool Execute ()
 	{
 		if (mCachedCallback != null)
@@ -81,6 +80,7 @@ public class EventDelegate
 			mCachedCallback();
 			return true;
 		}
+		if (mMethod == null && mTarget != null && !string.IsNullOrEmpty(mMethodName)) mMethod = FindMethod(mTarget, mMethodName);
 		if (mMethod == null || mTarget == null) return false;
 		object[] args = null;
 		if (mParameters.Length > 0)

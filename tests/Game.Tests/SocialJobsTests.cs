@@ -1,0 +1,385 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// What the scene and the panel prefabs of the social side hold, built here as they would hold it:
+/// the UI root with its camera and anchor, and panel prefabs in the game's own prefab cache.
+/// </summary>
+static class SocialUi
+{
+	static GameObject s_Root;
+	static GameObject s_Shelf;
+
+	/// <summary>The scene's UI root: a UI camera and the anchor GUIManager puts panels under.</summary>
+	public static Transform Anchor()
+	{
+		if (s_Root == null)
+		{
+			s_Root = new GameObject("UI Root");
+			s_Root.AddComponent<UIRoot>();
+			GameObject cam = Child(s_Root.transform, "Camera");
+			cam.AddComponent<Camera>();
+			cam.AddComponent<UICamera>();
+			Child(s_Root.transform, "Anchor");
+			UnityEngine.Object.DontDestroyOnLoad(s_Root);
+		}
+		Transform anchor = s_Root.transform.Find("Anchor");
+		if (GUIManager.Instance.uiAnchor == null)
+			GUIManager.Instance.uiAnchor = anchor.gameObject;
+		return GUIManager.Instance.uiAnchor.transform;
+	}
+
+	/// <summary>
+	/// A prefab as the resources would hold it: built by build under an inactive holder (so none
+	/// of its scripts wakes) and put in the game's prefab cache under path.
+	/// </summary>
+	public static void Prefab(string path, Action<GameObject> build)
+	{
+		if (ResourceManager.HasObject(path))
+			return;
+		if (s_Shelf == null)
+		{
+			s_Shelf = new GameObject("Prefabs");
+			s_Shelf.SetActive(false);
+			UnityEngine.Object.DontDestroyOnLoad(s_Shelf);
+		}
+		GameObject go = Child(s_Shelf.transform, path.Substring(path.LastIndexOf('/') + 1));
+		build(go);
+		ResourceManager.AddObject(path, go);
+	}
+
+	public static GameObject Child(Transform parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null)
+		{
+			go.transform.parent = parent;
+			go.layer = parent.gameObject.layer;
+		}
+		return go;
+	}
+
+	public static T Add<T>(Transform parent, string name) where T : Component
+	{
+		return Child(parent, name).AddComponent<T>();
+	}
+
+	/// <summary>A HUD button that opens a panel (ShowInGamePanel), under the UI root.</summary>
+	public static GameObject PanelButton(PanelContainer.ContainerID id)
+	{
+		ShowInGamePanel button = Add<ShowInGamePanel>(Anchor().parent, "Button " + id);
+		button.panelID = id;
+		return button.gameObject;
+	}
+
+	/// <summary>The panel open now, or null.</summary>
+	public static UIPanel Current()
+	{
+		if (GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.NONE)
+			return null;
+		return Anchor().GetComponentsInChildren<UIPanel>().LastOrDefault(p => p != null && p.transform.parent == Anchor());
+	}
+
+	public static UILabel Label(Transform parent, string name)
+	{
+		return Add<UILabel>(parent, name);
+	}
+
+	/// <summary>A button of the UI: a collider and a UIButton, whose onClick calls method of target when given.</summary>
+	public static GameObject Button(Transform parent, string name, MonoBehaviour target = null, string method = null)
+	{
+		GameObject go = Child(parent, name);
+		go.AddComponent<BoxCollider>();
+		UIButton button = go.AddComponent<UIButton>();
+		if (target != null)
+			button.onClick.Add(new EventDelegate(target, method));
+		return go;
+	}
+
+	/// <summary>The two confirmation dialogs, OK and OK/Cancel, their buttons calling the dialog's own handlers.</summary>
+	public static void DialogPrefabs()
+	{
+		Prefab("GUI/Panels/OkDialog", go =>
+		{
+			go.AddComponent<UIPanel>();
+			OkDialog dialog = go.AddComponent<OkDialog>();
+			dialog.textLabel = Label(go.transform, "Text");
+			Button(go.transform, "OK", dialog, "OkClicked");
+			Button(go.transform, "Close", dialog, "CloseClicked");
+		});
+		Prefab("GUI/Panels/OkCancelDialog", go =>
+		{
+			go.AddComponent<UIPanel>();
+			OkCancelDialog dialog = go.AddComponent<OkCancelDialog>();
+			dialog.contentTextLabel = Label(go.transform, "Text");
+			Button(go.transform, "OK", dialog, "OkClicked");
+			Button(go.transform, "Cancel", dialog, "CancelClicked");
+		});
+	}
+
+	/// <summary>The dialog of that type open now, or null.</summary>
+	public static T Dialog<T>() where T : Component
+	{
+		return Anchor().GetComponentsInChildren<T>().LastOrDefault(d => d != null);
+	}
+
+	/// <summary>A tribe's profile as the hub's tribe tab and the GangProfile panel hold it.</summary>
+	public static GangProfile GangProfile(Transform parent)
+	{
+		GangProfile gang = Add<GangProfile>(parent, "GangProfile");
+		Transform t = gang.transform;
+		gang.tribePanel = Child(t, "TribePanel");
+		gang.memberListTable = Add<UITable>(gang.tribePanel.transform, "Members");
+		gang.tribeListTitle = Child(gang.tribePanel.transform, "ListTitle");
+		gang._noGangDescription = Child(t, "NoGang");
+		gang._gangDescription = Child(t, "Gang");
+		gang.clanDescription = Label(gang._gangDescription.transform, "Description");
+		gang.memberLabel = Label(gang._gangDescription.transform, "Members");
+		gang.notorietyAmountLabel = Label(gang._gangDescription.transform, "Notoriety");
+		gang.infoJoinButton = Button(t, "JoinLeave");
+		gang.infoJoinButtonBtn = gang.infoJoinButton.GetComponent<UIButton>();
+		gang.infoJoinButtonLabel = Label(gang.infoJoinButton.transform, "Label");
+		gang._modifyButton = Button(t, "Modify");
+		return gang;
+	}
+
+	/// <summary>The tribe editor of the hub's tribe tab.</summary>
+	public static CreateGang CreateGang(Transform parent)
+	{
+		CreateGang create = Add<CreateGang>(parent, "CreateGang");
+		Transform t = create.transform;
+		create.createTribeButton = Button(t, "Create");
+		create.applyButton = Button(t, "Apply");
+		create.cancelButton = Button(t, "Cancel");
+		create.gangTypeButton = Button(t, "GangType");
+		create.gangTypeText = Label(t, "GangTypeText");
+		create.nameBox = Child(t, "NameBox");
+		create.nameBoxInput = Add<UIInput>(create.nameBox.transform, "Input");
+		create.NameInput = create.nameBoxInput;
+		create.bannerNameText = Label(t, "Banner");
+		create.descBoxText = Label(t, "Description");
+		create.notorietyRequiredLabel = Label(t, "Notoriety");
+		create.symbolGrid = Child(t, "Symbols").transform;
+		create.primaryGrid = Child(t, "Primary").transform;
+		create.secondaryGrid = Child(t, "Secondary").transform;
+		return create;
+	}
+
+	/// <summary>The social hub as its prefab holds it: four tabs (friends, tribe, search, log), the tribe's profile and editor on the tribe tab, the search on the search tab.</summary>
+	public static void SocialHubPrefab()
+	{
+		Prefab("GUI/Panels/SocialHub", hub =>
+		{
+			hub.AddComponent<UIPanel>();
+			MenuWindow menu = hub.AddComponent<MenuWindow>();
+			UITabGroup group = Add<UITabGroup>(hub.transform, "Tabs");
+			menu._tabGroup = group;
+			RestoreLastClosedTab restore = hub.AddComponent<RestoreLastClosedTab>();
+			restore._panelID = PanelContainer.ContainerID.SOCIAL_HUB;
+			restore._tabGroup = group;
+			SocialHubMenu social = hub.AddComponent<SocialHubMenu>();
+			string[] names = { "Friends", "Tribe", "Search", "Log" };
+			for (int i = 0; i < names.Length; i++)
+			{
+				UITab tab = Add<UITab>(group.transform, "Tab" + (i + 1));
+				tab.TabGroup = group;
+				UIButton_Tab button = Add<UIButton_Tab>(tab.transform, "Buttons");
+				button.gameObject.AddComponent<BoxCollider>();
+				button.TabGroup = group;
+				button.Tab = tab;
+				tab.Button = button;
+				button.Window = Child(tab.transform, names[i] + "Window");
+				group.Tabs.Add(tab);
+			}
+			Transform tribe = group.Tabs[1].Button.Window.transform;
+			social._gangProfile = GangProfile(tribe);
+			social._createGang = CreateGang(tribe);
+			social._createGang.gameObject.SetActive(false);
+			Button(social._gangProfile._noGangDescription.transform, "CreateTribe", social, "OpenCreateGang");
+		});
+	}
+}
+
+/// <summary>Another player of the server stand-in, made as the client makes one: a device authenticates.</summary>
+sealed class OtherPlayer
+{
+	static readonly HttpClient s_Http = new HttpClient();
+	public readonly string Id;
+	readonly string server;
+	readonly string token;
+
+	public OtherPlayer(GameWorld world, string name)
+	{
+		server = world.Server.Url;
+		HttpResponseMessage auth = s_Http.PostAsync(server + "/auth", new FormUrlEncodedContent(new Dictionary<string, string> { { "d", "device-" + Guid.NewGuid().ToString("N") } })).Result;
+		Id = (string)JsonNode.Parse(auth.Content.ReadAsStringAsync().Result)["playerId"];
+		token = auth.Headers.GetValues("X-CS-AUTH").First();
+		if (name != null)
+			Post("/playeridentity/" + Id, new JsonObject { ["name"] = name });
+	}
+
+	/// <summary>A form post as the client sends it: data is the JSON of the "data" field, fields the others.</summary>
+	public JsonNode Post(string path, JsonNode data, params (string, string)[] fields)
+	{
+		Dictionary<string, string> form = fields.ToDictionary(f => f.Item1, f => f.Item2);
+		if (data != null)
+			form["data"] = data.ToJsonString();
+		HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, server + path) { Content = new FormUrlEncodedContent(form) };
+		request.Headers.Add("X-CS-Auth", token);
+		return JsonNode.Parse(s_Http.SendAsync(request).Result.Content.ReadAsStringAsync().Result);
+	}
+
+	public JsonNode Get(string path)
+	{
+		HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, server + path);
+		request.Headers.Add("X-CS-Auth", token);
+		return JsonNode.Parse(s_Http.SendAsync(request).Result.Content.ReadAsStringAsync().Result);
+	}
+}
+
+/// <summary>
+/// The social side needs a repaired lighthouse (level 2): each test starts with one and gives the
+/// game back with the level it had and no panel open.
+/// </summary>
+public abstract class SocialTest : IDisposable
+{
+	protected readonly GameWorld world;
+	readonly int lighthouse;
+
+	readonly BuildingData lighthouseBuilding;
+	readonly int lighthouseBuildingLevel;
+
+	protected SocialTest(GameWorld world)
+	{
+		this.world = world;
+		SocialUi.Anchor();
+		SocialUi.SocialHubPrefab();
+		SocialUi.DialogPrefabs();
+		lighthouse = GameManager.Instance.GetLighthouseLevel();
+		GameManager.Instance.SetLighthouseLevel(2);
+		lighthouseBuilding = Building.AllInstances.First(b => b.buildingType == eBuildingType.LIGHTHOUSE).Data;
+		lighthouseBuildingLevel = lighthouseBuilding.Level;
+		lighthouseBuilding.Level = 2;
+	}
+
+	/// <summary>A document the server keeps for all players (shared/&lt;doc&gt;.json), or an empty object.</summary>
+	protected JsonNode SharedDoc(string doc)
+	{
+		string file = System.IO.Path.Combine(world.ServerData, "shared", doc + ".json");
+		return System.IO.File.Exists(file) ? JsonNode.Parse(System.IO.File.ReadAllText(file)) : new JsonObject();
+	}
+
+	/// <summary>The HUD's social button is tapped: the hub, once its first frames have run.</summary>
+	protected UIPanel OpenHub()
+	{
+		world.Tap(SocialUi.PanelButton(PanelContainer.ContainerID.SOCIAL_HUB));
+		UIPanel hub = SocialUi.Current();
+		Assert.NotNull(hub);
+		world.Frames(2);
+		return hub;
+	}
+
+	/// <summary>Runs frames until until() holds; fails with the game's exceptions and the last log lines if it does not.</summary>
+	protected void Until(Func<bool> until, string what, double seconds = 5)
+	{
+		Assert.True(world.RunUntil(until, seconds), what + "\n" + string.Join("\n", world.Exceptions) + "\n" + string.Join("\n", world.Log.TakeLast(15)));
+	}
+
+	/// <summary>The player leaves any tribe the server still has him in, so the next test starts without one.</summary>
+	protected void LeaveTribeOnServer()
+	{
+		string tribe = (string)world.ServerDoc("profile")["tribe"] ?? string.Empty;
+		if (tribe.Length == 0)
+			return;
+		int done = -1;
+		NetworkManager.Instance.BeginNetworkRequest(new OutboundTribeRequest(tribe, new System.Collections.Hashtable { { "data", "{\"action\":\"leave\",\"playerid\":\"" + world.PlayerId + "\"}" } }, r => done = 1));
+		world.RunUntil(() => done == 1, 5);
+		GameManager.Instance.LocalPlayerData.SetTribeId(string.Empty);
+	}
+
+	public void Dispose()
+	{
+		lighthouseBuilding.Level = lighthouseBuildingLevel;
+		GUIManager.Instance.HideCurrentInGamePanelImmediate();
+		foreach (UIPanel left in SocialUi.Anchor().GetComponentsInChildren<UIPanel>())
+			UnityEngine.Object.Destroy(left.gameObject);
+		GUIManager.Instance.dialogOpen = false;
+		GameManager.Instance.SetLighthouseLevel(lighthouse);
+		world.Frames(2);
+	}
+}
+
+[Collection("Game")]
+public class SocialHubJobTests : SocialTest
+{
+	public SocialHubJobTests(GameWorld world) : base(world)
+	{
+	}
+
+	[Fact]
+	public void TheHudButtonOpensTheSocialHubOnTheTribeTabAndItReopensOnTheLastTab()
+	{
+		world.Tap(SocialUi.PanelButton(PanelContainer.ContainerID.SOCIAL_HUB));
+		UIPanel hub = SocialUi.Current();
+		Assert.NotNull(hub);
+		Assert.Equal(PanelContainer.ContainerID.SOCIAL_HUB, GUIManager.Instance.CurrentInGamePanelID);
+		UITabGroup tabs = hub.GetComponent<MenuWindow>()._tabGroup;
+		Assert.Equal(1, tabs.Tabs.IndexOf(tabs.Selected));
+		Assert.True(tabs.Tabs[1].Button.Window.activeSelf);
+
+		// The log tab is chosen; a profile opened from the hub closes back to the hub on that tab.
+		world.Tap(tabs.Tabs[3].Button.gameObject);
+		Assert.Equal(3, tabs.Tabs.IndexOf(tabs.Selected));
+		Assert.False(tabs.Tabs[1].Button.Window.activeSelf);
+		world.AssertNoExceptions();
+	}
+}
+
+[Collection("Game")]
+public class TribeJobTests : SocialTest
+{
+	public TribeJobTests(GameWorld world) : base(world)
+	{
+		LeaveTribeOnServer();
+	}
+
+	[Fact]
+	public void APlayerCreatesATribeAndLeadsItThenLeavesItAfterConfirming()
+	{
+		GangProfile gang = OpenHub().GetComponentInChildren<GangProfile>();
+		Until(() => gang._noGangDescription.activeSelf, "the tribe tab shows no tribe");
+		world.Tap(gang._noGangDescription.transform.Find("CreateTribe").gameObject);
+		CreateGang create = SocialHubMenu.Instance._createGang;
+		Assert.True(create.gameObject.activeInHierarchy, create.gameObject.activeSelf + " " + gang.gameObject.activeSelf + string.Join("\n", world.Log.TakeLast(10)));
+		Assert.False(gang.gameObject.activeSelf);
+		create.nameBoxInput.value = "Sea Dogs";
+		Assert.Equal("Sea Dogs", create.bannerNameText.text);
+		world.Tap(create.createTribeButton);
+		Until(() => gang.gameObject.activeSelf && gang.memberListTable.transform.childCount == 1, "the new tribe shows with its one member");
+
+		string tribeId = GameManager.Instance.getTribeId();
+		JsonNode tribe = SharedDoc("tribes")[tribeId];
+		Assert.Equal("Sea Dogs", (string)tribe["name"]);
+		Assert.Equal(world.PlayerId, (string)tribe["leader"]);
+		Assert.Equal(tribeId, (string)world.ServerDoc("profile")["tribe"]);
+		Assert.Equal(BaseTribePanel.TribeRole.LEADER, GameManager.Instance.getTribeBasicInfo().role);
+		TribeMemberPanel me = gang.memberListTable.GetComponentInChildren<TribeMemberPanel>();
+		Assert.Equal(world.PlayerId, me.PlayerId);
+		Assert.True(gang._modifyButton.activeSelf);
+
+		// Leaving asks first; the tribe, its last member gone, is no more.
+		world.Tap(gang.infoJoinButton);
+		OkCancelDialog confirm = SocialUi.Dialog<OkCancelDialog>();
+		Assert.NotNull(confirm);
+		Assert.NotNull(SharedDoc("tribes")[tribeId]);
+		world.Tap(confirm.transform.Find("OK").gameObject);
+		Until(() => ((string)world.ServerDoc("profile")["tribe"] ?? "") == "" && SharedDoc("tribes")[tribeId] == null, "the server no longer has the player in the tribe");
+		Assert.Equal(string.Empty, GameManager.Instance.getTribeId());
+		world.AssertNoExceptions();
+	}
+}
