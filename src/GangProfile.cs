@@ -254,13 +254,13 @@ public class GangProfile : BaseTribePanel
 	#region Completed With
 
 	/// <summary>
-	/// Only acts when the panel shows the player's current tribe id, which includes the empty id
-	/// for a player with no gang. A request id of -1 means no request is in flight, which keeps a
-	/// second fetch from starting.
+	/// Only acts for a player with no gang whose panel shows no gang: the list then holds the
+	/// gangs he applied to or was invited by. A request id of -1 means no request is in flight,
+	/// which keeps a second fetch from starting.
 	/// </summary>
 	void watchCurrentApplicationsStatus()
 	{
-		if (_currentTribeId != GameManager.Instance.getTribeId())
+		if (_currentTribeId != GameManager.Instance.getTribeId() || !string.IsNullOrEmpty(_currentTribeId))
 		{
 			return;
 		}
@@ -283,9 +283,9 @@ public class GangProfile : BaseTribePanel
 				GangApplicationItem panel = null;
 
 				JSONObject data = new JSONObject(currentApplication, -2, false, false);
-				List<string> invitedPlayerIDs = GameManager.Instance.GetTribeApplications();
+				List<string> invitedPlayerIDs = GameManager.Instance.LocalPlayerData.GetFriendInvites();
 
-				// Entries whose _id is among the player's invited players are shown as
+				// Entries whose _id is among the gangs that invited the player are shown as
 				// invitations, and every other entry as pending approval. Entries without _id are
 				// dropped.
 				var allApprovalPlayers = data.list.Where(p => p.HasField("_id") && invitedPlayerIDs.Contains(p["_id"].str)).ToList();

@@ -368,18 +368,23 @@ internal sealed partial class Server
         }
         view["members"] = members;
         view["notoriety"] = notoriety;
+        // The applicants as players, their id as "id".
+        view["applications"] = J.Arr((tribe["applications"] as JsonArray ?? new JsonArray())
+            .Select(a => a?.ToString() ?? string.Empty).Where(store.PlayerExists)
+            .Select(a => { JsonObject entry = PlayerEntry(a); entry["id"] = a; return (JsonNode?)entry; }));
         return view;
     }
 
     private void SetTribe(string pid, string tribe) => SetProfileField(pid, "tribe", tribe);
 
     /// <summary>
-    /// GET /tribes: {"tribes","results"} all tribes; ?search= by name. POST /tribes {name, …}
+    /// GET /tribes: {"tribes","results"} all tribes; ?search= by name (base64), &amp;open=true only
+    /// those anyone may join at once. POST /tribes {name, …}
     /// (form id): a new tribe led by that player, answered {"tribe"}. GET /tribes/&lt;id&gt;: the
     /// tribe. POST /tribes/&lt;id&gt; {action, playerid …}: requestjoin, fastjoin, acceptjoin,
     /// rejectjoin, leave, kick, promote (promoter), demote (demoter), updateinfo; answered with the
     /// tribe and its id as "tribe". /tribes/&lt;id&gt;/invite (form playerid); /tribes/&lt;player&gt;/requests:
-    /// the applications to the player's tribe, as a list of players.
+    /// the tribes the player applied to or was invited by. A tribe's applicants come as players.
     /// </summary>
     private Reply Tribes(Request r)
     {
@@ -406,28 +411,27 @@ internal sealed partial class Server
                 SetTribe(founder, id);
                 return Reply.Json(J.Obj(("tribe", id)));
             }
-            string search = r.Field("search") ?? string.Empty;
+            string search = FromBase64(r.Field("search") ?? string.Empty);
+            bool open = r.Field("open") == "true";
             JsonArray list = J.Arr(tribes
                 .Where(t => search.Length == 0 || J.Str(t.Value, "name").Contains(search, StringComparison.OrdinalIgnoreCase))
+                .Where(t => !open || J.Bool(t.Value, "fast_join"))
                 .Select(t => (JsonNode?)TribeView((JsonObject)t.Value!)));
             return Reply.Json(J.Obj(("tribes", list), ("results", J.Clone(list))));
         }
 
         string tribeId = r.Arg(1);
+        // /tribes/<playerId>/requests: the tribes the player applied to or was invited by.
+        if (r.Arg(2) == "requests" && store.PlayerExists(tribeId))
+            return Reply.Json(J.Arr(tribes.Select(t => (JsonObject)t.Value!)
+                .Where(t => J.ArrayField(t, "applications").Concat(J.ArrayField(t, "invitations")).Any(a => a?.ToString() == tribeId))
+                .Select(t => (JsonNode?)TribeView(t))));
         JsonObject? tribe = Tribe(tribes, tribeId);
         if (tribe == null)
-        {
-            // /tribes/<playerId>/requests: the applications to the player's tribe.
-            if (r.Arg(2) == "requests" && store.PlayerExists(tribeId))
-                tribe = Tribe(tribes, J.Str(store.Get(tribeId, "profile"), "tribe"));
-            if (tribe == null)
-                return Reply.Json(J.Obj(("error", "no such tribe")));
-        }
+            return Reply.Json(J.Obj(("error", "no such tribe")));
         JsonArray members = J.ArrayField(tribe, "members");
         JsonArray applications = J.ArrayField(tribe, "applications");
         JsonArray invitations = J.ArrayField(tribe, "invitations");
-        if (r.Arg(2) == "requests")
-            return Reply.Json(J.Arr(applications.Select(a => (JsonNode?)(store.PlayerExists(a?.ToString()) ? PlayerEntry(a!.ToString()) : null)).Where(a => a != null)));
 
         JsonNode? posted = r.Data;
         string player = J.Str(posted, "playerid", r.Field("playerid") ?? string.Empty);
@@ -586,10 +590,23 @@ internal sealed partial class Server
         return Reply.Json(J.Obj(("invited", invited)));
     }
 
-    /// <summary>/player_search/&lt;id&gt; {name}: {"players":[players whose name holds the text]}.</summary>
+    /// <summary>The text the client sends base64-encoded (the search panel's names).</summary>
+    private static string FromBase64(string text)
+    {
+        try
+        {
+            return System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(text));
+        }
+        catch (FormatException)
+        {
+            return text;
+        }
+    }
+
+    /// <summary>/player_search/&lt;id&gt; (form name, base64): {"players":[players whose name holds the text]}.</summary>
     private Reply PlayerSearch(Request r)
     {
-        string text = J.Str(r.Data, "name", r.Field("name") ?? r.Field("search") ?? string.Empty);
+        string text = FromBase64(r.Field("name") ?? string.Empty);
         JsonArray players = J.Arr(store.Players()
             .Where(id => text.Length > 0 && NameOf(id).Contains(text, StringComparison.OrdinalIgnoreCase))
             .Take(50)

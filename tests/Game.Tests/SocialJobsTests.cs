@@ -170,6 +170,69 @@ static class SocialUi
 		return create;
 	}
 
+	/// <summary>The search for tribes and players of the hub's search tab.</summary>
+	public static SearchPanel SearchPanel(Transform parent)
+	{
+		SearchPanel search = Add<SearchPanel>(parent, "SearchPanel");
+		Transform t = search.transform;
+		search._typeSelect = Child(t, "TypeSelect");
+		search._gangButton = Button(search._typeSelect.transform, "Tribes");
+		search._playerButton = Button(search._typeSelect.transform, "Players");
+		search._searchBanner = Child(t, "Banner");
+		search._backButton = Button(search._searchBanner.transform, "Back");
+		search._searchInput = Child(t, "SearchInput");
+		search._searchNameInput = Add<UIInput>(search._searchInput.transform, "Name");
+		search._searchButton = Button(search._searchInput.transform, "Search");
+		search._gangOptions = Child(t, "GangOptions");
+		search._openGangsToggle = Add<UIToggle>(search._gangOptions.transform, "OpenOnly").gameObject;
+		search._showGangsToggle = Add<UIToggle>(search._gangOptions.transform, "ShowFull").gameObject;
+		search._averageGloryInput = Add<UIInput>(search._gangOptions.transform, "Glory");
+		search._averageGloryInputLabel = Label(search._gangOptions.transform, "GloryLabel");
+		search._resultsLabel = Label(t, "Results");
+		search._resultListTable = Add<UITable>(t, "ResultList");
+		search._resultList = search._resultListTable.gameObject;
+		return search;
+	}
+
+	/// <summary>A player's profile panel as its prefab holds it: name, level and tribe labels, the rank buttons, the invite, friend, message and gift buttons, and a back button.</summary>
+	public static void PlayerProfilePrefab()
+	{
+		Prefab("GUI/Panels/PlayerProfile", go =>
+		{
+			go.AddComponent<UIPanel>();
+			PlayerProfile profile = go.AddComponent<PlayerProfile>();
+			Transform t = go.transform;
+			profile.hidableObjectsGroup = Child(t, "Content");
+			Transform c = profile.hidableObjectsGroup.transform;
+			profile.playerText = Label(c, "Name");
+			profile.playerLevel = Label(c, "Level");
+			profile.playerNotoriety = Label(c, "Notoriety");
+			profile.playerTribe = Child(c, "Tribe");
+			profile.playerClanName = Label(profile.playerTribe.transform, "TribeName");
+			profile.playerRankLabel = Label(profile.playerTribe.transform, "Rank");
+			profile.memberCountLabel = Label(profile.playerTribe.transform, "Members");
+			profile.notorietyAmountLabel = Label(profile.playerTribe.transform, "TribeNotoriety");
+			profile.hiddableGroup = Child(c, "TribeGroup");
+			profile.promoteButton = Button(c, "Promote");
+			profile.promoteScript = profile.promoteButton.AddComponent<PromoteMember>();
+			profile.demoteButton = Button(c, "Demote");
+			profile.demoteScript = profile.demoteButton.AddComponent<DemoteMember>();
+			profile.kickButton = Button(c, "Kick");
+			profile.kickScript = profile.kickButton.AddComponent<KickMember>();
+			profile.playerInviteButton = Button(c, "TribeInvite");
+			profile.playerInviteButton.AddComponent<InviteMessage>();
+			profile.pendingFriendRequest = Child(c, "FriendPending");
+			profile.inviteFriendScript = Button(c, "AddFriend").AddComponent<InviteFriend>();
+			profile.removeFriendScript = Button(c, "RemoveFriend").AddComponent<RemoveFriend>();
+			profile.hidableLeftButtons = Child(c, "Actions");
+			profile.MSGButton = Button(profile.hidableLeftButtons.transform, "Message");
+			profile.GiftButton = Button(profile.hidableLeftButtons.transform, "Gift");
+			profile.playerBackButton = Button(t, "Back");
+			profile.playerBackButton.AddComponent<CloseButton>();
+			profile.playerBackButton.AddComponent<OpenTribeInfo>();
+		});
+	}
+
 	/// <summary>The social hub as its prefab holds it: four tabs (friends, tribe, search, log), the tribe's profile and editor on the tribe tab, the search on the search tab.</summary>
 	public static void SocialHubPrefab()
 	{
@@ -201,12 +264,13 @@ static class SocialUi
 			social._createGang = CreateGang(tribe);
 			social._createGang.gameObject.SetActive(false);
 			Button(social._gangProfile._noGangDescription.transform, "CreateTribe", social, "OpenCreateGang");
+			social._searchPanel = SearchPanel(group.Tabs[2].Button.Window.transform);
 		});
 	}
 }
 
 /// <summary>Another player of the server stand-in, made as the client makes one: a device authenticates.</summary>
-sealed class OtherPlayer
+public sealed class OtherPlayer
 {
 	static readonly HttpClient s_Http = new HttpClient();
 	public readonly string Id;
@@ -260,11 +324,40 @@ public abstract class SocialTest : IDisposable
 		SocialUi.Anchor();
 		SocialUi.SocialHubPrefab();
 		SocialUi.DialogPrefabs();
+		SocialUi.PlayerProfilePrefab();
 		lighthouse = GameManager.Instance.GetLighthouseLevel();
 		GameManager.Instance.SetLighthouseLevel(2);
 		lighthouseBuilding = Building.AllInstances.First(b => b.buildingType == eBuildingType.LIGHTHOUSE).Data;
 		lighthouseBuildingLevel = lighthouseBuilding.Level;
 		lighthouseBuilding.Level = 2;
+		LeaveTribeOnServer();
+	}
+
+	/// <summary>
+	/// A new tribe led by leader (made on the server as the client's create does), with its id. The
+	/// player's own tribe is known to the game as the start loads it.
+	/// </summary>
+	protected string NewTribe(OtherPlayer sender, string leader, string name, bool fastJoin)
+	{
+		JsonObject tribe = new JsonObject { ["name"] = name, ["description"] = "", ["primary_color"] = "Red", ["secondary_color"] = "Gold", ["symbol"] = 2, ["gang_type"] = 0, ["fast_join"] = fastJoin, ["apply_notority_req"] = 0 };
+		string id = (string)sender.Post("/tribes", tribe, ("id", leader))["tribe"];
+		if (leader == world.PlayerId)
+			GameManager.Instance.setTribeId(id);
+		return id;
+	}
+
+	/// <summary>An action on a tribe as the client posts it.</summary>
+	protected static void TribeAction(OtherPlayer sender, string tribe, string action, string player, params (string, string)[] more)
+	{
+		JsonObject data = new JsonObject { ["action"] = action, ["playerid"] = player };
+		foreach ((string key, string value) in more)
+			data[key] = value;
+		sender.Post("/tribes/" + tribe, data);
+	}
+
+	protected JsonNode Member(string tribe, string player)
+	{
+		return SharedDoc("tribes")[tribe]?["members"]?.AsArray().FirstOrDefault(m => (string)m["id"] == player);
 	}
 
 	/// <summary>A document the server keeps for all players (shared/&lt;doc&gt;.json), or an empty object.</summary>
@@ -304,6 +397,7 @@ public abstract class SocialTest : IDisposable
 
 	public void Dispose()
 	{
+		LeaveTribeOnServer();
 		lighthouseBuilding.Level = lighthouseBuildingLevel;
 		GUIManager.Instance.HideCurrentInGamePanelImmediate();
 		foreach (UIPanel left in SocialUi.Anchor().GetComponentsInChildren<UIPanel>())
@@ -345,7 +439,6 @@ public class TribeJobTests : SocialTest
 {
 	public TribeJobTests(GameWorld world) : base(world)
 	{
-		LeaveTribeOnServer();
 	}
 
 	[Fact]
@@ -380,6 +473,70 @@ public class TribeJobTests : SocialTest
 		world.Tap(confirm.transform.Find("OK").gameObject);
 		Until(() => ((string)world.ServerDoc("profile")["tribe"] ?? "") == "" && SharedDoc("tribes")[tribeId] == null, "the server no longer has the player in the tribe");
 		Assert.Equal(string.Empty, GameManager.Instance.getTribeId());
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void APlayerFindsAnOpenTribeInTheSearchAndJoinsIt()
+	{
+		OtherPlayer founder = new OtherPlayer(world, "Founder");
+		string name = "Open Crew " + Guid.NewGuid().ToString("N").Substring(0, 6);
+		string tribeId = NewTribe(founder, founder.Id, name, true);
+		UIPanel hub = OpenHub();
+		UITabGroup tabs = hub.GetComponent<MenuWindow>()._tabGroup;
+		world.Tap(tabs.Tabs[2].Button.gameObject);
+		SearchPanel search = SocialHubMenu.Instance._searchPanel;
+		world.Tap(search._gangButton);
+		search._searchNameInput.value = name;
+		Until(() => search._searchButton.activeInHierarchy, "the tribe search shows its name field");
+		world.Tap(search._searchButton);
+		Until(() => search._resultList.GetComponentsInChildren<TribeListItem>().Any(r => r.TribeId == tribeId), "the tribe is found");
+		TribeListItem row = search._resultList.GetComponentsInChildren<TribeListItem>().Single(r => r.TribeId == tribeId);
+		Assert.Equal(name, row.ClanNameLabel.text);
+		world.Tap(row.MoreButton);
+
+		Until(() => Member(tribeId, world.PlayerId) != null && GameManager.Instance.getTribeId() == tribeId, "the player is a member");
+		Assert.Equal(tribeId, (string)world.ServerDoc("profile")["tribe"]);
+		Assert.Equal("MEMBER", (string)Member(tribeId, world.PlayerId)["role"]);
+		// His tribe is shown: the hub again, on the tribe tab, with both members.
+		Until(() => SocialHubMenu.Instance != null && SocialHubMenu.Instance._gangProfile.memberListTable.GetComponentsInChildren<TribeMemberPanel>().Length == 2, "the hub shows the tribe's two members");
+		world.AssertNoExceptions();
+	}
+}
+
+[Collection("Game")]
+public class TribeMembersJobTests : SocialTest
+{
+	public TribeMembersJobTests(GameWorld world) : base(world)
+	{
+	}
+
+	[Fact]
+	public void TheLeaderAcceptsOneApplicationAndRejectsAnother()
+	{
+		OtherPlayer one = new OtherPlayer(world, "Applicant One");
+		OtherPlayer two = new OtherPlayer(world, "Applicant Two");
+		string tribeId = NewTribe(one, world.PlayerId, "Closed Crew " + Guid.NewGuid().ToString("N").Substring(0, 6), false);
+		TribeAction(one, tribeId, "requestjoin", one.Id);
+		TribeAction(two, tribeId, "requestjoin", two.Id);
+		Assert.Null(Member(tribeId, one.Id));
+
+		GangProfile gang = OpenHub().GetComponentInChildren<GangProfile>();
+		Until(() => gang.memberListTable.GetComponentsInChildren<TribeApplicationPanel>().Length == 2, "the leader sees both applications");
+		TribeApplicationPanel first = gang.memberListTable.GetComponentsInChildren<TribeApplicationPanel>().Single(a => a.PlayerId == one.Id);
+		Assert.Equal("Applicant One", first.NameLabel.text);
+		world.Tap(first.allowButton);
+		Until(() => Member(tribeId, one.Id) != null, "the accepted applicant is a member");
+		Assert.Equal("MEMBER", (string)Member(tribeId, one.Id)["role"]);
+		Assert.Equal(tribeId, (string)one.Get("/player/" + one.Id)["tribe"]);
+
+		Until(() => gang.memberListTable.GetComponentsInChildren<TribeMemberPanel>().Length == 2, "the list shows the new member");
+		Assert.Single(gang.memberListTable.GetComponentsInChildren<TribeApplicationPanel>());
+		TribeApplicationPanel second = gang.memberListTable.GetComponentsInChildren<TribeApplicationPanel>().Single(a => a.PlayerId == two.Id);
+		world.Tap(second.rejectButton);
+		Until(() => SharedDoc("tribes")[tribeId]["applications"].AsArray().Count == 0, "the rejected application is gone");
+		Assert.Null(Member(tribeId, two.Id));
+		Assert.Empty(gang.memberListTable.GetComponentsInChildren<TribeApplicationPanel>());
 		world.AssertNoExceptions();
 	}
 }
