@@ -219,6 +219,9 @@ static class SocialUi
 			profile.demoteScript = profile.demoteButton.AddComponent<DemoteMember>();
 			profile.kickButton = Button(c, "Kick");
 			profile.kickScript = profile.kickButton.AddComponent<KickMember>();
+			profile.promoteButton.SetActive(false);
+			profile.demoteButton.SetActive(false);
+			profile.kickButton.SetActive(false);
 			profile.playerInviteButton = Button(c, "TribeInvite");
 			profile.playerInviteButton.AddComponent<InviteMessage>();
 			profile.pendingFriendRequest = Child(c, "FriendPending");
@@ -426,10 +429,23 @@ public class SocialHubJobTests : SocialTest
 		Assert.Equal(1, tabs.Tabs.IndexOf(tabs.Selected));
 		Assert.True(tabs.Tabs[1].Button.Window.activeSelf);
 
-		// The log tab is chosen; a profile opened from the hub closes back to the hub on that tab.
+		// The log tab is chosen; a profile opened from a row of it closes back to the hub on that tab.
 		world.Tap(tabs.Tabs[3].Button.gameObject);
 		Assert.Equal(3, tabs.Tabs.IndexOf(tabs.Selected));
 		Assert.False(tabs.Tabs[1].Button.Window.activeSelf);
+		OtherPlayer attacker = new OtherPlayer(world, "Raider");
+		ShowPlayerProfile row = SocialUi.Add<ShowPlayerProfile>(tabs.Tabs[3].Button.Window.transform, "LogRow");
+		row.playerId = attacker.Id;
+		world.Tap(row.gameObject);
+		PlayerProfile profile = SocialUi.Current().GetComponent<PlayerProfile>();
+		Assert.NotNull(profile);
+		Until(() => profile.playerText.text == "Raider", "the profile shows the player");
+		world.Tap(profile.playerBackButton);
+		hub = SocialUi.Current();
+		Assert.Equal(PanelContainer.ContainerID.SOCIAL_HUB, GUIManager.Instance.CurrentInGamePanelID);
+		tabs = hub.GetComponent<MenuWindow>()._tabGroup;
+		Assert.Equal(3, tabs.Tabs.IndexOf(tabs.Selected));
+		Assert.True(tabs.Tabs[3].Button.Window.activeSelf);
 		world.AssertNoExceptions();
 	}
 }
@@ -537,6 +553,66 @@ public class TribeMembersJobTests : SocialTest
 		Until(() => SharedDoc("tribes")[tribeId]["applications"].AsArray().Count == 0, "the rejected application is gone");
 		Assert.Null(Member(tribeId, two.Id));
 		Assert.Empty(gang.memberListTable.GetComponentsInChildren<TribeApplicationPanel>());
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>The OK of the confirmation dialog open now.</summary>
+	void Confirm()
+	{
+		OkDialog dialog = SocialUi.Dialog<OkDialog>();
+		Assert.NotNull(dialog);
+		world.Tap(dialog.transform.Find("OK").gameObject);
+	}
+
+	[Fact]
+	public void TheLeaderPromotesDemotesAndKicksAMemberFromHisProfile()
+	{
+		OtherPlayer mate = new OtherPlayer(world, "Mate");
+		string tribeId = NewTribe(mate, world.PlayerId, "Rank Crew " + Guid.NewGuid().ToString("N").Substring(0, 6), true);
+		TribeAction(mate, tribeId, "fastjoin", mate.Id);
+		GangProfile gang = OpenHub().GetComponentInChildren<GangProfile>();
+		Until(() => gang.memberListTable.GetComponentsInChildren<TribeMemberPanel>().Any(m => m.PlayerId == mate.Id), "the member is listed");
+		world.Tap(gang.memberListTable.GetComponentsInChildren<TribeMemberPanel>().Single(m => m.PlayerId == mate.Id)._moreButton);
+		PlayerProfile profile = SocialUi.Current().GetComponent<PlayerProfile>();
+		Assert.NotNull(profile);
+		Until(() => profile.promoteButton.activeInHierarchy && profile.kickButton.activeInHierarchy, "the leader may promote and kick the member");
+		Assert.Equal("Mate", profile.playerText.text);
+		Assert.False(profile.demoteButton.activeSelf);
+
+		world.Tap(profile.promoteButton);
+		Confirm();
+		Until(() => (string)Member(tribeId, mate.Id)["role"] == "VETERAN", "the member is a veteran");
+		Until(() => profile.demoteButton.activeInHierarchy, "the veteran may be demoted");
+		world.Tap(profile.demoteButton);
+		Confirm();
+		Until(() => (string)Member(tribeId, mate.Id)["role"] == "MEMBER", "the veteran is a member again");
+		Until(() => profile.kickButton.activeInHierarchy && !profile.demoteButton.activeSelf, "the profile shows the member again");
+		world.Tap(profile.kickButton);
+		Confirm();
+		Until(() => Member(tribeId, mate.Id) == null, "the member is out of the tribe");
+		Assert.Equal(string.Empty, (string)mate.Get("/player/" + mate.Id)["tribe"]);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TheLeaderInvitesATribelessPlayerFromHisProfileAndTheInviteIsMarked()
+	{
+		OtherPlayer guest = new OtherPlayer(world, "Guest");
+		guest.Post("/player/" + guest.Id, new JsonObject { ["lighthouse_level"] = 2 });
+		string tribeId = NewTribe(guest, world.PlayerId, "Invite Crew " + Guid.NewGuid().ToString("N").Substring(0, 6), false);
+		world.Frames(2);
+		ShowPlayerProfile show = SocialUi.Add<ShowPlayerProfile>(SocialUi.Anchor().parent, "GuestName");
+		show.playerId = guest.Id;
+		world.Tap(show.gameObject);
+		PlayerProfile profile = SocialUi.Current().GetComponent<PlayerProfile>();
+		Until(() => profile.playerInviteButton.activeInHierarchy, "the leader may invite the player");
+		world.Tap(profile.playerInviteButton);
+		Until(() => SharedDoc("tribes")[tribeId]["invitations"].AsArray().Any(i => (string)i == guest.Id), "the player is invited");
+		Until(() => SocialUi.Dialog<OkDialog>() != null, "the invite is confirmed");
+		Confirm();
+		// The profile now knows the player is invited: no second invite.
+		Until(() => !profile.playerInviteButton.activeSelf, "the invite button is gone");
+		Assert.True((bool)guest.Get("/is_invited/" + tribeId + "/" + guest.Id)["invited"]);
 		world.AssertNoExceptions();
 	}
 }
