@@ -442,9 +442,9 @@ public class SearchPanel : BaseTribePanel
                 }));
                 break;
             case eSearchType.PLAYER:
-                // The length check runs on the encoded name with spaces removed, and needs at
-                // least 2 characters; on failure no request is sent and m_SearchId stays -1.
-                int nameLength = m_SearchName.Replace(" ", string.Empty).Length;
+                // The typed name, spaces removed, needs at least 2 characters; on failure no
+                // request is sent and m_SearchId stays -1.
+                int nameLength = (_searchNameInput ? _searchNameInput.value : string.Empty).Replace(" ", string.Empty).Length;
                 if (nameLength < 2)
                 {
                     string message = Language.Get("UI_LABEL_MINIMUM_CHARACTERS").Replace("{X}", "2");

@@ -122,6 +122,23 @@ static class SocialUi
 		});
 	}
 
+	/// <summary>The short message the game shows over everything (ImportantMessage), as its prefab holds it.</summary>
+	public static void MessagePrefab()
+	{
+		Prefab("GUI/Panels/ImportantMessage", go =>
+		{
+			go.AddComponent<UIPanel>();
+			go.AddComponent<ImportantMessage>().textLabel = Label(go.transform, "Text");
+		});
+	}
+
+	/// <summary>The text of the short message shown last, or null.</summary>
+	public static string Message()
+	{
+		ImportantMessage message = Anchor().GetComponentInChildren<ImportantMessage>();
+		return message != null && message.gameObject.activeInHierarchy ? message.textLabel.text : null;
+	}
+
 	/// <summary>The dialog of that type open now, or null.</summary>
 	public static T Dialog<T>() where T : Component
 	{
@@ -328,6 +345,7 @@ public abstract class SocialTest : IDisposable
 		SocialUi.SocialHubPrefab();
 		SocialUi.DialogPrefabs();
 		SocialUi.PlayerProfilePrefab();
+		SocialUi.MessagePrefab();
 		lighthouse = GameManager.Instance.GetLighthouseLevel();
 		GameManager.Instance.SetLighthouseLevel(2);
 		lighthouseBuilding = Building.AllInstances.First(b => b.buildingType == eBuildingType.LIGHTHOUSE).Data;
@@ -613,6 +631,63 @@ public class TribeMembersJobTests : SocialTest
 		// The profile now knows the player is invited: no second invite.
 		Until(() => !profile.playerInviteButton.activeSelf, "the invite button is gone");
 		Assert.True((bool)guest.Get("/is_invited/" + tribeId + "/" + guest.Id)["invited"]);
+		world.AssertNoExceptions();
+	}
+}
+
+[Collection("Game")]
+public class FindPlayersJobTests : SocialTest
+{
+	public FindPlayersJobTests(GameWorld world) : base(world)
+	{
+	}
+
+	[Fact]
+	public void APlayerSearchesAPlayerByNameAndOpensHisProfileWithHisTribe()
+	{
+		string name = "Searched " + Guid.NewGuid().ToString("N").Substring(0, 6);
+		OtherPlayer found = new OtherPlayer(world, name);
+		found.Post("/player/" + found.Id, new JsonObject { ["xplevel"] = 7, ["notoriety"] = 321 });
+		string tribeId = NewTribe(found, found.Id, "Found Crew " + Guid.NewGuid().ToString("N").Substring(0, 6), false);
+
+		UIPanel hub = OpenHub();
+		UITabGroup tabs = hub.GetComponent<MenuWindow>()._tabGroup;
+		world.Tap(tabs.Tabs[2].Button.gameObject);
+		SearchPanel search = SocialHubMenu.Instance._searchPanel;
+		world.Tap(search._playerButton);
+		search._searchNameInput.value = name.Substring(0, 12);
+		world.Tap(search._searchButton);
+		Until(() => search._resultList.GetComponentsInChildren<TopListItem>().Any(r => r.PlayerId == found.Id), "the player is found");
+		TopListItem row = search._resultList.GetComponentsInChildren<TopListItem>().Single(r => r.PlayerId == found.Id);
+		Assert.Equal(name, row.ClanNameLabel.text);
+		Assert.Equal("321", row.ClanNotorietyLabel.text);
+		// Not a friend yet: the row offers to add him.
+		Assert.Equal(SearchItem.FriendStatus.ADD, row.GetComponent<SearchItem>().Status);
+
+		world.Tap(row.gameObject);
+		PlayerProfile profile = SocialUi.Current().GetComponent<PlayerProfile>();
+		Assert.NotNull(profile);
+		Until(() => profile.playerClanName.text.StartsWith("Found Crew"), "the profile shows the player's tribe");
+		Assert.Equal(name, profile.playerText.text);
+		Assert.Equal("321", profile.playerNotoriety.text);
+		Assert.Equal(tribeId, profile.playerTribe.GetComponent<OpenTribeInfo>()?.TribeId ?? tribeId);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void APlayerSearchOfOneLetterIsRefusedWithoutAsking()
+	{
+		UIPanel hub = OpenHub();
+		world.Tap(hub.GetComponent<MenuWindow>()._tabGroup.Tabs[2].Button.gameObject);
+		SearchPanel search = SocialHubMenu.Instance._searchPanel;
+		world.Tap(search._playerButton);
+		search._searchNameInput.value = "A";
+		int asked = world.Server.Log.Split('\n').Count(l => l.Contains("/player_search/"));
+		world.Tap(search._searchButton);
+		world.Frames(10);
+		Assert.Equal(asked, world.Server.Log.Split('\n').Count(l => l.Contains("/player_search/")));
+		Assert.Empty(search._resultList.GetComponentsInChildren<TopListItem>());
+		Assert.Equal("UI_LABEL_MINIMUM_CHARACTERS", SocialUi.Message());
 		world.AssertNoExceptions();
 	}
 }
