@@ -203,9 +203,10 @@ internal sealed partial class Server
 
     // ---------------------------------------------------------------- chat and messages
 
+    /// <summary>A chat line; "created" in seconds since 1970 (as text), as the chat reads it.</summary>
     private JsonObject ChatLine(string sender, string message) => J.Obj(
         ("_id", Store.NewId()),
-        ("created", J.IsoNow()),
+        ("created", DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString(CultureInfo.InvariantCulture)),
         ("sender_id", sender),
         ("sender_name", NameOf(sender)),
         ("message", message),

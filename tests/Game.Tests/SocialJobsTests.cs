@@ -253,6 +253,48 @@ static class SocialUi
 		});
 	}
 
+	/// <summary>
+	/// The chat window as its prefab holds it: the line field and send button, the global and tribe
+	/// tabs, the tribe filter, the list, and the line prefab (labels Message, Name, Clan/Name,
+	/// Timestamp and the line's options: info, gift, report, and promote, demote, kick in the tribe).
+	/// </summary>
+	public static void ChatWindowPrefab()
+	{
+		GameObject line = null;
+		Prefab("GUI/Buttons/ChatLine", go =>
+		{
+			line = go;
+			Label(go.transform, "Message");
+			Label(go.transform, "Name");
+			Label(Child(go.transform, "Clan").transform, "Name");
+			Label(go.transform, "Timestamp");
+			TribeChatListItem item = Add<TribeChatListItem>(go.transform, "Item");
+			item.gameObject.AddComponent<BoxCollider>();
+			item.RankLabel = Label(item.transform, "Rank");
+			item.InfoButton = Button(item.transform, "Info");
+			item.GiftButton = Button(item.transform, "Gift");
+			item.ReportButton = Button(item.transform, "Report");
+			item.ReportButtonBackGround = item.ReportButton.AddComponent<UISprite>();
+			item.PlayerOptions = Child(item.transform, "PlayerOptions");
+			item.TribeOptions = Child(item.transform, "TribeOptions");
+			item.PromoteButton = Button(item.TribeOptions.transform, "Promote");
+			item.DemoteButton = Button(item.TribeOptions.transform, "Demote");
+			item.KickButton = Button(item.TribeOptions.transform, "Kick");
+		});
+		Prefab("GUI/Panels/ChatWindow", go =>
+		{
+			go.AddComponent<UIPanel>();
+			SocialHubChat chat = go.AddComponent<SocialHubChat>();
+			chat.messageInput = Add<UIInput>(go.transform, "Input");
+			chat.sendButton = Button(go.transform, "Send");
+			chat.globalTab = Button(go.transform, "Global");
+			chat.tribeTab = Button(go.transform, "Tribe");
+			chat.filterButton = Button(go.transform, "Filter");
+			chat.messageTable = Add<UITable>(go.transform, "Lines");
+			chat.messagePrefab = line;
+		});
+	}
+
 	/// <summary>The social hub as its prefab holds it: four tabs (friends, tribe, search, log), the tribe's profile and editor on the tribe tab, the search on the search tab.</summary>
 	public static void SocialHubPrefab()
 	{
@@ -346,6 +388,7 @@ public abstract class SocialTest : IDisposable
 		SocialUi.DialogPrefabs();
 		SocialUi.PlayerProfilePrefab();
 		SocialUi.MessagePrefab();
+		SocialUi.ChatWindowPrefab();
 		lighthouse = GameManager.Instance.GetLighthouseLevel();
 		GameManager.Instance.SetLighthouseLevel(2);
 		lighthouseBuilding = Building.AllInstances.First(b => b.buildingType == eBuildingType.LIGHTHOUSE).Data;
@@ -688,6 +731,66 @@ public class FindPlayersJobTests : SocialTest
 		Assert.Equal(asked, world.Server.Log.Split('\n').Count(l => l.Contains("/player_search/")));
 		Assert.Empty(search._resultList.GetComponentsInChildren<TopListItem>());
 		Assert.Equal("UI_LABEL_MINIMUM_CHARACTERS", SocialUi.Message());
+		world.AssertNoExceptions();
+	}
+}
+
+[Collection("Game")]
+public class ChatJobTests : SocialTest
+{
+	public ChatJobTests(GameWorld world) : base(world)
+	{
+	}
+
+	/// <summary>The chat lines shown, oldest first: (sender name, message).</summary>
+	static List<(string, string)> Lines(SocialHubChat chat)
+	{
+		return chat.messageTable.GetComponentsInChildren<TribeChatListItem>().Select(i => i.transform.parent)
+			.OrderBy(r => r.name, StringComparer.Ordinal)
+			.Select(r => (r.Find("Name").GetComponent<UILabel>().text, r.Find("Message").GetComponent<UILabel>().text)).ToList();
+	}
+
+	[Fact]
+	public void ATribeMemberReadsTheTribeChatWritesInItAndReportsALine()
+	{
+		OtherPlayer mate = new OtherPlayer(world, "Chatty Mate");
+		string tribeId = NewTribe(mate, world.PlayerId, "Chat Crew " + Guid.NewGuid().ToString("N").Substring(0, 6), true);
+		TribeAction(mate, tribeId, "fastjoin", mate.Id);
+		mate.Post("/tribechat/" + tribeId + "/" + mate.Id, null, ("message", "Ahoy mates"), ("name", "Chatty Mate"));
+
+		world.Tap(SocialUi.PanelButton(PanelContainer.ContainerID.CHAT_WINDOW));
+		SocialHubChat chat = SocialUi.Current().GetComponent<SocialHubChat>();
+		Until(() => Lines(chat).Contains(("Chatty Mate", "Ahoy mates")), "the tribe's line is shown");
+		Assert.True(chat.filterButton.activeSelf);
+
+		chat.messageInput.value = "Hello crew";
+		world.Tap(chat.sendButton);
+		Until(() => Lines(chat).LastOrDefault().Item2 == "Hello crew", "the own line is shown last");
+		JsonNode sent = SharedDoc("tribechat")[tribeId].AsArray().Last();
+		Assert.Equal(world.PlayerId, (string)sent["sender_id"]);
+		Assert.Equal("Hello crew", (string)sent["message"]);
+
+		// The mate's line is opened and reported.
+		TribeChatListItem line = chat.messageTable.GetComponentsInChildren<TribeChatListItem>().First(i => i.transform.parent.Find("Message").GetComponent<UILabel>().text == "Ahoy mates");
+		world.Tap(line.gameObject);
+		world.Tap(line.ReportButton);
+		Until(() => world.ServerDoc("reports").AsArray().Any(r => (string)r["data"]["senderid"] == mate.Id && (string)r["data"]["message"] == "Ahoy mates"), "the server has the report");
+		Assert.Equal(Color.grey, line.ReportButtonBackGround.color);
+		Assert.Equal("CHAT_USER_REPORTED", SocialUi.Message());
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void AnEmptyLineIsRefusedAndNotSent()
+	{
+		world.Tap(SocialUi.PanelButton(PanelContainer.ContainerID.CHAT_WINDOW));
+		SocialHubChat chat = SocialUi.Current().GetComponent<SocialHubChat>();
+		int lines = SharedDoc("chat")["lines"]?.AsArray().Count ?? 0;
+		chat.messageInput.value = "   ";
+		world.Tap(chat.sendButton);
+		world.Frames(10);
+		Assert.Equal("ERROR_MESSAGE_EMPTY", SocialUi.Message());
+		Assert.Equal(lines, SharedDoc("chat")["lines"]?.AsArray().Count ?? 0);
 		world.AssertNoExceptions();
 	}
 }
