@@ -47,7 +47,7 @@ public class InviteFriend : MonoBehaviour
 			// If several entries match the current player, the last one's Data is used.
 			for (int i = 0; i < GameManager.Instance.receivedFriendRequests.Count; i++)
 			{
-				if (GameManager.Instance.receivedFriendRequests[i].invite_from == GameManager.Instance.GetPlayerId())
+				if (GameManager.Instance.receivedFriendRequests[i].invite_from == this.playerId)
 				{
 					iD = GameManager.Instance.receivedFriendRequests[i].invite_id;
 				}

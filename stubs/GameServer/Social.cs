@@ -104,6 +104,9 @@ internal sealed partial class Server
             string to = J.Str(ask, "to");
             if (!store.PlayerExists(to) || to == me)
                 return Reply.Json(J.Obj(("error", "no such player")));
+            // Already friends (a request of the other one was just accepted): the friend.
+            if (FriendIds(me).Contains(to))
+                return Reply.Json(PlayerEntry(to));
             JsonObject request = J.Obj(
                 ("_id", Store.NewId()), ("from", me), ("to", to), ("message", J.Str(ask, "message")),
                 ("name", NameOf(me)), ("tribe", J.Str(store.Get(me, "profile"), "tribe")), ("state", "open"), ("created", J.IsoNow()));

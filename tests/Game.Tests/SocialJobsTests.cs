@@ -295,6 +295,25 @@ static class SocialUi
 		});
 	}
 
+	/// <summary>The friend request dialogs (to send one, to answer one) as their prefabs hold them.</summary>
+	public static void FriendRequestPrefabs()
+	{
+		foreach (string name in new[] { "FriendRequestSendDialog", "FriendRequestReadDialog" })
+		{
+			Prefab("GUI/Panels/" + name, go =>
+			{
+				go.AddComponent<UIPanel>();
+				FriendRequestDialog dialog = go.AddComponent<FriendRequestDialog>();
+				dialog.contentsObject = Child(go.transform, "Contents");
+				dialog.playerNameLabel = Label(dialog.contentsObject.transform, "Name");
+				dialog.messageInput = Add<UIInput>(dialog.contentsObject.transform, "Message");
+				dialog.messageInput.label = Label(dialog.messageInput.transform, "Label");
+				Button(dialog.contentsObject.transform, "OK", dialog, "OkClicked");
+				Button(dialog.contentsObject.transform, "Cancel", dialog, "CancelClicked");
+			});
+		}
+	}
+
 	/// <summary>The social hub as its prefab holds it: four tabs (friends, tribe, search, log), the tribe's profile and editor on the tribe tab, the search on the search tab.</summary>
 	public static void SocialHubPrefab()
 	{
@@ -327,6 +346,9 @@ static class SocialUi
 			social._createGang.gameObject.SetActive(false);
 			Button(social._gangProfile._noGangDescription.transform, "CreateTribe", social, "OpenCreateGang");
 			social._searchPanel = SearchPanel(group.Tabs[2].Button.Window.transform);
+			social._friendsPanel = Add<FriendsPanel>(group.Tabs[0].Button.Window.transform, "FriendsPanel");
+			social._friendsPanel._friendTable = Add<UITable>(social._friendsPanel.transform, "Friends");
+			social._friendsPanel._noFriendsLayer = Child(social._friendsPanel.transform, "NoFriends");
 		});
 	}
 }
@@ -389,6 +411,7 @@ public abstract class SocialTest : IDisposable
 		SocialUi.PlayerProfilePrefab();
 		SocialUi.MessagePrefab();
 		SocialUi.ChatWindowPrefab();
+		SocialUi.FriendRequestPrefabs();
 		lighthouse = GameManager.Instance.GetLighthouseLevel();
 		GameManager.Instance.SetLighthouseLevel(2);
 		lighthouseBuilding = Building.AllInstances.First(b => b.buildingType == eBuildingType.LIGHTHOUSE).Data;
@@ -791,6 +814,84 @@ public class ChatJobTests : SocialTest
 		world.Frames(10);
 		Assert.Equal("ERROR_MESSAGE_EMPTY", SocialUi.Message());
 		Assert.Equal(lines, SharedDoc("chat")["lines"]?.AsArray().Count ?? 0);
+		world.AssertNoExceptions();
+	}
+}
+
+[Collection("Game")]
+public class FriendsJobTests : SocialTest
+{
+	public FriendsJobTests(GameWorld world) : base(world)
+	{
+	}
+
+	/// <summary>The friends the server keeps for the player.</summary>
+	List<string> Friends()
+	{
+		return world.ServerDoc("friends").AsArray().Select(f => (string)f).ToList();
+	}
+
+	PlayerProfile OpenProfile(string playerId)
+	{
+		ShowPlayerProfile show = SocialUi.Add<ShowPlayerProfile>(SocialUi.Anchor().parent, "Name " + playerId);
+		show.playerId = playerId;
+		world.Tap(show.gameObject);
+		UnityEngine.Object.Destroy(show.gameObject);
+		return SocialUi.Current().GetComponent<PlayerProfile>();
+	}
+
+	[Fact]
+	public void AReceivedRequestIsAcceptedFromTheProfileTheFriendIsListedAndThenRemoved()
+	{
+		OtherPlayer asker = new OtherPlayer(world, "Asking Friend");
+		asker.Post("/friends/request/" + asker.Id, new JsonObject { ["to"] = world.PlayerId, ["message"] = "be my mate" });
+		// The game's poll brings the request in.
+		Until(() => GameManager.Instance.receivedFriendRequests.Any(r => r.invite_from == asker.Id), "the request arrives", 15);
+
+		PlayerProfile profile = OpenProfile(asker.Id);
+		Until(() => profile.inviteFriendScript.gameObject.activeInHierarchy, "the profile offers the friendship");
+		world.Tap(profile.inviteFriendScript.gameObject);
+		Until(() => Friends().Contains(asker.Id) && GameManager.Instance.has_player_info(asker.Id), "the two are friends");
+		Until(() => SocialUi.Message() == "FRIEND_YOU_ARE_FRIENDS_WITH", "the friendship is told");
+		Until(() => profile.removeFriendScript.gameObject.activeInHierarchy, "the profile offers to remove the friend");
+
+		// The hub's friends tab lists him.
+		world.Tap(profile.playerBackButton);
+		UIPanel hub = OpenHub();
+		world.Tap(hub.GetComponent<MenuWindow>()._tabGroup.Tabs[0].Button.gameObject);
+		FriendsPanel list = SocialHubMenu.Instance._friendsPanel;
+		Until(() => list._friendTable.GetComponentsInChildren<FriendItem>().Any(f => f.friendID == asker.Id), "the friends list shows the friend");
+		Assert.Equal("Asking Friend", list._friendTable.GetComponentsInChildren<FriendItem>().Single(f => f.friendID == asker.Id).PlayerName);
+
+		profile = OpenProfile(asker.Id);
+		Until(() => profile.removeFriendScript.gameObject.activeInHierarchy, "the profile offers to remove the friend");
+		world.Tap(profile.removeFriendScript.gameObject);
+		world.Tap(SocialUi.Dialog<OkCancelDialog>().transform.Find("OK").gameObject);
+		Until(() => !Friends().Contains(asker.Id) && !GameManager.Instance.has_player_info(asker.Id), "the friend is removed");
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void ARequestIsSentFromASearchRowAndTheRowShowsItPending()
+	{
+		string name = "Wanted " + Guid.NewGuid().ToString("N").Substring(0, 6);
+		OtherPlayer wanted = new OtherPlayer(world, name);
+		UIPanel hub = OpenHub();
+		world.Tap(hub.GetComponent<MenuWindow>()._tabGroup.Tabs[2].Button.gameObject);
+		SearchPanel search = SocialHubMenu.Instance._searchPanel;
+		world.Tap(search._playerButton);
+		search._searchNameInput.value = name;
+		world.Tap(search._searchButton);
+		Until(() => search._resultList.GetComponentsInChildren<SearchItem>().Any(r => r.GetComponent<TopListItem>().PlayerId == wanted.Id), "the player is found");
+		SearchItem row = search._resultList.GetComponentsInChildren<SearchItem>().Single(r => r.GetComponent<TopListItem>().PlayerId == wanted.Id);
+		world.Tap(row._friendButton);
+		FriendRequestDialog dialog = SocialUi.Dialog<FriendRequestDialog>();
+		Assert.NotNull(dialog);
+		Until(() => dialog.contentsObject.activeSelf, "the request dialog shows the player");
+		dialog.messageInput.value = "Sail with me";
+		world.Tap(dialog.contentsObject.transform.Find("OK").gameObject);
+		Until(() => wanted.Get("/friends/request/" + wanted.Id)["requests"].AsArray().Any(r => (string)r["from"] == world.PlayerId && (string)r["message"] == "Sail with me"), "the request reaches the player");
+		Assert.Equal(SearchItem.FriendStatus.PENDING, row.Status);
 		world.AssertNoExceptions();
 	}
 }
