@@ -804,6 +804,42 @@ public class ChatJobTests : SocialTest
 	}
 
 	[Fact]
+	public void TheGlobalChatIsReadAndWrittenAndAFriendIsMessagedPrivately()
+	{
+		OtherPlayer pen = new OtherPlayer(world, "Pen Pal");
+		string hello = "Hello world " + Guid.NewGuid().ToString("N").Substring(0, 6);
+		pen.Post("/chat/" + pen.Id, null, ("message", hello), ("name", "Pen Pal"));
+		world.Tap(SocialUi.PanelButton(PanelContainer.ContainerID.CHAT_WINDOW));
+		SocialHubChat chat = SocialUi.Current().GetComponent<SocialHubChat>();
+		Until(() => Lines(chat).Contains(("Pen Pal", hello)), "the world chat shows the line");
+		Assert.False(chat.filterButton.activeSelf);
+		chat.messageInput.value = "Ahoy world";
+		world.Tap(chat.sendButton);
+		Until(() => Lines(chat).LastOrDefault().Item2 == "Ahoy world", "the own line is shown last");
+		Assert.Equal(world.PlayerId, (string)SharedDoc("chat")["lines"].AsArray().Last()["sender_id"]);
+
+		// A friend's profile opens a private conversation.
+		pen.Post("/friends/request/" + pen.Id, new JsonObject { ["to"] = world.PlayerId });
+		pen.Post("/friends/request/accept/" + world.PlayerId, new JsonObject { ["from"] = pen.Id });
+		pen.Post("/send_message/" + pen.Id, null, ("message", "Psst"), ("receiver", world.PlayerId));
+		Until(() => GameManager.Instance.has_player_info(pen.Id), "the game knows the friend", 15);
+		ShowPlayerProfile show = SocialUi.Add<ShowPlayerProfile>(SocialUi.Anchor().parent, "PenPal");
+		show.playerId = pen.Id;
+		world.Tap(show.gameObject);
+		PlayerProfile profile = SocialUi.Current().GetComponent<PlayerProfile>();
+		Until(() => profile.MSGButton.activeInHierarchy, "the profile shows the message button");
+		world.Tap(profile.MSGButton);
+		chat = SocialUi.Current().GetComponent<SocialHubChat>();
+		Assert.NotNull(chat);
+		Until(() => Lines(chat).Contains(("Pen Pal", "Psst")), "the conversation shows the friend's message");
+		chat.messageInput.value = "Aye";
+		world.Tap(chat.sendButton);
+		Until(() => SharedDoc("private_messages")["lines"].AsArray().Any(l => (string)l["sender_id"] == world.PlayerId && (string)l["receiver"] == pen.Id && (string)l["message"] == "Aye"), "the answer reaches the friend");
+		Until(() => Lines(chat).LastOrDefault().Item2 == "Aye", "the answer is shown last");
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
 	public void AnEmptyLineIsRefusedAndNotSent()
 	{
 		world.Tap(SocialUi.PanelButton(PanelContainer.ContainerID.CHAT_WINDOW));
