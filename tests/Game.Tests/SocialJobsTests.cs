@@ -314,6 +314,27 @@ static class SocialUi
 		}
 	}
 
+	/// <summary>The gift dialog as its prefab holds it: gold, rum and skull buttons with their counts, a message and the send button.</summary>
+	public static void SendGiftPrefab()
+	{
+		Prefab("GUI/Panels/SendGiftDialog", go =>
+		{
+			go.AddComponent<UIPanel>();
+			SendGiftDialog gift = go.AddComponent<SendGiftDialog>();
+			gift.titleLabel = Label(go.transform, "Title");
+			gift.goldButton = Button(go.transform, "Gold").GetComponent<UIButton>();
+			gift.rumButton = Button(go.transform, "Rum").GetComponent<UIButton>();
+			gift.skullButton = Button(go.transform, "Skulls").GetComponent<UIButton>();
+			gift.goldLabel = Label(go.transform, "GoldCount");
+			gift.rumLabel = Label(go.transform, "RumCount");
+			gift.skullLabel = Label(go.transform, "SkullCount");
+			gift.messageInput = Add<UIInput>(go.transform, "Message");
+			gift.resetButton = Button(go.transform, "Reset").GetComponent<UIButton>();
+			gift.sendButton = Button(go.transform, "Send").GetComponent<UIButton>();
+			Label(gift.sendButton.transform, "Label");
+		});
+	}
+
 	/// <summary>The social hub as its prefab holds it: four tabs (friends, tribe, search, log), the tribe's profile and editor on the tribe tab, the search on the search tab.</summary>
 	public static void SocialHubPrefab()
 	{
@@ -412,6 +433,7 @@ public abstract class SocialTest : IDisposable
 		SocialUi.MessagePrefab();
 		SocialUi.ChatWindowPrefab();
 		SocialUi.FriendRequestPrefabs();
+		SocialUi.SendGiftPrefab();
 		lighthouse = GameManager.Instance.GetLighthouseLevel();
 		GameManager.Instance.SetLighthouseLevel(2);
 		lighthouseBuilding = Building.AllInstances.First(b => b.buildingType == eBuildingType.LIGHTHOUSE).Data;
@@ -928,6 +950,52 @@ public class FriendsJobTests : SocialTest
 		world.Tap(dialog.contentsObject.transform.Find("OK").gameObject);
 		Until(() => wanted.Get("/friends/request/" + wanted.Id)["requests"].AsArray().Any(r => (string)r["from"] == world.PlayerId && (string)r["message"] == "Sail with me"), "the request reaches the player");
 		Assert.Equal(SearchItem.FriendStatus.PENDING, row.Status);
+		world.AssertNoExceptions();
+	}
+}
+
+[Collection("Game")]
+public class GiftJobTests : SocialTest
+{
+	public GiftJobTests(GameWorld world) : base(world)
+	{
+	}
+
+	[Fact]
+	public void ATribeMateIsGivenGoldFromTheMemberListAndASecondGiftTheSameDayIsRefused()
+	{
+		OtherPlayer mate = new OtherPlayer(world, "Gifted Mate");
+		string tribeId = NewTribe(mate, world.PlayerId, "Gift Crew " + Guid.NewGuid().ToString("N").Substring(0, 6), true);
+		TribeAction(mate, tribeId, "fastjoin", mate.Id);
+		int mateGold = (int)mate.Get("/player/" + mate.Id)["gold"];
+		// The giver has gold in his stores, as collecting it would put it there.
+		GameManager.Instance.AddGold(300, false);
+		int gold = GameManager.Instance.LocalPlayerGoldAmount();
+		Assert.True(gold >= 100);
+
+		GangProfile gang = OpenHub().GetComponentInChildren<GangProfile>();
+		Until(() => gang.memberListTable.GetComponentsInChildren<TribeMemberPanel>().Any(m => m.PlayerId == mate.Id), "the mate is listed");
+		TribeMemberPanel row = gang.memberListTable.GetComponentsInChildren<TribeMemberPanel>().Single(m => m.PlayerId == mate.Id);
+		world.Tap(row._giftButton);
+		Until(() => SocialUi.Current() != null && SocialUi.Current().GetComponent<SendGiftDialog>() != null, "the gift dialog opens");
+		SendGiftDialog gift = SocialUi.Current().GetComponent<SendGiftDialog>();
+		Until(() => gift.titleLabel.text.Contains("Gifted Mate") || gift.titleLabel.text == "UI_LABEL_TO_X", "the dialog knows the mate");
+		world.Frames(5);
+		world.Tap(gift.goldButton.gameObject);
+		Assert.Equal("100", gift.goldLabel.text);
+		world.Tap(gift.sendButton.gameObject);
+		Assert.Equal("UI_CONFIRM", gift.sendButton.GetComponentInChildren<UILabel>().text);
+		world.Tap(gift.sendButton.gameObject);
+		Until(() => (int)mate.Get("/player/" + mate.Id)["gold"] == mateGold + 100, "the mate has the gold");
+		Until(() => GameManager.Instance.LocalPlayerGoldAmount() == gold - 100, "the gold is the giver's no more");
+		Assert.Equal("GIFT_SUCCESS", SocialUi.Message());
+
+		// One gift a day to a player.
+		world.Frames(10);
+		GUIManager.Instance.HideCurrentInGamePanelImmediate();
+		GUIManager.Instance.ShowSendGiftDialog(mate.Id);
+		Until(() => SocialUi.Message() == "TREASURE_CHEST_ONE_PER_DAY", "the second gift is refused");
+		Assert.Null(SocialUi.Anchor().GetComponentInChildren<SendGiftDialog>());
 		world.AssertNoExceptions();
 	}
 }
