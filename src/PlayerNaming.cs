@@ -31,6 +31,8 @@ public class PlayerNaming : MonoBehaviour
 	/// </summary>
 	private float			timeUntilAvailable = 0f;
 	private int				_tipIndexInNameField = 0;
+	// The store item a rename out of the tutorial is paid with, as the panel's prefab names it.
+	[SerializeField]
 	private string			_outOfTutorialVirtualItemKey;
 	#endregion
 

@@ -69,7 +69,8 @@ internal sealed partial class Server
 
     private JsonObject Profile(string pid) => J.ObjectOrNew(store.Get(pid, "profile"));
 
-    private string NameOf(string pid) => J.Str(store.Get(pid, "profile"), "name");
+    /// <summary>A player's name as shown; the client sends and saves names URL-escaped.</summary>
+    private string NameOf(string pid) => Unescape(J.Str(store.Get(pid, "profile"), "name"));
 
     private Reply PlayerPath(Request r)
     {
@@ -131,7 +132,7 @@ internal sealed partial class Server
     private Reply CheckName(Request r, bool set)
     {
         string? pid = Player(r, r.Arg(1));
-        string name = J.Str(r.Data, "name");
+        string name = Unescape(J.Str(r.Data, "name"));
         bool taken = store.Players().Any(other => other != pid && NameOf(other) == name);
         bool available = name.Length > 0 && !taken;
         if (available && set && pid != null)

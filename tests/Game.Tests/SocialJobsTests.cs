@@ -335,6 +335,25 @@ static class SocialUi
 		});
 	}
 
+	/// <summary>The naming panel as its prefab holds it: the name field, the OK button and the store item a rename is paid with.</summary>
+	public static void PlayerNamingPrefab()
+	{
+		Prefab("GUI/Tutorial/PlayerNaming", go =>
+		{
+			go.AddComponent<UIPanel>();
+			PlayerNaming naming = go.AddComponent<PlayerNaming>();
+			naming.nameLbl = Label(go.transform, "Name");
+			naming.InputScript = Add<UIInput>(go.transform, "Input");
+			naming.InputScript.label = naming.nameLbl;
+			naming._inTutorial = Child(go.transform, "InTutorial");
+			naming._outOfTutorial = Child(go.transform, "OutOfTutorial");
+			naming._outOfTutorialOkLabel = Label(naming._outOfTutorial.transform, "Price");
+			naming._alreadyInUse = Child(go.transform, "InUse");
+			Button(go.transform, "OK", naming, "OkClicked");
+			typeof(PlayerNaming).GetField("_outOfTutorialVirtualItemKey", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(naming, "player_rename");
+		});
+	}
+
 	/// <summary>The social hub as its prefab holds it: four tabs (friends, tribe, search, log), the tribe's profile and editor on the tribe tab, the search on the search tab.</summary>
 	public static void SocialHubPrefab()
 	{
@@ -434,6 +453,7 @@ public abstract class SocialTest : IDisposable
 		SocialUi.ChatWindowPrefab();
 		SocialUi.FriendRequestPrefabs();
 		SocialUi.SendGiftPrefab();
+		SocialUi.PlayerNamingPrefab();
 		lighthouse = GameManager.Instance.GetLighthouseLevel();
 		GameManager.Instance.SetLighthouseLevel(2);
 		lighthouseBuilding = Building.AllInstances.First(b => b.buildingType == eBuildingType.LIGHTHOUSE).Data;
@@ -997,5 +1017,39 @@ public class GiftJobTests : SocialTest
 		Until(() => SocialUi.Message() == "TREASURE_CHEST_ONE_PER_DAY", "the second gift is refused");
 		Assert.Null(SocialUi.Anchor().GetComponentInChildren<SendGiftDialog>());
 		world.AssertNoExceptions();
+	}
+}
+
+[Collection("Game")]
+public class PlayerNameJobTests : SocialTest
+{
+	public PlayerNameJobTests(GameWorld world) : base(world)
+	{
+	}
+
+	PlayerNaming OpenNaming()
+	{
+		UIPanel panel = GUIManager.Instance.ShowTutorialPlayerNaming();
+		Assert.NotNull(panel);
+		world.Frames(2);
+		return panel.GetComponent<PlayerNaming>();
+	}
+
+	[Fact]
+	public void ANameAnotherPlayerHasIsRefusedAndNothingIsPaid()
+	{
+		string taken = "Taken " + Guid.NewGuid().ToString("N").Substring(0, 6);
+		new OtherPlayer(world, taken);
+		int skulls = GameManager.Instance.GetSkullAmount();
+		string old = GameManager.Instance.GetPlayerName();
+		PlayerNaming naming = OpenNaming();
+		naming.InputScript.value = taken;
+		world.Tap(naming.transform.Find("OK").gameObject);
+		Until(() => naming._alreadyInUse.activeSelf, "the name is said to be in use");
+		Assert.Equal(old, GameManager.Instance.GetPlayerName());
+		Assert.Equal(old, System.Web.HttpUtility.UrlDecode((string)world.ServerDoc("profile")["name"] ?? ""));
+		Assert.Equal(skulls, GameManager.Instance.GetSkullAmount());
+		world.AssertNoExceptions();
+		UnityEngine.Object.Destroy(naming.gameObject);
 	}
 }
