@@ -1053,3 +1053,37 @@ public class PlayerNameJobTests : SocialTest
 		UnityEngine.Object.Destroy(naming.gameObject);
 	}
 }
+
+[Collection("Game")]
+public class BroadcastJobTests : SocialTest
+{
+	public BroadcastJobTests(GameWorld world) : base(world)
+	{
+		SocialUi.Prefab("GUI/Panels/MessagingSystem", go =>
+		{
+			go.AddComponent<UIPanel>();
+			go.AddComponent<BroadcastMessagesPanel>()._message = SocialUi.Label(go.transform, "Message");
+			SocialUi.Button(go.transform, "Close").AddComponent<CloseButton>();
+		});
+	}
+
+	[Fact]
+	public void TheServersBroadcastShowsOnceInItsDialogWithItsLineBreaks()
+	{
+		OtherPlayer admin = new OtherPlayer(world, null);
+		string text = "Storm ahead " + Guid.NewGuid().ToString("N").Substring(0, 6);
+		admin.Post("/create_message/" + admin.Id, null, ("message", text + "/nStay in port"));
+		GameManager.Instance.RequestMessages();
+		Until(() => SocialUi.Current() != null && SocialUi.Current().GetComponent<BroadcastMessagesPanel>() != null, "the broadcast dialog opens");
+		BroadcastMessagesPanel panel = SocialUi.Current().GetComponent<BroadcastMessagesPanel>();
+		Assert.Equal(text + "\nStay in port", panel._message.text);
+		world.Tap(panel.transform.Find("Close").gameObject);
+		Until(() => SocialUi.Current() == null, "the dialog closes");
+
+		// The same broadcast is not shown again.
+		GameManager.Instance.RequestMessages();
+		world.Frames(20);
+		Assert.Null(SocialUi.Current());
+		world.AssertNoExceptions();
+	}
+}
