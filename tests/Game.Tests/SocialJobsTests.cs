@@ -1087,3 +1087,40 @@ public class BroadcastJobTests : SocialTest
 		world.AssertNoExceptions();
 	}
 }
+
+[Collection("Game")]
+public class PollingJobTests : SocialTest
+{
+	public PollingJobTests(GameWorld world) : base(world)
+	{
+	}
+
+	[Fact]
+	public void ThePollsBringInFriendRequestsAndTheCountOfUnreadPrivateMessages()
+	{
+		OtherPlayer writer = new OtherPlayer(world, "Writer");
+		int told = 0;
+		Action tell = () => told++;
+		GameManager.onSocialInviteCountChanged += tell;
+		try
+		{
+			writer.Post("/friends/request/" + writer.Id, new JsonObject { ["to"] = world.PlayerId });
+			writer.Post("/send_message/" + writer.Id, null, ("message", "one"), ("receiver", world.PlayerId));
+			writer.Post("/send_message/" + writer.Id, null, ("message", "two"), ("receiver", world.PlayerId));
+			// Time passes: the game's polls run on their own.
+			Until(() => GameManager.Instance.receivedFriendRequests.Any(r => r.invite_from == writer.Id && r.friend_name == "Writer"), "the friend request comes in", 15);
+			Assert.True(told > 0);
+			Until(() => GameManager.Instance.GetChatMessageCountHandler().UnreadPlayerMessages >= 2, "two unread messages are counted", 15);
+
+			// Reading the conversation counts them as read.
+			GUIManager.Instance.ShowPlayerChat(writer.Id);
+			Until(() => SocialUi.Current() != null && SocialUi.Current().GetComponent<SocialHubChat>().messageTable.GetComponentsInChildren<TribeChatListItem>().Length == 2, "the conversation shows both");
+			Until(() => GameManager.Instance.GetChatMessageCountHandler().UnreadPlayerMessages == 0, "no unread message is counted", 15);
+		}
+		finally
+		{
+			GameManager.onSocialInviteCountChanged -= tell;
+		}
+		world.AssertNoExceptions();
+	}
+}
