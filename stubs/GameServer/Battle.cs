@@ -264,7 +264,7 @@ internal sealed partial class Server
     // ---------------------------------------------------------------- top lists
 
     /// <summary>
-    /// /players/&lt;id&gt; (form start, limit, getRank): {"toplist":[…], "playerrank", "playerlist":[players
+    /// /players/&lt;id&gt; and /top_player_list/&lt;id&gt; (form start, limit, getRank): {"toplist":[…], "playerrank", "playerlist":[players
     /// around the sender]}. Players are ranked by notoriety.
     /// </summary>
     private Reply TopList(Request r)

@@ -242,7 +242,8 @@ internal sealed partial class Server
             case "player_league_info": return League(r);
             case "random_league_target": return RandomLeagueTarget(r);
             case "collect_league_skulls": return CollectLeagueSkulls(r);
-            case "players": return TopList(r);
+            case "players":
+            case "top_player_list": return TopList(r);
             case "top_local_list": return TopLocalList(r);
             case "prev_players":
             case "next_players": return PlayersAround(r);

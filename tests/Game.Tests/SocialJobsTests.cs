@@ -1124,3 +1124,57 @@ public class PollingJobTests : SocialTest
 		world.AssertNoExceptions();
 	}
 }
+
+[Collection("Game")]
+public class TopListJobTests : SocialTest
+{
+	public TopListJobTests(GameWorld world) : base(world)
+	{
+		SocialUi.Prefab("GUI/Panels/Toplists", go =>
+		{
+			go.AddComponent<UIPanel>();
+			TopLists lists = go.AddComponent<TopLists>();
+			lists.list = SocialUi.Child(go.transform, "List");
+			lists.grid = SocialUi.Add<UITable>(lists.list.transform, "Rows");
+			lists.LocalButton = SocialUi.Button(go.transform, "Local");
+			lists.LocalLabel = SocialUi.Label(lists.LocalButton.transform, "Label");
+			lists.LocalTitleLabel = SocialUi.Label(go.transform, "LocalTitle");
+			lists.notAvailableLabel = SocialUi.Label(go.transform, "NotAvailable");
+			RestoreLastClosedTab restore = go.AddComponent<RestoreLastClosedTab>();
+			restore._panelID = PanelContainer.ContainerID.TOPLISTS;
+			SocialUi.Button(go.transform, "Close").AddComponent<CloseButton>();
+		});
+	}
+
+	[Fact]
+	public void TheTopListRanksThePlayersByNotorietyAndShowsThePlayersOwnRank()
+	{
+		OtherPlayer first = new OtherPlayer(world, "First Mate");
+		OtherPlayer second = new OtherPlayer(world, "Second Mate");
+		int top = 1000000 + new System.Random().Next(1000);
+		first.Post("/player/" + first.Id, new JsonObject { ["notoriety"] = top + 2, ["lighthouse_level"] = 2 });
+		second.Post("/player/" + second.Id, new JsonObject { ["notoriety"] = top + 1, ["lighthouse_level"] = 2 });
+		ShowTopFriends button = SocialUi.Add<ShowTopFriends>(SocialUi.Anchor().parent, "TopLists");
+		button.type = TopLists.TopListType.GLOBAL;
+		world.Tap(button.gameObject);
+		TopLists lists = SocialUi.Current().GetComponent<TopLists>();
+		Until(() => lists.grid.GetComponentsInChildren<TopListItem>().Length >= 2, "the list is shown");
+		List<TopListItem> rows = lists.grid.GetComponentsInChildren<TopListItem>().ToList();
+		Assert.Equal(first.Id, rows[0].PlayerId);
+		Assert.Equal("First Mate", rows[0].ClanNameLabel.text);
+		Assert.Equal("1", rows[0].ClanPositionLabel.text);
+		Assert.Equal(second.Id, rows[1].PlayerId);
+		Assert.Equal("2", rows[1].ClanPositionLabel.text);
+		// The player's own row is there with his rank.
+		TopListItem own = rows.FirstOrDefault(r => r.PlayerId == world.PlayerId);
+		Assert.NotNull(own);
+		Assert.True(int.Parse(own.ClanPositionLabel.text) > 2);
+
+		// A row opens the player's profile.
+		world.Tap(rows[1].gameObject);
+		PlayerProfile profile = SocialUi.Current().GetComponent<PlayerProfile>();
+		Assert.NotNull(profile);
+		Until(() => profile.playerText.text == "Second Mate", "the profile shows the player");
+		world.AssertNoExceptions();
+	}
+}
