@@ -344,7 +344,7 @@ public class ShowMyLeagueGroup : MonoBehaviour
 					NGUITools.SetActive(rowMyBrawl._upArrow.gameObject, true);
 					NGUITools.SetActive(rowMyBrawl._downArrow.gameObject, false);
 				}
-				else if (i > leaguePlayers.Count - brawlDemot)		// below the safe area
+				else if (i >= leaguePlayers.Count - brawlDemot)		// the last brawlDemot places
 				{
 					NGUITools.SetActive(rowMyBrawl._upArrow.gameObject, false);
 					NGUITools.SetActive(rowMyBrawl._downArrow.gameObject, true);

@@ -217,7 +217,11 @@ internal sealed partial class Server
 
     // ---------------------------------------------------------------- leagues
 
-    /// <summary>/my_league/&lt;id&gt;, /player_league_info/&lt;id&gt;: the player's brawl league fields and the players of that league.</summary>
+    /// <summary>
+    /// /my_league/&lt;id&gt;, /player_league_info/&lt;id&gt;: the player's brawl league fields and the
+    /// players of his group by brawl points, also as league_data, with league_info (promoted and
+    /// demoted places) and league_rewards; /my_league answers null while he is in no group.
+    /// </summary>
     private Reply League(Request r)
     {
         string? pid = Player(r, r.Arg(1));
@@ -225,14 +229,41 @@ internal sealed partial class Server
             return Reply.Empty();
         JsonObject p = Profile(pid);
         long league = J.Int(p, "brawl_lvl");
-        JsonArray players = J.Arr(Ranked().Where(id => J.Int(store.Get(id, "profile"), "brawl_lvl") == league).Select(id => (JsonNode?)PlayerEntry(id)));
+        long group = J.Int(p, "brawl_nr", -1);
+        // A player not yet in a league group has no group to show (the client joins one first).
+        if (r.Arg(0) == "my_league" && group < 0)
+            return new Reply("null");
+        JsonArray players = J.Arr(store.Players().Where(id => J.Int(store.Get(id, "profile"), "brawl_lvl") == league && J.Int(store.Get(id, "profile"), "brawl_nr", -1) == group)
+            .OrderByDescending(id => J.Int(store.Get(id, "profile"), "brawl_pts")).ThenBy(id => id, StringComparer.Ordinal)
+            .Select(id => { JsonObject e = PlayerEntry(id); e["brawl_pts"] = J.Int(store.Get(id, "profile"), "brawl_pts"); return (JsonNode?)e; }));
+        JsonArray rewards = J.Arr((data.Settings["league_reward_skulls"] as JsonArray ?? new JsonArray())
+            .Select((skulls, i) => (JsonNode?)J.Obj(("league_reward_position", i), ("league_reward_skulls", J.Clone(skulls)))));
         return Reply.Json(J.Obj(
             ("league_id", league),
             ("brawl_lvl", league),
-            ("brawl_nr", J.Int(p, "brawl_nr", -1)),
+            ("brawl_nr", group),
             ("brawl_pts", J.Int(p, "brawl_pts")),
             ("brawl_skull", J.Int(p, "brawl_skull")),
-            ("players", players)));
+            ("players", players),
+            ("league_data", J.Obj(("players", J.Clone(players)))),
+            ("league_info", J.Obj(("brawl_promo", J.Int(data.Settings, "league_promotions")), ("brawl_demot", J.Int(data.Settings, "league_demotions")))),
+            ("league_rewards", rewards)));
+    }
+
+    /// <summary>/join_league/&lt;id&gt;: the player joins the lowest league's first group; {"brawl_lvl","brawl_nr"}.</summary>
+    private Reply JoinLeague(Request r)
+    {
+        string? pid = Player(r, r.Arg(1));
+        if (pid == null)
+            return Reply.Empty();
+        JsonObject p = Profile(pid);
+        if (J.Int(p, "brawl_nr", -1) < 0)
+        {
+            p["brawl_lvl"] = 0;
+            p["brawl_nr"] = 0;
+            store.Put(pid, "profile", p);
+        }
+        return Reply.Json(J.Obj(("brawl_lvl", J.Int(p, "brawl_lvl")), ("brawl_nr", J.Int(p, "brawl_nr"))));
     }
 
     /// <summary>/random_league_target/&lt;league&gt;/&lt;tier&gt;: a player of that league other than the sender, as /target answers.</summary>

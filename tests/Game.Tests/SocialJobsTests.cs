@@ -1178,3 +1178,100 @@ public class TopListJobTests : SocialTest
 		world.AssertNoExceptions();
 	}
 }
+
+[Collection("Game")]
+public class LeagueJobTests : SocialTest
+{
+	public LeagueJobTests(GameWorld world) : base(world)
+	{
+		GameObject row = null;
+		SocialUi.Prefab("GUI/Buttons/LeaguePlayer", go =>
+		{
+			row = go;
+			LeaguePlayerDisplay display = go.AddComponent<LeaguePlayerDisplay>();
+			display._rankNumber = SocialUi.Label(go.transform, "Rank");
+			display._playerName = SocialUi.Label(go.transform, "Name");
+			display._brawlPoints = SocialUi.Label(go.transform, "Points");
+			display._upArrow = SocialUi.Add<UISprite>(go.transform, "Up");
+			display._downArrow = SocialUi.Add<UISprite>(go.transform, "Down");
+			display._background = SocialUi.Add<UISprite>(go.transform, "Background");
+			display._firstPlace = SocialUi.Add<UISprite>(go.transform, "First");
+			display._secondPlace = SocialUi.Add<UISprite>(go.transform, "Second");
+			display._thirdPlace = SocialUi.Add<UISprite>(go.transform, "Third");
+			display._fightPlayer = SocialUi.Add<LoadFriendStronghold>(go.transform, "Fight");
+			foreach (Transform part in go.transform)
+				part.gameObject.SetActive(part.name != "Up" && part.name != "Down" && part.name != "First" && part.name != "Second" && part.name != "Third");
+		});
+		SocialUi.Prefab("GUI/Panels/LeagueMenu", go =>
+		{
+			go.AddComponent<UIPanel>();
+			ShowLeaguePanel league = go.AddComponent<ShowLeaguePanel>();
+			league.tabs = SocialUi.Child(go.transform, "Tabs");
+			league.TabGroup = league.tabs.AddComponent<UITabGroup>();
+			league.brawlEndResult = SocialUi.Child(go.transform, "Result");
+			league.myBrawl = SocialUi.Child(go.transform, "MyBrawl");
+			league.divisions = SocialUi.Child(go.transform, "Divisions");
+			league.Tab1 = SocialUi.Add<UITab>(league.tabs.transform, "Tab1");
+			league.Tab2 = SocialUi.Add<UITab>(league.tabs.transform, "Tab2");
+			foreach (UITab tab in new[] { league.Tab1, league.Tab2 })
+			{
+				UIButton_Tab button = SocialUi.Add<UIButton_Tab>(tab.transform, "Buttons");
+				button.TabGroup = league.TabGroup;
+				button.Tab = tab;
+				tab.Button = button;
+				tab.TabGroup = league.TabGroup;
+				league.TabGroup.Tabs.Add(tab);
+			}
+			league.Tab1.Button.Window = league.divisions;
+			league.Tab2.Button.Window = league.myBrawl;
+			ShowMyLeagueGroup group = SocialUi.Add<ShowMyLeagueGroup>(league.myBrawl.transform, "Group");
+			group.header = SocialUi.Label(group.transform, "Header");
+			group._brawlName = SocialUi.Label(group.transform, "Division");
+			group._brawlTimer = SocialUi.Label(group.transform, "Timer");
+			group._scrollPanel = SocialUi.Child(group.transform, "Players");
+			group._leaguePlayerDisplayPrefab = row;
+			group._leftBrawlIcon = new UISprite[0];
+			group.rewardsButton = SocialUi.Button(group.transform, "Rewards", group, "RewardsButtonClick");
+		});
+		SocialUi.Prefab("GUI/Panels/LeagueRewardsDialog", go =>
+		{
+			go.AddComponent<UIPanel>();
+			LeagueSkullRewardsDialog dialog = go.AddComponent<LeagueSkullRewardsDialog>();
+			dialog.grid = SocialUi.Add<UIGrid>(go.transform, "Grid");
+			dialog.containers = Enumerable.Range(1, 4).Select(i =>
+			{
+				GameObject place = SocialUi.Child(dialog.grid.transform, "Place" + i);
+				return new LeagueSkullRewardsDialog.Container { gameObject = place, rank = SocialUi.Label(place.transform, "Rank"), skulls = SocialUi.Label(place.transform, "Skulls") };
+			}).ToArray();
+		});
+	}
+
+	[Fact]
+	public void APlayerJoinsALeagueGroupAndSeesItsRanksArrowsAndRewards()
+	{
+		OtherPlayer leader = new OtherPlayer(world, "League Leader");
+		OtherPlayer runner = new OtherPlayer(world, "Runner Up");
+		leader.Post("/player/" + leader.Id, new JsonObject { ["brawl_lvl"] = 0, ["brawl_nr"] = 0, ["brawl_pts"] = 300 });
+		runner.Post("/player/" + runner.Id, new JsonObject { ["brawl_lvl"] = 0, ["brawl_nr"] = 0, ["brawl_pts"] = 100 });
+		UIPanel panel = GUIManager.Instance.ShowInGamePanel(PanelContainer.ContainerID.LEAGUE_MENU);
+		Assert.NotNull(panel);
+		ShowMyLeagueGroup group = panel.GetComponentInChildren<ShowMyLeagueGroup>(true);
+		Until(() => group._scrollPanel.GetComponentsInChildren<LeaguePlayerDisplay>().Count(d => d._rankNumber.text != "") == 3, "the group shows its three players");
+		Assert.Equal(0, (int)world.ServerDoc("profile")["brawl_nr"]);
+		List<LeaguePlayerDisplay> rows = group._scrollPanel.GetComponentsInChildren<LeaguePlayerDisplay>().ToList();
+		Assert.Equal(new[] { "League Leader", "Runner Up" }, rows.Take(2).Select(r => r._playerName.text));
+		Assert.Equal(new[] { "1", "2", "3" }, rows.Select(r => r._rankNumber.text));
+		Assert.Equal("300", rows[0]._brawlPoints.text);
+		Assert.Equal("lists_bg_stripe_me", rows[2]._background.spriteName);
+		// The first place goes up a division, the last goes down, the middle stays.
+		Assert.True(rows[0]._upArrow.gameObject.activeSelf && !rows[0]._downArrow.gameObject.activeSelf);
+		Assert.True(!rows[1]._upArrow.gameObject.activeSelf && !rows[1]._downArrow.gameObject.activeSelf);
+		Assert.True(!rows[2]._upArrow.gameObject.activeSelf && rows[2]._downArrow.gameObject.activeSelf);
+
+		world.Tap(group.rewardsButton);
+		LeagueSkullRewardsDialog rewards = SocialUi.Dialog<LeagueSkullRewardsDialog>();
+		Assert.NotNull(rewards);
+		Assert.Equal(new[] { "+50", "+30", "+20", "+5" }, rewards.containers.Select(c => c.skulls.text));
+		world.AssertNoExceptions();
+	}
+}
