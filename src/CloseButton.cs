@@ -13,11 +13,29 @@ public class CloseButton : MonoBehaviour
 		{
 			return;
 		}
-		if (GUIManager.Instance.previousPanel != PanelContainer.ContainerID.NONE)
+		if (GUIManager.Instance.previousPanel != PanelContainer.ContainerID.NONE && OpenedFromAnother(GUIManager.Instance.CurrentInGamePanelID))
 		{
 			GUIManager.Instance.RestorePreviousPanel(true);
 			return;
 		}
 		GUIManager.Instance.HideCurrentInGamePanel();
+	}
+
+	/// <summary>
+	/// The panels that GUIManager opens over another one, keeping it as previousPanel.
+	/// </summary>
+	private static bool OpenedFromAnother(PanelContainer.ContainerID id)
+	{
+		switch (id)
+		{
+		case PanelContainer.ContainerID.PLAYERPROFILE:
+		case PanelContainer.ContainerID.GANGPROFILE:
+		case PanelContainer.ContainerID.SEND_GIFT:
+		case PanelContainer.ContainerID.RECEIVE_GIFT:
+		case PanelContainer.ContainerID.DONATE_CONSUMABLE:
+		case PanelContainer.ContainerID.FACEBOOKLOGIN:
+			return true;
+		}
+		return false;
 	}
 }

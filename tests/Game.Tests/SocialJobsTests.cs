@@ -532,6 +532,7 @@ public abstract class SocialTest : IDisposable
 		foreach (UIPanel left in SocialUi.Anchor().GetComponentsInChildren<UIPanel>())
 			UnityEngine.Object.Destroy(left.gameObject);
 		GUIManager.Instance.dialogOpen = false;
+		GUIManager.Instance.previousPanel = PanelContainer.ContainerID.NONE;
 		GameManager.Instance.SetLighthouseLevel(lighthouse);
 		world.Frames(2);
 	}
