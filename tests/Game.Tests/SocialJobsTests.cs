@@ -1276,3 +1276,56 @@ public class LeagueJobTests : SocialTest
 		world.AssertNoExceptions();
 	}
 }
+
+[Collection("Game")]
+public class FacebookJobTests : SocialTest
+{
+	public FacebookJobTests(GameWorld world) : base(world)
+	{
+		// The settings window as its prefab holds it: three tabs, the settings screen (with its
+		// Facebook login button) on the second.
+		SocialUi.Prefab("GUI/Panels/SettingsWindow", go =>
+		{
+			go.AddComponent<UIPanel>();
+			TabbedPanel tabbed = go.AddComponent<TabbedPanel>();
+			tabbed.tab1prefab = tabbed.tab2prefab = tabbed.tab3prefab = string.Empty;
+			tabbed.TabGroup = SocialUi.Add<UITabGroup>(go.transform, "Tabs");
+			tabbed.Tab1 = SocialUi.Add<UITab>(tabbed.TabGroup.transform, "Tab1");
+			tabbed.Tab2 = SocialUi.Add<UITab>(tabbed.TabGroup.transform, "Tab2");
+			tabbed.Tab3 = SocialUi.Add<UITab>(tabbed.TabGroup.transform, "Tab3");
+			SettingsScreen settings = SocialUi.Add<SettingsScreen>(tabbed.Tab2.transform, "Settings");
+			settings.facebookLoginButton = SocialUi.Button(settings.transform, "FacebookLogin");
+			settings.facebookLoginButton.SetActive(false);
+			SocialUi.Button(go.transform, "Close").AddComponent<CloseButton>();
+		});
+	}
+
+	[Fact]
+	public void TheFacebookConnectButtonShowsTheLoginAndASharePostsNothingWhileLoggedOut()
+	{
+		GameObject button = SocialUi.Child(SocialUi.Anchor().parent, "ConnectFacebook");
+		button.SetActive(false);
+		ConnectToFacebookButton connect = button.AddComponent<ConnectToFacebookButton>();
+		connect._label = SocialUi.Label(connect.transform, "Label");
+		button.SetActive(true);
+		Assert.Equal("UI_DISCONNECTED", connect._label.text);
+		world.Tap(connect.gameObject);
+		Assert.Equal(PanelContainer.ContainerID.SETTINGS, GUIManager.Instance.CurrentInGamePanelID);
+		SettingsScreen settings = SocialUi.Current().GetComponentInChildren<SettingsScreen>(true);
+		Assert.NotNull(settings);
+		Assert.True(settings.facebookLoginButton.activeSelf);
+
+		// A share goes to Facebook, which answers that nobody is logged in: nothing is shared.
+		FacebookButton share = SocialUi.Add<FacebookButton>(SocialUi.Anchor().parent, "Share");
+		share.ClickFunctionality = FacebookButton.ButtonTypes.ShareDialog;
+		world.Frames(1);
+		int events = world.Log.Count;
+		world.Tap(share.gameObject);
+		world.Frames(5);
+		List<string> said = world.Log.Skip(events).ToList();
+		Assert.Contains(said, l => l.Contains("[Facebook] share dialog"));
+		Assert.DoesNotContain(said, l => l.Contains("SHARE_DONE"));
+		Assert.True(string.IsNullOrEmpty(GameManager.Instance.LocalPlayerData.GetLinkedAccountId()));
+		world.AssertNoExceptions();
+	}
+}
