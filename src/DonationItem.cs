@@ -201,10 +201,10 @@ public class DonationItem : MonoBehaviour
         switch (type)
         {
             case InGameCurrency.GOLD:
-                GameManager.Instance.AddGold(neededAmount, false);
+                GameManager.Instance.RemoveGold(neededAmount);
                 break;
             case InGameCurrency.RUM:
-                GameManager.Instance.AddRum(neededAmount, false);
+                GameManager.Instance.RemoveRum(neededAmount);
                 break;
             case InGameCurrency.SKULLS:
                 var playerData = GameManager.Instance;

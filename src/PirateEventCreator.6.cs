@@ -13,7 +13,7 @@ public partial class PirateEventCreator : MonoBehaviour
 		AddMissionLevel(eventArgs);
 		AddMadAlchemistInformation(eventArgs);
 		AddUpgradeLevelData(eventArgs);
-		eventArgs.Add("Mad Alchemist Level", BuildingManager.Instance.GetBuildingLevel(eBuildingType.MAD_ALCHEMIST));
+		AddEventValue(eventArgs, "Mad Alchemist Level", BuildingManager.Instance.GetBuildingLevel(eBuildingType.MAD_ALCHEMIST));
 		AddGangJoinedGameAnalytics(eventArgs);
 		AddGangJoinedGameAnalytics(eventArgs);
 		eventArgs.Add("Consumables Donated", GameManager.Instance.LocalPlayerData.ConsumablesDonated);

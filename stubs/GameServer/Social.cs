@@ -634,7 +634,7 @@ internal sealed partial class Server
     /// <summary>
     /// /gang_consumable/request/&lt;id&gt; {tribe}: a request for consumables; /all/&lt;tribe&gt;: the
     /// tribe's requests; /id/&lt;id&gt;: one; /donate/&lt;id&gt; {sender, type}: a donation;
-    /// /can_donate/&lt;id&gt;: true while the request has room.
+    /// /can_donate/&lt;id&gt;: true while the request has room. "sent": when it was asked for (seconds since 1970).
     /// </summary>
     private Reply GangConsumable(Request r)
     {
@@ -651,7 +651,8 @@ internal sealed partial class Server
                     return Reply.Json(J.Obj(("error", "no player")));
                 JsonObject request = J.Obj(
                     ("_id", Store.NewId()), ("requester", pid), ("tribe", J.Str(r.Data, "tribe", J.Str(store.Get(pid, "profile"), "tribe"))),
-                    ("created", J.IsoNow()), ("donations", new JsonArray()), ("sent", 0));
+                    ("created", J.IsoNow()), ("donations", new JsonArray()),
+                    ("sent", DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString(CultureInfo.InvariantCulture)));
                 requests.Add(request);
                 store.PutShared("gang_consumables", shared);
                 // The request also shows in the tribe chat as a donation line.
@@ -669,16 +670,15 @@ internal sealed partial class Server
             case "can_donate":
             {
                 JsonNode? q = Find(r.Arg(2));
-                bool can = q != null && J.Int(q, "sent") < max && J.Str(q, "requester") != Me(r);
+                bool can = q != null && J.ArrayField((JsonObject)q, "donations").Count < max && J.Str(q, "requester") != Me(r);
                 return new Reply(can ? "true" : "false");
             }
             case "donate":
             {
                 JsonNode? q = Find(r.Arg(2));
-                if (q == null || J.Int(q, "sent") >= max)
+                if (q == null || J.ArrayField((JsonObject)q, "donations").Count >= max)
                     return Reply.Json(J.Obj(("error", "request full")));
                 J.ArrayField((JsonObject)q, "donations").Add(J.Clone(r.Data));
-                q["sent"] = J.Int(q, "sent") + 1;
                 string requester = J.Str(q, "requester");
                 string type = J.Str(r.Data, "type");
                 if (store.PlayerExists(requester) && type.Length > 0)

@@ -281,6 +281,18 @@ static class SocialUi
 			item.DemoteButton = Button(item.TribeOptions.transform, "Demote");
 			item.KickButton = Button(item.TribeOptions.transform, "Kick");
 		});
+		GameObject request = null;
+		Prefab("GUI/Buttons/ChatDonationLine", go =>
+		{
+			request = go;
+			Label(go.transform, "Message");
+			Label(go.transform, "Name");
+			Label(go.transform, "Timestamp");
+			TribeChatDonation donation = Add<TribeChatDonation>(go.transform, "Donation");
+			donation.DonateButton = Button(donation.transform, "Donate");
+			donation.DonatedLabel = Label(donation.transform, "Donated");
+			donation.RankLabel = Label(donation.transform, "Rank");
+		});
 		Prefab("GUI/Panels/ChatWindow", go =>
 		{
 			go.AddComponent<UIPanel>();
@@ -292,6 +304,7 @@ static class SocialUi
 			chat.filterButton = Button(go.transform, "Filter");
 			chat.messageTable = Add<UITable>(go.transform, "Lines");
 			chat.messagePrefab = line;
+			chat.donationPrefab = request;
 		});
 	}
 
@@ -1326,6 +1339,57 @@ public class FacebookJobTests : SocialTest
 		Assert.Contains(said, l => l.Contains("[Facebook] share dialog"));
 		Assert.DoesNotContain(said, l => l.Contains("SHARE_DONE"));
 		Assert.True(string.IsNullOrEmpty(GameManager.Instance.LocalPlayerData.GetLinkedAccountId()));
+		world.AssertNoExceptions();
+	}
+}
+
+[Collection("Game")]
+public class DonationJobTests : SocialTest
+{
+	public DonationJobTests(GameWorld world) : base(world)
+	{
+		SocialUi.Prefab("GUI/Panels/DonateConsumablesDialog", go =>
+		{
+			go.AddComponent<UIPanel>();
+			DonateConsumable donate = go.AddComponent<DonateConsumable>();
+			donate.GrogItem = SocialUi.Add<DonationItem>(go.transform, "Grog");
+			donate.GrogItem.price = SocialUi.Label(donate.GrogItem.transform, "Price");
+			donate.GrogItem.SendButton = SocialUi.Button(donate.GrogItem.transform, "Send");
+		});
+	}
+
+	[Fact]
+	public void AMateDonatesToARequestInTheTribeChatPaysForItAndTheRequesterGetsTheConsumable()
+	{
+		OtherPlayer asker = new OtherPlayer(world, "Asking Mate");
+		string tribeId = NewTribe(asker, world.PlayerId, "Donor Crew " + Guid.NewGuid().ToString("N").Substring(0, 6), true);
+		TribeAction(asker, tribeId, "fastjoin", asker.Id);
+		string requestId = (string)asker.Post("/gang_consumable/request/" + asker.Id, new JsonObject { ["tribe"] = tribeId })["_id"];
+		GameManager.Instance.AddGold(5000, false);
+		GameManager.Instance.AddRum(5000, false);
+		GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() + 100);
+
+		world.Tap(SocialUi.PanelButton(PanelContainer.ContainerID.CHAT_WINDOW));
+		SocialHubChat chat = SocialUi.Current().GetComponent<SocialHubChat>();
+		Until(() => chat.messageTable.GetComponentsInChildren<TribeChatDonation>().Any(d => d.DonateButton.activeSelf), "the request shows with its donate button");
+		TribeChatDonation line = chat.messageTable.GetComponentsInChildren<TribeChatDonation>().First(d => d.DonateButton.activeSelf);
+		Assert.Equal("Asking Mate", line.transform.parent.Find("Name").GetComponent<UILabel>().text);
+		world.Tap(line.DonateButton);
+		Until(() => SocialUi.Current() != null && SocialUi.Current().GetComponent<DonateConsumable>() != null, "the donation dialog opens");
+		DonationItem grog = SocialUi.Current().GetComponent<DonateConsumable>().GrogItem;
+		int price = UnitManager.Instance.GetUnitConsumablePrice(PowerupType.GangBottleOfGrog);
+		InGameCurrency currency = UnitManager.GetConsumableCurrency(PowerupType.GangBottleOfGrog);
+		Func<int> have = () => currency == InGameCurrency.GOLD ? GameManager.Instance.LocalPlayerGoldAmount()
+			: currency == InGameCurrency.RUM ? GameManager.Instance.LocalPlayerRumAmount() : GameManager.Instance.GetSkullAmount();
+		int before = have();
+		Assert.Equal(price.ToString(), grog.price.text);
+		world.Tap(grog.SendButton);
+		Until(() => SocialUi.Message() == "DONATE_SUCCESS", "the donation is made");
+		Assert.Equal(before - price, have());
+		JsonNode requestOnServer = SharedDoc("gang_consumables")["requests"].AsArray().Single(q => (string)q["_id"] == requestId);
+		Assert.Equal(world.PlayerId, (string)requestOnServer["donations"][0]["sender"]);
+		JsonNode powerups = asker.Get("/powerups/" + asker.Id);
+		Assert.Contains("GANGBOTTLEOFGROG", powerups.ToJsonString().ToUpperInvariant());
 		world.AssertNoExceptions();
 	}
 }
