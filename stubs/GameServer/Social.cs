@@ -104,6 +104,9 @@ internal sealed partial class Server
             string to = J.Str(ask, "to");
             if (!store.PlayerExists(to) || to == me)
                 return Reply.Json(J.Obj(("error", "no such player")));
+            // Already friends (a request of the other one was just accepted): the friend.
+            if (FriendIds(me).Contains(to))
+                return Reply.Json(PlayerEntry(to));
             JsonObject request = J.Obj(
                 ("_id", Store.NewId()), ("from", me), ("to", to), ("message", J.Str(ask, "message")),
                 ("name", NameOf(me)), ("tribe", J.Str(store.Get(me, "profile"), "tribe")), ("state", "open"), ("created", J.IsoNow()));
@@ -203,9 +206,10 @@ internal sealed partial class Server
 
     // ---------------------------------------------------------------- chat and messages
 
+    /// <summary>A chat line; "created" in seconds since 1970 (as text), as the chat reads it.</summary>
     private JsonObject ChatLine(string sender, string message) => J.Obj(
         ("_id", Store.NewId()),
-        ("created", J.IsoNow()),
+        ("created", DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString(CultureInfo.InvariantCulture)),
         ("sender_id", sender),
         ("sender_name", NameOf(sender)),
         ("message", message),
@@ -368,16 +372,23 @@ internal sealed partial class Server
         }
         view["members"] = members;
         view["notoriety"] = notoriety;
+        // The applicants as players, their id as "id".
+        view["applications"] = J.Arr((tribe["applications"] as JsonArray ?? new JsonArray())
+            .Select(a => a?.ToString() ?? string.Empty).Where(store.PlayerExists)
+            .Select(a => { JsonObject entry = PlayerEntry(a); entry["id"] = a; return (JsonNode?)entry; }));
         return view;
     }
 
     private void SetTribe(string pid, string tribe) => SetProfileField(pid, "tribe", tribe);
 
     /// <summary>
-    /// GET /tribes: {"tribes","results"} all tribes; ?search= by name. POST /tribes {name, …}
+    /// GET /tribes: {"tribes","results"} all tribes; ?search= by name (base64), &amp;open=true only
+    /// those anyone may join at once. POST /tribes {name, …}
     /// (form id): a new tribe led by that player, answered {"tribe"}. GET /tribes/&lt;id&gt;: the
-    /// tribe. POST /tribes/&lt;id&gt; {action, playerid …}: requestjoin, acceptjoin, rejectjoin,
-    /// leave, kick, updateinfo. /tribes/&lt;id&gt;/invite {playerid}; /tribes/&lt;id&gt;/requests: applications.
+    /// tribe. POST /tribes/&lt;id&gt; {action, playerid …}: requestjoin, fastjoin, acceptjoin,
+    /// rejectjoin, leave, kick, promote (promoter), demote (demoter), updateinfo; answered with the
+    /// tribe and its id as "tribe". /tribes/&lt;id&gt;/invite (form playerid); /tribes/&lt;player&gt;/requests:
+    /// the tribes the player applied to or was invited by. A tribe's applicants come as players.
     /// </summary>
     private Reply Tribes(Request r)
     {
@@ -404,31 +415,30 @@ internal sealed partial class Server
                 SetTribe(founder, id);
                 return Reply.Json(J.Obj(("tribe", id)));
             }
-            string search = r.Field("search") ?? string.Empty;
+            string search = FromBase64(r.Field("search") ?? string.Empty);
+            bool open = r.Field("open") == "true";
             JsonArray list = J.Arr(tribes
                 .Where(t => search.Length == 0 || J.Str(t.Value, "name").Contains(search, StringComparison.OrdinalIgnoreCase))
+                .Where(t => !open || J.Bool(t.Value, "fast_join"))
                 .Select(t => (JsonNode?)TribeView((JsonObject)t.Value!)));
             return Reply.Json(J.Obj(("tribes", list), ("results", J.Clone(list))));
         }
 
         string tribeId = r.Arg(1);
+        // /tribes/<playerId>/requests: the tribes the player applied to or was invited by.
+        if (r.Arg(2) == "requests" && store.PlayerExists(tribeId))
+            return Reply.Json(J.Arr(tribes.Select(t => (JsonObject)t.Value!)
+                .Where(t => J.ArrayField(t, "applications").Concat(J.ArrayField(t, "invitations")).Any(a => a?.ToString() == tribeId))
+                .Select(t => (JsonNode?)TribeView(t))));
         JsonObject? tribe = Tribe(tribes, tribeId);
         if (tribe == null)
-        {
-            // /tribes/<playerId>/requests: the applications to the player's tribe.
-            if (r.Arg(2) == "requests" && store.PlayerExists(tribeId))
-                tribe = Tribe(tribes, J.Str(store.Get(tribeId, "profile"), "tribe"));
-            if (tribe == null)
-                return Reply.Json(J.Obj(("error", "no such tribe")));
-        }
+            return Reply.Json(J.Obj(("error", "no such tribe")));
         JsonArray members = J.ArrayField(tribe, "members");
         JsonArray applications = J.ArrayField(tribe, "applications");
         JsonArray invitations = J.ArrayField(tribe, "invitations");
-        if (r.Arg(2) == "requests")
-            return Reply.Json(J.Obj(("applications", J.Arr(applications.Select(a => (JsonNode?)(store.PlayerExists(a?.ToString()) ? PlayerEntry(a!.ToString()) : null)).Where(a => a != null)))));
 
         JsonNode? posted = r.Data;
-        string player = J.Str(posted, "playerid");
+        string player = J.Str(posted, "playerid", r.Field("playerid") ?? string.Empty);
         if (r.Arg(2) == "invite")
         {
             if (store.PlayerExists(player) && !invitations.Any(i => i?.ToString() == player))
@@ -441,6 +451,7 @@ internal sealed partial class Server
             switch (J.Str(action, "action"))
             {
                 case "requestjoin":
+                case "fastjoin":
                     if (!store.PlayerExists(player))
                         break;
                     if (J.Bool(tribe, "fast_join") || invitations.Any(i => i?.ToString() == player))
@@ -462,6 +473,10 @@ internal sealed partial class Server
                     if (J.Str(store.Get(player, "profile"), "tribe") == tribeId)
                         SetTribe(player, string.Empty);
                     break;
+                case "promote":
+                case "demote":
+                    ChangeRole(tribe, player, J.Str(action, action["promoter"] != null ? "promoter" : "demoter"), J.Str(action, "action") == "promote" ? 1 : -1);
+                    break;
                 case "updateinfo":
                     foreach (var field in action.Where(f => f.Key is not ("action" or "playerid" or "members" or "applications" or "invitations" or "_id" or "leader")))
                         tribe[field.Key] = J.Clone(field.Value);
@@ -470,9 +485,39 @@ internal sealed partial class Server
             if (members.Count == 0)
                 tribes.Remove(tribeId);
             store.PutShared("tribes", tribes);
-            return Reply.Json(tribes.ContainsKey(tribeId) ? TribeView(tribe) : J.Obj(("tribe", string.Empty)));
+            if (!tribes.ContainsKey(tribeId))
+                return Reply.Json(J.Obj(("tribe", string.Empty)));
+            JsonObject answer = TribeView(tribe);
+            answer["tribe"] = tribeId;
+            return Reply.Json(answer);
         }
         return Reply.Json(TribeView(tribe));
+    }
+
+    private static readonly string[] Roles = { "MEMBER", "VETERAN", "OFFICER", "LEADER" };
+
+    /// <summary>
+    /// A member one rank up (step 1) or down (-1), by a member of a higher rank. A member made
+    /// leader takes over the tribe and the old leader becomes an officer.
+    /// </summary>
+    private void ChangeRole(JsonObject tribe, string player, string by, int step)
+    {
+        JsonArray members = J.ArrayField(tribe, "members");
+        int target = IndexOf(members, "id", player);
+        int actor = IndexOf(members, "id", by);
+        if (target < 0 || actor < 0)
+            return;
+        int rank = Array.IndexOf(Roles, J.Str(members[target], "role", "MEMBER"));
+        int actorRank = Array.IndexOf(Roles, J.Str(members[actor], "role", "MEMBER"));
+        int next = rank + step;
+        if (next < 0 || next >= Roles.Length || rank >= actorRank || next > actorRank)
+            return;
+        members[target]!["role"] = Roles[next];
+        if (Roles[next] == "LEADER")
+        {
+            members[actor]!["role"] = "OFFICER";
+            tribe["leader"] = player;
+        }
     }
 
     private static void RemoveValue(JsonArray list, string value)
@@ -521,14 +566,24 @@ internal sealed partial class Server
         return Reply.Json(J.Obj(("results", results)));
     }
 
-    /// <summary>/player/&lt;id&gt;/invitation: {"results":[tribes that invited the player]}.</summary>
+    /// <summary>
+    /// GET /player/&lt;id&gt;/invitation: {"invitations":[ids of the tribes that invited the player]};
+    /// POST (form tribeid): that tribe's invitation is declined.
+    /// </summary>
     private Reply TribeInvitations(Request r)
     {
         string id = r.Arg(1);
-        JsonArray results = J.Arr(TribesDoc()
+        JsonObject tribes = TribesDoc();
+        string? declined = r.Field("tribeid");
+        if (declined != null && Tribe(tribes, declined) is JsonObject tribe)
+        {
+            RemoveValue(J.ArrayField(tribe, "invitations"), id);
+            store.PutShared("tribes", tribes);
+        }
+        JsonArray invitations = J.Arr(tribes
             .Where(t => (t.Value?["invitations"] as JsonArray ?? new JsonArray()).Any(i => i?.ToString() == id))
-            .Select(t => (JsonNode?)TribeView((JsonObject)t.Value!)));
-        return Reply.Json(J.Obj(("results", results)));
+            .Select(t => (JsonNode?)t.Key));
+        return Reply.Json(J.Obj(("invitations", invitations)));
     }
 
     /// <summary>/is_invited/&lt;tribe&gt;/&lt;player&gt;: {"invited"}.</summary>
@@ -539,10 +594,23 @@ internal sealed partial class Server
         return Reply.Json(J.Obj(("invited", invited)));
     }
 
-    /// <summary>/player_search/&lt;id&gt; {name}: {"players":[players whose name holds the text]}.</summary>
+    /// <summary>The text the client sends base64-encoded (the search panel's names).</summary>
+    private static string FromBase64(string text)
+    {
+        try
+        {
+            return System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(text));
+        }
+        catch (FormatException)
+        {
+            return text;
+        }
+    }
+
+    /// <summary>/player_search/&lt;id&gt; (form name, base64): {"players":[players whose name holds the text]}.</summary>
     private Reply PlayerSearch(Request r)
     {
-        string text = J.Str(r.Data, "name", r.Field("name") ?? r.Field("search") ?? string.Empty);
+        string text = FromBase64(r.Field("name") ?? string.Empty);
         JsonArray players = J.Arr(store.Players()
             .Where(id => text.Length > 0 && NameOf(id).Contains(text, StringComparison.OrdinalIgnoreCase))
             .Take(50)
@@ -566,7 +634,7 @@ internal sealed partial class Server
     /// <summary>
     /// /gang_consumable/request/&lt;id&gt; {tribe}: a request for consumables; /all/&lt;tribe&gt;: the
     /// tribe's requests; /id/&lt;id&gt;: one; /donate/&lt;id&gt; {sender, type}: a donation;
-    /// /can_donate/&lt;id&gt;: true while the request has room.
+    /// /can_donate/&lt;id&gt;: true while the request has room. "sent": when it was asked for (seconds since 1970).
     /// </summary>
     private Reply GangConsumable(Request r)
     {
@@ -583,7 +651,8 @@ internal sealed partial class Server
                     return Reply.Json(J.Obj(("error", "no player")));
                 JsonObject request = J.Obj(
                     ("_id", Store.NewId()), ("requester", pid), ("tribe", J.Str(r.Data, "tribe", J.Str(store.Get(pid, "profile"), "tribe"))),
-                    ("created", J.IsoNow()), ("donations", new JsonArray()), ("sent", 0));
+                    ("created", J.IsoNow()), ("donations", new JsonArray()),
+                    ("sent", DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString(CultureInfo.InvariantCulture)));
                 requests.Add(request);
                 store.PutShared("gang_consumables", shared);
                 // The request also shows in the tribe chat as a donation line.
@@ -601,16 +670,15 @@ internal sealed partial class Server
             case "can_donate":
             {
                 JsonNode? q = Find(r.Arg(2));
-                bool can = q != null && J.Int(q, "sent") < max && J.Str(q, "requester") != Me(r);
+                bool can = q != null && J.ArrayField((JsonObject)q, "donations").Count < max && J.Str(q, "requester") != Me(r);
                 return new Reply(can ? "true" : "false");
             }
             case "donate":
             {
                 JsonNode? q = Find(r.Arg(2));
-                if (q == null || J.Int(q, "sent") >= max)
+                if (q == null || J.ArrayField((JsonObject)q, "donations").Count >= max)
                     return Reply.Json(J.Obj(("error", "request full")));
                 J.ArrayField((JsonObject)q, "donations").Add(J.Clone(r.Data));
-                q["sent"] = J.Int(q, "sent") + 1;
                 string requester = J.Str(q, "requester");
                 string type = J.Str(r.Data, "type");
                 if (store.PlayerExists(requester) && type.Length > 0)
