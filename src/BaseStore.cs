@@ -80,9 +80,9 @@ public class BaseStore : MonoBehaviour
 
 	internal void releaseProductDetailsRequest()
 	{
-		if(GUIManager.Instance != null)
+		if(GUIManager.purchaseConnectingDialog != null)
 		{
-			Destroy(GUIManager.Instance.gameObject);
+			Destroy(GUIManager.purchaseConnectingDialog.gameObject);
 		}
 	}
 
