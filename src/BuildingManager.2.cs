@@ -1141,7 +1141,12 @@ public partial class BuildingManager : MonoBehaviour
                 case eBuildingType.CARPENTER: buildingsFlags |= BuildingsFlags.Carpenter; break;
                 case eBuildingType.MANSION: buildingsFlags |= BuildingsFlags.Mansion; break;
                 case eBuildingType.DISTILLERY: buildingsFlags |= BuildingsFlags.Distillery; break;
-                case eBuildingType.BASIC_BARRACKS: buildingsFlags |= BuildingsFlags.Barracks; break;
+                case eBuildingType.BASIC_BARRACKS:
+                    // The first barracks holds the training queue, also when the save has none.
+                    if ((buildingsFlags & BuildingsFlags.Barracks) == 0 && !data.HasTrainingQueue())
+                        data.CreateTrainingQueue();
+                    buildingsFlags |= BuildingsFlags.Barracks;
+                    break;
                 case eBuildingType.BRAWL_MERMAID: buildingsFlags |= BuildingsFlags.Mermaid; break;
             }
         }

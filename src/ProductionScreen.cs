@@ -65,8 +65,13 @@ public class ProductionScreen : MonoBehaviour
 			return false;
 		}
 
-		// The queue takes the healing price when the card joins it.
-		return building.Data.QueueUnit(cardName);
+		// The queue takes the healing price when the card joins it; the barracks is saved with it.
+		if (!building.Data.QueueUnit(cardName))
+		{
+			return false;
+		}
+		building.UpdateData(true, false);
+		return true;
 	}
 
 	/// <summary>

@@ -20,7 +20,7 @@ public class TrainingQueue
         public int amount;
     };
 
-    private LinkedList<QueueItem> mUnitQueue;
+    private LinkedList<QueueItem> mUnitQueue = new LinkedList<QueueItem>();
     /// <summary>
     /// Time the first card in the queue finishes. Each dequeue adds the next card's training time
     /// to this value rather than to the current time.
@@ -106,8 +106,7 @@ public class TrainingQueue
     }
 
     /// <summary>
-    /// Charges the price unless spend_currency is false or the building is the tavern. Expects the
-    /// queue to be set, because it reads its Count without a null check.
+    /// Charges the price unless spend_currency is false or the building is the tavern.
     /// </summary>
     public void QueueUnit(eCardName type, eBuildingType building_type, bool spend_currency = true)
     {
