@@ -75,6 +75,107 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.True(world.RunUntil(() => ServerCard(card)?["damage"]?.AsArray().Count > 0, 5));
 	}
 
+	/// <summary>The barracks screen with a card button that heals the card on a short tap.</summary>
+	LongPress HealButton(eCardName card)
+	{
+		GameObject screen = Widget(ui, "ProductionScreen", typeof(ProductionScreen));
+		LongPress button = Widget(screen, card.ToString(), typeof(LongPress)).GetComponent<LongPress>();
+		button.cardName = card;
+		button.productionScreen = screen.GetComponent<ProductionScreen>();
+		return button;
+	}
+
+	/// <summary>Holds prefab stand-ins of a test: inactive, so what lies under it is cloned but never runs.</summary>
+	GameObject Prefabs()
+	{
+		Transform held = ui.transform.Find("Prefabs");
+		if (held != null)
+			return held.gameObject;
+		GameObject go = new GameObject("Prefabs");
+		go.transform.parent = ui.transform;
+		go.SetActive(false);
+		return go;
+	}
+
+	/// <summary>A button of a panel whose click calls the given method, as the panel's prefab wires it.</summary>
+	static GameObject Button(GameObject parent, string name, EventDelegate.Callback onClick)
+	{
+		GameObject go = Widget(parent, name, typeof(UIButton));
+		EventDelegate.Add(go.GetComponent<UIButton>().onClick, onClick);
+		return go;
+	}
+
+	/// <summary>
+	/// The squad selection screen as its prefab holds it: the card pages (a grid in a scroll view,
+	/// and the card prefab), the slot row (two unit slots, a powerup and a leader slot), the
+	/// instant heal and apply buttons. It opens (wakes) once its fields are set.
+	/// </summary>
+	SquadSelectionScreen OpenSquadSelection()
+	{
+		GameObject root = new GameObject("SquadSelectionScreen");
+		root.SetActive(false);
+		root.transform.parent = ui.transform;
+		root.AddComponent<UIPanel>();
+		SquadSelectionScreen screen = root.AddComponent<SquadSelectionScreen>();
+		screen.cardPickupDelay = 0.1f;
+		screen.selectionWindow = Add<UIWidget>(root, "Window").gameObject;
+		UIScrollView scroll = Add<UIScrollView>(root, "Scroll");
+		scroll.gameObject.AddComponent<UIPanel>();
+		screen.pageScroll = scroll;
+		screen.pageGrid = Add<UIGrid>(scroll.gameObject, "Grid");
+		screen.pageGrid.gameObject.AddComponent<UICenterOnChild>();
+		screen.cardPrefab = CardPrefab();
+
+		SelectionSlots slots = Add<SelectionSlots>(root, "Slots");
+		eCardType[] types = { eCardType.UNIT, eCardType.UNIT, eCardType.POWERUP, eCardType.LEADER };
+		slots.slots = types.Select((t, i) =>
+		{
+			SelectionSlot slot = Widget(slots.gameObject, "Slot" + i, typeof(UIWidget), typeof(SelectionSlot)).GetComponent<SelectionSlot>();
+			slot.cardType = t;
+			return slot;
+		}).ToArray();
+		screen.instantHeal = Button(root, "InstantHeal", screen.HealAllCards);
+		screen.instantHealPriceLabel = Add<UILabel>(screen.instantHeal, "Price");
+		screen.applyButton = Button(root, "Apply", screen.ApplyBattleDeck);
+		root.SetActive(true);
+		world.Frames(2);
+		return screen;
+	}
+
+	/// <summary>The card prefab of the card pages: the card with its level badge.</summary>
+	GameObject CardPrefab()
+	{
+		GameObject card = Widget(Prefabs(), "Card", typeof(UIWidget), typeof(ProductItem));
+		ProductItem item = card.GetComponent<ProductItem>();
+		item.spriteLevel = Add<UISprite>(card, "Level");
+		item.goLevel = item.spriteLevel.gameObject;
+		item.lblLevel = Add<UILabel>(item.goLevel, "LevelLabel");
+		return card;
+	}
+
+	/// <summary>A finger holds the card until it lifts from the page, moves it onto the target and lets go.</summary>
+	void DragCard(ProductItem card, GameObject target)
+	{
+		Assert.True(UICamera.Press(card.gameObject));
+		world.Frames(6);
+		UICamera.DragTo(target);
+		world.Frames(1);
+		UICamera.Release();
+		world.Frames(2);
+	}
+
+	/// <summary>The player goes home from another level (the return-home button) and the stronghold's buildings stand again.</summary>
+	void ComeHome()
+	{
+		GameObject home = new GameObject("ReturnHomeUI");
+		home.AddComponent<UIRoot>();
+		world.Tap(Widget(home, "ReturnHome", typeof(ReturnHome)));
+		Assert.True(world.RunUntil(() => world.AtHome() && BuildingManager.Instance.PlayerBuildingsReceived && BuildingManager.mainBarracks != null, 20),
+			string.Join("\n", world.Log.TakeLast(20)));
+		UnityEngine.Object.Destroy(home);
+		world.Frames(2);
+	}
+
 	// ------------------------------------------------------------------ units, cards & consumables
 
 	[Fact]
@@ -86,11 +187,7 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		int price = card.GetHealingPrice().Get(InGameCurrency.RUM);
 		Assert.True(price > 0);
 
-		// The barracks screen: the card's button heals it on a short tap.
-		GameObject screen = Widget(ui, "ProductionScreen", typeof(ProductionScreen));
-		LongPress button = Widget(screen, "SQUAD1", typeof(LongPress)).GetComponent<LongPress>();
-		button.cardName = eCardName.SQUAD1;
-		button.productionScreen = screen.GetComponent<ProductionScreen>();
+		LongPress button = HealButton(eCardName.SQUAD1);
 		int rum = Rum;
 		world.Tap(button.gameObject);
 
@@ -103,6 +200,57 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.True(world.RunUntil(() => !card.IsDamaged() && ServerCard(eCardName.SQUAD1)["damage"].AsArray().Count == 0
 			&& ServerBarracks()["unit_queue_list"] == null, 15));
 		Assert.False(barracks.Data.IsTraining());
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TrainUnits_InstaHireFinishesTheBarracksQueueAtOnce()
+	{
+		GameManager.Instance.AddRum(1000, false);
+		DamageInBattle(eCardName.SQUAD2, UnitTypes.SCOUNDREL, 3);
+		world.Tap(HealButton(eCardName.SQUAD2).gameObject);
+		Building barracks = BuildingManager.mainBarracks;
+		Assert.True(barracks.Data.IsTraining(eCardName.SQUAD2));
+
+		// The barracks' insta-hire button, as the barracks panel holds it. While the main
+		// tutorials run, finishing early costs no skulls.
+		InstaHireUnit instaHire = Widget(ui, "InstaHire", typeof(InstaHireUnit)).GetComponent<InstaHireUnit>();
+		instaHire.building = barracks;
+		int skulls = Skulls;
+		world.Tap(instaHire.gameObject);
+
+		Assert.False(barracks.Data.IsTraining());
+		Assert.False(CardManager.GetPlayerCardWithName(eCardName.SQUAD2).IsDamaged());
+		Assert.Equal(skulls, Skulls);
+		Assert.True(world.RunUntil(() => ServerCard(eCardName.SQUAD2)["damage"].AsArray().Count == 0
+			&& ServerBarracks()["unit_queue_list"] == null, 5));
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void BattleDeck_ACardDraggedIntoASlotIsStoredAsTheDeckWhenApplied()
+	{
+		SquadSelectionScreen screen = OpenSquadSelection();
+		SelectionSlot[] slots = SelectionSlots.instance.slots;
+		// One barracks opens one unit slot; the deck's first unit card sits there, and the unit
+		// cards fill the page.
+		Assert.False(slots[0].Locked);
+		Assert.True(slots[1].Locked && slots[2].Locked && slots[3].Locked);
+		eCardName first = slots[0].cardName;
+		Assert.NotEqual(eCardName.NONE, first);
+		world.AssertNoExceptions();
+		ProductItem other = ProductItem.allInstances.First(p => p.cardName != first && p.cardName != eCardName.NONE && p.cardType == eCardType.UNIT);
+
+		DragCard(other, slots[0].gameObject);
+		Assert.Equal(other.cardName, slots[0].cardName);
+		Assert.True(screen.applyButton.activeSelf);
+
+		world.Tap(screen.applyButton);
+		Assert.Equal(new[] { (other.cardName.ToString(), 0) }, CardManager.BattleDeck.Select(t => (t.First.ToString(), t.Second)));
+		Assert.True(world.RunUntil(() => world.ServerDoc("player_deck").AsArray().Select(c => (string)c["card"]).SequenceEqual(new[] { other.cardName.ToString() }), 5));
+		// The map loads for choosing a target; the player comes home again.
+		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.MAP, 5));
+		ComeHome();
 		world.AssertNoExceptions();
 	}
 }
