@@ -731,13 +731,14 @@ public class SquadSelectionScreen : MonoBehaviour
 			}
 		} else {
 
-			// Damaged cards are queued first so that the instant heal covers them. Skulls are
-			// spent only when the heal reports success.
+			// Damaged cards are queued first so that the instant heal covers them. The skull total
+			// covers their healing prices and the time, so neither the queue nor the instant heal
+			// charges again; skulls are spent only when the heal reports success.
 			for (int i = 0; i < addedCards.Count; i++)
 			{
-				mainBarracks.Data.QueueUnit( addedCards[ i ] );
+				mainBarracks.Data.QueueUnit( addedCards[ i ], false );
 			}
-			if (UnitManager.Instance.InstantHealCardsFrom(BuildingManager.mainBarracks, "Squad selection panel") == true)
+			if (UnitManager.Instance.InstantHealCardsFrom(BuildingManager.mainBarracks, "Squad selection panel", false) == true)
 			{
 				totalPrice.Use( );
 			}

@@ -68,9 +68,11 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	static int Skulls { get { return GameManager.Instance.GetSkullAmount(); } }
 
 	/// <summary>The card comes back from a battle with damaged units, as a battle's end reports them.</summary>
-	void DamageInBattle(eCardName card, UnitTypes unit, int amount)
+	void DamageInBattle(eCardName card, int amount)
 	{
-		CardManager.GetPlayerCardWithName(card).AddDamage(unit, amount);
+		PlayerCard playerCard = CardManager.GetPlayerCardWithName(card);
+		UnitTypes unit = ((UnitCardData)CardManager.GetCardDataWithName(card)).GetUnits(playerCard.Level)[0];
+		playerCard.AddDamage(unit, amount);
 		CardManager.SendDamagedCards();
 		Assert.True(world.RunUntil(() => ServerCard(card)?["damage"]?.AsArray().Count > 0, 5));
 	}
@@ -182,7 +184,7 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	public void TrainUnits_ADamagedCardTappedInTheBarracksIsQueuedPaidAndHealedWhenItsTimeIsUp()
 	{
 		GameManager.Instance.AddRum(1000, false);
-		DamageInBattle(eCardName.SQUAD1, UnitTypes.SCALLYWAG, 1);
+		DamageInBattle(eCardName.SQUAD1, 1);
 		PlayerCard card = CardManager.GetPlayerCardWithName(eCardName.SQUAD1);
 		int price = card.GetHealingPrice().Get(InGameCurrency.RUM);
 		Assert.True(price > 0);
@@ -207,7 +209,7 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	public void TrainUnits_InstaHireFinishesTheBarracksQueueAtOnce()
 	{
 		GameManager.Instance.AddRum(1000, false);
-		DamageInBattle(eCardName.SQUAD2, UnitTypes.SCOUNDREL, 3);
+		DamageInBattle(eCardName.SQUAD2, 3);
 		world.Tap(HealButton(eCardName.SQUAD2).gameObject);
 		Building barracks = BuildingManager.mainBarracks;
 		Assert.True(barracks.Data.IsTraining(eCardName.SQUAD2));
@@ -251,6 +253,32 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		// The map loads for choosing a target; the player comes home again.
 		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.MAP, 5));
 		ComeHome();
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TrainUnits_InstantHealOfTheSquadHealsItsDamagedCardsForTheSkullsItShows()
+	{
+		SquadSelectionScreen screen = OpenSquadSelection();
+		eCardName card = SelectionSlots.instance.slots[0].cardName;
+		DamageInBattle(card, 2);
+		world.Frames(2);
+		// A damaged card in the squad: no battle until it is healed, and the instant heal shows its price.
+		Assert.True(screen.instantHeal.activeSelf);
+		Assert.False(screen.applyButton.activeSelf);
+		int price = int.Parse(screen.instantHealPriceLabel.text);
+		Assert.True(price > 0);
+		int skulls = Skulls;
+		int rum = Rum;
+
+		world.Tap(screen.instantHeal);
+		Assert.False(CardManager.GetPlayerCardWithName(card).IsDamaged());
+		Assert.Equal(skulls - price, Skulls);
+		Assert.Equal(rum, Rum);
+		Assert.False(BuildingManager.mainBarracks.Data.IsTraining());
+		Assert.True(screen.applyButton.activeSelf);
+		Assert.True(world.RunUntil(() => ServerCard(card)["damage"].AsArray().Count == 0
+			&& (int)world.ServerDoc("profile")["skulls"] == skulls - price, 5));
 		world.AssertNoExceptions();
 	}
 }
