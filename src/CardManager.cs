@@ -476,8 +476,8 @@ public class CardManager
 	}
 
 	/// <summary>
-	/// The requirement and price are read before card.Upgrade() runs, because Upgrade may raise
-	/// Level and the "next level" lookups would then move on one step.
+	/// The requirement and price are read before the request, because the card's level rises once
+	/// the server has taken the upgrade and the "next level" lookups would then move on one step.
 	/// </summary>
 	public static void UpgradeCard(eCardName name, Action<bool> callback = null)
 	{
@@ -499,13 +499,6 @@ public class CardManager
 			return;
 		}
 
-		if (!card.Upgrade())
-		{
-			if (callback != null)
-				callback.Invoke(false);
-			return;
-		}
-
 		var json = new JSONObject();
 		json.AddField("card", name.ToString());
 
@@ -514,9 +507,8 @@ public class CardManager
 			var response = new JSONObject(result);
 			bool success = response.b;
 
-			// Cards and currency are only deducted after the server confirms. If the server
-			// refuses, the local Upgrade() is not undone here.
-			if (success)
+			// The level rises and cards and currency are deducted only after the server confirms.
+			if (success && card.Upgrade())
 			{
 				card.Amount -= reqCards;
 				GameManager.Instance.Pay(reqPrice);
@@ -528,11 +520,10 @@ public class CardManager
 
 			if (onCardUpdated != null)
 				onCardUpdated.Invoke(name);
-		}, false, 10000));
 
-		// This fires right away with the local upgrade, before the server has answered.
-		if (OnPlayerCardsChanged != null)
-			OnPlayerCardsChanged();
+			if (success && OnPlayerCardsChanged != null)
+				OnPlayerCardsChanged();
+		}, false, 10000));
 	}
 
 	public static bool IsAnyCardUpgradeable()

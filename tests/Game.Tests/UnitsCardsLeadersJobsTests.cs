@@ -178,6 +178,91 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		world.Frames(2);
 	}
 
+	/// <summary>The GUI's anchor, which the Loader scene gives GUIManager: panels loaded by name go under it.</summary>
+	static GameObject UiAnchor()
+	{
+		if (GUIManager.Instance.uiAnchor == null)
+		{
+			GameObject anchor = new GameObject("UIAnchor");
+			anchor.AddComponent<UIRoot>();
+			UnityEngine.Object.DontDestroyOnLoad(anchor);
+			GUIManager.Instance.uiAnchor = anchor;
+		}
+		return GUIManager.Instance.uiAnchor;
+	}
+
+	/// <summary>The player is given copies of a card (ChestManager.GiveCard, as a building reward) and opens the chest they come in.</summary>
+	void GainCards(eCardName card, int amount)
+	{
+		if (amount <= 0)
+			return;
+		int before = ChestManager.GetChestAmount();
+		ChestManager.GiveCard(card.ToString(), amount);
+		Assert.True(world.RunUntil(() => ChestManager.GetChestAmount() > before, 5));
+		ChestManager.GetNextChest().Open();
+		world.Frames(2);
+	}
+
+	/// <summary>
+	/// The blacksmith screen as its prefab holds it: pages of cards (the page prefab holds a grid)
+	/// in a scroll view, and the card prefab.
+	/// </summary>
+	BlacksmithScreen OpenBlacksmith()
+	{
+		GameObject root = new GameObject("BlacksmithScreen");
+		root.SetActive(false);
+		root.transform.parent = ui.transform;
+		root.AddComponent<UIPanel>();
+		BlacksmithScreen screen = root.AddComponent<BlacksmithScreen>();
+		UIScrollView scroll = Add<UIScrollView>(root, "Scroll");
+		scroll.gameObject.AddComponent<UIPanel>();
+		screen.pageScroll = scroll;
+		screen.pageGrid = Add<UIGrid>(scroll.gameObject, "Pages");
+		screen.pageGrid.gameObject.AddComponent<UICenterOnChild>();
+		GameObject page = new GameObject("Page");
+		page.transform.parent = Prefabs().transform;
+		Add<UIGrid>(page, "Cards");
+		screen.pagePrefab = page;
+		screen.cardPrefab = CardPrefab();
+		root.SetActive(true);
+		world.Frames(2);
+		return screen;
+	}
+
+	/// <summary>The card of a screen's pages.</summary>
+	static ProductItem CardOf(MonoBehaviour screen, eCardName card)
+	{
+		return screen.GetComponentsInChildren<ProductItem>().First(p => p.cardName == card);
+	}
+
+	/// <summary>
+	/// The upgrade panel's prefab: the card with its level and copies bar, the stat row template,
+	/// the panel and confirm buttons.
+	/// </summary>
+	GameObject CardUpgradePanelPrefab()
+	{
+		GameObject go = new GameObject("CardUpgradePanel");
+		go.transform.parent = Prefabs().transform;
+		CardUpgradePanel panel = go.AddComponent<CardUpgradePanel>();
+		panel._cardIcon = Add<UISprite>(go, "Icon");
+		panel._cardFrame = Add<UISprite>(go, "Frame");
+		panel._cardName = Add<UILabel>(go, "Name");
+		panel._cardLevel = Add<UILabel>(go, "Level");
+		panel._cardAmountBar = Add<UIProgressBar>(go, "Amount");
+		panel._cardAmountBar.foregroundWidget = Add<UISprite>(panel._cardAmountBar.gameObject, "Fill");
+		panel._cardAmountLabel = Add<UILabel>(go, "AmountLabel");
+		panel._cardUpgradeArrow = Add<UISprite>(go, "Arrow");
+		panel._panelButton = Widget(go, "PanelButton", typeof(UIButton)).GetComponent<UIButton>();
+		panel._confirmButton = Widget(go, "Confirm", typeof(UIButton)).GetComponent<UIButton>();
+		UpgradeInfo info = Add<UpgradeInfo>(go, "StatRow");
+		info._infoName = Add<UILabel>(info.gameObject, "Name");
+		info._infoValue = Add<UILabel>(info.gameObject, "Value");
+		info._infoBonus = Add<UILabel>(info.gameObject, "Bonus");
+		info._infoIcon = Add<UISprite>(info.gameObject, "Icon");
+		panel._info = info;
+		return go;
+	}
+
 	// ------------------------------------------------------------------ units, cards & consumables
 
 	[Fact]
@@ -279,6 +364,47 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.True(screen.applyButton.activeSelf);
 		Assert.True(world.RunUntil(() => ServerCard(card)["damage"].AsArray().Count == 0
 			&& (int)world.ServerDoc("profile")["skulls"] == skulls - price, 5));
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void UpgradeCard_TheBlacksmithsCardDetailsUpgradeTheCardWithItsCopiesAndPrice()
+	{
+		eCardName name = eCardName.SQUAD1;
+		PlayerCard card = CardManager.GetPlayerCardWithName(name);
+		GainCards(name, CardManager.GetNextLevelAmountRequirement(name) - card.Amount);
+		PriceData price = CardManager.GetNextLevelCost(name);
+		int goldPrice = price.Get(InGameCurrency.GOLD);
+		GameManager.Instance.AddGold(goldPrice, false);
+		int level = card.Level;
+		int copies = card.Amount;
+		int required = CardManager.GetNextLevelAmountRequirement(name);
+		int gold = Gold;
+		UiAnchor();
+
+		// A tap on the card at the blacksmith opens its details window.
+		BlacksmithScreen blacksmith = OpenBlacksmith();
+		world.Tap(CardOf(blacksmith, name).gameObject);
+		CardDetailsPanel details = CardDetailsPanel.instance;
+		Assert.NotNull(details);
+		details.upgradeButton = Button(details.gameObject, "Upgrade", details.UpgradeClicked);
+		details.cardUpgradePanelPrefab = CardUpgradePanelPrefab();
+
+		world.Tap(details.upgradeButton);
+		Assert.True(world.RunUntil(() => card.Level == level + 1, 5));
+		Assert.Equal(copies - required, card.Amount);
+		Assert.Equal(gold - goldPrice, Gold);
+		JsonNode server = ServerCard(name);
+		Assert.Equal(level + 1, (int)server["level"]);
+		Assert.Equal(copies - required, (int)server["amount"]);
+
+		// The level-up panel counts the copies down and the stats up, then can be confirmed.
+		CardUpgradePanel panel = CardUpgradePanel.instance;
+		Assert.NotNull(panel);
+		Assert.True(world.RunUntil(() => panel._confirmButton.gameObject.activeSelf, 8));
+		world.Tap(panel._confirmButton.gameObject);
+		Assert.True(panel == null);
+		details.CloseClicked();
 		world.AssertNoExceptions();
 	}
 }
