@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The details window of one card: its art, level, copies against what the next level needs,
-/// its stats and the price of the next level. Its upgrade button levels the card up when the
+/// its stats and the price of the next level; for a unit card, the unit's info screen in the
+/// window shows the unit's stats and its next level. Its upgrade button levels the card up when the
 /// player has the copies and can pay the price; the upgrade is refused otherwise. While the
 /// window is open, instance points at it.
 /// </summary>
@@ -89,6 +90,15 @@ public class CardDetailsPanel : MonoBehaviour
 				healingLabel.text = data.GetHealing(level).ToString();
 			if (hitpointsLabel)
 				hitpointsLabel.text = data.GetHitPoints(level).ToString();
+		}
+		UnitInfoScreen unitInfo = GetComponentInChildren<UnitInfoScreen>();
+		UnitCardData unitCard = data as UnitCardData;
+		if (unitInfo && unitCard != null)
+		{
+			int cardLevel = Mathf.Max(1, level);
+			System.Collections.Generic.List<UnitTypes> units = unitCard.GetUnits(cardLevel);
+			if (units.Count > 0)
+				unitInfo.Init(units[0], unitCard.GetUnitLevel(units[0], cardLevel));
 		}
 		if (levelLabel)
 			levelLabel.text = Language.Get("CARD_LEVEL", "Cards").Replace("{X}", level.ToString());

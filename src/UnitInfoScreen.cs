@@ -35,14 +35,16 @@ public class UnitInfoScreen : MonoBehaviour
     public UILabel nextLevelUpgradeLabel;
 
     /// <summary>
-    /// Fills the screen from the unit's current level; the next level's stats are looked up as
-    /// level + 1 for the upgrade preview.
+    /// Fills the screen from the unit's current level (the given one, as a card holds the unit,
+    /// or else the player's upgrade level); the next level's stats are looked up as level + 1 for
+    /// the upgrade preview.
     /// </summary>
-    public void Init(UnitTypes type)
+    public void Init(UnitTypes type, int unitLevel = -1)
     {
         UnitManager mgr = UnitManager.Instance;
 
-        int unitLevel = mgr.GetUnitLevel(type);
+        if (unitLevel < 0)
+            unitLevel = mgr.GetUnitLevel(type);
         UnitLevelStat unitLevelStat = mgr.GetUnitLevelStats(type, unitLevel);
         UnitLevelStat nextUnitLevelStat = mgr.GetUnitLevelStats(type, unitLevel + 1);
 
@@ -95,8 +97,8 @@ public class UnitInfoScreen : MonoBehaviour
             unitWeaknessLabel.text = Language.Get(unitType.ToString() + "_WEAKNESS", "Units");
         }
 
-        // If the first stat has a level of 0, then we should use the next stat, which should be level 1
-        if (unitLevelStat.level == 0)
+        // If the first stat has a level of 0 (or there is none for level 0), then we should use the next stat, which should be level 1
+        if (unitLevelStat == null || unitLevelStat.level == 0)
         {
             unitLevelStat = nextUnitLevelStat;
             nextUnitLevelStat = null;

@@ -28,7 +28,24 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	public void Dispose()
 	{
 		UnityEngine.Object.Destroy(ui);
+		// The game's resource cache forgets the panel prefabs the test gave it.
+		if (prefabsGiven)
+			ResourceManager.Clear();
 		world.Frames(2);
+	}
+
+	bool prefabsGiven;
+
+	/// <summary>
+	/// The game loads the panel prefab at path by name (ResourceManager.Load): the test gives it
+	/// the prefab as the game holds it. The cache starts afresh, so no earlier load of the path
+	/// (or a failed one) stands in its way; it is cleared again after the test.
+	/// </summary>
+	void GivePrefab(string path, GameObject prefab)
+	{
+		ResourceManager.Clear();
+		ResourceManager.AddObject(path, prefab);
+		prefabsGiven = true;
 	}
 
 	// ------------------------------------------------------------------ helpers
@@ -172,7 +189,8 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		GameObject home = new GameObject("ReturnHomeUI");
 		home.AddComponent<UIRoot>();
 		world.Tap(Widget(home, "ReturnHome", typeof(ReturnHome)));
-		Assert.True(world.RunUntil(() => world.AtHome() && BuildingManager.Instance.PlayerBuildingsReceived && BuildingManager.mainBarracks != null, 20),
+		Assert.True(world.RunUntil(() => world.AtHome() && BuildingManager.Instance.PlayerBuildingsReceived && BuildingManager.mainBarracks != null
+			&& CardManager.CardsLoaded && UnitManager.Instance.IsDataLoadedFromBackend(), 20),
 			string.Join("\n", world.Log.TakeLast(20)));
 		UnityEngine.Object.Destroy(home);
 		world.Frames(2);
@@ -233,6 +251,32 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	static ProductItem CardOf(MonoBehaviour screen, eCardName card)
 	{
 		return screen.GetComponentsInChildren<ProductItem>().First(p => p.cardName == card);
+	}
+
+	/// <summary>
+	/// The card details window's prefab (the unit info screen of the UNIT_INFO_SCREEN panel): the
+	/// card's level and copies, its upgrade price, and the unit's info screen with the unit's
+	/// portrait, its current stats and the next level's gains.
+	/// </summary>
+	void GiveCardDetailsWindow()
+	{
+		GameObject go = new GameObject("CardDetailsWindow");
+		go.transform.parent = Prefabs().transform;
+		go.AddComponent<UIPanel>();
+		CardDetailsPanel details = go.AddComponent<CardDetailsPanel>();
+		details.levelLabel = Add<UILabel>(go, "Level");
+		details.amountLabel = Add<UILabel>(go, "Amount");
+		details.upgradePriceLabel = Add<UILabel>(go, "Price");
+		UnitInfoScreen info = Add<UnitInfoScreen>(go, "UnitInfo");
+		info.unitSprite = Add<UISprite>(info.gameObject, "Portrait");
+		info.unitLevelLabel = Add<UILabel>(info.gameObject, "UnitLevel");
+		info.currentLevelBox = Add<UIWidget>(info.gameObject, "Current");
+		info.currentLevelHitpointsAmount = Add<UILabel>(info.currentLevelBox.gameObject, "Hitpoints");
+		info.currentLevelDamageAmount = Add<UILabel>(info.currentLevelBox.gameObject, "Damage");
+		info.nextLevelBox = Add<UIWidget>(info.gameObject, "Next");
+		info.nextLevelHitpointsAmount = Add<UILabel>(info.nextLevelBox.gameObject, "Hitpoints");
+		info.nextLevelDamageAmount = Add<UILabel>(info.nextLevelBox.gameObject, "Damage");
+		GivePrefab(GUIManager.Instance.GetPanelResourceName(PanelContainer.ContainerID.UNIT_INFO_SCREEN), go);
 	}
 
 	/// <summary>
@@ -381,12 +425,16 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		int required = CardManager.GetNextLevelAmountRequirement(name);
 		int gold = Gold;
 		UiAnchor();
+		GiveCardDetailsWindow();
 
 		// A tap on the card at the blacksmith opens its details window.
 		BlacksmithScreen blacksmith = OpenBlacksmith();
 		world.Tap(CardOf(blacksmith, name).gameObject);
 		CardDetailsPanel details = CardDetailsPanel.instance;
 		Assert.NotNull(details);
+		Assert.Equal(copies + "/" + required, details.amountLabel.text);
+		Assert.Equal(goldPrice.ToString(), details.upgradePriceLabel.text);
+		// The window's upgrade button calls the panel's upgrade.
 		details.upgradeButton = Button(details.gameObject, "Upgrade", details.UpgradeClicked);
 		details.cardUpgradePanelPrefab = CardUpgradePanelPrefab();
 
@@ -405,6 +453,31 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		world.Tap(panel._confirmButton.gameObject);
 		Assert.True(panel == null);
 		details.CloseClicked();
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void UnitInfo_AUnitCardsDetailsShowItsUnitsStatsAndTheNextLevelsGains()
+	{
+		UiAnchor();
+		GiveCardDetailsWindow();
+		BlacksmithScreen blacksmith = OpenBlacksmith();
+		eCardName name = eCardName.SQUAD2;
+		world.Tap(CardOf(blacksmith, name).gameObject);
+
+		UnitInfoScreen info = CardDetailsPanel.instance.GetComponentInChildren<UnitInfoScreen>();
+		// The unit of the card, at the level the card holds it.
+		UnitCardData data = (UnitCardData)CardManager.GetCardDataWithName(name);
+		int cardLevel = CardManager.GetPlayerCardLevel(name);
+		UnitTypes unit = data.GetUnits(cardLevel)[0];
+		UnitLevelStat current = UnitManager.Instance.GetUnitLevelStats(unit, data.GetUnitLevel(unit, cardLevel));
+		UnitLevelStat next = UnitManager.Instance.GetUnitLevelStats(unit, current.level + 1);
+		Assert.Equal(UnitManager.Instance.UnitImageTexture(unit), info.unitSprite.spriteName);
+		Assert.Equal(current.maxHitpoints.ToString(), info.currentLevelHitpointsAmount.text);
+		Assert.Equal(current.damage.ToString(), info.currentLevelDamageAmount.text);
+		Assert.True(info.nextLevelBox.gameObject.activeSelf);
+		Assert.Equal("+" + (next.maxHitpoints - current.maxHitpoints), info.nextLevelHitpointsAmount.text);
+		CardDetailsPanel.instance.CloseClicked();
 		world.AssertNoExceptions();
 	}
 }
