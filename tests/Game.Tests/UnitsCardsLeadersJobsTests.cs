@@ -363,10 +363,9 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	{
 		SquadSelectionScreen screen = OpenSquadSelection();
 		SelectionSlot[] slots = SelectionSlots.instance.slots;
-		// One barracks opens one unit slot; the deck's first unit card sits there, and the unit
-		// cards fill the page.
-		Assert.False(slots[0].Locked);
-		Assert.True(slots[1].Locked && slots[2].Locked && slots[3].Locked);
+		// One barracks opens one unit slot, the alchemist's level one powerup slot and the lounge
+		// one leader slot; the deck's first unit card sits there, and the unit cards fill the page.
+		Assert.Equal(new[] { false, true, false, false }, slots.Select(x => x.Locked));
 		eCardName first = slots[0].cardName;
 		Assert.NotEqual(eCardName.NONE, first);
 		world.AssertNoExceptions();
@@ -376,9 +375,11 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.Equal(other.cardName, slots[0].cardName);
 		Assert.True(screen.applyButton.activeSelf);
 
+		List<(string, int)> deck = slots.Select((x, i) => (x.cardName.ToString(), i)).Where(x => x.Item1 != "NONE").ToList();
+		Assert.Equal((other.cardName.ToString(), 0), deck[0]);
 		world.Tap(screen.applyButton);
-		Assert.Equal(new[] { (other.cardName.ToString(), 0) }, CardManager.BattleDeck.Select(t => (t.First.ToString(), t.Second)));
-		Assert.True(world.RunUntil(() => world.ServerDoc("player_deck").AsArray().Select(c => (string)c["card"]).SequenceEqual(new[] { other.cardName.ToString() }), 5));
+		Assert.Equal(deck, CardManager.BattleDeck.Select(t => (t.First.ToString(), t.Second)));
+		Assert.True(world.RunUntil(() => world.ServerDoc("player_deck").AsArray().Select(c => ((string)c["card"], (int)c["slot"])).SequenceEqual(deck), 5));
 		// The map loads for choosing a target; the player comes home again.
 		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.MAP, 5));
 		ComeHome();
