@@ -2505,6 +2505,54 @@ public class UnitManager : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The alchemist's timers: each frame, the brews and consumable upgrades whose time is up are
+	/// finished in queue order. A brewed consumable joins the player's stock and an upgraded one
+	/// goes up a level; the finish events are raised and the queues saved.
+	/// </summary>
+	private void Update()
+	{
+		if (!IsDataLoadedFromBackend() || GameManager.ApplicationIsRestarting)
+		{
+			return;
+		}
+		DateTime now = NetworkManager.GetCurrentUTCTime();
+
+		bool hadBrews = false;
+		while (mBrewQueueItems.Count > 0 && mBrewQueueItems[0] != null && mBrewQueueItems[0].CompletedTime <= now)
+		{
+			ConsumableQueueItem item = mBrewQueueItems[0];
+			ConsumablePurchased(item.Type, 1);
+			RemoveBrew(item);
+			if (onConsumableBrewFinished != null)
+			{
+				onConsumableBrewFinished(item);
+			}
+			hadBrews = true;
+		}
+		if (hadBrews)
+		{
+			SaveBrewQueue();
+		}
+
+		bool hadUpgrades = false;
+		while (mPowerupUpgrades.Count > 0 && mPowerupUpgrades[0] != null && mPowerupUpgrades[0].CompletedTime <= now)
+		{
+			ConsumableQueueItem item = mPowerupUpgrades[0];
+			LevelUpConsumable(item.Type);
+			mPowerupUpgrades.Remove(item);
+			if (onConsumableUpgradeFinished != null)
+			{
+				onConsumableUpgradeFinished(item);
+			}
+			hadUpgrades = true;
+		}
+		if (hadUpgrades)
+		{
+			SavePowerupUpgrades();
+		}
+	}
+
 	private void SaveBrewQueue()
 	{
 		// Saving waits until the server queue has loaded, so an empty local list cannot overwrite

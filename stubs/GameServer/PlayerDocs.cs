@@ -195,7 +195,8 @@ internal sealed partial class Server
 
     /// <summary>
     /// GET /powerups/&lt;id&gt;: {"powerups":[{type, level, count}]}. POST /powerups/&lt;id&gt; {type,
-    /// level, count}: a consumable unlocked (set as sent). POST /powerups/add/&lt;id&gt; and
+    /// level, count}: a consumable unlocked at the level sent (a new one with the count sent; one
+    /// already held keeps its count, as the client does on a level-up). POST /powerups/add/&lt;id&gt; and
     /// /powerups/purchased/&lt;x&gt; {type, count}: consumables gained. POST /powerups/used/&lt;id&gt;
     /// {type}: one used.
     /// </summary>
@@ -225,7 +226,8 @@ internal sealed partial class Server
                     break;
                 default:
                     entry["level"] = J.Int(item, "level", J.Int(entry, "level", 1));
-                    entry["count"] = J.Int(item, "count", J.Int(entry, "count"));
+                    if (i < 0)
+                        entry["count"] = J.Int(item, "count", J.Int(entry, "count"));
                     break;
             }
             store.Put(pid, "powerups", doc);

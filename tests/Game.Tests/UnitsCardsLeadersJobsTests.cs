@@ -27,6 +27,9 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 
 	public void Dispose()
 	{
+		if (inGamePanels != null)
+			GUIManager.Instance.ingamepanels = inGamePanels;
+		GUIManager.Instance.HideCurrentInGamePanelImmediate();
 		UnityEngine.Object.Destroy(ui);
 		// The game's resource cache forgets the panel prefabs the test gave it.
 		if (prefabsGiven)
@@ -35,6 +38,16 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	}
 
 	bool prefabsGiven;
+	PanelContainer[] inGamePanels;
+
+	/// <summary>The GUI's in-game panel of the given id is the given prefab, as the Loader scene lists it.</summary>
+	void GiveInGamePanel(PanelContainer.ContainerID id, GameObject prefab)
+	{
+		if (inGamePanels == null)
+			inGamePanels = GUIManager.Instance.ingamepanels ?? new PanelContainer[0];
+		PanelContainer entry = new PanelContainer { ID = id, panel = prefab.GetComponent<UIPanel>() };
+		GUIManager.Instance.ingamepanels = new[] { entry }.Concat(inGamePanels).ToArray();
+	}
 
 	/// <summary>
 	/// The game loads the panel prefab at path by name (ResourceManager.Load): the test gives it
@@ -307,6 +320,73 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		return go;
 	}
 
+	static GameObject Child(GameObject parent, string path)
+	{
+		GameObject go = parent;
+		foreach (string name in path.Split('/'))
+		{
+			Transform t = go.transform.Find(name);
+			if (t == null)
+			{
+				GameObject c = new GameObject(name);
+				c.transform.parent = go.transform;
+				t = c.transform;
+			}
+			go = t.gameObject;
+		}
+		return go;
+	}
+
+	/// <summary>
+	/// The Mad Alchemist's window, opened on the building (the building window of the GUI's
+	/// in-game panels, whose tab is the alchemist's panel: category tabs on the left, the
+	/// consumables of the chosen category on the right, the brewing or upgrading progress on top).
+	/// </summary>
+	BuildingMadAlchemist OpenAlchemist()
+	{
+		GameObject window = new GameObject("BuildingWindow");
+		window.transform.parent = Prefabs().transform;
+		window.AddComponent<UIPanel>();
+		window.AddComponent<BuildingPanel>();
+		GameObject tab = Child(window, "Alchemist");
+		tab.AddComponent<BuildingMadAlchemist>();
+		Child(tab, "Background");
+		Child(tab, "Left/Contents/PanelLeft/Grid").AddComponent<UIGrid>();
+		foreach (PowerupCategory category in new[] { PowerupCategory.Offensive, PowerupCategory.Defensive })
+			Widget(Child(tab, "Left/Contents/PanelLeft/Grid"), category.ToString(), typeof(ConsumableSelectionButton)).GetComponent<ConsumableSelectionButton>().category = category;
+		Child(tab, "Right/Contents/PanelRight/Grid").AddComponent<UIGrid>();
+		Child(tab, "Top/Label").AddComponent<UILabel>();
+		Child(tab, "Top/Progress/Filled_Bar").AddComponent<UISprite>();
+		foreach (string label in new[] { "DurationLbl", "Desc_Label", "Desc_Label_2", "InstaFinish/PriceLbl" })
+			Child(tab, "Top/Progress/" + label).AddComponent<UILabel>();
+		GiveInGamePanel(PanelContainer.ContainerID.BUILDING_INFO_WINDOW, window);
+		UiAnchor();
+
+		Building alchemist = Building.AllInstances.First(b => b.buildingType == eBuildingType.MAD_ALCHEMIST);
+		Assert.NotNull(alchemist.OpenBuildingPanel());
+		world.Frames(3);
+		BuildingMadAlchemist panel = GUIManager.Instance.GetCurrentInGameWindow().GetComponentInChildren<BuildingMadAlchemist>();
+		Assert.Equal(alchemist, panel.ParentBuilding);
+		return panel;
+	}
+
+	/// <summary>The consumable's part of the alchemist's panel.</summary>
+	static BuyPowerupPanel ConsumableOf(BuildingMadAlchemist alchemist, PowerupType type)
+	{
+		return alchemist.GetComponentsInChildren<BuyPowerupPanel>().First(p => p.powerupType == type);
+	}
+
+	/// <summary>The list field of a document the server keeps for the player (empty when there is none yet).</summary>
+	JsonArray ServerList(string doc, string field)
+	{
+		return world.ServerDoc(doc) is JsonObject o && o[field] is JsonArray list ? list : new JsonArray();
+	}
+
+	JsonNode ServerPowerup(PowerupType type)
+	{
+		return ServerList("powerups", "powerups").FirstOrDefault(p => string.Equals((string)p["type"], type.ToString(), StringComparison.OrdinalIgnoreCase));
+	}
+
 	// ------------------------------------------------------------------ units, cards & consumables
 
 	[Fact]
@@ -479,6 +559,57 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.True(info.nextLevelBox.gameObject.activeSelf);
 		Assert.Equal("+" + (next.maxHitpoints - current.maxHitpoints), info.nextLevelHitpointsAmount.text);
 		CardDetailsPanel.instance.CloseClicked();
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void Alchemist_AConsumableIsUpgradedThenBrewedAndJoinsTheStockWhenItsTimeIsUp()
+	{
+		PowerupType type = PowerupType.Repair;
+		GameManager.Instance.AddRum(1000, false);
+		BuildingMadAlchemist alchemist = OpenAlchemist();
+		world.Tap(alchemist.GetComponentsInChildren<ConsumableSelectionButton>().First(b => b.category == PowerupCategory.Defensive).gameObject);
+		BuyPowerupPanel repair = ConsumableOf(alchemist, type);
+
+		// A new player's consumable is unlocked by its first upgrade: two taps, the second
+		// confirms; the upgrade's price is paid and its timer saved.
+		int level = UnitManager.Instance.GetConsumableLevel(type);
+		if (level == 0)
+		{
+			int upgradePrice = UnitManager.Instance.GetConsumableUpgradeCostForNextLevel(type);
+			GameObject upgrade = repair.transform.Find("Upgrade/Button").gameObject;
+			int rumBefore = Rum;
+			world.Tap(upgrade);
+			Assert.True(repair.InConfirmUpgradeMode);
+			world.Tap(upgrade);
+			Assert.True(UnitManager.Instance.IsUpgradingConsumable(type));
+			Assert.Equal(rumBefore - upgradePrice, Rum);
+			Assert.True(world.RunUntil(() => ServerList("consumable_upgrades", "upgrades").Count == 1, 5));
+
+			// The instant finish (two taps) ends it; free while the main tutorials run.
+			GameObject finish = repair.transform.Find("InstantFinish").gameObject;
+			world.Tap(finish);
+			world.Tap(finish);
+			Assert.False(UnitManager.Instance.IsAnyConsumableBeingUpgraded());
+			Assert.Equal(1, UnitManager.Instance.GetConsumableLevel(type));
+			Assert.True(world.RunUntil(() => (int?)ServerPowerup(type)?["level"] == 1
+				&& ServerList("consumable_upgrades", "upgrades").Count == 0, 5));
+		}
+
+		// The brew button: the price is paid and the brew queued on the alchemist.
+		int count = UnitManager.Instance.GetConsumableAmount(type);
+		int price = UnitManager.Instance.GetUnitConsumablePrice(type);
+		int rum = Rum;
+		world.Tap(repair.transform.Find("Buy/Button").gameObject);
+		Assert.Equal(1, UnitManager.Instance.BrewingCount(type));
+		Assert.Equal(rum - price, Rum);
+		Assert.True(world.RunUntil(() => ServerList("brewing_consumables", "consumables").Count == 1, 5));
+
+		// When its time is up the consumable joins the stock, and the alchemist's effect plays.
+		Assert.True(world.RunUntil(() => UnitManager.Instance.GetConsumableAmount(type) == count + 1, 5));
+		Assert.NotNull(GameObject.Find("ConsumableFinishedParticle(Clone)"));
+		Assert.True(world.RunUntil(() => ServerList("brewing_consumables", "consumables").Count == 0
+			&& (int?)ServerPowerup(type)?["count"] == count + 1, 5));
 		world.AssertNoExceptions();
 	}
 }
