@@ -49,7 +49,12 @@ internal sealed partial class Server
                 return Reply.Json(cards);
             }
             case "chest":
-                return Reply.Json(OpenChest(pid, J.Str(posted, "chest_id")));
+            {
+                string chestId = J.Str(posted, "chest_id");
+                if (chestId == DailyChestId)
+                    return Reply.Json(TakeDailyChest(pid) ?? J.Obj(("error", "daily chest already taken")));
+                return Reply.Json(OpenChest(pid, chestId));
+            }
             case "ftue":
                 return Reply.Json(OpenChest(pid, "ftue"));
             case "oldPlayer":
@@ -118,26 +123,40 @@ internal sealed partial class Server
     /// <summary>/cards/&lt;x&gt;: the daily card game's result is logged for the player.</summary>
     private Reply DailyCardGame(Request r) => Log(r, "card_games");
 
+    private const string DailyChestId = "daily";
+
     /// <summary>
-    /// GET /dailychest/&lt;id&gt;: {"available": not yet taken today (UTC), "chest": "daily"}. A POST
-    /// takes it: the "daily" chest's cards are given and it is unavailable until the next day.
+    /// GET /dailychest/&lt;id&gt;: {"available": not yet taken today (UTC), "chest": "daily"}, and
+    /// while it is taken "nextDailyChest", when the next one comes (the next UTC midnight). A POST,
+    /// or POST /cardsystem/chest with the daily chest's id (the store's free chest row), takes it:
+    /// the "daily" chest's cards are given and it is unavailable until the next day.
     /// </summary>
     private Reply DailyChest(Request r)
     {
         string? pid = Player(r, r.Arg(1));
         if (pid == null)
             return Reply.Json(J.Obj(("available", false)));
-        JsonObject profile = Profile(pid);
-        string today = DateTime.UtcNow.ToString("yyyy-MM-dd");
-        bool available = J.Str(profile, "daily_chest_taken") != today;
-        if (available && r.Method == "POST")
+        if (r.Method == "POST" && TakeDailyChest(pid) is JsonObject opened)
         {
-            profile["daily_chest_taken"] = today;
-            store.Put(pid, "profile", profile);
-            JsonObject opened = OpenChest(pid, "daily");
             opened["available"] = false;
             return Reply.Json(opened);
         }
-        return Reply.Json(J.Obj(("available", available), ("chest", "daily")));
+        bool available = DailyChestAvailable(pid);
+        JsonObject reply = J.Obj(("available", available), ("chest", DailyChestId));
+        if (!available)
+            reply["nextDailyChest"] = J.Iso(DateTime.UtcNow.Date.AddDays(1));
+        return Reply.Json(reply);
+    }
+
+    private bool DailyChestAvailable(string pid) =>
+        J.Str(Profile(pid), "daily_chest_taken") != DateTime.UtcNow.ToString("yyyy-MM-dd");
+
+    /// <summary>The daily chest opened and marked taken for today, or null when it was taken already.</summary>
+    private JsonObject? TakeDailyChest(string pid)
+    {
+        if (!DailyChestAvailable(pid))
+            return null;
+        SetProfileField(pid, "daily_chest_taken", DateTime.UtcNow.ToString("yyyy-MM-dd"));
+        return OpenChest(pid, DailyChestId);
     }
 }

@@ -387,6 +387,57 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		return ServerList("powerups", "powerups").FirstOrDefault(p => string.Equals((string)p["type"], type.ToString(), StringComparison.OrdinalIgnoreCase));
 	}
 
+	/// <summary>
+	/// The chest opening panel's prefab (CHEST_OPENING): two card slots that take turns, each with
+	/// its animator, the chest's card count, the card's name and rarity, and the button that turns
+	/// the next card.
+	/// </summary>
+	void GiveChestOpeningPanel()
+	{
+		GameObject go = new GameObject("ChestOpeningPanel");
+		go.transform.parent = Prefabs().transform;
+		go.AddComponent<UIPanel>();
+		RewardPanel panel = go.AddComponent<RewardPanel>();
+		panel._cards = new[] { 0, 1 }.Select(i =>
+		{
+			ChestOpeningCard card = Add<ChestOpeningCard>(go, "Card" + i);
+			card.gameObject.AddComponent<Animator>();
+			card.gameObject.AddComponent<ChestCardAnimatorController>();
+			card._animator = card.GetComponent<Animator>();
+			card._cardAmount = Add<UILabel>(card.gameObject, "Amount");
+			card._cardLevelAmount = Add<UILabel>(card.gameObject, "LevelAmount");
+			return card;
+		}).ToArray();
+		panel._cardName = Add<UILabel>(go, "CardName");
+		panel._cardRarity = Add<UILabel>(go, "CardRarity");
+		panel._chestCountObject = Add<UIWidget>(go, "ChestCount").gameObject;
+		panel._chestCardAmount = Add<UILabel>(panel._chestCountObject, "Amount");
+		panel._button = Widget(go, "Button", typeof(UIButton)).GetComponent<UIButton>();
+		GivePrefab(GUIManager.Instance.GetPanelResourceName(PanelContainer.ContainerID.CHEST_OPENING), go);
+	}
+
+	/// <summary>
+	/// The store's free daily chest row as the construction menu shows it while the chest is
+	/// available: a free CARDS row of the "daily" chest with its buy button.
+	/// </summary>
+	GameObject DailyChestRow()
+	{
+		GameObject row = new GameObject("DailyChest");
+		row.transform.parent = ui.transform;
+		ShopItem item = row.AddComponent<ShopItem>();
+		StoreData data = GameManager.Instance.StoreDatas[StoreCategory.CARDS].First(d => d.localizationKey == "DAILY_CHEST");
+		item.category = StoreCategory.CARDS;
+		item.currency = data.currency;
+		item.price = data.price;
+		item.yield = data.yield;
+		item.yieldtype = data.yieldType;
+		item.localizationKey = data.localizationKey;
+		item.productId = data.productId;
+		item.chest = data.chest;
+		item._buildButton = Widget(row, "Buy", typeof(BuyPremiumButton));
+		return item._buildButton;
+	}
+
 	// ------------------------------------------------------------------ units, cards & consumables
 
 	[Fact]
@@ -611,5 +662,70 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.True(world.RunUntil(() => ServerList("brewing_consumables", "consumables").Count == 0
 			&& (int?)ServerPowerup(type)?["count"] == count + 1, 5));
 		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void Chest_TheFreeDailyChestIsTakenOnceAndItsCardsTurnOnePerTap()
+	{
+		Dictionary<eCardName, int> before = CardManager.PlayersCards.ToDictionary(c => c.Name, c => c.Amount);
+		int skulls = Skulls;
+		int chests = ChestManager.GetChestAmount();
+		world.Tap(DailyChestRow());
+		Assert.True(world.RunUntil(() => ChestManager.GetChestAmount() == chests + 1 && !BuildingMenu.dailyChestAvailable(), 5));
+		Assert.Equal(skulls, Skulls);
+
+		// The chest icon opens the chest in the chest opening panel; each tap turns one card.
+		UiAnchor();
+		GiveChestOpeningPanel();
+		Chest chest = ChestManager.GetNextChest();
+		List<Tuple<eCardName, int>> content = chest.dip.ToList();
+		Assert.NotEmpty(content);
+		chest.Open();
+		RewardPanel panel = RewardPanel.instance;
+		Assert.NotNull(panel);
+		for (int i = 0; i < content.Count; i++)
+		{
+			world.Tap(panel._button.gameObject);
+			Assert.Equal((content.Count - 1 - i).ToString(), panel._chestCardAmount.text);
+		}
+		// The last tap closes it once the last card has gone; the cards join the collection.
+		world.Tap(panel._button.gameObject);
+		Assert.True(world.RunUntil(() => panel == null, 5));
+		foreach (Tuple<eCardName, int> card in content)
+		{
+			int had = before.TryGetValue(card.First, out int n) ? n : 0;
+			Assert.Equal(had + card.Second, CardManager.GetPlayerCardAmount(card.First));
+			Assert.Equal(had + card.Second, (int)ServerCard(card.First)["amount"]);
+		}
+
+		// The daily chest is taken for today: the server gives no cards for a second claim.
+		world.Tap(DailyChestRow());
+		Assert.True(world.RunUntil(() => ChestManager.GetChestAmount() == chests + 1, 5));
+		Assert.Empty(ChestManager.GetNextChest().dip);
+		foreach (Tuple<eCardName, int> card in content)
+			Assert.Equal(CardManager.GetPlayerCardAmount(card.First), (int)ServerCard(card.First)["amount"]);
+		world.AssertNoExceptions();
+	}
+}
+
+/// <summary>
+/// The chest opening card's animator controller: the card pops in to its idle state when it shows,
+/// and the PopOut trigger plays its pop-out state.
+/// </summary>
+public class ChestCardAnimatorController : MonoBehaviour
+{
+	void OnEnable()
+	{
+		GetComponent<Animator>().Play("Chest_Opening_Card_Idle");
+	}
+
+	void Update()
+	{
+		Animator animator = GetComponent<Animator>();
+		if (animator.GetBool("PopOut"))
+		{
+			animator.ResetTrigger("PopOut");
+			animator.Play("Chest_Opening_Card_PopOut");
+		}
 	}
 }
