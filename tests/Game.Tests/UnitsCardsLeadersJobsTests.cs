@@ -671,7 +671,8 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		int skulls = Skulls;
 		int chests = ChestManager.GetChestAmount();
 		world.Tap(DailyChestRow());
-		Assert.True(world.RunUntil(() => ChestManager.GetChestAmount() == chests + 1 && !BuildingMenu.dailyChestAvailable(), 5));
+		Assert.True(world.RunUntil(() => ChestManager.GetChestAmount() == chests + 1
+			&& (string)world.ServerDoc("profile")["daily_chest_taken"] == DateTime.UtcNow.ToString("yyyy-MM-dd"), 5));
 		Assert.Equal(skulls, Skulls);
 
 		// The chest icon opens the chest in the chest opening panel; each tap turns one card.
