@@ -169,7 +169,7 @@ public class Card : MonoBehaviour
 		if ((bool)extraDrawPrice)
 		{
 			extraDrawPrice.text = cost.ToString();
-			extraDrawPrice.color = ((GameManager.Instance.LocalPlayerRumAmount() <= cost) ? Color.red : Color.white);
+			extraDrawPrice.color = ((GameManager.Instance.GetSkullAmount() <= cost) ? Color.red : Color.white);
 		}
 	}
 
@@ -180,7 +180,7 @@ public class Card : MonoBehaviour
 		{
 			// The balance is checked and charged before flipping, so a failed purchase never
 			// grants a reward.
-			if (GameManager.Instance.LocalPlayerRumAmount() < m_redrawCost)
+			if (GameManager.Instance.GetSkullAmount() < m_redrawCost)
 			{
 				string text = Language.Get("NOT_ENOUGH_SKULLS_01", "Store");
 				GUIManager.Instance.ShowImportantMessage(text);
@@ -189,7 +189,7 @@ public class Card : MonoBehaviour
 			// The spend event is queued before the balance is reduced by the same cost.
 			EventManager.Instance.AddAPIEvent(PirateEventCreator.SkullSpecific(PirateEventCreator.SkullUseTarget.DailyCardGame, m_redrawCost));
 			GameManager instance = GameManager.Instance;
-			instance.RemoveRum(m_redrawCost);
+			instance.SetSkullAmount(instance.GetSkullAmount() - m_redrawCost);
 			m_flippedThisCard = true;
 			FlipCard(true);
 			if ((bool)extraDrawContainer)
@@ -220,7 +220,7 @@ public class Card : MonoBehaviour
 			{
 				particleRes = parentScreen.skullRewardParticleRes;
 			}
-			GameManager.Instance.AddRum(m_rewardValue, false);
+			GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() + m_rewardValue);
 			break;
 		case CardRewards.GOLD:
 			AudioManager.sharedInstance.PlaySound("SFX/pick_up_money");
@@ -268,7 +268,7 @@ public class Card : MonoBehaviour
 				particleRes = parentScreen.jackpotRewardParticleRes;
 			}
 			// The jackpot is credited to the same balance as skull rewards.
-			GameManager.Instance.AddRum(m_rewardValue, false);
+			GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() + m_rewardValue);
 			break;
 		}
 		if (particleRes != null)

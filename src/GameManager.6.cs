@@ -418,7 +418,9 @@ public partial class GameManager : MonoBehaviour
 
 	private void OnGoCardGame(string data)
 	{
-		// The card game is marked available before parsing, so it still runs when the reply cannot be parsed.
+		// The draws are marked received and the card game available before parsing, so it still
+		// runs when the reply cannot be parsed.
+		this.setdrawsReceived(true);
 		this.IsCardGameAvailable = true;
 		JSONObject jsonobject = new JSONObject(data, -2, false, false);
 		if (!jsonobject)

@@ -15,6 +15,8 @@ internal sealed partial class Server
             case "config": return Reply.Json(J.Clone(data.CardConfig));
             case "all_cards": return Reply.Json(J.Clone(data.AllCards));
             case "chest_spawns": return Reply.Json(J.Clone(data.ChestSpawns));
+            case "gift_interval": return Reply.Json(J.Obj(("cards", J.Clone(data.CardGame["cards"])),
+                ("jackpot", J.Clone(data.CardGame["jackpot"])), ("config", J.Clone(data.CardGame["config"]))));
         }
         string? pid = Player(r, r.Arg(2));
         if (pid == null)
@@ -120,8 +122,35 @@ internal sealed partial class Server
         store.Put(pid, "player_cards", cards);
     }
 
-    /// <summary>/cards/&lt;x&gt;: the daily card game's result is logged for the player.</summary>
-    private Reply DailyCardGame(Request r) => Log(r, "card_games");
+    /// <summary>
+    /// The daily card game. GET /cards/&lt;id&gt;: {"draws": today's draws left, "days": the day of the
+    /// player's run of days played}. A POST or PATCH with {left, used, jackpot} records a draw:
+    /// the draws used today (UTC); it is also logged (card_games).
+    /// </summary>
+    private Reply DailyCardGame(Request r)
+    {
+        string? pid = Player(r, r.Arg(1));
+        if (pid == null)
+            return Reply.Json(J.Obj(("draws", 0), ("days", 1)));
+        JsonObject profile = Profile(pid);
+        string today = DateTime.UtcNow.ToString("yyyy-MM-dd");
+        JsonObject game = profile["card_game"] as JsonObject ?? J.Obj(("date", string.Empty), ("used", 0), ("days", 0));
+        if (J.Str(game, "date") != today)
+        {
+            bool yesterday = J.Str(game, "date") == DateTime.UtcNow.AddDays(-1).ToString("yyyy-MM-dd");
+            game = J.Obj(("date", today), ("used", 0), ("days", yesterday ? J.Int(game, "days") + 1 : 1));
+        }
+        if (r.Data is JsonObject draw)
+        {
+            game["used"] = J.Int(draw, "used", J.Int(game, "used") + 1);
+            profile["card_game"] = game;
+            store.Put(pid, "profile", profile);
+            Log(r, "card_games");
+            return Reply.Json(game);
+        }
+        long left = Math.Max(0, J.Int(data.CardGame, "draws", 2) - J.Int(game, "used"));
+        return Reply.Json(J.Obj(("draws", left), ("days", J.Int(game, "days"))));
+    }
 
     private const string DailyChestId = "daily";
 

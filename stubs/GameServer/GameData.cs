@@ -19,6 +19,8 @@ internal sealed class GameData
     internal JsonArray AllCards = new JsonArray();
     internal JsonArray ChestSpawns = new JsonArray();
     internal JsonObject Chests = new JsonObject();
+    /// <summary>The daily card game (Data/cardsystem/card_game.json): draws a day, the cards dealt, jackpot and config.</summary>
+    internal JsonObject CardGame = new JsonObject();
     internal JsonArray BuffStats = new JsonArray();
     internal JsonArray Offers = new JsonArray();
 
@@ -36,6 +38,7 @@ internal sealed class GameData
         d.AllCards = (JsonArray)Read(Path.Combine(dir, "cardsystem", "all_cards.json"))!;
         d.ChestSpawns = (JsonArray)Read(Path.Combine(dir, "cardsystem", "chest_spawns.json"))!;
         d.Chests = (JsonObject)Read(Path.Combine(dir, "cardsystem", "chests.json"))!;
+        d.CardGame = (JsonObject)Read(Path.Combine(dir, "cardsystem", "card_game.json"))!;
         d.BuffStats = (JsonArray)Read(Path.Combine(dir, "buffstats.json"))!;
         d.Offers = (JsonArray)Read(Path.Combine(dir, "offers.json"))!;
         return d;

@@ -438,6 +438,35 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		return item._buildButton;
 	}
 
+	/// <summary>
+	/// The daily card game panel's prefab (CARD_GAME): the overlay that moves the game on, the day,
+	/// streak and draws labels, and ten cards, each showing its reward's image, amount and duration.
+	/// </summary>
+	void GiveCardGamePanel()
+	{
+		GameObject go = new GameObject("DailyCardGameNew");
+		go.transform.parent = Prefabs().transform;
+		go.AddComponent<UIPanel>();
+		DailyCardGame game = go.AddComponent<DailyCardGame>();
+		game.overlay = Widget(go, "Overlay");
+		game.dayLabel = Add<UILabel>(go, "Day");
+		game.streakLabel = Add<UILabel>(go, "Streak");
+		game.drawsLabel = Add<UILabel>(go, "Draws");
+		game.nextLabel = Add<UILabel>(go, "Next");
+		game.slots = new TimelineBarSlot[0];
+		game.cards = Enumerable.Range(0, 10).Select(i =>
+		{
+			Card card = Widget(go, "Card" + i, typeof(Card)).GetComponent<Card>();
+			card.parentScreen = game;
+			card.rewardContainer = Add<UIWidget>(card.gameObject, "Reward").gameObject;
+			card.rewardImage = Add<UISprite>(card.rewardContainer, "Image");
+			card.rewardLabel = Add<UILabel>(card.rewardContainer, "Amount");
+			card.durationLabel = Add<UILabel>(card.rewardContainer, "Duration");
+			return card;
+		}).ToArray();
+		GivePrefab(GUIManager.Instance.GetPanelResourceName(PanelContainer.ContainerID.CARD_GAME), go);
+	}
+
 	// ------------------------------------------------------------------ units, cards & consumables
 
 	[Fact]
@@ -705,6 +734,60 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.Empty(ChestManager.GetNextChest().dip);
 		foreach (Tuple<eCardName, int> card in content)
 			Assert.Equal(CardManager.GetPlayerCardAmount(card.First), (int)ServerCard(card.First)["amount"]);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void CardGame_TheDrawsOfTheDayTurnCardsToTheirRewardsAndAreRecorded()
+	{
+		// The mansion asks the server for today's draws; the card indicator opens the game.
+		GameManager.Instance.requestCardGame();
+		Assert.True(world.RunUntil(() => GameManager.Instance.drawsReceived, 5));
+		Assert.NotEmpty(DailyCardGameParams.CardRewards);
+		UiAnchor();
+		GiveCardGamePanel();
+		world.Tap(Widget(ui, "CardIndicator", typeof(OpenCardGame)));
+		DailyCardGame game = GUIManager.Instance.GetCurrentInGameWindow().GetComponent<DailyCardGame>();
+		Assert.Equal("2", game.drawsLabel.text);
+
+		// The intro, then the deal, each moved on by a tap on the overlay; the cards are shuffled.
+		Assert.True(world.RunUntil(() => game.overlay.activeSelf, 5));
+		world.Tap(game.overlay);
+		Assert.True(world.RunUntil(() => game.overlay.activeSelf, 5));
+		world.Tap(game.overlay);
+		world.Frames(40);
+
+		// Each draw turns a card to its reward, which the player receives.
+		for (int draw = 1; draw <= 2; draw++)
+		{
+			Card card = game.cards[draw];
+			int skulls = Skulls, gold = Gold, rum = Rum;
+			world.Tap(card.gameObject);
+			Assert.True(world.RunUntil(() => card.rewardContainer.activeSelf, 2));
+			int value = int.Parse(card.rewardLabel.text);
+			Assert.True(value > 0);
+			switch (card.rewardImage.spriteName)
+			{
+				case "skull_icon": Assert.Equal(skulls + value, Skulls); break;
+				case "gold_coin_large": Assert.Equal(gold + value, Gold); break;
+				case "rum_icon": Assert.Equal(rum + value, Rum); break;
+				default: Assert.Fail("reward " + card.rewardImage.spriteName); break;
+			}
+			Assert.Equal((2 - draw).ToString(), game.drawsLabel.text);
+			Assert.True(world.RunUntil(() => (int?)world.ServerDoc("profile")["card_game"]?["used"] == draw, 5));
+		}
+		// No draw is left: the other cards no longer answer a tap.
+		int before = Skulls + Gold + Rum;
+		world.Tap(game.cards[5].gameObject);
+		Assert.Equal(before, Skulls + Gold + Rum);
+
+		// The close button shows the next draw's countdown; the overlay closes the game.
+		GameObject close = Button(game.gameObject, "Close", game.ShowNextDraw);
+		world.Tap(close);
+		Assert.True(world.RunUntil(() => game.overlay.activeSelf, 5));
+		world.Tap(game.overlay);
+		Assert.True(world.RunUntil(() => game == null, 5));
+		Assert.False(GameManager.Instance.IsCardGameAvailable);
 		world.AssertNoExceptions();
 	}
 }
