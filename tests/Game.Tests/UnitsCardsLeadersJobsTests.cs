@@ -376,6 +376,13 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		return alchemist.GetComponentsInChildren<BuyPowerupPanel>().First(p => p.powerupType == type);
 	}
 
+	/// <summary>A dataset table as the server serves it.</summary>
+	JsonNode ServerTable(string name)
+	{
+		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+			return JsonNode.Parse(http.GetStringAsync(world.Server.Url + "/" + name).Result);
+	}
+
 	/// <summary>The list field of a document the server keeps for the player (empty when there is none yet).</summary>
 	JsonArray ServerList(string doc, string field)
 	{
@@ -465,6 +472,24 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 			return card;
 		}).ToArray();
 		GivePrefab(GUIManager.Instance.GetPanelResourceName(PanelContainer.ContainerID.CARD_GAME), go);
+	}
+
+	/// <summary>
+	/// The level-up window's prefab (LEVEL_UP): the chest window that opens on a tap, its close
+	/// button and reward texts (hidden until it opens), the level and reward labels.
+	/// </summary>
+	void GiveLevelUpWindow()
+	{
+		GameObject go = Widget(Prefabs(), "Level_Up", typeof(UIPanel), typeof(LevelUpWindow));
+		LevelUpWindow window = go.GetComponent<LevelUpWindow>();
+		Widget(go, "CloseButton").SetActive(false);
+		GameObject texts = Child(go, "Container");
+		texts.SetActive(false);
+		window.m_LevelLabel = Add<UILabel>(texts, "Level");
+		window.m_GoldLabel = Add<UILabel>(texts, "Gold");
+		window.m_RumLabel = Add<UILabel>(texts, "Rum");
+		window.m_SkullLabel = Add<UILabel>(texts, "Skulls");
+		GivePrefab(GUIManager.Instance.GetPanelResourceName(PanelContainer.ContainerID.LEVEL_UP), go);
 	}
 
 	// ------------------------------------------------------------------ units, cards & consumables
@@ -788,6 +813,39 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		world.Tap(game.overlay);
 		Assert.True(world.RunUntil(() => game == null, 5));
 		Assert.False(GameManager.Instance.IsCardGameAvailable);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void LevelUp_EnoughExperienceOpensTheLevelUpChestWithItsRewards()
+	{
+		UiAnchor();
+		GiveLevelUpWindow();
+		int level = GameManager.Instance.GetPlayerLevel();
+		int needed = GameManager.Instance.GetXPRequiredForNextLevel() - GameManager.Instance.GetCurrentExperience();
+		Assert.True(needed > 0);
+		int skulls = Skulls;
+
+		// Experience (here from the experience button) reaches the next level.
+		AddExperience xp = Widget(ui, "AddExperience", typeof(AddExperience)).GetComponent<AddExperience>();
+		xp.Amount = needed;
+		world.Tap(xp.gameObject);
+		Assert.True(world.RunUntil(() => LevelUpWindow.instance != null, 5));
+		LevelUpWindow window = LevelUpWindow.instance;
+		Assert.Equal(level + 1, GameManager.Instance.GetPlayerLevel());
+		JsonNode reward = ServerTable("xplevels")["xplevels"].AsArray().First(l => (int)l["xplevel"] == level + 1);
+		Assert.Equal((string)reward["rewardgold"].ToString(), window.m_GoldLabel.text);
+		Assert.Equal((string)reward["rewardrum"].ToString(), window.m_RumLabel.text);
+		Assert.Equal(skulls + (int)reward["rewardskulls"], Skulls);
+
+		// A tap opens the chest: the reward texts and the close button appear; closing ends it.
+		GameObject close = window.transform.Find("CloseButton").gameObject;
+		Assert.False(close.activeSelf);
+		world.Tap(window.gameObject);
+		Assert.True(close.activeSelf && window.transform.Find("Container").gameObject.activeSelf);
+		world.Tap(close);
+		Assert.True(window == null);
+		Assert.True(world.RunUntil(() => (int?)world.ServerDoc("profile")["xplevel"] == level + 1, 5));
 		world.AssertNoExceptions();
 	}
 }
