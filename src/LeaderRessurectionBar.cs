@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Fills a bar and a countdown label while the selected leader waits to respawn, and greys nothing
+/// Fills a bar and a countdown label while the selected leader waits to respawn, and hides them
 /// once the wait is over.
 /// </summary>
 public class LeaderRessurectionBar : MonoBehaviour {
@@ -34,17 +34,18 @@ public class LeaderRessurectionBar : MonoBehaviour {
     }
 
     /// <summary>
-    /// Clears the bar and hides the container. Update does nothing until isInitialized is true, and
-    /// nothing shown here sets it.
+    /// Clears the bar; while the leader waits to respawn, the container shows and the portrait is
+    /// greyed, and Update counts the time down.
     /// </summary>
     public void Refresh(UnitTypes type) {
         leaderType = type;
         if (Bar != null) {
             Bar.fillAmount = 0;
         }
-        NGUITools.SetActive(container, false);
-        LeaderImage.color = new Color(1f, 1f, 1f, 1f);
-        this.isInitialized = false;
+        bool respawning = type != UnitTypes.NONE && LeaderManager.Instance.LeaderTimespanToRespawn(type) > TimeSpan.Zero;
+        NGUITools.SetActive(container, respawning);
+        LeaderImage.color = respawning ? Color.grey : new Color(1f, 1f, 1f, 1f);
+        this.isInitialized = respawning;
     }
 
     public void Update() {

@@ -263,6 +263,8 @@ public class LeaderShopLeaderTab : LeaderStatsBase
             OffersManager.Instance.RemoveFreeLeaderToken(selectedLeader);
 
         LeaderManager.Instance.SetLeaderState(( this.selectedLeader ), BuyStates.BOUGHT);
+        // A bought leader has the skill points of its level, as a loaded one gets them.
+        LeaderManager.Instance.SetLeaderData(LeaderManager.Instance.GetLevelByExp(LeaderManager.Instance.GetXP(this.selectedLeader)), this.selectedLeader);
         LeaderManager.Instance.SaveLeaderData();
         // Read after the state becomes BOUGHT. This value is both logged and charged, while the
         // second event reads the price again.
@@ -286,6 +288,7 @@ public class LeaderShopLeaderTab : LeaderStatsBase
             }
         }
         LeaderManager.Instance.SetLeaderState(( this.selectedLeader ), BuyStates.BOUGHT);
+        LeaderManager.Instance.SetLeaderData(LeaderManager.Instance.GetLevelByExp(LeaderManager.Instance.GetXP(this.selectedLeader)), this.selectedLeader);
         LeaderManager.Instance.Leader = this.selectedLeader;
         LeaderShopTabSelector tabParent = this.transform.parent.GetComponent<LeaderShopTabSelector>();
         if (tabParent)

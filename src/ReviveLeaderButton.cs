@@ -64,12 +64,25 @@ public class ReviveLeaderButton : MonoBehaviour {
     }
 
     /// <summary>
-    /// Only hides the button, and only while the leader shop tab exists.
+    /// Revives the leader shown in the leader shop tab at once, for the skull price the button
+    /// shows (free under one skull); when the player is short of skulls the not-enough-skulls
+    /// dialog shows what is missing and nothing changes. Only while the leader shop tab exists.
     /// </summary>
     void RequestRevive()
     {
         if (LeaderShopLeaderTab.instance == null)
             return;
+
+        UnitTypes leader = LeaderShopLeaderTab.instance.selectedLeader;
+        int price = NetworkManager.Instance.ResourceToSkulls(NetworkManager.ResourceToSkullsType.TIME, LeaderManager.Instance.LeaderTimespanToRespawn(leader).TotalSeconds);
+        if (GameManager.Instance.GetSkullAmount() < price)
+        {
+            GUIManager.Instance.ShowNotEnoughSkullsDialog(price - GameManager.Instance.GetSkullAmount());
+            return;
+        }
+        if (price > 0)
+            GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() - price);
+        LeaderManager.Instance.RespawnLeader(leader, 0);
 
         NGUITools.SetActive(this.gameObject, false);
     }

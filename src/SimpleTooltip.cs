@@ -48,8 +48,15 @@ public class SimpleTooltip : MonoBehaviour
         this.cachedTransform  = transform;
 
         if (this._offset == null) {
-            // If the field is unassigned, a child named Offset is looked up.
+            // If the field is unassigned, a child named Offset is looked up; so are the header
+            // and description labels.
             this._offset = this.cachedTransform.FindChild("Offset");
+        }
+        if (this._header == null && this.cachedTransform.FindChild("Header") != null) {
+            this._header = this.cachedTransform.FindChild("Header").GetComponent<UILabel>();
+        }
+        if (this._description == null && this.cachedTransform.FindChild("Description") != null) {
+            this._description = this.cachedTransform.FindChild("Description").GetComponent<UILabel>();
         }
 
         this.isFadingOut = false;

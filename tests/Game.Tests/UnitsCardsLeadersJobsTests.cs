@@ -492,6 +492,88 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		GivePrefab(GUIManager.Instance.GetPanelResourceName(PanelContainer.ContainerID.LEVEL_UP), go);
 	}
 
+	static readonly UnitTypes[] Leaders = { UnitTypes.LEADER_WALKER_LE_PLANC, UnitTypes.LEADER_CAPTAIN_JACK_BARREL };
+
+	/// <summary>
+	/// The leader tab of the leader shop as its prefab holds it: a selection button per leader,
+	/// the leader's name, description, level and talents, its respawn bar and revive button, the
+	/// unlock (with its price), switch and starter select buttons.
+	/// </summary>
+	LeaderShopLeaderTab OpenLeaderShop()
+	{
+		// The player's leaders are loaded (a new player's are made and saved first).
+		Assert.True(world.RunUntil(() => world.ServerDoc("leaders") is JsonObject
+			&& LeaderManager.Instance.GetLeaderState(UnitTypes.LEADER_WALKER_LE_PLANC) != BuyStates.COMINGSOON, 10));
+		world.Frames(2);
+		GameObject root = new GameObject("LeaderShop");
+		root.SetActive(false);
+		root.transform.parent = ui.transform;
+		root.AddComponent<UIPanel>();
+		UIScrollView text = Add<UIScrollView>(root, "Text");
+		GameObject go = Child(root, "LeaderTab");
+		LeaderShopLeaderTab tab = go.AddComponent<LeaderShopLeaderTab>();
+		tab.unlockContainer = Child(go, "Unlock");
+		tab.unlockButton = Widget(tab.unlockContainer, "UnlockButton");
+		tab.unlockPriceLabel = Add<UILabel>(tab.unlockContainer, "Price");
+		tab.switchButton = Widget(go, "Switch", typeof(UIButton));
+		tab.switchBG = Add<UISprite>(tab.switchButton, "Background");
+		tab.applyLeaderLabel = Add<UILabel>(tab.switchButton, "Label");
+		tab.selectButton = Widget(go, "Select");
+		tab.selectLeaderLabel = Add<UILabel>(tab.selectButton, "Label");
+		tab.backButton = Widget(go, "Back");
+		tab.leaderHeader = Add<UILabel>(go, "Header");
+		tab.textScrollView = text;
+		tab.leaderDescription = Add<UILabel>(tab.textScrollView.gameObject, "Description");
+		tab.leaderSelectionButtons = Leaders.Select(l =>
+		{
+			ChooseLeaderButton b = Widget(Child(go, "Leaders"), l.ToString(), typeof(UIButton), typeof(ChooseLeaderButton)).GetComponent<ChooseLeaderButton>();
+			b.leaderType = l;
+			b.leaderTab = tab;
+			b.button = b.GetComponent<UIButton>();
+			b.highlight = Add<UISprite>(b.gameObject, "Highlight");
+			b.background = Add<UISprite>(b.gameObject, "Background");
+			b.lockIcon = Add<UISprite>(b.gameObject, "Lock");
+			b.text = Add<UILabel>(b.gameObject, "Text");
+			return b;
+		}).ToArray();
+		tab.talentSprites = Enumerable.Range(0, 4).Select(i => Add<UISprite>(Child(go, "Talents"), "TalentIcon" + i)).ToArray();
+		tab.talentButtons = Enumerable.Range(0, 4).Select(i => Widget(Child(go, "Talents"), "Talent" + i, typeof(LeaderTooltipButton)).GetComponent<LeaderTooltipButton>()).ToArray();
+		tab.xpbar = Add<XPBar>(go, "XPBar");
+		tab.talentIND = Add<LeaderTalentIndicator>(go, "TalentPoints");
+		tab.liveBar = Add<LeaderRessurectionBar>(go, "RespawnBar");
+		tab.liveBar.container = Child(tab.liveBar.gameObject, "Container");
+		tab.liveBar.Bar = Add<UISprite>(tab.liveBar.container, "Bar");
+		tab.liveBar.Label = Add<UILabel>(tab.liveBar.container, "Time");
+		tab.liveBar.LeaderImage = Add<UITexture>(tab.liveBar.gameObject, "Portrait");
+		GameObject revive = Widget(tab.liveBar.container, "Revive", typeof(ReviveLeaderButton));
+		Add<UILabel>(revive, "PriceLbl");
+		revive.SetActive(false);
+		revive.SetActive(true);
+		root.SetActive(true);
+		world.Frames(2);
+		return tab;
+	}
+
+	static ChooseLeaderButton LeaderButton(LeaderShopLeaderTab tab, UnitTypes leader)
+	{
+		return tab.leaderSelectionButtons.First(b => b.leaderType == leader);
+	}
+
+	JsonNode ServerLeader(UnitTypes leader)
+	{
+		return ServerList("leaders", "leaders").FirstOrDefault(l => (string)l["leader"] == leader.ToString());
+	}
+
+	/// <summary>A player without a leader picks the starter the leader shop opens on.</summary>
+	void ChooseStarterLeader(LeaderShopLeaderTab tab)
+	{
+		if (LeaderManager.Instance.Leader != UnitTypes.NONE)
+			return;
+		Assert.True(tab.selectButton.activeSelf);
+		world.Tap(tab.selectButton);
+		Assert.NotEqual(UnitTypes.NONE, LeaderManager.Instance.Leader);
+	}
+
 	// ------------------------------------------------------------------ units, cards & consumables
 
 	[Fact]
@@ -846,6 +928,55 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		world.Tap(close);
 		Assert.True(window == null);
 		Assert.True(world.RunUntil(() => (int?)world.ServerDoc("profile")["xplevel"] == level + 1, 5));
+		world.AssertNoExceptions();
+	}
+
+	// ------------------------------------------------------------------ leaders
+
+	[Fact]
+	public void Leaders_AStarterIsChosenAnotherUnlockedForSkullsAndTheLeaderSwitched()
+	{
+		bool newPlayer = LeaderManager.Instance.Leader == UnitTypes.NONE;
+		LeaderShopLeaderTab tab = OpenLeaderShop();
+		if (newPlayer)
+		{
+			// The shop opens on the first leader with the starter select button.
+			Assert.Equal(UnitTypes.LEADER_WALKER_LE_PLANC, tab.selectedLeader);
+			world.Tap(tab.selectButton);
+			Assert.Equal(UnitTypes.LEADER_WALKER_LE_PLANC, LeaderManager.Instance.Leader);
+			Assert.Equal(BuyStates.BOUGHT, LeaderManager.Instance.GetLeaderState(UnitTypes.LEADER_WALKER_LE_PLANC));
+			Assert.Equal(BuyStates.LOCKED, LeaderManager.Instance.GetLeaderState(UnitTypes.LEADER_CAPTAIN_JACK_BARREL));
+			Assert.False(tab.selectButton.activeSelf);
+		}
+		UnitTypes first = LeaderManager.Instance.Leader;
+		UnitTypes other = Leaders.First(l => l != first);
+
+		// Another leader is shown; a locked one offers its unlock at its skull price.
+		world.Tap(LeaderButton(tab, other).gameObject);
+		Assert.Equal(other, tab.selectedLeader);
+		if (LeaderManager.Instance.GetLeaderState(other) == BuyStates.LOCKED)
+		{
+			int price = LeaderManager.Instance.GetLeaderUnlockPrice(other);
+			Assert.True(tab.unlockContainer.activeSelf);
+			Assert.Equal(price.ToString(), tab.unlockPriceLabel.text);
+			if (Skulls < price)
+				GameManager.Instance.SetSkullAmount(price);
+			int skulls = Skulls;
+			world.Tap(tab.unlockButton);
+			Assert.Equal(skulls - price, Skulls);
+			Assert.Equal(BuyStates.BOUGHT, LeaderManager.Instance.GetLeaderState(other));
+			Assert.Equal(other, LeaderManager.Instance.Leader);
+			Assert.True(world.RunUntil(() => (string)world.ServerDoc("leaders")["selected_leader"] == other.ToString()
+				&& (string)ServerLeader(other)?["lockstate"] == "BOUGHT" && (int)world.ServerDoc("profile")["skulls"] == skulls - price, 5), world.ServerDoc("leaders").ToJsonString() + " skulls " + world.ServerDoc("profile")["skulls"] + " exc " + string.Join("\n", world.Exceptions));
+		}
+
+		// The first leader is shown again and switched to.
+		world.Tap(LeaderButton(tab, first).gameObject);
+		Assert.True(tab.switchButton.GetComponent<UIButton>().isEnabled);
+		world.Tap(tab.switchButton);
+		Assert.Equal(first, LeaderManager.Instance.Leader);
+		Assert.False(tab.switchButton.GetComponent<UIButton>().isEnabled);
+		Assert.True(world.RunUntil(() => (string)world.ServerDoc("leaders")["selected_leader"] == first.ToString(), 5));
 		world.AssertNoExceptions();
 	}
 }
