@@ -1042,7 +1042,8 @@ public partial class LeaderManager : MonoBehaviour
                 if (leaders.ContainsKey(leader))
                     leaders[leader].xpLevel = value;
 
-                HUDPanel.instance.forceRefresh = true;
+                if (HUDPanel.instance)
+                    HUDPanel.instance.forceRefresh = true;
             }
 
             if (leaderXPLevels.ContainsKey(value + 1))

@@ -574,6 +574,39 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.NotEqual(UnitTypes.NONE, LeaderManager.Instance.Leader);
 	}
 
+	/// <summary>
+	/// The leader talents tab as its prefab holds it: a button per talent (with its tooltip and
+	/// points), the points left, the apply and cancel buttons, and the reset button with its price.
+	/// </summary>
+	LeaderTalents OpenLeaderTalents()
+	{
+		GameObject root = new GameObject("LeaderTalentsTab");
+		root.SetActive(false);
+		root.transform.parent = ui.transform;
+		LeaderTalents talents = root.AddComponent<LeaderTalents>();
+		talents.talentButtons = Enumerable.Range(0, 7).Select(i =>
+		{
+			SelectLeaderTalent b = Widget(Child(root, "Talents"), "Talent" + i, typeof(SelectLeaderTalent), typeof(LeaderTooltipButton)).GetComponent<SelectLeaderTalent>();
+			b.talentCategory = (LeaderTalents.LeaderTalentGroup)i;
+			return b;
+		}).ToArray();
+		talents.talentButtonPoints = talents.talentButtons.Select(b => Add<UILabel>(b.gameObject, "Points")).ToArray();
+		talents.talentPointsLeftNumber = Add<UILabel>(root, "PointsLeft");
+		talents.resetPriceText = Add<UILabel>(root, "ResetPrice");
+		talents.resetPointsElement = Child(root, "Reset");
+		talents.resetPointsButton = Widget(talents.resetPointsElement, "ResetButton");
+		talents.resetLabel = Add<UILabel>(talents.resetPointsButton, "Label");
+		talents.applyButton = Widget(root, "Apply");
+		talents.applyLabel = Add<UILabel>(talents.applyButton, "Label");
+		talents.cancelButton = Widget(root, "Cancel", typeof(CancelTalentSelection));
+		talents.cancelLabel = Add<UILabel>(talents.cancelButton, "Label");
+		talents.leaderLabel = Add<UILabel>(root, "Leader");
+		talents.xpBar = Add<XPBar>(root, "XPBar");
+		root.SetActive(true);
+		world.Frames(2);
+		return talents;
+	}
+
 	// ------------------------------------------------------------------ units, cards & consumables
 
 	[Fact]
@@ -665,6 +698,8 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.False(screen.applyButton.activeSelf);
 		int price = int.Parse(screen.instantHealPriceLabel.text);
 		Assert.True(price > 0);
+		if (Skulls < price)
+			GameManager.Instance.SetSkullAmount(price);
 		int skulls = Skulls;
 		int rum = Rum;
 
@@ -803,6 +838,10 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	[Fact]
 	public void Chest_TheFreeDailyChestIsTakenOnceAndItsCardsTurnOnePerTap()
 	{
+		// Chests the player got earlier are opened first (into the collection).
+		world.Frames(15);
+		while (ChestManager.GetChestAmount() > 0)
+			ChestManager.GetNextChest().Open();
 		Dictionary<eCardName, int> before = CardManager.PlayersCards.ToDictionary(c => c.Name, c => c.Amount);
 		int skulls = Skulls;
 		int chests = ChestManager.GetChestAmount();
@@ -967,7 +1006,7 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 			Assert.Equal(BuyStates.BOUGHT, LeaderManager.Instance.GetLeaderState(other));
 			Assert.Equal(other, LeaderManager.Instance.Leader);
 			Assert.True(world.RunUntil(() => (string)world.ServerDoc("leaders")["selected_leader"] == other.ToString()
-				&& (string)ServerLeader(other)?["lockstate"] == "BOUGHT" && (int)world.ServerDoc("profile")["skulls"] == skulls - price, 5), world.ServerDoc("leaders").ToJsonString() + " skulls " + world.ServerDoc("profile")["skulls"] + " exc " + string.Join("\n", world.Exceptions));
+				&& (string)ServerLeader(other)?["lockstate"] == "BOUGHT" && (int)world.ServerDoc("profile")["skulls"] == skulls - price, 5));
 		}
 
 		// The first leader is shown again and switched to.
@@ -977,6 +1016,76 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.Equal(first, LeaderManager.Instance.Leader);
 		Assert.False(tab.switchButton.GetComponent<UIButton>().isEnabled);
 		Assert.True(world.RunUntil(() => (string)world.ServerDoc("leaders")["selected_leader"] == first.ToString(), 5));
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void Leaders_TalentPointsArePickedAppliedAndResetForSkulls()
+	{
+		ChooseStarterLeader(OpenLeaderShop());
+		UnitTypes leader = LeaderManager.Instance.Leader;
+		int free = LeaderManager.Instance.Leader_Skillpoints - LeaderManager.Instance.GetLeaderUsedSkillpoints();
+		Assert.True(free > 0);
+		LeaderTalents talents = OpenLeaderTalents();
+		Assert.Equal(free.ToString(), talents.talentPointsLeftNumber.text);
+		GameObject active = talents.talentButtons[(int)LeaderTalents.LeaderTalentGroup.ACTIVE1].gameObject;
+		int points = LeaderManager.Instance.Leader_Points_Active1;
+
+		// A talent tapped takes a point for now; cancel gives it back.
+		world.Tap(active);
+		Assert.Equal((free - 1).ToString(), talents.talentPointsLeftNumber.text);
+		Assert.True(talents.applyButton.activeSelf);
+		world.Tap(talents.cancelButton);
+		Assert.Equal(free.ToString(), talents.talentPointsLeftNumber.text);
+		Assert.Equal(points, LeaderManager.Instance.Leader_Points_Active1);
+
+		// Tapped again and applied: the point is the leader's, saved.
+		world.Tap(active);
+		world.Tap(talents.applyButton);
+		Assert.Equal(points + 1, LeaderManager.Instance.Leader_Points_Active1);
+		Assert.False(talents.applyButton.activeSelf);
+		Assert.True(world.RunUntil(() => (int?)ServerLeader(leader)?["points_active1"] == points + 1, 5));
+
+		// The reset costs skulls and gives the points back.
+		int price = LeaderManager.Instance.GetLeaderResetPrice;
+		Assert.Equal(price.ToString(), talents.resetPriceText.text);
+		if (Skulls < price)
+			GameManager.Instance.SetSkullAmount(price);
+		int skulls = Skulls;
+		world.Tap(talents.resetPointsButton);
+		Assert.Equal(skulls - price, Skulls);
+		Assert.Equal(1, LeaderManager.Instance.Leader_Points_Active1);
+		Assert.True(world.RunUntil(() => (int?)ServerLeader(leader)?["points_active1"] == 1, 5));
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void Leaders_AFallenLeaderIsRevivedForTheSkullsItsButtonShows()
+	{
+		ChooseStarterLeader(OpenLeaderShop());
+		UnitTypes leader = LeaderManager.Instance.Leader;
+		// The leader falls in battle and waits to respawn.
+		LeaderManager.Instance.SetLeaderRespawnTime();
+		Assert.True(LeaderManager.Instance.LeaderTimespanToRespawn(leader) > TimeSpan.Zero);
+
+		// The leader shop shows the respawn countdown and the revive button with its price.
+		LeaderShopLeaderTab tab = OpenLeaderShop();
+		Assert.True(tab.liveBar.container.activeSelf);
+		world.Frames(2);
+		Assert.NotEqual(string.Empty, tab.liveBar.Label.text);
+		ReviveLeaderButton revive = tab.GetComponentInChildren<ReviveLeaderButton>();
+		int price = int.Parse(revive.transform.Find("PriceLbl").GetComponent<UILabel>().text);
+		if (Skulls < price)
+			GameManager.Instance.SetSkullAmount(price);
+		int skulls = Skulls;
+
+		world.Tap(revive.gameObject);
+		Assert.Equal(skulls - price, Skulls);
+		Assert.Equal(TimeSpan.Zero, LeaderManager.Instance.LeaderTimespanToRespawn(leader));
+		Assert.False(revive.gameObject.activeSelf);
+		world.Frames(2);
+		Assert.False(tab.liveBar.container.activeSelf);
+		Assert.True(world.RunUntil(() => (int)world.ServerDoc("profile")["skulls"] == skulls - price, 5));
 		world.AssertNoExceptions();
 	}
 }
