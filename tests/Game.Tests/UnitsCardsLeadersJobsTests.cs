@@ -1088,6 +1088,126 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.True(world.RunUntil(() => (int)world.ServerDoc("profile")["skulls"] == skulls - price, 5));
 		world.AssertNoExceptions();
 	}
+
+	// ------------------------------------------------------------------ rules the jobs rest on
+
+	[Fact]
+	public void Rules_HealingIsRefusedForAnUndamagedOrQueuedCardAndForAPriceThatCantBePaid()
+	{
+		eCardName card = eCardName.SQUAD2;
+		Building barracks = BuildingManager.mainBarracks;
+		Assert.False(barracks.Data.IsTraining(card));
+		LongPress button = HealButton(card);
+		ProductionScreen screen = button.productionScreen;
+
+		// An undamaged card is not queued.
+		Assert.False(CardManager.GetPlayerCardWithName(card).IsDamaged());
+		Assert.False(screen.EnqueueProduct(card));
+
+		// A damaged card without the rum for its healing is refused, and nothing is paid.
+		DamageInBattle(card, 1);
+		GameManager.Instance.RemoveRum(Rum);
+		Assert.Equal(0, Rum);
+		world.Tap(button.gameObject);
+		Assert.False(barracks.Data.IsTraining(card));
+
+		// Paid once, it is queued once: a second tap does not queue or charge it again.
+		GameManager.Instance.AddRum(1000, false);
+		int rum = Rum;
+		int price = CardManager.GetHealingCost(card).Get(InGameCurrency.RUM);
+		world.Tap(button.gameObject);
+		world.Frames(8);
+		world.Tap(button.gameObject);
+		Assert.Equal(1, barracks.Data.GetNumUnitsInQueue(card));
+		Assert.Equal(rum - price, Rum);
+		Assert.True(world.RunUntil(() => !CardManager.GetPlayerCardWithName(card).IsDamaged() && !barracks.Data.IsTraining(), 15));
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void Rules_ACardUpgradeIsRefusedWithoutItsPriceAndUndoneNothingWhenTheServerRefusesIt()
+	{
+		eCardName name = eCardName.SQUAD2;
+		PlayerCard card = CardManager.GetPlayerCardWithName(name);
+		GainCards(name, CardManager.GetNextLevelAmountRequirement(name) - card.Amount);
+		int level = card.Level;
+		int copies = card.Amount;
+		int goldPrice = CardManager.GetNextLevelCost(name).Get(InGameCurrency.GOLD);
+		UiAnchor();
+		GiveCardDetailsWindow();
+		world.Tap(CardOf(OpenBlacksmith(), name).gameObject);
+		CardDetailsPanel details = CardDetailsPanel.instance;
+		details.upgradeButton = Button(details.gameObject, "Upgrade", details.UpgradeClicked);
+
+		// Without the gold the upgrade is refused before anything is sent.
+		GameManager.Instance.RemoveGold(Gold);
+		world.Tap(details.upgradeButton);
+		world.Frames(10);
+		Assert.Equal(level, card.Level);
+		Assert.Equal(level, (int)ServerCard(name)["level"]);
+
+		// The server refuses when the copies are gone there (spent from another device): the
+		// card keeps its level, copies and the gold.
+		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+		{
+			System.Net.Http.FormUrlEncodedContent form = new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string> { { "data", "{\"card\":\"" + name + "\"}" } });
+			Assert.Equal("true", http.PostAsync(world.Server.Url + "/cardsystem/upgrade/" + world.PlayerId, form).Result.Content.ReadAsStringAsync().Result);
+		}
+		GameManager.Instance.AddGold(goldPrice, false);
+		int gold = Gold;
+		world.Tap(details.upgradeButton);
+		world.Frames(30);
+		Assert.Equal(level, card.Level);
+		Assert.Equal(copies, card.Amount);
+		Assert.Equal(gold, Gold);
+		details.CloseClicked();
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void Rules_LeaderUnlockReviveAndTalentResetAreRefusedWithoutTheSkulls()
+	{
+		LeaderShopLeaderTab tab = OpenLeaderShop();
+		ChooseStarterLeader(tab);
+		UnitTypes leader = LeaderManager.Instance.Leader;
+		GameManager.Instance.SetSkullAmount(0);
+
+		// Unlock: a locked leader stays locked.
+		UnitTypes locked = Leaders.FirstOrDefault(l => LeaderManager.Instance.GetLeaderState(l) == BuyStates.LOCKED);
+		if (locked != UnitTypes.NONE && LeaderManager.Instance.GetLeaderUnlockPrice(locked) > 0)
+		{
+			world.Tap(LeaderButton(tab, locked).gameObject);
+			world.Tap(tab.unlockButton);
+			Assert.Equal(BuyStates.LOCKED, LeaderManager.Instance.GetLeaderState(locked));
+			Assert.Equal(leader, LeaderManager.Instance.Leader);
+			world.Tap(LeaderButton(tab, leader).gameObject);
+		}
+
+		// Revive: the fallen leader keeps waiting.
+		LeaderManager.Instance.SetLeaderRespawnTime();
+		tab.liveBar.Refresh(leader);
+		ReviveLeaderButton revive = tab.GetComponentInChildren<ReviveLeaderButton>();
+		world.Frames(2);
+		Assert.NotEqual("0", revive.transform.Find("PriceLbl").GetComponent<UILabel>().text);
+		world.Tap(revive.gameObject);
+		Assert.True(LeaderManager.Instance.LeaderTimespanToRespawn(leader) > TimeSpan.Zero);
+		Assert.True(revive.gameObject.activeSelf);
+
+		// Talent reset: the applied points stay.
+		LeaderTalents talents = OpenLeaderTalents();
+		if (LeaderManager.Instance.GetLeaderUsedSkillpoints() <= 1)
+		{
+			world.Tap(talents.talentButtons[(int)LeaderTalents.LeaderTalentGroup.ACTIVE1].gameObject);
+			world.Tap(talents.applyButton);
+		}
+		int used = LeaderManager.Instance.GetLeaderUsedSkillpoints();
+		Assert.True(used > 1);
+		world.Tap(talents.resetPointsButton);
+		Assert.Equal(used, LeaderManager.Instance.GetLeaderUsedSkillpoints());
+		Assert.Equal(0, Skulls);
+		LeaderManager.Instance.RespawnLeader(leader, 0);
+		world.AssertNoExceptions();
+	}
 }
 
 /// <summary>
