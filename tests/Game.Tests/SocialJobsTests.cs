@@ -53,6 +53,15 @@ static class SocialUi
 		ResourceManager.AddObject(path, go);
 	}
 
+	/// <summary>The game's prefab cache forgets the prefabs given to it (and the game's own loads, which it loads again).</summary>
+	public static void ForgetPrefabs()
+	{
+		ResourceManager.Clear();
+		if (s_Shelf != null)
+			UnityEngine.Object.Destroy(s_Shelf);
+		s_Shelf = null;
+	}
+
 	public static GameObject Child(Transform parent, string name)
 	{
 		GameObject go = new GameObject(name);
@@ -99,37 +108,6 @@ static class SocialUi
 		if (target != null)
 			button.onClick.Add(new EventDelegate(target, method));
 		return go;
-	}
-
-	/// <summary>The two confirmation dialogs, OK and OK/Cancel, their buttons calling the dialog's own handlers.</summary>
-	public static void DialogPrefabs()
-	{
-		Prefab("GUI/Panels/OkDialog", go =>
-		{
-			go.AddComponent<UIPanel>();
-			OkDialog dialog = go.AddComponent<OkDialog>();
-			dialog.textLabel = Label(go.transform, "Text");
-			Button(go.transform, "OK", dialog, "OkClicked");
-			Button(go.transform, "Close", dialog, "CloseClicked");
-		});
-		Prefab("GUI/Panels/OkCancelDialog", go =>
-		{
-			go.AddComponent<UIPanel>();
-			OkCancelDialog dialog = go.AddComponent<OkCancelDialog>();
-			dialog.contentTextLabel = Label(go.transform, "Text");
-			Button(go.transform, "OK", dialog, "OkClicked");
-			Button(go.transform, "Cancel", dialog, "CancelClicked");
-		});
-	}
-
-	/// <summary>The short message the game shows over everything (ImportantMessage), as its prefab holds it.</summary>
-	public static void MessagePrefab()
-	{
-		Prefab("GUI/Panels/ImportantMessage", go =>
-		{
-			go.AddComponent<UIPanel>();
-			go.AddComponent<ImportantMessage>().textLabel = Label(go.transform, "Text");
-		});
 	}
 
 	/// <summary>The text of the short message shown last, or null.</summary>
@@ -348,25 +326,6 @@ static class SocialUi
 		});
 	}
 
-	/// <summary>The naming panel as its prefab holds it: the name field, the OK button and the store item a rename is paid with.</summary>
-	public static void PlayerNamingPrefab()
-	{
-		Prefab("GUI/Tutorial/PlayerNaming", go =>
-		{
-			go.AddComponent<UIPanel>();
-			PlayerNaming naming = go.AddComponent<PlayerNaming>();
-			naming.nameLbl = Label(go.transform, "Name");
-			naming.InputScript = Add<UIInput>(go.transform, "Input");
-			naming.InputScript.label = naming.nameLbl;
-			naming._inTutorial = Child(go.transform, "InTutorial");
-			naming._outOfTutorial = Child(go.transform, "OutOfTutorial");
-			naming._outOfTutorialOkLabel = Label(naming._outOfTutorial.transform, "Price");
-			naming._alreadyInUse = Child(go.transform, "InUse");
-			Button(go.transform, "OK", naming, "OkClicked");
-			typeof(PlayerNaming).GetField("_outOfTutorialVirtualItemKey", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(naming, "player_rename");
-		});
-	}
-
 	/// <summary>The social hub as its prefab holds it: four tabs (friends, tribe, search, log), the tribe's profile and editor on the tribe tab, the search on the search tab.</summary>
 	public static void SocialHubPrefab()
 	{
@@ -460,13 +419,10 @@ public abstract class SocialTest : IDisposable
 		this.world = world;
 		SocialUi.Anchor();
 		SocialUi.SocialHubPrefab();
-		SocialUi.DialogPrefabs();
 		SocialUi.PlayerProfilePrefab();
-		SocialUi.MessagePrefab();
 		SocialUi.ChatWindowPrefab();
 		SocialUi.FriendRequestPrefabs();
 		SocialUi.SendGiftPrefab();
-		SocialUi.PlayerNamingPrefab();
 		lighthouse = GameManager.Instance.GetLighthouseLevel();
 		GameManager.Instance.SetLighthouseLevel(2);
 		lighthouseBuilding = Building.AllInstances.First(b => b.buildingType == eBuildingType.LIGHTHOUSE).Data;
@@ -547,6 +503,7 @@ public abstract class SocialTest : IDisposable
 		GUIManager.Instance.dialogOpen = false;
 		GUIManager.Instance.previousPanel = PanelContainer.ContainerID.NONE;
 		GameManager.Instance.SetLighthouseLevel(lighthouse);
+		SocialUi.ForgetPrefabs();
 		world.Frames(2);
 	}
 }
@@ -626,7 +583,7 @@ public class TribeJobTests : SocialTest
 		OkCancelDialog confirm = SocialUi.Dialog<OkCancelDialog>();
 		Assert.NotNull(confirm);
 		Assert.NotNull(SharedDoc("tribes")[tribeId]);
-		world.Tap(confirm.transform.Find("OK").gameObject);
+		world.Tap(confirm.transform.Find("OkButton").gameObject);
 		Until(() => ((string)world.ServerDoc("profile")["tribe"] ?? "") == "" && SharedDoc("tribes")[tribeId] == null, "the server no longer has the player in the tribe");
 		Assert.Equal(string.Empty, GameManager.Instance.getTribeId());
 		world.AssertNoExceptions();
@@ -701,7 +658,7 @@ public class TribeMembersJobTests : SocialTest
 	{
 		OkDialog dialog = SocialUi.Dialog<OkDialog>();
 		Assert.NotNull(dialog);
-		world.Tap(dialog.transform.Find("OK").gameObject);
+		world.Tap(dialog.transform.Find("OkButton").gameObject);
 	}
 
 	[Fact]
@@ -958,7 +915,7 @@ public class FriendsJobTests : SocialTest
 		profile = OpenProfile(asker.Id);
 		Until(() => profile.removeFriendScript.gameObject.activeInHierarchy, "the profile offers to remove the friend");
 		world.Tap(profile.removeFriendScript.gameObject);
-		world.Tap(SocialUi.Dialog<OkCancelDialog>().transform.Find("OK").gameObject);
+		world.Tap(SocialUi.Dialog<OkCancelDialog>().transform.Find("OkButton").gameObject);
 		Until(() => !Friends().Contains(asker.Id) && !GameManager.Instance.has_player_info(asker.Id), "the friend is removed");
 		world.AssertNoExceptions();
 	}
@@ -1041,12 +998,20 @@ public class PlayerNameJobTests : SocialTest
 	{
 	}
 
+	/// <summary>The naming panel, with the parts its prefab holds: the name field, the notice of a taken name and the OK button.</summary>
 	PlayerNaming OpenNaming()
 	{
 		UIPanel panel = GUIManager.Instance.ShowTutorialPlayerNaming();
 		Assert.NotNull(panel);
+		PlayerNaming naming = panel.GetComponent<PlayerNaming>();
+		naming.nameLbl = SocialUi.Label(naming.transform, "Name");
+		naming.InputScript = SocialUi.Add<UIInput>(naming.transform, "Input");
+		naming.InputScript.label = naming.nameLbl;
+		naming._alreadyInUse = SocialUi.Child(naming.transform, "InUse");
+		naming._alreadyInUse.SetActive(false);
+		SocialUi.Button(naming.transform, "OK", naming, "OkClicked");
 		world.Frames(2);
-		return panel.GetComponent<PlayerNaming>();
+		return naming;
 	}
 
 	[Fact]
