@@ -643,18 +643,23 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Building barracks = BuildingManager.mainBarracks;
 		Assert.True(barracks.Data.IsTraining(eCardName.SQUAD2));
 
-		// The barracks' insta-hire button, as the barracks panel holds it. While the main
-		// tutorials run, finishing early costs no skulls.
+		// The barracks' insta-hire button, as the barracks panel holds it. Past the main
+		// tutorials, finishing early costs the skulls of the queue's time left.
 		InstaHireUnit instaHire = Widget(ui, "InstaHire", typeof(InstaHireUnit)).GetComponent<InstaHireUnit>();
 		instaHire.building = barracks;
+		Assert.False(TutorialsManager.Instance.AnyMainTutorialsLeftToDo());
+		int price = NetworkManager.Instance.ResourceToSkulls(NetworkManager.ResourceToSkullsType.TIME, barracks.Data.GetTotalQueueTimeLeft(false).TotalSeconds);
+		Assert.True(price > 0);
+		if (Skulls < price)
+			GameManager.Instance.SetSkullAmount(price);
 		int skulls = Skulls;
 		world.Tap(instaHire.gameObject);
 
 		Assert.False(barracks.Data.IsTraining());
 		Assert.False(CardManager.GetPlayerCardWithName(eCardName.SQUAD2).IsDamaged());
-		Assert.Equal(skulls, Skulls);
+		Assert.Equal(skulls - price, Skulls);
 		Assert.True(world.RunUntil(() => ServerCard(eCardName.SQUAD2)["damage"].AsArray().Count == 0
-			&& ServerBarracks()["unit_queue_list"] == null, 5));
+			&& ServerBarracks()["unit_queue_list"] == null && (int)world.ServerDoc("profile")["skulls"] == skulls - price, 5));
 		world.AssertNoExceptions();
 	}
 
