@@ -1213,32 +1213,49 @@ public class SeasonalEventJobsTests : IDisposable
 		return store._buildingGrid.GetComponentsInChildren<ShopItem>().FirstOrDefault(i => i.productId == productId);
 	}
 
+	string TutorialProgressFile
+	{
+		get { return System.IO.Path.Combine(world.ServerData, "players", world.PlayerId, "tutorialprogress.json"); }
+	}
+
+	/// <summary>The server holds the given tutorial progress (none when null) and the game starts again, back at the stronghold with it loaded.</summary>
+	void RestartWithTutorialProgress(string progress)
+	{
+		if (progress != null)
+			System.IO.File.WriteAllText(TutorialProgressFile, progress);
+		else
+			System.IO.File.Delete(TutorialProgressFile);
+		GameManager.Instance.Restart();
+		world.Frames(5);
+		Assert.True(world.RunUntil(() => world.AtHome() && Building.AllInstances.Count > 0 && !GUIManager.Instance.loadingSreenIsOn
+			&& TutorialsManager.Instance != null && TutorialsManager.Instance.m_ProgressLoaded, 60), "the restart did not reach the stronghold");
+	}
+
 	[Fact]
 	public void CatchingAnEventCreatureRaisesTheEventCurrency()
 	{
 		Assert.True(GameManager.Instance.eventActive);
 		Assert.Equal(eEventType.EASTER, GameManager.Instance.specialEventType);
-		// A new player meets no creature while the main tutorial is not done.
-		Assert.True(TutorialsManager.Instance.AnyMainTutorialsLeftToDo());
-		GameObject early = new GameObject("EventCreature");
-		early.AddComponent<EventAI>();
-		world.Frames(2);
-		Assert.True(early == null, "a creature stays during the tutorial");
-
-		// A player past the main tutorial (its to-do list emptied here, and given back after).
-		FieldInfo todoField = typeof(TutorialsManager).GetField("m_ToDoTutarialsList", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-		System.Collections.IList todo = (System.Collections.IList)todoField.GetValue(TutorialsManager.Instance);
-		object[] kept = todo.Cast<object>().ToArray();
-		todo.Clear();
+		// A new player meets no creature while the main tutorial is not done (the server holds
+		// none of it done; the progress held before is given back after).
+		string held = System.IO.File.Exists(TutorialProgressFile) ? System.IO.File.ReadAllText(TutorialProgressFile) : null;
+		RestartWithTutorialProgress("{\"tutorial\":[],\"rewards\":[]}");
 		try
 		{
-			CatchOne();
+			Assert.True(TutorialsManager.Instance.AnyMainTutorialsLeftToDo());
+			GameObject early = new GameObject("EventCreature");
+			early.AddComponent<EventAI>();
+			world.Frames(2);
+			Assert.True(early == null, "a creature stays during the tutorial");
 		}
 		finally
 		{
-			foreach (object t in kept)
-				todo.Add(t);
+			RestartWithTutorialProgress(held);
 		}
+
+		// A player past the main tutorial.
+		Assert.False(TutorialsManager.Instance.AnyMainTutorialsLeftToDo());
+		CatchOne();
 	}
 
 	void CatchOne()
