@@ -1175,6 +1175,7 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		LeaderShopLeaderTab tab = OpenLeaderShop();
 		ChooseStarterLeader(tab);
 		UnitTypes leader = LeaderManager.Instance.Leader;
+		int held = Skulls;
 		GameManager.Instance.SetSkullAmount(0);
 
 		// Unlock: a locked leader stays locked.
@@ -1200,7 +1201,8 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 
 		// Talent reset: the applied points stay.
 		LeaderTalents talents = OpenLeaderTalents();
-		if (LeaderManager.Instance.GetLeaderUsedSkillpoints() <= 1)
+		int usedBefore = LeaderManager.Instance.GetLeaderUsedSkillpoints();
+		if (usedBefore <= 1)
 		{
 			world.Tap(talents.talentButtons[(int)LeaderTalents.LeaderTalentGroup.ACTIVE1].gameObject);
 			world.Tap(talents.applyButton);
@@ -1212,6 +1214,15 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.Equal(0, Skulls);
 		LeaderManager.Instance.RespawnLeader(leader, 0);
 		world.AssertNoExceptions();
+
+		// The point applied here is given back (by a paid reset), and the skulls are as they were.
+		if (usedBefore <= 1)
+		{
+			GameManager.Instance.SetSkullAmount(LeaderManager.Instance.GetLeaderResetPrice);
+			world.Tap(talents.resetPointsButton);
+			Assert.Equal(usedBefore, LeaderManager.Instance.GetLeaderUsedSkillpoints());
+		}
+		GameManager.Instance.SetSkullAmount(held);
 	}
 }
 
