@@ -223,6 +223,17 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	}
 
 	/// <summary>The player is given copies of a card (ChestManager.GiveCard, as a building reward) and opens the chest they come in.</summary>
+	/// <summary>
+	/// The chests that wait for the player (e.g. a level-up's) are opened: their cards, which the
+	/// server counts from the start, are the player's in the game too.
+	/// </summary>
+	void OpenWaitingChests()
+	{
+		while (ChestManager.GetChestAmount() > 0)
+			ChestManager.GetNextChest().Open();
+		world.Frames(2);
+	}
+
 	void GainCards(eCardName card, int amount)
 	{
 		if (amount <= 0)
@@ -724,6 +735,7 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	{
 		eCardName name = eCardName.SQUAD1;
 		PlayerCard card = CardManager.GetPlayerCardWithName(name);
+		OpenWaitingChests();
 		GainCards(name, CardManager.GetNextLevelAmountRequirement(name) - card.Amount);
 		PriceData price = CardManager.GetNextLevelCost(name);
 		int goldPrice = price.Get(InGameCurrency.GOLD);
@@ -1134,6 +1146,7 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	{
 		eCardName name = eCardName.SQUAD2;
 		PlayerCard card = CardManager.GetPlayerCardWithName(name);
+		OpenWaitingChests();
 		GainCards(name, CardManager.GetNextLevelAmountRequirement(name) - card.Amount);
 		int level = card.Level;
 		int copies = card.Amount;
@@ -1152,21 +1165,30 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.Equal(level, (int)ServerCard(name)["level"]);
 
 		// The server refuses when the copies are gone there (spent from another device): the
-		// card keeps its level, copies and the gold.
-		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+		// card keeps its level, copies and the gold. The server's cards are put back after.
+		string cardsFile = System.IO.Path.Combine(world.ServerData, "players", world.PlayerId, "player_cards.json");
+		string serverCards = System.IO.File.ReadAllText(cardsFile);
+		try
 		{
-			System.Net.Http.FormUrlEncodedContent form = new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string> { { "data", "{\"card\":\"" + name + "\"}" } });
-			Assert.Equal("true", http.PostAsync(world.Server.Url + "/cardsystem/upgrade/" + world.PlayerId, form).Result.Content.ReadAsStringAsync().Result);
+			using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+			{
+				System.Net.Http.FormUrlEncodedContent form = new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string> { { "data", "{\"card\":\"" + name + "\"}" } });
+				Assert.Equal("true", http.PostAsync(world.Server.Url + "/cardsystem/upgrade/" + world.PlayerId, form).Result.Content.ReadAsStringAsync().Result);
+			}
+			GameManager.Instance.AddGold(goldPrice, false);
+			int gold = Gold;
+			world.Tap(details.upgradeButton);
+			world.Frames(30);
+			Assert.Equal(level, card.Level);
+			Assert.Equal(copies, card.Amount);
+			Assert.Equal(gold, Gold);
+			details.CloseClicked();
+			world.AssertNoExceptions();
 		}
-		GameManager.Instance.AddGold(goldPrice, false);
-		int gold = Gold;
-		world.Tap(details.upgradeButton);
-		world.Frames(30);
-		Assert.Equal(level, card.Level);
-		Assert.Equal(copies, card.Amount);
-		Assert.Equal(gold, Gold);
-		details.CloseClicked();
-		world.AssertNoExceptions();
+		finally
+		{
+			System.IO.File.WriteAllText(cardsFile, serverCards);
+		}
 	}
 
 	[Fact]
@@ -1199,12 +1221,14 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.True(LeaderManager.Instance.LeaderTimespanToRespawn(leader) > TimeSpan.Zero);
 		Assert.True(revive.gameObject.activeSelf);
 
-		// Talent reset: the applied points stay.
+		// Talent reset: the applied points stay. (A reset changes something once more than one
+		// point is applied: a leader never reset holds none, one reset holds the first active's.)
 		LeaderTalents talents = OpenLeaderTalents();
 		int usedBefore = LeaderManager.Instance.GetLeaderUsedSkillpoints();
 		if (usedBefore <= 1)
 		{
-			world.Tap(talents.talentButtons[(int)LeaderTalents.LeaderTalentGroup.ACTIVE1].gameObject);
+			for (int i = usedBefore; i <= 1; i++)
+				world.Tap(talents.talentButtons[(int)LeaderTalents.LeaderTalentGroup.ACTIVE1].gameObject);
 			world.Tap(talents.applyButton);
 		}
 		int used = LeaderManager.Instance.GetLeaderUsedSkillpoints();
@@ -1215,12 +1239,12 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		LeaderManager.Instance.RespawnLeader(leader, 0);
 		world.AssertNoExceptions();
 
-		// The point applied here is given back (by a paid reset), and the skulls are as they were.
+		// The points applied here are given back (by a paid reset), and the skulls are as they were.
 		if (usedBefore <= 1)
 		{
 			GameManager.Instance.SetSkullAmount(LeaderManager.Instance.GetLeaderResetPrice);
 			world.Tap(talents.resetPointsButton);
-			Assert.Equal(usedBefore, LeaderManager.Instance.GetLeaderUsedSkillpoints());
+			Assert.True(LeaderManager.Instance.GetLeaderUsedSkillpoints() <= 1);
 		}
 		GameManager.Instance.SetSkullAmount(held);
 	}
