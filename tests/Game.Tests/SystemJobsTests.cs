@@ -679,6 +679,12 @@ public class DebugToolJobsTests
 		Assert.Equal(UnitTypes.LEADER_WALKER_LE_PLANC == other ? UnitTypes.LEADER_CAPTAIN_JACK_BARREL : UnitTypes.LEADER_WALKER_LE_PLANC, LeaderManager.Instance.Leader);
 		Object.Destroy(button);
 		world.AssertNoExceptions();
+		// A player without a leader (whom two switches leave with one never chosen) has none again.
+		if (LeaderManager.Instance.Leader != first)
+		{
+			LeaderManager.Instance.Leader = first;
+			Assert.True(world.RunUntil(() => world.ServerDoc("leaders").ToJsonString().Contains("\"selected_leader\":\"" + first + "\""), 10), world.ServerDoc("leaders").ToJsonString());
+		}
 	}
 
 	[Fact]
