@@ -1063,7 +1063,13 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.False(talents.applyButton.activeSelf);
 		Assert.True(world.RunUntil(() => (int?)ServerLeader(leader)?["points_active1"] == points + 1, 5));
 
-		// The reset costs skulls and gives the points back.
+		// The reset costs skulls and gives the points back (it changes something once more than
+		// the first active's one point is applied: a leader loaded with none takes one more here).
+		if (LeaderManager.Instance.GetLeaderUsedSkillpoints() <= 1)
+		{
+			world.Tap(active);
+			world.Tap(talents.applyButton);
+		}
 		int price = LeaderManager.Instance.GetLeaderResetPrice;
 		Assert.Equal(price.ToString(), talents.resetPriceText.text);
 		if (Skulls < price)
