@@ -903,6 +903,9 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	[Fact]
 	public void CardGame_TheDrawsOfTheDayTurnCardsToTheirRewardsAndAreRecorded()
 	{
+		// The storages have room for a gold or rum reward (other tests may have filled them).
+		GameManager.Instance.RemoveGold(Gold);
+		GameManager.Instance.RemoveRum(Rum);
 		// The mansion asks the server for today's draws; the card indicator opens the game.
 		GameManager.Instance.requestCardGame();
 		Assert.True(world.RunUntil(() => GameManager.Instance.drawsReceived, 5));
