@@ -93,6 +93,8 @@ public class MissionsJobsTests
 		world.Tap(Gui.DialogButton<BuySkullsDialog>("CloseClicked"));
 
 		// Paid: the skulls go and the server hands out other missions in place of the held ones.
+		// (The player holds at least the price: other tests may have spent his skulls.)
+		skulls = Math.Max(skulls, cost);
 		GameManager.Instance.SetSkullAmount(skulls);
 		world.Tap(card._skipWithSkulls);
 		world.Tap(Gui.DialogButton<UseSkullsDialog>("ApplyClicked"));
