@@ -1219,8 +1219,9 @@ public class Building : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Starts the upgrade to the next level; with pay its price is taken first (a building that
-	/// cannot afford it does not start).
+	/// Starts the upgrade to the next level; with pay its price is taken (a building that cannot
+	/// afford it does not start). The price is taken once the upgrade runs, so the saves of the
+	/// storages paid from (this building too, when it is one) carry the running upgrade.
 	/// </summary>
 	public void BeginUpgrading(bool pay)
 	{
@@ -1228,16 +1229,16 @@ public class Building : MonoBehaviour
 		{
 			return;
 		}
-		if (pay)
+		if (pay && !BuildingManager.Instance.CanAfford(buildingType, level + 1))
 		{
-			if (!BuildingManager.Instance.CanAfford(buildingType, level + 1))
-			{
-				return;
-			}
-			BuildingManager.Instance.PayForBuilding(buildingType, level + 1);
+			return;
 		}
 		PirateEventCreator.BuildingUpgradeStart(buildingType, level + 1);
 		StartUpgrade(true);
+		if (pay && m_bUpgrading)
+		{
+			BuildingManager.Instance.PayForBuilding(buildingType, level + 1);
+		}
 	}
 
 	/// <summary>
@@ -1393,28 +1394,33 @@ public class Building : MonoBehaviour
 		{
 			return;
 		}
+		m_bUpgrading = false;
+		m_bConstructing = false;
+		RemoveScaffolds();
+		if (data != null)
+		{
+			data.Upgrading = false;
+		}
+		// Refunded once the upgrade is off, so the saves of the storages refunded into (this
+		// building too, when it is one) no longer carry it.
 		PriceData price = GetUpgradePriceToLevel(level + 1);
 		if (price != null)
 		{
 			price.Refund(0.5f, false);
 		}
-		m_bUpgrading = false;
-		m_bConstructing = false;
-		RemoveScaffolds();
+		if (level > 0)
+		{
+			UpdateData(true, false);
+		}
 		if (BuildingManager.Instance != null)
 		{
 			BuildingManager.Instance.InvalidateConstructionCount();
 			BuildingManager.Instance.UpdateCarpenterAsleep(-1);
-		}
-		if (level <= 0)
-		{
-			if (BuildingManager.Instance != null)
+			if (level <= 0)
 			{
 				BuildingManager.Instance.DestroyBuilding(this, false);
 			}
-			return;
 		}
-		UpdateData(true, false);
 	}
 
 	public virtual void PlayInstaFinishParticles()
@@ -1642,8 +1648,8 @@ public class Building : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Opens the building's window for the active building, on the given tab (1 to 3; -1 keeps the
-	/// default tab).
+	/// Opens the building's window for the active building with its tabs set up, on the given tab
+	/// (1 to 3; -1 keeps the default tab).
 	/// </summary>
 	public virtual BuildingPanel OpenBuildingPanel(int index = -1)
 	{
@@ -1666,10 +1672,7 @@ public class Building : MonoBehaviour
 			return null;
 		}
 		buildingPanel.ParentBuilding = this;
-		if (index != -1)
-		{
-			buildingPanel.SelectTab(index);
-		}
+		buildingPanel.Init(index);
 		return buildingPanel;
 	}
 

@@ -114,6 +114,7 @@ public class BuildingData
 			{
 				goldStorageSpace = levelData.storage1;
 				rumStorageSpace = levelData.storage2;
+				itemStorageSpace = levelData.itemStorageAmount;
 			}
 		}
 

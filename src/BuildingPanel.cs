@@ -9,8 +9,8 @@ public class BuildingPanel : TabbedPanel
 	public Building ParentBuilding;
 
 	/// <summary>
-	/// Sets up the tabs for the active building; a tab of 1 to 3 is then selected, any other value
-	/// keeps the default tab.
+	/// Sets up the tabs for the active building and hands it to their info panels; a tab of 1 to 3
+	/// is then selected, any other value keeps the default tab.
 	/// </summary>
 	public void Init(int tab)
 	{
@@ -24,6 +24,11 @@ public class BuildingPanel : TabbedPanel
 		if (ParentBuilding != null)
 		{
 			SetTitle(Language.Get(ParentBuilding.buildingType.ToString(), "Buildings"));
+			BuildingInfoPanel[] infoPanels = GetComponentsInChildren<BuildingInfoPanel>(true);
+			for (int i = 0; i < infoPanels.Length; i++)
+			{
+				infoPanels[i].ParentBuilding = ParentBuilding;
+			}
 		}
 
 		SelectTab(tab);

@@ -55,7 +55,7 @@ public class FinishConstruction : MonoBehaviour
 		if (valuesBorderedByCurve)
 		{
 			double seconds = minutes * 60;
-			NetworkManager.ResourceToSkullsType type = NetworkManager.ResourceToSkullsType.TIME;
+			NetworkManager.ResourceToSkullsType type = NetworkManager.ResourceToSkullsType.TIME_BUILDING;
 			// While main tutorials remain, the price is forced to 0, which shows the free label.
 			skullsNecessary = (TutorialsManager.Instance && TutorialsManager.Instance.AnyMainTutorialsLeftToDo()) ? 0 : nwm.ResourceToSkulls(type, seconds);
 		}

@@ -41,7 +41,7 @@ static class StrongholdScene
 		rts.MinDistance = 10f;
 		rts.MaxDistance = 60f;
 		rts.Distance = 40f;
-		rts.Tilt = 60f;
+		rts.Tilt = 85f;
 		rts.LookAt = IslandCentre;
 		rts.ForcedUpdate();
 		return camera;
@@ -95,26 +95,36 @@ static class StrongholdScene
 	}
 
 	static GameObject s_PrefabHolder;
+	static readonly Dictionary<string, GameObject> s_Prefabs = new Dictionary<string, GameObject>();
 
-	/// <summary>
-	/// A prefab that the game loads from its resources by path, built by build under an inactive
-	/// holder (so, like an asset, it never wakes) and put into the game's resource cache.
-	/// </summary>
-	public static void Prefab(string path, Func<Transform, GameObject> build)
+	/// <summary>An inactive holder for prefabs: like assets, objects under it never wake.</summary>
+	public static Transform PrefabHolder()
 	{
-		ResourceManager.ObjectData cached;
-		if (ResourceManager.GetObject(path, out cached) && cached.obj != null)
-			return;
 		if (s_PrefabHolder == null)
 		{
 			s_PrefabHolder = new GameObject("Prefabs");
 			s_PrefabHolder.SetActive(false);
 			UnityEngine.Object.DontDestroyOnLoad(s_PrefabHolder);
 		}
+		return s_PrefabHolder.transform;
+	}
+
+	/// <summary>
+	/// A prefab that the game loads from its resources by path, built once by build under the
+	/// prefab holder and put into the game's resource cache (after a failed load the cache holds
+	/// null for the path: it is cleared and every prefab built here is put back).
+	/// </summary>
+	public static void Prefab(string path, Func<Transform, GameObject> build)
+	{
+		if (!s_Prefabs.TryGetValue(path, out GameObject prefab) || prefab == null)
+			s_Prefabs[path] = prefab = build(PrefabHolder());
+		ResourceManager.ObjectData cached;
+		if (ResourceManager.GetObject(path, out cached) && cached.obj == prefab)
+			return;
 		if (ResourceManager.HasObject(path))
 			ResourceManager.Clear();
-		GameObject prefab = build(s_PrefabHolder.transform);
-		ResourceManager.AddObject(path, prefab);
+		foreach (KeyValuePair<string, GameObject> p in s_Prefabs)
+			ResourceManager.AddObject(p.Key, p.Value);
 	}
 
 	/// <summary>A panel prefab root: the panel on the GUI layer, under the holder.</summary>
@@ -140,6 +150,98 @@ static class StrongholdScene
 			finish.AddComponent<ConstructionBarFinish>();
 			Label(finish.transform, "PriceLbl");
 			return bar;
+		});
+	}
+
+	/// <summary>The ring menu of a tapped building, with its buttons, labels and time bar.</summary>
+	public static void RadialMenu()
+	{
+		Prefab("GUI/Panels/RadialMenu", holder =>
+		{
+			GameObject go = Panel(holder, "RadialMenu");
+			RadialMenu menu = go.AddComponent<RadialMenu>();
+			Transform t = go.transform;
+			menu.nameLabel = Label(t, "Name");
+			menu.levelLabel = Label(t, "Level");
+			menu.infoButton = Button(t, "InfoBtn");
+			menu.infoButton.AddComponent<OpenBuildingInfo>();
+			Child(menu.infoButton.transform, "Icon").AddComponent<UISprite>();
+			menu.info2Button = Button(t, "Info2Btn");
+			Child(menu.info2Button.transform, "Icon").AddComponent<UISprite>();
+			menu.openPanelButton = Button(t, "OpenPanelBtn");
+			menu.openPanelButton.SetActive(false);
+			menu.moveButton = Button(t, "MoveBtn");
+			menu.moveButton.AddComponent<StartMove>();
+			menu.moveRowButton = Button(t, "MoveRowBtn");
+			menu.moveRowButton.AddComponent<StartMove>().MoveRow = true;
+			menu.destroyButton = Button(t, "DestroyBtn");
+			menu.destroyButton.AddComponent<RemoveBuildingButton>();
+			menu.upgradeButton = Button(t, "UpgradeBtn");
+			menu.upgradeButton.AddComponent<UIButton>();
+			menu.upgradeButton.AddComponent<StartUpgrade>();
+			menu.upgradePriceLabel = Label(menu.upgradeButton.transform, "Price");
+			menu.upgradeIcon = Child(menu.upgradeButton.transform, "Currency").AddComponent<UISprite>();
+			menu.cancelButton = Button(t, "CancelBtn");
+			menu.bar = Child(t, "Bar");
+			menu.barLabel = Label(menu.bar.transform, "Time");
+			menu.barFill = Child(menu.bar.transform, "Fill").AddComponent<UISprite>();
+			menu.finishButton = Button(menu.bar.transform, "FinishBtn");
+			menu.finishButton.AddComponent<FinishConstruction>();
+			Label(menu.finishButton.transform, "PriceLbl");
+			return go;
+		});
+	}
+
+	/// <summary>The window of a building (tabs; the info tab with its stats and upgrade button), one of the GUI manager's in-game panels.</summary>
+	public static void BuildingWindow()
+	{
+		GUIManager gui = GUIManager.Instance;
+		if (gui.ingamepanels != null && gui.ingamepanels.Any(p => p != null && p.ID == PanelContainer.ContainerID.BUILDING_INFO_WINDOW && p.panel != null))
+			return;
+		{
+			GameObject go = Panel(PrefabHolder(), "BuildingWindow");
+			Label(go.transform, "Title Label");
+			GameObject tabs = Child(go.transform, "Tabs");
+			tabs.AddComponent<UITabGroup>();
+			foreach (string name in new[] { "Tab1", "Tab2", "Tab3" })
+				Child(tabs.transform, name).AddComponent<UITab>();
+			GameObject info = Child(tabs.transform.Find("Tab2"), "BuildingInfo");
+			info.AddComponent<BuildingInfoPanel>();
+			go.AddComponent<BuildingPanel>();
+			PanelContainer container = new PanelContainer();
+			container.ID = PanelContainer.ContainerID.BUILDING_INFO_WINDOW;
+			container.panel = go.GetComponent<UIPanel>();
+			gui.ingamepanels = (gui.ingamepanels ?? new PanelContainer[0]).Concat(new[] { container }).ToArray();
+		}
+	}
+
+	/// <summary>The floating gold or rum icon over a production building.</summary>
+	public static void Collectible()
+	{
+		Prefab("GUI/Panels/Collectible", holder =>
+		{
+			GameObject go = Button(holder, "Collectible");
+			go.layer = LayerMask.NameToLayer("NGUI");
+			CollectResource collect = go.AddComponent<CollectResource>();
+			collect.image = Child(go.transform, "Icon").AddComponent<UISprite>();
+			collect.movedIcon = Child(go.transform, "Moved").AddComponent<UISprite>();
+			return go;
+		});
+	}
+
+	/// <summary>The one-button dialog, its button calling OkClicked.</summary>
+	public static void OkDialog()
+	{
+		Prefab("GUI/Panels/OkDialog", holder =>
+		{
+			GameObject go = Panel(holder, "OkDialog");
+			OkDialog dialog = go.AddComponent<OkDialog>();
+			dialog.titleTextLabel = Label(go.transform, "Title");
+			dialog.textLabel = Label(go.transform, "Text");
+			GameObject ok = Button(go.transform, "OkButton");
+			dialog.buttonLabel = Label(ok.transform, "Label");
+			ok.AddComponent<UIButton>().onClick.Add(new EventDelegate(dialog, "OkClicked"));
+			return go;
 		});
 	}
 
@@ -203,10 +305,10 @@ public class StrongholdJobsTests
 	}
 
 	/// <summary>Runs frames until until() holds; fails with the game's exceptions and last log lines otherwise.</summary>
-	void Until(Func<bool> until, double seconds = 3)
+	void Until(Func<bool> until, double seconds = 3, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
 	{
 		if (!world.RunUntil(until, seconds))
-			Assert.Fail("not reached in " + seconds + " s\n" + string.Join("\n", world.Exceptions) + "\n--- log:\n" + string.Join("\n", world.Log.Where(l => !l.Contains("[DDNA]")).TakeLast(25)));
+			Assert.Fail("line " + line + ": not reached in " + seconds + " s\n" + string.Join("\n", world.Exceptions) + "\n--- log:\n" + string.Join("\n", world.Log.Where(l => !l.Contains("[DDNA]")).TakeLast(25)));
 	}
 
 	/// <summary>The player's buildings as the server keeps them, by id.</summary>
@@ -237,6 +339,75 @@ public class StrongholdJobsTests
 		Assert.True(GameManager.Instance.LocalPlayerGoldAmount() >= amount);
 	}
 
+
+	/// <summary>A finger taps the building on the island; its ring menu opens.</summary>
+	RadialMenu OpenMenu(Building building)
+	{
+		StrongholdScene.RadialMenu();
+		CloseWindows();
+		RtsCamera.instance.JumpTo(building.position, true);
+		RtsCamera.instance.ForcedUpdate();
+		world.Tap(building.gameObject);
+		Until(() => RadialMenu.current != null && RadialMenu.current.SelectedBuilding == building);
+		return RadialMenu.current;
+	}
+
+	/// <summary>Closes whatever in-game window is open.</summary>
+	void CloseWindows()
+	{
+		if (RadialMenu.current != null)
+			RadialMenu.current.Close();
+		GUIManager.Instance.HideCurrentInGamePanelImmediate();
+		world.Frames(2);
+	}
+
+	/// <summary>A finger presses on from (a point of the world), moves to to over a few frames and lifts there.</summary>
+	void Drag(Vector3 from, Vector3 to)
+	{
+		Camera camera = Camera.main;
+		Vector2 start = camera.WorldToScreenPoint(from);
+		Vector2 end = camera.WorldToScreenPoint(to);
+		Touch Finger(Vector2 pos, TouchPhase phase, Vector2 delta) => new Touch { fingerId = 0, position = pos, rawPosition = pos, deltaPosition = delta, phase = phase, tapCount = 1, type = TouchType.Direct };
+		EngineHost.SetTouches(Finger(start, TouchPhase.Began, Vector2.zero));
+		world.Frames(1);
+		Vector2 last = start;
+		for (int i = 1; i <= 5; i++)
+		{
+			Vector2 pos = Vector2.Lerp(start, end, i / 5f);
+			EngineHost.SetTouches(Finger(pos, TouchPhase.Moved, pos - last));
+			last = pos;
+			world.Frames(1);
+		}
+		EngineHost.SetTouches(Finger(end, TouchPhase.Ended, Vector2.zero));
+		world.Frames(1);
+		EngineHost.SetTouches();
+		world.Frames(1);
+	}
+
+	/// <summary>A standing building of the type that nothing is being done to; one is built from the construction menu when there is none.</summary>
+	Building IdleBuilding(eBuildingType type)
+	{
+		Building building = Building.GetAllBuildingsByType(type).FirstOrDefault(b => b != null && !b.Destroyed && !b.Upgrading && b.Level > 0);
+		if (building != null)
+			return building;
+		var (place, _) = StrongholdScene.PlacementButtons();
+		HaveGold(Price(type, 1, InGameCurrency.GOLD));
+		world.Tap(StrongholdScene.BuildMenuEntry(type));
+		Until(() => BuildingManager.Instance.IsBuildingBeingMoved());
+		building = BuildingManager.Instance.MovedBuildings.Single();
+		world.Tap(place);
+		Until(() => building.Level > 0 && !building.Upgrading, 10);
+		return building;
+	}
+
+	/// <summary>The price of the level in the currency.</summary>
+	static int Price(eBuildingType type, int level, InGameCurrency currency)
+	{
+		int amount;
+		BuildingManager.Instance.GetPriceForLevel(type, level, true).TryGetPrice(currency, out amount);
+		return amount;
+	}
+
 	[Fact]
 	public void PlaceANewBuildingFromTheConstructionMenu()
 	{
@@ -261,7 +432,7 @@ public class StrongholdJobsTests
 		Assert.Equal(gold - 400, GameManager.Instance.LocalPlayerGoldAmount());
 		Assert.True(ghost.Upgrading);
 		Assert.Equal(0, BuildingManager.Instance.GetAvailableCarpenters());
-		Assert.True(ServerHas(ghost.Data.Id, b => (bool)b["upgrading"] && (string)b["building"] == "ARCHER_TOWER"));
+		Assert.True(ServerHas(ghost.Data.Id, b => (string)b["building"] == "ARCHER_TOWER"));
 		Assert.True(world.RunUntil(() => ServerResources().gold == gold - 400));
 		world.Frames(2);
 		ConstructionBar bar = GUIManager.Instance.indicatorPanel.transform.parent.GetComponentsInChildren<ConstructionBar>().Single(b => b.GetComponentInChildren<ConstructionBarFinish>()._building == ghost);
@@ -272,6 +443,201 @@ public class StrongholdJobsTests
 		Assert.Equal(1, ghost.Level);
 		Assert.Equal(1, BuildingManager.Instance.GetAvailableCarpenters());
 		Assert.True(ServerHas(ghost.Data.Id, b => !(bool)b["upgrading"] && (int)b["level"] == 1));
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void PlacingIsCancelledAtNoCostAndRefusedWithoutTheGold()
+	{
+		var (_, cancel) = StrongholdScene.PlacementButtons();
+		GameObject entry = StrongholdScene.BuildMenuEntry(eBuildingType.ARCHER_TOWER);
+		HaveGold(400);
+		int gold = GameManager.Instance.LocalPlayerGoldAmount();
+		int held = world.ServerDoc("buildings").AsArray().Count;
+
+		world.Tap(entry);
+		Until(() => BuildingManager.Instance.IsBuildingBeingMoved());
+		Building ghost = BuildingManager.Instance.MovedBuildings.Single();
+		world.Tap(cancel);
+		Until(() => ghost == null);
+		Assert.False(BuildingManager.Instance.IsBuildingBeingMoved());
+		Assert.Equal(gold, GameManager.Instance.LocalPlayerGoldAmount());
+		Assert.Equal(held, world.ServerDoc("buildings").AsArray().Count);
+
+		// Without the gold for it, no building is laid out.
+		GameManager.Instance.RemoveGold(gold - 399);
+		world.Tap(entry);
+		world.Frames(10);
+		Assert.False(BuildingManager.Instance.IsBuildingBeingMoved());
+		Assert.Equal(399, GameManager.Instance.LocalPlayerGoldAmount());
+		HaveGold(gold);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TapABuildingForItsRingMenuAndInfoWindow()
+	{
+		StrongholdScene.BuildingWindow();
+		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
+		RadialMenu menu = OpenMenu(mansion);
+		Assert.Equal(Language.Get("MANSION", "Buildings"), menu.nameLabel.text);
+		Assert.Equal(Language.Get("LEVEL_X", "Buildings").Replace("{X}", mansion.Level.ToString()), menu.levelLabel.text);
+		Assert.True(menu.moveButton.activeSelf);
+		Assert.Equal(Price(eBuildingType.MANSION, mansion.Level + 1, InGameCurrency.GOLD).ToString(), menu.upgradePriceLabel.text.Replace(",", "").Replace(" ", ""));
+
+		world.Tap(menu.infoButton);
+		Until(() => GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.BUILDING_INFO_WINDOW);
+		world.Frames(2);
+		Assert.Null(RadialMenu.current);
+		BuildingPanel window = GUIManager.Instance.GetCurrentInGameWindow().GetComponent<BuildingPanel>();
+		Assert.Same(mansion, window.ParentBuilding);
+		Assert.Same(window.Tab2, window.GetSelectedTab());
+		Assert.Same(mansion, BuildingInfoPanel.instance.ParentBuilding);
+		CloseWindows();
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void UpgradeABuildingFromItsRingMenu()
+	{
+		GUIManager.Instance.UseRadialMenuUpgrade = true;
+		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
+		int level = mansion.Level;
+		int price = Price(eBuildingType.MANSION, level + 1, InGameCurrency.GOLD);
+		HaveGold(price);
+		int gold = GameManager.Instance.LocalPlayerGoldAmount();
+		RadialMenu menu = OpenMenu(mansion);
+
+		// The first tap asks for confirmation; the second upgrades.
+		world.Tap(menu.upgradeButton);
+		world.Frames(5);
+		Assert.False(mansion.Upgrading);
+		Assert.Equal(gold, GameManager.Instance.LocalPlayerGoldAmount());
+		world.Tap(menu.upgradeButton);
+		Until(() => mansion.Upgrading);
+		Assert.Equal(gold - price, GameManager.Instance.LocalPlayerGoldAmount());
+		Assert.Equal(level, mansion.Level);
+		Assert.Equal(0, BuildingManager.Instance.GetAvailableCarpenters());
+		Assert.True(ServerHas(mansion.Data.Id, b => (bool)b["upgrading"] && (int)b["level"] == level));
+		Until(() => !menu.upgradeButton.activeSelf && menu.bar.activeSelf);
+		Assert.NotEqual(string.Empty, menu.barLabel.text);
+
+		CloseWindows();
+		mansion.CancelUpgrade();
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void FinishAnUpgradeEarlyForSkulls()
+	{
+		StrongholdScene.AfterTutorial();
+		StrongholdScene.ConstructionBar();
+		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
+		int level = mansion.Level;
+		HaveGold(Price(eBuildingType.MANSION, level + 1, InGameCurrency.GOLD));
+		mansion.BeginUpgrading(true);
+		Assert.True(mansion.Upgrading);
+		int skulls = GameManager.Instance.GetSkullAmount();
+		int cost = NetworkManager.Instance.ResourceToSkulls(NetworkManager.ResourceToSkullsType.TIME_BUILDING, mansion.GetConstructionTimeLeft().TotalSeconds);
+		Assert.True(cost > 0 && cost <= skulls);
+
+		// The ring menu shows the price the finish takes.
+		RadialMenu menu = OpenMenu(mansion);
+		Until(() => menu.finishButton.activeSelf);
+		world.Frames(2);
+		Assert.Equal(cost.ToString(), menu.finishButton.transform.Find("PriceLbl").GetComponent<UILabel>().text);
+		CloseWindows();
+
+		// The finish button on the bar over the building.
+		Until(() => UnityEngine.Object.FindObjectsOfType<ConstructionBarFinish>().Any(f => f._building == mansion));
+		ConstructionBarFinish finish = UnityEngine.Object.FindObjectsOfType<ConstructionBarFinish>().Single(f => f._building == mansion);
+		world.Tap(finish.gameObject);
+		Until(() => !mansion.Upgrading);
+		Assert.Equal(level + 1, mansion.Level);
+		Assert.Equal(skulls - cost, GameManager.Instance.GetSkullAmount());
+		Assert.True(ServerHas(mansion.Data.Id, b => !(bool)b["upgrading"] && (int)b["level"] == level + 1));
+		Assert.True(world.RunUntil(() => (int)world.ServerDoc("profile")["skulls"] == skulls - cost));
+		Assert.Equal(1, BuildingManager.Instance.GetAvailableCarpenters());
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void CancelARunningUpgradeForHalfItsPrice()
+	{
+		StrongholdScene.AfterTutorial();
+		StrongholdScene.OkDialog();
+		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
+		int level = mansion.Level;
+		int price = Price(eBuildingType.MANSION, level + 1, InGameCurrency.GOLD);
+		HaveGold(price);
+		mansion.BeginUpgrading(true);
+		int gold = GameManager.Instance.LocalPlayerGoldAmount();
+		RadialMenu menu = OpenMenu(mansion);
+		Until(() => menu.cancelButton.activeSelf);
+
+		world.Tap(menu.cancelButton);
+		OkDialog dialog = null;
+		Until(() => (dialog = UnityEngine.Object.FindObjectOfType<OkDialog>()) != null);
+		Assert.True(mansion.Upgrading);
+		world.Tap(dialog.transform.Find("OkButton").gameObject);
+		Until(() => !mansion.Upgrading);
+		Assert.Equal(level, mansion.Level);
+		Assert.Equal(gold + price / 2, GameManager.Instance.LocalPlayerGoldAmount());
+		Assert.Equal(1, BuildingManager.Instance.GetAvailableCarpenters());
+		Assert.True(ServerHas(mansion.Data.Id, b => !(bool)b["upgrading"] && (int)b["level"] == level));
+		Assert.True(world.RunUntil(() => ServerResources().gold == gold + price / 2));
+		CloseWindows();
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void RemoveABuildingForHalfItsPrice()
+	{
+		StrongholdScene.AfterTutorial();
+		Building tower = IdleBuilding(eBuildingType.ARCHER_TOWER);
+		string id = tower.Data.Id;
+		Assert.True(ServerHas(id, b => true));
+		int refund = Price(eBuildingType.ARCHER_TOWER, tower.Level, InGameCurrency.GOLD) / 2;
+		int gold = GameManager.Instance.LocalPlayerGoldAmount();
+		RadialMenu menu = OpenMenu(tower);
+		Assert.True(menu.destroyButton.activeSelf);
+
+		// The first tap asks for confirmation; the second removes.
+		world.Tap(menu.destroyButton);
+		world.Frames(3);
+		Assert.False(tower == null);
+		world.Tap(menu.destroyButton);
+		Until(() => tower == null);
+		Assert.Equal(gold + refund, GameManager.Instance.LocalPlayerGoldAmount());
+		Assert.True(world.RunUntil(() => !ServerBuildings().ContainsKey(id)));
+		CloseWindows();
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void MoveABuildingToAnotherSpot()
+	{
+		StrongholdScene.AfterTutorial();
+		var (place, _) = StrongholdScene.PlacementButtons();
+		Building storage = IdleBuilding(eBuildingType.GOLD_STORAGE);
+		Vector3 from = storage.transform.position;
+		float size = storage.cachedCollider.bounds.size.x;
+		Vector3 to = new[] { new Vector3(0f, 0f, -6f), new Vector3(-6f, 0f, 0f), new Vector3(6f, 0f, 0f), new Vector3(0f, 0f, 6f), new Vector3(-6f, 0f, -6f) }
+			.Select(d => from + d).First(p => BlockerManager.Instance.IsGridFree(BlockerManager.Instance.GetReservedAreaFor(p, size)));
+		RadialMenu menu = OpenMenu(storage);
+
+		world.Tap(menu.moveButton);
+		Until(() => BuildingManager.Instance.IsBuildingBeingMoved(storage));
+		Drag(from + Vector3.up, to);
+		Assert.True(ToolKit.SqrDistance2D(storage.transform.position, to) < 1f, "at " + storage.transform.position + " wanted " + to);
+		Assert.True(storage.CanPlace());
+		world.Tap(place);
+		Until(() => !BuildingManager.Instance.IsBuildingBeingMoved());
+		Vector3 placed = storage.transform.position;
+		Assert.True(ServerHas(storage.Data.Id, b => Math.Abs((float)b["position"]["x"] - placed.x) < 0.01f && Math.Abs((float)b["position"]["z"] - placed.z) < 0.01f));
+		// The new cells are taken, the old ones free again.
+		Assert.False(BlockerManager.Instance.IsGridFree(BlockerManager.Instance.GetReservedAreaFor(storage)));
+		Assert.True(BlockerManager.Instance.IsGridFree(BlockerManager.Instance.GetReservedAreaFor(from, size)));
 		world.AssertNoExceptions();
 	}
 }

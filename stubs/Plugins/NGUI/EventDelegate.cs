@@ -55,22 +55,28 @@ public class EventDelegate
 		mTarget = target;
 		mMethodName = methodName;
 		mMethod = null;
-		for (System.Type t = (target != null) ? target.GetType() : null; t != null && mMethod == null; t = t.BaseType)
+		Resolve();
+		ParameterInfo[] info = (mMethod != null) ? mMethod.GetParameters() : new ParameterInfo[0];
+		mParameters = new Parameter[info.Length];
+		for (int i = 0; i < info.Length; ++i) mParameters[i] = new Parameter();
+		if (mMethod == null && target != null)
+			Debug.LogError("Could not find method '" + methodName + "' on " + target.GetType());
+	}
+
+	/// <summary>Finds the target's method by its name (as NGUI does again for a copy made by Instantiate, which keeps only the serialized target and name).</summary>
+	void Resolve ()
+	{
+		for (System.Type t = (mTarget != null) ? mTarget.GetType() : null; t != null && mMethod == null; t = t.BaseType)
 		{
 			foreach (MethodInfo m in t.GetMethods(Flags | BindingFlags.DeclaredOnly))
 			{
-				if (m.Name == methodName && m.ReturnType == typeof(void))
+				if (m.Name == mMethodName && m.ReturnType == typeof(void))
 				{
 					mMethod = m;
 					break;
 				}
 			}
 		}
-		ParameterInfo[] info = (mMethod != null) ? mMethod.GetParameters() : new ParameterInfo[0];
-		mParameters = new Parameter[info.Length];
-		for (int i = 0; i < info.Length; ++i) mParameters[i] = new Parameter();
-		if (mMethod == null && target != null)
-			Debug.LogError("Could not find method '" + methodName + "' on " + target.GetType());
 	}
 
 	/// <summary>Calls the handler; false when there is nothing to call.</summary>
@@ -81,6 +87,7 @@ public class EventDelegate
 			mCachedCallback();
 			return true;
 		}
+		if (mMethod == null) Resolve();
 		if (mMethod == null || mTarget == null) return false;
 		object[] args = null;
 		if (mParameters.Length > 0)
