@@ -1219,9 +1219,8 @@ public class Building : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Starts the upgrade to the next level; with pay its price is taken (a building that cannot
-	/// afford it does not start). The price is taken once the upgrade runs, so the saves of the
-	/// storages paid from (this building too, when it is one) carry the running upgrade.
+	/// Starts the upgrade to the next level; with pay its price is taken first (a building that
+	/// cannot afford it does not start).
 	/// </summary>
 	public void BeginUpgrading(bool pay)
 	{
@@ -1229,16 +1228,16 @@ public class Building : MonoBehaviour
 		{
 			return;
 		}
-		if (pay && !BuildingManager.Instance.CanAfford(buildingType, level + 1))
+		if (pay)
 		{
-			return;
+			if (!BuildingManager.Instance.CanAfford(buildingType, level + 1))
+			{
+				return;
+			}
+			BuildingManager.Instance.PayForBuilding(buildingType, level + 1);
 		}
 		PirateEventCreator.BuildingUpgradeStart(buildingType, level + 1);
 		StartUpgrade(true);
-		if (pay && m_bUpgrading)
-		{
-			BuildingManager.Instance.PayForBuilding(buildingType, level + 1);
-		}
 	}
 
 	/// <summary>
@@ -1394,20 +1393,14 @@ public class Building : MonoBehaviour
 		{
 			return;
 		}
-		m_bUpgrading = false;
-		m_bConstructing = false;
-		RemoveScaffolds();
-		if (data != null)
-		{
-			data.Upgrading = false;
-		}
-		// Refunded once the upgrade is off, so the saves of the storages refunded into (this
-		// building too, when it is one) no longer carry it.
 		PriceData price = GetUpgradePriceToLevel(level + 1);
 		if (price != null)
 		{
 			price.Refund(0.5f, false);
 		}
+		m_bUpgrading = false;
+		m_bConstructing = false;
+		RemoveScaffolds();
 		if (level > 0)
 		{
 			UpdateData(true, false);

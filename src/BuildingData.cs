@@ -12,6 +12,10 @@ public class BuildingData
 	public static int BUILDING_DATA_VERSION = 6;
 
 	public bool dirty;
+	/// <summary>
+	/// A change came while a save of the building was on its way; it is saved once that reply is in.
+	/// </summary>
+	internal bool saveAgain;
 	private eBuildingType type;
 	private int level;
 	private string id = string.Empty;

@@ -431,6 +431,7 @@ public partial class BuildingManager : MonoBehaviour
 
         var json = data.ToJson();
 
+        data.dirty = true;
         NetworkManager.Instance.BeginNetworkRequest(new BuildingsRequest(data, new Hashtable {{"id",id}, {"data", json.Print(false)}}, delegate(string buildingString, BuildingData building)
         {
             // The callback can run after this object is destroyed. The overloaded Unity null check
@@ -439,6 +440,12 @@ public partial class BuildingManager : MonoBehaviour
                 return;
             if (building == null)
                 return;
+            building.dirty = false;
+            if (building.saveAgain)
+            {
+                building.saveAgain = false;
+                SetBuildingData(building);
+            }
             
             JSONObject result = new JSONObject(buildingString, -2, false, false);
             if (!result || result.HasField("error"))
@@ -473,6 +480,14 @@ public partial class BuildingManager : MonoBehaviour
         if (data.Type == eBuildingType.SPECIAL_SHOP || data.Type == eBuildingType.BRAWL_MERMAID)
             return;
 
+        // One save of a building at a time: a change made while one is on its way is sent, in its
+        // latest state, when that reply is in, so a later state is never overwritten by an earlier.
+        if (data.dirty)
+        {
+            data.saveAgain = true;
+            return;
+        }
+
         JSONObject json = data.ToJson();
         if (data.Type == eBuildingType.GIFT_SIGN || data.Type == eBuildingType.GIFT_BARREL || data.Type == eBuildingType.SPECIAL_GIFT)
             json.AddField("playerid", GameManager.Instance.CurrentLevel.PlayerId);
@@ -489,6 +504,11 @@ public partial class BuildingManager : MonoBehaviour
             {
                 // Any reply ends the pending state, so callers waiting on dirty go on.
                 data.dirty = false;
+                if (data.saveAgain)
+                {
+                    data.saveAgain = false;
+                    SetBuildingData(data);
+                }
                 // The reply is dropped unless isSending is set. AddBuildingDataToBackEnd clears
                 // that flag, so a reply arriving after a new add is ignored.
                 if (!isSending)

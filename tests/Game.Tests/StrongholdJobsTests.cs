@@ -432,7 +432,7 @@ public class StrongholdJobsTests
 		Assert.Equal(gold - 400, GameManager.Instance.LocalPlayerGoldAmount());
 		Assert.True(ghost.Upgrading);
 		Assert.Equal(0, BuildingManager.Instance.GetAvailableCarpenters());
-		Assert.True(ServerHas(ghost.Data.Id, b => (string)b["building"] == "ARCHER_TOWER"));
+		Assert.True(ServerHas(ghost.Data.Id, b => (bool)b["upgrading"] && (string)b["building"] == "ARCHER_TOWER"));
 		Assert.True(world.RunUntil(() => ServerResources().gold == gold - 400));
 		world.Frames(2);
 		ConstructionBar bar = GUIManager.Instance.indicatorPanel.transform.parent.GetComponentsInChildren<ConstructionBar>().Single(b => b.GetComponentInChildren<ConstructionBarFinish>()._building == ghost);
