@@ -98,10 +98,6 @@ public class CollectResource : MonoBehaviour
 			// num is an out value from CollectRum that is added back to the building's stored
 			// amount below, so the building keeps what was not taken.
 			int numA = GameManager.Instance.AddRum(this.OwnerBuilding.RequestCollect(), false, ref num);
-			// Started before the reward handling because PutInCollection nulls OwnerBuilding only
-			// when the coroutine runs its first step; the code below still uses OwnerBuilding in
-			// this same frame.
-			base.StartCoroutine(this.PutInCollection());
 			AudioManager.sharedInstance.PlaySound("SFX/collect_rum", false);
 			if (this.rumParticleResource)
 			{
@@ -130,6 +126,8 @@ public class CollectResource : MonoBehaviour
 				MissionManager.Instance.IncStat(MissionManager.StatsTypes.RUM_COLLECTED, numA);
 				GUIManager.Instance.PlayHudAnimation("Stronghold_Rum_Collected");
 			}
+			// Started last: its first step, run at once, lets go of OwnerBuilding.
+			base.StartCoroutine(this.PutInCollection());
 		}
 		else
 		{
@@ -160,7 +158,6 @@ public class CollectResource : MonoBehaviour
 			// Same flow as rum: num is the amount handed back to the building.
 			int numA = GameManager.Instance.AddGold(this.OwnerBuilding.RequestCollect(), false, ref num);
 			AudioManager.sharedInstance.PlaySound("SFX/pick_up_money", false);
-			base.StartCoroutine(this.PutInCollection());
 			if (this.goldParticleResource)
 			{
 				Vector3 position = this.OwnerBuilding.cachedTransform.position;
@@ -185,6 +182,7 @@ public class CollectResource : MonoBehaviour
 				MissionManager.Instance.IncStat(MissionManager.StatsTypes.GOLD_COLLECTED, numA);
 				GUIManager.Instance.PlayHudAnimation("Stronghold_Gold_Collected");
 			}
+			base.StartCoroutine(this.PutInCollection());
 		}
 		else
 		{

@@ -59,8 +59,9 @@ internal sealed partial class Server
     // ---------------------------------------------------------------- buildings
 
     /// <summary>
-    /// GET /buildings/&lt;id&gt;: the player's buildings, each
-    /// with "type" as the building name and "wallconnection" as a number, as the loaders read them.
+    /// GET /buildings/&lt;id&gt;: the player's buildings as the client saved them (BuildingData.ToJson:
+    /// "building" the type's name, "type" its number, "wall_connection_id" for walls), which is
+    /// what the loaders read.
     /// A POST with "data" (to /buildings or /buildings/&lt;anything&gt;) saves one building of the
     /// player named by "plrId", the building's "playerid" or "id", replacing the one with the same "_id".
     /// </summary>
@@ -84,19 +85,7 @@ internal sealed partial class Server
         string? pid = store.PlayerExists(r.Arg(1)) ? r.Arg(1) : null;
         if (pid == null)
             return Reply.Json(new JsonArray());
-        JsonArray result = new JsonArray();
-        foreach (JsonNode? stored in store.Get(pid, "buildings") as JsonArray ?? new JsonArray())
-        {
-            if (stored is not JsonObject b)
-                continue;
-            JsonObject copy = (JsonObject)J.Clone(b)!;
-            string name = J.Str(b, "building");
-            if (name.Length > 0)
-                copy["type"] = name;
-            copy["wallconnection"] = long.TryParse(J.Str(b, "wall_connection_id"), out long wall) ? wall : 0;
-            result.Add(copy);
-        }
-        return Reply.Json(result);
+        return Reply.Json(J.Clone(store.Get(pid, "buildings") as JsonArray ?? new JsonArray()));
     }
 
     /// <summary>/removebuilding/&lt;id&gt;, /removegiftbarrel, /removespecialgift: form "id" is the building's "_id".</summary>

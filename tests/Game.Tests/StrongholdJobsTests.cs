@@ -640,4 +640,77 @@ public class StrongholdJobsTests
 		Assert.True(BlockerManager.Instance.IsGridFree(BlockerManager.Instance.GetReservedAreaFor(from, size)));
 		world.AssertNoExceptions();
 	}
+
+	/// <summary>The floating icon over the building, once its production shows one.</summary>
+	CollectResource Collectible(Building building)
+	{
+		CollectResource found = null;
+		Until(() => (found = UnityEngine.Object.FindObjectsOfType<CollectResource>().FirstOrDefault(c => c.OwnerBuilding == building)) != null, 40);
+		return found;
+	}
+
+	[Fact]
+	public void CollectRumFromTheDistillery()
+	{
+		StrongholdScene.AfterTutorial();
+		StrongholdScene.Collectible();
+		Building distillery = Building.GetBuilding(eBuildingType.DISTILLERY);
+		CollectResource icon = Collectible(distillery);
+		int rum = GameManager.Instance.LocalPlayerRumAmount();
+		int stored = (int)distillery.Data.ItemAmount;
+		Assert.True(stored > 0 && rum + stored <= GameManager.Instance.GetFreeRumSpace());
+
+		world.Tap(icon.gameObject);
+		Until(() => icon == null);
+		int collected = GameManager.Instance.LocalPlayerRumAmount() - rum;
+		Assert.InRange(collected, stored, stored + 5);
+		Assert.True(distillery.Data.ItemAmount < 5f);
+		int now = GameManager.Instance.LocalPlayerRumAmount();
+		Assert.True(world.RunUntil(() => ServerResources().rum == now));
+		Assert.True(ServerHas(distillery.Data.Id, b => (float)b["item_amount"] < 5f));
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void RumIsNotCollectedIntoFullStorages()
+	{
+		StrongholdScene.AfterTutorial();
+		StrongholdScene.Collectible();
+		Building distillery = Building.GetBuilding(eBuildingType.DISTILLERY);
+		CollectResource icon = Collectible(distillery);
+		int rum = GameManager.Instance.LocalPlayerRumAmount();
+		int room = GameManager.Instance.GetFreeRumSpace() - rum;
+		GameManager.Instance.AddRum(room, false);
+		Assert.True(BuildingManager.Instance.AreRumStoragesFull());
+		float stored = distillery.Data.ItemAmount;
+
+		world.Tap(icon.gameObject);
+		world.Frames(3);
+		Assert.False(icon == null);
+		Assert.True(distillery.Data.ItemAmount >= stored);
+		Assert.Equal(rum + room, GameManager.Instance.LocalPlayerRumAmount());
+		GameManager.Instance.RemoveRum(room);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void ProductionRunsByTheServerClockUpToTheLevelsStorage()
+	{
+		Building distillery = Building.GetBuilding(eBuildingType.DISTILLERY);
+		BuildingLevel level = BuildingManager.Instance.GetBuildingLevelDataFor(eBuildingType.DISTILLERY, distillery.Level);
+		Assert.Equal(level.itemStorageAmount, distillery.Data.ItemStorageSpace);
+		float perSecond = level.resourceProductionspeed / 3600f;
+		distillery.RequestCollect();
+		float before = distillery.Data.ItemAmount;
+		DateTime start = NetworkManager.GetCurrentUTCTime();
+		world.Frames(60);
+		double seconds = (NetworkManager.GetCurrentUTCTime() - start).TotalSeconds;
+		Assert.InRange(distillery.Data.ItemAmount - before, perSecond * (seconds - 1.5), perSecond * (seconds + 1.5));
+
+		// It stops at the storage of its level.
+		Until(() => distillery.Data.ItemAmount >= distillery.Data.ItemStorageSpace, 10);
+		world.Frames(40);
+		Assert.Equal((float)distillery.Data.ItemStorageSpace, distillery.Data.ItemAmount);
+		world.AssertNoExceptions();
+	}
 }
