@@ -245,6 +245,48 @@ static class StrongholdScene
 		});
 	}
 
+	/// <summary>The yes/no dialog of a land area, its yes button confirming on the second tap.</summary>
+	public static void YesNoDialog()
+	{
+		Prefab("GUI/Panels/YesNoDialog", holder =>
+		{
+			GameObject go = Panel(holder, "YesNoDialog");
+			YesNoDialog dialog = go.AddComponent<YesNoDialog>();
+			dialog.m_TitleLabel = Label(go.transform, "Title");
+			dialog.YesButton = Button(go.transform, "YesButton");
+			dialog.PriceLabel = Label(dialog.YesButton.transform, "Price");
+			return go;
+		});
+	}
+
+	/// <summary>
+	/// A land area of the island as the stronghold scene holds it: a blocker over the grid cells
+	/// (origin and size in cells), unlocked after any of the areas named in after. Its cells are
+	/// set as the blockers' load sets them (areas without dependencies unlock by themselves, the
+	/// others stay blocked).
+	/// </summary>
+	public static GridBlocker LandArea(string id, Vector2 origin, int width, int height, params string[] after)
+	{
+		GridBlocker existing = GridBlocker.GetBlocker(id);
+		if (existing != null)
+			return existing;
+		AreaGrid grid = BlockerManager.grid;
+		GameObject go = new GameObject("Blocker " + id);
+		go.transform.position = grid.origin + new Vector3(origin.x + width * 0.5f, 12.2f, origin.y + height * 0.5f);
+		go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Transparent/Diffuse"));
+		GridBlocker blocker = go.AddComponent<GridBlocker>();
+		blocker.UniqueID = id;
+		blocker.subGrids = new[] { new AreaSubGrid(origin, width, height) };
+		blocker.UnlockDependancyALL = new string[0];
+		blocker.UnlockDependancyANY = after;
+		blocker.autoUnlock = after.Length == 0;
+		blocker.blocked = after.Length > 0;
+		BlockerManager.Instance.CheckForAutoUnlock();
+		if (blocker.blocked)
+			blocker.Block(true);
+		return blocker;
+	}
+
 	/// <summary>The HUD's confirm and cancel buttons of a building being placed or moved.</summary>
 	public static (GameObject place, GameObject cancel) PlacementButtons()
 	{
@@ -711,6 +753,44 @@ public class StrongholdJobsTests
 		Until(() => distillery.Data.ItemAmount >= distillery.Data.ItemStorageSpace, 10);
 		world.Frames(40);
 		Assert.Equal((float)distillery.Data.ItemStorageSpace, distillery.Data.ItemAmount);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void UnlockALandAreaForGold()
+	{
+		StrongholdScene.AfterTutorial();
+		StrongholdScene.YesNoDialog();
+		StrongholdScene.LandArea("home", new Vector2(10f, 2f), 2, 2);
+		world.Frames(2);
+		GridBlocker area = StrongholdScene.LandArea("east", new Vector2(2f, 2f), 4, 4, "home");
+		world.Frames(2);
+		AreaSubGrid cells = area.subGrids[0];
+		Assert.False(BlockerManager.Instance.IsGridFree(cells));
+		int price = BlockerManager.Instance.GetNextUnblockPrice();
+		Assert.True(price > 0);
+		HaveGold(price);
+		int gold = GameManager.Instance.LocalPlayerGoldAmount();
+
+		CloseWindows();
+		RtsCamera.instance.JumpTo(area.transform.position, true);
+		RtsCamera.instance.ForcedUpdate();
+		world.Tap(area.gameObject);
+		YesNoDialog dialog = null;
+		Until(() => (dialog = UnityEngine.Object.FindObjectOfType<YesNoDialog>()) != null);
+		Assert.Equal(price.ToString(), dialog.PriceLabel.text);
+		Assert.Same(area, dialog.Blocker);
+
+		// The first tap on yes asks for confirmation; the second unlocks.
+		world.Tap(dialog.YesButton);
+		Assert.True(area.blocked);
+		world.Tap(dialog.YesButton);
+		Until(() => !area.blocked);
+		Assert.Equal(gold - price, GameManager.Instance.LocalPlayerGoldAmount());
+		Assert.True(BlockerManager.Instance.IsGridFree(cells));
+		Assert.True(BlockerManager.Instance.IsBlockerUnlocked("east"));
+		Assert.True(world.RunUntil(() => world.ServerDoc("grids") is JsonObject doc && doc["grids"].AsArray().Any(g => (string)g == "east")));
+		CloseWindows();
 		world.AssertNoExceptions();
 	}
 }
