@@ -1314,7 +1314,8 @@ public class Building : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Ends the build: the building goes up one level with the stats of that level.
+	/// Ends the build: the building goes up one level with the stats of that level; the player's
+	/// profile takes the new level of the mansion or lighthouse.
 	/// </summary>
 	private void FinishUpgrade(bool instant)
 	{
@@ -1363,6 +1364,11 @@ public class Building : MonoBehaviour
 			if (buildingType == eBuildingType.MANSION)
 			{
 				manager.InvalidateMansionLevel();
+				GameManager.Instance.SetMansionLevel(level);
+			}
+			else if (buildingType == eBuildingType.LIGHTHOUSE)
+			{
+				GameManager.Instance.SetLighthouseLevel(level);
 			}
 			else if (buildingType == eBuildingType.CARPENTER)
 			{

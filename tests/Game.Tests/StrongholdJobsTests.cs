@@ -185,6 +185,9 @@ static class StrongholdScene
 			menu.bar = Child(t, "Bar");
 			menu.barLabel = Label(menu.bar.transform, "Time");
 			menu.barFill = Child(menu.bar.transform, "Fill").AddComponent<UISprite>();
+			menu.veteranHallButton = Button(t, "BuffShopBtn");
+			menu.veteranHallButton.AddComponent<OpenBuildingInfo>().tab = 3;
+			Child(menu.veteranHallButton.transform, "Icon").AddComponent<UISprite>();
 			menu.finishButton = Button(menu.bar.transform, "FinishBtn");
 			menu.finishButton.AddComponent<FinishConstruction>();
 			Label(menu.finishButton.transform, "PriceLbl");
@@ -207,6 +210,12 @@ static class StrongholdScene
 				Child(tabs.transform, name).AddComponent<UITab>();
 			GameObject info = Child(tabs.transform.Find("Tab2"), "BuildingInfo");
 			info.AddComponent<BuildingInfoPanel>();
+			GameObject shop = Child(tabs.transform.Find("Tab3"), "BuffShop");
+			GameObject list = Child(shop.transform, "Grid");
+			BuffShop shopScript = shop.AddComponent<BuffShop>();
+			shopScript.grid = list;
+			shopScript.uiGrid = list.AddComponent<UIGrid>();
+			shopScript.BuffShopItemObj = BuffShopRow();
 			go.AddComponent<BuildingPanel>();
 			PanelContainer container = new PanelContainer();
 			container.ID = PanelContainer.ContainerID.BUILDING_INFO_WINDOW;
@@ -227,6 +236,26 @@ static class StrongholdScene
 			collect.movedIcon = Child(go.transform, "Moved").AddComponent<UISprite>();
 			return go;
 		});
+	}
+
+	/// <summary>A row of the buff shop: the boost's labels, its duration bar and its buy button.</summary>
+	static GameObject BuffShopRow()
+	{
+		GameObject row = Child(PrefabHolder(), "BuffShopItem");
+		BuffShopItem item = row.AddComponent<BuffShopItem>();
+		item._nameLabel = Label(row.transform, "Name");
+		item._descriptionLabel = Label(row.transform, "Description");
+		item._durationBar = Child(row.transform, "DurationBar");
+		item._durationLabel = Label(item._durationBar.transform, "Time");
+		GameObject buy = Button(row.transform, "BuyButton");
+		BuyBuffButton button = buy.AddComponent<BuyBuffButton>();
+		button._button = buy.AddComponent<UIButton>();
+		button._boxCollider = buy.GetComponent<BoxCollider>();
+		button._currencyLabel = Label(buy.transform, "Price");
+		button._bought = Child(buy.transform, "Bought");
+		button._available = Child(buy.transform, "Available");
+		item._buttonScript = button;
+		return row;
 	}
 
 	/// <summary>The one-button dialog, its button calling OkClicked.</summary>
@@ -790,6 +819,52 @@ public class StrongholdJobsTests
 		Assert.True(BlockerManager.Instance.IsGridFree(cells));
 		Assert.True(BlockerManager.Instance.IsBlockerUnlocked("east"));
 		Assert.True(world.RunUntil(() => world.ServerDoc("grids") is JsonObject doc && doc["grids"].AsArray().Any(g => (string)g == "east")));
+		CloseWindows();
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void BuyATimedBoostInTheBuffShop()
+	{
+		StrongholdScene.AfterTutorial();
+		StrongholdScene.BuildingWindow();
+		if (!BuffManager.Instance.StaticBuffListReceived)
+		{
+			// The boosts are offered once the lighthouse is repaired: repaired, and home again.
+			Building lighthouse = Building.GetBuilding(eBuildingType.LIGHTHOUSE);
+			if (lighthouse.Level < 2)
+			{
+				lighthouse.BeginUpgrading(false);
+				lighthouse.InstantFinishUpgrade(true);
+			}
+			Until(() => ServerHas(lighthouse.Data.Id, b => (int)b["level"] >= 2));
+			ReturnHome.Close();
+			Until(() => world.AtHome() && BuildingManager.Instance.PlayerBuildingsReceived && BlockerManager.Instance.freeAreasInitialized
+				&& BuffManager.Instance.StaticBuffListReceived, 30);
+			StrongholdScene.MainCamera();
+		}
+		Building shop = IdleBuilding(eBuildingType.BUFF_SHOP);
+		StaticBuff boost = default(StaticBuff);
+		Assert.True(BuffManager.Instance.GetStaticBuffByID(BuffID.BOLSTER_LOCKS, ref boost));
+		Assert.Equal(InGameCurrency.GOLD, boost.resourceType);
+		HaveGold(boost.buffPriceResource);
+		int gold = GameManager.Instance.LocalPlayerGoldAmount();
+		RadialMenu menu = OpenMenu(shop);
+		Assert.False(menu.infoButton.activeSelf);
+
+		world.Tap(menu.veteranHallButton);
+		Until(() => GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.BUILDING_INFO_WINDOW);
+		BuffShopItem row = null;
+		Until(() => (row = UnityEngine.Object.FindObjectsOfType<BuffShopItem>().FirstOrDefault(r => r._buffID == BuffID.BOLSTER_LOCKS)) != null);
+		Assert.Equal(boost.buffPriceResource.ToString(), row._buttonScript._currencyLabel.text);
+		world.Tap(row._buttonScript.gameObject);
+		Until(() => BuffManager.Instance.GetIsBuffActive(true, BuffID.BOLSTER_LOCKS));
+		Assert.Equal(gold - boost.buffPriceResource, GameManager.Instance.LocalPlayerGoldAmount());
+		Assert.True(row._buttonScript._bought.activeSelf);
+		Assert.True(row._durationBar.activeSelf);
+		TimeSpan left = BuffManager.Instance.GetActiveBuff(true, BuffID.BOLSTER_LOCKS).endTime - NetworkManager.GetCurrentUTCTime();
+		Assert.InRange(left.TotalHours, boost.buffDuration - 0.1, boost.buffDuration);
+		Assert.True(world.RunUntil(() => world.ServerDoc("buffs").AsArray().Any(b => (string)b["buffid"] == "BOLSTER_LOCKS")));
 		CloseWindows();
 		world.AssertNoExceptions();
 	}
