@@ -838,10 +838,8 @@ public class StrongholdJobsTests
 				lighthouse.InstantFinishUpgrade(true);
 			}
 			Until(() => ServerHas(lighthouse.Data.Id, b => (int)b["level"] >= 2));
-			ReturnHome.Close();
-			Until(() => world.AtHome() && BuildingManager.Instance.PlayerBuildingsReceived && BlockerManager.Instance.freeAreasInitialized
-				&& BuffManager.Instance.StaticBuffListReceived, 30);
-			StrongholdScene.MainCamera();
+			GoHome();
+			Until(() => BuffManager.Instance.StaticBuffListReceived);
 		}
 		Building shop = IdleBuilding(eBuildingType.BUFF_SHOP);
 		StaticBuff boost = default(StaticBuff);
@@ -913,6 +911,97 @@ public class StrongholdJobsTests
 		rts.Distance = distance;
 		world.Frames(2);
 		Assert.False(rts.moving);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TapARatForAPearlAndAMapChestForGold()
+	{
+		StrongholdScene.AfterTutorial();
+		// A rat of the stronghold scene: its body (renderer and collider) and how it runs.
+		GameObject go = new GameObject("Rat");
+		BoxCollider body = go.AddComponent<BoxCollider>();
+		body.center = new Vector3(0f, 0.5f, 0f);
+		body.size = new Vector3(1f, 1f, 1f);
+		StrongholdScene.Child(go.transform, "Model").AddComponent<MeshRenderer>();
+		RatAI rat = go.AddComponent<RatAI>();
+		rat.StatType = MissionManager.StatsTypes.RATS_POPPED;
+		rat.SleepTime = 0.5f;
+		rat.Speed = 5f;
+		world.Frames(2);
+		// The rat runs off and comes back after its sleep.
+		rat.Respawn();
+		Until(() => !rat.Sleeping && rat.cachedRenderer.enabled && !Building.AllInstances.Any(b => b != null && b.cachedCollider != null
+			&& b.cachedCollider.bounds.Contains(rat.transform.position + Vector3.up * 0.5f)), 10);
+		// It stops to sniff around; a finger catches it there.
+		rat.Speed = 0f;
+		int pearls = GameManager.Instance.GetPearls();
+		RtsCamera.instance.JumpTo(rat.transform.position, true);
+		RtsCamera.instance.ForcedUpdate();
+		world.Tap(go);
+		Until(() => GameManager.Instance.GetPearls() == pearls + GameManager.Instance.pearlPerRat);
+		Assert.True(GameManager.Instance.pearlPerRat > 0);
+		Assert.False(rat.cachedRenderer.enabled);
+		Assert.True(world.RunUntil(() => (int)world.ServerDoc("profile")["pearls"] == pearls + GameManager.Instance.pearlPerRat));
+		// A sleeping rat gives nothing.
+		world.Tap(go);
+		Assert.Equal(pearls + GameManager.Instance.pearlPerRat, GameManager.Instance.GetPearls());
+		UnityEngine.Object.Destroy(go);
+
+		// A treasure chest on the map.
+		GameObject chest = StrongholdScene.Button(StrongholdScene.UiAnchor(), "Treasure Chest");
+		chest.AddComponent<MapTreasure>();
+		int room = GameManager.Instance.GetFreeGoldSpace() - GameManager.Instance.LocalPlayerGoldAmount();
+		if (room < 500)
+			GameManager.Instance.RemoveGold(500 - room);
+		int gold = GameManager.Instance.LocalPlayerGoldAmount();
+		world.Tap(chest);
+		Until(() => chest == null);
+		Assert.Equal(gold + 500, GameManager.Instance.LocalPlayerGoldAmount());
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>Goes home through the game's own way home, and waits for the stronghold to stand again.</summary>
+	void GoHome()
+	{
+		ReturnHome.Close();
+		world.Frames(2);
+		Until(() => world.AtHome() && BuildingManager.Instance.PlayerBuildingsReceived && BlockerManager.Instance.freeAreasInitialized
+			&& Building.AllInstances.Count >= world.ServerDoc("buildings").AsArray().Count, 30);
+		Until(() => EngineHost.PendingRequests == 0, 10);
+		StrongholdScene.MainCamera();
+	}
+
+	[Fact]
+	public void TheServerKeepsTheLatestStateAndTheStrongholdLoadsItBack()
+	{
+		// Two changes of one building in a row: the server ends with the later one.
+		Building storage = Building.GetBuilding(eBuildingType.GOLD_STORAGE);
+		int hitpoints = storage.Hitpoints;
+		storage.Hitpoints = hitpoints - 1;
+		storage.UpdateData(true, false);
+		storage.Hitpoints = hitpoints - 2;
+		storage.UpdateData(true, false);
+		Until(() => !storage.Data.dirty && EngineHost.PendingRequests == 0);
+		Assert.Equal(hitpoints - 2, (int)ServerBuildings()[storage.Data.Id]["hitpoints"]);
+		storage.Hitpoints = hitpoints;
+		storage.UpdateData(true, false);
+		Until(() => !storage.Data.dirty && EngineHost.PendingRequests == 0);
+
+		// The stronghold as the player leaves it comes back from the server.
+		var before = Building.AllInstances.Where(b => b != null && !b.Destroyed)
+			.Select(b => (b.Data.Id, b.buildingType, b.Level, b.Upgrading, b.transform.position.x, b.transform.position.z)).OrderBy(b => b.Id).ToList();
+		int gold = GameManager.Instance.LocalPlayerGoldAmount();
+		int rum = GameManager.Instance.LocalPlayerRumAmount();
+		GoHome();
+		var after = Building.AllInstances.Where(b => b != null && !b.Destroyed)
+			.Select(b => (b.Data.Id, b.buildingType, b.Level, b.Upgrading, b.transform.position.x, b.transform.position.z)).OrderBy(b => b.Id).ToList();
+		Assert.Equal(before, after);
+		Assert.Equal(gold, GameManager.Instance.LocalPlayerGoldAmount());
+		Assert.Equal(rum, GameManager.Instance.LocalPlayerRumAmount());
+		// As the server answers them: the type's name and its number.
+		JsonArray held = world.ServerDoc("buildings").AsArray();
+		Assert.All(held, b => Assert.Equal((int)Enum.Parse<eBuildingType>((string)b["building"]), (int)b["type"]));
 		world.AssertNoExceptions();
 	}
 }
