@@ -622,6 +622,12 @@ public class StrongholdJobsTests
 		// The finish button on the bar over the building.
 		Until(() => UnityEngine.Object.FindObjectsOfType<ConstructionBarFinish>().Any(f => f._building == mansion));
 		ConstructionBarFinish finish = UnityEngine.Object.FindObjectsOfType<ConstructionBarFinish>().Single(f => f._building == mansion);
+		// Short of skulls, nothing is finished or taken.
+		GameManager.Instance.SetSkullAmount(cost - 1);
+		world.Tap(finish.gameObject);
+		Assert.True(mansion.Upgrading);
+		Assert.Equal(cost - 1, GameManager.Instance.GetSkullAmount());
+		GameManager.Instance.SetSkullAmount(skulls);
 		world.Tap(finish.gameObject);
 		Until(() => !mansion.Upgrading);
 		Assert.Equal(level + 1, mansion.Level);
@@ -718,6 +724,39 @@ public class StrongholdJobsTests
 		CollectResource found = null;
 		Until(() => (found = UnityEngine.Object.FindObjectsOfType<CollectResource>().FirstOrDefault(c => c.OwnerBuilding == building)) != null, 40);
 		return found;
+	}
+
+	[Fact]
+	public void ABuildingIsSetDownBesideAnotherButNotOnIt()
+	{
+		StrongholdScene.AfterTutorial();
+		var (place, _) = StrongholdScene.PlacementButtons();
+		Building storage = IdleBuilding(eBuildingType.GOLD_STORAGE);
+		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
+		Bounds house = mansion.cachedCollider.bounds;
+		float half = storage.cachedCollider.bounds.extents.z;
+		Vector3 onIt = mansion.transform.position + new Vector3(0.5f, 0f, 0.5f);
+		Vector3 beside = new Vector3(mansion.transform.position.x + 0.5f, mansion.transform.position.y, house.min.z - half);
+		RadialMenu menu = OpenMenu(storage);
+		world.Tap(menu.moveButton);
+		Until(() => BuildingManager.Instance.IsBuildingBeingMoved(storage));
+
+		Drag(storage.transform.position + Vector3.up, onIt);
+		Assert.False(storage.CanPlace());
+		Assert.Contains(mansion, storage.buildingBlockers);
+		world.Tap(place);
+		world.Frames(3);
+		Assert.True(BuildingManager.Instance.IsBuildingBeingMoved(storage));
+
+		// Edge to edge with the mansion is free ground.
+		Drag(storage.transform.position + Vector3.up, beside);
+		Assert.True(ToolKit.SqrDistance2D(storage.transform.position, beside) < 0.01f, "at " + storage.transform.position + " wanted " + beside);
+		Assert.True(storage.CanPlace());
+		world.Tap(place);
+		Until(() => !BuildingManager.Instance.IsBuildingBeingMoved());
+		Assert.False(storage.cachedCollider.bounds.Intersects(new Bounds(house.center, house.size - new Vector3(0.01f, 0.01f, 0.01f))));
+		Assert.True(ServerHas(storage.Data.Id, b => Math.Abs((float)b["position"]["z"] - beside.z) < 0.01f));
+		world.AssertNoExceptions();
 	}
 
 	[Fact]
