@@ -970,8 +970,13 @@ public class StrongholdJobsTests
 		world.Frames(2);
 		// The rat runs off and comes back after its sleep.
 		rat.Respawn();
-		Until(() => !rat.Sleeping && rat.cachedRenderer.enabled && !Building.AllInstances.Any(b => b != null && b.cachedCollider != null
-			&& b.cachedCollider.bounds.Contains(rat.transform.position + Vector3.up * 0.5f)), 10);
+		Func<bool> clear = () =>
+		{
+			Bounds around = rat.cachedCollider.bounds;
+			around.Expand(2f);
+			return !Building.AllInstances.Any(b => b != null && b.cachedCollider != null && b.cachedCollider.bounds.Intersects(around));
+		};
+		Until(() => !rat.Sleeping && rat.cachedRenderer.enabled && clear(), 10);
 		// It stops to sniff around; a finger catches it there.
 		rat.Speed = 0f;
 		int pearls = GameManager.Instance.GetPearls();
