@@ -953,7 +953,13 @@ public partial class BuildingManager : MonoBehaviour
             if (IsBuilding(data.Type))
                 yield return StartCoroutine(SpawnBuildingDatasSequenced());
         }
-        yield break;
+        // The visit is ready: every building is the friend's, and the loading screen goes.
+        foreach (Building building in Building.AllInstances)
+            building.SetFriend();
+        EnableFriendBuildingsReceived(true);
+        if (onBuildingsLoaded != null)
+            onBuildingsLoaded(false);
+        GUIManager.Instance.HideLoadingScreen();
     }
 
     public void SpawnEnemyBuildings(string playerID)
@@ -1030,7 +1036,12 @@ public partial class BuildingManager : MonoBehaviour
             if (IsBuilding(data.Type))
                 yield return StartCoroutine(SpawnBuildingDatasSequenced());
         }
-        yield break;
+        foreach (Building building in Building.AllInstances)
+            building.SetEnemy();
+        EnableEnemyBuildingsReceived(true);
+        if (onBuildingsLoaded != null)
+            onBuildingsLoaded(true);
+        GUIManager.Instance.HideLoadingScreen();
     }
 
     private void GetCurrentLoreStageResult(string jsonResult)

@@ -1736,6 +1736,10 @@ public class RaidManager : MonoBehaviour
 		{
 			return;
 		}
+		foreach (Building building in Building.AllInstances)
+		{
+			building.SetEnemy();
+		}
 		FindRaidableBuildings();
 	}
 	

@@ -169,7 +169,14 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 
-        public static Object[] FindObjectsOfType(Type type) => Engine.FindObjects(type, false).ToArray();
+        /// <summary>As Unity does, the array is of the asked type (so "as Building[]" works on it).</summary>
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            List<Object> list = Engine.FindObjects(type, false);
+            Object[] result = (Object[])Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), list.Count);
+            for (int i = 0; i < result.Length; i++) result[i] = list[i];
+            return result;
+        }
 
         public static T[] FindObjectsOfType<T>() where T : Object
         {
