@@ -973,10 +973,10 @@ public class BlockerManager : MonoBehaviour
 				Vector3 max = colliderCenter + new Vector3(col.bounds.extents.x, 0f, col.bounds.extents.z);
 				Vector2 maxPos = WorldToGridPos(max);
 
-				// The +1 makes an inclusive count, e.g. a 2x2 collider snapped to x=3 gives min 2
-				// and max 4 relative to the origin, so gridWidth is 3.
-				int gridWidth = (int)(maxPos.x - minPos.x + 1);
-				int gridHeight = (int)(maxPos.y - minPos.y + 1);
+				// The edges lie on cell borders, e.g. a 2x2 collider snapped to x=3 gives min 2 and
+				// max 4 relative to the origin, so gridWidth is 2.
+				int gridWidth = (int)(maxPos.x - minPos.x);
+				int gridHeight = (int)(maxPos.y - minPos.y);
 				Vector2 origin = minPos;
 
 				AreaSubGrid gr = new AreaSubGrid(origin, gridWidth, gridHeight);
@@ -1016,8 +1016,8 @@ public class BlockerManager : MonoBehaviour
 		Vector3 max = position + new Vector3(halfSize, 0f, halfSize);
 		Vector2 maxPos = WorldToGridPos(max);
 
-		int gridWidth = (int)(maxPos.x - minPos.x + 1);
-		int gridHeight = (int)(maxPos.y - minPos.y + 1);
+		int gridWidth = (int)(maxPos.x - minPos.x);
+		int gridHeight = (int)(maxPos.y - minPos.y);
 		Vector2 origin = minPos;
 
 		AreaSubGrid gr = new AreaSubGrid(origin, gridWidth, gridHeight);
@@ -1077,7 +1077,7 @@ public class BlockerManager : MonoBehaviour
 		areaSlot.Clear();
 
 		// If the building's current footprint is inside the grid and every cell is Free, its
-		// present centre is the only slot returned and the scan is skipped.
+		// present spot is the only slot returned and the scan is skipped.
 		AreaSubGrid sub = GetReservedAreaFor(building);
 		if (sub != null)
 		{
@@ -1085,7 +1085,7 @@ public class BlockerManager : MonoBehaviour
 			{
 				if (IsGridFree(sub))
 				{
-					areaSlot.Add(center);
+					areaSlot.Add(desiredPosition);
 					return areaSlot;
 				}
 			}

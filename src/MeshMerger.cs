@@ -9,7 +9,7 @@ public partial class MeshMerger : MonoBehaviour
 	/// methods must be called directly.
 	/// </summary>
 	public bool bAutoStart;
-	public List<SkinnedMeshRenderer> MergedMeshRenderers;
+	public List<SkinnedMeshRenderer> MergedMeshRenderers = new List<SkinnedMeshRenderer>();
 	/// <summary>
 	/// Each entry lists the source objects behind one merged renderer. It is indexed in parallel
 	/// with MergedMeshRenderers.

@@ -34,6 +34,16 @@ public class SpawnZone : MonoBehaviour
 
     private List<Transform> m_Vertices = new List<Transform>();
 
+    void Awake()
+    {
+        // The zone's corners are its child objects, in the order of their names.
+        foreach (Transform corner in cachedTransform)
+        {
+            m_Vertices.Add(corner);
+        }
+        m_Vertices.Sort(VertexSort);
+    }
+
     void OnEnable()
     {
         instance = this;

@@ -74,11 +74,25 @@ namespace PlayerStandIn
 			scenes.AddComponent<BuildScenes>().scenes = EngineHost.SceneNames.ToArray();
 		}
 
-		/// <summary>The player's own stronghold: its SceneScript (scene id 0) and the touch input of the level.</summary>
+		/// <summary>
+		/// The stronghold level (the player's own, and another player's for a visit or a raid): its
+		/// SceneScript (scene id 0), the main camera that world touches are cast from, and the touch
+		/// input of the level with the spawner that lands squads in a raid.
+		/// </summary>
 		static void BuildStronghold()
 		{
 			One(typeof(SceneScript));
-			One(typeof(TouchManager));
+			MainCamera();
+			One(typeof(TouchManager), typeof(Spawner));
+		}
+
+		/// <summary>The level's main camera, an RTS camera looking down on the level.</summary>
+		static GameObject MainCamera()
+		{
+			GameObject go = One(typeof(RtsCamera), typeof(Camera));
+			go.name = "Main Camera";
+			go.tag = "MainCamera";
+			return go;
 		}
 
 		/// <summary>A root object named after the component, holding it (and the engine components it reads beside it).</summary>

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine: prefab assets in the resources folder. Unity keeps a prefab as
 // an asset that lives outside every scene and is only ever cloned; here a prefab is a small JSON
-// file (Name.prefab) that names the GameObject, its components, the serialized field values that
-// the game's code relies on, and its children:
+// file (Name.prefab) that names the GameObject, its layer (a number, or a name of the project's
+// layer settings), its components, the serialized field values that the game's code relies on,
+// and its children:
 //   { "name": "Mansion", "layer": 0, "tag": "Untagged",
 //     "components": [ { "type": "BoxCollider", "size": [4, 2, 4] }, { "type": "BuildingMansion" } ],
 //     "children": [ { "name": "Model" } ] }
@@ -39,7 +40,7 @@ namespace UnityEngine
             GameObject go = new GameObject(e.TryGetProperty("name", out JsonElement n) ? n.GetString() : defaultName);
             if (parent != null) go.m_Transform.SetParent(parent, false);
             if (e.TryGetProperty("active", out JsonElement a)) go.m_ActiveSelf = a.GetBoolean();
-            if (e.TryGetProperty("layer", out JsonElement l)) go.m_Layer = l.GetInt32();
+            if (e.TryGetProperty("layer", out JsonElement l)) go.m_Layer = l.ValueKind == JsonValueKind.String ? LayerMask.NameToLayer(l.GetString()) : l.GetInt32();
             if (e.TryGetProperty("tag", out JsonElement t)) go.tag = t.GetString();
             if (e.TryGetProperty("position", out JsonElement p)) go.m_Transform.localPosition = (Vector3)Convert(p, typeof(Vector3));
             if (e.TryGetProperty("scale", out JsonElement s)) go.m_Transform.localScale = (Vector3)Convert(s, typeof(Vector3));

@@ -14,6 +14,7 @@ public class BattleJobsTests : IDisposable
 {
 	readonly GameWorld world;
 	readonly List<string> opponents = new List<string>();
+	readonly List<GameObject> made = new List<GameObject>();
 	static readonly HttpClient http = new HttpClient();
 
 	public BattleJobsTests(GameWorld world)
@@ -23,16 +24,37 @@ public class BattleJobsTests : IDisposable
 
 	public void Dispose()
 	{
-		// Back home for the next test; the opponents made here leave the server.
-		if (!world.AtHome())
+		// Back home for the next test; the objects and the opponents made here go.
+		if (!world.AtHome() || GameManager.isLoadingLevel)
 		{
-			ReturnHome.Close();
-			world.RunUntil(() => world.AtHome() && !GUIManager.Instance.loadingSreenIsOn, 30);
+			if (!GameManager.isLoadingLevel)
+				ReturnHome.Close();
+			world.RunUntil(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, 30);
 		}
+		foreach (GameObject go in made)
+			if (go != null)
+				UnityEngine.Object.Destroy(go);
+		world.Frames(2);
 		foreach (string id in opponents)
 		{
 			try { Directory.Delete(Path.Combine(world.ServerData, "players", id), true); } catch (IOException) { }
 		}
+	}
+
+	// ------------------------------------------------------------------ helpers
+
+	GameObject Made(string name)
+	{
+		GameObject go = new GameObject(name);
+		made.Add(go);
+		return go;
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
 	}
 
 	/// <summary>Another player on the server, as a new device makes one (not online: it sends nothing more).</summary>
@@ -46,70 +68,147 @@ public class BattleJobsTests : IDisposable
 		return id;
 	}
 
+	JsonNode PlayerDoc(string player, string doc)
+	{
+		string file = Path.Combine(world.ServerData, "players", player, doc + ".json");
+		return File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file)) : null;
+	}
+
+	JsonNode SharedDoc(string doc)
+	{
+		string file = Path.Combine(world.ServerData, "shared", doc + ".json");
+		return File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file)) : new JsonObject();
+	}
+
 	/// <summary>The ids of the buildings the server holds for a player.</summary>
 	HashSet<string> BuildingIds(string player)
 	{
-		string file = Path.Combine(world.ServerData, "players", player, "buildings.json");
-		return new HashSet<string>(JsonNode.Parse(File.ReadAllText(file)).AsArray().Select(b => (string)b["_id"]));
+		return new HashSet<string>(PlayerDoc(player, "buildings").AsArray().Select(b => (string)b["_id"]));
+	}
+
+	/// <summary>The game's log since a point, the exceptions and the server's recent requests, for a failure message.</summary>
+	string Why(int from = 0)
+	{
+		IEnumerable<string> log = world.Log.Skip(from).Where(l => !l.Contains("DDNA")).TakeLast(60);
+		IEnumerable<string> server = world.Server.Log.Split('\n').Where(l => !l.Contains("/misc/") && !l.Contains("count_message")).TakeLast(40);
+		return string.Join("\n", log) + "\n" + string.Join("\n", world.Exceptions) + "\n" + string.Join("\n", server);
+	}
+
+	/// <summary>The GUI manager's anchor for panels and its panel for markers and bars, as the first scene holds them.</summary>
+	static void GuiAsTheSceneHoldsIt()
+	{
+		GUIManager gui = GUIManager.Instance;
+		if (gui.uiAnchor != null && gui.indicatorPanel != null)
+			return;
+		GameObject root = Child(gui.gameObject, "UI Root");
+		root.AddComponent<UIRoot>();
+		if (gui.uiAnchor == null)
+			gui.uiAnchor = Child(root, "Anchor");
+		if (gui.indicatorPanel == null)
+			gui.indicatorPanel = Child(root, "Indicators").AddComponent<UIPanel>();
+	}
+
+	/// <summary>Visits a new opponent's stronghold through the visit button, until its buildings stand.</summary>
+	string VisitOpponent()
+	{
+		string enemy = NewOpponent();
+		LoadFriendStronghold visit = Made("VisitButton").AddComponent<LoadFriendStronghold>();
+		visit.SetData(enemy, "Enemy", false);
+		world.Frames(1);
+		visit.SendMessage("OnClick");
+		HashSet<string> ids = BuildingIds(enemy);
+		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD
+			&& BuildingManager.Instance.FriendBuildingsReceived && !GUIManager.Instance.loadingSreenIsOn
+			&& Building.AllInstances.Count == ids.Count && Building.AllInstances.All(b => ids.Contains(b.Data.Id)), 20), Why());
+		return enemy;
 	}
 
 	/// <summary>
-	/// A raid ends only for a player past the main tutorial: the main tutorials still to do are
-	/// completed through the tutorial manager, as the player finishing them does.
+	/// The raid part of the battle HUD as its prefab holds it: the card grids, the squad builder and
+	/// the card button template (card art, a collider, the squad builder button), under a UI root.
 	/// </summary>
-	void FinishMainTutorials()
+	BattleControl BattleHud()
 	{
-		foreach (TutorialsManager.Tutorial t in new[] { TutorialsManager.Tutorial.FTUE_Narrative, TutorialsManager.Tutorial.FTUE_Storages,
-			TutorialsManager.Tutorial.FTUE_Tavern, TutorialsManager.Tutorial.FTUE_FirstAttack, TutorialsManager.Tutorial.FTUE_End })
-		{
-			if (!TutorialsManager.Instance.AllowRaidToEnd())
-				TutorialsManager.Instance.CompleteTutorial((TutorialBase)Activator.CreateInstance(Type.GetType(t.ToString() + ", Assembly-CSharp")));
-		}
+		GameObject root = Made("Battle HUD");
+		root.AddComponent<UIRoot>();
+		GameObject templates = Child(root, "Templates");
+		templates.SetActive(false);
+		GameObject card = Child(templates, "BattleCard");
+		card.AddComponent<BoxCollider>();
+		BattleCardButton button = card.AddComponent<BattleCardButton>();
+		button.cardImage = Child(card, "Image").AddComponent<UISprite>();
+		button.background = Child(card, "Background").AddComponent<UISprite>();
+		Child(card, "Squad").AddComponent<SquadBuilderButton>();
+		GameObject hud = Child(root, "BattleControl");
+		hud.SetActive(false);
+		hud.AddComponent<SquadBuilder>();
+		BattleControl control = hud.AddComponent<BattleControl>();
+		control.itemButtonResources = new List<BattleControl.ConsumableButtonPrefab>();
+		control.unitGrid = Child(hud, "Units").AddComponent<UIGrid>();
+		control.leaderGrid = Child(hud, "Leaders").AddComponent<UIGrid>();
+		control.powerupGrid = Child(hud, "Powerups").AddComponent<UIGrid>();
+		control.squadButtonResource = card;
+		hud.SetActive(true);
+		return control;
+	}
+
+	/// <summary>The landing area of a raid level, as the level holds it: four corners, a collider and its renderer.</summary>
+	SpawnZone SpawnArea(Vector3 centre, float halfX, float halfZ)
+	{
+		GameObject zone = Made("SpawnZone");
+		zone.transform.position = centre;
+		zone.AddComponent<BoxCollider>().size = new Vector3(halfX * 2, 0.2f, halfZ * 2);
+		zone.AddComponent<MeshRenderer>();
+		int i = 0;
+		foreach (Vector3 corner in new[] { new Vector3(-halfX, 0, -halfZ), new Vector3(-halfX, 0, halfZ), new Vector3(halfX, 0, halfZ), new Vector3(halfX, 0, -halfZ) })
+			Child(zone, "Corner" + i++).transform.localPosition = corner;
+		return zone.AddComponent<SpawnZone>();
+	}
+
+	/// <summary>The player turns the camera to look down on go.</summary>
+	void LookDownOn(GameObject go)
+	{
+		RtsCamera.instance.Tilt = RtsCamera.instance.MaxTilt;
+		RtsCamera.instance.JumpTo(go.transform.position, true);
 		world.Frames(2);
 	}
 
-	static string Noise(string log) => string.Join("\n", log.Split("\n").Where(l => !l.Contains("/misc/") && !l.Contains("count_message") && !l.Contains("/powerups/")).TakeLast(40));
+	/// <summary>The attack button of the visit HUD, tapped: the visit turns into a raid.</summary>
+	void BeginAttack()
+	{
+		BeginAttack begin = Made("BeginAttack").AddComponent<BeginAttack>();
+		world.Frames(1);
+		begin.SendMessage("OnClick");
+		Assert.True(world.RunUntil(() => RaidManager.Instance.IsRaidInProgress(), 10), Why());
+	}
+
+	// ------------------------------------------------------------------ jobs
 
 	[Fact]
 	public void VisitAnotherPlayersStronghold()
 	{
-		string friend = NewOpponent();
-		GameObject button = new GameObject("VisitButton");
-		LoadFriendStronghold visit = button.AddComponent<LoadFriendStronghold>();
-		visit.SetData(friend, "Friend", false);
-		world.Frames(1);
-		visit.SendMessage("OnClick");
-		int logStart = world.Log.Count;
-		bool ok = world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD
-			&& !GUIManager.Instance.loadingSreenIsOn && Building.AllInstances.Count > 0 && Building.AllInstances.All(b => b.Data != null && BuildingIds(friend).Contains(b.Data.Id)), 20);
-		Assert.True(ok, string.Join("\n", world.Log.Skip(logStart).Take(200)) + "\n" + string.Join("\n", world.Exceptions));
+		string friend = VisitOpponent();
+		Assert.All(Building.AllInstances, b => Assert.True(b.friendBuilding));
+		Assert.Equal(friend, GameManager.Instance.CurrentLevel.PlayerId);
 		world.AssertNoExceptions();
-		world.Frames(60);
-		Assert.True(Environment.GetEnvironmentVariable("DUMP") == null, string.Join("\n", world.Log.Skip(logStart).Take(300)));
 	}
 
 	[Fact]
-	public void AttackAnotherPlayersStronghold()
+	public void SquadsLandAndFightTheBase()
 	{
-		FinishMainTutorials();
-		string enemy = NewOpponent();
-		GameObject button = new GameObject("VisitButton");
-		LoadFriendStronghold visit = button.AddComponent<LoadFriendStronghold>();
-		visit.SetData(enemy, "Enemy", false);
-		world.Frames(1);
-		visit.SendMessage("OnClick");
-		int logStart = world.Log.Count;
-		bool ok = world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD
-			&& !GUIManager.Instance.loadingSreenIsOn && Building.AllInstances.Count > 0 && BuildingManager.Instance.FriendBuildingsReceived && Building.AllInstances.Count == BuildingIds(enemy).Count && Building.AllInstances.All(b => b.Data != null && BuildingIds(enemy).Contains(b.Data.Id)), 20);
-		Assert.True(ok, string.Join("\n", world.Log.Skip(logStart).Take(200)) + "\n" + string.Join("\n", world.Exceptions));
-		GameObject attack = new GameObject("BeginAttack");
-		BeginAttack begin = attack.AddComponent<BeginAttack>();
-		world.Frames(1);
-		begin.SendMessage("OnClick");
-		ok = world.RunUntil(() => RaidManager.Instance.IsRaidInProgress(), 10);
-		Assert.True(ok, string.Join("\n", world.Log.Skip(logStart).Take(300)) + "\n" + string.Join("\n", world.Exceptions) + string.Join("\n", world.Server.Log.Split("\n").Where(l => !l.Contains("/misc/")).TakeLast(40)) + " lh=" + BuildingManager.Instance.GetBuildingLevel(eBuildingType.LIGHTHOUSE) + " deck=" + CardManager.BattleDeck.Count + " enemyLh=" + string.Join(",", Building.AllInstances.Select(b => b.buildingType + ":" + b.Data.Level)) + " moved=" + BuildingManager.Instance.IsBuildingBeingMoved() + " att=" + NetworkManager.AttacksEnabled + " target=" + begin.target + " click=" + begin.ClickEnabled);
-		ok = world.RunUntil(() => !RaidManager.Instance.IsRaidInProgress(), 10);
-		world.Frames(30);
-		Assert.True(Environment.GetEnvironmentVariable("DUMP") == null, string.Join("\n", world.Log.Skip(logStart).Take(300)) + "\n" + string.Join("\n", world.Exceptions) + Noise(world.Server.Log) + " panel=" + GUIManager.Instance.CurrentInGamePanelID + " allow=" + TutorialsManager.Instance.AllowRaidToEnd() + " repl=" + ReplayManager.Instance.IsReplaying() + " alive=" + RaidManager.Instance.AreAnyAttackersAlive() + " running=" + RaidManager.Instance.IsRaidInProgress() + " tut=" + TutorialsManager.Instance.GetCurrentRunningTutorial());
+		GuiAsTheSceneHoldsIt();
+		string enemy = VisitOpponent();
+		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+		BattleControl hud = BattleHud();
+		BeginAttack();
+		BattleCardButton card = hud.unitGrid.GetComponentsInChildren<BattleCardButton>().First();
+		world.Tap(card.gameObject);
+		world.Tap(zone.gameObject);
+		Assert.True(world.RunUntil(() => SquadManager.Instance.GetSquadCount() > 0, 5), Why());
+		Building store = Building.AllInstances.First(b => b.buildingType == eBuildingType.GOLD_STORAGE);
+		LookDownOn(store.gameObject);
+		world.Tap(store.gameObject);
+		world.Frames(300);
+		Assert.True(Environment.GetEnvironmentVariable("DUMP") == null, Why() + " hit=" + TouchManager.Instance.hitObject + " sel=" + SquadManager.Instance.GetSquadAt(0).GetTarget()?.TargetGameObject + " units=" + string.Join(";", BaseSoldierAI.PlayerInstances.Select(u => u.transform.position + " " + ((SquadMemberAI)u).GetCurrentState() + " hp" + u.m_iHitpoints)) + " buildings=" + string.Join(";", Building.AllInstances.Select(b => b.buildingType + " " + b.transform.position + " hp" + b.Hitpoints)) + " destroyed=" + RaidManager.Instance.GetDestroyedBuildings() + " gold=" + RaidManager.Instance.GetGoldCount());
 	}
 }
