@@ -1797,6 +1797,12 @@ public class Building : MonoBehaviour
 		{
 			levelModel.SetActive(false);
 		}
+		// The guns of a destroyed tower fall silent.
+		foreach (BaseTower gun in GetComponentsInChildren<BaseTower>())
+		{
+			gun.StopAllCoroutines();
+			gun.enabled = false;
+		}
 		if (cachedCollider != null)
 		{
 			cachedCollider.enabled = false;

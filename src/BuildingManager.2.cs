@@ -357,11 +357,12 @@ public partial class BuildingManager : MonoBehaviour
         building.Data.SetItemAmount(data.ItemAmount);
         building.Data.ItemCollectedTime = data.ItemCollectedTime;
         building.Data.ItemGenNextTime = data.ItemGenNextTime;
-        building.Data.SetDamage(data.GetDamage(UnitTypes.NONE));
-        building.Data.Range = data.Range;
-        building.Data.FireRate = data.FireRate;
-        building.Data.DamageFalloff = data.DamageFalloff;
-        building.Data.RangeFalloff = data.RangeFalloff;
+        // The level's combat stats (towers and traps) come with the level, as hit points do.
+        building.Data.SetDamage(blevel != null ? blevel.damage : data.GetDamage(UnitTypes.NONE));
+        building.Data.Range = blevel != null ? blevel.range : data.Range;
+        building.Data.FireRate = blevel != null ? blevel.attackspeed : data.FireRate;
+        building.Data.DamageFalloff = blevel != null ? blevel.damageFalloff : data.DamageFalloff;
+        building.Data.RangeFalloff = blevel != null ? blevel.rangeFalloff : data.RangeFalloff;
         building.Data.wallConnectionID = data.wallConnectionID;
         building.PlaceBuilding(false, false);
 

@@ -458,6 +458,7 @@ public class RaidManager : MonoBehaviour
 				return;
 			}
 		}
+		destroyedBuildings++;
 		switch (building.buildingType)
 		{
 		case eBuildingType.ARCHER_TOWER:

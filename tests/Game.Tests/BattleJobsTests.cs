@@ -80,6 +80,35 @@ public class BattleJobsTests : IDisposable
 		return File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file)) : new JsonObject();
 	}
 
+	string Post(string path, params (string, string)[] form)
+	{
+		FormUrlEncodedContent content = new FormUrlEncodedContent(form.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)));
+		return http.PostAsync(world.Server.Url + path, content).Result.Content.ReadAsStringAsync().Result;
+	}
+
+	/// <summary>
+	/// The player's base as he built it: his buildings on the server replaced by these (type,
+	/// level, spot on the ground, hit points left), saved through the server's building paths.
+	/// </summary>
+	void BuildBase(string player, params (string type, int level, float x, float z, int hp)[] buildings)
+	{
+		foreach (string id in BuildingIds(player))
+			Post("/removebuilding/" + player, ("id", id));
+		foreach (var b in buildings)
+		{
+			JsonObject data = new JsonObject
+			{
+				["building"] = b.type, ["level"] = b.level, ["playerid"] = player, ["forceToGrid"] = false, ["hitpoints"] = b.hp,
+				["position"] = new JsonObject { ["x"] = b.x, ["y"] = 12.05, ["z"] = b.z },
+				["rotation"] = new JsonObject { ["x"] = 0, ["y"] = 0, ["z"] = 0, ["w"] = 1 },
+			};
+			Post("/buildings", ("data", data.ToJsonString()));
+		}
+	}
+
+	/// <summary>The attacks the server keeps.</summary>
+	List<JsonNode> Attacks() => (SharedDoc("attacks")["attacks"] as JsonArray ?? new JsonArray()).ToList();
+
 	/// <summary>The ids of the buildings the server holds for a player.</summary>
 	HashSet<string> BuildingIds(string player)
 	{
@@ -91,7 +120,9 @@ public class BattleJobsTests : IDisposable
 	{
 		IEnumerable<string> log = world.Log.Skip(from).Where(l => !l.Contains("DDNA")).TakeLast(60);
 		IEnumerable<string> server = world.Server.Log.Split('\n').Where(l => !l.Contains("/misc/") && !l.Contains("count_message")).TakeLast(40);
-		return string.Join("\n", log) + "\n" + string.Join("\n", world.Exceptions) + "\n" + string.Join("\n", server);
+		string units = string.Join("; ", BaseSoldierAI.PlayerInstances.Where(u => u != null).Select(u => u.name + " " + u.transform.position + " " + ((SquadMemberAI)u).GetCurrentState() + " hp" + u.m_iHitpoints));
+		string buildings = string.Join("; ", Building.AllInstances.Where(b => b != null).Select(b => b.buildingType + " " + b.transform.position + " hp" + b.Hitpoints));
+		return string.Join("\n", log) + "\n" + string.Join("\n", world.Exceptions) + "\n" + string.Join("\n", server) + "\nunits: " + units + "\nbuildings: " + buildings;
 	}
 
 	/// <summary>The GUI manager's anchor for panels and its panel for markers and bars, as the first scene holds them.</summary>
@@ -109,9 +140,10 @@ public class BattleJobsTests : IDisposable
 	}
 
 	/// <summary>Visits a new opponent's stronghold through the visit button, until its buildings stand.</summary>
-	string VisitOpponent()
+	string VisitOpponent(Action<string> build = null)
 	{
 		string enemy = NewOpponent();
+		build?.Invoke(enemy);
 		LoadFriendStronghold visit = Made("VisitButton").AddComponent<LoadFriendStronghold>();
 		visit.SetData(enemy, "Enemy", false);
 		world.Frames(1);
@@ -210,5 +242,43 @@ public class BattleJobsTests : IDisposable
 		world.Tap(store.gameObject);
 		world.Frames(300);
 		Assert.True(Environment.GetEnvironmentVariable("DUMP") == null, Why() + " hit=" + TouchManager.Instance.hitObject + " sel=" + SquadManager.Instance.GetSquadAt(0).GetTarget()?.TargetGameObject + " units=" + string.Join(";", BaseSoldierAI.PlayerInstances.Select(u => u.transform.position + " " + ((SquadMemberAI)u).GetCurrentState() + " hp" + u.m_iHitpoints)) + " buildings=" + string.Join(";", Building.AllInstances.Select(b => b.buildingType + " " + b.transform.position + " hp" + b.Hitpoints)) + " destroyed=" + RaidManager.Instance.GetDestroyedBuildings() + " gold=" + RaidManager.Instance.GetGoldCount());
+	}
+
+	/// <summary>
+	/// A small base: mansion, lighthouse and gold storage nearly broken, and an archer tower that
+	/// guards them, a few steps from the landing area.
+	/// </summary>
+	void SmallBase(string enemy)
+	{
+		BuildBase(enemy, ("MANSION", 1, 4, 9, 40), ("LIGHTHOUSE", 2, 0, 9, 40), ("GOLD_STORAGE", 1, 8, 9, 40), ("ARCHER_TOWER", 1, 4, 13, 60));
+	}
+
+	[Fact]
+	public void SquadsFightTheBaseUntilItFalls()
+	{
+		GuiAsTheSceneHoldsIt();
+		var sw = System.Diagnostics.Stopwatch.StartNew();
+		string enemy = VisitOpponent(SmallBase);
+		Console.Error.WriteLine("T visit " + sw.Elapsed);
+		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+		BattleControl hud = BattleHud();
+		BeginAttack();
+		int logStart = world.Log.Count;
+		world.Tap(hud.unitGrid.GetComponentsInChildren<BattleCardButton>().First().gameObject);
+		world.Tap(zone.gameObject);
+		Assert.True(world.RunUntil(() => SquadManager.Instance.GetSquadCount() > 0, 5), Why());
+		Console.Error.WriteLine("T landed " + sw.Elapsed);
+		Building tower = Building.AllInstances.First(b => b.buildingType == eBuildingType.ARCHER_TOWER);
+		LookDownOn(tower.gameObject);
+		world.Tap(tower.gameObject);
+		Assert.True(world.RunUntil(() => !RaidManager.Instance.IsRaidInProgress(), 30), Why(logStart));
+		Console.Error.WriteLine("T over " + sw.Elapsed + " " + string.Join(";", BaseSoldierAI.PlayerInstances.Select(u => u.m_iHitpoints)));
+		Assert.Equal(3, RaidManager.Instance.GetDestroyedBuildings());
+		Assert.Equal(3, RaidManager.Instance.GetEarnedStars());
+		Assert.True(world.RunUntil(() => Attacks().Any(a => (string)a["defender"] == enemy), 10), Why(logStart));
+		JsonNode attack = Attacks().Last(a => (string)a["defender"] == enemy);
+		Assert.Equal(world.PlayerId, (string)attack["attacker"]);
+		Assert.Equal(3, (int)attack["stars"]);
+		world.AssertNoExceptions();
 	}
 }
