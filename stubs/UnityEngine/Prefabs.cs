@@ -6,6 +6,11 @@
 //   { "name": "Mansion", "layer": 0, "tag": "Untagged",
 //     "components": [ { "type": "BoxCollider", "size": [4, 2, 4] }, { "type": "BuildingMansion" } ],
 //     "children": [ { "name": "Model" } ] }
+// A field that holds an object of the prefab names it by its path from the prefab's root
+// ({"ref": "Buttons/Ok"}, "" for the root): the GameObject, or its component of the field's type
+// (or the one "component" names).
+// A field of a plain serializable class (e.g. an EventDelegate) is a JSON object of its fields; a
+// list is a JSON array.
 // No art: a prefab placeholder holds no meshes or textures.
 using System;
 using System.Collections.Generic;
@@ -27,7 +32,13 @@ namespace UnityEngine
             s_Building = true;
             try
             {
-                return Build(doc.RootElement, null, System.IO.Path.GetFileNameWithoutExtension(file));
+                List<(Component, JsonElement)> fields = new List<(Component, JsonElement)>();
+                GameObject root = Build(doc.RootElement, null, System.IO.Path.GetFileNameWithoutExtension(file), fields);
+                // Fields are set once the whole hierarchy exists, so they can name any of its objects.
+                foreach ((Component comp, JsonElement c) in fields)
+                    foreach (JsonProperty f in c.EnumerateObject())
+                        if (f.Name != "type") SetMember(comp, f.Name, f.Value, root);
+                return root;
             }
             finally
             {
@@ -35,15 +46,15 @@ namespace UnityEngine
             }
         }
 
-        static GameObject Build(JsonElement e, Transform parent, string defaultName)
+        static GameObject Build(JsonElement e, Transform parent, string defaultName, List<(Component, JsonElement)> fields)
         {
             GameObject go = new GameObject(e.TryGetProperty("name", out JsonElement n) ? n.GetString() : defaultName);
             if (parent != null) go.m_Transform.SetParent(parent, false);
             if (e.TryGetProperty("active", out JsonElement a)) go.m_ActiveSelf = a.GetBoolean();
             if (e.TryGetProperty("layer", out JsonElement l)) go.m_Layer = l.ValueKind == JsonValueKind.String ? LayerMask.NameToLayer(l.GetString()) : l.GetInt32();
             if (e.TryGetProperty("tag", out JsonElement t)) go.tag = t.GetString();
-            if (e.TryGetProperty("position", out JsonElement p)) go.m_Transform.localPosition = (Vector3)Convert(p, typeof(Vector3));
-            if (e.TryGetProperty("scale", out JsonElement s)) go.m_Transform.localScale = (Vector3)Convert(s, typeof(Vector3));
+            if (e.TryGetProperty("position", out JsonElement p)) go.m_Transform.localPosition = (Vector3)Convert(p, typeof(Vector3), null);
+            if (e.TryGetProperty("scale", out JsonElement s)) go.m_Transform.localScale = (Vector3)Convert(s, typeof(Vector3), null);
             if (e.TryGetProperty("components", out JsonElement comps))
             {
                 foreach (JsonElement c in comps.EnumerateArray())
@@ -56,13 +67,12 @@ namespace UnityEngine
                         continue;
                     }
                     Component comp = type == typeof(Transform) ? go.m_Transform : go.GetComponent(type) ?? go.AddComponent(type);
-                    foreach (JsonProperty f in c.EnumerateObject())
-                        if (f.Name != "type") SetMember(comp, f.Name, f.Value);
+                    fields.Add((comp, c));
                 }
             }
             if (e.TryGetProperty("children", out JsonElement children))
                 foreach (JsonElement child in children.EnumerateArray())
-                    Build(child, go.m_Transform, "GameObject");
+                    Build(child, go.m_Transform, "GameObject", fields);
             return go;
         }
 
@@ -82,21 +92,41 @@ namespace UnityEngine
             return found;
         }
 
-        static void SetMember(object target, string name, JsonElement value)
+        static void SetMember(object target, string name, JsonElement value, GameObject root)
         {
             for (Type t = target.GetType(); t != null; t = t.BaseType)
             {
                 const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
                 FieldInfo f = t.GetField(name, flags);
-                if (f != null) { f.SetValue(target, Convert(value, f.FieldType)); return; }
+                if (f != null) { f.SetValue(target, Convert(value, f.FieldType, root)); return; }
                 PropertyInfo p = t.GetProperty(name, flags);
-                if (p != null && p.CanWrite) { p.SetValue(target, Convert(value, p.PropertyType)); return; }
+                if (p != null && p.CanWrite) { p.SetValue(target, Convert(value, p.PropertyType, root)); return; }
             }
             Debug.LogWarning("Prefab: " + target.GetType().Name + " has no member " + name);
         }
 
-        static object Convert(JsonElement v, Type type)
+        static object Convert(JsonElement v, Type type, GameObject root)
         {
+            if (v.ValueKind == JsonValueKind.Object && v.TryGetProperty("ref", out JsonElement path))
+            {
+                Transform at = root.m_Transform.Find(path.GetString());
+                if (at == null) { Debug.LogWarning("Prefab " + root.name + ": no object at " + path.GetString()); return null; }
+                if (type == typeof(GameObject)) return at.gameObject;
+                if (v.TryGetProperty("component", out JsonElement named)) return at.GetComponent(FindType(named.GetString()));
+                return type == typeof(Transform) ? at : at.GetComponent(type);
+            }
+            if (v.ValueKind == JsonValueKind.Object && !typeof(Object).IsAssignableFrom(type))
+            {
+                object value = Activator.CreateInstance(type, true);
+                foreach (JsonProperty f in v.EnumerateObject()) SetMember(value, f.Name, f.Value, root);
+                return value;
+            }
+            if (v.ValueKind == JsonValueKind.Array && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(type);
+                foreach (JsonElement x in v.EnumerateArray()) list.Add(Convert(x, type.GetGenericArguments()[0], root));
+                return list;
+            }
             if (type == typeof(string)) return v.ValueKind == JsonValueKind.Null ? null : v.ToString();
             if (type == typeof(bool)) return v.GetBoolean();
             if (type.IsEnum) return v.ValueKind == JsonValueKind.String ? Enum.Parse(type, v.GetString(), true) : Enum.ToObject(type, v.GetInt32());
@@ -113,7 +143,7 @@ namespace UnityEngine
             if (type.IsArray && v.ValueKind == JsonValueKind.Array)
             {
                 List<object> items = new List<object>();
-                foreach (JsonElement x in v.EnumerateArray()) items.Add(Convert(x, type.GetElementType()));
+                foreach (JsonElement x in v.EnumerateArray()) items.Add(Convert(x, type.GetElementType(), root));
                 Array arr = Array.CreateInstance(type.GetElementType(), items.Count);
                 for (int i = 0; i < items.Count; i++) arr.SetValue(items[i], i);
                 return arr;

@@ -197,6 +197,14 @@ public class BattleJobsTests : IDisposable
 		return zone.AddComponent<SpawnZone>();
 	}
 
+	/// <summary>A squad of the first card lands on the spawn zone.</summary>
+	void LandSquad(BattleControl hud, SpawnZone zone)
+	{
+		world.Tap(hud.unitGrid.GetComponentsInChildren<BattleCardButton>().First().gameObject);
+		world.Tap(zone.gameObject);
+		Assert.True(world.RunUntil(() => SquadManager.Instance.GetSquadCount() > 0, 5), Why());
+	}
+
 	/// <summary>The player turns the camera to look down on go.</summary>
 	void LookDownOn(GameObject go)
 	{
@@ -225,25 +233,6 @@ public class BattleJobsTests : IDisposable
 		world.AssertNoExceptions();
 	}
 
-	[Fact]
-	public void SquadsLandAndFightTheBase()
-	{
-		GuiAsTheSceneHoldsIt();
-		string enemy = VisitOpponent();
-		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
-		BattleControl hud = BattleHud();
-		BeginAttack();
-		BattleCardButton card = hud.unitGrid.GetComponentsInChildren<BattleCardButton>().First();
-		world.Tap(card.gameObject);
-		world.Tap(zone.gameObject);
-		Assert.True(world.RunUntil(() => SquadManager.Instance.GetSquadCount() > 0, 5), Why());
-		Building store = Building.AllInstances.First(b => b.buildingType == eBuildingType.GOLD_STORAGE);
-		LookDownOn(store.gameObject);
-		world.Tap(store.gameObject);
-		world.Frames(300);
-		Assert.True(Environment.GetEnvironmentVariable("DUMP") == null, Why() + " hit=" + TouchManager.Instance.hitObject + " sel=" + SquadManager.Instance.GetSquadAt(0).GetTarget()?.TargetGameObject + " units=" + string.Join(";", BaseSoldierAI.PlayerInstances.Select(u => u.transform.position + " " + ((SquadMemberAI)u).GetCurrentState() + " hp" + u.m_iHitpoints)) + " buildings=" + string.Join(";", Building.AllInstances.Select(b => b.buildingType + " " + b.transform.position + " hp" + b.Hitpoints)) + " destroyed=" + RaidManager.Instance.GetDestroyedBuildings() + " gold=" + RaidManager.Instance.GetGoldCount());
-	}
-
 	/// <summary>
 	/// A small base: mansion, lighthouse and gold storage nearly broken, and an archer tower that
 	/// guards them, a few steps from the landing area.
@@ -257,9 +246,7 @@ public class BattleJobsTests : IDisposable
 	public void SquadsFightTheBaseUntilItFalls()
 	{
 		GuiAsTheSceneHoldsIt();
-		var sw = System.Diagnostics.Stopwatch.StartNew();
 		string enemy = VisitOpponent(SmallBase);
-		Console.Error.WriteLine("T visit " + sw.Elapsed);
 		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
 		BattleControl hud = BattleHud();
 		BeginAttack();
@@ -267,18 +254,46 @@ public class BattleJobsTests : IDisposable
 		world.Tap(hud.unitGrid.GetComponentsInChildren<BattleCardButton>().First().gameObject);
 		world.Tap(zone.gameObject);
 		Assert.True(world.RunUntil(() => SquadManager.Instance.GetSquadCount() > 0, 5), Why());
-		Console.Error.WriteLine("T landed " + sw.Elapsed);
 		Building tower = Building.AllInstances.First(b => b.buildingType == eBuildingType.ARCHER_TOWER);
 		LookDownOn(tower.gameObject);
 		world.Tap(tower.gameObject);
 		Assert.True(world.RunUntil(() => !RaidManager.Instance.IsRaidInProgress(), 30), Why(logStart));
-		Console.Error.WriteLine("T over " + sw.Elapsed + " " + string.Join(";", BaseSoldierAI.PlayerInstances.Select(u => u.m_iHitpoints)));
 		Assert.Equal(3, RaidManager.Instance.GetDestroyedBuildings());
 		Assert.Equal(3, RaidManager.Instance.GetEarnedStars());
 		Assert.True(world.RunUntil(() => Attacks().Any(a => (string)a["defender"] == enemy), 10), Why(logStart));
 		JsonNode attack = Attacks().Last(a => (string)a["defender"] == enemy);
 		Assert.Equal(world.PlayerId, (string)attack["attacker"]);
 		Assert.Equal(3, (int)attack["stars"]);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void RetreatShowsTheResultsAndReturnsHome()
+	{
+		GuiAsTheSceneHoldsIt();
+		string enemy = VisitOpponent(SmallBase);
+		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+		BattleControl hud = BattleHud();
+		GameObject retreat = Child(hud.gameObject, "Retreat");
+		retreat.AddComponent<BoxCollider>();
+		retreat.AddComponent<FinishRaid>();
+		BeginAttack();
+		LandSquad(hud, zone);
+		int logStart = world.Log.Count;
+		world.Tap(retreat);
+		Assert.False(SquadManager.Instance.RetreatOrderGiven);
+		world.Tap(retreat);
+		Assert.True(SquadManager.Instance.RetreatOrderGiven);
+		Assert.True(world.RunUntil(() => PanelConquered.instance != null, 25), Why(logStart));
+		Assert.Equal(PanelContainer.ContainerID.COLONY_CONQUERED, GUIManager.Instance.CurrentInGamePanelID);
+		Assert.True(RaidManager.Instance.ShouldOpeningReport());
+		Assert.True(world.RunUntil(() => Attacks().Any(a => (string)a["defender"] == enemy), 10), Why(logStart));
+		Assert.Equal(0, (int)Attacks().Last(a => (string)a["defender"] == enemy)["stars"]);
+		GameObject home = PanelConquered.instance.GetComponentInChildren<ReturnHome>(true).gameObject;
+		Assert.True(world.RunUntil(() => home.activeInHierarchy, 5), Why(logStart));
+		world.Tap(home);
+		Assert.True(world.RunUntil(() => world.AtHome() && !GameManager.isLoadingLevel && BuildingManager.Instance.PlayerBuildingsReceived
+			&& Building.AllInstances.Count > 0 && Building.AllInstances.All(b => !b.enemyBuilding && !b.friendBuilding), 20), Why(logStart));
 		world.AssertNoExceptions();
 	}
 }
