@@ -24,7 +24,13 @@ public class BattleJobsTests : IDisposable
 
 	public void Dispose()
 	{
-		// Back home for the next test; the objects and the opponents made here go.
+		// A raid still running ends (its results are posted), then back home for the next test;
+		// the objects and the opponents made here go.
+		if (RaidManager.Instance.IsRaidInProgress())
+		{
+			RaidManager.Instance.EndRaid(false);
+			world.RunUntil(() => !RaidManager.Instance.IsRaidInProgress(), 10);
+		}
 		if (!world.AtHome() || GameManager.isLoadingLevel)
 		{
 			if (!GameManager.isLoadingLevel)
@@ -90,7 +96,7 @@ public class BattleJobsTests : IDisposable
 	/// The player's base as he built it: his buildings on the server replaced by these (type,
 	/// level, spot on the ground, hit points left), saved through the server's building paths.
 	/// </summary>
-	void BuildBase(string player, params (string type, int level, float x, float z, int hp)[] buildings)
+	void BuildBase(string player, params (string type, int level, float x, float z, int hp, int gold)[] buildings)
 	{
 		foreach (string id in BuildingIds(player))
 			Post("/removebuilding/" + player, ("id", id));
@@ -98,7 +104,7 @@ public class BattleJobsTests : IDisposable
 		{
 			JsonObject data = new JsonObject
 			{
-				["building"] = b.type, ["level"] = b.level, ["playerid"] = player, ["forceToGrid"] = false, ["hitpoints"] = b.hp,
+				["building"] = b.type, ["level"] = b.level, ["playerid"] = player, ["forceToGrid"] = false, ["hitpoints"] = b.hp, ["goldamount"] = b.gold,
 				["position"] = new JsonObject { ["x"] = b.x, ["y"] = 12.05, ["z"] = b.z },
 				["rotation"] = new JsonObject { ["x"] = 0, ["y"] = 0, ["z"] = 0, ["w"] = 1 },
 			};
@@ -233,13 +239,40 @@ public class BattleJobsTests : IDisposable
 		world.AssertNoExceptions();
 	}
 
+	[Fact]
+	public void SquadLandsFromItsCardAndTakesTheTappedTarget()
+	{
+		GuiAsTheSceneHoldsIt();
+		VisitOpponent(SmallBase);
+		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+		BattleControl hud = BattleHud();
+		BeginAttack();
+		int logStart = world.Log.Count;
+		BattleCardButton card = hud.unitGrid.GetComponentsInChildren<BattleCardButton>().First();
+		world.Tap(card.gameObject);
+		world.Tap(zone.gameObject);
+		Assert.True(world.RunUntil(() => SquadManager.Instance.GetSquadCount() > 0, 5), Why(logStart));
+		Squad squad = SquadManager.Instance.GetSquadAt(0);
+		// The card's four scallywags stand on the landing area, and the card is spent.
+		Assert.Equal(4, squad.GetMemberCount());
+		Assert.All(squad.GetComponentsInChildren<SquadMemberAI>(), u => Assert.True(zone.IsPointInside(u.transform.position) || Vector3.Distance(u.transform.position, zone.transform.position) < 4f));
+		Assert.Same(squad, card.squadButton.m_Squad);
+		// A tap on a building sends the selected squad against it.
+		Building store = Building.AllInstances.First(b => b.buildingType == eBuildingType.GOLD_STORAGE);
+		LookDownOn(store.gameObject);
+		world.Tap(store.gameObject);
+		Assert.Same(store.gameObject, squad.GetTarget().TargetGameObject);
+		Assert.True(world.RunUntil(() => store.Hitpoints < 40, 10), Why(logStart));
+		world.AssertNoExceptions();
+	}
+
 	/// <summary>
 	/// A small base: mansion, lighthouse and gold storage nearly broken, and an archer tower that
 	/// guards them, a few steps from the landing area.
 	/// </summary>
 	void SmallBase(string enemy)
 	{
-		BuildBase(enemy, ("MANSION", 1, 4, 9, 40), ("LIGHTHOUSE", 2, 0, 9, 40), ("GOLD_STORAGE", 1, 8, 9, 40), ("ARCHER_TOWER", 1, 4, 13, 60));
+		BuildBase(enemy, ("MANSION", 1, 4, 9, 40, 300), ("LIGHTHOUSE", 2, 0, 9, 40, 0), ("GOLD_STORAGE", 1, 8, 9, 40, 0), ("ARCHER_TOWER", 1, 4, 13, 60, 0));
 	}
 
 	[Fact]
@@ -260,10 +293,16 @@ public class BattleJobsTests : IDisposable
 		Assert.True(world.RunUntil(() => !RaidManager.Instance.IsRaidInProgress(), 30), Why(logStart));
 		Assert.Equal(3, RaidManager.Instance.GetDestroyedBuildings());
 		Assert.Equal(3, RaidManager.Instance.GetEarnedStars());
+		// The tower shot back, the mansion's gold was looted and the destroyed buildings gave XP.
+		Assert.NotEmpty(RaidManager.Instance.LostUnits);
+		Assert.Equal(300, RaidManager.Instance.GetGoldCount());
+		Assert.True(RaidManager.Instance.GetEarnedXp() > 0);
 		Assert.True(world.RunUntil(() => Attacks().Any(a => (string)a["defender"] == enemy), 10), Why(logStart));
 		JsonNode attack = Attacks().Last(a => (string)a["defender"] == enemy);
 		Assert.Equal(world.PlayerId, (string)attack["attacker"]);
 		Assert.Equal(3, (int)attack["stars"]);
+		Assert.Equal(300, (int)attack["gold"]);
+		Assert.True(world.RunUntil(() => (int)PlayerDoc(enemy, "profile")["gold"] == 700, 5), Why(logStart));
 		world.AssertNoExceptions();
 	}
 
