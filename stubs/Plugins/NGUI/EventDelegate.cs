@@ -54,18 +54,7 @@ public class EventDelegate
 		mCachedCallback = null;
 		mTarget = target;
 		mMethodName = methodName;
-		mMethod = null;
-		for (System.Type t = (target != null) ? target.GetType() : null; t != null && mMethod == null; t = t.BaseType)
-		{
-			foreach (MethodInfo m in t.GetMethods(Flags | BindingFlags.DeclaredOnly))
-			{
-				if (m.Name == methodName && m.ReturnType == typeof(void))
-				{
-					mMethod = m;
-					break;
-				}
-			}
-		}
+		mMethod = FindMethod(target, methodName);
 		ParameterInfo[] info = (mMethod != null) ? mMethod.GetParameters() : new ParameterInfo[0];
 		mParameters = new Parameter[info.Length];
 		for (int i = 0; i < info.Length; ++i) mParameters[i] = new Parameter();
@@ -73,13 +62,31 @@ public class EventDelegate
 			Debug.LogError("Could not find method '" + methodName + "' on " + target.GetType());
 	}
 
-	/// <summary>Calls the handler; false when there is nothing to call.</summary>
+	/// <summary>The void method of the name on target's class (or a base class), or null.</summary>
+	static MethodInfo FindMethod (MonoBehaviour target, string methodName)
+	{
+		for (System.Type t = (target != null) ? target.GetType() : null; t != null; t = t.BaseType)
+			foreach (MethodInfo m in t.GetMethods(Flags | BindingFlags.DeclaredOnly))
+				if (m.Name == methodName && m.ReturnType == typeof(void))
+					return m;
+		return null;
+	}
+
+	/// <summary>Calls the handler; false when there is nothing to call. A copy (an instantiated
+	/// object's) finds its method again by name, as a deserialized one does.</summary>
 	public bool Execute ()
 	{
 		if (mCachedCallback != null)
 		{
 			mCachedCallback();
 			return true;
+		}
+		if (mMethod == null && mTarget != null && !string.IsNullOrEmpty(mMethodName))
+		{
+			// A serialized handler (a prefab's or scene's target and method name) finds its method on the first call.
+			Parameter[] kept = mParameters;
+			Set(mTarget, mMethodName);
+			if (kept != null && kept.Length == mParameters.Length) mParameters = kept;
 		}
 		if (mMethod == null || mTarget == null) return false;
 		object[] args = null;

@@ -1,0 +1,516 @@
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The missions jobs (achievements, daily missions, 'show me how') and the tutorial jobs, run on
+/// the shared started game from their handlers: taps on the objects the game creates, and on the
+/// panels' parts that a scene or prefab would hold, built here as they hold them.
+/// </summary>
+[Collection("Game")]
+public class MissionsJobsTests
+{
+	readonly GameWorld world;
+
+	public MissionsJobsTests(GameWorld world)
+	{
+		this.world = world;
+	}
+
+	[Fact]
+	public void AchievementClaimedFromTheMansionMarkerPaysItsTierAndMovesToTheNext()
+	{
+		Gui.EnsureRoot();
+		// The stronghold's mansion is level 1: the first tier of the mansion achievement is reached,
+		// so the marker over the mansion appears (at the next missions update).
+		Assert.True(world.RunUntil(() => Gui.Marker() != null, 10), "no mission marker over the mansion");
+		BaseAchievement mansion = MissionManager.Instance.Achievements.First(a => a.Id == "A1");
+		Assert.True(mansion.Completed);
+		int skulls = GameManager.Instance.GetSkullAmount();
+		int xp = GameManager.Instance.LocalPlayerData.GetExperience();
+
+		world.Tap(Gui.Marker());
+		Assert.Equal(PanelContainer.ContainerID.MISSIONS_PANEL, GUIManager.Instance.CurrentInGamePanelID);
+		AchievementPanel tab = Gui.AchievementTab(GUIManager.Instance.GetCurrentInGameWindow().transform);
+		world.Frames(2);
+		// One row per achievement, named by its priority; only the reached one offers its reward.
+		Assert.Equal(MissionManager.Instance.Achievements.Count, tab._grid.transform.childCount);
+		GameObject row = tab._grid.transform.Find("0001").gameObject;
+		GameObject collect = row.GetComponent<AchievementItem>()._collectButton.gameObject;
+		Assert.True(collect.activeInHierarchy);
+		Assert.False(tab._grid.transform.Find("0002").GetComponent<AchievementItem>()._collectButton.gameObject.activeSelf);
+
+		world.Tap(collect);
+		Assert.Equal(skulls + 5, GameManager.Instance.GetSkullAmount());
+		Assert.Equal(xp + 10, GameManager.Instance.LocalPlayerData.GetExperience());
+		Assert.Equal(2, mansion.CurrentLevel);
+		Assert.False(collect.activeSelf);
+		// The new tier and the skulls are saved on the server.
+		Assert.True(world.RunUntil(() => SavedLevel("A1") == 2 && (int)world.ServerDoc("profile")["skulls"] == skulls + 5, 5));
+		world.AssertNoExceptions();
+		Gui.ClosePanel(world);
+	}
+
+	[Fact]
+	public void DailyMissionClaimedPaysItsRewardAndASwapForSkullsBringsNewMissions()
+	{
+		Gui.EnsureRoot();
+		// The first daily mission handed out (the mansion at level 1) is completed from the start.
+		Assert.True(world.RunUntil(() => Gui.Marker() != null, 10), "no mission marker over the mansion");
+		world.Tap(Gui.Marker());
+		DailyMissionItem card = Gui.MissionCard(GUIManager.Instance.GetCurrentInGameWindow().transform, MissionManager.QuestCategory.TIMED);
+		Assert.True(world.RunUntil(() => card._claim.activeSelf, 5), "the daily mission card offers no claim");
+		BaseQuest claimed = MissionManager.Instance.CurrentActiveTimedQuest;
+		Assert.Equal(MissionManager.QuestTypes.UPGRADE_BUILDING, claimed.QuestType);
+		Assert.Contains(claimed.ID, HeldDailyMissions());
+		int skulls = GameManager.Instance.GetSkullAmount();
+		int xp = GameManager.Instance.LocalPlayerData.GetExperience();
+
+		world.Tap(card._claim);
+		Assert.Equal(skulls + 5, GameManager.Instance.GetSkullAmount());
+		Assert.Equal(xp + 10, GameManager.Instance.LocalPlayerData.GetExperience());
+		// The server is done with it and hands out the next; the card shows the next, not completed.
+		Assert.True(world.RunUntil(() => !HeldDailyMissions().Contains(claimed.ID) && HeldDailyMissions().Count == 3
+			&& MissionManager.Instance.CurrentTimedQuests.Select(q => q.ID).SequenceEqual(HeldDailyMissions())
+			&& card._skipWithSkulls.activeSelf, 5), "the claimed mission was not replaced");
+		Assert.False(card._claim.activeSelf);
+		// A swap for a video is not offered (the card keeps that button hidden).
+		Assert.False(card._skipWithAds.activeSelf);
+		skulls += 5;
+		string[] before = HeldDailyMissions().ToArray();
+
+		// A swap that the skulls can't pay is refused: nothing is spent and nothing is swapped.
+		int cost = MissionManager.Instance.SWAP_SKULL_COST;
+		GameManager.Instance.SetSkullAmount(cost - 1);
+		world.Tap(card._skipWithSkulls);
+		world.Tap(Gui.DialogButton<UseSkullsDialog>("ApplyClicked"));
+		Assert.NotNull(GUIManager.Instance.uiAnchor.GetComponentInChildren<BuySkullsDialog>());
+		world.Frames(10);
+		Assert.Equal(cost - 1, GameManager.Instance.GetSkullAmount());
+		Assert.Equal(before, HeldDailyMissions());
+		world.Tap(Gui.DialogButton<BuySkullsDialog>("CloseClicked"));
+
+		// Paid: the skulls go and the server hands out other missions in place of the held ones.
+		GameManager.Instance.SetSkullAmount(skulls);
+		world.Tap(card._skipWithSkulls);
+		world.Tap(Gui.DialogButton<UseSkullsDialog>("ApplyClicked"));
+		Assert.Equal(skulls - cost, GameManager.Instance.GetSkullAmount());
+		Assert.True(world.RunUntil(() => HeldDailyMissions().Count == 3 && !HeldDailyMissions().Intersect(before).Any()
+			&& MissionManager.Instance.CurrentTimedQuests.Select(q => q.ID).SequenceEqual(HeldDailyMissions()), 5), "the missions were not swapped");
+		Assert.True(world.RunUntil(() => (int)world.ServerDoc("profile")["skulls"] == skulls - cost, 5));
+		world.AssertNoExceptions();
+		Gui.ClosePanel(world);
+	}
+
+	[Fact]
+	public void ShowMeHowOfAnUpgradeMissionPointsAtTheBuildingToUpgrade()
+	{
+		Gui.EnsureRoot();
+		GUIManager.Instance.ShowInGamePanel(PanelContainer.ContainerID.MISSIONS_PANEL, false);
+		// The general mission on show: the mansion (level 1) to level 4.
+		DailyMissionItem card = Gui.MissionCard(GUIManager.Instance.GetCurrentInGameWindow().transform, MissionManager.QuestCategory.GENERAL);
+		Assert.True(world.RunUntil(() => card._showMe.activeSelf, 5), "the general mission card offers no guide");
+		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
+
+		world.Tap(card._showMe);
+		// The panel makes way and the guide puts the highlight on the mansion.
+		Assert.True(world.RunUntil(() => GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.NONE
+			&& mansion.transform.Find("CFXM3_BuildingHighlight(Clone)") != null, 5), "the mansion was not highlighted");
+		world.AssertNoExceptions();
+		TutorialsManager.Instance.ClearHighlights();
+		world.Frames(2);
+		Assert.Null(mansion.transform.Find("CFXM3_BuildingHighlight(Clone)"));
+	}
+
+	/// <summary>The ids of the daily missions the server holds for the player.</summary>
+	System.Collections.Generic.List<string> HeldDailyMissions()
+	{
+		JsonArray held = (world.ServerDoc("daily_missions") as JsonObject)?["missions"] as JsonArray;
+		return held == null ? new System.Collections.Generic.List<string>() : held.Select(m => (string)m["_id"]).ToList();
+	}
+
+	int SavedLevel(string id)
+	{
+		JsonArray saved = (world.ServerDoc("missions") as JsonObject)?["achievements"] as JsonArray;
+		JsonNode entry = saved?.FirstOrDefault(a => (string)a["id"] == id);
+		return entry == null ? 0 : (int)entry["currentlevel"];
+	}
+}
+
+[Collection("Game")]
+public class TutorialJobsTests
+{
+	readonly GameWorld world;
+
+	public TutorialJobsTests(GameWorld world)
+	{
+		this.world = world;
+	}
+
+	[Fact]
+	public void IntroReplayedFromTheSettingsPlaysAndASkipReturnsToTheStronghold()
+	{
+		Gui.EnsureRoot();
+		world.Tap(Tutorial.PlayIntroButton());
+		Assert.True(world.RunUntil(() => Application.loadedLevelName == PlayerStandIn.Scenes.Intro && IntroScreen() != null
+			&& !GUIManager.Instance.loadingSreenIsOn, 20), "the intro did not load");
+		IntroScreen intro = IntroScreen();
+		Assert.Equal(PanelContainer.ContainerID.INTRO, GUIManager.Instance.CurrentInGamePanelID);
+		// A first tap offers the skip, a second one skips: the stronghold loads again.
+		world.Tap(intro.gameObject);
+		world.Tap(intro.gameObject);
+		Assert.True(world.RunUntil(() => world.AtHome() && Building.AllInstances.Count > 0 && !GUIManager.Instance.loadingSreenIsOn, 30), "the stronghold did not load after the intro");
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void FirstTimeTutorialChapterEndsSavedAndTheNextGuidesThePlayer()
+	{
+		// A player who has not done the first-time tutorial (the server holds no progress).
+		Tutorial.Restart(world, new string[0], new string[0]);
+		try
+		{
+			TutorialsManager tutorials = TutorialsManager.Instance;
+			Assert.True(tutorials.AnyMainTutorialsLeftToDo());
+			Assert.True(tutorials.FreshBeginning);
+			Assert.False(HUDElement.IsUnlocked(eHUDElement.GOLD));
+			// The HUD's parts the tutorial waits for: the battle control and the chapter track.
+			Tutorial.BattleHud();
+			TutorialProgress track = Tutorial.ProgressTrack();
+
+			// The stronghold is past the opening story (its gold store stands): the story ends at
+			// once, saved with its reward, and the storages chapter speaks from the distillery part.
+			Assert.True(world.RunUntil(() => tutorials.GetCurrentRunningTutorial() == TutorialsManager.Tutorial.FTUE_Storages
+				&& tutorials.GuideScreen != null, 10), "the storages chapter did not start");
+			Assert.False(tutorials.FreshBeginning);
+			Assert.True(world.RunUntil(() => Tutorial.ServerProgress(world, "tutorial").Contains("FTUE_Narrative")
+				&& Tutorial.ServerProgress(world, "rewards").Contains("0"), 5), "the story's end was not saved");
+			Assert.True(track.rewardMarkers[0].activeSelf);
+			Assert.False(track.rewardMarkers[1].activeSelf);
+			Assert.True(HUDElement.IsUnlocked(eHUDElement.GOLD));
+			Assert.False(HUDElement.IsUnlocked(eHUDElement.CONSTRUCTION));
+			Building distillery = Building.GetBuilding(eBuildingType.DISTILLERY);
+			Assert.NotNull(distillery.transform.Find("CFXM3_BuildingHighlight(Clone)"));
+			TutorialElementDescriptor rum = new TutorialElementDescriptor { element = eHLElement.CURRENCY_RUM };
+			Assert.NotNull(tutorials.ShouldHighlight(ref rum));
+
+			// The player taps the guide: it goes, and the chapter moves on to the distillery itself.
+			world.Tap(tutorials.GuideScreen.gameObject);
+			Assert.True(world.RunUntil(() => tutorials.GuideScreen == null && tutorials.ShouldHighlight(ref rum) == null, 5), "the guide did not move on");
+			TutorialElementDescriptor building = new TutorialElementDescriptor { element = eHLElement.BUILDING, buildingType = eBuildingType.DISTILLERY };
+			Assert.NotNull(tutorials.ShouldHighlight(ref building));
+			Assert.Equal(TutorialsManager.Tutorial.FTUE_Storages, tutorials.GetCurrentRunningTutorial());
+
+			// The intro can't be replayed before the tutorial is done.
+			world.Tap(Tutorial.PlayIntroButton());
+			world.Frames(10);
+			Assert.True(world.AtHome() && !GUIManager.Instance.loadingSreenIsOn);
+			world.AssertNoExceptions();
+		}
+		finally
+		{
+			Tutorial.Restart(world, Tutorial.FirstTimeChapters, Tutorial.ChapterRewards);
+		}
+		Assert.False(TutorialsManager.Instance.AnyMainTutorialsLeftToDo());
+	}
+
+	[Fact]
+	public void PirateNamedInTheTutorialIsSetOnTheServerAndTheTutorialGoesOn()
+	{
+		Tutorial.Restart(world, new string[0], new string[0]);
+		try
+		{
+			Assert.Equal(string.Empty, GameManager.Instance.GetPlayerName());
+			// The naming screen, as the stronghold's first upgrade opens it for a pirate with no name.
+			PlayerNaming naming = GUIManager.Instance.ShowTutorialPlayerNaming().GetComponent<PlayerNaming>();
+			GameObject ok = Tutorial.NamingScreen(naming);
+			TutorialElementDescriptor named = new TutorialElementDescriptor { element = eHLElement.NAME_STRONGHOLD_BUTTON };
+
+			// Refused at once, with nothing sent: an empty name, and one taken for the staff's.
+			foreach (string refused in new[] { "  ", "Admin Jack" })
+			{
+				naming.nameLbl.text = refused;
+				world.Tap(ok);
+				world.Frames(10);
+				Assert.Equal(string.Empty, GameManager.Instance.GetPlayerName());
+				Assert.Equal(string.Empty, (string)world.ServerDoc("profile")["name"] ?? string.Empty);
+				Assert.False(TutorialsManager.Instance.IsElementClicked(ref named));
+			}
+
+			naming.nameLbl.text = " Jolly Roger ";
+			world.Tap(ok);
+			Assert.True(world.RunUntil(() => naming == null, 5), "the naming screen did not close");
+			Assert.Equal("Jolly Roger", GameManager.Instance.GetPlayerName());
+			Assert.Equal("Jolly Roger", (string)world.ServerDoc("profile")["name"]);
+			// The tutorial step waiting for the name goes on.
+			Assert.True(TutorialsManager.Instance.IsElementClicked(ref named));
+			world.AssertNoExceptions();
+		}
+		finally
+		{
+			// The game's own profile saves go out first; then the pirate has no name again.
+			world.Frames(60);
+			Tutorial.SetServerProfile(world, "name", string.Empty);
+			Tutorial.Restart(world, Tutorial.FirstTimeChapters, Tutorial.ChapterRewards);
+		}
+		Assert.Equal(string.Empty, GameManager.Instance.GetPlayerName());
+	}
+
+	[Fact]
+	public void TipsAfterLostDefencesComeByPriorityAndHintsEndWithATap()
+	{
+		// The server's record of a pirate whose last five defences were lost.
+		Tutorial.SetServerProfile(world, "failed_defences_in_row", 5);
+		Tutorial.Restart(world, Tutorial.FirstTimeChapters, Tutorial.ChapterRewards);
+		try
+		{
+			TutorialsManager tutorials = TutorialsManager.Instance;
+			// Both the tip for two lost defences and the one for five are ready: the first comes first.
+			foreach (TutorialsManager.Tutorial tip in new[] { TutorialsManager.Tutorial.TipBadDefender, TutorialsManager.Tutorial.TipWorseDefender })
+			{
+				Assert.True(world.RunUntil(() => tutorials.GetCurrentRunningTutorial() == tip && tutorials.GuideScreen != null, 10), "no " + tip);
+				world.Tap(tutorials.GuideScreen.gameObject);
+				Assert.True(world.RunUntil(() => tutorials.IsTutorialCompelete(tip) && Tutorial.ServerProgress(world, "tutorial").Contains(tip.ToString()), 5), tip + " was not done");
+			}
+			Assert.False(tutorials.TodoContains(TutorialsManager.Tutorial.TipBadDefender));
+
+			// The hint to collect rum, on the rum icon over the distillery: a hand points at it until it is tapped.
+			GameObject rumIcon = Gui.Child("Collectible", GUIManager.Instance.indicatorPanel.transform);
+			rumIcon.AddComponent<BoxCollider>();
+			HintElement hint = rumIcon.AddComponent<HintElement>();
+			hint.AssosiatedHint = TutorialsManager.Hint.CollectRum;
+			hint.style = TutorialsManager.HintStyle.TAP;
+			world.Frames(2);
+			Assert.True(tutorials.ShouldHighlight(TutorialsManager.Hint.CollectRum));
+			TutorialHint hand = UnityEngine.Object.FindObjectsOfType<TutorialHint>().Single(h => h.ToHighlight == rumIcon);
+			world.Tap(rumIcon);
+			Assert.True(world.RunUntil(() => hand == null && Tutorial.ServerProgress(world, "tutorial").Contains("CollectRum"), 5), "the hint did not end");
+			Assert.False(tutorials.ShouldHighlight(TutorialsManager.Hint.CollectRum));
+			world.AssertNoExceptions();
+		}
+		finally
+		{
+			Tutorial.SetServerProfile(world, "failed_defences_in_row", 0);
+		}
+	}
+
+	static IntroScreen IntroScreen()
+	{
+		return UnityEngine.Object.FindObjectOfType<IntroScreen>();
+	}
+}
+
+static class Tutorial
+{
+	public static readonly string[] FirstTimeChapters = { "FTUE_Narrative", "FTUE_Storages", "FTUE_FirstAttack", "FTUE_Tavern", "FTUE_End" };
+	public static readonly string[] ChapterRewards = { "0", "1", "2", "3", "4", "5" };
+
+	/// <summary>
+	/// The server holds the given tutorial progress and the game restarts (as after an account
+	/// reset), back to the player's stronghold with the progress loaded (and the GUI root rebuilt).
+	/// </summary>
+	public static void Restart(GameWorld world, string[] done, string[] rewards)
+	{
+		SetServerProgress(world, done, rewards);
+		GameManager.Instance.Restart();
+		world.Frames(5);
+		Assert.True(world.RunUntil(() => world.AtHome() && Building.AllInstances.Count > 0 && !GUIManager.Instance.loadingSreenIsOn
+			&& TutorialsManager.Instance != null && TutorialsManager.Instance.m_ProgressLoaded, 60), "the restart did not reach the stronghold");
+		Gui.EnsureRoot();
+	}
+
+	/// <summary>A list of the tutorial progress the server holds ("tutorial" or "rewards").</summary>
+	public static System.Collections.Generic.List<string> ServerProgress(GameWorld world, string list)
+	{
+		JsonArray items = (world.ServerDoc("tutorialprogress") as JsonObject)?[list] as JsonArray;
+		return items == null ? new System.Collections.Generic.List<string>() : items.Select(i => (string)i).ToList();
+	}
+
+	/// <summary>A field of the player's profile as the server keeps it.</summary>
+	public static void SetServerProfile(GameWorld world, string field, JsonNode value)
+	{
+		Post(world, "/player/" + world.PlayerId, new JsonObject { [field] = value });
+	}
+
+	static void Post(GameWorld world, string path, JsonObject data)
+	{
+		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+		{
+			var form = new System.Net.Http.FormUrlEncodedContent(new[] { new System.Collections.Generic.KeyValuePair<string, string>("data", data.ToJsonString()) });
+			http.PostAsync(world.Server.Url + path, form).Result.EnsureSuccessStatusCode();
+		}
+	}
+
+	/// <summary>The naming screen's parts: the name label, the input, the notice of a taken name and the OK button.</summary>
+	public static GameObject NamingScreen(PlayerNaming naming)
+	{
+		naming.nameLbl = Gui.Child("Name", naming.transform).AddComponent<UILabel>();
+		naming.InputScript = Gui.Child("Input", naming.transform).AddComponent<UIInput>();
+		naming._alreadyInUse = Gui.Child("AlreadyInUse", naming.transform);
+		naming._alreadyInUse.SetActive(false);
+		return Gui.Button("Ok", naming.transform, naming, "OkClicked");
+	}
+
+	/// <summary>The settings' button that replays the intro.</summary>
+	public static GameObject PlayIntroButton()
+	{
+		GameObject button = Gui.Child("PlayIntro", GUIManager.Instance.uiAnchor.transform);
+		button.AddComponent<BoxCollider>();
+		button.AddComponent<PlayIntro>();
+		return button;
+	}
+
+	/// <summary>The HUD's track of the first-time tutorial's chapters, one marker per chapter reward.</summary>
+	public static TutorialProgress ProgressTrack()
+	{
+		GameObject go = new GameObject("TutorialProgress");
+		go.SetActive(false);
+		go.transform.parent = GUIManager.Instance.uiAnchor.transform;
+		TutorialProgress track = go.AddComponent<TutorialProgress>();
+		track.rewardMarkers = Enumerable.Range(0, 6).Select(i => Gui.Child("Reward" + i, go.transform)).ToArray();
+		go.SetActive(true);
+		return track;
+	}
+
+	/// <summary>What the server holds of the player's tutorial progress: the tutorials done and the chapter rewards collected.</summary>
+	public static void SetServerProgress(GameWorld world, string[] done, string[] rewards)
+	{
+		JsonObject doc = new JsonObject { ["tutorial"] = new JsonArray(done.Select(d => (JsonNode)d).ToArray()), ["rewards"] = new JsonArray(rewards.Select(d => (JsonNode)d).ToArray()) };
+		Post(world, "/tutorialprogress/" + world.PlayerId, doc);
+	}
+
+	/// <summary>The battle HUD's control (part of the GUI scene), which the first-time tutorial waits for.</summary>
+	public static BattleControl BattleHud()
+	{
+		Gui.EnsureRoot();
+		if (BattleControl.Instance != null)
+			return BattleControl.Instance;
+		GameObject go = new GameObject("BattleControl");
+		go.SetActive(false);
+		go.transform.parent = GUIManager.Instance.transform;
+		BattleControl control = go.AddComponent<BattleControl>();
+		control.itemButtonResources = new System.Collections.Generic.List<BattleControl.ConsumableButtonPrefab>();
+		go.SetActive(true);
+		return control;
+	}
+}
+
+/// <summary>
+/// The parts of the GUI that the game's scenes and panel prefabs hold (with their references), built
+/// as they hold them: the UI root under the GUI manager with the anchor for panels and the panel for
+/// markers over buildings, and the contents of the missions panel.
+/// </summary>
+static class Gui
+{
+	public static void EnsureRoot()
+	{
+		GUIManager gui = GUIManager.Instance;
+		if (gui.uiAnchor != null && gui.indicatorPanel != null)
+			return;
+		GameObject root = new GameObject("UI Root");
+		root.transform.parent = gui.transform;
+		root.AddComponent<UIRoot>();
+		if (gui.uiAnchor == null)
+		{
+			gui.uiAnchor = new GameObject("Anchor");
+			gui.uiAnchor.transform.parent = root.transform;
+		}
+		if (gui.indicatorPanel == null)
+		{
+			GameObject indicators = new GameObject("Indicators");
+			indicators.transform.parent = root.transform;
+			gui.indicatorPanel = indicators.AddComponent<UIPanel>();
+		}
+	}
+
+	/// <summary>The mission marker over the mansion, once the game has put it up.</summary>
+	public static GameObject Marker()
+	{
+		MissionIndicator marker = GUIManager.Instance.indicatorPanel.GetComponentsInChildren<MissionIndicator>().FirstOrDefault();
+		return marker != null ? marker.gameObject : null;
+	}
+
+	/// <summary>A button calling target's method on a click, as NGUI buttons are wired in a prefab.</summary>
+	public static GameObject Button(string name, Transform parent, MonoBehaviour target, string method)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent;
+		go.AddComponent<BoxCollider>();
+		go.AddComponent<UIWidget>();
+		go.AddComponent<UIButton>().onClick.Add(new EventDelegate(target, method));
+		return go;
+	}
+
+	/// <summary>
+	/// The achievements tab of the missions panel: the list (a grid) and the row template: its name,
+	/// progress, collect button and three stars.
+	/// </summary>
+	public static AchievementPanel AchievementTab(Transform panel)
+	{
+		GameObject tab = new GameObject("Achievements");
+		tab.SetActive(false);
+		tab.transform.parent = panel;
+		AchievementPanel list = tab.AddComponent<AchievementPanel>();
+		GameObject grid = new GameObject("Grid");
+		grid.transform.parent = tab.transform;
+		list._grid = grid.AddComponent<UIGrid>();
+		GameObject template = new GameObject("AchievementItem");
+		template.transform.parent = tab.transform;
+		AchievementItem item = template.AddComponent<AchievementItem>();
+		item._name = Child("Name", template.transform).AddComponent<UILabel>();
+		item._progressLabel = Child("Progress", template.transform).AddComponent<UILabel>();
+		item._collectButton = Button("Collect", template.transform, item, "ClaimAchievementClicked").GetComponent<UIWidget>();
+		item.star1 = Child("Star1", template.transform);
+		item.star2 = Child("Star2", template.transform);
+		item.star3 = Child("Star3", template.transform);
+		list._achievementItemPrefab = template;
+		tab.SetActive(true);
+		return list;
+	}
+
+	/// <summary>
+	/// A mission card of the missions panel (daily or general): its labels, containers and the
+	/// claim, swap (skulls, video) and 'show me how' buttons.
+	/// </summary>
+	public static DailyMissionItem MissionCard(Transform panel, MissionManager.QuestCategory category)
+	{
+		GameObject go = new GameObject(category + "Mission");
+		go.SetActive(false);
+		go.transform.parent = panel;
+		DailyMissionItem card = go.AddComponent<DailyMissionItem>();
+		card.questCategory = category;
+		card._name = Child("Name", go.transform).AddComponent<UILabel>();
+		card._description = Child("Description", go.transform).AddComponent<UILabel>();
+		card._progressLabel = Child("Progress", go.transform).AddComponent<UILabel>();
+		card._missionContainer = Child("Mission", go.transform).AddComponent<UIWidget>();
+		card._emptyContainer = Child("Empty", go.transform).AddComponent<UIWidget>();
+		card._claim = Button("Claim", go.transform, card, "ClaimMissionClicked");
+		card._skipWithSkulls = Button("SwapWithSkulls", go.transform, card, "SkipDailyMissionWithSkullsClicked");
+		card._skipWithAds = Button("SwapWithVideo", go.transform, card, "SkipDailyMissionWithAdClicked");
+		card._showMe = Button("ShowMeHow", go.transform, card, "ShowMeHowClicked");
+		go.SetActive(true);
+		return card;
+	}
+
+	/// <summary>The button of the dialog the game has just opened (T on it) that calls its method.</summary>
+	public static GameObject DialogButton<T>(string method) where T : MonoBehaviour
+	{
+		T dialog = GUIManager.Instance.uiAnchor.GetComponentsInChildren<T>().Last();
+		return Button(method, dialog.transform, dialog, method);
+	}
+
+	public static GameObject Child(string name, Transform parent)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent;
+		return go;
+	}
+
+	public static void ClosePanel(GameWorld world)
+	{
+		GUIManager.Instance.HideCurrentInGamePanelImmediate();
+		world.Frames(2);
+	}
+}
