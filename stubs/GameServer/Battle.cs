@@ -144,6 +144,8 @@ internal sealed partial class Server
             string id = Store.NewId();
             attack["_id"] = id;
             attack["created"] = J.IsoNow();
+            // The battle log reads the time of the attack as unix seconds in a string.
+            attack["date"] = J.UnixNow().ToString(CultureInfo.InvariantCulture);
             attack["seen"] = false;
             string attacker = J.Str(attack, "attacker");
             if (store.PlayerExists(attacker))
@@ -206,7 +208,14 @@ internal sealed partial class Server
         return Reply.Json(J.Obj(("insertId", id)));
     }
 
-    private Reply ReplayData(Request r) => Reply.Json(J.Clone(store.SharedObject("replays")[r.Arg(1)]) ?? J.Obj(("error", "no such replay")));
+    /// <summary>/replaydata/&lt;id&gt;: the recording, with its id as "_id" (the client keeps it to know which replay it holds).</summary>
+    private Reply ReplayData(Request r)
+    {
+        if (J.Clone(store.SharedObject("replays")[r.Arg(1)]) is not JsonObject record)
+            return Reply.Json(J.Obj(("error", "no such replay")));
+        record["_id"] = r.Arg(1);
+        return Reply.Json(record);
+    }
 
     /// <summary>/replayid/&lt;attackId&gt;: {"replayId"} of the attack, empty when it has none.</summary>
     private Reply ReplayId(Request r)
