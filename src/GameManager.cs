@@ -94,7 +94,7 @@ public partial class GameManager : MonoBehaviour
 	private int _evilNpcsToClear;
 	private int _scheduledAttackId;
 	private int mAttackResourcesAcquired;
-	private int TimerScale;
+	private int TimerScale = 1;
 	internal int backupTimeScale;
 	private DateTime mAttackEndDateTime;
 	private DateTime mShieldEndDateTime;

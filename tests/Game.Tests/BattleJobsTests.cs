@@ -335,4 +335,63 @@ public class BattleJobsTests : IDisposable
 			&& Building.AllInstances.Count > 0 && Building.AllInstances.All(b => !b.enemyBuilding && !b.friendBuilding), 20), Why(logStart));
 		world.AssertNoExceptions();
 	}
+
+	/// <summary>Fights the small base until it falls (the squad is sent at its tower); the raid's results are posted.</summary>
+	void WinAgainst(string enemy, BattleControl hud, SpawnZone zone)
+	{
+		BeginAttack();
+		LandSquad(hud, zone);
+		Building tower = Building.AllInstances.First(b => b.buildingType == eBuildingType.ARCHER_TOWER);
+		LookDownOn(tower.gameObject);
+		world.Tap(tower.gameObject);
+		Assert.True(world.RunUntil(() => !RaidManager.Instance.IsRaidInProgress(), 30), Why());
+		Assert.True(world.RunUntil(() => Attacks().Any(a => (string)a["defender"] == enemy), 10), Why());
+	}
+
+	[Fact]
+	public void WatchTheReplayOfARaid()
+	{
+		GuiAsTheSceneHoldsIt();
+		string enemy = VisitOpponent(SmallBase);
+		WinAgainst(enemy, BattleHud(), SpawnArea(new Vector3(4, 12, 3), 3, 1.5f));
+		// The raid's recording reached the server and was attached to the attack.
+		Assert.True(world.RunUntil(() => !string.IsNullOrEmpty((string)Attacks().Last(a => (string)a["defender"] == enemy)["replayId"]), 10), Why());
+		string replayId = (string)Attacks().Last(a => (string)a["defender"] == enemy)["replayId"];
+		ReturnHome.Close();
+		Assert.True(world.RunUntil(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, 20), Why());
+		int logStart = world.Log.Count;
+
+		// The replay button of the attack, then the replay's own controls as its HUD holds them.
+		LoadReplay load = Made("ReplayButton").AddComponent<LoadReplay>();
+		load.ReplayId = replayId;
+		load.UserId = enemy;
+		world.Frames(1);
+		load.SendMessage("OnClick");
+		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.REPLAY && ReplayManager.Instance.GetReplayableTimeRemaining() > 0
+			&& BaseSoldierAI.PlayerInstances.Count > 0, 20), Why(logStart));
+		Assert.True(ReplayManager.Instance.HasReplayFor(replayId));
+		GameObject controls = Made("Replay HUD");
+		ReplaySpeedButton speed = Child(controls, "Speed").AddComponent<ReplaySpeedButton>();
+		speed.m_SpeedLabel = Child(controls, "SpeedLabel").AddComponent<UILabel>();
+		ReplayPlayButton play = Child(controls, "Play").AddComponent<ReplayPlayButton>();
+		ReplayTimeLeftLabel left = Child(controls, "TimeLeft").AddComponent<ReplayTimeLeftLabel>();
+		left.gameObject.AddComponent<UILabel>();
+		world.Frames(2);
+		speed.SendMessage("OnClick");
+		Assert.Equal(2, GameManager.Instance.GetTimeScale());
+		Assert.Equal("X2", speed.m_SpeedLabel.text);
+		play.SendMessage("OnClick");
+		Assert.Equal(0, GameManager.Instance.GetTimeScale());
+		int paused = ReplayManager.Instance.GetReplayableTimeRemaining();
+		world.Frames(15);
+		Assert.Equal(paused, ReplayManager.Instance.GetReplayableTimeRemaining());
+		play.SendMessage("OnClick");
+		Assert.Equal(2, GameManager.Instance.GetTimeScale());
+		Assert.True(world.RunUntil(() => ReplayManager.Instance.GetReplayableTimeRemaining() < paused, 5), Why(logStart));
+		Assert.Matches("^\\d\\d:\\d\\d$", left.GetComponent<UILabel>().text);
+		// The replay plays to its end, and the game runs at its own speed again.
+		Assert.True(world.RunUntil(() => GameManager.Instance.GetTimeScale() == 1, 20), Why(logStart));
+		Assert.Equal(0, ReplayManager.Instance.GetReplayableTimeRemaining());
+		world.AssertNoExceptions();
+	}
 }
