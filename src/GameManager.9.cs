@@ -95,6 +95,8 @@ public partial class GameManager : MonoBehaviour
                 ReplayManager.Instance.EndAndUploadRecording(false);
                 InitializeAudioListener(false);
                 NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/immunity_cooldown/" + GameManager.Instance.GetPlayerId(), null, SetCooldowns));
+                // The raids made on the player while away are shown once home.
+                RequestAttacks();
 
                 // Copied to a local before the null check so a handler removed in between cannot
                 // cause a null call.

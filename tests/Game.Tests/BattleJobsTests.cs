@@ -15,6 +15,7 @@ public class BattleJobsTests : IDisposable
 	readonly GameWorld world;
 	readonly List<string> opponents = new List<string>();
 	readonly List<GameObject> made = new List<GameObject>();
+	bool prefabsGiven;
 	static readonly HttpClient http = new HttpClient();
 
 	public BattleJobsTests(GameWorld world)
@@ -40,6 +41,8 @@ public class BattleJobsTests : IDisposable
 		foreach (GameObject go in made)
 			if (go != null)
 				UnityEngine.Object.Destroy(go);
+		if (prefabsGiven)
+			ResourceManager.Clear();
 		world.Frames(2);
 		foreach (string id in opponents)
 		{
@@ -125,10 +128,108 @@ public class BattleJobsTests : IDisposable
 	string Why(int from = 0)
 	{
 		IEnumerable<string> log = world.Log.Skip(from).Where(l => !l.Contains("DDNA")).TakeLast(60);
-		IEnumerable<string> server = world.Server.Log.Split('\n').Where(l => !l.Contains("/misc/") && !l.Contains("count_message")).TakeLast(40);
+		IEnumerable<string> server = world.Server.Log.Split('\n').Where(l => !l.Contains("/misc/") && !l.Contains("count_message")).TakeLast(40)
+			.Concat(world.Server.Log.Split('\n').Where(l => l.Contains("attack")));
 		string units = string.Join("; ", BaseSoldierAI.PlayerInstances.Where(u => u != null).Select(u => u.name + " " + u.transform.position + " " + ((SquadMemberAI)u).GetCurrentState() + " hp" + u.m_iHitpoints));
 		string buildings = string.Join("; ", Building.AllInstances.Where(b => b != null).Select(b => b.buildingType + " " + b.transform.position + " hp" + b.Hitpoints));
 		return string.Join("\n", log) + "\n" + string.Join("\n", world.Exceptions) + "\n" + string.Join("\n", server) + "\nunits: " + units + "\nbuildings: " + buildings;
+	}
+
+	/// <summary>
+	/// The game loads the panel prefab at path by name (ResourceManager.Load): the test gives it the
+	/// prefab as the game holds it, built under an inactive shelf. The cache starts afresh and is
+	/// cleared again after the test.
+	/// </summary>
+	GameObject GivePrefab(string path, Action<GameObject> build)
+	{
+		GameObject shelf = Made("Prefabs");
+		shelf.SetActive(false);
+		GameObject go = Child(shelf, path.Substring(path.LastIndexOf('/') + 1));
+		build(go);
+		ResourceManager.Clear();
+		ResourceManager.AddObject(path, go);
+		prefabsGiven = true;
+		return go;
+	}
+
+	/// <summary>
+	/// The social hub as its prefab holds it, with the battle log on its fourth tab: the list, its
+	/// empty-list label, the loading rudder and the row template (attacker, loot, result, the
+	/// revenge button and the replay button).
+	/// </summary>
+	void SocialHubWithBattleLog()
+	{
+		GivePrefab(GUIManager.Instance.GetPanelResourceName(PanelContainer.ContainerID.SOCIAL_HUB), hub =>
+		{
+			hub.AddComponent<UIPanel>();
+			MenuWindow menu = hub.AddComponent<MenuWindow>();
+			UITabGroup group = Child(hub, "Tabs").AddComponent<UITabGroup>();
+			menu._tabGroup = group;
+			foreach (string name in new[] { "Friends", "Tribe", "Search", "Log" })
+			{
+				UITab tab = Child(group.gameObject, name).AddComponent<UITab>();
+				tab.TabGroup = group;
+				UIButton_Tab button = Child(tab.gameObject, "Buttons").AddComponent<UIButton_Tab>();
+				button.gameObject.AddComponent<BoxCollider>();
+				button.TabGroup = group;
+				button.Tab = tab;
+				button.Window = Child(tab.gameObject, name + "Window");
+				tab.Button = button;
+				group.Tabs.Add(tab);
+			}
+			GameObject window = group.Tabs[3].Button.Window;
+			BattlelogPanel log = Child(window, "BattleLog").AddComponent<BattlelogPanel>();
+			log._noAttacksOccurredLabel = Child(log.gameObject, "NoAttacks").AddComponent<UILabel>();
+			GameObject list = Child(log.gameObject, "List");
+			list.AddComponent<UIGrid>();
+			log._battlesGrid = list.AddComponent<UIScrollView>();
+			log._rudderScript = Child(log.gameObject, "Rudder").AddComponent<DisplayRudder>();
+			log._rudderScript._loadingIndicator = Child(hub, "LoadingIndicator");
+			log._rudderScript._loadingIndicator.AddComponent<UISprite>();
+			GameObject row = Child(hub, "RowTemplate");
+			row.AddComponent<BoxCollider>();
+			BattleLogItem item = row.AddComponent<BattleLogItem>();
+			item._name = Child(row, "Name").AddComponent<UILabel>();
+			item._level = Child(row, "Level").AddComponent<UILabel>();
+			item._result = Child(row, "Result").AddComponent<UILabel>();
+			item._percentage = Child(row, "Percentage").AddComponent<UILabel>();
+			item._notoriety = Child(row, "Notoriety").AddComponent<UILabel>();
+			item._goldAmount = Child(row, "Gold").AddComponent<UILabel>();
+			item._rumAmount = Child(row, "Rum").AddComponent<UILabel>();
+			item._attackTime = Child(row, "Time").AddComponent<UILabel>();
+			item._attackButton = Child(row, "attackButton");
+			item._attackButton.AddComponent<BoxCollider>();
+			item._attackButton.AddComponent<RevengeDataContainer>();
+			ShowInGamePanel revenge = item._attackButton.AddComponent<ShowInGamePanel>();
+			revenge.panelID = PanelContainer.ContainerID.SQUAD_SELECTION_SCREEN;
+			item._replayButton = Child(row, "ReplayButton");
+			item._replayButton.AddComponent<BoxCollider>();
+			item._replayButton.AddComponent<LoadReplay>();
+			log._BattleLogItemObj = row;
+		});
+	}
+
+	/// <summary>
+	/// The opponent's raid on the player, as the opponent's client reports it: the attack (loot,
+	/// stars) and its recording, which the server attaches to the attack.
+	/// </summary>
+	string OpponentRaidsMe(string opponent, string name, int gold, int rum, int stars)
+	{
+		Post("/playeridentity/" + opponent, ("data", new JsonObject { ["name"] = name }.ToJsonString()));
+		JsonObject attack = new JsonObject { ["attacker"] = opponent, ["defender"] = world.PlayerId, ["gold"] = gold, ["rum"] = rum,
+			["stars"] = stars, ["percent"] = stars * 40, ["notoriety"] = stars * 10 };
+		string attackId = (string)JsonNode.Parse(Post("/attack", ("data", attack.ToJsonString())))["insertId"];
+		ReplayRecord record = new ReplayRecord();
+		record.m_AttackerId = opponent;
+		record.m_AttackerName = name;
+		record.m_VictimId = world.PlayerId;
+		record.m_VictimName = GameManager.Instance.GetPlayerName() ?? string.Empty;
+		record.m_SceneName = Scenes.Stronghold;
+		record.m_LevelType = LevelType.ENEMY_STRONGHOLD;
+		record.RecordEvent(new EndEvent());
+		JSONObject saved = record.Save();
+		saved.AddField("AttackId", attackId);
+		return (string)JsonNode.Parse(Post("/replay/" + opponent, ("data", saved.Print())))["insertId"];
 	}
 
 	/// <summary>The GUI manager's anchor for panels and its panel for markers and bars, as the first scene holds them.</summary>
@@ -392,6 +493,68 @@ public class BattleJobsTests : IDisposable
 		// The replay plays to its end, and the game runs at its own speed again.
 		Assert.True(world.RunUntil(() => GameManager.Instance.GetTimeScale() == 1, 20), Why(logStart));
 		Assert.Equal(0, ReplayManager.Instance.GetReplayableTimeRemaining());
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void DefenceLogListsTheRaidsOnThePlayer()
+	{
+		string raider = NewOpponent();
+		string replayId = OpponentRaidsMe(raider, "Raider", 120, 80, 2);
+		SocialHubWithBattleLog();
+		OpenBattleLog button = Made("OpenBattleLog").AddComponent<OpenBattleLog>();
+		world.Frames(1);
+		button.SendMessage("OnClick");
+		Assert.Equal(PanelContainer.ContainerID.SOCIAL_HUB, GUIManager.Instance.CurrentInGamePanelID);
+		BattlelogPanel log = null;
+		Assert.True(world.RunUntil(() => (log = UnityEngine.Object.FindObjectOfType<BattlelogPanel>()) != null
+			&& log.GetComponentsInChildren<BattleLogItem>().Any(i => i._name.text == "Raider"), 10), Why());
+		BattleLogItem row = log.GetComponentsInChildren<BattleLogItem>().Single(i => i._name.text == "Raider");
+		Assert.Equal("-120", row._goldAmount.text);
+		Assert.Equal("-80", row._rumAmount.text);
+		Assert.Equal(Language.Get("UI_YOU_LOST", "Text"), row._result.text);
+		Assert.Equal(raider, row._attackButton.GetComponent<RevengeDataContainer>().GetTarget());
+		Assert.True(world.RunUntil(() => row._replayButton.activeSelf, 5), Why());
+		Assert.Equal(replayId, row._replayButton.GetComponent<LoadReplay>().ReplayId);
+		world.AssertNoExceptions();
+		GUIManager.Instance.HideCurrentInGamePanelImmediate();
+		// The raid was read in the log: it is not announced on the next return home.
+		Post("/attack/" + world.PlayerId, ("data", "{}"));
+	}
+
+	[Fact]
+	public void RaidsMadeWhileAwayAreShownOnReturn()
+	{
+		string raider = NewOpponent(), sneak = NewOpponent();
+		string replayId = OpponentRaidsMe(raider, "Raider", 150, 60, 1);
+		OpponentRaidsMe(sneak, "Sneak", 0, 0, 0);
+		List<JsonNode> unseen = JsonNode.Parse(http.GetStringAsync(world.Server.Url + "/attack/" + world.PlayerId).Result)["attacks"].AsArray().ToList();
+		// The player leaves the game in the background for more than a minute and comes back: the
+		// game starts again and shows what happened meanwhile.
+		EngineHost.SendApplicationPause(true);
+		EngineHost.Step(61f);
+		EngineHost.SendApplicationPause(false);
+		Assert.True(GameManager.ApplicationIsRestarting);
+		Assert.True(world.RunUntil(() => !GameManager.ApplicationIsRestarting && world.AtHome()
+			&& GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.ATTACK_NOTICE, 60), Why());
+		WelcomeScreen welcome = UnityEngine.Object.FindObjectOfType<WelcomeScreen>();
+		Assert.Equal("-" + unseen.Sum(a => (int)a["gold"]), welcome.lostGold.text);
+		Assert.Equal("-" + unseen.Sum(a => (int)a["rum"]), welcome.lostRum.text);
+		List<Transform> rows = welcome.GetComponent<AttackNoticeWindow>().grid.transform.Cast<Transform>().ToList();
+		Assert.Equal(unseen.Count, rows.Count);
+		Transform raid = rows.Single(r => r.FindChild("Name").GetComponent<UILabel>().text == "Raider");
+		Assert.Equal("150", raid.FindChild("Loot/GoldAmount").GetComponent<UILabel>().text);
+		Assert.Equal(Language.Get("UI_YOU_LOST", "Text"), raid.FindChild("ResultText").GetComponent<UILabel>().text);
+		Assert.True(raid.FindChild("Result/Stars/One").gameObject.activeSelf && !raid.FindChild("Result/Stars/Two").gameObject.activeSelf);
+		Transform defended = rows.Single(r => r.FindChild("Name").GetComponent<UILabel>().text == "Sneak");
+		Assert.Equal(Language.Get("UI_YOU_WON", "Text"), defended.FindChild("ResultText").GetComponent<UILabel>().text);
+		GameObject replay = raid.FindChild("ReplayButton").gameObject;
+		Assert.True(world.RunUntil(() => replay.activeSelf, 5), Why());
+		Assert.Equal(replayId, replay.GetComponent<LoadReplay>().ReplayId);
+		// Closing the screen tells the server the raids were seen: they are not shown again.
+		world.Tap(welcome._closeButton);
+		Assert.Equal(PanelContainer.ContainerID.NONE, GUIManager.Instance.CurrentInGamePanelID);
+		Assert.True(world.RunUntil(() => Attacks().Where(a => (string)a["defender"] == world.PlayerId).All(a => (bool)a["seen"]), 5), Why());
 		world.AssertNoExceptions();
 	}
 }
