@@ -146,7 +146,8 @@ public class BattleJobsTests : IDisposable
 		shelf.SetActive(false);
 		GameObject go = Child(shelf, path.Substring(path.LastIndexOf('/') + 1));
 		build(go);
-		ResourceManager.Clear();
+		if (!prefabsGiven)
+			ResourceManager.Clear();
 		ResourceManager.AddObject(path, go);
 		prefabsGiven = true;
 		return go;
@@ -555,6 +556,40 @@ public class BattleJobsTests : IDisposable
 		world.Tap(welcome._closeButton);
 		Assert.Equal(PanelContainer.ContainerID.NONE, GUIManager.Instance.CurrentInGamePanelID);
 		Assert.True(world.RunUntil(() => Attacks().Where(a => (string)a["defender"] == world.PlayerId).All(a => (bool)a["seen"]), 5), Why());
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void RevengeFromTheLogTakesThePlayerToTheRaidersBase()
+	{
+		string raider = NewOpponent();
+		OpponentRaidsMe(raider, "Raider", 90, 40, 1);
+		SocialHubWithBattleLog();
+		// The squad selection as its prefab holds it: the button that applies the deck.
+		GivePrefab(GUIManager.Instance.GetPanelResourceName(PanelContainer.ContainerID.SQUAD_SELECTION_SCREEN), screen =>
+		{
+			screen.AddComponent<UIPanel>();
+			GameObject apply = Child(screen, "Apply");
+			apply.AddComponent<BoxCollider>();
+			apply.AddComponent<UIButton>();
+			screen.AddComponent<SquadSelectionScreen>().applyButton = apply;
+		});
+		OpenBattleLog button = Made("OpenBattleLog").AddComponent<OpenBattleLog>();
+		world.Frames(1);
+		button.SendMessage("OnClick");
+		BattleLogItem row = null;
+		Assert.True(world.RunUntil(() => (row = UnityEngine.Object.FindObjectsOfType<BattleLogItem>().FirstOrDefault(i => i._name.text == "Raider")) != null, 10), Why());
+		world.Tap(row._attackButton);
+		Assert.Equal(PanelContainer.ContainerID.SQUAD_SELECTION_SCREEN, GUIManager.Instance.CurrentInGamePanelID);
+		SquadSelectionRevenge apply = SquadSelectionScreen.instance.applyButton.GetComponent<SquadSelectionRevenge>();
+		Assert.NotNull(apply);
+		world.Tap(apply.gameObject);
+		HashSet<string> ids = BuildingIds(raider);
+		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD
+			&& GameManager.Instance.CurrentLevel.PlayerId == raider && BuildingManager.Instance.FriendBuildingsReceived
+			&& Building.AllInstances.Count == ids.Count && Building.AllInstances.All(b => ids.Contains(b.Data.Id)), 20), Why());
+		Assert.Equal(ViewMode.PREPARE_ATTACK, GameManager.Instance.CurrentLevel.ViewMode);
+		Post("/attack/" + world.PlayerId, ("data", "{}"));
 		world.AssertNoExceptions();
 	}
 }
