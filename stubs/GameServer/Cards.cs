@@ -15,6 +15,8 @@ internal sealed partial class Server
             case "config": return Reply.Json(J.Clone(data.CardConfig));
             case "all_cards": return Reply.Json(J.Clone(data.AllCards));
             case "chest_spawns": return Reply.Json(J.Clone(data.ChestSpawns));
+            case "gift_interval": return Reply.Json(J.Obj(("cards", J.Clone(data.CardGame["cards"])),
+                ("jackpot", J.Clone(data.CardGame["jackpot"])), ("config", J.Clone(data.CardGame["config"]))));
         }
         string? pid = Player(r, r.Arg(2));
         if (pid == null)
@@ -49,7 +51,12 @@ internal sealed partial class Server
                 return Reply.Json(cards);
             }
             case "chest":
-                return Reply.Json(OpenChest(pid, J.Str(posted, "chest_id")));
+            {
+                string chestId = J.Str(posted, "chest_id");
+                if (chestId == DailyChestId)
+                    return Reply.Json(TakeDailyChest(pid) ?? J.Obj(("error", "daily chest already taken")));
+                return Reply.Json(OpenChest(pid, chestId));
+            }
             case "ftue":
                 return Reply.Json(OpenChest(pid, "ftue"));
             case "oldPlayer":
@@ -115,29 +122,70 @@ internal sealed partial class Server
         store.Put(pid, "player_cards", cards);
     }
 
-    /// <summary>/cards/&lt;x&gt;: the daily card game's result is logged for the player.</summary>
-    private Reply DailyCardGame(Request r) => Log(r, "card_games");
+    /// <summary>
+    /// The daily card game. GET /cards/&lt;id&gt;: {"draws": today's draws left, "days": the day of the
+    /// player's run of days played}. A POST or PATCH with {left, used, jackpot} records a draw:
+    /// the draws used today (UTC); it is also logged (card_games).
+    /// </summary>
+    private Reply DailyCardGame(Request r)
+    {
+        string? pid = Player(r, r.Arg(1));
+        if (pid == null)
+            return Reply.Json(J.Obj(("draws", 0), ("days", 1)));
+        JsonObject profile = Profile(pid);
+        string today = DateTime.UtcNow.ToString("yyyy-MM-dd");
+        JsonObject game = profile["card_game"] as JsonObject ?? J.Obj(("date", string.Empty), ("used", 0), ("days", 0));
+        if (J.Str(game, "date") != today)
+        {
+            bool yesterday = J.Str(game, "date") == DateTime.UtcNow.AddDays(-1).ToString("yyyy-MM-dd");
+            game = J.Obj(("date", today), ("used", 0), ("days", yesterday ? J.Int(game, "days") + 1 : 1));
+        }
+        if (r.Data is JsonObject draw)
+        {
+            game["used"] = J.Int(draw, "used", J.Int(game, "used") + 1);
+            profile["card_game"] = game;
+            store.Put(pid, "profile", profile);
+            Log(r, "card_games");
+            return Reply.Json(game);
+        }
+        long left = Math.Max(0, J.Int(data.CardGame, "draws", 2) - J.Int(game, "used"));
+        return Reply.Json(J.Obj(("draws", left), ("days", J.Int(game, "days"))));
+    }
+
+    private const string DailyChestId = "daily";
 
     /// <summary>
-    /// GET /dailychest/&lt;id&gt;: {"available": not yet taken today (UTC), "chest": "daily"}. A POST
-    /// takes it: the "daily" chest's cards are given and it is unavailable until the next day.
+    /// GET /dailychest/&lt;id&gt;: {"available": not yet taken today (UTC), "chest": "daily"}, and
+    /// while it is taken "nextDailyChest", when the next one comes (the next UTC midnight). A POST,
+    /// or POST /cardsystem/chest with the daily chest's id (the store's free chest row), takes it:
+    /// the "daily" chest's cards are given and it is unavailable until the next day.
     /// </summary>
     private Reply DailyChest(Request r)
     {
         string? pid = Player(r, r.Arg(1));
         if (pid == null)
             return Reply.Json(J.Obj(("available", false)));
-        JsonObject profile = Profile(pid);
-        string today = DateTime.UtcNow.ToString("yyyy-MM-dd");
-        bool available = J.Str(profile, "daily_chest_taken") != today;
-        if (available && r.Method == "POST")
+        if (r.Method == "POST" && TakeDailyChest(pid) is JsonObject opened)
         {
-            profile["daily_chest_taken"] = today;
-            store.Put(pid, "profile", profile);
-            JsonObject opened = OpenChest(pid, "daily");
             opened["available"] = false;
             return Reply.Json(opened);
         }
-        return Reply.Json(J.Obj(("available", available), ("chest", "daily")));
+        bool available = DailyChestAvailable(pid);
+        JsonObject reply = J.Obj(("available", available), ("chest", DailyChestId));
+        if (!available)
+            reply["nextDailyChest"] = J.Iso(DateTime.UtcNow.Date.AddDays(1));
+        return Reply.Json(reply);
+    }
+
+    private bool DailyChestAvailable(string pid) =>
+        J.Str(Profile(pid), "daily_chest_taken") != DateTime.UtcNow.ToString("yyyy-MM-dd");
+
+    /// <summary>The daily chest opened and marked taken for today, or null when it was taken already.</summary>
+    private JsonObject? TakeDailyChest(string pid)
+    {
+        if (!DailyChestAvailable(pid))
+            return null;
+        SetProfileField(pid, "daily_chest_taken", DateTime.UtcNow.ToString("yyyy-MM-dd"));
+        return OpenChest(pid, DailyChestId);
     }
 }

@@ -69,7 +69,8 @@ internal sealed partial class Server
 
     private JsonObject Profile(string pid) => J.ObjectOrNew(store.Get(pid, "profile"));
 
-    private string NameOf(string pid) => J.Str(store.Get(pid, "profile"), "name");
+    /// <summary>A player's name as shown; the client sends and saves names URL-escaped.</summary>
+    private string NameOf(string pid) => Unescape(J.Str(store.Get(pid, "profile"), "name"));
 
     private Reply PlayerPath(Request r)
     {

@@ -1,0 +1,1315 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text.Json.Nodes;
+using Prime31;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// The UI that the game's scenes and panel prefabs hold, built as they hold it: the UI root with
+/// the anchor that GUIManager puts its panels under, and panels whose widget fields point at
+/// child widgets.
+/// </summary>
+static class SceneUi
+{
+	/// <summary>
+	/// The start's flood of requests has been answered (no download in flight for a while), so
+	/// the server's settings and prices are in; then the UI root.
+	/// </summary>
+	public static GameObject Ready(GameWorld world)
+	{
+		int quiet = 0;
+		world.RunUntil(() => (quiet = EngineHost.PendingRequests == 0 ? quiet + 1 : 0) >= 10, 20);
+		return Anchor();
+	}
+
+	/// <summary>The anchor GUIManager parents its panels to (the Loader scene holds it; made here if missing).</summary>
+	public static GameObject Anchor()
+	{
+		if (GUIManager.Instance.uiAnchor == null)
+		{
+			GameObject root = new GameObject("UI Root");
+			GUIManager.Instance.uiRoot = root.AddComponent<UIRoot>();
+			// Kept over level loads as GUIManager keeps its UI root (and dropped on a restart).
+			ToolKit.DontDestroyOnLoad(root);
+			GameObject anchor = new GameObject("Anchor");
+			anchor.transform.parent = root.transform;
+			GUIManager.Instance.uiAnchor = anchor;
+		}
+		return GUIManager.Instance.uiAnchor;
+	}
+
+	/// <summary>A child object of parent (the anchor when null) named name.</summary>
+	public static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = (parent ?? Anchor()).transform;
+		go.transform.localScale = Vector3.one;
+		return go;
+	}
+
+	/// <summary>
+	/// An object under parent (the anchor when null) holding T as a scene or prefab holds it:
+	/// its fields (widgets filled in, then setup) are set before it wakes.
+	/// </summary>
+	public static T Build<T>(GameObject parent, string name, Action<T> setup = null) where T : Component
+	{
+		GameObject go = Child(parent, name);
+		go.SetActive(false);
+		T c = go.AddComponent<T>();
+		Widgets(c);
+		if (setup != null)
+			setup(c);
+		go.SetActive(true);
+		return c;
+	}
+
+	/// <summary>A panel object under the anchor holding T, its widgets filled in.</summary>
+	public static T Panel<T>(string name) where T : Component
+	{
+		GameObject go = Child(null, name);
+		go.AddComponent<UIPanel>();
+		return Widgets(go.AddComponent<T>());
+	}
+
+	/// <summary>
+	/// Each widget field of c left empty (labels, sprites, grids, scroll panels, plain objects)
+	/// points at a child object holding that widget, as the prefab's fields do.
+	/// </summary>
+	public static T Widgets<T>(T c) where T : Component
+	{
+		for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+		{
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (f.GetValue(c) is Object existing && existing != null)
+					continue;
+				if (f.FieldType == typeof(GameObject))
+					f.SetValue(c, Child(c.gameObject, f.Name));
+				else if (typeof(UIWidget).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(UIGrid) || f.FieldType == typeof(UIDraggablePanel) || f.FieldType == typeof(UITable))
+					f.SetValue(c, Child(c.gameObject, f.Name).AddComponent(f.FieldType));
+			}
+		}
+		return c;
+	}
+
+	/// <summary>The open dialog holding T, or null.</summary>
+	public static T Dialog<T>() where T : Component
+	{
+		return Object.FindObjectOfType<T>();
+	}
+}
+
+/// <summary>
+/// The construction and store window (GUI/Panels/BuildingMenu) as its prefab holds it: a button
+/// per category, in the overview and in the small side bar, the scrolling list and the shop item
+/// card that is cloned per offer.
+/// </summary>
+sealed class StoreMenu : IDisposable
+{
+	public readonly BuildingMenu Menu;
+	readonly GameObject templates;
+
+	public StoreMenu()
+	{
+		GameObject go = SceneUi.Child(null, "BuildingMenu");
+		go.AddComponent<UIPanel>();
+		Menu = go.AddComponent<BuildingMenu>();
+		Menu._attack = Category("Attack", eBuildingShopCategory.ATTACK);
+		Menu._defense = Category("Defense", eBuildingShopCategory.DEFENSE);
+		Menu._production = Category("Production", eBuildingShopCategory.PRODUCTION);
+		Menu._decorative = Category("Decorative", eBuildingShopCategory.DECORATIVE);
+		Menu._currency = Category("Currency", eBuildingShopCategory.CURRENCY);
+		Menu._immunity = Category("Immunity", eBuildingShopCategory.IMMUNITY);
+		Menu._skulls = Category("Skulls", eBuildingShopCategory.SKULLS);
+		Menu._chest = Category("Chest", eBuildingShopCategory.CHEST);
+		Menu._attackSmall = Category("AttackSmall", eBuildingShopCategory.ATTACK);
+		Menu._defenseSmall = Category("DefenseSmall", eBuildingShopCategory.DEFENSE);
+		Menu._productionSmall = Category("ProductionSmall", eBuildingShopCategory.PRODUCTION);
+		Menu._decorativeSmall = Category("DecorativeSmall", eBuildingShopCategory.DECORATIVE);
+		Menu._currencySmall = Category("CurrencySmall", eBuildingShopCategory.CURRENCY);
+		Menu._immunitySmall = Category("ImmunitySmall", eBuildingShopCategory.IMMUNITY);
+		Menu._skullsSmall = Category("SkullsSmall", eBuildingShopCategory.SKULLS);
+		Menu._chestSmall = Category("ChestSmall", eBuildingShopCategory.CHEST);
+		Menu._backButton = Category("Back", eBuildingShopCategory.NONE);
+		GameObject scroll = SceneUi.Child(go, "Scroll");
+		scroll.AddComponent<UIPanel>();
+		Menu._buildingScrollPanel = scroll.AddComponent<UIDraggablePanel>();
+		Menu._buildingListGrid = SceneUi.Child(scroll, "Grid").AddComponent<UIGrid>();
+		// The card prefab: an asset, not a live object; here it waits under an inactive holder.
+		templates = SceneUi.Child(go, "Prefabs");
+		templates.SetActive(false);
+		Menu._shopItemPrefab = SceneUi.Widgets(SceneUi.Child(templates, "ShopItem").AddComponent<ShopItem>()).gameObject;
+		Menu._skullItemPrefab = Menu._shopItemPrefab;
+		Menu._chestItemPrefab = Menu._shopItemPrefab;
+		Menu._immunityItemPrefab = Menu._shopItemPrefab;
+		SceneUi.Widgets(Menu);
+	}
+
+	BuildMenuCategory Category(string name, eBuildingShopCategory category)
+	{
+		BuildMenuCategory c = SceneUi.Widgets(SceneUi.Child(Menu.gameObject, name).AddComponent<BuildMenuCategory>());
+		c._parentPanel = Menu;
+		c._category = category;
+		return c;
+	}
+
+	/// <summary>The offers the window lists now.</summary>
+	public List<ShopItem> Items
+	{
+		get { return Menu._buildingListGrid.GetComponentsInChildren<ShopItem>().ToList(); }
+	}
+
+	public ShopItem Item(string productId)
+	{
+		return Items.FirstOrDefault(i => i.productId == productId);
+	}
+
+	public void Dispose()
+	{
+		if (Menu != null)
+			Object.Destroy(Menu.gameObject);
+	}
+}
+
+/// <summary>
+/// The device's store knows the game's money products (their prices) from the start, as a
+/// published game's store does; it still takes no payment unless a test lets it.
+/// </summary>
+static class StoreProducts
+{
+	public static readonly IAPProduct[] Known =
+	{
+		new IAPProduct { productId = "skulls_small", title = "skulls_small", price = "$1.99", currencyCode = "USD", priceAmountMicros = 1990000 },
+		new IAPProduct { productId = "skulls_large", title = "skulls_large", price = "$9.99", currencyCode = "USD", priceAmountMicros = 9990000 },
+	};
+
+	[ModuleInitializer]
+	internal static void KnownFromTheStart()
+	{
+		// A Google Play build, as its bundle identifier makes it: Config picks that store.
+		typeof(Config).GetField("storeType", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+			.SetValue(null, StoreType.Google_Play_Store);
+		BillingTestHooks.SetProductsForTests(Known);
+	}
+
+	/// <summary>Back to the start's billing: these products known, purchases cancelled.</summary>
+	public static void Reset()
+	{
+		BillingTestHooks.ResetForTests();
+		BillingTestHooks.SetProductsForTests(Known);
+	}
+}
+
+/// <summary>Store &amp; economy: buying skulls for money through the store.</summary>
+[Collection("Game")]
+public class StoreIapJobsTests : IDisposable
+{
+	readonly GameWorld world;
+
+	public StoreIapJobsTests(GameWorld world)
+	{
+		this.world = world;
+		SceneUi.Ready(world);
+	}
+
+	public void Dispose()
+	{
+		StoreProducts.Reset();
+		foreach (OkDialog d in Object.FindObjectsOfType<OkDialog>())
+			d.CloseClicked();
+		world.Frames(2);
+	}
+
+	int ServerSkulls()
+	{
+		return (int)world.ServerDoc("profile")["skulls"];
+	}
+
+	/// <summary>
+	/// In-app purchase plumbing, from the start: the store backend starts once the store data is
+	/// in, takes the device store's product data and prices the money packs with it.
+	/// </summary>
+	[Fact]
+	public void TheStoreStartsWithTheDeviceStoresPrices()
+	{
+		Assert.Equal(StoreType.Google_Play_Store, PurchaseManager.GetAppType());
+		Assert.True(world.RunUntil(PurchaseManager.IsStoreEnabled, 10), "the store did not start");
+		StoreData pack = PurchaseManager.Instance.getStoreDataByItemID("skulls_large");
+		Assert.Equal("$9.99", pack.formattedPrice);
+		Assert.Equal("USD", pack.currencyCode);
+		Assert.Equal(9.99f, pack.price, 3);
+		using (StoreMenu store = new StoreMenu())
+		{
+			world.Frames(2);
+			world.Tap(store.Menu._skulls.gameObject);
+			Assert.True(world.RunUntil(() => store.Item("skulls_large") != null, 5));
+			Assert.Equal("$9.99", store.Item("skulls_large").Price.text);
+		}
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>The skulls category lists the money packs; the store answers unpaid, so nothing is given.</summary>
+	[Fact]
+	public void BuyingSkullsForMoneyShowsTheStoreFailureAndGivesNothing()
+	{
+		Assert.True(world.RunUntil(PurchaseManager.IsStoreEnabled, 10), "the store did not start\n" + string.Join("\n", world.Exceptions));
+		int skulls = GameManager.Instance.GetSkullAmount();
+		using (StoreMenu store = new StoreMenu())
+		{
+			world.Frames(2);
+			world.Tap(store.Menu._skulls.gameObject);
+			Assert.True(world.RunUntil(() => store.Item("skulls_small") != null, 5));
+			ShopItem pack = store.Item("skulls_small");
+			Assert.Equal(StoreCurrency.MONEY, pack.currency);
+
+			world.Tap(pack._buildButton);
+			Assert.True(world.RunUntil(() => SceneUi.Dialog<OkDialog>() != null, 5), "no purchase failure shown");
+			Assert.Null(GUIManager.purchaseConnectingDialog);
+			Assert.False(PurchaseManager.jui);
+			SceneUi.Dialog<OkDialog>().OkClicked();
+			world.Frames(2);
+			Assert.False(PurchaseManager.validateReceiptInProgress);
+		}
+		world.Frames(30);
+		Assert.Equal(skulls, GameManager.Instance.GetSkullAmount());
+		Assert.Equal(skulls, ServerSkulls());
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>
+	/// The store takes the payment (a test's own billing hook), the purchase is consumed and its
+	/// receipt sent to the server, which never finds it valid: no skulls are given.
+	/// </summary>
+	[Fact]
+	public void APaidPurchaseWithAnInvalidReceiptIsNotRewarded()
+	{
+		Assert.True(world.RunUntil(PurchaseManager.IsStoreEnabled, 10), "the store did not start\n" + string.Join("\n", world.Exceptions));
+		BillingTestHooks.SetPurchasesGoThroughForTests(true);
+		int skulls = GameManager.Instance.GetSkullAmount();
+		int receipts = world.ServerDoc("receipts").AsArray().Count;
+		using (StoreMenu store = new StoreMenu())
+		{
+			world.Frames(2);
+			world.Tap(store.Menu._skulls.gameObject);
+			Assert.True(world.RunUntil(() => store.Item("skulls_large") != null, 5));
+			world.Tap(store.Item("skulls_large")._buildButton);
+			Assert.True(world.RunUntil(() => SceneUi.Dialog<OkDialog>() != null, 5), "no purchase failure shown");
+			SceneUi.Dialog<OkDialog>().OkClicked();
+			world.Frames(2);
+		}
+		JsonArray sent = world.ServerDoc("receipts").AsArray();
+		Assert.Equal(receipts + 1, sent.Count);
+		Assert.Equal("skulls_large", (string)sent[sent.Count - 1]["productid"]);
+		world.Frames(30);
+		Assert.Equal(skulls, GameManager.Instance.GetSkullAmount());
+		Assert.Equal(skulls, ServerSkulls());
+		world.AssertNoExceptions();
+	}
+}
+
+/// <summary>Player state the tests read and set up: currencies, here and on the server.</summary>
+static class Wallet
+{
+	public static int Skulls { get { return GameManager.Instance.GetSkullAmount(); } }
+	public static int Gold { get { return GameManager.Instance.LocalPlayerGoldAmount(); } }
+	public static int Rum { get { return GameManager.Instance.LocalPlayerRumAmount(); } }
+
+	public static int ServerSkulls(GameWorld world)
+	{
+		return (int)world.ServerDoc("profile")["skulls"];
+	}
+
+	/// <summary>The gold the server holds in the player's buildings.</summary>
+	public static int ServerGold(GameWorld world)
+	{
+		return world.ServerDoc("buildings").AsArray().Sum(b => (int?)b["goldamount"] ?? 0);
+	}
+
+	/// <summary>The player holds this many skulls (a test's starting point), saved as the game saves it.</summary>
+	public static void SetSkulls(GameWorld world, int skulls)
+	{
+		GameManager.Instance.SetSkullAmount(skulls);
+		world.RunUntil(() => ServerSkulls(world) == skulls, 5);
+	}
+
+	public static int Pearls { get { return GameManager.Instance.GetPearls(); } }
+
+	/// <summary>The player holds this many pearls (a test's starting point).</summary>
+	public static void SetPearls(int pearls)
+	{
+		int change = pearls - Pearls;
+		if (change > 0)
+			GameManager.Instance.ChangePearls(change, GameManager.PearlSource.GIFT);
+		else if (change < 0)
+			GameManager.Instance.ChangePearls(-change, GameManager.PearlSource.PURCHASE);
+	}
+
+	/// <summary>The storages are emptied of gold and rum (a test's starting point).</summary>
+	public static void EmptyStorages(GameWorld world)
+	{
+		GameManager.Instance.RemoveGold(Gold);
+		GameManager.Instance.RemoveRum(Rum);
+		world.Frames(2);
+	}
+
+	public static void CloseDialogs(GameWorld world)
+	{
+		foreach (OkDialog d in Object.FindObjectsOfType<OkDialog>())
+			d.CloseClicked();
+		foreach (UseSkullsDialog d in Object.FindObjectsOfType<UseSkullsDialog>())
+			d.CloseClicked();
+		foreach (BuySkullsDialog d in Object.FindObjectsOfType<BuySkullsDialog>())
+			d.CloseClicked();
+		foreach (PurchaseResultsDialog d in Object.FindObjectsOfType<PurchaseResultsDialog>())
+			d.ButtonClicked();
+		world.Frames(2);
+	}
+}
+
+/// <summary>Store &amp; economy: skulls spent on gold and rum, in the store and on a shortfall.</summary>
+[Collection("Game")]
+public class StoreSkullSpendingJobsTests : IDisposable
+{
+	readonly GameWorld world;
+
+	public StoreSkullSpendingJobsTests(GameWorld world)
+	{
+		this.world = world;
+		SceneUi.Ready(world);
+	}
+
+	public void Dispose()
+	{
+		Wallet.CloseDialogs(world);
+	}
+
+	[Fact]
+	public void AGoldPackOfTheStoreIsPaidInSkullsAndFillsTheStorages()
+	{
+		Wallet.EmptyStorages(world);
+		Wallet.SetSkulls(world, 50);
+		int price;
+		using (StoreMenu store = new StoreMenu())
+		{
+			world.Frames(2);
+			world.Tap(store.Menu._currency.gameObject);
+			Assert.True(world.RunUntil(() => store.Item("gold_small") != null, 5));
+			ShopItem pack = store.Item("gold_small");
+			price = (int)pack.GetDiscountedPrice();
+			int room = GameManager.Instance.GetFreeGoldSpace();
+			Assert.True(price > 0 && room > 0);
+			world.Tap(pack._buildButton);
+			Assert.Equal(50 - price, Wallet.Skulls);
+			Assert.Equal(Math.Min(pack.yield, room), Wallet.Gold);
+			Assert.NotNull(SceneUi.Dialog<PurchaseResultsDialog>());
+			Assert.True(SceneUi.Dialog<PurchaseResultsDialog>().isSuccessFull);
+		}
+		Assert.True(world.RunUntil(() => Wallet.ServerSkulls(world) == 50 - price && Wallet.ServerGold(world) == Wallet.Gold, 5),
+			"server: skulls " + Wallet.ServerSkulls(world) + " gold " + Wallet.ServerGold(world));
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void AStorePackThatCostsMoreSkullsThanHeldIsRefused()
+	{
+		Wallet.EmptyStorages(world);
+		Wallet.SetSkulls(world, 5);
+		using (StoreMenu store = new StoreMenu())
+		{
+			world.Frames(2);
+			world.Tap(store.Menu._currency.gameObject);
+			Assert.True(world.RunUntil(() => store.Item("gold_small") != null, 5));
+			int price = (int)store.Item("gold_small").GetDiscountedPrice();
+			world.Tap(store.Item("gold_small")._buildButton);
+			Assert.NotNull(SceneUi.Dialog<BuySkullsDialog>());
+			Assert.Equal(price - 5, SceneUi.Dialog<BuySkullsDialog>().SkullsNeeded);
+			Assert.True(GUIManager.Instance.NotEnoughDialogOpen);
+			SceneUi.Dialog<BuySkullsDialog>().CloseClicked();
+			world.Frames(2);
+			// Closed: whatever waited for the dialog goes on.
+			Assert.False(GUIManager.Instance.NotEnoughDialogOpen);
+		}
+		Assert.Equal(5, Wallet.Skulls);
+		Assert.Equal(0, Wallet.Gold);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TheBuyGoldButtonPaysSkullsForGold()
+	{
+		Wallet.EmptyStorages(world);
+		Wallet.SetSkulls(world, 50);
+		BuyGoldButton button = SceneUi.Child(null, "BuyGold").AddComponent<BuyGoldButton>();
+		button.Amount = 100;
+		int price = NetworkManager.Instance.ResourceToSkulls(NetworkManager.ResourceToSkullsType.GOLD, 100);
+		Assert.True(price > 0);
+		world.Tap(button.gameObject);
+		Object.Destroy(button.gameObject);
+		Assert.Equal(100, Wallet.Gold);
+		Assert.Equal(50 - price, Wallet.Skulls);
+		Assert.True(world.RunUntil(() => Wallet.ServerSkulls(world) == 50 - price, 5));
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>
+	/// A purchase the player is short of gold for (a production boost) offers the missing gold
+	/// for skulls; once paid, the purchase goes on.
+	/// </summary>
+	[Fact]
+	public void AGoldShortfallIsPaidInSkullsAndThePurchaseGoesOn()
+	{
+		Wallet.EmptyStorages(world);
+		Wallet.SetSkulls(world, 50);
+		BuyBuffButton buff = SceneUi.Widgets(SceneUi.Child(null, "BuyBuff").AddComponent<BuyBuffButton>());
+		buff.Init(null, BuffID.OFFER_GOLD_BOOST, InGameCurrency.GOLD, 100);
+		buff.SetBought(true);
+		world.Tap(buff.gameObject);
+		UseSkullsDialog dialog = SceneUi.Dialog<UseSkullsDialog>();
+		Assert.NotNull(dialog);
+		Assert.Equal(100, dialog.GoldNeeded);
+		int price = dialog.SkullsNeeded;
+		Assert.True(price > 0 && price <= 50);
+		dialog.ApplyClicked();
+		world.Frames(4);
+		Assert.Equal(50 - price, Wallet.Skulls);
+		// The gold bought paid for the boost.
+		Assert.Equal(0, Wallet.Gold);
+		Assert.True(NGUITools.GetActive(buff._bought));
+		Object.Destroy(buff.gameObject);
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>Gold and rum missing together are priced together and paid once.</summary>
+	[Fact]
+	public void AShortfallOfGoldAndRumIsPaidOnce()
+	{
+		Wallet.EmptyStorages(world);
+		Wallet.SetSkulls(world, 50);
+		UseSkullsDialog dialog = GUIManager.Instance.ShowNotEnoughResourcesDialog(50, 50).GetComponent<UseSkullsDialog>();
+		int price = dialog.SkullsNeeded;
+		Assert.True(price > 0 && price <= 50);
+		dialog.ApplyClicked();
+		world.Frames(2);
+		Assert.Equal(50 - price, Wallet.Skulls);
+		Assert.Equal(50, Wallet.Gold);
+		Assert.Equal(50, Wallet.Rum);
+		Assert.False(GUIManager.Instance.NotEnoughDialogOpen);
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>Without the skulls for the shortfall, the buy-skulls dialog follows and nothing is bought.</summary>
+	[Fact]
+	public void AShortfallThatCostsMoreSkullsThanHeldIsRefused()
+	{
+		Wallet.EmptyStorages(world);
+		Wallet.SetSkulls(world, 0);
+		BuyBuffButton buff = SceneUi.Widgets(SceneUi.Child(null, "BuyBuff").AddComponent<BuyBuffButton>());
+		buff.Init(null, BuffID.OFFER_RUM_BOOST, InGameCurrency.RUM, 100);
+		buff.SetBought(true);
+		world.Tap(buff.gameObject);
+		SceneUi.Dialog<UseSkullsDialog>().ApplyClicked();
+		world.Frames(2);
+		BuySkullsDialog more = SceneUi.Dialog<BuySkullsDialog>();
+		Assert.NotNull(more);
+		Assert.True(more.SkullsNeeded > 0);
+		more.CloseClicked();
+		world.Frames(2);
+		Assert.False(GUIManager.Instance.NotEnoughDialogOpen);
+		Assert.Equal(0, Wallet.Rum);
+		Assert.False(NGUITools.GetActive(buff._bought));
+		Object.Destroy(buff.gameObject);
+		world.AssertNoExceptions();
+	}
+}
+
+/// <summary>Store &amp; economy: an immunity shield bought in the store.</summary>
+[Collection("Game")]
+public class StoreShieldJobsTests : IDisposable
+{
+	readonly GameWorld world;
+	readonly int lighthouse;
+
+	public StoreShieldJobsTests(GameWorld world)
+	{
+		this.world = world;
+		SceneUi.Ready(world);
+		lighthouse = GameManager.Instance.GetLighthouseLevel();
+	}
+
+	public void Dispose()
+	{
+		GameManager.Instance.SetLighthouseLevel(lighthouse);
+		Wallet.CloseDialogs(world);
+	}
+
+	[Fact]
+	public void AShieldBoughtWithSkullsProtectsThePlayerAndItsPackCoolsDown()
+	{
+		// A repaired lighthouse opens the immunity store.
+		GameManager.Instance.SetLighthouseLevel(2);
+		Wallet.SetSkulls(world, 150);
+		DateTime before = NetworkManager.GetCurrentUTCTime();
+		using (StoreMenu store = new StoreMenu())
+		{
+			world.Frames(2);
+			world.Tap(store.Menu._immunity.gameObject);
+			Assert.True(world.RunUntil(() => store.Item("shield_2d") != null, 5));
+			ShopItem pack = store.Item("shield_2d");
+			Assert.Equal(100, (int)pack.GetDiscountedPrice());
+			world.Tap(pack._buildButton);
+			Assert.Equal(50, Wallet.Skulls);
+			Assert.True(world.RunUntil(() => GameManager.Instance.LocalPlayerData.GetShieldEndTimeSeconds() > before.AddDays(1), 5), "no shield");
+		}
+		DateTime end = GameManager.Instance.LocalPlayerData.GetShieldEndTimeSeconds();
+		Assert.InRange((end - before).TotalHours, 47.9, 48.1);
+		// The server refuses attacks on the player while the shield holds.
+		JsonNode shield = JsonNode.Parse(new System.Net.Http.HttpClient().GetStringAsync(world.Server.Url + "/shield/" + world.PlayerId).Result);
+		Assert.True((bool)shield["active"]);
+		Assert.True(world.RunUntil(() => Wallet.ServerSkulls(world) == 50, 5));
+		Wallet.CloseDialogs(world);
+
+		// The pack cools down: the store offers it again only when its cooldown is over.
+		using (StoreMenu store = new StoreMenu())
+		{
+			world.Frames(2);
+			world.Tap(store.Menu._immunity.gameObject);
+			Assert.True(world.RunUntil(() => store.Item("shield_2d") != null, 5));
+			Assert.False(NGUITools.GetActive(store.Item("shield_2d")._buildButton));
+			Assert.True(NGUITools.GetActive(store.Item("shield_2d").ImmunityContainer));
+			Assert.True(NGUITools.GetActive(store.Item("shield_7d")._buildButton));
+		}
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TheImmunityStoreIsClosedUntilTheLighthouseIsRepaired()
+	{
+		GameManager.Instance.SetLighthouseLevel(1);
+		ImportantMessage shown = Object.FindObjectOfType<ImportantMessage>();
+		if (shown != null)
+			shown.textLabel.text = string.Empty;
+		using (StoreMenu store = new StoreMenu())
+		{
+			world.Frames(2);
+			world.Tap(store.Menu._immunity.gameObject);
+			world.Frames(4);
+			Assert.Empty(store.Items);
+			Assert.Equal("REPAIR_LIGHTHOUSE", Object.FindObjectOfType<ImportantMessage>().textLabel.text);
+		}
+		world.AssertNoExceptions();
+	}
+}
+
+/// <summary>
+/// The pearl shop window (GUI/Panels/PearlWindow) as its prefab holds it: the panel with its
+/// pearl counter, the shop list and its card prefab, and the watch-an-ad button.
+/// </summary>
+sealed class PearlWindow : IDisposable
+{
+	public readonly PearlPanel Panel;
+	public readonly PearlStore Store;
+	public readonly WatchAdButton WatchAd;
+
+	public PearlWindow()
+	{
+		Panel = SceneUi.Build<PearlPanel>(null, "PearlWindow", p => p.gameObject.AddComponent<UIPanel>());
+		GameObject templates = SceneUi.Child(Panel.gameObject, "Prefabs");
+		templates.SetActive(false);
+		PearlShopItem card = SceneUi.Widgets(SceneUi.Child(templates, "PearlShopItem").AddComponent<PearlShopItem>());
+		Store = SceneUi.Build<PearlStore>(Panel.shopContainer, "PearlStore", s =>
+		{
+			GameObject scroll = SceneUi.Child(s.gameObject, "Scroll");
+			scroll.AddComponent<UIPanel>();
+			s._buildingScrollPanel = scroll.AddComponent<UIDraggablePanel>();
+			s._buildingGrid = SceneUi.Child(scroll, "Grid").AddComponent<UIGrid>();
+			s._shopItemPrefab = card.gameObject;
+		});
+		WatchAd = SceneUi.Build<WatchAdButton>(Panel.shopContainer, "WatchAd");
+	}
+
+	public PearlShopItem Item(string productId)
+	{
+		return Store._buildingGrid.GetComponentsInChildren<PearlShopItem>().FirstOrDefault(i => i.productId == productId);
+	}
+
+	public void Dispose()
+	{
+		Object.Destroy(Panel.gameObject);
+	}
+}
+
+/// <summary>Store &amp; economy: the pearl shop.</summary>
+[Collection("Game")]
+public class PearlShopJobsTests : IDisposable
+{
+	readonly GameWorld world;
+
+	public PearlShopJobsTests(GameWorld world)
+	{
+		this.world = world;
+		SceneUi.Ready(world);
+	}
+
+	public void Dispose()
+	{
+		Wallet.CloseDialogs(world);
+	}
+
+	[Fact]
+	public void AGoldBoostBoughtWithPearlsRunsItsTimerAndIsShownInUse()
+	{
+		GameManager.Instance.LocalPlayerData.SetPearlCoinBoostEndTime(NetworkManager.GetCurrentUTCTime());
+		Wallet.SetPearls(12);
+		DateTime before = NetworkManager.GetCurrentUTCTime();
+		using (PearlWindow window = new PearlWindow())
+		{
+			world.Frames(2);
+			PearlShopItem boost = window.Item("pearl_gold");
+			Assert.NotNull(boost);
+			Assert.True(NGUITools.GetActive(boost._buildButton));
+			world.Tap(boost._buildButton);
+			Assert.Equal(7, Wallet.Pearls);
+			Assert.True(SceneUi.Dialog<PurchaseResultsDialog>().isSuccessFull);
+			Assert.False(NGUITools.GetActive(boost._buildButton));
+		}
+		DateTime end = GameManager.Instance.LocalPlayerData.GetPearlCoinBoostEndTime();
+		Assert.InRange((end - before).TotalMinutes, 59, 61);
+		Assert.Equal(0.25f, GameManager.Instance.LocalPlayerData.GetPearlCoinBoostAmount());
+		Assert.True(world.RunUntil(() => (int)world.ServerDoc("profile")["pearls"] == 7, 5));
+		Wallet.CloseDialogs(world);
+
+		// Opened again while the boost runs, the shop shows it in use instead of selling it.
+		using (PearlWindow window = new PearlWindow())
+		{
+			world.Frames(2);
+			PearlShopItem boost = window.Item("pearl_gold");
+			Assert.False(NGUITools.GetActive(boost._buildButton));
+			Assert.True(NGUITools.GetActive(boost._durationContainer));
+		}
+		GameManager.Instance.LocalPlayerData.SetPearlCoinBoostEndTime(NetworkManager.GetCurrentUTCTime());
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void ABoostThatCostsMorePearlsThanHeldIsRefused()
+	{
+		GameManager.Instance.LocalPlayerData.SetPearlCoinBoostEndTime(NetworkManager.GetCurrentUTCTime());
+		Wallet.SetPearls(2);
+		using (PearlWindow window = new PearlWindow())
+		{
+			world.Frames(2);
+			world.Tap(window.Item("pearl_gold")._buildButton);
+			Assert.NotNull(SceneUi.Dialog<OkDialog>());
+			Assert.Null(SceneUi.Dialog<PurchaseResultsDialog>());
+		}
+		Assert.Equal(2, Wallet.Pearls);
+		Assert.True(GameManager.Instance.LocalPlayerData.GetPearlCoinBoostEndTime() <= NetworkManager.GetCurrentUTCTime());
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>The ad network has no video: watching one for pearls tells so and gives nothing.</summary>
+	[Fact]
+	public void PearlsForAVideoAreNotGivenWhenNoVideoIsAvailable()
+	{
+		Assert.True(Adverts.Initialized, "the ad services did not start");
+		Wallet.SetPearls(3);
+		using (PearlWindow window = new PearlWindow())
+		{
+			world.Frames(2);
+			Assert.NotNull(window.WatchAd);
+			world.Tap(window.WatchAd.gameObject);
+			Assert.NotNull(SceneUi.Dialog<OkDialog>());
+		}
+		world.Frames(4);
+		Assert.Equal(3, Wallet.Pearls);
+		world.AssertNoExceptions();
+	}
+}
+
+/// <summary>Store &amp; economy: the special offers window.</summary>
+[Collection("Game")]
+public class SpecialOfferJobsTests : IDisposable
+{
+	readonly GameWorld world;
+
+	public SpecialOfferJobsTests(GameWorld world)
+	{
+		this.world = world;
+		SceneUi.Ready(world);
+	}
+
+	public void Dispose()
+	{
+		Wallet.CloseDialogs(world);
+	}
+
+	/// <summary>The offers window (GUI/Panels/OffersWindow) as its prefab holds it, showing the offer with this id.</summary>
+	OffersWindow Open(string offerId)
+	{
+		OffersWindow window = SceneUi.Build<OffersWindow>(null, "OffersWindow", w => w.gameObject.AddComponent<UIPanel>());
+		world.Frames(2);
+		for (int i = 0; i < 10 && OffersManager.Instance.GetOfferAt(Index(window)).Id != offerId; i++)
+			world.Tap(window.NextButton);
+		Assert.Equal(offerId, OffersManager.Instance.GetOfferAt(Index(window)).Id);
+		return window;
+	}
+
+	static bool Offered(string offerId)
+	{
+		return Enumerable.Range(0, OffersManager.Instance.GetNumberOfOffers()).Any(i => OffersManager.Instance.GetOfferAt(i).Id == offerId);
+	}
+
+	static int Index(OffersWindow window)
+	{
+		return (int)typeof(OffersWindow).GetField("offerIndex", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window);
+	}
+
+	[Fact]
+	public void AnOfferBoughtWithSkullsGivesItsRewardsAndIsNotOfferedAgain()
+	{
+		Assert.True(world.RunUntil(() => OffersManager.Instance.HasOffers(), 10), "no offers");
+		Wallet.SetSkulls(world, 50);
+		Chest chest = null;
+		Action<Chest> received = c => chest = c;
+		ChestManager.onChestReceived += received;
+		OffersWindow window = Open("offer_1");
+		Assert.Equal("20", window.PriceLabel.text);
+		world.Tap(window.BuyButton);
+		Object.Destroy(window.gameObject);
+		// 20 skulls paid, 10 given back with a chest.
+		Assert.Equal(40, Wallet.Skulls);
+		bool got = world.RunUntil(() => chest != null, 5);
+		ChestManager.onChestReceived -= received;
+		Assert.True(got, "no chest");
+		Assert.True(world.RunUntil(() => world.ServerDoc("offers_bought").AsArray().Any(o => (string)o == "offer_1"), 5));
+		Assert.True(world.RunUntil(() => !Offered("offer_1"), 5), "the offer is still offered");
+		Assert.True(world.RunUntil(() => Wallet.ServerSkulls(world) == 40, 5));
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void AnOfferThatCostsMoreThanHeldIsNotSold()
+	{
+		Assert.True(world.RunUntil(() => OffersManager.Instance.HasOffers(), 10), "no offers");
+		Wallet.EmptyStorages(world);
+		int skulls = Wallet.Skulls;
+		OffersWindow window = Open("offer_2");
+		world.Tap(window.BuyButton);
+		Object.Destroy(window.gameObject);
+		world.Frames(10);
+		Assert.Equal(skulls, Wallet.Skulls);
+		Assert.DoesNotContain(world.ServerDoc("offers_bought").AsArray(), o => (string)o == "offer_2");
+		world.AssertNoExceptions();
+	}
+}
+
+/// <summary>
+/// This test's own tiny language data (&lt;CODE&gt;_&lt;Sheet&gt;.xml) in a temporary folder under the
+/// resources' Languages folder, for as long as this is held; the game reads it as at a start.
+/// </summary>
+sealed class LanguageResources : IDisposable
+{
+	readonly string folder = System.IO.Path.Combine(EngineHost.ResourcesPath, "Languages", "test-" + Guid.NewGuid().ToString("N"));
+
+	public LanguageResources(params (string code, string sheet, string key, string text)[] entries)
+	{
+		System.IO.Directory.CreateDirectory(folder);
+		foreach (var file in entries.GroupBy(e => e.code + "_" + e.sheet))
+			System.IO.File.WriteAllText(System.IO.Path.Combine(folder, file.Key + ".xml"),
+				"<entries>" + string.Concat(file.Select(e => "<entry name=\"" + e.key + "\">" + e.text + "</entry>")) + "</entries>");
+		Language.LoadLanguageData(Language.CurrentLanguage(), false);
+	}
+
+	public void Dispose()
+	{
+		try { System.IO.Directory.Delete(folder, true); } catch (System.IO.IOException) { }
+		Language.LoadLanguageData(LanguageCode.EN, true);
+	}
+}
+
+/// <summary>Settings &amp; help: language, graphics, help pages, legal pages, back button, rating.</summary>
+[Collection("Game")]
+public class SettingsJobsTests : IDisposable
+{
+	readonly GameWorld world;
+
+	public SettingsJobsTests(GameWorld world)
+	{
+		this.world = world;
+		SceneUi.Ready(world);
+	}
+
+	public void Dispose()
+	{
+		Wallet.CloseDialogs(world);
+	}
+
+	/// <summary>The settings window's language tab, as the tab's prefab holds it, with a button per language.</summary>
+	static LanguagePanel LanguageTab(GameObject window, params string[] languages)
+	{
+		return SceneUi.Build<LanguagePanel>(window, "LanguagePanel", panel =>
+		{
+			foreach (string code in languages)
+			{
+				LanguageButton button = SceneUi.Build<LanguageButton>(panel.gameObject, "Language" + code, b => b.language = code);
+				button.languagePanel = panel;
+				panel.languageButtons.Add(button);
+			}
+		});
+	}
+
+	[Fact]
+	public void ChoosingALanguageRelabelsTheGameAndIsKept()
+	{
+		using (new LanguageResources(("EN", "Text", "SETTINGS", "en settings"), ("DE", "Text", "SETTINGS", "de settings")))
+		{
+			// The settings window as OpenSettings opens it: its tabs set up, then its title.
+			TabbedPanel window = SceneUi.Build<TabbedPanel>(null, "SettingsWindow", w =>
+			{
+				// The tabs' own prefabs (not placeholders here: the language tab is built below).
+				w.tab1prefab = "GUI/Settings/About";
+				w.tab2prefab = "GUI/Settings/Settings";
+				w.tab3prefab = "GUI/Settings/Languages";
+			});
+			UILabel title = SceneUi.Child(window.gameObject, "Title Label").AddComponent<UILabel>();
+			GameObject tabs = SceneUi.Child(window.gameObject, "Tabs");
+			tabs.AddComponent<UITabGroup>();
+			foreach (string tab in new[] { "Tab1", "Tab2", "Tab3" })
+				SceneUi.Child(tabs, tab).AddComponent<UITab>();
+			window.Init();
+			window.SetTitle(Language.Get("SETTINGS", "Text"));
+			Assert.Equal("EN SETTINGS", title.text);
+			LanguagePanel panel = LanguageTab(window.gameObject, "EN", "DE");
+			LabelLanguageChanger label = SceneUi.Build<LabelLanguageChanger>(null, "SomeLabel", l =>
+			{
+				l.myLabel = l.gameObject.AddComponent<UILabel>();
+				l.findText = "SETTINGS";
+			});
+			world.Frames(2);
+			Assert.Equal("en settings", label.myLabel.text);
+			Assert.Same(panel.languageButtons[0], panel.currentSelection);
+
+			world.Tap(panel.languageButtons[1].gameObject);
+			Assert.Equal(LanguageCode.DE, Language.CurrentLanguage());
+			Assert.Equal("de settings", label.myLabel.text);
+			Assert.Equal("DE SETTINGS", title.text);
+			Assert.Same(panel.languageButtons[1], panel.currentSelection);
+			Assert.False(panel.languageButtons[0].selected);
+			Assert.Equal("DE", PlayerPrefs.GetString("language"));
+			Assert.True(world.RunUntil(() => (string)world.ServerDoc("profile")["lang"] == "DE", 5), "the choice is not saved");
+			Object.Destroy(window.gameObject);
+			Object.Destroy(label.gameObject);
+			GameManager.Instance.SetLanguage("EN");
+		}
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>
+	/// Graphics settings: the pending choice is shown and Apply turns on, while the game keeps
+	/// its settings until Apply. (Apply stores them and restarts the game; a restart of the shared
+	/// game would start a second session under the other tests, so it is not pressed here.)
+	/// </summary>
+	[Fact]
+	public void AGraphicsChoiceWaitsForApply()
+	{
+		int quality = QualitySettings.GetQualityLevel();
+		int wanted = quality > 0 ? quality - 1 : quality + 1;
+		GraphicsSettingsPanel panel = SceneUi.Build<GraphicsSettingsPanel>(null, "GraphicsPanel", p =>
+		{
+			p.applyButton = SceneUi.Build<GraphicsApplyButton>(p.gameObject, "Apply", a => a.button = a.gameObject.AddComponent<UISprite>());
+		});
+		world.Frames(2);
+		Assert.False(panel.Changed());
+		Assert.Equal(Color.grey, panel.applyButton.button.color);
+		// Apply with nothing changed does nothing.
+		world.Tap(panel.applyButton.gameObject);
+		Assert.False(GameManager.ApplicationIsRestarting);
+
+		world.Tap(wanted < quality ? panel.decreaseQualityButton.gameObject : panel.increaseQualityButton.gameObject);
+		Assert.True(panel.Changed());
+		Assert.Equal(Color.white, panel.applyButton.button.color);
+		Assert.Equal("SETTINGS_QUALITY_" + QualitySetter.Instance.SettingsName[wanted], panel.qualityLabel.text);
+		Assert.Equal(quality, QualitySettings.GetQualityLevel());
+		Object.Destroy(panel.gameObject);
+		world.Frames(2);
+		Assert.Equal(quality, QualitySettings.GetQualityLevel());
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void ContactSupportOpensAMailWithThePlayersReport()
+	{
+		int opened = EngineHost.OpenedUrls.Count;
+		ContactSupport button = SceneUi.Build<ContactSupport>(null, "ContactSupport");
+		world.Tap(button.gameObject);
+		Object.Destroy(button.gameObject);
+		string mail = EngineHost.OpenedUrls.Skip(opened).Single();
+		Assert.StartsWith("mailto:", mail);
+		string body = Uri.UnescapeDataString(mail.Substring(mail.IndexOf("&body=", StringComparison.Ordinal) + 6));
+		Assert.Contains(GameManager.Instance.GetPlayerName(), body);
+		Assert.Contains(Application.bundleIdentifier, body);
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>The about tab opens the licence, terms and privacy pages in the browser, and shows the player's support id.</summary>
+	[Fact]
+	public void TheAboutTabOpensTheLegalPages()
+	{
+		int opened = EngineHost.OpenedUrls.Count;
+		AboutScreen about = SceneUi.Build<AboutScreen>(null, "About", a => a.PopupWindow = SceneUi.Build<AboutPopupWindow>(a.gameObject, "Popup"));
+		world.Frames(2);
+		Assert.Contains(GameManager.Instance.LocalPlayerData.GetSupportId(), about.supportIdLabel.text);
+		world.Tap(about.EULAButton);
+		world.Tap(about.TOSButton);
+		world.Tap(about.PPButton);
+		world.RunUntil(() => EngineHost.OpenedUrls.Count >= opened + 3, 3);
+		Object.Destroy(about.gameObject);
+		string[] pages = EngineHost.OpenedUrls.Skip(opened).ToArray();
+		Assert.Equal(3, pages.Length);
+		Assert.EndsWith("-eula/", pages[0]);
+		Assert.EndsWith("-tos/", pages[1]);
+		Assert.EndsWith("-pacp/", pages[2]);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TheHelpPagesTurnAroundAndCreditsAreShown()
+	{
+		HalpScreen help = SceneUi.Build<HalpScreen>(null, "Help", h => h.pages = new Texture[] { new Texture2D(2, 2), new Texture2D(2, 2), new Texture2D(2, 2) });
+		world.Frames(2);
+		Assert.Same(help.pages[0], help.currentPage.mainTexture);
+		Assert.Equal("HELPSCREEN_TITLE_UNITS", help.Title.text);
+		help.PrevPage();
+		Assert.Same(help.pages[2], help.currentPage.mainTexture);
+		Assert.Equal("HELPSCREEN_TITLE_BUILDINGS", help.Title.text);
+		help.NextPage();
+		help.NextPage();
+		Assert.Same(help.pages[1], help.currentPage.mainTexture);
+		Assert.Equal("HELPSCREEN_TITLE_TOWERS", help.Title.text);
+		Object.Destroy(help.gameObject);
+
+		int opened = EngineHost.OpenedUrls.Count;
+		OpenLink link = SceneUi.Build<OpenLink>(null, "Link", l => l.url = "https://example.org/community");
+		world.Tap(link.gameObject);
+		Assert.Equal("https://example.org/community", EngineHost.OpenedUrls.Skip(opened).Single());
+		Object.Destroy(link.gameObject);
+
+		CreditsPanel credits = SceneUi.Build<CreditsPanel>(null, "Credits");
+		world.Frames(2);
+		Assert.Equal("GAME_CREDITS", credits.creditsLabel.text);
+		Object.Destroy(credits.gameObject);
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>
+	/// The back button closes the top window first; on the stronghold itself it asks whether to
+	/// quit, and cancelling keeps the game running. (Confirming quits the player, which would end
+	/// the shared game, so it is not pressed here.)
+	/// </summary>
+	[Fact]
+	public void TheBackButtonClosesTheTopWindowThenAsksToQuit()
+	{
+		AndroidQuit quit = SceneUi.Build<AndroidQuit>(null, "Quit", q => q.gameObject.AddComponent<AndroidBack>().androidBackState = AndroidBackType.SCREEN);
+		GameObject window = SceneUi.Child(null, "SomeWindow");
+		GameObject close = SceneUi.Child(window, "Close");
+		close.SetActive(false);
+		close.AddComponent<AndroidBack>().androidBackState = AndroidBackType.WINDOW;
+		close.AddComponent<DestroyOnClick>().toDestroy = new[] { window };
+		close.SetActive(true);
+		world.Frames(2);
+
+		Back();
+		Assert.True(window == null, "the window is still open");
+		Assert.Null(SceneUi.Dialog<OkCancelDialog>());
+
+		Back();
+		OkCancelDialog ask = SceneUi.Dialog<OkCancelDialog>();
+		Assert.NotNull(ask);
+		ask.CancelClicked();
+		world.Frames(2);
+		Assert.False(EngineHost.QuitRequested);
+		Assert.False(GUIManager.Instance.dialogOpen);
+
+		// Asked again on the next press.
+		Back();
+		Assert.NotNull(SceneUi.Dialog<OkCancelDialog>());
+		SceneUi.Dialog<OkCancelDialog>().CancelClicked();
+		Object.Destroy(quit.gameObject);
+		world.Frames(2);
+		Assert.False(EngineHost.QuitRequested);
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>The device's back key, pressed and let go.</summary>
+	void Back()
+	{
+		EngineHost.SetKey(KeyCode.Escape, true);
+		world.Frames(1);
+		EngineHost.SetKey(KeyCode.Escape, false);
+		world.Frames(2);
+	}
+
+	[Fact]
+	public void TheRatingPromptAnswersAndOpensTheRatePage()
+	{
+		RateGamePrompt prompt = SceneUi.Build<RateGamePrompt>(null, "RateGamePrompt", p => p.gameObject.AddComponent<UIPanel>());
+		ShowPositiveDialog yes = SceneUi.Build<ShowPositiveDialog>(prompt._initialPrompt, "Yes", b => b._parent = prompt);
+		ShowNegativeDialog no = SceneUi.Build<ShowNegativeDialog>(prompt._initialPrompt, "No", b => b._parent = prompt);
+		OpenRatePage rate = SceneUi.Build<OpenRatePage>(prompt._positiveFeedback, "Rate");
+		world.Frames(2);
+		Assert.Equal("RATE_ME_FIRST_WINDOW_HEADER", prompt._title.text);
+		Assert.False(prompt._positiveFeedback.activeSelf);
+
+		world.Tap(no.gameObject);
+		Assert.True(prompt._negativeFeedback.activeSelf);
+		Assert.False(prompt._initialPrompt.activeSelf);
+		Assert.Equal("RATE_ME_NOENJOY_WINDOW_HEADER", prompt._title.text);
+
+		prompt._initialPrompt.SetActive(true);
+		world.Tap(yes.gameObject);
+		Assert.True(prompt._positiveFeedback.activeSelf);
+		Assert.Equal("RATE_ME_ENJOY_WINDOW_HEADER", prompt._title.text);
+		world.Tap(rate.gameObject);
+		Assert.True(UniRate.Instance.ratedThisVersion);
+		Object.Destroy(prompt.gameObject);
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>
+	/// The settings screen's tabs: a tab hides the open popups; the linking popup opens from its
+	/// button with its status text. (Signing in to a social account is not available: the
+	/// Facebook stand-in stays logged out.)
+	/// </summary>
+	[Fact]
+	public void TheSettingsTabsSwitchBetweenTheirPopups()
+	{
+		SettingsScreen screen = SceneUi.Build<SettingsScreen>(null, "SettingsScreen", sc =>
+		{
+			sc.languagePanel = SceneUi.Build<LanguagePanel>(sc.gameObject, "Languages");
+			sc.linkingPanel = SceneUi.Build<LinkingPanel>(sc.gameObject, "Linking");
+			sc.creditsPanel = SceneUi.Build<CreditsPanel>(sc.gameObject, "Credits");
+		});
+		LanguagePanelTab tab = SceneUi.Build<LanguagePanelTab>(null, "Tab");
+		world.Frames(2);
+		world.Tap(tab.gameObject);
+		Assert.False(screen.languagePanel.guiContainer.activeSelf);
+		Assert.False(screen.linkingPanel.guiContainer.activeSelf);
+		Assert.False(screen.creditsPanel.guiContainer.activeSelf);
+
+		world.Tap(screen.linkingPanel.openButton);
+		Assert.True(screen.linkingPanel.guiContainer.activeSelf);
+		Assert.Equal("LINKING_INFO", screen.linkingPanel.linkingLabel.text);
+		Assert.False(screen.languagePanel.guiContainer.activeSelf);
+		Object.Destroy(screen.gameObject);
+		Object.Destroy(tab.gameObject);
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>A language the game holds no text for is not offered.</summary>
+	[Fact]
+	public void ALanguageWithoutTextIsNotOffered()
+	{
+		using (new LanguageResources(("EN", "Text", "SETTINGS", "en settings")))
+		{
+			LanguagePanel panel = LanguageTab(null, "EN", "FR");
+			world.Frames(2);
+			Assert.True(panel.languageButtons[0].gameObject.activeSelf);
+			Assert.False(panel.languageButtons[1].gameObject.activeSelf);
+			Object.Destroy(panel.gameObject);
+		}
+		world.AssertNoExceptions();
+	}
+}
+
+/// <summary>Non-player jobs: the support SDK and the ad services, set up from the start.</summary>
+[Collection("Game")]
+public class ServicesJobsTests
+{
+	readonly GameWorld world;
+
+	public ServicesJobsTests(GameWorld world)
+	{
+		this.world = world;
+		SceneUi.Ready(world);
+	}
+
+	[Fact]
+	public void TheSupportSdkIsInstalledWhenTheServerTurnsItOn()
+	{
+		Assert.True(NetworkManager.HelpshiftEnabled);
+		Assert.True(GameManager.Instance.HelpshiftInstalled);
+		Assert.True(Helpshift.HelpshiftSdk.getInstance().Installed);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TheAdServicesStartAndAskTheServerForTheirZones()
+	{
+		Assert.True(NetworkManager.AdvertsEnabled);
+		Assert.True(Adverts.Initialized);
+		Assert.False(Adverts.RewardVideoAvailable);
+		Assert.True(world.Server.Log.Contains("/misc/PEARL_AD_REWARD"));
+		world.AssertNoExceptions();
+	}
+}
+
+/// <summary>Store &amp; economy: the seasonal event (the server runs an Easter event).</summary>
+[Collection("Game")]
+public class SeasonalEventJobsTests : IDisposable
+{
+	readonly GameWorld world;
+
+	public SeasonalEventJobsTests(GameWorld world)
+	{
+		this.world = world;
+		SceneUi.Ready(world);
+	}
+
+	public void Dispose()
+	{
+		Wallet.CloseDialogs(world);
+	}
+
+	static int Tokens
+	{
+		get { return GameManager.Instance.LocalPlayerData.GetTokens(); }
+		set { GameManager.Instance.LocalPlayerData.SetTokens(value); }
+	}
+
+	/// <summary>The event shop window (SPECIAL_SHOP) as its prefab holds it: its tabs and the store tab's list.</summary>
+	static SpecialShopWindow EventShop(out SpecialStoreTab store)
+	{
+		SpecialStoreTab tab = null;
+		SpecialShopWindow window = SceneUi.Build<SpecialShopWindow>(null, "SpecialShopWindow", w =>
+		{
+			w.gameObject.AddComponent<UIPanel>();
+			w.TabGroup = SceneUi.Child(w.gameObject, "Tabs").AddComponent<UITabGroup>();
+			w.Tab1 = SceneUi.Child(w.TabGroup.gameObject, "Tab1").AddComponent<UITab>();
+			w.Tab2 = SceneUi.Child(w.TabGroup.gameObject, "Tab2").AddComponent<UITab>();
+			w.Tab3 = SceneUi.Child(w.TabGroup.gameObject, "Tab3").AddComponent<UITab>();
+			GameObject templates = SceneUi.Child(w.gameObject, "Prefabs");
+			templates.SetActive(false);
+			ShopItem card = SceneUi.Widgets(SceneUi.Child(templates, "ShopItem").AddComponent<ShopItem>());
+			tab = SceneUi.Build<SpecialStoreTab>(w.Tab2.gameObject, "Store", s =>
+			{
+				GameObject scroll = SceneUi.Child(s.gameObject, "Scroll");
+				scroll.AddComponent<UIPanel>();
+				s._buildingScrollPanel = scroll.AddComponent<UIDraggablePanel>();
+				s._buildingGrid = SceneUi.Child(scroll, "Grid").AddComponent<UIGrid>();
+				s._shopItemPrefab = card.gameObject;
+			});
+		});
+		store = tab;
+		return window;
+	}
+
+	static ShopItem Item(SpecialStoreTab store, string productId)
+	{
+		return store._buildingGrid.GetComponentsInChildren<ShopItem>().FirstOrDefault(i => i.productId == productId);
+	}
+
+	[Fact]
+	public void CatchingAnEventCreatureRaisesTheEventCurrency()
+	{
+		Assert.True(GameManager.Instance.eventActive);
+		Assert.Equal(eEventType.EASTER, GameManager.Instance.specialEventType);
+		// A new player meets no creature while the main tutorial is not done.
+		Assert.True(TutorialsManager.Instance.AnyMainTutorialsLeftToDo());
+		GameObject early = new GameObject("EventCreature");
+		early.AddComponent<EventAI>();
+		world.Frames(2);
+		Assert.True(early == null, "a creature stays during the tutorial");
+
+		// A player past the main tutorial (its to-do list emptied here, and given back after).
+		FieldInfo todoField = typeof(TutorialsManager).GetField("m_ToDoTutarialsList", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+		System.Collections.IList todo = (System.Collections.IList)todoField.GetValue(TutorialsManager.Instance);
+		object[] kept = todo.Cast<object>().ToArray();
+		todo.Clear();
+		try
+		{
+			CatchOne();
+		}
+		finally
+		{
+			foreach (object t in kept)
+				todo.Add(t);
+		}
+	}
+
+	void CatchOne()
+	{
+		int tokens = Tokens;
+		// A creature of the stronghold scene, as the scene holds it.
+		GameObject go = new GameObject("EventCreature");
+		go.SetActive(false);
+		go.AddComponent<BoxCollider>();
+		EventAI creature = go.AddComponent<EventAI>();
+		go.SetActive(true);
+		world.Frames(2);
+		Assert.True(creature != null, "the creature left the stronghold");
+		Assert.True(world.RunUntil(() => !creature.Sleeping, 5), "the creature does not wake");
+		world.Frames(1);
+		creature.OnPress();
+		Assert.Equal(tokens + GameManager.Instance.EasterCurrencyRewardCount, Tokens);
+		Assert.True(GameManager.Instance.EasterCurrencyRewardCount > 0);
+		// Caught, it sleeps again: a second tap at once catches nothing.
+		Assert.True(creature.Sleeping);
+		creature.OnPress();
+		Assert.Equal(tokens + GameManager.Instance.EasterCurrencyRewardCount, Tokens);
+		Object.Destroy(creature.gameObject);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void AnEventBoostIsBoughtWithEventCurrencyAndShownRunning()
+	{
+		GameManager.Instance.LocalPlayerData.SetSpecialCoinBoostEndTime(NetworkManager.GetCurrentUTCTime());
+		Tokens = 25;
+		DateTime before = NetworkManager.GetCurrentUTCTime();
+		SpecialStoreTab store;
+		SpecialShopWindow window = EventShop(out store);
+		world.Frames(2);
+		Assert.Equal("25", window.currencyAmountLabel.text);
+		ShopItem boost = Item(store, "easter_gold_boost");
+		Assert.NotNull(boost);
+		world.Tap(boost._buildButton);
+		Assert.Equal(15, Tokens);
+		Assert.True(SceneUi.Dialog<PurchaseResultsDialog>().isSuccessFull);
+		Object.Destroy(window.gameObject);
+		Assert.InRange((GameManager.Instance.LocalPlayerData.GetSpecialCoinBoostEndTime() - before).TotalMinutes, 59, 61);
+		Assert.Equal(0.5f, GameManager.Instance.LocalPlayerData.GetSpecialCoinBoostAmount());
+		Assert.True(world.RunUntil(() => (int)world.ServerDoc("profile")["special_event_valentine"] == 15, 5));
+		Wallet.CloseDialogs(world);
+
+		// While it runs, the shop shows its time left instead of selling it again.
+		window = EventShop(out store);
+		world.Frames(2);
+		Assert.False(NGUITools.GetActive(Item(store, "easter_gold_boost")._buildButton));
+		Assert.True(NGUITools.GetActive(Item(store, "easter_gold_boost")._durationContainer));
+		Object.Destroy(window.gameObject);
+		GameManager.Instance.LocalPlayerData.SetSpecialCoinBoostEndTime(NetworkManager.GetCurrentUTCTime());
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void AnEventItemThatCostsMoreThanHeldIsRefused()
+	{
+		GameManager.Instance.LocalPlayerData.SetSpecialCoinBoostEndTime(NetworkManager.GetCurrentUTCTime());
+		Tokens = 3;
+		SpecialStoreTab store;
+		SpecialShopWindow window = EventShop(out store);
+		world.Frames(2);
+		world.Tap(Item(store, "easter_gold_boost")._buildButton);
+		Object.Destroy(window.gameObject);
+		Assert.Equal(3, Tokens);
+		Assert.NotNull(SceneUi.Dialog<OkDialog>());
+		Assert.Null(SceneUi.Dialog<PurchaseResultsDialog>());
+		Assert.True(GameManager.Instance.LocalPlayerData.GetSpecialCoinBoostEndTime() <= NetworkManager.GetCurrentUTCTime());
+		world.AssertNoExceptions();
+	}
+}
