@@ -565,14 +565,33 @@ public class BattleJobsTests : IDisposable
 		string raider = NewOpponent();
 		OpponentRaidsMe(raider, "Raider", 90, 40, 1);
 		SocialHubWithBattleLog();
-		// The squad selection as its prefab holds it: the button that applies the deck.
+		// The squad selection as its prefab holds it: the deck's slots and the button that applies it.
 		GivePrefab(GUIManager.Instance.GetPanelResourceName(PanelContainer.ContainerID.SQUAD_SELECTION_SCREEN), screen =>
 		{
 			screen.AddComponent<UIPanel>();
+			SelectionSlots slots = Child(screen, "Slots").AddComponent<SelectionSlots>();
+			slots.slots = new[] { eCardType.UNIT, eCardType.UNIT, eCardType.POWERUP, eCardType.LEADER }.Select((type, i) =>
+			{
+				GameObject cell = Child(slots.gameObject, "Slot" + i);
+				cell.AddComponent<BoxCollider>();
+				cell.AddComponent<UIWidget>();
+				SelectionSlot slot = cell.AddComponent<SelectionSlot>();
+				slot.cardType = type;
+				return slot;
+			}).ToArray();
 			GameObject apply = Child(screen, "Apply");
 			apply.AddComponent<BoxCollider>();
 			apply.AddComponent<UIButton>();
-			screen.AddComponent<SquadSelectionScreen>().applyButton = apply;
+			SquadSelectionScreen selection = screen.AddComponent<SquadSelectionScreen>();
+			selection.applyButton = apply;
+			GameObject card = Child(screen.transform.parent.gameObject, "Card");
+			card.AddComponent<BoxCollider>();
+			card.AddComponent<UIWidget>();
+			ProductItem item = card.AddComponent<ProductItem>();
+			item.spriteLevel = Child(card, "Level").AddComponent<UISprite>();
+			item.goLevel = item.spriteLevel.gameObject;
+			item.lblLevel = Child(item.goLevel, "LevelLabel").AddComponent<UILabel>();
+			selection.cardPrefab = card;
 		});
 		OpenBattleLog button = Made("OpenBattleLog").AddComponent<OpenBattleLog>();
 		world.Frames(1);
