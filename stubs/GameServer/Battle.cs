@@ -34,13 +34,13 @@ internal sealed partial class Server
     // ---------------------------------------------------------------- finding a target
 
     /// <summary>
-    /// /target/&lt;id&gt;: {"target","name"} of another player who is not shielded, picked at random; {}
-    /// when there is none. Whether the target is online the client asks /playeractive.
+    /// /target/&lt;id&gt;: {"target","name"} of another player who is neither shielded nor online, picked
+    /// at random; {} when there is none. The client checks /playeractive and /shield again.
     /// </summary>
     private Reply Target(Request r)
     {
         string? me = Player(r, r.Arg(1));
-        List<string> candidates = store.Players().Where(id => id != me && !Shielded(id)).ToList();
+        List<string> candidates = store.Players().Where(id => id != me && !Shielded(id) && !Online(id)).ToList();
         if (candidates.Count == 0)
             return Reply.Empty();
         string target = candidates[Random.Shared.Next(candidates.Count)];

@@ -74,6 +74,7 @@ public class BattleJobsTests : IDisposable
 			Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("opponent-" + Guid.NewGuid().ToString("N") + ":")));
 		string id = (string)JsonNode.Parse(http.Send(ask).Content.ReadAsStringAsync().Result)["playerid"];
 		opponents.Add(id);
+		Post("/playeridentity/" + id, ("data", new JsonObject { ["name"] = "Pirate" + id.Substring(16) }.ToJsonString()));
 		return id;
 	}
 
@@ -609,6 +610,111 @@ public class BattleJobsTests : IDisposable
 			&& Building.AllInstances.Count == ids.Count && Building.AllInstances.All(b => ids.Contains(b.Data.Id)), 20), Why());
 		Assert.Equal(ViewMode.PREPARE_ATTACK, GameManager.Instance.CurrentLevel.ViewMode);
 		Post("/attack/" + world.PlayerId, ("data", "{}"));
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>
+	/// The random battle panel as its prefab holds it: the opponent's info (name, loot), the player's
+	/// troops and leader, the next and attack buttons (the attack button visits the target to attack
+	/// it) with their disabled looks, the loading wheel.
+	/// </summary>
+	void RandomBattlePrefab()
+	{
+		GivePrefab(GUIManager.Instance.GetPanelResourceName(PanelContainer.ContainerID.RANDOM_PVP_BATTLE), panel =>
+		{
+			panel.AddComponent<UIPanel>();
+			RandomBattleMenu menu = panel.AddComponent<RandomBattleMenu>();
+			menu._opponentInfo = Child(panel, "Opponent");
+			menu._opponentNameLabel = Child(menu._opponentInfo, "Name").AddComponent<UILabel>();
+			menu._opponentLootGold = Child(menu._opponentInfo, "Gold");
+			menu._opponentLootGoldLabel = menu._opponentLootGold.AddComponent<UILabel>();
+			menu._opponentLootRum = Child(menu._opponentInfo, "Rum");
+			menu._opponentLootRumLabel = menu._opponentLootRum.AddComponent<UILabel>();
+			menu._opponentLootBrawlPoints1Star = Child(menu._opponentInfo, "Brawl1");
+			menu._opponentLootBrawlPoints2Star = Child(menu._opponentInfo, "Brawl2");
+			menu._opponentLootBrawlPoints3Star = Child(menu._opponentInfo, "Brawl3");
+			menu._loadingWheel = Child(panel, "Loading");
+			menu._troops = Child(panel, "Troops");
+			menu._leader = Child(panel, "Leader");
+			GameObject troop = Child(panel, "TroopTemplate");
+			CombatTroopDisplay display = troop.AddComponent<CombatTroopDisplay>();
+			display._label = Child(troop, "Count").AddComponent<UILabel>();
+			display._icon = Child(troop, "Icon").AddComponent<UISprite>();
+			menu._troopDisplayPrefab = troop;
+			menu._consumableDisplayPrefab = troop;
+			menu._nextButton = Child(panel, "Next");
+			menu._nextButton.AddComponent<BoxCollider>();
+			menu._nextButton.AddComponent<UIButton>();
+			menu._nextButtonDisabled = Child(panel, "NextDisabled");
+			menu._attackButton = Child(panel, "AttackButton");
+			menu._attackButton.AddComponent<BoxCollider>();
+			menu._attackButton.AddComponent<LoadFriendStronghold>();
+			menu._attackButtonDisabled = Child(panel, "AttackDisabled");
+		});
+	}
+
+	[Fact]
+	public void RandomBattleFindsAnOfflineOpponentShowsItsLootAndTakesThePlayerThere()
+	{
+		string offline = NewOpponent();
+		RandomBattlePrefab();
+		ShowInGamePanel open = Made("RandomBattle").AddComponent<ShowInGamePanel>();
+		open.panelID = PanelContainer.ContainerID.RANDOM_PVP_BATTLE;
+		world.Frames(1);
+		open.SendMessage("OnClick");
+		RandomBattleMenu menu = UnityEngine.Object.FindObjectOfType<RandomBattleMenu>();
+		Assert.NotNull(menu);
+		Assert.True(world.RunUntil(() => menu._opponentInfo.activeSelf && menu._attackButton.activeSelf && !string.IsNullOrEmpty(menu._opponentNameLabel.text), 10), Why());
+		// The opponent's name and the loot the server says a win takes (a fifth of his gold and rum).
+		string shown = Directory.GetDirectories(Path.Combine(world.ServerData, "players")).Select(Path.GetFileName)
+			.Single(id => (string)PlayerDoc(id, "profile")?["name"] == menu._opponentNameLabel.text);
+		JsonNode profile = PlayerDoc(shown, "profile");
+		Assert.NotEqual(world.PlayerId, shown);
+		Assert.Equal(((int)profile["gold"] / 5).ToString(), menu._opponentLootGoldLabel.text);
+		Assert.Equal(((int)profile["rum"] / 5).ToString(), menu._opponentLootRumLabel.text);
+		world.Tap(menu._attackButton);
+		HashSet<string> ids = BuildingIds(shown);
+		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD
+			&& GameManager.Instance.CurrentLevel.PlayerId == shown && BuildingManager.Instance.FriendBuildingsReceived
+			&& Building.AllInstances.Count == ids.Count, 20), Why());
+		Assert.Equal(ViewMode.PREPARE_ATTACK, GameManager.Instance.CurrentLevel.ViewMode);
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>A player playing right now: his device signs in and his game talks to the server.</summary>
+	string OnlinePlayer()
+	{
+		HttpResponseMessage auth = http.PostAsync(world.Server.Url + "/auth", new FormUrlEncodedContent(new Dictionary<string, string> { { "d", "device-" + Guid.NewGuid().ToString("N") } })).Result;
+		string id = (string)JsonNode.Parse(auth.Content.ReadAsStringAsync().Result)["playerId"];
+		opponents.Add(id);
+		HttpRequestMessage ping = new HttpRequestMessage(HttpMethod.Get, world.Server.Url + "/player/" + id);
+		ping.Headers.Add("X-CS-Auth", auth.Headers.GetValues("X-CS-AUTH").First());
+		http.Send(ping);
+		return id;
+	}
+
+	[Fact]
+	public void AnAttackOnAPlayerWhoIsOnlineOrShieldedIsRefused()
+	{
+		string online = OnlinePlayer();
+		string shielded = NewOpponent();
+		Post("/activate_shield/" + shielded, ("days", "1"));
+		foreach (string target in new[] { online, shielded })
+		{
+			LoadFriendStronghold attack = Made("AttackButton").AddComponent<LoadFriendStronghold>();
+			attack.SetData(target, "Target", false);
+			world.Frames(1);
+			attack.SendMessage("OnClick");
+			// The refusal comes as a dialog, and the player stays home.
+			Assert.True(world.RunUntil(() => UnityEngine.Object.FindObjectOfType<OkDialog>() != null, 5), Why());
+			world.Frames(30);
+			Assert.True(world.AtHome());
+			Assert.False(GameManager.isLoadingLevel);
+			// The player taps the dialog's button.
+			UnityEngine.Object.FindObjectOfType<OkDialog>().OkClicked();
+			UnityEngine.Object.Destroy(attack.gameObject);
+			world.Frames(2);
+		}
 		world.AssertNoExceptions();
 	}
 }
