@@ -1,7 +1,8 @@
 // Stands in for the Unity player's build: the table of scenes (build settings order) and, for
 // each scene, its root objects with the project's own components that the code expects there.
-// Only the start path's scenes and the intro are here, and no level content: art, panels and the
-// references that a scene or prefab would set are left out, so the code's own null checks decide.
+// Only the start path's scenes, the intro and the battle's levels (map, camps) are here, and no
+// level content: art, panels and the references that a scene or prefab would set are left out, so
+// the code's own null checks decide.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -14,6 +15,7 @@ namespace PlayerStandIn
 		public const string Management = "Management";
 		public const string Stronghold = "Stronghold_Var_01";
 		public const string Intro = "Intro";
+		public const string Map = "Map";
 
 		/// <summary>Fills the engine's table of scenes; the first one is the one the player starts.</summary>
 		public static void Register()
@@ -22,6 +24,7 @@ namespace PlayerStandIn
 			EngineHost.RegisterScene(Management, Logged(Management, BuildManagement));
 			EngineHost.RegisterScene(Stronghold, Logged(Stronghold, BuildStronghold));
 			EngineHost.RegisterScene(Intro, Logged(Intro, BuildIntro));
+			EngineHost.RegisterScene(Map, Logged(Map, BuildMap));
 		}
 
 		/// <summary>The scene's build, saying in the log that the player loads it.</summary>
@@ -94,6 +97,15 @@ namespace PlayerStandIn
 			One(typeof(SceneScript));
 			MainCamera();
 			One(typeof(TouchManager), typeof(Spawner));
+		}
+
+		/// <summary>
+		/// The world map: the level's camera. The map itself (regions, camps, their icons) is the MAP
+		/// panel the GUI manager shows when the level has loaded.
+		/// </summary>
+		static void BuildMap()
+		{
+			MainCamera();
 		}
 
 		/// <summary>The level's main camera, an RTS camera looking down on the level.</summary>

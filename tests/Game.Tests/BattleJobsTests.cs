@@ -16,6 +16,7 @@ public class BattleJobsTests : IDisposable
 	readonly List<string> opponents = new List<string>();
 	readonly List<GameObject> made = new List<GameObject>();
 	bool prefabsGiven;
+	PanelContainer[] panelsBefore;
 	static readonly HttpClient http = new HttpClient();
 
 	public BattleJobsTests(GameWorld world)
@@ -43,6 +44,8 @@ public class BattleJobsTests : IDisposable
 				UnityEngine.Object.Destroy(go);
 		if (prefabsGiven)
 			ResourceManager.Clear();
+		if (panelsBefore != null)
+			GUIManager.Instance.ingamepanels = panelsBefore;
 		world.Frames(2);
 		foreach (string id in opponents)
 		{
@@ -136,6 +139,19 @@ public class BattleJobsTests : IDisposable
 		return string.Join("\n", log) + "\n" + string.Join("\n", world.Exceptions) + "\n" + string.Join("\n", server) + "\nunits: " + units + "\nbuildings: " + buildings;
 	}
 
+	/// <summary>Holds the prefabs a test gives the game: inactive, so what lies under it is cloned but never runs; kept across levels as assets are.</summary>
+	GameObject Shelf()
+	{
+		GameObject shelf = made.FirstOrDefault(g => g != null && g.name == "Prefabs");
+		if (shelf == null)
+		{
+			shelf = Made("Prefabs");
+			shelf.SetActive(false);
+			UnityEngine.Object.DontDestroyOnLoad(shelf);
+		}
+		return shelf;
+	}
+
 	/// <summary>
 	/// The game loads the panel prefab at path by name (ResourceManager.Load): the test gives it the
 	/// prefab as the game holds it, built under an inactive shelf. The cache starts afresh and is
@@ -143,9 +159,7 @@ public class BattleJobsTests : IDisposable
 	/// </summary>
 	GameObject GivePrefab(string path, Action<GameObject> build)
 	{
-		GameObject shelf = Made("Prefabs");
-		shelf.SetActive(false);
-		GameObject go = Child(shelf, path.Substring(path.LastIndexOf('/') + 1));
+		GameObject go = Child(Shelf(), path.Substring(path.LastIndexOf('/') + 1));
 		build(go);
 		if (!prefabsGiven)
 			ResourceManager.Clear();
@@ -715,6 +729,93 @@ public class BattleJobsTests : IDisposable
 			UnityEngine.Object.Destroy(attack.gameObject);
 			world.Frames(2);
 		}
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>
+	/// The world map as the GUI manager holds its MAP panel: the map menu (its region buttons, back
+	/// button and fading backdrop) with one region whose camp is unlocked from the start, with the
+	/// camp's map icon.
+	/// </summary>
+	MapMenu MapPanel(string camp)
+	{
+		GameObject panel = Child(Shelf(), "Map");
+		UIPanel ui = panel.AddComponent<UIPanel>();
+		GameObject menuObject = Child(panel, "MapMenu");
+		menuObject.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Transparent"));
+		MapMenu menu = menuObject.AddComponent<MapMenu>();
+		menu.BackButton = Child(panel, "Back");
+		Child(menuObject, "Caribbean").AddComponent<MapMenuButton>().type = MAP_TYPE.TYPE_COLONY;
+		GameObject region = Child(panel, "CaribbeanMap");
+		region.AddComponent<Map>().tileType = MAP_TYPE.TYPE_COLONY;
+		region.SetActive(false);
+		menu.Maps = new List<GameObject> { region };
+		MapVillageSpawn spawn = Child(region, "Camp").AddComponent<MapVillageSpawn>();
+		spawn.type = LevelType.EVIL_PIRATE_CAMP;
+		spawn.levelName = camp;
+		spawn.UniqueIDString = camp;
+		spawn.DefaultUnlocked = true;
+		spawn.UnlockMaps = new List<GameObject>();
+		spawn.name = "Default";
+		GameObject icon = Child(spawn.gameObject, "Icon");
+		icon.AddComponent<BoxCollider>();
+		icon.AddComponent<OpenMapMenu>();
+		panelsBefore = GUIManager.Instance.ingamepanels;
+		List<PanelContainer> panels = (GUIManager.Instance.ingamepanels ?? new PanelContainer[0]).Where(p => p != null && p.ID != PanelContainer.ContainerID.MAP).ToList();
+		panels.Add(new PanelContainer { ID = PanelContainer.ContainerID.MAP, panel = ui });
+		GUIManager.Instance.ingamepanels = panels.ToArray();
+		return menu;
+	}
+
+	/// <summary>The popup of a map target as its prefab holds it: the loot, the stars and the attack and visit buttons.</summary>
+	void MapPopupPrefab()
+	{
+		GivePrefab("GUI/Panels/MapMenu", popup =>
+		{
+			popup.AddComponent<UIPanel>();
+			MapRadialMenu menu = popup.AddComponent<MapRadialMenu>();
+			menu.Loot = Child(popup, "Loot");
+			menu.GoldLabel = Child(menu.Loot, "Gold").AddComponent<UILabel>();
+			menu.RumLabel = Child(menu.Loot, "Rum").AddComponent<UILabel>();
+			menu.Stars = Child(popup, "Stars");
+			menu.StarSprites = new[] { Child(menu.Stars, "One").AddComponent<UISprite>(), Child(menu.Stars, "Two").AddComponent<UISprite>(), Child(menu.Stars, "Three").AddComponent<UISprite>() };
+			menu.StarPercentageLabel = Child(menu.Stars, "Percent").AddComponent<UILabel>();
+			menu.NameLabel = Child(popup, "Name").AddComponent<UILabel>();
+			menu.LevelLabel = Child(popup, "Level").AddComponent<UILabel>();
+			menu.AttackButton = Child(popup, "AttackButton");
+			menu.AttackButton.AddComponent<BoxCollider>();
+			menu.VisitButton = Child(popup, "VisitButton");
+			menu.VisitButton.AddComponent<BoxCollider>();
+		});
+	}
+
+	[Fact]
+	public void WorldMapOpensAndShowsACampsLoot()
+	{
+		MapMenu template = MapPanel("camp_1");
+		MapPopupPrefab();
+		OpenMap open = Made("OpenMap").AddComponent<OpenMap>();
+		world.Frames(1);
+		open.SendMessage("OnClick");
+		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.MAP && Application.loadedLevelName == Scenes.Map
+			&& !GameManager.isLoadingLevel && GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.MAP, 20), Why());
+		MapMenu menu = UnityEngine.Object.FindObjectOfType<MapMenu>();
+		world.Tap(menu.GetComponentInChildren<MapMenuButton>().gameObject);
+		// The region opens with its camp, whose record the server now keeps.
+		OpenMapMenu icon = UnityEngine.Object.FindObjectOfType<OpenMapMenu>();
+		Assert.NotNull(icon);
+		Assert.True(menu.BackButton.activeSelf);
+		Assert.True(world.RunUntil(() => world.ServerDoc("colonies")?["colonies"]?.AsArray().Any(c => (string)c["id"] == "camp_1") == true, 5), Why());
+		world.Tap(icon.gameObject);
+		MapRadialMenu popup = UnityEngine.Object.FindObjectOfType<MapRadialMenu>();
+		Assert.NotNull(popup);
+		// The camp's loot from the level data (nothing taken yet), no stars yet, and the attack button set for the camp.
+		Assert.Equal("400", popup.GoldLabel.text);
+		Assert.Equal("400", popup.RumLabel.text);
+		Assert.Equal("0%", popup.StarPercentageLabel.text);
+		LoadColony attack = popup.AttackButton.GetComponent<LoadColony>();
+		Assert.Equal("camp_1", attack.colonyID);
+		Assert.Equal("camp_1", attack.m_MVS.levelName);
 		world.AssertNoExceptions();
 	}
 }
