@@ -231,7 +231,7 @@ public class PlaceableItem : Item
 
         if (CachedButton != null)
         {
-            CachedButton.StartCoolDown(m_CoolDownTime);
+            CachedButton.OnCardDeployed(m_CoolDownTime);
         }
 
         // Cleared before ActualAction so the action runs with no active item.

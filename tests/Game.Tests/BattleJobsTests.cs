@@ -298,7 +298,14 @@ public class BattleJobsTests : IDisposable
 		hud.SetActive(false);
 		hud.AddComponent<SquadBuilder>();
 		BattleControl control = hud.AddComponent<BattleControl>();
-		control.itemButtonResources = new List<BattleControl.ConsumableButtonPrefab>();
+		// The consumable cards' items: the grog bottle.
+		GameObject grog = Child(templates, "BottleOfGrog");
+		grog.AddComponent<BoxCollider>();
+		grog.AddComponent<BottleOfGrog>().powerupType = PowerupType.BottleOfGrog;
+		control.itemButtonResources = new List<BattleControl.ConsumableButtonPrefab>
+		{
+			new BattleControl.ConsumableButtonPrefab { type = PowerupType.BottleOfGrog, prefab = grog },
+		};
 		control.unitGrid = Child(hud, "Units").AddComponent<UIGrid>();
 		control.leaderGrid = Child(hud, "Leaders").AddComponent<UIGrid>();
 		control.powerupGrid = Child(hud, "Powerups").AddComponent<UIGrid>();
@@ -816,6 +823,31 @@ public class BattleJobsTests : IDisposable
 		LoadColony attack = popup.AttackButton.GetComponent<LoadColony>();
 		Assert.Equal("camp_1", attack.colonyID);
 		Assert.Equal("camp_1", attack.m_MVS.levelName);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void AConsumableCardIsDroppedOnTheBattlefield()
+	{
+		GuiAsTheSceneHoldsIt();
+		VisitOpponent(SmallBase);
+		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+		BattleControl hud = BattleHud();
+		BeginAttack();
+		LandSquad(hud, zone);
+		int logStart = world.Log.Count;
+		BattleCardButton card = hud.powerupGrid.GetComponentsInChildren<BattleCardButton>().Single();
+		Assert.Equal(PowerupType.BottleOfGrog, card.GetPowerupType());
+		int charges = card.GetPowerupQuantity();
+		Assert.True(charges > 0);
+		// The card is chosen, then the finger lands where the grog goes: on the squad.
+		world.Tap(card.gameObject);
+		Assert.Same(card.itemButton, Item.ActiveItem);
+		Squad squad = SquadManager.Instance.GetSquadAt(0);
+		world.Tap(squad.GetComponentInChildren<SquadMemberAI>().gameObject);
+		Assert.Null(Item.ActiveItem);
+		Assert.Equal(charges - 1, card.GetPowerupQuantity());
+		Assert.True(world.RunUntil(() => world.Server.Log.Contains("POST /powerups/used/" + world.PlayerId), 5), Why(logStart));
 		world.AssertNoExceptions();
 	}
 }
