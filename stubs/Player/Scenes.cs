@@ -53,6 +53,9 @@ namespace PlayerStandIn
 			GUIManager manager = gui.AddComponent<GUIManager>();
 			manager.uiRoot = root.GetComponent<UIRoot>();
 			manager.uiAnchor = anchor;
+			// A serialized list is never null in a scene: the GUI manager's in-game panels are an
+			// empty list here (its panels come from the resources folder).
+			manager.ingamepanels = new PanelContainer[0];
 			gui.AddComponent<LoadingScreen>();
 			new GameObject("Loader").AddComponent<Loader>();
 		}
