@@ -1166,6 +1166,16 @@ public partial class BuildingManager : MonoBehaviour
         InvalidateMansionLevel();
         InvalidateCarpenterLevel();
         InvalidateConstructionCount();
+        // Back home, the barracks standing again holds the training queue (not the one of the
+        // level left).
+        foreach (Building building in Building.AllInstances)
+        {
+            if (building != null && building.Data != null && building.Data.Type == eBuildingType.BASIC_BARRACKS && building.Data.HasTrainingQueue())
+            {
+                mainBarracks = building;
+                break;
+            }
+        }
         EnablePlayerBuildingsReceived(true);
 
         if (!strongholdSceneLoaded)

@@ -39,6 +39,11 @@ public class BattleJobsTests : IDisposable
 				ReturnHome.Close();
 			world.RunUntil(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, 30);
 		}
+		// The squads' wounds of this test's raids are healed, as the barracks heals them in time.
+		foreach (Tuple<eCardName, int> card in CardManager.BattleDeck.ToList())
+			CardManager.HealCard(card.First);
+		// The stronghold's buildings all stand again.
+		world.RunUntil(() => BuildingManager.Instance.PlayerBuildingsReceived && Building.AllInstances.Count(b => b != null && !b.enemyBuilding && !b.friendBuilding) >= world.ServerDoc("buildings").AsArray().Count, 30);
 		foreach (GameObject go in made)
 			if (go != null)
 				UnityEngine.Object.Destroy(go);
@@ -625,6 +630,9 @@ public class BattleJobsTests : IDisposable
 		SquadSelectionRevenge apply = SquadSelectionScreen.instance.applyButton.GetComponent<SquadSelectionRevenge>();
 		Assert.NotNull(apply);
 		world.Tap(apply.gameObject);
+		// A player still under his own shield is asked whether to attack anyway: he goes on.
+		world.RunUntil(() => GameManager.isLoadingLevel || UnityEngine.Object.FindObjectOfType<OkDialog>() != null, 5);
+		UnityEngine.Object.FindObjectOfType<OkDialog>()?.OkClicked();
 		HashSet<string> ids = BuildingIds(raider);
 		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD
 			&& GameManager.Instance.CurrentLevel.PlayerId == raider && BuildingManager.Instance.FriendBuildingsReceived
