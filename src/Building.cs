@@ -1799,6 +1799,12 @@ public class Building : MonoBehaviour
 		{
 			levelModel.SetActive(false);
 		}
+		// The guns of a destroyed tower fall silent.
+		foreach (BaseTower gun in GetComponentsInChildren<BaseTower>())
+		{
+			gun.StopAllCoroutines();
+			gun.enabled = false;
+		}
 		if (cachedCollider != null)
 		{
 			cachedCollider.enabled = false;

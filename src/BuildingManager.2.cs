@@ -357,11 +357,12 @@ public partial class BuildingManager : MonoBehaviour
         building.Data.SetItemAmount(data.ItemAmount);
         building.Data.ItemCollectedTime = data.ItemCollectedTime;
         building.Data.ItemGenNextTime = data.ItemGenNextTime;
-        building.Data.SetDamage(data.GetDamage(UnitTypes.NONE));
-        building.Data.Range = data.Range;
-        building.Data.FireRate = data.FireRate;
-        building.Data.DamageFalloff = data.DamageFalloff;
-        building.Data.RangeFalloff = data.RangeFalloff;
+        // The level's combat stats (towers and traps) come with the level, as hit points do.
+        building.Data.SetDamage(blevel != null ? blevel.damage : data.GetDamage(UnitTypes.NONE));
+        building.Data.Range = blevel != null ? blevel.range : data.Range;
+        building.Data.FireRate = blevel != null ? blevel.attackspeed : data.FireRate;
+        building.Data.DamageFalloff = blevel != null ? blevel.damageFalloff : data.DamageFalloff;
+        building.Data.RangeFalloff = blevel != null ? blevel.rangeFalloff : data.RangeFalloff;
         building.Data.wallConnectionID = data.wallConnectionID;
         building.PlaceBuilding(false, false);
 
@@ -973,7 +974,13 @@ public partial class BuildingManager : MonoBehaviour
             if (IsBuilding(data.Type))
                 yield return StartCoroutine(SpawnBuildingDatasSequenced());
         }
-        yield break;
+        // The visit is ready: every building is the friend's, and the loading screen goes.
+        foreach (Building building in Building.AllInstances)
+            building.SetFriend();
+        EnableFriendBuildingsReceived(true);
+        if (onBuildingsLoaded != null)
+            onBuildingsLoaded(false);
+        GUIManager.Instance.HideLoadingScreen();
     }
 
     public void SpawnEnemyBuildings(string playerID)
@@ -1050,7 +1057,12 @@ public partial class BuildingManager : MonoBehaviour
             if (IsBuilding(data.Type))
                 yield return StartCoroutine(SpawnBuildingDatasSequenced());
         }
-        yield break;
+        foreach (Building building in Building.AllInstances)
+            building.SetEnemy();
+        EnableEnemyBuildingsReceived(true);
+        if (onBuildingsLoaded != null)
+            onBuildingsLoaded(true);
+        GUIManager.Instance.HideLoadingScreen();
     }
 
     private void GetCurrentLoreStageResult(string jsonResult)
@@ -1174,6 +1186,16 @@ public partial class BuildingManager : MonoBehaviour
         InvalidateMansionLevel();
         InvalidateCarpenterLevel();
         InvalidateConstructionCount();
+        // Back home, the barracks standing again holds the training queue (not the one of the
+        // level left).
+        foreach (Building building in Building.AllInstances)
+        {
+            if (building != null && building.Data != null && building.Data.Type == eBuildingType.BASIC_BARRACKS && building.Data.HasTrainingQueue())
+            {
+                mainBarracks = building;
+                break;
+            }
+        }
         EnablePlayerBuildingsReceived(true);
 
         if (!strongholdSceneLoaded)

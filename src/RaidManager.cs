@@ -458,6 +458,7 @@ public class RaidManager : MonoBehaviour
 				return;
 			}
 		}
+		destroyedBuildings++;
 		switch (building.buildingType)
 		{
 		case eBuildingType.ARCHER_TOWER:
@@ -1735,6 +1736,10 @@ public class RaidManager : MonoBehaviour
 		if (isAttackUpdateRunning)
 		{
 			return;
+		}
+		foreach (Building building in Building.AllInstances)
+		{
+			building.SetEnemy();
 		}
 		FindRaidableBuildings();
 	}
