@@ -1314,7 +1314,8 @@ public class Building : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Ends the build: the building goes up one level with the stats of that level.
+	/// Ends the build: the building goes up one level with the stats of that level; the player's
+	/// profile takes the new level of the mansion or lighthouse.
 	/// </summary>
 	private void FinishUpgrade(bool instant)
 	{
@@ -1363,6 +1364,11 @@ public class Building : MonoBehaviour
 			if (buildingType == eBuildingType.MANSION)
 			{
 				manager.InvalidateMansionLevel();
+				GameManager.Instance.SetMansionLevel(level);
+			}
+			else if (buildingType == eBuildingType.LIGHTHOUSE)
+			{
+				GameManager.Instance.SetLighthouseLevel(level);
 			}
 			else if (buildingType == eBuildingType.CARPENTER)
 			{
@@ -1401,20 +1407,19 @@ public class Building : MonoBehaviour
 		m_bUpgrading = false;
 		m_bConstructing = false;
 		RemoveScaffolds();
+		if (level > 0)
+		{
+			UpdateData(true, false);
+		}
 		if (BuildingManager.Instance != null)
 		{
 			BuildingManager.Instance.InvalidateConstructionCount();
 			BuildingManager.Instance.UpdateCarpenterAsleep(-1);
-		}
-		if (level <= 0)
-		{
-			if (BuildingManager.Instance != null)
+			if (level <= 0)
 			{
 				BuildingManager.Instance.DestroyBuilding(this, false);
 			}
-			return;
 		}
-		UpdateData(true, false);
 	}
 
 	public virtual void PlayInstaFinishParticles()
@@ -1642,8 +1647,8 @@ public class Building : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Opens the building's window for the active building, on the given tab (1 to 3; -1 keeps the
-	/// default tab).
+	/// Opens the building's window for the active building with its tabs set up, on the given tab
+	/// (1 to 3; -1 keeps the default tab).
 	/// </summary>
 	public virtual BuildingPanel OpenBuildingPanel(int index = -1)
 	{
@@ -1666,10 +1671,7 @@ public class Building : MonoBehaviour
 			return null;
 		}
 		buildingPanel.ParentBuilding = this;
-		if (index != -1)
-		{
-			buildingPanel.SelectTab(index);
-		}
+		buildingPanel.Init(index);
 		return buildingPanel;
 	}
 
@@ -1796,6 +1798,12 @@ public class Building : MonoBehaviour
 		if (levelModel != null)
 		{
 			levelModel.SetActive(false);
+		}
+		// The guns of a destroyed tower fall silent.
+		foreach (BaseTower gun in GetComponentsInChildren<BaseTower>())
+		{
+			gun.StopAllCoroutines();
+			gun.enabled = false;
 		}
 		if (cachedCollider != null)
 		{

@@ -357,11 +357,12 @@ public partial class BuildingManager : MonoBehaviour
         building.Data.SetItemAmount(data.ItemAmount);
         building.Data.ItemCollectedTime = data.ItemCollectedTime;
         building.Data.ItemGenNextTime = data.ItemGenNextTime;
-        building.Data.SetDamage(data.GetDamage(UnitTypes.NONE));
-        building.Data.Range = data.Range;
-        building.Data.FireRate = data.FireRate;
-        building.Data.DamageFalloff = data.DamageFalloff;
-        building.Data.RangeFalloff = data.RangeFalloff;
+        // The level's combat stats (towers and traps) come with the level, as hit points do.
+        building.Data.SetDamage(blevel != null ? blevel.damage : data.GetDamage(UnitTypes.NONE));
+        building.Data.Range = blevel != null ? blevel.range : data.Range;
+        building.Data.FireRate = blevel != null ? blevel.attackspeed : data.FireRate;
+        building.Data.DamageFalloff = blevel != null ? blevel.damageFalloff : data.DamageFalloff;
+        building.Data.RangeFalloff = blevel != null ? blevel.rangeFalloff : data.RangeFalloff;
         building.Data.wallConnectionID = data.wallConnectionID;
         building.PlaceBuilding(false, false);
 
@@ -431,6 +432,7 @@ public partial class BuildingManager : MonoBehaviour
 
         var json = data.ToJson();
 
+        data.dirty = true;
         NetworkManager.Instance.BeginNetworkRequest(new BuildingsRequest(data, new Hashtable {{"id",id}, {"data", json.Print(false)}}, delegate(string buildingString, BuildingData building)
         {
             // The callback can run after this object is destroyed. The overloaded Unity null check
@@ -439,6 +441,12 @@ public partial class BuildingManager : MonoBehaviour
                 return;
             if (building == null)
                 return;
+            building.dirty = false;
+            if (building.saveAgain)
+            {
+                building.saveAgain = false;
+                SetBuildingData(building);
+            }
             
             JSONObject result = new JSONObject(buildingString, -2, false, false);
             if (!result || result.HasField("error"))
@@ -473,6 +481,14 @@ public partial class BuildingManager : MonoBehaviour
         if (data.Type == eBuildingType.SPECIAL_SHOP || data.Type == eBuildingType.BRAWL_MERMAID)
             return;
 
+        // One save of a building at a time: a change made while one is on its way is sent, in its
+        // latest state, when that reply is in, so a later state is never overwritten by an earlier.
+        if (data.dirty)
+        {
+            data.saveAgain = true;
+            return;
+        }
+
         JSONObject json = data.ToJson();
         if (data.Type == eBuildingType.GIFT_SIGN || data.Type == eBuildingType.GIFT_BARREL || data.Type == eBuildingType.SPECIAL_GIFT)
             json.AddField("playerid", GameManager.Instance.CurrentLevel.PlayerId);
@@ -489,6 +505,11 @@ public partial class BuildingManager : MonoBehaviour
             {
                 // Any reply ends the pending state, so callers waiting on dirty go on.
                 data.dirty = false;
+                if (data.saveAgain)
+                {
+                    data.saveAgain = false;
+                    SetBuildingData(data);
+                }
                 // The reply is dropped unless isSending is set. AddBuildingDataToBackEnd clears
                 // that flag, so a reply arriving after a new add is ignored.
                 if (!isSending)
@@ -953,7 +974,13 @@ public partial class BuildingManager : MonoBehaviour
             if (IsBuilding(data.Type))
                 yield return StartCoroutine(SpawnBuildingDatasSequenced());
         }
-        yield break;
+        // The visit is ready: every building is the friend's, and the loading screen goes.
+        foreach (Building building in Building.AllInstances)
+            building.SetFriend();
+        EnableFriendBuildingsReceived(true);
+        if (onBuildingsLoaded != null)
+            onBuildingsLoaded(false);
+        GUIManager.Instance.HideLoadingScreen();
     }
 
     public void SpawnEnemyBuildings(string playerID)
@@ -1030,7 +1057,12 @@ public partial class BuildingManager : MonoBehaviour
             if (IsBuilding(data.Type))
                 yield return StartCoroutine(SpawnBuildingDatasSequenced());
         }
-        yield break;
+        foreach (Building building in Building.AllInstances)
+            building.SetEnemy();
+        EnableEnemyBuildingsReceived(true);
+        if (onBuildingsLoaded != null)
+            onBuildingsLoaded(true);
+        GUIManager.Instance.HideLoadingScreen();
     }
 
     private void GetCurrentLoreStageResult(string jsonResult)
@@ -1154,6 +1186,16 @@ public partial class BuildingManager : MonoBehaviour
         InvalidateMansionLevel();
         InvalidateCarpenterLevel();
         InvalidateConstructionCount();
+        // Back home, the barracks standing again holds the training queue (not the one of the
+        // level left).
+        foreach (Building building in Building.AllInstances)
+        {
+            if (building != null && building.Data != null && building.Data.Type == eBuildingType.BASIC_BARRACKS && building.Data.HasTrainingQueue())
+            {
+                mainBarracks = building;
+                break;
+            }
+        }
         EnablePlayerBuildingsReceived(true);
 
         if (!strongholdSceneLoaded)

@@ -34,13 +34,13 @@ internal sealed partial class Server
     // ---------------------------------------------------------------- finding a target
 
     /// <summary>
-    /// /target/&lt;id&gt;: {"target","name"} of another player who is not shielded, picked at random; {}
-    /// when there is none. Whether the target is online the client asks /playeractive.
+    /// /target/&lt;id&gt;: {"target","name"} of another player who is neither shielded nor online, picked
+    /// at random; {} when there is none. The client checks /playeractive and /shield again.
     /// </summary>
     private Reply Target(Request r)
     {
         string? me = Player(r, r.Arg(1));
-        List<string> candidates = store.Players().Where(id => id != me && !Shielded(id)).ToList();
+        List<string> candidates = store.Players().Where(id => id != me && !Shielded(id) && !Online(id)).ToList();
         if (candidates.Count == 0)
             return Reply.Empty();
         string target = candidates[Random.Shared.Next(candidates.Count)];
@@ -144,6 +144,8 @@ internal sealed partial class Server
             string id = Store.NewId();
             attack["_id"] = id;
             attack["created"] = J.IsoNow();
+            // The battle log reads the time of the attack as unix seconds in a string.
+            attack["date"] = J.UnixNow().ToString(CultureInfo.InvariantCulture);
             attack["seen"] = false;
             string attacker = J.Str(attack, "attacker");
             if (store.PlayerExists(attacker))
@@ -206,7 +208,14 @@ internal sealed partial class Server
         return Reply.Json(J.Obj(("insertId", id)));
     }
 
-    private Reply ReplayData(Request r) => Reply.Json(J.Clone(store.SharedObject("replays")[r.Arg(1)]) ?? J.Obj(("error", "no such replay")));
+    /// <summary>/replaydata/&lt;id&gt;: the recording, with its id as "_id" (the client keeps it to know which replay it holds).</summary>
+    private Reply ReplayData(Request r)
+    {
+        if (J.Clone(store.SharedObject("replays")[r.Arg(1)]) is not JsonObject record)
+            return Reply.Json(J.Obj(("error", "no such replay")));
+        record["_id"] = r.Arg(1);
+        return Reply.Json(record);
+    }
 
     /// <summary>/replayid/&lt;attackId&gt;: {"replayId"} of the attack, empty when it has none.</summary>
     private Reply ReplayId(Request r)

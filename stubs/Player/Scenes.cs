@@ -1,7 +1,8 @@
 // Stands in for the Unity player's build: the table of scenes (build settings order) and, for
 // each scene, its root objects with the project's own components that the code expects there.
-// Only the start path's scenes and the intro are here, and no level content: art, panels and the
-// references that a scene or prefab would set are left out, so the code's own null checks decide.
+// Only the start path's scenes, the intro and the battle's levels (map, camps) are here, and no
+// level content: art, panels and the references that a scene or prefab would set are left out, so
+// the code's own null checks decide.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -14,6 +15,7 @@ namespace PlayerStandIn
 		public const string Management = "Management";
 		public const string Stronghold = "Stronghold_Var_01";
 		public const string Intro = "Intro";
+		public const string Map = "Map";
 
 		/// <summary>Fills the engine's table of scenes; the first one is the one the player starts.</summary>
 		public static void Register()
@@ -22,6 +24,7 @@ namespace PlayerStandIn
 			EngineHost.RegisterScene(Management, Logged(Management, BuildManagement));
 			EngineHost.RegisterScene(Stronghold, Logged(Stronghold, BuildStronghold));
 			EngineHost.RegisterScene(Intro, Logged(Intro, BuildIntro));
+			EngineHost.RegisterScene(Map, Logged(Map, BuildMap));
 		}
 
 		/// <summary>The scene's build, saying in the log that the player loads it.</summary>
@@ -50,6 +53,9 @@ namespace PlayerStandIn
 			GUIManager manager = gui.AddComponent<GUIManager>();
 			manager.uiRoot = root.GetComponent<UIRoot>();
 			manager.uiAnchor = anchor;
+			// A serialized list is never null in a scene: the GUI manager's in-game panels are an
+			// empty list here (its panels come from the resources folder).
+			manager.ingamepanels = new PanelContainer[0];
 			gui.AddComponent<LoadingScreen>();
 			new GameObject("Loader").AddComponent<Loader>();
 		}
@@ -84,11 +90,34 @@ namespace PlayerStandIn
 			scenes.AddComponent<BuildScenes>().scenes = EngineHost.SceneNames.ToArray();
 		}
 
-		/// <summary>The player's own stronghold: its SceneScript (scene id 0) and the touch input of the level.</summary>
+		/// <summary>
+		/// The stronghold level (the player's own, and another player's for a visit or a raid): its
+		/// SceneScript (scene id 0), the main camera that world touches are cast from, and the touch
+		/// input of the level with the spawner that lands squads in a raid.
+		/// </summary>
 		static void BuildStronghold()
 		{
 			One(typeof(SceneScript));
-			One(typeof(TouchManager));
+			MainCamera();
+			One(typeof(TouchManager), typeof(Spawner));
+		}
+
+		/// <summary>
+		/// The world map: the level's camera. The map itself (regions, camps, their icons) is the MAP
+		/// panel the GUI manager shows when the level has loaded.
+		/// </summary>
+		static void BuildMap()
+		{
+			MainCamera();
+		}
+
+		/// <summary>The level's main camera, an RTS camera looking down on the level.</summary>
+		static GameObject MainCamera()
+		{
+			GameObject go = One(typeof(RtsCamera), typeof(Camera));
+			go.name = "Main Camera";
+			go.tag = "MainCamera";
+			return go;
 		}
 
 		/// <summary>The intro cinematic (replayed from the settings): its IntroScreen with the music's AudioSource.</summary>

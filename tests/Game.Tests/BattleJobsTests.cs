@@ -1,0 +1,861 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json.Nodes;
+using PlayerStandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Battle and raid jobs, and replays and the battle log, run from their handlers.</summary>
+[Collection("Game")]
+public class BattleJobsTests : IDisposable
+{
+	readonly GameWorld world;
+	readonly List<string> opponents = new List<string>();
+	readonly List<GameObject> made = new List<GameObject>();
+	bool prefabsGiven;
+	PanelContainer[] panelsBefore;
+	static readonly HttpClient http = new HttpClient();
+
+	public BattleJobsTests(GameWorld world)
+	{
+		this.world = world;
+	}
+
+	public void Dispose()
+	{
+		// A raid still running ends (its results are posted), then back home for the next test;
+		// the objects and the opponents made here go.
+		if (RaidManager.Instance.IsRaidInProgress())
+		{
+			RaidManager.Instance.EndRaid(false);
+			world.RunUntil(() => !RaidManager.Instance.IsRaidInProgress(), 10);
+		}
+		if (!world.AtHome() || GameManager.isLoadingLevel)
+		{
+			if (!GameManager.isLoadingLevel)
+				ReturnHome.Close();
+			world.RunUntil(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, 30);
+		}
+		// The squads' wounds of this test's raids are healed, as the barracks heals them in time.
+		foreach (Tuple<eCardName, int> card in CardManager.BattleDeck.ToList())
+			CardManager.HealCard(card.First);
+		// The stronghold's buildings all stand again.
+		world.RunUntil(() => BuildingManager.Instance.PlayerBuildingsReceived && Building.AllInstances.Count(b => b != null && !b.enemyBuilding && !b.friendBuilding) >= world.ServerDoc("buildings").AsArray().Count, 30);
+		foreach (GameObject go in made)
+			if (go != null)
+				UnityEngine.Object.Destroy(go);
+		if (prefabsGiven)
+			ResourceManager.Clear();
+		if (panelsBefore != null)
+			GUIManager.Instance.ingamepanels = panelsBefore;
+		world.Frames(2);
+		foreach (string id in opponents)
+		{
+			try { Directory.Delete(Path.Combine(world.ServerData, "players", id), true); } catch (IOException) { }
+		}
+	}
+
+	// ------------------------------------------------------------------ helpers
+
+	GameObject Made(string name)
+	{
+		GameObject go = new GameObject(name);
+		made.Add(go);
+		return go;
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
+	/// <summary>Another player on the server, as a new device makes one (not online: it sends nothing more).</summary>
+	string NewOpponent()
+	{
+		HttpRequestMessage ask = new HttpRequestMessage(HttpMethod.Get, world.Server.Url + "/player");
+		ask.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic",
+			Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("opponent-" + Guid.NewGuid().ToString("N") + ":")));
+		string id = (string)JsonNode.Parse(http.Send(ask).Content.ReadAsStringAsync().Result)["playerid"];
+		opponents.Add(id);
+		Post("/playeridentity/" + id, ("data", new JsonObject { ["name"] = "Pirate" + id.Substring(16) }.ToJsonString()));
+		return id;
+	}
+
+	JsonNode PlayerDoc(string player, string doc)
+	{
+		string file = Path.Combine(world.ServerData, "players", player, doc + ".json");
+		return File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file)) : null;
+	}
+
+	JsonNode SharedDoc(string doc)
+	{
+		string file = Path.Combine(world.ServerData, "shared", doc + ".json");
+		return File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file)) : new JsonObject();
+	}
+
+	string Post(string path, params (string, string)[] form)
+	{
+		FormUrlEncodedContent content = new FormUrlEncodedContent(form.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)));
+		return http.PostAsync(world.Server.Url + path, content).Result.Content.ReadAsStringAsync().Result;
+	}
+
+	/// <summary>
+	/// The player's base as he built it: his buildings on the server replaced by these (type,
+	/// level, spot on the ground, hit points left), saved through the server's building paths.
+	/// </summary>
+	void BuildBase(string player, params (string type, int level, float x, float z, int hp, int gold)[] buildings)
+	{
+		foreach (string id in BuildingIds(player))
+			Post("/removebuilding/" + player, ("id", id));
+		foreach (var b in buildings)
+		{
+			JsonObject data = new JsonObject
+			{
+				["building"] = b.type, ["level"] = b.level, ["playerid"] = player, ["forceToGrid"] = false, ["hitpoints"] = b.hp, ["goldamount"] = b.gold,
+				["position"] = new JsonObject { ["x"] = b.x, ["y"] = 12.05, ["z"] = b.z },
+				["rotation"] = new JsonObject { ["x"] = 0, ["y"] = 0, ["z"] = 0, ["w"] = 1 },
+			};
+			Post("/buildings", ("data", data.ToJsonString()));
+		}
+	}
+
+	/// <summary>The attacks the server keeps.</summary>
+	List<JsonNode> Attacks() => (SharedDoc("attacks")["attacks"] as JsonArray ?? new JsonArray()).ToList();
+
+	/// <summary>The ids of the buildings the server holds for a player.</summary>
+	HashSet<string> BuildingIds(string player)
+	{
+		return new HashSet<string>(PlayerDoc(player, "buildings").AsArray().Select(b => (string)b["_id"]));
+	}
+
+	/// <summary>The game's log since a point, the exceptions and the server's recent requests, for a failure message.</summary>
+	string Why(int from = 0)
+	{
+		IEnumerable<string> log = world.Log.Skip(from).Where(l => !l.Contains("DDNA")).TakeLast(60);
+		IEnumerable<string> server = world.Server.Log.Split('\n').Where(l => !l.Contains("/misc/") && !l.Contains("count_message")).TakeLast(40)
+			.Concat(world.Server.Log.Split('\n').Where(l => l.Contains("attack")));
+		string units = string.Join("; ", BaseSoldierAI.PlayerInstances.Where(u => u != null).Select(u => u.name + " " + u.transform.position + " " + ((SquadMemberAI)u).GetCurrentState() + " hp" + u.m_iHitpoints));
+		string buildings = string.Join("; ", Building.AllInstances.Where(b => b != null).Select(b => b.buildingType + " " + b.transform.position + " hp" + b.Hitpoints));
+		return string.Join("\n", log) + "\n" + string.Join("\n", world.Exceptions) + "\n" + string.Join("\n", server) + "\nunits: " + units + "\nbuildings: " + buildings;
+	}
+
+	/// <summary>Holds the prefabs a test gives the game: inactive, so what lies under it is cloned but never runs; kept across levels as assets are.</summary>
+	GameObject Shelf()
+	{
+		GameObject shelf = made.FirstOrDefault(g => g != null && g.name == "Prefabs");
+		if (shelf == null)
+		{
+			shelf = Made("Prefabs");
+			shelf.SetActive(false);
+			UnityEngine.Object.DontDestroyOnLoad(shelf);
+		}
+		return shelf;
+	}
+
+	/// <summary>
+	/// The game loads the panel prefab at path by name (ResourceManager.Load): the test gives it the
+	/// prefab as the game holds it, built under an inactive shelf. The cache starts afresh and is
+	/// cleared again after the test.
+	/// </summary>
+	GameObject GivePrefab(string path, Action<GameObject> build)
+	{
+		GameObject go = Child(Shelf(), path.Substring(path.LastIndexOf('/') + 1));
+		build(go);
+		if (!prefabsGiven)
+			ResourceManager.Clear();
+		ResourceManager.AddObject(path, go);
+		prefabsGiven = true;
+		return go;
+	}
+
+	/// <summary>
+	/// The social hub as its prefab holds it, with the battle log on its fourth tab: the list, its
+	/// empty-list label, the loading rudder and the row template (attacker, loot, result, the
+	/// revenge button and the replay button).
+	/// </summary>
+	void SocialHubWithBattleLog()
+	{
+		GivePrefab(GUIManager.Instance.GetPanelResourceName(PanelContainer.ContainerID.SOCIAL_HUB), hub =>
+		{
+			hub.AddComponent<UIPanel>();
+			MenuWindow menu = hub.AddComponent<MenuWindow>();
+			UITabGroup group = Child(hub, "Tabs").AddComponent<UITabGroup>();
+			menu._tabGroup = group;
+			foreach (string name in new[] { "Friends", "Tribe", "Search", "Log" })
+			{
+				UITab tab = Child(group.gameObject, name).AddComponent<UITab>();
+				tab.TabGroup = group;
+				UIButton_Tab button = Child(tab.gameObject, "Buttons").AddComponent<UIButton_Tab>();
+				button.gameObject.AddComponent<BoxCollider>();
+				button.TabGroup = group;
+				button.Tab = tab;
+				button.Window = Child(tab.gameObject, name + "Window");
+				tab.Button = button;
+				group.Tabs.Add(tab);
+			}
+			GameObject window = group.Tabs[3].Button.Window;
+			BattlelogPanel log = Child(window, "BattleLog").AddComponent<BattlelogPanel>();
+			log._noAttacksOccurredLabel = Child(log.gameObject, "NoAttacks").AddComponent<UILabel>();
+			GameObject list = Child(log.gameObject, "List");
+			list.AddComponent<UIGrid>();
+			log._battlesGrid = list.AddComponent<UIScrollView>();
+			log._rudderScript = Child(log.gameObject, "Rudder").AddComponent<DisplayRudder>();
+			log._rudderScript._loadingIndicator = Child(hub, "LoadingIndicator");
+			log._rudderScript._loadingIndicator.AddComponent<UISprite>();
+			GameObject row = Child(hub, "RowTemplate");
+			row.AddComponent<BoxCollider>();
+			BattleLogItem item = row.AddComponent<BattleLogItem>();
+			item._name = Child(row, "Name").AddComponent<UILabel>();
+			item._level = Child(row, "Level").AddComponent<UILabel>();
+			item._result = Child(row, "Result").AddComponent<UILabel>();
+			item._percentage = Child(row, "Percentage").AddComponent<UILabel>();
+			item._notoriety = Child(row, "Notoriety").AddComponent<UILabel>();
+			item._goldAmount = Child(row, "Gold").AddComponent<UILabel>();
+			item._rumAmount = Child(row, "Rum").AddComponent<UILabel>();
+			item._attackTime = Child(row, "Time").AddComponent<UILabel>();
+			item._attackButton = Child(row, "attackButton");
+			item._attackButton.AddComponent<BoxCollider>();
+			item._attackButton.AddComponent<RevengeDataContainer>();
+			ShowInGamePanel revenge = item._attackButton.AddComponent<ShowInGamePanel>();
+			revenge.panelID = PanelContainer.ContainerID.SQUAD_SELECTION_SCREEN;
+			item._replayButton = Child(row, "ReplayButton");
+			item._replayButton.AddComponent<BoxCollider>();
+			item._replayButton.AddComponent<LoadReplay>();
+			log._BattleLogItemObj = row;
+		});
+	}
+
+	/// <summary>
+	/// The opponent's raid on the player, as the opponent's client reports it: the attack (loot,
+	/// stars) and its recording, which the server attaches to the attack.
+	/// </summary>
+	string OpponentRaidsMe(string opponent, string name, int gold, int rum, int stars)
+	{
+		Post("/playeridentity/" + opponent, ("data", new JsonObject { ["name"] = name }.ToJsonString()));
+		JsonObject attack = new JsonObject { ["attacker"] = opponent, ["defender"] = world.PlayerId, ["gold"] = gold, ["rum"] = rum,
+			["stars"] = stars, ["percent"] = stars * 40, ["notoriety"] = stars * 10 };
+		string attackId = (string)JsonNode.Parse(Post("/attack", ("data", attack.ToJsonString())))["insertId"];
+		ReplayRecord record = new ReplayRecord();
+		record.m_AttackerId = opponent;
+		record.m_AttackerName = name;
+		record.m_VictimId = world.PlayerId;
+		record.m_VictimName = GameManager.Instance.GetPlayerName() ?? string.Empty;
+		record.m_SceneName = Scenes.Stronghold;
+		record.m_LevelType = LevelType.ENEMY_STRONGHOLD;
+		record.RecordEvent(new EndEvent());
+		JSONObject saved = record.Save();
+		saved.AddField("AttackId", attackId);
+		return (string)JsonNode.Parse(Post("/replay/" + opponent, ("data", saved.Print())))["insertId"];
+	}
+
+	/// <summary>The GUI manager's anchor for panels and its panel for markers and bars, as the first scene holds them.</summary>
+	static void GuiAsTheSceneHoldsIt()
+	{
+		GUIManager gui = GUIManager.Instance;
+		if (gui.uiAnchor != null && gui.indicatorPanel != null)
+			return;
+		GameObject root = Child(gui.gameObject, "UI Root");
+		root.AddComponent<UIRoot>();
+		if (gui.uiAnchor == null)
+			gui.uiAnchor = Child(root, "Anchor");
+		if (gui.indicatorPanel == null)
+			gui.indicatorPanel = Child(root, "Indicators").AddComponent<UIPanel>();
+	}
+
+	/// <summary>Visits a new opponent's stronghold through the visit button, until its buildings stand.</summary>
+	string VisitOpponent(Action<string> build = null)
+	{
+		string enemy = NewOpponent();
+		build?.Invoke(enemy);
+		LoadFriendStronghold visit = Made("VisitButton").AddComponent<LoadFriendStronghold>();
+		visit.SetData(enemy, "Enemy", false);
+		world.Frames(1);
+		visit.SendMessage("OnClick");
+		HashSet<string> ids = BuildingIds(enemy);
+		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD
+			&& BuildingManager.Instance.FriendBuildingsReceived && !GUIManager.Instance.loadingSreenIsOn
+			&& Building.AllInstances.Count == ids.Count && Building.AllInstances.All(b => ids.Contains(b.Data.Id)), 20), Why());
+		return enemy;
+	}
+
+	/// <summary>
+	/// The raid part of the battle HUD as its prefab holds it: the card grids, the squad builder and
+	/// the card button template (card art, a collider, the squad builder button), under a UI root.
+	/// </summary>
+	BattleControl BattleHud()
+	{
+		GameObject root = Made("Battle HUD");
+		root.AddComponent<UIRoot>();
+		GameObject templates = Child(root, "Templates");
+		templates.SetActive(false);
+		GameObject card = Child(templates, "BattleCard");
+		card.AddComponent<BoxCollider>();
+		BattleCardButton button = card.AddComponent<BattleCardButton>();
+		button.cardImage = Child(card, "Image").AddComponent<UISprite>();
+		button.background = Child(card, "Background").AddComponent<UISprite>();
+		Child(card, "Squad").AddComponent<SquadBuilderButton>();
+		GameObject hud = Child(root, "BattleControl");
+		hud.SetActive(false);
+		hud.AddComponent<SquadBuilder>();
+		BattleControl control = hud.AddComponent<BattleControl>();
+		// The consumable cards' items: the grog bottle.
+		GameObject grog = Child(templates, "BottleOfGrog");
+		grog.AddComponent<BoxCollider>();
+		grog.AddComponent<BottleOfGrog>().powerupType = PowerupType.BottleOfGrog;
+		control.itemButtonResources = new List<BattleControl.ConsumableButtonPrefab>
+		{
+			new BattleControl.ConsumableButtonPrefab { type = PowerupType.BottleOfGrog, prefab = grog },
+		};
+		control.unitGrid = Child(hud, "Units").AddComponent<UIGrid>();
+		control.leaderGrid = Child(hud, "Leaders").AddComponent<UIGrid>();
+		control.powerupGrid = Child(hud, "Powerups").AddComponent<UIGrid>();
+		control.squadButtonResource = card;
+		hud.SetActive(true);
+		return control;
+	}
+
+	/// <summary>The landing area of a raid level, as the level holds it: four corners, a collider and its renderer.</summary>
+	SpawnZone SpawnArea(Vector3 centre, float halfX, float halfZ)
+	{
+		GameObject zone = Made("SpawnZone");
+		zone.transform.position = centre;
+		zone.AddComponent<BoxCollider>().size = new Vector3(halfX * 2, 0.2f, halfZ * 2);
+		zone.AddComponent<MeshRenderer>();
+		int i = 0;
+		foreach (Vector3 corner in new[] { new Vector3(-halfX, 0, -halfZ), new Vector3(-halfX, 0, halfZ), new Vector3(halfX, 0, halfZ), new Vector3(halfX, 0, -halfZ) })
+			Child(zone, "Corner" + i++).transform.localPosition = corner;
+		return zone.AddComponent<SpawnZone>();
+	}
+
+	/// <summary>A squad of the first card lands on the spawn zone.</summary>
+	void LandSquad(BattleControl hud, SpawnZone zone)
+	{
+		world.Tap(hud.unitGrid.GetComponentsInChildren<BattleCardButton>().First().gameObject);
+		world.Tap(zone.gameObject);
+		Assert.True(world.RunUntil(() => SquadManager.Instance.GetSquadCount() > 0, 5), Why());
+	}
+
+	/// <summary>The player turns the camera to look down on go.</summary>
+	void LookDownOn(GameObject go)
+	{
+		RtsCamera.instance.Tilt = RtsCamera.instance.MaxTilt;
+		RtsCamera.instance.JumpTo(go.transform.position, true);
+		world.Frames(2);
+	}
+
+	/// <summary>The attack button of the visit HUD, tapped: the visit turns into a raid.</summary>
+	void BeginAttack()
+	{
+		BeginAttack begin = Made("BeginAttack").AddComponent<BeginAttack>();
+		world.Frames(1);
+		begin.SendMessage("OnClick");
+		Assert.True(world.RunUntil(() => RaidManager.Instance.IsRaidInProgress(), 10), Why());
+	}
+
+	// ------------------------------------------------------------------ jobs
+
+	[Fact]
+	public void VisitAnotherPlayersStronghold()
+	{
+		string friend = VisitOpponent();
+		Assert.All(Building.AllInstances, b => Assert.True(b.friendBuilding));
+		Assert.Equal(friend, GameManager.Instance.CurrentLevel.PlayerId);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void SquadLandsFromItsCardAndTakesTheTappedTarget()
+	{
+		GuiAsTheSceneHoldsIt();
+		VisitOpponent(SmallBase);
+		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+		BattleControl hud = BattleHud();
+		BeginAttack();
+		int logStart = world.Log.Count;
+		BattleCardButton card = hud.unitGrid.GetComponentsInChildren<BattleCardButton>().First();
+		world.Tap(card.gameObject);
+		world.Tap(zone.gameObject);
+		Assert.True(world.RunUntil(() => SquadManager.Instance.GetSquadCount() > 0, 5), Why(logStart));
+		Squad squad = SquadManager.Instance.GetSquadAt(0);
+		// The card's four scallywags stand on the landing area, and the card is spent.
+		Assert.Equal(4, squad.GetMemberCount());
+		Assert.All(squad.GetComponentsInChildren<SquadMemberAI>(), u => Assert.True(zone.IsPointInside(u.transform.position) || Vector3.Distance(u.transform.position, zone.transform.position) < 4f));
+		Assert.Same(squad, card.squadButton.m_Squad);
+		// A tap on a building sends the selected squad against it.
+		Building store = Building.AllInstances.First(b => b.buildingType == eBuildingType.GOLD_STORAGE);
+		LookDownOn(store.gameObject);
+		world.Tap(store.gameObject);
+		Assert.Same(store.gameObject, squad.GetTarget().TargetGameObject);
+		Assert.True(world.RunUntil(() => store.Hitpoints < 40, 10), Why(logStart));
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>
+	/// A small base: mansion, lighthouse and gold storage nearly broken, and an archer tower that
+	/// guards them, a few steps from the landing area.
+	/// </summary>
+	void SmallBase(string enemy)
+	{
+		BuildBase(enemy, ("MANSION", 1, 4, 9, 40, 300), ("LIGHTHOUSE", 2, 0, 9, 40, 0), ("GOLD_STORAGE", 1, 8, 9, 40, 0), ("ARCHER_TOWER", 1, 4, 13, 60, 0));
+	}
+
+	[Fact]
+	public void SquadsFightTheBaseUntilItFalls()
+	{
+		GuiAsTheSceneHoldsIt();
+		string enemy = VisitOpponent(SmallBase);
+		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+		BattleControl hud = BattleHud();
+		BeginAttack();
+		int logStart = world.Log.Count;
+		world.Tap(hud.unitGrid.GetComponentsInChildren<BattleCardButton>().First().gameObject);
+		world.Tap(zone.gameObject);
+		Assert.True(world.RunUntil(() => SquadManager.Instance.GetSquadCount() > 0, 5), Why());
+		Building tower = Building.AllInstances.First(b => b.buildingType == eBuildingType.ARCHER_TOWER);
+		LookDownOn(tower.gameObject);
+		world.Tap(tower.gameObject);
+		Assert.True(world.RunUntil(() => !RaidManager.Instance.IsRaidInProgress(), 30), Why(logStart));
+		Assert.Equal(3, RaidManager.Instance.GetDestroyedBuildings());
+		Assert.Equal(3, RaidManager.Instance.GetEarnedStars());
+		// The tower shot back, the mansion's gold was looted and the destroyed buildings gave XP.
+		Assert.NotEmpty(RaidManager.Instance.LostUnits);
+		Assert.Equal(300, RaidManager.Instance.GetGoldCount());
+		Assert.True(RaidManager.Instance.GetEarnedXp() > 0);
+		Assert.True(world.RunUntil(() => Attacks().Any(a => (string)a["defender"] == enemy), 10), Why(logStart));
+		JsonNode attack = Attacks().Last(a => (string)a["defender"] == enemy);
+		Assert.Equal(world.PlayerId, (string)attack["attacker"]);
+		Assert.Equal(3, (int)attack["stars"]);
+		Assert.Equal(300, (int)attack["gold"]);
+		Assert.True(world.RunUntil(() => (int)PlayerDoc(enemy, "profile")["gold"] == 700, 5), Why(logStart));
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void RetreatShowsTheResultsAndReturnsHome()
+	{
+		GuiAsTheSceneHoldsIt();
+		string enemy = VisitOpponent(SmallBase);
+		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+		BattleControl hud = BattleHud();
+		GameObject retreat = Child(hud.gameObject, "Retreat");
+		retreat.AddComponent<BoxCollider>();
+		retreat.AddComponent<FinishRaid>();
+		BeginAttack();
+		LandSquad(hud, zone);
+		int logStart = world.Log.Count;
+		world.Tap(retreat);
+		Assert.False(SquadManager.Instance.RetreatOrderGiven);
+		world.Tap(retreat);
+		Assert.True(SquadManager.Instance.RetreatOrderGiven);
+		Assert.True(world.RunUntil(() => PanelConquered.instance != null, 25), Why(logStart));
+		Assert.Equal(PanelContainer.ContainerID.COLONY_CONQUERED, GUIManager.Instance.CurrentInGamePanelID);
+		Assert.True(RaidManager.Instance.ShouldOpeningReport());
+		Assert.True(world.RunUntil(() => Attacks().Any(a => (string)a["defender"] == enemy), 10), Why(logStart));
+		Assert.Equal(0, (int)Attacks().Last(a => (string)a["defender"] == enemy)["stars"]);
+		GameObject home = PanelConquered.instance.GetComponentInChildren<ReturnHome>(true).gameObject;
+		Assert.True(world.RunUntil(() => home.activeInHierarchy, 5), Why(logStart));
+		world.Tap(home);
+		Assert.True(world.RunUntil(() => world.AtHome() && !GameManager.isLoadingLevel && BuildingManager.Instance.PlayerBuildingsReceived
+			&& Building.AllInstances.Count > 0 && Building.AllInstances.All(b => !b.enemyBuilding && !b.friendBuilding), 20), Why(logStart));
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>Fights the small base until it falls (the squad is sent at its tower); the raid's results are posted.</summary>
+	void WinAgainst(string enemy, BattleControl hud, SpawnZone zone)
+	{
+		BeginAttack();
+		LandSquad(hud, zone);
+		Building tower = Building.AllInstances.First(b => b.buildingType == eBuildingType.ARCHER_TOWER);
+		LookDownOn(tower.gameObject);
+		world.Tap(tower.gameObject);
+		Assert.True(world.RunUntil(() => !RaidManager.Instance.IsRaidInProgress(), 30), Why());
+		Assert.True(world.RunUntil(() => Attacks().Any(a => (string)a["defender"] == enemy), 10), Why());
+	}
+
+	[Fact]
+	public void WatchTheReplayOfARaid()
+	{
+		GuiAsTheSceneHoldsIt();
+		string enemy = VisitOpponent(SmallBase);
+		WinAgainst(enemy, BattleHud(), SpawnArea(new Vector3(4, 12, 3), 3, 1.5f));
+		// The raid's recording reached the server and was attached to the attack.
+		Assert.True(world.RunUntil(() => !string.IsNullOrEmpty((string)Attacks().Last(a => (string)a["defender"] == enemy)["replayId"]), 10), Why());
+		string replayId = (string)Attacks().Last(a => (string)a["defender"] == enemy)["replayId"];
+		ReturnHome.Close();
+		Assert.True(world.RunUntil(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, 20), Why());
+		int logStart = world.Log.Count;
+
+		// The replay button of the attack, then the replay's own controls as its HUD holds them.
+		LoadReplay load = Made("ReplayButton").AddComponent<LoadReplay>();
+		load.ReplayId = replayId;
+		load.UserId = enemy;
+		world.Frames(1);
+		load.SendMessage("OnClick");
+		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.REPLAY && ReplayManager.Instance.GetReplayableTimeRemaining() > 0
+			&& BaseSoldierAI.PlayerInstances.Count > 0, 20), Why(logStart));
+		Assert.True(ReplayManager.Instance.HasReplayFor(replayId));
+		GameObject controls = Made("Replay HUD");
+		ReplaySpeedButton speed = Child(controls, "Speed").AddComponent<ReplaySpeedButton>();
+		speed.m_SpeedLabel = Child(controls, "SpeedLabel").AddComponent<UILabel>();
+		ReplayPlayButton play = Child(controls, "Play").AddComponent<ReplayPlayButton>();
+		ReplayTimeLeftLabel left = Child(controls, "TimeLeft").AddComponent<ReplayTimeLeftLabel>();
+		left.gameObject.AddComponent<UILabel>();
+		world.Frames(2);
+		speed.SendMessage("OnClick");
+		Assert.Equal(2, GameManager.Instance.GetTimeScale());
+		Assert.Equal("X2", speed.m_SpeedLabel.text);
+		play.SendMessage("OnClick");
+		Assert.Equal(0, GameManager.Instance.GetTimeScale());
+		int paused = ReplayManager.Instance.GetReplayableTimeRemaining();
+		world.Frames(15);
+		Assert.Equal(paused, ReplayManager.Instance.GetReplayableTimeRemaining());
+		play.SendMessage("OnClick");
+		Assert.Equal(2, GameManager.Instance.GetTimeScale());
+		Assert.True(world.RunUntil(() => ReplayManager.Instance.GetReplayableTimeRemaining() < paused, 5), Why(logStart));
+		Assert.Matches("^\\d\\d:\\d\\d$", left.GetComponent<UILabel>().text);
+		// The replay plays to its end, and the game runs at its own speed again.
+		Assert.True(world.RunUntil(() => GameManager.Instance.GetTimeScale() == 1, 20), Why(logStart));
+		Assert.Equal(0, ReplayManager.Instance.GetReplayableTimeRemaining());
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void DefenceLogListsTheRaidsOnThePlayer()
+	{
+		string raider = NewOpponent();
+		string replayId = OpponentRaidsMe(raider, "Raider", 120, 80, 2);
+		SocialHubWithBattleLog();
+		OpenBattleLog button = Made("OpenBattleLog").AddComponent<OpenBattleLog>();
+		world.Frames(1);
+		button.SendMessage("OnClick");
+		Assert.Equal(PanelContainer.ContainerID.SOCIAL_HUB, GUIManager.Instance.CurrentInGamePanelID);
+		BattlelogPanel log = null;
+		Assert.True(world.RunUntil(() => (log = UnityEngine.Object.FindObjectOfType<BattlelogPanel>()) != null
+			&& log.GetComponentsInChildren<BattleLogItem>().Any(i => i._name.text == "Raider"), 10), Why());
+		BattleLogItem row = log.GetComponentsInChildren<BattleLogItem>().Single(i => i._name.text == "Raider");
+		Assert.Equal("-120", row._goldAmount.text);
+		Assert.Equal("-80", row._rumAmount.text);
+		Assert.Equal(Language.Get("UI_YOU_LOST", "Text"), row._result.text);
+		Assert.Equal(raider, row._attackButton.GetComponent<RevengeDataContainer>().GetTarget());
+		Assert.True(world.RunUntil(() => row._replayButton.activeSelf, 5), Why());
+		Assert.Equal(replayId, row._replayButton.GetComponent<LoadReplay>().ReplayId);
+		world.AssertNoExceptions();
+		GUIManager.Instance.HideCurrentInGamePanelImmediate();
+		// The raid was read in the log: it is not announced on the next return home.
+		Post("/attack/" + world.PlayerId, ("data", "{}"));
+	}
+
+	[Fact]
+	public void RaidsMadeWhileAwayAreShownOnReturn()
+	{
+		string raider = NewOpponent(), sneak = NewOpponent();
+		string replayId = OpponentRaidsMe(raider, "Raider", 150, 60, 1);
+		OpponentRaidsMe(sneak, "Sneak", 0, 0, 0);
+		List<JsonNode> unseen = JsonNode.Parse(http.GetStringAsync(world.Server.Url + "/attack/" + world.PlayerId).Result)["attacks"].AsArray().ToList();
+		// The player leaves the game in the background for more than a minute and comes back: the
+		// game starts again and shows what happened meanwhile.
+		EngineHost.SendApplicationPause(true);
+		EngineHost.Step(61f);
+		EngineHost.SendApplicationPause(false);
+		Assert.True(GameManager.ApplicationIsRestarting);
+		Assert.True(world.RunUntil(() => !GameManager.ApplicationIsRestarting && world.AtHome()
+			&& GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.ATTACK_NOTICE, 60), Why());
+		WelcomeScreen welcome = UnityEngine.Object.FindObjectOfType<WelcomeScreen>();
+		Assert.Equal("-" + unseen.Sum(a => (int)a["gold"]), welcome.lostGold.text);
+		Assert.Equal("-" + unseen.Sum(a => (int)a["rum"]), welcome.lostRum.text);
+		List<Transform> rows = welcome.GetComponent<AttackNoticeWindow>().grid.transform.Cast<Transform>().ToList();
+		Assert.Equal(unseen.Count, rows.Count);
+		Transform raid = rows.Single(r => r.FindChild("Name").GetComponent<UILabel>().text == "Raider");
+		Assert.Equal("150", raid.FindChild("Loot/GoldAmount").GetComponent<UILabel>().text);
+		Assert.Equal(Language.Get("UI_YOU_LOST", "Text"), raid.FindChild("ResultText").GetComponent<UILabel>().text);
+		Assert.True(raid.FindChild("Result/Stars/One").gameObject.activeSelf && !raid.FindChild("Result/Stars/Two").gameObject.activeSelf);
+		Transform defended = rows.Single(r => r.FindChild("Name").GetComponent<UILabel>().text == "Sneak");
+		Assert.Equal(Language.Get("UI_YOU_WON", "Text"), defended.FindChild("ResultText").GetComponent<UILabel>().text);
+		GameObject replay = raid.FindChild("ReplayButton").gameObject;
+		Assert.True(world.RunUntil(() => replay.activeSelf, 5), Why());
+		Assert.Equal(replayId, replay.GetComponent<LoadReplay>().ReplayId);
+		// Closing the screen tells the server the raids were seen: they are not shown again.
+		world.Tap(welcome._closeButton);
+		Assert.Equal(PanelContainer.ContainerID.NONE, GUIManager.Instance.CurrentInGamePanelID);
+		Assert.True(world.RunUntil(() => Attacks().Where(a => (string)a["defender"] == world.PlayerId).All(a => (bool)a["seen"]), 5), Why());
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void RevengeFromTheLogTakesThePlayerToTheRaidersBase()
+	{
+		string raider = NewOpponent();
+		OpponentRaidsMe(raider, "Raider", 90, 40, 1);
+		SocialHubWithBattleLog();
+		// The squad selection as its prefab holds it: the deck's slots and the button that applies it.
+		GivePrefab(GUIManager.Instance.GetPanelResourceName(PanelContainer.ContainerID.SQUAD_SELECTION_SCREEN), screen =>
+		{
+			screen.AddComponent<UIPanel>();
+			SelectionSlots slots = Child(screen, "Slots").AddComponent<SelectionSlots>();
+			slots.slots = new[] { eCardType.UNIT, eCardType.UNIT, eCardType.POWERUP, eCardType.LEADER }.Select((type, i) =>
+			{
+				GameObject cell = Child(slots.gameObject, "Slot" + i);
+				cell.AddComponent<BoxCollider>();
+				cell.AddComponent<UIWidget>();
+				SelectionSlot slot = cell.AddComponent<SelectionSlot>();
+				slot.cardType = type;
+				return slot;
+			}).ToArray();
+			GameObject apply = Child(screen, "Apply");
+			apply.AddComponent<BoxCollider>();
+			apply.AddComponent<UIButton>();
+			SquadSelectionScreen selection = screen.AddComponent<SquadSelectionScreen>();
+			selection.applyButton = apply;
+			GameObject card = Child(screen.transform.parent.gameObject, "Card");
+			card.AddComponent<BoxCollider>();
+			card.AddComponent<UIWidget>();
+			ProductItem item = card.AddComponent<ProductItem>();
+			item.spriteLevel = Child(card, "Level").AddComponent<UISprite>();
+			item.goLevel = item.spriteLevel.gameObject;
+			item.lblLevel = Child(item.goLevel, "LevelLabel").AddComponent<UILabel>();
+			selection.cardPrefab = card;
+		});
+		OpenBattleLog button = Made("OpenBattleLog").AddComponent<OpenBattleLog>();
+		world.Frames(1);
+		button.SendMessage("OnClick");
+		BattleLogItem row = null;
+		Assert.True(world.RunUntil(() => (row = UnityEngine.Object.FindObjectsOfType<BattleLogItem>().FirstOrDefault(i => i._name.text == "Raider")) != null, 10), Why());
+		world.Tap(row._attackButton);
+		Assert.Equal(PanelContainer.ContainerID.SQUAD_SELECTION_SCREEN, GUIManager.Instance.CurrentInGamePanelID);
+		SquadSelectionRevenge apply = SquadSelectionScreen.instance.applyButton.GetComponent<SquadSelectionRevenge>();
+		Assert.NotNull(apply);
+		world.Tap(apply.gameObject);
+		// A player still under his own shield is asked whether to attack anyway: he goes on.
+		world.RunUntil(() => GameManager.isLoadingLevel || UnityEngine.Object.FindObjectOfType<OkDialog>() != null, 5);
+		UnityEngine.Object.FindObjectOfType<OkDialog>()?.OkClicked();
+		HashSet<string> ids = BuildingIds(raider);
+		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD
+			&& GameManager.Instance.CurrentLevel.PlayerId == raider && BuildingManager.Instance.FriendBuildingsReceived
+			&& Building.AllInstances.Count == ids.Count && Building.AllInstances.All(b => ids.Contains(b.Data.Id)), 20), Why());
+		Assert.Equal(ViewMode.PREPARE_ATTACK, GameManager.Instance.CurrentLevel.ViewMode);
+		Post("/attack/" + world.PlayerId, ("data", "{}"));
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>
+	/// The random battle panel as its prefab holds it: the opponent's info (name, loot), the player's
+	/// troops and leader, the next and attack buttons (the attack button visits the target to attack
+	/// it) with their disabled looks, the loading wheel.
+	/// </summary>
+	void RandomBattlePrefab()
+	{
+		GivePrefab(GUIManager.Instance.GetPanelResourceName(PanelContainer.ContainerID.RANDOM_PVP_BATTLE), panel =>
+		{
+			panel.AddComponent<UIPanel>();
+			RandomBattleMenu menu = panel.AddComponent<RandomBattleMenu>();
+			menu._opponentInfo = Child(panel, "Opponent");
+			menu._opponentNameLabel = Child(menu._opponentInfo, "Name").AddComponent<UILabel>();
+			menu._opponentLootGold = Child(menu._opponentInfo, "Gold");
+			menu._opponentLootGoldLabel = menu._opponentLootGold.AddComponent<UILabel>();
+			menu._opponentLootRum = Child(menu._opponentInfo, "Rum");
+			menu._opponentLootRumLabel = menu._opponentLootRum.AddComponent<UILabel>();
+			menu._opponentLootBrawlPoints1Star = Child(menu._opponentInfo, "Brawl1");
+			menu._opponentLootBrawlPoints2Star = Child(menu._opponentInfo, "Brawl2");
+			menu._opponentLootBrawlPoints3Star = Child(menu._opponentInfo, "Brawl3");
+			menu._loadingWheel = Child(panel, "Loading");
+			menu._troops = Child(panel, "Troops");
+			menu._leader = Child(panel, "Leader");
+			GameObject troop = Child(panel, "TroopTemplate");
+			CombatTroopDisplay display = troop.AddComponent<CombatTroopDisplay>();
+			display._label = Child(troop, "Count").AddComponent<UILabel>();
+			display._icon = Child(troop, "Icon").AddComponent<UISprite>();
+			menu._troopDisplayPrefab = troop;
+			menu._consumableDisplayPrefab = troop;
+			menu._nextButton = Child(panel, "Next");
+			menu._nextButton.AddComponent<BoxCollider>();
+			menu._nextButton.AddComponent<UIButton>();
+			menu._nextButtonDisabled = Child(panel, "NextDisabled");
+			menu._attackButton = Child(panel, "AttackButton");
+			menu._attackButton.AddComponent<BoxCollider>();
+			menu._attackButton.AddComponent<LoadFriendStronghold>();
+			menu._attackButtonDisabled = Child(panel, "AttackDisabled");
+		});
+	}
+
+	[Fact]
+	public void RandomBattleFindsAnOfflineOpponentShowsItsLootAndTakesThePlayerThere()
+	{
+		string offline = NewOpponent();
+		RandomBattlePrefab();
+		ShowInGamePanel open = Made("RandomBattle").AddComponent<ShowInGamePanel>();
+		open.panelID = PanelContainer.ContainerID.RANDOM_PVP_BATTLE;
+		world.Frames(1);
+		open.SendMessage("OnClick");
+		RandomBattleMenu menu = UnityEngine.Object.FindObjectOfType<RandomBattleMenu>();
+		Assert.NotNull(menu);
+		Assert.True(world.RunUntil(() => menu._opponentInfo.activeSelf && menu._attackButton.activeSelf && !string.IsNullOrEmpty(menu._opponentNameLabel.text), 10), Why());
+		// The opponent's name and the loot the server says a win takes (a fifth of his gold and rum).
+		string shown = Directory.GetDirectories(Path.Combine(world.ServerData, "players")).Select(Path.GetFileName)
+			.Single(id => (string)PlayerDoc(id, "profile")?["name"] == menu._opponentNameLabel.text);
+		JsonNode profile = PlayerDoc(shown, "profile");
+		Assert.NotEqual(world.PlayerId, shown);
+		Assert.Equal(((int)profile["gold"] / 5).ToString(), menu._opponentLootGoldLabel.text);
+		Assert.Equal(((int)profile["rum"] / 5).ToString(), menu._opponentLootRumLabel.text);
+		world.Tap(menu._attackButton);
+		HashSet<string> ids = BuildingIds(shown);
+		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD
+			&& GameManager.Instance.CurrentLevel.PlayerId == shown && BuildingManager.Instance.FriendBuildingsReceived
+			&& Building.AllInstances.Count == ids.Count, 20), Why());
+		Assert.Equal(ViewMode.PREPARE_ATTACK, GameManager.Instance.CurrentLevel.ViewMode);
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>A player playing right now: his device signs in and his game talks to the server.</summary>
+	string OnlinePlayer()
+	{
+		HttpResponseMessage auth = http.PostAsync(world.Server.Url + "/auth", new FormUrlEncodedContent(new Dictionary<string, string> { { "d", "device-" + Guid.NewGuid().ToString("N") } })).Result;
+		string id = (string)JsonNode.Parse(auth.Content.ReadAsStringAsync().Result)["playerId"];
+		opponents.Add(id);
+		HttpRequestMessage ping = new HttpRequestMessage(HttpMethod.Get, world.Server.Url + "/player/" + id);
+		ping.Headers.Add("X-CS-Auth", auth.Headers.GetValues("X-CS-AUTH").First());
+		http.Send(ping);
+		return id;
+	}
+
+	[Fact]
+	public void AnAttackOnAPlayerWhoIsOnlineOrShieldedIsRefused()
+	{
+		string online = OnlinePlayer();
+		string shielded = NewOpponent();
+		Post("/activate_shield/" + shielded, ("days", "1"));
+		foreach (string target in new[] { online, shielded })
+		{
+			LoadFriendStronghold attack = Made("AttackButton").AddComponent<LoadFriendStronghold>();
+			attack.SetData(target, "Target", false);
+			world.Frames(1);
+			attack.SendMessage("OnClick");
+			// The refusal comes as a dialog, and the player stays home.
+			Assert.True(world.RunUntil(() => UnityEngine.Object.FindObjectOfType<OkDialog>() != null, 5), Why());
+			world.Frames(30);
+			Assert.True(world.AtHome());
+			Assert.False(GameManager.isLoadingLevel);
+			// The player taps the dialog's button.
+			UnityEngine.Object.FindObjectOfType<OkDialog>().OkClicked();
+			UnityEngine.Object.Destroy(attack.gameObject);
+			world.Frames(2);
+		}
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>
+	/// The world map as the GUI manager holds its MAP panel: the map menu (its region buttons, back
+	/// button and fading backdrop) with one region whose camp is unlocked from the start, with the
+	/// camp's map icon.
+	/// </summary>
+	MapMenu MapPanel(string camp)
+	{
+		GameObject panel = Child(Shelf(), "Map");
+		UIPanel ui = panel.AddComponent<UIPanel>();
+		GameObject menuObject = Child(panel, "MapMenu");
+		menuObject.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Transparent"));
+		MapMenu menu = menuObject.AddComponent<MapMenu>();
+		menu.BackButton = Child(panel, "Back");
+		Child(menuObject, "Caribbean").AddComponent<MapMenuButton>().type = MAP_TYPE.TYPE_COLONY;
+		GameObject region = Child(panel, "CaribbeanMap");
+		region.AddComponent<Map>().tileType = MAP_TYPE.TYPE_COLONY;
+		region.SetActive(false);
+		menu.Maps = new List<GameObject> { region };
+		MapVillageSpawn spawn = Child(region, "Camp").AddComponent<MapVillageSpawn>();
+		spawn.type = LevelType.EVIL_PIRATE_CAMP;
+		spawn.levelName = camp;
+		spawn.UniqueIDString = camp;
+		spawn.DefaultUnlocked = true;
+		spawn.UnlockMaps = new List<GameObject>();
+		spawn.name = "Default";
+		GameObject icon = Child(spawn.gameObject, "Icon");
+		icon.AddComponent<BoxCollider>();
+		icon.AddComponent<OpenMapMenu>();
+		panelsBefore = GUIManager.Instance.ingamepanels;
+		List<PanelContainer> panels = (GUIManager.Instance.ingamepanels ?? new PanelContainer[0]).Where(p => p != null && p.ID != PanelContainer.ContainerID.MAP).ToList();
+		panels.Add(new PanelContainer { ID = PanelContainer.ContainerID.MAP, panel = ui });
+		GUIManager.Instance.ingamepanels = panels.ToArray();
+		return menu;
+	}
+
+	/// <summary>The popup of a map target as its prefab holds it: the loot, the stars and the attack and visit buttons.</summary>
+	void MapPopupPrefab()
+	{
+		GivePrefab("GUI/Panels/MapMenu", popup =>
+		{
+			popup.AddComponent<UIPanel>();
+			MapRadialMenu menu = popup.AddComponent<MapRadialMenu>();
+			menu.Loot = Child(popup, "Loot");
+			menu.GoldLabel = Child(menu.Loot, "Gold").AddComponent<UILabel>();
+			menu.RumLabel = Child(menu.Loot, "Rum").AddComponent<UILabel>();
+			menu.Stars = Child(popup, "Stars");
+			menu.StarSprites = new[] { Child(menu.Stars, "One").AddComponent<UISprite>(), Child(menu.Stars, "Two").AddComponent<UISprite>(), Child(menu.Stars, "Three").AddComponent<UISprite>() };
+			menu.StarPercentageLabel = Child(menu.Stars, "Percent").AddComponent<UILabel>();
+			menu.NameLabel = Child(popup, "Name").AddComponent<UILabel>();
+			menu.LevelLabel = Child(popup, "Level").AddComponent<UILabel>();
+			menu.AttackButton = Child(popup, "AttackButton");
+			menu.AttackButton.AddComponent<BoxCollider>();
+			menu.VisitButton = Child(popup, "VisitButton");
+			menu.VisitButton.AddComponent<BoxCollider>();
+		});
+	}
+
+	[Fact]
+	public void WorldMapOpensAndShowsACampsLoot()
+	{
+		MapMenu template = MapPanel("camp_1");
+		MapPopupPrefab();
+		OpenMap open = Made("OpenMap").AddComponent<OpenMap>();
+		world.Frames(1);
+		open.SendMessage("OnClick");
+		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.MAP && Application.loadedLevelName == Scenes.Map
+			&& !GameManager.isLoadingLevel && GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.MAP, 20), Why());
+		MapMenu menu = UnityEngine.Object.FindObjectOfType<MapMenu>();
+		world.Tap(menu.GetComponentInChildren<MapMenuButton>().gameObject);
+		// The region opens with its camp, whose record the server now keeps.
+		OpenMapMenu icon = UnityEngine.Object.FindObjectOfType<OpenMapMenu>();
+		Assert.NotNull(icon);
+		Assert.True(menu.BackButton.activeSelf);
+		Assert.True(world.RunUntil(() => world.ServerDoc("colonies")?["colonies"]?.AsArray().Any(c => (string)c["id"] == "camp_1") == true, 5), Why());
+		world.Tap(icon.gameObject);
+		MapRadialMenu popup = UnityEngine.Object.FindObjectOfType<MapRadialMenu>();
+		Assert.NotNull(popup);
+		// The camp's loot from the level data (nothing taken yet), no stars yet, and the attack button set for the camp.
+		Assert.Equal("400", popup.GoldLabel.text);
+		Assert.Equal("400", popup.RumLabel.text);
+		Assert.Equal("0%", popup.StarPercentageLabel.text);
+		LoadColony attack = popup.AttackButton.GetComponent<LoadColony>();
+		Assert.Equal("camp_1", attack.colonyID);
+		Assert.Equal("camp_1", attack.m_MVS.levelName);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void AConsumableCardIsDroppedOnTheBattlefield()
+	{
+		GuiAsTheSceneHoldsIt();
+		VisitOpponent(SmallBase);
+		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+		BattleControl hud = BattleHud();
+		BeginAttack();
+		LandSquad(hud, zone);
+		int logStart = world.Log.Count;
+		BattleCardButton card = hud.powerupGrid.GetComponentsInChildren<BattleCardButton>().Single();
+		Assert.Equal(PowerupType.BottleOfGrog, card.GetPowerupType());
+		int charges = card.GetPowerupQuantity();
+		Assert.True(charges > 0);
+		// The card is chosen, then the finger lands where the grog goes: on the squad.
+		world.Tap(card.gameObject);
+		Assert.Same(card.itemButton, Item.ActiveItem);
+		Squad squad = SquadManager.Instance.GetSquadAt(0);
+		world.Tap(squad.GetComponentInChildren<SquadMemberAI>().gameObject);
+		Assert.Null(Item.ActiveItem);
+		Assert.Equal(charges - 1, card.GetPowerupQuantity());
+		Assert.True(world.RunUntil(() => world.Server.Log.Contains("POST /powerups/used/" + world.PlayerId), 5), Why(logStart));
+		world.AssertNoExceptions();
+	}
+}

@@ -1,0 +1,1051 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// What the stronghold's scene (and the Loader scene's GUI) hold for the building jobs, built as
+/// the scenes hold it: the main camera (RtsCamera with its touch input) over the island's ground,
+/// the NGUI root with the GUI manager's anchor and indicator panel, and the panels and bars the
+/// game loads from its resources, handed to the game's resource cache.
+/// </summary>
+static class StrongholdScene
+{
+	static readonly Vector3 IslandCentre = new Vector3(3f, 12.05f, 15f);
+
+	/// <summary>The stronghold's main camera, looking down on the island.</summary>
+	public static Camera MainCamera()
+	{
+		if (Camera.main != null)
+			return Camera.main;
+		GameObject ground = new GameObject("Island");
+		BoxCollider groundCollider = ground.AddComponent<BoxCollider>();
+		groundCollider.center = new Vector3(0f, -0.5f, 0f);
+		groundCollider.size = new Vector3(200f, 1f, 200f);
+		ground.transform.position = new Vector3(IslandCentre.x, IslandCentre.y, IslandCentre.z);
+		GameObject go = new GameObject("Main Camera");
+		go.tag = "MainCamera";
+		Camera camera = go.AddComponent<Camera>();
+		RtsCamera rts = go.AddComponent<RtsCamera>();
+		RtsCameraTouch touch = go.AddComponent<RtsCameraTouch>();
+		touch.AllowPan = true;
+		touch.PanSpeed = 50f;
+		touch.AllowZoom = true;
+		touch.ZoomSpeed = 500f;
+		touch.OneFingerPan = true;
+		touch.MinimumCoefficient = 1f;
+		touch.MaximumCoefficient = 1f;
+		rts.Smoothing = false;
+		rts.MinDistance = 10f;
+		rts.MaxDistance = 60f;
+		rts.Distance = 40f;
+		rts.Tilt = 85f;
+		rts.LookAt = IslandCentre;
+		rts.ForcedUpdate();
+		return camera;
+	}
+
+	/// <summary>The NGUI root of the Loader scene with the GUI manager's anchor and indicator panel.</summary>
+	public static Transform UiAnchor()
+	{
+		GUIManager gui = GUIManager.Instance;
+		if (gui.uiAnchor != null)
+			return gui.uiAnchor.transform;
+		int layer = LayerMask.NameToLayer("NGUI");
+		GameObject root = new GameObject("UI Root");
+		root.layer = layer;
+		root.transform.position = new Vector3(0f, -1000f, 0f);
+		root.AddComponent<UIRoot>();
+		UnityEngine.Object.DontDestroyOnLoad(root);
+		GameObject cameraGo = Child(root.transform, "Camera");
+		Camera camera = cameraGo.AddComponent<Camera>();
+		camera.cullingMask = 1 << layer;
+		camera.orthographic = true;
+		cameraGo.AddComponent<UICamera>();
+		GameObject anchor = Child(cameraGo.transform, "Anchor");
+		gui.uiAnchor = anchor;
+		GameObject indicators = Child(anchor.transform, "IndicatorPanel");
+		gui.indicatorPanel = indicators.AddComponent<UIPanel>();
+		return anchor.transform;
+	}
+
+	/// <summary>A child object on the parent's layer.</summary>
+	public static GameObject Child(Transform parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.layer = parent.gameObject.layer;
+		go.transform.parent = parent;
+		go.transform.localPosition = Vector3.zero;
+		return go;
+	}
+
+	/// <summary>A button of the GUI: a collider that a finger can touch, under parent.</summary>
+	public static GameObject Button(Transform parent, string name)
+	{
+		GameObject go = Child(parent, name);
+		go.AddComponent<BoxCollider>().size = new Vector3(40f, 40f, 1f);
+		return go;
+	}
+
+	public static UILabel Label(Transform parent, string name)
+	{
+		return Child(parent, name).AddComponent<UILabel>();
+	}
+
+	static GameObject s_PrefabHolder;
+	static readonly Dictionary<string, GameObject> s_Prefabs = new Dictionary<string, GameObject>();
+
+	/// <summary>An inactive holder for prefabs: like assets, objects under it never wake.</summary>
+	public static Transform PrefabHolder()
+	{
+		if (s_PrefabHolder == null)
+		{
+			s_PrefabHolder = new GameObject("Prefabs");
+			s_PrefabHolder.SetActive(false);
+			UnityEngine.Object.DontDestroyOnLoad(s_PrefabHolder);
+		}
+		return s_PrefabHolder.transform;
+	}
+
+	/// <summary>
+	/// A prefab that the game loads from its resources by path, built once by build under the
+	/// prefab holder and put into the game's resource cache (after a failed load the cache holds
+	/// null for the path: it is cleared and every prefab built here is put back).
+	/// </summary>
+	public static void Prefab(string path, Func<Transform, GameObject> build)
+	{
+		if (!s_Prefabs.TryGetValue(path, out GameObject prefab) || prefab == null)
+			s_Prefabs[path] = prefab = build(PrefabHolder());
+		ResourceManager.ObjectData cached;
+		if (ResourceManager.GetObject(path, out cached) && cached.obj == prefab)
+			return;
+		if (ResourceManager.HasObject(path))
+			ResourceManager.Clear();
+		foreach (KeyValuePair<string, GameObject> p in s_Prefabs)
+			ResourceManager.AddObject(p.Key, p.Value);
+	}
+
+	/// <summary>A panel prefab root: the panel on the GUI layer, under the holder.</summary>
+	public static GameObject Panel(Transform holder, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.layer = LayerMask.NameToLayer("NGUI");
+		go.transform.parent = holder;
+		go.AddComponent<UIPanel>();
+		return go;
+	}
+
+	/// <summary>The bar over a building being built, with its instant finish button.</summary>
+	public static void ConstructionBar()
+	{
+		Prefab("GUI/Bars/ConstructionBar", holder =>
+		{
+			GameObject bar = Panel(holder, "ConstructionBar");
+			ConstructionBar script = bar.AddComponent<ConstructionBar>();
+			script.Bar = Child(bar.transform, "Fill").AddComponent<UISprite>();
+			script.Label = Label(bar.transform, "Time");
+			GameObject finish = Button(bar.transform, "Finish");
+			finish.AddComponent<ConstructionBarFinish>();
+			Label(finish.transform, "PriceLbl");
+			return bar;
+		});
+	}
+
+	/// <summary>The ring menu of a tapped building, with its buttons, labels and time bar.</summary>
+	public static void RadialMenu()
+	{
+		Prefab("GUI/Panels/RadialMenu", holder =>
+		{
+			GameObject go = Panel(holder, "RadialMenu");
+			RadialMenu menu = go.AddComponent<RadialMenu>();
+			Transform t = go.transform;
+			menu.nameLabel = Label(t, "Name");
+			menu.levelLabel = Label(t, "Level");
+			menu.infoButton = Button(t, "InfoBtn");
+			menu.infoButton.AddComponent<OpenBuildingInfo>();
+			Child(menu.infoButton.transform, "Icon").AddComponent<UISprite>();
+			menu.info2Button = Button(t, "Info2Btn");
+			Child(menu.info2Button.transform, "Icon").AddComponent<UISprite>();
+			menu.openPanelButton = Button(t, "OpenPanelBtn");
+			menu.openPanelButton.SetActive(false);
+			menu.moveButton = Button(t, "MoveBtn");
+			menu.moveButton.AddComponent<StartMove>();
+			menu.moveRowButton = Button(t, "MoveRowBtn");
+			menu.moveRowButton.AddComponent<StartMove>().MoveRow = true;
+			menu.destroyButton = Button(t, "DestroyBtn");
+			menu.destroyButton.AddComponent<RemoveBuildingButton>();
+			menu.upgradeButton = Button(t, "UpgradeBtn");
+			menu.upgradeButton.AddComponent<UIButton>();
+			menu.upgradeButton.AddComponent<StartUpgrade>();
+			menu.upgradePriceLabel = Label(menu.upgradeButton.transform, "Price");
+			menu.upgradeIcon = Child(menu.upgradeButton.transform, "Currency").AddComponent<UISprite>();
+			menu.cancelButton = Button(t, "CancelBtn");
+			menu.bar = Child(t, "Bar");
+			menu.barLabel = Label(menu.bar.transform, "Time");
+			menu.barFill = Child(menu.bar.transform, "Fill").AddComponent<UISprite>();
+			menu.veteranHallButton = Button(t, "BuffShopBtn");
+			menu.veteranHallButton.AddComponent<OpenBuildingInfo>().tab = 3;
+			Child(menu.veteranHallButton.transform, "Icon").AddComponent<UISprite>();
+			menu.finishButton = Button(menu.bar.transform, "FinishBtn");
+			menu.finishButton.AddComponent<FinishConstruction>();
+			Label(menu.finishButton.transform, "PriceLbl");
+			return go;
+		});
+	}
+
+	/// <summary>The window of a building (tabs; the info tab with its stats and upgrade button), one of the GUI manager's in-game panels.</summary>
+	public static void BuildingWindow()
+	{
+		GUIManager gui = GUIManager.Instance;
+		if (gui.ingamepanels != null && gui.ingamepanels.Any(p => p != null && p.ID == PanelContainer.ContainerID.BUILDING_INFO_WINDOW && p.panel != null))
+			return;
+		{
+			GameObject go = Panel(PrefabHolder(), "BuildingWindow");
+			Label(go.transform, "Title Label");
+			GameObject tabs = Child(go.transform, "Tabs");
+			tabs.AddComponent<UITabGroup>();
+			foreach (string name in new[] { "Tab1", "Tab2", "Tab3" })
+				Child(tabs.transform, name).AddComponent<UITab>();
+			GameObject info = Child(tabs.transform.Find("Tab2"), "BuildingInfo");
+			info.AddComponent<BuildingInfoPanel>();
+			GameObject shop = Child(tabs.transform.Find("Tab3"), "BuffShop");
+			GameObject list = Child(shop.transform, "Grid");
+			BuffShop shopScript = shop.AddComponent<BuffShop>();
+			shopScript.grid = list;
+			shopScript.uiGrid = list.AddComponent<UIGrid>();
+			shopScript.BuffShopItemObj = BuffShopRow();
+			go.AddComponent<BuildingPanel>();
+			PanelContainer container = new PanelContainer();
+			container.ID = PanelContainer.ContainerID.BUILDING_INFO_WINDOW;
+			container.panel = go.GetComponent<UIPanel>();
+			gui.ingamepanels = (gui.ingamepanels ?? new PanelContainer[0]).Concat(new[] { container }).ToArray();
+		}
+	}
+
+	/// <summary>The floating gold or rum icon over a production building.</summary>
+	public static void Collectible()
+	{
+		Prefab("GUI/Panels/Collectible", holder =>
+		{
+			GameObject go = Button(holder, "Collectible");
+			go.layer = LayerMask.NameToLayer("NGUI");
+			CollectResource collect = go.AddComponent<CollectResource>();
+			collect.image = Child(go.transform, "Icon").AddComponent<UISprite>();
+			collect.movedIcon = Child(go.transform, "Moved").AddComponent<UISprite>();
+			return go;
+		});
+	}
+
+	/// <summary>A row of the buff shop: the boost's labels, its duration bar and its buy button.</summary>
+	static GameObject BuffShopRow()
+	{
+		GameObject row = Child(PrefabHolder(), "BuffShopItem");
+		BuffShopItem item = row.AddComponent<BuffShopItem>();
+		item._nameLabel = Label(row.transform, "Name");
+		item._descriptionLabel = Label(row.transform, "Description");
+		item._durationBar = Child(row.transform, "DurationBar");
+		item._durationLabel = Label(item._durationBar.transform, "Time");
+		GameObject buy = Button(row.transform, "BuyButton");
+		BuyBuffButton button = buy.AddComponent<BuyBuffButton>();
+		button._button = buy.AddComponent<UIButton>();
+		button._boxCollider = buy.GetComponent<BoxCollider>();
+		button._currencyLabel = Label(buy.transform, "Price");
+		button._bought = Child(buy.transform, "Bought");
+		button._available = Child(buy.transform, "Available");
+		item._buttonScript = button;
+		return row;
+	}
+
+	/// <summary>The one-button dialog, its button calling OkClicked.</summary>
+	public static void OkDialog()
+	{
+		Prefab("GUI/Panels/OkDialog", holder =>
+		{
+			GameObject go = Panel(holder, "OkDialog");
+			OkDialog dialog = go.AddComponent<OkDialog>();
+			dialog.titleTextLabel = Label(go.transform, "Title");
+			dialog.textLabel = Label(go.transform, "Text");
+			GameObject ok = Button(go.transform, "OkButton");
+			dialog.buttonLabel = Label(ok.transform, "Label");
+			ok.AddComponent<UIButton>().onClick.Add(new EventDelegate(dialog, "OkClicked"));
+			return go;
+		});
+	}
+
+	/// <summary>The yes/no dialog of a land area, its yes button confirming on the second tap.</summary>
+	public static void YesNoDialog()
+	{
+		Prefab("GUI/Panels/YesNoDialog", holder =>
+		{
+			GameObject go = Panel(holder, "YesNoDialog");
+			YesNoDialog dialog = go.AddComponent<YesNoDialog>();
+			dialog.m_TitleLabel = Label(go.transform, "Title");
+			dialog.YesButton = Button(go.transform, "YesButton");
+			dialog.PriceLabel = Label(dialog.YesButton.transform, "Price");
+			return go;
+		});
+	}
+
+	/// <summary>
+	/// A land area of the island as the stronghold scene holds it: a blocker over the grid cells
+	/// (origin and size in cells), unlocked after any of the areas named in after. Its cells are
+	/// set as the blockers' load sets them (areas without dependencies unlock by themselves, the
+	/// others stay blocked).
+	/// </summary>
+	public static GridBlocker LandArea(string id, Vector2 origin, int width, int height, params string[] after)
+	{
+		GridBlocker existing = GridBlocker.GetBlocker(id);
+		if (existing != null)
+			return existing;
+		AreaGrid grid = BlockerManager.grid;
+		GameObject go = new GameObject("Blocker " + id);
+		go.transform.position = grid.origin + new Vector3(origin.x + width * 0.5f, 12.2f, origin.y + height * 0.5f);
+		go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Transparent/Diffuse"));
+		GridBlocker blocker = go.AddComponent<GridBlocker>();
+		blocker.UniqueID = id;
+		blocker.subGrids = new[] { new AreaSubGrid(origin, width, height) };
+		blocker.UnlockDependancyALL = new string[0];
+		blocker.UnlockDependancyANY = after;
+		blocker.autoUnlock = after.Length == 0;
+		blocker.blocked = after.Length > 0;
+		BlockerManager.Instance.CheckForAutoUnlock();
+		if (blocker.blocked)
+			blocker.Block(true);
+		return blocker;
+	}
+
+	/// <summary>The HUD's confirm and cancel buttons of a building being placed or moved.</summary>
+	public static (GameObject place, GameObject cancel) PlacementButtons()
+	{
+		Transform anchor = UiAnchor();
+		Transform existing = anchor.Find("Placement");
+		GameObject group = existing != null ? existing.gameObject : Child(anchor, "Placement");
+		Transform placeT = group.transform.Find("Place");
+		if (placeT != null)
+			return (placeT.gameObject, group.transform.Find("Cancel").gameObject);
+		GameObject place = Button(group.transform, "Place");
+		PlaceBuilding placeScript = place.AddComponent<PlaceBuilding>();
+		GameObject cancel = Button(group.transform, "Cancel");
+		cancel.AddComponent<DestroyBuilding>().placeButton = placeScript;
+		return (place, cancel);
+	}
+
+	/// <summary>The entry of a building type in the construction menu, as the menu fills it.</summary>
+	public static GameObject BuildMenuEntry(eBuildingType type)
+	{
+		Transform anchor = UiAnchor();
+		GameObject entry = Child(anchor, "ShopItem " + type);
+		GameObject build = Button(entry.transform, "Build_Button");
+		build.AddComponent<BuildBuildingButton>().buildingType = type;
+		return build;
+	}
+
+	/// <summary>
+	/// The player has played the first-time tutorial through, as its end leaves the game: the main
+	/// tutorials done and the HUD unlocked.
+	/// </summary>
+	public static void AfterTutorial()
+	{
+		TutorialsManager tutorials = TutorialsManager.Instance;
+		foreach (TutorialsManager.Tutorial t in new[] { TutorialsManager.Tutorial.FTUE_Narrative, TutorialsManager.Tutorial.FTUE_Storages,
+			TutorialsManager.Tutorial.FTUE_FirstAttack, TutorialsManager.Tutorial.FTUE_Tavern, TutorialsManager.Tutorial.FTUE_End })
+			tutorials.InsertNewTutorialAsDone(t);
+		HUDElement.UnlockAll();
+	}
+}
+
+/// <summary>
+/// The stronghold's building jobs, played through the player stand-in from their handlers (a tap,
+/// a frame, time passing) against the game-server stand-in.
+/// </summary>
+[Collection("Game")]
+public class StrongholdJobsTests
+{
+	readonly GameWorld world;
+
+	public StrongholdJobsTests(GameWorld world)
+	{
+		this.world = world;
+		Assert.True(world.AtHome());
+		StrongholdScene.MainCamera();
+		StrongholdScene.UiAnchor();
+		// The stronghold is ready once its buildings hold their cells of the grid.
+		Assert.True(world.RunUntil(() => BlockerManager.Instance.freeAreasInitialized, 10));
+	}
+
+	/// <summary>Runs frames until until() holds; fails with the game's exceptions and last log lines otherwise.</summary>
+	void Until(Func<bool> until, double seconds = 3, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
+	{
+		if (!world.RunUntil(until, seconds))
+			Assert.Fail("line " + line + ": not reached in " + seconds + " s\n" + string.Join("\n", world.Exceptions) + "\n--- log:\n" + string.Join("\n", world.Log.Where(l => !l.Contains("[DDNA]")).TakeLast(25)));
+	}
+
+	/// <summary>The player's buildings as the server keeps them, by id.</summary>
+	Dictionary<string, JsonNode> ServerBuildings()
+	{
+		return world.ServerDoc("buildings").AsArray().ToDictionary(b => (string)b["_id"], b => b);
+	}
+
+	/// <summary>Runs frames until the server's copy of the building satisfies holds.</summary>
+	bool ServerHas(string id, Func<JsonNode, bool> holds, double seconds = 5)
+	{
+		return world.RunUntil(() => ServerBuildings().TryGetValue(id, out JsonNode b) && holds(b), seconds);
+	}
+
+	/// <summary>The gold and rum the server keeps in the player's buildings.</summary>
+	(int gold, int rum) ServerResources()
+	{
+		JsonArray list = world.ServerDoc("buildings").AsArray();
+		return (list.Sum(b => (int)b["goldamount"]), list.Sum(b => (int)b["rumamount"]));
+	}
+
+	/// <summary>Gives the player gold (into the storages, as a reward does) until there is at least amount.</summary>
+	static void HaveGold(int amount)
+	{
+		int missing = amount - GameManager.Instance.LocalPlayerGoldAmount();
+		if (missing > 0)
+			GameManager.Instance.AddGold(missing, false);
+		Assert.True(GameManager.Instance.LocalPlayerGoldAmount() >= amount);
+	}
+
+
+	/// <summary>A finger taps the building on the island; its ring menu opens.</summary>
+	RadialMenu OpenMenu(Building building)
+	{
+		StrongholdScene.RadialMenu();
+		CloseWindows();
+		RtsCamera.instance.JumpTo(building.position, true);
+		RtsCamera.instance.ForcedUpdate();
+		world.Tap(building.gameObject);
+		Until(() => RadialMenu.current != null && RadialMenu.current.SelectedBuilding == building);
+		return RadialMenu.current;
+	}
+
+	/// <summary>Closes whatever in-game window is open.</summary>
+	void CloseWindows()
+	{
+		if (RadialMenu.current != null)
+			RadialMenu.current.Close();
+		GUIManager.Instance.HideCurrentInGamePanelImmediate();
+		world.Frames(2);
+	}
+
+	/// <summary>A finger presses on from (a point of the world), moves to to over a few frames and lifts there.</summary>
+	void Drag(Vector3 from, Vector3 to)
+	{
+		Camera camera = Camera.main;
+		Vector2 start = camera.WorldToScreenPoint(from);
+		Vector2 end = camera.WorldToScreenPoint(to);
+		Touch Finger(Vector2 pos, TouchPhase phase, Vector2 delta) => new Touch { fingerId = 0, position = pos, rawPosition = pos, deltaPosition = delta, phase = phase, tapCount = 1, type = TouchType.Direct };
+		EngineHost.SetTouches(Finger(start, TouchPhase.Began, Vector2.zero));
+		world.Frames(1);
+		Vector2 last = start;
+		for (int i = 1; i <= 5; i++)
+		{
+			Vector2 pos = Vector2.Lerp(start, end, i / 5f);
+			EngineHost.SetTouches(Finger(pos, TouchPhase.Moved, pos - last));
+			last = pos;
+			world.Frames(1);
+		}
+		EngineHost.SetTouches(Finger(end, TouchPhase.Ended, Vector2.zero));
+		world.Frames(1);
+		EngineHost.SetTouches();
+		world.Frames(1);
+	}
+
+	/// <summary>A standing building of the type that nothing is being done to; one is built from the construction menu when there is none.</summary>
+	Building IdleBuilding(eBuildingType type)
+	{
+		Building building = Building.GetAllBuildingsByType(type).FirstOrDefault(b => b != null && !b.Destroyed && !b.Upgrading && b.Level > 0);
+		if (building != null)
+			return building;
+		var (place, _) = StrongholdScene.PlacementButtons();
+		HaveGold(Price(type, 1, InGameCurrency.GOLD));
+		world.Tap(StrongholdScene.BuildMenuEntry(type));
+		Until(() => BuildingManager.Instance.IsBuildingBeingMoved());
+		building = BuildingManager.Instance.MovedBuildings.Single();
+		world.Tap(place);
+		Until(() => building.Level > 0 && !building.Upgrading, 10);
+		return building;
+	}
+
+	/// <summary>The price of the level in the currency.</summary>
+	static int Price(eBuildingType type, int level, InGameCurrency currency)
+	{
+		int amount;
+		BuildingManager.Instance.GetPriceForLevel(type, level, true).TryGetPrice(currency, out amount);
+		return amount;
+	}
+
+	[Fact]
+	public void PlaceANewBuildingFromTheConstructionMenu()
+	{
+		StrongholdScene.ConstructionBar();
+		var (place, _) = StrongholdScene.PlacementButtons();
+		GameObject entry = StrongholdScene.BuildMenuEntry(eBuildingType.ARCHER_TOWER);
+		HaveGold(400);
+		int gold = GameManager.Instance.LocalPlayerGoldAmount();
+		int towers = Building.GetAllBuildingsByType(eBuildingType.ARCHER_TOWER).Count;
+
+		world.Tap(entry);
+		Until(() => BuildingManager.Instance.IsBuildingBeingMoved());
+		Building ghost = BuildingManager.Instance.MovedBuildings.Single();
+		Assert.Equal(eBuildingType.ARCHER_TOWER, ghost.buildingType);
+		Assert.True(ghost.CanPlace());
+		Assert.Equal(gold, GameManager.Instance.LocalPlayerGoldAmount());
+
+		world.Tap(place);
+		Until(() => !BuildingManager.Instance.IsBuildingBeingMoved());
+		world.AssertNoExceptions();
+		Assert.Equal(towers + 1, Building.GetAllBuildingsByType(eBuildingType.ARCHER_TOWER).Count);
+		Assert.Equal(gold - 400, GameManager.Instance.LocalPlayerGoldAmount());
+		Assert.True(ghost.Upgrading);
+		Assert.Equal(0, BuildingManager.Instance.GetAvailableCarpenters());
+		Assert.True(ServerHas(ghost.Data.Id, b => (bool)b["upgrading"] && (string)b["building"] == "ARCHER_TOWER"));
+		Assert.True(world.RunUntil(() => ServerResources().gold == gold - 400));
+		world.Frames(2);
+		ConstructionBar bar = GUIManager.Instance.indicatorPanel.transform.parent.GetComponentsInChildren<ConstructionBar>().Single(b => b.GetComponentInChildren<ConstructionBarFinish>()._building == ghost);
+		Assert.NotEqual(string.Empty, bar.Label.text);
+
+		// The construction ends by the server clock; the tower stands at level 1.
+		Until(() => !ghost.Upgrading, 10);
+		Assert.Equal(1, ghost.Level);
+		Assert.Equal(1, BuildingManager.Instance.GetAvailableCarpenters());
+		Assert.True(ServerHas(ghost.Data.Id, b => !(bool)b["upgrading"] && (int)b["level"] == 1));
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void PlacingIsCancelledAtNoCostAndRefusedWithoutTheGold()
+	{
+		var (_, cancel) = StrongholdScene.PlacementButtons();
+		GameObject entry = StrongholdScene.BuildMenuEntry(eBuildingType.ARCHER_TOWER);
+		HaveGold(400);
+		int gold = GameManager.Instance.LocalPlayerGoldAmount();
+		int held = world.ServerDoc("buildings").AsArray().Count;
+
+		world.Tap(entry);
+		Until(() => BuildingManager.Instance.IsBuildingBeingMoved());
+		Building ghost = BuildingManager.Instance.MovedBuildings.Single();
+		world.Tap(cancel);
+		Until(() => ghost == null);
+		Assert.False(BuildingManager.Instance.IsBuildingBeingMoved());
+		Assert.Equal(gold, GameManager.Instance.LocalPlayerGoldAmount());
+		Assert.Equal(held, world.ServerDoc("buildings").AsArray().Count);
+
+		// Without the gold for it, no building is laid out.
+		GameManager.Instance.RemoveGold(gold - 399);
+		world.Tap(entry);
+		world.Frames(10);
+		Assert.False(BuildingManager.Instance.IsBuildingBeingMoved());
+		Assert.Equal(399, GameManager.Instance.LocalPlayerGoldAmount());
+		HaveGold(gold);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TapABuildingForItsRingMenuAndInfoWindow()
+	{
+		StrongholdScene.BuildingWindow();
+		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
+		RadialMenu menu = OpenMenu(mansion);
+		Assert.Equal(Language.Get("MANSION", "Buildings"), menu.nameLabel.text);
+		Assert.Equal(Language.Get("LEVEL_X", "Buildings").Replace("{X}", mansion.Level.ToString()), menu.levelLabel.text);
+		Assert.True(menu.moveButton.activeSelf);
+		Assert.Equal(Price(eBuildingType.MANSION, mansion.Level + 1, InGameCurrency.GOLD).ToString(), menu.upgradePriceLabel.text.Replace(",", "").Replace(" ", ""));
+
+		world.Tap(menu.infoButton);
+		Until(() => GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.BUILDING_INFO_WINDOW);
+		world.Frames(2);
+		Assert.Null(RadialMenu.current);
+		BuildingPanel window = GUIManager.Instance.GetCurrentInGameWindow().GetComponent<BuildingPanel>();
+		Assert.Same(mansion, window.ParentBuilding);
+		Assert.Same(window.Tab2, window.GetSelectedTab());
+		Assert.Same(mansion, BuildingInfoPanel.instance.ParentBuilding);
+		CloseWindows();
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void UpgradeABuildingFromItsRingMenu()
+	{
+		GUIManager.Instance.UseRadialMenuUpgrade = true;
+		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
+		int level = mansion.Level;
+		int price = Price(eBuildingType.MANSION, level + 1, InGameCurrency.GOLD);
+		HaveGold(price);
+		int gold = GameManager.Instance.LocalPlayerGoldAmount();
+		RadialMenu menu = OpenMenu(mansion);
+
+		// The first tap asks for confirmation; the second upgrades.
+		world.Tap(menu.upgradeButton);
+		world.Frames(5);
+		Assert.False(mansion.Upgrading);
+		Assert.Equal(gold, GameManager.Instance.LocalPlayerGoldAmount());
+		world.Tap(menu.upgradeButton);
+		Until(() => mansion.Upgrading);
+		Assert.Equal(gold - price, GameManager.Instance.LocalPlayerGoldAmount());
+		Assert.Equal(level, mansion.Level);
+		Assert.Equal(0, BuildingManager.Instance.GetAvailableCarpenters());
+		Assert.True(ServerHas(mansion.Data.Id, b => (bool)b["upgrading"] && (int)b["level"] == level));
+		Until(() => !menu.upgradeButton.activeSelf && menu.bar.activeSelf);
+		Assert.NotEqual(string.Empty, menu.barLabel.text);
+
+		CloseWindows();
+		mansion.CancelUpgrade();
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void FinishAnUpgradeEarlyForSkulls()
+	{
+		StrongholdScene.AfterTutorial();
+		StrongholdScene.ConstructionBar();
+		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
+		int level = mansion.Level;
+		HaveGold(Price(eBuildingType.MANSION, level + 1, InGameCurrency.GOLD));
+		mansion.BeginUpgrading(true);
+		Assert.True(mansion.Upgrading);
+		int skulls = GameManager.Instance.GetSkullAmount();
+		int cost = NetworkManager.Instance.ResourceToSkulls(NetworkManager.ResourceToSkullsType.TIME_BUILDING, mansion.GetConstructionTimeLeft().TotalSeconds);
+		Assert.True(cost > 0 && cost <= skulls);
+
+		// The ring menu shows the price the finish takes.
+		RadialMenu menu = OpenMenu(mansion);
+		Until(() => menu.finishButton.activeSelf);
+		world.Frames(2);
+		Assert.Equal(cost.ToString(), menu.finishButton.transform.Find("PriceLbl").GetComponent<UILabel>().text);
+		CloseWindows();
+
+		// The finish button on the bar over the building.
+		Until(() => UnityEngine.Object.FindObjectsOfType<ConstructionBarFinish>().Any(f => f._building == mansion));
+		ConstructionBarFinish finish = UnityEngine.Object.FindObjectsOfType<ConstructionBarFinish>().Single(f => f._building == mansion);
+		// Short of skulls, nothing is finished or taken.
+		GameManager.Instance.SetSkullAmount(cost - 1);
+		world.Tap(finish.gameObject);
+		Assert.True(mansion.Upgrading);
+		Assert.Equal(cost - 1, GameManager.Instance.GetSkullAmount());
+		GameManager.Instance.SetSkullAmount(skulls);
+		world.Tap(finish.gameObject);
+		Until(() => !mansion.Upgrading);
+		Assert.Equal(level + 1, mansion.Level);
+		Assert.Equal(skulls - cost, GameManager.Instance.GetSkullAmount());
+		Assert.True(ServerHas(mansion.Data.Id, b => !(bool)b["upgrading"] && (int)b["level"] == level + 1));
+		Assert.True(world.RunUntil(() => (int)world.ServerDoc("profile")["skulls"] == skulls - cost));
+		Assert.Equal(1, BuildingManager.Instance.GetAvailableCarpenters());
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void CancelARunningUpgradeForHalfItsPrice()
+	{
+		StrongholdScene.AfterTutorial();
+		StrongholdScene.OkDialog();
+		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
+		int level = mansion.Level;
+		int price = Price(eBuildingType.MANSION, level + 1, InGameCurrency.GOLD);
+		HaveGold(price);
+		mansion.BeginUpgrading(true);
+		int gold = GameManager.Instance.LocalPlayerGoldAmount();
+		RadialMenu menu = OpenMenu(mansion);
+		Until(() => menu.cancelButton.activeSelf);
+
+		world.Tap(menu.cancelButton);
+		OkDialog dialog = null;
+		Until(() => (dialog = UnityEngine.Object.FindObjectOfType<OkDialog>()) != null);
+		Assert.True(mansion.Upgrading);
+		world.Tap(dialog.transform.Find("OkButton").gameObject);
+		Until(() => !mansion.Upgrading);
+		Assert.Equal(level, mansion.Level);
+		Assert.Equal(gold + price / 2, GameManager.Instance.LocalPlayerGoldAmount());
+		Assert.Equal(1, BuildingManager.Instance.GetAvailableCarpenters());
+		Assert.True(ServerHas(mansion.Data.Id, b => !(bool)b["upgrading"] && (int)b["level"] == level));
+		Assert.True(world.RunUntil(() => ServerResources().gold == gold + price / 2));
+		CloseWindows();
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void RemoveABuildingForHalfItsPrice()
+	{
+		StrongholdScene.AfterTutorial();
+		Building tower = IdleBuilding(eBuildingType.ARCHER_TOWER);
+		string id = tower.Data.Id;
+		Assert.True(ServerHas(id, b => true));
+		int refund = Price(eBuildingType.ARCHER_TOWER, tower.Level, InGameCurrency.GOLD) / 2;
+		int gold = GameManager.Instance.LocalPlayerGoldAmount();
+		RadialMenu menu = OpenMenu(tower);
+		Assert.True(menu.destroyButton.activeSelf);
+
+		// The first tap asks for confirmation; the second removes.
+		world.Tap(menu.destroyButton);
+		world.Frames(3);
+		Assert.False(tower == null);
+		world.Tap(menu.destroyButton);
+		Until(() => tower == null);
+		Assert.Equal(gold + refund, GameManager.Instance.LocalPlayerGoldAmount());
+		Assert.True(world.RunUntil(() => !ServerBuildings().ContainsKey(id)));
+		CloseWindows();
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void MoveABuildingToAnotherSpot()
+	{
+		StrongholdScene.AfterTutorial();
+		var (place, _) = StrongholdScene.PlacementButtons();
+		Building storage = IdleBuilding(eBuildingType.GOLD_STORAGE);
+		Vector3 from = storage.transform.position;
+		float size = storage.cachedCollider.bounds.size.x;
+		Vector3 to = new[] { new Vector3(0f, 0f, -6f), new Vector3(-6f, 0f, 0f), new Vector3(6f, 0f, 0f), new Vector3(0f, 0f, 6f), new Vector3(-6f, 0f, -6f) }
+			.Select(d => from + d).First(p => BlockerManager.Instance.IsGridFree(BlockerManager.Instance.GetReservedAreaFor(p, size)));
+		RadialMenu menu = OpenMenu(storage);
+
+		world.Tap(menu.moveButton);
+		Until(() => BuildingManager.Instance.IsBuildingBeingMoved(storage));
+		Drag(from + Vector3.up, to);
+		Assert.True(ToolKit.SqrDistance2D(storage.transform.position, to) < 1f, "at " + storage.transform.position + " wanted " + to);
+		Assert.True(storage.CanPlace());
+		world.Tap(place);
+		Until(() => !BuildingManager.Instance.IsBuildingBeingMoved());
+		Vector3 placed = storage.transform.position;
+		Assert.True(ServerHas(storage.Data.Id, b => Math.Abs((float)b["position"]["x"] - placed.x) < 0.01f && Math.Abs((float)b["position"]["z"] - placed.z) < 0.01f));
+		// The new cells are taken, the old ones free again.
+		Assert.False(BlockerManager.Instance.IsGridFree(BlockerManager.Instance.GetReservedAreaFor(storage)));
+		Assert.True(BlockerManager.Instance.IsGridFree(BlockerManager.Instance.GetReservedAreaFor(from, size)));
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>The floating icon over the building, once its production shows one.</summary>
+	CollectResource Collectible(Building building)
+	{
+		CollectResource found = null;
+		Until(() => (found = UnityEngine.Object.FindObjectsOfType<CollectResource>().FirstOrDefault(c => c.OwnerBuilding == building)) != null, 40);
+		return found;
+	}
+
+	[Fact]
+	public void ABuildingIsSetDownBesideAnotherButNotOnIt()
+	{
+		StrongholdScene.AfterTutorial();
+		var (place, _) = StrongholdScene.PlacementButtons();
+		Building storage = IdleBuilding(eBuildingType.GOLD_STORAGE);
+		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
+		Bounds house = mansion.cachedCollider.bounds;
+		float half = storage.cachedCollider.bounds.extents.z;
+		Vector3 onIt = mansion.transform.position + new Vector3(0.5f, 0f, 0.5f);
+		Vector3 beside = new Vector3(mansion.transform.position.x + 0.5f, mansion.transform.position.y, house.min.z - half);
+		RadialMenu menu = OpenMenu(storage);
+		world.Tap(menu.moveButton);
+		Until(() => BuildingManager.Instance.IsBuildingBeingMoved(storage));
+
+		Drag(storage.transform.position + Vector3.up, onIt);
+		Assert.False(storage.CanPlace());
+		Assert.Contains(mansion, storage.buildingBlockers);
+		world.Tap(place);
+		world.Frames(3);
+		Assert.True(BuildingManager.Instance.IsBuildingBeingMoved(storage));
+
+		// Edge to edge with the mansion is free ground.
+		Drag(storage.transform.position + Vector3.up, beside);
+		Assert.True(ToolKit.SqrDistance2D(storage.transform.position, beside) < 0.01f, "at " + storage.transform.position + " wanted " + beside);
+		Assert.True(storage.CanPlace());
+		world.Tap(place);
+		Until(() => !BuildingManager.Instance.IsBuildingBeingMoved());
+		Assert.False(storage.cachedCollider.bounds.Intersects(new Bounds(house.center, house.size - new Vector3(0.01f, 0.01f, 0.01f))));
+		Assert.True(ServerHas(storage.Data.Id, b => Math.Abs((float)b["position"]["z"] - beside.z) < 0.01f));
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void CollectRumFromTheDistillery()
+	{
+		StrongholdScene.AfterTutorial();
+		StrongholdScene.Collectible();
+		Building distillery = Building.GetBuilding(eBuildingType.DISTILLERY);
+		CollectResource icon = Collectible(distillery);
+		int rum = GameManager.Instance.LocalPlayerRumAmount();
+		int stored = (int)distillery.Data.ItemAmount;
+		Assert.True(stored > 0 && rum + stored <= GameManager.Instance.GetFreeRumSpace());
+
+		world.Tap(icon.gameObject);
+		Until(() => icon == null);
+		int collected = GameManager.Instance.LocalPlayerRumAmount() - rum;
+		Assert.InRange(collected, stored, stored + 5);
+		Assert.True(distillery.Data.ItemAmount < 5f);
+		int now = GameManager.Instance.LocalPlayerRumAmount();
+		Assert.True(world.RunUntil(() => ServerResources().rum == now));
+		Assert.True(ServerHas(distillery.Data.Id, b => (float)b["item_amount"] < 5f));
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void RumIsNotCollectedIntoFullStorages()
+	{
+		StrongholdScene.AfterTutorial();
+		StrongholdScene.Collectible();
+		Building distillery = Building.GetBuilding(eBuildingType.DISTILLERY);
+		CollectResource icon = Collectible(distillery);
+		int rum = GameManager.Instance.LocalPlayerRumAmount();
+		int room = GameManager.Instance.GetFreeRumSpace() - rum;
+		GameManager.Instance.AddRum(room, false);
+		Assert.True(BuildingManager.Instance.AreRumStoragesFull());
+		float stored = distillery.Data.ItemAmount;
+
+		world.Tap(icon.gameObject);
+		world.Frames(3);
+		Assert.False(icon == null);
+		Assert.True(distillery.Data.ItemAmount >= stored);
+		Assert.Equal(rum + room, GameManager.Instance.LocalPlayerRumAmount());
+		GameManager.Instance.RemoveRum(room);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void ProductionRunsByTheServerClockUpToTheLevelsStorage()
+	{
+		Building distillery = Building.GetBuilding(eBuildingType.DISTILLERY);
+		BuildingLevel level = BuildingManager.Instance.GetBuildingLevelDataFor(eBuildingType.DISTILLERY, distillery.Level);
+		Assert.Equal(level.itemStorageAmount, distillery.Data.ItemStorageSpace);
+		float perSecond = level.resourceProductionspeed / 3600f;
+		distillery.RequestCollect();
+		float before = distillery.Data.ItemAmount;
+		DateTime start = NetworkManager.GetCurrentUTCTime();
+		world.Frames(60);
+		double seconds = (NetworkManager.GetCurrentUTCTime() - start).TotalSeconds;
+		Assert.InRange(distillery.Data.ItemAmount - before, perSecond * (seconds - 1.5), perSecond * (seconds + 1.5));
+
+		// It stops at the storage of its level.
+		Until(() => distillery.Data.ItemAmount >= distillery.Data.ItemStorageSpace, 10);
+		world.Frames(40);
+		Assert.Equal((float)distillery.Data.ItemStorageSpace, distillery.Data.ItemAmount);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void UnlockALandAreaForGold()
+	{
+		StrongholdScene.AfterTutorial();
+		StrongholdScene.YesNoDialog();
+		StrongholdScene.LandArea("home", new Vector2(10f, 2f), 2, 2);
+		world.Frames(2);
+		GridBlocker area = StrongholdScene.LandArea("east", new Vector2(2f, 2f), 4, 4, "home");
+		world.Frames(2);
+		AreaSubGrid cells = area.subGrids[0];
+		Assert.False(BlockerManager.Instance.IsGridFree(cells));
+		int price = BlockerManager.Instance.GetNextUnblockPrice();
+		Assert.True(price > 0);
+		HaveGold(price);
+		int gold = GameManager.Instance.LocalPlayerGoldAmount();
+
+		CloseWindows();
+		RtsCamera.instance.JumpTo(area.transform.position, true);
+		RtsCamera.instance.ForcedUpdate();
+		world.Tap(area.gameObject);
+		YesNoDialog dialog = null;
+		Until(() => (dialog = UnityEngine.Object.FindObjectOfType<YesNoDialog>()) != null);
+		Assert.Equal(price.ToString(), dialog.PriceLabel.text);
+		Assert.Same(area, dialog.Blocker);
+
+		// The first tap on yes asks for confirmation; the second unlocks.
+		world.Tap(dialog.YesButton);
+		Assert.True(area.blocked);
+		world.Tap(dialog.YesButton);
+		Until(() => !area.blocked);
+		Assert.Equal(gold - price, GameManager.Instance.LocalPlayerGoldAmount());
+		Assert.True(BlockerManager.Instance.IsGridFree(cells));
+		Assert.True(BlockerManager.Instance.IsBlockerUnlocked("east"));
+		Assert.True(world.RunUntil(() => world.ServerDoc("grids") is JsonObject doc && doc["grids"].AsArray().Any(g => (string)g == "east")));
+		CloseWindows();
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void BuyATimedBoostInTheBuffShop()
+	{
+		StrongholdScene.AfterTutorial();
+		StrongholdScene.BuildingWindow();
+		if (!BuffManager.Instance.StaticBuffListReceived)
+		{
+			// The boosts are offered once the lighthouse is repaired: repaired, and home again.
+			Building lighthouse = Building.GetBuilding(eBuildingType.LIGHTHOUSE);
+			if (lighthouse.Level < 2)
+			{
+				lighthouse.BeginUpgrading(false);
+				lighthouse.InstantFinishUpgrade(true);
+			}
+			Until(() => ServerHas(lighthouse.Data.Id, b => (int)b["level"] >= 2));
+			GoHome();
+			Until(() => BuffManager.Instance.StaticBuffListReceived);
+		}
+		Building shop = IdleBuilding(eBuildingType.BUFF_SHOP);
+		StaticBuff boost = default(StaticBuff);
+		Assert.True(BuffManager.Instance.GetStaticBuffByID(BuffID.BOLSTER_LOCKS, ref boost));
+		Assert.Equal(InGameCurrency.GOLD, boost.resourceType);
+		HaveGold(boost.buffPriceResource);
+		int gold = GameManager.Instance.LocalPlayerGoldAmount();
+		RadialMenu menu = OpenMenu(shop);
+		Assert.False(menu.infoButton.activeSelf);
+
+		world.Tap(menu.veteranHallButton);
+		Until(() => GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.BUILDING_INFO_WINDOW);
+		BuffShopItem row = null;
+		Until(() => (row = UnityEngine.Object.FindObjectsOfType<BuffShopItem>().FirstOrDefault(r => r._buffID == BuffID.BOLSTER_LOCKS)) != null);
+		Assert.Equal(boost.buffPriceResource.ToString(), row._buttonScript._currencyLabel.text);
+		world.Tap(row._buttonScript.gameObject);
+		Until(() => BuffManager.Instance.GetIsBuffActive(true, BuffID.BOLSTER_LOCKS));
+		Assert.Equal(gold - boost.buffPriceResource, GameManager.Instance.LocalPlayerGoldAmount());
+		Assert.True(row._buttonScript._bought.activeSelf);
+		Assert.True(row._durationBar.activeSelf);
+		TimeSpan left = BuffManager.Instance.GetActiveBuff(true, BuffID.BOLSTER_LOCKS).endTime - NetworkManager.GetCurrentUTCTime();
+		Assert.InRange(left.TotalHours, boost.buffDuration - 0.1, boost.buffDuration);
+		Assert.True(world.RunUntil(() => world.ServerDoc("buffs").AsArray().Any(b => (string)b["buffid"] == "BOLSTER_LOCKS")));
+		CloseWindows();
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void LookAroundTheIslandByDraggingAndPinching()
+	{
+		RtsCamera rts = RtsCamera.instance;
+		Transform eye = Camera.main.transform;
+		float distance = rts.Distance;
+		Vector3 look = rts.LookAt;
+		Vector3 seen = eye.position;
+
+		// One finger drags the island: the camera moves against the finger, at most 5 units a frame.
+		Gesture.Dragging(new DragInfo(new Vector2(300f, 300f), new Vector2(50f, 0f), 0, 1, false));
+		world.Frames(1);
+		Assert.True(rts.LookAt.x < look.x);
+		Assert.True(eye.position.x < seen.x);
+		look = rts.LookAt;
+		Gesture.Dragging(new DragInfo(new Vector2(300f, 300f), new Vector2(0f, 100000f), 0, 1, false));
+		world.Frames(1);
+		Assert.Equal(-5f, rts.LookAt.z - look.z, 3);
+
+		// Two fingers pinch: the distance changes, within the camera's limits.
+		for (int i = 0; i < 30; i++)
+		{
+			Gesture.Pinch(new PinchInfo(-200f, new Vector2(200f, 300f), new Vector2(400f, 300f)));
+			world.Frames(1);
+		}
+		Assert.Equal(rts.MinDistance, rts.Distance);
+		Assert.True((eye.position - rts.LookAt).magnitude < (seen - look).magnitude);
+		for (int i = 0; i < 30; i++)
+		{
+			Gesture.Pinch(new PinchInfo(200f, new Vector2(200f, 300f), new Vector2(400f, 300f)));
+			world.Frames(1);
+		}
+		Assert.Equal(rts.MaxDistance, rts.Distance);
+
+		// A frozen camera stays where it is.
+		rts.Freeze = true;
+		look = rts.LookAt;
+		Gesture.Dragging(new DragInfo(new Vector2(300f, 300f), new Vector2(50f, 0f), 0, 1, false));
+		world.Frames(1);
+		Assert.Equal(look, rts.LookAt);
+		rts.Freeze = false;
+		rts.Distance = distance;
+		world.Frames(2);
+		Assert.False(rts.moving);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TapARatForAPearlAndAMapChestForGold()
+	{
+		StrongholdScene.AfterTutorial();
+		// A rat of the stronghold scene: its body (renderer and collider) and how it runs.
+		GameObject go = new GameObject("Rat");
+		BoxCollider body = go.AddComponent<BoxCollider>();
+		body.center = new Vector3(0f, 0.5f, 0f);
+		body.size = new Vector3(1f, 1f, 1f);
+		StrongholdScene.Child(go.transform, "Model").AddComponent<MeshRenderer>();
+		RatAI rat = go.AddComponent<RatAI>();
+		rat.StatType = MissionManager.StatsTypes.RATS_POPPED;
+		rat.SleepTime = 0.5f;
+		rat.Speed = 5f;
+		world.Frames(2);
+		// The rat runs off and comes back after its sleep.
+		rat.Respawn();
+		Func<bool> clear = () =>
+		{
+			Bounds around = rat.cachedCollider.bounds;
+			around.Expand(2f);
+			return !Building.AllInstances.Any(b => b != null && b.cachedCollider != null && b.cachedCollider.bounds.Intersects(around));
+		};
+		Until(() => !rat.Sleeping && rat.cachedRenderer.enabled && clear(), 10);
+		// It stops to sniff around; a finger catches it there.
+		rat.Speed = 0f;
+		int pearls = GameManager.Instance.GetPearls();
+		RtsCamera.instance.JumpTo(rat.transform.position, true);
+		RtsCamera.instance.ForcedUpdate();
+		world.Tap(go);
+		Until(() => GameManager.Instance.GetPearls() == pearls + GameManager.Instance.pearlPerRat);
+		Assert.True(GameManager.Instance.pearlPerRat > 0);
+		Assert.False(rat.cachedRenderer.enabled);
+		Assert.True(world.RunUntil(() => (int)world.ServerDoc("profile")["pearls"] == pearls + GameManager.Instance.pearlPerRat));
+		// A sleeping rat gives nothing.
+		world.Tap(go);
+		Assert.Equal(pearls + GameManager.Instance.pearlPerRat, GameManager.Instance.GetPearls());
+		UnityEngine.Object.Destroy(go);
+
+		// A treasure chest on the map.
+		GameObject chest = StrongholdScene.Button(StrongholdScene.UiAnchor(), "Treasure Chest");
+		chest.AddComponent<MapTreasure>();
+		int room = GameManager.Instance.GetFreeGoldSpace() - GameManager.Instance.LocalPlayerGoldAmount();
+		if (room < 500)
+			GameManager.Instance.RemoveGold(500 - room);
+		int gold = GameManager.Instance.LocalPlayerGoldAmount();
+		world.Tap(chest);
+		Until(() => chest == null);
+		Assert.Equal(gold + 500, GameManager.Instance.LocalPlayerGoldAmount());
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>Goes home through the game's own way home, and waits for the stronghold to stand again.</summary>
+	void GoHome()
+	{
+		ReturnHome.Close();
+		world.Frames(2);
+		Until(() => world.AtHome() && BuildingManager.Instance.PlayerBuildingsReceived && BlockerManager.Instance.freeAreasInitialized
+			&& Building.AllInstances.Count >= world.ServerDoc("buildings").AsArray().Count, 30);
+		Until(() => EngineHost.PendingRequests == 0, 10);
+		StrongholdScene.MainCamera();
+	}
+
+	[Fact]
+	public void TheServerKeepsTheLatestStateAndTheStrongholdLoadsItBack()
+	{
+		// Two changes of one building in a row: the server ends with the later one.
+		Building storage = Building.GetBuilding(eBuildingType.GOLD_STORAGE);
+		int hitpoints = storage.Hitpoints;
+		storage.Hitpoints = hitpoints - 1;
+		storage.UpdateData(true, false);
+		storage.Hitpoints = hitpoints - 2;
+		storage.UpdateData(true, false);
+		Until(() => !storage.Data.dirty && EngineHost.PendingRequests == 0);
+		Assert.Equal(hitpoints - 2, (int)ServerBuildings()[storage.Data.Id]["hitpoints"]);
+		storage.Hitpoints = hitpoints;
+		storage.UpdateData(true, false);
+		Until(() => !storage.Data.dirty && EngineHost.PendingRequests == 0);
+
+		// The stronghold as the player leaves it comes back from the server.
+		var before = Building.AllInstances.Where(b => b != null && !b.Destroyed)
+			.Select(b => (b.Data.Id, b.buildingType, b.Level, b.Upgrading, b.transform.position.x, b.transform.position.z)).OrderBy(b => b.Id).ToList();
+		int gold = GameManager.Instance.LocalPlayerGoldAmount();
+		int rum = GameManager.Instance.LocalPlayerRumAmount();
+		GoHome();
+		var after = Building.AllInstances.Where(b => b != null && !b.Destroyed)
+			.Select(b => (b.Data.Id, b.buildingType, b.Level, b.Upgrading, b.transform.position.x, b.transform.position.z)).OrderBy(b => b.Id).ToList();
+		Assert.Equal(before, after);
+		Assert.Equal(gold, GameManager.Instance.LocalPlayerGoldAmount());
+		Assert.Equal(rum, GameManager.Instance.LocalPlayerRumAmount());
+		// As the server answers them: the type's name and its number.
+		JsonArray held = world.ServerDoc("buildings").AsArray();
+		Assert.All(held, b => Assert.Equal((int)Enum.Parse<eBuildingType>((string)b["building"]), (int)b["type"]));
+		world.AssertNoExceptions();
+	}
+}
