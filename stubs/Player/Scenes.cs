@@ -40,8 +40,8 @@ namespace PlayerStandIn
 		/// <summary>
 		/// The first scene. GUIManager wakes first: Loader's routine shows the loading screen
 		/// through it at once. LoadingScreen lives on the GUI object, which GUIManager keeps
-		/// across scene loads, as it keeps the scene's UI root and the anchor it puts its panels
-		/// and dialogs under.
+		/// across scene loads, as it keeps the scene's UI root and the anchor it puts its panels,
+		/// dialogs and indicator panel under.
 		/// </summary>
 		static void BuildLoader()
 		{
@@ -49,6 +49,8 @@ namespace PlayerStandIn
 			root.AddComponent<UIRoot>();
 			GameObject anchor = new GameObject("Anchor");
 			anchor.transform.parent = root.transform;
+			// The panel the GUI manager finds by name and hangs the bars and icons over the world on.
+			new GameObject("IndicatorPanel").AddComponent<UIPanel>().transform.parent = anchor.transform;
 			GameObject gui = new GameObject("GUIManager");
 			GUIManager manager = gui.AddComponent<GUIManager>();
 			manager.uiRoot = root.GetComponent<UIRoot>();

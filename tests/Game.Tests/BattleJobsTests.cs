@@ -401,7 +401,8 @@ public class BattleJobsTests : IDisposable
 	/// </summary>
 	void SmallBase(string enemy)
 	{
-		BuildBase(enemy, ("MANSION", 1, 4, 9, 40, 300), ("LIGHTHOUSE", 2, 0, 9, 40, 0), ("GOLD_STORAGE", 1, 8, 9, 40, 0), ("ARCHER_TOWER", 1, 4, 13, 60, 0));
+		// The mansion is of the player's level: a lower one would cut the loot.
+		BuildBase(enemy, ("MANSION", BuildingManager.Instance.GetMansionLevel(), 4, 9, 40, 300), ("LIGHTHOUSE", 2, 0, 9, 40, 0), ("GOLD_STORAGE", 1, 8, 9, 40, 0), ("ARCHER_TOWER", 1, 4, 13, 60, 0));
 	}
 
 	[Fact]

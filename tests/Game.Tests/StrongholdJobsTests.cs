@@ -18,17 +18,22 @@ static class StrongholdScene
 	/// <summary>The stronghold's main camera, looking down on the island.</summary>
 	public static Camera MainCamera()
 	{
-		if (Camera.main != null)
-			return Camera.main;
-		GameObject ground = new GameObject("Island");
-		BoxCollider groundCollider = ground.AddComponent<BoxCollider>();
-		groundCollider.center = new Vector3(0f, -0.5f, 0f);
-		groundCollider.size = new Vector3(200f, 1f, 200f);
-		ground.transform.position = new Vector3(IslandCentre.x, IslandCentre.y, IslandCentre.z);
-		GameObject go = new GameObject("Main Camera");
+		if (GameObject.Find("Island") == null)
+		{
+			GameObject ground = new GameObject("Island");
+			BoxCollider groundCollider = ground.AddComponent<BoxCollider>();
+			groundCollider.center = new Vector3(0f, -0.5f, 0f);
+			groundCollider.size = new Vector3(200f, 1f, 200f);
+			ground.transform.position = new Vector3(IslandCentre.x, IslandCentre.y, IslandCentre.z);
+		}
+		// The level's camera (the player's scene holds one) gets the touch input the tests drive.
+		Camera camera = Camera.main;
+		if (camera != null && camera.GetComponent<RtsCameraTouch>() != null)
+			return camera;
+		GameObject go = camera != null ? camera.gameObject : new GameObject("Main Camera");
 		go.tag = "MainCamera";
-		Camera camera = go.AddComponent<Camera>();
-		RtsCamera rts = go.AddComponent<RtsCamera>();
+		camera = go.GetComponent<Camera>() ?? go.AddComponent<Camera>();
+		RtsCamera rts = go.GetComponent<RtsCamera>() ?? go.AddComponent<RtsCamera>();
 		RtsCameraTouch touch = go.AddComponent<RtsCameraTouch>();
 		touch.AllowPan = true;
 		touch.PanSpeed = 50f;
