@@ -229,7 +229,7 @@ internal sealed partial class Server
     /// <summary>
     /// /my_league/&lt;id&gt;, /player_league_info/&lt;id&gt;: the player's brawl league fields and the
     /// players of his group by brawl points, also as league_data, with league_info (promoted and
-    /// demoted places) and league_rewards; /my_league answers null while he is in no group.
+    /// demoted places) and league_rewards; both answer null while he is in no group.
     /// </summary>
     private Reply League(Request r)
     {
@@ -239,8 +239,8 @@ internal sealed partial class Server
         JsonObject p = Profile(pid);
         long league = J.Int(p, "brawl_lvl");
         long group = J.Int(p, "brawl_nr", -1);
-        // A player not yet in a league group has no group to show (the client joins one first).
-        if (r.Arg(0) == "my_league" && group < 0)
+        // A player not yet in a league group has no group or league to tell (the client joins one first).
+        if (group < 0)
             return new Reply("null");
         JsonArray players = J.Arr(store.Players().Where(id => J.Int(store.Get(id, "profile"), "brawl_lvl") == league && J.Int(store.Get(id, "profile"), "brawl_nr", -1) == group)
             .OrderByDescending(id => J.Int(store.Get(id, "profile"), "brawl_pts")).ThenBy(id => id, StringComparer.Ordinal)

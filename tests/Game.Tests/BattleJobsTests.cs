@@ -687,6 +687,10 @@ public class BattleJobsTests : IDisposable
 	public void RandomBattleFindsAnOfflineOpponentShowsItsLootAndTakesThePlayerThere()
 	{
 		string offline = NewOpponent();
+		// Players other tests left unnamed get a name, so the name shown tells which one was found.
+		foreach (string id in Directory.GetDirectories(Path.Combine(world.ServerData, "players")).Select(Path.GetFileName))
+			if (id != world.PlayerId && string.IsNullOrEmpty((string)PlayerDoc(id, "profile")?["name"]))
+				Post("/playeridentity/" + id, ("data", new JsonObject { ["name"] = "Pirate" + id.Substring(16) }.ToJsonString()));
 		RandomBattlePrefab();
 		ShowInGamePanel open = Made("RandomBattle").AddComponent<ShowInGamePanel>();
 		open.panelID = PanelContainer.ContainerID.RANDOM_PVP_BATTLE;

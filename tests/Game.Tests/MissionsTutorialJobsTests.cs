@@ -23,7 +23,7 @@ public class MissionsJobsTests
 	public void AchievementClaimedFromTheMansionMarkerPaysItsTierAndMovesToTheNext()
 	{
 		Gui.EnsureRoot();
-		// The stronghold's mansion is level 1: the first tier of the mansion achievement is reached,
+		// The stronghold's mansion is level 1 or more: the first tier of the mansion achievement is reached,
 		// so the marker over the mansion appears (at the next missions update).
 		Assert.True(world.RunUntil(() => Gui.Marker() != null, 10), "no mission marker over the mansion");
 		BaseAchievement mansion = MissionManager.Instance.Achievements.First(a => a.Id == "A1");
@@ -46,7 +46,8 @@ public class MissionsJobsTests
 		Assert.Equal(skulls + 5, GameManager.Instance.GetSkullAmount());
 		Assert.Equal(xp + 10, GameManager.Instance.LocalPlayerData.GetExperience());
 		Assert.Equal(2, mansion.CurrentLevel);
-		Assert.False(collect.activeSelf);
+		// The button stays only when the next tier is reached too (other tests may have raised the mansion).
+		Assert.Equal(mansion.Completed, collect.activeSelf);
 		// The new tier and the skulls are saved on the server.
 		Assert.True(world.RunUntil(() => SavedLevel("A1") == 2 && (int)world.ServerDoc("profile")["skulls"] == skulls + 5, 5));
 		world.AssertNoExceptions();

@@ -530,13 +530,13 @@ public class SocialHubJobTests : SocialTest
 		world.Tap(tabs.Tabs[3].Button.gameObject);
 		Assert.Equal(3, tabs.Tabs.IndexOf(tabs.Selected));
 		Assert.False(tabs.Tabs[1].Button.Window.activeSelf);
-		OtherPlayer attacker = new OtherPlayer(world, "Raider");
+		OtherPlayer attacker = new OtherPlayer(world, "Corsair");
 		ShowPlayerProfile row = SocialUi.Add<ShowPlayerProfile>(tabs.Tabs[3].Button.Window.transform, "LogRow");
 		row.playerId = attacker.Id;
 		world.Tap(row.gameObject);
 		PlayerProfile profile = SocialUi.Current().GetComponent<PlayerProfile>();
 		Assert.NotNull(profile);
-		Until(() => profile.playerText.text == "Raider", "the profile shows the player");
+		Until(() => profile.playerText.text == "Corsair", "the profile shows the player");
 		world.Tap(profile.playerBackButton);
 		hub = SocialUi.Current();
 		Assert.Equal(PanelContainer.ContainerID.SOCIAL_HUB, GUIManager.Instance.CurrentInGamePanelID);

@@ -545,6 +545,12 @@ public class StoreShieldJobsTests : IDisposable
 	{
 		GameManager.Instance.SetLighthouseLevel(lighthouse);
 		Wallet.CloseDialogs(world);
+		// The shield bought here ends, so later attacks are not asked to break it.
+		string file = System.IO.Path.Combine(world.ServerData, "players", world.PlayerId, "profile.json");
+		JsonObject profile = JsonNode.Parse(System.IO.File.ReadAllText(file)).AsObject();
+		profile.Remove("shield");
+		System.IO.File.WriteAllText(file, profile.ToJsonString());
+		GameManager.Instance.LocalPlayerData.SetShieldEndTimeSeconds(NetworkManager.GetCurrentUTCTime());
 	}
 
 	[Fact]

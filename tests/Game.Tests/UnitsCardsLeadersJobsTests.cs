@@ -359,7 +359,11 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		window.transform.parent = Prefabs().transform;
 		window.AddComponent<UIPanel>();
 		window.AddComponent<BuildingPanel>();
-		GameObject tab = Child(window, "Alchemist");
+		// The window's tab group: the alchemist's panel is its default (second) tab.
+		Child(window, "Tabs").AddComponent<UITabGroup>();
+		foreach (string name in new[] { "Tab1", "Tab2", "Tab3" })
+			Child(window, "Tabs/" + name).AddComponent<UITab>();
+		GameObject tab = Child(window, "Tabs/Tab2/Alchemist");
 		tab.AddComponent<BuildingMadAlchemist>();
 		Child(tab, "Background");
 		Child(tab, "Left/Contents/PanelLeft/Grid").AddComponent<UIGrid>();
