@@ -16,6 +16,7 @@ namespace PlayerStandIn
 		public const string Stronghold = "Stronghold_Var_01";
 		public const string Intro = "Intro";
 		public const string Map = "Map";
+		public const string Camp = "Camp_01";
 
 		/// <summary>Fills the engine's table of scenes; the first one is the one the player starts.</summary>
 		public static void Register()
@@ -25,6 +26,7 @@ namespace PlayerStandIn
 			EngineHost.RegisterScene(Stronghold, Logged(Stronghold, BuildStronghold));
 			EngineHost.RegisterScene(Intro, Logged(Intro, BuildIntro));
 			EngineHost.RegisterScene(Map, Logged(Map, BuildMap));
+			EngineHost.RegisterScene(Camp, Logged(Camp, BuildCamp));
 		}
 
 		/// <summary>The scene's build, saying in the log that the player loads it.</summary>
@@ -111,6 +113,16 @@ namespace PlayerStandIn
 		static void BuildMap()
 		{
 			MainCamera();
+		}
+
+		/// <summary>
+		/// A pirate camp of the world map, raided from its map popup: as the stronghold level, its
+		/// SceneScript, camera and touch input with the spawner. The camp's buildings are the
+		/// scene's content, left out here.
+		/// </summary>
+		static void BuildCamp()
+		{
+			BuildStronghold();
 		}
 
 		/// <summary>The level's main camera, an RTS camera looking down on the level.</summary>
