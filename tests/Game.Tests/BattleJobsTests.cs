@@ -754,8 +754,8 @@ public class BattleJobsTests : IDisposable
 
 	/// <summary>
 	/// The world map as the GUI manager holds its MAP panel: the map menu (its region buttons, back
-	/// button and fading backdrop) with one region whose camp is unlocked from the start, with the
-	/// camp's map icon.
+	/// button and fading backdrop) with one region whose camp (in the camp level) is unlocked from
+	/// the start, with the camp's map icon.
 	/// </summary>
 	MapMenu MapPanel(string camp)
 	{
@@ -772,7 +772,7 @@ public class BattleJobsTests : IDisposable
 		menu.Maps = new List<GameObject> { region };
 		MapVillageSpawn spawn = Child(region, "Camp").AddComponent<MapVillageSpawn>();
 		spawn.type = LevelType.EVIL_PIRATE_CAMP;
-		spawn.levelName = camp;
+		spawn.levelName = Scenes.Camp;
 		spawn.UniqueIDString = camp;
 		spawn.DefaultUnlocked = true;
 		spawn.UnlockMaps = new List<GameObject>();
@@ -809,10 +809,13 @@ public class BattleJobsTests : IDisposable
 		});
 	}
 
-	[Fact]
-	public void WorldMapOpensAndShowsACampsLoot()
+	/// <summary>
+	/// Opens the world map (its MAP panel and the popup prefab as the game holds them), taps the
+	/// region and then the camp's icon: its popup.
+	/// </summary>
+	MapRadialMenu OpenCampPopup(string camp)
 	{
-		MapMenu template = MapPanel("camp_1");
+		MapPanel(camp);
 		MapPopupPrefab();
 		OpenMap open = Made("OpenMap").AddComponent<OpenMap>();
 		world.Frames(1);
@@ -825,17 +828,85 @@ public class BattleJobsTests : IDisposable
 		OpenMapMenu icon = UnityEngine.Object.FindObjectOfType<OpenMapMenu>();
 		Assert.NotNull(icon);
 		Assert.True(menu.BackButton.activeSelf);
-		Assert.True(world.RunUntil(() => world.ServerDoc("colonies")?["colonies"]?.AsArray().Any(c => (string)c["id"] == "camp_1") == true, 5), Why());
+		Assert.True(world.RunUntil(() => world.ServerDoc("colonies")?["colonies"]?.AsArray().Any(c => (string)c["id"] == camp) == true, 5), Why());
 		world.Tap(icon.gameObject);
 		MapRadialMenu popup = UnityEngine.Object.FindObjectOfType<MapRadialMenu>();
 		Assert.NotNull(popup);
+		return popup;
+	}
+
+	[Fact]
+	public void WorldMapOpensAndShowsACampsLoot()
+	{
+		MapRadialMenu popup = OpenCampPopup("camp_1");
 		// The camp's loot from the level data (nothing taken yet), no stars yet, and the attack button set for the camp.
 		Assert.Equal("400", popup.GoldLabel.text);
 		Assert.Equal("400", popup.RumLabel.text);
 		Assert.Equal("0%", popup.StarPercentageLabel.text);
 		LoadColony attack = popup.AttackButton.GetComponent<LoadColony>();
 		Assert.Equal("camp_1", attack.colonyID);
-		Assert.Equal("camp_1", attack.m_MVS.levelName);
+		Assert.Equal(Scenes.Camp, attack.m_MVS.levelName);
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>
+	/// A building of the camp as its scene holds it: the building's prefab where the scene puts it,
+	/// an evil one of the given level with its data and hit points left.
+	/// </summary>
+	Building CampBuilding(eBuildingType type, float x, float z, int hp)
+	{
+		GameObject go = BuildingManager.Instance.CreateBuilding(type);
+		go.transform.position = new Vector3(x, 12.05f, z);
+		Building building = go.GetComponent<Building>();
+		building.SetEvil();
+		building.InitLevel = 1;
+		building.Data = new BuildingData { Id = Guid.NewGuid().ToString(), Type = type, Level = 1, Position = go.transform.position, Rotation = go.transform.rotation };
+		building.ReloadLevelData();
+		building.Hitpoints = building.Data.HitPoints = hp;
+		return building;
+	}
+
+	[Fact]
+	public void ARaidOnAPveCampIsFoughtToItsResultAndItsLootCounted()
+	{
+		GuiAsTheSceneHoldsIt();
+		MapRadialMenu popup = OpenCampPopup("camp_2");
+		// The gold the player holds and the room his storages have, and the camp's saves so far.
+		int gold = Math.Min(GameManager.Instance.LocalPlayerGoldAmount() + 800, GameManager.Instance.GetFreeGoldSpace());
+		Func<int> campSaves = () => world.Server.Log.Split('\n').Count(l => l.StartsWith("POST /colonies/camp_2 "));
+		int saves = campSaves();
+		world.Tap(popup.AttackButton);
+		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.EVIL_PIRATE_CAMP && Application.loadedLevelName == Scenes.Camp
+			&& !GameManager.isLoadingLevel, 20), Why());
+		// The camp's scene: its mansion and storage, a tower guarding them, the owner of the colony
+		// (which starts the raid on them) and the landing area.
+		Building mansion = CampBuilding(eBuildingType.MANSION, 4, 9, 40);
+		CampBuilding(eBuildingType.GOLD_STORAGE, 8, 9, 40);
+		Building tower = CampBuilding(eBuildingType.ARCHER_TOWER, 4, 13, 60);
+		Made("EnemyColony").AddComponent<EnemyColony>();
+		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+		BattleControl hud = BattleHud();
+		Assert.True(world.RunUntil(() => RaidManager.Instance.IsRaidInProgress(), 10), Why());
+		// The camp's loot (the level's 800 gold and rum) lies in its mansion.
+		Assert.Equal(800, mansion.RaidableGold);
+		LandSquad(hud, zone);
+		LookDownOn(tower.gameObject);
+		world.Tap(tower.gameObject);
+		Assert.True(world.RunUntil(() => !RaidManager.Instance.IsRaidInProgress(), 60), Why());
+		Assert.Equal(2, RaidManager.Instance.GetDestroyedBuildings());
+		Assert.Equal(3, RaidManager.Instance.GetEarnedStars());
+		Assert.Equal(800, RaidManager.Instance.GetGoldCount());
+		Assert.Equal(800, RaidManager.Instance.GetRumCount());
+		// The camp is saved twice, with its stars and the loot taken, and again once conquered (the
+		// two saves go out together, so the doc holds whichever came last); the loot is in the
+		// player's storages on the server.
+		Assert.True(world.RunUntil(() => campSaves() == saves + 2, 10), Why());
+		JsonNode camp = world.ServerDoc("colonies")["colonies"].AsArray().Single(c => (string)c["id"] == "camp_2");
+		Assert.Equal(3, (int)camp["stars"]);
+		Assert.Equal(800, (int)camp["gold_looted"]);
+		Assert.Equal(800, (int)camp["rum_looted"]);
+		Assert.True(RaidManager.Instance.currentColonyData.IsConquered);
+		Assert.True(world.RunUntil(() => world.ServerDoc("buildings").AsArray().Sum(b => (int?)b["goldamount"] ?? 0) == gold, 10), Why());
 		world.AssertNoExceptions();
 	}
 
