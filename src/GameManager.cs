@@ -1713,7 +1713,8 @@ public partial class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Adds a colony the player raided to the colony list, and stores it on the server.
+	/// Adds a colony the player raided to the colony list. It is stored on the server when it is
+	/// marked conquered.
 	/// </summary>
 	internal void AddColony(ColonyData colony)
 	{
@@ -1721,7 +1722,6 @@ public partial class GameManager : MonoBehaviour
 		{
 			_colonyData.Add(colony);
 		}
-		PostNewStateOfColonyData(colony);
 	}
 
 	/// <summary>

@@ -897,15 +897,14 @@ public class BattleJobsTests : IDisposable
 		Assert.Equal(3, RaidManager.Instance.GetEarnedStars());
 		Assert.Equal(800, RaidManager.Instance.GetGoldCount());
 		Assert.Equal(800, RaidManager.Instance.GetRumCount());
-		// The camp is saved twice, with its stars and the loot taken, and again once conquered (the
-		// two saves go out together, so the doc holds whichever came last); the loot is in the
+		// The camp is saved conquered, with its stars and the loot taken; the loot is in the
 		// player's storages on the server.
-		Assert.True(world.RunUntil(() => campSaves() == saves + 2, 10), Why());
+		Assert.True(world.RunUntil(() => campSaves() == saves + 1, 10), Why());
 		JsonNode camp = world.ServerDoc("colonies")["colonies"].AsArray().Single(c => (string)c["id"] == "camp_2");
+		Assert.True((bool)camp["conquered"]);
 		Assert.Equal(3, (int)camp["stars"]);
 		Assert.Equal(800, (int)camp["gold_looted"]);
 		Assert.Equal(800, (int)camp["rum_looted"]);
-		Assert.True(RaidManager.Instance.currentColonyData.IsConquered);
 		Assert.True(world.RunUntil(() => world.ServerDoc("buildings").AsArray().Sum(b => (int?)b["goldamount"] ?? 0) == gold, 10), Why());
 		world.AssertNoExceptions();
 	}
