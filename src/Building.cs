@@ -1173,7 +1173,8 @@ public class Building : MonoBehaviour
 	/// <summary>
 	/// Copies the building's state into its data. With save the data goes to the server for the
 	/// player's own buildings: as a new building when isNew is set or the server does not know it
-	/// yet, otherwise as a change.
+	/// yet, otherwise as a change. A gift sign is saved on any island (to its owner, as the
+	/// manager saves the gift types).
 	/// </summary>
 	public void UpdateData(bool save, bool isNew)
 	{
@@ -1194,7 +1195,7 @@ public class Building : MonoBehaviour
 		{
 			return;
 		}
-		if (GameManager.Instance == null || !GameManager.Instance.IsInPlayerStronghold())
+		if (GameManager.Instance == null || (!GameManager.Instance.IsInPlayerStronghold() && buildingType != eBuildingType.GIFT_SIGN))
 		{
 			return;
 		}

@@ -129,7 +129,7 @@ public class BuildingData
 
 		messageAuthor = json.GetString("messageauthor");
 		messageAuthorName = json.GetString("messageauthorname");
-		messageText = NetworkManager.SanitizeText(json.GetString("messagetext"));
+		messageText = NetworkManager.SanitizeText(NetworkManager.UnEscapeUrl(json.GetString("messagetext")));
 		wallConnectionID = json.GetString("wall_connection_id");
 
 		JSONObject unitsQueue = json.GetField("unit_queue_list");

@@ -426,8 +426,9 @@ public partial class BuildingManager : MonoBehaviour
 
         string id = GameManager.Instance.GetPlayerId();
         // Gift types belong to the owner of the level being viewed, not to the local player, so
-        // they are saved under that player's id.
-        if (data.Type == eBuildingType.GIFT_SIGN || data.Type == eBuildingType.GIFT_BARREL || data.Type == eBuildingType.SPECIAL_GIFT)
+        // they are saved under that player's id; before any level (the start loading the player's
+        // own buildings) they are the player's.
+        if ((data.Type == eBuildingType.GIFT_SIGN || data.Type == eBuildingType.GIFT_BARREL || data.Type == eBuildingType.SPECIAL_GIFT) && GameManager.Instance.CurrentLevel != null)
             id = GameManager.Instance.CurrentLevel.PlayerId;
 
         var json = data.ToJson();

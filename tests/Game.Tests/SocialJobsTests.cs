@@ -1358,3 +1358,133 @@ public class DonationJobTests : SocialTest
 		world.AssertNoExceptions();
 	}
 }
+
+[Collection("Game")]
+public class MessageSignJobTests : SocialTest
+{
+	public MessageSignJobTests(GameWorld world) : base(world)
+	{
+	}
+
+	/// <summary>
+	/// The sign's slot prefab (the building and its footprint) and the building window as it holds
+	/// the sign's panel: the message input with its label, the author label, the writer's buttons
+	/// (place, cancel) and the reader's (OK, delete, visit the author).
+	/// </summary>
+	static PanelContainer SignPrefabs()
+	{
+		SocialUi.Prefab("Slots/GiftSign", go =>
+		{
+			go.layer = LayerMask.NameToLayer("Buildings");
+			BoxCollider box = go.AddComponent<BoxCollider>();
+			box.center = new Vector3(0, 0.5f, 0);
+			box.size = Vector3.one;
+			go.AddComponent<BuildingGiftSign>().buildingType = eBuildingType.GIFT_SIGN;
+		});
+		SocialUi.Prefab("Test/SignWindow", go =>
+		{
+			go.AddComponent<UIPanel>();
+			go.AddComponent<BuildingPanel>();
+			SocialUi.Label(go.transform, "Title Label");
+			GameObject tabs = SocialUi.Child(go.transform, "Tabs");
+			tabs.AddComponent<UITabGroup>();
+			foreach (string name in new[] { "Tab1", "Tab2", "Tab3" })
+				SocialUi.Add<UITab>(tabs.transform, name);
+			MessageSign sign = SocialUi.Add<MessageSign>(tabs.transform.Find("Tab2"), "MessageSign");
+			Transform t = sign.transform;
+			sign.m_MessageInput = SocialUi.Add<UIInput>(t, "Input");
+			sign.m_MessageInput.gameObject.AddComponent<BoxCollider>();
+			sign.m_MessageLabel = SocialUi.Label(sign.m_MessageInput.transform, "Label");
+			sign.m_MessageInput.label = sign.m_MessageLabel;
+			sign.m_AuthorLabel = SocialUi.Label(t, "Author");
+			sign.m_SenderButtons = SocialUi.Child(t, "Sender");
+			SocialUi.Button(sign.m_SenderButtons.transform, "Place", sign, "OnPlaceClicked");
+			SocialUi.Button(sign.m_SenderButtons.transform, "Cancel", sign, "OnCancelClicked");
+			sign.m_ReceiverButtons = SocialUi.Child(t, "Receiver");
+			SocialUi.Button(sign.m_ReceiverButtons.transform, "OK", sign, "OnOKClicked");
+			sign.m_DeleteButton = SocialUi.Button(sign.m_ReceiverButtons.transform, "Delete", sign, "OnDeleteClicked");
+			sign.m_VisitButton = SocialUi.Button(sign.m_ReceiverButtons.transform, "Visit");
+			sign.m_VisitButton.AddComponent<LoadFriendStronghold>();
+		});
+		return new PanelContainer { ID = PanelContainer.ContainerID.BUILDING_INFO_WINDOW, panel = ((GameObject)ResourceManager.Load("Test/SignWindow")).GetComponent<UIPanel>() };
+	}
+
+	[Fact]
+	public void AVisitorWritesASignOnAFriendsIslandAndTheOwnerReadsAFriendsSignAtHome()
+	{
+		string suffix = Guid.NewGuid().ToString("N").Substring(0, 6);
+		OtherPlayer friend = new OtherPlayer(world, "Sign Friend " + suffix);
+		// The friend's client left a sign on the player's island (as its AddBuildingDataToBackEnd saves one).
+		friend.Post("/buildings", new JsonObject
+		{
+			["type"] = (int)eBuildingType.GIFT_SIGN, ["building"] = "GIFT_SIGN", ["level"] = 1, ["forceToGrid"] = false, ["hitpoints"] = 100,
+			["position"] = new JsonObject { ["x"] = 6, ["y"] = 12.05, ["z"] = 20 }, ["rotation"] = new JsonObject { ["x"] = 0, ["y"] = 0, ["z"] = 0, ["w"] = 1 },
+			["messageauthor"] = friend.Id, ["messageauthorname"] = "Sign Friend " + suffix, ["messagetext"] = WWW.EscapeURL("Fair winds, mate!"),
+		}, ("id", world.PlayerId));
+		PanelContainer[] panels = GUIManager.Instance.ingamepanels;
+		GUIManager.Instance.ingamepanels = new[] { SignPrefabs() }.Concat(panels ?? new PanelContainer[0]).ToArray();
+		try
+		{
+			// The player visits the friend and sets a sign from the HUD's sign item on the ground.
+			LoadFriendStronghold visit = SocialUi.Add<LoadFriendStronghold>(SocialUi.Anchor().parent, "VisitFriend");
+			visit.SetData(friend.Id, "Sign Friend " + suffix, false);
+			world.Frames(1);
+			visit.SendMessage("OnClick");
+			UnityEngine.Object.Destroy(visit.gameObject);
+			Until(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD && BuildingManager.Instance.FriendBuildingsReceived
+				&& !GUIManager.Instance.loadingSreenIsOn && !GameManager.isLoadingLevel, "the friend's island is loaded", 20);
+			StrongholdScene.MainCamera();
+			GameObject item = SocialUi.Button(SocialUi.Anchor().parent, "SignItem");
+			item.AddComponent<MessageSignItem>();
+			world.Tap(item);
+			world.Tap(GameObject.Find("Island"));
+			Until(() => SocialUi.Current() != null && SocialUi.Current().GetComponentInChildren<MessageSign>() != null, "the sign's panel opens");
+			MessageSign sign = SocialUi.Current().GetComponentInChildren<MessageSign>();
+			world.Frames(2);
+			Assert.True(sign.m_SenderButtons.activeSelf);
+			Assert.Equal("Sign Friend " + suffix + "!", sign.m_MessageInput.value);
+			sign.m_MessageInput.value = "Ahoy from your mate";
+			world.Tap(sign.m_SenderButtons.transform.Find("Place").gameObject);
+			Until(() => friend.Get("/buildings/" + friend.Id).AsArray().Any(b => (string)b["building"] == "GIFT_SIGN" && (string)b["messageauthor"] == world.PlayerId
+				&& WWW.UnEscapeURL((string)b["messagetext"]) == "Ahoy from your mate"), "the sign is kept on the friend's island");
+			Assert.Null(SocialUi.Current());
+			UnityEngine.Object.Destroy(item);
+
+			// Back home; when the player next starts the game, the friend's sign stands on his island.
+			// (Home with the lighthouse of the profile: a repaired one starts the mansion's card
+			// marker, which waits on the game manager that the restart takes away.)
+			GameManager.Instance.SetLighthouseLevel(1);
+			ReturnHome.Close();
+			Until(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, "the player is home", 30);
+			GameManager.Instance.Restart();
+			// The restart empties the prefab cache; the resources still hold the sign's prefab.
+			Until(() => SignPrefabs() != null && SystemWorld.Home(world) && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn
+				&& Building.AllInstances.Count >= world.ServerDoc("buildings").AsArray().Count, "the game starts again", 60);
+			SocialUi.Anchor();
+			panels = GUIManager.Instance.ingamepanels;
+			GUIManager.Instance.ingamepanels = new[] { SignPrefabs() }.Concat(panels ?? new PanelContainer[0]).ToArray();
+			Assert.Single(Building.AllInstances, b => b.buildingType == eBuildingType.GIFT_SIGN);
+			BuildingGiftSign friendsSign = (BuildingGiftSign)Building.AllInstances.First(b => b.buildingType == eBuildingType.GIFT_SIGN);
+			friendsSign.OnRelease();
+			Until(() => SocialUi.Current() != null && SocialUi.Current().GetComponentInChildren<MessageSign>() != null, "the sign's panel opens");
+			sign = SocialUi.Current().GetComponentInChildren<MessageSign>();
+			world.Frames(2);
+			Assert.True(sign.m_ReceiverButtons.activeSelf);
+			Assert.False(sign.m_SenderButtons.activeSelf);
+			Assert.Equal("Fair winds, mate!", sign.m_MessageLabel.text);
+			Assert.Equal("Sign Friend " + suffix, sign.m_AuthorLabel.text);
+			Assert.True(sign.m_DeleteButton.activeSelf);
+			world.Tap(sign.m_DeleteButton);
+			Until(() => !world.ServerDoc("buildings").AsArray().Any(b => (string)b["building"] == "GIFT_SIGN"), "the sign is gone from the server");
+			Assert.DoesNotContain(Building.AllInstances, b => b != null && b.gameObject.activeSelf && b.buildingType == eBuildingType.GIFT_SIGN);
+			world.AssertNoExceptions();
+		}
+		finally
+		{
+			if (!world.AtHome() && !GameManager.isLoadingLevel)
+				ReturnHome.Close();
+			world.RunUntil(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, 30);
+			GUIManager.Instance.ingamepanels = panels;
+		}
+	}
+}
