@@ -130,6 +130,11 @@ public class BuildingData
 		messageAuthor = json.GetString("messageauthor");
 		messageAuthorName = json.GetString("messageauthorname");
 		messageText = NetworkManager.SanitizeText(NetworkManager.UnEscapeUrl(json.GetString("messagetext")));
+		// A buried chest's gold, rum and skulls, as "gold|rum|skulls".
+		string[] giftAmounts = (json.GetString("giftamounts") + "||").Split('|');
+		int.TryParse(giftAmounts[0], out giftGoldAmount);
+		int.TryParse(giftAmounts[1], out giftRumAmount);
+		int.TryParse(giftAmounts[2], out giftSkullsAmount);
 		wallConnectionID = json.GetString("wall_connection_id");
 
 		JSONObject unitsQueue = json.GetField("unit_queue_list");

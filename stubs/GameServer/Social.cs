@@ -186,7 +186,11 @@ internal sealed partial class Server
         return Reply.Json(J.Obj(("gold", J.Int(p, "gold") / 10), ("rum", J.Int(p, "rum") / 10)));
     }
 
-    /// <summary>/give_gift/&lt;id&gt; {receiver, gold, rum, skulls, message}: the receiver gets it; one gift a day to each player.</summary>
+    /// <summary>
+    /// /give_gift/&lt;id&gt; {receiver, gold, rum, skulls, message}: a treasure chest (a GIFT_BARREL
+    /// building with the amounts as "gold|rum|skulls", the giver and his message) is buried beside
+    /// the receiver's mansion, for him to dig up; one gift a day to each player.
+    /// </summary>
     private Reply GiveGift(Request r)
     {
         string? pid = Player(r, r.Arg(1));
@@ -195,10 +199,14 @@ internal sealed partial class Server
         JsonObject gifts = store.SharedObject("gifts");
         if (pid == null || !store.PlayerExists(to) || to == pid || gifts.ContainsKey(GiftKey(pid, to)))
             return Reply.Json(J.Obj(("error", "gift not possible")));
-        JsonObject receiver = Profile(to);
-        foreach (string currency in new[] { "gold", "rum", "skulls" })
-            receiver[currency] = J.Int(receiver, currency) + Math.Max(0, J.Int(gift, currency));
-        store.Put(to, "profile", receiver);
+        JsonArray buildings = store.Get(to, "buildings") as JsonArray ?? new JsonArray();
+        JsonNode? mansion = buildings.FirstOrDefault(b => J.Str(b, "building") == "MANSION")?["position"];
+        buildings.Add(J.Obj(("_id", Guid.NewGuid().ToString()), ("building", "GIFT_BARREL"), ("level", 1), ("forceToGrid", false), ("hitpoints", 100),
+            ("position", J.Obj(("x", J.Num(mansion, "x") + 4), ("y", J.Num(mansion, "y")), ("z", J.Num(mansion, "z")))),
+            ("rotation", J.Obj(("x", 0), ("y", 0), ("z", 0), ("w", 1))),
+            ("messageauthor", pid), ("messageauthorname", NameOf(pid)), ("messagetext", Uri.EscapeDataString(J.Str(gift, "message"))),
+            ("giftamounts", string.Join("|", new[] { "gold", "rum", "skulls" }.Select(c => Math.Max(0, J.Int(gift, c)))))));
+        store.Put(to, "buildings", buildings);
         gifts[GiftKey(pid, to)] = J.Clone(gift);
         store.PutShared("gifts", gifts);
         return Reply.Json(J.Obj(("success", true)));

@@ -958,7 +958,6 @@ public class GiftJobTests : SocialTest
 		OtherPlayer mate = new OtherPlayer(world, "Gifted Mate");
 		string tribeId = NewTribe(mate, world.PlayerId, "Gift Crew " + Guid.NewGuid().ToString("N").Substring(0, 6), true);
 		TribeAction(mate, tribeId, "fastjoin", mate.Id);
-		int mateGold = (int)mate.Get("/player/" + mate.Id)["gold"];
 		// The giver has gold in his stores, as collecting it would put it there.
 		GameManager.Instance.AddGold(300, false);
 		int gold = GameManager.Instance.LocalPlayerGoldAmount();
@@ -977,7 +976,8 @@ public class GiftJobTests : SocialTest
 		world.Tap(gift.sendButton.gameObject);
 		Assert.Equal("UI_CONFIRM", gift.sendButton.GetComponentInChildren<UILabel>().text);
 		world.Tap(gift.sendButton.gameObject);
-		Until(() => (int)mate.Get("/player/" + mate.Id)["gold"] == mateGold + 100, "the mate has the gold");
+		Until(() => mate.Get("/buildings/" + mate.Id).AsArray().Any(b => (string)b["building"] == "GIFT_BARREL" && (string)b["messageauthor"] == world.PlayerId
+			&& (string)b["giftamounts"] == "100|0|0"), "a chest with the gold is buried on the mate's island");
 		Until(() => GameManager.Instance.LocalPlayerGoldAmount() == gold - 100, "the gold is the giver's no more");
 		Assert.Equal("GIFT_SUCCESS", SocialUi.Message());
 
@@ -1486,5 +1486,117 @@ public class MessageSignJobTests : SocialTest
 			world.RunUntil(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, 30);
 			GUIManager.Instance.ingamepanels = panels;
 		}
+	}
+}
+
+[Collection("Game")]
+public class GiftBarrelJobTests : SocialTest
+{
+	public GiftBarrelJobTests(GameWorld world) : base(world)
+	{
+	}
+
+	/// <summary>The chest's slot prefab (the building with the buried chest under it) and the chest's pop-up as their prefabs hold them.</summary>
+	static void BarrelPrefabs()
+	{
+		SocialUi.Prefab("Slots/GiftBarrel", go =>
+		{
+			go.layer = LayerMask.NameToLayer("Buildings");
+			BoxCollider box = go.AddComponent<BoxCollider>();
+			box.center = new Vector3(0, 0.5f, 0);
+			box.size = Vector3.one;
+			go.AddComponent<BuildingGiftBarrel>().buildingType = eBuildingType.GIFT_BARREL;
+			GiftBarrel chest = SocialUi.Add<GiftBarrel>(go.transform, "Chest");
+			chest.ChestRoot = SocialUi.Child(chest.transform, "ChestRoot");
+		});
+		SocialUi.Prefab("GUI/Panels/Gift_PopUp", go =>
+		{
+			go.AddComponent<UIPanel>();
+			GiftPopUp popup = go.AddComponent<GiftPopUp>();
+			Transform t = go.transform;
+			popup._hidableGroup = SocialUi.Child(t, "Content");
+			Transform c = popup._hidableGroup.transform;
+			popup._senderLabel = SocialUi.Label(c, "Sender");
+			popup._messageLabel = SocialUi.Label(c, "Message");
+			popup._goldAmountLabel = SocialUi.Label(c, "Gold");
+			popup._rumAmountLabel = SocialUi.Label(c, "Rum");
+			popup._skullAmountLabel = SocialUi.Label(c, "Skulls");
+			popup._okButton = SocialUi.Button(c, "OK");
+			popup._closeButton = SocialUi.Button(c, "Close");
+			popup._infoButton = SocialUi.Button(c, "Info");
+			popup._giftBackButton = SocialUi.Button(c, "GiftBack");
+			popup._giftBackLabel = SocialUi.Label(popup._giftBackButton.transform, "Label");
+		});
+	}
+
+	[Fact]
+	public void AChestIsBuriedOnAFriendsIslandAndAFriendsChestIsDugUpAtHome()
+	{
+		string suffix = Guid.NewGuid().ToString("N").Substring(0, 6);
+		OtherPlayer friend = new OtherPlayer(world, "Chest Friend " + suffix);
+		GameManager.Instance.AddGold(300, false);
+		int gold = GameManager.Instance.LocalPlayerGoldAmount();
+		Assert.True(gold >= 100);
+
+		// The player visits the friend and buries a chest of gold there from the HUD's chest item.
+		LoadFriendStronghold visit = SocialUi.Add<LoadFriendStronghold>(SocialUi.Anchor().parent, "VisitFriend");
+		visit.SetData(friend.Id, "Chest Friend " + suffix, false);
+		world.Frames(1);
+		visit.SendMessage("OnClick");
+		UnityEngine.Object.Destroy(visit.gameObject);
+		Until(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD && BuildingManager.Instance.FriendBuildingsReceived
+			&& !GUIManager.Instance.loadingSreenIsOn && !GameManager.isLoadingLevel, "the friend's island is loaded", 20);
+		StrongholdScene.MainCamera();
+		GameObject item = SocialUi.Button(SocialUi.Anchor().parent, "ChestItem");
+		item.SetActive(false);
+		GiftBarrelItem chestItem = item.AddComponent<GiftBarrelItem>();
+		chestItem.m_Sprite = SocialUi.Add<UISprite>(item.transform, "Icon");
+		item.SetActive(true);
+		Until(() => chestItem.m_Sprite.color == Color.white, "the item offers a gift for today");
+		world.Tap(item);
+		Until(() => SocialUi.Current() != null && SocialUi.Current().GetComponent<SendGiftDialog>() != null, "the gift dialog opens");
+		SendGiftDialog gift = SocialUi.Current().GetComponent<SendGiftDialog>();
+		world.Frames(5);
+		world.Tap(gift.goldButton.gameObject);
+		Assert.Equal("100", gift.goldLabel.text);
+		gift.messageInput.value = "Yours, mate";
+		world.Tap(gift.sendButton.gameObject);
+		world.Tap(gift.sendButton.gameObject);
+		Until(() => friend.Get("/buildings/" + friend.Id).AsArray().Any(b => (string)b["building"] == "GIFT_BARREL" && (string)b["messageauthor"] == world.PlayerId
+			&& (string)b["giftamounts"] == "100|0|0" && WWW.UnEscapeURL((string)b["messagetext"]) == "Yours, mate"), "the chest is buried on the friend's island");
+		Until(() => GameManager.Instance.LocalPlayerGoldAmount() == gold - 100, "the gold is the giver's no more");
+		UnityEngine.Object.Destroy(item);
+
+		// The friend's client buries one on the player's island.
+		friend.Post("/give_gift/" + friend.Id, new JsonObject { ["sender_name"] = "Chest Friend " + suffix, ["receiver"] = world.PlayerId, ["gold"] = 60, ["rum"] = 0, ["skulls"] = 2, ["message"] = "Dig, mate!" });
+		string barrelId = (string)world.ServerDoc("buildings").AsArray().Single(b => (string)b["building"] == "GIFT_BARREL")["_id"];
+
+		// At his next start the chest lies on the player's island.
+		GameManager.Instance.SetLighthouseLevel(1);
+		ReturnHome.Close();
+		Until(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, "the player is home", 30);
+		GameManager.Instance.Restart();
+		Until(() => { BarrelPrefabs(); return SystemWorld.Home(world) && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn
+			&& Building.AllInstances.Count >= world.ServerDoc("buildings").AsArray().Count; }, "the game starts again", 60);
+		SocialUi.Anchor();
+		BuildingGiftBarrel barrel = (BuildingGiftBarrel)Building.AllInstances.Single(b => b.buildingType == eBuildingType.GIFT_BARREL);
+		world.Frames(2);
+		gold = GameManager.Instance.LocalPlayerGoldAmount();
+		int skulls = GameManager.Instance.GetSkullAmount();
+
+		// A tap digs it up; the pop-up shows the sender, his message and the gifts.
+		barrel.OnPress();
+		Until(() => SocialUi.Dialog<GiftPopUp>() != null && SocialUi.Dialog<GiftPopUp>()._hidableGroup.activeSelf, "the chest's pop-up shows its contents");
+		GiftPopUp popup = SocialUi.Dialog<GiftPopUp>();
+		Assert.Equal("Dig, mate!", popup._messageLabel.text);
+		Assert.Equal("TREASURE_CHEST_MESSAGE".Replace("{X}", "Chest Friend " + suffix), popup._senderLabel.text);
+		Assert.Equal("60", popup._goldAmountLabel.text);
+		Assert.Equal("2", popup._skullAmountLabel.text);
+		world.Tap(popup._okButton);
+		Until(() => !world.ServerDoc("buildings").AsArray().Any(b => (string)b["_id"] == barrelId), "the chest is gone from the server");
+		Assert.Equal(gold + 60, GameManager.Instance.LocalPlayerGoldAmount());
+		Assert.Equal(skulls + 2, GameManager.Instance.GetSkullAmount());
+		Assert.DoesNotContain(Building.AllInstances, b => b != null && b.gameObject.activeSelf && b.buildingType == eBuildingType.GIFT_BARREL);
+		world.AssertNoExceptions();
 	}
 }
