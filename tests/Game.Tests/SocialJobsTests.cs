@@ -958,7 +958,6 @@ public class GiftJobTests : SocialTest
 		OtherPlayer mate = new OtherPlayer(world, "Gifted Mate");
 		string tribeId = NewTribe(mate, world.PlayerId, "Gift Crew " + Guid.NewGuid().ToString("N").Substring(0, 6), true);
 		TribeAction(mate, tribeId, "fastjoin", mate.Id);
-		int mateGold = (int)mate.Get("/player/" + mate.Id)["gold"];
 		// The giver has gold in his stores, as collecting it would put it there.
 		GameManager.Instance.AddGold(300, false);
 		int gold = GameManager.Instance.LocalPlayerGoldAmount();
@@ -977,7 +976,8 @@ public class GiftJobTests : SocialTest
 		world.Tap(gift.sendButton.gameObject);
 		Assert.Equal("UI_CONFIRM", gift.sendButton.GetComponentInChildren<UILabel>().text);
 		world.Tap(gift.sendButton.gameObject);
-		Until(() => (int)mate.Get("/player/" + mate.Id)["gold"] == mateGold + 100, "the mate has the gold");
+		Until(() => mate.Get("/buildings/" + mate.Id).AsArray().Any(b => (string)b["building"] == "GIFT_BARREL" && (string)b["messageauthor"] == world.PlayerId
+			&& (string)b["giftamounts"] == "100|0|0"), "a chest with the gold is buried on the mate's island");
 		Until(() => GameManager.Instance.LocalPlayerGoldAmount() == gold - 100, "the gold is the giver's no more");
 		Assert.Equal("GIFT_SUCCESS", SocialUi.Message());
 
@@ -1355,6 +1355,248 @@ public class DonationJobTests : SocialTest
 		Assert.Equal(world.PlayerId, (string)requestOnServer["donations"][0]["sender"]);
 		JsonNode powerups = asker.Get("/powerups/" + asker.Id);
 		Assert.Contains("GANGBOTTLEOFGROG", powerups.ToJsonString().ToUpperInvariant());
+		world.AssertNoExceptions();
+	}
+}
+
+[Collection("Game")]
+public class MessageSignJobTests : SocialTest
+{
+	public MessageSignJobTests(GameWorld world) : base(world)
+	{
+	}
+
+	/// <summary>
+	/// The sign's slot prefab (the building and its footprint) and the building window as it holds
+	/// the sign's panel: the message input with its label, the author label, the writer's buttons
+	/// (place, cancel) and the reader's (OK, delete, visit the author).
+	/// </summary>
+	static PanelContainer SignPrefabs()
+	{
+		SocialUi.Prefab("Slots/GiftSign", go =>
+		{
+			go.layer = LayerMask.NameToLayer("Buildings");
+			BoxCollider box = go.AddComponent<BoxCollider>();
+			box.center = new Vector3(0, 0.5f, 0);
+			box.size = Vector3.one;
+			go.AddComponent<BuildingGiftSign>().buildingType = eBuildingType.GIFT_SIGN;
+		});
+		SocialUi.Prefab("Test/SignWindow", go =>
+		{
+			go.AddComponent<UIPanel>();
+			go.AddComponent<BuildingPanel>();
+			SocialUi.Label(go.transform, "Title Label");
+			GameObject tabs = SocialUi.Child(go.transform, "Tabs");
+			tabs.AddComponent<UITabGroup>();
+			foreach (string name in new[] { "Tab1", "Tab2", "Tab3" })
+				SocialUi.Add<UITab>(tabs.transform, name);
+			MessageSign sign = SocialUi.Add<MessageSign>(tabs.transform.Find("Tab2"), "MessageSign");
+			Transform t = sign.transform;
+			sign.m_MessageInput = SocialUi.Add<UIInput>(t, "Input");
+			sign.m_MessageInput.gameObject.AddComponent<BoxCollider>();
+			sign.m_MessageLabel = SocialUi.Label(sign.m_MessageInput.transform, "Label");
+			sign.m_MessageInput.label = sign.m_MessageLabel;
+			sign.m_AuthorLabel = SocialUi.Label(t, "Author");
+			sign.m_SenderButtons = SocialUi.Child(t, "Sender");
+			SocialUi.Button(sign.m_SenderButtons.transform, "Place", sign, "OnPlaceClicked");
+			SocialUi.Button(sign.m_SenderButtons.transform, "Cancel", sign, "OnCancelClicked");
+			sign.m_ReceiverButtons = SocialUi.Child(t, "Receiver");
+			SocialUi.Button(sign.m_ReceiverButtons.transform, "OK", sign, "OnOKClicked");
+			sign.m_DeleteButton = SocialUi.Button(sign.m_ReceiverButtons.transform, "Delete", sign, "OnDeleteClicked");
+			sign.m_VisitButton = SocialUi.Button(sign.m_ReceiverButtons.transform, "Visit");
+			sign.m_VisitButton.AddComponent<LoadFriendStronghold>();
+		});
+		return new PanelContainer { ID = PanelContainer.ContainerID.BUILDING_INFO_WINDOW, panel = ((GameObject)ResourceManager.Load("Test/SignWindow")).GetComponent<UIPanel>() };
+	}
+
+	[Fact]
+	public void AVisitorWritesASignOnAFriendsIslandAndTheOwnerReadsAFriendsSignAtHome()
+	{
+		string suffix = Guid.NewGuid().ToString("N").Substring(0, 6);
+		OtherPlayer friend = new OtherPlayer(world, "Sign Friend " + suffix);
+		// The friend's client left a sign on the player's island (as its AddBuildingDataToBackEnd saves one).
+		friend.Post("/buildings", new JsonObject
+		{
+			["type"] = (int)eBuildingType.GIFT_SIGN, ["building"] = "GIFT_SIGN", ["level"] = 1, ["forceToGrid"] = false, ["hitpoints"] = 100,
+			["position"] = new JsonObject { ["x"] = 6, ["y"] = 12.05, ["z"] = 20 }, ["rotation"] = new JsonObject { ["x"] = 0, ["y"] = 0, ["z"] = 0, ["w"] = 1 },
+			["messageauthor"] = friend.Id, ["messageauthorname"] = "Sign Friend " + suffix, ["messagetext"] = WWW.EscapeURL("Fair winds, mate!"),
+		}, ("id", world.PlayerId));
+		PanelContainer[] panels = GUIManager.Instance.ingamepanels;
+		GUIManager.Instance.ingamepanels = new[] { SignPrefabs() }.Concat(panels ?? new PanelContainer[0]).ToArray();
+		try
+		{
+			// The player visits the friend and sets a sign from the HUD's sign item on the ground.
+			LoadFriendStronghold visit = SocialUi.Add<LoadFriendStronghold>(SocialUi.Anchor().parent, "VisitFriend");
+			visit.SetData(friend.Id, "Sign Friend " + suffix, false);
+			world.Frames(1);
+			visit.SendMessage("OnClick");
+			UnityEngine.Object.Destroy(visit.gameObject);
+			Until(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD && BuildingManager.Instance.FriendBuildingsReceived
+				&& !GUIManager.Instance.loadingSreenIsOn && !GameManager.isLoadingLevel, "the friend's island is loaded", 20);
+			StrongholdScene.MainCamera();
+			GameObject item = SocialUi.Button(SocialUi.Anchor().parent, "SignItem");
+			item.AddComponent<MessageSignItem>();
+			world.Tap(item);
+			world.Tap(GameObject.Find("Island"));
+			Until(() => SocialUi.Current() != null && SocialUi.Current().GetComponentInChildren<MessageSign>() != null, "the sign's panel opens");
+			MessageSign sign = SocialUi.Current().GetComponentInChildren<MessageSign>();
+			world.Frames(2);
+			Assert.True(sign.m_SenderButtons.activeSelf);
+			Assert.Equal("Sign Friend " + suffix + "!", sign.m_MessageInput.value);
+			sign.m_MessageInput.value = "Ahoy from your mate";
+			world.Tap(sign.m_SenderButtons.transform.Find("Place").gameObject);
+			Until(() => friend.Get("/buildings/" + friend.Id).AsArray().Any(b => (string)b["building"] == "GIFT_SIGN" && (string)b["messageauthor"] == world.PlayerId
+				&& WWW.UnEscapeURL((string)b["messagetext"]) == "Ahoy from your mate"), "the sign is kept on the friend's island");
+			Assert.Null(SocialUi.Current());
+			UnityEngine.Object.Destroy(item);
+
+			// Back home; when the player next starts the game, the friend's sign stands on his island.
+			// (Home with the lighthouse of the profile: a repaired one starts the mansion's card
+			// marker, which waits on the game manager that the restart takes away.)
+			GameManager.Instance.SetLighthouseLevel(1);
+			ReturnHome.Close();
+			Until(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, "the player is home", 30);
+			GameManager.Instance.Restart();
+			// The restart empties the prefab cache; the resources still hold the sign's prefab.
+			Until(() => SignPrefabs() != null && SystemWorld.Home(world) && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn
+				&& Building.AllInstances.Count >= world.ServerDoc("buildings").AsArray().Count, "the game starts again", 60);
+			SocialUi.Anchor();
+			panels = GUIManager.Instance.ingamepanels;
+			GUIManager.Instance.ingamepanels = new[] { SignPrefabs() }.Concat(panels ?? new PanelContainer[0]).ToArray();
+			Assert.Single(Building.AllInstances, b => b.buildingType == eBuildingType.GIFT_SIGN);
+			BuildingGiftSign friendsSign = (BuildingGiftSign)Building.AllInstances.First(b => b.buildingType == eBuildingType.GIFT_SIGN);
+			friendsSign.OnRelease();
+			Until(() => SocialUi.Current() != null && SocialUi.Current().GetComponentInChildren<MessageSign>() != null, "the sign's panel opens");
+			sign = SocialUi.Current().GetComponentInChildren<MessageSign>();
+			world.Frames(2);
+			Assert.True(sign.m_ReceiverButtons.activeSelf);
+			Assert.False(sign.m_SenderButtons.activeSelf);
+			Assert.Equal("Fair winds, mate!", sign.m_MessageLabel.text);
+			Assert.Equal("Sign Friend " + suffix, sign.m_AuthorLabel.text);
+			Assert.True(sign.m_DeleteButton.activeSelf);
+			world.Tap(sign.m_DeleteButton);
+			Until(() => !world.ServerDoc("buildings").AsArray().Any(b => (string)b["building"] == "GIFT_SIGN"), "the sign is gone from the server");
+			Assert.DoesNotContain(Building.AllInstances, b => b != null && b.gameObject.activeSelf && b.buildingType == eBuildingType.GIFT_SIGN);
+			world.AssertNoExceptions();
+		}
+		finally
+		{
+			if (!world.AtHome() && !GameManager.isLoadingLevel)
+				ReturnHome.Close();
+			world.RunUntil(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, 30);
+			GUIManager.Instance.ingamepanels = panels;
+		}
+	}
+}
+
+[Collection("Game")]
+public class GiftBarrelJobTests : SocialTest
+{
+	public GiftBarrelJobTests(GameWorld world) : base(world)
+	{
+	}
+
+	/// <summary>The chest's slot prefab (the building with the buried chest under it) and the chest's pop-up as their prefabs hold them.</summary>
+	static void BarrelPrefabs()
+	{
+		SocialUi.Prefab("Slots/GiftBarrel", go =>
+		{
+			go.layer = LayerMask.NameToLayer("Buildings");
+			BoxCollider box = go.AddComponent<BoxCollider>();
+			box.center = new Vector3(0, 0.5f, 0);
+			box.size = Vector3.one;
+			go.AddComponent<BuildingGiftBarrel>().buildingType = eBuildingType.GIFT_BARREL;
+			GiftBarrel chest = SocialUi.Add<GiftBarrel>(go.transform, "Chest");
+			chest.ChestRoot = SocialUi.Child(chest.transform, "ChestRoot");
+		});
+		SocialUi.Prefab("GUI/Panels/Gift_PopUp", go =>
+		{
+			go.AddComponent<UIPanel>();
+			GiftPopUp popup = go.AddComponent<GiftPopUp>();
+			Transform t = go.transform;
+			popup._hidableGroup = SocialUi.Child(t, "Content");
+			Transform c = popup._hidableGroup.transform;
+			popup._senderLabel = SocialUi.Label(c, "Sender");
+			popup._messageLabel = SocialUi.Label(c, "Message");
+			popup._goldAmountLabel = SocialUi.Label(c, "Gold");
+			popup._rumAmountLabel = SocialUi.Label(c, "Rum");
+			popup._skullAmountLabel = SocialUi.Label(c, "Skulls");
+			popup._okButton = SocialUi.Button(c, "OK");
+			popup._closeButton = SocialUi.Button(c, "Close");
+			popup._infoButton = SocialUi.Button(c, "Info");
+			popup._giftBackButton = SocialUi.Button(c, "GiftBack");
+			popup._giftBackLabel = SocialUi.Label(popup._giftBackButton.transform, "Label");
+		});
+	}
+
+	[Fact]
+	public void AChestIsBuriedOnAFriendsIslandAndAFriendsChestIsDugUpAtHome()
+	{
+		string suffix = Guid.NewGuid().ToString("N").Substring(0, 6);
+		OtherPlayer friend = new OtherPlayer(world, "Chest Friend " + suffix);
+		GameManager.Instance.AddGold(300, false);
+		int gold = GameManager.Instance.LocalPlayerGoldAmount();
+		Assert.True(gold >= 100);
+
+		// The player visits the friend and buries a chest of gold there from the HUD's chest item.
+		LoadFriendStronghold visit = SocialUi.Add<LoadFriendStronghold>(SocialUi.Anchor().parent, "VisitFriend");
+		visit.SetData(friend.Id, "Chest Friend " + suffix, false);
+		world.Frames(1);
+		visit.SendMessage("OnClick");
+		UnityEngine.Object.Destroy(visit.gameObject);
+		Until(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD && BuildingManager.Instance.FriendBuildingsReceived
+			&& !GUIManager.Instance.loadingSreenIsOn && !GameManager.isLoadingLevel, "the friend's island is loaded", 20);
+		StrongholdScene.MainCamera();
+		GameObject item = SocialUi.Button(SocialUi.Anchor().parent, "ChestItem");
+		item.SetActive(false);
+		GiftBarrelItem chestItem = item.AddComponent<GiftBarrelItem>();
+		chestItem.m_Sprite = SocialUi.Add<UISprite>(item.transform, "Icon");
+		item.SetActive(true);
+		Until(() => chestItem.m_Sprite.color == Color.white, "the item offers a gift for today");
+		world.Tap(item);
+		Until(() => SocialUi.Current() != null && SocialUi.Current().GetComponent<SendGiftDialog>() != null, "the gift dialog opens");
+		SendGiftDialog gift = SocialUi.Current().GetComponent<SendGiftDialog>();
+		world.Frames(5);
+		world.Tap(gift.goldButton.gameObject);
+		Assert.Equal("100", gift.goldLabel.text);
+		gift.messageInput.value = "Yours, mate";
+		world.Tap(gift.sendButton.gameObject);
+		world.Tap(gift.sendButton.gameObject);
+		Until(() => friend.Get("/buildings/" + friend.Id).AsArray().Any(b => (string)b["building"] == "GIFT_BARREL" && (string)b["messageauthor"] == world.PlayerId
+			&& (string)b["giftamounts"] == "100|0|0" && WWW.UnEscapeURL((string)b["messagetext"]) == "Yours, mate"), "the chest is buried on the friend's island");
+		Until(() => GameManager.Instance.LocalPlayerGoldAmount() == gold - 100, "the gold is the giver's no more");
+		UnityEngine.Object.Destroy(item);
+
+		// The friend's client buries one on the player's island.
+		friend.Post("/give_gift/" + friend.Id, new JsonObject { ["sender_name"] = "Chest Friend " + suffix, ["receiver"] = world.PlayerId, ["gold"] = 60, ["rum"] = 0, ["skulls"] = 2, ["message"] = "Dig, mate!" });
+		string barrelId = (string)world.ServerDoc("buildings").AsArray().Single(b => (string)b["building"] == "GIFT_BARREL")["_id"];
+
+		// At his next start the chest lies on the player's island.
+		GameManager.Instance.SetLighthouseLevel(1);
+		ReturnHome.Close();
+		Until(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, "the player is home", 30);
+		GameManager.Instance.Restart();
+		Until(() => { BarrelPrefabs(); return SystemWorld.Home(world) && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn
+			&& Building.AllInstances.Count >= world.ServerDoc("buildings").AsArray().Count; }, "the game starts again", 60);
+		SocialUi.Anchor();
+		BuildingGiftBarrel barrel = (BuildingGiftBarrel)Building.AllInstances.Single(b => b.buildingType == eBuildingType.GIFT_BARREL);
+		world.Frames(2);
+		gold = GameManager.Instance.LocalPlayerGoldAmount();
+		int skulls = GameManager.Instance.GetSkullAmount();
+
+		// A tap digs it up; the pop-up shows the sender, his message and the gifts.
+		barrel.OnPress();
+		Until(() => SocialUi.Dialog<GiftPopUp>() != null && SocialUi.Dialog<GiftPopUp>()._hidableGroup.activeSelf, "the chest's pop-up shows its contents");
+		GiftPopUp popup = SocialUi.Dialog<GiftPopUp>();
+		Assert.Equal("Dig, mate!", popup._messageLabel.text);
+		Assert.Equal("TREASURE_CHEST_MESSAGE".Replace("{X}", "Chest Friend " + suffix), popup._senderLabel.text);
+		Assert.Equal("60", popup._goldAmountLabel.text);
+		Assert.Equal("2", popup._skullAmountLabel.text);
+		world.Tap(popup._okButton);
+		Until(() => !world.ServerDoc("buildings").AsArray().Any(b => (string)b["_id"] == barrelId), "the chest is gone from the server");
+		Assert.Equal(gold + 60, GameManager.Instance.LocalPlayerGoldAmount());
+		Assert.Equal(skulls + 2, GameManager.Instance.GetSkullAmount());
+		Assert.DoesNotContain(Building.AllInstances, b => b != null && b.gameObject.activeSelf && b.buildingType == eBuildingType.GIFT_BARREL);
 		world.AssertNoExceptions();
 	}
 }
