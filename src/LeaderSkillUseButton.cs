@@ -31,6 +31,7 @@ public class LeaderSkillUseButton : Item {
         // Assumes the squad has a leader when the button is enabled, otherwise unitType throws.
         this.leaderAI = SquadManager.Instance.GetLeader();
         this.leaderType = this.leaderAI.unitType;
+        this.SetActiveTalent(LeaderManager.Instance.TalentByUnit(this.leaderType, 0));
         base.OnEnable();
         // The passive talent is reset to NONE in Awake and no setter is called here, so this
         // branch runs only if it was set elsewhere.
@@ -76,6 +77,54 @@ public class LeaderSkillUseButton : Item {
             Tactician replayAction2 = new GameObject("TACTICIAN").AddComponent<Tactician>();
             replayAction2.ActualAction(this.leaderAI.gameObject, Vector3.zero, m_values2);
         }
+    }
+
+    /// <summary>
+    /// The press arms the active talent: the release that ends it is consumed by the squad builder,
+    /// and the next release on the ground casts it there.
+    /// </summary>
+    public override void OnActivate() {
+        if (ReplayManager.Instance.IsReplaying())
+            return;
+        if (!IsActive && Item.ActiveItem == null) {
+            ActiveItem = this;
+            IsActive = true;
+            SquadManager.Instance.m_LeaderUseSkill = true;
+            TouchManager.onRelease += this.OnTouchReleased;
+        }
+    }
+
+    public override void UnregisterEvents() {
+        TouchManager.onRelease -= this.OnTouchReleased;
+        base.UnregisterEvents();
+    }
+
+    /// <summary>
+    /// Casts the active talent with the leader's values at the released ground point, records it
+    /// for the replay and starts the cooldown.
+    /// </summary>
+    private void OnTouchReleased(GameObject go) {
+        if (TouchManager.Instance.TouchOnGUI)
+            return;
+        // Stops the squad from also treating this release as a move order.
+        SquadManager.Instance.cancelTouch = true;
+        Vector3 hitPos = TouchManager.Instance.HitPointGround;
+        ToolKit.DropToGround(ref hitPos);
+        LeaderTalentValues values = new LeaderTalentValues();
+        values.talent = this.m_ActiveTalent;
+        values.area = LeaderManager.Instance.GetTalentModifier(this.leaderType, LeaderManager.SkillModifierCategorys.AREA, true);
+        values.cooldown = LeaderManager.Instance.GetTalentModifier(this.leaderType, LeaderManager.SkillModifierCategorys.COOLDOWN, true);
+        values.duration = LeaderManager.Instance.GetTalentModifier(this.leaderType, LeaderManager.SkillModifierCategorys.DURATION, true);
+        values.range = LeaderManager.Instance.GetTalentModifier(this.leaderType, LeaderManager.SkillModifierCategorys.RANGE, true);
+        values.finalDamage = (int)LeaderManager.Instance.GetTalentModifier(this.leaderType, LeaderManager.SkillModifierCategorys.DAMAGE, true);
+        this.SetLeaderTalentValues(values);
+        this.m_CoolDownTime = values.cooldown;
+        this.leaderAI.StartSpecialAttack(true);
+        LeaderSpecialAttackEvent ev = new LeaderSpecialAttackEvent(this.leaderAI.gameObject, hitPos, values);
+        ReplayManager.Instance.RecordEvent(ev);
+        ev.Execute();
+        ItemUsed();
+        UnregisterEvents();
     }
 
     public void ReduceCooldown(float cooldownRest){

@@ -863,4 +863,86 @@ public class BattleJobsTests : IDisposable
 		Assert.True(world.RunUntil(() => world.Server.Log.Contains("POST /powerups/used/" + world.PlayerId), 5), Why(logStart));
 		world.AssertNoExceptions();
 	}
+
+	[Fact]
+	public void TheLeadersActiveSkillIsUsedInBattle()
+	{
+		// The player's leader card (Walker le Planc) goes into the deck for this raid; the leader,
+		// the card and the deck are put back afterwards.
+		UnitTypes leaderBefore = LeaderManager.Instance.Leader;
+		bool hadCard = CardManager.GetPlayerCardWithName(eCardName.LEADER1) != null;
+		bool inDeck = CardManager.IsInBattleDeck(eCardName.LEADER1);
+		int pointsBefore = -1;
+		try
+		{
+			GuiAsTheSceneHoldsIt();
+			VisitOpponent(SmallBase);
+			SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+			if (!hadCard)
+				CardManager.AddCardToPlayer(eCardName.LEADER1, 1);
+			if (!inDeck)
+				CardManager.SetSlot(eCardName.LEADER1, 3);
+			BattleControl hud = BattleHud();
+			BeginAttack();
+			LandSquad(hud, zone);
+			int logStart = world.Log.Count;
+			// The leader lands from his card.
+			world.Tap(hud.leaderGrid.GetComponentsInChildren<BattleCardButton>().Single().gameObject);
+			world.Tap(zone.gameObject);
+			Assert.True(world.RunUntil(() => SquadManager.Instance.GetLeader() != null, 5), Why(logStart));
+			// A talent without points is not usable: the leader has learnt his first active one.
+			pointsBefore = LeaderManager.Instance.Leader_Points_Active1;
+			if (pointsBefore == 0)
+				LeaderManager.Instance.Leader_Points_Active1 = 1;
+
+			// The skill button as the HUD holds it once the leader landed: its art, its cooldown
+			// sprite and a collider; and the island's ground, as the level holds it.
+			GameObject skill = Child(hud.gameObject, "LeaderSkill");
+			skill.SetActive(false);
+			skill.AddComponent<BoxCollider>();
+			LeaderSkillUseButton button = skill.AddComponent<LeaderSkillUseButton>();
+			button.m_Sprite = Child(skill, "Icon").AddComponent<UISprite>();
+			button.m_CoolDownSprite = Child(skill, "Cooldown").AddComponent<UISprite>();
+			skill.SetActive(true);
+			Assert.Equal(TalentTypes.BUCKSHOT, button.m_ActiveTalent);
+			GameObject ground = Made("Island");
+			ground.transform.position = new Vector3(3f, 12.05f, 15f);
+			BoxCollider groundCollider = ground.AddComponent<BoxCollider>();
+			groundCollider.center = new Vector3(0f, -0.5f, 0f);
+			groundCollider.size = new Vector3(200f, 1f, 200f);
+
+			// The button is tapped, then the finger lands on the gold storage, far from the squads:
+			// the buckshot hits it for the talent's damage, and the button cools down.
+			world.Tap(skill);
+			Assert.Same(button, Item.ActiveItem);
+			Building store = Building.AllInstances.First(b => b.buildingType == eBuildingType.GOLD_STORAGE);
+			LookDownOn(store.gameObject);
+			int hitpoints = store.Hitpoints;
+			int damage = (int)LeaderManager.Instance.GetTalentModifier(UnitTypes.LEADER_WALKER_LE_PLANC, LeaderManager.SkillModifierCategorys.DAMAGE, true);
+			Assert.True(damage > 0);
+			world.Tap(store.gameObject);
+			Assert.Null(Item.ActiveItem);
+			Assert.True(button.m_CoolDownSprite.fillAmount > 0f);
+			Assert.True(world.RunUntil(() => store.Hitpoints < hitpoints, 3), Why(logStart));
+			Assert.Equal(hitpoints - damage, store.Hitpoints);
+			// Cooling down, the button does not arm again; the cast is in the raid's recording.
+			world.Tap(skill);
+			Assert.Null(Item.ActiveItem);
+			ReplayRecord record = ReplayManager.Instance.GetReplayRecord();
+			Assert.Contains(Enumerable.Range(0, record.GetEventCount()), i => record.GetEvent(i) is LeaderSpecialAttackEvent);
+			world.AssertNoExceptions();
+		}
+		finally
+		{
+			SquadManager.Instance.m_LeaderUseSkill = false;
+			if (pointsBefore == 0)
+				LeaderManager.Instance.Leader_Points_Active1 = 0;
+			if (!inDeck)
+				CardManager.BattleDeck.RemoveAll(c => c.First == eCardName.LEADER1);
+			if (!hadCard)
+				CardManager.PlayersCards.RemoveAll(c => c.Name == eCardName.LEADER1);
+			if (LeaderManager.Instance.Leader != leaderBefore)
+				LeaderManager.Instance.Leader = leaderBefore;
+		}
+	}
 }
