@@ -467,6 +467,11 @@ public class Building : MonoBehaviour
 			FinishUpgrade(false);
 		}
 
+		if (!enemyBuilding && !friendBuilding && data != null && data.ActiveRaidMission != null && NetworkManager.GetCurrentUTCTime() >= data.ActiveRaidMission.missionEndTime)
+		{
+			data.FinishRaidMission();
+		}
+
 		if (bPlayRandomAnimations && Time.time >= nextRandomAnimationTime)
 		{
 			nextRandomAnimationTime = Time.time + UnityEngine.Random.Range(10f, 30f);

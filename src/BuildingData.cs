@@ -329,6 +329,28 @@ public class BuildingData
 		}
 	}
 
+	/// <summary>
+	/// The raid is back: the mission's gold goes to the storages and, by its skull chance, skulls
+	/// between its min and max to the player.
+	/// </summary>
+	public void FinishRaidMission()
+	{
+		MissionManager.RaidCampMission mission = raidMission.data;
+		raidMission = null;
+		if (mission != null)
+		{
+			GameManager.Instance.AddGold(mission.Gold, false);
+			if (mission.Skullmax > 0 && Random.value <= mission.Skullchance)
+			{
+				GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() + Random.Range(mission.Skullmin, mission.Skullmax + 1));
+			}
+		}
+		if (BuildingManager.Instance)
+		{
+			BuildingManager.Instance.SetBuildingData(this);
+		}
+	}
+
 	public TimeSpan GetRaidTimeLeft()
 	{
 		TimeSpan time = new TimeSpan();

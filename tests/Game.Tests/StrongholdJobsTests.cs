@@ -145,9 +145,20 @@ static class StrongholdScene
 	/// <summary>The bar over a building being built, with its instant finish button.</summary>
 	public static void ConstructionBar()
 	{
-		Prefab("GUI/Bars/ConstructionBar", holder =>
+		Bar("ConstructionBar");
+	}
+
+	/// <summary>The bar over a building training or on a raid mission, as the construction bar.</summary>
+	public static void TrainingBar()
+	{
+		Bar("TrainingBar");
+	}
+
+	static void Bar(string name)
+	{
+		Prefab("GUI/Bars/" + name, holder =>
 		{
-			GameObject bar = Panel(holder, "ConstructionBar");
+			GameObject bar = Panel(holder, name);
 			ConstructionBar script = bar.AddComponent<ConstructionBar>();
 			script.Bar = Child(bar.transform, "Fill").AddComponent<UISprite>();
 			script.Label = Label(bar.transform, "Time");
@@ -227,6 +238,46 @@ static class StrongholdScene
 			container.panel = go.GetComponent<UIPanel>();
 			gui.ingamepanels = (gui.ingamepanels ?? new PanelContainer[0]).Concat(new[] { container }).ToArray();
 		}
+	}
+
+	/// <summary>
+	/// The raid camp's window: a building window whose second tab is the raid camp's panel (the
+	/// grid of missions; a row has its labels, its progress bar and its start button). It comes
+	/// first among the GUI's in-game panels; the caller takes the returned entry out again.
+	/// </summary>
+	public static PanelContainer RaidCampWindow()
+	{
+		GameObject go = Panel(PrefabHolder(), "RaidCampWindow");
+		Label(go.transform, "Title Label");
+		GameObject tabs = Child(go.transform, "Tabs");
+		tabs.AddComponent<UITabGroup>();
+		foreach (string name in new[] { "Tab1", "Tab2", "Tab3" })
+			Child(tabs.transform, name).AddComponent<UITab>();
+		GameObject panel = Child(tabs.transform.Find("Tab2"), "RaidCamp");
+		RaidCamp camp = panel.AddComponent<RaidCamp>();
+		camp.grid = Child(panel.transform, "Grid");
+		camp.uiGrid = camp.grid.AddComponent<UIGrid>();
+		GameObject row = Child(PrefabHolder(), "RaidCampMissionItem");
+		RaidCampMissionItem item = row.AddComponent<RaidCampMissionItem>();
+		item.nameLabel = Label(row.transform, "Name");
+		item.durationLabel = Label(row.transform, "Duration");
+		item.goldLabel = Label(row.transform, "Gold");
+		item.rumLabel = Label(row.transform, "Rum");
+		item.skullLabel = Label(row.transform, "Skulls");
+		item.queueBar = Child(row.transform, "QueueBar");
+		item.queueBar.AddComponent<UISlider>();
+		Label(item.queueBar.transform, "Time");
+		GameObject start = Button(row.transform, "StartButton");
+		StartRaidCampMission button = start.AddComponent<StartRaidCampMission>();
+		button.button = start.AddComponent<UIButton>();
+		button.buttonText = Label(start.transform, "Label");
+		camp.RaidMissionItemObj = row;
+		go.AddComponent<BuildingPanel>();
+		PanelContainer container = new PanelContainer();
+		container.ID = PanelContainer.ContainerID.BUILDING_INFO_WINDOW;
+		container.panel = go.GetComponent<UIPanel>();
+		GUIManager.Instance.ingamepanels = new[] { container }.Concat(GUIManager.Instance.ingamepanels ?? new PanelContainer[0]).ToArray();
+		return container;
 	}
 
 	/// <summary>The floating gold or rum icon over a production building.</summary>
@@ -865,6 +916,74 @@ public class StrongholdJobsTests
 		Assert.True(world.RunUntil(() => world.ServerDoc("grids") is JsonObject doc && doc["grids"].AsArray().Any(g => (string)g == "east")));
 		CloseWindows();
 		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void RaidCampMissionIsPaidRunsAndPaysItsRewardWhenItsTimeIsUp()
+	{
+		StrongholdScene.ConstructionBar();
+		StrongholdScene.TrainingBar();
+		Building camp = IdleBuilding(eBuildingType.RAID_CAMP);
+		MissionManager.RaidCampMission mission = MissionManager.Instance.RaidCampMissions.Single(m => m.Id == "R1");
+		GameManager.Instance.AddRum(2 * mission.Price, false);
+		int room = GameManager.Instance.GetFreeGoldSpace() - GameManager.Instance.LocalPlayerGoldAmount();
+		if (room < mission.Gold)
+			GameManager.Instance.RemoveGold(mission.Gold - room);
+		PanelContainer window = StrongholdScene.RaidCampWindow();
+		try
+		{
+			// The ring menu's missions button opens the camp's window; a tap on the mission's start pays its rum.
+			RadialMenu menu = OpenMenu(camp);
+			world.Tap(menu.infoButton);
+			RaidCampMissionItem row = null;
+			Until(() => (row = UnityEngine.Object.FindObjectsOfType<RaidCampMissionItem>().FirstOrDefault(r => r.missionId == mission.Id)) != null);
+			Assert.Equal(mission.Price.ToString(), row.rumLabel.text);
+			int rum = GameManager.Instance.LocalPlayerRumAmount();
+			world.Tap(row.buttonScript.gameObject);
+			Until(() => camp.Data.ActiveRaidMission != null);
+			Assert.Equal(rum - mission.Price, GameManager.Instance.LocalPlayerRumAmount());
+			Assert.True(row.buttonScript.InProgress);
+			Assert.True(row.queueBar.activeSelf);
+
+			// Cancelled with two taps: the rum is not given back.
+			world.Tap(row.buttonScript.gameObject);
+			Assert.NotNull(camp.Data.ActiveRaidMission);
+			world.Tap(row.buttonScript.gameObject);
+			Until(() => camp.Data.ActiveRaidMission == null);
+			Assert.Equal(rum - mission.Price, GameManager.Instance.LocalPlayerRumAmount());
+
+			// Started again: saved with its end time, an hour on; the bar over the camp shows the time left.
+			world.Tap(row.buttonScript.gameObject);
+			Until(() => camp.Data.ActiveRaidMission != null);
+			Assert.Equal(rum - 2 * mission.Price, GameManager.Instance.LocalPlayerRumAmount());
+			DateTime end = camp.Data.ActiveRaidMission.missionEndTime;
+			Assert.InRange((end - NetworkManager.GetCurrentUTCTime()).TotalHours, mission.Duration - 0.01, mission.Duration);
+			Assert.True(ServerHas(camp.Data.Id, b => b["raidmission"] is JsonObject r && (string)r["id"] == mission.Id
+				&& Math.Abs((DateTime.Parse((string)r["end_time"], new System.Globalization.CultureInfo("fi-FI")) - end).TotalSeconds) < 1));
+			CloseWindows();
+			ConstructionBar bar = null;
+			Until(() => (bar = GUIManager.Instance.indicatorPanel.transform.parent.GetComponentsInChildren<ConstructionBar>().FirstOrDefault(b => b.GetComponentInChildren<ConstructionBarFinish>()._building == camp)) != null);
+			Assert.NotEqual(string.Empty, bar.Label.text);
+
+			// The time is brought up with the bar's skulls; the raid is back with its gold and skulls.
+			int cost = NetworkManager.Instance.ResourceToSkulls(NetworkManager.ResourceToSkullsType.TIME, camp.Data.GetRaidTimeLeft().TotalSeconds);
+			GameManager.Instance.SetSkullAmount(Math.Max(GameManager.Instance.GetSkullAmount(), cost));
+			int skulls = GameManager.Instance.GetSkullAmount();
+			int gold = GameManager.Instance.LocalPlayerGoldAmount();
+			world.Tap(bar.GetComponentInChildren<ConstructionBarFinish>().gameObject);
+			Until(() => camp.Data.ActiveRaidMission == null);
+			Assert.Equal(gold + mission.Gold, GameManager.Instance.LocalPlayerGoldAmount());
+			Assert.InRange(GameManager.Instance.GetSkullAmount(), skulls - cost + mission.Skullmin, skulls - cost + mission.Skullmax);
+			Assert.True(ServerHas(camp.Data.Id, b => b["raidmission"] == null));
+			Assert.True(world.RunUntil(() => ServerResources().gold == gold + mission.Gold
+				&& (int)world.ServerDoc("profile")["skulls"] == GameManager.Instance.GetSkullAmount(), 5));
+			world.AssertNoExceptions();
+		}
+		finally
+		{
+			CloseWindows();
+			GUIManager.Instance.ingamepanels = GUIManager.Instance.ingamepanels.Where(p => p != window).ToArray();
+		}
 	}
 
 	[Fact]
