@@ -275,16 +275,39 @@ internal sealed partial class Server
         return Reply.Json(J.Obj(("brawl_lvl", J.Int(p, "brawl_lvl")), ("brawl_nr", J.Int(p, "brawl_nr"))));
     }
 
-    /// <summary>/random_league_target/&lt;league&gt;/&lt;tier&gt;: a player of that league other than the sender, as /target answers.</summary>
+    /// <summary>
+    /// /random_league_target/&lt;group&gt;/&lt;league&gt; (brawl_nr, brawl_lvl): a player of that league group other
+    /// than the sender, neither shielded nor online, as /target answers.
+    /// </summary>
     private Reply RandomLeagueTarget(Request r)
     {
         string? me = Me(r);
-        long league = long.TryParse(r.Arg(1), out long l) ? l : 0;
-        List<string> candidates = store.Players().Where(id => id != me && !Shielded(id) && J.Int(store.Get(id, "profile"), "brawl_lvl") == league).ToList();
+        long group = long.TryParse(r.Arg(1), out long g) ? g : 0;
+        long league = long.TryParse(r.Arg(2), out long l) ? l : 0;
+        List<string> candidates = store.Players().Where(id => id != me && !Shielded(id) && !Online(id)
+            && J.Int(store.Get(id, "profile"), "brawl_lvl") == league && J.Int(store.Get(id, "profile"), "brawl_nr", -1) == group).ToList();
         if (candidates.Count == 0)
             return Reply.Empty();
         string target = candidates[Random.Shared.Next(candidates.Count)];
         return Reply.Json(J.Obj(("target", target), ("name", NameOf(target))));
+    }
+
+    /// <summary>
+    /// /brawl_result/&lt;id&gt; {league_id, brawl_nr, brawl_pts}: the brawl points a league match won are
+    /// added to the player's (brawl_pts), when he is in that league group; {"brawl_pts"} his total.
+    /// </summary>
+    private Reply BrawlResult(Request r)
+    {
+        string? pid = Player(r, r.Arg(1));
+        if (pid == null)
+            return Reply.Empty();
+        JsonNode? d = r.Data;
+        JsonObject p = Profile(pid);
+        if (J.Int(p, "brawl_nr", -1) < 0 || J.Int(p, "brawl_lvl") != J.Int(d, "league_id") || J.Int(p, "brawl_nr", -1) != J.Int(d, "brawl_nr", -1))
+            return Reply.Json(J.Obj(("brawl_pts", J.Int(p, "brawl_pts"))));
+        p["brawl_pts"] = J.Int(p, "brawl_pts") + Math.Max(0, J.Int(d, "brawl_pts"));
+        store.Put(pid, "profile", p);
+        return Reply.Json(J.Obj(("brawl_pts", J.Int(p, "brawl_pts"))));
     }
 
     /// <summary>/collect_league_skulls/&lt;id&gt;: the league's skulls ("brawl_skull") move to the player's skulls.</summary>

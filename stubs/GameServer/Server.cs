@@ -247,6 +247,7 @@ internal sealed partial class Server
             case "player_league_info": return League(r);
             case "random_league_target": return RandomLeagueTarget(r);
             case "join_league": return JoinLeague(r);
+            case "brawl_result": return BrawlResult(r);
             case "collect_league_skulls": return CollectLeagueSkulls(r);
             case "players":
             case "top_player_list": return TopList(r);

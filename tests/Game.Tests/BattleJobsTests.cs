@@ -663,6 +663,9 @@ public class BattleJobsTests : IDisposable
 			menu._opponentLootBrawlPoints1Star = Child(menu._opponentInfo, "Brawl1");
 			menu._opponentLootBrawlPoints2Star = Child(menu._opponentInfo, "Brawl2");
 			menu._opponentLootBrawlPoints3Star = Child(menu._opponentInfo, "Brawl3");
+			menu._opponentLoot1StarLabel = menu._opponentLootBrawlPoints1Star.AddComponent<UILabel>();
+			menu._opponentLoot2StarLabel = menu._opponentLootBrawlPoints2Star.AddComponent<UILabel>();
+			menu._opponentLoot3StarLabel = menu._opponentLootBrawlPoints3Star.AddComponent<UILabel>();
 			menu._loadingWheel = Child(panel, "Loading");
 			menu._troops = Child(panel, "Troops");
 			menu._leader = Child(panel, "Leader");
@@ -713,6 +716,72 @@ public class BattleJobsTests : IDisposable
 			&& Building.AllInstances.Count == ids.Count, 20), Why());
 		Assert.Equal(ViewMode.PREPARE_ATTACK, GameManager.Instance.CurrentLevel.ViewMode);
 		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void ABrawlMatchFindsALeagueOpponentAndItsWinAddsBrawlPoints()
+	{
+		GuiAsTheSceneHoldsIt();
+		PlayerData me = GameManager.Instance.LocalPlayerData;
+		try
+		{
+			// The player joins a league group as the league menu has him join, and an opponent is in it too.
+			NetworkManager.Instance.BeginNetworkRequest(new AssignAndJoinLeagueData(world.PlayerId, r =>
+			{
+				me.SetBrawlLvl((int)JsonNode.Parse(r)["brawl_lvl"]);
+				me.SetBrawlNr((int)JsonNode.Parse(r)["brawl_nr"]);
+			}));
+			Assert.True(world.RunUntil(() => me.GetBrawlNr() >= 0, 10), Why());
+			string enemy = NewOpponent();
+			SmallBase(enemy);
+			Post("/player/" + enemy, ("data", new JsonObject { ["brawl_lvl"] = me.GetBrawlLvl(), ["brawl_nr"] = me.GetBrawlNr() }.ToJsonString()));
+			int pointsBefore = me.GetBrawlPoolPoints();
+			// The ranked battle panel opens and searches the group (Next again while it shows another member).
+			RandomBattlePrefab();
+			ShowInGamePanel open = Made("RankedBattle").AddComponent<ShowInGamePanel>();
+			open.panelID = PanelContainer.ContainerID.RANDOM_RANKED_BATTLE;
+			world.Frames(1);
+			open.SendMessage("OnClick");
+			Assert.True(world.RunUntil(() => UnityEngine.Object.FindObjectOfType<RandomBattleMenu>() != null, 10), Why());
+			RandomBattleMenu menu = UnityEngine.Object.FindObjectOfType<RandomBattleMenu>();
+			for (int i = 0; i < 20; i++)
+			{
+				Assert.True(world.RunUntil(() => menu._opponentInfo.activeSelf && menu._nextButton.activeSelf, 10), Why());
+				if (menu._opponentNameLabel.text == "Pirate" + enemy.Substring(16))
+					break;
+				world.Tap(menu._nextButton);
+			}
+			Assert.Equal("Pirate" + enemy.Substring(16), menu._opponentNameLabel.text);
+			Assert.Equal("30", menu._opponentLoot3StarLabel.text);
+			Assert.False(menu._opponentLootGold.activeSelf);
+			world.Tap(menu._attackButton);
+			Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == enemy
+				&& BuildingManager.Instance.FriendBuildingsReceived && !GUIManager.Instance.loadingSreenIsOn && Building.AllInstances.Count == BuildingIds(enemy).Count, 20), Why());
+			Assert.Equal(RaidManager.AttackType.BRAWL_MATCH, RaidManager.Instance._attackType);
+			// The raid is fought to a three-star win: its brawl points are the player's, saved and shown.
+			SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+			WinAgainst(enemy, BattleHud(), zone);
+			Assert.Equal(3, RaidManager.Instance.GetEarnedStars());
+			Assert.True(world.RunUntil(() => (int?)world.ServerDoc("profile")["brawl_pts"] == pointsBefore + 30, 10), Why());
+			Assert.Equal(pointsBefore + 30, me.GetBrawlPoolPoints());
+			Assert.True(world.RunUntil(() => PanelConquered.instance != null, 10), Why());
+			Assert.True(PanelConquered.instance._brawlPoints.gameObject.activeSelf);
+			Assert.Equal("+30", PanelConquered.instance._brawlPointsLabel.text);
+			world.AssertNoExceptions();
+		}
+		finally
+		{
+			// The player leaves the league as he came: no group on the server, none loaded.
+			string file = Path.Combine(world.ServerData, "players", world.PlayerId, "profile.json");
+			JsonObject profile = JsonNode.Parse(File.ReadAllText(file)).AsObject();
+			foreach (string key in new[] { "brawl_lvl", "brawl_nr", "brawl_pts" })
+				profile.Remove(key);
+			File.WriteAllText(file, profile.ToJsonString());
+			me.SetBrawlLvl(-1);
+			me.SetBrawlNr(-1);
+			me.SetBrawlPoolPoints(0);
+			RaidManager.Instance._attackType = RaidManager.AttackType.REGULAR_PVP_BATTLE;
+		}
 	}
 
 	/// <summary>A player playing right now: his device signs in and his game talks to the server.</summary>
