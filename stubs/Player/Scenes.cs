@@ -1,8 +1,8 @@
 // Stands in for the Unity player's build: the table of scenes (build settings order) and, for
 // each scene, its root objects with the project's own components that the code expects there.
 // Only the start path's scenes, the intro and the battle's levels (map, camps) are here, and no
-// level content: art, panels and the references that a scene or prefab would set are left out, so
-// the code's own null checks decide.
+// level content: art is left out, and the panels that the Loader scene references are the
+// placeholder prefabs of the game's resources folder.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -57,11 +57,22 @@ namespace PlayerStandIn
 			GUIManager manager = gui.AddComponent<GUIManager>();
 			manager.uiRoot = root.GetComponent<UIRoot>();
 			manager.uiAnchor = anchor;
-			// A serialized list is never null in a scene: the GUI manager's in-game panels are an
-			// empty list here (its panels come from the resources folder).
-			manager.ingamepanels = new PanelContainer[0];
+			// The panel prefabs that the scene references (the others the game loads by path): the
+			// HUD first, and the in-game panels that have no path, the building's window and the map.
+			manager.panels = new[] { Panel(PanelContainer.ContainerID.HUD, "GUI/Panels/HUD") };
+			manager.ingamepanels = new[]
+			{
+				Panel(PanelContainer.ContainerID.BUILDING_INFO_WINDOW, "GUI/Panels/BuildingInfoWindow"),
+				Panel(PanelContainer.ContainerID.MAP, "GUI/Panels/Map"),
+			};
 			gui.AddComponent<LoadingScreen>();
 			new GameObject("Loader").AddComponent<Loader>();
+		}
+
+		/// <summary>A panel prefab of the resources folder, as the scene's reference to it.</summary>
+		static PanelContainer Panel(PanelContainer.ContainerID id, string path)
+		{
+			return new PanelContainer { ID = id, panel = ((GameObject)Resources.Load(path)).GetComponent<UIPanel>() };
 		}
 
 		/// <summary>Loaded additively by Loader: the singletons, each registering itself in Awake.</summary>

@@ -8,7 +8,8 @@
 //     "children": [ { "name": "Model" } ] }
 // A field that holds an object of the prefab names it by its path from the prefab's root
 // ({"ref": "Buttons/Ok"}, "" for the root): the GameObject, or its component of the field's type
-// (or the one "component" names).
+// (or the one "component" names). A field that holds another asset names its path in the
+// resources folder ({"asset": "GUI/Buttons/Row"}): that prefab, or its root's component.
 // A field of a plain serializable class (e.g. an EventDelegate) is a JSON object of its fields; a
 // list is a JSON array.
 // No art: a prefab placeholder holds no meshes or textures.
@@ -114,6 +115,14 @@ namespace UnityEngine
                 if (type == typeof(GameObject)) return at.gameObject;
                 if (v.TryGetProperty("component", out JsonElement named)) return at.GetComponent(FindType(named.GetString()));
                 return type == typeof(Transform) ? at : at.GetComponent(type);
+            }
+            if (v.ValueKind == JsonValueKind.Object && v.TryGetProperty("asset", out JsonElement asset))
+            {
+                Object loaded = Resources.Load(asset.GetString());
+                if (loaded == null) { Debug.LogWarning("Prefab " + root.name + ": no asset at " + asset.GetString()); return null; }
+                GameObject go = loaded as GameObject;
+                if (go == null || type == typeof(GameObject) || type == typeof(Object)) return loaded;
+                return type == typeof(Transform) ? go.transform : go.GetComponent(type);
             }
             if (v.ValueKind == JsonValueKind.Object && !typeof(Object).IsAssignableFrom(type))
             {

@@ -60,6 +60,9 @@ public sealed class GameWorld : IDisposable
 		if (!reached)
 			throw new InvalidOperationException("the start did not reach the stronghold's buildings:\n" + string.Join("\n", Exceptions) + "\n" + Server.Log);
 		PlayerId = GameManager.Instance.GetPlayerId();
+		// The player has seen the tip to buy skulls, which the HUD starts once the tests have spent
+		// them (it holds back every other window until the construction menu is opened).
+		TutorialsManager.Instance.InsertNewTutorialAsDone(TutorialsManager.Tutorial.TipBuyMoreSkulls);
 	}
 
 	/// <summary>The player's own stronghold is the loaded level.</summary>
