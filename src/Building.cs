@@ -179,6 +179,14 @@ public class Building : MonoBehaviour
 	/// </summary>
 	public float barHeight = 3.5f;
 
+	/// <summary>
+	/// The content of this building's window tabs (resource paths of tab prefabs), which its
+	/// window loads; an empty one keeps the window's own.
+	/// </summary>
+	public string tab1prefab;
+	public string tab2prefab;
+	public string tab3prefab;
+
 	#endregion
 
 	#region State

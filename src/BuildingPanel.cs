@@ -19,6 +19,14 @@ public class BuildingPanel : TabbedPanel
 			ParentBuilding = BuildingManager.Instance.activeBuilding.GetComponent<Building>();
 		}
 
+		if (ParentBuilding != null)
+		{
+			// The building names the content of its tabs.
+			tab1prefab = string.IsNullOrEmpty(ParentBuilding.tab1prefab) ? tab1prefab : ParentBuilding.tab1prefab;
+			tab2prefab = string.IsNullOrEmpty(ParentBuilding.tab2prefab) ? tab2prefab : ParentBuilding.tab2prefab;
+			tab3prefab = string.IsNullOrEmpty(ParentBuilding.tab3prefab) ? tab3prefab : ParentBuilding.tab3prefab;
+		}
+
 		Init();
 
 		if (ParentBuilding != null)
