@@ -2522,7 +2522,8 @@ public class GUIManager : MonoBehaviour
 	{
 		get
 		{
-			return notEnoughCarpentersDialogOpen;
+			// The dialog closes itself (its button destroys it); one that failed to load or is gone is not open.
+			return notEnoughCarpentersDialogOpen && carpenterDialog != null;
 		}
 	}
 

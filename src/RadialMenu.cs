@@ -1273,10 +1273,17 @@ public class RadialMenu : MonoBehaviour
 
     /// <summary>
     /// Marks the menu as closing so OnDestroy does not restore the building's bars a second time,
-    /// then hides the panel only if it is the current in-game panel.
+    /// then hides the panel only if it is the current in-game panel. A second call (the menu stays
+    /// the current panel until the end of the frame) does nothing, so it does not clear the active
+    /// building that a window opened from the menu has set meanwhile.
     /// </summary>
     public void Close()
     {
+        if (m_IsClosing)
+        {
+            return;
+        }
+
         m_IsClosing = true;
 
         if (m_SelectedBuilding)

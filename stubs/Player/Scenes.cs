@@ -57,6 +57,8 @@ namespace PlayerStandIn
 			GUIManager manager = gui.AddComponent<GUIManager>();
 			manager.uiRoot = root.GetComponent<UIRoot>();
 			manager.uiAnchor = anchor;
+			// A building is upgraded in its ring menu (the upgrade button asks to confirm there).
+			manager.UseRadialMenuUpgrade = true;
 			// The panel prefabs that the scene references (the others the game loads by path): the
 			// HUD first, and the in-game panels that have no path, the building's window and the map.
 			manager.panels = new[] { Panel(PanelContainer.ContainerID.HUD, "GUI/Panels/HUD") };

@@ -6,10 +6,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// What the stronghold's scene (and the Loader scene's GUI) hold for the building jobs, built as
-/// the scenes hold it: the main camera (RtsCamera with its touch input) over the island's ground,
-/// the NGUI root with the GUI manager's anchor and indicator panel, and the panels and bars the
-/// game loads from its resources, handed to the game's resource cache.
+/// What the stronghold's scene holds for the building jobs, built as the scene holds it: the main
+/// camera (RtsCamera with its touch input) over the island's ground, and the island's land areas.
+/// The GUI (HUD, panels, bars) comes from the game's resources.
 /// </summary>
 static class StrongholdScene
 {
@@ -52,30 +51,6 @@ static class StrongholdScene
 		return camera;
 	}
 
-	/// <summary>The NGUI root of the Loader scene with the GUI manager's anchor and indicator panel.</summary>
-	public static Transform UiAnchor()
-	{
-		GUIManager gui = GUIManager.Instance;
-		if (gui.uiAnchor != null)
-			return gui.uiAnchor.transform;
-		int layer = LayerMask.NameToLayer("NGUI");
-		GameObject root = new GameObject("UI Root");
-		root.layer = layer;
-		root.transform.position = new Vector3(0f, -1000f, 0f);
-		root.AddComponent<UIRoot>();
-		UnityEngine.Object.DontDestroyOnLoad(root);
-		GameObject cameraGo = Child(root.transform, "Camera");
-		Camera camera = cameraGo.AddComponent<Camera>();
-		camera.cullingMask = 1 << layer;
-		camera.orthographic = true;
-		cameraGo.AddComponent<UICamera>();
-		GameObject anchor = Child(cameraGo.transform, "Anchor");
-		gui.uiAnchor = anchor;
-		GameObject indicators = Child(anchor.transform, "IndicatorPanel");
-		gui.indicatorPanel = indicators.AddComponent<UIPanel>();
-		return anchor.transform;
-	}
-
 	/// <summary>A child object on the parent's layer.</summary>
 	public static GameObject Child(Transform parent, string name)
 	{
@@ -92,256 +67,6 @@ static class StrongholdScene
 		GameObject go = Child(parent, name);
 		go.AddComponent<BoxCollider>().size = new Vector3(40f, 40f, 1f);
 		return go;
-	}
-
-	public static UILabel Label(Transform parent, string name)
-	{
-		return Child(parent, name).AddComponent<UILabel>();
-	}
-
-	static GameObject s_PrefabHolder;
-	static readonly Dictionary<string, GameObject> s_Prefabs = new Dictionary<string, GameObject>();
-
-	/// <summary>An inactive holder for prefabs: like assets, objects under it never wake.</summary>
-	public static Transform PrefabHolder()
-	{
-		if (s_PrefabHolder == null)
-		{
-			s_PrefabHolder = new GameObject("Prefabs");
-			s_PrefabHolder.SetActive(false);
-			UnityEngine.Object.DontDestroyOnLoad(s_PrefabHolder);
-		}
-		return s_PrefabHolder.transform;
-	}
-
-	/// <summary>
-	/// A prefab that the game loads from its resources by path, built once by build under the
-	/// prefab holder and put into the game's resource cache (after a failed load the cache holds
-	/// null for the path: it is cleared and every prefab built here is put back).
-	/// </summary>
-	public static void Prefab(string path, Func<Transform, GameObject> build)
-	{
-		if (!s_Prefabs.TryGetValue(path, out GameObject prefab) || prefab == null)
-			s_Prefabs[path] = prefab = build(PrefabHolder());
-		ResourceManager.ObjectData cached;
-		if (ResourceManager.GetObject(path, out cached) && cached.obj == prefab)
-			return;
-		if (ResourceManager.HasObject(path))
-			ResourceManager.Clear();
-		foreach (KeyValuePair<string, GameObject> p in s_Prefabs)
-			ResourceManager.AddObject(p.Key, p.Value);
-	}
-
-	/// <summary>A panel prefab root: the panel on the GUI layer, under the holder.</summary>
-	public static GameObject Panel(Transform holder, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.layer = LayerMask.NameToLayer("NGUI");
-		go.transform.parent = holder;
-		go.AddComponent<UIPanel>();
-		return go;
-	}
-
-	/// <summary>The bar over a building being built, with its instant finish button.</summary>
-	public static void ConstructionBar()
-	{
-		Bar("ConstructionBar");
-	}
-
-	/// <summary>The bar over a building training or on a raid mission, as the construction bar.</summary>
-	public static void TrainingBar()
-	{
-		Bar("TrainingBar");
-	}
-
-	static void Bar(string name)
-	{
-		Prefab("GUI/Bars/" + name, holder =>
-		{
-			GameObject bar = Panel(holder, name);
-			ConstructionBar script = bar.AddComponent<ConstructionBar>();
-			script.Bar = Child(bar.transform, "Fill").AddComponent<UISprite>();
-			script.Label = Label(bar.transform, "Time");
-			GameObject finish = Button(bar.transform, "Finish");
-			finish.AddComponent<ConstructionBarFinish>();
-			Label(finish.transform, "PriceLbl");
-			return bar;
-		});
-	}
-
-	/// <summary>The ring menu of a tapped building, with its buttons, labels and time bar.</summary>
-	public static void RadialMenu()
-	{
-		Prefab("GUI/Panels/RadialMenu", holder =>
-		{
-			GameObject go = Panel(holder, "RadialMenu");
-			RadialMenu menu = go.AddComponent<RadialMenu>();
-			Transform t = go.transform;
-			menu.nameLabel = Label(t, "Name");
-			menu.levelLabel = Label(t, "Level");
-			menu.infoButton = Button(t, "InfoBtn");
-			menu.infoButton.AddComponent<OpenBuildingInfo>();
-			Child(menu.infoButton.transform, "Icon").AddComponent<UISprite>();
-			menu.info2Button = Button(t, "Info2Btn");
-			Child(menu.info2Button.transform, "Icon").AddComponent<UISprite>();
-			menu.openPanelButton = Button(t, "OpenPanelBtn");
-			menu.openPanelButton.SetActive(false);
-			menu.moveButton = Button(t, "MoveBtn");
-			menu.moveButton.AddComponent<StartMove>();
-			menu.moveRowButton = Button(t, "MoveRowBtn");
-			menu.moveRowButton.AddComponent<StartMove>().MoveRow = true;
-			menu.destroyButton = Button(t, "DestroyBtn");
-			menu.destroyButton.AddComponent<RemoveBuildingButton>();
-			menu.upgradeButton = Button(t, "UpgradeBtn");
-			menu.upgradeButton.AddComponent<UIButton>();
-			menu.upgradeButton.AddComponent<StartUpgrade>();
-			menu.upgradePriceLabel = Label(menu.upgradeButton.transform, "Price");
-			menu.upgradeIcon = Child(menu.upgradeButton.transform, "Currency").AddComponent<UISprite>();
-			menu.cancelButton = Button(t, "CancelBtn");
-			menu.bar = Child(t, "Bar");
-			menu.barLabel = Label(menu.bar.transform, "Time");
-			menu.barFill = Child(menu.bar.transform, "Fill").AddComponent<UISprite>();
-			menu.veteranHallButton = Button(t, "BuffShopBtn");
-			menu.veteranHallButton.AddComponent<OpenBuildingInfo>().tab = 3;
-			Child(menu.veteranHallButton.transform, "Icon").AddComponent<UISprite>();
-			menu.finishButton = Button(menu.bar.transform, "FinishBtn");
-			menu.finishButton.AddComponent<FinishConstruction>();
-			Label(menu.finishButton.transform, "PriceLbl");
-			return go;
-		});
-	}
-
-	/// <summary>The window of a building (tabs; the info tab with its stats and upgrade button), one of the GUI manager's in-game panels.</summary>
-	public static void BuildingWindow()
-	{
-		GUIManager gui = GUIManager.Instance;
-		if (gui.ingamepanels != null && gui.ingamepanels.Any(p => p != null && p.ID == PanelContainer.ContainerID.BUILDING_INFO_WINDOW && p.panel != null))
-			return;
-		{
-			GameObject go = Panel(PrefabHolder(), "BuildingWindow");
-			Label(go.transform, "Title Label");
-			GameObject tabs = Child(go.transform, "Tabs");
-			tabs.AddComponent<UITabGroup>();
-			foreach (string name in new[] { "Tab1", "Tab2", "Tab3" })
-				Child(tabs.transform, name).AddComponent<UITab>();
-			GameObject info = Child(tabs.transform.Find("Tab2"), "BuildingInfo");
-			info.AddComponent<BuildingInfoPanel>();
-			GameObject shop = Child(tabs.transform.Find("Tab3"), "BuffShop");
-			GameObject list = Child(shop.transform, "Grid");
-			BuffShop shopScript = shop.AddComponent<BuffShop>();
-			shopScript.grid = list;
-			shopScript.uiGrid = list.AddComponent<UIGrid>();
-			shopScript.BuffShopItemObj = BuffShopRow();
-			go.AddComponent<BuildingPanel>();
-			PanelContainer container = new PanelContainer();
-			container.ID = PanelContainer.ContainerID.BUILDING_INFO_WINDOW;
-			container.panel = go.GetComponent<UIPanel>();
-			gui.ingamepanels = (gui.ingamepanels ?? new PanelContainer[0]).Concat(new[] { container }).ToArray();
-		}
-	}
-
-	/// <summary>
-	/// The raid camp's window: a building window whose second tab is the raid camp's panel (the
-	/// grid of missions; a row has its labels, its progress bar and its start button). It comes
-	/// first among the GUI's in-game panels; the caller takes the returned entry out again.
-	/// </summary>
-	public static PanelContainer RaidCampWindow()
-	{
-		GameObject go = Panel(PrefabHolder(), "RaidCampWindow");
-		Label(go.transform, "Title Label");
-		GameObject tabs = Child(go.transform, "Tabs");
-		tabs.AddComponent<UITabGroup>();
-		foreach (string name in new[] { "Tab1", "Tab2", "Tab3" })
-			Child(tabs.transform, name).AddComponent<UITab>();
-		GameObject panel = Child(tabs.transform.Find("Tab2"), "RaidCamp");
-		RaidCamp camp = panel.AddComponent<RaidCamp>();
-		camp.grid = Child(panel.transform, "Grid");
-		camp.uiGrid = camp.grid.AddComponent<UIGrid>();
-		GameObject row = Child(PrefabHolder(), "RaidCampMissionItem");
-		RaidCampMissionItem item = row.AddComponent<RaidCampMissionItem>();
-		item.nameLabel = Label(row.transform, "Name");
-		item.durationLabel = Label(row.transform, "Duration");
-		item.goldLabel = Label(row.transform, "Gold");
-		item.rumLabel = Label(row.transform, "Rum");
-		item.skullLabel = Label(row.transform, "Skulls");
-		item.queueBar = Child(row.transform, "QueueBar");
-		item.queueBar.AddComponent<UISlider>();
-		Label(item.queueBar.transform, "Time");
-		GameObject start = Button(row.transform, "StartButton");
-		StartRaidCampMission button = start.AddComponent<StartRaidCampMission>();
-		button.button = start.AddComponent<UIButton>();
-		button.buttonText = Label(start.transform, "Label");
-		camp.RaidMissionItemObj = row;
-		go.AddComponent<BuildingPanel>();
-		PanelContainer container = new PanelContainer();
-		container.ID = PanelContainer.ContainerID.BUILDING_INFO_WINDOW;
-		container.panel = go.GetComponent<UIPanel>();
-		GUIManager.Instance.ingamepanels = new[] { container }.Concat(GUIManager.Instance.ingamepanels ?? new PanelContainer[0]).ToArray();
-		return container;
-	}
-
-	/// <summary>The floating gold or rum icon over a production building.</summary>
-	public static void Collectible()
-	{
-		Prefab("GUI/Panels/Collectible", holder =>
-		{
-			GameObject go = Button(holder, "Collectible");
-			go.layer = LayerMask.NameToLayer("NGUI");
-			CollectResource collect = go.AddComponent<CollectResource>();
-			collect.image = Child(go.transform, "Icon").AddComponent<UISprite>();
-			collect.movedIcon = Child(go.transform, "Moved").AddComponent<UISprite>();
-			return go;
-		});
-	}
-
-	/// <summary>A row of the buff shop: the boost's labels, its duration bar and its buy button.</summary>
-	static GameObject BuffShopRow()
-	{
-		GameObject row = Child(PrefabHolder(), "BuffShopItem");
-		BuffShopItem item = row.AddComponent<BuffShopItem>();
-		item._nameLabel = Label(row.transform, "Name");
-		item._descriptionLabel = Label(row.transform, "Description");
-		item._durationBar = Child(row.transform, "DurationBar");
-		item._durationLabel = Label(item._durationBar.transform, "Time");
-		GameObject buy = Button(row.transform, "BuyButton");
-		BuyBuffButton button = buy.AddComponent<BuyBuffButton>();
-		button._button = buy.AddComponent<UIButton>();
-		button._boxCollider = buy.GetComponent<BoxCollider>();
-		button._currencyLabel = Label(buy.transform, "Price");
-		button._bought = Child(buy.transform, "Bought");
-		button._available = Child(buy.transform, "Available");
-		item._buttonScript = button;
-		return row;
-	}
-
-	/// <summary>The one-button dialog, its button calling OkClicked.</summary>
-	public static void OkDialog()
-	{
-		Prefab("GUI/Panels/OkDialog", holder =>
-		{
-			GameObject go = Panel(holder, "OkDialog");
-			OkDialog dialog = go.AddComponent<OkDialog>();
-			dialog.titleTextLabel = Label(go.transform, "Title");
-			dialog.textLabel = Label(go.transform, "Text");
-			GameObject ok = Button(go.transform, "OkButton");
-			dialog.buttonLabel = Label(ok.transform, "Label");
-			ok.AddComponent<UIButton>().onClick.Add(new EventDelegate(dialog, "OkClicked"));
-			return go;
-		});
-	}
-
-	/// <summary>The yes/no dialog of a land area, its yes button confirming on the second tap.</summary>
-	public static void YesNoDialog()
-	{
-		Prefab("GUI/Panels/YesNoDialog", holder =>
-		{
-			GameObject go = Panel(holder, "YesNoDialog");
-			YesNoDialog dialog = go.AddComponent<YesNoDialog>();
-			dialog.m_TitleLabel = Label(go.transform, "Title");
-			dialog.YesButton = Button(go.transform, "YesButton");
-			dialog.PriceLabel = Label(dialog.YesButton.transform, "Price");
-			return go;
-		});
 	}
 
 	/// <summary>
@@ -372,32 +97,6 @@ static class StrongholdScene
 		return blocker;
 	}
 
-	/// <summary>The HUD's confirm and cancel buttons of a building being placed or moved.</summary>
-	public static (GameObject place, GameObject cancel) PlacementButtons()
-	{
-		Transform anchor = UiAnchor();
-		Transform existing = anchor.Find("Placement");
-		GameObject group = existing != null ? existing.gameObject : Child(anchor, "Placement");
-		Transform placeT = group.transform.Find("Place");
-		if (placeT != null)
-			return (placeT.gameObject, group.transform.Find("Cancel").gameObject);
-		GameObject place = Button(group.transform, "Place");
-		PlaceBuilding placeScript = place.AddComponent<PlaceBuilding>();
-		GameObject cancel = Button(group.transform, "Cancel");
-		cancel.AddComponent<DestroyBuilding>().placeButton = placeScript;
-		return (place, cancel);
-	}
-
-	/// <summary>The entry of a building type in the construction menu, as the menu fills it.</summary>
-	public static GameObject BuildMenuEntry(eBuildingType type)
-	{
-		Transform anchor = UiAnchor();
-		GameObject entry = Child(anchor, "ShopItem " + type);
-		GameObject build = Button(entry.transform, "Build_Button");
-		build.AddComponent<BuildBuildingButton>().buildingType = type;
-		return build;
-	}
-
 	/// <summary>
 	/// The player has played the first-time tutorial through, as its end leaves the game: the main
 	/// tutorials done and the HUD unlocked.
@@ -426,7 +125,6 @@ public class StrongholdJobsTests
 		this.world = world;
 		Assert.True(world.AtHome());
 		StrongholdScene.MainCamera();
-		StrongholdScene.UiAnchor();
 		// The stronghold is ready once its buildings hold their cells of the grid.
 		Assert.True(world.RunUntil(() => BlockerManager.Instance.freeAreasInitialized, 10));
 	}
@@ -466,11 +164,33 @@ public class StrongholdJobsTests
 		Assert.True(GameManager.Instance.LocalPlayerGoldAmount() >= amount);
 	}
 
+	/// <summary>An object of the HUD (its buttons that open the jobs, its placement buttons), by its path under the HUD.</summary>
+	static GameObject Hud(string path)
+	{
+		return HUDPanel.instance.transform.Find(path).gameObject;
+	}
+
+	/// <summary>
+	/// The build button of the type's card in the construction menu: the HUD's construction button
+	/// opens the menu, a tap on the type's category lists its buildings.
+	/// </summary>
+	GameObject MenuEntry(eBuildingType type)
+	{
+		CloseWindows();
+		world.Tap(Hud("Stronghold_Layer/ConstructionButton"));
+		BuildingMenu menu = null;
+		Until(() => (menu = UnityEngine.Object.FindObjectOfType<BuildingMenu>()) != null);
+		eBuildingShopCategory category = BuildingManager.Instance.GetAllBuildings().Single(b => b.BuildingType == type).BuildingShopCategory;
+		world.Tap(menu.GetComponentsInChildren<BuildMenuCategory>().Single(c => c._category == category).gameObject);
+		ShopItem card = null;
+		Until(() => (card = menu._buildingListGrid.GetComponentsInChildren<ShopItem>()
+			.FirstOrDefault(i => i._buildButton.GetComponent<BuildBuildingButton>() is BuildBuildingButton b && b.buildingType == type)) != null);
+		return card._buildButton;
+	}
 
 	/// <summary>A finger taps the building on the island; its ring menu opens.</summary>
 	RadialMenu OpenMenu(Building building)
 	{
-		StrongholdScene.RadialMenu();
 		CloseWindows();
 		RtsCamera.instance.JumpTo(building.position, true);
 		RtsCamera.instance.ForcedUpdate();
@@ -517,12 +237,11 @@ public class StrongholdJobsTests
 		Building building = Building.GetAllBuildingsByType(type).FirstOrDefault(b => b != null && !b.Destroyed && !b.Upgrading && b.Level > 0);
 		if (building != null)
 			return building;
-		var (place, _) = StrongholdScene.PlacementButtons();
 		HaveGold(Price(type, 1, InGameCurrency.GOLD));
-		world.Tap(StrongholdScene.BuildMenuEntry(type));
+		world.Tap(MenuEntry(type));
 		Until(() => BuildingManager.Instance.IsBuildingBeingMoved());
 		building = BuildingManager.Instance.MovedBuildings.Single();
-		world.Tap(place);
+		world.Tap(Hud("Placement/Place"));
 		Until(() => building.Level > 0 && !building.Upgrading, 10);
 		return building;
 	}
@@ -535,24 +254,38 @@ public class StrongholdJobsTests
 		return amount;
 	}
 
+	/// <summary>The building's upgrade is started from its ring menu (a tap, and a second to confirm); the menu stays open.</summary>
+	RadialMenu BeginUpgrade(Building building)
+	{
+		HaveGold(Price(building.buildingType, building.Level + 1, InGameCurrency.GOLD));
+		RadialMenu menu = OpenMenu(building);
+		world.Tap(menu.upgradeButton);
+		world.Tap(menu.upgradeButton);
+		Until(() => building.Upgrading && !building.Data.dirty);
+		return menu;
+	}
+
 	[Fact]
 	public void PlaceANewBuildingFromTheConstructionMenu()
 	{
-		StrongholdScene.ConstructionBar();
-		var (place, _) = StrongholdScene.PlacementButtons();
-		GameObject entry = StrongholdScene.BuildMenuEntry(eBuildingType.ARCHER_TOWER);
+		StrongholdScene.AfterTutorial();
 		HaveGold(400);
 		int gold = GameManager.Instance.LocalPlayerGoldAmount();
 		int towers = Building.GetAllBuildingsByType(eBuildingType.ARCHER_TOWER).Count;
+		GameObject entry = MenuEntry(eBuildingType.ARCHER_TOWER);
+		ShopItem card = entry.GetComponentInParent<ShopItem>();
+		Assert.Equal("400", card.Price.text);
+		Assert.Equal(towers + "/" + BuildingManager.Instance.GetMaxAmountOfBuilding(eBuildingType.ARCHER_TOWER), card._amount.text);
 
 		world.Tap(entry);
 		Until(() => BuildingManager.Instance.IsBuildingBeingMoved());
+		Assert.Null(UnityEngine.Object.FindObjectOfType<BuildingMenu>());
 		Building ghost = BuildingManager.Instance.MovedBuildings.Single();
 		Assert.Equal(eBuildingType.ARCHER_TOWER, ghost.buildingType);
 		Assert.True(ghost.CanPlace());
 		Assert.Equal(gold, GameManager.Instance.LocalPlayerGoldAmount());
 
-		world.Tap(place);
+		world.Tap(Hud("Placement/Place"));
 		Until(() => !BuildingManager.Instance.IsBuildingBeingMoved());
 		world.AssertNoExceptions();
 		Assert.Equal(towers + 1, Building.GetAllBuildingsByType(eBuildingType.ARCHER_TOWER).Count);
@@ -576,16 +309,15 @@ public class StrongholdJobsTests
 	[Fact]
 	public void PlacingIsCancelledAtNoCostAndRefusedWithoutTheGold()
 	{
-		var (_, cancel) = StrongholdScene.PlacementButtons();
-		GameObject entry = StrongholdScene.BuildMenuEntry(eBuildingType.ARCHER_TOWER);
+		StrongholdScene.AfterTutorial();
 		HaveGold(400);
 		int gold = GameManager.Instance.LocalPlayerGoldAmount();
 		int held = world.ServerDoc("buildings").AsArray().Count;
 
-		world.Tap(entry);
+		world.Tap(MenuEntry(eBuildingType.ARCHER_TOWER));
 		Until(() => BuildingManager.Instance.IsBuildingBeingMoved());
 		Building ghost = BuildingManager.Instance.MovedBuildings.Single();
-		world.Tap(cancel);
+		world.Tap(Hud("Placement/Cancel"));
 		Until(() => ghost == null);
 		Assert.False(BuildingManager.Instance.IsBuildingBeingMoved());
 		Assert.Equal(gold, GameManager.Instance.LocalPlayerGoldAmount());
@@ -593,7 +325,7 @@ public class StrongholdJobsTests
 
 		// Without the gold for it, no building is laid out.
 		GameManager.Instance.RemoveGold(gold - 399);
-		world.Tap(entry);
+		world.Tap(MenuEntry(eBuildingType.ARCHER_TOWER));
 		world.Frames(10);
 		Assert.False(BuildingManager.Instance.IsBuildingBeingMoved());
 		Assert.Equal(399, GameManager.Instance.LocalPlayerGoldAmount());
@@ -604,7 +336,6 @@ public class StrongholdJobsTests
 	[Fact]
 	public void TapABuildingForItsRingMenuAndInfoWindow()
 	{
-		StrongholdScene.BuildingWindow();
 		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
 		RadialMenu menu = OpenMenu(mansion);
 		Assert.Equal(Language.Get("MANSION", "Buildings"), menu.nameLabel.text);
@@ -620,14 +351,26 @@ public class StrongholdJobsTests
 		Assert.Same(mansion, window.ParentBuilding);
 		Assert.Same(window.Tab2, window.GetSelectedTab());
 		Assert.Same(mansion, BuildingInfoPanel.instance.ParentBuilding);
-		CloseWindows();
+		Assert.Equal(Language.Get("TAB_INFO", "Buildings"), window.Tab2.Button.GetComponentInChildren<UILabel>().text);
+
+		// The info tab's upgrade button: the first tap asks for confirmation, the second upgrades and closes the window.
+		int price = Price(eBuildingType.MANSION, mansion.Level + 1, InGameCurrency.GOLD);
+		HaveGold(price);
+		int gold = GameManager.Instance.LocalPlayerGoldAmount();
+		UpgradeButton upgrade = BuildingInfoPanel.instance.upgradeButton;
+		world.Tap(upgrade.gameObject);
+		Assert.True(upgrade.RequestConfirmation);
+		Assert.False(mansion.Upgrading);
+		world.Tap(upgrade.gameObject);
+		Until(() => mansion.Upgrading && GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.NONE);
+		Assert.Equal(gold - price, GameManager.Instance.LocalPlayerGoldAmount());
+		mansion.CancelUpgrade();
 		world.AssertNoExceptions();
 	}
 
 	[Fact]
 	public void UpgradeABuildingFromItsRingMenu()
 	{
-		GUIManager.Instance.UseRadialMenuUpgrade = true;
 		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
 		int level = mansion.Level;
 		int price = Price(eBuildingType.MANSION, level + 1, InGameCurrency.GOLD);
@@ -658,18 +401,14 @@ public class StrongholdJobsTests
 	public void FinishAnUpgradeEarlyForSkulls()
 	{
 		StrongholdScene.AfterTutorial();
-		StrongholdScene.ConstructionBar();
 		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
 		int level = mansion.Level;
-		HaveGold(Price(eBuildingType.MANSION, level + 1, InGameCurrency.GOLD));
-		mansion.BeginUpgrading(true);
-		Assert.True(mansion.Upgrading);
+		RadialMenu menu = BeginUpgrade(mansion);
 		int skulls = GameManager.Instance.GetSkullAmount();
 		int cost = NetworkManager.Instance.ResourceToSkulls(NetworkManager.ResourceToSkullsType.TIME_BUILDING, mansion.GetConstructionTimeLeft().TotalSeconds);
 		Assert.True(cost > 0 && cost <= skulls);
 
 		// The ring menu shows the price the finish takes.
-		RadialMenu menu = OpenMenu(mansion);
 		Until(() => menu.finishButton.activeSelf);
 		world.Frames(2);
 		Assert.Equal(cost.ToString(), menu.finishButton.transform.Find("PriceLbl").GetComponent<UILabel>().text);
@@ -698,14 +437,11 @@ public class StrongholdJobsTests
 	public void CancelARunningUpgradeForHalfItsPrice()
 	{
 		StrongholdScene.AfterTutorial();
-		StrongholdScene.OkDialog();
 		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
 		int level = mansion.Level;
 		int price = Price(eBuildingType.MANSION, level + 1, InGameCurrency.GOLD);
-		HaveGold(price);
-		mansion.BeginUpgrading(true);
+		RadialMenu menu = BeginUpgrade(mansion);
 		int gold = GameManager.Instance.LocalPlayerGoldAmount();
-		RadialMenu menu = OpenMenu(mansion);
 		Until(() => menu.cancelButton.activeSelf);
 
 		world.Tap(menu.cancelButton);
@@ -719,6 +455,36 @@ public class StrongholdJobsTests
 		Assert.Equal(1, BuildingManager.Instance.GetAvailableCarpenters());
 		Assert.True(ServerHas(mansion.Data.Id, b => !(bool)b["upgrading"] && (int)b["level"] == level));
 		Assert.True(world.RunUntil(() => ServerResources().gold == gold + price / 2));
+		CloseWindows();
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void ABuildWaitsOnTheBusyCarpenterDialogUntilItIsClosed()
+	{
+		StrongholdScene.AfterTutorial();
+		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
+		BeginUpgrade(mansion);
+		Assert.Equal(0, BuildingManager.Instance.GetAvailableCarpenters());
+		HaveGold(400);
+		GameObject entry = MenuEntry(eBuildingType.ARCHER_TOWER);
+
+		// Every carpenter is busy: the dialog says so and the build waits for it.
+		world.Tap(entry);
+		GameObject dialog = null;
+		Until(() => (dialog = GUIManager.Instance.uiAnchor.transform.Find("CarpenterDialog(Clone)")?.gameObject) != null);
+		Assert.True(GUIManager.Instance.NotEnoughCarpentersDialogOpen);
+		world.Tap(dialog.transform.Find("OkButton").gameObject);
+		Until(() => dialog == null && !GUIManager.Instance.NotEnoughCarpentersDialogOpen);
+		world.Frames(2);
+		Assert.False(BuildingManager.Instance.IsBuildingBeingMoved());
+
+		// With the carpenter free again, the same button lays the building out.
+		mansion.CancelUpgrade();
+		world.Tap(entry);
+		Until(() => BuildingManager.Instance.IsBuildingBeingMoved());
+		world.Tap(Hud("Placement/Cancel"));
+		Until(() => !BuildingManager.Instance.IsBuildingBeingMoved());
 		CloseWindows();
 		world.AssertNoExceptions();
 	}
@@ -751,7 +517,6 @@ public class StrongholdJobsTests
 	public void MoveABuildingToAnotherSpot()
 	{
 		StrongholdScene.AfterTutorial();
-		var (place, _) = StrongholdScene.PlacementButtons();
 		Building storage = IdleBuilding(eBuildingType.GOLD_STORAGE);
 		Vector3 from = storage.transform.position;
 		float size = storage.cachedCollider.bounds.size.x;
@@ -764,7 +529,7 @@ public class StrongholdJobsTests
 		Drag(from + Vector3.up, to);
 		Assert.True(ToolKit.SqrDistance2D(storage.transform.position, to) < 1f, "at " + storage.transform.position + " wanted " + to);
 		Assert.True(storage.CanPlace());
-		world.Tap(place);
+		world.Tap(Hud("Placement/Place"));
 		Until(() => !BuildingManager.Instance.IsBuildingBeingMoved());
 		Vector3 placed = storage.transform.position;
 		Assert.True(ServerHas(storage.Data.Id, b => Math.Abs((float)b["position"]["x"] - placed.x) < 0.01f && Math.Abs((float)b["position"]["z"] - placed.z) < 0.01f));
@@ -786,9 +551,9 @@ public class StrongholdJobsTests
 	public void ABuildingIsSetDownBesideAnotherButNotOnIt()
 	{
 		StrongholdScene.AfterTutorial();
-		var (place, _) = StrongholdScene.PlacementButtons();
 		Building storage = IdleBuilding(eBuildingType.GOLD_STORAGE);
 		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
+		GameObject place = Hud("Placement/Place");
 		Bounds house = mansion.cachedCollider.bounds;
 		float half = storage.cachedCollider.bounds.extents.z;
 		Vector3 onIt = mansion.transform.position + new Vector3(0.5f, 0f, 0.5f);
@@ -800,14 +565,13 @@ public class StrongholdJobsTests
 		Drag(storage.transform.position + Vector3.up, onIt);
 		Assert.False(storage.CanPlace());
 		Assert.Contains(mansion, storage.buildingBlockers);
-		world.Tap(place);
-		world.Frames(3);
-		Assert.True(BuildingManager.Instance.IsBuildingBeingMoved(storage));
+		Assert.False(place.activeInHierarchy);
 
 		// Edge to edge with the mansion is free ground.
 		Drag(storage.transform.position + Vector3.up, beside);
 		Assert.True(ToolKit.SqrDistance2D(storage.transform.position, beside) < 0.01f, "at " + storage.transform.position + " wanted " + beside);
 		Assert.True(storage.CanPlace());
+		Assert.True(place.activeInHierarchy);
 		world.Tap(place);
 		Until(() => !BuildingManager.Instance.IsBuildingBeingMoved());
 		Assert.False(storage.cachedCollider.bounds.Intersects(new Bounds(house.center, house.size - new Vector3(0.01f, 0.01f, 0.01f))));
@@ -819,7 +583,6 @@ public class StrongholdJobsTests
 	public void CollectRumFromTheDistillery()
 	{
 		StrongholdScene.AfterTutorial();
-		StrongholdScene.Collectible();
 		Building distillery = Building.GetBuilding(eBuildingType.DISTILLERY);
 		CollectResource icon = Collectible(distillery);
 		int rum = GameManager.Instance.LocalPlayerRumAmount();
@@ -841,7 +604,6 @@ public class StrongholdJobsTests
 	public void RumIsNotCollectedIntoFullStorages()
 	{
 		StrongholdScene.AfterTutorial();
-		StrongholdScene.Collectible();
 		Building distillery = Building.GetBuilding(eBuildingType.DISTILLERY);
 		CollectResource icon = Collectible(distillery);
 		int rum = GameManager.Instance.LocalPlayerRumAmount();
@@ -884,7 +646,6 @@ public class StrongholdJobsTests
 	public void UnlockALandAreaForGold()
 	{
 		StrongholdScene.AfterTutorial();
-		StrongholdScene.YesNoDialog();
 		StrongholdScene.LandArea("home", new Vector2(10f, 2f), 2, 2);
 		world.Frames(2);
 		GridBlocker area = StrongholdScene.LandArea("east", new Vector2(2f, 2f), 4, 4, "home");
@@ -921,76 +682,70 @@ public class StrongholdJobsTests
 	[Fact]
 	public void RaidCampMissionIsPaidRunsAndPaysItsRewardWhenItsTimeIsUp()
 	{
-		StrongholdScene.ConstructionBar();
-		StrongholdScene.TrainingBar();
+		StrongholdScene.AfterTutorial();
 		Building camp = IdleBuilding(eBuildingType.RAID_CAMP);
 		MissionManager.RaidCampMission mission = MissionManager.Instance.RaidCampMissions.Single(m => m.Id == "R1");
 		GameManager.Instance.AddRum(2 * mission.Price, false);
 		int room = GameManager.Instance.GetFreeGoldSpace() - GameManager.Instance.LocalPlayerGoldAmount();
 		if (room < mission.Gold)
 			GameManager.Instance.RemoveGold(mission.Gold - room);
-		PanelContainer window = StrongholdScene.RaidCampWindow();
-		try
-		{
-			// The ring menu's missions button opens the camp's window; a tap on the mission's start pays its rum.
-			RadialMenu menu = OpenMenu(camp);
-			world.Tap(menu.infoButton);
-			RaidCampMissionItem row = null;
-			Until(() => (row = UnityEngine.Object.FindObjectsOfType<RaidCampMissionItem>().FirstOrDefault(r => r.missionId == mission.Id)) != null);
-			Assert.Equal(mission.Price.ToString(), row.rumLabel.text);
-			int rum = GameManager.Instance.LocalPlayerRumAmount();
-			world.Tap(row.buttonScript.gameObject);
-			Until(() => camp.Data.ActiveRaidMission != null);
-			Assert.Equal(rum - mission.Price, GameManager.Instance.LocalPlayerRumAmount());
-			Assert.True(row.buttonScript.InProgress);
-			Assert.True(row.queueBar.activeSelf);
 
-			// Cancelled with two taps: the rum is not given back.
-			world.Tap(row.buttonScript.gameObject);
-			Assert.NotNull(camp.Data.ActiveRaidMission);
-			world.Tap(row.buttonScript.gameObject);
-			Until(() => camp.Data.ActiveRaidMission == null);
-			Assert.Equal(rum - mission.Price, GameManager.Instance.LocalPlayerRumAmount());
+		// The ring menu's missions button opens the camp's window; a tap on the mission's start pays its rum.
+		RadialMenu menu = OpenMenu(camp);
+		world.Tap(menu.infoButton);
+		RaidCampMissionItem row = null;
+		Until(() => (row = UnityEngine.Object.FindObjectsOfType<RaidCampMissionItem>().FirstOrDefault(r => r.missionId == mission.Id)) != null);
+		BuildingPanel window = GUIManager.Instance.GetCurrentInGameWindow().GetComponent<BuildingPanel>();
+		Assert.Same(window.Tab2, window.GetSelectedTab());
+		Assert.Equal(mission.Price.ToString(), row.rumLabel.text);
+		int rum = GameManager.Instance.LocalPlayerRumAmount();
+		world.Tap(row.buttonScript.gameObject);
+		Until(() => camp.Data.ActiveRaidMission != null);
+		Assert.Equal(rum - mission.Price, GameManager.Instance.LocalPlayerRumAmount());
+		Assert.True(row.buttonScript.InProgress);
+		Assert.True(row.queueBar.activeSelf);
 
-			// Started again: saved with its end time, an hour on; the bar over the camp shows the time left.
-			world.Tap(row.buttonScript.gameObject);
-			Until(() => camp.Data.ActiveRaidMission != null);
-			Assert.Equal(rum - 2 * mission.Price, GameManager.Instance.LocalPlayerRumAmount());
-			DateTime end = camp.Data.ActiveRaidMission.missionEndTime;
-			Assert.InRange((end - NetworkManager.GetCurrentUTCTime()).TotalHours, mission.Duration - 0.01, mission.Duration);
-			Assert.True(ServerHas(camp.Data.Id, b => b["raidmission"] is JsonObject r && (string)r["id"] == mission.Id
-				&& Math.Abs((DateTime.Parse((string)r["end_time"], new System.Globalization.CultureInfo("fi-FI")) - end).TotalSeconds) < 1));
-			CloseWindows();
-			ConstructionBar bar = null;
-			Until(() => (bar = GUIManager.Instance.indicatorPanel.transform.parent.GetComponentsInChildren<ConstructionBar>().FirstOrDefault(b => b.GetComponentInChildren<ConstructionBarFinish>()._building == camp)) != null);
-			Assert.NotEqual(string.Empty, bar.Label.text);
+		// Cancelled with two taps: the rum is not given back.
+		world.Tap(row.buttonScript.gameObject);
+		Assert.NotNull(camp.Data.ActiveRaidMission);
+		world.Tap(row.buttonScript.gameObject);
+		Until(() => camp.Data.ActiveRaidMission == null);
+		Assert.Equal(rum - mission.Price, GameManager.Instance.LocalPlayerRumAmount());
 
-			// The time is brought up with the bar's skulls; the raid is back with its gold and skulls.
-			int cost = NetworkManager.Instance.ResourceToSkulls(NetworkManager.ResourceToSkullsType.TIME, camp.Data.GetRaidTimeLeft().TotalSeconds);
-			GameManager.Instance.SetSkullAmount(Math.Max(GameManager.Instance.GetSkullAmount(), cost));
-			int skulls = GameManager.Instance.GetSkullAmount();
-			int gold = GameManager.Instance.LocalPlayerGoldAmount();
-			world.Tap(bar.GetComponentInChildren<ConstructionBarFinish>().gameObject);
-			Until(() => camp.Data.ActiveRaidMission == null);
-			Assert.Equal(gold + mission.Gold, GameManager.Instance.LocalPlayerGoldAmount());
-			Assert.InRange(GameManager.Instance.GetSkullAmount(), skulls - cost + mission.Skullmin, skulls - cost + mission.Skullmax);
-			Assert.True(ServerHas(camp.Data.Id, b => b["raidmission"] == null));
-			Assert.True(world.RunUntil(() => ServerResources().gold == gold + mission.Gold
-				&& (int)world.ServerDoc("profile")["skulls"] == GameManager.Instance.GetSkullAmount(), 5));
-			world.AssertNoExceptions();
-		}
-		finally
-		{
-			CloseWindows();
-			GUIManager.Instance.ingamepanels = GUIManager.Instance.ingamepanels.Where(p => p != window).ToArray();
-		}
+		// Started again: saved with its end time, an hour on; the mission's bar shows the time left.
+		world.Tap(row.buttonScript.gameObject);
+		Until(() => camp.Data.ActiveRaidMission != null);
+		Assert.Equal(rum - 2 * mission.Price, GameManager.Instance.LocalPlayerRumAmount());
+		DateTime end = camp.Data.ActiveRaidMission.missionEndTime;
+		Assert.InRange((end - NetworkManager.GetCurrentUTCTime()).TotalHours, mission.Duration - 0.01, mission.Duration);
+		Assert.True(ServerHas(camp.Data.Id, b => b["raidmission"] is JsonObject r && (string)r["id"] == mission.Id
+			&& Math.Abs((DateTime.Parse((string)r["end_time"], new System.Globalization.CultureInfo("fi-FI")) - end).TotalSeconds) < 1));
+		Until(() => row.queueBar.GetComponentInChildren<UILabel>().text != string.Empty);
+
+		// The time is brought up with the bar's skulls; the raid is back with its gold and skulls.
+		ConstructionBarFinish finish = row.queueBar.GetComponentInChildren<ConstructionBarFinish>();
+		Assert.Same(camp, finish._building);
+		int cost = NetworkManager.Instance.ResourceToSkulls(NetworkManager.ResourceToSkullsType.TIME, camp.Data.GetRaidTimeLeft().TotalSeconds);
+		GameManager.Instance.SetSkullAmount(Math.Max(GameManager.Instance.GetSkullAmount(), cost));
+		int skulls = GameManager.Instance.GetSkullAmount();
+		int gold = GameManager.Instance.LocalPlayerGoldAmount();
+		world.Tap(finish.gameObject);
+		Until(() => camp.Data.ActiveRaidMission == null);
+		Assert.Equal(gold + mission.Gold, GameManager.Instance.LocalPlayerGoldAmount());
+		Assert.InRange(GameManager.Instance.GetSkullAmount(), skulls - cost + mission.Skullmin, skulls - cost + mission.Skullmax);
+		Assert.True(ServerHas(camp.Data.Id, b => b["raidmission"] == null));
+		Assert.True(world.RunUntil(() => ServerResources().gold == gold + mission.Gold
+			&& (int)world.ServerDoc("profile")["skulls"] == GameManager.Instance.GetSkullAmount(), 5));
+		// The other missions are open again.
+		Until(() => !row.queueBar.activeSelf && row.buttonScript.button.isEnabled);
+		CloseWindows();
+		world.AssertNoExceptions();
 	}
 
 	[Fact]
 	public void BuyATimedBoostInTheBuffShop()
 	{
 		StrongholdScene.AfterTutorial();
-		StrongholdScene.BuildingWindow();
 		if (!BuffManager.Instance.StaticBuffListReceived)
 		{
 			// The boosts are offered once the lighthouse is repaired: repaired, and home again.
@@ -1117,7 +872,7 @@ public class StrongholdJobsTests
 		UnityEngine.Object.Destroy(go);
 
 		// A treasure chest on the map.
-		GameObject chest = StrongholdScene.Button(StrongholdScene.UiAnchor(), "Treasure Chest");
+		GameObject chest = StrongholdScene.Button(GUIManager.Instance.uiAnchor.transform, "Treasure Chest");
 		chest.AddComponent<MapTreasure>();
 		int room = GameManager.Instance.GetFreeGoldSpace() - GameManager.Instance.LocalPlayerGoldAmount();
 		if (room < 500)
