@@ -1499,6 +1499,10 @@ public class BuildingMenu : MonoBehaviour
 
     bool IsUnlockedCategory(eBuildingShopCategory cat)
 	{
+		// The overview of the categories (the back button's NONE) is always open.
+		if(cat == eBuildingShopCategory.NONE)
+			return true;
+
 		for(int i = 0, imax = unlockedCategories.Count; i < imax; ++i)
 		{
 			if(unlockedCategories[i] == cat)

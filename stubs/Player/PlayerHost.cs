@@ -21,6 +21,7 @@ namespace PlayerStandIn
 		static readonly Stopwatch s_Clock = new Stopwatch();
 		static double s_NextFrame;
 		static string s_BuildingsSaid = string.Empty;
+		static string s_PanelSaid = string.Empty;
 
 		/// <summary>
 		/// A clean engine, the player's folders under runDir (persistentData, streamingAssets),
@@ -42,6 +43,7 @@ namespace PlayerStandIn
 			EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 			s_InputSteps.Clear();
 			s_BuildingsSaid = string.Empty;
+			s_PanelSaid = string.Empty;
 			Scenes.Register();
 			s_Clock.Restart();
 			s_NextFrame = 0;
@@ -61,6 +63,7 @@ namespace PlayerStandIn
 				s_InputSteps.Dequeue()();
 			EngineHost.Step(FrameTime);
 			SayBuildings();
+			SayPanel();
 		}
 
 		/// <summary>Says which building objects the level holds, whenever that changes.</summary>
@@ -74,6 +77,16 @@ namespace PlayerStandIn
 				return;
 			s_BuildingsSaid = said.ToString();
 			Console.WriteLine("[player] buildings in " + Application.loadedLevelName + ": " + (s_BuildingsSaid.Length > 0 ? s_BuildingsSaid : "none"));
+		}
+
+		/// <summary>Says which in-game panel (window, menu or dialog) the GUI shows, whenever that changes.</summary>
+		static void SayPanel()
+		{
+			string panel = GUIManager.Instance != null ? GUIManager.Instance.CurrentInGamePanelID.ToString() : "NONE";
+			if (panel == s_PanelSaid)
+				return;
+			s_PanelSaid = panel;
+			Console.WriteLine("[player] in-game panel: " + panel);
 		}
 
 		/// <summary>Runs frames until until() holds, the game quits or the time (seconds of play) is up. Returns until().</summary>

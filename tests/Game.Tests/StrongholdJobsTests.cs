@@ -314,6 +314,13 @@ public class StrongholdJobsTests
 		int gold = GameManager.Instance.LocalPlayerGoldAmount();
 		int held = world.ServerDoc("buildings").AsArray().Count;
 
+		// The menu's back button leads from a category's list to the categories.
+		GameObject entry = MenuEntry(eBuildingType.ARCHER_TOWER);
+		BuildingMenu menu = entry.GetComponentInParent<BuildingMenu>();
+		world.Tap(menu._backButton.gameObject);
+		Until(() => menu._currentCategory == eBuildingShopCategory.NONE && menu._defense.gameObject.activeSelf);
+		Assert.Empty(menu._buildingListGrid.GetComponentsInChildren<ShopItem>());
+
 		world.Tap(MenuEntry(eBuildingType.ARCHER_TOWER));
 		Until(() => BuildingManager.Instance.IsBuildingBeingMoved());
 		Building ghost = BuildingManager.Instance.MovedBuildings.Single();
