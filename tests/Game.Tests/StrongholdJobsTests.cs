@@ -330,10 +330,16 @@ public class StrongholdJobsTests
 		Assert.Equal(gold, GameManager.Instance.LocalPlayerGoldAmount());
 		Assert.Equal(held, world.ServerDoc("buildings").AsArray().Count);
 
-		// Without the gold for it, no building is laid out.
+		// Without the gold for it, the missing gold is offered for skulls; declined, no building is laid out.
 		GameManager.Instance.RemoveGold(gold - 399);
 		world.Tap(MenuEntry(eBuildingType.ARCHER_TOWER));
+		UseSkullsDialog offer = null;
+		Until(() => (offer = UnityEngine.Object.FindObjectOfType<UseSkullsDialog>()) != null);
+		Assert.Equal(1, offer.GoldNeeded);
+		// The offer's close button (the store's view of the dialog) declines it.
+		offer.CloseClicked();
 		world.Frames(10);
+		Assert.False(GUIManager.Instance.NotEnoughDialogOpen);
 		Assert.False(BuildingManager.Instance.IsBuildingBeingMoved());
 		Assert.Equal(399, GameManager.Instance.LocalPlayerGoldAmount());
 		HaveGold(gold);
