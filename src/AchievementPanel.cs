@@ -49,6 +49,14 @@ public class AchievementPanel : MonoBehaviour
             _scrollView.ResetPosition();
         }
 
+        // the rows of an earlier showing go first, so each achievement is listed once
+        for (int i = _grid.transform.childCount - 1; i >= 0; --i)
+        {
+            Transform oldRow = _grid.transform.GetChild(i);
+            oldRow.parent = null;
+            Destroy(oldRow.gameObject);
+        }
+
         // find mission manager and get all achievements
         GameObject spawnedMissionItem;
         List<BaseAchievement> achievements = MissionManager.Instance.Achievements;

@@ -974,9 +974,8 @@ public class HUDPanel : MonoBehaviour
 
     private void UpdateOffersIcon()
     {
-        // This returns unless IsCurrentLevelFriendsStronghold is true, so the offers icon logic
-        // below runs only in that case.
-        if (!GameManager.Instance || !GameManager.Instance.IsCurrentLevelFriendsStronghold())
+        // The offers icon belongs to the player's own stronghold, not to a friend's.
+        if (!GameManager.Instance || GameManager.Instance.IsCurrentLevelFriendsStronghold())
             return;
 
         bool showOffersIcon = OffersManager.Instance != null && OffersManager.Instance.HasOffers();

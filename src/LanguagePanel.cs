@@ -132,7 +132,8 @@ public class LanguagePanel : SettingsPopupPanel
 			LanguageButton button = languageButtons[i];
 			if (button == null) { continue; }
 
-			if (!button.gameObject.activeSelf)
+			// Once Start has read them, only the languages that have translation come back.
+			if (!button.gameObject.activeSelf && (activeLanguages == null || activeLanguages.Contains(button.language)))
 			{
 				NGUITools.SetActive(button.gameObject, true);
 			}

@@ -666,6 +666,7 @@ public UIAtlas RenderAtlas;
 			
 			QualitySettings.SetQualityLevel(PlayerPrefs.GetInt("QualityLevel"));
 			Application.targetFrameRate = PlayerPrefs.GetInt("TargetFrameRate");
+			mUISize = (DeviceScreenSize)PlayerPrefs.GetInt("DeviceSize");
 			DynamicShadows = Convert.ToBoolean(PlayerPrefs.GetInt("DynamicShadows"));
 			if (PlayerPrefs.HasKey("ShaderQuality")) 
 			{

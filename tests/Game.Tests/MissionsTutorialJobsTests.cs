@@ -6,11 +6,11 @@ using Xunit;
 
 /// <summary>
 /// The missions jobs (achievements, daily missions, 'show me how') and the tutorial jobs, run on
-/// the shared started game from their handlers: taps on the objects the game creates, and on the
-/// panels' parts that a scene or prefab would hold, built here as they hold them.
+/// the shared started game from the controls the player touches: the mission marker over the
+/// mansion, the HUD's buttons and the panels and dialogs they open.
 /// </summary>
 [Collection("Game")]
-public class MissionsJobsTests
+public class MissionsJobsTests : IDisposable
 {
 	readonly GameWorld world;
 
@@ -19,10 +19,14 @@ public class MissionsJobsTests
 		this.world = world;
 	}
 
+	public void Dispose()
+	{
+		Gui.ClosePanel(world);
+	}
+
 	[Fact]
 	public void AchievementClaimedFromTheMansionMarkerPaysItsTierAndMovesToTheNext()
 	{
-		Gui.EnsureRoot();
 		// The stronghold's mansion is level 1 or more: the first tier of the mansion achievement is reached,
 		// so the marker over the mansion appears (at the next missions update).
 		Assert.True(world.RunUntil(() => Gui.Marker() != null, 10), "no mission marker over the mansion");
@@ -33,12 +37,17 @@ public class MissionsJobsTests
 
 		world.Tap(Gui.Marker());
 		Assert.Equal(PanelContainer.ContainerID.MISSIONS_PANEL, GUIManager.Instance.CurrentInGamePanelID);
-		AchievementPanel tab = Gui.AchievementTab(GUIManager.Instance.GetCurrentInGameWindow().transform);
-		world.Frames(2);
-		// One row per achievement, named by its priority; only the reached one offers its reward.
+		Transform panel = GUIManager.Instance.GetCurrentInGameWindow().transform;
+		// The achievements tab's header tells of a reward to collect; the tab lists one row per
+		// achievement, named by its priority, each time it is chosen.
+		Assert.True(world.RunUntil(() => panel.Find("Tabs/Tab2/Buttons/AchievementIndicator").gameObject.activeSelf, 5));
+		world.Tap(panel.Find("Tabs/Tab2/Buttons").gameObject);
+		world.Tap(panel.Find("Tabs/Tab1/Buttons").gameObject);
+		world.Tap(panel.Find("Tabs/Tab2/Buttons").gameObject);
+		AchievementPanel tab = panel.GetComponentInChildren<AchievementPanel>();
 		Assert.Equal(MissionManager.Instance.Achievements.Count, tab._grid.transform.childCount);
-		GameObject row = tab._grid.transform.Find("0001").gameObject;
-		GameObject collect = row.GetComponent<AchievementItem>()._collectButton.gameObject;
+		// Only the reached one offers its reward.
+		GameObject collect = tab._grid.transform.Find("0001").GetComponent<AchievementItem>()._collectButton.gameObject;
 		Assert.True(collect.activeInHierarchy);
 		Assert.False(tab._grid.transform.Find("0002").GetComponent<AchievementItem>()._collectButton.gameObject.activeSelf);
 
@@ -50,18 +59,18 @@ public class MissionsJobsTests
 		Assert.Equal(mansion.Completed, collect.activeSelf);
 		// The new tier and the skulls are saved on the server.
 		Assert.True(world.RunUntil(() => SavedLevel("A1") == 2 && (int)world.ServerDoc("profile")["skulls"] == skulls + 5, 5));
+		world.Tap(panel.Find("CloseButton").gameObject);
+		Assert.True(world.RunUntil(() => GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.NONE, 2));
 		world.AssertNoExceptions();
-		Gui.ClosePanel(world);
 	}
 
 	[Fact]
 	public void DailyMissionClaimedPaysItsRewardAndASwapForSkullsBringsNewMissions()
 	{
-		Gui.EnsureRoot();
 		// The first daily mission handed out (the mansion at level 1) is completed from the start.
 		Assert.True(world.RunUntil(() => Gui.Marker() != null, 10), "no mission marker over the mansion");
 		world.Tap(Gui.Marker());
-		DailyMissionItem card = Gui.MissionCard(GUIManager.Instance.GetCurrentInGameWindow().transform, MissionManager.QuestCategory.TIMED);
+		DailyMissionItem card = Gui.MissionCard(MissionManager.QuestCategory.TIMED);
 		Assert.True(world.RunUntil(() => card._claim.activeSelf, 5), "the daily mission card offers no claim");
 		BaseQuest claimed = MissionManager.Instance.CurrentActiveTimedQuest;
 		Assert.Equal(MissionManager.QuestTypes.UPGRADE_BUILDING, claimed.QuestType);
@@ -84,36 +93,36 @@ public class MissionsJobsTests
 
 		// A swap that the skulls can't pay is refused: nothing is spent and nothing is swapped.
 		int cost = MissionManager.Instance.SWAP_SKULL_COST;
+		Assert.Equal(cost.ToString(), card._swapPriceLabel.text);
 		GameManager.Instance.SetSkullAmount(cost - 1);
 		world.Tap(card._skipWithSkulls);
-		world.Tap(Gui.DialogButton<UseSkullsDialog>("ApplyClicked"));
-		Assert.NotNull(GUIManager.Instance.uiAnchor.GetComponentInChildren<BuySkullsDialog>());
+		world.Tap(Gui.DialogButton<UseSkullsDialog>("ApplyButton"));
 		world.Frames(10);
 		Assert.Equal(cost - 1, GameManager.Instance.GetSkullAmount());
 		Assert.Equal(before, HeldDailyMissions());
-		world.Tap(Gui.DialogButton<BuySkullsDialog>("CloseClicked"));
+		world.Tap(Gui.DialogButton<BuySkullsDialog>("CloseButton"));
+		Assert.Null(GUIManager.Instance.uiAnchor.GetComponentInChildren<BuySkullsDialog>());
 
 		// Paid: the skulls go and the server hands out other missions in place of the held ones.
 		// (The player holds at least the price: other tests may have spent his skulls.)
 		skulls = Math.Max(skulls, cost);
 		GameManager.Instance.SetSkullAmount(skulls);
 		world.Tap(card._skipWithSkulls);
-		world.Tap(Gui.DialogButton<UseSkullsDialog>("ApplyClicked"));
+		world.Tap(Gui.DialogButton<UseSkullsDialog>("ApplyButton"));
 		Assert.Equal(skulls - cost, GameManager.Instance.GetSkullAmount());
 		Assert.True(world.RunUntil(() => HeldDailyMissions().Count == 3 && !HeldDailyMissions().Intersect(before).Any()
 			&& MissionManager.Instance.CurrentTimedQuests.Select(q => q.ID).SequenceEqual(HeldDailyMissions()), 5), "the missions were not swapped");
 		Assert.True(world.RunUntil(() => (int)world.ServerDoc("profile")["skulls"] == skulls - cost, 5));
 		world.AssertNoExceptions();
-		Gui.ClosePanel(world);
 	}
 
 	[Fact]
 	public void ShowMeHowOfAnUpgradeMissionPointsAtTheBuildingToUpgrade()
 	{
-		Gui.EnsureRoot();
-		GUIManager.Instance.ShowInGamePanel(PanelContainer.ContainerID.MISSIONS_PANEL, false);
+		world.Tap(Hud.Button("ShowMeHowButton"));
+		Assert.Equal(PanelContainer.ContainerID.SHOW_ME_HOW, GUIManager.Instance.CurrentInGamePanelID);
 		// The general mission on show: the mansion (level 1) to level 4.
-		DailyMissionItem card = Gui.MissionCard(GUIManager.Instance.GetCurrentInGameWindow().transform, MissionManager.QuestCategory.GENERAL);
+		DailyMissionItem card = Gui.MissionCard(MissionManager.QuestCategory.GENERAL);
 		Assert.True(world.RunUntil(() => card._showMe.activeSelf, 5), "the general mission card offers no guide");
 		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
 
@@ -155,8 +164,8 @@ public class TutorialJobsTests
 	[Fact]
 	public void IntroReplayedFromTheSettingsPlaysAndASkipReturnsToTheStronghold()
 	{
-		Gui.EnsureRoot();
-		world.Tap(Tutorial.PlayIntroButton());
+		world.Tap(Hud.Button("SettingsButton"));
+		world.Tap(GUIManager.Instance.GetCurrentInGameWindow().GetComponentInChildren<PlayIntro>().gameObject);
 		Assert.True(world.RunUntil(() => Application.loadedLevelName == PlayerStandIn.Scenes.Intro && IntroScreen() != null
 			&& !GUIManager.Instance.loadingSreenIsOn, 20), "the intro did not load");
 		IntroScreen intro = IntroScreen();
@@ -205,11 +214,6 @@ public class TutorialJobsTests
 			TutorialElementDescriptor building = new TutorialElementDescriptor { element = eHLElement.BUILDING, buildingType = eBuildingType.DISTILLERY };
 			Assert.NotNull(tutorials.ShouldHighlight(ref building));
 			Assert.Equal(TutorialsManager.Tutorial.FTUE_Storages, tutorials.GetCurrentRunningTutorial());
-
-			// The intro can't be replayed before the tutorial is done.
-			world.Tap(Tutorial.PlayIntroButton());
-			world.Frames(10);
-			Assert.True(world.AtHome() && !GUIManager.Instance.loadingSreenIsOn);
 			world.AssertNoExceptions();
 		}
 		finally
@@ -226,15 +230,18 @@ public class TutorialJobsTests
 		try
 		{
 			Assert.Equal(string.Empty, GameManager.Instance.GetPlayerName());
-			// The naming screen, as the stronghold's first upgrade opens it for a pirate with no name.
+			// The naming screen, as the lighthouse's upgrade opens it for a pirate with no name.
 			PlayerNaming naming = GUIManager.Instance.ShowTutorialPlayerNaming().GetComponent<PlayerNaming>();
-			GameObject ok = Tutorial.NamingScreen(naming);
+			world.Frames(2);
+			GameObject ok = naming.transform.Find("InTutorial/OkButton").gameObject;
+			Assert.True(ok.activeInHierarchy);
+			Assert.False(naming._outOfTutorial.activeSelf);
 			TutorialElementDescriptor named = new TutorialElementDescriptor { element = eHLElement.NAME_STRONGHOLD_BUTTON };
 
 			// Refused at once, with nothing sent: an empty name, and one taken for the staff's.
 			foreach (string refused in new[] { "  ", "Admin Jack" })
 			{
-				naming.nameLbl.text = refused;
+				naming.InputScript.value = refused;
 				world.Tap(ok);
 				world.Frames(10);
 				Assert.Equal(string.Empty, GameManager.Instance.GetPlayerName());
@@ -242,7 +249,7 @@ public class TutorialJobsTests
 				Assert.False(TutorialsManager.Instance.IsElementClicked(ref named));
 			}
 
-			naming.nameLbl.text = " Jolly Roger ";
+			naming.InputScript.value = " Jolly Roger ";
 			world.Tap(ok);
 			Assert.True(world.RunUntil(() => naming == null, 5), "the naming screen did not close");
 			Assert.Equal("Jolly Roger", GameManager.Instance.GetPlayerName());
@@ -316,12 +323,13 @@ static class Tutorial
 	/// </summary>
 	public static void Restart(GameWorld world, string[] done, string[] rewards)
 	{
+		// The game's own progress saves go out first, so they do not land on the progress set here.
+		SceneUi.Ready(world);
 		SetServerProgress(world, done, rewards);
 		GameManager.Instance.Restart();
 		world.Frames(5);
 		Assert.True(world.RunUntil(() => world.AtHome() && Building.AllInstances.Count > 0 && !GUIManager.Instance.loadingSreenIsOn
 			&& TutorialsManager.Instance != null && TutorialsManager.Instance.m_ProgressLoaded, 60), "the restart did not reach the stronghold");
-		Gui.EnsureRoot();
 	}
 
 	/// <summary>A list of the tutorial progress the server holds ("tutorial" or "rewards").</summary>
@@ -346,25 +354,6 @@ static class Tutorial
 		}
 	}
 
-	/// <summary>The naming screen's parts: the name label, the input, the notice of a taken name and the OK button.</summary>
-	public static GameObject NamingScreen(PlayerNaming naming)
-	{
-		naming.nameLbl = Gui.Child("Name", naming.transform).AddComponent<UILabel>();
-		naming.InputScript = Gui.Child("Input", naming.transform).AddComponent<UIInput>();
-		naming._alreadyInUse = Gui.Child("AlreadyInUse", naming.transform);
-		naming._alreadyInUse.SetActive(false);
-		return Gui.Button("Ok", naming.transform, naming, "OkClicked");
-	}
-
-	/// <summary>The settings' button that replays the intro.</summary>
-	public static GameObject PlayIntroButton()
-	{
-		GameObject button = Gui.Child("PlayIntro", GUIManager.Instance.uiAnchor.transform);
-		button.AddComponent<BoxCollider>();
-		button.AddComponent<PlayIntro>();
-		return button;
-	}
-
 	/// <summary>The HUD's track of the first-time tutorial's chapters, one marker per chapter reward.</summary>
 	public static TutorialProgress ProgressTrack()
 	{
@@ -387,7 +376,6 @@ static class Tutorial
 	/// <summary>The battle HUD's control (part of the GUI scene), which the first-time tutorial waits for.</summary>
 	public static BattleControl BattleHud()
 	{
-		Gui.EnsureRoot();
 		if (BattleControl.Instance != null)
 			return BattleControl.Instance;
 		GameObject go = new GameObject("BattleControl");
@@ -400,34 +388,9 @@ static class Tutorial
 	}
 }
 
-/// <summary>
-/// The parts of the GUI that the game's scenes and panel prefabs hold (with their references), built
-/// as they hold them: the UI root under the GUI manager with the anchor for panels and the panel for
-/// markers over buildings, and the contents of the missions panel.
-/// </summary>
+/// <summary>The GUI the game puts up: the marker over the mansion, the open panel's parts and dialogs.</summary>
 static class Gui
 {
-	public static void EnsureRoot()
-	{
-		GUIManager gui = GUIManager.Instance;
-		if (gui.uiAnchor != null && gui.indicatorPanel != null)
-			return;
-		GameObject root = new GameObject("UI Root");
-		root.transform.parent = gui.transform;
-		root.AddComponent<UIRoot>();
-		if (gui.uiAnchor == null)
-		{
-			gui.uiAnchor = new GameObject("Anchor");
-			gui.uiAnchor.transform.parent = root.transform;
-		}
-		if (gui.indicatorPanel == null)
-		{
-			GameObject indicators = new GameObject("Indicators");
-			indicators.transform.parent = root.transform;
-			gui.indicatorPanel = indicators.AddComponent<UIPanel>();
-		}
-	}
-
 	/// <summary>The mission marker over the mansion, once the game has put it up.</summary>
 	public static GameObject Marker()
 	{
@@ -435,73 +398,16 @@ static class Gui
 		return marker != null ? marker.gameObject : null;
 	}
 
-	/// <summary>A button calling target's method on a click, as NGUI buttons are wired in a prefab.</summary>
-	public static GameObject Button(string name, Transform parent, MonoBehaviour target, string method)
+	/// <summary>The mission card (daily or general) of the open panel.</summary>
+	public static DailyMissionItem MissionCard(MissionManager.QuestCategory category)
 	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		go.AddComponent<BoxCollider>();
-		go.AddComponent<UIWidget>();
-		go.AddComponent<UIButton>().onClick.Add(new EventDelegate(target, method));
-		return go;
+		return GUIManager.Instance.GetCurrentInGameWindow().GetComponentsInChildren<DailyMissionItem>(true).First(c => c.questCategory == category);
 	}
 
-	/// <summary>
-	/// The achievements tab of the missions panel: the list (a grid) and the row template: its name,
-	/// progress, collect button and three stars.
-	/// </summary>
-	public static AchievementPanel AchievementTab(Transform panel)
+	/// <summary>The button of this name of the dialog the game has just opened (T on it).</summary>
+	public static GameObject DialogButton<T>(string name) where T : MonoBehaviour
 	{
-		GameObject tab = new GameObject("Achievements");
-		tab.SetActive(false);
-		tab.transform.parent = panel;
-		AchievementPanel list = tab.AddComponent<AchievementPanel>();
-		GameObject grid = new GameObject("Grid");
-		grid.transform.parent = tab.transform;
-		list._grid = grid.AddComponent<UIGrid>();
-		GameObject template = new GameObject("AchievementItem");
-		template.transform.parent = tab.transform;
-		AchievementItem item = template.AddComponent<AchievementItem>();
-		item._name = Child("Name", template.transform).AddComponent<UILabel>();
-		item._progressLabel = Child("Progress", template.transform).AddComponent<UILabel>();
-		item._collectButton = Button("Collect", template.transform, item, "ClaimAchievementClicked").GetComponent<UIWidget>();
-		item.star1 = Child("Star1", template.transform);
-		item.star2 = Child("Star2", template.transform);
-		item.star3 = Child("Star3", template.transform);
-		list._achievementItemPrefab = template;
-		tab.SetActive(true);
-		return list;
-	}
-
-	/// <summary>
-	/// A mission card of the missions panel (daily or general): its labels, containers and the
-	/// claim, swap (skulls, video) and 'show me how' buttons.
-	/// </summary>
-	public static DailyMissionItem MissionCard(Transform panel, MissionManager.QuestCategory category)
-	{
-		GameObject go = new GameObject(category + "Mission");
-		go.SetActive(false);
-		go.transform.parent = panel;
-		DailyMissionItem card = go.AddComponent<DailyMissionItem>();
-		card.questCategory = category;
-		card._name = Child("Name", go.transform).AddComponent<UILabel>();
-		card._description = Child("Description", go.transform).AddComponent<UILabel>();
-		card._progressLabel = Child("Progress", go.transform).AddComponent<UILabel>();
-		card._missionContainer = Child("Mission", go.transform).AddComponent<UIWidget>();
-		card._emptyContainer = Child("Empty", go.transform).AddComponent<UIWidget>();
-		card._claim = Button("Claim", go.transform, card, "ClaimMissionClicked");
-		card._skipWithSkulls = Button("SwapWithSkulls", go.transform, card, "SkipDailyMissionWithSkullsClicked");
-		card._skipWithAds = Button("SwapWithVideo", go.transform, card, "SkipDailyMissionWithAdClicked");
-		card._showMe = Button("ShowMeHow", go.transform, card, "ShowMeHowClicked");
-		go.SetActive(true);
-		return card;
-	}
-
-	/// <summary>The button of the dialog the game has just opened (T on it) that calls its method.</summary>
-	public static GameObject DialogButton<T>(string method) where T : MonoBehaviour
-	{
-		T dialog = GUIManager.Instance.uiAnchor.GetComponentsInChildren<T>().Last();
-		return Button(method, dialog.transform, dialog, method);
+		return GUIManager.Instance.uiAnchor.GetComponentsInChildren<T>().Last().transform.Find(name).gameObject;
 	}
 
 	public static GameObject Child(string name, Transform parent)

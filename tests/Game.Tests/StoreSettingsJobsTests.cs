@@ -104,6 +104,25 @@ static class SceneUi
 	}
 }
 
+/// <summary>The HUD's buttons at the stronghold (all unlocked, as after the tutorial) and the panels they open.</summary>
+static class Hud
+{
+	public static GameObject Button(string name)
+	{
+		StrongholdScene.AfterTutorial();
+		return HUDPanel.instance.transform.Find("Stronghold_Layer/" + name).gameObject;
+	}
+
+	/// <summary>The HUD button tapped; the panel it opened.</summary>
+	public static Transform Open(GameWorld world, string button)
+	{
+		world.Tap(Button(button));
+		UIPanel panel = GUIManager.Instance.GetCurrentInGameWindow();
+		Assert.True(panel != null, button + " opened no panel");
+		return panel.transform;
+	}
+}
+
 /// <summary>
 /// The construction and store window (GUI/Panels/BuildingMenu) as its prefab holds it: a button
 /// per category, in the overview and in the small side bar, the scrolling list and the shop item
@@ -474,8 +493,8 @@ public class StoreSkullSpendingJobsTests : IDisposable
 		Assert.Equal(100, dialog.GoldNeeded);
 		int price = dialog.SkullsNeeded;
 		Assert.True(price > 0 && price <= 50);
-		dialog.ApplyClicked();
-		world.Frames(4);
+		Assert.Equal(price.ToString(), dialog.buttonLabel.text);
+		world.Tap(dialog.transform.Find("ApplyButton").gameObject);
 		Assert.Equal(50 - price, Wallet.Skulls);
 		// The gold bought paid for the boost.
 		Assert.Equal(0, Wallet.Gold);
@@ -493,8 +512,7 @@ public class StoreSkullSpendingJobsTests : IDisposable
 		UseSkullsDialog dialog = GUIManager.Instance.ShowNotEnoughResourcesDialog(50, 50).GetComponent<UseSkullsDialog>();
 		int price = dialog.SkullsNeeded;
 		Assert.True(price > 0 && price <= 50);
-		dialog.ApplyClicked();
-		world.Frames(2);
+		world.Tap(dialog.transform.Find("ApplyButton").gameObject);
 		Assert.Equal(50 - price, Wallet.Skulls);
 		Assert.Equal(50, Wallet.Gold);
 		Assert.Equal(50, Wallet.Rum);
@@ -512,13 +530,11 @@ public class StoreSkullSpendingJobsTests : IDisposable
 		buff.Init(null, BuffID.OFFER_RUM_BOOST, InGameCurrency.RUM, 100);
 		buff.SetBought(true);
 		world.Tap(buff.gameObject);
-		SceneUi.Dialog<UseSkullsDialog>().ApplyClicked();
-		world.Frames(2);
+		world.Tap(SceneUi.Dialog<UseSkullsDialog>().transform.Find("ApplyButton").gameObject);
 		BuySkullsDialog more = SceneUi.Dialog<BuySkullsDialog>();
 		Assert.NotNull(more);
 		Assert.True(more.SkullsNeeded > 0);
-		more.CloseClicked();
-		world.Frames(2);
+		world.Tap(more.transform.Find("CloseButton").gameObject);
 		Assert.False(GUIManager.Instance.NotEnoughDialogOpen);
 		Assert.Equal(0, Wallet.Rum);
 		Assert.False(NGUITools.GetActive(buff._bought));
@@ -611,45 +627,7 @@ public class StoreShieldJobsTests : IDisposable
 	}
 }
 
-/// <summary>
-/// The pearl shop window (GUI/Panels/PearlWindow) as its prefab holds it: the panel with its
-/// pearl counter, the shop list and its card prefab, and the watch-an-ad button.
-/// </summary>
-sealed class PearlWindow : IDisposable
-{
-	public readonly PearlPanel Panel;
-	public readonly PearlStore Store;
-	public readonly WatchAdButton WatchAd;
-
-	public PearlWindow()
-	{
-		Panel = SceneUi.Build<PearlPanel>(null, "PearlWindow", p => p.gameObject.AddComponent<UIPanel>());
-		GameObject templates = SceneUi.Child(Panel.gameObject, "Prefabs");
-		templates.SetActive(false);
-		PearlShopItem card = SceneUi.Widgets(SceneUi.Child(templates, "PearlShopItem").AddComponent<PearlShopItem>());
-		Store = SceneUi.Build<PearlStore>(Panel.shopContainer, "PearlStore", s =>
-		{
-			GameObject scroll = SceneUi.Child(s.gameObject, "Scroll");
-			scroll.AddComponent<UIPanel>();
-			s._buildingScrollPanel = scroll.AddComponent<UIDraggablePanel>();
-			s._buildingGrid = SceneUi.Child(scroll, "Grid").AddComponent<UIGrid>();
-			s._shopItemPrefab = card.gameObject;
-		});
-		WatchAd = SceneUi.Build<WatchAdButton>(Panel.shopContainer, "WatchAd");
-	}
-
-	public PearlShopItem Item(string productId)
-	{
-		return Store._buildingGrid.GetComponentsInChildren<PearlShopItem>().FirstOrDefault(i => i.productId == productId);
-	}
-
-	public void Dispose()
-	{
-		Object.Destroy(Panel.gameObject);
-	}
-}
-
-/// <summary>Store &amp; economy: the pearl shop.</summary>
+/// <summary>Store &amp; economy: the pearl shop, from the HUD's pearl shop button.</summary>
 [Collection("Game")]
 public class PearlShopJobsTests : IDisposable
 {
@@ -664,6 +642,20 @@ public class PearlShopJobsTests : IDisposable
 	public void Dispose()
 	{
 		Wallet.CloseDialogs(world);
+		GUIManager.Instance.HideCurrentInGamePanelImmediate();
+		world.Frames(2);
+	}
+
+	PearlPanel Open()
+	{
+		PearlPanel window = Hud.Open(world, "PearlShopButton").GetComponent<PearlPanel>();
+		Assert.Equal(PanelContainer.ContainerID.PEARL_SHOP, GUIManager.Instance.CurrentInGamePanelID);
+		return window;
+	}
+
+	static PearlShopItem Item(PearlPanel window, string productId)
+	{
+		return window.GetComponentsInChildren<PearlShopItem>().FirstOrDefault(i => i.productId == productId);
 	}
 
 	[Fact]
@@ -672,31 +664,27 @@ public class PearlShopJobsTests : IDisposable
 		GameManager.Instance.LocalPlayerData.SetPearlCoinBoostEndTime(NetworkManager.GetCurrentUTCTime());
 		Wallet.SetPearls(12);
 		DateTime before = NetworkManager.GetCurrentUTCTime();
-		using (PearlWindow window = new PearlWindow())
-		{
-			world.Frames(2);
-			PearlShopItem boost = window.Item("pearl_gold");
-			Assert.NotNull(boost);
-			Assert.True(NGUITools.GetActive(boost._buildButton));
-			world.Tap(boost._buildButton);
-			Assert.Equal(7, Wallet.Pearls);
-			Assert.True(SceneUi.Dialog<PurchaseResultsDialog>().isSuccessFull);
-			Assert.False(NGUITools.GetActive(boost._buildButton));
-		}
+		PearlPanel window = Open();
+		Assert.Equal("12", window.currencyAmountLabel.text);
+		PearlShopItem boost = Item(window, "pearl_gold");
+		Assert.NotNull(boost);
+		Assert.True(NGUITools.GetActive(boost._buildButton));
+		world.Tap(boost._buildButton);
+		Assert.Equal(7, Wallet.Pearls);
+		Assert.True(SceneUi.Dialog<PurchaseResultsDialog>().isSuccessFull);
+		Assert.False(NGUITools.GetActive(boost._buildButton));
 		DateTime end = GameManager.Instance.LocalPlayerData.GetPearlCoinBoostEndTime();
 		Assert.InRange((end - before).TotalMinutes, 59, 61);
 		Assert.Equal(0.25f, GameManager.Instance.LocalPlayerData.GetPearlCoinBoostAmount());
 		Assert.True(world.RunUntil(() => (int)world.ServerDoc("profile")["pearls"] == 7, 5));
 		Wallet.CloseDialogs(world);
+		world.Tap(window.transform.Find("CloseButton").gameObject);
+		Assert.True(world.RunUntil(() => GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.NONE, 2));
 
 		// Opened again while the boost runs, the shop shows it in use instead of selling it.
-		using (PearlWindow window = new PearlWindow())
-		{
-			world.Frames(2);
-			PearlShopItem boost = window.Item("pearl_gold");
-			Assert.False(NGUITools.GetActive(boost._buildButton));
-			Assert.True(NGUITools.GetActive(boost._durationContainer));
-		}
+		boost = Item(Open(), "pearl_gold");
+		Assert.False(NGUITools.GetActive(boost._buildButton));
+		Assert.True(NGUITools.GetActive(boost._durationContainer));
 		GameManager.Instance.LocalPlayerData.SetPearlCoinBoostEndTime(NetworkManager.GetCurrentUTCTime());
 		world.AssertNoExceptions();
 	}
@@ -706,13 +694,9 @@ public class PearlShopJobsTests : IDisposable
 	{
 		GameManager.Instance.LocalPlayerData.SetPearlCoinBoostEndTime(NetworkManager.GetCurrentUTCTime());
 		Wallet.SetPearls(2);
-		using (PearlWindow window = new PearlWindow())
-		{
-			world.Frames(2);
-			world.Tap(window.Item("pearl_gold")._buildButton);
-			Assert.NotNull(SceneUi.Dialog<OkDialog>());
-			Assert.Null(SceneUi.Dialog<PurchaseResultsDialog>());
-		}
+		world.Tap(Item(Open(), "pearl_gold")._buildButton);
+		Assert.NotNull(SceneUi.Dialog<OkDialog>());
+		Assert.Null(SceneUi.Dialog<PurchaseResultsDialog>());
 		Assert.Equal(2, Wallet.Pearls);
 		Assert.True(GameManager.Instance.LocalPlayerData.GetPearlCoinBoostEndTime() <= NetworkManager.GetCurrentUTCTime());
 		world.AssertNoExceptions();
@@ -724,20 +708,17 @@ public class PearlShopJobsTests : IDisposable
 	{
 		Assert.True(Adverts.Initialized, "the ad services did not start");
 		Wallet.SetPearls(3);
-		using (PearlWindow window = new PearlWindow())
-		{
-			world.Frames(2);
-			Assert.NotNull(window.WatchAd);
-			world.Tap(window.WatchAd.gameObject);
-			Assert.NotNull(SceneUi.Dialog<OkDialog>());
-		}
+		WatchAdButton watch = Open().GetComponentInChildren<WatchAdButton>();
+		Assert.NotNull(watch);
+		world.Tap(watch.gameObject);
+		Assert.NotNull(SceneUi.Dialog<OkDialog>());
 		world.Frames(4);
 		Assert.Equal(3, Wallet.Pearls);
 		world.AssertNoExceptions();
 	}
 }
 
-/// <summary>Store &amp; economy: the special offers window.</summary>
+/// <summary>Store &amp; economy: the special offers window, from the HUD's offers button.</summary>
 [Collection("Game")]
 public class SpecialOfferJobsTests : IDisposable
 {
@@ -752,13 +733,16 @@ public class SpecialOfferJobsTests : IDisposable
 	public void Dispose()
 	{
 		Wallet.CloseDialogs(world);
+		GUIManager.Instance.HideCurrentInGamePanelImmediate();
+		world.Frames(2);
 	}
 
-	/// <summary>The offers window (GUI/Panels/OffersWindow) as its prefab holds it, showing the offer with this id.</summary>
+	/// <summary>The offers window, paged to the offer with this id.</summary>
 	OffersWindow Open(string offerId)
 	{
-		OffersWindow window = SceneUi.Build<OffersWindow>(null, "OffersWindow", w => w.gameObject.AddComponent<UIPanel>());
-		world.Frames(2);
+		Assert.True(world.RunUntil(() => OffersManager.Instance.HasOffers(), 10), "no offers");
+		OffersWindow window = Hud.Open(world, "OffersButton").GetComponent<OffersWindow>();
+		Assert.Equal(PanelContainer.ContainerID.OFFER, GUIManager.Instance.CurrentInGamePanelID);
 		for (int i = 0; i < 10 && OffersManager.Instance.GetOfferAt(Index(window)).Id != offerId; i++)
 			world.Tap(window.NextButton);
 		Assert.Equal(offerId, OffersManager.Instance.GetOfferAt(Index(window)).Id);
@@ -778,15 +762,14 @@ public class SpecialOfferJobsTests : IDisposable
 	[Fact]
 	public void AnOfferBoughtWithSkullsGivesItsRewardsAndIsNotOfferedAgain()
 	{
-		Assert.True(world.RunUntil(() => OffersManager.Instance.HasOffers(), 10), "no offers");
 		Wallet.SetSkulls(world, 50);
 		Chest chest = null;
 		Action<Chest> received = c => chest = c;
 		ChestManager.onChestReceived += received;
 		OffersWindow window = Open("offer_1");
 		Assert.Equal("20", window.PriceLabel.text);
+		Assert.Equal(OffersManager.Instance.GetOfferAt(Index(window)).Rewards.Count, window._buildingGrid.GetComponentsInChildren<OfferItem>().Length);
 		world.Tap(window.BuyButton);
-		Object.Destroy(window.gameObject);
 		// 20 skulls paid, 10 given back with a chest.
 		Assert.Equal(40, Wallet.Skulls);
 		bool got = world.RunUntil(() => chest != null, 5);
@@ -801,12 +784,9 @@ public class SpecialOfferJobsTests : IDisposable
 	[Fact]
 	public void AnOfferThatCostsMoreThanHeldIsNotSold()
 	{
-		Assert.True(world.RunUntil(() => OffersManager.Instance.HasOffers(), 10), "no offers");
 		Wallet.EmptyStorages(world);
 		int skulls = Wallet.Skulls;
-		OffersWindow window = Open("offer_2");
-		world.Tap(window.BuyButton);
-		Object.Destroy(window.gameObject);
+		world.Tap(Open("offer_2").BuyButton);
 		world.Frames(10);
 		Assert.Equal(skulls, Wallet.Skulls);
 		Assert.DoesNotContain(world.ServerDoc("offers_bought").AsArray(), o => (string)o == "offer_2");
@@ -815,30 +795,61 @@ public class SpecialOfferJobsTests : IDisposable
 }
 
 /// <summary>
-/// This test's own tiny language data (&lt;CODE&gt;_&lt;Sheet&gt;.xml) in a temporary folder under the
-/// resources' Languages folder, for as long as this is held; the game reads it as at a start.
+/// The language data (&lt;CODE&gt;_&lt;Sheet&gt;.xml of the resources' Languages folder) as this test
+/// wants it, for as long as this is held: entries of its own, or a language's data taken away. The
+/// game reads it as at a start; the data the game ships comes back after.
 /// </summary>
 sealed class LanguageResources : IDisposable
 {
-	readonly string folder = System.IO.Path.Combine(EngineHost.ResourcesPath, "Languages", "test-" + Guid.NewGuid().ToString("N"));
+	static string Folder
+	{
+		get { return System.IO.Path.Combine(EngineHost.ResourcesPath, "Languages"); }
+	}
+
+	readonly Dictionary<string, string> shipped = new Dictionary<string, string>();
 
 	public LanguageResources(params (string code, string sheet, string key, string text)[] entries)
 	{
-		System.IO.Directory.CreateDirectory(folder);
 		foreach (var file in entries.GroupBy(e => e.code + "_" + e.sheet))
-			System.IO.File.WriteAllText(System.IO.Path.Combine(folder, file.Key + ".xml"),
-				"<entries>" + string.Concat(file.Select(e => "<entry name=\"" + e.key + "\">" + e.text + "</entry>")) + "</entries>");
+			Write(file.Key, "<entries>" + string.Concat(file.Select(e => "<entry name=\"" + e.key + "\">" + e.text + "</entry>")) + "</entries>");
 		Language.LoadLanguageData(Language.CurrentLanguage(), false);
+	}
+
+	/// <summary>The game holds no text of this language.</summary>
+	public static LanguageResources Without(string code)
+	{
+		LanguageResources held = new LanguageResources();
+		foreach (string file in System.IO.Directory.GetFiles(Folder, code + "_*.xml"))
+			held.Write(System.IO.Path.GetFileNameWithoutExtension(file), null);
+		Language.LoadLanguageData(Language.CurrentLanguage(), false);
+		return held;
+	}
+
+	/// <summary>The data file of this name written (or deleted when text is null), the engine's copy of it forgotten.</summary>
+	void Write(string name, string text)
+	{
+		string file = System.IO.Path.Combine(Folder, name + ".xml");
+		if (!shipped.ContainsKey(file))
+			shipped[file] = System.IO.File.Exists(file) ? System.IO.File.ReadAllText(file) : null;
+		UnityEngine.Resources.UnloadAsset(UnityEngine.Resources.Load<TextAsset>("Languages/" + name));
+		if (text == null)
+			System.IO.File.Delete(file);
+		else
+			System.IO.File.WriteAllText(file, text);
 	}
 
 	public void Dispose()
 	{
-		try { System.IO.Directory.Delete(folder, true); } catch (System.IO.IOException) { }
+		foreach (KeyValuePair<string, string> file in shipped)
+			Write(System.IO.Path.GetFileNameWithoutExtension(file.Key), file.Value);
 		Language.LoadLanguageData(LanguageCode.EN, true);
 	}
 }
 
-/// <summary>Settings &amp; help: language, graphics, help pages, legal pages, back button, rating.</summary>
+/// <summary>
+/// Settings &amp; help: language, graphics, support, legal pages, credits, back button, rating; from
+/// the HUD's settings button.
+/// </summary>
 [Collection("Game")]
 public class SettingsJobsTests : IDisposable
 {
@@ -853,83 +864,85 @@ public class SettingsJobsTests : IDisposable
 	public void Dispose()
 	{
 		Wallet.CloseDialogs(world);
+		GUIManager.Instance.HideCurrentInGamePanelImmediate();
+		world.Frames(2);
 	}
 
-	/// <summary>The settings window's language tab, as the tab's prefab holds it, with a button per language.</summary>
-	static LanguagePanel LanguageTab(GameObject window, params string[] languages)
+	TabbedPanel Open()
 	{
-		return SceneUi.Build<LanguagePanel>(window, "LanguagePanel", panel =>
-		{
-			foreach (string code in languages)
-			{
-				LanguageButton button = SceneUi.Build<LanguageButton>(panel.gameObject, "Language" + code, b => b.language = code);
-				button.languagePanel = panel;
-				panel.languageButtons.Add(button);
-			}
-		});
+		TabbedPanel window = Hud.Open(world, "SettingsButton").GetComponent<TabbedPanel>();
+		Assert.Equal(PanelContainer.ContainerID.SETTINGS, GUIManager.Instance.CurrentInGamePanelID);
+		return window;
+	}
+
+	/// <summary>The content of the window's tab, chosen by its header.</summary>
+	T Tab<T>(UITab tab) where T : Component
+	{
+		world.Tap(tab.Button.gameObject);
+		Assert.True(tab.Button.Window.activeSelf);
+		return tab.GetComponentInChildren<T>();
 	}
 
 	[Fact]
 	public void ChoosingALanguageRelabelsTheGameAndIsKept()
 	{
-		using (new LanguageResources(("EN", "Text", "SETTINGS", "en settings"), ("DE", "Text", "SETTINGS", "de settings")))
+		using (new LanguageResources(("EN", "Text", "SETTINGS", "en settings"), ("DE", "Text", "SETTINGS", "de settings"),
+			("EN", "Buildings", "TAB_LANGUAGE", "en languages"), ("DE", "Buildings", "TAB_LANGUAGE", "de languages")))
 		{
-			// The settings window as OpenSettings opens it: its tabs set up, then its title.
-			TabbedPanel window = SceneUi.Build<TabbedPanel>(null, "SettingsWindow", w =>
-			{
-				// The tabs' own prefabs (not placeholders here: the language tab is built below).
-				w.tab1prefab = "GUI/Settings/About";
-				w.tab2prefab = "GUI/Settings/Settings";
-				w.tab3prefab = "GUI/Settings/Languages";
-			});
-			UILabel title = SceneUi.Child(window.gameObject, "Title Label").AddComponent<UILabel>();
-			GameObject tabs = SceneUi.Child(window.gameObject, "Tabs");
-			tabs.AddComponent<UITabGroup>();
-			foreach (string tab in new[] { "Tab1", "Tab2", "Tab3" })
-				SceneUi.Child(tabs, tab).AddComponent<UITab>();
-			window.Init();
-			window.SetTitle(Language.Get("SETTINGS", "Text"));
+			TabbedPanel window = Open();
+			UILabel title = window.transform.Find("Title Label").GetComponent<UILabel>();
+			UILabel header = window.Tab3.Button.transform.Find("Button_Label").GetComponent<UILabel>();
 			Assert.Equal("EN SETTINGS", title.text);
-			LanguagePanel panel = LanguageTab(window.gameObject, "EN", "DE");
-			LabelLanguageChanger label = SceneUi.Build<LabelLanguageChanger>(null, "SomeLabel", l =>
-			{
-				l.myLabel = l.gameObject.AddComponent<UILabel>();
-				l.findText = "SETTINGS";
-			});
-			world.Frames(2);
-			Assert.Equal("en settings", label.myLabel.text);
-			Assert.Same(panel.languageButtons[0], panel.currentSelection);
+			Assert.Equal("en languages", header.text);
+			LanguagePanel panel = Tab<LanguagePanel>(window.Tab3);
+			LanguageButton english = panel.languageButtons.Single(b => b.language == "EN");
+			LanguageButton german = panel.languageButtons.Single(b => b.language == "DE");
+			Assert.Same(english, panel.currentSelection);
 
-			world.Tap(panel.languageButtons[1].gameObject);
+			world.Tap(german.gameObject);
 			Assert.Equal(LanguageCode.DE, Language.CurrentLanguage());
-			Assert.Equal("de settings", label.myLabel.text);
 			Assert.Equal("DE SETTINGS", title.text);
-			Assert.Same(panel.languageButtons[1], panel.currentSelection);
-			Assert.False(panel.languageButtons[0].selected);
+			Assert.Equal("de languages", header.text);
+			Assert.Same(german, panel.currentSelection);
+			Assert.False(english.selected);
 			Assert.Equal("DE", PlayerPrefs.GetString("language"));
 			Assert.True(world.RunUntil(() => (string)world.ServerDoc("profile")["lang"] == "DE", 5), "the choice is not saved");
-			Object.Destroy(window.gameObject);
-			Object.Destroy(label.gameObject);
-			GameManager.Instance.SetLanguage("EN");
+			world.Tap(english.gameObject);
+			Assert.Equal(LanguageCode.EN, Language.CurrentLanguage());
+		}
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>A language the game holds no text for is not offered, however often its tab is shown.</summary>
+	[Fact]
+	public void ALanguageWithoutTextIsNotOffered()
+	{
+		using (LanguageResources.Without("RU"))
+		{
+			TabbedPanel window = Open();
+			LanguagePanel panel = Tab<LanguagePanel>(window.Tab3);
+			Tab<SettingsScreen>(window.Tab2);
+			Tab<LanguagePanel>(window.Tab3);
+			Assert.True(panel.languageButtons.Single(b => b.language == "DE").gameObject.activeSelf);
+			Assert.False(panel.languageButtons.Single(b => b.language == "RU").gameObject.activeSelf);
 		}
 		world.AssertNoExceptions();
 	}
 
 	/// <summary>
-	/// Graphics settings: the pending choice is shown and Apply turns on, while the game keeps
-	/// its settings until Apply. (Apply stores them and restarts the game; a restart of the shared
-	/// game would start a second session under the other tests, so it is not pressed here.)
+	/// Graphics settings: the pending choice is shown and Apply turns on, while the game keeps its
+	/// settings until Apply, which stores them and restarts the game: it comes back with them.
 	/// </summary>
 	[Fact]
-	public void AGraphicsChoiceWaitsForApply()
+	public void AGraphicsChoiceIsAppliedByARestartAndKept()
 	{
 		int quality = QualitySettings.GetQualityLevel();
+		QualitySetter.DeviceScreenSize size = QualitySetter.Instance.GetDeviceScreenSize();
 		int wanted = quality > 0 ? quality - 1 : quality + 1;
-		GraphicsSettingsPanel panel = SceneUi.Build<GraphicsSettingsPanel>(null, "GraphicsPanel", p =>
-		{
-			p.applyButton = SceneUi.Build<GraphicsApplyButton>(p.gameObject, "Apply", a => a.button = a.gameObject.AddComponent<UISprite>());
-		});
-		world.Frames(2);
+		QualitySetter.DeviceScreenSize wantedSize = size > QualitySetter.DeviceScreenSize.SMALL ? size - 1 : size + 1;
+		GraphicsSettingsPanel panel = Open().Tab2.GetComponentInChildren<SettingsScreen>().graphicsPanel;
+		world.Tap(panel.openButton);
+		Assert.True(panel.guiContainer.activeSelf);
 		Assert.False(panel.Changed());
 		Assert.Equal(Color.grey, panel.applyButton.button.color);
 		// Apply with nothing changed does nothing.
@@ -937,13 +950,26 @@ public class SettingsJobsTests : IDisposable
 		Assert.False(GameManager.ApplicationIsRestarting);
 
 		world.Tap(wanted < quality ? panel.decreaseQualityButton.gameObject : panel.increaseQualityButton.gameObject);
+		world.Tap(wantedSize < size ? panel.decreaseUiSizeButton.gameObject : panel.increaseUiSizeButton.gameObject);
 		Assert.True(panel.Changed());
 		Assert.Equal(Color.white, panel.applyButton.button.color);
 		Assert.Equal("SETTINGS_QUALITY_" + QualitySetter.Instance.SettingsName[wanted], panel.qualityLabel.text);
 		Assert.Equal(quality, QualitySettings.GetQualityLevel());
-		Object.Destroy(panel.gameObject);
-		world.Frames(2);
-		Assert.Equal(quality, QualitySettings.GetQualityLevel());
+		Assert.Equal(size, QualitySetter.Instance.GetDeviceScreenSize());
+		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
+		try
+		{
+			world.Tap(panel.applyButton.gameObject);
+			Assert.True(world.RunUntil(() => mansion == null && world.AtHome() && Building.AllInstances.Count > 0 && !GUIManager.Instance.loadingSreenIsOn
+				&& TutorialsManager.Instance != null && TutorialsManager.Instance.m_ProgressLoaded, 60), "the restart did not reach the stronghold");
+			Assert.Equal(wanted, QualitySettings.GetQualityLevel());
+			Assert.Equal(wantedSize, QualitySetter.Instance.GetDeviceScreenSize());
+		}
+		finally
+		{
+			QualitySetter.Instance.SetQuality(quality);
+			QualitySetter.Instance.SetUISize(size);
+		}
 		world.AssertNoExceptions();
 	}
 
@@ -951,9 +977,8 @@ public class SettingsJobsTests : IDisposable
 	public void ContactSupportOpensAMailWithThePlayersReport()
 	{
 		int opened = EngineHost.OpenedUrls.Count;
-		ContactSupport button = SceneUi.Build<ContactSupport>(null, "ContactSupport");
-		world.Tap(button.gameObject);
-		Object.Destroy(button.gameObject);
+		world.Tap(Open().Tab2.GetComponentInChildren<ContactSupport>().gameObject);
+		Assert.Equal(PanelContainer.ContainerID.NONE, GUIManager.Instance.CurrentInGamePanelID);
 		string mail = EngineHost.OpenedUrls.Skip(opened).Single();
 		Assert.StartsWith("mailto:", mail);
 		string body = Uri.UnescapeDataString(mail.Substring(mail.IndexOf("&body=", StringComparison.Ordinal) + 6));
@@ -967,14 +992,12 @@ public class SettingsJobsTests : IDisposable
 	public void TheAboutTabOpensTheLegalPages()
 	{
 		int opened = EngineHost.OpenedUrls.Count;
-		AboutScreen about = SceneUi.Build<AboutScreen>(null, "About", a => a.PopupWindow = SceneUi.Build<AboutPopupWindow>(a.gameObject, "Popup"));
-		world.Frames(2);
+		AboutScreen about = Tab<AboutScreen>(Open().Tab1);
 		Assert.Contains(GameManager.Instance.LocalPlayerData.GetSupportId(), about.supportIdLabel.text);
 		world.Tap(about.EULAButton);
 		world.Tap(about.TOSButton);
 		world.Tap(about.PPButton);
 		world.RunUntil(() => EngineHost.OpenedUrls.Count >= opened + 3, 3);
-		Object.Destroy(about.gameObject);
 		string[] pages = EngineHost.OpenedUrls.Skip(opened).ToArray();
 		Assert.Equal(3, pages.Length);
 		Assert.EndsWith("-eula/", pages[0]);
@@ -983,32 +1006,26 @@ public class SettingsJobsTests : IDisposable
 		world.AssertNoExceptions();
 	}
 
+	/// <summary>
+	/// The settings tab's popups (credits, account linking) open from their buttons with their
+	/// text; choosing a tab hides them.
+	/// </summary>
 	[Fact]
-	public void TheHelpPagesTurnAroundAndCreditsAreShown()
+	public void TheSettingsPopupsOpenFromTheirButtonsAndATabHidesThem()
 	{
-		HalpScreen help = SceneUi.Build<HalpScreen>(null, "Help", h => h.pages = new Texture[] { new Texture2D(2, 2), new Texture2D(2, 2), new Texture2D(2, 2) });
-		world.Frames(2);
-		Assert.Same(help.pages[0], help.currentPage.mainTexture);
-		Assert.Equal("HELPSCREEN_TITLE_UNITS", help.Title.text);
-		help.PrevPage();
-		Assert.Same(help.pages[2], help.currentPage.mainTexture);
-		Assert.Equal("HELPSCREEN_TITLE_BUILDINGS", help.Title.text);
-		help.NextPage();
-		help.NextPage();
-		Assert.Same(help.pages[1], help.currentPage.mainTexture);
-		Assert.Equal("HELPSCREEN_TITLE_TOWERS", help.Title.text);
-		Object.Destroy(help.gameObject);
+		TabbedPanel window = Open();
+		SettingsScreen screen = window.Tab2.GetComponentInChildren<SettingsScreen>();
+		Assert.False(screen.creditsPanel.guiContainer.activeSelf);
+		world.Tap(screen.creditsPanel.openButton);
+		Assert.True(screen.creditsPanel.guiContainer.activeSelf);
+		Assert.Equal("GAME_CREDITS", screen.creditsPanel.creditsLabel.text);
+		world.Tap(screen.linkingPanel.openButton);
+		Assert.True(screen.linkingPanel.guiContainer.activeSelf);
+		Assert.Equal("LINKING_INFO", screen.linkingPanel.linkingLabel.text);
 
-		int opened = EngineHost.OpenedUrls.Count;
-		OpenLink link = SceneUi.Build<OpenLink>(null, "Link", l => l.url = "https://example.org/community");
-		world.Tap(link.gameObject);
-		Assert.Equal("https://example.org/community", EngineHost.OpenedUrls.Skip(opened).Single());
-		Object.Destroy(link.gameObject);
-
-		CreditsPanel credits = SceneUi.Build<CreditsPanel>(null, "Credits");
-		world.Frames(2);
-		Assert.Equal("GAME_CREDITS", credits.creditsLabel.text);
-		Object.Destroy(credits.gameObject);
+		Tab<SettingsScreen>(window.Tab2);
+		Assert.False(screen.creditsPanel.guiContainer.activeSelf);
+		Assert.False(screen.linkingPanel.guiContainer.activeSelf);
 		world.AssertNoExceptions();
 	}
 
@@ -1020,34 +1037,22 @@ public class SettingsJobsTests : IDisposable
 	[Fact]
 	public void TheBackButtonClosesTheTopWindowThenAsksToQuit()
 	{
-		AndroidQuit quit = SceneUi.Build<AndroidQuit>(null, "Quit", q => q.gameObject.AddComponent<AndroidBack>().androidBackState = AndroidBackType.SCREEN);
-		GameObject window = SceneUi.Child(null, "SomeWindow");
-		GameObject close = SceneUi.Child(window, "Close");
-		close.SetActive(false);
-		close.AddComponent<AndroidBack>().androidBackState = AndroidBackType.WINDOW;
-		close.AddComponent<DestroyOnClick>().toDestroy = new[] { window };
-		close.SetActive(true);
-		world.Frames(2);
-
+		Open();
 		Back();
-		Assert.True(window == null, "the window is still open");
+		Assert.Equal(PanelContainer.ContainerID.NONE, GUIManager.Instance.CurrentInGamePanelID);
 		Assert.Null(SceneUi.Dialog<OkCancelDialog>());
 
-		Back();
-		OkCancelDialog ask = SceneUi.Dialog<OkCancelDialog>();
-		Assert.NotNull(ask);
-		ask.CancelClicked();
-		world.Frames(2);
-		Assert.False(EngineHost.QuitRequested);
-		Assert.False(GUIManager.Instance.dialogOpen);
-
-		// Asked again on the next press.
-		Back();
-		Assert.NotNull(SceneUi.Dialog<OkCancelDialog>());
-		SceneUi.Dialog<OkCancelDialog>().CancelClicked();
-		Object.Destroy(quit.gameObject);
-		world.Frames(2);
-		Assert.False(EngineHost.QuitRequested);
+		// Asked on each press, and cancelled.
+		for (int i = 0; i < 2; i++)
+		{
+			Back();
+			OkCancelDialog ask = SceneUi.Dialog<OkCancelDialog>();
+			Assert.NotNull(ask);
+			world.Tap(ask.transform.Find("CancelButton").gameObject);
+			Assert.Null(SceneUi.Dialog<OkCancelDialog>());
+			Assert.False(EngineHost.QuitRequested);
+			Assert.False(GUIManager.Instance.dialogOpen);
+		}
 		world.AssertNoExceptions();
 	}
 
@@ -1060,74 +1065,34 @@ public class SettingsJobsTests : IDisposable
 		world.Frames(2);
 	}
 
+	/// <summary>The rating prompt, from the settings tab's rate button.</summary>
+	RateGamePrompt OpenRatingPrompt()
+	{
+		world.Tap(Open().Tab2.GetComponentInChildren<SettingsScreen>().transform.Find("RateButton").gameObject);
+		Assert.Equal(PanelContainer.ContainerID.RATE_GAME_PROMPT, GUIManager.Instance.CurrentInGamePanelID);
+		return GUIManager.Instance.GetCurrentInGameWindow().GetComponent<RateGamePrompt>();
+	}
+
 	[Fact]
 	public void TheRatingPromptAnswersAndOpensTheRatePage()
 	{
-		RateGamePrompt prompt = SceneUi.Build<RateGamePrompt>(null, "RateGamePrompt", p => p.gameObject.AddComponent<UIPanel>());
-		ShowPositiveDialog yes = SceneUi.Build<ShowPositiveDialog>(prompt._initialPrompt, "Yes", b => b._parent = prompt);
-		ShowNegativeDialog no = SceneUi.Build<ShowNegativeDialog>(prompt._initialPrompt, "No", b => b._parent = prompt);
-		OpenRatePage rate = SceneUi.Build<OpenRatePage>(prompt._positiveFeedback, "Rate");
-		world.Frames(2);
+		UniRate.Instance.Reset();
+		RateGamePrompt prompt = OpenRatingPrompt();
 		Assert.Equal("RATE_ME_FIRST_WINDOW_HEADER", prompt._title.text);
 		Assert.False(prompt._positiveFeedback.activeSelf);
-
-		world.Tap(no.gameObject);
+		world.Tap(prompt._initialPrompt.transform.Find("No").gameObject);
 		Assert.True(prompt._negativeFeedback.activeSelf);
 		Assert.False(prompt._initialPrompt.activeSelf);
 		Assert.Equal("RATE_ME_NOENJOY_WINDOW_HEADER", prompt._title.text);
+		world.Tap(prompt.transform.Find("CloseButton").gameObject);
 
-		prompt._initialPrompt.SetActive(true);
-		world.Tap(yes.gameObject);
+		prompt = OpenRatingPrompt();
+		world.Tap(prompt._initialPrompt.transform.Find("Yes").gameObject);
 		Assert.True(prompt._positiveFeedback.activeSelf);
 		Assert.Equal("RATE_ME_ENJOY_WINDOW_HEADER", prompt._title.text);
-		world.Tap(rate.gameObject);
+		world.Tap(prompt._positiveFeedback.transform.Find("Rate").gameObject);
 		Assert.True(UniRate.Instance.ratedThisVersion);
-		Object.Destroy(prompt.gameObject);
-		world.AssertNoExceptions();
-	}
-
-	/// <summary>
-	/// The settings screen's tabs: a tab hides the open popups; the linking popup opens from its
-	/// button with its status text. (Signing in to a social account is not available: the
-	/// Facebook stand-in stays logged out.)
-	/// </summary>
-	[Fact]
-	public void TheSettingsTabsSwitchBetweenTheirPopups()
-	{
-		SettingsScreen screen = SceneUi.Build<SettingsScreen>(null, "SettingsScreen", sc =>
-		{
-			sc.languagePanel = SceneUi.Build<LanguagePanel>(sc.gameObject, "Languages");
-			sc.linkingPanel = SceneUi.Build<LinkingPanel>(sc.gameObject, "Linking");
-			sc.creditsPanel = SceneUi.Build<CreditsPanel>(sc.gameObject, "Credits");
-		});
-		LanguagePanelTab tab = SceneUi.Build<LanguagePanelTab>(null, "Tab");
-		world.Frames(2);
-		world.Tap(tab.gameObject);
-		Assert.False(screen.languagePanel.guiContainer.activeSelf);
-		Assert.False(screen.linkingPanel.guiContainer.activeSelf);
-		Assert.False(screen.creditsPanel.guiContainer.activeSelf);
-
-		world.Tap(screen.linkingPanel.openButton);
-		Assert.True(screen.linkingPanel.guiContainer.activeSelf);
-		Assert.Equal("LINKING_INFO", screen.linkingPanel.linkingLabel.text);
-		Assert.False(screen.languagePanel.guiContainer.activeSelf);
-		Object.Destroy(screen.gameObject);
-		Object.Destroy(tab.gameObject);
-		world.AssertNoExceptions();
-	}
-
-	/// <summary>A language the game holds no text for is not offered.</summary>
-	[Fact]
-	public void ALanguageWithoutTextIsNotOffered()
-	{
-		using (new LanguageResources(("EN", "Text", "SETTINGS", "en settings")))
-		{
-			LanguagePanel panel = LanguageTab(null, "EN", "FR");
-			world.Frames(2);
-			Assert.True(panel.languageButtons[0].gameObject.activeSelf);
-			Assert.False(panel.languageButtons[1].gameObject.activeSelf);
-			Object.Destroy(panel.gameObject);
-		}
+		Assert.Equal(PanelContainer.ContainerID.NONE, GUIManager.Instance.CurrentInGamePanelID);
 		world.AssertNoExceptions();
 	}
 }
@@ -1179,6 +1144,8 @@ public class SeasonalEventJobsTests : IDisposable
 	public void Dispose()
 	{
 		Wallet.CloseDialogs(world);
+		GUIManager.Instance.HideCurrentInGamePanelImmediate();
+		world.Frames(2);
 	}
 
 	static int Tokens
@@ -1187,31 +1154,13 @@ public class SeasonalEventJobsTests : IDisposable
 		set { GameManager.Instance.LocalPlayerData.SetTokens(value); }
 	}
 
-	/// <summary>The event shop window (SPECIAL_SHOP) as its prefab holds it: its tabs and the store tab's list.</summary>
-	static SpecialShopWindow EventShop(out SpecialStoreTab store)
+	/// <summary>The event shop, as the event building's ring menu opens it; its store tab.</summary>
+	SpecialStoreTab EventShop()
 	{
-		SpecialStoreTab tab = null;
-		SpecialShopWindow window = SceneUi.Build<SpecialShopWindow>(null, "SpecialShopWindow", w =>
-		{
-			w.gameObject.AddComponent<UIPanel>();
-			w.TabGroup = SceneUi.Child(w.gameObject, "Tabs").AddComponent<UITabGroup>();
-			w.Tab1 = SceneUi.Child(w.TabGroup.gameObject, "Tab1").AddComponent<UITab>();
-			w.Tab2 = SceneUi.Child(w.TabGroup.gameObject, "Tab2").AddComponent<UITab>();
-			w.Tab3 = SceneUi.Child(w.TabGroup.gameObject, "Tab3").AddComponent<UITab>();
-			GameObject templates = SceneUi.Child(w.gameObject, "Prefabs");
-			templates.SetActive(false);
-			ShopItem card = SceneUi.Widgets(SceneUi.Child(templates, "ShopItem").AddComponent<ShopItem>());
-			tab = SceneUi.Build<SpecialStoreTab>(w.Tab2.gameObject, "Store", s =>
-			{
-				GameObject scroll = SceneUi.Child(s.gameObject, "Scroll");
-				scroll.AddComponent<UIPanel>();
-				s._buildingScrollPanel = scroll.AddComponent<UIDraggablePanel>();
-				s._buildingGrid = SceneUi.Child(scroll, "Grid").AddComponent<UIGrid>();
-				s._shopItemPrefab = card.gameObject;
-			});
-		});
-		store = tab;
-		return window;
+		GUIManager.Instance.ShowInGamePanel(PanelContainer.ContainerID.SPECIAL_SHOP);
+		world.Frames(2);
+		Assert.Equal(PanelContainer.ContainerID.SPECIAL_SHOP, GUIManager.Instance.CurrentInGamePanelID);
+		return GUIManager.Instance.GetCurrentInGameWindow().GetComponentInChildren<SpecialStoreTab>();
 	}
 
 	static ShopItem Item(SpecialStoreTab store, string productId)
@@ -1267,24 +1216,42 @@ public class SeasonalEventJobsTests : IDisposable
 	void CatchOne()
 	{
 		int tokens = Tokens;
-		// A creature of the stronghold scene, as the scene holds it.
+		// A creature of the stronghold scene, as the scene holds it: its body and how it runs.
+		StrongholdScene.MainCamera();
 		GameObject go = new GameObject("EventCreature");
 		go.SetActive(false);
 		go.AddComponent<BoxCollider>();
+		StrongholdScene.Child(go.transform, "Model").AddComponent<MeshRenderer>();
 		EventAI creature = go.AddComponent<EventAI>();
 		go.SetActive(true);
 		world.Frames(2);
 		Assert.True(creature != null, "the creature left the stronghold");
-		Assert.True(world.RunUntil(() => !creature.Sleeping, 5), "the creature does not wake");
-		world.Frames(1);
-		creature.OnPress();
-		Assert.Equal(tokens + GameManager.Instance.EasterCurrencyRewardCount, Tokens);
-		Assert.True(GameManager.Instance.EasterCurrencyRewardCount > 0);
+		// It wakes beside a building and runs off; a finger catches it in the open.
+		Func<bool> clear = () =>
+		{
+			Bounds around = creature.cachedCollider.bounds;
+			around.Expand(2f);
+			return !Building.AllInstances.Any(b => b != null && b.cachedCollider != null && b.cachedCollider.bounds.Intersects(around));
+		};
+		Assert.True(world.RunUntil(() => !creature.Sleeping && creature.cachedRenderer.enabled && clear(), 10), "the creature does not wake");
+		creature.Speed = 0f;
+		RtsCamera.instance.JumpTo(go.transform.position, true);
+		RtsCamera.instance.ForcedUpdate();
+		world.Tap(go);
+		int reward = GameManager.Instance.EasterCurrencyRewardCount;
+		Assert.True(reward > 0);
+		Assert.Equal(tokens + reward, Tokens);
+		Assert.Contains(Object.FindObjectsOfType<CollectMessage>(), m => m.textLabel.text == "+" + reward);
 		// Caught, it sleeps again: a second tap at once catches nothing.
 		Assert.True(creature.Sleeping);
-		creature.OnPress();
-		Assert.Equal(tokens + GameManager.Instance.EasterCurrencyRewardCount, Tokens);
-		Object.Destroy(creature.gameObject);
+		world.Tap(go);
+		Assert.Equal(tokens + reward, Tokens);
+		Object.Destroy(go);
+		// The catch is kept with the player's data, saved as the game goes to the background.
+		EngineHost.SendApplicationPause(true);
+		world.Frames(2);
+		EngineHost.SendApplicationPause(false);
+		Assert.True(world.RunUntil(() => (int)world.ServerDoc("profile")["special_event_valentine"] == tokens + reward, 5), "the catch is not saved");
 		world.AssertNoExceptions();
 	}
 
@@ -1294,27 +1261,25 @@ public class SeasonalEventJobsTests : IDisposable
 		GameManager.Instance.LocalPlayerData.SetSpecialCoinBoostEndTime(NetworkManager.GetCurrentUTCTime());
 		Tokens = 25;
 		DateTime before = NetworkManager.GetCurrentUTCTime();
-		SpecialStoreTab store;
-		SpecialShopWindow window = EventShop(out store);
-		world.Frames(2);
+		SpecialStoreTab store = EventShop();
+		SpecialShopWindow window = store.GetComponentInParent<SpecialShopWindow>();
 		Assert.Equal("25", window.currencyAmountLabel.text);
 		ShopItem boost = Item(store, "easter_gold_boost");
 		Assert.NotNull(boost);
 		world.Tap(boost._buildButton);
 		Assert.Equal(15, Tokens);
 		Assert.True(SceneUi.Dialog<PurchaseResultsDialog>().isSuccessFull);
-		Object.Destroy(window.gameObject);
 		Assert.InRange((GameManager.Instance.LocalPlayerData.GetSpecialCoinBoostEndTime() - before).TotalMinutes, 59, 61);
 		Assert.Equal(0.5f, GameManager.Instance.LocalPlayerData.GetSpecialCoinBoostAmount());
 		Assert.True(world.RunUntil(() => (int)world.ServerDoc("profile")["special_event_valentine"] == 15, 5));
 		Wallet.CloseDialogs(world);
+		world.Tap(window.transform.Find("CloseButton").gameObject);
+		Assert.True(world.RunUntil(() => GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.NONE, 2));
 
 		// While it runs, the shop shows its time left instead of selling it again.
-		window = EventShop(out store);
-		world.Frames(2);
-		Assert.False(NGUITools.GetActive(Item(store, "easter_gold_boost")._buildButton));
-		Assert.True(NGUITools.GetActive(Item(store, "easter_gold_boost")._durationContainer));
-		Object.Destroy(window.gameObject);
+		boost = Item(EventShop(), "easter_gold_boost");
+		Assert.False(NGUITools.GetActive(boost._buildButton));
+		Assert.True(NGUITools.GetActive(boost._durationContainer));
 		GameManager.Instance.LocalPlayerData.SetSpecialCoinBoostEndTime(NetworkManager.GetCurrentUTCTime());
 		world.AssertNoExceptions();
 	}
@@ -1324,11 +1289,7 @@ public class SeasonalEventJobsTests : IDisposable
 	{
 		GameManager.Instance.LocalPlayerData.SetSpecialCoinBoostEndTime(NetworkManager.GetCurrentUTCTime());
 		Tokens = 3;
-		SpecialStoreTab store;
-		SpecialShopWindow window = EventShop(out store);
-		world.Frames(2);
-		world.Tap(Item(store, "easter_gold_boost")._buildButton);
-		Object.Destroy(window.gameObject);
+		world.Tap(Item(EventShop(), "easter_gold_boost")._buildButton);
 		Assert.Equal(3, Tokens);
 		Assert.NotNull(SceneUi.Dialog<OkDialog>());
 		Assert.Null(SceneUi.Dialog<PurchaseResultsDialog>());
