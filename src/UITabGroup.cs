@@ -60,6 +60,8 @@ public class UITabGroup : MonoBehaviour
 	
 	internal void OnClickTab(int index)
 	{
+		if (!Initialized)
+			Init();
 		if (index >= 0 && index < Tabs.Count)
 		{
 			Select(Tabs[index]);

@@ -71,7 +71,8 @@ public class MissionsJobsTests : IDisposable
 		Assert.True(world.RunUntil(() => Gui.Marker() != null, 10), "no mission marker over the mansion");
 		world.Tap(Gui.Marker());
 		DailyMissionItem card = Gui.MissionCard(MissionManager.QuestCategory.TIMED);
-		Assert.True(world.RunUntil(() => card._claim.activeSelf, 5), "the daily mission card offers no claim");
+		// The panel opens on the missions tab.
+		Assert.True(world.RunUntil(() => card._claim.activeInHierarchy, 5), "the daily mission card offers no claim");
 		BaseQuest claimed = MissionManager.Instance.CurrentActiveTimedQuest;
 		Assert.Equal(MissionManager.QuestTypes.UPGRADE_BUILDING, claimed.QuestType);
 		Assert.Contains(claimed.ID, HeldDailyMissions());
@@ -123,7 +124,7 @@ public class MissionsJobsTests : IDisposable
 		Assert.Equal(PanelContainer.ContainerID.SHOW_ME_HOW, GUIManager.Instance.CurrentInGamePanelID);
 		// The general mission on show: the mansion (level 1) to level 4.
 		DailyMissionItem card = Gui.MissionCard(MissionManager.QuestCategory.GENERAL);
-		Assert.True(world.RunUntil(() => card._showMe.activeSelf, 5), "the general mission card offers no guide");
+		Assert.True(world.RunUntil(() => card._showMe.activeInHierarchy, 5), "the general mission card offers no guide");
 		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
 
 		world.Tap(card._showMe);
@@ -208,11 +209,13 @@ public class TutorialJobsTests
 			TutorialElementDescriptor rum = new TutorialElementDescriptor { element = eHLElement.CURRENCY_RUM };
 			Assert.NotNull(tutorials.ShouldHighlight(ref rum));
 
-			// The player taps the guide: it goes, and the chapter moves on to the distillery itself.
+			// The player taps the guide: it goes, and the chapter opens the distillery's ring menu and
+			// points at its upgrade.
 			world.Tap(tutorials.GuideScreen.gameObject);
-			Assert.True(world.RunUntil(() => tutorials.GuideScreen == null && tutorials.ShouldHighlight(ref rum) == null, 5), "the guide did not move on");
-			TutorialElementDescriptor building = new TutorialElementDescriptor { element = eHLElement.BUILDING, buildingType = eBuildingType.DISTILLERY };
-			Assert.NotNull(tutorials.ShouldHighlight(ref building));
+			TutorialElementDescriptor upgrade = new TutorialElementDescriptor { element = eHLElement.UPGRADE_BUILDING_BUTTON };
+			Assert.True(world.RunUntil(() => tutorials.GuideScreen == null && tutorials.ShouldHighlight(ref rum) == null
+				&& RadialMenu.current != null && RadialMenu.current.IsBuildingOfType(eBuildingType.DISTILLERY)
+				&& tutorials.ShouldHighlight(ref upgrade) != null, 5), "the guide did not move on");
 			Assert.Equal(TutorialsManager.Tutorial.FTUE_Storages, tutorials.GetCurrentRunningTutorial());
 			world.AssertNoExceptions();
 		}
