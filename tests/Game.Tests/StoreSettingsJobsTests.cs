@@ -10,36 +10,19 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// The UI that the game's scenes and panel prefabs hold, built as they hold it: the UI root with
-/// the anchor that GUIManager puts its panels under, and panels whose widget fields point at
-/// child widgets.
+/// The UI of the Loader scene (the anchor that GUIManager puts its panels under), and panels built
+/// as their prefabs hold them, whose widget fields point at child widgets.
 /// </summary>
 static class SceneUi
 {
 	/// <summary>
 	/// The start's flood of requests has been answered (no download in flight for a while), so
-	/// the server's settings and prices are in; then the UI root.
+	/// the server's settings and prices are in; then the UI's anchor.
 	/// </summary>
 	public static GameObject Ready(GameWorld world)
 	{
 		int quiet = 0;
 		world.RunUntil(() => (quiet = EngineHost.PendingRequests == 0 ? quiet + 1 : 0) >= 10, 20);
-		return Anchor();
-	}
-
-	/// <summary>The anchor GUIManager parents its panels to (the Loader scene holds it; made here if missing).</summary>
-	public static GameObject Anchor()
-	{
-		if (GUIManager.Instance.uiAnchor == null)
-		{
-			GameObject root = new GameObject("UI Root");
-			GUIManager.Instance.uiRoot = root.AddComponent<UIRoot>();
-			// Kept over level loads as GUIManager keeps its UI root (and dropped on a restart).
-			ToolKit.DontDestroyOnLoad(root);
-			GameObject anchor = new GameObject("Anchor");
-			anchor.transform.parent = root.transform;
-			GUIManager.Instance.uiAnchor = anchor;
-		}
 		return GUIManager.Instance.uiAnchor;
 	}
 
@@ -47,33 +30,9 @@ static class SceneUi
 	public static GameObject Child(GameObject parent, string name)
 	{
 		GameObject go = new GameObject(name);
-		go.transform.parent = (parent ?? Anchor()).transform;
+		go.transform.parent = (parent ?? GUIManager.Instance.uiAnchor).transform;
 		go.transform.localScale = Vector3.one;
 		return go;
-	}
-
-	/// <summary>
-	/// An object under parent (the anchor when null) holding T as a scene or prefab holds it:
-	/// its fields (widgets filled in, then setup) are set before it wakes.
-	/// </summary>
-	public static T Build<T>(GameObject parent, string name, Action<T> setup = null) where T : Component
-	{
-		GameObject go = Child(parent, name);
-		go.SetActive(false);
-		T c = go.AddComponent<T>();
-		Widgets(c);
-		if (setup != null)
-			setup(c);
-		go.SetActive(true);
-		return c;
-	}
-
-	/// <summary>A panel object under the anchor holding T, its widgets filled in.</summary>
-	public static T Panel<T>(string name) where T : Component
-	{
-		GameObject go = Child(null, name);
-		go.AddComponent<UIPanel>();
-		return Widgets(go.AddComponent<T>());
 	}
 
 	/// <summary>
