@@ -124,10 +124,11 @@ public class BuildingMansion : Building
 
 	public override void OnPress()
 	{
-		// While a card game is available, a tap starts it instead of the normal building action.
+		// While a card game is available, a tap starts it (as its indicator does) instead of the
+		// normal building action.
 		if (GameManager.Instance.CurrentLevel.LevelType == LevelType.PLAYER_STRONGHOLD && !TutorialsManager.Instance.AnyMainTutorialsLeftToDo() && GameManager.Instance.IsCardGameAvailable)
 		{
-			GameManager.Instance.requestCardGame();
+			GameManager.Instance.ShowDailyCardGame();
 			GUIManager.Instance.HideCardIndicator();
 		}
 		else

@@ -478,6 +478,8 @@ public partial class GameManager : MonoBehaviour {
 
             GetMyTribeInfo();
             RequestMessages();
+            // Today's card game draws: the mansion shows its card indicator once they are in.
+            requestCardGame();
 
             if (LoadingScreen.instance)
                 LoadingScreen.instance.Finish("PlayerDataLoaded");

@@ -418,10 +418,9 @@ public partial class GameManager : MonoBehaviour
 
 	private void OnGoCardGame(string data)
 	{
-		// The draws are marked received and the card game available before parsing, so it still
-		// runs when the reply cannot be parsed.
+		// The draws are marked received before parsing; the card game is available while draws are left.
 		this.setdrawsReceived(true);
-		this.IsCardGameAvailable = true;
+		this.IsCardGameAvailable = false;
 		JSONObject jsonobject = new JSONObject(data, -2, false, false);
 		if (!jsonobject)
 		{
@@ -431,6 +430,7 @@ public partial class GameManager : MonoBehaviour
 		// passes to Init.
 		this.fga = jsonobject.GetInt("draws", 0);
 		this.fgb = jsonobject.GetInt("days", 1);
+		this.IsCardGameAvailable = this.fga > 0;
 	}
 
 	internal void SetGoldBuff(int amount_100th, int duration)

@@ -9,13 +9,15 @@ public class InstaHireUnit : MonoBehaviour
 	}
 
 	/// <summary>
-	/// With a building set, heals its cards through UnitManager under the "Barracks" tag.
+	/// Heals the cards of its building (else of the barracks whose screen holds it) through
+	/// UnitManager under the "Barracks" tag.
 	/// </summary>
 	private void OnClick()
 	{
-		if (this.building != null)
+		Building target = this.building != null ? this.building : (ProductionScreen.instance != null ? ProductionScreen.instance.GetHealingBuilding() : null);
+		if (target != null)
 		{
-			UnitManager.Instance.InstantHealCardsFrom(this.building, "Barracks", true);
+			UnitManager.Instance.InstantHealCardsFrom(target, "Barracks", true);
 		}
 	}
 }

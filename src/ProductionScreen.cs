@@ -26,7 +26,7 @@ public class ProductionScreen : MonoBehaviour
 	/// <summary>
 	/// The barracks the screen was opened for, else the main barracks.
 	/// </summary>
-	private Building GetHealingBuilding()
+	internal Building GetHealingBuilding()
 	{
 		if (BuildingManager.Instance != null && BuildingManager.Instance.activeBuilding != null)
 		{

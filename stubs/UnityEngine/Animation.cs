@@ -1,5 +1,8 @@
 // Stand-in for the Unity engine: Animation (legacy) and Animator. Nothing is animated; states and
 // parameters keep what the code sets; a state's time runs with scaled time from when it was played.
+// An Animator's controller (an asset that is not here) is given by its prefab as the states of its
+// base layer ("states": the first is the entry state; each with its length, the state it goes on to
+// when played out, and the states a trigger leads to), which the Animator then plays.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -372,6 +375,26 @@ namespace UnityEngine
         public bool defaultBool { get; set; }
     }
 
+    /// <summary>A state of an animator controller's base layer as a prefab gives it: its name, how long
+    /// it plays (seconds), the state that follows once it has played (none: it holds), and the
+    /// transitions that a trigger starts from it.</summary>
+    [Serializable]
+    public sealed class AnimatorStateData
+    {
+        public string name;
+        public float length = 1f;
+        public string exitTo;
+        public AnimatorTriggerData[] transitions;
+    }
+
+    /// <summary>A transition of an animator controller started by a trigger: the trigger and the state it leads to.</summary>
+    [Serializable]
+    public sealed class AnimatorTriggerData
+    {
+        public string trigger;
+        public string to;
+    }
+
     public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely, BasedOnRenderers = 1 }
     public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
 
@@ -388,6 +411,9 @@ namespace UnityEngine
 
         /// <summary>How long a state is taken to last, for normalizedTime (the clips are not here).</summary>
         internal const float StateLength = 1f;
+
+        /// <summary>The controller's base layer as the prefab gives it (none: states are only what Play sets).</summary>
+        internal AnimatorStateData[] states;
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public Avatar avatar { get; set; }
@@ -505,19 +531,66 @@ namespace UnityEngine
 
         public bool HasState(int layerIndex, int stateID) => true;
 
+        AnimatorStateData State(int hash)
+        {
+            foreach (AnimatorStateData s in states) if (StringToHash(s.name) == hash) return s;
+            return null;
+        }
+
+        void Enter(string state, float at)
+        {
+            m_LayerState[0] = StringToHash(state);
+            m_LayerStart[0] = at;
+        }
+
+        /// <summary>The base layer follows the controller's transitions up to now: a set trigger of
+        /// the current state's transitions is taken (and reset), a played-out state goes on to its next.</summary>
+        void Advance()
+        {
+            if (states == null || states.Length == 0) return;
+            if (!m_LayerState.ContainsKey(0)) Enter(states[0].name, Time.time);
+            for (int i = 0; i < 16; i++)
+            {
+                AnimatorStateData s = State(m_LayerState[0]);
+                if (s == null) return;
+                AnimatorTriggerData taken = null;
+                foreach (AnimatorTriggerData t in s.transitions ?? new AnimatorTriggerData[0])
+                    if (GetBool(t.trigger)) { taken = t; break; }
+                if (taken != null)
+                {
+                    ResetTrigger(taken.trigger);
+                    Enter(taken.to, Time.time);
+                }
+                else if (!string.IsNullOrEmpty(s.exitTo) && (Time.time - m_LayerStart[0]) * Math.Abs(speed) >= s.length)
+                    Enter(s.exitTo, m_LayerStart[0] + s.length / Math.Max(0.0001f, Math.Abs(speed)));
+                else return;
+            }
+        }
+
+        internal override void OnActivationChanged(bool active)
+        {
+            // Enabled again, the animator starts over at its entry state.
+            if (!active || states == null || states.Length == 0) return;
+            foreach (KeyValuePair<int, AnimatorControllerParameterType> kv in m_Types)
+                if (kv.Value == AnimatorControllerParameterType.Trigger) m_Bools[kv.Key] = false;
+            Enter(states[0].name, Time.time);
+        }
+
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
+            if (layerIndex == 0) Advance();
             int state = m_LayerState.TryGetValue(layerIndex, out int s) ? s : 0;
             float start = m_LayerStart.TryGetValue(layerIndex, out float st) ? st : 0f;
             float elapsed = (Time.time - start) * Math.Abs(speed);
+            float length = (states != null && layerIndex == 0 ? State(state)?.length : null) ?? StateLength;
             return new AnimatorStateInfo
             {
                 m_Name = state,
                 m_Path = state,
                 m_FullPath = state,
-                m_Length = StateLength,
+                m_Length = length,
                 m_Speed = 1f,
-                m_NormalizedTime = state == 0 ? 0f : elapsed / StateLength,
+                m_NormalizedTime = state == 0 ? 0f : elapsed / length,
             };
         }
 

@@ -6,15 +6,15 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The jobs of units, cards and consumables, cards and chests, and leaders, each from its handler
-/// (a tap on a panel's button as the panel's prefab holds it, or time passing) to what it changes,
-/// saved to the server stand-in.
+/// The jobs of units, cards and consumables, cards and chests, and leaders, each from the control a
+/// player touches (a building's ring menu, the HUD, the panels that open from them, all as the
+/// resources folder holds them) to what it changes, saved to the server stand-in.
 /// </summary>
 [Collection("Game")]
 public class UnitsCardsLeadersJobsTests : IDisposable
 {
 	readonly GameWorld world;
-	/// <summary>The UI root of the panels a test builds; destroyed after the test.</summary>
+	/// <summary>The UI root of the controls a test adds (the experience button); destroyed after the test.</summary>
 	readonly GameObject ui;
 
 	public UnitsCardsLeadersJobsTests(GameWorld world)
@@ -27,58 +27,52 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 
 	public void Dispose()
 	{
-		if (inGamePanels != null)
-			GUIManager.Instance.ingamepanels = inGamePanels;
-		GUIManager.Instance.HideCurrentInGamePanelImmediate();
+		CloseWindows();
 		UnityEngine.Object.Destroy(ui);
-		// The game's resource cache forgets the panel prefabs the test gave it.
-		if (prefabsGiven)
-			ResourceManager.Clear();
 		world.Frames(2);
-	}
-
-	bool prefabsGiven;
-	PanelContainer[] inGamePanels;
-
-	/// <summary>The GUI's in-game panel of the given id is the given prefab, as the Loader scene lists it.</summary>
-	void GiveInGamePanel(PanelContainer.ContainerID id, GameObject prefab)
-	{
-		if (inGamePanels == null)
-			inGamePanels = GUIManager.Instance.ingamepanels ?? new PanelContainer[0];
-		PanelContainer entry = new PanelContainer { ID = id, panel = prefab.GetComponent<UIPanel>() };
-		GUIManager.Instance.ingamepanels = new[] { entry }.Concat(inGamePanels).ToArray();
-	}
-
-	/// <summary>
-	/// The game loads the panel prefab at path by name (ResourceManager.Load): the test gives it
-	/// the prefab as the game holds it. The cache starts afresh, so no earlier load of the path
-	/// (or a failed one) stands in its way; it is cleared again after the test.
-	/// </summary>
-	void GivePrefab(string path, GameObject prefab)
-	{
-		ResourceManager.Clear();
-		ResourceManager.AddObject(path, prefab);
-		prefabsGiven = true;
 	}
 
 	// ------------------------------------------------------------------ helpers
 
-	/// <summary>A widget of a panel: a child of parent with a collider, so a finger can touch it, and the given components.</summary>
-	static GameObject Widget(GameObject parent, string name, params Type[] components)
+	/// <summary>Closes the ring menu, whatever in-game window is open, and the guide's tip (by a tap, as a player does).</summary>
+	void CloseWindows()
 	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.AddComponent<BoxCollider>();
-		foreach (Type t in components)
-			go.AddComponent(t);
-		return go;
+		if (RadialMenu.current != null)
+			RadialMenu.current.Close();
+		GUIManager.Instance.HideCurrentInGamePanelImmediate();
+		world.Frames(2);
+		if (TutorialsManager.Instance.GuideScreen != null)
+		{
+			world.Tap(TutorialsManager.Instance.GuideScreen.gameObject);
+			Assert.True(world.RunUntil(() => TutorialsManager.Instance.GuideScreen == null, 5));
+		}
 	}
 
-	static T Add<T>(GameObject parent, string name) where T : Component
+	/// <summary>
+	/// A finger taps the building on the island, then its ring menu's info button: the building's
+	/// screen (or its window) opens.
+	/// </summary>
+	void OpenFromRingMenu(Building building)
 	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go.AddComponent<T>();
+		CloseWindows();
+		RtsCamera.instance.JumpTo(building.position, true);
+		RtsCamera.instance.ForcedUpdate();
+		world.Tap(building.gameObject);
+		Assert.True(world.RunUntil(() => RadialMenu.current != null && RadialMenu.current.SelectedBuilding == building, 5));
+		world.Tap(RadialMenu.current.infoButton);
+		world.Frames(2);
+	}
+
+	/// <summary>The object of the open in-game window (screen) at the given path.</summary>
+	static GameObject InWindow(string path)
+	{
+		return GUIManager.Instance.GetCurrentInGameWindow().transform.Find(path).gameObject;
+	}
+
+	/// <summary>The object of the HUD at the given path.</summary>
+	static GameObject Hud(string path)
+	{
+		return HUDPanel.instance.transform.Find(path).gameObject;
 	}
 
 	/// <summary>The player's card as the server keeps it.</summary>
@@ -107,82 +101,30 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.True(world.RunUntil(() => ServerCard(card)?["damage"]?.AsArray().Count > 0, 5));
 	}
 
-	/// <summary>The barracks screen with a card button that heals the card on a short tap.</summary>
-	LongPress HealButton(eCardName card)
+	/// <summary>The barracks' screen, opened from the barracks' ring menu.</summary>
+	ProductionScreen OpenBarracks()
 	{
-		GameObject screen = Widget(ui, "ProductionScreen", typeof(ProductionScreen));
-		LongPress button = Widget(screen, card.ToString(), typeof(LongPress)).GetComponent<LongPress>();
-		button.cardName = card;
-		button.productionScreen = screen.GetComponent<ProductionScreen>();
-		return button;
+		OpenFromRingMenu(BuildingManager.mainBarracks);
+		Assert.Equal(PanelContainer.ContainerID.PRODUCTION_SCREEN, GUIManager.Instance.CurrentInGamePanelID);
+		return ProductionScreen.instance;
 	}
 
-	/// <summary>Holds prefab stand-ins of a test: inactive, so what lies under it is cloned but never runs.</summary>
-	GameObject Prefabs()
+	/// <summary>The card's button of the barracks' screen, which heals the damaged card on a short tap.</summary>
+	static LongPress HealButton(ProductionScreen screen, eCardName card)
 	{
-		Transform held = ui.transform.Find("Prefabs");
-		if (held != null)
-			return held.gameObject;
-		GameObject go = new GameObject("Prefabs");
-		go.transform.parent = ui.transform;
-		go.SetActive(false);
-		return go;
-	}
-
-	/// <summary>A button of a panel whose click calls the given method, as the panel's prefab wires it.</summary>
-	static GameObject Button(GameObject parent, string name, EventDelegate.Callback onClick)
-	{
-		GameObject go = Widget(parent, name, typeof(UIButton));
-		EventDelegate.Add(go.GetComponent<UIButton>().onClick, onClick);
-		return go;
+		return screen.GetComponentsInChildren<LongPress>().First(b => b.cardName == card);
 	}
 
 	/// <summary>
-	/// The squad selection screen as its prefab holds it: the card pages (a grid in a scroll view,
-	/// and the card prefab), the slot row (two unit slots, a powerup and a leader slot), the
-	/// instant heal and apply buttons. It opens (wakes) once its fields are set.
+	/// The battle deck. (The control that opens it lies in the battle menu, which this area does not
+	/// ship: it is opened as that control does.)
 	/// </summary>
 	SquadSelectionScreen OpenSquadSelection()
 	{
-		GameObject root = new GameObject("SquadSelectionScreen");
-		root.SetActive(false);
-		root.transform.parent = ui.transform;
-		root.AddComponent<UIPanel>();
-		SquadSelectionScreen screen = root.AddComponent<SquadSelectionScreen>();
-		screen.cardPickupDelay = 0.1f;
-		screen.selectionWindow = Add<UIWidget>(root, "Window").gameObject;
-		UIScrollView scroll = Add<UIScrollView>(root, "Scroll");
-		scroll.gameObject.AddComponent<UIPanel>();
-		screen.pageScroll = scroll;
-		screen.pageGrid = Add<UIGrid>(scroll.gameObject, "Grid");
-		screen.pageGrid.gameObject.AddComponent<UICenterOnChild>();
-		screen.cardPrefab = CardPrefab();
-
-		SelectionSlots slots = Add<SelectionSlots>(root, "Slots");
-		eCardType[] types = { eCardType.UNIT, eCardType.UNIT, eCardType.POWERUP, eCardType.LEADER };
-		slots.slots = types.Select((t, i) =>
-		{
-			SelectionSlot slot = Widget(slots.gameObject, "Slot" + i, typeof(UIWidget), typeof(SelectionSlot)).GetComponent<SelectionSlot>();
-			slot.cardType = t;
-			return slot;
-		}).ToArray();
-		screen.instantHeal = Button(root, "InstantHeal", screen.HealAllCards);
-		screen.instantHealPriceLabel = Add<UILabel>(screen.instantHeal, "Price");
-		screen.applyButton = Button(root, "Apply", screen.ApplyBattleDeck);
-		root.SetActive(true);
+		CloseWindows();
+		GUIManager.Instance.ShowInGamePanel(PanelContainer.ContainerID.SQUAD_SELECTION_SCREEN);
 		world.Frames(2);
-		return screen;
-	}
-
-	/// <summary>The card prefab of the card pages: the card with its level badge.</summary>
-	GameObject CardPrefab()
-	{
-		GameObject card = Widget(Prefabs(), "Card", typeof(UIWidget), typeof(ProductItem));
-		ProductItem item = card.GetComponent<ProductItem>();
-		item.spriteLevel = Add<UISprite>(card, "Level");
-		item.goLevel = item.spriteLevel.gameObject;
-		item.lblLevel = Add<UILabel>(item.goLevel, "LevelLabel");
-		return card;
+		return SquadSelectionScreen.instance;
 	}
 
 	/// <summary>A finger holds the card until it lifts from the page, moves it onto the target and lets go.</summary>
@@ -196,12 +138,19 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		world.Frames(2);
 	}
 
-	/// <summary>The player goes home from another level (the return-home button) and the stronghold's buildings stand again.</summary>
+	/// <summary>
+	/// The player goes home from another level (the return-home button, as the map's menu holds it)
+	/// and the stronghold's buildings stand again.
+	/// </summary>
 	void ComeHome()
 	{
 		GameObject home = new GameObject("ReturnHomeUI");
 		home.AddComponent<UIRoot>();
-		world.Tap(Widget(home, "ReturnHome", typeof(ReturnHome)));
+		GameObject button = new GameObject("ReturnHome");
+		button.transform.parent = home.transform;
+		button.AddComponent<BoxCollider>();
+		button.AddComponent<ReturnHome>();
+		world.Tap(button);
 		Assert.True(world.RunUntil(() => world.AtHome() && BuildingManager.Instance.PlayerBuildingsReceived && BuildingManager.mainBarracks != null
 			&& CardManager.CardsLoaded && UnitManager.Instance.IsDataLoadedFromBackend(), 20),
 			string.Join("\n", world.Log.TakeLast(20)));
@@ -209,31 +158,39 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		world.Frames(2);
 	}
 
-	/// <summary>The GUI's anchor, which the Loader scene gives GUIManager: panels loaded by name go under it.</summary>
-	static GameObject UiAnchor()
-	{
-		if (GUIManager.Instance.uiAnchor == null)
-		{
-			GameObject anchor = new GameObject("UIAnchor");
-			anchor.AddComponent<UIRoot>();
-			UnityEngine.Object.DontDestroyOnLoad(anchor);
-			GUIManager.Instance.uiAnchor = anchor;
-		}
-		return GUIManager.Instance.uiAnchor;
-	}
-
-	/// <summary>The player is given copies of a card (ChestManager.GiveCard, as a building reward) and opens the chest they come in.</summary>
 	/// <summary>
-	/// The chests that wait for the player (e.g. a level-up's) are opened: their cards, which the
-	/// server counts from the start, are the player's in the game too.
+	/// The chests that wait for the player (e.g. a level-up's) are opened from the HUD's chest
+	/// button, each card turned by a tap: their cards join the collection.
 	/// </summary>
 	void OpenWaitingChests()
 	{
-		while (ChestManager.GetChestAmount() > 0)
-			ChestManager.GetNextChest().Open();
 		world.Frames(2);
+		while (ChestManager.GetChestAmount() > 0)
+		{
+			int chests = ChestManager.GetChestAmount();
+			OpenChest();
+			Assert.Equal(chests - 1, ChestManager.GetChestAmount());
+		}
 	}
 
+	/// <summary>The HUD's chest button opens the next chest; taps turn its cards until the panel closes.</summary>
+	void OpenChest()
+	{
+		HUDElement.UnlockAll();
+		GameObject button = Hud("Stronghold_Layer/ChestButton");
+		Assert.True(world.RunUntil(() => button.activeInHierarchy, 5));
+		world.Tap(button);
+		RewardPanel panel = RewardPanel.instance;
+		Assert.NotNull(panel);
+		Assert.True(world.RunUntil(() =>
+		{
+			if (panel != null)
+				world.Tap(panel._button.gameObject);
+			return panel == null;
+		}, 10));
+	}
+
+	/// <summary>The player is given copies of a card (ChestManager.GiveCard, as a building reward) and opens the chest they come in.</summary>
 	void GainCards(eCardName card, int amount)
 	{
 		if (amount <= 0)
@@ -241,34 +198,19 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		int before = ChestManager.GetChestAmount();
 		ChestManager.GiveCard(card.ToString(), amount);
 		Assert.True(world.RunUntil(() => ChestManager.GetChestAmount() > before, 5));
-		ChestManager.GetNextChest().Open();
-		world.Frames(2);
+		OpenChest();
 	}
 
 	/// <summary>
-	/// The blacksmith screen as its prefab holds it: pages of cards (the page prefab holds a grid)
-	/// in a scroll view, and the card prefab.
+	/// The blacksmith's screen. (The blacksmith, a building of the construction menu, is not in the
+	/// new player's stronghold here: the screen is opened as its ring menu's info button does.)
 	/// </summary>
 	BlacksmithScreen OpenBlacksmith()
 	{
-		GameObject root = new GameObject("BlacksmithScreen");
-		root.SetActive(false);
-		root.transform.parent = ui.transform;
-		root.AddComponent<UIPanel>();
-		BlacksmithScreen screen = root.AddComponent<BlacksmithScreen>();
-		UIScrollView scroll = Add<UIScrollView>(root, "Scroll");
-		scroll.gameObject.AddComponent<UIPanel>();
-		screen.pageScroll = scroll;
-		screen.pageGrid = Add<UIGrid>(scroll.gameObject, "Pages");
-		screen.pageGrid.gameObject.AddComponent<UICenterOnChild>();
-		GameObject page = new GameObject("Page");
-		page.transform.parent = Prefabs().transform;
-		Add<UIGrid>(page, "Cards");
-		screen.pagePrefab = page;
-		screen.cardPrefab = CardPrefab();
-		root.SetActive(true);
+		CloseWindows();
+		GUIManager.Instance.ShowInGamePanel(PanelContainer.ContainerID.BLACKSMITH);
 		world.Frames(2);
-		return screen;
+		return BlacksmithScreen.instance;
 	}
 
 	/// <summary>The card of a screen's pages.</summary>
@@ -277,109 +219,32 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		return screen.GetComponentsInChildren<ProductItem>().First(p => p.cardName == card);
 	}
 
-	/// <summary>
-	/// The card details window's prefab (the unit info screen of the UNIT_INFO_SCREEN panel): the
-	/// card's level and copies, its upgrade price, and the unit's info screen with the unit's
-	/// portrait, its current stats and the next level's gains.
-	/// </summary>
-	void GiveCardDetailsWindow()
+	/// <summary>The card's details window, opened by a tap on the card at the blacksmith.</summary>
+	CardDetailsPanel OpenCardDetails(eCardName card)
 	{
-		GameObject go = new GameObject("CardDetailsWindow");
-		go.transform.parent = Prefabs().transform;
-		go.AddComponent<UIPanel>();
-		CardDetailsPanel details = go.AddComponent<CardDetailsPanel>();
-		details.levelLabel = Add<UILabel>(go, "Level");
-		details.amountLabel = Add<UILabel>(go, "Amount");
-		details.upgradePriceLabel = Add<UILabel>(go, "Price");
-		UnitInfoScreen info = Add<UnitInfoScreen>(go, "UnitInfo");
-		info.unitSprite = Add<UISprite>(info.gameObject, "Portrait");
-		info.unitLevelLabel = Add<UILabel>(info.gameObject, "UnitLevel");
-		info.currentLevelBox = Add<UIWidget>(info.gameObject, "Current");
-		info.currentLevelHitpointsAmount = Add<UILabel>(info.currentLevelBox.gameObject, "Hitpoints");
-		info.currentLevelDamageAmount = Add<UILabel>(info.currentLevelBox.gameObject, "Damage");
-		info.nextLevelBox = Add<UIWidget>(info.gameObject, "Next");
-		info.nextLevelHitpointsAmount = Add<UILabel>(info.nextLevelBox.gameObject, "Hitpoints");
-		info.nextLevelDamageAmount = Add<UILabel>(info.nextLevelBox.gameObject, "Damage");
-		GivePrefab(GUIManager.Instance.GetPanelResourceName(PanelContainer.ContainerID.UNIT_INFO_SCREEN), go);
+		world.Tap(CardOf(OpenBlacksmith(), card).gameObject);
+		Assert.NotNull(CardDetailsPanel.instance);
+		return CardDetailsPanel.instance;
 	}
 
-	/// <summary>
-	/// The upgrade panel's prefab: the card with its level and copies bar, the stat row template,
-	/// the panel and confirm buttons.
-	/// </summary>
-	GameObject CardUpgradePanelPrefab()
+	/// <summary>The building is upgraded (paid) and finished early for skulls, as its ring menu does.</summary>
+	void UpgradeAtOnce(Building building)
 	{
-		GameObject go = new GameObject("CardUpgradePanel");
-		go.transform.parent = Prefabs().transform;
-		CardUpgradePanel panel = go.AddComponent<CardUpgradePanel>();
-		panel._cardIcon = Add<UISprite>(go, "Icon");
-		panel._cardFrame = Add<UISprite>(go, "Frame");
-		panel._cardName = Add<UILabel>(go, "Name");
-		panel._cardLevel = Add<UILabel>(go, "Level");
-		panel._cardAmountBar = Add<UIProgressBar>(go, "Amount");
-		panel._cardAmountBar.foregroundWidget = Add<UISprite>(panel._cardAmountBar.gameObject, "Fill");
-		panel._cardAmountLabel = Add<UILabel>(go, "AmountLabel");
-		panel._cardUpgradeArrow = Add<UISprite>(go, "Arrow");
-		panel._panelButton = Widget(go, "PanelButton", typeof(UIButton)).GetComponent<UIButton>();
-		panel._confirmButton = Widget(go, "Confirm", typeof(UIButton)).GetComponent<UIButton>();
-		UpgradeInfo info = Add<UpgradeInfo>(go, "StatRow");
-		info._infoName = Add<UILabel>(info.gameObject, "Name");
-		info._infoValue = Add<UILabel>(info.gameObject, "Value");
-		info._infoBonus = Add<UILabel>(info.gameObject, "Bonus");
-		info._infoIcon = Add<UISprite>(info.gameObject, "Icon");
-		panel._info = info;
-		return go;
+		int level = building.Level;
+		GameManager.Instance.AddGold(10000, false);
+		GameManager.Instance.AddRum(10000, false);
+		GameManager.Instance.SetSkullAmount(Skulls + 1000);
+		building.BeginUpgrading(true);
+		building.InstantFinishUpgrade(false);
+		Assert.True(world.RunUntil(() => building.Level == level + 1 && !building.Upgrading, 5));
 	}
 
-	static GameObject Child(GameObject parent, string path)
-	{
-		GameObject go = parent;
-		foreach (string name in path.Split('/'))
-		{
-			Transform t = go.transform.Find(name);
-			if (t == null)
-			{
-				GameObject c = new GameObject(name);
-				c.transform.parent = go.transform;
-				t = c.transform;
-			}
-			go = t.gameObject;
-		}
-		return go;
-	}
-
-	/// <summary>
-	/// The Mad Alchemist's window, opened on the building (the building window of the GUI's
-	/// in-game panels, whose tab is the alchemist's panel: category tabs on the left, the
-	/// consumables of the chosen category on the right, the brewing or upgrading progress on top).
-	/// </summary>
+	/// <summary>The Mad Alchemist's window (its tab of consumables), opened from its ring menu.</summary>
 	BuildingMadAlchemist OpenAlchemist()
 	{
-		GameObject window = new GameObject("BuildingWindow");
-		window.transform.parent = Prefabs().transform;
-		window.AddComponent<UIPanel>();
-		window.AddComponent<BuildingPanel>();
-		// The window's tab group: the alchemist's panel is its default (second) tab.
-		Child(window, "Tabs").AddComponent<UITabGroup>();
-		foreach (string name in new[] { "Tab1", "Tab2", "Tab3" })
-			Child(window, "Tabs/" + name).AddComponent<UITab>();
-		GameObject tab = Child(window, "Tabs/Tab2/Alchemist");
-		tab.AddComponent<BuildingMadAlchemist>();
-		Child(tab, "Background");
-		Child(tab, "Left/Contents/PanelLeft/Grid").AddComponent<UIGrid>();
-		foreach (PowerupCategory category in new[] { PowerupCategory.Offensive, PowerupCategory.Defensive })
-			Widget(Child(tab, "Left/Contents/PanelLeft/Grid"), category.ToString(), typeof(ConsumableSelectionButton)).GetComponent<ConsumableSelectionButton>().category = category;
-		Child(tab, "Right/Contents/PanelRight/Grid").AddComponent<UIGrid>();
-		Child(tab, "Top/Label").AddComponent<UILabel>();
-		Child(tab, "Top/Progress/Filled_Bar").AddComponent<UISprite>();
-		foreach (string label in new[] { "DurationLbl", "Desc_Label", "Desc_Label_2", "InstaFinish/PriceLbl" })
-			Child(tab, "Top/Progress/" + label).AddComponent<UILabel>();
-		GiveInGamePanel(PanelContainer.ContainerID.BUILDING_INFO_WINDOW, window);
-		UiAnchor();
-
 		Building alchemist = Building.AllInstances.First(b => b.buildingType == eBuildingType.MAD_ALCHEMIST);
-		Assert.NotNull(alchemist.OpenBuildingPanel());
-		world.Frames(3);
+		OpenFromRingMenu(alchemist);
+		world.Frames(2);
 		BuildingMadAlchemist panel = GUIManager.Instance.GetCurrentInGameWindow().GetComponentInChildren<BuildingMadAlchemist>();
 		Assert.Equal(alchemist, panel.ParentBuilding);
 		return panel;
@@ -410,37 +275,9 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	}
 
 	/// <summary>
-	/// The chest opening panel's prefab (CHEST_OPENING): two card slots that take turns, each with
-	/// its animator, the chest's card count, the card's name and rarity, and the button that turns
-	/// the next card.
-	/// </summary>
-	void GiveChestOpeningPanel()
-	{
-		GameObject go = new GameObject("ChestOpeningPanel");
-		go.transform.parent = Prefabs().transform;
-		go.AddComponent<UIPanel>();
-		RewardPanel panel = go.AddComponent<RewardPanel>();
-		panel._cards = new[] { 0, 1 }.Select(i =>
-		{
-			ChestOpeningCard card = Add<ChestOpeningCard>(go, "Card" + i);
-			card.gameObject.AddComponent<Animator>();
-			card.gameObject.AddComponent<ChestCardAnimatorController>();
-			card._animator = card.GetComponent<Animator>();
-			card._cardAmount = Add<UILabel>(card.gameObject, "Amount");
-			card._cardLevelAmount = Add<UILabel>(card.gameObject, "LevelAmount");
-			return card;
-		}).ToArray();
-		panel._cardName = Add<UILabel>(go, "CardName");
-		panel._cardRarity = Add<UILabel>(go, "CardRarity");
-		panel._chestCountObject = Add<UIWidget>(go, "ChestCount").gameObject;
-		panel._chestCardAmount = Add<UILabel>(panel._chestCountObject, "Amount");
-		panel._button = Widget(go, "Button", typeof(UIButton)).GetComponent<UIButton>();
-		GivePrefab(GUIManager.Instance.GetPanelResourceName(PanelContainer.ContainerID.CHEST_OPENING), go);
-	}
-
-	/// <summary>
 	/// The store's free daily chest row as the construction menu shows it while the chest is
-	/// available: a free CARDS row of the "daily" chest with its buy button.
+	/// available: a free CARDS row of the "daily" chest with its buy button. (The construction
+	/// menu's rows are not this area's: the row is built here as the menu holds it.)
 	/// </summary>
 	GameObject DailyChestRow()
 	{
@@ -456,117 +293,27 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		item.localizationKey = data.localizationKey;
 		item.productId = data.productId;
 		item.chest = data.chest;
-		item._buildButton = Widget(row, "Buy", typeof(BuyPremiumButton));
-		return item._buildButton;
-	}
-
-	/// <summary>
-	/// The daily card game panel's prefab (CARD_GAME): the overlay that moves the game on, the day,
-	/// streak and draws labels, and ten cards, each showing its reward's image, amount and duration.
-	/// </summary>
-	void GiveCardGamePanel()
-	{
-		GameObject go = new GameObject("DailyCardGameNew");
-		go.transform.parent = Prefabs().transform;
-		go.AddComponent<UIPanel>();
-		DailyCardGame game = go.AddComponent<DailyCardGame>();
-		game.overlay = Widget(go, "Overlay");
-		game.dayLabel = Add<UILabel>(go, "Day");
-		game.streakLabel = Add<UILabel>(go, "Streak");
-		game.drawsLabel = Add<UILabel>(go, "Draws");
-		game.nextLabel = Add<UILabel>(go, "Next");
-		game.slots = new TimelineBarSlot[0];
-		game.cards = Enumerable.Range(0, 10).Select(i =>
-		{
-			Card card = Widget(go, "Card" + i, typeof(Card)).GetComponent<Card>();
-			card.parentScreen = game;
-			card.rewardContainer = Add<UIWidget>(card.gameObject, "Reward").gameObject;
-			card.rewardImage = Add<UISprite>(card.rewardContainer, "Image");
-			card.rewardLabel = Add<UILabel>(card.rewardContainer, "Amount");
-			card.durationLabel = Add<UILabel>(card.rewardContainer, "Duration");
-			return card;
-		}).ToArray();
-		GivePrefab(GUIManager.Instance.GetPanelResourceName(PanelContainer.ContainerID.CARD_GAME), go);
-	}
-
-	/// <summary>
-	/// The level-up window's prefab (LEVEL_UP): the chest window that opens on a tap, its close
-	/// button and reward texts (hidden until it opens), the level and reward labels.
-	/// </summary>
-	void GiveLevelUpWindow()
-	{
-		GameObject go = Widget(Prefabs(), "Level_Up", typeof(UIPanel), typeof(LevelUpWindow));
-		LevelUpWindow window = go.GetComponent<LevelUpWindow>();
-		Widget(go, "CloseButton").SetActive(false);
-		GameObject texts = Child(go, "Container");
-		texts.SetActive(false);
-		window.m_LevelLabel = Add<UILabel>(texts, "Level");
-		window.m_GoldLabel = Add<UILabel>(texts, "Gold");
-		window.m_RumLabel = Add<UILabel>(texts, "Rum");
-		window.m_SkullLabel = Add<UILabel>(texts, "Skulls");
-		GivePrefab(GUIManager.Instance.GetPanelResourceName(PanelContainer.ContainerID.LEVEL_UP), go);
+		GameObject buy = new GameObject("Buy");
+		buy.transform.parent = row.transform;
+		buy.AddComponent<BoxCollider>();
+		buy.AddComponent<BuyPremiumButton>();
+		item._buildButton = buy;
+		return buy;
 	}
 
 	static readonly UnitTypes[] Leaders = { UnitTypes.LEADER_WALKER_LE_PLANC, UnitTypes.LEADER_CAPTAIN_JACK_BARREL };
 
 	/// <summary>
-	/// The leader tab of the leader shop as its prefab holds it: a selection button per leader,
-	/// the leader's name, description, level and talents, its respawn bar and revive button, the
-	/// unlock (with its price), switch and starter select buttons.
+	/// The leader shop tab of the leaders lounge's window, opened from the lounge's ring menu once
+	/// the player's leaders are loaded (a new player's are made and saved first).
 	/// </summary>
 	LeaderShopLeaderTab OpenLeaderShop()
 	{
-		// The player's leaders are loaded (a new player's are made and saved first).
 		Assert.True(world.RunUntil(() => world.ServerDoc("leaders") is JsonObject
 			&& LeaderManager.Instance.GetLeaderState(UnitTypes.LEADER_WALKER_LE_PLANC) != BuyStates.COMINGSOON, 10));
+		OpenFromRingMenu(Building.GetBuilding(eBuildingType.LEADERS_LOUNGE));
 		world.Frames(2);
-		GameObject root = new GameObject("LeaderShop");
-		root.SetActive(false);
-		root.transform.parent = ui.transform;
-		root.AddComponent<UIPanel>();
-		UIScrollView text = Add<UIScrollView>(root, "Text");
-		GameObject go = Child(root, "LeaderTab");
-		LeaderShopLeaderTab tab = go.AddComponent<LeaderShopLeaderTab>();
-		tab.unlockContainer = Child(go, "Unlock");
-		tab.unlockButton = Widget(tab.unlockContainer, "UnlockButton");
-		tab.unlockPriceLabel = Add<UILabel>(tab.unlockContainer, "Price");
-		tab.switchButton = Widget(go, "Switch", typeof(UIButton));
-		tab.switchBG = Add<UISprite>(tab.switchButton, "Background");
-		tab.applyLeaderLabel = Add<UILabel>(tab.switchButton, "Label");
-		tab.selectButton = Widget(go, "Select");
-		tab.selectLeaderLabel = Add<UILabel>(tab.selectButton, "Label");
-		tab.backButton = Widget(go, "Back");
-		tab.leaderHeader = Add<UILabel>(go, "Header");
-		tab.textScrollView = text;
-		tab.leaderDescription = Add<UILabel>(tab.textScrollView.gameObject, "Description");
-		tab.leaderSelectionButtons = Leaders.Select(l =>
-		{
-			ChooseLeaderButton b = Widget(Child(go, "Leaders"), l.ToString(), typeof(UIButton), typeof(ChooseLeaderButton)).GetComponent<ChooseLeaderButton>();
-			b.leaderType = l;
-			b.leaderTab = tab;
-			b.button = b.GetComponent<UIButton>();
-			b.highlight = Add<UISprite>(b.gameObject, "Highlight");
-			b.background = Add<UISprite>(b.gameObject, "Background");
-			b.lockIcon = Add<UISprite>(b.gameObject, "Lock");
-			b.text = Add<UILabel>(b.gameObject, "Text");
-			return b;
-		}).ToArray();
-		tab.talentSprites = Enumerable.Range(0, 4).Select(i => Add<UISprite>(Child(go, "Talents"), "TalentIcon" + i)).ToArray();
-		tab.talentButtons = Enumerable.Range(0, 4).Select(i => Widget(Child(go, "Talents"), "Talent" + i, typeof(LeaderTooltipButton)).GetComponent<LeaderTooltipButton>()).ToArray();
-		tab.xpbar = Add<XPBar>(go, "XPBar");
-		tab.talentIND = Add<LeaderTalentIndicator>(go, "TalentPoints");
-		tab.liveBar = Add<LeaderRessurectionBar>(go, "RespawnBar");
-		tab.liveBar.container = Child(tab.liveBar.gameObject, "Container");
-		tab.liveBar.Bar = Add<UISprite>(tab.liveBar.container, "Bar");
-		tab.liveBar.Label = Add<UILabel>(tab.liveBar.container, "Time");
-		tab.liveBar.LeaderImage = Add<UITexture>(tab.liveBar.gameObject, "Portrait");
-		GameObject revive = Widget(tab.liveBar.container, "Revive", typeof(ReviveLeaderButton));
-		Add<UILabel>(revive, "PriceLbl");
-		revive.SetActive(false);
-		revive.SetActive(true);
-		root.SetActive(true);
-		world.Frames(2);
-		return tab;
+		return GUIManager.Instance.GetCurrentInGameWindow().GetComponentInChildren<LeaderShopLeaderTab>();
 	}
 
 	static ChooseLeaderButton LeaderButton(LeaderShopLeaderTab tab, UnitTypes leader)
@@ -589,37 +336,10 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.NotEqual(UnitTypes.NONE, LeaderManager.Instance.Leader);
 	}
 
-	/// <summary>
-	/// The leader talents tab as its prefab holds it: a button per talent (with its tooltip and
-	/// points), the points left, the apply and cancel buttons, and the reset button with its price.
-	/// </summary>
-	LeaderTalents OpenLeaderTalents()
+	/// <summary>The leader talents tab of the open leaders lounge's window.</summary>
+	static LeaderTalents LeaderTalentsTab()
 	{
-		GameObject root = new GameObject("LeaderTalentsTab");
-		root.SetActive(false);
-		root.transform.parent = ui.transform;
-		LeaderTalents talents = root.AddComponent<LeaderTalents>();
-		talents.talentButtons = Enumerable.Range(0, 7).Select(i =>
-		{
-			SelectLeaderTalent b = Widget(Child(root, "Talents"), "Talent" + i, typeof(SelectLeaderTalent), typeof(LeaderTooltipButton)).GetComponent<SelectLeaderTalent>();
-			b.talentCategory = (LeaderTalents.LeaderTalentGroup)i;
-			return b;
-		}).ToArray();
-		talents.talentButtonPoints = talents.talentButtons.Select(b => Add<UILabel>(b.gameObject, "Points")).ToArray();
-		talents.talentPointsLeftNumber = Add<UILabel>(root, "PointsLeft");
-		talents.resetPriceText = Add<UILabel>(root, "ResetPrice");
-		talents.resetPointsElement = Child(root, "Reset");
-		talents.resetPointsButton = Widget(talents.resetPointsElement, "ResetButton");
-		talents.resetLabel = Add<UILabel>(talents.resetPointsButton, "Label");
-		talents.applyButton = Widget(root, "Apply");
-		talents.applyLabel = Add<UILabel>(talents.applyButton, "Label");
-		talents.cancelButton = Widget(root, "Cancel", typeof(CancelTalentSelection));
-		talents.cancelLabel = Add<UILabel>(talents.cancelButton, "Label");
-		talents.leaderLabel = Add<UILabel>(root, "Leader");
-		talents.xpBar = Add<XPBar>(root, "XPBar");
-		root.SetActive(true);
-		world.Frames(2);
-		return talents;
+		return GUIManager.Instance.GetCurrentInGameWindow().GetComponentInChildren<LeaderTalents>();
 	}
 
 	// ------------------------------------------------------------------ units, cards & consumables
@@ -633,7 +353,8 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		int price = card.GetHealingPrice().Get(InGameCurrency.RUM);
 		Assert.True(price > 0);
 
-		LongPress button = HealButton(eCardName.SQUAD1);
+		// The barracks' ring menu opens its screen; a short tap on the card queues it.
+		LongPress button = HealButton(OpenBarracks(), eCardName.SQUAD1);
 		int rum = Rum;
 		world.Tap(button.gameObject);
 
@@ -641,11 +362,18 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.True(barracks.Data.IsTraining(eCardName.SQUAD1));
 		Assert.Equal(rum - price, Rum);
 		Assert.True(world.RunUntil(() => ServerBarracks()["unit_queue_list"]?.AsArray().Count == 1, 5));
+		// The time bar over the barracks shows the time left, with its finish-early button.
+		CloseWindows();
+		ConstructionBarFinish finish = null;
+		Assert.True(world.RunUntil(() => (finish = UnityEngine.Object.FindObjectsOfType<ConstructionBarFinish>().FirstOrDefault(f => f._building == barracks)) != null, 5));
+		Assert.NotEqual(string.Empty, finish.transform.parent.GetComponent<ConstructionBar>().Label.text);
 
-		// When its time is up the card is healed, and the barracks' queue is empty again.
+		// When its time is up the card is healed, the barracks' queue is empty again and the bar gone.
 		Assert.True(world.RunUntil(() => !card.IsDamaged() && ServerCard(eCardName.SQUAD1)["damage"].AsArray().Count == 0
 			&& ServerBarracks()["unit_queue_list"] == null, 15));
 		Assert.False(barracks.Data.IsTraining());
+		world.Frames(2);
+		Assert.True(finish == null);
 		world.AssertNoExceptions();
 	}
 
@@ -654,21 +382,20 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	{
 		GameManager.Instance.AddRum(1000, false);
 		DamageInBattle(eCardName.SQUAD2, 3);
-		world.Tap(HealButton(eCardName.SQUAD2).gameObject);
+		ProductionScreen screen = OpenBarracks();
+		world.Tap(HealButton(screen, eCardName.SQUAD2).gameObject);
 		Building barracks = BuildingManager.mainBarracks;
 		Assert.True(barracks.Data.IsTraining(eCardName.SQUAD2));
 
-		// The barracks' insta-hire button, as the barracks panel holds it. Past the main
-		// tutorials, finishing early costs the skulls of the queue's time left.
-		InstaHireUnit instaHire = Widget(ui, "InstaHire", typeof(InstaHireUnit)).GetComponent<InstaHireUnit>();
-		instaHire.building = barracks;
+		// The screen's insta-hire button. Past the main tutorials, finishing early costs the
+		// skulls of the queue's time left.
 		Assert.False(TutorialsManager.Instance.AnyMainTutorialsLeftToDo());
 		int price = NetworkManager.Instance.ResourceToSkulls(NetworkManager.ResourceToSkullsType.TIME, barracks.Data.GetTotalQueueTimeLeft(false).TotalSeconds);
 		Assert.True(price > 0);
 		if (Skulls < price)
 			GameManager.Instance.SetSkullAmount(price);
 		int skulls = Skulls;
-		world.Tap(instaHire.gameObject);
+		world.Tap(InWindow("InstaHire"));
 
 		Assert.False(barracks.Data.IsTraining());
 		Assert.False(CardManager.GetPlayerCardWithName(eCardName.SQUAD2).IsDamaged());
@@ -683,8 +410,8 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	{
 		SquadSelectionScreen screen = OpenSquadSelection();
 		SelectionSlot[] slots = SelectionSlots.instance.slots;
-		// One barracks opens one unit slot, the alchemist's level one powerup slot and the lounge
-		// one leader slot; the deck's first unit card sits there, and the unit cards fill the page.
+		// One barracks opens one unit slot, the alchemist one powerup slot and the lounge one
+		// leader slot; the deck's first unit card sits there, and the unit cards fill the page.
 		Assert.Equal(new[] { false, true, false, false }, slots.Select(x => x.Locked));
 		eCardName first = slots[0].cardName;
 		Assert.NotEqual(eCardName.NONE, first);
@@ -748,19 +475,12 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		int copies = card.Amount;
 		int required = CardManager.GetNextLevelAmountRequirement(name);
 		int gold = Gold;
-		UiAnchor();
-		GiveCardDetailsWindow();
 
 		// A tap on the card at the blacksmith opens its details window.
-		BlacksmithScreen blacksmith = OpenBlacksmith();
-		world.Tap(CardOf(blacksmith, name).gameObject);
-		CardDetailsPanel details = CardDetailsPanel.instance;
-		Assert.NotNull(details);
+		CardDetailsPanel details = OpenCardDetails(name);
 		Assert.Equal(copies + "/" + required, details.amountLabel.text);
 		Assert.Equal(goldPrice.ToString(), details.upgradePriceLabel.text);
-		// The window's upgrade button calls the panel's upgrade.
-		details.upgradeButton = Button(details.gameObject, "Upgrade", details.UpgradeClicked);
-		details.cardUpgradePanelPrefab = CardUpgradePanelPrefab();
+		Assert.True(details.upgradeButton.activeSelf);
 
 		world.Tap(details.upgradeButton);
 		Assert.True(world.RunUntil(() => card.Level == level + 1, 5));
@@ -776,20 +496,16 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.True(world.RunUntil(() => panel._confirmButton.gameObject.activeSelf, 8));
 		world.Tap(panel._confirmButton.gameObject);
 		Assert.True(panel == null);
-		details.CloseClicked();
+		world.Tap(details.transform.Find("CloseButton").gameObject);
+		Assert.True(details == null);
 		world.AssertNoExceptions();
 	}
 
 	[Fact]
 	public void UnitInfo_AUnitCardsDetailsShowItsUnitsStatsAndTheNextLevelsGains()
 	{
-		UiAnchor();
-		GiveCardDetailsWindow();
-		BlacksmithScreen blacksmith = OpenBlacksmith();
 		eCardName name = eCardName.SQUAD2;
-		world.Tap(CardOf(blacksmith, name).gameObject);
-
-		UnitInfoScreen info = CardDetailsPanel.instance.GetComponentInChildren<UnitInfoScreen>();
+		UnitInfoScreen info = OpenCardDetails(name).GetComponentInChildren<UnitInfoScreen>();
 		// The unit of the card, at the level the card holds it.
 		UnitCardData data = (UnitCardData)CardManager.GetCardDataWithName(name);
 		int cardLevel = CardManager.GetPlayerCardLevel(name);
@@ -806,38 +522,13 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	}
 
 	[Fact]
-	public void Alchemist_AConsumableIsUpgradedThenBrewedAndJoinsTheStockWhenItsTimeIsUp()
+	public void Alchemist_AConsumableIsBrewedIntoTheStockAndUpgradedForItsPriceAndTime()
 	{
 		PowerupType type = PowerupType.Repair;
-		GameManager.Instance.AddRum(1000, false);
+		GameManager.Instance.AddRum(10000, false);
 		BuildingMadAlchemist alchemist = OpenAlchemist();
 		world.Tap(alchemist.GetComponentsInChildren<ConsumableSelectionButton>().First(b => b.category == PowerupCategory.Defensive).gameObject);
 		BuyPowerupPanel repair = ConsumableOf(alchemist, type);
-
-		// A new player's consumable is unlocked by its first upgrade: two taps, the second
-		// confirms; the upgrade's price is paid and its timer saved.
-		int level = UnitManager.Instance.GetConsumableLevel(type);
-		if (level == 0)
-		{
-			int upgradePrice = UnitManager.Instance.GetConsumableUpgradeCostForNextLevel(type);
-			GameObject upgrade = repair.transform.Find("Upgrade/Button").gameObject;
-			int rumBefore = Rum;
-			world.Tap(upgrade);
-			Assert.True(repair.InConfirmUpgradeMode);
-			world.Tap(upgrade);
-			Assert.True(UnitManager.Instance.IsUpgradingConsumable(type));
-			Assert.Equal(rumBefore - upgradePrice, Rum);
-			Assert.True(world.RunUntil(() => ServerList("consumable_upgrades", "upgrades").Count == 1, 5));
-
-			// The instant finish (two taps) ends it; free while the main tutorials run.
-			GameObject finish = repair.transform.Find("InstantFinish").gameObject;
-			world.Tap(finish);
-			world.Tap(finish);
-			Assert.False(UnitManager.Instance.IsAnyConsumableBeingUpgraded());
-			Assert.Equal(1, UnitManager.Instance.GetConsumableLevel(type));
-			Assert.True(world.RunUntil(() => (int?)ServerPowerup(type)?["level"] == 1
-				&& ServerList("consumable_upgrades", "upgrades").Count == 0, 5));
-		}
 
 		// The brew button: the price is paid and the brew queued on the alchemist.
 		int count = UnitManager.Instance.GetConsumableAmount(type);
@@ -849,10 +540,49 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.True(world.RunUntil(() => ServerList("brewing_consumables", "consumables").Count == 1, 5));
 
 		// When its time is up the consumable joins the stock, and the alchemist's effect plays.
-		Assert.True(world.RunUntil(() => UnitManager.Instance.GetConsumableAmount(type) == count + 1, 5));
+		Assert.True(world.RunUntil(() => UnitManager.Instance.GetConsumableAmount(type) == count + 1, 10));
 		Assert.NotNull(GameObject.Find("ConsumableFinishedParticle(Clone)"));
 		Assert.True(world.RunUntil(() => ServerList("brewing_consumables", "consumables").Count == 0
 			&& (int?)ServerPowerup(type)?["count"] == count + 1, 5));
+
+		// The consumable's next level needs the alchemist at that level (and the alchemist's, the
+		// mansion): they are upgraded first, and the window opened again.
+		int level = UnitManager.Instance.GetConsumableLevel(type);
+		Building building = Building.GetBuilding(eBuildingType.MAD_ALCHEMIST);
+		if (building.Level <= level)
+		{
+			CloseWindows();
+			Building mansion = Building.GetBuilding(eBuildingType.MANSION);
+			if (mansion.Level <= level)
+				UpgradeAtOnce(mansion);
+			UpgradeAtOnce(building);
+			alchemist = OpenAlchemist();
+			world.Tap(alchemist.GetComponentsInChildren<ConsumableSelectionButton>().First(b => b.category == PowerupCategory.Defensive).gameObject);
+			repair = ConsumableOf(alchemist, type);
+		}
+
+		// The upgrade: two taps, the second confirms; the upgrade's price is paid and its timer saved.
+		int upgradePrice = UnitManager.Instance.GetConsumableUpgradeCostForNextLevel(type);
+		GameObject upgrade = repair.transform.Find("Upgrade/Button").gameObject;
+		rum = Rum;
+		world.Tap(upgrade);
+		Assert.True(repair.InConfirmUpgradeMode);
+		world.Tap(upgrade);
+		Assert.True(UnitManager.Instance.IsUpgradingConsumable(type));
+		Assert.Equal(rum - upgradePrice, Rum);
+		Assert.True(world.RunUntil(() => ServerList("consumable_upgrades", "upgrades").Count == 1, 5));
+
+		// The instant finish (two taps) ends it for skulls.
+		GameManager.Instance.SetSkullAmount(Skulls + 1000);
+		int skulls = Skulls;
+		GameObject finish = repair.transform.Find("InstantFinish").gameObject;
+		world.Tap(finish);
+		world.Tap(finish);
+		Assert.False(UnitManager.Instance.IsAnyConsumableBeingUpgraded());
+		Assert.Equal(level + 1, UnitManager.Instance.GetConsumableLevel(type));
+		Assert.True(Skulls < skulls);
+		Assert.True(world.RunUntil(() => (int?)ServerPowerup(type)?["level"] == level + 1
+			&& ServerList("consumable_upgrades", "upgrades").Count == 0, 5));
 		world.AssertNoExceptions();
 	}
 
@@ -860,32 +590,37 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	public void Chest_TheFreeDailyChestIsTakenOnceAndItsCardsTurnOnePerTap()
 	{
 		// Chests the player got earlier are opened first (into the collection).
-		world.Frames(15);
-		while (ChestManager.GetChestAmount() > 0)
-			ChestManager.GetNextChest().Open();
+		OpenWaitingChests();
 		Dictionary<eCardName, int> before = CardManager.PlayersCards.ToDictionary(c => c.Name, c => c.Amount);
 		int skulls = Skulls;
 		int chests = ChestManager.GetChestAmount();
+		Chest chest = null;
+		Action<Chest> received = c => chest = c;
+		ChestManager.onChestReceived += received;
 		world.Tap(DailyChestRow());
 		Assert.True(world.RunUntil(() => ChestManager.GetChestAmount() == chests + 1
 			&& (string)world.ServerDoc("profile")["daily_chest_taken"] == DateTime.UtcNow.ToString("yyyy-MM-dd"), 5));
+		ChestManager.onChestReceived -= received;
 		Assert.Equal(skulls, Skulls);
 
-		// The chest icon opens the chest in the chest opening panel; each tap turns one card.
-		UiAnchor();
-		GiveChestOpeningPanel();
-		Chest chest = ChestManager.GetNextChest();
+		// The HUD's chest button opens the chest in the chest opening panel; each tap turns one card.
+		HUDElement.UnlockAll();
+		GameObject chestButton = Hud("Stronghold_Layer/ChestButton");
+		Assert.True(world.RunUntil(() => chestButton.activeInHierarchy, 5));
 		List<Tuple<eCardName, int>> content = chest.dip.ToList();
 		Assert.NotEmpty(content);
-		chest.Open();
+		world.Tap(chestButton);
 		RewardPanel panel = RewardPanel.instance;
 		Assert.NotNull(panel);
+		Assert.Equal(PanelContainer.ContainerID.CHEST_OPENING, GUIManager.Instance.CurrentInGamePanelID);
 		for (int i = 0; i < content.Count; i++)
 		{
 			world.Tap(panel._button.gameObject);
 			Assert.Equal((content.Count - 1 - i).ToString(), panel._chestCardAmount.text);
+			// The card pops in to its idle state.
+			Assert.True(world.RunUntil(() => panel._cards.Any(c => c.gameObject.activeSelf && c._animator.GetCurrentAnimatorStateInfo(0).IsName("Chest_Opening_Card_Idle")), 2));
 		}
-		// The last tap closes it once the last card has gone; the cards join the collection.
+		// The last tap pops the last card out and closes the panel once it has gone; the cards join the collection.
 		world.Tap(panel._button.gameObject);
 		Assert.True(world.RunUntil(() => panel == null, 5));
 		foreach (Tuple<eCardName, int> card in content)
@@ -910,15 +645,14 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		// The storages have room for a gold or rum reward (other tests may have filled them).
 		GameManager.Instance.RemoveGold(Gold);
 		GameManager.Instance.RemoveRum(Rum);
-		// The mansion asks the server for today's draws; the card indicator opens the game.
-		GameManager.Instance.requestCardGame();
-		Assert.True(world.RunUntil(() => GameManager.Instance.drawsReceived, 5));
+		// Today's draws came in at the start: the card indicator over the mansion opens the game.
 		Assert.NotEmpty(DailyCardGameParams.CardRewards);
-		UiAnchor();
-		GiveCardGamePanel();
-		world.Tap(Widget(ui, "CardIndicator", typeof(OpenCardGame)));
+		OpenCardGame indicator = null;
+		Assert.True(world.RunUntil(() => (indicator = UnityEngine.Object.FindObjectOfType<OpenCardGame>()) != null, 5));
+		world.Tap(indicator.gameObject);
 		DailyCardGame game = GUIManager.Instance.GetCurrentInGameWindow().GetComponent<DailyCardGame>();
 		Assert.Equal("2", game.drawsLabel.text);
+		Assert.False(indicator.gameObject.activeSelf);
 
 		// The intro, then the deal, each moved on by a tap on the overlay; the cards are shuffled.
 		Assert.True(world.RunUntil(() => game.overlay.activeSelf, 5));
@@ -952,8 +686,7 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.Equal(before, Skulls + Gold + Rum);
 
 		// The close button shows the next draw's countdown; the overlay closes the game.
-		GameObject close = Button(game.gameObject, "Close", game.ShowNextDraw);
-		world.Tap(close);
+		world.Tap(game.transform.Find("CloseButton").gameObject);
 		Assert.True(world.RunUntil(() => game.overlay.activeSelf, 5));
 		world.Tap(game.overlay);
 		Assert.True(world.RunUntil(() => game == null, 5));
@@ -964,17 +697,17 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	[Fact]
 	public void LevelUp_EnoughExperienceOpensTheLevelUpChestWithItsRewards()
 	{
-		UiAnchor();
-		GiveLevelUpWindow();
 		int level = GameManager.Instance.GetPlayerLevel();
 		int needed = GameManager.Instance.GetXPRequiredForNextLevel() - GameManager.Instance.GetCurrentExperience();
 		Assert.True(needed > 0);
 		int skulls = Skulls;
 
 		// Experience (here from the experience button) reaches the next level.
-		AddExperience xp = Widget(ui, "AddExperience", typeof(AddExperience)).GetComponent<AddExperience>();
-		xp.Amount = needed;
-		world.Tap(xp.gameObject);
+		GameObject xp = new GameObject("AddExperience");
+		xp.transform.parent = ui.transform;
+		xp.AddComponent<BoxCollider>();
+		xp.AddComponent<AddExperience>().Amount = needed;
+		world.Tap(xp);
 		Assert.True(world.RunUntil(() => LevelUpWindow.instance != null, 5));
 		LevelUpWindow window = LevelUpWindow.instance;
 		Assert.Equal(level + 1, GameManager.Instance.GetPlayerLevel());
@@ -1050,7 +783,7 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		UnitTypes leader = LeaderManager.Instance.Leader;
 		int free = LeaderManager.Instance.Leader_Skillpoints - LeaderManager.Instance.GetLeaderUsedSkillpoints();
 		Assert.True(free > 0);
-		LeaderTalents talents = OpenLeaderTalents();
+		LeaderTalents talents = LeaderTalentsTab();
 		Assert.Equal(free.ToString(), talents.talentPointsLeftNumber.text);
 		GameObject active = talents.talentButtons[(int)LeaderTalents.LeaderTalentGroup.ACTIVE1].gameObject;
 		int points = LeaderManager.Instance.Leader_Points_Active1;
@@ -1127,8 +860,8 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		eCardName card = eCardName.SQUAD2;
 		Building barracks = BuildingManager.mainBarracks;
 		Assert.False(barracks.Data.IsTraining(card));
-		LongPress button = HealButton(card);
-		ProductionScreen screen = button.productionScreen;
+		ProductionScreen screen = OpenBarracks();
+		LongPress button = HealButton(screen, card);
 
 		// An undamaged card is not queued.
 		Assert.False(CardManager.GetPlayerCardWithName(card).IsDamaged());
@@ -1164,11 +897,7 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		int level = card.Level;
 		int copies = card.Amount;
 		int goldPrice = CardManager.GetNextLevelCost(name).Get(InGameCurrency.GOLD);
-		UiAnchor();
-		GiveCardDetailsWindow();
-		world.Tap(CardOf(OpenBlacksmith(), name).gameObject);
-		CardDetailsPanel details = CardDetailsPanel.instance;
-		details.upgradeButton = Button(details.gameObject, "Upgrade", details.UpgradeClicked);
+		CardDetailsPanel details = OpenCardDetails(name);
 
 		// Without the gold the upgrade is refused before anything is sent.
 		GameManager.Instance.RemoveGold(Gold);
@@ -1195,7 +924,7 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 			Assert.Equal(level, card.Level);
 			Assert.Equal(copies, card.Amount);
 			Assert.Equal(gold, Gold);
-			details.CloseClicked();
+			world.Tap(details.transform.Find("CloseButton").gameObject);
 			world.AssertNoExceptions();
 		}
 		finally
@@ -1236,7 +965,7 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 
 		// Talent reset: the applied points stay. (A reset changes something once more than one
 		// point is applied: a leader never reset holds none, one reset holds the first active's.)
-		LeaderTalents talents = OpenLeaderTalents();
+		LeaderTalents talents = LeaderTalentsTab();
 		int usedBefore = LeaderManager.Instance.GetLeaderUsedSkillpoints();
 		if (usedBefore <= 1)
 		{
@@ -1260,27 +989,5 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 			Assert.True(LeaderManager.Instance.GetLeaderUsedSkillpoints() <= 1);
 		}
 		GameManager.Instance.SetSkullAmount(held);
-	}
-}
-
-/// <summary>
-/// The chest opening card's animator controller: the card pops in to its idle state when it shows,
-/// and the PopOut trigger plays its pop-out state.
-/// </summary>
-public class ChestCardAnimatorController : MonoBehaviour
-{
-	void OnEnable()
-	{
-		GetComponent<Animator>().Play("Chest_Opening_Card_Idle");
-	}
-
-	void Update()
-	{
-		Animator animator = GetComponent<Animator>();
-		if (animator.GetBool("PopOut"))
-		{
-			animator.ResetTrigger("PopOut");
-			animator.Play("Chest_Opening_Card_PopOut");
-		}
 	}
 }
