@@ -23,6 +23,7 @@ public class MissionsJobsTests
 	public void AchievementClaimedFromTheMansionMarkerPaysItsTierAndMovesToTheNext()
 	{
 		Gui.EnsureRoot();
+		Gui.CloseCardGame(world);
 		// The stronghold's mansion is level 1 or more: the first tier of the mansion achievement is reached,
 		// so the marker over the mansion appears (at the next missions update).
 		Assert.True(world.RunUntil(() => Gui.Marker() != null, 10), "no mission marker over the mansion");
@@ -58,6 +59,7 @@ public class MissionsJobsTests
 	public void DailyMissionClaimedPaysItsRewardAndASwapForSkullsBringsNewMissions()
 	{
 		Gui.EnsureRoot();
+		Gui.CloseCardGame(world);
 		// The first daily mission handed out (the mansion at level 1) is completed from the start.
 		Assert.True(world.RunUntil(() => Gui.Marker() != null, 10), "no mission marker over the mansion");
 		world.Tap(Gui.Marker());
@@ -426,6 +428,28 @@ static class Gui
 			indicators.transform.parent = root.transform;
 			gui.indicatorPanel = indicators.AddComponent<UIPanel>();
 		}
+	}
+
+	/// <summary>
+	/// The day's card game, whose indicator holds the mansion's mission marker back while it is on,
+	/// is opened from its indicator and closed without a draw (intro, deal, close, goodbye).
+	/// </summary>
+	public static void CloseCardGame(GameWorld world)
+	{
+		OpenCardGame indicator = UnityEngine.Object.FindObjectOfType<OpenCardGame>();
+		if (indicator == null)
+			return;
+		world.Tap(indicator.gameObject);
+		DailyCardGame game = UnityEngine.Object.FindObjectOfType<DailyCardGame>();
+		for (int i = 0; i < 2; i++)
+		{
+			Assert.True(world.RunUntil(() => game.overlay.activeSelf, 5));
+			world.Tap(game.overlay);
+		}
+		world.Tap(game.transform.Find("CloseButton").gameObject);
+		Assert.True(world.RunUntil(() => game.overlay.activeSelf, 5));
+		world.Tap(game.overlay);
+		Assert.True(world.RunUntil(() => game == null, 5));
 	}
 
 	/// <summary>The mission marker over the mansion, once the game has put it up.</summary>
