@@ -192,6 +192,9 @@ public class StrongholdJobsTests
 	RadialMenu OpenMenu(Building building)
 	{
 		CloseWindows();
+		// While the day's card game is on, a tap on the mansion opens it: it is played first.
+		if (building is BuildingMansion)
+			Gui.CloseCardGame(world);
 		RtsCamera.instance.JumpTo(building.position, true);
 		RtsCamera.instance.ForcedUpdate();
 		world.Tap(building.gameObject);
@@ -336,8 +339,8 @@ public class StrongholdJobsTests
 		UseSkullsDialog offer = null;
 		Until(() => (offer = UnityEngine.Object.FindObjectOfType<UseSkullsDialog>()) != null);
 		Assert.Equal(1, offer.GoldNeeded);
-		// The offer's close button (the store's view of the dialog) declines it.
-		offer.CloseClicked();
+		// Its close button declines it.
+		world.Tap(offer.transform.Find("CloseButton").gameObject);
 		world.Frames(10);
 		Assert.False(GUIManager.Instance.NotEnoughDialogOpen);
 		Assert.False(BuildingManager.Instance.IsBuildingBeingMoved());

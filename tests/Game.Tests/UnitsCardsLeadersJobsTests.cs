@@ -312,7 +312,8 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.True(world.RunUntil(() => world.ServerDoc("leaders") is JsonObject
 			&& LeaderManager.Instance.GetLeaderState(UnitTypes.LEADER_WALKER_LE_PLANC) != BuyStates.COMINGSOON, 10));
 		OpenFromRingMenu(Building.GetBuilding(eBuildingType.LEADERS_LOUNGE));
-		world.Frames(2);
+		// The lounge's window opens on the talents (its second tab); the shop is its first.
+		world.Tap(InWindow("Tabs/Tab1/Buttons"));
 		return GUIManager.Instance.GetCurrentInGameWindow().GetComponentInChildren<LeaderShopLeaderTab>();
 	}
 
@@ -337,8 +338,9 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	}
 
 	/// <summary>The leader talents tab of the open leaders lounge's window.</summary>
-	static LeaderTalents LeaderTalentsTab()
+	LeaderTalents LeaderTalentsTab()
 	{
+		world.Tap(InWindow("Tabs/Tab2/Buttons"));
 		return GUIManager.Instance.GetCurrentInGameWindow().GetComponentInChildren<LeaderTalents>();
 	}
 
@@ -645,7 +647,13 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		// The storages have room for a gold or rum reward (other tests may have filled them).
 		GameManager.Instance.RemoveGold(Gold);
 		GameManager.Instance.RemoveRum(Rum);
-		// Today's draws came in at the start: the card indicator over the mansion opens the game.
+		// Today's draws come in at the start: the card indicator over the mansion opens the game.
+		// (A game closed earlier in this session is offered again at the next start.)
+		if (UnityEngine.Object.FindObjectOfType<OpenCardGame>() == null)
+		{
+			GameManager.Instance.Restart();
+			Assert.True(world.RunUntil(() => !GameManager.ApplicationIsRestarting && world.AtHome() && GameManager.PlayerLoaded, 60));
+		}
 		Assert.NotEmpty(DailyCardGameParams.CardRewards);
 		OpenCardGame indicator = null;
 		Assert.True(world.RunUntil(() => (indicator = UnityEngine.Object.FindObjectOfType<OpenCardGame>()) != null, 5));
@@ -873,6 +881,9 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.Equal(0, Rum);
 		world.Tap(button.gameObject);
 		Assert.False(barracks.Data.IsTraining(card));
+		// The rum is offered for skulls: declined.
+		world.Tap(UnityEngine.Object.FindObjectOfType<UseSkullsDialog>().transform.Find("CloseButton").gameObject);
+		Assert.False(GUIManager.Instance.NotEnoughDialogOpen);
 
 		// Paid once, it is queued once: a second tap does not queue or charge it again.
 		GameManager.Instance.AddRum(1000, false);
