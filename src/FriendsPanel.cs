@@ -84,7 +84,7 @@ public class FriendsPanel : MonoBehaviour
 		
 		// Counts the GameManager lists, not the rows built, so the empty layer follows the source
 		// data.
-		bool hasFriends = GameManager.Instance.GetCachedFriends().Count > 0 || GameManager.Instance._inviteFriends.Count > 0;
+		bool hasFriends = GameManager.Instance.GetCachedFriends().Count > 0 || GameManager.Instance._inviteFriends.Count > 0 || GameManager.Instance.receivedFriendRequests.Count > 0;
 		if(hasFriends)
 			LoadFriends(); 
 		NGUITools.SetActive(_noFriendsLayer, !hasFriends);
@@ -129,6 +129,35 @@ public class FriendsPanel : MonoBehaviour
 					curCount++;
 					if(curCount >= maxCount)
 						break;
+				}
+			}
+		}
+		
+		// The friend requests the player received are invitations too: a tap opens the request,
+		// which answers it by its id.
+		foreach(FriendInvite request in GameManager.Instance.receivedFriendRequests)
+		{
+			if(!_friendsAdded.Contains(request.invite_from))
+			{
+				_friendsAdded.Add(request.invite_from);
+				
+				go = Object.Instantiate(prefab) as GameObject;
+				if(go)
+				{
+					go.transform.parent = _friendTable.transform;
+					go.transform.localScale = Vector3.one;
+					
+					_items.Add(go);
+					
+					FriendItem item = go.GetComponent<FriendItem>();
+					if(item)
+					{
+						Friend friend = new Friend();
+						friend.id = request.invite_from;
+						friend.name = friend.displayName = request.friend_name;
+						item.setInvite(friend);
+						item.showInviteScript.SetName(request.invite_id, request.invite_from, request.friend_name);
+					}
 				}
 			}
 		}

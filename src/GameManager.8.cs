@@ -237,7 +237,10 @@ public partial class GameManager : MonoBehaviour
 
 	public IEnumerator HandleDialogBroadcast(JSONObject result)
 	{
-		while (GUIManager.Instance.AnyInGameWindowVisible)
+		// The start asks for it while it still loads: the dialog waits until the player is home,
+		// as the start closes the windows open before.
+		while (GUIManager.Instance.AnyInGameWindowVisible || GUIManager.Instance.loadingSreenIsOn || isLoadingLevel
+			|| GUIManager.Instance.GetCurrentLevelType() != LevelType.PLAYER_STRONGHOLD)
 		{
 			yield return null;
 		}

@@ -1351,6 +1351,16 @@ public class PlayerProfile : BaseTribePanel
 		}
 	}
 	#endregion
+	#region Change name
+	/// <summary>
+	/// The rename button of the player's own profile opens the naming panel, where the new name
+	/// is paid for.
+	/// </summary>
+	public void OnChangePlayerNameClicked()
+	{
+		GUIManager.Instance.ShowTutorialPlayerNaming();
+	}
+	#endregion
 
 	#region HELPERS
 	/// <summary>

@@ -228,7 +228,7 @@ public class PurchaseManager : MonoBehaviour
 
 	/// <summary>
 	/// Buys the item that pays for the player's new name (GameManager.nameForTutorial); the name
-	/// is taken once the item is paid.
+	/// is taken once the item is paid, and the change is told.
 	/// </summary>
 	internal void PurchaseVirtualItem(string productId)
 	{
@@ -241,6 +241,7 @@ public class PurchaseManager : MonoBehaviour
 		{
 			GameManager.Instance.LocalPlayerData.SetPlayerName(GameManager.Instance.nameForTutorial);
 			GameManager.Instance.nameForTutorial = string.Empty;
+			GUIManager.Instance.ShowNameChangeSuccess();
 		}
 	}
 

@@ -252,8 +252,6 @@ public class SearchPanel : BaseTribePanel
     public void Restore()
     {
         SetSearchType(m_SearchType);
-        // m_SearchName holds the base64-encoded name, so this puts the encoded text into the
-        // input.
         _searchNameInput.value = m_SearchName;
         _averageGloryInput.value =  _averageGloryInputLabel.text = m_SearchAverageNotoriety.ToString();
         ChangeGangType(m_SGType);
@@ -417,17 +415,15 @@ public class SearchPanel : BaseTribePanel
             return;
         }
 
+        // The name is kept as typed (for Restore and the labels) and sent base64-encoded.
         m_SearchName = _searchNameInput ? _searchNameInput.value : string.Empty;
-        // The name is base64-encoded before sending, and that encoded form is what the labels
-        // later show.
-        m_SearchName = NetworkManager.EncodeToBase64(m_SearchName);
 
         switch (m_SearchType)
         {
             case eSearchType.GANG:
                 // Crew search: "&open=true" is added for open-only and "&full=true" when full
                 // crews are allowed.
-                m_SearchId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tribes?search=" + WWW.EscapeURL(m_SearchName)
+                m_SearchId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/tribes?search=" + WWW.EscapeURL(NetworkManager.EncodeToBase64(m_SearchName))
                                                + (openType == OPENTYPE.JUST_OPENS ? "&open=true" : string.Empty)
                                                + (gangType == GANGTYPE.ALL ? "&full=true" : string.Empty), null, (resp) => {
                     // The callback can arrive after the panel is destroyed; Unity's null check on
@@ -453,7 +449,7 @@ public class SearchPanel : BaseTribePanel
                 }
 
                 m_SearchId = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/player_search/" + GameManager.Instance.GetPlayerId(), 
-                                               new Hashtable { { "name", m_SearchName } }, 
+                                               new Hashtable { { "name", NetworkManager.EncodeToBase64(m_SearchName) } }, 
                                                (resp) =>
                     {
                         if (this == null)
@@ -901,7 +897,7 @@ public class SearchPanel : BaseTribePanel
 	}
 
     /// <summary>
-    /// With no search name the label is hidden; otherwise it shows the encoded name.
+    /// With no search name the label is hidden; otherwise it shows the name.
     /// </summary>
     private void UpdateResultsLabel()
     {

@@ -259,6 +259,16 @@ internal sealed partial class Server
             ("league_rewards", rewards)));
     }
 
+    /// <summary>/league_top_list/&lt;league&gt;: {"players"} of that league (brawl_lvl), by brawl points, the first 20.</summary>
+    private Reply LeagueTopList(Request r)
+    {
+        long league = long.TryParse(r.Arg(1), out long l) ? l : 0;
+        JsonArray players = J.Arr(store.Players().Where(id => J.Int(store.Get(id, "profile"), "brawl_nr", -1) >= 0 && J.Int(store.Get(id, "profile"), "brawl_lvl") == league)
+            .OrderByDescending(id => J.Int(store.Get(id, "profile"), "brawl_pts")).ThenBy(id => id, StringComparer.Ordinal).Take(20)
+            .Select(id => { JsonObject e = PlayerEntry(id); e["brawl_pts"] = J.Int(store.Get(id, "profile"), "brawl_pts"); return (JsonNode?)e; }));
+        return Reply.Json(J.Obj(("players", players)));
+    }
+
     /// <summary>/join_league/&lt;id&gt;: the player joins the lowest league's first group; {"brawl_lvl","brawl_nr"}.</summary>
     private Reply JoinLeague(Request r)
     {

@@ -245,6 +245,7 @@ internal sealed partial class Server
             case "replayid": return ReplayId(r);
             case "my_league":
             case "player_league_info": return League(r);
+            case "league_top_list": return LeagueTopList(r);
             case "random_league_target": return RandomLeagueTarget(r);
             case "join_league": return JoinLeague(r);
             case "brawl_result": return BrawlResult(r);

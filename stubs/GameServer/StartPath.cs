@@ -69,8 +69,8 @@ internal sealed partial class Server
 
     private JsonObject Profile(string pid) => J.ObjectOrNew(store.Get(pid, "profile"));
 
-    /// <summary>A player's name as shown; the client sends and saves names URL-escaped.</summary>
-    private string NameOf(string pid) => Unescape(J.Str(store.Get(pid, "profile"), "name"));
+    /// <summary>A player's name as shown (the profile keeps it so).</summary>
+    private string NameOf(string pid) => J.Str(store.Get(pid, "profile"), "name");
 
     private Reply PlayerPath(Request r)
     {
@@ -99,9 +99,10 @@ internal sealed partial class Server
         JsonObject profile = Profile(pid);
         if (r.Data is JsonObject save)
         {
-            // The save carries the fields the client keeps; the ones it does not send stay.
+            // The save carries the fields the client keeps; the ones it does not send stay. The
+            // name comes URL-escaped, as to /playeridentity, and is kept as shown.
             foreach (var field in save)
-                profile[field.Key] = J.Clone(field.Value);
+                profile[field.Key] = field.Key == "name" ? Unescape(J.Str(save, "name")) : J.Clone(field.Value);
             profile["playerid"] = pid;
             profile["_id"] = pid;
             store.Put(pid, "profile", profile);

@@ -11,11 +11,14 @@
 // (or the one "component" names). A field that holds another asset names its path in the
 // resources folder ({"asset": "GUI/Buttons/Row"}): that prefab, or its root's component.
 // A field of a plain serializable class (e.g. an EventDelegate) is a JSON object of its fields; a
-// list is a JSON array.
+// list is a JSON array. A child that is an instance of another prefab names it ({"prefab":
+// "GUI/Panels/Log"}): a copy of that prefab (an empty object when there is none) under its name.
+// A component's first "type" names its class; a second one sets its field named type.
 // No art: a prefab placeholder holds no meshes or textures.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Text.Json;
 
@@ -37,8 +40,12 @@ namespace UnityEngine
                 GameObject root = Build(doc.RootElement, null, System.IO.Path.GetFileNameWithoutExtension(file), fields);
                 // Fields are set once the whole hierarchy exists, so they can name any of its objects.
                 foreach ((Component comp, JsonElement c) in fields)
+                {
+                    bool typed = false;
                     foreach (JsonProperty f in c.EnumerateObject())
-                        if (f.Name != "type") SetMember(comp, f.Name, f.Value, root);
+                        if (f.Name != "type" || typed) SetMember(comp, f.Name, f.Value, root);
+                        else typed = true;
+                }
                 return root;
             }
             finally
@@ -49,7 +56,11 @@ namespace UnityEngine
 
         static GameObject Build(JsonElement e, Transform parent, string defaultName, List<(Component, JsonElement)> fields)
         {
-            GameObject go = new GameObject(e.TryGetProperty("name", out JsonElement n) ? n.GetString() : defaultName);
+            GameObject nested = e.TryGetProperty("prefab", out JsonElement path) ? Resources.Load(path.GetString()) as GameObject : null;
+            if (nested == null && path.ValueKind == JsonValueKind.String) Debug.LogWarning("Prefab: no prefab at " + path.GetString());
+            string name = e.TryGetProperty("name", out JsonElement n) ? n.GetString() : nested != null ? nested.name : defaultName;
+            GameObject go = nested != null ? (GameObject)Object.Instantiate(nested) : new GameObject(name);
+            go.name = name;
             if (parent != null) go.m_Transform.SetParent(parent, false);
             if (e.TryGetProperty("active", out JsonElement a)) go.m_ActiveSelf = a.GetBoolean();
             if (e.TryGetProperty("layer", out JsonElement l)) go.m_Layer = l.ValueKind == JsonValueKind.String ? LayerMask.NameToLayer(l.GetString()) : l.GetInt32();
@@ -60,7 +71,7 @@ namespace UnityEngine
             {
                 foreach (JsonElement c in comps.EnumerateArray())
                 {
-                    string typeName = c.GetProperty("type").GetString();
+                    string typeName = c.EnumerateObject().First(f => f.Name == "type").Value.GetString();
                     Type type = FindType(typeName);
                     if (type == null)
                     {

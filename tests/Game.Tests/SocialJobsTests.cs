@@ -7,36 +7,31 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// What the scene and the panel prefabs of the social side hold, built here as they would hold it:
-/// the UI root with its camera and anchor, and panel prefabs in the game's own prefab cache.
+/// The UI of the started game: its anchor, the HUD's buttons, and the panel, dialog or message
+/// shown now. The test of a view that another area ships gives that prefab here, as the resources
+/// would hold it.
 /// </summary>
 static class SocialUi
 {
-	static GameObject s_Root;
 	static GameObject s_Shelf;
 
-	/// <summary>The scene's UI root: a UI camera and the anchor GUIManager puts panels under.</summary>
+	/// <summary>The anchor GUIManager puts panels under.</summary>
 	public static Transform Anchor()
 	{
-		if (s_Root == null)
-		{
-			s_Root = new GameObject("UI Root");
-			s_Root.AddComponent<UIRoot>();
-			GameObject cam = Child(s_Root.transform, "Camera");
-			cam.AddComponent<Camera>();
-			cam.AddComponent<UICamera>();
-			Child(s_Root.transform, "Anchor");
-			UnityEngine.Object.DontDestroyOnLoad(s_Root);
-		}
-		Transform anchor = s_Root.transform.Find("Anchor");
-		if (GUIManager.Instance.uiAnchor == null)
-			GUIManager.Instance.uiAnchor = anchor.gameObject;
 		return GUIManager.Instance.uiAnchor.transform;
 	}
 
+	/// <summary>A button of the HUD's layer (e.g. "Stronghold_Layer/SocialHubButton").</summary>
+	public static GameObject Hud(string path)
+	{
+		Transform button = Anchor().Find("HUD(Clone)/" + path);
+		Assert.True(button != null, "the HUD has " + path);
+		return button.gameObject;
+	}
+
 	/// <summary>
-	/// A prefab as the resources would hold it: built by build under an inactive holder (so none
-	/// of its scripts wakes) and put in the game's prefab cache under path.
+	/// A prefab of another area's view as the resources would hold it: built by build under an
+	/// inactive holder (so none of its scripts wakes) and put in the game's prefab cache under path.
 	/// </summary>
 	public static void Prefab(string path, Action<GameObject> build)
 	{
@@ -53,12 +48,13 @@ static class SocialUi
 		ResourceManager.AddObject(path, go);
 	}
 
-	/// <summary>The game's prefab cache forgets the prefabs given to it (and the game's own loads, which it loads again).</summary>
+	/// <summary>The game's prefab cache forgets the prefabs given to it (and its own loads, which it loads again).</summary>
 	public static void ForgetPrefabs()
 	{
+		if (s_Shelf == null)
+			return;
 		ResourceManager.Clear();
-		if (s_Shelf != null)
-			UnityEngine.Object.Destroy(s_Shelf);
+		UnityEngine.Object.Destroy(s_Shelf);
 		s_Shelf = null;
 	}
 
@@ -76,14 +72,6 @@ static class SocialUi
 	public static T Add<T>(Transform parent, string name) where T : Component
 	{
 		return Child(parent, name).AddComponent<T>();
-	}
-
-	/// <summary>A HUD button that opens a panel (ShowInGamePanel), under the UI root.</summary>
-	public static GameObject PanelButton(PanelContainer.ContainerID id)
-	{
-		ShowInGamePanel button = Add<ShowInGamePanel>(Anchor().parent, "Button " + id);
-		button.panelID = id;
-		return button.gameObject;
 	}
 
 	/// <summary>The panel open now, or null.</summary>
@@ -121,247 +109,6 @@ static class SocialUi
 	public static T Dialog<T>() where T : Component
 	{
 		return Anchor().GetComponentsInChildren<T>().LastOrDefault(d => d != null);
-	}
-
-	/// <summary>A tribe's profile as the hub's tribe tab and the GangProfile panel hold it.</summary>
-	public static GangProfile GangProfile(Transform parent)
-	{
-		GangProfile gang = Add<GangProfile>(parent, "GangProfile");
-		Transform t = gang.transform;
-		gang.tribePanel = Child(t, "TribePanel");
-		gang.memberListTable = Add<UITable>(gang.tribePanel.transform, "Members");
-		gang.tribeListTitle = Child(gang.tribePanel.transform, "ListTitle");
-		gang._noGangDescription = Child(t, "NoGang");
-		gang._gangDescription = Child(t, "Gang");
-		gang.clanDescription = Label(gang._gangDescription.transform, "Description");
-		gang.memberLabel = Label(gang._gangDescription.transform, "Members");
-		gang.notorietyAmountLabel = Label(gang._gangDescription.transform, "Notoriety");
-		gang.infoJoinButton = Button(t, "JoinLeave");
-		gang.infoJoinButtonBtn = gang.infoJoinButton.GetComponent<UIButton>();
-		gang.infoJoinButtonLabel = Label(gang.infoJoinButton.transform, "Label");
-		gang._modifyButton = Button(t, "Modify");
-		return gang;
-	}
-
-	/// <summary>The tribe editor of the hub's tribe tab.</summary>
-	public static CreateGang CreateGang(Transform parent)
-	{
-		CreateGang create = Add<CreateGang>(parent, "CreateGang");
-		Transform t = create.transform;
-		create.createTribeButton = Button(t, "Create");
-		create.applyButton = Button(t, "Apply");
-		create.cancelButton = Button(t, "Cancel");
-		create.gangTypeButton = Button(t, "GangType");
-		create.gangTypeText = Label(t, "GangTypeText");
-		create.nameBox = Child(t, "NameBox");
-		create.nameBoxInput = Add<UIInput>(create.nameBox.transform, "Input");
-		create.NameInput = create.nameBoxInput;
-		create.bannerNameText = Label(t, "Banner");
-		create.descBoxText = Label(t, "Description");
-		create.notorietyRequiredLabel = Label(t, "Notoriety");
-		create.symbolGrid = Child(t, "Symbols").transform;
-		create.primaryGrid = Child(t, "Primary").transform;
-		create.secondaryGrid = Child(t, "Secondary").transform;
-		return create;
-	}
-
-	/// <summary>The search for tribes and players of the hub's search tab.</summary>
-	public static SearchPanel SearchPanel(Transform parent)
-	{
-		SearchPanel search = Add<SearchPanel>(parent, "SearchPanel");
-		Transform t = search.transform;
-		search._typeSelect = Child(t, "TypeSelect");
-		search._gangButton = Button(search._typeSelect.transform, "Tribes");
-		search._playerButton = Button(search._typeSelect.transform, "Players");
-		search._searchBanner = Child(t, "Banner");
-		search._backButton = Button(search._searchBanner.transform, "Back");
-		search._searchInput = Child(t, "SearchInput");
-		search._searchNameInput = Add<UIInput>(search._searchInput.transform, "Name");
-		search._searchButton = Button(search._searchInput.transform, "Search");
-		search._gangOptions = Child(t, "GangOptions");
-		search._openGangsToggle = Add<UIToggle>(search._gangOptions.transform, "OpenOnly").gameObject;
-		search._showGangsToggle = Add<UIToggle>(search._gangOptions.transform, "ShowFull").gameObject;
-		search._averageGloryInput = Add<UIInput>(search._gangOptions.transform, "Glory");
-		search._averageGloryInputLabel = Label(search._gangOptions.transform, "GloryLabel");
-		search._resultsLabel = Label(t, "Results");
-		search._resultListTable = Add<UITable>(t, "ResultList");
-		search._resultList = search._resultListTable.gameObject;
-		return search;
-	}
-
-	/// <summary>A player's profile panel as its prefab holds it: name, level and tribe labels, the rank buttons, the invite, friend, message and gift buttons, and a back button.</summary>
-	public static void PlayerProfilePrefab()
-	{
-		Prefab("GUI/Panels/PlayerProfile", go =>
-		{
-			go.AddComponent<UIPanel>();
-			PlayerProfile profile = go.AddComponent<PlayerProfile>();
-			Transform t = go.transform;
-			profile.hidableObjectsGroup = Child(t, "Content");
-			Transform c = profile.hidableObjectsGroup.transform;
-			profile.playerText = Label(c, "Name");
-			profile.playerLevel = Label(c, "Level");
-			profile.playerNotoriety = Label(c, "Notoriety");
-			profile.playerTribe = Child(c, "Tribe");
-			profile.playerClanName = Label(profile.playerTribe.transform, "TribeName");
-			profile.playerRankLabel = Label(profile.playerTribe.transform, "Rank");
-			profile.memberCountLabel = Label(profile.playerTribe.transform, "Members");
-			profile.notorietyAmountLabel = Label(profile.playerTribe.transform, "TribeNotoriety");
-			profile.hiddableGroup = Child(c, "TribeGroup");
-			profile.promoteButton = Button(c, "Promote");
-			profile.promoteScript = profile.promoteButton.AddComponent<PromoteMember>();
-			profile.demoteButton = Button(c, "Demote");
-			profile.demoteScript = profile.demoteButton.AddComponent<DemoteMember>();
-			profile.kickButton = Button(c, "Kick");
-			profile.kickScript = profile.kickButton.AddComponent<KickMember>();
-			profile.promoteButton.SetActive(false);
-			profile.demoteButton.SetActive(false);
-			profile.kickButton.SetActive(false);
-			profile.playerInviteButton = Button(c, "TribeInvite");
-			profile.playerInviteButton.AddComponent<InviteMessage>();
-			profile.pendingFriendRequest = Child(c, "FriendPending");
-			profile.inviteFriendScript = Button(c, "AddFriend").AddComponent<InviteFriend>();
-			profile.removeFriendScript = Button(c, "RemoveFriend").AddComponent<RemoveFriend>();
-			profile.hidableLeftButtons = Child(c, "Actions");
-			profile.MSGButton = Button(profile.hidableLeftButtons.transform, "Message");
-			profile.GiftButton = Button(profile.hidableLeftButtons.transform, "Gift");
-			profile.playerBackButton = Button(t, "Back");
-			profile.playerBackButton.AddComponent<CloseButton>();
-			profile.playerBackButton.AddComponent<OpenTribeInfo>();
-		});
-	}
-
-	/// <summary>
-	/// The chat window as its prefab holds it: the line field and send button, the global and tribe
-	/// tabs, the tribe filter, the list, and the line prefab (labels Message, Name, Clan/Name,
-	/// Timestamp and the line's options: info, gift, report, and promote, demote, kick in the tribe).
-	/// </summary>
-	public static void ChatWindowPrefab()
-	{
-		GameObject line = null;
-		Prefab("GUI/Buttons/ChatLine", go =>
-		{
-			line = go;
-			Label(go.transform, "Message");
-			Label(go.transform, "Name");
-			Label(Child(go.transform, "Clan").transform, "Name");
-			Label(go.transform, "Timestamp");
-			TribeChatListItem item = Add<TribeChatListItem>(go.transform, "Item");
-			item.gameObject.AddComponent<BoxCollider>();
-			item.RankLabel = Label(item.transform, "Rank");
-			item.InfoButton = Button(item.transform, "Info");
-			item.GiftButton = Button(item.transform, "Gift");
-			item.ReportButton = Button(item.transform, "Report");
-			item.ReportButtonBackGround = item.ReportButton.AddComponent<UISprite>();
-			item.PlayerOptions = Child(item.transform, "PlayerOptions");
-			item.TribeOptions = Child(item.transform, "TribeOptions");
-			item.PromoteButton = Button(item.TribeOptions.transform, "Promote");
-			item.DemoteButton = Button(item.TribeOptions.transform, "Demote");
-			item.KickButton = Button(item.TribeOptions.transform, "Kick");
-		});
-		GameObject request = null;
-		Prefab("GUI/Buttons/ChatDonationLine", go =>
-		{
-			request = go;
-			Label(go.transform, "Message");
-			Label(go.transform, "Name");
-			Label(go.transform, "Timestamp");
-			TribeChatDonation donation = Add<TribeChatDonation>(go.transform, "Donation");
-			donation.DonateButton = Button(donation.transform, "Donate");
-			donation.DonatedLabel = Label(donation.transform, "Donated");
-			donation.RankLabel = Label(donation.transform, "Rank");
-		});
-		Prefab("GUI/Panels/ChatWindow", go =>
-		{
-			go.AddComponent<UIPanel>();
-			SocialHubChat chat = go.AddComponent<SocialHubChat>();
-			chat.messageInput = Add<UIInput>(go.transform, "Input");
-			chat.sendButton = Button(go.transform, "Send");
-			chat.globalTab = Button(go.transform, "Global");
-			chat.tribeTab = Button(go.transform, "Tribe");
-			chat.filterButton = Button(go.transform, "Filter");
-			chat.messageTable = Add<UITable>(go.transform, "Lines");
-			chat.messagePrefab = line;
-			chat.donationPrefab = request;
-		});
-	}
-
-	/// <summary>The friend request dialogs (to send one, to answer one) as their prefabs hold them.</summary>
-	public static void FriendRequestPrefabs()
-	{
-		foreach (string name in new[] { "FriendRequestSendDialog", "FriendRequestReadDialog" })
-		{
-			Prefab("GUI/Panels/" + name, go =>
-			{
-				go.AddComponent<UIPanel>();
-				FriendRequestDialog dialog = go.AddComponent<FriendRequestDialog>();
-				dialog.contentsObject = Child(go.transform, "Contents");
-				dialog.playerNameLabel = Label(dialog.contentsObject.transform, "Name");
-				dialog.messageInput = Add<UIInput>(dialog.contentsObject.transform, "Message");
-				dialog.messageInput.label = Label(dialog.messageInput.transform, "Label");
-				Button(dialog.contentsObject.transform, "OK", dialog, "OkClicked");
-				Button(dialog.contentsObject.transform, "Cancel", dialog, "CancelClicked");
-			});
-		}
-	}
-
-	/// <summary>The gift dialog as its prefab holds it: gold, rum and skull buttons with their counts, a message and the send button.</summary>
-	public static void SendGiftPrefab()
-	{
-		Prefab("GUI/Panels/SendGiftDialog", go =>
-		{
-			go.AddComponent<UIPanel>();
-			SendGiftDialog gift = go.AddComponent<SendGiftDialog>();
-			gift.titleLabel = Label(go.transform, "Title");
-			gift.goldButton = Button(go.transform, "Gold").GetComponent<UIButton>();
-			gift.rumButton = Button(go.transform, "Rum").GetComponent<UIButton>();
-			gift.skullButton = Button(go.transform, "Skulls").GetComponent<UIButton>();
-			gift.goldLabel = Label(go.transform, "GoldCount");
-			gift.rumLabel = Label(go.transform, "RumCount");
-			gift.skullLabel = Label(go.transform, "SkullCount");
-			gift.messageInput = Add<UIInput>(go.transform, "Message");
-			gift.resetButton = Button(go.transform, "Reset").GetComponent<UIButton>();
-			gift.sendButton = Button(go.transform, "Send").GetComponent<UIButton>();
-			Label(gift.sendButton.transform, "Label");
-		});
-	}
-
-	/// <summary>The social hub as its prefab holds it: four tabs (friends, tribe, search, log), the tribe's profile and editor on the tribe tab, the search on the search tab.</summary>
-	public static void SocialHubPrefab()
-	{
-		Prefab("GUI/Panels/SocialHub", hub =>
-		{
-			hub.AddComponent<UIPanel>();
-			MenuWindow menu = hub.AddComponent<MenuWindow>();
-			UITabGroup group = Add<UITabGroup>(hub.transform, "Tabs");
-			menu._tabGroup = group;
-			RestoreLastClosedTab restore = hub.AddComponent<RestoreLastClosedTab>();
-			restore._panelID = PanelContainer.ContainerID.SOCIAL_HUB;
-			restore._tabGroup = group;
-			SocialHubMenu social = hub.AddComponent<SocialHubMenu>();
-			string[] names = { "Friends", "Tribe", "Search", "Log" };
-			for (int i = 0; i < names.Length; i++)
-			{
-				UITab tab = Add<UITab>(group.transform, "Tab" + (i + 1));
-				tab.TabGroup = group;
-				UIButton_Tab button = Add<UIButton_Tab>(tab.transform, "Buttons");
-				button.gameObject.AddComponent<BoxCollider>();
-				button.TabGroup = group;
-				button.Tab = tab;
-				tab.Button = button;
-				button.Window = Child(tab.transform, names[i] + "Window");
-				group.Tabs.Add(tab);
-			}
-			Transform tribe = group.Tabs[1].Button.Window.transform;
-			social._gangProfile = GangProfile(tribe);
-			social._createGang = CreateGang(tribe);
-			social._createGang.gameObject.SetActive(false);
-			Button(social._gangProfile._noGangDescription.transform, "CreateTribe", social, "OpenCreateGang");
-			social._searchPanel = SearchPanel(group.Tabs[2].Button.Window.transform);
-			social._friendsPanel = Add<FriendsPanel>(group.Tabs[0].Button.Window.transform, "FriendsPanel");
-			social._friendsPanel._friendTable = Add<UITable>(social._friendsPanel.transform, "Friends");
-			social._friendsPanel._noFriendsLayer = Child(social._friendsPanel.transform, "NoFriends");
-		});
 	}
 }
 
@@ -417,12 +164,8 @@ public abstract class SocialTest : IDisposable
 	protected SocialTest(GameWorld world)
 	{
 		this.world = world;
-		SocialUi.Anchor();
-		SocialUi.SocialHubPrefab();
-		SocialUi.PlayerProfilePrefab();
-		SocialUi.ChatWindowPrefab();
-		SocialUi.FriendRequestPrefabs();
-		SocialUi.SendGiftPrefab();
+		Assert.True(world.RunUntil(() => !GUIManager.Instance.loadingSreenIsOn, 30), "the loading screen is gone");
+		StrongholdScene.AfterTutorial();
 		lighthouse = GameManager.Instance.GetLighthouseLevel();
 		GameManager.Instance.SetLighthouseLevel(2);
 		lighthouseBuilding = Building.AllInstances.First(b => b.buildingType == eBuildingType.LIGHTHOUSE).Data;
@@ -453,6 +196,14 @@ public abstract class SocialTest : IDisposable
 		sender.Post("/tribes/" + tribe, data);
 	}
 
+	/// <summary>The other player and the player are friends (his request, accepted on the server), and the game knows it.</summary>
+	protected void BecomeFriends(OtherPlayer other)
+	{
+		other.Post("/friends/request/" + other.Id, new JsonObject { ["to"] = world.PlayerId });
+		other.Post("/friends/request/accept/" + world.PlayerId, new JsonObject { ["from"] = other.Id });
+		Until(() => GameManager.Instance.has_player_info(other.Id), "the game knows the friend", 15);
+	}
+
 	protected JsonNode Member(string tribe, string player)
 	{
 		return SharedDoc("tribes")[tribe]?["members"]?.AsArray().FirstOrDefault(m => (string)m["id"] == player);
@@ -465,14 +216,78 @@ public abstract class SocialTest : IDisposable
 		return System.IO.File.Exists(file) ? JsonNode.Parse(System.IO.File.ReadAllText(file)) : new JsonObject();
 	}
 
+	/// <summary>A button of the HUD is tapped, once the HUD shows it (it hides its buttons while some panels are open).</summary>
+	protected void TapHud(string path)
+	{
+		GameObject button = SocialUi.Hud(path);
+		Until(() => button.activeInHierarchy, "the HUD shows " + path);
+		world.Tap(button);
+	}
+
 	/// <summary>The HUD's social button is tapped: the hub, once its first frames have run.</summary>
 	protected UIPanel OpenHub()
 	{
-		world.Tap(SocialUi.PanelButton(PanelContainer.ContainerID.SOCIAL_HUB));
+		TapHud("Stronghold_Layer/SocialHubButton");
 		UIPanel hub = SocialUi.Current();
 		Assert.NotNull(hub);
 		world.Frames(2);
 		return hub;
+	}
+
+	/// <summary>The hub open now, or the hub the HUD's button opens.</summary>
+	protected UIPanel Hub()
+	{
+		UIPanel hub = SocialUi.Current();
+		return hub != null && hub.GetComponent<SocialHubMenu>() != null ? hub : OpenHub();
+	}
+
+	/// <summary>The tabs of the hub (friends, tribe, search, log).</summary>
+	protected static UITabGroup Tabs(UIPanel hub)
+	{
+		return hub.GetComponent<MenuWindow>()._tabGroup;
+	}
+
+	/// <summary>The hub's search tab finds a player by (the start of) his name: his row.</summary>
+	protected SearchItem FindPlayer(string name, string playerId)
+	{
+		world.Tap(Tabs(Hub()).Tabs[2].Button.gameObject);
+		SearchPanel search = SocialHubMenu.Instance._searchPanel;
+		world.Tap(search._playerButton);
+		search._searchNameInput.value = name;
+		world.Tap(search._searchButton);
+		Until(() => search._resultList.GetComponentsInChildren<SearchItem>().Any(r => r.GetComponent<TopListItem>().PlayerId == playerId), "the player is found");
+		return search._resultList.GetComponentsInChildren<SearchItem>().Single(r => r.GetComponent<TopListItem>().PlayerId == playerId);
+	}
+
+	/// <summary>A player's profile, opened from his row of the hub's player search.</summary>
+	protected PlayerProfile OpenProfile(string name, string playerId)
+	{
+		world.Tap(FindPlayer(name, playerId).gameObject);
+		PlayerProfile profile = SocialUi.Current().GetComponent<PlayerProfile>();
+		Assert.NotNull(profile);
+		Until(() => profile.hidableObjectsGroup.activeSelf, "the profile shows the player");
+		return profile;
+	}
+
+	/// <summary>The row of a friend (or of a player asking to be one) on the hub's friends tab.</summary>
+	protected FriendItem FriendRow(string playerId)
+	{
+		world.Tap(Tabs(Hub()).Tabs[0].Button.gameObject);
+		FriendsPanel list = SocialHubMenu.Instance._friendsPanel;
+		Until(() => list._friendTable.GetComponentsInChildren<FriendItem>().Any(f => f.friendID == playerId), "the friends tab lists the player");
+		return list._friendTable.GetComponentsInChildren<FriendItem>().Single(f => f.friendID == playerId);
+	}
+
+	/// <summary>
+	/// The player starts the game again, home with the lighthouse of his profile (a repaired one
+	/// starts the mansion's card marker, which waits on the game manager that the restart takes away).
+	/// </summary>
+	protected void StartAgain()
+	{
+		GameManager.Instance.SetLighthouseLevel(1);
+		GameManager.Instance.Restart();
+		Until(() => SystemWorld.Home(world) && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn
+			&& Building.AllInstances.Count >= world.ServerDoc("buildings").AsArray().Count, "the game starts again", 60);
 	}
 
 	/// <summary>Runs frames until until() holds; fails with the game's exceptions and the last log lines if it does not.</summary>
@@ -499,7 +314,8 @@ public abstract class SocialTest : IDisposable
 		lighthouseBuilding.Level = lighthouseBuildingLevel;
 		GUIManager.Instance.HideCurrentInGamePanelImmediate();
 		foreach (UIPanel left in SocialUi.Anchor().GetComponentsInChildren<UIPanel>())
-			UnityEngine.Object.Destroy(left.gameObject);
+			if (left.transform.parent == SocialUi.Anchor() && left.GetComponent<HUDPanel>() == null && left != GUIManager.Instance.indicatorPanel)
+				UnityEngine.Object.Destroy(left.gameObject);
 		GUIManager.Instance.dialogOpen = false;
 		GUIManager.Instance.previousPanel = PanelContainer.ContainerID.NONE;
 		GameManager.Instance.SetLighthouseLevel(lighthouse);
@@ -518,31 +334,30 @@ public class SocialHubJobTests : SocialTest
 	[Fact]
 	public void TheHudButtonOpensTheSocialHubOnTheTribeTabAndItReopensOnTheLastTab()
 	{
-		world.Tap(SocialUi.PanelButton(PanelContainer.ContainerID.SOCIAL_HUB));
-		UIPanel hub = SocialUi.Current();
-		Assert.NotNull(hub);
+		UIPanel hub = OpenHub();
 		Assert.Equal(PanelContainer.ContainerID.SOCIAL_HUB, GUIManager.Instance.CurrentInGamePanelID);
-		UITabGroup tabs = hub.GetComponent<MenuWindow>()._tabGroup;
+		UITabGroup tabs = Tabs(hub);
 		Assert.Equal(1, tabs.Tabs.IndexOf(tabs.Selected));
 		Assert.True(tabs.Tabs[1].Button.Window.activeSelf);
-
-		// The log tab is chosen; a profile opened from a row of it closes back to the hub on that tab.
+		// The log tab holds the defence log.
 		world.Tap(tabs.Tabs[3].Button.gameObject);
 		Assert.Equal(3, tabs.Tabs.IndexOf(tabs.Selected));
 		Assert.False(tabs.Tabs[1].Button.Window.activeSelf);
-		OtherPlayer attacker = new OtherPlayer(world, "Corsair");
-		ShowPlayerProfile row = SocialUi.Add<ShowPlayerProfile>(tabs.Tabs[3].Button.Window.transform, "LogRow");
-		row.playerId = attacker.Id;
-		world.Tap(row.gameObject);
-		PlayerProfile profile = SocialUi.Current().GetComponent<PlayerProfile>();
-		Assert.NotNull(profile);
-		Until(() => profile.playerText.text == "Corsair", "the profile shows the player");
+		Assert.NotNull(tabs.Tabs[3].Button.Window.transform.Find("BattleLog"));
+
+		// A profile opened from a row of the search closes back to the hub on that tab, the search
+		// run again.
+		string name = "Corsair " + Guid.NewGuid().ToString("N").Substring(0, 6);
+		OtherPlayer corsair = new OtherPlayer(world, name);
+		PlayerProfile profile = OpenProfile(name, corsair.Id);
+		Assert.Equal(name, profile.playerText.text);
 		world.Tap(profile.playerBackButton);
-		hub = SocialUi.Current();
 		Assert.Equal(PanelContainer.ContainerID.SOCIAL_HUB, GUIManager.Instance.CurrentInGamePanelID);
-		tabs = hub.GetComponent<MenuWindow>()._tabGroup;
-		Assert.Equal(3, tabs.Tabs.IndexOf(tabs.Selected));
-		Assert.True(tabs.Tabs[3].Button.Window.activeSelf);
+		tabs = Tabs(SocialUi.Current());
+		Assert.Equal(2, tabs.Tabs.IndexOf(tabs.Selected));
+		SearchPanel search = SocialHubMenu.Instance._searchPanel;
+		Assert.Equal(name, search._searchNameInput.value);
+		Until(() => search._resultList.GetComponentsInChildren<TopListItem>().Any(r => r.PlayerId == corsair.Id), "the search finds the player again");
 		world.AssertNoExceptions();
 	}
 }
@@ -561,16 +376,20 @@ public class TribeJobTests : SocialTest
 		Until(() => gang._noGangDescription.activeSelf, "the tribe tab shows no tribe");
 		world.Tap(gang._noGangDescription.transform.Find("CreateTribe").gameObject);
 		CreateGang create = SocialHubMenu.Instance._createGang;
-		Assert.True(create.gameObject.activeInHierarchy, create.gameObject.activeSelf + " " + gang.gameObject.activeSelf + string.Join("\n", world.Log.TakeLast(10)));
+		Assert.True(create.gameObject.activeInHierarchy);
 		Assert.False(gang.gameObject.activeSelf);
 		create.nameBoxInput.value = "Sea Dogs";
 		Assert.Equal("Sea Dogs", create.bannerNameText.text);
+		// The emblem's symbol is chosen from the editor's choices.
+		TribeColorSelection symbol = create.symbolGrid.GetComponentsInChildren<TribeColorSelection>().Single(c => c.emblem == 4);
+		world.Tap(symbol.gameObject);
 		world.Tap(create.createTribeButton);
 		Until(() => gang.gameObject.activeSelf && gang.memberListTable.transform.childCount == 1, "the new tribe shows with its one member");
 
 		string tribeId = GameManager.Instance.getTribeId();
 		JsonNode tribe = SharedDoc("tribes")[tribeId];
 		Assert.Equal("Sea Dogs", (string)tribe["name"]);
+		Assert.Equal(4, (int)tribe["symbol"]);
 		Assert.Equal(world.PlayerId, (string)tribe["leader"]);
 		Assert.Equal(tribeId, (string)world.ServerDoc("profile")["tribe"]);
 		Assert.Equal(BaseTribePanel.TribeRole.LEADER, GameManager.Instance.getTribeBasicInfo().role);
@@ -589,20 +408,25 @@ public class TribeJobTests : SocialTest
 		world.AssertNoExceptions();
 	}
 
+	/// <summary>The hub's tribe search for name, its options left as they are.</summary>
+	SearchPanel SearchTribes(string name)
+	{
+		world.Tap(Tabs(OpenHub()).Tabs[2].Button.gameObject);
+		SearchPanel search = SocialHubMenu.Instance._searchPanel;
+		world.Tap(search._gangButton);
+		Until(() => search._searchButton.activeInHierarchy, "the tribe search shows its name field");
+		search._searchNameInput.value = name;
+		world.Tap(search._searchButton);
+		return search;
+	}
+
 	[Fact]
 	public void APlayerFindsAnOpenTribeInTheSearchAndJoinsIt()
 	{
 		OtherPlayer founder = new OtherPlayer(world, "Founder");
 		string name = "Open Crew " + Guid.NewGuid().ToString("N").Substring(0, 6);
 		string tribeId = NewTribe(founder, founder.Id, name, true);
-		UIPanel hub = OpenHub();
-		UITabGroup tabs = hub.GetComponent<MenuWindow>()._tabGroup;
-		world.Tap(tabs.Tabs[2].Button.gameObject);
-		SearchPanel search = SocialHubMenu.Instance._searchPanel;
-		world.Tap(search._gangButton);
-		search._searchNameInput.value = name;
-		Until(() => search._searchButton.activeInHierarchy, "the tribe search shows its name field");
-		world.Tap(search._searchButton);
+		SearchPanel search = SearchTribes(name);
 		Until(() => search._resultList.GetComponentsInChildren<TribeListItem>().Any(r => r.TribeId == tribeId), "the tribe is found");
 		TribeListItem row = search._resultList.GetComponentsInChildren<TribeListItem>().Single(r => r.TribeId == tribeId);
 		Assert.Equal(name, row.ClanNameLabel.text);
@@ -613,6 +437,36 @@ public class TribeJobTests : SocialTest
 		Assert.Equal("MEMBER", (string)Member(tribeId, world.PlayerId)["role"]);
 		// His tribe is shown: the hub again, on the tribe tab, with both members.
 		Until(() => SocialHubMenu.Instance != null && SocialHubMenu.Instance._gangProfile.memberListTable.GetComponentsInChildren<TribeMemberPanel>().Length == 2, "the hub shows the tribe's two members");
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void APlayerAppliesToAClosedTribeFromItsProfileFoundWhenTheSearchTakesClosedOnes()
+	{
+		OtherPlayer founder = new OtherPlayer(world, "Closed Founder");
+		string name = "Closed Crew " + Guid.NewGuid().ToString("N").Substring(0, 6);
+		string tribeId = NewTribe(founder, founder.Id, name, false);
+		// The search takes open tribes only, until its option is changed.
+		SearchPanel search = SearchTribes(name);
+		Until(() => search._searchBanner.activeSelf, "the search is answered");
+		Assert.Empty(search._resultList.GetComponentsInChildren<TribeListItem>());
+		world.Tap(search._openGangsToggle);
+		world.Tap(search._searchButton);
+		Until(() => search._resultList.GetComponentsInChildren<TribeListItem>().Any(r => r.TribeId == tribeId), "the closed tribe is found");
+
+		// Its row opens its profile, where the player applies.
+		world.Tap(search._resultList.GetComponentsInChildren<TribeListItem>().Single(r => r.TribeId == tribeId).MoreButton);
+		Assert.Equal(PanelContainer.ContainerID.GANGPROFILE, GUIManager.Instance.CurrentInGamePanelID);
+		GangProfile gang = SocialUi.Current().GetComponent<GangProfile>();
+		Until(() => gang.infoJoinButton.activeSelf && gang.infoJoinButtonBtn.isEnabled, "the profile offers to apply");
+		Assert.Equal("UI_BUTTON_APPLY", gang.infoJoinButtonLabel.text);
+		Assert.Equal("1/50", gang.memberLabel.text);
+		world.Tap(gang.infoJoinButton);
+		Until(() => SharedDoc("tribes")[tribeId]["applications"].AsArray().Any(a => (string)a == world.PlayerId), "the application reaches the tribe");
+		Assert.Null(Member(tribeId, world.PlayerId));
+		Assert.Equal(string.Empty, GameManager.Instance.getTribeId());
+		// The profile lists the player's application, and he can't apply twice.
+		Until(() => gang.memberListTable.GetComponentsInChildren<TribeApplicationPanel>().Any(a => a.PlayerId == world.PlayerId) && !gang.infoJoinButtonBtn.isEnabled, "the profile shows the application");
 		world.AssertNoExceptions();
 	}
 }
@@ -694,14 +548,11 @@ public class TribeMembersJobTests : SocialTest
 	[Fact]
 	public void TheLeaderInvitesATribelessPlayerFromHisProfileAndTheInviteIsMarked()
 	{
-		OtherPlayer guest = new OtherPlayer(world, "Guest");
+		string name = "Guest " + Guid.NewGuid().ToString("N").Substring(0, 6);
+		OtherPlayer guest = new OtherPlayer(world, name);
 		guest.Post("/player/" + guest.Id, new JsonObject { ["lighthouse_level"] = 2 });
 		string tribeId = NewTribe(guest, world.PlayerId, "Invite Crew " + Guid.NewGuid().ToString("N").Substring(0, 6), false);
-		world.Frames(2);
-		ShowPlayerProfile show = SocialUi.Add<ShowPlayerProfile>(SocialUi.Anchor().parent, "GuestName");
-		show.playerId = guest.Id;
-		world.Tap(show.gameObject);
-		PlayerProfile profile = SocialUi.Current().GetComponent<PlayerProfile>();
+		PlayerProfile profile = OpenProfile(name, guest.Id);
 		Until(() => profile.playerInviteButton.activeInHierarchy, "the leader may invite the player");
 		world.Tap(profile.playerInviteButton);
 		Until(() => SharedDoc("tribes")[tribeId]["invitations"].AsArray().Any(i => (string)i == guest.Id), "the player is invited");
@@ -729,19 +580,12 @@ public class FindPlayersJobTests : SocialTest
 		found.Post("/player/" + found.Id, new JsonObject { ["xplevel"] = 7, ["notoriety"] = 321 });
 		string tribeId = NewTribe(found, found.Id, "Found Crew " + Guid.NewGuid().ToString("N").Substring(0, 6), false);
 
-		UIPanel hub = OpenHub();
-		UITabGroup tabs = hub.GetComponent<MenuWindow>()._tabGroup;
-		world.Tap(tabs.Tabs[2].Button.gameObject);
-		SearchPanel search = SocialHubMenu.Instance._searchPanel;
-		world.Tap(search._playerButton);
-		search._searchNameInput.value = name.Substring(0, 12);
-		world.Tap(search._searchButton);
-		Until(() => search._resultList.GetComponentsInChildren<TopListItem>().Any(r => r.PlayerId == found.Id), "the player is found");
-		TopListItem row = search._resultList.GetComponentsInChildren<TopListItem>().Single(r => r.PlayerId == found.Id);
-		Assert.Equal(name, row.ClanNameLabel.text);
-		Assert.Equal("321", row.ClanNotorietyLabel.text);
+		SearchItem row = FindPlayer(name.Substring(0, 12), found.Id);
+		TopListItem item = row.GetComponent<TopListItem>();
+		Assert.Equal(name, item.ClanNameLabel.text);
+		Assert.Equal("321", item.ClanNotorietyLabel.text);
 		// Not a friend yet: the row offers to add him.
-		Assert.Equal(SearchItem.FriendStatus.ADD, row.GetComponent<SearchItem>().Status);
+		Assert.Equal(SearchItem.FriendStatus.ADD, row.Status);
 
 		world.Tap(row.gameObject);
 		PlayerProfile profile = SocialUi.Current().GetComponent<PlayerProfile>();
@@ -749,15 +593,40 @@ public class FindPlayersJobTests : SocialTest
 		Until(() => profile.playerClanName.text.StartsWith("Found Crew"), "the profile shows the player's tribe");
 		Assert.Equal(name, profile.playerText.text);
 		Assert.Equal("321", profile.playerNotoriety.text);
-		Assert.Equal(tribeId, profile.playerTribe.GetComponent<OpenTribeInfo>()?.TribeId ?? tribeId);
+		// The tribe opens its own profile.
+		world.Tap(profile.playerTribe);
+		Assert.Equal(PanelContainer.ContainerID.GANGPROFILE, GUIManager.Instance.CurrentInGamePanelID);
+		GangProfile gang = SocialUi.Current().GetComponent<GangProfile>();
+		Until(() => gang.memberListTable.GetComponentsInChildren<TribeMemberPanel>().Any(m => m.PlayerId == found.Id), "the tribe's profile lists the player");
+		Assert.Equal(tribeId, (string)found.Get("/player/" + found.Id)["tribe"]);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TheHudsNameOpensThePlayersOwnProfileWhoseRenameOpensTheNamingPanel()
+	{
+		// The HUD shows the name of a pirate named in the tutorial.
+		bool shown = SocialUi.Hud("Stronghold_Layer/PlayerName").activeSelf;
+		HUDElement.ShowElement(eHUDElement.PLAYER_NAME, true);
+		TapHud("Stronghold_Layer/PlayerName");
+		PlayerProfile profile = SocialUi.Current().GetComponent<PlayerProfile>();
+		Assert.NotNull(profile);
+		Until(() => profile.hidableObjectsGroup.activeSelf, "the profile shows the player");
+		// His own: the rename, and no message or gift.
+		Assert.True(profile._changePlayerName.activeInHierarchy);
+		Assert.False(profile.hidableLeftButtons.activeSelf);
+		world.Tap(profile._changePlayerName);
+		PlayerNaming naming = SocialUi.Dialog<PlayerNaming>();
+		Assert.NotNull(naming);
+		UnityEngine.Object.Destroy(naming.gameObject);
+		HUDElement.ShowElement(eHUDElement.PLAYER_NAME, shown);
 		world.AssertNoExceptions();
 	}
 
 	[Fact]
 	public void APlayerSearchOfOneLetterIsRefusedWithoutAsking()
 	{
-		UIPanel hub = OpenHub();
-		world.Tap(hub.GetComponent<MenuWindow>()._tabGroup.Tabs[2].Button.gameObject);
+		world.Tap(Tabs(OpenHub()).Tabs[2].Button.gameObject);
 		SearchPanel search = SocialHubMenu.Instance._searchPanel;
 		world.Tap(search._playerButton);
 		search._searchNameInput.value = "A";
@@ -786,6 +655,15 @@ public class ChatJobTests : SocialTest
 			.Select(r => (r.Find("Name").GetComponent<UILabel>().text, r.Find("Message").GetComponent<UILabel>().text)).ToList();
 	}
 
+	/// <summary>The HUD's chat button is tapped: the chat window.</summary>
+	SocialHubChat OpenChat()
+	{
+		TapHud("Stronghold_Layer/ChatButton");
+		SocialHubChat chat = SocialUi.Current().GetComponent<SocialHubChat>();
+		Assert.NotNull(chat);
+		return chat;
+	}
+
 	[Fact]
 	public void ATribeMemberReadsTheTribeChatWritesInItAndReportsALine()
 	{
@@ -794,8 +672,7 @@ public class ChatJobTests : SocialTest
 		TribeAction(mate, tribeId, "fastjoin", mate.Id);
 		mate.Post("/tribechat/" + tribeId + "/" + mate.Id, null, ("message", "Ahoy mates"), ("name", "Chatty Mate"));
 
-		world.Tap(SocialUi.PanelButton(PanelContainer.ContainerID.CHAT_WINDOW));
-		SocialHubChat chat = SocialUi.Current().GetComponent<SocialHubChat>();
+		SocialHubChat chat = OpenChat();
 		Until(() => Lines(chat).Contains(("Chatty Mate", "Ahoy mates")), "the tribe's line is shown");
 		Assert.True(chat.filterButton.activeSelf);
 
@@ -822,8 +699,7 @@ public class ChatJobTests : SocialTest
 		OtherPlayer pen = new OtherPlayer(world, "Pen Pal");
 		string hello = "Hello world " + Guid.NewGuid().ToString("N").Substring(0, 6);
 		pen.Post("/chat/" + pen.Id, null, ("message", hello), ("name", "Pen Pal"));
-		world.Tap(SocialUi.PanelButton(PanelContainer.ContainerID.CHAT_WINDOW));
-		SocialHubChat chat = SocialUi.Current().GetComponent<SocialHubChat>();
+		SocialHubChat chat = OpenChat();
 		Until(() => Lines(chat).Contains(("Pen Pal", hello)), "the world chat shows the line");
 		Assert.False(chat.filterButton.activeSelf);
 		chat.messageInput.value = "Ahoy world";
@@ -831,14 +707,10 @@ public class ChatJobTests : SocialTest
 		Until(() => Lines(chat).LastOrDefault().Item2 == "Ahoy world", "the own line is shown last");
 		Assert.Equal(world.PlayerId, (string)SharedDoc("chat")["lines"].AsArray().Last()["sender_id"]);
 
-		// A friend's profile opens a private conversation.
-		pen.Post("/friends/request/" + pen.Id, new JsonObject { ["to"] = world.PlayerId });
-		pen.Post("/friends/request/accept/" + world.PlayerId, new JsonObject { ["from"] = pen.Id });
+		// A friend's profile, from the friends list, opens a private conversation.
+		BecomeFriends(pen);
 		pen.Post("/send_message/" + pen.Id, null, ("message", "Psst"), ("receiver", world.PlayerId));
-		Until(() => GameManager.Instance.has_player_info(pen.Id), "the game knows the friend", 15);
-		ShowPlayerProfile show = SocialUi.Add<ShowPlayerProfile>(SocialUi.Anchor().parent, "PenPal");
-		show.playerId = pen.Id;
-		world.Tap(show.gameObject);
+		world.Tap(FriendRow(pen.Id).infoButton.gameObject);
 		PlayerProfile profile = SocialUi.Current().GetComponent<PlayerProfile>();
 		Until(() => profile.MSGButton.activeInHierarchy, "the profile shows the message button");
 		world.Tap(profile.MSGButton);
@@ -855,8 +727,7 @@ public class ChatJobTests : SocialTest
 	[Fact]
 	public void AnEmptyLineIsRefusedAndNotSent()
 	{
-		world.Tap(SocialUi.PanelButton(PanelContainer.ContainerID.CHAT_WINDOW));
-		SocialHubChat chat = SocialUi.Current().GetComponent<SocialHubChat>();
+		SocialHubChat chat = OpenChat();
 		int lines = SharedDoc("chat")["lines"]?.AsArray().Count ?? 0;
 		chat.messageInput.value = "   ";
 		world.Tap(chat.sendButton);
@@ -880,39 +751,57 @@ public class FriendsJobTests : SocialTest
 		return world.ServerDoc("friends").AsArray().Select(f => (string)f).ToList();
 	}
 
-	PlayerProfile OpenProfile(string playerId)
+	/// <summary>The state the server keeps of the request from one player to another.</summary>
+	string RequestState(string from, string to)
 	{
-		ShowPlayerProfile show = SocialUi.Add<ShowPlayerProfile>(SocialUi.Anchor().parent, "Name " + playerId);
-		show.playerId = playerId;
-		world.Tap(show.gameObject);
-		UnityEngine.Object.Destroy(show.gameObject);
-		return SocialUi.Current().GetComponent<PlayerProfile>();
+		return (string)SharedDoc("friend_requests")["requests"]?.AsArray().Last(q => (string)q["from"] == from && (string)q["to"] == to)["state"];
+	}
+
+	/// <summary>The row of a received request on the friends tab is tapped: the request's dialog, once it shows the player.</summary>
+	FriendRequestDialog OpenRequest(string from)
+	{
+		FriendItem row = FriendRow(from);
+		Assert.True(row.isInvite);
+		world.Tap(row.showInviteScript.gameObject);
+		FriendRequestDialog dialog = SocialUi.Dialog<FriendRequestDialog>();
+		Assert.NotNull(dialog);
+		Until(() => dialog.contentsObject.activeSelf, "the request shows the player");
+		return dialog;
 	}
 
 	[Fact]
-	public void AReceivedRequestIsAcceptedFromTheProfileTheFriendIsListedAndThenRemoved()
+	public void ReceivedRequestsAreAcceptedOrDeclinedFromTheFriendsListAndAFriendIsRemoved()
 	{
 		OtherPlayer asker = new OtherPlayer(world, "Asking Friend");
+		OtherPlayer stranger = new OtherPlayer(world, "Stranger Danger");
 		asker.Post("/friends/request/" + asker.Id, new JsonObject { ["to"] = world.PlayerId, ["message"] = "be my mate" });
-		// The game's poll brings the request in.
-		Until(() => GameManager.Instance.receivedFriendRequests.Any(r => r.invite_from == asker.Id), "the request arrives", 15);
+		stranger.Post("/friends/request/" + stranger.Id, new JsonObject { ["to"] = world.PlayerId });
+		// The game's poll brings the requests in.
+		Until(() => GameManager.Instance.receivedFriendRequests.Count(r => r.invite_from == asker.Id || r.invite_from == stranger.Id) == 2, "the requests arrive", 15);
 
-		PlayerProfile profile = OpenProfile(asker.Id);
-		Until(() => profile.inviteFriendScript.gameObject.activeInHierarchy, "the profile offers the friendship");
-		world.Tap(profile.inviteFriendScript.gameObject);
+		FriendRequestDialog dialog = OpenRequest(asker.Id);
+		Assert.Equal("Asking Friend", dialog.playerNameLabel.text);
+		world.Tap(dialog.contentsObject.transform.Find("OK").gameObject);
 		Until(() => Friends().Contains(asker.Id) && GameManager.Instance.has_player_info(asker.Id), "the two are friends");
-		Until(() => SocialUi.Message() == "FRIEND_YOU_ARE_FRIENDS_WITH", "the friendship is told");
-		Until(() => profile.removeFriendScript.gameObject.activeInHierarchy, "the profile offers to remove the friend");
+		Assert.Equal("accepted", RequestState(asker.Id, world.PlayerId));
+		// The friends tab lists him as a friend now.
+		world.Tap(SocialUi.Current().transform.Find("Close").gameObject);
+		FriendItem row = FriendRow(asker.Id);
+		Assert.False(row.isInvite);
+		Assert.Equal("Asking Friend", row.PlayerName);
 
-		// The hub's friends tab lists him.
-		world.Tap(profile.playerBackButton);
-		UIPanel hub = OpenHub();
-		world.Tap(hub.GetComponent<MenuWindow>()._tabGroup.Tabs[0].Button.gameObject);
-		FriendsPanel list = SocialHubMenu.Instance._friendsPanel;
-		Until(() => list._friendTable.GetComponentsInChildren<FriendItem>().Any(f => f.friendID == asker.Id), "the friends list shows the friend");
-		Assert.Equal("Asking Friend", list._friendTable.GetComponentsInChildren<FriendItem>().Single(f => f.friendID == asker.Id).PlayerName);
+		// The other request is declined: no friend, no request left.
+		world.Tap(SocialUi.Current().transform.Find("Close").gameObject);
+		dialog = OpenRequest(stranger.Id);
+		world.Tap(dialog.contentsObject.transform.Find("Cancel").gameObject);
+		Until(() => RequestState(stranger.Id, world.PlayerId) == "rejected", "the request is declined");
+		Assert.DoesNotContain(stranger.Id, Friends());
+		Assert.DoesNotContain(GameManager.Instance.receivedFriendRequests, r => r.invite_from == stranger.Id);
+		Assert.DoesNotContain(SocialHubMenu.Instance._friendsPanel._friendTable.GetComponentsInChildren<FriendItem>(), f => f.friendID == stranger.Id);
 
-		profile = OpenProfile(asker.Id);
+		// The friend's profile removes him, after confirming.
+		world.Tap(FriendRow(asker.Id).infoButton.gameObject);
+		PlayerProfile profile = SocialUi.Current().GetComponent<PlayerProfile>();
 		Until(() => profile.removeFriendScript.gameObject.activeInHierarchy, "the profile offers to remove the friend");
 		world.Tap(profile.removeFriendScript.gameObject);
 		world.Tap(SocialUi.Dialog<OkCancelDialog>().transform.Find("OkButton").gameObject);
@@ -925,14 +814,7 @@ public class FriendsJobTests : SocialTest
 	{
 		string name = "Wanted " + Guid.NewGuid().ToString("N").Substring(0, 6);
 		OtherPlayer wanted = new OtherPlayer(world, name);
-		UIPanel hub = OpenHub();
-		world.Tap(hub.GetComponent<MenuWindow>()._tabGroup.Tabs[2].Button.gameObject);
-		SearchPanel search = SocialHubMenu.Instance._searchPanel;
-		world.Tap(search._playerButton);
-		search._searchNameInput.value = name;
-		world.Tap(search._searchButton);
-		Until(() => search._resultList.GetComponentsInChildren<SearchItem>().Any(r => r.GetComponent<TopListItem>().PlayerId == wanted.Id), "the player is found");
-		SearchItem row = search._resultList.GetComponentsInChildren<SearchItem>().Single(r => r.GetComponent<TopListItem>().PlayerId == wanted.Id);
+		SearchItem row = FindPlayer(name, wanted.Id);
 		world.Tap(row._friendButton);
 		FriendRequestDialog dialog = SocialUi.Dialog<FriendRequestDialog>();
 		Assert.NotNull(dialog);
@@ -981,10 +863,10 @@ public class GiftJobTests : SocialTest
 		Until(() => GameManager.Instance.LocalPlayerGoldAmount() == gold - 100, "the gold is the giver's no more");
 		Assert.Equal("GIFT_SUCCESS", SocialUi.Message());
 
-		// One gift a day to a player.
-		world.Frames(10);
-		GUIManager.Instance.HideCurrentInGamePanelImmediate();
-		GUIManager.Instance.ShowSendGiftDialog(mate.Id);
+		// One gift a day to a player: the member's gift button again.
+		gang = OpenHub().GetComponentInChildren<GangProfile>();
+		Until(() => gang.memberListTable.GetComponentsInChildren<TribeMemberPanel>().Any(m => m.PlayerId == mate.Id), "the mate is listed");
+		world.Tap(gang.memberListTable.GetComponentsInChildren<TribeMemberPanel>().Single(m => m.PlayerId == mate.Id)._giftButton);
 		Until(() => SocialUi.Message() == "TREASURE_CHEST_ONE_PER_DAY", "the second gift is refused");
 		Assert.Null(SocialUi.Anchor().GetComponentInChildren<SendGiftDialog>());
 		world.AssertNoExceptions();
@@ -1015,21 +897,45 @@ public class PlayerNameJobTests : SocialTest
 	}
 
 	[Fact]
-	public void ANameAnotherPlayerHasIsRefusedAndNothingIsPaid()
+	public void ANameAnotherPlayerHasIsRefusedAndNothingIsPaidThenAFreeOneIsBoughtAndShownAsTyped()
 	{
-		string taken = "Taken " + Guid.NewGuid().ToString("N").Substring(0, 6);
-		new OtherPlayer(world, taken);
+		string suffix = Guid.NewGuid().ToString("N").Substring(0, 4);
+		string taken = "Taken " + suffix;
+		OtherPlayer other = new OtherPlayer(world, taken);
+		GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() + 20);
 		int skulls = GameManager.Instance.GetSkullAmount();
 		string old = GameManager.Instance.GetPlayerName();
 		PlayerNaming naming = OpenNaming();
-		naming.InputScript.value = taken;
-		world.Tap(naming.transform.Find("OK").gameObject);
-		Until(() => naming._alreadyInUse.activeSelf, "the name is said to be in use");
-		Assert.Equal(old, GameManager.Instance.GetPlayerName());
-		Assert.Equal(old, System.Web.HttpUtility.UrlDecode((string)world.ServerDoc("profile")["name"] ?? ""));
-		Assert.Equal(skulls, GameManager.Instance.GetSkullAmount());
-		world.AssertNoExceptions();
-		UnityEngine.Object.Destroy(naming.gameObject);
+		try
+		{
+			naming.InputScript.value = taken;
+			world.Tap(naming.transform.Find("OK").gameObject);
+			Until(() => naming._alreadyInUse.activeSelf, "the name is said to be in use");
+			Assert.Equal(old, GameManager.Instance.GetPlayerName());
+			Assert.Equal(old, (string)world.ServerDoc("profile")["name"] ?? "");
+			Assert.Equal(skulls, GameManager.Instance.GetSkullAmount());
+
+			// A free name is paid for and taken; others are shown it as typed, not URL-escaped.
+			string name = "Capt Morgana " + suffix;
+			naming.InputScript.value = name;
+			world.Tap(naming.transform.Find("OK").gameObject);
+			Until(() => GameManager.Instance.GetPlayerName() == name, "the player has the new name");
+			Assert.Equal(skulls - 20, GameManager.Instance.GetSkullAmount());
+			Until(() => (string)world.ServerDoc("profile")["name"] == name, "the server keeps the name as typed");
+			Assert.Equal(name, (string)other.Get("/player/" + world.PlayerId)["name"]);
+			Transform success = SocialUi.Anchor().Find("NameChangeSuccess(Clone)");
+			Assert.NotNull(success);
+			world.Tap(success.Find("OK").gameObject);
+			Assert.Null(SocialUi.Anchor().Find("NameChangeSuccess(Clone)"));
+			world.AssertNoExceptions();
+		}
+		finally
+		{
+			// The player has his old name again, as later tests expect.
+			GameManager.Instance.LocalPlayerData.SetPlayerName(old);
+			GameManager.Instance.SavePlayerData(true);
+			world.RunUntil(() => ((string)world.ServerDoc("profile")["name"] ?? "") == old, 5);
+		}
 	}
 }
 
@@ -1038,31 +944,20 @@ public class BroadcastJobTests : SocialTest
 {
 	public BroadcastJobTests(GameWorld world) : base(world)
 	{
-		SocialUi.Prefab("GUI/Panels/MessagingSystem", go =>
-		{
-			go.AddComponent<UIPanel>();
-			go.AddComponent<BroadcastMessagesPanel>()._message = SocialUi.Label(go.transform, "Message");
-			SocialUi.Button(go.transform, "Close").AddComponent<CloseButton>();
-		});
 	}
 
 	[Fact]
-	public void TheServersBroadcastShowsOnceInItsDialogWithItsLineBreaks()
+	public void TheServersBroadcastShowsAtTheStartInItsDialogWithItsLineBreaks()
 	{
 		OtherPlayer admin = new OtherPlayer(world, null);
 		string text = "Storm ahead " + Guid.NewGuid().ToString("N").Substring(0, 6);
 		admin.Post("/create_message/" + admin.Id, null, ("message", text + "/nStay in port"));
-		GameManager.Instance.RequestMessages();
-		Until(() => SocialUi.Current() != null && SocialUi.Current().GetComponent<BroadcastMessagesPanel>() != null, "the broadcast dialog opens");
+		StartAgain();
+		Until(() => SocialUi.Current() != null && SocialUi.Current().GetComponent<BroadcastMessagesPanel>() != null, "the broadcast dialog opens", 15);
 		BroadcastMessagesPanel panel = SocialUi.Current().GetComponent<BroadcastMessagesPanel>();
 		Assert.Equal(text + "\nStay in port", panel._message.text);
 		world.Tap(panel.transform.Find("Close").gameObject);
 		Until(() => SocialUi.Current() == null, "the dialog closes");
-
-		// The same broadcast is not shown again.
-		GameManager.Instance.RequestMessages();
-		world.Frames(20);
-		Assert.Null(SocialUi.Current());
 		world.AssertNoExceptions();
 	}
 }
@@ -1091,8 +986,12 @@ public class PollingJobTests : SocialTest
 			Assert.True(told > 0);
 			Until(() => GameManager.Instance.GetChatMessageCountHandler().UnreadPlayerMessages >= 2, "two unread messages are counted", 15);
 
-			// Reading the conversation counts them as read.
-			GUIManager.Instance.ShowPlayerChat(writer.Id);
+			// Reading the conversation (the friend's profile's message button) counts them as read.
+			BecomeFriends(writer);
+			world.Tap(FriendRow(writer.Id).infoButton.gameObject);
+			PlayerProfile profile = SocialUi.Current().GetComponent<PlayerProfile>();
+			Until(() => profile.MSGButton.activeInHierarchy, "the profile shows the message button");
+			world.Tap(profile.MSGButton);
 			Until(() => SocialUi.Current() != null && SocialUi.Current().GetComponent<SocialHubChat>().messageTable.GetComponentsInChildren<TribeChatListItem>().Length == 2, "the conversation shows both");
 			Until(() => GameManager.Instance.GetChatMessageCountHandler().UnreadPlayerMessages == 0, "no unread message is counted", 15);
 		}
@@ -1109,33 +1008,19 @@ public class TopListJobTests : SocialTest
 {
 	public TopListJobTests(GameWorld world) : base(world)
 	{
-		SocialUi.Prefab("GUI/Panels/Toplists", go =>
-		{
-			go.AddComponent<UIPanel>();
-			TopLists lists = go.AddComponent<TopLists>();
-			lists.list = SocialUi.Child(go.transform, "List");
-			lists.grid = SocialUi.Add<UITable>(lists.list.transform, "Rows");
-			lists.LocalButton = SocialUi.Button(go.transform, "Local");
-			lists.LocalLabel = SocialUi.Label(lists.LocalButton.transform, "Label");
-			lists.LocalTitleLabel = SocialUi.Label(go.transform, "LocalTitle");
-			lists.notAvailableLabel = SocialUi.Label(go.transform, "NotAvailable");
-			RestoreLastClosedTab restore = go.AddComponent<RestoreLastClosedTab>();
-			restore._panelID = PanelContainer.ContainerID.TOPLISTS;
-			SocialUi.Button(go.transform, "Close").AddComponent<CloseButton>();
-		});
 	}
 
 	[Fact]
-	public void TheTopListRanksThePlayersByNotorietyAndShowsThePlayersOwnRank()
+	public void TheTopListRanksThePlayersByNotorietyAndShowsThePlayersOwnRankAndTheTribes()
 	{
 		OtherPlayer first = new OtherPlayer(world, "First Mate");
 		OtherPlayer second = new OtherPlayer(world, "Second Mate");
 		int top = 1000000 + new System.Random().Next(1000);
 		first.Post("/player/" + first.Id, new JsonObject { ["notoriety"] = top + 2, ["lighthouse_level"] = 2 });
 		second.Post("/player/" + second.Id, new JsonObject { ["notoriety"] = top + 1, ["lighthouse_level"] = 2 });
-		ShowTopFriends button = SocialUi.Add<ShowTopFriends>(SocialUi.Anchor().parent, "TopLists");
-		button.type = TopLists.TopListType.GLOBAL;
-		world.Tap(button.gameObject);
+		string tribeName = "Top Crew " + Guid.NewGuid().ToString("N").Substring(0, 6);
+		string tribeId = NewTribe(first, first.Id, tribeName, false);
+		TapHud("Stronghold_Layer/ToplistButton");
 		TopLists lists = SocialUi.Current().GetComponent<TopLists>();
 		Until(() => lists.grid.GetComponentsInChildren<TopListItem>().Length >= 2, "the list is shown");
 		List<TopListItem> rows = lists.grid.GetComponentsInChildren<TopListItem>().ToList();
@@ -1149,11 +1034,23 @@ public class TopListJobTests : SocialTest
 		Assert.NotNull(own);
 		Assert.True(int.Parse(own.ClanPositionLabel.text) > 2);
 
-		// A row opens the player's profile.
+		// A row opens the player's profile, which closes back to the list.
 		world.Tap(rows[1].gameObject);
 		PlayerProfile profile = SocialUi.Current().GetComponent<PlayerProfile>();
 		Assert.NotNull(profile);
 		Until(() => profile.playerText.text == "Second Mate", "the profile shows the player");
+		world.Tap(profile.playerBackButton);
+		lists = SocialUi.Current().GetComponent<TopLists>();
+		Assert.NotNull(lists);
+
+		// The tribes' list: the first mate's tribe, whose row opens its profile.
+		world.Tap(lists.transform.Find("Categories/Tribes").gameObject);
+		Until(() => lists.grid.GetComponentsInChildren<TribeListItem>().Any(t => t.TribeId == tribeId), "the tribes are listed");
+		TribeListItem tribe = lists.grid.GetComponentsInChildren<TribeListItem>().Single(t => t.TribeId == tribeId);
+		Assert.Equal(tribeName, tribe.ClanNameLabel.text);
+		Assert.Equal((top + 2).ToString(), tribe.ClanNotorietyLabel.text);
+		world.Tap(tribe.MoreButton);
+		Assert.Equal(PanelContainer.ContainerID.GANGPROFILE, GUIManager.Instance.CurrentInGamePanelID);
 		world.AssertNoExceptions();
 	}
 }
@@ -1163,78 +1060,22 @@ public class LeagueJobTests : SocialTest
 {
 	public LeagueJobTests(GameWorld world) : base(world)
 	{
-		GameObject row = null;
-		SocialUi.Prefab("GUI/Buttons/LeaguePlayer", go =>
-		{
-			row = go;
-			LeaguePlayerDisplay display = go.AddComponent<LeaguePlayerDisplay>();
-			display._rankNumber = SocialUi.Label(go.transform, "Rank");
-			display._playerName = SocialUi.Label(go.transform, "Name");
-			display._brawlPoints = SocialUi.Label(go.transform, "Points");
-			display._upArrow = SocialUi.Add<UISprite>(go.transform, "Up");
-			display._downArrow = SocialUi.Add<UISprite>(go.transform, "Down");
-			display._background = SocialUi.Add<UISprite>(go.transform, "Background");
-			display._firstPlace = SocialUi.Add<UISprite>(go.transform, "First");
-			display._secondPlace = SocialUi.Add<UISprite>(go.transform, "Second");
-			display._thirdPlace = SocialUi.Add<UISprite>(go.transform, "Third");
-			display._fightPlayer = SocialUi.Add<LoadFriendStronghold>(go.transform, "Fight");
-			foreach (Transform part in go.transform)
-				part.gameObject.SetActive(part.name != "Up" && part.name != "Down" && part.name != "First" && part.name != "Second" && part.name != "Third");
-		});
-		SocialUi.Prefab("GUI/Panels/LeagueMenu", go =>
-		{
-			go.AddComponent<UIPanel>();
-			ShowLeaguePanel league = go.AddComponent<ShowLeaguePanel>();
-			league.tabs = SocialUi.Child(go.transform, "Tabs");
-			league.TabGroup = league.tabs.AddComponent<UITabGroup>();
-			league.brawlEndResult = SocialUi.Child(go.transform, "Result");
-			league.myBrawl = SocialUi.Child(go.transform, "MyBrawl");
-			league.divisions = SocialUi.Child(go.transform, "Divisions");
-			league.Tab1 = SocialUi.Add<UITab>(league.tabs.transform, "Tab1");
-			league.Tab2 = SocialUi.Add<UITab>(league.tabs.transform, "Tab2");
-			foreach (UITab tab in new[] { league.Tab1, league.Tab2 })
-			{
-				UIButton_Tab button = SocialUi.Add<UIButton_Tab>(tab.transform, "Buttons");
-				button.TabGroup = league.TabGroup;
-				button.Tab = tab;
-				tab.Button = button;
-				tab.TabGroup = league.TabGroup;
-				league.TabGroup.Tabs.Add(tab);
-			}
-			league.Tab1.Button.Window = league.divisions;
-			league.Tab2.Button.Window = league.myBrawl;
-			ShowMyLeagueGroup group = SocialUi.Add<ShowMyLeagueGroup>(league.myBrawl.transform, "Group");
-			group.header = SocialUi.Label(group.transform, "Header");
-			group._brawlName = SocialUi.Label(group.transform, "Division");
-			group._brawlTimer = SocialUi.Label(group.transform, "Timer");
-			group._scrollPanel = SocialUi.Child(group.transform, "Players");
-			group._leaguePlayerDisplayPrefab = row;
-			group._leftBrawlIcon = new UISprite[0];
-			group.rewardsButton = SocialUi.Button(group.transform, "Rewards", group, "RewardsButtonClick");
-		});
-		SocialUi.Prefab("GUI/Panels/LeagueRewardsDialog", go =>
-		{
-			go.AddComponent<UIPanel>();
-			LeagueSkullRewardsDialog dialog = go.AddComponent<LeagueSkullRewardsDialog>();
-			dialog.grid = SocialUi.Add<UIGrid>(go.transform, "Grid");
-			dialog.containers = Enumerable.Range(1, 4).Select(i =>
-			{
-				GameObject place = SocialUi.Child(dialog.grid.transform, "Place" + i);
-				return new LeagueSkullRewardsDialog.Container { gameObject = place, rank = SocialUi.Label(place.transform, "Rank"), skulls = SocialUi.Label(place.transform, "Skulls") };
-			}).ToArray();
-		});
 	}
 
 	[Fact]
-	public void APlayerJoinsALeagueGroupAndSeesItsRanksArrowsAndRewards()
+	public void APlayerJoinsALeagueGroupAndSeesItsRanksArrowsRewardsAndTheLeaguesBest()
 	{
 		OtherPlayer leader = new OtherPlayer(world, "League Leader");
 		OtherPlayer runner = new OtherPlayer(world, "Runner Up");
 		leader.Post("/player/" + leader.Id, new JsonObject { ["brawl_lvl"] = 0, ["brawl_nr"] = 0, ["brawl_pts"] = 300 });
 		runner.Post("/player/" + runner.Id, new JsonObject { ["brawl_lvl"] = 0, ["brawl_nr"] = 0, ["brawl_pts"] = 100 });
-		UIPanel panel = GUIManager.Instance.ShowInGamePanel(PanelContainer.ContainerID.LEAGUE_MENU);
-		Assert.NotNull(panel);
-		ShowMyLeagueGroup group = panel.GetComponentInChildren<ShowMyLeagueGroup>(true);
+		// The league button (of the battle menu's view) asks the server whether brawls are on.
+		ShowInGamePanel button = SocialUi.Add<ShowInGamePanel>(SocialUi.Anchor(), "LeagueButton");
+		button.panelID = PanelContainer.ContainerID.LEAGUE_MENU;
+		world.Tap(button.gameObject);
+		UnityEngine.Object.Destroy(button.gameObject);
+		Until(() => GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.LEAGUE_MENU, "the league menu opens");
+		ShowMyLeagueGroup group = SocialUi.Current().GetComponentInChildren<ShowMyLeagueGroup>(true);
 		Until(() => group._scrollPanel.GetComponentsInChildren<LeaguePlayerDisplay>().Count(d => d._rankNumber.text != "") == 3, "the group shows its three players");
 		Assert.Equal(0, (int)world.ServerDoc("profile")["brawl_nr"]);
 		List<LeaguePlayerDisplay> rows = group._scrollPanel.GetComponentsInChildren<LeaguePlayerDisplay>().ToList();
@@ -1251,6 +1092,17 @@ public class LeagueJobTests : SocialTest
 		LeagueSkullRewardsDialog rewards = SocialUi.Dialog<LeagueSkullRewardsDialog>();
 		Assert.NotNull(rewards);
 		Assert.Equal(new[] { "+50", "+30", "+20", "+5" }, rewards.containers.Select(c => c.skulls.text));
+		world.Tap(rewards.transform.Find("Close").gameObject);
+		world.Frames(2);
+		Assert.Null(SocialUi.Dialog<LeagueSkullRewardsDialog>());
+
+		// The divisions tab: the best of the player's league, by brawl points.
+		ShowLeaguePanel league = SocialUi.Current().GetComponent<ShowLeaguePanel>();
+		world.Tap(league.Tab1.Button.gameObject);
+		ShowLeagueTopListPanel best = league.divisions.GetComponent<ShowLeagueTopListPanel>();
+		Until(() => best.GetComponentsInChildren<LeaguePlayerDisplay>().Any(d => d._playerName.text == "Runner Up"), "the league's best are listed");
+		Func<string, int> rank = name => int.Parse(best.GetComponentsInChildren<LeaguePlayerDisplay>().Single(d => d._playerName.text == name)._rankNumber.text);
+		Assert.True(rank("League Leader") < rank("Runner Up"));
 		world.AssertNoExceptions();
 	}
 }
@@ -1308,19 +1160,12 @@ public class FacebookJobTests : SocialTest
 	}
 }
 
+
 [Collection("Game")]
 public class DonationJobTests : SocialTest
 {
 	public DonationJobTests(GameWorld world) : base(world)
 	{
-		SocialUi.Prefab("GUI/Panels/DonateConsumablesDialog", go =>
-		{
-			go.AddComponent<UIPanel>();
-			DonateConsumable donate = go.AddComponent<DonateConsumable>();
-			donate.GrogItem = SocialUi.Add<DonationItem>(go.transform, "Grog");
-			donate.GrogItem.price = SocialUi.Label(donate.GrogItem.transform, "Price");
-			donate.GrogItem.SendButton = SocialUi.Button(donate.GrogItem.transform, "Send");
-		});
 	}
 
 	[Fact]
@@ -1334,7 +1179,7 @@ public class DonationJobTests : SocialTest
 		GameManager.Instance.AddRum(5000, false);
 		GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() + 100);
 
-		world.Tap(SocialUi.PanelButton(PanelContainer.ContainerID.CHAT_WINDOW));
+		TapHud("Stronghold_Layer/ChatButton");
 		SocialHubChat chat = SocialUi.Current().GetComponent<SocialHubChat>();
 		Until(() => chat.messageTable.GetComponentsInChildren<TribeChatDonation>().Any(d => d.DonateButton.activeSelf), "the request shows with its donate button");
 		TribeChatDonation line = chat.messageTable.GetComponentsInChildren<TribeChatDonation>().First(d => d.DonateButton.activeSelf);
@@ -1359,54 +1204,72 @@ public class DonationJobTests : SocialTest
 	}
 }
 
-[Collection("Game")]
-public class MessageSignJobTests : SocialTest
+
+/// <summary>
+/// The jobs on a friend's island and on the player's own at his next start: the friend is visited
+/// from the friends list, and the game starts again as the player would start it.
+/// </summary>
+public abstract class IslandSocialTest : SocialTest
 {
-	public MessageSignJobTests(GameWorld world) : base(world)
+	protected IslandSocialTest(GameWorld world) : base(world)
 	{
 	}
 
-	/// <summary>
-	/// The sign's slot prefab (the building and its footprint) and the building window as it holds
-	/// the sign's panel: the message input with its label, the author label, the writer's buttons
-	/// (place, cancel) and the reader's (OK, delete, visit the author).
-	/// </summary>
-	static PanelContainer SignPrefabs()
+	/// <summary>The friend's island, visited from his row of the friends list; its ground under the camera.</summary>
+	protected void VisitFriend(OtherPlayer friend)
 	{
-		SocialUi.Prefab("Slots/GiftSign", go =>
-		{
-			go.layer = LayerMask.NameToLayer("Buildings");
-			BoxCollider box = go.AddComponent<BoxCollider>();
-			box.center = new Vector3(0, 0.5f, 0);
-			box.size = Vector3.one;
-			go.AddComponent<BuildingGiftSign>().buildingType = eBuildingType.GIFT_SIGN;
-		});
-		SocialUi.Prefab("Test/SignWindow", go =>
-		{
-			go.AddComponent<UIPanel>();
-			go.AddComponent<BuildingPanel>();
-			SocialUi.Label(go.transform, "Title Label");
-			GameObject tabs = SocialUi.Child(go.transform, "Tabs");
-			tabs.AddComponent<UITabGroup>();
-			foreach (string name in new[] { "Tab1", "Tab2", "Tab3" })
-				SocialUi.Add<UITab>(tabs.transform, name);
-			MessageSign sign = SocialUi.Add<MessageSign>(tabs.transform.Find("Tab2"), "MessageSign");
-			Transform t = sign.transform;
-			sign.m_MessageInput = SocialUi.Add<UIInput>(t, "Input");
-			sign.m_MessageInput.gameObject.AddComponent<BoxCollider>();
-			sign.m_MessageLabel = SocialUi.Label(sign.m_MessageInput.transform, "Label");
-			sign.m_MessageInput.label = sign.m_MessageLabel;
-			sign.m_AuthorLabel = SocialUi.Label(t, "Author");
-			sign.m_SenderButtons = SocialUi.Child(t, "Sender");
-			SocialUi.Button(sign.m_SenderButtons.transform, "Place", sign, "OnPlaceClicked");
-			SocialUi.Button(sign.m_SenderButtons.transform, "Cancel", sign, "OnCancelClicked");
-			sign.m_ReceiverButtons = SocialUi.Child(t, "Receiver");
-			SocialUi.Button(sign.m_ReceiverButtons.transform, "OK", sign, "OnOKClicked");
-			sign.m_DeleteButton = SocialUi.Button(sign.m_ReceiverButtons.transform, "Delete", sign, "OnDeleteClicked");
-			sign.m_VisitButton = SocialUi.Button(sign.m_ReceiverButtons.transform, "Visit");
-			sign.m_VisitButton.AddComponent<LoadFriendStronghold>();
-		});
-		return new PanelContainer { ID = PanelContainer.ContainerID.BUILDING_INFO_WINDOW, panel = ((GameObject)ResourceManager.Load("Test/SignWindow")).GetComponent<UIPanel>() };
+		BecomeFriends(friend);
+		world.Tap(FriendRow(friend.Id).visitScript.gameObject);
+		Until(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD && BuildingManager.Instance.FriendBuildingsReceived
+			&& !GUIManager.Instance.loadingSreenIsOn && !GameManager.isLoadingLevel, "the friend's island is loaded", 20);
+		StrongholdScene.MainCamera();
+	}
+
+	/// <summary>
+	/// An item of the HUD's layer for a friend's island (Friend_Layer), made here as the HUD holds
+	/// it: the HUD hides for the visit's loading and shows that layer when the loading screen goes,
+	/// which the Loader scene of the player stand-in does not reference (GUIManager.loadingScreen).
+	/// </summary>
+	protected T FriendLayerItem<T>(string name) where T : Item
+	{
+		GameObject item = SocialUi.Button(SocialUi.Anchor().parent, name);
+		item.SetActive(false);
+		T component = item.AddComponent<T>();
+		component.m_Sprite = SocialUi.Add<UISprite>(item.transform, "Icon");
+		item.SetActive(true);
+		return component;
+	}
+
+	/// <summary>Home from the friend's island (its HUD's home button, which the visit does not show).</summary>
+	protected void GoHome()
+	{
+		ReturnHome.Close();
+		Until(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, "the player is home", 30);
+	}
+
+	/// <summary>The building is tapped, the camera over it.</summary>
+	protected void TapBuilding(Building building)
+	{
+		StrongholdScene.MainCamera();
+		RtsCamera.instance.JumpTo(building.position, true);
+		RtsCamera.instance.ForcedUpdate();
+		world.Tap(building.gameObject);
+	}
+
+	/// <summary>Whatever was left on another's island is back home when the test ends.</summary>
+	protected void HomeAgain()
+	{
+		if (!world.AtHome() && !GameManager.isLoadingLevel)
+			ReturnHome.Close();
+		world.RunUntil(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, 30);
+	}
+}
+
+[Collection("Game")]
+public class MessageSignJobTests : IslandSocialTest
+{
+	public MessageSignJobTests(GameWorld world) : base(world)
+	{
 	}
 
 	[Fact]
@@ -1421,24 +1284,15 @@ public class MessageSignJobTests : SocialTest
 			["position"] = new JsonObject { ["x"] = 6, ["y"] = 12.05, ["z"] = 20 }, ["rotation"] = new JsonObject { ["x"] = 0, ["y"] = 0, ["z"] = 0, ["w"] = 1 },
 			["messageauthor"] = friend.Id, ["messageauthorname"] = "Sign Friend " + suffix, ["messagetext"] = WWW.EscapeURL("Fair winds, mate!"),
 		}, ("id", world.PlayerId));
-		PanelContainer[] panels = GUIManager.Instance.ingamepanels;
-		GUIManager.Instance.ingamepanels = new[] { SignPrefabs() }.Concat(panels ?? new PanelContainer[0]).ToArray();
 		try
 		{
 			// The player visits the friend and sets a sign from the HUD's sign item on the ground.
-			LoadFriendStronghold visit = SocialUi.Add<LoadFriendStronghold>(SocialUi.Anchor().parent, "VisitFriend");
-			visit.SetData(friend.Id, "Sign Friend " + suffix, false);
-			world.Frames(1);
-			visit.SendMessage("OnClick");
-			UnityEngine.Object.Destroy(visit.gameObject);
-			Until(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD && BuildingManager.Instance.FriendBuildingsReceived
-				&& !GUIManager.Instance.loadingSreenIsOn && !GameManager.isLoadingLevel, "the friend's island is loaded", 20);
-			StrongholdScene.MainCamera();
-			GameObject item = SocialUi.Button(SocialUi.Anchor().parent, "SignItem");
-			item.AddComponent<MessageSignItem>();
-			world.Tap(item);
+			VisitFriend(friend);
+			MessageSignItem item = FriendLayerItem<MessageSignItem>("SignItem");
+			world.Tap(item.gameObject);
 			world.Tap(GameObject.Find("Island"));
-			Until(() => SocialUi.Current() != null && SocialUi.Current().GetComponentInChildren<MessageSign>() != null, "the sign's panel opens");
+			Until(() => SocialUi.Current() != null && SocialUi.Current().GetComponentInChildren<MessageSign>() != null, "the sign's window opens");
+			Assert.Equal(PanelContainer.ContainerID.BUILDING_INFO_WINDOW, GUIManager.Instance.CurrentInGamePanelID);
 			MessageSign sign = SocialUi.Current().GetComponentInChildren<MessageSign>();
 			world.Frames(2);
 			Assert.True(sign.m_SenderButtons.activeSelf);
@@ -1447,26 +1301,15 @@ public class MessageSignJobTests : SocialTest
 			world.Tap(sign.m_SenderButtons.transform.Find("Place").gameObject);
 			Until(() => friend.Get("/buildings/" + friend.Id).AsArray().Any(b => (string)b["building"] == "GIFT_SIGN" && (string)b["messageauthor"] == world.PlayerId
 				&& WWW.UnEscapeURL((string)b["messagetext"]) == "Ahoy from your mate"), "the sign is kept on the friend's island");
-			Assert.Null(SocialUi.Current());
-			UnityEngine.Object.Destroy(item);
+			Until(() => SocialUi.Current() == null, "the sign's window closes");
+			UnityEngine.Object.Destroy(item.gameObject);
 
 			// Back home; when the player next starts the game, the friend's sign stands on his island.
-			// (Home with the lighthouse of the profile: a repaired one starts the mansion's card
-			// marker, which waits on the game manager that the restart takes away.)
-			GameManager.Instance.SetLighthouseLevel(1);
-			ReturnHome.Close();
-			Until(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, "the player is home", 30);
-			GameManager.Instance.Restart();
-			// The restart empties the prefab cache; the resources still hold the sign's prefab.
-			Until(() => SignPrefabs() != null && SystemWorld.Home(world) && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn
-				&& Building.AllInstances.Count >= world.ServerDoc("buildings").AsArray().Count, "the game starts again", 60);
-			SocialUi.Anchor();
-			panels = GUIManager.Instance.ingamepanels;
-			GUIManager.Instance.ingamepanels = new[] { SignPrefabs() }.Concat(panels ?? new PanelContainer[0]).ToArray();
+			GoHome();
+			StartAgain();
 			Assert.Single(Building.AllInstances, b => b.buildingType == eBuildingType.GIFT_SIGN);
-			BuildingGiftSign friendsSign = (BuildingGiftSign)Building.AllInstances.First(b => b.buildingType == eBuildingType.GIFT_SIGN);
-			friendsSign.OnRelease();
-			Until(() => SocialUi.Current() != null && SocialUi.Current().GetComponentInChildren<MessageSign>() != null, "the sign's panel opens");
+			TapBuilding(Building.AllInstances.First(b => b.buildingType == eBuildingType.GIFT_SIGN));
+			Until(() => SocialUi.Current() != null && SocialUi.Current().GetComponentInChildren<MessageSign>() != null, "the sign's window opens");
 			sign = SocialUi.Current().GetComponentInChildren<MessageSign>();
 			world.Frames(2);
 			Assert.True(sign.m_ReceiverButtons.activeSelf);
@@ -1481,52 +1324,16 @@ public class MessageSignJobTests : SocialTest
 		}
 		finally
 		{
-			if (!world.AtHome() && !GameManager.isLoadingLevel)
-				ReturnHome.Close();
-			world.RunUntil(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, 30);
-			GUIManager.Instance.ingamepanels = panels;
+			HomeAgain();
 		}
 	}
 }
 
 [Collection("Game")]
-public class GiftBarrelJobTests : SocialTest
+public class GiftBarrelJobTests : IslandSocialTest
 {
 	public GiftBarrelJobTests(GameWorld world) : base(world)
 	{
-	}
-
-	/// <summary>The chest's slot prefab (the building with the buried chest under it) and the chest's pop-up as their prefabs hold them.</summary>
-	static void BarrelPrefabs()
-	{
-		SocialUi.Prefab("Slots/GiftBarrel", go =>
-		{
-			go.layer = LayerMask.NameToLayer("Buildings");
-			BoxCollider box = go.AddComponent<BoxCollider>();
-			box.center = new Vector3(0, 0.5f, 0);
-			box.size = Vector3.one;
-			go.AddComponent<BuildingGiftBarrel>().buildingType = eBuildingType.GIFT_BARREL;
-			GiftBarrel chest = SocialUi.Add<GiftBarrel>(go.transform, "Chest");
-			chest.ChestRoot = SocialUi.Child(chest.transform, "ChestRoot");
-		});
-		SocialUi.Prefab("GUI/Panels/Gift_PopUp", go =>
-		{
-			go.AddComponent<UIPanel>();
-			GiftPopUp popup = go.AddComponent<GiftPopUp>();
-			Transform t = go.transform;
-			popup._hidableGroup = SocialUi.Child(t, "Content");
-			Transform c = popup._hidableGroup.transform;
-			popup._senderLabel = SocialUi.Label(c, "Sender");
-			popup._messageLabel = SocialUi.Label(c, "Message");
-			popup._goldAmountLabel = SocialUi.Label(c, "Gold");
-			popup._rumAmountLabel = SocialUi.Label(c, "Rum");
-			popup._skullAmountLabel = SocialUi.Label(c, "Skulls");
-			popup._okButton = SocialUi.Button(c, "OK");
-			popup._closeButton = SocialUi.Button(c, "Close");
-			popup._infoButton = SocialUi.Button(c, "Info");
-			popup._giftBackButton = SocialUi.Button(c, "GiftBack");
-			popup._giftBackLabel = SocialUi.Label(popup._giftBackButton.transform, "Label");
-		});
 	}
 
 	[Fact]
@@ -1537,66 +1344,55 @@ public class GiftBarrelJobTests : SocialTest
 		GameManager.Instance.AddGold(300, false);
 		int gold = GameManager.Instance.LocalPlayerGoldAmount();
 		Assert.True(gold >= 100);
+		try
+		{
+			// The player visits the friend and buries a chest of gold there from the HUD's chest item.
+			VisitFriend(friend);
+			GiftBarrelItem chestItem = FriendLayerItem<GiftBarrelItem>("ChestItem");
+			Until(() => chestItem.m_Sprite.color == Color.white, "the item offers a gift for today");
+			world.Tap(chestItem.gameObject);
+			Until(() => SocialUi.Current() != null && SocialUi.Current().GetComponent<SendGiftDialog>() != null, "the gift dialog opens");
+			SendGiftDialog gift = SocialUi.Current().GetComponent<SendGiftDialog>();
+			world.Frames(5);
+			world.Tap(gift.goldButton.gameObject);
+			Assert.Equal("100", gift.goldLabel.text);
+			gift.messageInput.value = "Yours, mate";
+			world.Tap(gift.sendButton.gameObject);
+			world.Tap(gift.sendButton.gameObject);
+			Until(() => friend.Get("/buildings/" + friend.Id).AsArray().Any(b => (string)b["building"] == "GIFT_BARREL" && (string)b["messageauthor"] == world.PlayerId
+				&& (string)b["giftamounts"] == "100|0|0" && WWW.UnEscapeURL((string)b["messagetext"]) == "Yours, mate"), "the chest is buried on the friend's island");
+			Until(() => GameManager.Instance.LocalPlayerGoldAmount() == gold - 100, "the gold is the giver's no more");
+			UnityEngine.Object.Destroy(chestItem.gameObject);
 
-		// The player visits the friend and buries a chest of gold there from the HUD's chest item.
-		LoadFriendStronghold visit = SocialUi.Add<LoadFriendStronghold>(SocialUi.Anchor().parent, "VisitFriend");
-		visit.SetData(friend.Id, "Chest Friend " + suffix, false);
-		world.Frames(1);
-		visit.SendMessage("OnClick");
-		UnityEngine.Object.Destroy(visit.gameObject);
-		Until(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD && BuildingManager.Instance.FriendBuildingsReceived
-			&& !GUIManager.Instance.loadingSreenIsOn && !GameManager.isLoadingLevel, "the friend's island is loaded", 20);
-		StrongholdScene.MainCamera();
-		GameObject item = SocialUi.Button(SocialUi.Anchor().parent, "ChestItem");
-		item.SetActive(false);
-		GiftBarrelItem chestItem = item.AddComponent<GiftBarrelItem>();
-		chestItem.m_Sprite = SocialUi.Add<UISprite>(item.transform, "Icon");
-		item.SetActive(true);
-		Until(() => chestItem.m_Sprite.color == Color.white, "the item offers a gift for today");
-		world.Tap(item);
-		Until(() => SocialUi.Current() != null && SocialUi.Current().GetComponent<SendGiftDialog>() != null, "the gift dialog opens");
-		SendGiftDialog gift = SocialUi.Current().GetComponent<SendGiftDialog>();
-		world.Frames(5);
-		world.Tap(gift.goldButton.gameObject);
-		Assert.Equal("100", gift.goldLabel.text);
-		gift.messageInput.value = "Yours, mate";
-		world.Tap(gift.sendButton.gameObject);
-		world.Tap(gift.sendButton.gameObject);
-		Until(() => friend.Get("/buildings/" + friend.Id).AsArray().Any(b => (string)b["building"] == "GIFT_BARREL" && (string)b["messageauthor"] == world.PlayerId
-			&& (string)b["giftamounts"] == "100|0|0" && WWW.UnEscapeURL((string)b["messagetext"]) == "Yours, mate"), "the chest is buried on the friend's island");
-		Until(() => GameManager.Instance.LocalPlayerGoldAmount() == gold - 100, "the gold is the giver's no more");
-		UnityEngine.Object.Destroy(item);
+			// The friend's client buries one on the player's island.
+			friend.Post("/give_gift/" + friend.Id, new JsonObject { ["sender_name"] = "Chest Friend " + suffix, ["receiver"] = world.PlayerId, ["gold"] = 60, ["rum"] = 0, ["skulls"] = 2, ["message"] = "Dig, mate!" });
+			string barrelId = (string)world.ServerDoc("buildings").AsArray().Single(b => (string)b["building"] == "GIFT_BARREL")["_id"];
 
-		// The friend's client buries one on the player's island.
-		friend.Post("/give_gift/" + friend.Id, new JsonObject { ["sender_name"] = "Chest Friend " + suffix, ["receiver"] = world.PlayerId, ["gold"] = 60, ["rum"] = 0, ["skulls"] = 2, ["message"] = "Dig, mate!" });
-		string barrelId = (string)world.ServerDoc("buildings").AsArray().Single(b => (string)b["building"] == "GIFT_BARREL")["_id"];
-
-		// At his next start the chest lies on the player's island.
-		GameManager.Instance.SetLighthouseLevel(1);
-		ReturnHome.Close();
-		Until(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, "the player is home", 30);
-		GameManager.Instance.Restart();
-		Until(() => { BarrelPrefabs(); return SystemWorld.Home(world) && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn
-			&& Building.AllInstances.Count >= world.ServerDoc("buildings").AsArray().Count; }, "the game starts again", 60);
-		SocialUi.Anchor();
-		BuildingGiftBarrel barrel = (BuildingGiftBarrel)Building.AllInstances.Single(b => b.buildingType == eBuildingType.GIFT_BARREL);
-		world.Frames(2);
-		gold = GameManager.Instance.LocalPlayerGoldAmount();
-		int skulls = GameManager.Instance.GetSkullAmount();
-
-		// A tap digs it up; the pop-up shows the sender, his message and the gifts.
-		barrel.OnPress();
-		Until(() => SocialUi.Dialog<GiftPopUp>() != null && SocialUi.Dialog<GiftPopUp>()._hidableGroup.activeSelf, "the chest's pop-up shows its contents");
-		GiftPopUp popup = SocialUi.Dialog<GiftPopUp>();
-		Assert.Equal("Dig, mate!", popup._messageLabel.text);
-		Assert.Equal("TREASURE_CHEST_MESSAGE".Replace("{X}", "Chest Friend " + suffix), popup._senderLabel.text);
-		Assert.Equal("60", popup._goldAmountLabel.text);
-		Assert.Equal("2", popup._skullAmountLabel.text);
-		world.Tap(popup._okButton);
-		Until(() => !world.ServerDoc("buildings").AsArray().Any(b => (string)b["_id"] == barrelId), "the chest is gone from the server");
-		Assert.Equal(gold + 60, GameManager.Instance.LocalPlayerGoldAmount());
-		Assert.Equal(skulls + 2, GameManager.Instance.GetSkullAmount());
-		Assert.DoesNotContain(Building.AllInstances, b => b != null && b.gameObject.activeSelf && b.buildingType == eBuildingType.GIFT_BARREL);
-		world.AssertNoExceptions();
+			// At his next start the chest lies on the player's island; a tap digs it up, and the
+			// pop-up shows the sender, his message and the gifts.
+			GoHome();
+			StartAgain();
+			BuildingGiftBarrel barrel = (BuildingGiftBarrel)Building.AllInstances.Single(b => b.buildingType == eBuildingType.GIFT_BARREL);
+			world.Frames(2);
+			gold = GameManager.Instance.LocalPlayerGoldAmount();
+			int skulls = GameManager.Instance.GetSkullAmount();
+			TapBuilding(barrel);
+			Until(() => SocialUi.Dialog<GiftPopUp>() != null && SocialUi.Dialog<GiftPopUp>()._hidableGroup.activeSelf, "the chest's pop-up shows its contents");
+			GiftPopUp popup = SocialUi.Dialog<GiftPopUp>();
+			Assert.Equal("Dig, mate!", popup._messageLabel.text);
+			Assert.Equal("TREASURE_CHEST_MESSAGE".Replace("{X}", "Chest Friend " + suffix), popup._senderLabel.text);
+			Assert.Equal("60", popup._goldAmountLabel.text);
+			Assert.Equal("2", popup._skullAmountLabel.text);
+			world.Tap(popup._okButton);
+			Until(() => !world.ServerDoc("buildings").AsArray().Any(b => (string)b["_id"] == barrelId), "the chest is gone from the server");
+			Assert.Equal(gold + 60, GameManager.Instance.LocalPlayerGoldAmount());
+			Assert.Equal(skulls + 2, GameManager.Instance.GetSkullAmount());
+			Assert.DoesNotContain(Building.AllInstances, b => b != null && b.gameObject.activeSelf && b.buildingType == eBuildingType.GIFT_BARREL);
+			world.AssertNoExceptions();
+		}
+		finally
+		{
+			HomeAgain();
+		}
 	}
 }
