@@ -161,6 +161,7 @@ public class BuildingBrawlMermaid: Building
 
             if (BrawlIndicatorGo)
             {
+                BrawlIndicatorGo.GetComponent<BrawlIndicator>().Building = this;
                 NGUITools.SetActive(BrawlIndicatorGo, true);
                 UpdateBrawlIndicator();
 

@@ -82,7 +82,7 @@ public partial class GameManager : MonoBehaviour
 	internal string mLocalPlayerId;
 	private Dictionary<int, DrawData> mDraws = new Dictionary<int, DrawData>();
 	private List<ColonyData> _colonyData = new List<ColonyData>();
-	private List<string> _visitedColonies;
+	private List<string> _visitedColonies = new List<string>();
 	private List<string> _mapNewSectionIds;
 	private Dictionary<string, PveLevelData> _pveLevelsData = new Dictionary<string, PveLevelData>();
 	private Dictionary<StoreCategory, List<StoreData>> _storeDatas = new Dictionary<StoreCategory, List<StoreData>>();

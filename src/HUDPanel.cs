@@ -1493,6 +1493,7 @@ public class HUDPanel : MonoBehaviour
                             {
                                 _pbPlayerNameLabel.text = GameManager.Instance.CurrentLevel.PlayerName;
                             }
+                            NextButton.SetPlayer(GameManager.Instance.CurrentLevel.PlayerName);
 
                             UpdatePrebattlePanels();
 

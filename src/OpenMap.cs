@@ -2,14 +2,11 @@ using UnityEngine;
 
 public class OpenMap : MonoBehaviour
 {
-	void Awake()
+	void OnEnable()
     {
-        // Guards against a second load; nothing resets it, so each instance opens the map once.
+        // Guards against a second load while the map loads; the button works again each time it
+        // shows (the HUD is hidden while the map is up).
         flag = false;
-    }
-
-	void Start ()
-    {
         if (GetComponent<Collider>() != null) 
         {
             GetComponent<Collider>().enabled = true;

@@ -19,9 +19,9 @@ public class QuickBattle : MonoBehaviour
 			}
 			return;
 		}
-		// A positive interval means the immunity end time has already passed, so the warning
-		// dialog shows only when that time is in the past.
-		TimeSpan interval = NetworkManager.GetCurrentUTCTime() - GameManager.Instance.LocalPlayerData.GetShieldEndTimeSeconds();
+		// A positive interval means the player's immunity is still running: attacking ends it, so
+		// the player is warned first.
+		TimeSpan interval = GameManager.Instance.LocalPlayerData.GetShieldEndTimeSeconds() - NetworkManager.GetCurrentUTCTime();
 		if (interval > TimeSpan.Zero)
 		{
 			string caption = Language.Get("IMMUNITY_WARNING_TITLE", "Text");
@@ -136,7 +136,7 @@ public class QuickBattle : MonoBehaviour
 
 	private string _targetName;
 
-	private string _sceneName;
+	public string _sceneName;
 
 	private GameObject PurchaseDialog;
 }

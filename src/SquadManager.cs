@@ -312,6 +312,7 @@ public class SquadManager : MonoBehaviour
 
         ReleaseSquadColor(squad);
         m_Squads.Remove(squad);
+        m_SelectedSquads.Remove(squad);
 
         if (SquadRemoved != null)
             SquadRemoved();

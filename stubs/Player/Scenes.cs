@@ -17,6 +17,7 @@ namespace PlayerStandIn
 		public const string Intro = "Intro";
 		public const string Map = "Map";
 		public const string Camp = "Camp_01";
+		public const string CampContent = "Camp_01_Content";
 
 		/// <summary>Fills the engine's table of scenes; the first one is the one the player starts.</summary>
 		public static void Register()
@@ -27,6 +28,7 @@ namespace PlayerStandIn
 			EngineHost.RegisterScene(Intro, Logged(Intro, BuildIntro));
 			EngineHost.RegisterScene(Map, Logged(Map, BuildMap));
 			EngineHost.RegisterScene(Camp, Logged(Camp, BuildCamp));
+			EngineHost.RegisterScene(CampContent, Logged(CampContent, () => { }));
 		}
 
 		/// <summary>The scene's build, saying in the log that the player loads it.</summary>
@@ -41,7 +43,8 @@ namespace PlayerStandIn
 
 		/// <summary>
 		/// The first scene. GUIManager wakes first: Loader's routine shows the loading screen
-		/// through it at once. LoadingScreen lives on the GUI object, which GUIManager keeps
+		/// through it at once (the scene's reference to it: hidden, the screen shows the level's
+		/// HUD layer). LoadingScreen lives on the GUI object, which GUIManager keeps
 		/// across scene loads, as it keeps the scene's UI root and the anchor it puts its panels,
 		/// dialogs and indicator panel under.
 		/// </summary>
@@ -65,7 +68,7 @@ namespace PlayerStandIn
 				Panel(PanelContainer.ContainerID.BUILDING_INFO_WINDOW, "GUI/Panels/BuildingInfoWindow"),
 				Panel(PanelContainer.ContainerID.MAP, "GUI/Panels/Map"),
 			};
-			gui.AddComponent<LoadingScreen>();
+			manager.loadingScreen = gui.AddComponent<LoadingScreen>();
 			new GameObject("Loader").AddComponent<Loader>();
 		}
 
@@ -128,12 +131,16 @@ namespace PlayerStandIn
 
 		/// <summary>
 		/// A pirate camp of the world map, raided from its map popup: as the stronghold level, its
-		/// SceneScript, camera and touch input with the spawner. The camp's buildings are the
-		/// scene's content, left out here.
+		/// SceneScript, camera and touch input with the spawner, and the LevelLoader that loads the
+		/// camp's content scene (its buildings, left out here) and then hides the loading screen.
 		/// </summary>
 		static void BuildCamp()
 		{
 			BuildStronghold();
+			GameObject loader = new GameObject("LevelLoader");
+			loader.SetActive(false);
+			loader.AddComponent<LevelLoader>().level = CampContent;
+			loader.SetActive(true);
 		}
 
 		/// <summary>The level's main camera, an RTS camera looking down on the level.</summary>

@@ -11,7 +11,8 @@
 // (or the one "component" names). A field that holds another asset names its path in the
 // resources folder ({"asset": "GUI/Buttons/Row"}): that prefab, or its root's component.
 // A field of a plain serializable class (e.g. an EventDelegate) is a JSON object of its fields; a
-// list is a JSON array.
+// list is a JSON array. A material is named by its shader ({"shader": "Unlit/Transparent"}).
+// A field that is itself named "type" is written "@type", as C# writes a keyword as a name.
 // No art: a prefab placeholder holds no meshes or textures.
 using System;
 using System.Collections.Generic;
@@ -38,7 +39,7 @@ namespace UnityEngine
                 // Fields are set once the whole hierarchy exists, so they can name any of its objects.
                 foreach ((Component comp, JsonElement c) in fields)
                     foreach (JsonProperty f in c.EnumerateObject())
-                        if (f.Name != "type") SetMember(comp, f.Name, f.Value, root);
+                        if (f.Name != "type") SetMember(comp, f.Name.TrimStart('@'), f.Value, root);
                 return root;
             }
             finally
@@ -124,6 +125,8 @@ namespace UnityEngine
                 if (go == null || type == typeof(GameObject) || type == typeof(Object)) return loaded;
                 return type == typeof(Transform) ? go.transform : go.GetComponent(type);
             }
+            if (v.ValueKind == JsonValueKind.Object && type == typeof(Material) && v.TryGetProperty("shader", out JsonElement shader))
+                return new Material(Shader.Find(shader.GetString()));
             if (v.ValueKind == JsonValueKind.Object && !typeof(Object).IsAssignableFrom(type))
             {
                 object value = Activator.CreateInstance(type, true);

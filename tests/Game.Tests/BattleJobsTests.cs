@@ -8,7 +8,11 @@ using PlayerStandIn;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Battle and raid jobs, and replays and the battle log, run from their handlers.</summary>
+/// <summary>
+/// Battle and raid jobs, and replays and the battle log, run from the HUD's buttons and the panels
+/// they open (the game's own prefabs). The way to a chosen player's island (a visit, revenge from
+/// the defence log) and the defence log's social hub come from the social views.
+/// </summary>
 [Collection("Game")]
 public class BattleJobsTests : IDisposable
 {
@@ -16,18 +20,27 @@ public class BattleJobsTests : IDisposable
 	readonly List<string> opponents = new List<string>();
 	readonly List<GameObject> made = new List<GameObject>();
 	bool prefabsGiven;
-	PanelContainer[] panelsBefore;
 	static readonly HttpClient http = new HttpClient();
 
 	public BattleJobsTests(GameWorld world)
 	{
 		this.world = world;
+		// The player is past the tutorials (his HUD is whole) and has seen the tips that his raids
+		// start at home (about his immunity, on his second visit to another island; about his
+		// attacks, after a lost raid), which hold back the HUD's buttons until tapped away; he is
+		// at home once the loading screen is gone.
+		StrongholdScene.AfterTutorial();
+		foreach (TutorialsManager.Tutorial tip in new[] { TutorialsManager.Tutorial.TipImmunity, TutorialsManager.Tutorial.TipBadAttacker,
+			TutorialsManager.Tutorial.TipWorseAttacker, TutorialsManager.Tutorial.TipWorstAttacker })
+			TutorialsManager.Instance.InsertNewTutorialAsDone(tip);
+		Assert.True(world.RunUntil(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, 30));
 	}
 
 	public void Dispose()
 	{
-		// A raid still running ends (its results are posted), then back home for the next test;
-		// the objects and the opponents made here go.
+		// A panel left open closes; a raid still running ends (its results are posted), then back
+		// home for the next test; the objects and the opponents made here go.
+		GUIManager.Instance.HideCurrentInGamePanelImmediate();
 		if (RaidManager.Instance.IsRaidInProgress())
 		{
 			RaidManager.Instance.EndRaid(false);
@@ -49,8 +62,6 @@ public class BattleJobsTests : IDisposable
 				UnityEngine.Object.Destroy(go);
 		if (prefabsGiven)
 			ResourceManager.Clear();
-		if (panelsBefore != null)
-			GUIManager.Instance.ingamepanels = panelsBefore;
 		world.Frames(2);
 		foreach (string id in opponents)
 		{
@@ -174,9 +185,8 @@ public class BattleJobsTests : IDisposable
 	}
 
 	/// <summary>
-	/// The social hub as its prefab holds it, with the battle log on its fourth tab: the list, its
-	/// empty-list label, the loading rudder and the row template (attacker, loot, result, the
-	/// revenge button and the replay button).
+	/// The social hub as its prefab holds it, with the defence log (the game's GUI/Panels/BattleLog)
+	/// on its fourth tab.
 	/// </summary>
 	void SocialHubWithBattleLog()
 	{
@@ -198,35 +208,8 @@ public class BattleJobsTests : IDisposable
 				tab.Button = button;
 				group.Tabs.Add(tab);
 			}
-			GameObject window = group.Tabs[3].Button.Window;
-			BattlelogPanel log = Child(window, "BattleLog").AddComponent<BattlelogPanel>();
-			log._noAttacksOccurredLabel = Child(log.gameObject, "NoAttacks").AddComponent<UILabel>();
-			GameObject list = Child(log.gameObject, "List");
-			list.AddComponent<UIGrid>();
-			log._battlesGrid = list.AddComponent<UIScrollView>();
-			log._rudderScript = Child(log.gameObject, "Rudder").AddComponent<DisplayRudder>();
-			log._rudderScript._loadingIndicator = Child(hub, "LoadingIndicator");
-			log._rudderScript._loadingIndicator.AddComponent<UISprite>();
-			GameObject row = Child(hub, "RowTemplate");
-			row.AddComponent<BoxCollider>();
-			BattleLogItem item = row.AddComponent<BattleLogItem>();
-			item._name = Child(row, "Name").AddComponent<UILabel>();
-			item._level = Child(row, "Level").AddComponent<UILabel>();
-			item._result = Child(row, "Result").AddComponent<UILabel>();
-			item._percentage = Child(row, "Percentage").AddComponent<UILabel>();
-			item._notoriety = Child(row, "Notoriety").AddComponent<UILabel>();
-			item._goldAmount = Child(row, "Gold").AddComponent<UILabel>();
-			item._rumAmount = Child(row, "Rum").AddComponent<UILabel>();
-			item._attackTime = Child(row, "Time").AddComponent<UILabel>();
-			item._attackButton = Child(row, "attackButton");
-			item._attackButton.AddComponent<BoxCollider>();
-			item._attackButton.AddComponent<RevengeDataContainer>();
-			ShowInGamePanel revenge = item._attackButton.AddComponent<ShowInGamePanel>();
-			revenge.panelID = PanelContainer.ContainerID.SQUAD_SELECTION_SCREEN;
-			item._replayButton = Child(row, "ReplayButton");
-			item._replayButton.AddComponent<BoxCollider>();
-			item._replayButton.AddComponent<LoadReplay>();
-			log._BattleLogItemObj = row;
+			GameObject log = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("GUI/Panels/BattleLog"));
+			log.transform.parent = group.Tabs[3].Button.Window.transform;
 		});
 	}
 
@@ -253,19 +236,8 @@ public class BattleJobsTests : IDisposable
 		return (string)JsonNode.Parse(Post("/replay/" + opponent, ("data", saved.Print())))["insertId"];
 	}
 
-	/// <summary>The GUI manager's anchor for panels and its panel for markers and bars, as the first scene holds them.</summary>
-	static void GuiAsTheSceneHoldsIt()
-	{
-		GUIManager gui = GUIManager.Instance;
-		if (gui.uiAnchor != null && gui.indicatorPanel != null)
-			return;
-		GameObject root = Child(gui.gameObject, "UI Root");
-		root.AddComponent<UIRoot>();
-		if (gui.uiAnchor == null)
-			gui.uiAnchor = Child(root, "Anchor");
-		if (gui.indicatorPanel == null)
-			gui.indicatorPanel = Child(root, "Indicators").AddComponent<UIPanel>();
-	}
+	/// <summary>The HUD's object at path (its layers and their buttons).</summary>
+	static GameObject Hud(string path) => HUDPanel.instance.transform.Find(path).gameObject;
 
 	/// <summary>Visits a new opponent's stronghold through the visit button, until its buildings stand.</summary>
 	string VisitOpponent(Action<string> build = null)
@@ -284,39 +256,38 @@ public class BattleJobsTests : IDisposable
 	}
 
 	/// <summary>
-	/// The raid part of the battle HUD as its prefab holds it: the card grids, the squad builder and
-	/// the card button template (card art, a collider, the squad builder button), under a UI root.
+	/// Goes to a new opponent's island ready to attack it, as revenge from the defence log takes the
+	/// player there (through the attack button that the revenge makes), until the island's
+	/// buildings stand and the HUD's attack button shows.
 	/// </summary>
-	BattleControl BattleHud()
+	string AttackOpponent(Action<string> build)
 	{
-		GameObject root = Made("Battle HUD");
-		root.AddComponent<UIRoot>();
-		GameObject templates = Child(root, "Templates");
-		templates.SetActive(false);
-		GameObject card = Child(templates, "BattleCard");
-		card.AddComponent<BoxCollider>();
-		BattleCardButton button = card.AddComponent<BattleCardButton>();
-		button.cardImage = Child(card, "Image").AddComponent<UISprite>();
-		button.background = Child(card, "Background").AddComponent<UISprite>();
-		Child(card, "Squad").AddComponent<SquadBuilderButton>();
-		GameObject hud = Child(root, "BattleControl");
-		hud.SetActive(false);
-		hud.AddComponent<SquadBuilder>();
-		BattleControl control = hud.AddComponent<BattleControl>();
-		// The consumable cards' items: the grog bottle.
-		GameObject grog = Child(templates, "BottleOfGrog");
-		grog.AddComponent<BoxCollider>();
-		grog.AddComponent<BottleOfGrog>().powerupType = PowerupType.BottleOfGrog;
-		control.itemButtonResources = new List<BattleControl.ConsumableButtonPrefab>
-		{
-			new BattleControl.ConsumableButtonPrefab { type = PowerupType.BottleOfGrog, prefab = grog },
-		};
-		control.unitGrid = Child(hud, "Units").AddComponent<UIGrid>();
-		control.leaderGrid = Child(hud, "Leaders").AddComponent<UIGrid>();
-		control.powerupGrid = Child(hud, "Powerups").AddComponent<UIGrid>();
-		control.squadButtonResource = card;
-		hud.SetActive(true);
-		return control;
+		string enemy = NewOpponent();
+		build(enemy);
+		LoadFriendStronghold attack = Made("attackScript").AddComponent<LoadFriendStronghold>();
+		attack.SetData(enemy, "Enemy", false);
+		world.Frames(1);
+		attack.SendMessage("OnClick");
+		HashSet<string> ids = BuildingIds(enemy);
+		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == enemy
+			&& BuildingManager.Instance.FriendBuildingsReceived && Building.AllInstances.Count == ids.Count && Hud("Friend_Layer/AttackButton").activeInHierarchy, 20), Why());
+		return enemy;
+	}
+
+	/// <summary>The HUD's attack button on the island, tapped: the visit turns into a raid, and the raid layer shows the cards of the battle deck.</summary>
+	BattleControl BeginRaid()
+	{
+		Assert.True(world.RunUntil(() => Hud("Friend_Layer/AttackButton").activeInHierarchy, 10), Why());
+		world.Tap(Hud("Friend_Layer/AttackButton"));
+		return RaidLayer();
+	}
+
+	/// <summary>The raid layer of the HUD once the raid runs, with the cards of the battle deck.</summary>
+	BattleControl RaidLayer()
+	{
+		Assert.True(world.RunUntil(() => RaidManager.Instance.IsRaidInProgress() && BattleControl.Instance != null && BattleControl.Instance.gameObject.activeInHierarchy
+			&& BattleControl.Instance.unitGrid.GetComponentsInChildren<BattleCardButton>().Any(), 10), Why());
+		return BattleControl.Instance;
 	}
 
 	/// <summary>The landing area of a raid level, as the level holds it: four corners, a collider and its renderer.</summary>
@@ -348,15 +319,6 @@ public class BattleJobsTests : IDisposable
 		world.Frames(2);
 	}
 
-	/// <summary>The attack button of the visit HUD, tapped: the visit turns into a raid.</summary>
-	void BeginAttack()
-	{
-		BeginAttack begin = Made("BeginAttack").AddComponent<BeginAttack>();
-		world.Frames(1);
-		begin.SendMessage("OnClick");
-		Assert.True(world.RunUntil(() => RaidManager.Instance.IsRaidInProgress(), 10), Why());
-	}
-
 	// ------------------------------------------------------------------ jobs
 
 	[Fact]
@@ -371,11 +333,9 @@ public class BattleJobsTests : IDisposable
 	[Fact]
 	public void SquadLandsFromItsCardAndTakesTheTappedTarget()
 	{
-		GuiAsTheSceneHoldsIt();
-		VisitOpponent(SmallBase);
+		AttackOpponent(SmallBase);
 		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
-		BattleControl hud = BattleHud();
-		BeginAttack();
+		BattleControl hud = BeginRaid();
 		int logStart = world.Log.Count;
 		BattleCardButton card = hud.unitGrid.GetComponentsInChildren<BattleCardButton>().First();
 		world.Tap(card.gameObject);
@@ -408,15 +368,11 @@ public class BattleJobsTests : IDisposable
 	[Fact]
 	public void SquadsFightTheBaseUntilItFalls()
 	{
-		GuiAsTheSceneHoldsIt();
-		string enemy = VisitOpponent(SmallBase);
+		string enemy = AttackOpponent(SmallBase);
 		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
-		BattleControl hud = BattleHud();
-		BeginAttack();
+		BattleControl hud = BeginRaid();
 		int logStart = world.Log.Count;
-		world.Tap(hud.unitGrid.GetComponentsInChildren<BattleCardButton>().First().gameObject);
-		world.Tap(zone.gameObject);
-		Assert.True(world.RunUntil(() => SquadManager.Instance.GetSquadCount() > 0, 5), Why());
+		LandSquad(hud, zone);
 		Building tower = Building.AllInstances.First(b => b.buildingType == eBuildingType.ARCHER_TOWER);
 		LookDownOn(tower.gameObject);
 		world.Tap(tower.gameObject);
@@ -439,16 +395,12 @@ public class BattleJobsTests : IDisposable
 	[Fact]
 	public void RetreatShowsTheResultsAndReturnsHome()
 	{
-		GuiAsTheSceneHoldsIt();
-		string enemy = VisitOpponent(SmallBase);
+		string enemy = AttackOpponent(SmallBase);
 		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
-		BattleControl hud = BattleHud();
-		GameObject retreat = Child(hud.gameObject, "Retreat");
-		retreat.AddComponent<BoxCollider>();
-		retreat.AddComponent<FinishRaid>();
-		BeginAttack();
-		LandSquad(hud, zone);
+		LandSquad(BeginRaid(), zone);
 		int logStart = world.Log.Count;
+		// The raid layer's retreat button asks to be tapped again before the squads leave.
+		GameObject retreat = EnemyStronghold.instance.transform.Find("Retreat").gameObject;
 		world.Tap(retreat);
 		Assert.False(SquadManager.Instance.RetreatOrderGiven);
 		world.Tap(retreat);
@@ -467,10 +419,9 @@ public class BattleJobsTests : IDisposable
 	}
 
 	/// <summary>Fights the small base until it falls (the squad is sent at its tower); the raid's results are posted.</summary>
-	void WinAgainst(string enemy, BattleControl hud, SpawnZone zone)
+	void WinAgainst(string enemy, SpawnZone zone)
 	{
-		BeginAttack();
-		LandSquad(hud, zone);
+		LandSquad(BeginRaid(), zone);
 		Building tower = Building.AllInstances.First(b => b.buildingType == eBuildingType.ARCHER_TOWER);
 		LookDownOn(tower.gameObject);
 		world.Tap(tower.gameObject);
@@ -481,44 +432,41 @@ public class BattleJobsTests : IDisposable
 	[Fact]
 	public void WatchTheReplayOfARaid()
 	{
-		GuiAsTheSceneHoldsIt();
-		string enemy = VisitOpponent(SmallBase);
-		WinAgainst(enemy, BattleHud(), SpawnArea(new Vector3(4, 12, 3), 3, 1.5f));
-		// The raid's recording reached the server and was attached to the attack.
+		string enemy = AttackOpponent(SmallBase);
+		WinAgainst(enemy, SpawnArea(new Vector3(4, 12, 3), 3, 1.5f));
+		// The raid's recording reached the server and was attached to the attack; the results
+		// panel's button takes the player home.
 		Assert.True(world.RunUntil(() => !string.IsNullOrEmpty((string)Attacks().Last(a => (string)a["defender"] == enemy)["replayId"]), 10), Why());
 		string replayId = (string)Attacks().Last(a => (string)a["defender"] == enemy)["replayId"];
-		ReturnHome.Close();
+		Assert.True(world.RunUntil(() => PanelConquered.instance != null && PanelConquered.instance.GetComponentInChildren<ReturnHome>() != null, 10), Why());
+		world.Tap(PanelConquered.instance.GetComponentInChildren<ReturnHome>().gameObject);
 		Assert.True(world.RunUntil(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, 20), Why());
 		int logStart = world.Log.Count;
 
-		// The replay button of the attack, then the replay's own controls as its HUD holds them.
+		// The replay button of the attack (the defence log's row lists a raid on the player), then
+		// the replay's own controls on the HUD's replay layer.
 		LoadReplay load = Made("ReplayButton").AddComponent<LoadReplay>();
 		load.ReplayId = replayId;
 		load.UserId = enemy;
 		world.Frames(1);
 		load.SendMessage("OnClick");
 		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.REPLAY && ReplayManager.Instance.GetReplayableTimeRemaining() > 0
-			&& BaseSoldierAI.PlayerInstances.Count > 0, 20), Why(logStart));
+			&& BaseSoldierAI.PlayerInstances.Count > 0 && Hud("Replay_Layer/PlayButton").activeInHierarchy, 20), Why(logStart));
 		Assert.True(ReplayManager.Instance.HasReplayFor(replayId));
-		GameObject controls = Made("Replay HUD");
-		ReplaySpeedButton speed = Child(controls, "Speed").AddComponent<ReplaySpeedButton>();
-		speed.m_SpeedLabel = Child(controls, "SpeedLabel").AddComponent<UILabel>();
-		ReplayPlayButton play = Child(controls, "Play").AddComponent<ReplayPlayButton>();
-		ReplayTimeLeftLabel left = Child(controls, "TimeLeft").AddComponent<ReplayTimeLeftLabel>();
-		left.gameObject.AddComponent<UILabel>();
-		world.Frames(2);
-		speed.SendMessage("OnClick");
+		UILabel speedLabel = Hud("Replay_Layer/SpeedButton/Label").GetComponent<UILabel>();
+		world.Tap(Hud("Replay_Layer/SpeedButton"));
 		Assert.Equal(2, GameManager.Instance.GetTimeScale());
-		Assert.Equal("X2", speed.m_SpeedLabel.text);
-		play.SendMessage("OnClick");
+		Assert.Equal("X2", speedLabel.text);
+		world.Tap(Hud("Replay_Layer/PlayButton"));
 		Assert.Equal(0, GameManager.Instance.GetTimeScale());
+		Assert.True(Hud("Replay_Layer/PlayButton/Play").GetComponent<UISprite>().enabled);
 		int paused = ReplayManager.Instance.GetReplayableTimeRemaining();
 		world.Frames(15);
 		Assert.Equal(paused, ReplayManager.Instance.GetReplayableTimeRemaining());
-		play.SendMessage("OnClick");
+		world.Tap(Hud("Replay_Layer/PlayButton"));
 		Assert.Equal(2, GameManager.Instance.GetTimeScale());
 		Assert.True(world.RunUntil(() => ReplayManager.Instance.GetReplayableTimeRemaining() < paused, 5), Why(logStart));
-		Assert.Matches("^\\d\\d:\\d\\d$", left.GetComponent<UILabel>().text);
+		Assert.Matches("^\\d\\d:\\d\\d$", Hud("Replay_Layer/TimeLeft").GetComponent<UILabel>().text);
 		// The replay plays to its end, and the game runs at its own speed again.
 		Assert.True(world.RunUntil(() => GameManager.Instance.GetTimeScale() == 1, 20), Why(logStart));
 		Assert.Equal(0, ReplayManager.Instance.GetReplayableTimeRemaining());
@@ -531,9 +479,7 @@ public class BattleJobsTests : IDisposable
 		string raider = NewOpponent();
 		string replayId = OpponentRaidsMe(raider, "Raider", 120, 80, 2);
 		SocialHubWithBattleLog();
-		OpenBattleLog button = Made("OpenBattleLog").AddComponent<OpenBattleLog>();
-		world.Frames(1);
-		button.SendMessage("OnClick");
+		world.Tap(Hud("Stronghold_Layer/BattleLogButton"));
 		Assert.Equal(PanelContainer.ContainerID.SOCIAL_HUB, GUIManager.Instance.CurrentInGamePanelID);
 		BattlelogPanel log = null;
 		Assert.True(world.RunUntil(() => (log = UnityEngine.Object.FindObjectOfType<BattlelogPanel>()) != null
@@ -621,9 +567,7 @@ public class BattleJobsTests : IDisposable
 			item.lblLevel = Child(item.goLevel, "LevelLabel").AddComponent<UILabel>();
 			selection.cardPrefab = card;
 		});
-		OpenBattleLog button = Made("OpenBattleLog").AddComponent<OpenBattleLog>();
-		world.Frames(1);
-		button.SendMessage("OnClick");
+		world.Tap(Hud("Stronghold_Layer/BattleLogButton"));
 		BattleLogItem row = null;
 		Assert.True(world.RunUntil(() => (row = UnityEngine.Object.FindObjectsOfType<BattleLogItem>().FirstOrDefault(i => i._name.text == "Raider")) != null, 10), Why());
 		world.Tap(row._attackButton);
@@ -643,85 +587,86 @@ public class BattleJobsTests : IDisposable
 		world.AssertNoExceptions();
 	}
 
-	/// <summary>
-	/// The random battle panel as its prefab holds it: the opponent's info (name, loot), the player's
-	/// troops and leader, the next and attack buttons (the attack button visits the target to attack
-	/// it) with their disabled looks, the loading wheel.
-	/// </summary>
-	void RandomBattlePrefab()
+	/// <summary>The HUD's battle button, then the battle menu's button: the random (PvpButton) or ranked (LeagueButton) battle panel.</summary>
+	RandomBattleMenu OpenBattlePanel(string button)
 	{
-		GivePrefab(GUIManager.Instance.GetPanelResourceName(PanelContainer.ContainerID.RANDOM_PVP_BATTLE), panel =>
-		{
-			panel.AddComponent<UIPanel>();
-			RandomBattleMenu menu = panel.AddComponent<RandomBattleMenu>();
-			menu._opponentInfo = Child(panel, "Opponent");
-			menu._opponentNameLabel = Child(menu._opponentInfo, "Name").AddComponent<UILabel>();
-			menu._opponentLootGold = Child(menu._opponentInfo, "Gold");
-			menu._opponentLootGoldLabel = menu._opponentLootGold.AddComponent<UILabel>();
-			menu._opponentLootRum = Child(menu._opponentInfo, "Rum");
-			menu._opponentLootRumLabel = menu._opponentLootRum.AddComponent<UILabel>();
-			menu._opponentLootBrawlPoints1Star = Child(menu._opponentInfo, "Brawl1");
-			menu._opponentLootBrawlPoints2Star = Child(menu._opponentInfo, "Brawl2");
-			menu._opponentLootBrawlPoints3Star = Child(menu._opponentInfo, "Brawl3");
-			menu._opponentLoot1StarLabel = menu._opponentLootBrawlPoints1Star.AddComponent<UILabel>();
-			menu._opponentLoot2StarLabel = menu._opponentLootBrawlPoints2Star.AddComponent<UILabel>();
-			menu._opponentLoot3StarLabel = menu._opponentLootBrawlPoints3Star.AddComponent<UILabel>();
-			menu._loadingWheel = Child(panel, "Loading");
-			menu._troops = Child(panel, "Troops");
-			menu._leader = Child(panel, "Leader");
-			GameObject troop = Child(panel, "TroopTemplate");
-			CombatTroopDisplay display = troop.AddComponent<CombatTroopDisplay>();
-			display._label = Child(troop, "Count").AddComponent<UILabel>();
-			display._icon = Child(troop, "Icon").AddComponent<UISprite>();
-			menu._troopDisplayPrefab = troop;
-			menu._consumableDisplayPrefab = troop;
-			menu._nextButton = Child(panel, "Next");
-			menu._nextButton.AddComponent<BoxCollider>();
-			menu._nextButton.AddComponent<UIButton>();
-			menu._nextButtonDisabled = Child(panel, "NextDisabled");
-			menu._attackButton = Child(panel, "AttackButton");
-			menu._attackButton.AddComponent<BoxCollider>();
-			menu._attackButton.AddComponent<LoadFriendStronghold>();
-			menu._attackButtonDisabled = Child(panel, "AttackDisabled");
-		});
+		world.Tap(Hud("Stronghold_Layer/BattleButton"));
+		Assert.Equal(PanelContainer.ContainerID.BATTLE_MENU, GUIManager.Instance.CurrentInGamePanelID);
+		world.Tap(UnityEngine.Object.FindObjectOfType<BattleAhoiMenu>().transform.Find(button).gameObject);
+		RandomBattleMenu menu = null;
+		Assert.True(world.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<RandomBattleMenu>()) != null, 10), Why());
+		return menu;
+	}
+
+	/// <summary>The island of player, ready to attack: its buildings stand and the HUD's next and attack buttons show.</summary>
+	bool OnIslandToAttack(string player)
+	{
+		return GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == player
+			&& Application.loadedLevelName == Scenes.Stronghold && GameManager.Instance.CurrentLevel.ViewMode == ViewMode.PREPARE_ATTACK
+			&& BuildingManager.Instance.FriendBuildingsReceived && Building.AllInstances.Count == BuildingIds(player).Count
+			&& Hud("Friend_Layer/AttackButton").activeInHierarchy && Hud("Friend_Layer/NextButton").activeInHierarchy;
+	}
+
+	/// <summary>The player on the server whose name the label shows.</summary>
+	string PlayerNamed(UILabel label)
+	{
+		return Directory.GetDirectories(Path.Combine(world.ServerData, "players")).Select(Path.GetFileName)
+			.Single(id => (string)PlayerDoc(id, "profile")?["name"] == label.text);
 	}
 
 	[Fact]
 	public void RandomBattleFindsAnOfflineOpponentShowsItsLootAndTakesThePlayerThere()
 	{
-		string offline = NewOpponent();
+		NewOpponent();
+		NewOpponent();
 		// Players other tests left unnamed get a name, so the name shown tells which one was found.
 		foreach (string id in Directory.GetDirectories(Path.Combine(world.ServerData, "players")).Select(Path.GetFileName))
 			if (id != world.PlayerId && string.IsNullOrEmpty((string)PlayerDoc(id, "profile")?["name"]))
 				Post("/playeridentity/" + id, ("data", new JsonObject { ["name"] = "Pirate" + id.Substring(16) }.ToJsonString()));
-		RandomBattlePrefab();
-		ShowInGamePanel open = Made("RandomBattle").AddComponent<ShowInGamePanel>();
-		open.panelID = PanelContainer.ContainerID.RANDOM_PVP_BATTLE;
-		world.Frames(1);
-		open.SendMessage("OnClick");
-		RandomBattleMenu menu = UnityEngine.Object.FindObjectOfType<RandomBattleMenu>();
-		Assert.NotNull(menu);
+		RandomBattleMenu menu = OpenBattlePanel("PvpButton");
 		Assert.True(world.RunUntil(() => menu._opponentInfo.activeSelf && menu._attackButton.activeSelf && !string.IsNullOrEmpty(menu._opponentNameLabel.text), 10), Why());
 		// The opponent's name and the loot the server says a win takes (a fifth of his gold and rum).
-		string shown = Directory.GetDirectories(Path.Combine(world.ServerData, "players")).Select(Path.GetFileName)
-			.Single(id => (string)PlayerDoc(id, "profile")?["name"] == menu._opponentNameLabel.text);
-		JsonNode profile = PlayerDoc(shown, "profile");
-		Assert.NotEqual(world.PlayerId, shown);
+		string first = PlayerNamed(menu._opponentNameLabel);
+		JsonNode profile = PlayerDoc(first, "profile");
+		Assert.NotEqual(world.PlayerId, first);
 		Assert.Equal(((int)profile["gold"] / 5).ToString(), menu._opponentLootGoldLabel.text);
 		Assert.Equal(((int)profile["rum"] / 5).ToString(), menu._opponentLootRumLabel.text);
+		// Next shows another opponent.
+		string firstName = menu._opponentNameLabel.text;
+		world.Tap(menu._nextButton);
+		Assert.True(world.RunUntil(() => menu._opponentInfo.activeSelf && menu._attackButton.activeSelf && menu._opponentNameLabel.text != firstName, 10), Why());
+		string shown = PlayerNamed(menu._opponentNameLabel);
+		Assert.NotEqual(world.PlayerId, shown);
+		// Attack takes the player to his island, ready to attack; there the HUD's next button takes
+		// him to another opponent's island.
 		world.Tap(menu._attackButton);
-		HashSet<string> ids = BuildingIds(shown);
-		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD
-			&& GameManager.Instance.CurrentLevel.PlayerId == shown && BuildingManager.Instance.FriendBuildingsReceived
-			&& Building.AllInstances.Count == ids.Count, 20), Why());
-		Assert.Equal(ViewMode.PREPARE_ATTACK, GameManager.Instance.CurrentLevel.ViewMode);
+		Assert.True(world.RunUntil(() => OnIslandToAttack(shown), 20), Why());
+		world.Tap(Hud("Friend_Layer/NextButton"));
+		string next = null;
+		Assert.True(world.RunUntil(() => (next = GameManager.Instance.CurrentLevel.PlayerId) != shown && next != world.PlayerId && OnIslandToAttack(next), 20), Why());
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
+	public void QuickBattleTakesThePlayerStraightToAnOpponentsIsland()
+	{
+		NewOpponent();
+		int logStart = world.Log.Count;
+		// The player has no shield to lose, so no warning holds the search back.
+		Assert.True(GameManager.Instance.LocalPlayerData.GetShieldEndTimeSeconds() <= NetworkManager.GetCurrentUTCTime());
+		RandomBattleMenu menu = OpenBattlePanel("PvpButton");
+		world.Tap(menu.transform.Find("QuickBattle").gameObject);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<OkDialog>());
+		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.PlayerId != world.PlayerId && OnIslandToAttack(GameManager.Instance.CurrentLevel.PlayerId), 20), Why(logStart));
+		HashSet<string> ids = BuildingIds(GameManager.Instance.CurrentLevel.PlayerId);
+		Assert.All(Building.AllInstances, b => Assert.Contains(b.Data.Id, ids));
+		Assert.DoesNotContain(world.Log.Skip(logStart), l => l.Contains("could not be found"));
 		world.AssertNoExceptions();
 	}
 
 	[Fact]
 	public void ABrawlMatchFindsALeagueOpponentAndItsWinAddsBrawlPoints()
 	{
-		GuiAsTheSceneHoldsIt();
 		PlayerData me = GameManager.Instance.LocalPlayerData;
 		try
 		{
@@ -736,14 +681,9 @@ public class BattleJobsTests : IDisposable
 			SmallBase(enemy);
 			Post("/player/" + enemy, ("data", new JsonObject { ["brawl_lvl"] = me.GetBrawlLvl(), ["brawl_nr"] = me.GetBrawlNr() }.ToJsonString()));
 			int pointsBefore = me.GetBrawlPoolPoints();
-			// The ranked battle panel opens and searches the group (Next again while it shows another member).
-			RandomBattlePrefab();
-			ShowInGamePanel open = Made("RankedBattle").AddComponent<ShowInGamePanel>();
-			open.panelID = PanelContainer.ContainerID.RANDOM_RANKED_BATTLE;
-			world.Frames(1);
-			open.SendMessage("OnClick");
-			Assert.True(world.RunUntil(() => UnityEngine.Object.FindObjectOfType<RandomBattleMenu>() != null, 10), Why());
-			RandomBattleMenu menu = UnityEngine.Object.FindObjectOfType<RandomBattleMenu>();
+			// The battle menu's ranked battle panel opens and searches the group (Next again while it
+			// shows another member).
+			RandomBattleMenu menu = OpenBattlePanel("LeagueButton");
 			for (int i = 0; i < 20; i++)
 			{
 				Assert.True(world.RunUntil(() => menu._opponentInfo.activeSelf && menu._nextButton.activeSelf, 10), Why());
@@ -760,7 +700,7 @@ public class BattleJobsTests : IDisposable
 			Assert.Equal(RaidManager.AttackType.BRAWL_MATCH, RaidManager.Instance._attackType);
 			// The raid is fought to a three-star win: its brawl points are the player's, saved and shown.
 			SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
-			WinAgainst(enemy, BattleHud(), zone);
+			WinAgainst(enemy, zone);
 			Assert.Equal(3, RaidManager.Instance.GetEarnedStars());
 			Assert.True(world.RunUntil(() => (int?)world.ServerDoc("profile")["brawl_pts"] == pointsBefore + 30, 10), Why());
 			Assert.Equal(pointsBefore + 30, me.GetBrawlPoolPoints());
@@ -822,96 +762,39 @@ public class BattleJobsTests : IDisposable
 	}
 
 	/// <summary>
-	/// The world map as the GUI manager holds its MAP panel: the map menu (its region buttons, back
-	/// button and fading backdrop) with one region whose camp (in the camp level) is unlocked from
-	/// the start, with the camp's map icon.
+	/// Opens the world map from the HUD's map button, taps its region and then the icon of the
+	/// first camp (open from the start): the camp's popup.
 	/// </summary>
-	MapMenu MapPanel(string camp)
+	MapRadialMenu OpenCampPopup()
 	{
-		GameObject panel = Child(Shelf(), "Map");
-		UIPanel ui = panel.AddComponent<UIPanel>();
-		GameObject menuObject = Child(panel, "MapMenu");
-		menuObject.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Transparent"));
-		MapMenu menu = menuObject.AddComponent<MapMenu>();
-		menu.BackButton = Child(panel, "Back");
-		Child(menuObject, "Caribbean").AddComponent<MapMenuButton>().type = MAP_TYPE.TYPE_COLONY;
-		GameObject region = Child(panel, "CaribbeanMap");
-		region.AddComponent<Map>().tileType = MAP_TYPE.TYPE_COLONY;
-		region.SetActive(false);
-		menu.Maps = new List<GameObject> { region };
-		MapVillageSpawn spawn = Child(region, "Camp").AddComponent<MapVillageSpawn>();
-		spawn.type = LevelType.EVIL_PIRATE_CAMP;
-		spawn.levelName = Scenes.Camp;
-		spawn.UniqueIDString = camp;
-		spawn.DefaultUnlocked = true;
-		spawn.UnlockMaps = new List<GameObject>();
-		spawn.name = "Default";
-		GameObject icon = Child(spawn.gameObject, "Icon");
-		icon.AddComponent<BoxCollider>();
-		icon.AddComponent<OpenMapMenu>();
-		panelsBefore = GUIManager.Instance.ingamepanels;
-		List<PanelContainer> panels = (GUIManager.Instance.ingamepanels ?? new PanelContainer[0]).Where(p => p != null && p.ID != PanelContainer.ContainerID.MAP).ToList();
-		panels.Add(new PanelContainer { ID = PanelContainer.ContainerID.MAP, panel = ui });
-		GUIManager.Instance.ingamepanels = panels.ToArray();
-		return menu;
-	}
-
-	/// <summary>The popup of a map target as its prefab holds it: the loot, the stars and the attack and visit buttons.</summary>
-	void MapPopupPrefab()
-	{
-		GivePrefab("GUI/Panels/MapMenu", popup =>
-		{
-			popup.AddComponent<UIPanel>();
-			MapRadialMenu menu = popup.AddComponent<MapRadialMenu>();
-			menu.Loot = Child(popup, "Loot");
-			menu.GoldLabel = Child(menu.Loot, "Gold").AddComponent<UILabel>();
-			menu.RumLabel = Child(menu.Loot, "Rum").AddComponent<UILabel>();
-			menu.Stars = Child(popup, "Stars");
-			menu.StarSprites = new[] { Child(menu.Stars, "One").AddComponent<UISprite>(), Child(menu.Stars, "Two").AddComponent<UISprite>(), Child(menu.Stars, "Three").AddComponent<UISprite>() };
-			menu.StarPercentageLabel = Child(menu.Stars, "Percent").AddComponent<UILabel>();
-			menu.NameLabel = Child(popup, "Name").AddComponent<UILabel>();
-			menu.LevelLabel = Child(popup, "Level").AddComponent<UILabel>();
-			menu.AttackButton = Child(popup, "AttackButton");
-			menu.AttackButton.AddComponent<BoxCollider>();
-			menu.VisitButton = Child(popup, "VisitButton");
-			menu.VisitButton.AddComponent<BoxCollider>();
-		});
-	}
-
-	/// <summary>
-	/// Opens the world map (its MAP panel and the popup prefab as the game holds them), taps the
-	/// region and then the camp's icon: its popup.
-	/// </summary>
-	MapRadialMenu OpenCampPopup(string camp)
-	{
-		MapPanel(camp);
-		MapPopupPrefab();
-		OpenMap open = Made("OpenMap").AddComponent<OpenMap>();
-		world.Frames(1);
-		open.SendMessage("OnClick");
+		world.Tap(Hud("Stronghold_Layer/MapButton"));
 		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.MAP && Application.loadedLevelName == Scenes.Map
 			&& !GameManager.isLoadingLevel && GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.MAP, 20), Why());
 		MapMenu menu = UnityEngine.Object.FindObjectOfType<MapMenu>();
 		world.Tap(menu.GetComponentInChildren<MapMenuButton>().gameObject);
-		// The region opens with its camp, whose record the server now keeps.
+		// The region opens with its first camp, whose record the server now keeps; the camps after
+		// it are still hidden.
 		OpenMapMenu icon = UnityEngine.Object.FindObjectOfType<OpenMapMenu>();
-		Assert.NotNull(icon);
+		Assert.Equal("camp_1", icon.colonyID);
 		Assert.True(menu.BackButton.activeSelf);
-		Assert.True(world.RunUntil(() => world.ServerDoc("colonies")?["colonies"]?.AsArray().Any(c => (string)c["id"] == camp) == true, 5), Why());
+		Assert.True(world.RunUntil(() => (world.ServerDoc("colonies") as JsonObject)?["colonies"]?.AsArray().Any(c => (string)c["id"] == "camp_1") == true, 5), Why());
 		world.Tap(icon.gameObject);
 		MapRadialMenu popup = UnityEngine.Object.FindObjectOfType<MapRadialMenu>();
 		Assert.NotNull(popup);
+		Assert.Equal(PanelContainer.ContainerID.MAP_MENU, GUIManager.Instance.CurrentInGamePanelID);
 		return popup;
 	}
 
 	[Fact]
 	public void WorldMapOpensAndShowsACampsLoot()
 	{
-		MapRadialMenu popup = OpenCampPopup("camp_1");
-		// The camp's loot from the level data (nothing taken yet), no stars yet, and the attack button set for the camp.
-		Assert.Equal("400", popup.GoldLabel.text);
-		Assert.Equal("400", popup.RumLabel.text);
-		Assert.Equal("0%", popup.StarPercentageLabel.text);
+		MapRadialMenu popup = OpenCampPopup();
+		// The camp's loot from the level data less what was taken from it, its stars so far, and
+		// the attack button set for the camp.
+		JsonNode camp = world.ServerDoc("colonies")["colonies"].AsArray().Single(c => (string)c["id"] == "camp_1");
+		Assert.Equal((400 - (int)camp["gold_looted"]).ToString(), popup.GoldLabel.text);
+		Assert.Equal((400 - (int)camp["rum_looted"]).ToString(), popup.RumLabel.text);
+		Assert.Equal((int)camp["percentage"] + "%", popup.StarPercentageLabel.text);
 		LoadColony attack = popup.AttackButton.GetComponent<LoadColony>();
 		Assert.Equal("camp_1", attack.colonyID);
 		Assert.Equal(Scenes.Camp, attack.m_MVS.levelName);
@@ -938,11 +821,10 @@ public class BattleJobsTests : IDisposable
 	[Fact]
 	public void ARaidOnAPveCampIsFoughtToItsResultAndItsLootCounted()
 	{
-		GuiAsTheSceneHoldsIt();
-		MapRadialMenu popup = OpenCampPopup("camp_2");
+		MapRadialMenu popup = OpenCampPopup();
 		// The gold the player holds and the room his storages have, and the camp's saves so far.
-		int gold = Math.Min(GameManager.Instance.LocalPlayerGoldAmount() + 800, GameManager.Instance.GetFreeGoldSpace());
-		Func<int> campSaves = () => world.Server.Log.Split('\n').Count(l => l.StartsWith("POST /colonies/camp_2 "));
+		int gold = Math.Min(GameManager.Instance.LocalPlayerGoldAmount() + 400, GameManager.Instance.GetFreeGoldSpace());
+		Func<int> campSaves = () => world.Server.Log.Split('\n').Count(l => l.StartsWith("POST /colonies/camp_1 "));
 		int saves = campSaves();
 		world.Tap(popup.AttackButton);
 		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.EVIL_PIRATE_CAMP && Application.loadedLevelName == Scenes.Camp
@@ -954,26 +836,26 @@ public class BattleJobsTests : IDisposable
 		Building tower = CampBuilding(eBuildingType.ARCHER_TOWER, 4, 13, 60);
 		Made("EnemyColony").AddComponent<EnemyColony>();
 		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
-		BattleControl hud = BattleHud();
-		Assert.True(world.RunUntil(() => RaidManager.Instance.IsRaidInProgress(), 10), Why());
-		// The camp's loot (the level's 800 gold and rum) lies in its mansion.
-		Assert.Equal(800, mansion.RaidableGold);
+		BattleControl hud = RaidLayer();
+		// The camp's loot (the level's 400 gold and rum) lies in its mansion.
+		Assert.Equal(400, mansion.RaidableGold);
 		LandSquad(hud, zone);
 		LookDownOn(tower.gameObject);
 		world.Tap(tower.gameObject);
 		Assert.True(world.RunUntil(() => !RaidManager.Instance.IsRaidInProgress(), 60), Why());
 		Assert.Equal(2, RaidManager.Instance.GetDestroyedBuildings());
 		Assert.Equal(3, RaidManager.Instance.GetEarnedStars());
-		Assert.Equal(800, RaidManager.Instance.GetGoldCount());
-		Assert.Equal(800, RaidManager.Instance.GetRumCount());
-		// The camp is saved conquered, with its stars and the loot taken; the loot is in the
-		// player's storages on the server.
+		Assert.Equal(400, RaidManager.Instance.GetGoldCount());
+		Assert.Equal(400, RaidManager.Instance.GetRumCount());
+		// The camp is saved conquered, with its stars and the loot taken, and the camp after it on
+		// the map is open now; the loot is in the player's storages on the server.
 		Assert.True(world.RunUntil(() => campSaves() == saves + 1, 10), Why());
-		JsonNode camp = world.ServerDoc("colonies")["colonies"].AsArray().Single(c => (string)c["id"] == "camp_2");
+		JsonNode camp = world.ServerDoc("colonies")["colonies"].AsArray().Single(c => (string)c["id"] == "camp_1");
 		Assert.True((bool)camp["conquered"]);
 		Assert.Equal(3, (int)camp["stars"]);
-		Assert.Equal(800, (int)camp["gold_looted"]);
-		Assert.Equal(800, (int)camp["rum_looted"]);
+		Assert.Equal(400, (int)camp["gold_looted"]);
+		Assert.Equal(400, (int)camp["rum_looted"]);
+		Assert.True((bool)world.ServerDoc("colonies")["colonies"].AsArray().Single(c => (string)c["id"] == "camp_2")["unlocked"]);
 		Assert.True(world.RunUntil(() => world.ServerDoc("buildings").AsArray().Sum(b => (int?)b["goldamount"] ?? 0) == gold, 10), Why());
 		world.AssertNoExceptions();
 	}
@@ -981,11 +863,9 @@ public class BattleJobsTests : IDisposable
 	[Fact]
 	public void AConsumableCardIsDroppedOnTheBattlefield()
 	{
-		GuiAsTheSceneHoldsIt();
-		VisitOpponent(SmallBase);
+		AttackOpponent(SmallBase);
 		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
-		BattleControl hud = BattleHud();
-		BeginAttack();
+		BattleControl hud = BeginRaid();
 		LandSquad(hud, zone);
 		int logStart = world.Log.Count;
 		BattleCardButton card = hud.powerupGrid.GetComponentsInChildren<BattleCardButton>().Single();
@@ -1014,15 +894,13 @@ public class BattleJobsTests : IDisposable
 		int pointsBefore = -1;
 		try
 		{
-			GuiAsTheSceneHoldsIt();
-			VisitOpponent(SmallBase);
+			AttackOpponent(SmallBase);
 			SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
 			if (!hadCard)
 				CardManager.AddCardToPlayer(eCardName.LEADER1, 1);
 			if (!inDeck)
 				CardManager.SetSlot(eCardName.LEADER1, 3);
-			BattleControl hud = BattleHud();
-			BeginAttack();
+			BattleControl hud = BeginRaid();
 			LandSquad(hud, zone);
 			int logStart = world.Log.Count;
 			// The leader lands from his card.
@@ -1034,9 +912,10 @@ public class BattleJobsTests : IDisposable
 			if (pointsBefore == 0)
 				LeaderManager.Instance.Leader_Points_Active1 = 1;
 
-			// The skill button as the HUD holds it once the leader landed: its art, its cooldown
-			// sprite and a collider; and the island's ground, as the level holds it.
+			// The skill button once the leader landed (no view of the game's shows it yet): its art,
+			// its cooldown sprite and a collider; and the island's ground, as the level holds it.
 			GameObject skill = Child(hud.gameObject, "LeaderSkill");
+			made.Add(skill);
 			skill.SetActive(false);
 			skill.AddComponent<BoxCollider>();
 			LeaderSkillUseButton button = skill.AddComponent<LeaderSkillUseButton>();

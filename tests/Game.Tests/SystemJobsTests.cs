@@ -465,21 +465,20 @@ public class LevelJobsTests
 	}
 
 	[Fact]
-	public void TheSparButtonLoadsThePlayersOwnLayoutAsAnEnemyStronghold()
+	public void TheOwnBaseButtonLoadsThePlayersOwnLayoutAsAnEnemyStronghold()
 	{
-		Assert.True(world.RunUntil(() => SystemWorld.Home(world), 30));
+		StrongholdScene.AfterTutorial();
+		Assert.True(world.RunUntil(() => SystemWorld.Home(world) && !GUIManager.Instance.loadingSreenIsOn, 30));
 		// The content catalog came from the content host the server named (it lists no packs here).
 		Assert.Equal(world.Server.Url + "/content/", NetworkManager.generalURL);
 		Assert.True(BuildScenes.HasLoadedCatalog);
 		Assert.DoesNotContain(world.Log, l => l.Contains("Failed to load catalog"));
 		List<string> home = Building.AllInstances.Select(b => b.buildingType.ToString()).OrderBy(t => t).ToList();
-		GameObject root = new GameObject("UI Root (debug)");
-		root.AddComponent<UIRoot>();
-		GameObject button = new GameObject("LoadStrongholdSpar");
-		button.transform.parent = root.transform;
-		button.AddComponent<BoxCollider>();
-		button.AddComponent<LoadStrongholdSpar>();
-		world.Tap(button);
+		// The random battle panel of the HUD's battle menu holds the button that attacks the player's own base.
+		world.Tap(HUDPanel.instance.transform.Find("Stronghold_Layer/BattleButton").gameObject);
+		world.Tap(Object.FindObjectOfType<BattleAhoiMenu>().transform.Find("PvpButton").gameObject);
+		Assert.True(world.RunUntil(() => Object.FindObjectOfType<RandomBattleMenu>() != null, 10));
+		world.Tap(Object.FindObjectOfType<RandomBattleMenu>().transform.Find("OwnBase").gameObject);
 		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel != null && GameManager.Instance.CurrentLevel.LevelType == LevelType.ENEMY_STRONGHOLD
 			&& Building.AllInstances.Count >= home.Count && !GameManager.isLoadingLevel, 30), string.Join("\n", world.Exceptions));
 		Assert.Equal(home, Building.AllInstances.Select(b => b.buildingType.ToString()).OrderBy(t => t).ToList());
