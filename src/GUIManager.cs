@@ -2096,7 +2096,7 @@ public class GUIManager : MonoBehaviour
 			ShowHUD();
 			if ((bool)HUDPanel.instance)
 			{
-				HUDPanel.instance.ShowLayer(pendingHudLayer, true);
+				HUDPanel.instance.SetLayer(pendingHudLayer);
 			}
 		}
 		// The cold-start time and session-start event are sent only once per run, on the first
