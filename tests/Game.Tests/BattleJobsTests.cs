@@ -34,6 +34,20 @@ public class BattleJobsTests : IDisposable
 			TutorialsManager.Tutorial.TipWorseAttacker, TutorialsManager.Tutorial.TipWorstAttacker })
 			TutorialsManager.Instance.InsertNewTutorialAsDone(tip);
 		Assert.True(world.RunUntil(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, 30));
+		// A tip that an earlier test's visits or raids started is tapped away, as the player does.
+		TutorialsManager tutorials = TutorialsManager.Instance;
+		for (int i = 0; i < 3 && tutorials.GetCurrentRunningTutorial() != TutorialsManager.Tutorial.NONE; i++)
+		{
+			world.RunUntil(() => tutorials.GuideScreen != null, 5);
+			if (tutorials.GuideScreen != null)
+				world.Tap(tutorials.GuideScreen.gameObject);
+			world.RunUntil(() => tutorials.GetCurrentRunningTutorial() == TutorialsManager.Tutorial.NONE, 5);
+		}
+		// A window that an earlier test left open is closed.
+		if (GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.RADIAL_MENU)
+			GUIManager.Instance.CloseRadialMenu();
+		GUIManager.Instance.HideCurrentInGamePanelImmediate();
+		world.Frames(2);
 	}
 
 	public void Dispose()

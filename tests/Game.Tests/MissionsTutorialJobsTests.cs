@@ -264,9 +264,10 @@ public class TutorialJobsTests
 	[Fact]
 	public void TipsAfterLostDefencesComeByPriorityAndHintsEndWithATap()
 	{
-		// The server's record of a pirate whose last five defences were lost.
+		// The server's record of a pirate whose last five defences were lost (and who has seen the
+		// tip about his immunity, which his second visit to another island starts).
 		Tutorial.SetServerProfile(world, "failed_defences_in_row", 5);
-		Tutorial.Restart(world, Tutorial.FirstTimeChapters, Tutorial.ChapterRewards);
+		Tutorial.Restart(world, Tutorial.FirstTimeChapters.Append("TipImmunity").ToArray(), Tutorial.ChapterRewards);
 		try
 		{
 			TutorialsManager tutorials = TutorialsManager.Instance;

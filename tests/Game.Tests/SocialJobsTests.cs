@@ -499,7 +499,8 @@ public abstract class SocialTest : IDisposable
 		lighthouseBuilding.Level = lighthouseBuildingLevel;
 		GUIManager.Instance.HideCurrentInGamePanelImmediate();
 		foreach (UIPanel left in SocialUi.Anchor().GetComponentsInChildren<UIPanel>())
-			UnityEngine.Object.Destroy(left.gameObject);
+			if (NGUITools.FindInParents<HUDPanel>(left.gameObject) == null)
+				UnityEngine.Object.Destroy(left.gameObject);
 		GUIManager.Instance.dialogOpen = false;
 		GUIManager.Instance.previousPanel = PanelContainer.ContainerID.NONE;
 		GameManager.Instance.SetLighthouseLevel(lighthouse);
@@ -1579,6 +1580,8 @@ public class GiftBarrelJobTests : SocialTest
 		Until(() => { BarrelPrefabs(); return SystemWorld.Home(world) && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn
 			&& Building.AllInstances.Count >= world.ServerDoc("buildings").AsArray().Count; }, "the game starts again", 60);
 		SocialUi.Anchor();
+		// The start read the lighthouse of the profile back; the chest's pop-up needs a repaired one, as the test began with.
+		GameManager.Instance.SetLighthouseLevel(2);
 		BuildingGiftBarrel barrel = (BuildingGiftBarrel)Building.AllInstances.Single(b => b.buildingType == eBuildingType.GIFT_BARREL);
 		world.Frames(2);
 		gold = GameManager.Instance.LocalPlayerGoldAmount();
