@@ -1492,6 +1492,7 @@ public class HUDPanel : MonoBehaviour
                             {
                                 _pbPlayerNameLabel.text = GameManager.Instance.CurrentLevel.PlayerName;
                             }
+                            NextButton.SetPlayer(GameManager.Instance.CurrentLevel.PlayerName);
 
                             UpdatePrebattlePanels();
 

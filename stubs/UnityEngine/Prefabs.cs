@@ -13,7 +13,8 @@
 // A field of a plain serializable class (e.g. an EventDelegate) is a JSON object of its fields; a
 // list is a JSON array. A child that is an instance of another prefab names it ({"prefab":
 // "GUI/Panels/Log"}): a copy of that prefab (an empty object when there is none) under its name.
-// A component's first "type" names its class; a second one sets its field named type.
+// A material is named by its shader ({"shader": "Unlit/Transparent"}).
+// A field that is itself named "type" is written "@type", as C# writes a keyword as a name.
 // No art: a prefab placeholder holds no meshes or textures.
 using System;
 using System.Collections.Generic;
@@ -40,12 +41,8 @@ namespace UnityEngine
                 GameObject root = Build(doc.RootElement, null, System.IO.Path.GetFileNameWithoutExtension(file), fields);
                 // Fields are set once the whole hierarchy exists, so they can name any of its objects.
                 foreach ((Component comp, JsonElement c) in fields)
-                {
-                    bool typed = false;
                     foreach (JsonProperty f in c.EnumerateObject())
-                        if (f.Name != "type" || typed) SetMember(comp, f.Name, f.Value, root);
-                        else typed = true;
-                }
+                        if (f.Name != "type") SetMember(comp, f.Name.TrimStart('@'), f.Value, root);
                 return root;
             }
             finally
@@ -135,6 +132,8 @@ namespace UnityEngine
                 if (go == null || type == typeof(GameObject) || type == typeof(Object)) return loaded;
                 return type == typeof(Transform) ? go.transform : go.GetComponent(type);
             }
+            if (v.ValueKind == JsonValueKind.Object && type == typeof(Material) && v.TryGetProperty("shader", out JsonElement shader))
+                return new Material(Shader.Find(shader.GetString()));
             if (v.ValueKind == JsonValueKind.Object && !typeof(Object).IsAssignableFrom(type))
             {
                 object value = Activator.CreateInstance(type, true);
