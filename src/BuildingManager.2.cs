@@ -231,7 +231,7 @@ public partial class BuildingManager : MonoBehaviour
         building2.cachedTransform.localScale = scale;
         building2.position = position;
 
-        // A new client-side GUID identifies the building. ContainsData and GetBuildingDataById match on this
+        // A new client-side GUID identifies the building. ContainsData and FindData match on this
         // Id alone.
         BuildingData buildingData = new BuildingData();
         buildingData.Id = Guid.NewGuid().ToString();
@@ -542,7 +542,7 @@ public partial class BuildingManager : MonoBehaviour
                     GameManager.Instance.SetLighthouseLevel(building.Level);
             }
         }
-        BuildingData buildingData = GetBuildingDataById(building.Id);
+        BuildingData buildingData = FindData(building.Id);
         if (buildingData != null)
         {
             buildingData.Id = building.Id;
@@ -580,6 +580,19 @@ public partial class BuildingManager : MonoBehaviour
             buildingData.messageAuthorName = building.messageAuthorName;
         }
         return buildingData;
+    }
+
+    public BuildingData FindData(string id)
+    {
+        for (int i = 0; i < dataList.Count; i++)
+        {
+            BuildingData data = dataList[i];
+            if (data == null)
+                continue;
+            if (data.Id == id)
+                return data;
+        }
+        return null;
     }
 
     /// <summary>

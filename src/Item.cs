@@ -25,8 +25,6 @@ public class Item : MonoBehaviour
 	public Color ReferenceColor = Color.green;
 	public string ReadyAnimationName = string.Empty;
 
-	internal BattleCardButton parentCard;
-
 	protected int m_Amount;
 	protected float m_CoolDown;
 	protected bool IsActive;

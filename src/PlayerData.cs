@@ -2102,11 +2102,6 @@ public class PlayerData
 	/// "leader_respawntime" in the loaded profile.
 	/// </summary>
 	private DateTime leaderRespawnTime = DateTime.MinValue;
-	internal DateTime GetLeaderRespawnTime()
-	{
-		return this.leaderRespawnTime;
-	}
-
 	internal void SetLeaderRespawnTime(DateTime value)
 	{
 		this.leaderRespawnTime = value;
@@ -2410,11 +2405,6 @@ public class PlayerData
 	/// When the next Facebook request may be sent.
 	/// </summary>
 	private DateTime nextSafeFacebookRequest = DateTime.MinValue;
-	internal DateTime GetNextSafeFacebookRequest()
-	{
-		return this.nextSafeFacebookRequest;
-	}
-
 	internal void SetNextSafeFacebookRequest(DateTime value)
 	{
 		this.nextSafeFacebookRequest = value;
@@ -2687,11 +2677,6 @@ public class PlayerData
 	}
 
 	private int playerXPMinor = 0;
-	internal int GetPlayerXPMinor()
-	{
-		return this.playerXPMinor;
-	}
-
 	internal void SetPlayerXPMinor(int value)
 	{
 		this.playerXPMinor = value;
