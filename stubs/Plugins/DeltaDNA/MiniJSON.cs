@@ -1,6 +1,7 @@
 // Stand-in for the DeltaDNA SDK's MiniJSON (DeltaDNA.MiniJSON.Json): JSON text to and from plain
 // values (Dictionary<string, object>, List<object>, string, long, double, bool, null). Parsing is
-// handed to System.Text.Json.
+// handed to System.Text.Json; strings are written as JSONObject writes them. Prime31's
+// MiniJsonExtensions parse through it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -86,7 +87,7 @@ namespace DeltaDNA.MiniJSON
 			}
 			else if (value is string || value is char || value is Enum)
 			{
-				WriteString(sb, value.ToString());
+				JSONObject.WriteString(sb, value.ToString());
 			}
 			else if (value is bool)
 			{
@@ -107,7 +108,7 @@ namespace DeltaDNA.MiniJSON
 			}
 			else if (value is DateTime)
 			{
-				WriteString(sb, ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
+				JSONObject.WriteString(sb, ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
 			}
 			else if (value is IDictionary)
 			{
@@ -121,7 +122,7 @@ namespace DeltaDNA.MiniJSON
 						sb.Append(',');
 					}
 					first = false;
-					WriteString(sb, entry.Key.ToString());
+					JSONObject.WriteString(sb, entry.Key.ToString());
 					sb.Append(':');
 					Write(sb, entry.Value);
 				}
@@ -144,37 +145,8 @@ namespace DeltaDNA.MiniJSON
 			}
 			else
 			{
-				WriteString(sb, value.ToString());
+				JSONObject.WriteString(sb, value.ToString());
 			}
-		}
-
-		private static void WriteString(StringBuilder sb, string s)
-		{
-			sb.Append('"');
-			foreach (char c in s)
-			{
-				switch (c)
-				{
-					case '"': sb.Append("\\\""); break;
-					case '\\': sb.Append("\\\\"); break;
-					case '\n': sb.Append("\\n"); break;
-					case '\r': sb.Append("\\r"); break;
-					case '\t': sb.Append("\\t"); break;
-					case '\b': sb.Append("\\b"); break;
-					case '\f': sb.Append("\\f"); break;
-					default:
-						if (c < 0x20)
-						{
-							sb.Append("\\u").Append(((int)c).ToString("x4", CultureInfo.InvariantCulture));
-						}
-						else
-						{
-							sb.Append(c);
-						}
-						break;
-				}
-			}
-			sb.Append('"');
 		}
 	}
 }

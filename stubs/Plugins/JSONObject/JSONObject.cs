@@ -930,7 +930,8 @@ public class JSONObject
 		}
 	}
 
-	private static void WriteString(StringBuilder sb, string s)
+	/// <summary>A JSON string literal of s (DeltaDNA's MiniJSON writes its strings with it too).</summary>
+	internal static void WriteString(StringBuilder sb, string s)
 	{
 		sb.Append('"');
 		foreach (char c in s)
