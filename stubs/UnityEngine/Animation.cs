@@ -19,33 +19,6 @@ namespace UnityEngine
     {
         public float length { get; set; }
         public float frameRate { get; set; } = 60f;
-        public WrapMode wrapMode { get; set; }
-        public bool legacy { get; set; } = true;
-        public Bounds localBounds { get; set; }
-        public bool empty => length <= 0f;
-        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
-        public void AddEvent(AnimationEvent evt)
-        {
-            AnimationEvent[] e = events;
-            Array.Resize(ref e, e.Length + 1);
-            e[e.Length - 1] = evt;
-            events = e;
-        }
-        public void SampleAnimation(GameObject go, float time) { }
-        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) { }
-        public void ClearCurves() { }
-        public void EnsureQuaternionContinuity() { }
-    }
-
-    public sealed class AnimationEvent
-    {
-        public string stringParameter { get; set; } = "";
-        public float floatParameter { get; set; }
-        public int intParameter { get; set; }
-        public Object objectReferenceParameter { get; set; }
-        public string functionName { get; set; } = "";
-        public float time { get; set; }
-        public SendMessageOptions messageOptions { get; set; }
     }
 
     [Serializable]
@@ -55,7 +28,6 @@ namespace UnityEngine
         public float value { get; set; }
         public float inTangent { get; set; }
         public float outTangent { get; set; }
-        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; }
         public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
     }
 
@@ -65,19 +37,6 @@ namespace UnityEngine
         Keyframe[] m_Keys;
         public AnimationCurve(params Keyframe[] keys) { m_Keys = keys ?? new Keyframe[0]; Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); }
         public AnimationCurve() { m_Keys = new Keyframe[0]; }
-        public Keyframe[] keys { get => (Keyframe[])m_Keys.Clone(); set { m_Keys = value ?? new Keyframe[0]; Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); } }
-        public int length => m_Keys.Length;
-        public Keyframe this[int index] => m_Keys[index];
-        public WrapMode preWrapMode { get; set; }
-        public WrapMode postWrapMode { get; set; }
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-        public int AddKey(Keyframe key)
-        {
-            var list = new List<Keyframe>(m_Keys) { key };
-            list.Sort((a, b) => a.time.CompareTo(b.time));
-            m_Keys = list.ToArray();
-            return list.IndexOf(key);
-        }
         public float Evaluate(float time)
         {
             if (m_Keys.Length == 0) return 0f;
@@ -96,13 +55,6 @@ namespace UnityEngine
             }
             return m_Keys[m_Keys.Length - 1].value;
         }
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-            => new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
     }
 
     public sealed class AnimationState : TrackedReference
@@ -161,10 +113,6 @@ namespace UnityEngine
                 return speed >= 0f ? t < length : t > 0f;
             }
         }
-
-        public void AddMixingTransform(Transform mix) { }
-        public void AddMixingTransform(Transform mix, bool recursive) { }
-        public void RemoveMixingTransform(Transform mix) { }
     }
 
     public sealed class Animation : Behaviour, IEnumerable
@@ -174,11 +122,7 @@ namespace UnityEngine
         public AnimationClip clip { get; set; }
         public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
-        public bool animatePhysics { get; set; }
         public AnimationCullingType cullingType { get; set; }
-        [Obsolete("Use cullingType instead")]
-        public bool animateOnlyIfVisible { get; set; }
-        public Bounds localBounds { get; set; }
 
         AnimationState Find(string name)
         {
@@ -211,27 +155,7 @@ namespace UnityEngine
             return s;
         }
 
-        public int GetClipCount() => m_States.Count;
         public AnimationClip GetClip(string name) => Find(name)?.clip;
-
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            if (clip == null) return;
-            AnimationState s = Find(newName);
-            if (s != null) s.clip = clip;
-            else AddState(clip, newName);
-        }
-
-        public void AddClip(AnimationClip clip, string newName, int firstFrame, int lastFrame) => AddClip(clip, newName);
-        public void AddClip(AnimationClip clip, string newName, int firstFrame, int lastFrame, bool addLoopFrame) => AddClip(clip, newName);
-
-        public void RemoveClip(string clipName)
-        {
-            AnimationState s = Find(clipName);
-            if (s != null) m_States.Remove(s);
-        }
-
-        public void RemoveClip(AnimationClip clip) => m_States.RemoveAll(s => s.clip == clip);
 
         public bool isPlaying
         {
@@ -264,24 +188,11 @@ namespace UnityEngine
 
         public void CrossFade(string animation) => Play(animation);
         public void CrossFade(string animation, float fadeLength) => Play(animation);
-        public void CrossFade(string animation, float fadeLength, PlayMode mode) => Play(animation, mode);
-        public void Blend(string animation) => this[animation].Restart();
-        public void Blend(string animation, float targetWeight) => this[animation].Restart();
-        public void Blend(string animation, float targetWeight, float fadeLength) => this[animation].Restart();
         public AnimationState CrossFadeQueued(string animation) { Play(animation); return this[animation]; }
         public AnimationState CrossFadeQueued(string animation, float fadeLength) => CrossFadeQueued(animation);
         public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue) => CrossFadeQueued(animation);
-        public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue, PlayMode mode) => CrossFadeQueued(animation);
-        public AnimationState PlayQueued(string animation) => CrossFadeQueued(animation);
-        public AnimationState PlayQueued(string animation, QueueMode queue) => CrossFadeQueued(animation);
-        public AnimationState PlayQueued(string animation, QueueMode queue, PlayMode mode) => CrossFadeQueued(animation);
 
         public void Stop() { foreach (AnimationState s in m_States) { s.enabled = false; s.time = 0f; } }
-        public void Stop(string name) { AnimationState s = Find(name); if (s != null) { s.enabled = false; s.time = 0f; } }
-        public void Rewind() { foreach (AnimationState s in m_States) s.time = 0f; }
-        public void Rewind(string name) { AnimationState s = Find(name); if (s != null) s.time = 0f; }
-        public void Sample() { }
-        public void SyncLayer(int layer) { }
 
         public IEnumerator GetEnumerator() => m_States.ToArray().GetEnumerator();
 
@@ -303,115 +214,35 @@ namespace UnityEngine
         }
     }
 
-    public class RuntimeAnimatorController : Object
-    {
-        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
-    }
-
-    public sealed class AnimatorOverrideController : RuntimeAnimatorController
-    {
-        readonly Dictionary<string, AnimationClip> m_Overrides = new Dictionary<string, AnimationClip>();
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public AnimationClip this[string name]
-        {
-            get => m_Overrides.TryGetValue(name, out AnimationClip c) ? c : null;
-            set => m_Overrides[name] = value;
-        }
-    }
-
     public struct AnimatorStateInfo
     {
         internal int m_Name, m_Path, m_FullPath;
-        internal float m_NormalizedTime, m_Length, m_Speed;
-        internal bool m_Loop;
-        internal int m_Tag;
+        internal float m_NormalizedTime, m_Length;
 
-        public int nameHash => m_Path;
-        public int fullPathHash => m_FullPath;
-        public int shortNameHash => m_Name;
         public float normalizedTime => m_NormalizedTime;
         public float length => m_Length;
-        public float speed => m_Speed;
-        public float speedMultiplier => 1f;
-        public int tagHash => m_Tag;
-        public bool loop => m_Loop;
         public bool IsName(string name)
         {
             int h = Animator.StringToHash(name);
             return h == m_FullPath || h == m_Name || h == m_Path;
         }
-        public bool IsTag(string tag) => Animator.StringToHash(tag) == m_Tag;
     }
 
-    public struct AnimatorClipInfo
-    {
-        public AnimationClip clip { get; internal set; }
-        public float weight { get; internal set; }
-    }
-
-    public struct AnimatorTransitionInfo
-    {
-        public int fullPathHash => 0;
-        public int nameHash => 0;
-        public int userNameHash => 0;
-        public float normalizedTime => 0f;
-        public bool IsName(string name) => false;
-        public bool IsUserName(string name) => false;
-        public bool anyState => false;
-    }
-
-    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
-
-    public sealed class AnimatorControllerParameter
-    {
-        public string name { get; set; }
-        public int nameHash => Animator.StringToHash(name);
-        public AnimatorControllerParameterType type { get; set; }
-        public float defaultFloat { get; set; }
-        public int defaultInt { get; set; }
-        public bool defaultBool { get; set; }
-    }
-
-    public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely, BasedOnRenderers = 1 }
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+    public enum AnimatorControllerParameterType { Int = 3, Bool = 4, Trigger = 9 }
 
     public sealed class Animator : Behaviour
     {
-        readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
         readonly Dictionary<int, int> m_Ints = new Dictionary<int, int>();
         readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
         readonly Dictionary<int, AnimatorControllerParameterType> m_Types = new Dictionary<int, AnimatorControllerParameterType>();
         readonly Dictionary<int, string> m_Names = new Dictionary<int, string>();
-        readonly Dictionary<int, float> m_LayerWeights = new Dictionary<int, float>();
         readonly Dictionary<int, int> m_LayerState = new Dictionary<int, int>();
         readonly Dictionary<int, float> m_LayerStart = new Dictionary<int, float>();
 
         /// <summary>How long a state is taken to last, for normalizedTime (the clips are not here).</summary>
         internal const float StateLength = 1f;
 
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public Avatar avatar { get; set; }
         public float speed { get; set; } = 1f;
-        public bool applyRootMotion { get; set; }
-        public AnimatorCullingMode cullingMode { get; set; }
-        public AnimatorUpdateMode updateMode { get; set; }
-        public bool isInitialized => m_GameObject != null && m_GameObject.activeInHierarchy;
-        public bool hasRootMotion => false;
-        public bool isHuman => false;
-        public bool isOptimizable => false;
-        public bool hasTransformHierarchy => true;
-        public bool stabilizeFeet { get; set; }
-        public bool logWarnings { get; set; } = true;
-        public bool fireEvents { get; set; } = true;
-        public bool linearVelocityBlending { get; set; }
-        public bool keepAnimatorControllerStateOnDisable { get; set; }
-        public int layerCount => Math.Max(1, m_LayerWeights.Count);
-        public Vector3 deltaPosition => Vector3.zero;
-        public Quaternion deltaRotation => Quaternion.identity;
-        public Vector3 velocity => Vector3.zero;
-        public Vector3 rootPosition { get => transform.position; set => transform.position = value; }
-        public Quaternion rootRotation { get => transform.rotation; set => transform.rotation = value; }
-        public float playbackTime { get; set; }
 
         static uint[] s_Crc;
 
@@ -442,28 +273,8 @@ namespace UnityEngine
             return h;
         }
 
-        public AnimatorControllerParameter[] parameters
-        {
-            get
-            {
-                List<AnimatorControllerParameter> list = new List<AnimatorControllerParameter>();
-                foreach (KeyValuePair<int, AnimatorControllerParameterType> kv in m_Types)
-                    list.Add(new AnimatorControllerParameter { name = m_Names.TryGetValue(kv.Key, out string n) ? n : kv.Key.ToString(), type = kv.Value });
-                return list.ToArray();
-            }
-        }
-        public int parameterCount => m_Types.Count;
-
-        public void SetFloat(string name, float value) => SetFloat(Id(name), value);
-        public void SetFloat(int id, float value) { m_Floats[id] = value; m_Types[id] = AnimatorControllerParameterType.Float; }
-        public void SetFloat(string name, float value, float dampTime, float deltaTime) => SetFloat(name, value);
-        public void SetFloat(int id, float value, float dampTime, float deltaTime) => SetFloat(id, value);
-        public float GetFloat(string name) => GetFloat(StringToHash(name));
-        public float GetFloat(int id) => m_Floats.TryGetValue(id, out float v) ? v : 0f;
         public void SetInteger(string name, int value) => SetInteger(Id(name), value);
         public void SetInteger(int id, int value) { m_Ints[id] = value; m_Types[id] = AnimatorControllerParameterType.Int; }
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public int GetInteger(int id) => m_Ints.TryGetValue(id, out int v) ? v : 0;
         public void SetBool(string name, bool value) => SetBool(Id(name), value);
         public void SetBool(int id, bool value) { m_Bools[id] = value; if (!m_Types.ContainsKey(id) || m_Types[id] != AnimatorControllerParameterType.Trigger) m_Types[id] = AnimatorControllerParameterType.Bool; }
         public bool GetBool(string name) => GetBool(StringToHash(name));
@@ -472,18 +283,8 @@ namespace UnityEngine
         public void SetTrigger(int id) { m_Bools[id] = true; m_Types[id] = AnimatorControllerParameterType.Trigger; }
         public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
         public void ResetTrigger(int id) { m_Bools[id] = false; m_Types[id] = AnimatorControllerParameterType.Trigger; }
-        public bool IsParameterControlledByCurve(string name) => false;
-
-        public float GetLayerWeight(int layerIndex) => m_LayerWeights.TryGetValue(layerIndex, out float w) ? w : (layerIndex == 0 ? 1f : 0f);
-        public void SetLayerWeight(int layerIndex, float weight) => m_LayerWeights[layerIndex] = weight;
-        public string GetLayerName(int layerIndex) => layerIndex == 0 ? "Base Layer" : "Layer " + layerIndex;
-        public int GetLayerIndex(string layerName) => layerName == "Base Layer" ? 0 : -1;
 
         public void Play(string stateName) => Play(StringToHash(stateName), -1, float.NegativeInfinity);
-        public void Play(string stateName, int layer) => Play(StringToHash(stateName), layer, float.NegativeInfinity);
-        public void Play(string stateName, int layer, float normalizedTime) => Play(StringToHash(stateName), layer, normalizedTime);
-        public void Play(int stateNameHash) => Play(stateNameHash, -1, float.NegativeInfinity);
-        public void Play(int stateNameHash, int layer) => Play(stateNameHash, layer, float.NegativeInfinity);
 
         public void Play(int stateNameHash, int layer, float normalizedTime)
         {
@@ -492,18 +293,6 @@ namespace UnityEngine
             float nt = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
             m_LayerStart[l] = Time.time - nt * StateLength / Math.Max(0.0001f, Math.Abs(speed));
         }
-
-        public void CrossFade(string stateName, float transitionDuration) => Play(stateName);
-        public void CrossFade(string stateName, float transitionDuration, int layer) => Play(stateName, layer);
-        public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime) => Play(stateName, layer, normalizedTime);
-        public void CrossFade(int stateNameHash, float transitionDuration) => Play(stateNameHash);
-        public void CrossFade(int stateNameHash, float transitionDuration, int layer) => Play(stateNameHash, layer);
-        public void CrossFade(int stateNameHash, float transitionDuration, int layer, float normalizedTime) => Play(stateNameHash, layer, normalizedTime);
-        public void CrossFadeInFixedTime(string stateName, float transitionDuration) => Play(stateName);
-        public void PlayInFixedTime(string stateName) => Play(stateName);
-        public void PlayInFixedTime(string stateName, int layer) => Play(stateName, layer);
-
-        public bool HasState(int layerIndex, int stateID) => true;
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
@@ -516,39 +305,8 @@ namespace UnityEngine
                 m_Path = state,
                 m_FullPath = state,
                 m_Length = StateLength,
-                m_Speed = 1f,
                 m_NormalizedTime = state == 0 ? 0f : elapsed / StateLength,
             };
         }
-
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo();
-        public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) => new AnimatorTransitionInfo();
-        public bool IsInTransition(int layerIndex) => false;
-        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
-        public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
-
-        public void Rebind() { }
-        public void Update(float deltaTime) { }
-        public void StartPlayback() { }
-        public void StopPlayback() { }
-        public void StartRecording(int frameCount) { }
-        public void StopRecording() { }
-        public Transform GetBoneTransform(HumanBodyBones humanBoneId) => null;
-        public void MatchTarget(Vector3 matchPosition, Quaternion matchRotation, AvatarTarget targetBodyPart, MatchTargetWeightMask weightMask, float startNormalizedTime) { }
-    }
-
-    public sealed class Avatar : Object
-    {
-        public bool isValid => false;
-        public bool isHuman => false;
-    }
-
-    public enum HumanBodyBones { Hips, LeftUpperLeg, RightUpperLeg, Head = 10 }
-    public enum AvatarTarget { Root, Body, LeftFoot, RightFoot, LeftHand, RightHand }
-    public struct MatchTargetWeightMask
-    {
-        public MatchTargetWeightMask(Vector3 positionXYZWeight, float rotationWeight) { this.positionXYZWeight = positionXYZWeight; this.rotationWeight = rotationWeight; }
-        public Vector3 positionXYZWeight { get; set; }
-        public float rotationWeight { get; set; }
     }
 }

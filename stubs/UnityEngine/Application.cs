@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine.Application): paths and platform facts set by the
-// host (EngineHost), level loading through the host's table of scenes, Quit, and the log event.
+// Stand-in for the Unity engine (UnityEngine.Application): paths set by the host (EngineHost),
+// the platform facts of a Linux player (version 1.0, English, on a local network), level loading
+// through the host's table of scenes, Quit, and the log event.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,7 +12,6 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
         internal static string s_PersistentDataPath;
-        internal static string s_TemporaryCachePath;
         internal static string s_StreamingAssetsPath;
         internal static string s_DataPath;
         internal static RuntimePlatform s_Platform = RuntimePlatform.LinuxPlayer;
@@ -33,49 +33,27 @@ namespace UnityEngine
         }
 
         public static string persistentDataPath => Ensure(ref s_PersistentDataPath, "persistent");
-        public static string temporaryCachePath => Ensure(ref s_TemporaryCachePath, "cache");
         public static string streamingAssetsPath => s_StreamingAssetsPath ?? Path.Combine(dataPath, "StreamingAssets");
         public static string dataPath => s_DataPath ?? Path.Combine(DefaultRoot, "Data");
 
         public static RuntimePlatform platform => s_Platform;
-        public static bool isMobilePlatform => s_Platform == RuntimePlatform.Android || s_Platform == RuntimePlatform.IPhonePlayer;
-        public static bool isConsolePlatform => false;
         public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static bool isWebPlayer => false;
-        public static bool isShowingSplashScreen => false;
         public static NetworkReachability internetReachability => s_Reachability;
         public static SystemLanguage systemLanguage => s_SystemLanguage;
         public static string version => s_Version;
         public static string bundleIdentifier => s_BundleIdentifier;
         public static string identifier => s_BundleIdentifier;
-        public static string unityVersion => "5.6.7f1";
-        public static string productName => "Product";
-        public static string companyName => "Company";
-        public static bool genuine => true;
-        public static bool genuineCheckAvailable => false;
-        public static string absoluteURL => "";
-        public static string cloudProjectId => "";
 
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
         public static StackTraceLogType stackTraceLogType { get; set; } = StackTraceLogType.ScriptOnly;
-
-        public static StackTraceLogType GetStackTraceLogType(LogType logType) => stackTraceLogType;
-        public static void SetStackTraceLogType(LogType logType, StackTraceLogType type) => stackTraceLogType = type;
 
         // ---- logging -------------------------------------------------------------------------
 
         public static event LogCallback logMessageReceived;
         public static event LogCallback logMessageReceivedThreaded;
         static LogCallback s_LegacyHandler;
-
-        [Obsolete("Application.RegisterLogCallback is deprecated. Use Application.logMessageReceived instead.")]
-        public static void RegisterLogCallback(LogCallback handler) => s_LegacyHandler = handler;
-
-        [Obsolete("Application.RegisterLogCallbackThreaded is deprecated. Use Application.logMessageReceivedThreaded instead.")]
-        public static void RegisterLogCallbackThreaded(LogCallback handler) => s_LegacyHandler = handler;
 
         static bool s_InLogHandler;
 
@@ -134,9 +112,6 @@ namespace UnityEngine
             PlayerPrefs.Save();
         }
 
-        public static void CancelQuit() { s_QuitRequested = false; }
-
-        public static bool HasProLicense() => true;
         public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod) => false;
         public delegate void AdvertisingIdentifierCallback(string advertisingId, bool trackingEnabled, string errorMsg);
 
@@ -168,10 +143,7 @@ namespace UnityEngine
             s_LoadedLevelName = "";
         }
 
-        public static int loadedLevel => s_LoadedLevel;
         public static string loadedLevelName => s_LoadedLevelName;
-        public static int levelCount => s_Scenes.Count;
-        public static bool isLoadingLevel => s_Pending.Count > 0;
 
         static int IndexOf(string name)
         {
@@ -182,11 +154,6 @@ namespace UnityEngine
                 if (name != null && (name.EndsWith("/" + s_Scenes[i].Name) || name.EndsWith("/" + s_Scenes[i].Name + ".unity"))) return i;
             return -1;
         }
-
-        public static bool CanStreamedLevelBeLoaded(int levelIndex) => levelIndex >= 0 && levelIndex < s_Scenes.Count;
-        public static bool CanStreamedLevelBeLoaded(string levelName) => IndexOf(levelName) >= 0;
-        public static float GetStreamProgressForLevel(int levelIndex) => CanStreamedLevelBeLoaded(levelIndex) ? 1f : 0f;
-        public static float GetStreamProgressForLevel(string levelName) => CanStreamedLevelBeLoaded(levelName) ? 1f : 0f;
 
         static AsyncOperation Request(int index, string label, bool additive, bool async)
         {
@@ -200,19 +167,11 @@ namespace UnityEngine
             return op;
         }
 
-        public static void LoadLevel(int index) => Request(index, index.ToString(), false, false);
         public static void LoadLevel(string name) => Request(IndexOf(name), name, false, false);
-        public static void LoadLevelAdditive(int index) => Request(index, index.ToString(), true, false);
         public static void LoadLevelAdditive(string name) => Request(IndexOf(name), name, true, false);
         public static AsyncOperation LoadLevelAsync(int index) => Request(index, index.ToString(), false, true);
         public static AsyncOperation LoadLevelAsync(string levelName) => Request(IndexOf(levelName), levelName, false, true);
-        public static AsyncOperation LoadLevelAdditiveAsync(int index) => Request(index, index.ToString(), true, true);
         public static AsyncOperation LoadLevelAdditiveAsync(string levelName) => Request(IndexOf(levelName), levelName, true, true);
-
-        [Obsolete("Use SceneManager.UnloadScene")]
-        public static bool UnloadLevel(int index) => false;
-        [Obsolete("Use SceneManager.UnloadScene")]
-        public static bool UnloadLevel(string scenePath) => false;
 
         /// <summary>Loads the scene now (used by the host and at the end of a frame).</summary>
         internal static void LoadNow(int index, bool additive)
@@ -226,7 +185,6 @@ namespace UnityEngine
                 s_LoadedLevel = index;
                 s_LoadedLevelName = scene.Name;
                 Time.s_LevelLoadTime = Time.s_Time;
-                Engine.CurrentSceneHandle++;
             }
             Engine.BuildDeferred(() => scene.Build?.Invoke());
             if (!additive && !firstLoad) Engine.BroadcastLevelWasLoaded(index);
@@ -254,7 +212,6 @@ namespace UnityEngine
             s_QuitHandled = false;
             lock (s_OpenedUrls) s_OpenedUrls.Clear();
             targetFrameRate = -1;
-            runInBackground = false;
         }
     }
 }

@@ -10,7 +10,7 @@ namespace UnityEngine
     {
         static readonly List<Camera> s_Cameras = new List<Camera>();
 
-        internal static void ResetAll() { s_Cameras.Clear(); current = null; }
+        internal static void ResetAll() { s_Cameras.Clear(); }
 
         public Camera()
         {
@@ -35,75 +35,16 @@ namespace UnityEngine
             }
         }
 
-        public static Camera current { get; internal set; }
-
-        public static Camera[] allCameras
-        {
-            get
-            {
-                List<Camera> list = new List<Camera>();
-                foreach (Camera c in s_Cameras) if (Usable(c)) list.Add(c);
-                list.Sort((a, b) => a.depth.CompareTo(b.depth));
-                return list.ToArray();
-            }
-        }
-
-        public static int allCamerasCount => allCameras.Length;
-
-        public static int GetAllCameras(Camera[] cameras)
-        {
-            Camera[] all = allCameras;
-            int n = Math.Min(all.Length, cameras.Length);
-            Array.Copy(all, cameras, n);
-            return n;
-        }
-
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
-        public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
-        public int eventMask { get; set; } = -1;
         public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0.02f);
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public RenderTexture targetTexture { get; set; }
         public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
-        public RenderingPath actualRenderingPath => renderingPath == RenderingPath.UsePlayerSettings ? RenderingPath.Forward : renderingPath;
-        public DepthTextureMode depthTextureMode { get; set; }
-        public bool useOcclusionCulling { get; set; } = true;
-        public bool hdr { get; set; }
-        public bool allowHDR { get; set; }
-        public bool allowMSAA { get; set; } = true;
-        public int targetDisplay { get; set; }
-        public TransparencySortMode transparencySortMode { get; set; }
-        public float[] layerCullDistances { get; set; } = new float[32];
-        public bool layerCullSpherical { get; set; }
-        public bool stereoEnabled => false;
-        public Matrix4x4 worldToCameraMatrix
-        {
-            get
-            {
-                Transform t = transform;
-                Matrix4x4 m = Matrix4x4.TRS(t.position, t.rotation, Vector3.one).inverse;
-                // camera space looks down -z, as in Unity
-                Matrix4x4 flip = Matrix4x4.Scale(new Vector3(1f, 1f, -1f));
-                return flip * m;
-            }
-        }
-        public Matrix4x4 projectionMatrix
-        {
-            get => orthographic
-                ? Matrix4x4.Ortho(-orthographicSize * aspect, orthographicSize * aspect, -orthographicSize, orthographicSize, nearClipPlane, farClipPlane)
-                : Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
-            set { }
-        }
-        public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
-        public void ResetProjectionMatrix() { }
-        public void ResetAspect() { m_Aspect = null; }
-        public void ResetWorldToCameraMatrix() { }
 
         float? m_Aspect;
         public float aspect
@@ -129,7 +70,6 @@ namespace UnityEngine
 
         public int pixelWidth => (int)pixelRect.width;
         public int pixelHeight => (int)pixelRect.height;
-        public Vector3 velocity => Vector3.zero;
 
         // ---- conversions ---------------------------------------------------------------------
 
@@ -200,27 +140,5 @@ namespace UnityEngine
         }
 
         public Ray ScreenPointToRay(Vector3 position) => ViewportPointToRay(ScreenToViewportPoint(position));
-
-        public void Render() { }
-        public void RenderWithShader(Shader shader, string replacementTag) { }
-        public void SetReplacementShader(Shader shader, string replacementTag) { }
-        public void ResetReplacementShader() { }
-        public void CopyFrom(Camera other)
-        {
-            if (other == null) return;
-            fieldOfView = other.fieldOfView; nearClipPlane = other.nearClipPlane; farClipPlane = other.farClipPlane;
-            orthographic = other.orthographic; orthographicSize = other.orthographicSize; depth = other.depth;
-            cullingMask = other.cullingMask; backgroundColor = other.backgroundColor; clearFlags = other.clearFlags;
-            rect = other.rect; targetTexture = other.targetTexture; renderingPath = other.renderingPath;
-            if (transform != null && other.transform != null)
-            {
-                transform.position = other.transform.position;
-                transform.rotation = other.transform.rotation;
-            }
-        }
     }
-
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-    [Flags] public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
-    public enum TransparencySortMode { Default, Perspective, Orthographic, CustomAxis }
 }

@@ -238,7 +238,7 @@ namespace UnityEngine
             }
             if (IsEngineType(t))
             {
-                // engine values (Vector3, AnimationCurve, GUIStyle ...) are copied whole
+                // engine values (Vector3, AnimationCurve ...) are copied whole
                 return t.IsValueType ? v : s_MemberwiseClone.Invoke(v, null);
             }
             if (engine && !IsSerializableClass(t)) return v;  // engine-held objects are shared

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: coroutines (Coroutine, YieldInstruction, WaitForSeconds,
-// WaitForEndOfFrame, WaitForFixedUpdate, CustomYieldInstruction) and their scheduler.
+// WaitForEndOfFrame, WaitForFixedUpdate) and their scheduler.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,38 +14,9 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float m_WaitUntil;
-        public WaitForSecondsRealtime(float time) { m_WaitUntil = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting => Time.realtimeSinceStartup < m_WaitUntil;
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => !m_Predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => m_Predicate();
-    }
 
     public sealed class Coroutine : YieldInstruction
     {
@@ -72,8 +43,6 @@ namespace UnityEngine
         static readonly List<Coroutine> s_All = new List<Coroutine>();
 
         internal static void Reset() { s_All.Clear(); }
-
-        internal static int Count => s_All.Count;
 
         public static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
         {

@@ -11,9 +11,6 @@ namespace UnityEngine
         static readonly object s_Lock = new object();
         internal static int s_MainThreadId;
 
-        public static bool isDebugBuild => EngineHost.IsDebugBuild;
-        public static bool developerConsoleVisible { get; set; }
-
         static string Format(object message)
         {
             if (message == null) return "Null";
@@ -67,26 +64,15 @@ namespace UnityEngine
         }
 
         public static void Log(object message) => Emit(LogType.Log, Format(message), CallerStack());
-        public static void Log(object message, Object context) => Emit(LogType.Log, Format(message), CallerStack());
-        public static void LogFormat(string format, params object[] args) => Emit(LogType.Log, string.Format(format, args), CallerStack());
-        public static void LogFormat(Object context, string format, params object[] args) => Emit(LogType.Log, string.Format(format, args), CallerStack());
 
         public static void LogWarning(object message) => Emit(LogType.Warning, Format(message), CallerStack());
         public static void LogWarning(object message, Object context) => Emit(LogType.Warning, Format(message), CallerStack());
-        public static void LogWarningFormat(string format, params object[] args) => Emit(LogType.Warning, string.Format(format, args), CallerStack());
-        public static void LogWarningFormat(Object context, string format, params object[] args) => Emit(LogType.Warning, string.Format(format, args), CallerStack());
 
         public static void LogError(object message) => Emit(LogType.Error, Format(message), CallerStack());
         public static void LogError(object message, Object context) => Emit(LogType.Error, Format(message), CallerStack());
         // The game's scripts pass a trailing 0 to LogError in a few places; it changes nothing.
         public static void LogError(object message, int unused) => Emit(LogType.Error, Format(message), CallerStack());
         public static void LogError(object message, Object context, int unused) => Emit(LogType.Error, Format(message), CallerStack());
-        public static void LogErrorFormat(string format, params object[] args) => Emit(LogType.Error, string.Format(format, args), CallerStack());
-        public static void LogErrorFormat(Object context, string format, params object[] args) => Emit(LogType.Error, string.Format(format, args), CallerStack());
-
-        public static void LogAssertion(object message) => Emit(LogType.Assert, Format(message), CallerStack());
-        public static void LogAssertion(object message, Object context) => Emit(LogType.Assert, Format(message), CallerStack());
-        public static void LogAssertionFormat(string format, params object[] args) => Emit(LogType.Assert, string.Format(format, args), CallerStack());
 
         public static void LogException(Exception exception) => LogException(exception, null);
 
@@ -97,21 +83,7 @@ namespace UnityEngine
         }
 
         public static void Assert(bool condition) { if (!condition) Emit(LogType.Assert, "Assertion failed", CallerStack()); }
-        public static void Assert(bool condition, object message) { if (!condition) Emit(LogType.Assert, Format(message), CallerStack()); }
-        public static void Assert(bool condition, string message) { if (!condition) Emit(LogType.Assert, message, CallerStack()); }
-        public static void Assert(bool condition, object message, Object context) { if (!condition) Emit(LogType.Assert, Format(message), CallerStack()); }
-        public static void AssertFormat(bool condition, string format, params object[] args) { if (!condition) Emit(LogType.Assert, string.Format(format, args), CallerStack()); }
 
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
-        public static void Break() { }
         public static void DebugBreak() { }
-        public static void ClearDeveloperConsole() { }
     }
 }

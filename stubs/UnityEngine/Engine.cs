@@ -57,8 +57,6 @@ namespace UnityEngine
         static readonly List<GameObject> s_Deferred = new List<GameObject>();
         static readonly HashSet<GameObject> s_DeferredSet = new HashSet<GameObject>();
 
-        internal static int CurrentSceneHandle = 1;
-
         internal static readonly List<Action> s_ComponentUpdaters = new List<Action>();
 
         internal static void Reset()
@@ -79,13 +77,10 @@ namespace UnityEngine
             s_Deferring = false;
             s_Deferred.Clear();
             s_DeferredSet.Clear();
-            CurrentSceneHandle = 1;
             Coroutines.Reset();
             Invokes.Reset();
             MainThread.Clear();
         }
-
-        internal static int GameObjectCount => s_GameObjects.Count;
 
         internal static void RegisterGameObject(GameObject go)
         {
@@ -130,10 +125,6 @@ namespace UnityEngine
             if (index > s_Roots.Count) index = s_Roots.Count;
             s_Roots.Insert(index, t);
         }
-
-        internal static int GetRootSiblingIndex(Transform t) => Math.Max(0, s_Roots.IndexOf(t));
-
-        internal static Transform[] Roots() => s_Roots.ToArray();
 
         internal static void CollectHierarchy(GameObject go, List<GameObject> list, bool activeOnly)
         {
@@ -326,7 +317,6 @@ namespace UnityEngine
 
         internal static void QueueDestroy(Object obj, float delay)
         {
-            obj.m_DestroyQueued = true;
             s_DestroyQueue.Add(new PendingDestroy { Target = obj, Time = delay > 0f ? Time.time + delay : float.NegativeInfinity });
         }
 

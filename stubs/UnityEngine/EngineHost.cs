@@ -1,27 +1,22 @@
 // Stand-in for the Unity engine: the host API. Unity's player has no such class; the player
 // stand-in (stubs/Player) and the tests drive the engine stand-in through it.
 //
-//   Set up:   EngineHost.PersistentDataPath / TemporaryCachePath / StreamingAssetsPath / DataPath /
-//             ResourcesPath, SetScreenSize(w, h[, dpi]), Platform, InternetReachability, Version,
-//             BundleIdentifier, SystemLanguage, IsDebugBuild, EchoLogToConsole.
+//   Set up:   EngineHost.PersistentDataPath / StreamingAssetsPath / ResourcesPath, EchoLogToConsole.
 //   Scenes:   RegisterScene(name, build) -> build index (in registration order); build() makes the
 //             scene's root objects (Awake/OnEnable run after it returns, as when Unity loads a scene).
-//             LoadFirstScene() loads index 0 now; LoadScene(index or name) loads one now.
+//             SceneNames; LoadFirstScene() loads index 0 now; LoadScene(index) loads one now.
 //   Frames:   Step(deltaSeconds) runs one frame: Time advances; work posted by other threads (logs
 //             raised from them) is run; FixedUpdate; Start; Update; coroutines (a WWW yielded is
 //             resumed on the first step after its reply is in); Invoke; LateUpdate; end-of-frame
 //             coroutines; destroys; level loads; Quit handling (OnApplicationQuit).
-//             RunFrames(count, dt); RunUntil(predicate, dt, maxFrames, timeout, realTime).
 //             QuitRequested: Application.Quit was called.
-//   Input:    SetTouches(...), SetMousePosition, SetMouseButton, SetKey, SetAxis, SetButton,
-//             SetInputString, SetMouseScrollDelta.
+//   Input:    SetTouches(...), SetKey(key, pressed).
 //   Other:    PendingRequests (WWW downloads in flight), OpenedUrls, SendApplicationPause(bool),
-//             SendApplicationFocus(bool), Reset() (everything back to a clean engine).
+//             Reset() (everything back to a clean engine).
 //
 // Everything except WWW's transfer runs on the thread that calls these methods.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Threading;
 
 namespace UnityEngine
@@ -36,22 +31,10 @@ namespace UnityEngine
             set { Application.s_PersistentDataPath = value; }
         }
 
-        public static string TemporaryCachePath
-        {
-            get => Application.temporaryCachePath;
-            set { Application.s_TemporaryCachePath = value; }
-        }
-
         public static string StreamingAssetsPath
         {
             get => Application.streamingAssetsPath;
             set { Application.s_StreamingAssetsPath = value; }
-        }
-
-        public static string DataPath
-        {
-            get => Application.dataPath;
-            set { Application.s_DataPath = value; }
         }
 
         /// <summary>Folder that Resources.Load reads (the project's Resources folders merged).</summary>
@@ -60,22 +43,6 @@ namespace UnityEngine
             get => Assets.s_Root;
             set { Assets.s_Root = value; Assets.ClearCache(); }
         }
-
-        public static void SetScreenSize(int width, int height) => SetScreenSize(width, height, Screen.s_Dpi);
-
-        public static void SetScreenSize(int width, int height, float dpi)
-        {
-            Screen.s_Width = width;
-            Screen.s_Height = height;
-            Screen.s_Dpi = dpi;
-        }
-
-        public static RuntimePlatform Platform { get => Application.s_Platform; set => Application.s_Platform = value; }
-        public static NetworkReachability InternetReachability { get => Application.s_Reachability; set => Application.s_Reachability = value; }
-        public static string Version { get => Application.s_Version; set => Application.s_Version = value; }
-        public static string BundleIdentifier { get => Application.s_BundleIdentifier; set => Application.s_BundleIdentifier = value; }
-        public static SystemLanguage SystemLanguage { get => Application.s_SystemLanguage; set => Application.s_SystemLanguage = value; }
-        public static bool IsDebugBuild { get; set; }
 
         /// <summary>Whether Debug.Log* also write to the console (stdout for logs, stderr for the rest).</summary>
         public static bool EchoLogToConsole { get; set; } = true;
@@ -109,13 +76,6 @@ namespace UnityEngine
             Application.LoadNow(index, false);
         }
 
-        public static void LoadScene(string name)
-        {
-            for (int i = 0; i < Application.s_Scenes.Count; i++)
-                if (Application.s_Scenes[i].Name == name) { LoadScene(i); return; }
-            throw new ArgumentException("no scene registered with name " + name, nameof(name));
-        }
-
         // ---- frames --------------------------------------------------------------------------
 
         public static void Step(float deltaTime)
@@ -124,37 +84,7 @@ namespace UnityEngine
             Engine.Frame(deltaTime);
         }
 
-        public static void RunFrames(int count, float deltaTime)
-        {
-            for (int i = 0; i < count; i++) Step(deltaTime);
-        }
-
-        /// <summary>Steps frames until predicate() is true (checked before each frame), maxFrames
-        /// frames have run, or timeout (wall clock) has passed. With realTime, each frame waits
-        /// until deltaTime of wall clock has passed, so simulated and real time go together.
-        /// Returns whether the predicate held.</summary>
-        public static bool RunUntil(Func<bool> predicate, float deltaTime, int maxFrames = int.MaxValue, TimeSpan? timeout = null, bool realTime = false)
-        {
-            Stopwatch clock = Stopwatch.StartNew();
-            double next = 0;
-            for (int i = 0; i < maxFrames; i++)
-            {
-                if (predicate()) return true;
-                if (timeout.HasValue && clock.Elapsed > timeout.Value) return false;
-                if (realTime)
-                {
-                    next += deltaTime;
-                    double wait = next - clock.Elapsed.TotalSeconds;
-                    if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
-                }
-                Step(deltaTime);
-            }
-            return predicate();
-        }
-
         public static bool QuitRequested => Application.s_QuitRequested;
-
-        public static int FrameCount => Time.frameCount;
 
         /// <summary>WWW transfers started whose reply is not in yet.</summary>
         public static int PendingRequests => WWW.s_InFlight;
@@ -170,22 +100,10 @@ namespace UnityEngine
             Engine.BroadcastSimple(t => t.OnApplicationPause, new object[] { paused });
         }
 
-        public static void SendApplicationFocus(bool focused)
-        {
-            MarkMainThread();
-            Engine.BroadcastSimple(t => t.OnApplicationFocus, new object[] { focused });
-        }
-
         // ---- input ---------------------------------------------------------------------------
 
         public static void SetTouches(params Touch[] touches) => Input.s_Touches = touches != null ? (Touch[])touches.Clone() : new Touch[0];
-        public static void SetMousePosition(Vector3 position) => Input.s_MousePosition = position;
-        public static void SetMouseButton(int button, bool pressed) => Input.s_Mouse[button] = pressed;
-        public static void SetMouseScrollDelta(Vector2 delta) => Input.s_MouseScrollDelta = delta;
         public static void SetKey(KeyCode key, bool pressed) { if (pressed) Input.s_Keys.Add(key); else Input.s_Keys.Remove(key); }
-        public static void SetAxis(string axisName, float value) => Input.s_Axes[axisName] = value;
-        public static void SetButton(string buttonName, bool pressed) => Input.s_Buttons[buttonName] = pressed;
-        public static void SetInputString(string text) => Input.s_InputString = text ?? "";
 
         // ---- reset ---------------------------------------------------------------------------
 
@@ -203,7 +121,6 @@ namespace UnityEngine
             Assets.ClearCache();
             Assets.s_Root = null;
             Application.s_PersistentDataPath = null;
-            Application.s_TemporaryCachePath = null;
             Application.s_StreamingAssetsPath = null;
             Application.s_DataPath = null;
             Application.s_Platform = RuntimePlatform.LinuxPlayer;
@@ -222,7 +139,6 @@ namespace UnityEngine
             Application.s_SystemLanguage = SystemLanguage.English;
             Random.InitState(Environment.TickCount);
             WWW.ResetAll();
-            IsDebugBuild = false;
             EchoLogToConsole = true;
         }
 

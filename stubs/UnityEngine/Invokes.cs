@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: MonoBehaviour.Invoke / InvokeRepeating scheduling (scaled time).
+// Stand-in for the Unity engine: MonoBehaviour.Invoke scheduling (scaled time).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,7 +10,6 @@ namespace UnityEngine
             public MonoBehaviour Target;
             public string Method;
             public float Time;
-            public float Repeat;
             public bool Cancelled;
         }
 
@@ -18,10 +17,10 @@ namespace UnityEngine
 
         internal static void Reset() { s_Entries.Clear(); }
 
-        public static void Add(MonoBehaviour target, string method, float time, float repeat)
+        public static void Add(MonoBehaviour target, string method, float time)
         {
             if (target == null || string.IsNullOrEmpty(method)) return;
-            s_Entries.Add(new Entry { Target = target, Method = method, Time = UnityEngine.Time.time + time, Repeat = repeat });
+            s_Entries.Add(new Entry { Target = target, Method = method, Time = UnityEngine.Time.time + time });
         }
 
         public static void Cancel(MonoBehaviour target, string method)
@@ -29,13 +28,6 @@ namespace UnityEngine
             foreach (Entry e in s_Entries)
                 if (ReferenceEquals(e.Target, target) && (method == null || e.Method == method)) e.Cancelled = true;
             s_Entries.RemoveAll(e => e.Cancelled);
-        }
-
-        public static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            foreach (Entry e in s_Entries)
-                if (!e.Cancelled && ReferenceEquals(e.Target, target) && (method == null || e.Method == method)) return true;
-            return false;
         }
 
         public static void Run()
@@ -48,8 +40,7 @@ namespace UnityEngine
                 if (e.Cancelled) continue;
                 if (e.Target.m_Destroyed) { e.Cancelled = true; continue; }
                 if (e.Time > now) continue;
-                if (e.Repeat > 0f) e.Time += e.Repeat;
-                else e.Cancelled = true;
+                e.Cancelled = true;
                 Messages.InvokeByName(e.Target, e.Method);
             }
             s_Entries.RemoveAll(e => e.Cancelled);

@@ -17,7 +17,7 @@ namespace UnityEngine
         readonly Dictionary<string, MethodInfo[]> m_ByName = new Dictionary<string, MethodInfo[]>();
 
         public readonly MethodInfo Awake, Start, Update, LateUpdate, FixedUpdate, OnEnable, OnDisable, OnDestroy,
-            OnApplicationQuit, OnApplicationPause, OnApplicationFocus, OnLevelWasLoaded, OnTransformParentChanged;
+            OnApplicationQuit, OnApplicationPause, OnLevelWasLoaded, OnTransformParentChanged;
 
         MessageTable(Type type)
         {
@@ -32,7 +32,6 @@ namespace UnityEngine
             OnDestroy = Find("OnDestroy", 0);
             OnApplicationQuit = Find("OnApplicationQuit", 0);
             OnApplicationPause = Find("OnApplicationPause", 1);
-            OnApplicationFocus = Find("OnApplicationFocus", 1);
             OnLevelWasLoaded = Find("OnLevelWasLoaded", 1);
             OnTransformParentChanged = Find("OnTransformParentChanged", 0);
         }
@@ -173,23 +172,6 @@ namespace UnityEngine
         public static void Send(GameObject go, string methodName, object value, bool hasValue, SendMessageOptions options)
         {
             if (!Deliver(go, methodName, value, hasValue)) NoReceiver(go, methodName, options);
-        }
-
-        public static void Broadcast(GameObject go, string methodName, object value, bool hasValue, SendMessageOptions options)
-        {
-            bool received = false;
-            List<GameObject> all = new List<GameObject>();
-            Engine.CollectHierarchy(go, all, true);
-            foreach (GameObject g in all) received |= Deliver(g, methodName, value, hasValue);
-            if (!received) NoReceiver(go, methodName, options);
-        }
-
-        public static void Upwards(GameObject go, string methodName, object value, bool hasValue, SendMessageOptions options)
-        {
-            bool received = false;
-            for (Transform t = go.m_Transform; t != null; t = t.m_Parent)
-                received |= Deliver(t.m_GameObject, methodName, value, hasValue);
-            if (!received) NoReceiver(go, methodName, options);
         }
 
         /// <summary>Calls a method by name (with an optional argument) for StartCoroutine(string).</summary>

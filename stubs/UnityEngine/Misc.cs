@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine: Random, LayerMask, Hash128, ScriptableObject and the engine's
-// exception types.
+// Stand-in for the Unity engine: Random, LayerMask, Hash128, ScriptableObject, Caching (nothing is
+// cached) and the engine's exception type.
 using System;
 
 namespace UnityEngine
@@ -7,19 +7,10 @@ namespace UnityEngine
     public sealed class Random
     {
         static System.Random s_Random = new System.Random();
-        static int s_Seed = Environment.TickCount;
 
         public static void InitState(int seed)
         {
-            s_Seed = seed;
             s_Random = new System.Random(seed);
-        }
-
-        [Obsolete("Deprecated. Use InitState() function or Random.state property instead.")]
-        public static int seed
-        {
-            get => s_Seed;
-            set => InitState(value);
         }
 
         /// <summary>A float in [min, max] (both ends included, as Unity's).</summary>
@@ -39,36 +30,6 @@ namespace UnityEngine
 
         public static float value => s_Random.Next(0, 16777217) / 16777216f;
 
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                Vector3 v = onUnitSphere;
-                return v * (float)Math.Pow(s_Random.NextDouble(), 1.0 / 3.0);
-            }
-        }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                double z = s_Random.NextDouble() * 2.0 - 1.0;
-                double a = s_Random.NextDouble() * Math.PI * 2.0;
-                double r = Math.Sqrt(1.0 - z * z);
-                return new Vector3((float)(r * Math.Cos(a)), (float)(r * Math.Sin(a)), (float)z);
-            }
-        }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                double a = s_Random.NextDouble() * Math.PI * 2.0;
-                double r = Math.Sqrt(s_Random.NextDouble());
-                return new Vector2((float)(r * Math.Cos(a)), (float)(r * Math.Sin(a)));
-            }
-        }
-
         public static Quaternion rotation
         {
             get
@@ -78,17 +39,6 @@ namespace UnityEngine
                 double a = Math.Sqrt(1 - u1), b = Math.Sqrt(u1);
                 return new Quaternion((float)(a * Math.Sin(u2)), (float)(a * Math.Cos(u2)), (float)(b * Math.Sin(u3)), (float)(b * Math.Cos(u3)));
             }
-        }
-
-        public static Quaternion rotationUniform => rotation;
-
-        public static Color ColorHSV() => ColorHSV(0f, 1f, 0f, 1f, 0f, 1f, 1f, 1f);
-        public static Color ColorHSV(float hueMin, float hueMax) => ColorHSV(hueMin, hueMax, 0f, 1f, 0f, 1f, 1f, 1f);
-        public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax, float alphaMin, float alphaMax)
-        {
-            Color c = Color.HSVToRGB(Range(hueMin, hueMax), Range(saturationMin, saturationMax), Range(valueMin, valueMax));
-            c.a = Range(alphaMin, alphaMax);
-            return c;
         }
     }
 
@@ -112,15 +62,6 @@ namespace UnityEngine
             s_Names[5] = "UI";
         }
 
-        int m_Mask;
-
-        public int value { get => m_Mask; set => m_Mask = value; }
-
-        public static implicit operator int(LayerMask mask) => mask.m_Mask;
-        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
-
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? s_Names[layer] ?? "" : "";
-
         /// <summary>The layer of that name: the built-in ones, then each new name gets the next free user
         /// layer (8..31), standing for the project's own layer settings.</summary>
         public static int NameToLayer(string layerName)
@@ -136,17 +77,6 @@ namespace UnityEngine
                 }
             }
             return -1;
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames ?? new string[0])
-            {
-                int l = NameToLayer(n);
-                if (l != -1) mask |= 1 << l;
-            }
-            return mask;
         }
     }
 
@@ -189,8 +119,6 @@ namespace UnityEngine
             return new Hash128(parts[0], parts[1], parts[2], parts[3]);
         }
 
-        public static bool operator ==(Hash128 a, Hash128 b) => a.Equals(b);
-        public static bool operator !=(Hash128 a, Hash128 b) => !a.Equals(b);
         public bool Equals(Hash128 o) => m_u32_0 == o.m_u32_0 && m_u32_1 == o.m_u32_1 && m_u32_2 == o.m_u32_2 && m_u32_3 == o.m_u32_3;
         public override bool Equals(object obj) => obj is Hash128 h && Equals(h);
         public override int GetHashCode() => (int)(m_u32_0 ^ m_u32_1 ^ m_u32_2 ^ m_u32_3);
@@ -199,16 +127,6 @@ namespace UnityEngine
     public class ScriptableObject : Object
     {
         public ScriptableObject() { }
-
-        public static ScriptableObject CreateInstance(string className)
-        {
-            foreach (System.Reflection.Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type t = a.GetType(className, false);
-                if (t != null && typeof(ScriptableObject).IsAssignableFrom(t)) return CreateInstance(t);
-            }
-            return null;
-        }
 
         public static ScriptableObject CreateInstance(Type type)
         {
@@ -222,40 +140,18 @@ namespace UnityEngine
         }
 
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-
-        public void SetDirty() { }
     }
 
     public class UnityException : Exception
     {
         public UnityException() : base("A Unity Runtime error occurred!") { }
         public UnityException(string message) : base(message) { }
-        public UnityException(string message, Exception innerException) : base(message, innerException) { }
-    }
-
-    public class MissingReferenceException : Exception
-    {
-        public MissingReferenceException() { }
-        public MissingReferenceException(string message) : base(message) { }
-    }
-
-    public class MissingComponentException : Exception
-    {
-        public MissingComponentException() { }
-        public MissingComponentException(string message) : base(message) { }
-    }
-
-    public class UnassignedReferenceException : Exception
-    {
-        public UnassignedReferenceException() { }
-        public UnassignedReferenceException(string message) : base(message) { }
     }
 
     /// <summary>The asset-bundle download cache. The stand-in loads no bundles, so it caches none.</summary>
     public static class Caching
     {
         public static bool IsVersionCached(string url, Hash128 hash) => false;
-        public static bool IsVersionCached(string url, int version) => false;
         public static bool CleanCache() => true;
     }
 }

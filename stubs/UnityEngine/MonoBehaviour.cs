@@ -15,8 +15,6 @@ namespace UnityEngine
         internal bool m_Registered;
         internal MessageTable m_Messages;
 
-        public bool useGUILayout { get; set; } = true;
-
         internal override void OnEnabledChanged()
         {
             Engine.OnBehaviourEnabledChanged(this);
@@ -44,9 +42,6 @@ namespace UnityEngine
             return Coroutines.Start(this, routine, methodName);
         }
 
-        [Obsolete("StartCoroutine_Auto has been deprecated. Use StartCoroutine instead (UnityUpgradable) -> StartCoroutine([mscorlib] System.Collections.IEnumerator)", false)]
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
-
         public void StopCoroutine(IEnumerator routine) { if (routine != null) Coroutines.Stop(this, routine); }
         public void StopCoroutine(Coroutine routine) { if (routine != null) Coroutines.Stop(this, routine); }
         public void StopCoroutine(string methodName) { if (methodName != null) Coroutines.Stop(this, methodName); }
@@ -54,20 +49,9 @@ namespace UnityEngine
 
         // ---- invoke --------------------------------------------------------------------------
 
-        public void Invoke(string methodName, float time) => Invokes.Add(this, methodName, time, -1f);
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            if (repeatRate <= 1E-05f && repeatRate != 0f)
-                throw new UnityException("Invoke repeat rate has to be larger than 0.00001F)");
-            Invokes.Add(this, methodName, time, repeatRate);
-        }
+        public void Invoke(string methodName, float time) => Invokes.Add(this, methodName, time);
 
         public void CancelInvoke() => Invokes.Cancel(this, null);
         public void CancelInvoke(string methodName) => Invokes.Cancel(this, methodName);
-        public bool IsInvoking() => Invokes.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => Invokes.IsInvoking(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

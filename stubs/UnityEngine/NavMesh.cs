@@ -9,41 +9,24 @@ namespace UnityEngine
     public struct NavMeshHit
     {
         public Vector3 position { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
-        public int mask { get; set; }
-        public bool hit { get; set; }
     }
 
     public struct OffMeshLinkData
     {
         public bool valid => false;
-        public bool activated => false;
-        public OffMeshLinkType linkType => OffMeshLinkType.LinkTypeManual;
-        public Vector3 startPos { get; internal set; }
-        public Vector3 endPos { get; internal set; }
         public OffMeshLink offMeshLink => null;
     }
-
-    public enum OffMeshLinkType { LinkTypeManual, LinkTypeDropDown, LinkTypeJumpAcross }
 
     public sealed class OffMeshLink : Component
     {
         public bool activated { get; set; } = true;
-        public bool occupied => false;
-        public float costOverride { get; set; } = -1f;
-        public bool biDirectional { get; set; } = true;
         public Transform startTransform { get; set; }
         public Transform endTransform { get; set; }
         public int area { get; set; }
-        [Obsolete("Use area instead.")]
-        public int navMeshLayer { get => area; set => area = value; }
-        public bool autoUpdatePositions { get; set; }
-        public void UpdatePositions() { }
     }
 
     public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
-    public enum ObstacleAvoidanceType { NoObstacleAvoidance, LowQualityObstacleAvoidance, MedQualityObstacleAvoidance, GoodQualityObstacleAvoidance, HighQualityObstacleAvoidance }
+    public enum ObstacleAvoidanceType { NoObstacleAvoidance, LowQualityObstacleAvoidance, HighQualityObstacleAvoidance = 4 }
     public enum NavMeshObstacleShape { Capsule, Box }
 
     public sealed class NavMeshPath
@@ -53,25 +36,10 @@ namespace UnityEngine
 
         public Vector3[] corners => (Vector3[])m_Corners.Clone();
         public NavMeshPathStatus status => m_Status;
-        public int GetCornersNonAlloc(Vector3[] results)
-        {
-            int n = Math.Min(results.Length, m_Corners.Length);
-            Array.Copy(m_Corners, results, n);
-            return n;
-        }
-        public void ClearCorners()
-        {
-            m_Corners = new Vector3[0];
-            m_Status = NavMeshPathStatus.PathInvalid;
-        }
-
-        internal static NavMeshPath Straight(Vector3 from, Vector3 to)
-            => new NavMeshPath { m_Corners = new[] { from, to }, m_Status = NavMeshPathStatus.PathComplete };
     }
 
     public static class NavMesh
     {
-        public const int AllAreas = -1;
         static readonly Dictionary<string, int> s_Areas = new Dictionary<string, int> { { "Walkable", 0 }, { "Not Walkable", 1 }, { "Jump", 2 } };
         static readonly float[] s_AreaCosts = { 1f, 1f, 2f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f };
 
@@ -98,15 +66,9 @@ namespace UnityEngine
             return i;
         }
 
-        [Obsolete("Use GetAreaFromName instead.")]
-        public static int GetNavMeshLayerFromName(string layerName) => GetAreaFromName(layerName);
-
-        public static float GetAreaCost(int areaIndex) => areaIndex >= 0 && areaIndex < 32 ? s_AreaCosts[areaIndex] : 0f;
-        public static void SetAreaCost(int areaIndex, float cost) { if (areaIndex >= 0 && areaIndex < 32) s_AreaCosts[areaIndex] = cost; }
-
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, distance = 0f, mask = 1, hit = true };
+            hit = new NavMeshHit { position = sourcePosition };
             return true;
         }
 
@@ -117,27 +79,6 @@ namespace UnityEngine
             path.m_Status = NavMeshPathStatus.PathComplete;
             return true;
         }
-
-        public static bool Raycast(Vector3 sourcePosition, Vector3 targetPosition, out NavMeshHit hit, int areaMask)
-        {
-            hit = new NavMeshHit { position = targetPosition, normal = Vector3.up, distance = Vector3.Distance(sourcePosition, targetPosition), mask = 1, hit = false };
-            return false;
-        }
-
-        public static bool FindClosestEdge(Vector3 sourcePosition, out NavMeshHit hit, int areaMask)
-        {
-            hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, distance = 0f, mask = 1, hit = false };
-            return false;
-        }
-
-        public static NavMeshTriangulation CalculateTriangulation() => new NavMeshTriangulation { vertices = new Vector3[0], indices = new int[0], areas = new int[0] };
-    }
-
-    public struct NavMeshTriangulation
-    {
-        public Vector3[] vertices;
-        public int[] indices;
-        public int[] areas;
     }
 
     public sealed class NavMeshAgent : Behaviour
@@ -150,7 +91,6 @@ namespace UnityEngine
         Vector3 m_Destination;
         bool m_HasPath;
         bool m_Stopped;
-        NavMeshPath m_Path = new NavMeshPath();
         Vector3 m_Velocity;
 
         public NavMeshAgent()
@@ -179,37 +119,18 @@ namespace UnityEngine
         public bool updatePosition { get; set; } = true;
         public bool updateRotation { get; set; } = true;
         public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
         public float baseOffset { get; set; }
-        public int avoidancePriority { get; set; } = 50;
         public ObstacleAvoidanceType obstacleAvoidanceType { get; set; } = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
         public int areaMask { get; set; } = -1;
-        [Obsolete("Use areaMask instead.")]
-        public int walkableMask { get => areaMask; set => areaMask = value; }
         public bool isOnNavMesh => m_GameObject != null && m_GameObject.activeInHierarchy && m_Enabled;
-        public bool isOnOffMeshLink => false;
         public OffMeshLinkData currentOffMeshLinkData => new OffMeshLinkData();
         public OffMeshLinkData nextOffMeshLinkData => new OffMeshLinkData();
         public bool pathPending => false;
         public bool hasPath => m_HasPath;
-        public bool isPathStale => false;
         public NavMeshPathStatus pathStatus => m_HasPath ? NavMeshPathStatus.PathComplete : NavMeshPathStatus.PathInvalid;
-        public Vector3 pathEndPosition => m_HasPath ? m_Destination : (transform != null ? transform.position : Vector3.zero);
         public Vector3 nextPosition { get => transform != null ? transform.position : Vector3.zero; set { if (transform != null) transform.position = value; } }
         public Vector3 steeringTarget => m_HasPath ? m_Destination : nextPosition;
-        public Vector3 desiredVelocity => m_HasPath && !m_Stopped ? (m_Destination - nextPosition).normalized * speed : Vector3.zero;
         public Vector3 velocity { get => m_Velocity; set => m_Velocity = value; }
-        public bool isStopped { get => m_Stopped; set => m_Stopped = value; }
-
-        public float remainingDistance
-        {
-            get
-            {
-                if (!m_HasPath) return 0f;
-                Vector3 d = m_Destination - nextPosition;
-                return d.magnitude;
-            }
-        }
 
         public Vector3 destination
         {
@@ -226,42 +147,17 @@ namespace UnityEngine
             }
             m_Destination = target;
             m_HasPath = true;
-            m_Path = NavMeshPath.Straight(nextPosition, target);
             return true;
         }
-
-        public NavMeshPath path
-        {
-            get
-            {
-                if (m_HasPath) m_Path = NavMeshPath.Straight(nextPosition, m_Destination);
-                return m_Path;
-            }
-            set => SetPath(value);
-        }
-
-        public bool SetPath(NavMeshPath path)
-        {
-            if (path == null || path.m_Corners.Length == 0) { ResetPath(); return false; }
-            m_Path = path;
-            m_Destination = path.m_Corners[path.m_Corners.Length - 1];
-            m_HasPath = true;
-            return true;
-        }
-
-        public bool CalculatePath(Vector3 targetPosition, NavMeshPath path) => NavMesh.CalculatePath(nextPosition, targetPosition, areaMask, path);
 
         public void ResetPath()
         {
             m_HasPath = false;
-            m_Path = new NavMeshPath();
             m_Velocity = Vector3.zero;
         }
 
         [Obsolete("Set isStopped to true instead")]
         public void Stop() { m_Stopped = true; m_Velocity = Vector3.zero; }
-        [Obsolete("Set isStopped to true instead")]
-        public void Stop(bool stopUpdates) => Stop();
         [Obsolete("Set isStopped to false instead")]
         public void Resume() => m_Stopped = false;
 
@@ -271,15 +167,6 @@ namespace UnityEngine
             ResetPath();
             return true;
         }
-
-        public void Move(Vector3 offset) { if (transform != null) transform.position += offset; }
-        public bool SamplePathPosition(int areaMask, float maxDistance, out NavMeshHit hit) { hit = new NavMeshHit { position = nextPosition }; return false; }
-        public bool FindClosestEdge(out NavMeshHit hit) => NavMesh.FindClosestEdge(nextPosition, out hit, areaMask);
-        public bool Raycast(Vector3 targetPosition, out NavMeshHit hit) => NavMesh.Raycast(nextPosition, targetPosition, out hit, areaMask);
-        public void CompleteOffMeshLink() { }
-        public void ActivateCurrentOffMeshLink(bool activated) { }
-        public float GetAreaCost(int areaIndex) => NavMesh.GetAreaCost(areaIndex);
-        public void SetAreaCost(int areaIndex, float areaCost) { }
 
         internal override void OnActivationChanged(bool active)
         {
@@ -329,11 +216,7 @@ namespace UnityEngine
     {
         public float height { get; set; } = 2f;
         public float radius { get; set; } = 0.5f;
-        public Vector3 velocity { get; set; }
         public bool carving { get; set; }
-        public bool carveOnlyStationary { get; set; } = true;
-        public float carvingMoveThreshold { get; set; } = 0.1f;
-        public float carvingTimeToStationary { get; set; } = 0.5f;
         public NavMeshObstacleShape shape { get; set; }
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;

@@ -12,15 +12,12 @@ namespace UnityEngine
 
         internal int m_InstanceID;
         internal bool m_Destroyed;
-        internal bool m_DestroyQueued;
         string m_Name = "";
 
         public Object()
         {
             m_InstanceID = s_NextInstanceID++;
         }
-
-        internal static void ResetIds() { s_NextInstanceID = 1; }
 
         public virtual string name
         {
@@ -83,11 +80,6 @@ namespace UnityEngine
             Engine.DestroyNow(obj);
         }
 
-        [Obsolete("use Object.Destroy instead.")]
-        public static void DestroyObject(Object obj) => Destroy(obj, 0f);
-        [Obsolete("use Object.Destroy instead.")]
-        public static void DestroyObject(Object obj, float t) => Destroy(obj, t);
-
         /// <summary>Marks this object destroyed; engine types override to release what they hold.</summary>
         internal virtual void OnEngineDestroy() { m_Destroyed = true; }
 
@@ -121,28 +113,9 @@ namespace UnityEngine
             return Cloner.Clone(original, null, false, position, rotation);
         }
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            CheckNullArgument(original, "The Object you want to instantiate is null.");
-            return Cloner.Clone(original, parent, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Transform parent) => Instantiate(original, parent, false);
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            CheckNullArgument(original, "The Object you want to instantiate is null.");
-            return Cloner.Clone(original, parent, instantiateInWorldSpace, null, null);
-        }
-
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
             => (T)Instantiate((Object)original, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-            => (T)Instantiate((Object)original, position, rotation, parent);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent, false);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-            => (T)Instantiate((Object)original, parent, worldPositionStays);
 
         static void CheckNullArgument(object arg, string message)
         {
@@ -155,7 +128,6 @@ namespace UnityEngine
             Object copy = (Object)MemberwiseClone();
             copy.m_InstanceID = s_NextInstanceID++;
             copy.m_Destroyed = false;
-            copy.m_DestroyQueued = false;
             return copy;
         }
 
@@ -185,8 +157,5 @@ namespace UnityEngine
             for (int i = 0; i < result.Length; i++) result[i] = (T)list[i];
             return result;
         }
-
-        [Obsolete("Please use Resources.FindObjectsOfTypeAll instead")]
-        public static Object[] FindObjectsOfTypeAll(Type type) => Resources.FindObjectsOfTypeAll(type);
     }
 }

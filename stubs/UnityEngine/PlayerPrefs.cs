@@ -8,11 +8,6 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public class PlayerPrefsException : Exception
-    {
-        public PlayerPrefsException(string error) : base(error) { }
-    }
-
     public sealed class PlayerPrefs
     {
         enum Kind { Int, Float, String }
@@ -113,13 +108,11 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) => Set(key, new Entry { Kind = Kind.Int, I = value });
-        public static void SetFloat(string key, float value) => Set(key, new Entry { Kind = Kind.Float, F = value });
         public static void SetString(string key, string value) => Set(key, new Entry { Kind = Kind.String, S = value ?? "" });
 
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue)
             => key != null && Values.TryGetValue(key, out Entry e) && e.Kind == Kind.Int ? e.I : defaultValue;
-        public static float GetFloat(string key) => GetFloat(key, 0f);
         public static float GetFloat(string key, float defaultValue)
             => key != null && Values.TryGetValue(key, out Entry e) && e.Kind == Kind.Float ? e.F : defaultValue;
         public static string GetString(string key) => GetString(key, "");

@@ -16,7 +16,6 @@ namespace UnityEngine
 
         public bool isDone => m_IsDone;
         public float progress => m_IsDone ? 1f : m_Progress;
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
 
@@ -41,9 +40,7 @@ namespace UnityEngine
     public class AssetBundleRequest : AsyncOperation
     {
         internal Object m_Asset;
-        internal Object[] m_AllAssets = new Object[0];
         public Object asset => m_Asset;
-        public Object[] allAssets => m_AllAssets;
     }
 
     public class AssetBundleCreateRequest : AsyncOperation
@@ -57,7 +54,6 @@ namespace UnityEngine
         string m_Text;
 
         public TextAsset() { m_Bytes = new byte[0]; }
-        public TextAsset(string text) { m_Text = text ?? ""; m_Bytes = Encoding.UTF8.GetBytes(m_Text); }
         internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
 
         public string text
@@ -73,7 +69,6 @@ namespace UnityEngine
             }
         }
 
-        public byte[] bytes => m_Bytes;
         public override string ToString() => text;
     }
 
@@ -197,10 +192,7 @@ namespace UnityEngine
     {
         public static Object Load(string path) => Assets.Load(path, null);
         public static Object Load(string path, Type systemTypeInstance) => Assets.Load(path, systemTypeInstance);
-        public static T Load<T>(string path) where T : Object => (T)Assets.Load(path, typeof(T));
 
-        public static Object[] LoadAll(string path) => Assets.LoadAll(path, null);
-        public static Object[] LoadAll(string path, Type systemTypeInstance) => Assets.LoadAll(path, systemTypeInstance);
         public static T[] LoadAll<T>(string path) where T : Object
         {
             Object[] all = Assets.LoadAll(path, typeof(T));
@@ -210,7 +202,6 @@ namespace UnityEngine
         }
 
         public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
         public static ResourceRequest LoadAsync(string path, Type type)
         {
             ResourceRequest r = new ResourceRequest { m_Asset = Assets.Load(path, type) };
@@ -235,7 +226,6 @@ namespace UnityEngine
             if (assetToUnload != null) Assets.Unload(assetToUnload);
         }
 
-        public static Object[] FindObjectsOfTypeAll(Type type) => Engine.FindObjects(type, true).ToArray();
         public static T[] FindObjectsOfTypeAll<T>() where T : Object
         {
             List<Object> all = Engine.FindObjects(typeof(T), true);
@@ -243,9 +233,6 @@ namespace UnityEngine
             for (int i = 0; i < result.Length; i++) result[i] = (T)all[i];
             return result;
         }
-
-        public static Object GetBuiltinResource(Type type, string path) => null;
-        public static T GetBuiltinResource<T>(string path) where T : Object => null;
     }
 
     public sealed class AssetBundle : Object
@@ -258,50 +245,13 @@ namespace UnityEngine
             return null;
         }
 
-        public static AssetBundle LoadFromFile(string path) => Fail(path);
-        public static AssetBundle LoadFromFile(string path, uint crc) => Fail(path);
-        public static AssetBundle LoadFromFile(string path, uint crc, ulong offset) => Fail(path);
-        public static AssetBundle LoadFromMemory(byte[] binary) => Fail("memory");
-        public static AssetBundle LoadFromMemory(byte[] binary, uint crc) => Fail("memory");
-        [Obsolete("Method CreateFromFile has been renamed to LoadFromFile")]
-        public static AssetBundle CreateFromFile(string path) => Fail(path);
-
         public static AssetBundleCreateRequest LoadFromFileAsync(string path) { Fail(path); return Done(new AssetBundleCreateRequest()); }
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path, uint crc) => LoadFromFileAsync(path);
-        public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) { Fail("memory"); return Done(new AssetBundleCreateRequest()); }
-        public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary, uint crc) => LoadFromMemoryAsync(binary);
-        [Obsolete("Method CreateFromMemory has been renamed to LoadFromMemoryAsync")]
-        public static AssetBundleCreateRequest CreateFromMemory(byte[] binary) => LoadFromMemoryAsync(binary);
-        public static AssetBundle[] GetAllLoadedAssetBundles() => new AssetBundle[0];
-        public static void UnloadAllAssetBundles(bool unloadAllObjects) { }
 
         static T Done<T>(T op) where T : AsyncOperation { op.Complete(); return op; }
 
-        public Object mainAsset => null;
-        public bool isStreamedSceneAssetBundle => false;
-        public bool Contains(string name) => false;
         public Object LoadAsset(string name) => null;
-        public Object LoadAsset(string name, Type type) => null;
         public T LoadAsset<T>(string name) where T : Object => null;
         public AssetBundleRequest LoadAssetAsync(string name) => Done(new AssetBundleRequest());
-        public AssetBundleRequest LoadAssetAsync(string name, Type type) => Done(new AssetBundleRequest());
-        public AssetBundleRequest LoadAssetAsync<T>(string name) => Done(new AssetBundleRequest());
-        public Object[] LoadAllAssets() => new Object[0];
-        public Object[] LoadAllAssets(Type type) => new Object[0];
-        public T[] LoadAllAssets<T>() where T : Object => new T[0];
-        public AssetBundleRequest LoadAllAssetsAsync() => Done(new AssetBundleRequest());
-        public string[] GetAllAssetNames() => new string[0];
-        public string[] GetAllScenePaths() => new string[0];
         public void Unload(bool unloadAllLoadedObjects) { Engine.DestroyNow(this); }
-        [Obsolete("Method Load has been deprecated. Use LoadAsset instead")]
-        public Object Load(string name) => null;
-        [Obsolete("Method Load has been deprecated. Use LoadAsset instead")]
-        public Object Load(string name, Type type) => null;
-        [Obsolete("Method LoadAsync has been deprecated. Use LoadAssetAsync instead")]
-        public AssetBundleRequest LoadAsync(string name, Type type) => Done(new AssetBundleRequest());
-        [Obsolete("Method LoadAll has been deprecated. Use LoadAllAssets instead")]
-        public Object[] LoadAll() => new Object[0];
-        [Obsolete("Method LoadAll has been deprecated. Use LoadAllAssets instead")]
-        public Object[] LoadAll(Type type) => new Object[0];
     }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
 {
     public sealed class SystemInfo
     {
-        public const string unsupportedIdentifier = "n/a";
         internal const string DeviceIdFile = "device-id";
 
         static string s_IdPath, s_Id;
@@ -45,35 +44,17 @@ namespace UnityEngine
         public static string deviceModel => "PC";
         public static DeviceType deviceType => DeviceType.Desktop;
         public static string operatingSystem => RuntimeInformation.OSDescription;
-        public static OperatingSystemFamily operatingSystemFamily => OperatingSystemFamily.Linux;
         public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
-        public static int processorCount => Environment.ProcessorCount;
-        public static string processorType => RuntimeInformation.ProcessArchitecture.ToString();
-        public static int processorFrequency => 0;
         public static string graphicsDeviceName => "Null Device";
         public static string graphicsDeviceVendor => "Unity Stand-in";
         public static int graphicsDeviceID => 0;
-        public static int graphicsDeviceVendorID => 0;
-        public static string graphicsDeviceVersion => "NULL 1.0 [1.0]";
         public static int graphicsMemorySize => 256;
-        public static int graphicsShaderLevel => 30;
-        public static bool graphicsMultiThreaded => false;
         public static int maxTextureSize => 4096;
         public static bool supportsImageEffects => false;
         public static bool supportsRenderTextures => false;
         public static bool supportsShadows => false;
-        public static bool supportsInstancing => false;
-        public static bool supportsAccelerometer => false;
-        public static bool supportsGyroscope => false;
-        public static bool supportsLocationService => false;
-        public static bool supportsVibration => false;
-        public static int supportedRenderTargetCount => 1;
-        public static NPOTSupport npotSupport => NPOTSupport.Full;
         public static bool SupportsRenderTextureFormat(RenderTextureFormat format) => false;
-        public static bool SupportsTextureFormat(TextureFormat format) => true;
     }
 
-    public enum DeviceType { Unknown, Handheld, Console, Desktop }
-    public enum OperatingSystemFamily { Other, MacOSX, Windows, Linux }
-    public enum NPOTSupport { None, Restricted, Full }
+    public enum DeviceType { Desktop = 3 }
 }

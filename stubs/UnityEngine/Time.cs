@@ -41,12 +41,8 @@ namespace UnityEngine
         public static float unscaledDeltaTime => s_UnscaledDeltaTime;
         public static float realtimeSinceStartup => s_Realtime;
         public static int frameCount => s_FrameCount;
-        public static int renderedFrameCount => s_FrameCount;
         public static float fixedTime => s_FixedTime;
-        public static float fixedUnscaledTime => s_FixedTime;
-        public static float smoothDeltaTime => s_SmoothDeltaTime;
         public static float timeSinceLevelLoad => s_Time - s_LevelLoadTime;
-        public static bool inFixedTimeStep => s_InFixedStep;
 
         public static float timeScale
         {
@@ -67,13 +63,5 @@ namespace UnityEngine
             get => s_FixedDeltaTime;
             set => s_FixedDeltaTime = value < 0.0001f ? 0.0001f : value;
         }
-
-        public static float maximumDeltaTime
-        {
-            get => s_MaximumDeltaTime;
-            set => s_MaximumDeltaTime = value;
-        }
-
-        public static int captureFramerate { get; set; }
     }
 }

@@ -3,7 +3,6 @@
 // (coroutines yielding a WWW see it on a frame step; a busy-wait on isDone ends too, as in Unity).
 // file:// URLs are read from disk the same way.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
@@ -54,17 +53,6 @@ namespace UnityEngine
         public WWW(string url, byte[] postData) : this(url, postData, (Dictionary<string, string>)null, postData != null) { }
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, headers, postData != null) { }
-
-        [Obsolete("This overload is deprecated. Use UnityEngine.WWW.WWW(string, byte[], System.Collections.Generic.Dictionary<string, string>) instead.")]
-        public WWW(string url, byte[] postData, Hashtable headers) : this(url, postData, ToDict(headers), postData != null) { }
-
-        static Dictionary<string, string> ToDict(Hashtable h)
-        {
-            if (h == null) return null;
-            var d = new Dictionary<string, string>();
-            foreach (DictionaryEntry e in h) d[e.Key.ToString()] = e.Value?.ToString() ?? "";
-            return d;
-        }
 
         WWW(string url, byte[] postData, Dictionary<string, string> headers, bool post)
         {
@@ -155,26 +143,11 @@ namespace UnityEngine
 
         Result Done => Volatile.Read(ref m_Result);
 
-        public string url => m_Url;
         public bool isDone => Done != null;
         public float progress => Done != null ? 1f : 0f;
         public float uploadProgress => Done != null ? 1f : m_UploadProgress;
-        public int bytesDownloaded => Done?.Bytes.Length ?? 0;
         public string error => Done?.Error;
         public Dictionary<string, string> responseHeaders => Done != null ? Done.Headers : new Dictionary<string, string>();
-        public ThreadPriority threadPriority { get; set; } = ThreadPriority.Normal;
-
-        public byte[] bytes
-        {
-            get
-            {
-                Result r = Done;
-                if (r == null) throw new UnityException("WWW is not ready downloading yet");
-                return r.Bytes;
-            }
-        }
-
-        public int size => bytes.Length;
 
         public string text
         {
@@ -204,9 +177,6 @@ namespace UnityEngine
             return s;
         }
 
-        [Obsolete("Please use WWW.text instead")]
-        public string data => text;
-
         public Texture2D texture
         {
             get
@@ -224,17 +194,6 @@ namespace UnityEngine
 
         public Texture2D textureNonReadable => texture;
 
-        public void LoadImageIntoTexture(Texture2D tex)
-        {
-            Result r = Done;
-            if (tex != null && r != null) tex.LoadImage(r.Bytes);
-        }
-
-        public AudioClip audioClip => GetAudioClip(false);
-        public AudioClip GetAudioClip(bool threeD) => GetAudioClip(threeD, false);
-        public AudioClip GetAudioClip(bool threeD, bool stream) => isDone ? AudioClip.Create("", 0, 1, 44100, false) : null;
-        public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType) => GetAudioClip(threeD, stream);
-
         /// <summary>Asset bundles cannot be built here: null, as Unity gives for data that is not a bundle.</summary>
         public AssetBundle assetBundle
         {
@@ -245,9 +204,6 @@ namespace UnityEngine
             }
         }
 
-        public static WWW LoadFromCacheOrDownload(string url, int version) => new WWW(url);
-        public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) => new WWW(url);
-        public static WWW LoadFromCacheOrDownload(string url, Hash128 hash) => new WWW(url);
         public static WWW LoadFromCacheOrDownload(string url, Hash128 hash, uint crc) => new WWW(url);
 
         public void Dispose()
@@ -302,23 +258,6 @@ namespace UnityEngine
             m_FileNames.Add(null);
             m_Values.Add((e ?? Encoding.UTF8).GetBytes(value ?? ""));
             m_Types.Add("text/plain; charset=\"" + (e ?? Encoding.UTF8).WebName + "\"");
-        }
-
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
-
-        public void AddBinaryData(string fieldName, byte[] contents) => AddBinaryData(fieldName, contents, null, null);
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName) => AddBinaryData(fieldName, contents, fileName, null);
-
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
-        {
-            m_Multipart = true;
-            bool isText = contents != null && contents.Length > 8 && contents[0] == '<' && contents[1] == '?' && contents[2] == 'x';
-            if (fileName == null) fileName = fieldName + (isText ? ".txt" : ".dat");
-            if (mimeType == null) mimeType = isText ? "text/plain" : "application/octet-stream";
-            m_Names.Add(fieldName);
-            m_FileNames.Add(fileName);
-            m_Values.Add(contents ?? new byte[0]);
-            m_Types.Add(mimeType);
         }
 
         public Dictionary<string, string> headers

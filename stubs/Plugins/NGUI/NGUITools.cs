@@ -23,18 +23,9 @@ public static class NGUITools
 		if (listener == null || !listener.enabled || !listener.gameObject.activeInHierarchy) return null;
 		AudioSource source = listener.GetComponent<AudioSource>();
 		if (source == null) source = listener.gameObject.AddComponent<AudioSource>();
-		source.priority = 50;
 		source.pitch = pitch;
 		source.PlayOneShot(clip, volume);
 		return source;
-	}
-
-	/// <summary>A new empty child of parent, with a reset local transform and the parent's layer.</summary>
-	static public GameObject AddChild (GameObject parent)
-	{
-		GameObject go = new GameObject();
-		Attach(parent, go);
-		return go;
 	}
 
 	/// <summary>A clone of prefab made a child of parent, with a reset local transform and the parent's layer.</summary>
