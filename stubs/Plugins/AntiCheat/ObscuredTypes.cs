@@ -1,7 +1,7 @@
 // Stand-in for CodeStage Anti-Cheat Toolkit's obscured types (ObscuredInt, ObscuredFloat,
 // ObscuredString): each keeps its value XOR-ed with a key of its own, so the plain value does not
 // sit in memory, and converts to and from the plain type both ways. Arithmetic and comparisons
-// run on the plain value through those conversions; ++ and -- are defined here.
+// run on the plain value through those conversions.
 using System;
 using System.Threading;
 
@@ -44,16 +44,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			return value.Value;
 		}
 
-		public static ObscuredInt operator ++(ObscuredInt input)
-		{
-			return new ObscuredInt(input.Value + 1);
-		}
-
-		public static ObscuredInt operator --(ObscuredInt input)
-		{
-			return new ObscuredInt(input.Value - 1);
-		}
-
 		public bool Equals(ObscuredInt other)
 		{
 			return Value == other.Value;
@@ -77,11 +67,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public override string ToString()
 		{
 			return Value.ToString();
-		}
-
-		public string ToString(string format)
-		{
-			return Value.ToString(format);
 		}
 
 		public string ToString(string format, IFormatProvider provider)
@@ -115,16 +100,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			return value.Value;
 		}
 
-		public static ObscuredFloat operator ++(ObscuredFloat input)
-		{
-			return new ObscuredFloat(input.Value + 1f);
-		}
-
-		public static ObscuredFloat operator --(ObscuredFloat input)
-		{
-			return new ObscuredFloat(input.Value - 1f);
-		}
-
 		public bool Equals(ObscuredFloat other)
 		{
 			return Value.Equals(other.Value);
@@ -148,11 +123,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public override string ToString()
 		{
 			return Value.ToString();
-		}
-
-		public string ToString(string format)
-		{
-			return Value.ToString(format);
 		}
 
 		public string ToString(string format, IFormatProvider provider)
@@ -190,8 +160,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 				return new string(plain);
 			}
 		}
-
-		public int Length { get { return hiddenValue.Length; } }
 
 		public static implicit operator ObscuredString(string value)
 		{

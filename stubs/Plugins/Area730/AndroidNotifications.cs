@@ -10,16 +10,9 @@ namespace Area730.Notifications
 	public class Notification
 	{
 		public int Id { get; internal set; }
-		public string Title { get; internal set; }
 		public string Body { get; internal set; }
-		public string Ticker { get; internal set; }
-		public int Defaults { get; internal set; }
-		public bool AlertOnlyOnce { get; internal set; }
 		public TimeSpan Delay { get; internal set; }
 		public bool Repeating { get; internal set; }
-		public bool AutoCancel { get; internal set; }
-		public string SmallIcon { get; internal set; }
-		public string LargeIcon { get; internal set; }
 		/// <summary>When it is due (UTC), set when it is scheduled.</summary>
 		public DateTime DueTime { get; internal set; }
 
@@ -35,24 +28,21 @@ namespace Area730.Notifications
 
 		public NotificationBuilder(int id, string title, string body)
 		{
-			notification = new Notification { Id = id, Title = title, Body = body };
+			notification = new Notification { Id = id, Body = body };
 		}
 
 		public NotificationBuilder setTicker(string ticker)
 		{
-			notification.Ticker = ticker;
 			return this;
 		}
 
 		public NotificationBuilder setDefaults(int defaults)
 		{
-			notification.Defaults = defaults;
 			return this;
 		}
 
 		public NotificationBuilder setAlertOnlyOnce(bool alertOnlyOnce)
 		{
-			notification.AlertOnlyOnce = alertOnlyOnce;
 			return this;
 		}
 
@@ -70,19 +60,16 @@ namespace Area730.Notifications
 
 		public NotificationBuilder setAutoCancel(bool autoCancel)
 		{
-			notification.AutoCancel = autoCancel;
 			return this;
 		}
 
 		public NotificationBuilder setSmallIcon(string smallIcon)
 		{
-			notification.SmallIcon = smallIcon;
 			return this;
 		}
 
 		public NotificationBuilder setLargeIcon(string largeIcon)
 		{
-			notification.LargeIcon = largeIcon;
 			return this;
 		}
 

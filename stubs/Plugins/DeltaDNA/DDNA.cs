@@ -1,6 +1,6 @@
-// Stand-in for the DeltaDNA SDK's DDNA analytics component: RecordEvent keeps each event (name and
-// parameters) in memory and writes it to the log; Upload sends nothing. It needs no collect
-// server, so it is ready as soon as it exists.
+// Stand-in for the DeltaDNA SDK's DDNA analytics component: RecordEvent writes each event (name and
+// parameters) to the log; Upload sends nothing (it logs how many were recorded since the last
+// upload). It needs no collect server, so it is ready as soon as it exists.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,8 +8,7 @@ namespace DeltaDNA
 {
 	public class DDNA : Singleton<DDNA>
 	{
-		private readonly List<KeyValuePair<string, Dictionary<string, object>>> recordedEvents =
-			new List<KeyValuePair<string, Dictionary<string, object>>>();
+		private int recordedCount;
 		private int uploadedCount;
 
 		/// <summary>The application's version, sent with the events.</summary>
@@ -19,12 +18,6 @@ namespace DeltaDNA
 
 		/// <summary>Never true: nothing is sent.</summary>
 		public bool IsUploading { get { return false; } }
-
-		/// <summary>Every event recorded so far, oldest first.</summary>
-		public IList<KeyValuePair<string, Dictionary<string, object>>> RecordedEvents
-		{
-			get { return recordedEvents.AsReadOnly(); }
-		}
 
 		private void Awake()
 		{
@@ -40,15 +33,15 @@ namespace DeltaDNA
 		public void RecordEvent(string eventName, Dictionary<string, object> eventParams)
 		{
 			Dictionary<string, object> copy = new Dictionary<string, object>(eventParams ?? new Dictionary<string, object>());
-			recordedEvents.Add(new KeyValuePair<string, Dictionary<string, object>>(eventName, copy));
+			recordedCount++;
 			Debug.Log("[DDNA] event " + eventName + " " + MiniJSON.Json.Serialize(copy));
 		}
 
 		/// <summary>Sends nothing; logs how many events were recorded since the last call.</summary>
 		public void Upload()
 		{
-			Debug.Log("[DDNA] upload: " + (recordedEvents.Count - uploadedCount) + " new events kept, nothing sent");
-			uploadedCount = recordedEvents.Count;
+			Debug.Log("[DDNA] upload: " + (recordedCount - uploadedCount) + " new events recorded, nothing sent");
+			uploadedCount = recordedCount;
 		}
 	}
 }

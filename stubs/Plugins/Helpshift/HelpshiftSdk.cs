@@ -1,5 +1,5 @@
-// Stand-in for the Helpshift support SDK (Helpshift.HelpshiftSdk): keeps what it is given
-// (installed, SDK language, push device token) and shows nothing.
+// Stand-in for the Helpshift support SDK (Helpshift.HelpshiftSdk): keeps whether it was installed
+// (the SDK language and push device token it is given are not kept) and shows nothing.
 using UnityEngine;
 
 namespace Helpshift
@@ -9,8 +9,6 @@ namespace Helpshift
 		private static HelpshiftSdk instance;
 
 		public bool Installed { get; private set; }
-		public string SdkLanguage { get; private set; }
-		public string DeviceToken { get; private set; }
 
 		private HelpshiftSdk()
 		{
@@ -33,12 +31,10 @@ namespace Helpshift
 
 		public void setSDKLanguage(string locale)
 		{
-			SdkLanguage = locale;
 		}
 
 		public void registerDeviceToken(string deviceToken)
 		{
-			DeviceToken = deviceToken;
 		}
 	}
 }

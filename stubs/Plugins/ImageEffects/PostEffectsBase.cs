@@ -83,7 +83,6 @@ namespace UnitySampleAssets.ImageEffects
 		public enum AberrationMode
 		{
 			Simple = 0,
-			Advanced = 1,
 		}
 
 		public AberrationMode mode = AberrationMode.Simple;

@@ -1,12 +1,12 @@
 // Stand-in for the Input.Touches gesture framework: the Gesture events the game subscribes to
 // (left mouse button down, single- and multi-finger drag, pinch, rotate) with their data classes
-// (DragInfo, PinchInfo, RotateInfo, Tap). The player stand-in raises each event through the
-// public static method of the same name (Mouse1Down, Dragging, MFDragging, Pinch, Rotate).
+// (DragInfo, PinchInfo, RotateInfo, Tap). The player stand-in and the tests raise Mouse1Down,
+// Dragging and Pinch through the public static method of the same name; nothing raises the
+// multi-finger drag and rotate events.
 using UnityEngine;
 
 public class DragInfo
 {
-	public Vector2 pos;
 	/// <summary>Movement since the last drag event, in pixels.</summary>
 	public Vector2 delta;
 	/// <summary>The touch's index (for the mouse, the button).</summary>
@@ -16,7 +16,6 @@ public class DragInfo
 
 	public DragInfo(Vector2 pos, Vector2 delta, int index, int fingerCount, bool isMouse)
 	{
-		this.pos = pos;
 		this.delta = delta;
 		this.index = index;
 		this.fingerCount = fingerCount;
@@ -28,14 +27,10 @@ public class PinchInfo
 {
 	/// <summary>Change of the distance between the two fingers, in pixels (positive apart).</summary>
 	public float magnitude;
-	public Vector2 pos1;
-	public Vector2 pos2;
 
 	public PinchInfo(float magnitude, Vector2 pos1, Vector2 pos2)
 	{
 		this.magnitude = magnitude;
-		this.pos1 = pos1;
-		this.pos2 = pos2;
 	}
 }
 
@@ -43,15 +38,6 @@ public class RotateInfo
 {
 	/// <summary>Change of the angle between the two fingers, in degrees.</summary>
 	public float magnitude;
-	public Vector2 pos1;
-	public Vector2 pos2;
-
-	public RotateInfo(float magnitude, Vector2 pos1, Vector2 pos2)
-	{
-		this.magnitude = magnitude;
-		this.pos1 = pos1;
-		this.pos2 = pos2;
-	}
 }
 
 public class Tap
@@ -60,17 +46,6 @@ public class Tap
 	/// <summary>Taps in the series (2 for a double tap).</summary>
 	public int count;
 	public int fingerCount;
-	public int index;
-	public bool isMouse;
-
-	public Tap(Vector2 pos, int count, int fingerCount, int index, bool isMouse)
-	{
-		this.pos = pos;
-		this.count = count;
-		this.fingerCount = fingerCount;
-		this.index = index;
-		this.isMouse = isMouse;
-	}
 }
 
 public static class Gesture
@@ -97,18 +72,8 @@ public static class Gesture
 		if (onDraggingE != null) onDraggingE(dragInfo);
 	}
 
-	public static void MFDragging(DragInfo dragInfo)
-	{
-		if (onMFDraggingE != null) onMFDraggingE(dragInfo);
-	}
-
 	public static void Pinch(PinchInfo pinchInfo)
 	{
 		if (onPinchE != null) onPinchE(pinchInfo);
-	}
-
-	public static void Rotate(RotateInfo rotateInfo)
-	{
-		if (onRotateE != null) onRotateE(rotateInfo);
 	}
 }

@@ -37,7 +37,6 @@ public class JSONObject
 	public bool IsNumber { get { return type == Type.NUMBER; } }
 	public bool IsNull { get { return type == Type.NULL; } }
 	public bool IsString { get { return type == Type.STRING; } }
-	public bool IsBool { get { return type == Type.BOOL; } }
 	public bool IsArray { get { return type == Type.ARRAY; } }
 	public bool IsObject { get { return type == Type.OBJECT; } }
 
@@ -91,32 +90,6 @@ public class JSONObject
 	{
 		type = Type.NUMBER;
 		SetInt(l);
-	}
-
-	public JSONObject(Dictionary<string, string> dic)
-		: this(Type.OBJECT)
-	{
-		foreach (KeyValuePair<string, string> kvp in dic)
-		{
-			keys.Add(kvp.Key);
-			list.Add(CreateStringObject(kvp.Value));
-		}
-	}
-
-	public JSONObject(Dictionary<string, JSONObject> dic)
-		: this(Type.OBJECT)
-	{
-		foreach (KeyValuePair<string, JSONObject> kvp in dic)
-		{
-			keys.Add(kvp.Key);
-			list.Add(kvp.Value);
-		}
-	}
-
-	public JSONObject(JSONObject[] objs)
-		: this(Type.ARRAY)
-	{
-		list.AddRange(objs);
 	}
 
 	/// <summary>
@@ -302,11 +275,6 @@ public class JSONObject
 
 	#region Building
 
-	public void Add(bool val) { Add(new JSONObject(val)); }
-	public void Add(float val) { Add(new JSONObject(val)); }
-	public void Add(double val) { Add(new JSONObject(val)); }
-	public void Add(int val) { Add(new JSONObject(val)); }
-	public void Add(long val) { Add(new JSONObject(val)); }
 	public void Add(string str) { Add(CreateStringObject(str)); }
 
 	/// <summary>Appends to an array; a value that is not yet an array becomes one. Null is skipped.</summary>
@@ -368,11 +336,7 @@ public class JSONObject
 	}
 
 	public void SetField(string name, bool val) { SetField(name, new JSONObject(val)); }
-	public void SetField(string name, float val) { SetField(name, new JSONObject(val)); }
-	public void SetField(string name, double val) { SetField(name, new JSONObject(val)); }
 	public void SetField(string name, int val) { SetField(name, new JSONObject(val)); }
-	public void SetField(string name, long val) { SetField(name, new JSONObject(val)); }
-	public void SetField(string name, string val) { SetField(name, CreateStringObject(val)); }
 
 	/// <summary>Replaces the field's value in place, or adds the field when it is missing.</summary>
 	public void SetField(string name, JSONObject obj)
@@ -400,50 +364,6 @@ public class JSONObject
 		}
 	}
 
-	/// <summary>Back to an empty NULL value.</summary>
-	public void Clear()
-	{
-		type = Type.NULL;
-		if (list != null)
-		{
-			list.Clear();
-		}
-		if (keys != null)
-		{
-			keys.Clear();
-		}
-		str = string.Empty;
-		useInt = false;
-		num = 0;
-		i = 0;
-		b = false;
-	}
-
-	/// <summary>A deep copy.</summary>
-	public JSONObject Copy()
-	{
-		JSONObject copy = new JSONObject();
-		copy.type = type;
-		copy.str = str;
-		copy.useInt = useInt;
-		copy.i = i;
-		copy.num = num;
-		copy.b = b;
-		if (keys != null)
-		{
-			copy.keys = new List<string>(keys);
-		}
-		if (list != null)
-		{
-			copy.list = new List<JSONObject>(list.Count);
-			foreach (JSONObject item in list)
-			{
-				copy.list.Add(item == null ? null : item.Copy());
-			}
-		}
-		return copy;
-	}
-
 	#endregion
 
 	#region Reading
@@ -460,18 +380,6 @@ public class JSONObject
 	public bool HasField(string name)
 	{
 		return IndexOfKey(name) >= 0;
-	}
-
-	public bool HasFields(string[] names)
-	{
-		foreach (string name in names)
-		{
-			if (!HasField(name))
-			{
-				return false;
-			}
-		}
-		return true;
 	}
 
 	/// <summary>The field's value, or null when this is no object or has no such field.</summary>
@@ -619,28 +527,6 @@ public class JSONObject
 		return false;
 	}
 
-	public bool GetField(ref float field, string name, float fallback)
-	{
-		if (GetField(ref field, name))
-		{
-			return true;
-		}
-		field = fallback;
-		return false;
-	}
-
-	public bool GetField(ref double field, string name)
-	{
-		JSONObject obj = GetField(name);
-		double value;
-		if (obj != null && obj.TryDouble(out value))
-		{
-			field = value;
-			return true;
-		}
-		return false;
-	}
-
 	public bool GetField(ref int field, string name)
 	{
 		JSONObject obj = GetField(name);
@@ -660,30 +546,6 @@ public class JSONObject
 			return true;
 		}
 		field = fallback;
-		return false;
-	}
-
-	public bool GetField(ref long field, string name)
-	{
-		JSONObject obj = GetField(name);
-		long value;
-		if (obj != null && obj.TryLong(out value))
-		{
-			field = value;
-			return true;
-		}
-		return false;
-	}
-
-	public bool GetField(ref uint field, string name)
-	{
-		JSONObject obj = GetField(name);
-		long value;
-		if (obj != null && obj.TryLong(out value))
-		{
-			field = (uint)value;
-			return true;
-		}
 		return false;
 	}
 
@@ -722,13 +584,6 @@ public class JSONObject
 		JSONObject obj = GetField(name);
 		long value;
 		return obj != null && obj.TryLong(out value) ? (int)value : fallback;
-	}
-
-	public long GetLong(string name, long fallback = 0)
-	{
-		JSONObject obj = GetField(name);
-		long value;
-		return obj != null && obj.TryLong(out value) ? value : fallback;
 	}
 
 	public float GetFloat(string name, float fallback = 0f)
@@ -786,25 +641,6 @@ public class JSONObject
 		return false;
 	}
 
-	/// <summary>The string, number and bool fields of an object as text (containers left out).</summary>
-	public Dictionary<string, string> ToDictionary()
-	{
-		if (type != Type.OBJECT)
-		{
-			return null;
-		}
-		Dictionary<string, string> result = new Dictionary<string, string>();
-		for (int index = 0; index < list.Count; index++)
-		{
-			JSONObject val = list[index];
-			if (val != null && (val.type == Type.STRING || val.type == Type.NUMBER || val.type == Type.BOOL))
-			{
-				result[keys[index]] = val.AsText();
-			}
-		}
-		return result;
-	}
-
 	/// <summary>A missing value (null) is false, any value is true.</summary>
 	public static implicit operator bool(JSONObject o)
 	{
@@ -826,11 +662,6 @@ public class JSONObject
 	public override string ToString()
 	{
 		return Print();
-	}
-
-	public string ToString(bool pretty)
-	{
-		return Print(pretty);
 	}
 
 	private void Write(StringBuilder sb, bool pretty, int depth)

@@ -205,19 +205,4 @@ public class EventDelegate
 		}
 		return false;
 	}
-
-	static public bool Remove (List<EventDelegate> list, EventDelegate ev)
-	{
-		if (list == null) return false;
-		for (int i = 0, imax = list.Count; i < imax; ++i)
-		{
-			EventDelegate del = list[i];
-			if (del != null && del.Equals(ev))
-			{
-				list.RemoveAt(i);
-				return true;
-			}
-		}
-		return false;
-	}
 }

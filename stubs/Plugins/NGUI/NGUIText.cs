@@ -4,9 +4,6 @@ public static class NGUIText
 	public enum Alignment
 	{
 		Automatic,
-		Left,
-		Center,
-		Right,
-		Justified,
+		Center = 2,
 	}
 }

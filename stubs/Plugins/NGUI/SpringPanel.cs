@@ -6,9 +6,6 @@ public class SpringPanel : MonoBehaviour
 {
 	public delegate void OnFinished ();
 
-	/// <summary>The spring whose onFinished is being called.</summary>
-	static public SpringPanel current;
-
 	public Vector3 target = Vector3.zero;
 	public float strength = 10f;
 	public OnFinished onFinished;
@@ -38,12 +35,7 @@ public class SpringPanel : MonoBehaviour
 			panel.clipOffset = cr;
 		}
 
-		if (finished && onFinished != null)
-		{
-			current = this;
-			try { onFinished(); }
-			finally { current = null; }
-		}
+		if (finished && onFinished != null) onFinished();
 	}
 
 	/// <summary>Springs go's panel to pos; the returned spring's onFinished is cleared.</summary>

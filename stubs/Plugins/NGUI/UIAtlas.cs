@@ -23,11 +23,6 @@ public class UIAtlas : MonoBehaviour
 		}
 	}
 
-	public List<UISpriteData> spriteList
-	{
-		get { return (mReplacement != null) ? mReplacement.spriteList : mSprites; }
-	}
-
 	public float pixelSize
 	{
 		get { return (mReplacement != null) ? mReplacement.pixelSize : mPixelSize; }

@@ -8,9 +8,7 @@ public abstract class UIBasicSprite : UIWidget
 	{
 		Simple,
 		Sliced,
-		Tiled,
-		Filled,
-		Advanced,
+		Filled = 3,
 	}
 
 	[SerializeField] protected Type mType = Type.Simple;

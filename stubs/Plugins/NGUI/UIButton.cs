@@ -1,4 +1,4 @@
-// Stands in for NGUI's UIButton: on a click (the OnClick message, see UICamera.Tap) an enabled
+// Stands in for NGUI's UIButton: on a click (the OnClick message, see UICamera.Release) an enabled
 // button calls its onClick list. A button is enabled while the component is and, if the object has
 // a collider, while the collider is; isEnabled = false switches the collider (or, without one, the
 // component) off, so a disabled button delivers nothing.

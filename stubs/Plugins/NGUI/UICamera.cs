@@ -2,18 +2,16 @@
 // finger. There is no screen input; a player stand-in or test delivers touches through these entry
 // points, which send the messages NGUI sends (to the object's scripts by name, with SendMessage):
 //
-//   UICamera.Tap(go)            a tap: OnPress(true), OnPress(false), OnClick.
 //   UICamera.Press(go)          a finger goes down on go: OnPress(true), then OnSelect (false to the
 //                               object selected before, true to go).
 //   UICamera.DragTo(surface)    the held finger moves over surface: OnDragStart (first move), OnDrag(delta).
 //   UICamera.Release()          the finger lifts: OnDragEnd (after a drag), OnPress(false), then OnClick
 //                               (no drag) or OnDrop(dragged) to the surface (after a drag).
-//   UICamera.Drag(go, surface)  Press, DragTo and Release in one go.
 //
 // UIEventListener delegates and UIButton onClick lists are reached through those messages. An
 // object that is inactive, whose collider is off, or that holds a UIButton with isEnabled false
-// gets nothing (Tap and Press return false), as a touch would miss it. Around each delivery,
-// currentTouch, currentTouchID (0, the first finger), current and currentCamera are set;
+// gets nothing (Press returns false), as a touch would miss it. Around each delivery,
+// currentTouch and currentTouchID (0, the first finger) are set;
 // hoveredObject is the object under the finger until it lifts (isOverUI: one under a UIRoot);
 // lastEventPosition, lastWorldPosition and lastHit keep the touch's last place. Between
 // Press and DragTo the host may run frames, so press-and-hold drags (UIDragDropItem) can start.
@@ -39,8 +37,6 @@ public class UICamera : MonoBehaviour
 
 	static public MouseOrTouch currentTouch = null;
 	static public int currentTouchID = -100;
-	static public UICamera current = null;
-	static public Camera currentCamera = null;
 	static public GameObject hoveredObject = null;
 	static public Vector2 lastEventPosition = Vector2.zero;
 	static public Vector3 lastWorldPosition = Vector3.zero;
@@ -80,23 +76,6 @@ public class UICamera : MonoBehaviour
 		if (go == null || !go.activeInHierarchy) return;
 		if (obj == null) go.SendMessage(funcName, SendMessageOptions.DontRequireReceiver);
 		else go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
-	}
-
-	/// <summary>A tap on go: press and release on it, then a click. False when go can't be touched.</summary>
-	static public bool Tap (GameObject go)
-	{
-		if (!Press(go)) return false;
-		Release();
-		return true;
-	}
-
-	/// <summary>A drag of go onto surface, then release there. False when go can't be touched.</summary>
-	static public bool Drag (GameObject go, GameObject surface)
-	{
-		if (!Press(go)) return false;
-		DragTo(surface);
-		Release();
-		return true;
 	}
 
 	/// <summary>A finger goes down on go (a held touch lifts first). False when go can't be touched.</summary>
@@ -185,8 +164,6 @@ public class UICamera : MonoBehaviour
 	{
 		currentTouch = mTouch;
 		currentTouchID = 0;
-		current = (go != null) ? FindCameraFor(go.layer) : null;
-		currentCamera = (current != null) ? current.cachedCamera : null;
 		hoveredObject = go;
 		lastEventPosition = mTouch.pos;
 		if (go != null)
@@ -203,7 +180,6 @@ public class UICamera : MonoBehaviour
 	{
 		currentTouch = null;
 		currentTouchID = -100;
-		current = null;
 	}
 
 	/// <summary>The UICamera whose camera sees the layer, if any.</summary>

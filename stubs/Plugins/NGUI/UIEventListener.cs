@@ -1,5 +1,5 @@
 // Stands in for NGUI's UIEventListener: passes the OnClick and OnPress messages an object gets
-// (see UICamera.Tap) on to the delegates the game adds.
+// (see UICamera.Release) on to the delegates the game adds.
 using UnityEngine;
 
 public class UIEventListener : MonoBehaviour

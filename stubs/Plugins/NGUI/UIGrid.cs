@@ -12,7 +12,6 @@ public class UIGrid : MonoBehaviour
 	public enum Arrangement
 	{
 		Horizontal,
-		Vertical,
 	}
 
 	public enum Sorting
@@ -36,8 +35,6 @@ public class UIGrid : MonoBehaviour
 	public OnReposition onReposition;
 	public System.Comparison<Transform> onCustomSort;
 
-	protected bool mReposition = false;
-
 	/// <summary>Setting it true lays the grid out on the next frame.</summary>
 	public bool repositionNow
 	{
@@ -45,7 +42,6 @@ public class UIGrid : MonoBehaviour
 		{
 			if (value)
 			{
-				mReposition = true;
 				enabled = true;
 			}
 		}
@@ -122,7 +118,6 @@ public class UIGrid : MonoBehaviour
 
 	protected virtual void ResetPosition (List<Transform> list)
 	{
-		mReposition = false;
 		int x = 0;
 		int y = 0;
 		int maxX = 0;

@@ -7,9 +7,7 @@ public class UILabel : UIWidget
 	public enum Effect
 	{
 		None,
-		Shadow,
-		Outline,
-		Outline8,
+		Outline8 = 3,
 	}
 
 	[SerializeField] string mText = "";

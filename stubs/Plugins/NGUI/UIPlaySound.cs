@@ -1,5 +1,5 @@
 // Stands in for NGUI's UIPlaySound: plays its clip through NGUITools.PlaySound when the object is
-// clicked (the OnClick message, see UICamera.Tap); the engine stand-in plays nothing.
+// clicked (the OnClick message, see UICamera.Release); the engine stand-in plays nothing.
 using UnityEngine;
 
 public class UIPlaySound : MonoBehaviour

@@ -1,4 +1,4 @@
-// Stands in for NGUI's UIToggle: a checkbox that a click (the OnClick message, see UICamera.Tap)
+// Stands in for NGUI's UIToggle: a checkbox that a click (the OnClick message, see UICamera.Release)
 // flips. Toggles of the same group (not 0) act as radio buttons: checking one unchecks the others.
 using System.Collections.Generic;
 using UnityEngine;

@@ -12,21 +12,16 @@ namespace Prime31
 	{
 		SSOWithFallback,
 		SSOOnly,
-		SuppressSSO,
 	}
 
 	public class FacebookMeResult
 	{
 		public string id;
-		public string name;
-		public string first_name;
-		public string last_name;
 	}
 
 	public class FacebookFriend
 	{
 		public string id;
-		public string name;
 	}
 
 	public class FacebookFriendsResult

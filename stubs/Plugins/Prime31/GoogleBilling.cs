@@ -14,8 +14,6 @@ namespace Prime31
 	public enum GooglePurchaseState
 	{
 		Purchased,
-		Canceled,
-		Refunded,
 	}
 
 	public class GooglePurchase
@@ -46,7 +44,6 @@ namespace Prime31
 		public string description;
 		public string productId;
 		public string priceCurrencyCode;
-		public long priceAmountMicros;
 
 		public override string ToString()
 		{
@@ -61,7 +58,6 @@ namespace Prime31
 		public string title;
 		public string price;
 		public string description;
-		public string currencySymbol;
 		public string currencyCode;
 		public long priceAmountMicros;
 
@@ -86,11 +82,6 @@ namespace Prime31
 		internal static void RaiseBillingSupported()
 		{
 			if (billingSupportedEvent != null) billingSupportedEvent();
-		}
-
-		internal static void RaiseBillingNotSupported(string error)
-		{
-			if (billingNotSupportedEvent != null) billingNotSupportedEvent(error);
 		}
 
 		internal static void RaiseQueryInventorySucceeded(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus)
@@ -129,7 +120,6 @@ namespace Prime31
 		// Google Play billing response codes.
 		internal const int ResponseUserCanceled = 1;
 		internal const int ResponseItemUnavailable = 4;
-		internal const int ResponseItemNotOwned = 8;
 
 		private static bool bound;
 		private static bool logging;
@@ -182,7 +172,6 @@ namespace Prime31
 					description = product.description,
 					productId = product.productId,
 					priceCurrencyCode = product.currencyCode,
-					priceAmountMicros = product.priceAmountMicros,
 				});
 			}
 			P31Dispatcher.Later(() => GoogleIABManager.RaiseQueryInventorySucceeded(purchases, skuInfos));

@@ -1,5 +1,4 @@
 // Stand-in for Prime31's P31Error: the error that a failed plug-in call reports.
-using System.Collections.Generic;
 
 namespace Prime31
 {
@@ -8,14 +7,12 @@ namespace Prime31
 		public string message;
 		public string domain;
 		public int code;
-		public Dictionary<string, object> userInfo;
 
 		public P31Error(string message, string domain, int code)
 		{
 			this.message = message;
 			this.domain = domain;
 			this.code = code;
-			userInfo = new Dictionary<string, object>();
 		}
 
 		public override string ToString()

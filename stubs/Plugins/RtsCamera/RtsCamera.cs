@@ -139,19 +139,6 @@ public class RtsCamera : MonoBehaviour
 		}
 	}
 
-	public void JumpTo(Transform target, bool snap)
-	{
-		if (target != null)
-		{
-			JumpTo(target.position, snap);
-		}
-	}
-
-	public void Follow(GameObject target, bool snap)
-	{
-		Follow(target == null ? null : target.transform, snap);
-	}
-
 	/// <summary>Keeps the look-at point on the target until EndFollow; snap moves there at once.</summary>
 	public void Follow(Transform target, bool snap)
 	{

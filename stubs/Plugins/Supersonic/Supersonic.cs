@@ -1,9 +1,8 @@
 // Stand-in for the Supersonic ads SDK (Supersonic.Agent, SupersonicEvents, SupersonicError): the
 // agent starts and its ad units initialise, but it never has an ad to show. No interstitial is
 // ever ready, no rewarded video is ever available, and each load or show request fails through
-// the matching SupersonicEvents callback. (The SDK's SupersonicPlacement sits in src, in the game's
-// assembly, which this one cannot see; the members that use it, onRewardedVideoAdRewardedEvent and
-// getPlacementInfo, come with it once it is compiled here.)
+// the matching SupersonicEvents callback. (The SDK's SupersonicPlacement and SupersonicJSON sit in
+// src and are compiled into this assembly, as Unity does with its Plugins folder.)
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -111,8 +110,6 @@ public class Supersonic
 	private static Supersonic agent;
 
 	private bool started;
-	private string appKey;
-	private string userId;
 
 	public static Supersonic Agent
 	{
@@ -141,32 +138,30 @@ public class Supersonic
 
 	public void initInterstitial(string appKey, string userId)
 	{
-		Keep(appKey, userId);
+		CheckStarted();
 		SupersonicEvents.InterstitialInitSuccess();
 	}
 
 	public void initOfferwall(string appKey, string userId)
 	{
-		Keep(appKey, userId);
+		CheckStarted();
 		SupersonicEvents.OfferwallInitSuccess();
 	}
 
 	/// <summary>Initialises, then reports that no video is available.</summary>
 	public void initRewardedVideo(string appKey, string userId)
 	{
-		Keep(appKey, userId);
+		CheckStarted();
 		SupersonicEvents.RewardedVideoInitSuccess();
 		SupersonicEvents.VideoAvailabilityChanged(false);
 	}
 
-	private void Keep(string appKey, string userId)
+	private void CheckStarted()
 	{
 		if (!started)
 		{
 			Debug.LogWarning("Supersonic: init before start");
 		}
-		this.appKey = appKey;
-		this.userId = userId;
 	}
 
 	public bool isInterstitialReady()

@@ -1,14 +1,11 @@
 // Stand-in for the UniRate app-rating plug-in (UniRate and the game-event listener
-// UniRateListener): it counts the significant events it is told about and keeps whether the rate
-// page was asked for; it shows no prompt and opens no store page.
+// UniRateListener): it is told of the significant events and keeps whether the rate page was
+// asked for; it shows no prompt and opens no store page.
 using UnityEngine;
 
 public class UniRate : MonoBehaviour
 {
 	private static UniRate _instance;
-
-	/// <summary>Significant events (level-ups, battles won) since the last reset.</summary>
-	public int eventCount { get; private set; }
 
 	/// <summary>True once the rate page was asked for (until reset).</summary>
 	public bool ratedThisVersion { get; private set; }
@@ -33,7 +30,6 @@ public class UniRate : MonoBehaviour
 
 	public void LogEvent(bool canPromptForRating)
 	{
-		eventCount++;
 	}
 
 	/// <summary>Keeps that the page was asked for; no store page is opened.</summary>
@@ -45,7 +41,6 @@ public class UniRate : MonoBehaviour
 
 	public void Reset()
 	{
-		eventCount = 0;
 		ratedThisVersion = false;
 	}
 }

@@ -1,4 +1,5 @@
-// Stand-in for the DeltaDNA SDK's PopupEventArgs: what a popup's dismiss or action reports.
+// Stand-in for the DeltaDNA SDK's PopupEventArgs: the event of a popup's dismiss or action (the
+// game reads none of its values, so it keeps none).
 using System;
 
 namespace DeltaDNA.Messaging
@@ -7,13 +8,6 @@ namespace DeltaDNA.Messaging
 	{
 		public PopupEventArgs(string id, string type, string value)
 		{
-			ID = id;
-			ActionType = type;
-			ActionValue = value;
 		}
-
-		public string ID { get; private set; }
-		public string ActionType { get; private set; }
-		public string ActionValue { get; private set; }
 	}
 }
