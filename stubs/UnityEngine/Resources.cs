@@ -191,6 +191,7 @@ namespace UnityEngine
     public sealed class Resources
     {
         public static Object Load(string path) => Assets.Load(path, null);
+        public static T Load<T>(string path) where T : Object => (T)Assets.Load(path, typeof(T));
         public static Object Load(string path, Type systemTypeInstance) => Assets.Load(path, systemTypeInstance);
 
         public static T[] LoadAll<T>(string path) where T : Object
