@@ -601,6 +601,8 @@ public class StrongholdJobsTests
 		StrongholdScene.AfterTutorial();
 		Building distillery = Building.GetBuilding(eBuildingType.DISTILLERY);
 		CollectResource icon = Collectible(distillery);
+		// The storages have room for it (other tests may have filled them).
+		GameManager.Instance.RemoveRum(GameManager.Instance.LocalPlayerRumAmount());
 		int rum = GameManager.Instance.LocalPlayerRumAmount();
 		int stored = (int)distillery.Data.ItemAmount;
 		Assert.True(stored > 0 && rum + stored <= GameManager.Instance.GetFreeRumSpace());
@@ -622,6 +624,8 @@ public class StrongholdJobsTests
 		StrongholdScene.AfterTutorial();
 		Building distillery = Building.GetBuilding(eBuildingType.DISTILLERY);
 		CollectResource icon = Collectible(distillery);
+		// The storages have room for it (other tests may have filled them).
+		GameManager.Instance.RemoveRum(GameManager.Instance.LocalPlayerRumAmount());
 		int rum = GameManager.Instance.LocalPlayerRumAmount();
 		int room = GameManager.Instance.GetFreeRumSpace() - rum;
 		GameManager.Instance.AddRum(room, false);
