@@ -23,7 +23,8 @@ public class BuildBuildingButton : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The button is enabled only when a manager exists, CanBuild passes and CanAfford is false.
+	/// The button is enabled when a manager exists and CanBuild passes, affordable or not (a tap
+	/// short of the price offers the rest for skulls).
 	/// </summary>
 	public void CheckEnabled()
 	{
@@ -39,7 +40,7 @@ public class BuildBuildingButton : MonoBehaviour
 			{
 				if (BuildingManager.Instance.CanAfford(buildingType, 1))
 				{
-					component.enabled = false;
+					component.enabled = true;
 					component.UpdateColor(true);
 				}
 				else

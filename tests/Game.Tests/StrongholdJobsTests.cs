@@ -385,6 +385,41 @@ public class StrongholdJobsTests
 	}
 
 	[Fact]
+	public void TheCarpentersWindowListsTheBuildingsByCategoryAndLaysOneOut()
+	{
+		StrongholdScene.AfterTutorial();
+		HaveGold(Price(eBuildingType.ARCHER_TOWER, 1, InGameCurrency.GOLD));
+		Building carpenter = Building.GetBuilding(eBuildingType.CARPENTER);
+		world.Tap(OpenMenu(carpenter).infoButton);
+		BuildBuildingWindow window = null;
+		Until(() => (window = UnityEngine.Object.FindObjectOfType<BuildBuildingWindow>()) != null && window.GetSelectedCategory() != eBuildingShopCategory.NONE);
+		Assert.Same(carpenter, window.Panel.ParentBuilding);
+		Assert.Equal(Language.Get("CONSTRUCTION_MENU", "Buildings").ToUpper(), window.Panel.transform.Find("Title Label").GetComponent<UILabel>().text);
+		// A button per category; with the mansion built, production is shown first.
+		CategorySelection[] categories = window.GetComponentsInChildren<CategorySelection>();
+		Assert.Equal(Enum.GetValues<eBuildingShopCategory>(), categories.Select(c => c.category));
+		Assert.Equal(eBuildingShopCategory.PRODUCTION, window.GetSelectedCategory());
+
+		// A tap on a category lists its buildings; a locked one says what opens it and keeps the list.
+		world.Tap(categories.Single(c => c.category == eBuildingShopCategory.DEFENSE).gameObject);
+		Until(() => window.GetSelectedCategory() == eBuildingShopCategory.DEFENSE);
+		BuildBuildingPanel[] rows = window.GetComponentsInChildren<BuildBuildingPanel>();
+		Assert.Equal(new[] { eBuildingType.ARCHER_TOWER, eBuildingType.CANNON_TOWER, eBuildingType.WALL_CORNER }, rows.Select(r => r.buildingBase.BuildingType).OrderBy(t => t));
+		world.Tap(categories.Single(c => c.category == eBuildingShopCategory.CHEST).gameObject);
+		Assert.Equal(eBuildingShopCategory.DEFENSE, window.GetSelectedCategory());
+		Assert.Equal(Language.Get("MANSION_LEVEL_NOT_MET_CATEGORY", "Sheet1").Replace("{X}", "1"), UnityEngine.Object.FindObjectOfType<ImportantMessage>().GetComponentInChildren<UILabel>().text);
+
+		// A row's build button lays the building out in place of the window.
+		world.Tap(rows.Single(r => r.buildingBase.BuildingType == eBuildingType.ARCHER_TOWER).transform.Find("Build_Button").gameObject);
+		Until(() => BuildingManager.Instance.IsBuildingBeingMoved());
+		Assert.Equal(eBuildingType.ARCHER_TOWER, BuildingManager.Instance.MovedBuildings.Single().buildingType);
+		Assert.Equal(PanelContainer.ContainerID.NONE, GUIManager.Instance.CurrentInGamePanelID);
+		world.Tap(Hud("Placement/Cancel"));
+		Until(() => !BuildingManager.Instance.IsBuildingBeingMoved());
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
 	public void UpgradeABuildingFromItsRingMenu()
 	{
 		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
@@ -420,15 +455,20 @@ public class StrongholdJobsTests
 		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
 		int level = mansion.Level;
 		RadialMenu menu = BeginUpgrade(mansion);
-		int skulls = GameManager.Instance.GetSkullAmount();
 		int cost = NetworkManager.Instance.ResourceToSkulls(NetworkManager.ResourceToSkullsType.TIME_BUILDING, mansion.GetConstructionTimeLeft().TotalSeconds);
-		Assert.True(cost > 0 && cost <= skulls);
+		Assert.True(cost > 0);
+		GameManager.Instance.SetSkullAmount(Math.Max(GameManager.Instance.GetSkullAmount(), cost));
+		int skulls = GameManager.Instance.GetSkullAmount();
 
 		// The ring menu shows the price the finish takes.
 		Until(() => menu.finishButton.activeSelf);
 		world.Frames(2);
 		Assert.Equal(cost.ToString(), menu.finishButton.transform.Find("PriceLbl").GetComponent<UILabel>().text);
-		CloseWindows();
+		// The device's back key closes the ring menu.
+		EngineHost.SetKey(KeyCode.Escape, true);
+		world.Frames(1);
+		EngineHost.SetKey(KeyCode.Escape, false);
+		Until(() => RadialMenu.current == null);
 
 		// The finish button on the bar over the building.
 		Until(() => UnityEngine.Object.FindObjectsOfType<ConstructionBarFinish>().Any(f => f._building == mansion));
@@ -644,11 +684,15 @@ public class StrongholdJobsTests
 	[Fact]
 	public void ProductionRunsByTheServerClockUpToTheLevelsStorage()
 	{
+		StrongholdScene.AfterTutorial();
 		Building distillery = Building.GetBuilding(eBuildingType.DISTILLERY);
 		BuildingLevel level = BuildingManager.Instance.GetBuildingLevelDataFor(eBuildingType.DISTILLERY, distillery.Level);
 		Assert.Equal(level.itemStorageAmount, distillery.Data.ItemStorageSpace);
 		float perSecond = level.resourceProductionspeed / 3600f;
-		distillery.RequestCollect();
+		// Emptied through its collect icon, into storages with room.
+		GameManager.Instance.RemoveRum(GameManager.Instance.LocalPlayerRumAmount());
+		world.Tap(Collectible(distillery).gameObject);
+		Until(() => distillery.Data.ItemAmount < 5f);
 		float before = distillery.Data.ItemAmount;
 		DateTime start = NetworkManager.GetCurrentUTCTime();
 		world.Frames(60);
@@ -741,6 +785,10 @@ public class StrongholdJobsTests
 		Assert.True(ServerHas(camp.Data.Id, b => b["raidmission"] is JsonObject r && (string)r["id"] == mission.Id
 			&& Math.Abs((DateTime.Parse((string)r["end_time"], new System.Globalization.CultureInfo("fi-FI")) - end).TotalSeconds) < 1));
 		Until(() => row.queueBar.GetComponentInChildren<UILabel>().text != string.Empty);
+		// So does the bar over the camp.
+		ConstructionBar bar = null;
+		Until(() => (bar = UnityEngine.Object.FindObjectsOfType<ConstructionBar>().FirstOrDefault(b => b.GetComponentInChildren<ConstructionBarFinish>()?._building == camp)) != null);
+		Assert.NotEqual(string.Empty, bar.Label.text);
 
 		// The time is brought up with the bar's skulls; the raid is back with its gold and skulls.
 		ConstructionBarFinish finish = row.queueBar.GetComponentInChildren<ConstructionBarFinish>();
@@ -756,8 +804,8 @@ public class StrongholdJobsTests
 		Assert.True(ServerHas(camp.Data.Id, b => b["raidmission"] == null));
 		Assert.True(world.RunUntil(() => ServerResources().gold == gold + mission.Gold
 			&& (int)world.ServerDoc("profile")["skulls"] == GameManager.Instance.GetSkullAmount(), 5));
-		// The other missions are open again.
-		Until(() => !row.queueBar.activeSelf && row.buttonScript.button.isEnabled);
+		// The other missions are open again; the bar over the camp is gone.
+		Until(() => !row.queueBar.activeSelf && row.buttonScript.button.isEnabled && bar == null);
 		CloseWindows();
 		world.AssertNoExceptions();
 	}
