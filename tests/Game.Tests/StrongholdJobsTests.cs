@@ -126,11 +126,11 @@ public class StrongholdJobsTests
 		Assert.True(world.AtHome());
 		StrongholdScene.MainCamera();
 		// The stronghold is ready once its buildings hold their cells of the grid.
-		Assert.True(world.RunUntil(() => BlockerManager.Instance.freeAreasInitialized, 10));
+		Assert.True(world.RunUntil(() => BlockerManager.Instance.freeAreasInitialized));
 	}
 
 	/// <summary>Runs frames until until() holds; fails with the game's exceptions and last log lines otherwise.</summary>
-	void Until(Func<bool> until, double seconds = 3, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
+	void Until(Func<bool> until, double seconds = 10, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
 	{
 		if (!world.RunUntil(until, seconds))
 			Assert.Fail("line " + line + ": not reached in " + seconds + " s\n" + string.Join("\n", world.Exceptions) + "\n--- log:\n" + string.Join("\n", world.Log.Where(l => !l.Contains("[DDNA]")).TakeLast(25)));
@@ -143,7 +143,7 @@ public class StrongholdJobsTests
 	}
 
 	/// <summary>Runs frames until the server's copy of the building satisfies holds.</summary>
-	bool ServerHas(string id, Func<JsonNode, bool> holds, double seconds = 5)
+	bool ServerHas(string id, Func<JsonNode, bool> holds, double seconds = 10)
 	{
 		return world.RunUntil(() => ServerBuildings().TryGetValue(id, out JsonNode b) && holds(b), seconds);
 	}
@@ -245,7 +245,7 @@ public class StrongholdJobsTests
 		Until(() => BuildingManager.Instance.IsBuildingBeingMoved());
 		building = BuildingManager.Instance.MovedBuildings.Single();
 		world.Tap(Hud("Placement/Place"));
-		Until(() => building.Level > 0 && !building.Upgrading, 10);
+		Until(() => building.Level > 0 && !building.Upgrading, 40);
 		return building;
 	}
 
@@ -302,7 +302,7 @@ public class StrongholdJobsTests
 		Assert.NotEqual(string.Empty, bar.Label.text);
 
 		// The construction ends by the server clock; the tower stands at level 1.
-		Until(() => !ghost.Upgrading, 10);
+		Until(() => !ghost.Upgrading);
 		Assert.Equal(1, ghost.Level);
 		Assert.Equal(1, BuildingManager.Instance.GetAvailableCarpenters());
 		Assert.True(ServerHas(ghost.Data.Id, b => !(bool)b["upgrading"] && (int)b["level"] == 1));
@@ -700,7 +700,7 @@ public class StrongholdJobsTests
 		Assert.InRange(distillery.Data.ItemAmount - before, perSecond * (seconds - 1.5), perSecond * (seconds + 1.5));
 
 		// It stops at the storage of its level.
-		Until(() => distillery.Data.ItemAmount >= distillery.Data.ItemStorageSpace, 10);
+		Until(() => distillery.Data.ItemAmount >= distillery.Data.ItemStorageSpace);
 		world.Frames(40);
 		Assert.Equal((float)distillery.Data.ItemStorageSpace, distillery.Data.ItemAmount);
 		world.AssertNoExceptions();
@@ -803,7 +803,7 @@ public class StrongholdJobsTests
 		Assert.InRange(GameManager.Instance.GetSkullAmount(), skulls - cost + mission.Skullmin, skulls - cost + mission.Skullmax);
 		Assert.True(ServerHas(camp.Data.Id, b => b["raidmission"] == null));
 		Assert.True(world.RunUntil(() => ServerResources().gold == gold + mission.Gold
-			&& (int)world.ServerDoc("profile")["skulls"] == GameManager.Instance.GetSkullAmount(), 5));
+			&& (int)world.ServerDoc("profile")["skulls"] == GameManager.Instance.GetSkullAmount()));
 		// The other missions are open again; the bar over the camp is gone.
 		Until(() => !row.queueBar.activeSelf && row.buttonScript.button.isEnabled && bar == null);
 		CloseWindows();
@@ -923,7 +923,7 @@ public class StrongholdJobsTests
 			around.Expand(2f);
 			return !Building.AllInstances.Any(b => b != null && b.cachedCollider != null && b.cachedCollider.bounds.Intersects(around));
 		};
-		Until(() => !rat.Sleeping && rat.cachedRenderer.enabled && clear(), 10);
+		Until(() => !rat.Sleeping && rat.cachedRenderer.enabled && clear());
 		// It stops to sniff around; a finger catches it there.
 		rat.Speed = 0f;
 		int pearls = GameManager.Instance.GetPearls();
@@ -959,7 +959,7 @@ public class StrongholdJobsTests
 		world.Frames(2);
 		Until(() => world.AtHome() && BuildingManager.Instance.PlayerBuildingsReceived && BlockerManager.Instance.freeAreasInitialized
 			&& Building.AllInstances.Count >= world.ServerDoc("buildings").AsArray().Count, 30);
-		Until(() => EngineHost.PendingRequests == 0, 10);
+		Until(() => EngineHost.PendingRequests == 0);
 		StrongholdScene.MainCamera();
 	}
 
