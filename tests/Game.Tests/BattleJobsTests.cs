@@ -601,12 +601,21 @@ public class BattleJobsTests : IDisposable
 		world.AssertNoExceptions();
 	}
 
-	/// <summary>The HUD's battle button, then the battle menu's button: the random (PvpButton) or ranked (LeagueButton) battle panel.</summary>
+	/// <summary>
+	/// The HUD's battle button, then the battle menu's button: the random battle panel (PvpButton),
+	/// or the league menu (LeagueButton) whose fight button opens the ranked one.
+	/// </summary>
 	RandomBattleMenu OpenBattlePanel(string button)
 	{
 		world.Tap(Hud("Stronghold_Layer/BattleButton"));
 		Assert.Equal(PanelContainer.ContainerID.BATTLE_MENU, GUIManager.Instance.CurrentInGamePanelID);
 		world.Tap(UnityEngine.Object.FindObjectOfType<BattleAhoiMenu>().transform.Find(button).gameObject);
+		if (button == "LeagueButton")
+		{
+			ShowLeaguePanel league = null;
+			Assert.True(world.RunUntil(() => (league = UnityEngine.Object.FindObjectOfType<ShowLeaguePanel>()) != null, 10), Why());
+			world.Tap(league.myBrawl.transform.Find("Fight").gameObject);
+		}
 		RandomBattleMenu menu = null;
 		Assert.True(world.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<RandomBattleMenu>()) != null, 10), Why());
 		return menu;
@@ -695,7 +704,7 @@ public class BattleJobsTests : IDisposable
 			SmallBase(enemy);
 			Post("/player/" + enemy, ("data", new JsonObject { ["brawl_lvl"] = me.GetBrawlLvl(), ["brawl_nr"] = me.GetBrawlNr() }.ToJsonString()));
 			int pointsBefore = me.GetBrawlPoolPoints();
-			// The battle menu's ranked battle panel opens and searches the group (Next again while it
+			// The league menu's ranked battle panel opens and searches the group (Next again while it
 			// shows another member).
 			RandomBattleMenu menu = OpenBattlePanel("LeagueButton");
 			for (int i = 0; i < 20; i++)

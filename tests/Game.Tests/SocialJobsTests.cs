@@ -8,13 +8,10 @@ using Xunit;
 
 /// <summary>
 /// The UI of the started game: its anchor, the HUD's buttons, and the panel, dialog or message
-/// shown now. The test of a view that another area ships gives that prefab here, as the resources
-/// would hold it.
+/// shown now.
 /// </summary>
 static class SocialUi
 {
-	static GameObject s_Shelf;
-
 	/// <summary>The anchor GUIManager puts panels under.</summary>
 	public static Transform Anchor()
 	{
@@ -29,73 +26,12 @@ static class SocialUi
 		return button.gameObject;
 	}
 
-	/// <summary>
-	/// A prefab of another area's view as the resources would hold it: built by build under an
-	/// inactive holder (so none of its scripts wakes) and put in the game's prefab cache under path.
-	/// </summary>
-	public static void Prefab(string path, Action<GameObject> build)
-	{
-		if (ResourceManager.HasObject(path))
-			return;
-		if (s_Shelf == null)
-		{
-			s_Shelf = new GameObject("Prefabs");
-			s_Shelf.SetActive(false);
-			UnityEngine.Object.DontDestroyOnLoad(s_Shelf);
-		}
-		GameObject go = Child(s_Shelf.transform, path.Substring(path.LastIndexOf('/') + 1));
-		build(go);
-		ResourceManager.AddObject(path, go);
-	}
-
-	/// <summary>The game's prefab cache forgets the prefabs given to it (and its own loads, which it loads again).</summary>
-	public static void ForgetPrefabs()
-	{
-		if (s_Shelf == null)
-			return;
-		ResourceManager.Clear();
-		UnityEngine.Object.Destroy(s_Shelf);
-		s_Shelf = null;
-	}
-
-	public static GameObject Child(Transform parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		if (parent != null)
-		{
-			go.transform.parent = parent;
-			go.layer = parent.gameObject.layer;
-		}
-		return go;
-	}
-
-	public static T Add<T>(Transform parent, string name) where T : Component
-	{
-		return Child(parent, name).AddComponent<T>();
-	}
-
 	/// <summary>The panel open now, or null.</summary>
 	public static UIPanel Current()
 	{
 		if (GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.NONE)
 			return null;
 		return Anchor().GetComponentsInChildren<UIPanel>().LastOrDefault(p => p != null && p.transform.parent == Anchor());
-	}
-
-	public static UILabel Label(Transform parent, string name)
-	{
-		return Add<UILabel>(parent, name);
-	}
-
-	/// <summary>A button of the UI: a collider and a UIButton, whose onClick calls method of target when given.</summary>
-	public static GameObject Button(Transform parent, string name, MonoBehaviour target = null, string method = null)
-	{
-		GameObject go = Child(parent, name);
-		go.AddComponent<BoxCollider>();
-		UIButton button = go.AddComponent<UIButton>();
-		if (target != null)
-			button.onClick.Add(new EventDelegate(target, method));
-		return go;
 	}
 
 	/// <summary>The text of the short message shown last, or null.</summary>
@@ -279,6 +215,24 @@ public abstract class SocialTest : IDisposable
 	}
 
 	/// <summary>
+	/// The HUD's battle button, then the battle menu's league button, which asks the server whether
+	/// brawls are on: the league menu, on the player's group.
+	/// </summary>
+	protected ShowMyLeagueGroup OpenLeague()
+	{
+		TapHud("Stronghold_Layer/BattleButton");
+		world.Tap(UnityEngine.Object.FindObjectOfType<BattleAhoiMenu>().transform.Find("LeagueButton").gameObject);
+		Until(() => GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.LEAGUE_MENU, "the league menu opens", 10);
+		return SocialUi.Current().GetComponentInChildren<ShowMyLeagueGroup>(true);
+	}
+
+	/// <summary>The player's own row of his league group, or null.</summary>
+	protected static LeaguePlayerDisplay OwnRow(ShowMyLeagueGroup group)
+	{
+		return group._scrollPanel.GetComponentsInChildren<LeaguePlayerDisplay>().FirstOrDefault(d => d._background.spriteName == "lists_bg_stripe_me");
+	}
+
+	/// <summary>
 	/// The player starts the game again, home with the lighthouse of his profile (a repaired one
 	/// starts the mansion's card marker, which waits on the game manager that the restart takes away).
 	/// </summary>
@@ -319,7 +273,8 @@ public abstract class SocialTest : IDisposable
 		GUIManager.Instance.dialogOpen = false;
 		GUIManager.Instance.previousPanel = PanelContainer.ContainerID.NONE;
 		GameManager.Instance.SetLighthouseLevel(lighthouse);
-		SocialUi.ForgetPrefabs();
+		// The league menu makes the next raid a brawl; the player's next raid is a random one.
+		RaidManager.Instance._attackType = RaidManager.AttackType.REGULAR_PVP_BATTLE;
 		world.Frames(2);
 	}
 }
@@ -603,27 +558,6 @@ public class FindPlayersJobTests : SocialTest
 	}
 
 	[Fact]
-	public void TheHudsNameOpensThePlayersOwnProfileWhoseRenameOpensTheNamingPanel()
-	{
-		// The HUD shows the name of a pirate named in the tutorial.
-		bool shown = SocialUi.Hud("Stronghold_Layer/PlayerName").activeSelf;
-		HUDElement.ShowElement(eHUDElement.PLAYER_NAME, true);
-		TapHud("Stronghold_Layer/PlayerName");
-		PlayerProfile profile = SocialUi.Current().GetComponent<PlayerProfile>();
-		Assert.NotNull(profile);
-		Until(() => profile.hidableObjectsGroup.activeSelf, "the profile shows the player");
-		// His own: the rename, and no message or gift.
-		Assert.True(profile._changePlayerName.activeInHierarchy);
-		Assert.False(profile.hidableLeftButtons.activeSelf);
-		world.Tap(profile._changePlayerName);
-		PlayerNaming naming = SocialUi.Dialog<PlayerNaming>();
-		Assert.NotNull(naming);
-		UnityEngine.Object.Destroy(naming.gameObject);
-		HUDElement.ShowElement(eHUDElement.PLAYER_NAME, shown);
-		world.AssertNoExceptions();
-	}
-
-	[Fact]
 	public void APlayerSearchOfOneLetterIsRefusedWithoutAsking()
 	{
 		world.Tap(Tabs(OpenHub()).Tabs[2].Button.gameObject);
@@ -880,24 +814,8 @@ public class PlayerNameJobTests : SocialTest
 	{
 	}
 
-	/// <summary>The naming panel, with the parts its prefab holds: the name field, the notice of a taken name and the OK button.</summary>
-	PlayerNaming OpenNaming()
-	{
-		UIPanel panel = GUIManager.Instance.ShowTutorialPlayerNaming();
-		Assert.NotNull(panel);
-		PlayerNaming naming = panel.GetComponent<PlayerNaming>();
-		naming.nameLbl = SocialUi.Label(naming.transform, "Name");
-		naming.InputScript = SocialUi.Add<UIInput>(naming.transform, "Input");
-		naming.InputScript.label = naming.nameLbl;
-		naming._alreadyInUse = SocialUi.Child(naming.transform, "InUse");
-		naming._alreadyInUse.SetActive(false);
-		SocialUi.Button(naming.transform, "OK", naming, "OkClicked");
-		world.Frames(2);
-		return naming;
-	}
-
 	[Fact]
-	public void ANameAnotherPlayerHasIsRefusedAndNothingIsPaidThenAFreeOneIsBoughtAndShownAsTyped()
+	public void TheOwnProfilesRenameRefusesATakenNameForFreeThenBuysAFreeOneShownAsTypedInTheLeague()
 	{
 		string suffix = Guid.NewGuid().ToString("N").Substring(0, 4);
 		string taken = "Taken " + suffix;
@@ -905,11 +823,29 @@ public class PlayerNameJobTests : SocialTest
 		GameManager.Instance.SetSkullAmount(GameManager.Instance.GetSkullAmount() + 20);
 		int skulls = GameManager.Instance.GetSkullAmount();
 		string old = GameManager.Instance.GetPlayerName();
-		PlayerNaming naming = OpenNaming();
+		// The HUD shows the name of a pirate named in the tutorial; it opens his own profile, which
+		// offers the rename and no message or gift.
+		bool shown = SocialUi.Hud("Stronghold_Layer/PlayerName").activeSelf;
+		HUDElement.ShowElement(eHUDElement.PLAYER_NAME, true);
 		try
 		{
+			TapHud("Stronghold_Layer/PlayerName");
+			PlayerProfile profile = SocialUi.Current().GetComponent<PlayerProfile>();
+			Assert.NotNull(profile);
+			Until(() => profile.hidableObjectsGroup.activeSelf, "the profile shows the player");
+			Assert.False(profile.hidableLeftButtons.activeSelf);
+			world.Tap(profile._changePlayerName);
+			PlayerNaming naming = SocialUi.Dialog<PlayerNaming>();
+			Assert.NotNull(naming);
+			world.Frames(2);
+			// Out of the tutorial, the OK button shows the rename's price.
+			GameObject ok = naming._outOfTutorial.transform.Find("OkButton").gameObject;
+			Assert.True(ok.activeInHierarchy);
+			Assert.False(naming._inTutorial.activeSelf);
+			Assert.Equal("20", naming._outOfTutorialOkLabel.text);
+
 			naming.InputScript.value = taken;
-			world.Tap(naming.transform.Find("OK").gameObject);
+			world.Tap(ok);
 			Until(() => naming._alreadyInUse.activeSelf, "the name is said to be in use");
 			Assert.Equal(old, GameManager.Instance.GetPlayerName());
 			Assert.Equal(old, (string)world.ServerDoc("profile")["name"] ?? "");
@@ -918,7 +854,7 @@ public class PlayerNameJobTests : SocialTest
 			// A free name is paid for and taken; others are shown it as typed, not URL-escaped.
 			string name = "Capt Morgana " + suffix;
 			naming.InputScript.value = name;
-			world.Tap(naming.transform.Find("OK").gameObject);
+			world.Tap(ok);
 			Until(() => GameManager.Instance.GetPlayerName() == name, "the player has the new name");
 			Assert.Equal(skulls - 20, GameManager.Instance.GetSkullAmount());
 			Until(() => (string)world.ServerDoc("profile")["name"] == name, "the server keeps the name as typed");
@@ -927,11 +863,15 @@ public class PlayerNameJobTests : SocialTest
 			Assert.NotNull(success);
 			world.Tap(success.Find("OK").gameObject);
 			Assert.Null(SocialUi.Anchor().Find("NameChangeSuccess(Clone)"));
+			world.Tap(profile.playerBackButton);
+			ShowMyLeagueGroup group = OpenLeague();
+			Until(() => OwnRow(group) != null && OwnRow(group)._playerName.text == name, "the league's list shows the name as typed", 10);
 			world.AssertNoExceptions();
 		}
 		finally
 		{
 			// The player has his old name again, as later tests expect.
+			HUDElement.ShowElement(eHUDElement.PLAYER_NAME, shown);
 			GameManager.Instance.LocalPlayerData.SetPlayerName(old);
 			GameManager.Instance.SavePlayerData(true);
 			world.RunUntil(() => ((string)world.ServerDoc("profile")["name"] ?? "") == old, 5);
@@ -1069,24 +1009,19 @@ public class LeagueJobTests : SocialTest
 		OtherPlayer runner = new OtherPlayer(world, "Runner Up");
 		leader.Post("/player/" + leader.Id, new JsonObject { ["brawl_lvl"] = 0, ["brawl_nr"] = 0, ["brawl_pts"] = 300 });
 		runner.Post("/player/" + runner.Id, new JsonObject { ["brawl_lvl"] = 0, ["brawl_nr"] = 0, ["brawl_pts"] = 100 });
-		// The league button (of the battle menu's view) asks the server whether brawls are on.
-		ShowInGamePanel button = SocialUi.Add<ShowInGamePanel>(SocialUi.Anchor(), "LeagueButton");
-		button.panelID = PanelContainer.ContainerID.LEAGUE_MENU;
-		world.Tap(button.gameObject);
-		UnityEngine.Object.Destroy(button.gameObject);
-		Until(() => GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.LEAGUE_MENU, "the league menu opens");
-		ShowMyLeagueGroup group = SocialUi.Current().GetComponentInChildren<ShowMyLeagueGroup>(true);
-		Until(() => group._scrollPanel.GetComponentsInChildren<LeaguePlayerDisplay>().Count(d => d._rankNumber.text != "") == 3, "the group shows its three players");
+		ShowMyLeagueGroup group = OpenLeague();
+		Until(() => OwnRow(group) != null, "the group shows the player", 10);
 		Assert.Equal(0, (int)world.ServerDoc("profile")["brawl_nr"]);
-		List<LeaguePlayerDisplay> rows = group._scrollPanel.GetComponentsInChildren<LeaguePlayerDisplay>().ToList();
+		// The group by brawl points (other tests may have left players without points in it).
+		List<LeaguePlayerDisplay> rows = group._scrollPanel.GetComponentsInChildren<LeaguePlayerDisplay>().Where(d => d._rankNumber.text != "").ToList();
+		Assert.True(rows.Count >= 3);
 		Assert.Equal(new[] { "League Leader", "Runner Up" }, rows.Take(2).Select(r => r._playerName.text));
-		Assert.Equal(new[] { "1", "2", "3" }, rows.Select(r => r._rankNumber.text));
+		Assert.Equal(Enumerable.Range(1, rows.Count).Select(i => i.ToString()), rows.Select(r => r._rankNumber.text));
 		Assert.Equal("300", rows[0]._brawlPoints.text);
-		Assert.Equal("lists_bg_stripe_me", rows[2]._background.spriteName);
 		// The first place goes up a division, the last goes down, the middle stays.
 		Assert.True(rows[0]._upArrow.gameObject.activeSelf && !rows[0]._downArrow.gameObject.activeSelf);
 		Assert.True(!rows[1]._upArrow.gameObject.activeSelf && !rows[1]._downArrow.gameObject.activeSelf);
-		Assert.True(!rows[2]._upArrow.gameObject.activeSelf && rows[2]._downArrow.gameObject.activeSelf);
+		Assert.True(!rows.Last()._upArrow.gameObject.activeSelf && rows.Last()._downArrow.gameObject.activeSelf);
 
 		world.Tap(group.rewardsButton);
 		LeagueSkullRewardsDialog rewards = SocialUi.Dialog<LeagueSkullRewardsDialog>();
@@ -1112,49 +1047,30 @@ public class FacebookJobTests : SocialTest
 {
 	public FacebookJobTests(GameWorld world) : base(world)
 	{
-		// The settings window as its prefab holds it: three tabs, the settings screen (with its
-		// Facebook login button) on the second.
-		SocialUi.Prefab("GUI/Panels/SettingsWindow", go =>
-		{
-			go.AddComponent<UIPanel>();
-			TabbedPanel tabbed = go.AddComponent<TabbedPanel>();
-			tabbed.tab1prefab = tabbed.tab2prefab = tabbed.tab3prefab = string.Empty;
-			tabbed.TabGroup = SocialUi.Add<UITabGroup>(go.transform, "Tabs");
-			tabbed.Tab1 = SocialUi.Add<UITab>(tabbed.TabGroup.transform, "Tab1");
-			tabbed.Tab2 = SocialUi.Add<UITab>(tabbed.TabGroup.transform, "Tab2");
-			tabbed.Tab3 = SocialUi.Add<UITab>(tabbed.TabGroup.transform, "Tab3");
-			SettingsScreen settings = SocialUi.Add<SettingsScreen>(tabbed.Tab2.transform, "Settings");
-			settings.facebookLoginButton = SocialUi.Button(settings.transform, "FacebookLogin");
-			settings.facebookLoginButton.SetActive(false);
-			SocialUi.Button(go.transform, "Close").AddComponent<CloseButton>();
-		});
 	}
 
 	[Fact]
-	public void TheFacebookConnectButtonShowsTheLoginAndASharePostsNothingWhileLoggedOut()
+	public void TheSettingsFacebookInviteSendsNothingWhileLoggedOutAndStaysLocked()
 	{
-		GameObject button = SocialUi.Child(SocialUi.Anchor().parent, "ConnectFacebook");
-		button.SetActive(false);
-		ConnectToFacebookButton connect = button.AddComponent<ConnectToFacebookButton>();
-		connect._label = SocialUi.Label(connect.transform, "Label");
-		button.SetActive(true);
-		Assert.Equal("UI_DISCONNECTED", connect._label.text);
-		world.Tap(connect.gameObject);
+		TapHud("Stronghold_Layer/SettingsButton");
 		Assert.Equal(PanelContainer.ContainerID.SETTINGS, GUIManager.Instance.CurrentInGamePanelID);
-		SettingsScreen settings = SocialUi.Current().GetComponentInChildren<SettingsScreen>(true);
+		TabbedPanel window = SocialUi.Current().GetComponent<TabbedPanel>();
+		world.Tap(window.Tab2.Button.gameObject);
+		SettingsScreen settings = window.Tab2.GetComponentInChildren<SettingsScreen>();
 		Assert.NotNull(settings);
-		Assert.True(settings.facebookLoginButton.activeSelf);
+		// The Facebook login shows only when the game asks for it.
+		Assert.False(settings.facebookLoginButton.activeSelf);
 
-		// A share goes to Facebook, which answers that nobody is logged in: nothing is shared.
-		FacebookButton share = SocialUi.Add<FacebookButton>(SocialUi.Anchor().parent, "Share");
-		share.ClickFunctionality = FacebookButton.ButtonTypes.ShareDialog;
-		world.Frames(1);
+		// The invite goes to Facebook, which answers that nobody is logged in: nothing is sent, and
+		// the button stays locked against another tap (only an answer to a share unlocks it).
+		GameObject invite = settings.transform.Find("FacebookInvite").gameObject;
 		int events = world.Log.Count;
-		world.Tap(share.gameObject);
+		world.Tap(invite);
+		world.Tap(invite);
 		world.Frames(5);
 		List<string> said = world.Log.Skip(events).ToList();
-		Assert.Contains(said, l => l.Contains("[Facebook] share dialog"));
-		Assert.DoesNotContain(said, l => l.Contains("SHARE_DONE"));
+		Assert.Single(said, l => l.Contains("[Facebook] app invite") && l.Contains("not logged in"));
+		Assert.False(invite.GetComponent<BoxCollider>().enabled);
 		Assert.True(string.IsNullOrEmpty(GameManager.Instance.LocalPlayerData.GetLinkedAccountId()));
 		world.AssertNoExceptions();
 	}
@@ -1225,25 +1141,10 @@ public abstract class IslandSocialTest : SocialTest
 		StrongholdScene.MainCamera();
 	}
 
-	/// <summary>
-	/// An item of the HUD's layer for a friend's island (Friend_Layer), made here as the HUD holds
-	/// it: the HUD hides for the visit's loading and shows that layer when the loading screen goes,
-	/// which the Loader scene of the player stand-in does not reference (GUIManager.loadingScreen).
-	/// </summary>
-	protected T FriendLayerItem<T>(string name) where T : Item
-	{
-		GameObject item = SocialUi.Button(SocialUi.Anchor().parent, name);
-		item.SetActive(false);
-		T component = item.AddComponent<T>();
-		component.m_Sprite = SocialUi.Add<UISprite>(item.transform, "Icon");
-		item.SetActive(true);
-		return component;
-	}
-
-	/// <summary>Home from the friend's island (its HUD's home button, which the visit does not show).</summary>
+	/// <summary>Home from the friend's island: the home button of the HUD's layer for it.</summary>
 	protected void GoHome()
 	{
-		ReturnHome.Close();
+		TapHud("Friend_Layer/HomeButton");
 		Until(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, "the player is home", 30);
 	}
 
@@ -1256,7 +1157,7 @@ public abstract class IslandSocialTest : SocialTest
 		world.Tap(building.gameObject);
 	}
 
-	/// <summary>Whatever was left on another's island is back home when the test ends.</summary>
+	/// <summary>A player a failure left on another's island is back home when the test ends.</summary>
 	protected void HomeAgain()
 	{
 		if (!world.AtHome() && !GameManager.isLoadingLevel)
@@ -1288,8 +1189,7 @@ public class MessageSignJobTests : IslandSocialTest
 		{
 			// The player visits the friend and sets a sign from the HUD's sign item on the ground.
 			VisitFriend(friend);
-			MessageSignItem item = FriendLayerItem<MessageSignItem>("SignItem");
-			world.Tap(item.gameObject);
+			TapHud("Friend_Layer/SignItem");
 			world.Tap(GameObject.Find("Island"));
 			Until(() => SocialUi.Current() != null && SocialUi.Current().GetComponentInChildren<MessageSign>() != null, "the sign's window opens");
 			Assert.Equal(PanelContainer.ContainerID.BUILDING_INFO_WINDOW, GUIManager.Instance.CurrentInGamePanelID);
@@ -1302,7 +1202,6 @@ public class MessageSignJobTests : IslandSocialTest
 			Until(() => friend.Get("/buildings/" + friend.Id).AsArray().Any(b => (string)b["building"] == "GIFT_SIGN" && (string)b["messageauthor"] == world.PlayerId
 				&& WWW.UnEscapeURL((string)b["messagetext"]) == "Ahoy from your mate"), "the sign is kept on the friend's island");
 			Until(() => SocialUi.Current() == null, "the sign's window closes");
-			UnityEngine.Object.Destroy(item.gameObject);
 
 			// Back home; when the player next starts the game, the friend's sign stands on his island.
 			GoHome();
@@ -1348,8 +1247,8 @@ public class GiftBarrelJobTests : IslandSocialTest
 		{
 			// The player visits the friend and buries a chest of gold there from the HUD's chest item.
 			VisitFriend(friend);
-			GiftBarrelItem chestItem = FriendLayerItem<GiftBarrelItem>("ChestItem");
-			Until(() => chestItem.m_Sprite.color == Color.white, "the item offers a gift for today");
+			GiftBarrelItem chestItem = SocialUi.Hud("Friend_Layer/ChestItem").GetComponent<GiftBarrelItem>();
+			Until(() => chestItem.gameObject.activeInHierarchy && chestItem.m_Sprite.color == Color.white, "the item offers a gift for today");
 			world.Tap(chestItem.gameObject);
 			Until(() => SocialUi.Current() != null && SocialUi.Current().GetComponent<SendGiftDialog>() != null, "the gift dialog opens");
 			SendGiftDialog gift = SocialUi.Current().GetComponent<SendGiftDialog>();
@@ -1362,7 +1261,6 @@ public class GiftBarrelJobTests : IslandSocialTest
 			Until(() => friend.Get("/buildings/" + friend.Id).AsArray().Any(b => (string)b["building"] == "GIFT_BARREL" && (string)b["messageauthor"] == world.PlayerId
 				&& (string)b["giftamounts"] == "100|0|0" && WWW.UnEscapeURL((string)b["messagetext"]) == "Yours, mate"), "the chest is buried on the friend's island");
 			Until(() => GameManager.Instance.LocalPlayerGoldAmount() == gold - 100, "the gold is the giver's no more");
-			UnityEngine.Object.Destroy(chestItem.gameObject);
 
 			// The friend's client buries one on the player's island.
 			friend.Post("/give_gift/" + friend.Id, new JsonObject { ["sender_name"] = "Chest Friend " + suffix, ["receiver"] = world.PlayerId, ["gold"] = 60, ["rum"] = 0, ["skulls"] = 2, ["message"] = "Dig, mate!" });
