@@ -23,8 +23,7 @@ public class BuildBuildingButton : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The button is enabled when a manager exists and CanBuild passes, affordable or not (a tap
-	/// short of the price offers the rest for skulls).
+	/// The button is enabled only when a manager exists, CanBuild passes and CanAfford is false.
 	/// </summary>
 	public void CheckEnabled()
 	{
@@ -40,7 +39,7 @@ public class BuildBuildingButton : MonoBehaviour
 			{
 				if (BuildingManager.Instance.CanAfford(buildingType, 1))
 				{
-					component.enabled = true;
+					component.enabled = false;
 					component.UpdateColor(true);
 				}
 				else

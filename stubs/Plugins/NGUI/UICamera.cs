@@ -9,8 +9,8 @@
 //                               (no drag) or OnDrop(dragged) to the surface (after a drag).
 //
 // UIEventListener delegates and UIButton onClick lists are reached through those messages. An
-// object that is inactive, whose collider is off, or that holds a UIButton with isEnabled false
-// gets nothing (Press returns false), as a touch would miss it. Around each delivery,
+// object that is inactive or whose collider is off (one without a collider: that holds a UIButton
+// with isEnabled false) gets nothing (Press returns false), as a touch would miss it. Around each delivery,
 // currentTouch and currentTouchID (0, the first finger) are set;
 // hoveredObject is the object under the finger until it lifts (isOverUI: one under a UIRoot);
 // lastEventPosition, lastWorldPosition and lastHit keep the touch's last place. Between
@@ -152,8 +152,10 @@ public class UICamera : MonoBehaviour
 	static bool CanTouch (GameObject go)
 	{
 		if (go == null || !go.activeInHierarchy) return false;
+		// NGUI's ray hits an enabled collider, whatever the object's button component says; an
+		// object without one is touched unless its button is off.
 		Collider col = go.GetComponent<Collider>();
-		if (col != null && !col.enabled) return false;
+		if (col != null) return col.enabled;
 		UIButton[] buttons = go.GetComponents<UIButton>();
 		for (int i = 0; i < buttons.Length; ++i)
 			if (!buttons[i].isEnabled) return false;
