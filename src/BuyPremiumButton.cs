@@ -134,12 +134,14 @@ public class BuyPremiumButton : MonoBehaviour
 			{
 				EventManager.Instance.AddAPIEvent(PirateEventCreator.SkullSpecific(PirateEventCreator.SkullUseTarget.Chest, price, false, string.Empty, eBuildingType.NONE, -1, item.chest));
 			}
-			// The chest arrives from the server, which shows the purchase message.
-			ChestManager.PurchaseChest(item.chest);
+			// The chest arrives from the server, which shows the purchase message. The daily
+			// chest's state is asked for once it is here: asked with the claim, the answer could
+			// come from before the claim and offer the chest again.
 			if (item.localizationKey == "DAILY_CHEST")
 			{
-				BuildingMenu.RequestDailyChest(false);
+				ChestManager.onChestReceived += DailyChestReceived;
 			}
+			ChestManager.PurchaseChest(item.chest);
 			return;
 		default:
 			if (item.category == StoreCategory.SHIELD)
@@ -150,5 +152,11 @@ public class BuyPremiumButton : MonoBehaviour
 			break;
 		}
 		GUIManager.Instance.ShowPurchaseResults(true, null);
+	}
+
+	private static void DailyChestReceived(Chest chest)
+	{
+		ChestManager.onChestReceived -= DailyChestReceived;
+		BuildingMenu.RequestDailyChest(false);
 	}
 }

@@ -14,21 +14,19 @@ using Xunit;
 public class UnitsCardsLeadersJobsTests : IDisposable
 {
 	readonly GameWorld world;
-	/// <summary>The UI root of the controls a test adds (the experience button); destroyed after the test.</summary>
-	readonly GameObject ui;
 
 	public UnitsCardsLeadersJobsTests(GameWorld world)
 	{
 		this.world = world;
-		Assert.True(world.AtHome());
-		ui = new GameObject("TestUI");
-		ui.AddComponent<UIRoot>();
+		// The player is at home once the loading screen is gone (it holds back the HUD's buttons),
+		// his HUD whole.
+		Assert.True(world.RunUntil(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, 30));
+		HUDElement.UnlockAll();
 	}
 
 	public void Dispose()
 	{
 		CloseWindows();
-		UnityEngine.Object.Destroy(ui);
 		world.Frames(2);
 	}
 
@@ -48,18 +46,24 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		}
 	}
 
-	/// <summary>
-	/// A finger taps the building on the island, then its ring menu's info button: the building's
-	/// screen (or its window) opens.
-	/// </summary>
-	void OpenFromRingMenu(Building building)
+	/// <summary>A finger taps the building on the island: its ring menu opens.</summary>
+	RadialMenu TapBuilding(Building building)
 	{
 		CloseWindows();
 		RtsCamera.instance.JumpTo(building.position, true);
 		RtsCamera.instance.ForcedUpdate();
 		world.Tap(building.gameObject);
 		Assert.True(world.RunUntil(() => RadialMenu.current != null && RadialMenu.current.SelectedBuilding == building, 5));
-		world.Tap(RadialMenu.current.infoButton);
+		return RadialMenu.current;
+	}
+
+	/// <summary>
+	/// A finger taps the building on the island, then its ring menu's info button: the building's
+	/// screen (or its window) opens.
+	/// </summary>
+	void OpenFromRingMenu(Building building)
+	{
+		world.Tap(TapBuilding(building).infoButton);
 		world.Frames(2);
 	}
 
@@ -115,15 +119,13 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		return screen.GetComponentsInChildren<LongPress>().First(b => b.cardName == card);
 	}
 
-	/// <summary>
-	/// The battle deck. (The control that opens it lies in the battle menu, which this area does not
-	/// ship: it is opened as that control does.)
-	/// </summary>
+	/// <summary>The battle deck, opened from the HUD's battle button and the battle menu's deck button.</summary>
 	SquadSelectionScreen OpenSquadSelection()
 	{
 		CloseWindows();
-		GUIManager.Instance.ShowInGamePanel(PanelContainer.ContainerID.SQUAD_SELECTION_SCREEN);
-		world.Frames(2);
+		world.Tap(Hud("Stronghold_Layer/BattleButton"));
+		world.Tap(UnityEngine.Object.FindObjectOfType<BattleAhoiMenu>().transform.Find("SquadButton").gameObject);
+		Assert.Equal(PanelContainer.ContainerID.SQUAD_SELECTION_SCREEN, GUIManager.Instance.CurrentInGamePanelID);
 		return SquadSelectionScreen.instance;
 	}
 
@@ -139,22 +141,16 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	}
 
 	/// <summary>
-	/// The player goes home from another level (the return-home button, as the map's menu holds it)
-	/// and the stronghold's buildings stand again.
+	/// The player goes home from the world map (its home button) and the stronghold's buildings
+	/// stand again.
 	/// </summary>
 	void ComeHome()
 	{
-		GameObject home = new GameObject("ReturnHomeUI");
-		home.AddComponent<UIRoot>();
-		GameObject button = new GameObject("ReturnHome");
-		button.transform.parent = home.transform;
-		button.AddComponent<BoxCollider>();
-		button.AddComponent<ReturnHome>();
-		world.Tap(button);
+		Assert.True(world.RunUntil(() => GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.MAP && !GameManager.isLoadingLevel, 20));
+		world.Tap(InWindow("Home"));
 		Assert.True(world.RunUntil(() => world.AtHome() && BuildingManager.Instance.PlayerBuildingsReceived && BuildingManager.mainBarracks != null
 			&& CardManager.CardsLoaded && UnitManager.Instance.IsDataLoadedFromBackend(), 20),
 			string.Join("\n", world.Log.TakeLast(20)));
-		UnityEngine.Object.Destroy(home);
 		world.Frames(2);
 	}
 
@@ -176,7 +172,6 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	/// <summary>The HUD's chest button opens the next chest; taps turn its cards until the panel closes.</summary>
 	void OpenChest()
 	{
-		HUDElement.UnlockAll();
 		GameObject button = Hud("Stronghold_Layer/ChestButton");
 		Assert.True(world.RunUntil(() => button.activeInHierarchy, 5));
 		world.Tap(button);
@@ -202,15 +197,53 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	}
 
 	/// <summary>
-	/// The blacksmith's screen. (The blacksmith, a building of the construction menu, is not in the
-	/// new player's stronghold here: the screen is opened as its ring menu's info button does.)
+	/// The player's blacksmith. A new player has none: it is built as a player does, from the
+	/// construction menu's attack category, set down, and finished early for skulls on the bar over
+	/// it; its first level brings a chest (the card of the server's chest spawns), which is opened.
 	/// </summary>
+	Building Blacksmith()
+	{
+		Building smithy = Building.GetBuilding(eBuildingType.BLACKSMITH);
+		if (smithy != null)
+			return smithy;
+		int price = BuildingManager.Instance.GetPriceForLevel(eBuildingType.BLACKSMITH, 1).Get(InGameCurrency.GOLD);
+		if (Gold < price)
+			GameManager.Instance.AddGold(price - Gold, false);
+		BuildingMenu menu = OpenConstructionMenu();
+		world.Tap(menu._attack.gameObject);
+		ShopItem card = null;
+		Assert.True(world.RunUntil(() => (card = menu._buildingListGrid.GetComponentsInChildren<ShopItem>()
+			.FirstOrDefault(i => i._buildButton.GetComponent<BuildBuildingButton>()?.buildingType == eBuildingType.BLACKSMITH)) != null, 5));
+		world.Tap(card._buildButton);
+		Assert.True(world.RunUntil(() => BuildingManager.Instance.IsBuildingBeingMoved(), 5));
+		smithy = BuildingManager.Instance.MovedBuildings.Single();
+		world.Tap(Hud("Placement/Place"));
+		ConstructionBarFinish finish = null;
+		Assert.True(world.RunUntil(() => smithy.Upgrading && (finish = UnityEngine.Object.FindObjectsOfType<ConstructionBarFinish>().FirstOrDefault(f => f._building == smithy)) != null, 5));
+		GameManager.Instance.SetSkullAmount(Skulls + 100);
+		int chests = ChestManager.GetChestAmount();
+		world.Tap(finish.gameObject);
+		Assert.True(world.RunUntil(() => smithy.Level == 1 && !smithy.Upgrading && ChestManager.GetChestAmount() > chests, 10));
+		OpenWaitingChests();
+		return smithy;
+	}
+
+	/// <summary>The blacksmith's screen, opened from the blacksmith's ring menu.</summary>
 	BlacksmithScreen OpenBlacksmith()
 	{
-		CloseWindows();
-		GUIManager.Instance.ShowInGamePanel(PanelContainer.ContainerID.BLACKSMITH);
-		world.Frames(2);
+		OpenFromRingMenu(Blacksmith());
+		Assert.Equal(PanelContainer.ContainerID.BLACKSMITH, GUIManager.Instance.CurrentInGamePanelID);
 		return BlacksmithScreen.instance;
+	}
+
+	/// <summary>The construction and store window, opened from the HUD's construction button.</summary>
+	BuildingMenu OpenConstructionMenu()
+	{
+		CloseWindows();
+		world.Tap(Hud("Stronghold_Layer/ConstructionButton"));
+		BuildingMenu menu = null;
+		Assert.True(world.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<BuildingMenu>()) != null, 5));
+		return menu;
 	}
 
 	/// <summary>The card of a screen's pages.</summary>
@@ -227,15 +260,25 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		return CardDetailsPanel.instance;
 	}
 
-	/// <summary>The building is upgraded (paid) and finished early for skulls, as its ring menu does.</summary>
+	/// <summary>
+	/// The building is upgraded from its ring menu (a tap, and a second to confirm) and finished
+	/// early for skulls by the menu's finish button. (While the day's card game is on, a tap on the
+	/// mansion opens it: it is closed first.)
+	/// </summary>
 	void UpgradeAtOnce(Building building)
 	{
 		int level = building.Level;
 		GameManager.Instance.AddGold(10000, false);
 		GameManager.Instance.AddRum(10000, false);
 		GameManager.Instance.SetSkullAmount(Skulls + 1000);
-		building.BeginUpgrading(true);
-		building.InstantFinishUpgrade(false);
+		CloseWindows();
+		if (building is BuildingMansion)
+			Gui.CloseCardGame(world);
+		RadialMenu menu = TapBuilding(building);
+		world.Tap(menu.upgradeButton);
+		world.Tap(menu.upgradeButton);
+		Assert.True(world.RunUntil(() => building.Upgrading && menu.finishButton.activeSelf, 5));
+		world.Tap(menu.finishButton);
 		Assert.True(world.RunUntil(() => building.Level == level + 1 && !building.Upgrading, 5));
 	}
 
@@ -274,31 +317,14 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		return ServerList("powerups", "powerups").FirstOrDefault(p => string.Equals((string)p["type"], type.ToString(), StringComparison.OrdinalIgnoreCase));
 	}
 
-	/// <summary>
-	/// The store's free daily chest row as the construction menu shows it while the chest is
-	/// available: a free CARDS row of the "daily" chest with its buy button. (The construction
-	/// menu's rows are not this area's: the row is built here as the menu holds it.)
-	/// </summary>
-	GameObject DailyChestRow()
+	/// <summary>The card of the free daily chest in the store's chest category (the construction menu's chest button).</summary>
+	ShopItem DailyChest()
 	{
-		GameObject row = new GameObject("DailyChest");
-		row.transform.parent = ui.transform;
-		ShopItem item = row.AddComponent<ShopItem>();
-		StoreData data = GameManager.Instance.StoreDatas[StoreCategory.CARDS].First(d => d.localizationKey == "DAILY_CHEST");
-		item.category = StoreCategory.CARDS;
-		item.currency = data.currency;
-		item.price = data.price;
-		item.yield = data.yield;
-		item.yieldtype = data.yieldType;
-		item.localizationKey = data.localizationKey;
-		item.productId = data.productId;
-		item.chest = data.chest;
-		GameObject buy = new GameObject("Buy");
-		buy.transform.parent = row.transform;
-		buy.AddComponent<BoxCollider>();
-		buy.AddComponent<BuyPremiumButton>();
-		item._buildButton = buy;
-		return buy;
+		BuildingMenu menu = OpenConstructionMenu();
+		world.Tap(menu._chest.gameObject);
+		ShopItem card = null;
+		Assert.True(world.RunUntil(() => (card = menu._buildingListGrid.GetComponentsInChildren<ShopItem>().FirstOrDefault(i => i.localizationKey == "DAILY_CHEST")) != null, 5));
+		return card;
 	}
 
 	static readonly UnitTypes[] Leaders = { UnitTypes.LEADER_WALKER_LE_PLANC, UnitTypes.LEADER_CAPTAIN_JACK_BARREL };
@@ -466,6 +492,8 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	[Fact]
 	public void UpgradeCard_TheBlacksmithsCardDetailsUpgradeTheCardWithItsCopiesAndPrice()
 	{
+		// The blacksmith stands (a new one's chest is opened) before the copies are counted.
+		Blacksmith();
 		eCardName name = eCardName.SQUAD1;
 		PlayerCard card = CardManager.GetPlayerCardWithName(name);
 		OpenWaitingChests();
@@ -519,7 +547,7 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.Equal(current.damage.ToString(), info.currentLevelDamageAmount.text);
 		Assert.True(info.nextLevelBox.gameObject.activeSelf);
 		Assert.Equal("+" + (next.maxHitpoints - current.maxHitpoints), info.nextLevelHitpointsAmount.text);
-		CardDetailsPanel.instance.CloseClicked();
+		world.Tap(CardDetailsPanel.instance.transform.Find("CloseButton").gameObject);
 		world.AssertNoExceptions();
 	}
 
@@ -599,14 +627,17 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Chest chest = null;
 		Action<Chest> received = c => chest = c;
 		ChestManager.onChestReceived += received;
-		world.Tap(DailyChestRow());
+		// The store's chest category offers the day's chest for free (once the server says it is there).
+		ShopItem daily = DailyChest();
+		Assert.True(world.RunUntil(() => daily._buildButton.activeSelf && daily._buildButton.GetComponent<BuyPremiumButton>() != null, 5));
+		world.Tap(daily._buildButton);
 		Assert.True(world.RunUntil(() => ChestManager.GetChestAmount() == chests + 1
 			&& (string)world.ServerDoc("profile")["daily_chest_taken"] == DateTime.UtcNow.ToString("yyyy-MM-dd"), 5));
 		ChestManager.onChestReceived -= received;
 		Assert.Equal(skulls, Skulls);
+		world.Tap(daily.GetComponentInParent<BuildingMenu>().transform.Find("CloseButton").gameObject);
 
 		// The HUD's chest button opens the chest in the chest opening panel; each tap turns one card.
-		HUDElement.UnlockAll();
 		GameObject chestButton = Hud("Stronghold_Layer/ChestButton");
 		Assert.True(world.RunUntil(() => chestButton.activeInHierarchy, 5));
 		List<Tuple<eCardName, int>> content = chest.dip.ToList();
@@ -632,12 +663,12 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 			Assert.Equal(had + card.Second, (int)ServerCard(card.First)["amount"]);
 		}
 
-		// The daily chest is taken for today: the server gives no cards for a second claim.
-		world.Tap(DailyChestRow());
-		Assert.True(world.RunUntil(() => ChestManager.GetChestAmount() == chests + 1, 5));
-		Assert.Empty(ChestManager.GetNextChest().dip);
-		foreach (Tuple<eCardName, int> card in content)
-			Assert.Equal(CardManager.GetPlayerCardAmount(card.First), (int)ServerCard(card.First)["amount"]);
+		// The daily chest is taken for today: the chest category shows the time to the next one in
+		// place of its buy button.
+		daily = DailyChest();
+		Assert.True(world.RunUntil(() => daily._cooldownRemaining.text != string.Empty, 5));
+		Assert.False(daily._buildButton.activeSelf);
+		Assert.Equal(chests, ChestManager.GetChestAmount());
 		world.AssertNoExceptions();
 	}
 
@@ -710,12 +741,14 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.True(needed > 0);
 		int skulls = Skulls;
 
-		// Experience (here from the experience button) reaches the next level.
+		// Experience reaches the next level (from the debug tools' experience button: no job of the
+		// game pays a level's worth at once).
 		GameObject xp = new GameObject("AddExperience");
-		xp.transform.parent = ui.transform;
+		xp.transform.parent = GUIManager.Instance.uiAnchor.transform;
 		xp.AddComponent<BoxCollider>();
 		xp.AddComponent<AddExperience>().Amount = needed;
 		world.Tap(xp);
+		UnityEngine.Object.Destroy(xp);
 		Assert.True(world.RunUntil(() => LevelUpWindow.instance != null, 5));
 		LevelUpWindow window = LevelUpWindow.instance;
 		Assert.Equal(level + 1, GameManager.Instance.GetPlayerLevel());
@@ -871,9 +904,12 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		ProductionScreen screen = OpenBarracks();
 		LongPress button = HealButton(screen, card);
 
-		// An undamaged card is not queued.
+		// An undamaged card is not queued, and nothing is paid.
 		Assert.False(CardManager.GetPlayerCardWithName(card).IsDamaged());
-		Assert.False(screen.EnqueueProduct(card));
+		int held = Rum;
+		world.Tap(button.gameObject);
+		Assert.False(barracks.Data.IsTraining(card));
+		Assert.Equal(held, Rum);
 
 		// A damaged card without the rum for its healing is refused, and nothing is paid.
 		DamageInBattle(card, 1);
@@ -901,6 +937,7 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	[Fact]
 	public void Rules_ACardUpgradeIsRefusedWithoutItsPriceAndUndoneNothingWhenTheServerRefusesIt()
 	{
+		Blacksmith();
 		eCardName name = eCardName.SQUAD2;
 		PlayerCard card = CardManager.GetPlayerCardWithName(name);
 		OpenWaitingChests();
@@ -964,9 +1001,9 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 			world.Tap(LeaderButton(tab, leader).gameObject);
 		}
 
-		// Revive: the fallen leader keeps waiting.
+		// Revive: the fallen leader keeps waiting (the shop, opened again, offers the revive).
 		LeaderManager.Instance.SetLeaderRespawnTime();
-		tab.liveBar.Refresh(leader);
+		tab = OpenLeaderShop();
 		ReviveLeaderButton revive = tab.GetComponentInChildren<ReviveLeaderButton>();
 		world.Frames(2);
 		Assert.NotEqual("0", revive.transform.Find("PriceLbl").GetComponent<UILabel>().text);
