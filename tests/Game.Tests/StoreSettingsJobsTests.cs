@@ -83,74 +83,38 @@ static class Hud
 }
 
 /// <summary>
-/// The construction and store window (GUI/Panels/BuildingMenu) as its prefab holds it: a button
-/// per category, in the overview and in the small side bar, the scrolling list and the shop item
-/// card that is cloned per offer.
+/// The store (GUI/Panels/BuildingMenu), as the HUD's store buttons open it at their category
+/// (StoreButton: gold and rum, Skulls/BuySkulls: skulls, TopRight/Immunity/BuyShield: shields).
 /// </summary>
-sealed class StoreMenu : IDisposable
+static class Store
 {
-	public readonly BuildingMenu Menu;
-	readonly GameObject templates;
-
-	public StoreMenu()
+	public static BuildingMenu Open(GameWorld world, string button)
 	{
-		GameObject go = SceneUi.Child(null, "BuildingMenu");
-		go.AddComponent<UIPanel>();
-		Menu = go.AddComponent<BuildingMenu>();
-		Menu._attack = Category("Attack", eBuildingShopCategory.ATTACK);
-		Menu._defense = Category("Defense", eBuildingShopCategory.DEFENSE);
-		Menu._production = Category("Production", eBuildingShopCategory.PRODUCTION);
-		Menu._decorative = Category("Decorative", eBuildingShopCategory.DECORATIVE);
-		Menu._currency = Category("Currency", eBuildingShopCategory.CURRENCY);
-		Menu._immunity = Category("Immunity", eBuildingShopCategory.IMMUNITY);
-		Menu._skulls = Category("Skulls", eBuildingShopCategory.SKULLS);
-		Menu._chest = Category("Chest", eBuildingShopCategory.CHEST);
-		Menu._attackSmall = Category("AttackSmall", eBuildingShopCategory.ATTACK);
-		Menu._defenseSmall = Category("DefenseSmall", eBuildingShopCategory.DEFENSE);
-		Menu._productionSmall = Category("ProductionSmall", eBuildingShopCategory.PRODUCTION);
-		Menu._decorativeSmall = Category("DecorativeSmall", eBuildingShopCategory.DECORATIVE);
-		Menu._currencySmall = Category("CurrencySmall", eBuildingShopCategory.CURRENCY);
-		Menu._immunitySmall = Category("ImmunitySmall", eBuildingShopCategory.IMMUNITY);
-		Menu._skullsSmall = Category("SkullsSmall", eBuildingShopCategory.SKULLS);
-		Menu._chestSmall = Category("ChestSmall", eBuildingShopCategory.CHEST);
-		Menu._backButton = Category("Back", eBuildingShopCategory.NONE);
-		GameObject scroll = SceneUi.Child(go, "Scroll");
-		scroll.AddComponent<UIPanel>();
-		Menu._buildingScrollPanel = scroll.AddComponent<UIDraggablePanel>();
-		Menu._buildingListGrid = SceneUi.Child(scroll, "Grid").AddComponent<UIGrid>();
-		// The card prefab: an asset, not a live object; here it waits under an inactive holder.
-		templates = SceneUi.Child(go, "Prefabs");
-		templates.SetActive(false);
-		Menu._shopItemPrefab = SceneUi.Widgets(SceneUi.Child(templates, "ShopItem").AddComponent<ShopItem>()).gameObject;
-		Menu._skullItemPrefab = Menu._shopItemPrefab;
-		Menu._chestItemPrefab = Menu._shopItemPrefab;
-		Menu._immunityItemPrefab = Menu._shopItemPrefab;
-		SceneUi.Widgets(Menu);
+		BuildingMenu menu = Hud.Open(world, button).GetComponent<BuildingMenu>();
+		Assert.Equal(PanelContainer.ContainerID.CONSTRUCTION_MENU, GUIManager.Instance.CurrentInGamePanelID);
+		return menu;
 	}
 
-	BuildMenuCategory Category(string name, eBuildingShopCategory category)
+	/// <summary>The shown button of the category (in the overview or the side bar), tapped.</summary>
+	public static void Category(GameWorld world, BuildingMenu menu, eBuildingShopCategory category)
 	{
-		BuildMenuCategory c = SceneUi.Widgets(SceneUi.Child(Menu.gameObject, name).AddComponent<BuildMenuCategory>());
-		c._parentPanel = Menu;
-		c._category = category;
-		return c;
+		world.Tap(menu.GetComponentsInChildren<BuildMenuCategory>().Single(c => c._category == category).gameObject);
 	}
 
-	/// <summary>The offers the window lists now.</summary>
-	public List<ShopItem> Items
+	/// <summary>The card of the offer, once the store lists it.</summary>
+	public static ShopItem Item(GameWorld world, BuildingMenu menu, string productId)
 	{
-		get { return Menu._buildingListGrid.GetComponentsInChildren<ShopItem>().ToList(); }
+		ShopItem item = null;
+		Assert.True(world.RunUntil(() => (item = menu._buildingListGrid.GetComponentsInChildren<ShopItem>().FirstOrDefault(i => i.productId == productId)) != null, 10),
+			productId + " is not listed");
+		return item;
 	}
 
-	public ShopItem Item(string productId)
+	public static void Close(GameWorld world, BuildingMenu menu)
 	{
-		return Items.FirstOrDefault(i => i.productId == productId);
-	}
-
-	public void Dispose()
-	{
-		if (Menu != null)
-			Object.Destroy(Menu.gameObject);
+		if (menu != null)
+			world.Tap(menu.transform.Find("CloseButton").gameObject);
+		Assert.True(world.RunUntil(() => GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.NONE, 5), "the store stays open");
 	}
 }
 
@@ -198,9 +162,17 @@ public class StoreIapJobsTests : IDisposable
 	public void Dispose()
 	{
 		StoreProducts.Reset();
-		foreach (OkDialog d in Object.FindObjectsOfType<OkDialog>())
-			d.CloseClicked();
+		Wallet.CloseDialogs(world);
+		GUIManager.Instance.HideCurrentInGamePanelImmediate();
 		world.Frames(2);
+	}
+
+	/// <summary>The store's failure notice, closed with its OK button.</summary>
+	void TapOkOfTheFailure()
+	{
+		Assert.True(world.RunUntil(() => SceneUi.Dialog<OkDialog>() != null, 5), "no purchase failure shown");
+		world.Tap(SceneUi.Dialog<OkDialog>().transform.Find("OkButton").gameObject);
+		Assert.Null(SceneUi.Dialog<OkDialog>());
 	}
 
 	int ServerSkulls()
@@ -221,13 +193,9 @@ public class StoreIapJobsTests : IDisposable
 		Assert.Equal("$9.99", pack.formattedPrice);
 		Assert.Equal("USD", pack.currencyCode);
 		Assert.Equal(9.99f, pack.price, 3);
-		using (StoreMenu store = new StoreMenu())
-		{
-			world.Frames(2);
-			world.Tap(store.Menu._skulls.gameObject);
-			Assert.True(world.RunUntil(() => store.Item("skulls_large") != null, 5));
-			Assert.Equal("$9.99", store.Item("skulls_large").Price.text);
-		}
+		BuildingMenu store = Store.Open(world, "Skulls/BuySkulls");
+		Assert.Equal("$9.99", Store.Item(world, store, "skulls_large").Price.text);
+		Store.Close(world, store);
 		world.AssertNoExceptions();
 	}
 
@@ -237,22 +205,19 @@ public class StoreIapJobsTests : IDisposable
 	{
 		Assert.True(world.RunUntil(PurchaseManager.IsStoreEnabled, 10), "the store did not start\n" + string.Join("\n", world.Exceptions));
 		int skulls = GameManager.Instance.GetSkullAmount();
-		using (StoreMenu store = new StoreMenu())
-		{
-			world.Frames(2);
-			world.Tap(store.Menu._skulls.gameObject);
-			Assert.True(world.RunUntil(() => store.Item("skulls_small") != null, 5));
-			ShopItem pack = store.Item("skulls_small");
-			Assert.Equal(StoreCurrency.MONEY, pack.currency);
+		// The gold and rum store, then its skulls category.
+		BuildingMenu store = Store.Open(world, "StoreButton");
+		Store.Category(world, store, eBuildingShopCategory.SKULLS);
+		ShopItem pack = Store.Item(world, store, "skulls_small");
+		Assert.Equal(StoreCurrency.MONEY, pack.currency);
 
-			world.Tap(pack._buildButton);
-			Assert.True(world.RunUntil(() => SceneUi.Dialog<OkDialog>() != null, 5), "no purchase failure shown");
-			Assert.Null(GUIManager.purchaseConnectingDialog);
-			Assert.False(PurchaseManager.jui);
-			SceneUi.Dialog<OkDialog>().OkClicked();
-			world.Frames(2);
-			Assert.False(PurchaseManager.validateReceiptInProgress);
-		}
+		world.Tap(pack._buildButton);
+		Assert.True(world.RunUntil(() => SceneUi.Dialog<OkDialog>() != null, 5), "no purchase failure shown");
+		Assert.Null(GUIManager.purchaseConnectingDialog);
+		Assert.False(PurchaseManager.jui);
+		TapOkOfTheFailure();
+		Assert.False(PurchaseManager.validateReceiptInProgress);
+		Store.Close(world, store);
 		world.Frames(30);
 		Assert.Equal(skulls, GameManager.Instance.GetSkullAmount());
 		Assert.Equal(skulls, ServerSkulls());
@@ -270,16 +235,10 @@ public class StoreIapJobsTests : IDisposable
 		BillingTestHooks.SetPurchasesGoThroughForTests(true);
 		int skulls = GameManager.Instance.GetSkullAmount();
 		int receipts = world.ServerDoc("receipts").AsArray().Count;
-		using (StoreMenu store = new StoreMenu())
-		{
-			world.Frames(2);
-			world.Tap(store.Menu._skulls.gameObject);
-			Assert.True(world.RunUntil(() => store.Item("skulls_large") != null, 5));
-			world.Tap(store.Item("skulls_large")._buildButton);
-			Assert.True(world.RunUntil(() => SceneUi.Dialog<OkDialog>() != null, 5), "no purchase failure shown");
-			SceneUi.Dialog<OkDialog>().OkClicked();
-			world.Frames(2);
-		}
+		BuildingMenu store = Store.Open(world, "Skulls/BuySkulls");
+		world.Tap(Store.Item(world, store, "skulls_large")._buildButton);
+		TapOkOfTheFailure();
+		Store.Close(world, store);
 		JsonArray sent = world.ServerDoc("receipts").AsArray();
 		Assert.Equal(receipts + 1, sent.Count);
 		Assert.Equal("skulls_large", (string)sent[sent.Count - 1]["productid"]);
@@ -335,16 +294,14 @@ static class Wallet
 		world.Frames(2);
 	}
 
+	/// <summary>The open dialogs closed with their buttons.</summary>
 	public static void CloseDialogs(GameWorld world)
 	{
-		foreach (OkDialog d in Object.FindObjectsOfType<OkDialog>())
-			d.CloseClicked();
-		foreach (UseSkullsDialog d in Object.FindObjectsOfType<UseSkullsDialog>())
-			d.CloseClicked();
-		foreach (BuySkullsDialog d in Object.FindObjectsOfType<BuySkullsDialog>())
-			d.CloseClicked();
+		foreach (MonoBehaviour d in Object.FindObjectsOfType<OkDialog>().Cast<MonoBehaviour>().Concat(Object.FindObjectsOfType<UseSkullsDialog>())
+			.Concat(Object.FindObjectsOfType<BuySkullsDialog>()))
+			world.Tap(d.transform.Find("CloseButton").gameObject);
 		foreach (PurchaseResultsDialog d in Object.FindObjectsOfType<PurchaseResultsDialog>())
-			d.ButtonClicked();
+			world.Tap(d.transform.Find("OkButton").gameObject);
 		world.Frames(2);
 	}
 }
@@ -364,6 +321,8 @@ public class StoreSkullSpendingJobsTests : IDisposable
 	public void Dispose()
 	{
 		Wallet.CloseDialogs(world);
+		GUIManager.Instance.HideCurrentInGamePanelImmediate();
+		world.Frames(2);
 	}
 
 	[Fact]
@@ -371,22 +330,17 @@ public class StoreSkullSpendingJobsTests : IDisposable
 	{
 		Wallet.EmptyStorages(world);
 		Wallet.SetSkulls(world, 50);
-		int price;
-		using (StoreMenu store = new StoreMenu())
-		{
-			world.Frames(2);
-			world.Tap(store.Menu._currency.gameObject);
-			Assert.True(world.RunUntil(() => store.Item("gold_small") != null, 5));
-			ShopItem pack = store.Item("gold_small");
-			price = (int)pack.GetDiscountedPrice();
-			int room = GameManager.Instance.GetFreeGoldSpace();
-			Assert.True(price > 0 && room > 0);
-			world.Tap(pack._buildButton);
-			Assert.Equal(50 - price, Wallet.Skulls);
-			Assert.Equal(Math.Min(pack.yield, room), Wallet.Gold);
-			Assert.NotNull(SceneUi.Dialog<PurchaseResultsDialog>());
-			Assert.True(SceneUi.Dialog<PurchaseResultsDialog>().isSuccessFull);
-		}
+		BuildingMenu store = Store.Open(world, "StoreButton");
+		ShopItem pack = Store.Item(world, store, "gold_small");
+		int price = (int)pack.GetDiscountedPrice();
+		int room = GameManager.Instance.GetFreeGoldSpace();
+		Assert.True(price > 0 && room > 0);
+		world.Tap(pack._buildButton);
+		Assert.Equal(50 - price, Wallet.Skulls);
+		Assert.Equal(Math.Min(pack.yield, room), Wallet.Gold);
+		Assert.True(SceneUi.Dialog<PurchaseResultsDialog>().isSuccessFull);
+		Wallet.CloseDialogs(world);
+		Store.Close(world, store);
 		Assert.True(world.RunUntil(() => Wallet.ServerSkulls(world) == 50 - price && Wallet.ServerGold(world) == Wallet.Gold, 5),
 			"server: skulls " + Wallet.ServerSkulls(world) + " gold " + Wallet.ServerGold(world));
 		world.AssertNoExceptions();
@@ -397,21 +351,17 @@ public class StoreSkullSpendingJobsTests : IDisposable
 	{
 		Wallet.EmptyStorages(world);
 		Wallet.SetSkulls(world, 5);
-		using (StoreMenu store = new StoreMenu())
-		{
-			world.Frames(2);
-			world.Tap(store.Menu._currency.gameObject);
-			Assert.True(world.RunUntil(() => store.Item("gold_small") != null, 5));
-			int price = (int)store.Item("gold_small").GetDiscountedPrice();
-			world.Tap(store.Item("gold_small")._buildButton);
-			Assert.NotNull(SceneUi.Dialog<BuySkullsDialog>());
-			Assert.Equal(price - 5, SceneUi.Dialog<BuySkullsDialog>().SkullsNeeded);
-			Assert.True(GUIManager.Instance.NotEnoughDialogOpen);
-			SceneUi.Dialog<BuySkullsDialog>().CloseClicked();
-			world.Frames(2);
-			// Closed: whatever waited for the dialog goes on.
-			Assert.False(GUIManager.Instance.NotEnoughDialogOpen);
-		}
+		BuildingMenu store = Store.Open(world, "StoreButton");
+		ShopItem pack = Store.Item(world, store, "gold_small");
+		int price = (int)pack.GetDiscountedPrice();
+		world.Tap(pack._buildButton);
+		BuySkullsDialog more = SceneUi.Dialog<BuySkullsDialog>();
+		Assert.Equal(price - 5, more.SkullsNeeded);
+		Assert.True(GUIManager.Instance.NotEnoughDialogOpen);
+		world.Tap(more.transform.Find("CloseButton").gameObject);
+		// Closed: whatever waited for the dialog goes on.
+		Assert.False(GUIManager.Instance.NotEnoughDialogOpen);
+		Store.Close(world, store);
 		Assert.Equal(5, Wallet.Skulls);
 		Assert.Equal(0, Wallet.Gold);
 		world.AssertNoExceptions();
@@ -435,30 +385,87 @@ public class StoreSkullSpendingJobsTests : IDisposable
 	}
 
 	/// <summary>
-	/// A purchase the player is short of gold for (a production boost) offers the missing gold
-	/// for skulls; once paid, the purchase goes on.
+	/// The row of a boost of the currency that the buff shop sells now, in the shop's tab of its
+	/// window, from the shop's ring menu. The shop sells once the lighthouse is repaired (repaired
+	/// here, and the island loaded again, as the stronghold's tests do), and the island gets its
+	/// shop from the construction menu when it has none.
+	/// </summary>
+	BuffShopItem BuffShopRow(InGameCurrency currency)
+	{
+		StrongholdScene.AfterTutorial();
+		StrongholdScene.MainCamera();
+		if (!BuffManager.Instance.StaticBuffListReceived)
+		{
+			Building lighthouse = Building.GetBuilding(eBuildingType.LIGHTHOUSE);
+			if (lighthouse.Level < 2)
+			{
+				lighthouse.BeginUpgrading(false);
+				lighthouse.InstantFinishUpgrade(true);
+			}
+			Assert.True(world.RunUntil(() => world.ServerDoc("buildings").AsArray().Any(b => (string)b["building"] == "LIGHTHOUSE" && (int)b["level"] >= 2), 10));
+			ReturnHome.Close();
+			Assert.True(world.RunUntil(() => world.AtHome() && BuffManager.Instance.StaticBuffListReceived && BlockerManager.Instance.freeAreasInitialized
+				&& !GUIManager.Instance.loadingSreenIsOn, 30), "the boosts are not offered");
+			StrongholdScene.MainCamera();
+		}
+		Building shop = Building.GetAllBuildingsByType(eBuildingType.BUFF_SHOP).FirstOrDefault(b => b != null && b.Level > 0 && !b.Upgrading);
+		if (shop == null)
+		{
+			GameManager.Instance.AddGold(BuildingManager.Instance.GetPriceForLevel(eBuildingType.BUFF_SHOP, 1, true).Get(InGameCurrency.GOLD), false);
+			BuildingMenu menu = Store.Open(world, "ConstructionButton");
+			Store.Category(world, menu, eBuildingShopCategory.PRODUCTION);
+			ShopItem card = null;
+			Assert.True(world.RunUntil(() => (card = menu._buildingListGrid.GetComponentsInChildren<ShopItem>()
+				.FirstOrDefault(i => i._buildButton.GetComponent<BuildBuildingButton>()?.buildingType == eBuildingType.BUFF_SHOP)) != null, 10));
+			world.Tap(card._buildButton);
+			Assert.True(world.RunUntil(() => BuildingManager.Instance.IsBuildingBeingMoved(), 5));
+			shop = BuildingManager.Instance.MovedBuildings.Single();
+			world.Tap(HUDPanel.instance.transform.Find("Placement/Place").gameObject);
+			Assert.True(world.RunUntil(() => shop.Level > 0 && !shop.Upgrading, 30), "the buff shop was not built");
+		}
+		RtsCamera.instance.JumpTo(shop.position, true);
+		RtsCamera.instance.ForcedUpdate();
+		world.Tap(shop.gameObject);
+		Assert.True(world.RunUntil(() => RadialMenu.current != null && RadialMenu.current.SelectedBuilding == shop, 5), "no ring menu");
+		world.Tap(RadialMenu.current.veteranHallButton);
+		BuffShopItem row = null;
+		StaticBuff boost = default(StaticBuff);
+		Assert.True(world.RunUntil(() => (row = Object.FindObjectsOfType<BuffShopItem>().FirstOrDefault(r => BuffManager.Instance.GetStaticBuffByID(r._buffID, ref boost)
+			&& boost.resourceType == currency && r._buttonScript._available.activeSelf)) != null, 10), "no " + currency + " boost on sale");
+		return row;
+	}
+
+	/// <summary>The building window of the buff shop, closed with its button.</summary>
+	void CloseBuffShop()
+	{
+		world.Tap(GUIManager.Instance.GetCurrentInGameWindow().transform.Find("CloseButton").gameObject);
+		Assert.True(world.RunUntil(() => GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.NONE, 5));
+	}
+
+	/// <summary>
+	/// A boost the player is short of gold for offers the missing gold for skulls; once paid, the
+	/// purchase goes on.
 	/// </summary>
 	[Fact]
 	public void AGoldShortfallIsPaidInSkullsAndThePurchaseGoesOn()
 	{
+		BuffShopItem row = BuffShopRow(InGameCurrency.GOLD);
+		int cost = int.Parse(row._buttonScript._currencyLabel.text);
 		Wallet.EmptyStorages(world);
-		Wallet.SetSkulls(world, 50);
-		BuyBuffButton buff = SceneUi.Widgets(SceneUi.Child(null, "BuyBuff").AddComponent<BuyBuffButton>());
-		buff.Init(null, BuffID.OFFER_GOLD_BOOST, InGameCurrency.GOLD, 100);
-		buff.SetBought(true);
-		world.Tap(buff.gameObject);
+		int skulls = NetworkManager.Instance.ResourceToSkulls(NetworkManager.ResourceToSkullsType.GOLD, cost) + 10;
+		Wallet.SetSkulls(world, skulls);
+		world.Tap(row._buttonScript.gameObject);
 		UseSkullsDialog dialog = SceneUi.Dialog<UseSkullsDialog>();
-		Assert.NotNull(dialog);
-		Assert.Equal(100, dialog.GoldNeeded);
-		int price = dialog.SkullsNeeded;
-		Assert.True(price > 0 && price <= 50);
-		Assert.Equal(price.ToString(), dialog.buttonLabel.text);
+		Assert.Equal(cost, dialog.GoldNeeded);
+		Assert.Equal(skulls - 10, dialog.SkullsNeeded);
+		Assert.Equal((skulls - 10).ToString(), dialog.buttonLabel.text);
 		world.Tap(dialog.transform.Find("ApplyButton").gameObject);
-		Assert.Equal(50 - price, Wallet.Skulls);
+		Assert.Equal(10, Wallet.Skulls);
 		// The gold bought paid for the boost.
+		Assert.True(world.RunUntil(() => BuffManager.Instance.GetIsBuffActive(true, row._buffID), 5), "the boost was not bought");
 		Assert.Equal(0, Wallet.Gold);
-		Assert.True(NGUITools.GetActive(buff._bought));
-		Object.Destroy(buff.gameObject);
+		Assert.True(row._buttonScript._bought.activeSelf);
+		CloseBuffShop();
 		world.AssertNoExceptions();
 	}
 
@@ -483,21 +490,19 @@ public class StoreSkullSpendingJobsTests : IDisposable
 	[Fact]
 	public void AShortfallThatCostsMoreSkullsThanHeldIsRefused()
 	{
+		BuffShopItem row = BuffShopRow(InGameCurrency.RUM);
 		Wallet.EmptyStorages(world);
 		Wallet.SetSkulls(world, 0);
-		BuyBuffButton buff = SceneUi.Widgets(SceneUi.Child(null, "BuyBuff").AddComponent<BuyBuffButton>());
-		buff.Init(null, BuffID.OFFER_RUM_BOOST, InGameCurrency.RUM, 100);
-		buff.SetBought(true);
-		world.Tap(buff.gameObject);
+		world.Tap(row._buttonScript.gameObject);
 		world.Tap(SceneUi.Dialog<UseSkullsDialog>().transform.Find("ApplyButton").gameObject);
 		BuySkullsDialog more = SceneUi.Dialog<BuySkullsDialog>();
-		Assert.NotNull(more);
 		Assert.True(more.SkullsNeeded > 0);
 		world.Tap(more.transform.Find("CloseButton").gameObject);
 		Assert.False(GUIManager.Instance.NotEnoughDialogOpen);
 		Assert.Equal(0, Wallet.Rum);
-		Assert.False(NGUITools.GetActive(buff._bought));
-		Object.Destroy(buff.gameObject);
+		Assert.False(row._buttonScript._bought.activeSelf);
+		Assert.False(BuffManager.Instance.GetIsBuffActive(true, row._buffID));
+		CloseBuffShop();
 		world.AssertNoExceptions();
 	}
 }
@@ -520,6 +525,7 @@ public class StoreShieldJobsTests : IDisposable
 	{
 		GameManager.Instance.SetLighthouseLevel(lighthouse);
 		Wallet.CloseDialogs(world);
+		GUIManager.Instance.HideCurrentInGamePanelImmediate();
 		// The shield bought here ends, so later attacks are not asked to break it.
 		string file = System.IO.Path.Combine(world.ServerData, "players", world.PlayerId, "profile.json");
 		JsonObject profile = JsonNode.Parse(System.IO.File.ReadAllText(file)).AsObject();
@@ -535,35 +541,28 @@ public class StoreShieldJobsTests : IDisposable
 		GameManager.Instance.SetLighthouseLevel(2);
 		Wallet.SetSkulls(world, 150);
 		DateTime before = NetworkManager.GetCurrentUTCTime();
-		using (StoreMenu store = new StoreMenu())
-		{
-			world.Frames(2);
-			world.Tap(store.Menu._immunity.gameObject);
-			Assert.True(world.RunUntil(() => store.Item("shield_2d") != null, 5));
-			ShopItem pack = store.Item("shield_2d");
-			Assert.Equal(100, (int)pack.GetDiscountedPrice());
-			world.Tap(pack._buildButton);
-			Assert.Equal(50, Wallet.Skulls);
-			Assert.True(world.RunUntil(() => GameManager.Instance.LocalPlayerData.GetShieldEndTimeSeconds() > before.AddDays(1), 5), "no shield");
-		}
+		BuildingMenu store = Store.Open(world, "TopRight/Immunity/BuyShield");
+		ShopItem pack = Store.Item(world, store, "shield_2d");
+		Assert.Equal(100, (int)pack.GetDiscountedPrice());
+		world.Tap(pack._buildButton);
+		Assert.Equal(50, Wallet.Skulls);
+		Assert.True(world.RunUntil(() => GameManager.Instance.LocalPlayerData.GetShieldEndTimeSeconds() > before.AddDays(1), 5), "no shield");
+		Wallet.CloseDialogs(world);
+		Store.Close(world, store);
 		DateTime end = GameManager.Instance.LocalPlayerData.GetShieldEndTimeSeconds();
 		Assert.InRange((end - before).TotalHours, 47.9, 48.1);
 		// The server refuses attacks on the player while the shield holds.
 		JsonNode shield = JsonNode.Parse(new System.Net.Http.HttpClient().GetStringAsync(world.Server.Url + "/shield/" + world.PlayerId).Result);
 		Assert.True((bool)shield["active"]);
 		Assert.True(world.RunUntil(() => Wallet.ServerSkulls(world) == 50, 5));
-		Wallet.CloseDialogs(world);
 
 		// The pack cools down: the store offers it again only when its cooldown is over.
-		using (StoreMenu store = new StoreMenu())
-		{
-			world.Frames(2);
-			world.Tap(store.Menu._immunity.gameObject);
-			Assert.True(world.RunUntil(() => store.Item("shield_2d") != null, 5));
-			Assert.False(NGUITools.GetActive(store.Item("shield_2d")._buildButton));
-			Assert.True(NGUITools.GetActive(store.Item("shield_2d").ImmunityContainer));
-			Assert.True(NGUITools.GetActive(store.Item("shield_7d")._buildButton));
-		}
+		store = Store.Open(world, "TopRight/Immunity/BuyShield");
+		pack = Store.Item(world, store, "shield_2d");
+		Assert.False(NGUITools.GetActive(pack._buildButton));
+		Assert.True(NGUITools.GetActive(pack.ImmunityContainer));
+		Assert.True(NGUITools.GetActive(Store.Item(world, store, "shield_7d")._buildButton));
+		Store.Close(world, store);
 		world.AssertNoExceptions();
 	}
 
@@ -574,14 +573,11 @@ public class StoreShieldJobsTests : IDisposable
 		ImportantMessage shown = Object.FindObjectOfType<ImportantMessage>();
 		if (shown != null)
 			shown.textLabel.text = string.Empty;
-		using (StoreMenu store = new StoreMenu())
-		{
-			world.Frames(2);
-			world.Tap(store.Menu._immunity.gameObject);
-			world.Frames(4);
-			Assert.Empty(store.Items);
-			Assert.Equal("REPAIR_LIGHTHOUSE", Object.FindObjectOfType<ImportantMessage>().textLabel.text);
-		}
+		BuildingMenu store = Store.Open(world, "TopRight/Immunity/BuyShield");
+		world.Frames(4);
+		Assert.Empty(store._buildingListGrid.GetComponentsInChildren<ShopItem>());
+		Assert.Equal("REPAIR_LIGHTHOUSE", Object.FindObjectOfType<ImportantMessage>().textLabel.text);
+		Store.Close(world, store);
 		world.AssertNoExceptions();
 	}
 }
