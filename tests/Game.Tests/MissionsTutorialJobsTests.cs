@@ -191,9 +191,8 @@ public class TutorialJobsTests
 			Assert.True(tutorials.AnyMainTutorialsLeftToDo());
 			Assert.True(tutorials.FreshBeginning);
 			Assert.False(HUDElement.IsUnlocked(eHUDElement.GOLD));
-			// The HUD's parts the tutorial waits for: the battle control and the chapter track.
-			Tutorial.BattleHud();
-			TutorialProgress track = Tutorial.ProgressTrack();
+			// The HUD's track of the chapters, a marker per chapter reward.
+			TutorialProgress track = HUDPanel.instance.transform.Find("Stronghold_Layer/TutorialProgress").GetComponent<TutorialProgress>();
 
 			// The stronghold is past the opening story (its gold store stands): the story ends at
 			// once, saved with its reward, and the storages chapter speaks from the distillery part.
@@ -235,8 +234,21 @@ public class TutorialJobsTests
 		try
 		{
 			Assert.Equal(string.Empty, GameManager.Instance.GetPlayerName());
-			// The naming screen, as the lighthouse's upgrade opens it for a pirate with no name.
-			PlayerNaming naming = GUIManager.Instance.ShowTutorialPlayerNaming().GetComponent<PlayerNaming>();
+			// A pirate with no name upgrades the lighthouse from its window (its ring menu's info
+			// button, the info tab's upgrade button tapped and confirmed): he is asked for his name first.
+			StrongholdScene.MainCamera();
+			Building lighthouse = Building.GetBuilding(eBuildingType.LIGHTHOUSE);
+			RtsCamera.instance.JumpTo(lighthouse.position, true);
+			RtsCamera.instance.ForcedUpdate();
+			world.Tap(lighthouse.gameObject);
+			Assert.True(world.RunUntil(() => RadialMenu.current != null && RadialMenu.current.SelectedBuilding == lighthouse, 5), "no ring menu");
+			world.Tap(RadialMenu.current.infoButton);
+			Assert.True(world.RunUntil(() => BuildingInfoPanel.instance != null && BuildingInfoPanel.instance.ParentBuilding == lighthouse, 5), "no building window");
+			GameObject upgrade = BuildingInfoPanel.instance.upgradeButton.gameObject;
+			world.Tap(upgrade);
+			world.Tap(upgrade);
+			PlayerNaming naming = null;
+			Assert.True(world.RunUntil(() => (naming = UnityEngine.Object.FindObjectOfType<PlayerNaming>()) != null, 5), "no naming screen");
 			world.Frames(2);
 			GameObject ok = naming.transform.Find("InTutorial/OkButton").gameObject;
 			Assert.True(ok.activeInHierarchy);
@@ -292,13 +304,13 @@ public class TutorialJobsTests
 			}
 			Assert.False(tutorials.TodoContains(TutorialsManager.Tutorial.TipBadDefender));
 
-			// The hint to collect rum, on the rum icon over the distillery: a hand points at it until it is tapped.
-			GameObject rumIcon = Gui.Child("Collectible", GUIManager.Instance.indicatorPanel.transform);
-			rumIcon.AddComponent<BoxCollider>();
-			HintElement hint = rumIcon.AddComponent<HintElement>();
-			hint.AssosiatedHint = TutorialsManager.Hint.CollectRum;
-			hint.style = TutorialsManager.HintStyle.TAP;
-			world.Frames(2);
+			// The hint to collect rum, on the rum icon over the distillery (once it has rum to collect, with
+			// room for it in the storages): a hand points at it until it is tapped.
+			Wallet.EmptyStorages(world);
+			Building distillery = Building.GetBuilding(eBuildingType.DISTILLERY);
+			CollectResource icon = null;
+			Assert.True(world.RunUntil(() => (icon = UnityEngine.Object.FindObjectsOfType<CollectResource>().FirstOrDefault(c => c.OwnerBuilding == distillery)) != null, 60), "no rum to collect");
+			GameObject rumIcon = icon.gameObject;
 			Assert.True(tutorials.ShouldHighlight(TutorialsManager.Hint.CollectRum));
 			TutorialHint hand = UnityEngine.Object.FindObjectsOfType<TutorialHint>().Single(h => h.ToHighlight == rumIcon);
 			world.Tap(rumIcon);
@@ -360,37 +372,11 @@ static class Tutorial
 		}
 	}
 
-	/// <summary>The HUD's track of the first-time tutorial's chapters, one marker per chapter reward.</summary>
-	public static TutorialProgress ProgressTrack()
-	{
-		GameObject go = new GameObject("TutorialProgress");
-		go.SetActive(false);
-		go.transform.parent = GUIManager.Instance.uiAnchor.transform;
-		TutorialProgress track = go.AddComponent<TutorialProgress>();
-		track.rewardMarkers = Enumerable.Range(0, 6).Select(i => Gui.Child("Reward" + i, go.transform)).ToArray();
-		go.SetActive(true);
-		return track;
-	}
-
 	/// <summary>What the server holds of the player's tutorial progress: the tutorials done and the chapter rewards collected.</summary>
 	public static void SetServerProgress(GameWorld world, string[] done, string[] rewards)
 	{
 		JsonObject doc = new JsonObject { ["tutorial"] = new JsonArray(done.Select(d => (JsonNode)d).ToArray()), ["rewards"] = new JsonArray(rewards.Select(d => (JsonNode)d).ToArray()) };
 		Post(world, "/tutorialprogress/" + world.PlayerId, doc);
-	}
-
-	/// <summary>The battle HUD's control (part of the GUI scene), which the first-time tutorial waits for.</summary>
-	public static BattleControl BattleHud()
-	{
-		if (BattleControl.Instance != null)
-			return BattleControl.Instance;
-		GameObject go = new GameObject("BattleControl");
-		go.SetActive(false);
-		go.transform.parent = GUIManager.Instance.transform;
-		BattleControl control = go.AddComponent<BattleControl>();
-		control.itemButtonResources = new System.Collections.Generic.List<BattleControl.ConsumableButtonPrefab>();
-		go.SetActive(true);
-		return control;
 	}
 }
 
@@ -436,13 +422,6 @@ static class Gui
 	public static GameObject DialogButton<T>(string name) where T : MonoBehaviour
 	{
 		return GUIManager.Instance.uiAnchor.GetComponentsInChildren<T>().Last().transform.Find(name).gameObject;
-	}
-
-	public static GameObject Child(string name, Transform parent)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		return go;
 	}
 
 	public static void ClosePanel(GameWorld world)

@@ -9,10 +9,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>
-/// The UI of the Loader scene (the anchor that GUIManager puts its panels under), and panels built
-/// as their prefabs hold them, whose widget fields point at child widgets.
-/// </summary>
+/// <summary>The UI of the Loader scene (the anchor that GUIManager puts its panels under) and its dialogs.</summary>
 static class SceneUi
 {
 	/// <summary>
@@ -26,34 +23,13 @@ static class SceneUi
 		return GUIManager.Instance.uiAnchor;
 	}
 
-	/// <summary>A child object of parent (the anchor when null) named name.</summary>
-	public static GameObject Child(GameObject parent, string name)
+	/// <summary>An object of the UI, under its anchor.</summary>
+	public static GameObject Child(string name)
 	{
 		GameObject go = new GameObject(name);
-		go.transform.parent = (parent ?? GUIManager.Instance.uiAnchor).transform;
+		go.transform.parent = GUIManager.Instance.uiAnchor.transform;
 		go.transform.localScale = Vector3.one;
 		return go;
-	}
-
-	/// <summary>
-	/// Each widget field of c left empty (labels, sprites, grids, scroll panels, plain objects)
-	/// points at a child object holding that widget, as the prefab's fields do.
-	/// </summary>
-	public static T Widgets<T>(T c) where T : Component
-	{
-		for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-		{
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				if (f.GetValue(c) is Object existing && existing != null)
-					continue;
-				if (f.FieldType == typeof(GameObject))
-					f.SetValue(c, Child(c.gameObject, f.Name));
-				else if (typeof(UIWidget).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(UIGrid) || f.FieldType == typeof(UIDraggablePanel) || f.FieldType == typeof(UITable))
-					f.SetValue(c, Child(c.gameObject, f.Name).AddComponent(f.FieldType));
-			}
-		}
-		return c;
 	}
 
 	/// <summary>The open dialog holding T, or null.</summary>
@@ -372,7 +348,7 @@ public class StoreSkullSpendingJobsTests : IDisposable
 	{
 		Wallet.EmptyStorages(world);
 		Wallet.SetSkulls(world, 50);
-		BuyGoldButton button = SceneUi.Child(null, "BuyGold").AddComponent<BuyGoldButton>();
+		BuyGoldButton button = SceneUi.Child("BuyGold").AddComponent<BuyGoldButton>();
 		button.Amount = 100;
 		int price = NetworkManager.Instance.ResourceToSkulls(NetworkManager.ResourceToSkullsType.GOLD, 100);
 		Assert.True(price > 0);
