@@ -387,6 +387,9 @@ public class StoreSkullSpendingJobsTests : IDisposable
 		Building shop = Building.GetAllBuildingsByType(eBuildingType.BUFF_SHOP).FirstOrDefault(b => b != null && b.Level > 0 && !b.Upgrading);
 		if (shop == null)
 		{
+			// Laid out on the free ground nearest the middle of the screen: far from the other buildings.
+			RtsCamera.instance.JumpTo(new Vector3(-20f, 12.05f, 28f), true);
+			RtsCamera.instance.ForcedUpdate();
 			GameManager.Instance.AddGold(BuildingManager.Instance.GetPriceForLevel(eBuildingType.BUFF_SHOP, 1, true).Get(InGameCurrency.GOLD), false);
 			BuildingMenu menu = Store.Open(world, "ConstructionButton");
 			Store.Category(world, menu, eBuildingShopCategory.PRODUCTION);
