@@ -112,10 +112,20 @@ namespace PlayerStandIn
 
 		/// <summary>
 		/// The stronghold level (the player's own, and another player's for a visit or a raid): its
-		/// SceneScript (scene id 0), the main camera that world touches are cast from, and the touch
-		/// input of the level with the spawner that lands squads in a raid.
+		/// SceneScript (scene id 0), the main camera that world touches are cast from, the touch
+		/// input of the level with the spawner that lands squads in a raid, and the spot where the
+		/// league's mermaid statue stands (DefaultBuildingLocation, which the game puts it on).
 		/// </summary>
 		static void BuildStronghold()
+		{
+			BuildLevel();
+			GameObject mermaid = new GameObject("MermaidLocation");
+			mermaid.transform.position = new Vector3(-8f, 12.05f, 15f);
+			mermaid.AddComponent<DefaultBuildingLocation>().BuildingType = eBuildingType.BRAWL_MERMAID;
+		}
+
+		/// <summary>What a level of the island holds: SceneScript, the main camera, the touch input and the spawner.</summary>
+		static void BuildLevel()
 		{
 			One(typeof(SceneScript));
 			MainCamera();
@@ -138,7 +148,7 @@ namespace PlayerStandIn
 		/// </summary>
 		static void BuildCamp()
 		{
-			BuildStronghold();
+			BuildLevel();
 			GameObject loader = new GameObject("LevelLoader");
 			loader.SetActive(false);
 			loader.AddComponent<LevelLoader>().level = CampContent;

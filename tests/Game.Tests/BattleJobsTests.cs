@@ -10,8 +10,8 @@ using Xunit;
 
 /// <summary>
 /// Battle and raid jobs, and replays and the battle log, run from the HUD's buttons and the panels
-/// they open (the game's own prefabs). The way to a chosen player's island (a visit, revenge from
-/// the defence log) and the defence log's social hub come from the social views.
+/// they open (the game's own prefabs): a chosen player's island is reached from the social hub (his
+/// profile's visit button, found by the search; revenge from the defence log on its log tab).
 /// </summary>
 [Collection("Game")]
 public class BattleJobsTests : IDisposable
@@ -19,7 +19,6 @@ public class BattleJobsTests : IDisposable
 	readonly GameWorld world;
 	readonly List<string> opponents = new List<string>();
 	readonly List<GameObject> made = new List<GameObject>();
-	bool prefabsGiven;
 	static readonly HttpClient http = new HttpClient();
 
 	public BattleJobsTests(GameWorld world)
@@ -74,8 +73,6 @@ public class BattleJobsTests : IDisposable
 		foreach (GameObject go in made)
 			if (go != null)
 				UnityEngine.Object.Destroy(go);
-		if (prefabsGiven)
-			ResourceManager.Clear();
 		world.Frames(2);
 		foreach (string id in opponents)
 		{
@@ -169,122 +166,87 @@ public class BattleJobsTests : IDisposable
 		return string.Join("\n", log) + "\n" + string.Join("\n", world.Exceptions) + "\n" + string.Join("\n", server) + "\nunits: " + units + "\nbuildings: " + buildings;
 	}
 
-	/// <summary>Holds the prefabs a test gives the game: inactive, so what lies under it is cloned but never runs; kept across levels as assets are.</summary>
-	GameObject Shelf()
-	{
-		GameObject shelf = made.FirstOrDefault(g => g != null && g.name == "Prefabs");
-		if (shelf == null)
-		{
-			shelf = Made("Prefabs");
-			shelf.SetActive(false);
-			UnityEngine.Object.DontDestroyOnLoad(shelf);
-		}
-		return shelf;
-	}
-
-	/// <summary>
-	/// The game loads the panel prefab at path by name (ResourceManager.Load): the test gives it the
-	/// prefab as the game holds it, built under an inactive shelf. The cache starts afresh and is
-	/// cleared again after the test.
-	/// </summary>
-	GameObject GivePrefab(string path, Action<GameObject> build)
-	{
-		GameObject go = Child(Shelf(), path.Substring(path.LastIndexOf('/') + 1));
-		build(go);
-		if (!prefabsGiven)
-			ResourceManager.Clear();
-		ResourceManager.AddObject(path, go);
-		prefabsGiven = true;
-		return go;
-	}
-
-	/// <summary>
-	/// The social hub as its prefab holds it, with the defence log (the game's GUI/Panels/BattleLog)
-	/// on its fourth tab.
-	/// </summary>
-	void SocialHubWithBattleLog()
-	{
-		GivePrefab(GUIManager.Instance.GetPanelResourceName(PanelContainer.ContainerID.SOCIAL_HUB), hub =>
-		{
-			hub.AddComponent<UIPanel>();
-			MenuWindow menu = hub.AddComponent<MenuWindow>();
-			UITabGroup group = Child(hub, "Tabs").AddComponent<UITabGroup>();
-			menu._tabGroup = group;
-			foreach (string name in new[] { "Friends", "Tribe", "Search", "Log" })
-			{
-				UITab tab = Child(group.gameObject, name).AddComponent<UITab>();
-				tab.TabGroup = group;
-				UIButton_Tab button = Child(tab.gameObject, "Buttons").AddComponent<UIButton_Tab>();
-				button.gameObject.AddComponent<BoxCollider>();
-				button.TabGroup = group;
-				button.Tab = tab;
-				button.Window = Child(tab.gameObject, name + "Window");
-				tab.Button = button;
-				group.Tabs.Add(tab);
-			}
-			GameObject log = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("GUI/Panels/BattleLog"));
-			log.transform.parent = group.Tabs[3].Button.Window.transform;
-		});
-	}
-
 	/// <summary>
 	/// The opponent's raid on the player, as the opponent's client reports it: the attack (loot,
-	/// stars) and its recording, which the server attaches to the attack.
+	/// stars) and its recording (an empty one, or the given one made his), which the server
+	/// attaches to the attack.
 	/// </summary>
-	string OpponentRaidsMe(string opponent, string name, int gold, int rum, int stars)
+	string OpponentRaidsMe(string opponent, string name, int gold, int rum, int stars, JsonObject recording = null)
 	{
 		Post("/playeridentity/" + opponent, ("data", new JsonObject { ["name"] = name }.ToJsonString()));
 		JsonObject attack = new JsonObject { ["attacker"] = opponent, ["defender"] = world.PlayerId, ["gold"] = gold, ["rum"] = rum,
 			["stars"] = stars, ["percent"] = stars * 40, ["notoriety"] = stars * 10 };
 		string attackId = (string)JsonNode.Parse(Post("/attack", ("data", attack.ToJsonString())))["insertId"];
-		ReplayRecord record = new ReplayRecord();
-		record.m_AttackerId = opponent;
-		record.m_AttackerName = name;
-		record.m_VictimId = world.PlayerId;
-		record.m_VictimName = GameManager.Instance.GetPlayerName() ?? string.Empty;
-		record.m_SceneName = Scenes.Stronghold;
-		record.m_LevelType = LevelType.ENEMY_STRONGHOLD;
-		record.RecordEvent(new EndEvent());
-		JSONObject saved = record.Save();
-		saved.AddField("AttackId", attackId);
-		return (string)JsonNode.Parse(Post("/replay/" + opponent, ("data", saved.Print())))["insertId"];
+		if (recording == null)
+		{
+			ReplayRecord record = new ReplayRecord();
+			record.m_AttackerId = record.m_AttackerName = record.m_VictimId = record.m_VictimName = string.Empty;
+			record.m_SceneName = Scenes.Stronghold;
+			record.m_LevelType = LevelType.ENEMY_STRONGHOLD;
+			record.RecordEvent(new EndEvent());
+			recording = JsonNode.Parse(record.Save().Print()).AsObject();
+		}
+		recording.Remove("_id");
+		recording["AttackerId"] = opponent;
+		recording["AttackerName"] = name;
+		recording["VictimId"] = world.PlayerId;
+		recording["VictimName"] = GameManager.Instance.GetPlayerName() ?? string.Empty;
+		recording["AttackId"] = attackId;
+		return (string)JsonNode.Parse(Post("/replay/" + opponent, ("data", recording.ToJsonString())))["insertId"];
+	}
+
+	/// <summary>
+	/// The defence log, opened from the HUD's battle log button (the social hub on its log tab),
+	/// until it lists the raid of the raider named name: his row.
+	/// </summary>
+	BattleLogItem LogRow(string name)
+	{
+		world.Tap(Hud("Stronghold_Layer/BattleLogButton"));
+		Assert.Equal(PanelContainer.ContainerID.SOCIAL_HUB, GUIManager.Instance.CurrentInGamePanelID);
+		BattleLogItem row = null;
+		Assert.True(world.RunUntil(() => (row = UnityEngine.Object.FindObjectsOfType<BattleLogItem>().FirstOrDefault(i => i._name.text == name)) != null, 10), Why());
+		return row;
+	}
+
+	/// <summary>
+	/// Revenge from the row: its revenge button opens the squad selection, whose apply button (the
+	/// revenge's now) goes for the raider.
+	/// </summary>
+	void Revenge(BattleLogItem row)
+	{
+		world.Tap(row._attackButton);
+		Assert.Equal(PanelContainer.ContainerID.SQUAD_SELECTION_SCREEN, GUIManager.Instance.CurrentInGamePanelID);
+		world.Tap(SquadSelectionScreen.instance.applyButton);
 	}
 
 	/// <summary>The HUD's object at path (its layers and their buttons).</summary>
 	static GameObject Hud(string path) => HUDPanel.instance.transform.Find(path).gameObject;
 
-	/// <summary>Visits a new opponent's stronghold through the visit button, until its buildings stand.</summary>
-	string VisitOpponent(Action<string> build = null)
+	/// <summary>
+	/// The buildings that the server holds for player's island all stand (the league's statue stands
+	/// beside them, where the scene puts it).
+	/// </summary>
+	bool IslandStands(string player)
 	{
-		string enemy = NewOpponent();
-		build?.Invoke(enemy);
-		LoadFriendStronghold visit = Made("VisitButton").AddComponent<LoadFriendStronghold>();
-		visit.SetData(enemy, "Enemy", false);
-		world.Frames(1);
-		visit.SendMessage("OnClick");
-		HashSet<string> ids = BuildingIds(enemy);
-		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD
-			&& BuildingManager.Instance.FriendBuildingsReceived && !GUIManager.Instance.loadingSreenIsOn
-			&& Building.AllInstances.Count == ids.Count && Building.AllInstances.All(b => ids.Contains(b.Data.Id)), 20), Why());
-		return enemy;
+		HashSet<string> ids = BuildingIds(player);
+		List<Building> held = Building.AllInstances.Where(b => b != null && b.buildingType != eBuildingType.BRAWL_MERMAID).ToList();
+		return held.Count == ids.Count && held.All(b => ids.Contains(b.Data.Id));
 	}
 
 	/// <summary>
-	/// Goes to a new opponent's island ready to attack it, as revenge from the defence log takes the
-	/// player there (through the attack button that the revenge makes), until the island's
-	/// buildings stand and the HUD's attack button shows.
+	/// A new opponent's island (built by build), ready to attack: he raided the player, who takes
+	/// revenge from the defence log (the raid is read there: it is not announced on the next return
+	/// home).
 	/// </summary>
 	string AttackOpponent(Action<string> build)
 	{
 		string enemy = NewOpponent();
 		build(enemy);
-		LoadFriendStronghold attack = Made("attackScript").AddComponent<LoadFriendStronghold>();
-		attack.SetData(enemy, "Enemy", false);
-		world.Frames(1);
-		attack.SendMessage("OnClick");
-		HashSet<string> ids = BuildingIds(enemy);
-		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == enemy
-			&& BuildingManager.Instance.FriendBuildingsReceived && Building.AllInstances.Count == ids.Count && Hud("Friend_Layer/AttackButton").activeInHierarchy, 20), Why());
+		string name = "Raider" + enemy.Substring(16);
+		OpponentRaidsMe(enemy, name, 0, 0, 0);
+		Revenge(LogRow(name));
+		Post("/attack/" + world.PlayerId, ("data", "{}"));
+		Assert.True(world.RunUntil(() => OnIslandToAttack(enemy), 20), Why());
 		return enemy;
 	}
 
@@ -338,9 +300,33 @@ public class BattleJobsTests : IDisposable
 	[Fact]
 	public void VisitAnotherPlayersStronghold()
 	{
-		string friend = VisitOpponent();
+		string other = NewOpponent();
+		string name = "Pirate" + other.Substring(16);
+		// The social hub's search finds him by name; his row opens his profile, whose visit button
+		// takes the player to his island.
+		world.Tap(Hud("Stronghold_Layer/SocialHubButton"));
+		MenuWindow hub = UnityEngine.Object.FindObjectOfType<MenuWindow>();
+		world.Tap(hub._tabGroup.Tabs[2].Button.gameObject);
+		SearchPanel search = hub.GetComponentInChildren<SearchPanel>();
+		world.Tap(search._playerButton);
+		search._searchNameInput.value = name;
+		world.Tap(search._searchButton);
+		SearchItem row = null;
+		Assert.True(world.RunUntil(() => (row = search._resultList.GetComponentsInChildren<SearchItem>().FirstOrDefault(r => r.GetComponent<TopListItem>().PlayerId == other)) != null, 10), Why());
+		world.Tap(row.gameObject);
+		PlayerProfile profile = UnityEngine.Object.FindObjectOfType<PlayerProfile>();
+		Assert.True(world.RunUntil(() => profile.playerText.text == name && profile.enterButton.GetComponent<UIButton>().isEnabled, 10), Why());
+		world.Tap(profile.enterButton);
+		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == other
+			&& BuildingManager.Instance.FriendBuildingsReceived && !GUIManager.Instance.loadingSreenIsOn && IslandStands(other)
+			&& UnityEngine.Object.FindObjectOfType<BuildingBrawlMermaid>() != null, 20), Why());
+		// A visit only: his buildings (and the league's statue, which does not take a tap) are his,
+		// and the HUD's friend layer offers no attack.
+		Assert.Equal(ViewMode.VISIT, GameManager.Instance.CurrentLevel.ViewMode);
 		Assert.All(Building.AllInstances, b => Assert.True(b.friendBuilding));
-		Assert.Equal(friend, GameManager.Instance.CurrentLevel.PlayerId);
+		Assert.False(UnityEngine.Object.FindObjectOfType<BuildingBrawlMermaid>().cachedCollider.enabled);
+		Assert.True(Hud("Friend_Layer/HomeButton").activeInHierarchy);
+		Assert.False(Hud("Friend_Layer/AttackButton").activeInHierarchy);
 		world.AssertNoExceptions();
 	}
 
@@ -446,24 +432,27 @@ public class BattleJobsTests : IDisposable
 	[Fact]
 	public void WatchTheReplayOfARaid()
 	{
+		// A raid's recording: the player's own on a small base, which the server attached to the
+		// attack; the results panel's button takes him home. An opponent reports that recording as
+		// his raid on the player.
 		string enemy = AttackOpponent(SmallBase);
 		WinAgainst(enemy, SpawnArea(new Vector3(4, 12, 3), 3, 1.5f));
-		// The raid's recording reached the server and was attached to the attack; the results
-		// panel's button takes the player home.
 		Assert.True(world.RunUntil(() => !string.IsNullOrEmpty((string)Attacks().Last(a => (string)a["defender"] == enemy)["replayId"]), 10), Why());
-		string replayId = (string)Attacks().Last(a => (string)a["defender"] == enemy)["replayId"];
+		string recorded = (string)Attacks().Last(a => (string)a["defender"] == enemy)["replayId"];
 		Assert.True(world.RunUntil(() => PanelConquered.instance != null && PanelConquered.instance.GetComponentInChildren<ReturnHome>() != null, 10), Why());
 		world.Tap(PanelConquered.instance.GetComponentInChildren<ReturnHome>().gameObject);
 		Assert.True(world.RunUntil(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, 20), Why());
+		string raider = NewOpponent(), name = "Raider" + raider.Substring(16);
+		JsonObject recording = JsonNode.Parse(http.GetStringAsync(world.Server.Url + "/replaydata/" + recorded).Result).AsObject();
+		string replayId = OpponentRaidsMe(raider, name, 0, 0, 3, recording);
+		Post("/attack/" + world.PlayerId, ("data", "{}"));
 		int logStart = world.Log.Count;
 
-		// The replay button of the attack (the defence log's row lists a raid on the player), then
-		// the replay's own controls on the HUD's replay layer.
-		LoadReplay load = Made("ReplayButton").AddComponent<LoadReplay>();
-		load.ReplayId = replayId;
-		load.UserId = enemy;
-		world.Frames(1);
-		load.SendMessage("OnClick");
+		// The replay button of the raid's row in the defence log, then the replay's own controls on
+		// the HUD's replay layer.
+		BattleLogItem row = LogRow(name);
+		Assert.True(world.RunUntil(() => row._replayButton.activeSelf, 5), Why());
+		world.Tap(row._replayButton);
 		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.REPLAY && ReplayManager.Instance.GetReplayableTimeRemaining() > 0
 			&& BaseSoldierAI.PlayerInstances.Count > 0 && Hud("Replay_Layer/PlayButton").activeInHierarchy, 20), Why(logStart));
 		Assert.True(ReplayManager.Instance.HasReplayFor(replayId));
@@ -481,34 +470,33 @@ public class BattleJobsTests : IDisposable
 		Assert.Equal(2, GameManager.Instance.GetTimeScale());
 		Assert.True(world.RunUntil(() => ReplayManager.Instance.GetReplayableTimeRemaining() < paused, 5), Why(logStart));
 		Assert.Matches("^\\d\\d:\\d\\d$", Hud("Replay_Layer/TimeLeft").GetComponent<UILabel>().text);
-		// The replay plays to its end, and the game runs at its own speed again.
+		// The replay plays to its end, and the game runs at its own speed again; its home button
+		// takes the player home.
 		Assert.True(world.RunUntil(() => GameManager.Instance.GetTimeScale() == 1, 20), Why(logStart));
 		Assert.Equal(0, ReplayManager.Instance.GetReplayableTimeRemaining());
+		world.Tap(Hud("Replay_Layer/HomeButton"));
+		Assert.True(world.RunUntil(() => world.AtHome() && !GameManager.isLoadingLevel, 20), Why(logStart));
 		world.AssertNoExceptions();
 	}
 
 	[Fact]
-	public void DefenceLogListsTheRaidsOnThePlayer()
+	public void DefenceLogListsTheRaidsOnThePlayerAndRevengeTakesHimToTheRaider()
 	{
-		string raider = NewOpponent();
-		string replayId = OpponentRaidsMe(raider, "Raider", 120, 80, 2);
-		SocialHubWithBattleLog();
-		world.Tap(Hud("Stronghold_Layer/BattleLogButton"));
-		Assert.Equal(PanelContainer.ContainerID.SOCIAL_HUB, GUIManager.Instance.CurrentInGamePanelID);
-		BattlelogPanel log = null;
-		Assert.True(world.RunUntil(() => (log = UnityEngine.Object.FindObjectOfType<BattlelogPanel>()) != null
-			&& log.GetComponentsInChildren<BattleLogItem>().Any(i => i._name.text == "Raider"), 10), Why());
-		BattleLogItem row = log.GetComponentsInChildren<BattleLogItem>().Single(i => i._name.text == "Raider");
+		string raider = NewOpponent(), name = "Raider" + raider.Substring(16);
+		string replayId = OpponentRaidsMe(raider, name, 120, 80, 2);
+		BattleLogItem row = LogRow(name);
 		Assert.Equal("-120", row._goldAmount.text);
 		Assert.Equal("-80", row._rumAmount.text);
 		Assert.Equal(Language.Get("UI_YOU_LOST", "Text"), row._result.text);
 		Assert.Equal(raider, row._attackButton.GetComponent<RevengeDataContainer>().GetTarget());
 		Assert.True(world.RunUntil(() => row._replayButton.activeSelf, 5), Why());
 		Assert.Equal(replayId, row._replayButton.GetComponent<LoadReplay>().ReplayId);
-		world.AssertNoExceptions();
-		GUIManager.Instance.HideCurrentInGamePanelImmediate();
-		// The raid was read in the log: it is not announced on the next return home.
+		// The raid was read in the log: it is not announced on the next return home. Revenge takes
+		// the player to the raider's island, ready to attack.
 		Post("/attack/" + world.PlayerId, ("data", "{}"));
+		Revenge(row);
+		Assert.True(world.RunUntil(() => OnIslandToAttack(raider), 20), Why());
+		world.AssertNoExceptions();
 	}
 
 	[Fact]
@@ -547,66 +535,12 @@ public class BattleJobsTests : IDisposable
 		world.AssertNoExceptions();
 	}
 
-	[Fact]
-	public void RevengeFromTheLogTakesThePlayerToTheRaidersBase()
-	{
-		string raider = NewOpponent();
-		OpponentRaidsMe(raider, "Raider", 90, 40, 1);
-		SocialHubWithBattleLog();
-		// The squad selection as its prefab holds it: the deck's slots and the button that applies it.
-		GivePrefab(GUIManager.Instance.GetPanelResourceName(PanelContainer.ContainerID.SQUAD_SELECTION_SCREEN), screen =>
-		{
-			screen.AddComponent<UIPanel>();
-			SelectionSlots slots = Child(screen, "Slots").AddComponent<SelectionSlots>();
-			slots.slots = new[] { eCardType.UNIT, eCardType.UNIT, eCardType.POWERUP, eCardType.LEADER }.Select((type, i) =>
-			{
-				GameObject cell = Child(slots.gameObject, "Slot" + i);
-				cell.AddComponent<BoxCollider>();
-				cell.AddComponent<UIWidget>();
-				SelectionSlot slot = cell.AddComponent<SelectionSlot>();
-				slot.cardType = type;
-				return slot;
-			}).ToArray();
-			GameObject apply = Child(screen, "Apply");
-			apply.AddComponent<BoxCollider>();
-			apply.AddComponent<UIButton>();
-			SquadSelectionScreen selection = screen.AddComponent<SquadSelectionScreen>();
-			selection.applyButton = apply;
-			GameObject card = Child(screen.transform.parent.gameObject, "Card");
-			card.AddComponent<BoxCollider>();
-			card.AddComponent<UIWidget>();
-			ProductItem item = card.AddComponent<ProductItem>();
-			item.spriteLevel = Child(card, "Level").AddComponent<UISprite>();
-			item.goLevel = item.spriteLevel.gameObject;
-			item.lblLevel = Child(item.goLevel, "LevelLabel").AddComponent<UILabel>();
-			selection.cardPrefab = card;
-		});
-		world.Tap(Hud("Stronghold_Layer/BattleLogButton"));
-		BattleLogItem row = null;
-		Assert.True(world.RunUntil(() => (row = UnityEngine.Object.FindObjectsOfType<BattleLogItem>().FirstOrDefault(i => i._name.text == "Raider")) != null, 10), Why());
-		world.Tap(row._attackButton);
-		Assert.Equal(PanelContainer.ContainerID.SQUAD_SELECTION_SCREEN, GUIManager.Instance.CurrentInGamePanelID);
-		SquadSelectionRevenge apply = SquadSelectionScreen.instance.applyButton.GetComponent<SquadSelectionRevenge>();
-		Assert.NotNull(apply);
-		world.Tap(apply.gameObject);
-		// A player still under his own shield is asked whether to attack anyway: he goes on.
-		world.RunUntil(() => GameManager.isLoadingLevel || UnityEngine.Object.FindObjectOfType<OkDialog>() != null, 5);
-		UnityEngine.Object.FindObjectOfType<OkDialog>()?.OkClicked();
-		HashSet<string> ids = BuildingIds(raider);
-		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD
-			&& GameManager.Instance.CurrentLevel.PlayerId == raider && BuildingManager.Instance.FriendBuildingsReceived
-			&& Building.AllInstances.Count == ids.Count && Building.AllInstances.All(b => ids.Contains(b.Data.Id)), 20), Why());
-		Assert.Equal(ViewMode.PREPARE_ATTACK, GameManager.Instance.CurrentLevel.ViewMode);
-		Post("/attack/" + world.PlayerId, ("data", "{}"));
-		world.AssertNoExceptions();
-	}
-
-	/// <summary>The HUD's battle button, then the battle menu's button: the random (PvpButton) or ranked (LeagueButton) battle panel.</summary>
-	RandomBattleMenu OpenBattlePanel(string button)
+	/// <summary>The HUD's battle button, then the battle menu's random battle button: the random battle panel.</summary>
+	RandomBattleMenu OpenBattlePanel()
 	{
 		world.Tap(Hud("Stronghold_Layer/BattleButton"));
 		Assert.Equal(PanelContainer.ContainerID.BATTLE_MENU, GUIManager.Instance.CurrentInGamePanelID);
-		world.Tap(UnityEngine.Object.FindObjectOfType<BattleAhoiMenu>().transform.Find(button).gameObject);
+		world.Tap(UnityEngine.Object.FindObjectOfType<BattleAhoiMenu>().transform.Find("PvpButton").gameObject);
 		RandomBattleMenu menu = null;
 		Assert.True(world.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<RandomBattleMenu>()) != null, 10), Why());
 		return menu;
@@ -617,7 +551,7 @@ public class BattleJobsTests : IDisposable
 	{
 		return GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == player
 			&& Application.loadedLevelName == Scenes.Stronghold && GameManager.Instance.CurrentLevel.ViewMode == ViewMode.PREPARE_ATTACK
-			&& BuildingManager.Instance.FriendBuildingsReceived && Building.AllInstances.Count == BuildingIds(player).Count
+			&& BuildingManager.Instance.FriendBuildingsReceived && !GUIManager.Instance.loadingSreenIsOn && IslandStands(player)
 			&& Hud("Friend_Layer/AttackButton").activeInHierarchy && Hud("Friend_Layer/NextButton").activeInHierarchy;
 	}
 
@@ -637,7 +571,7 @@ public class BattleJobsTests : IDisposable
 		foreach (string id in Directory.GetDirectories(Path.Combine(world.ServerData, "players")).Select(Path.GetFileName))
 			if (id != world.PlayerId && string.IsNullOrEmpty((string)PlayerDoc(id, "profile")?["name"]))
 				Post("/playeridentity/" + id, ("data", new JsonObject { ["name"] = "Pirate" + id.Substring(16) }.ToJsonString()));
-		RandomBattleMenu menu = OpenBattlePanel("PvpButton");
+		RandomBattleMenu menu = OpenBattlePanel();
 		Assert.True(world.RunUntil(() => menu._opponentInfo.activeSelf && menu._attackButton.activeSelf && !string.IsNullOrEmpty(menu._opponentNameLabel.text), 10), Why());
 		// The opponent's name and the loot the server says a win takes (a fifth of his gold and rum).
 		string first = PlayerNamed(menu._opponentNameLabel);
@@ -668,12 +602,10 @@ public class BattleJobsTests : IDisposable
 		int logStart = world.Log.Count;
 		// The player has no shield to lose, so no warning holds the search back.
 		Assert.True(GameManager.Instance.LocalPlayerData.GetShieldEndTimeSeconds() <= NetworkManager.GetCurrentUTCTime());
-		RandomBattleMenu menu = OpenBattlePanel("PvpButton");
+		RandomBattleMenu menu = OpenBattlePanel();
 		world.Tap(menu.transform.Find("QuickBattle").gameObject);
 		Assert.Null(UnityEngine.Object.FindObjectOfType<OkDialog>());
 		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.PlayerId != world.PlayerId && OnIslandToAttack(GameManager.Instance.CurrentLevel.PlayerId), 20), Why(logStart));
-		HashSet<string> ids = BuildingIds(GameManager.Instance.CurrentLevel.PlayerId);
-		Assert.All(Building.AllInstances, b => Assert.Contains(b.Data.Id, ids));
 		Assert.DoesNotContain(world.Log.Skip(logStart), l => l.Contains("could not be found"));
 		world.AssertNoExceptions();
 	}
@@ -684,20 +616,28 @@ public class BattleJobsTests : IDisposable
 		PlayerData me = GameManager.Instance.LocalPlayerData;
 		try
 		{
-			// The player joins a league group as the league menu has him join, and an opponent is in it too.
-			NetworkManager.Instance.BeginNetworkRequest(new AssignAndJoinLeagueData(world.PlayerId, r =>
-			{
-				me.SetBrawlLvl((int)JsonNode.Parse(r)["brawl_lvl"]);
-				me.SetBrawlNr((int)JsonNode.Parse(r)["brawl_nr"]);
-			}));
-			Assert.True(world.RunUntil(() => me.GetBrawlNr() >= 0, 10), Why());
+			// The league's statue stands on the player's island: its ring menu's brawl button opens the
+			// league menu, whose group tab joins him to a league group (listing him); an opponent is in
+			// that group too.
+			BuildingBrawlMermaid statue = null;
+			Assert.True(world.RunUntil(() => (statue = UnityEngine.Object.FindObjectOfType<BuildingBrawlMermaid>()) != null, 10), Why());
+			LookDownOn(statue.gameObject);
+			world.Tap(statue.gameObject);
+			Assert.True(world.RunUntil(() => RadialMenu.current != null && RadialMenu.current.SelectedBuilding == statue, 5), Why());
+			world.Tap(RadialMenu.current.brawlButton);
+			ShowMyLeagueGroup group = null;
+			Assert.True(world.RunUntil(() => (group = UnityEngine.Object.FindObjectOfType<ShowMyLeagueGroup>()) != null && me.GetBrawlNr() >= 0
+				&& group._myBrawlPlayersData.Any(p => p.playerID == world.PlayerId), 10), Why());
+			Assert.Equal(PanelContainer.ContainerID.LEAGUE_MENU, GUIManager.Instance.CurrentInGamePanelID);
 			string enemy = NewOpponent();
 			SmallBase(enemy);
 			Post("/player/" + enemy, ("data", new JsonObject { ["brawl_lvl"] = me.GetBrawlLvl(), ["brawl_nr"] = me.GetBrawlNr() }.ToJsonString()));
 			int pointsBefore = me.GetBrawlPoolPoints();
-			// The battle menu's ranked battle panel opens and searches the group (Next again while it
-			// shows another member).
-			RandomBattleMenu menu = OpenBattlePanel("LeagueButton");
+			// The group's fight button opens the ranked battle panel, which searches the group (Next
+			// again while it shows another member).
+			world.Tap(group.transform.parent.Find("Fight").gameObject);
+			RandomBattleMenu menu = null;
+			Assert.True(world.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<RandomBattleMenu>()) != null, 10), Why());
 			for (int i = 0; i < 20; i++)
 			{
 				Assert.True(world.RunUntil(() => menu._opponentInfo.activeSelf && menu._nextButton.activeSelf, 10), Why());
@@ -709,8 +649,7 @@ public class BattleJobsTests : IDisposable
 			Assert.Equal("30", menu._opponentLoot3StarLabel.text);
 			Assert.False(menu._opponentLootGold.activeSelf);
 			world.Tap(menu._attackButton);
-			Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == enemy
-				&& BuildingManager.Instance.FriendBuildingsReceived && !GUIManager.Instance.loadingSreenIsOn && Building.AllInstances.Count == BuildingIds(enemy).Count, 20), Why());
+			Assert.True(world.RunUntil(() => OnIslandToAttack(enemy), 20), Why());
 			Assert.Equal(RaidManager.AttackType.BRAWL_MATCH, RaidManager.Instance._attackType);
 			// The raid is fought to a three-star win: its brawl points are the player's, saved and shown.
 			SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
@@ -758,19 +697,22 @@ public class BattleJobsTests : IDisposable
 		Post("/activate_shield/" + shielded, ("days", "1"));
 		foreach (string target in new[] { online, shielded })
 		{
-			LoadFriendStronghold attack = Made("AttackButton").AddComponent<LoadFriendStronghold>();
-			attack.SetData(target, "Target", false);
-			world.Frames(1);
-			attack.SendMessage("OnClick");
-			// The refusal comes as a dialog, and the player stays home.
-			Assert.True(world.RunUntil(() => UnityEngine.Object.FindObjectOfType<OkDialog>() != null, 5), Why());
+			// The player takes revenge on a raider who is playing or under a shield.
+			string name = "Raider" + target.Substring(16);
+			OpponentRaidsMe(target, name, 0, 0, 0);
+			Post("/attack/" + world.PlayerId, ("data", "{}"));
+			Revenge(LogRow(name));
+			// The refusal comes as a dialog, and the player stays home; he taps its button and
+			// closes the squad selection.
+			OkDialog refused = null;
+			Assert.True(world.RunUntil(() => (refused = UnityEngine.Object.FindObjectOfType<OkDialog>()) != null, 5), Why());
 			world.Frames(30);
 			Assert.True(world.AtHome());
 			Assert.False(GameManager.isLoadingLevel);
-			// The player taps the dialog's button.
-			UnityEngine.Object.FindObjectOfType<OkDialog>().OkClicked();
-			UnityEngine.Object.Destroy(attack.gameObject);
-			world.Frames(2);
+			world.Tap(refused.transform.Find("OkButton").gameObject);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<OkDialog>());
+			world.Tap(SquadSelectionScreen.instance.transform.Find("CloseButton").gameObject);
+			Assert.Equal(PanelContainer.ContainerID.NONE, GUIManager.Instance.CurrentInGamePanelID);
 		}
 		world.AssertNoExceptions();
 	}
