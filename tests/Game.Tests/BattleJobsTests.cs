@@ -201,6 +201,8 @@ public class BattleJobsTests : IDisposable
 	/// </summary>
 	BattleLogItem LogRow(string name)
 	{
+		// The HUD's home layer shows a frame after the loading screen has gone.
+		Assert.True(world.RunUntil(() => Hud("Stronghold_Layer/BattleLogButton").activeInHierarchy, 10), Why());
 		world.Tap(Hud("Stronghold_Layer/BattleLogButton"));
 		Assert.Equal(PanelContainer.ContainerID.SOCIAL_HUB, GUIManager.Instance.CurrentInGamePanelID);
 		BattleLogItem row = null;
@@ -319,7 +321,7 @@ public class BattleJobsTests : IDisposable
 		world.Tap(profile.enterButton);
 		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD && GameManager.Instance.CurrentLevel.PlayerId == other
 			&& BuildingManager.Instance.FriendBuildingsReceived && !GUIManager.Instance.loadingSreenIsOn && IslandStands(other)
-			&& UnityEngine.Object.FindObjectOfType<BuildingBrawlMermaid>() != null, 20), Why());
+			&& UnityEngine.Object.FindObjectOfType<BuildingBrawlMermaid>() != null && Hud("Friend_Layer").activeInHierarchy, 20), Why());
 		// A visit only: his buildings (and the league's statue, which does not take a tap) are his,
 		// and the HUD's friend layer offers no attack.
 		Assert.Equal(ViewMode.VISIT, GameManager.Instance.CurrentLevel.ViewMode);

@@ -28,7 +28,8 @@ public class StartPathTests
 		Assert.True(world.AtHome());
 		List<(string, string, int)> held = ServerBuildings(world.ServerDoc("buildings"));
 		Assert.NotEmpty(held);
-		List<(string, string, int)> spawned = Building.AllInstances
+		// The league's statue stands where the scene puts it, made anew on each load: the server holds it not.
+		List<(string, string, int)> spawned = Building.AllInstances.Where(b => b.buildingType != eBuildingType.BRAWL_MERMAID)
 			.Select(b => (b.Data.Id, b.buildingType.ToString(), b.Data.Level)).OrderBy(b => b.Id, StringComparer.Ordinal).ToList();
 		Assert.Equal(held, spawned);
 		// The player id is kept on the device.

@@ -979,13 +979,14 @@ public class StrongholdJobsTests
 		storage.UpdateData(true, false);
 		Until(() => !storage.Data.dirty && EngineHost.PendingRequests == 0);
 
-		// The stronghold as the player leaves it comes back from the server.
-		var before = Building.AllInstances.Where(b => b != null && !b.Destroyed)
+		// The stronghold as the player leaves it comes back from the server (the league's statue is
+		// the scene's, made anew on each load).
+		var before = Building.AllInstances.Where(b => b != null && !b.Destroyed && b.buildingType != eBuildingType.BRAWL_MERMAID)
 			.Select(b => (b.Data.Id, b.buildingType, b.Level, b.Upgrading, b.transform.position.x, b.transform.position.z)).OrderBy(b => b.Id).ToList();
 		int gold = GameManager.Instance.LocalPlayerGoldAmount();
 		int rum = GameManager.Instance.LocalPlayerRumAmount();
 		GoHome();
-		var after = Building.AllInstances.Where(b => b != null && !b.Destroyed)
+		var after = Building.AllInstances.Where(b => b != null && !b.Destroyed && b.buildingType != eBuildingType.BRAWL_MERMAID)
 			.Select(b => (b.Data.Id, b.buildingType, b.Level, b.Upgrading, b.transform.position.x, b.transform.position.z)).OrderBy(b => b.Id).ToList();
 		Assert.Equal(before, after);
 		Assert.Equal(gold, GameManager.Instance.LocalPlayerGoldAmount());
