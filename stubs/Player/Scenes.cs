@@ -114,7 +114,8 @@ namespace PlayerStandIn
 		/// The stronghold level (the player's own, and another player's for a visit or a raid): its
 		/// SceneScript (scene id 0), the main camera that world touches are cast from, the touch
 		/// input of the level with the spawner that lands squads in a raid, and the spot where the
-		/// league's mermaid statue stands (DefaultBuildingLocation, which the game puts it on).
+		/// league's mermaid statue and the seasonal event's shop stand (DefaultBuildingLocation, which
+		/// the game puts them on).
 		/// </summary>
 		static void BuildStronghold()
 		{
@@ -122,6 +123,9 @@ namespace PlayerStandIn
 			GameObject mermaid = new GameObject("MermaidLocation");
 			mermaid.transform.position = new Vector3(-8f, 12.05f, 15f);
 			mermaid.AddComponent<DefaultBuildingLocation>().BuildingType = eBuildingType.BRAWL_MERMAID;
+			GameObject shop = new GameObject("SpecialShopLocation");
+			shop.transform.position = new Vector3(-8f, 12.05f, 21f);
+			shop.AddComponent<DefaultBuildingLocation>().BuildingType = eBuildingType.SPECIAL_SHOP;
 		}
 
 		/// <summary>What a level of the island holds: SceneScript, the main camera, the touch input and the spawner.</summary>

@@ -28,8 +28,9 @@ public class StartPathTests
 		Assert.True(world.AtHome());
 		List<(string, string, int)> held = ServerBuildings(world.ServerDoc("buildings"));
 		Assert.NotEmpty(held);
-		// The league's statue stands where the scene puts it, made anew on each load: the server holds it not.
-		List<(string, string, int)> spawned = Building.AllInstances.Where(b => b.buildingType != eBuildingType.BRAWL_MERMAID)
+		// The league's statue and the event's shop stand where the scene puts them, made anew on each
+		// load: the server holds them not.
+		List<(string, string, int)> spawned = Building.AllInstances.Where(b => b.buildingType != eBuildingType.BRAWL_MERMAID && b.buildingType != eBuildingType.SPECIAL_SHOP)
 			.Select(b => (b.Data.Id, b.buildingType.ToString(), b.Data.Level)).OrderBy(b => b.Id, StringComparer.Ordinal).ToList();
 		Assert.Equal(held, spawned);
 		// The player id is kept on the device.

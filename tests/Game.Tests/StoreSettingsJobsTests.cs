@@ -1088,11 +1088,26 @@ public class SeasonalEventJobsTests : IDisposable
 		set { GameManager.Instance.LocalPlayerData.SetTokens(value); }
 	}
 
-	/// <summary>The event shop, as the event building's ring menu opens it; its store tab.</summary>
+	/// <summary>
+	/// The event shop from the event's building, which the stronghold holds once the tutorial is
+	/// done (loaded again if it was not then): its ring menu's shop button; its store tab.
+	/// </summary>
 	SpecialStoreTab EventShop()
 	{
-		GUIManager.Instance.ShowInGamePanel(PanelContainer.ContainerID.SPECIAL_SHOP);
-		world.Frames(2);
+		StrongholdScene.AfterTutorial();
+		Building shop = Building.GetBuilding(eBuildingType.SPECIAL_SHOP);
+		if (shop == null)
+		{
+			ReturnHome.Close();
+			Assert.True(world.RunUntil(() => world.AtHome() && !GUIManager.Instance.loadingSreenIsOn
+				&& (shop = Building.GetBuilding(eBuildingType.SPECIAL_SHOP)) != null, 30), "no event shop");
+			StrongholdScene.MainCamera();
+		}
+		RtsCamera.instance.JumpTo(shop.position, true);
+		RtsCamera.instance.ForcedUpdate();
+		world.Tap(shop.gameObject);
+		Assert.True(world.RunUntil(() => RadialMenu.current != null && RadialMenu.current.SelectedBuilding == shop, 5), "no ring menu");
+		world.Tap(RadialMenu.current.specialShopButton);
 		Assert.Equal(PanelContainer.ContainerID.SPECIAL_SHOP, GUIManager.Instance.CurrentInGamePanelID);
 		return GUIManager.Instance.GetCurrentInGameWindow().GetComponentInChildren<SpecialStoreTab>();
 	}

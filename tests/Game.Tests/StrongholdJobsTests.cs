@@ -979,14 +979,14 @@ public class StrongholdJobsTests
 		storage.UpdateData(true, false);
 		Until(() => !storage.Data.dirty && EngineHost.PendingRequests == 0);
 
-		// The stronghold as the player leaves it comes back from the server (the league's statue is
-		// the scene's, made anew on each load).
-		var before = Building.AllInstances.Where(b => b != null && !b.Destroyed && b.buildingType != eBuildingType.BRAWL_MERMAID)
+		// The stronghold as the player leaves it comes back from the server (the league's statue and
+		// the event's shop are the scene's, made anew on each load).
+		var before = Building.AllInstances.Where(b => b != null && !b.Destroyed && b.buildingType != eBuildingType.BRAWL_MERMAID && b.buildingType != eBuildingType.SPECIAL_SHOP)
 			.Select(b => (b.Data.Id, b.buildingType, b.Level, b.Upgrading, b.transform.position.x, b.transform.position.z)).OrderBy(b => b.Id).ToList();
 		int gold = GameManager.Instance.LocalPlayerGoldAmount();
 		int rum = GameManager.Instance.LocalPlayerRumAmount();
 		GoHome();
-		var after = Building.AllInstances.Where(b => b != null && !b.Destroyed && b.buildingType != eBuildingType.BRAWL_MERMAID)
+		var after = Building.AllInstances.Where(b => b != null && !b.Destroyed && b.buildingType != eBuildingType.BRAWL_MERMAID && b.buildingType != eBuildingType.SPECIAL_SHOP)
 			.Select(b => (b.Data.Id, b.buildingType, b.Level, b.Upgrading, b.transform.position.x, b.transform.position.z)).OrderBy(b => b.Id).ToList();
 		Assert.Equal(before, after);
 		Assert.Equal(gold, GameManager.Instance.LocalPlayerGoldAmount());

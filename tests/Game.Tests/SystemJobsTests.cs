@@ -473,7 +473,8 @@ public class LevelJobsTests
 		Assert.Equal(world.Server.Url + "/content/", NetworkManager.generalURL);
 		Assert.True(BuildScenes.HasLoadedCatalog);
 		Assert.DoesNotContain(world.Log, l => l.Contains("Failed to load catalog"));
-		List<string> home = Building.AllInstances.Select(b => b.buildingType.ToString()).OrderBy(t => t).ToList();
+		// The seasonal event's shop stands at home only.
+		List<string> home = Building.AllInstances.Where(b => b.buildingType != eBuildingType.SPECIAL_SHOP).Select(b => b.buildingType.ToString()).OrderBy(t => t).ToList();
 		// The random battle panel of the HUD's battle menu holds the button that attacks the player's own base.
 		world.Tap(HUDPanel.instance.transform.Find("Stronghold_Layer/BattleButton").gameObject);
 		world.Tap(Object.FindObjectOfType<BattleAhoiMenu>().transform.Find("PvpButton").gameObject);
