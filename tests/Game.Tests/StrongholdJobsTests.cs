@@ -652,8 +652,8 @@ public class StrongholdJobsTests
 		int collected = GameManager.Instance.LocalPlayerRumAmount() - rum;
 		Assert.InRange(collected, stored, stored + 5);
 		Assert.True(distillery.Data.ItemAmount < 5f);
-		int now = GameManager.Instance.LocalPlayerRumAmount();
-		Assert.True(world.RunUntil(() => ServerResources().rum == now));
+		// The server keeps the storages as they stand (rum that comes in meanwhile included).
+		Assert.True(world.RunUntil(() => ServerResources().rum == GameManager.Instance.LocalPlayerRumAmount()));
 		Assert.True(ServerHas(distillery.Data.Id, b => (float)b["item_amount"] < 5f));
 		world.AssertNoExceptions();
 	}
