@@ -385,15 +385,24 @@ static class Gui
 {
 	/// <summary>
 	/// The day's card game, whose indicator holds the mansion's mission marker back while it is on,
-	/// is opened from its indicator and closed without a draw (intro, deal, close, goodbye).
+	/// is opened from its indicator (or, once a level load has taken the indicator down, from the
+	/// mansion) and closed without a draw (intro, deal, close, goodbye).
 	/// </summary>
 	public static void CloseCardGame(GameWorld world)
 	{
 		OpenCardGame indicator = UnityEngine.Object.FindObjectOfType<OpenCardGame>();
-		if (indicator == null)
-			return;
-		world.Tap(indicator.gameObject);
+		if (indicator != null)
+			world.Tap(indicator.gameObject);
+		else if (world.AtHome() && GameManager.Instance.IsCardGameAvailable && !TutorialsManager.Instance.AnyMainTutorialsLeftToDo())
+		{
+			Building mansion = Building.GetBuilding(eBuildingType.MANSION);
+			RtsCamera.instance.JumpTo(mansion.position, true);
+			RtsCamera.instance.ForcedUpdate();
+			world.Tap(mansion.gameObject);
+		}
 		DailyCardGame game = UnityEngine.Object.FindObjectOfType<DailyCardGame>();
+		if (game == null)
+			return;
 		for (int i = 0; i < 2; i++)
 		{
 			Assert.True(world.RunUntil(() => game.overlay.activeSelf, 5));

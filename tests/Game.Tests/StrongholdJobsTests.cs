@@ -641,7 +641,9 @@ public class StrongholdJobsTests
 		StrongholdScene.AfterTutorial();
 		Building distillery = Building.GetBuilding(eBuildingType.DISTILLERY);
 		CollectResource icon = Collectible(distillery);
-		// The storages have room for it (other tests may have filled them).
+		// The distillery has made what its time gave it (a job that held it, such as an upgrade, has
+		// ended); the storages have room for it (other tests may have filled them).
+		Until(() => (NetworkManager.GetCurrentUTCTime() - distillery.Data.ItemGenNextTime).TotalSeconds < 1);
 		GameManager.Instance.RemoveRum(GameManager.Instance.LocalPlayerRumAmount());
 		int rum = GameManager.Instance.LocalPlayerRumAmount();
 		int stored = (int)distillery.Data.ItemAmount;
