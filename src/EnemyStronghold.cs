@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Holds the raid widgets of the HUD layer "Panel - HUD - EnemyStronghold"; HUDPanel copies them
-/// out when it loads the layer, and squads put their buttons into squadButtons.
+/// out when it loads the layer, and squads put their buttons into squadButtons. The leader's skill
+/// button shows while the leader has landed.
 /// </summary>
 public class EnemyStronghold : MonoBehaviour
 {
@@ -28,13 +29,29 @@ public class EnemyStronghold : MonoBehaviour
 	public UILabel lootBrawlLabel;
 	public UISprite lootBrawlBar;
 
+	public GameObject leaderSkill;
+
 	private void Awake()
 	{
 		instance = this;
+		SquadManager.onLeaderSpawned += ShowLeaderSkill;
+		SquadManager.onLeaderDied += HideLeaderSkill;
+	}
+
+	private void ShowLeaderSkill()
+	{
+		NGUITools.SetActive(leaderSkill, true);
+	}
+
+	private void HideLeaderSkill()
+	{
+		NGUITools.SetActive(leaderSkill, false);
 	}
 
 	private void OnDestroy()
 	{
+		SquadManager.onLeaderSpawned -= ShowLeaderSkill;
+		SquadManager.onLeaderDied -= HideLeaderSkill;
 		if (instance == this)
 		{
 			instance = null;

@@ -861,26 +861,21 @@ public class BattleJobsTests : IDisposable
 			BattleControl hud = BeginRaid();
 			LandSquad(hud, zone);
 			int logStart = world.Log.Count;
-			// The leader lands from his card.
+			// The raid layer's skill button shows once the leader has landed from his card.
+			GameObject skill = EnemyStronghold.instance.leaderSkill;
+			Assert.False(skill.activeSelf);
 			world.Tap(hud.leaderGrid.GetComponentsInChildren<BattleCardButton>().Single().gameObject);
 			world.Tap(zone.gameObject);
-			Assert.True(world.RunUntil(() => SquadManager.Instance.GetLeader() != null, 5), Why(logStart));
+			Assert.True(world.RunUntil(() => SquadManager.Instance.GetLeader() != null && skill.activeInHierarchy, 5), Why(logStart));
 			// A talent without points is not usable: the leader has learnt his first active one.
 			pointsBefore = LeaderManager.Instance.Leader_Points_Active1;
 			if (pointsBefore == 0)
 				LeaderManager.Instance.Leader_Points_Active1 = 1;
 
-			// The skill button once the leader landed (no view of the game's shows it yet): its art,
-			// its cooldown sprite and a collider; and the island's ground, as the level holds it.
-			GameObject skill = Child(hud.gameObject, "LeaderSkill");
-			made.Add(skill);
-			skill.SetActive(false);
-			skill.AddComponent<BoxCollider>();
-			LeaderSkillUseButton button = skill.AddComponent<LeaderSkillUseButton>();
-			button.m_Sprite = Child(skill, "Icon").AddComponent<UISprite>();
-			button.m_CoolDownSprite = Child(skill, "Cooldown").AddComponent<UISprite>();
-			skill.SetActive(true);
+			// The button holds the leader's active talent.
+			LeaderSkillUseButton button = skill.GetComponent<LeaderSkillUseButton>();
 			Assert.Equal(TalentTypes.BUCKSHOT, button.m_ActiveTalent);
+			// The island's ground, as the level holds it.
 			GameObject ground = Made("Island");
 			ground.transform.position = new Vector3(3f, 12.05f, 15f);
 			BoxCollider groundCollider = ground.AddComponent<BoxCollider>();
