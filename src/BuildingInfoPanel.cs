@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The information tab of a building window: a picture of the building, its stats and the upgrade
-/// button. While the upgrade waits for confirmation the stats show what the next level gains.
+/// The information tab of a building window: a picture of the building, its stats (the tab's
+/// BuildingInfoHitpoints rows) and the upgrade button. While the upgrade waits for confirmation the
+/// stats show what the next level gains.
 /// </summary>
 public class BuildingInfoPanel : MonoBehaviour
 {
@@ -17,7 +18,7 @@ public class BuildingInfoPanel : MonoBehaviour
 	private Building parentBuilding;
 
 	/// <summary>
-	/// The building shown; setting it also renders its picture.
+	/// The building shown; setting it also renders its picture and fills the stat rows.
 	/// </summary>
 	public Building ParentBuilding
 	{
@@ -29,7 +30,50 @@ public class BuildingInfoPanel : MonoBehaviour
 			{
 				buildingImageGenerator.SetBuilding(parentBuilding);
 			}
+			if (parentBuilding != null)
+			{
+				SetRows();
+			}
 		}
+	}
+
+	/// <summary>
+	/// Each stat row (named by its stat) gets the building's value at its level and at the next
+	/// (the same at the top level); a row of a stat that the building lacks is hidden.
+	/// </summary>
+	private void SetRows()
+	{
+		BuildingLevel current = BuildingManager.Instance.GetBuildingLevelDataFor(parentBuilding.buildingType, parentBuilding.Level);
+		BuildingLevel next = BuildingManager.Instance.GetBuildingLevelDataFor(parentBuilding.buildingType, parentBuilding.Level + 1) ?? current;
+		BuildingInfoHitpoints[] rows = GetComponentsInChildren<BuildingInfoHitpoints>(true);
+		for (int i = 0; i < rows.Length; i++)
+		{
+			rows[i].m_BuildingType = parentBuilding.buildingType;
+			rows[i].CurrentValue = StatOf(current, rows[i].Name);
+			rows[i].NextValue = StatOf(next, rows[i].Name);
+			NGUITools.SetActive(rows[i].cachedGameObject, rows[i].CurrentValue > 0f || rows[i].NextValue > 0f);
+			rows[i].Refresh();
+		}
+	}
+
+	private float StatOf(BuildingLevel data, string stat)
+	{
+		if (data == null)
+		{
+			return 0f;
+		}
+		switch (stat)
+		{
+			case "HITPOINTS_TEXT": return data.hitpoints;
+			case "GOLDPRODUCTION": return parentBuilding.HasGoldProduction() ? data.resourceProductionspeed : 0f;
+			case "RUMPRODUCTION": return parentBuilding.HasRumProduction() ? data.resourceProductionspeed : 0f;
+			case "GOLD_STORAGE": return data.storage1;
+			case "RUM_STORAGE": return data.storage2;
+			case "DAMAGE": return data.damage;
+			case "RANGE": return data.range;
+			case "POPULATIONCAP": return data.populationcap;
+		}
+		return 0f;
 	}
 
 	private void Awake()

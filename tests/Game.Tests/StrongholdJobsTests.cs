@@ -368,14 +368,26 @@ public class StrongholdJobsTests
 		Assert.Same(window.Tab2, window.GetSelectedTab());
 		Assert.Same(mansion, BuildingInfoPanel.instance.ParentBuilding);
 		Assert.Equal(Language.Get("TAB_INFO", "Buildings"), window.Tab2.Button.GetComponentInChildren<UILabel>().text);
+		// The info tab lists the mansion's stats at its level, without the next level's gains.
+		BuildingLevel now = BuildingManager.Instance.GetBuildingLevelDataFor(eBuildingType.MANSION, mansion.Level);
+		BuildingLevel next = BuildingManager.Instance.GetBuildingLevelDataFor(eBuildingType.MANSION, mansion.Level + 1);
+		Transform stats = BuildingInfoPanel.instance.transform.Find("Stats");
+		Assert.Equal(new[] { "Hitpoints", "GoldStorage", "RumStorage" }, stats.GetComponentsInChildren<BuildingInfoHitpoints>().Select(r => r.name));
+		Assert.Equal(now.hitpoints.ToString(), stats.Find("Hitpoints/LabelCurrent").GetComponent<UILabel>().text);
+		Assert.Equal(now.storage1.ToString(), stats.Find("GoldStorage/LabelCurrent").GetComponent<UILabel>().text);
+		UILabel gain = stats.Find("Hitpoints/LabelAmount").GetComponent<UILabel>();
+		Assert.False(gain.gameObject.activeSelf);
 
-		// The info tab's upgrade button: the first tap asks for confirmation, the second upgrades and closes the window.
+		// The info tab's upgrade button: the first tap asks for confirmation (the rows show the next
+		// level's gains), the second upgrades and closes the window.
 		int price = Price(eBuildingType.MANSION, mansion.Level + 1, InGameCurrency.GOLD);
 		HaveGold(price);
 		int gold = GameManager.Instance.LocalPlayerGoldAmount();
 		UpgradeButton upgrade = BuildingInfoPanel.instance.upgradeButton;
 		world.Tap(upgrade.gameObject);
 		Assert.True(upgrade.RequestConfirmation);
+		Assert.True(gain.gameObject.activeSelf);
+		Assert.Equal("+" + (next.hitpoints - now.hitpoints) + Language.Get("PER_HOUR", "Buildings").Replace("{X}", ""), gain.text);
 		Assert.False(mansion.Upgrading);
 		world.Tap(upgrade.gameObject);
 		Until(() => mansion.Upgrading && GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.NONE);
