@@ -476,6 +476,15 @@ public class StrongholdJobsTests
 		Until(() => menu.finishButton.activeSelf);
 		world.Frames(2);
 		Assert.Equal(cost.ToString(), menu.finishButton.transform.Find("PriceLbl").GetComponent<UILabel>().text);
+		// Beside it, the video button: the ads never have a video, and the game says so.
+		Until(() => menu.adButton.activeSelf);
+		world.Tap(menu.adButton);
+		OkDialog noAd = null;
+		Until(() => (noAd = UnityEngine.Object.FindObjectOfType<OkDialog>()) != null);
+		Assert.Equal(Language.Get("NO_AD_AVAILABLE_MESSAGE", "Events"), noAd.textLabel.text);
+		world.Tap(noAd.transform.Find("OkButton").gameObject);
+		Until(() => UnityEngine.Object.FindObjectOfType<OkDialog>() == null);
+		Assert.True(mansion.Upgrading);
 		// The device's back key closes the ring menu.
 		EngineHost.SetKey(KeyCode.Escape, true);
 		world.Frames(1);
