@@ -458,6 +458,9 @@ public class BattleJobsTests : IDisposable
 		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.REPLAY && ReplayManager.Instance.GetReplayableTimeRemaining() > 0
 			&& BaseSoldierAI.PlayerInstances.Count > 0 && Hud("Replay_Layer/PlayButton").activeInHierarchy, 20), Why(logStart));
 		Assert.True(ReplayManager.Instance.HasReplayFor(replayId));
+		// The island holds the defender's buildings, as the raid's recording began with them.
+		Assert.Equal(new[] { eBuildingType.MANSION, eBuildingType.LIGHTHOUSE, eBuildingType.GOLD_STORAGE, eBuildingType.ARCHER_TOWER }.OrderBy(t => t),
+			Building.AllInstances.Where(b => b != null && b.buildingType != eBuildingType.BRAWL_MERMAID).Select(b => b.buildingType).OrderBy(t => t));
 		UILabel speedLabel = Hud("Replay_Layer/SpeedButton/Label").GetComponent<UILabel>();
 		world.Tap(Hud("Replay_Layer/SpeedButton"));
 		Assert.Equal(2, GameManager.Instance.GetTimeScale());
