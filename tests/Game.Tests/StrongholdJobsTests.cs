@@ -863,6 +863,7 @@ public class StrongholdJobsTests
 		Until(() => GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.BUILDING_INFO_WINDOW);
 		BuffShopItem row = null;
 		Until(() => (row = UnityEngine.Object.FindObjectsOfType<BuffShopItem>().FirstOrDefault(r => r._buffID == BuffID.BOLSTER_LOCKS)) != null);
+		Assert.Equal(Language.Get("BOLSTER_LOCKS", "Text"), row._nameLabel.text);
 		Assert.Equal(boost.buffPriceResource.ToString(), row._buttonScript._currencyLabel.text);
 		world.Tap(row._buttonScript.gameObject);
 		Until(() => BuffManager.Instance.GetIsBuffActive(true, BuffID.BOLSTER_LOCKS));
