@@ -420,7 +420,7 @@ public class BaseTribePanel : MonoBehaviour {
 	/// <summary>
 	/// Declines the invitation of a tribe; item is the row that showed it.
 	/// </summary>
-	internal virtual void DeclineInvitation( string playerId, GameObject item ){
+	internal virtual void DeclineInvitation( string playerId, string tribeId, GameObject item ){
 		RejectForeignTribeInfoWidget( playerId, item );
 	}
 

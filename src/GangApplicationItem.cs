@@ -154,8 +154,7 @@ public class GangApplicationItem : MonoBehaviour
 	{
 		if (_tribePanelBase)
 		{
-			// Declining sends no crew id, only the player and this row.
-			_tribePanelBase.DeclineInvitation(GameManager.Instance.GetPlayerId(), this.gameObject);
+			_tribePanelBase.DeclineInvitation(GameManager.Instance.GetPlayerId(), _tribeId, this.gameObject);
 		}
 	}
 	

@@ -1266,11 +1266,9 @@ public class GangProfile : BaseTribePanel
 		}
 	}
 
-	internal override void DeclineInvitation(string playerId, GameObject item)
+	internal override void DeclineInvitation(string playerId, string tribeId, GameObject item)
 	{
-		// Only the first invitation in the player's list is removed. The playerId parameter is not
-		// used.
-		removeInvitation(GameManager.Instance.GetPlayerId(), GameManager.Instance.LocalPlayerData.GetFriendInvites()[0]);
+		removeInvitation(GameManager.Instance.GetPlayerId(), tribeId);
 		playerListItems.Remove(item);
 		DestroyImmediate(item);
 		memberListTable.repositionNow = true;

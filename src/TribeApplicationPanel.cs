@@ -161,7 +161,7 @@ public class TribeApplicationPanel : MonoBehaviour
     {
         if (ParentPanel)
         {
-            ParentPanel.DeclineInvitation(PlayerId, gameObject);
+            ParentPanel.DeclineInvitation(PlayerId, TribeId, gameObject);
         }
     }
     void OnReject(GameObject _go)

@@ -424,6 +424,30 @@ public class TribeJobTests : SocialTest
 		Until(() => gang.memberListTable.GetComponentsInChildren<TribeApplicationPanel>().Any(a => a.PlayerId == world.PlayerId) && !gang.infoJoinButtonBtn.isEnabled, "the profile shows the application");
 		world.AssertNoExceptions();
 	}
+
+	[Fact]
+	public void APlayerInvitedByTwoTribesDeclinesTheSecondFromItsRowAndTheFirstsInvitationStays()
+	{
+		string[] tribes = new string[2];
+		for (int i = 0; i < 2; i++)
+		{
+			OtherPlayer founder = new OtherPlayer(world, "Inviting Founder " + i);
+			tribes[i] = NewTribe(founder, founder.Id, "Inviting Crew " + Guid.NewGuid().ToString("N").Substring(0, 6), false);
+			founder.Post("/tribes/" + tribes[i] + "/invite", null, ("playerid", world.PlayerId));
+		}
+		Func<string, bool> invited = t => SharedDoc("tribes")[t]["invitations"].AsArray().Any(p => (string)p == world.PlayerId);
+		GangProfile gang = OpenHub().GetComponentInChildren<GangProfile>();
+		Func<GangApplicationItem[]> rows = () => gang.memberListTable.GetComponentsInChildren<GangApplicationItem>().Where(r => r._invitationButtons.activeSelf).ToArray();
+		Until(() => rows().Length == 2, "the tribe tab lists both invitations");
+		world.Tap(rows().Single(r => r._tribeId == tribes[1])._rejectButton);
+		Until(() => !invited(tribes[1]), "the second tribe's invitation is declined");
+		Assert.True(invited(tribes[0]));
+		Assert.Equal(tribes[0], rows().Single()._tribeId);
+		// The first is declined too, so that no invitation is left for the next tests.
+		world.Tap(rows().Single()._rejectButton);
+		Until(() => !invited(tribes[0]), "the first tribe's invitation is declined");
+		world.AssertNoExceptions();
+	}
 }
 
 [Collection("Game")]
