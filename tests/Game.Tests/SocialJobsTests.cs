@@ -244,6 +244,15 @@ public abstract class SocialTest : IDisposable
 			&& Building.AllInstances.Count >= world.ServerDoc("buildings").AsArray().Count, "the game starts again", 60);
 	}
 
+	/// <summary>The building is tapped, the camera over it.</summary>
+	protected void TapBuilding(Building building)
+	{
+		StrongholdScene.MainCamera();
+		RtsCamera.instance.JumpTo(building.position, true);
+		RtsCamera.instance.ForcedUpdate();
+		world.Tap(building.gameObject);
+	}
+
 	/// <summary>Runs frames until until() holds; fails with the game's exceptions and the last log lines if it does not.</summary>
 	protected void Until(Func<bool> until, string what, double seconds = 5)
 	{
@@ -1142,6 +1151,44 @@ public class DonationJobTests : SocialTest
 		Assert.Contains("GANGBOTTLEOFGROG", powerups.ToJsonString().ToUpperInvariant());
 		world.AssertNoExceptions();
 	}
+
+	[Fact]
+	public void AMemberRequestsConsumablesFromTheAlchemistsTribeTabAndAMateDonatesThem()
+	{
+		Building building = Building.GetBuilding(eBuildingType.MAD_ALCHEMIST);
+		TapBuilding(building);
+		Until(() => RadialMenu.current != null && RadialMenu.current.SelectedBuilding == building, "the alchemist's ring menu opens");
+		world.Tap(RadialMenu.current.infoButton);
+		BuildingMadAlchemist alchemist = GUIManager.Instance.GetCurrentInGameWindow().GetComponentInChildren<BuildingMadAlchemist>();
+		GameObject tribeTab = alchemist.GetComponentsInChildren<ConsumableSelectionButton>().Single(b => b.category == PowerupCategory.Gang).gameObject;
+		// Without a tribe the tab offers to join or found one.
+		world.Tap(tribeTab);
+		Assert.True(alchemist.JoinGangButton.activeInHierarchy && alchemist.CreateGangButton.activeInHierarchy);
+		Assert.False(alchemist.RequestDonationButton.activeInHierarchy);
+
+		OtherPlayer mate = new OtherPlayer(world, "Donating Mate");
+		string tribeId = NewTribe(mate, world.PlayerId, "Asking Crew " + Guid.NewGuid().ToString("N").Substring(0, 6), true);
+		TribeAction(mate, tribeId, "fastjoin", mate.Id);
+		world.Tap(tribeTab);
+		Until(() => alchemist.RequestDonationButton.activeInHierarchy && !alchemist.NoGangObject.activeSelf, "the tribe's tab offers the request");
+		world.Tap(alchemist.RequestDonationButton);
+		Func<JsonNode[]> requests = () => SharedDoc("gang_consumables")["requests"]?.AsArray().Where(q => (string)q["requester"] == world.PlayerId).ToArray() ?? new JsonNode[0];
+		Until(() => requests().Length == 1, "the request reaches the server");
+		string requestId = (string)requests()[0]["_id"];
+		Assert.Equal(tribeId, (string)requests()[0]["tribe"]);
+		Assert.Contains(SharedDoc("tribechat")[tribeId].AsArray(), l => (string)l["donation"] == requestId);
+		// A second request waits for the cooldown.
+		world.Tap(alchemist.RequestDonationButton);
+		Assert.Equal("REQUEST_ERROR_2", SocialUi.Message());
+
+		// The mate's client donates as DonationItem sends it: the player has the consumable.
+		Func<int> grogs = () => (int?)(world.ServerDoc("powerups") as JsonObject)?["powerups"]?.AsArray().FirstOrDefault(p => (string)p["type"] == "GANGBOTTLEOFGROG")?["count"] ?? 0;
+		int before = grogs();
+		mate.Post("/gang_consumable/donate/" + requestId, new JsonObject { ["sender"] = mate.Id, ["type"] = "GANGBOTTLEOFGROG" });
+		Assert.Equal(before + 1, grogs());
+		Assert.Single(requests());
+		world.AssertNoExceptions();
+	}
 }
 
 
@@ -1170,15 +1217,6 @@ public abstract class IslandSocialTest : SocialTest
 	{
 		TapHud("Friend_Layer/HomeButton");
 		Until(() => world.AtHome() && !GameManager.isLoadingLevel && !GUIManager.Instance.loadingSreenIsOn, "the player is home", 30);
-	}
-
-	/// <summary>The building is tapped, the camera over it.</summary>
-	protected void TapBuilding(Building building)
-	{
-		StrongholdScene.MainCamera();
-		RtsCamera.instance.JumpTo(building.position, true);
-		RtsCamera.instance.ForcedUpdate();
-		world.Tap(building.gameObject);
 	}
 
 	/// <summary>A player a failure left on another's island is back home when the test ends.</summary>
