@@ -10,10 +10,11 @@ public class AndroidBack : MonoBehaviour
 	public BoxCollider boxCollider;
 
 	/// <summary>
-	/// Shared by every instance. Once a non-SCREEN instance subscribes, later ones skip subscribing
-	/// until UnlockBackDelegate clears it.
+	/// Shared by every instance: the kind of the last non-SCREEN instance that subscribed (NONE once
+	/// UnlockBackDelegate clears it). A later instance subscribes only when it ranks above it (a
+	/// dialog over a window's tab over the window), so the back key reaches the view on top.
 	/// </summary>
-	static bool isTouchBlock;
+	static AndroidBackType isTouchBlock;
 
 	private void OnEnable()
 	{
@@ -29,7 +30,7 @@ public class AndroidBack : MonoBehaviour
 		}
 
 		// 이미 등록하지 않았다면 등록하기
-		if (!isTouchBlock)
+		if (isTouchBlock == AndroidBackType.NONE || androidBackState < isTouchBlock)
 		{
 			switch (androidBackState)
 			{
@@ -50,7 +51,7 @@ public class AndroidBack : MonoBehaviour
 			// Screen은 UnlockBackDelegate() 할 때마다 들고 있어야 하기 때문에 체크 하지 않는다
 			if (androidBackState != AndroidBackType.SCREEN)
 			{
-				isTouchBlock = true;
+				isTouchBlock = androidBackState;
 			}
 		}
 	}
@@ -89,6 +90,6 @@ public class AndroidBack : MonoBehaviour
 
 	public static void UnlockBackDelegate()
 	{
-		isTouchBlock = false;
+		isTouchBlock = AndroidBackType.NONE;
 	}
 }

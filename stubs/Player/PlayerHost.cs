@@ -1,6 +1,6 @@
 // Stands in for the Unity player: sets the player's folders, fills the engine's table of scenes,
-// loads the first scene and runs frames at a steady rate; input lines from the host ("tap Name")
-// reach the game as a finger's touch would, through the NGUI and Input.Touches stand-ins.
+// loads the first scene and runs frames at a steady rate; input lines from the host ("tap Name",
+// "back") reach the game as a finger's touch or the back key would, through the NGUI and Input stand-ins.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -112,7 +112,8 @@ namespace PlayerStandIn
 
 		/// <summary>
 		/// One input line from the host. "tap Name": a finger touches the active object named Name
-		/// and lifts over the next frame. Returns false (and says why) for a line it can't deliver.
+		/// and lifts over the next frame; "back": the device's back key (Escape) is pressed for a
+		/// frame. Returns false (and says why) for a line it can't deliver.
 		/// </summary>
 		public static bool Input(string line)
 		{
@@ -122,9 +123,15 @@ namespace PlayerStandIn
 			int space = line.IndexOf(' ');
 			string verb = space < 0 ? line : line.Substring(0, space);
 			string arg = space < 0 ? string.Empty : line.Substring(space + 1).Trim();
+			if (verb == "back")
+			{
+				s_InputSteps.Enqueue(() => EngineHost.SetKey(KeyCode.Escape, true));
+				s_InputSteps.Enqueue(() => EngineHost.SetKey(KeyCode.Escape, false));
+				return true;
+			}
 			if (verb != "tap")
 			{
-				Console.Error.WriteLine("[player] unknown input '" + line + "' (known: tap ObjectName)");
+				Console.Error.WriteLine("[player] unknown input '" + line + "' (known: tap ObjectName, back)");
 				return false;
 			}
 			GameObject go = GameObject.Find(arg);

@@ -4,7 +4,7 @@
 //
 // Loads the first scene and runs frames at a steady rate until the game quits, or for the given
 // seconds (none or 0: until it quits). The player's folders are under runDir (default .run/player
-// under the current folder). Each line on standard input is input for the game ("tap Name").
+// under the current folder). Each line on standard input is input for the game ("tap Name", "back").
 // The game server is the one NetworkManager picks (GAME_SERVER_URL when set).
 using System;
 using System.Collections.Concurrent;

@@ -93,6 +93,13 @@ public sealed class GameWorld : IDisposable
 		Frames(4);
 	}
 
+	/// <summary>The device's back key, as the player stand-in's "back" line presses it (over the next frames).</summary>
+	public void Back()
+	{
+		PlayerHost.Input("back");
+		Frames(4);
+	}
+
 	/// <summary>A document the server keeps for the player (players/&lt;id&gt;/&lt;doc&gt;.json), or null.</summary>
 	public JsonNode ServerDoc(string doc)
 	{

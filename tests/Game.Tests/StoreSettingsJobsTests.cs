@@ -191,9 +191,14 @@ public class StoreIapJobsTests : IDisposable
 		Assert.True(world.RunUntil(() => SceneUi.Dialog<OkDialog>() != null, 5), "no purchase failure shown");
 		Assert.Null(GUIManager.purchaseConnectingDialog);
 		Assert.False(PurchaseManager.jui);
-		TapOkOfTheFailure();
+		// The back key closes the failure, then the store.
+		world.Back();
+		Assert.Null(SceneUi.Dialog<OkDialog>());
+		Assert.False(GUIManager.Instance.dialogOpen);
+		Assert.Equal(PanelContainer.ContainerID.CONSTRUCTION_MENU, GUIManager.Instance.CurrentInGamePanelID);
 		Assert.False(PurchaseManager.validateReceiptInProgress);
-		Store.Close(world, store);
+		world.Back();
+		Store.Close(world, null);
 		world.Frames(30);
 		Assert.Equal(skulls, GameManager.Instance.GetSkullAmount());
 		Assert.Equal(skulls, ServerSkulls());
@@ -965,38 +970,32 @@ public class SettingsJobsTests : IDisposable
 
 	/// <summary>
 	/// The back button closes the top window first; on the stronghold itself it asks whether to
-	/// quit, and cancelling keeps the game running. (Confirming quits the player, which would end
-	/// the shared game, so it is not pressed here.)
+	/// quit, and cancelling (the dialog's cancel button, or the back key again) keeps the game
+	/// running. (Confirming quits the player, which would end the shared game, so it is not pressed here.)
 	/// </summary>
 	[Fact]
 	public void TheBackButtonClosesTheTopWindowThenAsksToQuit()
 	{
 		Open();
-		Back();
+		world.Back();
 		Assert.Equal(PanelContainer.ContainerID.NONE, GUIManager.Instance.CurrentInGamePanelID);
 		Assert.Null(SceneUi.Dialog<OkCancelDialog>());
 
 		// Asked on each press, and cancelled.
 		for (int i = 0; i < 2; i++)
 		{
-			Back();
+			world.Back();
 			OkCancelDialog ask = SceneUi.Dialog<OkCancelDialog>();
 			Assert.NotNull(ask);
-			world.Tap(ask.transform.Find("CancelButton").gameObject);
+			if (i == 0)
+				world.Tap(ask.transform.Find("CancelButton").gameObject);
+			else
+				world.Back();
 			Assert.Null(SceneUi.Dialog<OkCancelDialog>());
 			Assert.False(EngineHost.QuitRequested);
 			Assert.False(GUIManager.Instance.dialogOpen);
 		}
 		world.AssertNoExceptions();
-	}
-
-	/// <summary>The device's back key, pressed and let go.</summary>
-	void Back()
-	{
-		EngineHost.SetKey(KeyCode.Escape, true);
-		world.Frames(1);
-		EngineHost.SetKey(KeyCode.Escape, false);
-		world.Frames(2);
 	}
 
 	/// <summary>The rating prompt, from the settings tab's rate button.</summary>

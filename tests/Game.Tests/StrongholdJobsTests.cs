@@ -465,9 +465,7 @@ public class StrongholdJobsTests
 		world.Frames(2);
 		Assert.Equal(cost.ToString(), menu.finishButton.transform.Find("PriceLbl").GetComponent<UILabel>().text);
 		// The device's back key closes the ring menu.
-		EngineHost.SetKey(KeyCode.Escape, true);
-		world.Frames(1);
-		EngineHost.SetKey(KeyCode.Escape, false);
+		world.Back();
 		Until(() => RadialMenu.current == null);
 
 		// The finish button on the bar over the building.
@@ -478,6 +476,9 @@ public class StrongholdJobsTests
 		world.Tap(finish.gameObject);
 		Assert.True(mansion.Upgrading);
 		Assert.Equal(cost - 1, GameManager.Instance.GetSkullAmount());
+		// The offer to buy skulls shows instead; it is closed.
+		Assert.NotNull(SceneUi.Dialog<BuySkullsDialog>());
+		Wallet.CloseDialogs(world);
 		GameManager.Instance.SetSkullAmount(skulls);
 		world.Tap(finish.gameObject);
 		Until(() => !mansion.Upgrading);
