@@ -926,6 +926,29 @@ public class SettingsJobsTests : IDisposable
 		world.AssertNoExceptions();
 	}
 
+	/// <summary>
+	/// The settings tab's help pages turn both ways (round from the last to the first) with their
+	/// titles, and its forum button opens the forum in the browser.
+	/// </summary>
+	[Fact]
+	public void TheHelpPagesTurnAndTheForumOpens()
+	{
+		int opened = EngineHost.OpenedUrls.Count;
+		HalpScreen help = Open().Tab2.GetComponentInChildren<HalpScreen>();
+		Assert.Equal("HELPSCREEN_TITLE_UNITS", help.Title.text);
+		Assert.Same(help.pages[0], help.currentPage.mainTexture);
+		world.Tap(help.transform.Find("Next").gameObject);
+		Assert.Equal("HELPSCREEN_TITLE_TOWERS", help.Title.text);
+		Assert.Same(help.pages[1], help.currentPage.mainTexture);
+		world.Tap(help.transform.Find("Previous").gameObject);
+		world.Tap(help.transform.Find("Previous").gameObject);
+		Assert.Equal("HELPSCREEN_TITLE_BUILDINGS", help.Title.text);
+		Assert.Same(help.pages[2], help.currentPage.mainTexture);
+		world.Tap(help.transform.parent.Find("ForumButton").gameObject);
+		Assert.Equal(help.transform.parent.GetComponentInChildren<OpenLink>().url, EngineHost.OpenedUrls.Skip(opened).Single());
+		world.AssertNoExceptions();
+	}
+
 	/// <summary>The about tab opens the licence, terms and privacy pages in the browser, and shows the player's support id.</summary>
 	[Fact]
 	public void TheAboutTabOpensTheLegalPages()
