@@ -21,6 +21,7 @@ public class PowerConsumptionButton : MonoBehaviour
 	private void Awake()
 	{
 		status = Application.targetFrameRate == 30;
+		UpdateLabel();
 	}
 
 	public void UpdateLabel()

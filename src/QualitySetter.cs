@@ -30,7 +30,7 @@ public enum DeviceScreenSize
 	public static readonly int iPhone5S = 5;
 
 	public static readonly int ShaderLODHighest	= 1000;
-	public static readonly int ShaderLODLowest	= 1000;
+	public static readonly int ShaderLODLowest	= 100;
 
 	int mShaderLOD = ShaderLODHighest;
 	DeviceScreenSize mUISize = DeviceScreenSize.BIG;

@@ -21,6 +21,7 @@ public class ShaderQualityButton : MonoBehaviour
 	private void Awake()
 	{
 		qualityLevel = QualitySetter.Instance ? QualitySetter.Instance.GetShaderQuality() : QualitySetter.ShaderLODHighest;
+		UpdateLabel();
 	}
 
 	public void UpdateLabel()

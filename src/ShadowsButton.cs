@@ -28,6 +28,7 @@ public class ShadowsButton : MonoBehaviour
 	private void Awake()
 	{
 		wantedDynamicShadowState = QualitySetter.Instance && QualitySetter.Instance.DynamicShadows;
+		UpdateLabel();
 	}
 
 	private void OnClick()

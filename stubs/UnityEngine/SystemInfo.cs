@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine.SystemInfo): device facts of this machine; the device
-// id is a random id kept in a file under Application.persistentDataPath, so it is stable there.
+// Stand-in for the Unity engine (UnityEngine.SystemInfo): device facts of this machine (its null
+// graphics device takes shadows, as the game's phones do, and draws nothing); the device id is a
+// random id kept in a file under Application.persistentDataPath, so it is stable there.
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -52,7 +53,7 @@ namespace UnityEngine
         public static int maxTextureSize => 4096;
         public static bool supportsImageEffects => false;
         public static bool supportsRenderTextures => false;
-        public static bool supportsShadows => false;
+        public static bool supportsShadows => true;
         public static bool SupportsRenderTextureFormat(RenderTextureFormat format) => false;
     }
 

@@ -869,14 +869,17 @@ public class SettingsJobsTests : IDisposable
 	}
 
 	/// <summary>
-	/// Graphics settings: the pending choice is shown and Apply turns on, while the game keeps its
-	/// settings until Apply, which stores them and restarts the game: it comes back with them.
+	/// Graphics settings: the pending choice (quality, UI size, shadows, power saving, shader
+	/// quality) is shown and Apply turns on, while the game keeps its settings until Apply, which
+	/// stores them and restarts the game: it comes back with them.
 	/// </summary>
 	[Fact]
 	public void AGraphicsChoiceIsAppliedByARestartAndKept()
 	{
 		int quality = QualitySettings.GetQualityLevel();
 		QualitySetter.DeviceScreenSize size = QualitySetter.Instance.GetDeviceScreenSize();
+		bool shadows = QualitySetter.Instance.DynamicShadows, powerSaving = Application.targetFrameRate == 30;
+		int shaders = QualitySetter.Instance.GetShaderQuality();
 		int wanted = quality > 0 ? quality - 1 : quality + 1;
 		QualitySetter.DeviceScreenSize wantedSize = size > QualitySetter.DeviceScreenSize.SMALL ? size - 1 : size + 1;
 		GraphicsSettingsPanel panel = Open().Tab2.GetComponentInChildren<SettingsScreen>().graphicsPanel;
@@ -890,11 +893,23 @@ public class SettingsJobsTests : IDisposable
 
 		world.Tap(wanted < quality ? panel.decreaseQualityButton.gameObject : panel.increaseQualityButton.gameObject);
 		world.Tap(wantedSize < size ? panel.decreaseUiSizeButton.gameObject : panel.increaseUiSizeButton.gameObject);
+		// The toggles show the game's settings, then the pending choice: each flipped.
+		Assert.Equal(powerSaving ? "SETTINGS_POWERSAVING_ON" : "SETTINGS_POWERSAVING_OFF", panel.powerConsumptionButton.label.text);
+		Assert.Equal(shaders == QualitySetter.ShaderLODLowest ? "SETTINGS_SHADERS_LOW" : "SETTINGS_SHADERS_HIGH", panel.shaderQualityButton.label.text);
+		world.Tap(panel.dynamicShadowsButton.gameObject);
+		world.Tap(panel.powerConsumptionButton.gameObject);
+		world.Tap(panel.shaderQualityButton.gameObject);
+		Assert.Equal(shadows ? "SETTINGS_SHADOWS_OFF" : "SETTINGS_SHADOWS_ON", panel.dynamicShadowsButton.label.text);
+		Assert.Equal(powerSaving ? "SETTINGS_POWERSAVING_OFF" : "SETTINGS_POWERSAVING_ON", panel.powerConsumptionButton.label.text);
+		Assert.Equal(shaders == QualitySetter.ShaderLODLowest ? "SETTINGS_SHADERS_HIGH" : "SETTINGS_SHADERS_LOW", panel.shaderQualityButton.label.text);
+		Assert.True(panel.DynamicShadowsChanged() && panel.PowerConsumptionChanged() && panel.ShaderQualityChanged());
 		Assert.True(panel.Changed());
 		Assert.Equal(Color.white, panel.applyButton.button.color);
 		Assert.Equal("SETTINGS_QUALITY_" + QualitySetter.Instance.SettingsName[wanted], panel.qualityLabel.text);
 		Assert.Equal(quality, QualitySettings.GetQualityLevel());
 		Assert.Equal(size, QualitySetter.Instance.GetDeviceScreenSize());
+		Assert.Equal(shadows, QualitySetter.Instance.DynamicShadows);
+		Assert.Equal(shaders, QualitySetter.Instance.GetShaderQuality());
 		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
 		try
 		{
@@ -903,11 +918,22 @@ public class SettingsJobsTests : IDisposable
 				&& TutorialsManager.Instance != null && TutorialsManager.Instance.m_ProgressLoaded, 60), "the restart did not reach the stronghold");
 			Assert.Equal(wanted, QualitySettings.GetQualityLevel());
 			Assert.Equal(wantedSize, QualitySetter.Instance.GetDeviceScreenSize());
+			Assert.Equal(!shadows, QualitySetter.Instance.DynamicShadows);
+			Assert.Equal(!powerSaving, Application.targetFrameRate == 30);
+			Assert.NotEqual(shaders, QualitySetter.Instance.GetShaderQuality());
+			Assert.Equal(!shadows, PlayerPrefs.GetInt("DynamicShadows") == 1);
+			Assert.Equal(QualitySetter.Instance.GetShaderQuality(), PlayerPrefs.GetInt("ShaderQuality"));
 		}
 		finally
 		{
 			QualitySetter.Instance.SetQuality(quality);
 			QualitySetter.Instance.SetUISize(size);
+			if (QualitySetter.Instance.DynamicShadows != shadows)
+				QualitySetter.Instance.ToggleDynamicShadows();
+			if ((Application.targetFrameRate == 30) != powerSaving)
+				QualitySetter.Instance.TogglePowerConsumption();
+			if (QualitySetter.Instance.GetShaderQuality() != shaders)
+				QualitySetter.Instance.ToggleShaderQuality();
 		}
 		world.AssertNoExceptions();
 	}
