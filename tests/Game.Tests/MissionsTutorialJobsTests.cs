@@ -324,6 +324,42 @@ public class TutorialJobsTests
 		}
 	}
 
+	/// <summary>
+	/// Once the camp whose conquest the Facebook tip waits for is conquered (as the server keeps it),
+	/// the tip asks the player to log in with Facebook; his yes meets Facebook's refusal, and the tip
+	/// goes on through its failure path (the hint of the settings) to its end.
+	/// </summary>
+	[Fact]
+	public void AfterTheNamedCampIsConqueredTheFacebookTipAsksAndARefusedLoginEndsIt()
+	{
+		const string camp = "87407497-3755-4106-9763-90dc6b671820";
+		Tutorial.SetServerColony(world, new JsonObject { ["id"] = camp, ["conquered"] = true, ["stars"] = 3 });
+		Tutorial.Restart(world, Tutorial.FirstTimeChapters, Tutorial.ChapterRewards);
+		try
+		{
+			TutorialsManager tutorials = TutorialsManager.Instance;
+			Assert.True(world.RunUntil(() => tutorials.GetCurrentRunningTutorial() == TutorialsManager.Tutorial.TipFacebook && tutorials.GuideScreen != null, 10), "no Facebook tip");
+			world.Tap(tutorials.GuideScreen.gameObject);
+			TutorialFacebook ask = null;
+			Assert.True(world.RunUntil(() => (ask = UnityEngine.Object.FindObjectOfType<TutorialFacebook>()) != null, 5), "the tip does not ask");
+			Assert.Equal(PanelContainer.ContainerID.FACEBOOKLOGIN, GUIManager.Instance.CurrentInGamePanelID);
+			Assert.Equal("TIP_FACEBOOK_LOGIN_TITLE", ask.titleTextLabel.text);
+			int logStart = world.Log.Count;
+			world.Tap(ask.transform.Find("Yes").gameObject);
+			Assert.True(world.RunUntil(() => tutorials.GuideScreen != null, 5), "the tip does not go on after the refusal");
+			Assert.Contains(world.Log.Skip(logStart), l => l.Contains("[Facebook] login"));
+			Assert.False(Prime31.FacebookCombo.isSessionValid());
+			world.Tap(tutorials.GuideScreen.gameObject);
+			Assert.True(world.RunUntil(() => tutorials.IsTutorialCompelete(TutorialsManager.Tutorial.TipFacebook)
+				&& Tutorial.ServerProgress(world, "tutorial").Contains("TipFacebook"), 5), "the tip did not end");
+			world.AssertNoExceptions();
+		}
+		finally
+		{
+			Tutorial.SetServerColony(world, new JsonObject { ["id"] = camp, ["conquered"] = false });
+		}
+	}
+
 	static IntroScreen IntroScreen()
 	{
 		return UnityEngine.Object.FindObjectOfType<IntroScreen>();
@@ -361,6 +397,12 @@ static class Tutorial
 	public static void SetServerProfile(GameWorld world, string field, JsonNode value)
 	{
 		Post(world, "/player/" + world.PlayerId, new JsonObject { [field] = value });
+	}
+
+	/// <summary>A camp of the player's as the server keeps it (its record, by the camp's id).</summary>
+	public static void SetServerColony(GameWorld world, JsonObject colony)
+	{
+		Post(world, "/colonies/" + world.PlayerId, colony);
 	}
 
 	static void Post(GameWorld world, string path, JsonObject data)

@@ -1074,6 +1074,35 @@ public class FacebookJobTests : SocialTest
 		Assert.True(string.IsNullOrEmpty(GameManager.Instance.LocalPlayerData.GetLinkedAccountId()));
 		world.AssertNoExceptions();
 	}
+
+	/// <summary>
+	/// The own profile (the HUD's name) shows the Facebook connection's state, logged out; a tap opens
+	/// the settings on their settings tab with the Facebook login shown.
+	/// </summary>
+	[Fact]
+	public void TheOwnProfilesFacebookStateOpensTheSettingsWithTheLogin()
+	{
+		bool shown = SocialUi.Hud("Stronghold_Layer/PlayerName").activeSelf;
+		HUDElement.ShowElement(eHUDElement.PLAYER_NAME, true);
+		try
+		{
+			TapHud("Stronghold_Layer/PlayerName");
+			PlayerProfile profile = SocialUi.Current().GetComponent<PlayerProfile>();
+			Until(() => profile.hidableObjectsGroup.activeSelf, "the profile shows the player");
+			ConnectToFacebookButton state = profile.XPContainer.GetComponentInChildren<ConnectToFacebookButton>();
+			Assert.Equal("UI_DISCONNECTED", state._label.text);
+			world.Tap(state.gameObject);
+			Assert.Equal(PanelContainer.ContainerID.SETTINGS, GUIManager.Instance.CurrentInGamePanelID);
+			TabbedPanel window = SocialUi.Current().GetComponent<TabbedPanel>();
+			Assert.True(window.Tab2.Button.Window.activeSelf);
+			Assert.True(window.Tab2.GetComponentInChildren<SettingsScreen>().facebookLoginButton.activeInHierarchy);
+			world.AssertNoExceptions();
+		}
+		finally
+		{
+			HUDElement.ShowElement(eHUDElement.PLAYER_NAME, shown);
+		}
+	}
 }
 
 
