@@ -6,7 +6,7 @@
 #
 # Runs under .run/ (git-ignored): server-data/ (the server's saves), server.log, player/ (the
 # player's persistentData and streamingAssets) and player.log (the game's log, also shown here).
-# Lines typed on standard input go to the game ("tap ObjectName").
+# Lines typed on standard input go to the game ("tap ObjectName", "back").
 set -euo pipefail
 cd "$(dirname "$0")"
 seconds=${1:-0}
