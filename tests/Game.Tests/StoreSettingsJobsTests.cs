@@ -191,9 +191,14 @@ public class StoreIapJobsTests : IDisposable
 		Assert.True(world.RunUntil(() => SceneUi.Dialog<OkDialog>() != null, 5), "no purchase failure shown");
 		Assert.Null(GUIManager.purchaseConnectingDialog);
 		Assert.False(PurchaseManager.jui);
-		TapOkOfTheFailure();
+		// The back key closes the failure, then the store.
+		world.Back();
+		Assert.Null(SceneUi.Dialog<OkDialog>());
+		Assert.False(GUIManager.Instance.dialogOpen);
+		Assert.Equal(PanelContainer.ContainerID.CONSTRUCTION_MENU, GUIManager.Instance.CurrentInGamePanelID);
 		Assert.False(PurchaseManager.validateReceiptInProgress);
-		Store.Close(world, store);
+		world.Back();
+		Store.Close(world, null);
 		world.Frames(30);
 		Assert.Equal(skulls, GameManager.Instance.GetSkullAmount());
 		Assert.Equal(skulls, ServerSkulls());
@@ -864,14 +869,17 @@ public class SettingsJobsTests : IDisposable
 	}
 
 	/// <summary>
-	/// Graphics settings: the pending choice is shown and Apply turns on, while the game keeps its
-	/// settings until Apply, which stores them and restarts the game: it comes back with them.
+	/// Graphics settings: the pending choice (quality, UI size, shadows, power saving, shader
+	/// quality) is shown and Apply turns on, while the game keeps its settings until Apply, which
+	/// stores them and restarts the game: it comes back with them.
 	/// </summary>
 	[Fact]
 	public void AGraphicsChoiceIsAppliedByARestartAndKept()
 	{
 		int quality = QualitySettings.GetQualityLevel();
 		QualitySetter.DeviceScreenSize size = QualitySetter.Instance.GetDeviceScreenSize();
+		bool shadows = QualitySetter.Instance.DynamicShadows, powerSaving = Application.targetFrameRate == 30;
+		int shaders = QualitySetter.Instance.GetShaderQuality();
 		int wanted = quality > 0 ? quality - 1 : quality + 1;
 		QualitySetter.DeviceScreenSize wantedSize = size > QualitySetter.DeviceScreenSize.SMALL ? size - 1 : size + 1;
 		GraphicsSettingsPanel panel = Open().Tab2.GetComponentInChildren<SettingsScreen>().graphicsPanel;
@@ -885,11 +893,23 @@ public class SettingsJobsTests : IDisposable
 
 		world.Tap(wanted < quality ? panel.decreaseQualityButton.gameObject : panel.increaseQualityButton.gameObject);
 		world.Tap(wantedSize < size ? panel.decreaseUiSizeButton.gameObject : panel.increaseUiSizeButton.gameObject);
+		// The toggles show the game's settings, then the pending choice: each flipped.
+		Assert.Equal(powerSaving ? "SETTINGS_POWERSAVING_ON" : "SETTINGS_POWERSAVING_OFF", panel.powerConsumptionButton.label.text);
+		Assert.Equal(shaders == QualitySetter.ShaderLODLowest ? "SETTINGS_SHADERS_LOW" : "SETTINGS_SHADERS_HIGH", panel.shaderQualityButton.label.text);
+		world.Tap(panel.dynamicShadowsButton.gameObject);
+		world.Tap(panel.powerConsumptionButton.gameObject);
+		world.Tap(panel.shaderQualityButton.gameObject);
+		Assert.Equal(shadows ? "SETTINGS_SHADOWS_OFF" : "SETTINGS_SHADOWS_ON", panel.dynamicShadowsButton.label.text);
+		Assert.Equal(powerSaving ? "SETTINGS_POWERSAVING_OFF" : "SETTINGS_POWERSAVING_ON", panel.powerConsumptionButton.label.text);
+		Assert.Equal(shaders == QualitySetter.ShaderLODLowest ? "SETTINGS_SHADERS_HIGH" : "SETTINGS_SHADERS_LOW", panel.shaderQualityButton.label.text);
+		Assert.True(panel.DynamicShadowsChanged() && panel.PowerConsumptionChanged() && panel.ShaderQualityChanged());
 		Assert.True(panel.Changed());
 		Assert.Equal(Color.white, panel.applyButton.button.color);
 		Assert.Equal("SETTINGS_QUALITY_" + QualitySetter.Instance.SettingsName[wanted], panel.qualityLabel.text);
 		Assert.Equal(quality, QualitySettings.GetQualityLevel());
 		Assert.Equal(size, QualitySetter.Instance.GetDeviceScreenSize());
+		Assert.Equal(shadows, QualitySetter.Instance.DynamicShadows);
+		Assert.Equal(shaders, QualitySetter.Instance.GetShaderQuality());
 		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
 		try
 		{
@@ -898,11 +918,22 @@ public class SettingsJobsTests : IDisposable
 				&& TutorialsManager.Instance != null && TutorialsManager.Instance.m_ProgressLoaded, 60), "the restart did not reach the stronghold");
 			Assert.Equal(wanted, QualitySettings.GetQualityLevel());
 			Assert.Equal(wantedSize, QualitySetter.Instance.GetDeviceScreenSize());
+			Assert.Equal(!shadows, QualitySetter.Instance.DynamicShadows);
+			Assert.Equal(!powerSaving, Application.targetFrameRate == 30);
+			Assert.NotEqual(shaders, QualitySetter.Instance.GetShaderQuality());
+			Assert.Equal(!shadows, PlayerPrefs.GetInt("DynamicShadows") == 1);
+			Assert.Equal(QualitySetter.Instance.GetShaderQuality(), PlayerPrefs.GetInt("ShaderQuality"));
 		}
 		finally
 		{
 			QualitySetter.Instance.SetQuality(quality);
 			QualitySetter.Instance.SetUISize(size);
+			if (QualitySetter.Instance.DynamicShadows != shadows)
+				QualitySetter.Instance.ToggleDynamicShadows();
+			if ((Application.targetFrameRate == 30) != powerSaving)
+				QualitySetter.Instance.TogglePowerConsumption();
+			if (QualitySetter.Instance.GetShaderQuality() != shaders)
+				QualitySetter.Instance.ToggleShaderQuality();
 		}
 		world.AssertNoExceptions();
 	}
@@ -918,6 +949,29 @@ public class SettingsJobsTests : IDisposable
 		string body = Uri.UnescapeDataString(mail.Substring(mail.IndexOf("&body=", StringComparison.Ordinal) + 6));
 		Assert.Contains(GameManager.Instance.GetPlayerName(), body);
 		Assert.Contains(Application.bundleIdentifier, body);
+		world.AssertNoExceptions();
+	}
+
+	/// <summary>
+	/// The settings tab's help pages turn both ways (round from the last to the first) with their
+	/// titles, and its forum button opens the forum in the browser.
+	/// </summary>
+	[Fact]
+	public void TheHelpPagesTurnAndTheForumOpens()
+	{
+		int opened = EngineHost.OpenedUrls.Count;
+		HalpScreen help = Open().Tab2.GetComponentInChildren<HalpScreen>();
+		Assert.Equal("HELPSCREEN_TITLE_UNITS", help.Title.text);
+		Assert.Same(help.pages[0], help.currentPage.mainTexture);
+		world.Tap(help.transform.Find("Next").gameObject);
+		Assert.Equal("HELPSCREEN_TITLE_TOWERS", help.Title.text);
+		Assert.Same(help.pages[1], help.currentPage.mainTexture);
+		world.Tap(help.transform.Find("Previous").gameObject);
+		world.Tap(help.transform.Find("Previous").gameObject);
+		Assert.Equal("HELPSCREEN_TITLE_BUILDINGS", help.Title.text);
+		Assert.Same(help.pages[2], help.currentPage.mainTexture);
+		world.Tap(help.transform.parent.Find("ForumButton").gameObject);
+		Assert.Equal(help.transform.parent.GetComponentInChildren<OpenLink>().url, EngineHost.OpenedUrls.Skip(opened).Single());
 		world.AssertNoExceptions();
 	}
 
@@ -965,38 +1019,32 @@ public class SettingsJobsTests : IDisposable
 
 	/// <summary>
 	/// The back button closes the top window first; on the stronghold itself it asks whether to
-	/// quit, and cancelling keeps the game running. (Confirming quits the player, which would end
-	/// the shared game, so it is not pressed here.)
+	/// quit, and cancelling (the dialog's cancel button, or the back key again) keeps the game
+	/// running. (Confirming quits the player, which would end the shared game, so it is not pressed here.)
 	/// </summary>
 	[Fact]
 	public void TheBackButtonClosesTheTopWindowThenAsksToQuit()
 	{
 		Open();
-		Back();
+		world.Back();
 		Assert.Equal(PanelContainer.ContainerID.NONE, GUIManager.Instance.CurrentInGamePanelID);
 		Assert.Null(SceneUi.Dialog<OkCancelDialog>());
 
 		// Asked on each press, and cancelled.
 		for (int i = 0; i < 2; i++)
 		{
-			Back();
+			world.Back();
 			OkCancelDialog ask = SceneUi.Dialog<OkCancelDialog>();
 			Assert.NotNull(ask);
-			world.Tap(ask.transform.Find("CancelButton").gameObject);
+			if (i == 0)
+				world.Tap(ask.transform.Find("CancelButton").gameObject);
+			else
+				world.Back();
 			Assert.Null(SceneUi.Dialog<OkCancelDialog>());
 			Assert.False(EngineHost.QuitRequested);
 			Assert.False(GUIManager.Instance.dialogOpen);
 		}
 		world.AssertNoExceptions();
-	}
-
-	/// <summary>The device's back key, pressed and let go.</summary>
-	void Back()
-	{
-		EngineHost.SetKey(KeyCode.Escape, true);
-		world.Frames(1);
-		EngineHost.SetKey(KeyCode.Escape, false);
-		world.Frames(2);
 	}
 
 	/// <summary>The rating prompt, from the settings tab's rate button.</summary>

@@ -486,9 +486,7 @@ public class StrongholdJobsTests
 		Until(() => UnityEngine.Object.FindObjectOfType<OkDialog>() == null);
 		Assert.True(mansion.Upgrading);
 		// The device's back key closes the ring menu.
-		EngineHost.SetKey(KeyCode.Escape, true);
-		world.Frames(1);
-		EngineHost.SetKey(KeyCode.Escape, false);
+		world.Back();
 		Until(() => RadialMenu.current == null);
 
 		// The finish button on the bar over the building.
@@ -499,6 +497,9 @@ public class StrongholdJobsTests
 		world.Tap(finish.gameObject);
 		Assert.True(mansion.Upgrading);
 		Assert.Equal(cost - 1, GameManager.Instance.GetSkullAmount());
+		// The offer to buy skulls shows instead; it is closed.
+		Assert.NotNull(SceneUi.Dialog<BuySkullsDialog>());
+		Wallet.CloseDialogs(world);
 		GameManager.Instance.SetSkullAmount(skulls);
 		world.Tap(finish.gameObject);
 		Until(() => !mansion.Upgrading);
