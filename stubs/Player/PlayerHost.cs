@@ -1,9 +1,11 @@
 // Stands in for the Unity player: sets the player's folders, fills the engine's table of scenes,
-// loads the first scene and runs frames at a steady rate; input lines from the host ("tap Name")
-// reach the game as a finger's touch would, through the NGUI and Input.Touches stand-ins.
+// loads the first scene and runs frames at a steady rate; input lines from the host ("tap Name",
+// "drag Name dx dz") reach the game as a finger's touch would, through the NGUI and Input.Touches
+// stand-ins.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using UnityEngine;
@@ -112,7 +114,9 @@ namespace PlayerStandIn
 
 		/// <summary>
 		/// One input line from the host. "tap Name": a finger touches the active object named Name
-		/// and lifts over the next frame. Returns false (and says why) for a line it can't deliver.
+		/// and lifts over the next frame. "drag Name dx dz": a finger presses on the object, moves
+		/// dx, dz over the ground and lifts there. Returns false (and says why) for a line it can't
+		/// deliver.
 		/// </summary>
 		public static bool Input(string line)
 		{
@@ -122,19 +126,48 @@ namespace PlayerStandIn
 			int space = line.IndexOf(' ');
 			string verb = space < 0 ? line : line.Substring(0, space);
 			string arg = space < 0 ? string.Empty : line.Substring(space + 1).Trim();
-			if (verb != "tap")
+			string[] words = arg.Split(' ');
+			float dx = 0f, dz = 0f;
+			bool drag = verb == "drag" && words.Length >= 3
+				&& float.TryParse(words[words.Length - 2], NumberStyles.Float, CultureInfo.InvariantCulture, out dx)
+				&& float.TryParse(words[words.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out dz);
+			if (verb != "tap" && !drag)
 			{
-				Console.Error.WriteLine("[player] unknown input '" + line + "' (known: tap ObjectName)");
+				Console.Error.WriteLine("[player] unknown input '" + line + "' (known: tap ObjectName, drag ObjectName dx dz)");
 				return false;
 			}
+			if (drag)
+				arg = string.Join(" ", words, 0, words.Length - 2);
 			GameObject go = GameObject.Find(arg);
 			if (go == null)
 			{
-				Console.Error.WriteLine("[player] tap: no active object named '" + arg + "'");
+				Console.Error.WriteLine("[player] " + verb + ": no active object named '" + arg + "'");
 				return false;
 			}
-			Tap(go);
+			if (drag)
+				Drag(go.transform.position, go.transform.position + new Vector3(dx, 0f, dz));
+			else
+				Tap(go);
 			return true;
+		}
+
+		/// <summary>
+		/// A finger presses on the world point from, moves to the point to over five frames and
+		/// lifts there (Input.touches).
+		/// </summary>
+		public static void Drag(Vector3 from, Vector3 to)
+		{
+			Vector2 start = ScreenPoint(from, false);
+			Vector2 end = ScreenPoint(to, false);
+			s_InputSteps.Enqueue(() => EngineHost.SetTouches(FingerTouch(start, TouchPhase.Began)));
+			for (int i = 1; i <= 5; i++)
+			{
+				Touch moved = FingerTouch(Vector2.Lerp(start, end, i / 5f), TouchPhase.Moved);
+				moved.deltaPosition = (end - start) / 5f;
+				s_InputSteps.Enqueue(() => EngineHost.SetTouches(moved));
+			}
+			s_InputSteps.Enqueue(() => EngineHost.SetTouches(FingerTouch(end, TouchPhase.Ended)));
+			s_InputSteps.Enqueue(() => EngineHost.SetTouches());
 		}
 
 		/// <summary>
@@ -144,7 +177,7 @@ namespace PlayerStandIn
 		public static void Tap(GameObject go)
 		{
 			bool ui = NGUITools.FindInParents<UIRoot>(go) != null;
-			Vector2 pos = ScreenPoint(go, ui);
+			Vector2 pos = ScreenPoint(go.transform.position, ui, go.layer);
 			s_InputSteps.Enqueue(() =>
 			{
 				if (go == null)
@@ -177,8 +210,8 @@ namespace PlayerStandIn
 			return t;
 		}
 
-		/// <summary>Where go is on the screen: through a UI camera for the UI, else the main camera.</summary>
-		static Vector2 ScreenPoint(GameObject go, bool ui)
+		/// <summary>Where pos is on the screen: through a UI camera that sees the layer for the UI, else the main camera.</summary>
+		static Vector2 ScreenPoint(Vector3 pos, bool ui, int layer = 0)
 		{
 			Camera cam = null;
 			if (ui)
@@ -186,7 +219,7 @@ namespace PlayerStandIn
 				foreach (UICamera uic in UICamera.list)
 				{
 					Camera c = uic.cachedCamera;
-					if (c != null && (c.cullingMask & (1 << go.layer)) != 0)
+					if (c != null && (c.cullingMask & (1 << layer)) != 0)
 					{
 						cam = c;
 						break;
@@ -197,7 +230,6 @@ namespace PlayerStandIn
 			{
 				cam = Camera.main;
 			}
-			Vector3 pos = go.transform.position;
 			return cam != null ? (Vector2)cam.WorldToScreenPoint(pos) : new Vector2(pos.x, pos.y);
 		}
 	}

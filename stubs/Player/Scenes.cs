@@ -19,6 +19,9 @@ namespace PlayerStandIn
 		public const string Camp = "Camp_01";
 		public const string CampContent = "Camp_01_Content";
 
+		/// <summary>The middle of the island, on the ground the buildings stand on.</summary>
+		static readonly Vector3 IslandCentre = new Vector3(3f, 12.05f, 15f);
+
 		/// <summary>Fills the engine's table of scenes; the first one is the one the player starts.</summary>
 		public static void Register()
 		{
@@ -128,12 +131,34 @@ namespace PlayerStandIn
 			shop.AddComponent<DefaultBuildingLocation>().BuildingType = eBuildingType.SPECIAL_SHOP;
 		}
 
-		/// <summary>What a level of the island holds: SceneScript, the main camera, the touch input and the spawner.</summary>
+		/// <summary>
+		/// What a level of the island holds: SceneScript, the main camera, the touch input and the
+		/// spawner, the island's ground (its top at the height the buildings stand on) and the
+		/// landing area of a raid (its corners, on the layer the spawner casts a tap against).
+		/// </summary>
 		static void BuildLevel()
 		{
 			One(typeof(SceneScript));
 			MainCamera();
 			One(typeof(TouchManager), typeof(Spawner));
+			GameObject ground = new GameObject("Island");
+			ground.transform.position = IslandCentre;
+			BoxCollider groundCollider = ground.AddComponent<BoxCollider>();
+			groundCollider.center = new Vector3(0f, -0.5f, 0f);
+			groundCollider.size = new Vector3(200f, 1f, 200f);
+			GameObject zone = new GameObject("SpawnZone");
+			zone.layer = LayerMask.NameToLayer("SpawnZone");
+			zone.transform.position = new Vector3(4f, 12f, 3f);
+			zone.AddComponent<BoxCollider>().size = new Vector3(6f, 0.2f, 3f);
+			zone.AddComponent<MeshRenderer>();
+			int i = 0;
+			foreach (Vector3 corner in new[] { new Vector3(-3f, 0f, -1.5f), new Vector3(-3f, 0f, 1.5f), new Vector3(3f, 0f, 1.5f), new Vector3(3f, 0f, -1.5f) })
+			{
+				GameObject c = new GameObject("Corner" + i++);
+				c.transform.parent = zone.transform;
+				c.transform.localPosition = corner;
+			}
+			zone.AddComponent<SpawnZone>();
 		}
 
 		/// <summary>
@@ -159,12 +184,29 @@ namespace PlayerStandIn
 			loader.SetActive(true);
 		}
 
-		/// <summary>The level's main camera, an RTS camera looking down on the level.</summary>
+		/// <summary>
+		/// The level's main camera, an RTS camera looking down on the middle of the island, with its
+		/// touch input: one finger drags it around, two pinch it nearer or farther.
+		/// </summary>
 		static GameObject MainCamera()
 		{
-			GameObject go = One(typeof(RtsCamera), typeof(Camera));
-			go.name = "Main Camera";
+			GameObject go = new GameObject("Main Camera");
+			go.SetActive(false);
 			go.tag = "MainCamera";
+			go.AddComponent<Camera>();
+			RtsCamera rts = go.AddComponent<RtsCamera>();
+			rts.Smoothing = false;
+			rts.MinDistance = 10f;
+			rts.MaxDistance = 60f;
+			rts.Distance = 40f;
+			rts.Tilt = 85f;
+			rts.LookAt = IslandCentre;
+			RtsCameraTouch touch = go.AddComponent<RtsCameraTouch>();
+			touch.AllowPan = true;
+			touch.PanSpeed = 50f;
+			touch.AllowZoom = true;
+			touch.ZoomSpeed = 500f;
+			go.SetActive(true);
 			return go;
 		}
 

@@ -268,19 +268,6 @@ public class BattleJobsTests : IDisposable
 		return BattleControl.Instance;
 	}
 
-	/// <summary>The landing area of a raid level, as the level holds it: four corners, a collider and its renderer.</summary>
-	SpawnZone SpawnArea(Vector3 centre, float halfX, float halfZ)
-	{
-		GameObject zone = Made("SpawnZone");
-		zone.transform.position = centre;
-		zone.AddComponent<BoxCollider>().size = new Vector3(halfX * 2, 0.2f, halfZ * 2);
-		zone.AddComponent<MeshRenderer>();
-		int i = 0;
-		foreach (Vector3 corner in new[] { new Vector3(-halfX, 0, -halfZ), new Vector3(-halfX, 0, halfZ), new Vector3(halfX, 0, halfZ), new Vector3(halfX, 0, -halfZ) })
-			Child(zone, "Corner" + i++).transform.localPosition = corner;
-		return zone.AddComponent<SpawnZone>();
-	}
-
 	/// <summary>A squad of the first card lands on the spawn zone.</summary>
 	void LandSquad(BattleControl hud, SpawnZone zone)
 	{
@@ -336,7 +323,7 @@ public class BattleJobsTests : IDisposable
 	public void SquadLandsFromItsCardAndTakesTheTappedTarget()
 	{
 		AttackOpponent(SmallBase);
-		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+		SpawnZone zone = SpawnZone.instance;
 		BattleControl hud = BeginRaid();
 		int logStart = world.Log.Count;
 		BattleCardButton card = hud.unitGrid.GetComponentsInChildren<BattleCardButton>().First();
@@ -371,7 +358,7 @@ public class BattleJobsTests : IDisposable
 	public void SquadsFightTheBaseUntilItFalls()
 	{
 		string enemy = AttackOpponent(SmallBase);
-		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+		SpawnZone zone = SpawnZone.instance;
 		BattleControl hud = BeginRaid();
 		int logStart = world.Log.Count;
 		LandSquad(hud, zone);
@@ -398,7 +385,7 @@ public class BattleJobsTests : IDisposable
 	public void RetreatShowsTheResultsAndReturnsHome()
 	{
 		string enemy = AttackOpponent(SmallBase);
-		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+		SpawnZone zone = SpawnZone.instance;
 		LandSquad(BeginRaid(), zone);
 		int logStart = world.Log.Count;
 		// The raid layer's retreat button asks to be tapped again before the squads leave.
@@ -438,7 +425,7 @@ public class BattleJobsTests : IDisposable
 		// attack; the results panel's button takes him home. An opponent reports that recording as
 		// his raid on the player.
 		string enemy = AttackOpponent(SmallBase);
-		WinAgainst(enemy, SpawnArea(new Vector3(4, 12, 3), 3, 1.5f));
+		WinAgainst(enemy, SpawnZone.instance);
 		Assert.True(world.RunUntil(() => !string.IsNullOrEmpty((string)Attacks().Last(a => (string)a["defender"] == enemy)["replayId"]), 10), Why());
 		string recorded = (string)Attacks().Last(a => (string)a["defender"] == enemy)["replayId"];
 		Assert.True(world.RunUntil(() => PanelConquered.instance != null && PanelConquered.instance.GetComponentInChildren<ReturnHome>() != null, 10), Why());
@@ -654,7 +641,7 @@ public class BattleJobsTests : IDisposable
 			Assert.True(world.RunUntil(() => OnIslandToAttack(enemy), 20), Why());
 			Assert.Equal(RaidManager.AttackType.BRAWL_MATCH, RaidManager.Instance._attackType);
 			// The raid is fought to a three-star win: its brawl points are the player's, saved and shown.
-			SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+			SpawnZone zone = SpawnZone.instance;
 			WinAgainst(enemy, zone);
 			Assert.Equal(3, RaidManager.Instance.GetEarnedStars());
 			Assert.True(world.RunUntil(() => (int?)world.ServerDoc("profile")["brawl_pts"] == pointsBefore + 30, 10), Why());
@@ -793,7 +780,7 @@ public class BattleJobsTests : IDisposable
 		CampBuilding(eBuildingType.GOLD_STORAGE, 8, 9, 40);
 		Building tower = CampBuilding(eBuildingType.ARCHER_TOWER, 4, 13, 60);
 		Made("EnemyColony").AddComponent<EnemyColony>();
-		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+		SpawnZone zone = SpawnZone.instance;
 		BattleControl hud = RaidLayer();
 		// The camp's loot (the level's 400 gold and rum) lies in its mansion.
 		Assert.Equal(400, mansion.RaidableGold);
@@ -822,7 +809,7 @@ public class BattleJobsTests : IDisposable
 	public void AConsumableCardIsDroppedOnTheBattlefield()
 	{
 		AttackOpponent(SmallBase);
-		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+		SpawnZone zone = SpawnZone.instance;
 		BattleControl hud = BeginRaid();
 		LandSquad(hud, zone);
 		int logStart = world.Log.Count;
@@ -853,7 +840,7 @@ public class BattleJobsTests : IDisposable
 		try
 		{
 			AttackOpponent(SmallBase);
-			SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+			SpawnZone zone = SpawnZone.instance;
 			if (!hadCard)
 				CardManager.AddCardToPlayer(eCardName.LEADER1, 1);
 			if (!inDeck)
@@ -881,11 +868,6 @@ public class BattleJobsTests : IDisposable
 			button.m_CoolDownSprite = Child(skill, "Cooldown").AddComponent<UISprite>();
 			skill.SetActive(true);
 			Assert.Equal(TalentTypes.BUCKSHOT, button.m_ActiveTalent);
-			GameObject ground = Made("Island");
-			ground.transform.position = new Vector3(3f, 12.05f, 15f);
-			BoxCollider groundCollider = ground.AddComponent<BoxCollider>();
-			groundCollider.center = new Vector3(0f, -0.5f, 0f);
-			groundCollider.size = new Vector3(200f, 1f, 200f);
 
 			// The button is tapped, then the finger lands on the gold storage, far from the squads:
 			// the buckshot hits it for the talent's damage, and the button cools down.

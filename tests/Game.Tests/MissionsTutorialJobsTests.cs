@@ -236,7 +236,6 @@ public class TutorialJobsTests
 			Assert.Equal(string.Empty, GameManager.Instance.GetPlayerName());
 			// A pirate with no name upgrades the lighthouse from its window (its ring menu's info
 			// button, the info tab's upgrade button tapped and confirmed): he is asked for his name first.
-			StrongholdScene.MainCamera();
 			Building lighthouse = Building.GetBuilding(eBuildingType.LIGHTHOUSE);
 			RtsCamera.instance.JumpTo(lighthouse.position, true);
 			RtsCamera.instance.ForcedUpdate();

@@ -1138,7 +1138,6 @@ public abstract class IslandSocialTest : SocialTest
 		world.Tap(FriendRow(friend.Id).visitScript.gameObject);
 		Until(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.FRIEND_STRONGHOLD && BuildingManager.Instance.FriendBuildingsReceived
 			&& !GUIManager.Instance.loadingSreenIsOn && !GameManager.isLoadingLevel, "the friend's island is loaded", 20);
-		StrongholdScene.MainCamera();
 	}
 
 	/// <summary>Home from the friend's island: the home button of the HUD's layer for it.</summary>
@@ -1151,7 +1150,6 @@ public abstract class IslandSocialTest : SocialTest
 	/// <summary>The building is tapped, the camera over it.</summary>
 	protected void TapBuilding(Building building)
 	{
-		StrongholdScene.MainCamera();
 		RtsCamera.instance.JumpTo(building.position, true);
 		RtsCamera.instance.ForcedUpdate();
 		world.Tap(building.gameObject);

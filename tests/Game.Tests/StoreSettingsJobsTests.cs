@@ -369,7 +369,6 @@ public class StoreSkullSpendingJobsTests : IDisposable
 	BuffShopItem BuffShopRow(InGameCurrency currency)
 	{
 		StrongholdScene.AfterTutorial();
-		StrongholdScene.MainCamera();
 		if (!BuffManager.Instance.StaticBuffListReceived)
 		{
 			Building lighthouse = Building.GetBuilding(eBuildingType.LIGHTHOUSE);
@@ -382,7 +381,6 @@ public class StoreSkullSpendingJobsTests : IDisposable
 			ReturnHome.Close();
 			Assert.True(world.RunUntil(() => world.AtHome() && BuffManager.Instance.StaticBuffListReceived && BlockerManager.Instance.freeAreasInitialized
 				&& !GUIManager.Instance.loadingSreenIsOn, 30), "the boosts are not offered");
-			StrongholdScene.MainCamera();
 		}
 		Building shop = Building.GetAllBuildingsByType(eBuildingType.BUFF_SHOP).FirstOrDefault(b => b != null && b.Level > 0 && !b.Upgrading);
 		if (shop == null)
@@ -1101,7 +1099,6 @@ public class SeasonalEventJobsTests : IDisposable
 			ReturnHome.Close();
 			Assert.True(world.RunUntil(() => world.AtHome() && !GUIManager.Instance.loadingSreenIsOn
 				&& (shop = Building.GetBuilding(eBuildingType.SPECIAL_SHOP)) != null, 30), "no event shop");
-			StrongholdScene.MainCamera();
 		}
 		RtsCamera.instance.JumpTo(shop.position, true);
 		RtsCamera.instance.ForcedUpdate();
@@ -1166,7 +1163,6 @@ public class SeasonalEventJobsTests : IDisposable
 	{
 		int tokens = Tokens;
 		// A creature of the stronghold scene, as the scene holds it: its body and how it runs.
-		StrongholdScene.MainCamera();
 		GameObject go = new GameObject("EventCreature");
 		go.SetActive(false);
 		go.AddComponent<BoxCollider>();

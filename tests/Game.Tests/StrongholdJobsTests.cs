@@ -6,51 +6,12 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// What the stronghold's scene holds for the building jobs, built as the scene holds it: the main
-/// camera (RtsCamera with its touch input) over the island's ground, and the island's land areas.
-/// The GUI (HUD, panels, bars) comes from the game's resources.
+/// What the stronghold's jobs use beside the level's own objects (the main camera with its touch
+/// input over the island's ground): the island's land areas, built as the scene holds them, and
+/// the player past the tutorial. The GUI (HUD, panels, bars) comes from the game's resources.
 /// </summary>
 static class StrongholdScene
 {
-	static readonly Vector3 IslandCentre = new Vector3(3f, 12.05f, 15f);
-
-	/// <summary>The stronghold's main camera, looking down on the island.</summary>
-	public static Camera MainCamera()
-	{
-		if (GameObject.Find("Island") == null)
-		{
-			GameObject ground = new GameObject("Island");
-			BoxCollider groundCollider = ground.AddComponent<BoxCollider>();
-			groundCollider.center = new Vector3(0f, -0.5f, 0f);
-			groundCollider.size = new Vector3(200f, 1f, 200f);
-			ground.transform.position = new Vector3(IslandCentre.x, IslandCentre.y, IslandCentre.z);
-		}
-		// The level's camera (the player's scene holds one) gets the touch input the tests drive.
-		Camera camera = Camera.main;
-		if (camera != null && camera.GetComponent<RtsCameraTouch>() != null)
-			return camera;
-		GameObject go = camera != null ? camera.gameObject : new GameObject("Main Camera");
-		go.tag = "MainCamera";
-		camera = go.GetComponent<Camera>() ?? go.AddComponent<Camera>();
-		RtsCamera rts = go.GetComponent<RtsCamera>() ?? go.AddComponent<RtsCamera>();
-		RtsCameraTouch touch = go.AddComponent<RtsCameraTouch>();
-		touch.AllowPan = true;
-		touch.PanSpeed = 50f;
-		touch.AllowZoom = true;
-		touch.ZoomSpeed = 500f;
-		touch.OneFingerPan = true;
-		touch.MinimumCoefficient = 1f;
-		touch.MaximumCoefficient = 1f;
-		rts.Smoothing = false;
-		rts.MinDistance = 10f;
-		rts.MaxDistance = 60f;
-		rts.Distance = 40f;
-		rts.Tilt = 85f;
-		rts.LookAt = IslandCentre;
-		rts.ForcedUpdate();
-		return camera;
-	}
-
 	/// <summary>A child object on the parent's layer.</summary>
 	public static GameObject Child(Transform parent, string name)
 	{
@@ -124,7 +85,6 @@ public class StrongholdJobsTests
 	{
 		this.world = world;
 		Assert.True(world.AtHome());
-		StrongholdScene.MainCamera();
 		// The stronghold is ready once its buildings hold their cells of the grid.
 		Assert.True(world.RunUntil(() => BlockerManager.Instance.freeAreasInitialized));
 	}
@@ -214,24 +174,8 @@ public class StrongholdJobsTests
 	/// <summary>A finger presses on from (a point of the world), moves to to over a few frames and lifts there.</summary>
 	void Drag(Vector3 from, Vector3 to)
 	{
-		Camera camera = Camera.main;
-		Vector2 start = camera.WorldToScreenPoint(from);
-		Vector2 end = camera.WorldToScreenPoint(to);
-		Touch Finger(Vector2 pos, TouchPhase phase, Vector2 delta) => new Touch { fingerId = 0, position = pos, rawPosition = pos, deltaPosition = delta, phase = phase, tapCount = 1, type = TouchType.Direct };
-		EngineHost.SetTouches(Finger(start, TouchPhase.Began, Vector2.zero));
-		world.Frames(1);
-		Vector2 last = start;
-		for (int i = 1; i <= 5; i++)
-		{
-			Vector2 pos = Vector2.Lerp(start, end, i / 5f);
-			EngineHost.SetTouches(Finger(pos, TouchPhase.Moved, pos - last));
-			last = pos;
-			world.Frames(1);
-		}
-		EngineHost.SetTouches(Finger(end, TouchPhase.Ended, Vector2.zero));
-		world.Frames(1);
-		EngineHost.SetTouches();
-		world.Frames(1);
+		PlayerStandIn.PlayerHost.Drag(from, to);
+		world.Frames(8);
 	}
 
 	/// <summary>A standing building of the type that nothing is being done to; one is built from the construction menu when there is none.</summary>
@@ -612,7 +556,7 @@ public class StrongholdJobsTests
 		GameObject place = Hud("Placement/Place");
 		Bounds house = mansion.cachedCollider.bounds;
 		float half = storage.cachedCollider.bounds.extents.z;
-		Vector3 onIt = mansion.transform.position + new Vector3(0.5f, 0f, 0.5f);
+		Vector3 onIt = mansion.transform.position + new Vector3(1.5f, 0f, 1.5f);
 		Vector3 beside = new Vector3(mansion.transform.position.x + 0.5f, mansion.transform.position.y, house.min.z - half);
 		RadialMenu menu = OpenMenu(storage);
 		world.Tap(menu.moveButton);
@@ -623,8 +567,9 @@ public class StrongholdJobsTests
 		Assert.Contains(mansion, storage.buildingBlockers);
 		Assert.False(place.activeInHierarchy);
 
-		// Edge to edge with the mansion is free ground.
-		Drag(storage.transform.position + Vector3.up, beside);
+		// Edge to edge with the mansion is free ground (the finger takes the storage where the mansion
+		// is not under it).
+		Drag(storage.transform.position + Vector3.one, beside + new Vector3(1f, 0f, 1f));
 		Assert.True(ToolKit.SqrDistance2D(storage.transform.position, beside) < 0.01f, "at " + storage.transform.position + " wanted " + beside);
 		Assert.True(storage.CanPlace());
 		Assert.True(place.activeInHierarchy);
@@ -962,7 +907,6 @@ public class StrongholdJobsTests
 		Until(() => world.AtHome() && BuildingManager.Instance.PlayerBuildingsReceived && BlockerManager.Instance.freeAreasInitialized
 			&& Building.AllInstances.Count >= world.ServerDoc("buildings").AsArray().Count, 30);
 		Until(() => EngineHost.PendingRequests == 0);
-		StrongholdScene.MainCamera();
 	}
 
 	[Fact]
