@@ -118,7 +118,7 @@ namespace PlayerStandIn
 		/// SceneScript (scene id 0), the main camera that world touches are cast from, the touch
 		/// input of the level with the spawner that lands squads in a raid, and the spot where the
 		/// league's mermaid statue and the seasonal event's shop stand (DefaultBuildingLocation, which
-		/// the game puts them on).
+		/// the game puts them on), and the island's land areas.
 		/// </summary>
 		static void BuildStronghold()
 		{
@@ -129,6 +129,26 @@ namespace PlayerStandIn
 			GameObject shop = new GameObject("SpecialShopLocation");
 			shop.transform.position = new Vector3(-8f, 12.05f, 21f);
 			shop.AddComponent<DefaultBuildingLocation>().BuildingType = eBuildingType.SPECIAL_SHOP;
+			LandArea("home", 10, 2, 2, 2);
+			LandArea("east", 2, 2, 4, 4, "home");
+		}
+
+		/// <summary>
+		/// A land area of the island: a blocker over the building grid's cells (origin and size in
+		/// cells) that a tap offers to unlock once any of the areas named in after is unlocked; one
+		/// after none unlocks by itself.
+		/// </summary>
+		static void LandArea(string id, int x, int z, int width, int height, params string[] after)
+		{
+			GameObject go = new GameObject("LandArea_" + id);
+			go.transform.position = BlockerManager.grid.origin + new Vector3(x + width * 0.5f, 12.2f, z + height * 0.5f);
+			go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Transparent/Diffuse"));
+			GridBlocker blocker = go.AddComponent<GridBlocker>();
+			blocker.UniqueID = id;
+			blocker.subGrids = new[] { new AreaSubGrid(new Vector2(x, z), width, height) };
+			blocker.UnlockDependancyALL = new string[0];
+			blocker.UnlockDependancyANY = after;
+			blocker.autoUnlock = after.Length == 0;
 		}
 
 		/// <summary>

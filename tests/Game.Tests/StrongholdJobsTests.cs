@@ -7,8 +7,8 @@ using Xunit;
 
 /// <summary>
 /// What the stronghold's jobs use beside the level's own objects (the main camera with its touch
-/// input over the island's ground): the island's land areas, built as the scene holds them, and
-/// the player past the tutorial. The GUI (HUD, panels, bars) comes from the game's resources.
+/// input over the island's ground, the land areas): the player past the tutorial, and objects of
+/// the GUI. The GUI (HUD, panels, bars) comes from the game's resources.
 /// </summary>
 static class StrongholdScene
 {
@@ -28,34 +28,6 @@ static class StrongholdScene
 		GameObject go = Child(parent, name);
 		go.AddComponent<BoxCollider>().size = new Vector3(40f, 40f, 1f);
 		return go;
-	}
-
-	/// <summary>
-	/// A land area of the island as the stronghold scene holds it: a blocker over the grid cells
-	/// (origin and size in cells), unlocked after any of the areas named in after. Its cells are
-	/// set as the blockers' load sets them (areas without dependencies unlock by themselves, the
-	/// others stay blocked).
-	/// </summary>
-	public static GridBlocker LandArea(string id, Vector2 origin, int width, int height, params string[] after)
-	{
-		GridBlocker existing = GridBlocker.GetBlocker(id);
-		if (existing != null)
-			return existing;
-		AreaGrid grid = BlockerManager.grid;
-		GameObject go = new GameObject("Blocker " + id);
-		go.transform.position = grid.origin + new Vector3(origin.x + width * 0.5f, 12.2f, origin.y + height * 0.5f);
-		go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Transparent/Diffuse"));
-		GridBlocker blocker = go.AddComponent<GridBlocker>();
-		blocker.UniqueID = id;
-		blocker.subGrids = new[] { new AreaSubGrid(origin, width, height) };
-		blocker.UnlockDependancyALL = new string[0];
-		blocker.UnlockDependancyANY = after;
-		blocker.autoUnlock = after.Length == 0;
-		blocker.blocked = after.Length > 0;
-		BlockerManager.Instance.CheckForAutoUnlock();
-		if (blocker.blocked)
-			blocker.Block(true);
-		return blocker;
 	}
 
 	/// <summary>
@@ -657,10 +629,9 @@ public class StrongholdJobsTests
 	public void UnlockALandAreaForGold()
 	{
 		StrongholdScene.AfterTutorial();
-		StrongholdScene.LandArea("home", new Vector2(10f, 2f), 2, 2);
-		world.Frames(2);
-		GridBlocker area = StrongholdScene.LandArea("east", new Vector2(2f, 2f), 4, 4, "home");
-		world.Frames(2);
+		// The island's area after its first one, still locked.
+		GridBlocker area = GridBlocker.GetBlocker("east");
+		Assert.True(area.blocked);
 		AreaSubGrid cells = area.subGrids[0];
 		Assert.False(BlockerManager.Instance.IsGridFree(cells));
 		int price = BlockerManager.Instance.GetNextUnblockPrice();
