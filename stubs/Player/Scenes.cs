@@ -1,8 +1,10 @@
 // Stands in for the Unity player's build: the table of scenes (build settings order) and, for
 // each scene, its root objects with the project's own components that the code expects there.
-// Only the start path's scenes, the intro and the battle's levels (map, camps) are here, and no
-// level content: art is left out, and the panels that the Loader scene references are the
-// placeholder prefabs of the game's resources folder.
+// Only the start path's scenes, the intro and the battle's levels (map, camps) are here, holding
+// the level objects that the code finds, casts touches against or raids (ground, camera input,
+// landing and land areas, creatures, a camp's buildings) in their plainest form: art is left out,
+// and the panels that the Loader scene references are the placeholder prefabs of the game's
+// resources folder.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -118,7 +120,8 @@ namespace PlayerStandIn
 		/// SceneScript (scene id 0), the main camera that world touches are cast from, the touch
 		/// input of the level with the spawner that lands squads in a raid, and the spot where the
 		/// league's mermaid statue and the seasonal event's shop stand (DefaultBuildingLocation, which
-		/// the game puts them on), and the island's land areas.
+		/// the game puts them on), the island's land areas and its creatures: a rat, a bird and the
+		/// seasonal event's creature (each leaves a level that is not the player's own island).
 		/// </summary>
 		static void BuildStronghold()
 		{
@@ -131,6 +134,27 @@ namespace PlayerStandIn
 			shop.AddComponent<DefaultBuildingLocation>().BuildingType = eBuildingType.SPECIAL_SHOP;
 			LandArea("home", 10, 2, 2, 2);
 			LandArea("east", 2, 2, 4, 4, "home");
+			Creature<RatAI>("Rat", new Vector3(-6f, 12.05f, 4f)).StatType = MissionManager.StatsTypes.RATS_POPPED;
+			Creature<TappableAnimal>("Bird", new Vector3(14f, 12.05f, 4f)).StatType = MissionManager.StatsTypes.BIRDS_POPPED;
+			Creature<EventAI>("EventCreature", new Vector3(-6f, 12.05f, 26f));
+		}
+
+		/// <summary>
+		/// A creature of the island that a finger catches (T says how it behaves): its body, a
+		/// collider on the units' layer (not ground), and its model's renderer, which it hides while
+		/// it sleeps.
+		/// </summary>
+		static T Creature<T>(string name, Vector3 position) where T : TappableAnimal
+		{
+			GameObject go = new GameObject(name);
+			go.layer = LayerMask.NameToLayer("Units");
+			go.transform.position = position;
+			go.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
+			GameObject model = new GameObject("Model");
+			model.transform.parent = go.transform;
+			model.transform.localPosition = Vector3.zero;
+			model.AddComponent<MeshRenderer>();
+			return go.AddComponent<T>();
 		}
 
 		/// <summary>
@@ -149,6 +173,8 @@ namespace PlayerStandIn
 			blocker.UnlockDependancyALL = new string[0];
 			blocker.UnlockDependancyANY = after;
 			blocker.autoUnlock = after.Length == 0;
+			// Unlocked, it stays, so that a tap can lock it again (the server's LOCK_AREAS).
+			blocker.disableWhenUnlocking = false;
 		}
 
 		/// <summary>

@@ -1137,6 +1137,10 @@ public class SeasonalEventJobsTests : IDisposable
 	{
 		Assert.True(GameManager.Instance.eventActive);
 		Assert.Equal(eEventType.EASTER, GameManager.Instance.specialEventType);
+		// A player past the main tutorial.
+		Assert.False(TutorialsManager.Instance.AnyMainTutorialsLeftToDo());
+		CatchOne();
+
 		// A new player meets no creature while the main tutorial is not done (the server holds
 		// none of it done; the progress held before is given back after).
 		string held = System.IO.File.Exists(TutorialProgressFile) ? System.IO.File.ReadAllText(TutorialProgressFile) : null;
@@ -1144,34 +1148,27 @@ public class SeasonalEventJobsTests : IDisposable
 		try
 		{
 			Assert.True(TutorialsManager.Instance.AnyMainTutorialsLeftToDo());
-			GameObject early = new GameObject("EventCreature");
-			early.AddComponent<EventAI>();
-			world.Frames(2);
-			Assert.True(early == null, "a creature stays during the tutorial");
+			Assert.True(Object.FindObjectOfType<EventAI>() == null, "a creature stays during the tutorial");
 		}
 		finally
 		{
 			RestartWithTutorialProgress(held);
 		}
-
-		// A player past the main tutorial.
-		Assert.False(TutorialsManager.Instance.AnyMainTutorialsLeftToDo());
-		CatchOne();
 	}
 
 	void CatchOne()
 	{
 		int tokens = Tokens;
-		// A creature of the stronghold scene, as the scene holds it: its body and how it runs.
-		GameObject go = new GameObject("EventCreature");
-		go.SetActive(false);
-		go.AddComponent<BoxCollider>();
-		StrongholdScene.Child(go.transform, "Model").AddComponent<MeshRenderer>();
-		EventAI creature = go.AddComponent<EventAI>();
-		go.SetActive(true);
-		world.Frames(2);
-		Assert.True(creature != null, "the creature left the stronghold");
-		// It wakes beside a building and runs off; a finger catches it in the open.
+		// The island's creature (there once the island is loaded after the tutorial) wakes beside a
+		// building and runs off; a finger catches it in the open.
+		EventAI creature = Object.FindObjectOfType<EventAI>();
+		if (creature == null)
+		{
+			ReturnHome.Close();
+			Assert.True(world.RunUntil(() => world.AtHome() && !GUIManager.Instance.loadingSreenIsOn
+				&& (creature = Object.FindObjectOfType<EventAI>()) != null, 30), "the creature left the stronghold");
+		}
+		GameObject go = creature.gameObject;
 		Func<bool> clear = () =>
 		{
 			Bounds around = creature.cachedCollider.bounds;
@@ -1179,6 +1176,7 @@ public class SeasonalEventJobsTests : IDisposable
 			return !Building.AllInstances.Any(b => b != null && b.cachedCollider != null && b.cachedCollider.bounds.Intersects(around));
 		};
 		Assert.True(world.RunUntil(() => !creature.Sleeping && creature.cachedRenderer.enabled && clear(), 10), "the creature does not wake");
+		float speed = creature.Speed;
 		creature.Speed = 0f;
 		RtsCamera.instance.JumpTo(go.transform.position, true);
 		RtsCamera.instance.ForcedUpdate();
@@ -1191,7 +1189,7 @@ public class SeasonalEventJobsTests : IDisposable
 		Assert.True(creature.Sleeping);
 		world.Tap(go);
 		Assert.Equal(tokens + reward, Tokens);
-		Object.Destroy(go);
+		creature.Speed = speed;
 		// The catch is kept with the player's data, saved as the game goes to the background.
 		EngineHost.SendApplicationPause(true);
 		world.Frames(2);

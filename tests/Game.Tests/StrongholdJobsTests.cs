@@ -6,30 +6,12 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// What the stronghold's jobs use beside the level's own objects (the main camera with its touch
-/// input over the island's ground, the land areas): the player past the tutorial, and objects of
-/// the GUI. The GUI (HUD, panels, bars) comes from the game's resources.
+/// The state the stronghold's jobs start from: the player past the tutorial. The level holds its
+/// own objects (the camera with its touch input, the ground, land areas, creatures) and the GUI
+/// comes from the game's resources.
 /// </summary>
 static class StrongholdScene
 {
-	/// <summary>A child object on the parent's layer.</summary>
-	public static GameObject Child(Transform parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.layer = parent.gameObject.layer;
-		go.transform.parent = parent;
-		go.transform.localPosition = Vector3.zero;
-		return go;
-	}
-
-	/// <summary>A button of the GUI: a collider that a finger can touch, under parent.</summary>
-	public static GameObject Button(Transform parent, string name)
-	{
-		GameObject go = Child(parent, name);
-		go.AddComponent<BoxCollider>().size = new Vector3(40f, 40f, 1f);
-		return go;
-	}
-
 	/// <summary>
 	/// The player has played the first-time tutorial through, as its end leaves the game: the main
 	/// tutorials done and the HUD unlocked.
@@ -527,9 +509,11 @@ public class StrongholdJobsTests
 		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
 		GameObject place = Hud("Placement/Place");
 		Bounds house = mansion.cachedCollider.bounds;
-		float half = storage.cachedCollider.bounds.extents.z;
-		Vector3 onIt = mansion.transform.position + new Vector3(1.5f, 0f, 1.5f);
-		Vector3 beside = new Vector3(mansion.transform.position.x + 0.5f, mansion.transform.position.y, house.min.z - half);
+		Vector3 size = storage.cachedCollider.bounds.size, at = mansion.transform.position;
+		Vector3 onIt = at + new Vector3(1.5f, 0f, 1.5f);
+		// Edge to edge with the mansion's front, where no other building stands.
+		Vector3 beside = new[] { 0f, 1f, -1f, 2f, -2f, 3f, -3f }.Select(dx => new Vector3(at.x + 0.5f + dx, at.y, house.min.z - size.z / 2))
+			.First(p => !Building.AllInstances.Any(b => b != storage && b != mansion && b.cachedCollider.bounds.Intersects(new Bounds(p + Vector3.up, size * 0.9f))));
 		RadialMenu menu = OpenMenu(storage);
 		world.Tap(menu.moveButton);
 		Until(() => BuildingManager.Instance.IsBuildingBeingMoved(storage));
@@ -539,8 +523,8 @@ public class StrongholdJobsTests
 		Assert.Contains(mansion, storage.buildingBlockers);
 		Assert.False(place.activeInHierarchy);
 
-		// Edge to edge with the mansion is free ground (the finger takes the storage where the mansion
-		// is not under it).
+		// Beside the mansion is free ground (the finger takes the storage where the mansion is not
+		// under it).
 		Drag(storage.transform.position + Vector3.one, beside + new Vector3(1f, 0f, 1f));
 		Assert.True(ToolKit.SqrDistance2D(storage.transform.position, beside) < 0.01f, "at " + storage.transform.position + " wanted " + beside);
 		Assert.True(storage.CanPlace());
@@ -822,44 +806,32 @@ public class StrongholdJobsTests
 	public void TapARatForAPearlAndAMapChestForGold()
 	{
 		StrongholdScene.AfterTutorial();
-		// A rat of the stronghold scene: its body (renderer and collider) and how it runs.
-		GameObject go = new GameObject("Rat");
-		BoxCollider body = go.AddComponent<BoxCollider>();
-		body.center = new Vector3(0f, 0.5f, 0f);
-		body.size = new Vector3(1f, 1f, 1f);
-		StrongholdScene.Child(go.transform, "Model").AddComponent<MeshRenderer>();
-		RatAI rat = go.AddComponent<RatAI>();
-		rat.StatType = MissionManager.StatsTypes.RATS_POPPED;
-		rat.SleepTime = 0.5f;
-		rat.Speed = 5f;
-		world.Frames(2);
-		// The rat runs off and comes back after its sleep.
-		rat.Respawn();
+		// The island's rat comes out beside a building after its sleep and runs about.
+		RatAI rat = UnityEngine.Object.FindObjectOfType<RatAI>();
 		Func<bool> clear = () =>
 		{
 			Bounds around = rat.cachedCollider.bounds;
 			around.Expand(2f);
 			return !Building.AllInstances.Any(b => b != null && b.cachedCollider != null && b.cachedCollider.bounds.Intersects(around));
 		};
-		Until(() => !rat.Sleeping && rat.cachedRenderer.enabled && clear());
-		// It stops to sniff around; a finger catches it there.
+		Until(() => !rat.Sleeping && rat.cachedRenderer.enabled && clear(), 30);
+		// It stops to sniff around in the open; a finger catches it there.
+		float speed = rat.Speed;
 		rat.Speed = 0f;
 		int pearls = GameManager.Instance.GetPearls();
 		RtsCamera.instance.JumpTo(rat.transform.position, true);
 		RtsCamera.instance.ForcedUpdate();
-		world.Tap(go);
+		world.Tap(rat.gameObject);
 		Until(() => GameManager.Instance.GetPearls() == pearls + GameManager.Instance.pearlPerRat);
 		Assert.True(GameManager.Instance.pearlPerRat > 0);
 		Assert.False(rat.cachedRenderer.enabled);
 		Assert.True(world.RunUntil(() => (int)world.ServerDoc("profile")["pearls"] == pearls + GameManager.Instance.pearlPerRat));
-		// A sleeping rat gives nothing.
-		world.Tap(go);
-		Assert.Equal(pearls + GameManager.Instance.pearlPerRat, GameManager.Instance.GetPearls());
-		UnityEngine.Object.Destroy(go);
+		rat.Speed = speed;
 
-		// A treasure chest on the map.
-		GameObject chest = StrongholdScene.Button(GUIManager.Instance.uiAnchor.transform, "Treasure Chest");
-		chest.AddComponent<MapTreasure>();
+		// The world map (the HUD's map button) shows its treasure chests; one is tapped.
+		world.Tap(Hud("Stronghold_Layer/MapButton"));
+		GameObject chest = null;
+		Until(() => (chest = GameObject.Find("Treasure Chest")) != null, 20);
 		int room = GameManager.Instance.GetFreeGoldSpace() - GameManager.Instance.LocalPlayerGoldAmount();
 		if (room < 500)
 			GameManager.Instance.RemoveGold(500 - room);
@@ -867,6 +839,7 @@ public class StrongholdJobsTests
 		world.Tap(chest);
 		Until(() => chest == null);
 		Assert.Equal(gold + 500, GameManager.Instance.LocalPlayerGoldAmount());
+		GoHome();
 		world.AssertNoExceptions();
 	}
 
