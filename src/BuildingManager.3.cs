@@ -574,6 +574,11 @@ public partial class BuildingManager : MonoBehaviour
             {          
                 StartLoadingEvilBuildings();
             }        
+            else
+            {
+                // The camp keeps no buildings of its own: its loaded callback starts the loading of the scene's.
+                StartCoroutine(spawnBuildings(new List<BuildingData>()));
+            }
         }
         else if (level.LevelType == LevelType.REPLAY && ReplayManager.Instance.ReplayDataExists())
         {
@@ -626,7 +631,33 @@ public partial class BuildingManager : MonoBehaviour
 
     IEnumerator StartingLoadEvilBuildings()
     {
-        yield break;
+        while (LevelLoader.instance && !LevelLoader.instance.done)
+        {
+            yield return null;
+        }
+        do
+        {
+            yield return null;
+        }
+        while (optimizerRunning);
+        yield return null;
+        yield return null;
+
+        if (TutorialBuildings.instance)
+        {
+            TutorialBuildings.instance.Init();
+        }
+
+        // The buildings that the level's scene places are replaced by the camp's, of their level.
+        foreach (Building b in FindObjectsOfType<Building>())
+        {
+            if (!ReplayManager.Instance.IsReplaying())
+            {
+                CodeSpawnBuilding(b.buildingType, b.Level, b.transform.position, b.transform.rotation, b.transform.localScale, b.buildingClass, b.LoadFromAssetBundle);
+            }
+            DestroyImmediate(b.gameObject);
+        }
+        SetReceivedEvilBuildings(true);
     }
 
     void CodeSpawnBuilding(eBuildingType type, int level, Vector3 pos, Quaternion rot, Vector3 scale, eBuildingClass buildingClass, bool loadFromAssetBundle)

@@ -33,7 +33,7 @@ namespace PlayerStandIn
 			EngineHost.RegisterScene(Intro, Logged(Intro, BuildIntro));
 			EngineHost.RegisterScene(Map, Logged(Map, BuildMap));
 			EngineHost.RegisterScene(Camp, Logged(Camp, BuildCamp));
-			EngineHost.RegisterScene(CampContent, Logged(CampContent, () => { }));
+			EngineHost.RegisterScene(CampContent, Logged(CampContent, BuildCampContent));
 		}
 
 		/// <summary>The scene's build, saying in the log that the player loads it.</summary>
@@ -218,8 +218,9 @@ namespace PlayerStandIn
 
 		/// <summary>
 		/// A pirate camp of the world map, raided from its map popup: as the stronghold level, its
-		/// SceneScript, camera and touch input with the spawner, and the LevelLoader that loads the
-		/// camp's content scene (its buildings, left out here) and then hides the loading screen.
+		/// SceneScript, camera and touch input with the spawner, ground and landing area, and the
+		/// LevelLoader that loads the camp's content scene (its buildings) and then hides the loading
+		/// screen.
 		/// </summary>
 		static void BuildCamp()
 		{
@@ -228,6 +229,26 @@ namespace PlayerStandIn
 			loader.SetActive(false);
 			loader.AddComponent<LevelLoader>().level = CampContent;
 			loader.SetActive(true);
+		}
+
+		/// <summary>
+		/// The camp's content scene, which its LevelLoader loads: the camp's buildings where the scene
+		/// places them (the building prefabs of the game's resources, each of its level), which the
+		/// game replaces with the camp's own once the scene is in: a mansion, which holds the camp's
+		/// loot, a gold storage beside it and an archer tower further back.
+		/// </summary>
+		static void BuildCampContent()
+		{
+			CampBuilding("Slots/Mansion", 4f, 9f);
+			CampBuilding("Slots/GoldStorage", 9f, 9f);
+			CampBuilding("Slots/PistolTower", 4f, 23f);
+		}
+
+		static void CampBuilding(string prefab, float x, float z)
+		{
+			GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(prefab));
+			go.transform.position = new Vector3(x, 12.05f, z);
+			go.GetComponent<Building>().InitLevel = 1;
 		}
 
 		/// <summary>

@@ -37,6 +37,13 @@ public class BattleJobsTests : IDisposable
 		TutorialsManager tutorials = TutorialsManager.Instance;
 		for (int i = 0; i < 3 && tutorials.GetCurrentRunningTutorial() != TutorialsManager.Tutorial.NONE; i++)
 		{
+			// (The one that his second land area brings shows once he taps an unlocked area, which
+			// lets the forest grow back.)
+			if (tutorials.GetCurrentRunningTutorial() == TutorialsManager.Tutorial.TipRegrowForest)
+			{
+				LookDownOn(GameObject.Find("LandArea_home"));
+				world.Tap(GameObject.Find("LandArea_home"));
+			}
 			world.RunUntil(() => tutorials.GuideScreen != null, 5);
 			if (tutorials.GuideScreen != null)
 				world.Tap(tutorials.GuideScreen.gameObject);
@@ -81,13 +88,6 @@ public class BattleJobsTests : IDisposable
 	}
 
 	// ------------------------------------------------------------------ helpers
-
-	GameObject Made(string name)
-	{
-		GameObject go = new GameObject(name);
-		made.Add(go);
-		return go;
-	}
 
 	static GameObject Child(GameObject parent, string name)
 	{
@@ -746,23 +746,6 @@ public class BattleJobsTests : IDisposable
 		world.AssertNoExceptions();
 	}
 
-	/// <summary>
-	/// A building of the camp as its scene holds it: the building's prefab where the scene puts it,
-	/// an evil one of the given level with its data and hit points left.
-	/// </summary>
-	Building CampBuilding(eBuildingType type, float x, float z, int hp)
-	{
-		GameObject go = BuildingManager.Instance.CreateBuilding(type);
-		go.transform.position = new Vector3(x, 12.05f, z);
-		Building building = go.GetComponent<Building>();
-		building.SetEvil();
-		building.InitLevel = 1;
-		building.Data = new BuildingData { Id = Guid.NewGuid().ToString(), Type = type, Level = 1, Position = go.transform.position, Rotation = go.transform.rotation };
-		building.ReloadLevelData();
-		building.Hitpoints = building.Data.HitPoints = hp;
-		return building;
-	}
-
 	[Fact]
 	public void ARaidOnAPveCampIsFoughtToItsResultAndItsLootCounted()
 	{
@@ -774,20 +757,23 @@ public class BattleJobsTests : IDisposable
 		world.Tap(popup.AttackButton);
 		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.EVIL_PIRATE_CAMP && Application.loadedLevelName == Scenes.Camp
 			&& !GameManager.isLoadingLevel, 20), Why());
-		// The camp's scene: its mansion and storage, a tower guarding them, the owner of the colony
-		// (which starts the raid on them) and the landing area.
-		Building mansion = CampBuilding(eBuildingType.MANSION, 4, 9, 40);
-		CampBuilding(eBuildingType.GOLD_STORAGE, 8, 9, 40);
-		Building tower = CampBuilding(eBuildingType.ARCHER_TOWER, 4, 13, 60);
-		Made("EnemyColony").AddComponent<EnemyColony>();
-		SpawnZone zone = SpawnZone.instance;
+		// The raid starts on the camp's buildings once they stand: its mansion, which holds the camp's
+		// loot (the level's 400 gold and rum), and its storage (the tower further back does not count).
 		BattleControl hud = RaidLayer();
-		// The camp's loot (the level's 400 gold and rum) lies in its mansion.
+		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
+		Assert.True(mansion.enemyBuilding && mansion.HasData);
 		Assert.Equal(400, mansion.RaidableGold);
-		LandSquad(hud, zone);
-		LookDownOn(tower.gameObject);
-		world.Tap(tower.gameObject);
-		Assert.True(world.RunUntil(() => !RaidManager.Instance.IsRaidInProgress(), 60), Why());
+		// The squads of the deck's cards are sent at the mansion: each lands on the landing area's
+		// edge nearest it and takes it, then the storage.
+		BattleCardButton[] cards = hud.unitGrid.GetComponentsInChildren<BattleCardButton>();
+		LookDownOn(mansion.gameObject);
+		foreach (BattleCardButton card in cards)
+		{
+			world.Tap(card.gameObject);
+			world.Tap(mansion.gameObject);
+		}
+		Assert.True(world.RunUntil(() => SquadManager.Instance.GetSquadCount() == cards.Length, 5), Why());
+		Assert.True(world.RunUntil(() => !RaidManager.Instance.IsRaidInProgress(), 120), Why());
 		Assert.Equal(2, RaidManager.Instance.GetDestroyedBuildings());
 		Assert.Equal(3, RaidManager.Instance.GetEarnedStars());
 		Assert.Equal(400, RaidManager.Instance.GetGoldCount());

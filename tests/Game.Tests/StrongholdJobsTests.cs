@@ -613,6 +613,8 @@ public class StrongholdJobsTests
 	public void UnlockALandAreaForGold()
 	{
 		StrongholdScene.AfterTutorial();
+		// (The player has seen the tip that a second area brings, to let the forest grow back.)
+		TutorialsManager.Instance.InsertNewTutorialAsDone(TutorialsManager.Tutorial.TipRegrowForest);
 		// The island's area after its first one, still locked.
 		GridBlocker area = GridBlocker.GetBlocker("east");
 		Assert.True(area.blocked);
