@@ -121,7 +121,7 @@ namespace PlayerStandIn
 		/// input of the level with the spawner that lands squads in a raid, and the spot where the
 		/// league's mermaid statue and the seasonal event's shop stand (DefaultBuildingLocation, which
 		/// the game puts them on), the island's land areas and its creatures: a rat, a bird and the
-		/// seasonal event's creature (each leaves a level that is not the player's own island).
+		/// seasonal event's creature (the rat and the event's creature leave another's island).
 		/// </summary>
 		static void BuildStronghold()
 		{
