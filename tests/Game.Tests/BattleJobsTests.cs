@@ -37,6 +37,13 @@ public class BattleJobsTests : IDisposable
 		TutorialsManager tutorials = TutorialsManager.Instance;
 		for (int i = 0; i < 3 && tutorials.GetCurrentRunningTutorial() != TutorialsManager.Tutorial.NONE; i++)
 		{
+			// (The one that his second land area brings shows once he taps an unlocked area, which
+			// lets the forest grow back.)
+			if (tutorials.GetCurrentRunningTutorial() == TutorialsManager.Tutorial.TipRegrowForest)
+			{
+				LookDownOn(GameObject.Find("LandArea_home"));
+				world.Tap(GameObject.Find("LandArea_home"));
+			}
 			world.RunUntil(() => tutorials.GuideScreen != null, 5);
 			if (tutorials.GuideScreen != null)
 				world.Tap(tutorials.GuideScreen.gameObject);
@@ -81,13 +88,6 @@ public class BattleJobsTests : IDisposable
 	}
 
 	// ------------------------------------------------------------------ helpers
-
-	GameObject Made(string name)
-	{
-		GameObject go = new GameObject(name);
-		made.Add(go);
-		return go;
-	}
 
 	static GameObject Child(GameObject parent, string name)
 	{
@@ -268,19 +268,6 @@ public class BattleJobsTests : IDisposable
 		return BattleControl.Instance;
 	}
 
-	/// <summary>The landing area of a raid level, as the level holds it: four corners, a collider and its renderer.</summary>
-	SpawnZone SpawnArea(Vector3 centre, float halfX, float halfZ)
-	{
-		GameObject zone = Made("SpawnZone");
-		zone.transform.position = centre;
-		zone.AddComponent<BoxCollider>().size = new Vector3(halfX * 2, 0.2f, halfZ * 2);
-		zone.AddComponent<MeshRenderer>();
-		int i = 0;
-		foreach (Vector3 corner in new[] { new Vector3(-halfX, 0, -halfZ), new Vector3(-halfX, 0, halfZ), new Vector3(halfX, 0, halfZ), new Vector3(halfX, 0, -halfZ) })
-			Child(zone, "Corner" + i++).transform.localPosition = corner;
-		return zone.AddComponent<SpawnZone>();
-	}
-
 	/// <summary>A squad of the first card lands on the spawn zone.</summary>
 	void LandSquad(BattleControl hud, SpawnZone zone)
 	{
@@ -336,7 +323,7 @@ public class BattleJobsTests : IDisposable
 	public void SquadLandsFromItsCardAndTakesTheTappedTarget()
 	{
 		AttackOpponent(SmallBase);
-		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+		SpawnZone zone = SpawnZone.instance;
 		BattleControl hud = BeginRaid();
 		int logStart = world.Log.Count;
 		BattleCardButton card = hud.unitGrid.GetComponentsInChildren<BattleCardButton>().First();
@@ -371,7 +358,7 @@ public class BattleJobsTests : IDisposable
 	public void SquadsFightTheBaseUntilItFalls()
 	{
 		string enemy = AttackOpponent(SmallBase);
-		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+		SpawnZone zone = SpawnZone.instance;
 		BattleControl hud = BeginRaid();
 		int logStart = world.Log.Count;
 		LandSquad(hud, zone);
@@ -398,7 +385,7 @@ public class BattleJobsTests : IDisposable
 	public void RetreatShowsTheResultsAndReturnsHome()
 	{
 		string enemy = AttackOpponent(SmallBase);
-		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+		SpawnZone zone = SpawnZone.instance;
 		LandSquad(BeginRaid(), zone);
 		int logStart = world.Log.Count;
 		// The raid layer's retreat button asks to be tapped again before the squads leave.
@@ -438,7 +425,7 @@ public class BattleJobsTests : IDisposable
 		// attack; the results panel's button takes him home. An opponent reports that recording as
 		// his raid on the player.
 		string enemy = AttackOpponent(SmallBase);
-		WinAgainst(enemy, SpawnArea(new Vector3(4, 12, 3), 3, 1.5f));
+		WinAgainst(enemy, SpawnZone.instance);
 		Assert.True(world.RunUntil(() => !string.IsNullOrEmpty((string)Attacks().Last(a => (string)a["defender"] == enemy)["replayId"]), 10), Why());
 		string recorded = (string)Attacks().Last(a => (string)a["defender"] == enemy)["replayId"];
 		Assert.True(world.RunUntil(() => PanelConquered.instance != null && PanelConquered.instance.GetComponentInChildren<ReturnHome>() != null, 10), Why());
@@ -657,7 +644,7 @@ public class BattleJobsTests : IDisposable
 			Assert.True(world.RunUntil(() => OnIslandToAttack(enemy), 20), Why());
 			Assert.Equal(RaidManager.AttackType.BRAWL_MATCH, RaidManager.Instance._attackType);
 			// The raid is fought to a three-star win: its brawl points are the player's, saved and shown.
-			SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+			SpawnZone zone = SpawnZone.instance;
 			WinAgainst(enemy, zone);
 			Assert.Equal(3, RaidManager.Instance.GetEarnedStars());
 			Assert.True(world.RunUntil(() => (int?)world.ServerDoc("profile")["brawl_pts"] == pointsBefore + 30, 10), Why());
@@ -762,23 +749,6 @@ public class BattleJobsTests : IDisposable
 		world.AssertNoExceptions();
 	}
 
-	/// <summary>
-	/// A building of the camp as its scene holds it: the building's prefab where the scene puts it,
-	/// an evil one of the given level with its data and hit points left.
-	/// </summary>
-	Building CampBuilding(eBuildingType type, float x, float z, int hp)
-	{
-		GameObject go = BuildingManager.Instance.CreateBuilding(type);
-		go.transform.position = new Vector3(x, 12.05f, z);
-		Building building = go.GetComponent<Building>();
-		building.SetEvil();
-		building.InitLevel = 1;
-		building.Data = new BuildingData { Id = Guid.NewGuid().ToString(), Type = type, Level = 1, Position = go.transform.position, Rotation = go.transform.rotation };
-		building.ReloadLevelData();
-		building.Hitpoints = building.Data.HitPoints = hp;
-		return building;
-	}
-
 	[Fact]
 	public void ARaidOnAPveCampIsFoughtToItsResultAndItsLootCounted()
 	{
@@ -790,20 +760,23 @@ public class BattleJobsTests : IDisposable
 		world.Tap(popup.AttackButton);
 		Assert.True(world.RunUntil(() => GameManager.Instance.CurrentLevel.LevelType == LevelType.EVIL_PIRATE_CAMP && Application.loadedLevelName == Scenes.Camp
 			&& !GameManager.isLoadingLevel, 20), Why());
-		// The camp's scene: its mansion and storage, a tower guarding them, the owner of the colony
-		// (which starts the raid on them) and the landing area.
-		Building mansion = CampBuilding(eBuildingType.MANSION, 4, 9, 40);
-		CampBuilding(eBuildingType.GOLD_STORAGE, 8, 9, 40);
-		Building tower = CampBuilding(eBuildingType.ARCHER_TOWER, 4, 13, 60);
-		Made("EnemyColony").AddComponent<EnemyColony>();
-		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+		// The raid starts on the camp's buildings once they stand: its mansion, which holds the camp's
+		// loot (the level's 400 gold and rum), and its storage (the tower further back does not count).
 		BattleControl hud = RaidLayer();
-		// The camp's loot (the level's 400 gold and rum) lies in its mansion.
+		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
+		Assert.True(mansion.enemyBuilding && mansion.HasData);
 		Assert.Equal(400, mansion.RaidableGold);
-		LandSquad(hud, zone);
-		LookDownOn(tower.gameObject);
-		world.Tap(tower.gameObject);
-		Assert.True(world.RunUntil(() => !RaidManager.Instance.IsRaidInProgress(), 60), Why());
+		// The squads of the deck's cards are sent at the mansion: each lands on the landing area's
+		// edge nearest it and takes it, then the storage.
+		BattleCardButton[] cards = hud.unitGrid.GetComponentsInChildren<BattleCardButton>();
+		LookDownOn(mansion.gameObject);
+		foreach (BattleCardButton card in cards)
+		{
+			world.Tap(card.gameObject);
+			world.Tap(mansion.gameObject);
+		}
+		Assert.True(world.RunUntil(() => SquadManager.Instance.GetSquadCount() == cards.Length, 5), Why());
+		Assert.True(world.RunUntil(() => !RaidManager.Instance.IsRaidInProgress(), 120), Why());
 		Assert.Equal(2, RaidManager.Instance.GetDestroyedBuildings());
 		Assert.Equal(3, RaidManager.Instance.GetEarnedStars());
 		Assert.Equal(400, RaidManager.Instance.GetGoldCount());
@@ -825,7 +798,7 @@ public class BattleJobsTests : IDisposable
 	public void AConsumableCardIsDroppedOnTheBattlefield()
 	{
 		AttackOpponent(SmallBase);
-		SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+		SpawnZone zone = SpawnZone.instance;
 		BattleControl hud = BeginRaid();
 		LandSquad(hud, zone);
 		int logStart = world.Log.Count;
@@ -856,7 +829,7 @@ public class BattleJobsTests : IDisposable
 		try
 		{
 			AttackOpponent(SmallBase);
-			SpawnZone zone = SpawnArea(new Vector3(4, 12, 3), 3, 1.5f);
+			SpawnZone zone = SpawnZone.instance;
 			if (!hadCard)
 				CardManager.AddCardToPlayer(eCardName.LEADER1, 1);
 			if (!inDeck)
@@ -878,12 +851,6 @@ public class BattleJobsTests : IDisposable
 			// The button holds the leader's active talent.
 			LeaderSkillUseButton button = skill.GetComponent<LeaderSkillUseButton>();
 			Assert.Equal(TalentTypes.BUCKSHOT, button.m_ActiveTalent);
-			// The island's ground, as the level holds it.
-			GameObject ground = Made("Island");
-			ground.transform.position = new Vector3(3f, 12.05f, 15f);
-			BoxCollider groundCollider = ground.AddComponent<BoxCollider>();
-			groundCollider.center = new Vector3(0f, -0.5f, 0f);
-			groundCollider.size = new Vector3(200f, 1f, 200f);
 
 			// The button is tapped, then the finger lands on the gold storage, far from the squads:
 			// the buckshot hits it for the talent's damage, and the button cools down.

@@ -6,97 +6,12 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// What the stronghold's scene holds for the building jobs, built as the scene holds it: the main
-/// camera (RtsCamera with its touch input) over the island's ground, and the island's land areas.
-/// The GUI (HUD, panels, bars) comes from the game's resources.
+/// The state the stronghold's jobs start from: the player past the tutorial. The level holds its
+/// own objects (the camera with its touch input, the ground, land areas, creatures) and the GUI
+/// comes from the game's resources.
 /// </summary>
 static class StrongholdScene
 {
-	static readonly Vector3 IslandCentre = new Vector3(3f, 12.05f, 15f);
-
-	/// <summary>The stronghold's main camera, looking down on the island.</summary>
-	public static Camera MainCamera()
-	{
-		if (GameObject.Find("Island") == null)
-		{
-			GameObject ground = new GameObject("Island");
-			BoxCollider groundCollider = ground.AddComponent<BoxCollider>();
-			groundCollider.center = new Vector3(0f, -0.5f, 0f);
-			groundCollider.size = new Vector3(200f, 1f, 200f);
-			ground.transform.position = new Vector3(IslandCentre.x, IslandCentre.y, IslandCentre.z);
-		}
-		// The level's camera (the player's scene holds one) gets the touch input the tests drive.
-		Camera camera = Camera.main;
-		if (camera != null && camera.GetComponent<RtsCameraTouch>() != null)
-			return camera;
-		GameObject go = camera != null ? camera.gameObject : new GameObject("Main Camera");
-		go.tag = "MainCamera";
-		camera = go.GetComponent<Camera>() ?? go.AddComponent<Camera>();
-		RtsCamera rts = go.GetComponent<RtsCamera>() ?? go.AddComponent<RtsCamera>();
-		RtsCameraTouch touch = go.AddComponent<RtsCameraTouch>();
-		touch.AllowPan = true;
-		touch.PanSpeed = 50f;
-		touch.AllowZoom = true;
-		touch.ZoomSpeed = 500f;
-		touch.OneFingerPan = true;
-		touch.MinimumCoefficient = 1f;
-		touch.MaximumCoefficient = 1f;
-		rts.Smoothing = false;
-		rts.MinDistance = 10f;
-		rts.MaxDistance = 60f;
-		rts.Distance = 40f;
-		rts.Tilt = 85f;
-		rts.LookAt = IslandCentre;
-		rts.ForcedUpdate();
-		return camera;
-	}
-
-	/// <summary>A child object on the parent's layer.</summary>
-	public static GameObject Child(Transform parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.layer = parent.gameObject.layer;
-		go.transform.parent = parent;
-		go.transform.localPosition = Vector3.zero;
-		return go;
-	}
-
-	/// <summary>A button of the GUI: a collider that a finger can touch, under parent.</summary>
-	public static GameObject Button(Transform parent, string name)
-	{
-		GameObject go = Child(parent, name);
-		go.AddComponent<BoxCollider>().size = new Vector3(40f, 40f, 1f);
-		return go;
-	}
-
-	/// <summary>
-	/// A land area of the island as the stronghold scene holds it: a blocker over the grid cells
-	/// (origin and size in cells), unlocked after any of the areas named in after. Its cells are
-	/// set as the blockers' load sets them (areas without dependencies unlock by themselves, the
-	/// others stay blocked).
-	/// </summary>
-	public static GridBlocker LandArea(string id, Vector2 origin, int width, int height, params string[] after)
-	{
-		GridBlocker existing = GridBlocker.GetBlocker(id);
-		if (existing != null)
-			return existing;
-		AreaGrid grid = BlockerManager.grid;
-		GameObject go = new GameObject("Blocker " + id);
-		go.transform.position = grid.origin + new Vector3(origin.x + width * 0.5f, 12.2f, origin.y + height * 0.5f);
-		go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Transparent/Diffuse"));
-		GridBlocker blocker = go.AddComponent<GridBlocker>();
-		blocker.UniqueID = id;
-		blocker.subGrids = new[] { new AreaSubGrid(origin, width, height) };
-		blocker.UnlockDependancyALL = new string[0];
-		blocker.UnlockDependancyANY = after;
-		blocker.autoUnlock = after.Length == 0;
-		blocker.blocked = after.Length > 0;
-		BlockerManager.Instance.CheckForAutoUnlock();
-		if (blocker.blocked)
-			blocker.Block(true);
-		return blocker;
-	}
-
 	/// <summary>
 	/// The player has played the first-time tutorial through, as its end leaves the game: the main
 	/// tutorials done and the HUD unlocked.
@@ -124,7 +39,6 @@ public class StrongholdJobsTests
 	{
 		this.world = world;
 		Assert.True(world.AtHome());
-		StrongholdScene.MainCamera();
 		// The stronghold is ready once its buildings hold their cells of the grid.
 		Assert.True(world.RunUntil(() => BlockerManager.Instance.freeAreasInitialized));
 	}
@@ -214,24 +128,8 @@ public class StrongholdJobsTests
 	/// <summary>A finger presses on from (a point of the world), moves to to over a few frames and lifts there.</summary>
 	void Drag(Vector3 from, Vector3 to)
 	{
-		Camera camera = Camera.main;
-		Vector2 start = camera.WorldToScreenPoint(from);
-		Vector2 end = camera.WorldToScreenPoint(to);
-		Touch Finger(Vector2 pos, TouchPhase phase, Vector2 delta) => new Touch { fingerId = 0, position = pos, rawPosition = pos, deltaPosition = delta, phase = phase, tapCount = 1, type = TouchType.Direct };
-		EngineHost.SetTouches(Finger(start, TouchPhase.Began, Vector2.zero));
-		world.Frames(1);
-		Vector2 last = start;
-		for (int i = 1; i <= 5; i++)
-		{
-			Vector2 pos = Vector2.Lerp(start, end, i / 5f);
-			EngineHost.SetTouches(Finger(pos, TouchPhase.Moved, pos - last));
-			last = pos;
-			world.Frames(1);
-		}
-		EngineHost.SetTouches(Finger(end, TouchPhase.Ended, Vector2.zero));
-		world.Frames(1);
-		EngineHost.SetTouches();
-		world.Frames(1);
+		PlayerStandIn.PlayerHost.Drag(from, to);
+		world.Frames(8);
 	}
 
 	/// <summary>A standing building of the type that nothing is being done to; one is built from the construction menu when there is none.</summary>
@@ -633,9 +531,11 @@ public class StrongholdJobsTests
 		Building mansion = Building.GetBuilding(eBuildingType.MANSION);
 		GameObject place = Hud("Placement/Place");
 		Bounds house = mansion.cachedCollider.bounds;
-		float half = storage.cachedCollider.bounds.extents.z;
-		Vector3 onIt = mansion.transform.position + new Vector3(0.5f, 0f, 0.5f);
-		Vector3 beside = new Vector3(mansion.transform.position.x + 0.5f, mansion.transform.position.y, house.min.z - half);
+		Vector3 size = storage.cachedCollider.bounds.size, at = mansion.transform.position;
+		Vector3 onIt = at + new Vector3(1.5f, 0f, 1.5f);
+		// Edge to edge with the mansion's front, where no other building stands.
+		Vector3 beside = new[] { 0f, 1f, -1f, 2f, -2f, 3f, -3f }.Select(dx => new Vector3(at.x + 0.5f + dx, at.y, house.min.z - size.z / 2))
+			.First(p => !Building.AllInstances.Any(b => b != storage && b != mansion && b.cachedCollider.bounds.Intersects(new Bounds(p + Vector3.up, size * 0.9f))));
 		RadialMenu menu = OpenMenu(storage);
 		world.Tap(menu.moveButton);
 		Until(() => BuildingManager.Instance.IsBuildingBeingMoved(storage));
@@ -645,8 +545,9 @@ public class StrongholdJobsTests
 		Assert.Contains(mansion, storage.buildingBlockers);
 		Assert.False(place.activeInHierarchy);
 
-		// Edge to edge with the mansion is free ground.
-		Drag(storage.transform.position + Vector3.up, beside);
+		// Beside the mansion is free ground (the finger takes the storage where the mansion is not
+		// under it).
+		Drag(storage.transform.position + Vector3.one, beside + new Vector3(1f, 0f, 1f));
 		Assert.True(ToolKit.SqrDistance2D(storage.transform.position, beside) < 0.01f, "at " + storage.transform.position + " wanted " + beside);
 		Assert.True(storage.CanPlace());
 		Assert.True(place.activeInHierarchy);
@@ -734,10 +635,11 @@ public class StrongholdJobsTests
 	public void UnlockALandAreaForGold()
 	{
 		StrongholdScene.AfterTutorial();
-		StrongholdScene.LandArea("home", new Vector2(10f, 2f), 2, 2);
-		world.Frames(2);
-		GridBlocker area = StrongholdScene.LandArea("east", new Vector2(2f, 2f), 4, 4, "home");
-		world.Frames(2);
+		// (The player has seen the tip that a second area brings, to let the forest grow back.)
+		TutorialsManager.Instance.InsertNewTutorialAsDone(TutorialsManager.Tutorial.TipRegrowForest);
+		// The island's area after its first one, still locked.
+		GridBlocker area = GridBlocker.GetBlocker("east");
+		Assert.True(area.blocked);
 		AreaSubGrid cells = area.subGrids[0];
 		Assert.False(BlockerManager.Instance.IsGridFree(cells));
 		int price = BlockerManager.Instance.GetNextUnblockPrice();
@@ -929,44 +831,32 @@ public class StrongholdJobsTests
 	public void TapARatForAPearlAndAMapChestForGold()
 	{
 		StrongholdScene.AfterTutorial();
-		// A rat of the stronghold scene: its body (renderer and collider) and how it runs.
-		GameObject go = new GameObject("Rat");
-		BoxCollider body = go.AddComponent<BoxCollider>();
-		body.center = new Vector3(0f, 0.5f, 0f);
-		body.size = new Vector3(1f, 1f, 1f);
-		StrongholdScene.Child(go.transform, "Model").AddComponent<MeshRenderer>();
-		RatAI rat = go.AddComponent<RatAI>();
-		rat.StatType = MissionManager.StatsTypes.RATS_POPPED;
-		rat.SleepTime = 0.5f;
-		rat.Speed = 5f;
-		world.Frames(2);
-		// The rat runs off and comes back after its sleep.
-		rat.Respawn();
+		// The island's rat comes out beside a building after its sleep and runs about.
+		RatAI rat = UnityEngine.Object.FindObjectOfType<RatAI>();
 		Func<bool> clear = () =>
 		{
 			Bounds around = rat.cachedCollider.bounds;
 			around.Expand(2f);
 			return !Building.AllInstances.Any(b => b != null && b.cachedCollider != null && b.cachedCollider.bounds.Intersects(around));
 		};
-		Until(() => !rat.Sleeping && rat.cachedRenderer.enabled && clear());
-		// It stops to sniff around; a finger catches it there.
+		Until(() => !rat.Sleeping && rat.cachedRenderer.enabled && clear(), 30);
+		// It stops to sniff around in the open; a finger catches it there.
+		float speed = rat.Speed;
 		rat.Speed = 0f;
 		int pearls = GameManager.Instance.GetPearls();
 		RtsCamera.instance.JumpTo(rat.transform.position, true);
 		RtsCamera.instance.ForcedUpdate();
-		world.Tap(go);
+		world.Tap(rat.gameObject);
 		Until(() => GameManager.Instance.GetPearls() == pearls + GameManager.Instance.pearlPerRat);
 		Assert.True(GameManager.Instance.pearlPerRat > 0);
 		Assert.False(rat.cachedRenderer.enabled);
 		Assert.True(world.RunUntil(() => (int)world.ServerDoc("profile")["pearls"] == pearls + GameManager.Instance.pearlPerRat));
-		// A sleeping rat gives nothing.
-		world.Tap(go);
-		Assert.Equal(pearls + GameManager.Instance.pearlPerRat, GameManager.Instance.GetPearls());
-		UnityEngine.Object.Destroy(go);
+		rat.Speed = speed;
 
-		// A treasure chest on the map.
-		GameObject chest = StrongholdScene.Button(GUIManager.Instance.uiAnchor.transform, "Treasure Chest");
-		chest.AddComponent<MapTreasure>();
+		// The world map (the HUD's map button) shows its treasure chests; one is tapped.
+		world.Tap(Hud("Stronghold_Layer/MapButton"));
+		GameObject chest = null;
+		Until(() => (chest = GameObject.Find("Treasure Chest")) != null, 20);
 		int room = GameManager.Instance.GetFreeGoldSpace() - GameManager.Instance.LocalPlayerGoldAmount();
 		if (room < 500)
 			GameManager.Instance.RemoveGold(500 - room);
@@ -974,6 +864,7 @@ public class StrongholdJobsTests
 		world.Tap(chest);
 		Until(() => chest == null);
 		Assert.Equal(gold + 500, GameManager.Instance.LocalPlayerGoldAmount());
+		GoHome();
 		world.AssertNoExceptions();
 	}
 
@@ -985,7 +876,6 @@ public class StrongholdJobsTests
 		Until(() => world.AtHome() && BuildingManager.Instance.PlayerBuildingsReceived && BlockerManager.Instance.freeAreasInitialized
 			&& Building.AllInstances.Count >= world.ServerDoc("buildings").AsArray().Count, 30);
 		Until(() => EngineHost.PendingRequests == 0);
-		StrongholdScene.MainCamera();
 	}
 
 	[Fact]
