@@ -89,13 +89,6 @@ public class BattleJobsTests : IDisposable
 
 	// ------------------------------------------------------------------ helpers
 
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
-	}
-
 	/// <summary>Another player on the server, as a new device makes one (not online: it sends nothing more).</summary>
 	string NewOpponent()
 	{

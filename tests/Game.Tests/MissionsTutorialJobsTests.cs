@@ -333,7 +333,8 @@ public class TutorialJobsTests
 	{
 		const string camp = "87407497-3755-4106-9763-90dc6b671820";
 		Tutorial.SetServerColony(world, new JsonObject { ["id"] = camp, ["conquered"] = true, ["stars"] = 3 });
-		Tutorial.Restart(world, Tutorial.FirstTimeChapters, Tutorial.ChapterRewards);
+		// (He has seen the tip that his second land area brings, which would come first.)
+		Tutorial.Restart(world, Tutorial.FirstTimeChapters.Append("TipRegrowForest").ToArray(), Tutorial.ChapterRewards);
 		try
 		{
 			TutorialsManager tutorials = TutorialsManager.Instance;
