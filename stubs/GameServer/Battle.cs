@@ -56,14 +56,14 @@ internal sealed partial class Server
         return Reply.Empty();
     }
 
-    /// <summary>/availableloot?attacker=&amp;defender=: a fifth of the defender's gold and rum, and the notoriety a win gives.</summary>
+    /// <summary>/availableloot?attacker=&amp;defender=: a fifth of the gold and rum the defender's buildings hold, and the notoriety a win gives.</summary>
     private Reply AvailableLoot(Request r)
     {
         string defender = r.Field("defender") ?? string.Empty;
         if (!store.PlayerExists(defender))
             return Reply.Json(J.Obj(("gold", 0), ("rum", 0), ("notoriety", 0)));
-        JsonObject p = Profile(defender);
-        return Reply.Json(J.Obj(("gold", J.Int(p, "gold") / 5), ("rum", J.Int(p, "rum") / 5), ("notoriety", NotorietyFor(3))));
+        JsonArray buildings = store.Get(defender, "buildings") as JsonArray ?? new JsonArray();
+        return Reply.Json(J.Obj(("gold", buildings.Sum(b => J.Int(b, "goldamount")) / 5), ("rum", buildings.Sum(b => J.Int(b, "rumamount")) / 5), ("notoriety", NotorietyFor(3))));
     }
 
     private long NotorietyFor(long stars) => stars * J.Int(data.Settings, "notoriety_per_star", 10);
@@ -80,7 +80,10 @@ internal sealed partial class Server
         return Reply.Json(J.Obj(("result", ok ? 1 : 0)));
     }
 
-    /// <summary>/afterattack/&lt;id&gt; {defender, go, rm, sh}: the loot leaves the defender; "sh" gives the defender a shield.</summary>
+    /// <summary>
+    /// /afterattack/&lt;id&gt; {defender, go, rm, sh}: the loot leaves the defender, out of the buildings
+    /// that hold it (as the game counts his gold and rum) and his profile; "sh" gives the defender a shield.
+    /// </summary>
     private Reply AfterAttack(Request r)
     {
         JsonNode? d = r.Data;
@@ -96,6 +99,20 @@ internal sealed partial class Server
             p["shield"] = (J.UnixNow() + hours * 3600).ToString(CultureInfo.InvariantCulture);
         }
         store.Put(defender, "profile", p);
+        JsonArray buildings = store.Get(defender, "buildings") as JsonArray ?? new JsonArray();
+        foreach ((string field, long looted) in new[] { ("goldamount", J.Int(d, "go")), ("rumamount", J.Int(d, "rm")) })
+        {
+            long left = looted;
+            foreach (JsonNode? b in buildings)
+            {
+                long taken = Math.Min(left, J.Int(b, field));
+                if (taken <= 0)
+                    continue;
+                b![field] = J.Int(b, field) - taken;
+                left -= taken;
+            }
+        }
+        store.Put(defender, "buildings", buildings);
         return Reply.Empty();
     }
 

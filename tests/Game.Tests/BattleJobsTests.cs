@@ -370,7 +370,8 @@ public class BattleJobsTests : IDisposable
 		Assert.Equal(world.PlayerId, (string)attack["attacker"]);
 		Assert.Equal(3, (int)attack["stars"]);
 		Assert.Equal(300, (int)attack["gold"]);
-		Assert.True(world.RunUntil(() => (int)PlayerDoc(enemy, "profile")["gold"] == 700, 5), Why(logStart));
+		// The loot left the defender's saved buildings, which his next start shows.
+		Assert.True(world.RunUntil(() => PlayerDoc(enemy, "buildings").AsArray().Sum(b => (int?)b["goldamount"] ?? 0) == 0, 5), Why(logStart));
 		world.AssertNoExceptions();
 	}
 
@@ -558,12 +559,12 @@ public class BattleJobsTests : IDisposable
 				Post("/playeridentity/" + id, ("data", new JsonObject { ["name"] = "Pirate" + id.Substring(16) }.ToJsonString()));
 		RandomBattleMenu menu = OpenBattlePanel();
 		Assert.True(world.RunUntil(() => menu._opponentInfo.activeSelf && menu._attackButton.activeSelf && !string.IsNullOrEmpty(menu._opponentNameLabel.text), 10), Why());
-		// The opponent's name and the loot the server says a win takes (a fifth of his gold and rum).
+		// The opponent's name and the loot the server says a win takes (a fifth of the gold and rum his buildings hold).
 		string first = PlayerNamed(menu._opponentNameLabel);
-		JsonNode profile = PlayerDoc(first, "profile");
+		JsonArray buildings = PlayerDoc(first, "buildings").AsArray();
 		Assert.NotEqual(world.PlayerId, first);
-		Assert.Equal(((int)profile["gold"] / 5).ToString(), menu._opponentLootGoldLabel.text);
-		Assert.Equal(((int)profile["rum"] / 5).ToString(), menu._opponentLootRumLabel.text);
+		Assert.Equal((buildings.Sum(b => (int?)b["goldamount"] ?? 0) / 5).ToString(), menu._opponentLootGoldLabel.text);
+		Assert.Equal((buildings.Sum(b => (int?)b["rumamount"] ?? 0) / 5).ToString(), menu._opponentLootRumLabel.text);
 		// Next shows another opponent.
 		string firstName = menu._opponentNameLabel.text;
 		world.Tap(menu._nextButton);
