@@ -347,7 +347,7 @@ public partial class BuildingMadAlchemist : MonoBehaviour
 					MenuWindow component = uIPanel.GetComponent<MenuWindow>();
 					if ((bool)component)
 					{
-						component.SetTabActive(2);
+						component.SetTabActive(1);
 					}
 				}
 			}

@@ -48,4 +48,21 @@ public class FacebookLoginPanel :  MonoBehaviour
             NGUITools.SetActive(facebookSkullReward, (GameManager.IsFullAccountDisabled() == false && GameManager.Instance.LocalPlayerData.GetLinkedAccountId() == string.Empty));
 		}
 	}
+
+	/// <summary>
+	/// Connect asks Facebook for the login; an opened session reaches GameManager.OnFacebookLogin
+	/// through SocialManager.onAuthenticated.
+	/// </summary>
+	public void OnConnectClicked()
+	{
+		FacebookCombo.login();
+	}
+
+	/// <summary>
+	/// Decline hides the login.
+	/// </summary>
+	public void OnDeclineClicked()
+	{
+		NGUITools.SetActive(gameObject, false);
+	}
 }

@@ -663,6 +663,8 @@ internal sealed partial class Server
                     ("sent", DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString(CultureInfo.InvariantCulture)));
                 requests.Add(request);
                 store.PutShared("gang_consumables", shared);
+                // The requester's profile keeps when he asked last: the game's cooldown reads it at the start.
+                SetProfileField(pid, "donation_request_time", J.Str(request, "sent"));
                 // The request also shows in the tribe chat as a donation line.
                 JsonObject chats = store.SharedObject("tribechat");
                 JsonObject line = ChatLine(pid, string.Empty);

@@ -1109,10 +1109,11 @@ public class FacebookJobTests : SocialTest
 
 	/// <summary>
 	/// The own profile (the HUD's name) shows the Facebook connection's state, logged out; a tap opens
-	/// the settings on their settings tab with the Facebook login shown.
+	/// the settings on their settings tab with the Facebook login shown. Its connect meets Facebook's
+	/// refusal, and its decline hides it.
 	/// </summary>
 	[Fact]
-	public void TheOwnProfilesFacebookStateOpensTheSettingsWithTheLogin()
+	public void TheOwnProfilesFacebookStateOpensTheSettingsLoginWhoseConnectIsRefusedAndDeclineHidesIt()
 	{
 		bool shown = SocialUi.Hud("Stronghold_Layer/PlayerName").activeSelf;
 		HUDElement.ShowElement(eHUDElement.PLAYER_NAME, true);
@@ -1127,7 +1128,16 @@ public class FacebookJobTests : SocialTest
 			Assert.Equal(PanelContainer.ContainerID.SETTINGS, GUIManager.Instance.CurrentInGamePanelID);
 			TabbedPanel window = SocialUi.Current().GetComponent<TabbedPanel>();
 			Assert.True(window.Tab2.Button.Window.activeSelf);
-			Assert.True(window.Tab2.GetComponentInChildren<SettingsScreen>().facebookLoginButton.activeInHierarchy);
+			GameObject login = window.Tab2.GetComponentInChildren<SettingsScreen>().facebookLoginButton;
+			Assert.True(login.activeInHierarchy);
+			int logStart = world.Log.Count;
+			world.Tap(login.transform.Find("Connect").gameObject);
+			world.Frames(5);
+			Assert.Contains(world.Log.Skip(logStart), l => l.Contains("[Facebook] login"));
+			Assert.False(SocialManager.Instance.IsAuthenticated() || Prime31.FacebookCombo.isSessionValid());
+			Assert.True(string.IsNullOrEmpty(GameManager.Instance.LocalPlayerData.GetLinkedAccountId()));
+			world.Tap(login.transform.Find("Decline").gameObject);
+			Assert.False(login.activeSelf);
 			world.AssertNoExceptions();
 		}
 		finally
@@ -1180,24 +1190,47 @@ public class DonationJobTests : SocialTest
 		world.AssertNoExceptions();
 	}
 
-	[Fact]
-	public void AMemberRequestsConsumablesFromTheAlchemistsTribeTabAndAMateDonatesThem()
+	/// <summary>The alchemist's window (from his ring menu) on its tribe tab.</summary>
+	BuildingMadAlchemist AlchemistsTribeTab()
 	{
 		Building building = Building.GetBuilding(eBuildingType.MAD_ALCHEMIST);
 		TapBuilding(building);
 		Until(() => RadialMenu.current != null && RadialMenu.current.SelectedBuilding == building, "the alchemist's ring menu opens");
 		world.Tap(RadialMenu.current.infoButton);
 		BuildingMadAlchemist alchemist = GUIManager.Instance.GetCurrentInGameWindow().GetComponentInChildren<BuildingMadAlchemist>();
-		GameObject tribeTab = alchemist.GetComponentsInChildren<ConsumableSelectionButton>().Single(b => b.category == PowerupCategory.Gang).gameObject;
-		// Without a tribe the tab offers to join or found one.
-		world.Tap(tribeTab);
+		world.Tap(alchemist.GetComponentsInChildren<ConsumableSelectionButton>().Single(b => b.category == PowerupCategory.Gang).gameObject);
+		return alchemist;
+	}
+
+	[Fact]
+	public void AMemberRequestsConsumablesFromTheAlchemistsTribeTabAndAMateDonatesThem()
+	{
+		// Without a tribe the tab offers to join or found one: join opens the hub's tribe search.
+		BuildingMadAlchemist alchemist = AlchemistsTribeTab();
 		Assert.True(alchemist.JoinGangButton.activeInHierarchy && alchemist.CreateGangButton.activeInHierarchy);
 		Assert.False(alchemist.RequestDonationButton.activeInHierarchy);
+		world.Tap(alchemist.JoinGangButton);
+		UITabGroup tabs = Tabs(SocialUi.Current());
+		Assert.Equal(2, tabs.Tabs.IndexOf(tabs.Selected));
+		Assert.True(SocialHubMenu.Instance._searchPanel.gameObject.activeInHierarchy);
+		GUIManager.Instance.HideCurrentInGamePanelImmediate();
+
+		// Create opens the hub's tribe tab on the founding form, which founds the player's tribe.
+		world.Tap(AlchemistsTribeTab().CreateGangButton);
+		tabs = Tabs(SocialUi.Current());
+		Assert.Equal(1, tabs.Tabs.IndexOf(tabs.Selected));
+		CreateGang create = SocialHubMenu.Instance._createGang;
+		Assert.True(create.gameObject.activeInHierarchy);
+		create.nameBoxInput.value = "Asking Crew " + Guid.NewGuid().ToString("N").Substring(0, 6);
+		world.Tap(create.createTribeButton);
+		Until(() => GameManager.Instance.getTribeId() != string.Empty, "the tribe is founded");
+		string tribeId = GameManager.Instance.getTribeId();
+		Assert.Equal(world.PlayerId, (string)SharedDoc("tribes")[tribeId]["leader"]);
+		GUIManager.Instance.HideCurrentInGamePanelImmediate();
 
 		OtherPlayer mate = new OtherPlayer(world, "Donating Mate");
-		string tribeId = NewTribe(mate, world.PlayerId, "Asking Crew " + Guid.NewGuid().ToString("N").Substring(0, 6), true);
 		TribeAction(mate, tribeId, "fastjoin", mate.Id);
-		world.Tap(tribeTab);
+		alchemist = AlchemistsTribeTab();
 		Until(() => alchemist.RequestDonationButton.activeInHierarchy && !alchemist.NoGangObject.activeSelf, "the tribe's tab offers the request");
 		world.Tap(alchemist.RequestDonationButton);
 		Func<JsonNode[]> requests = () => SharedDoc("gang_consumables")["requests"]?.AsArray().Where(q => (string)q["requester"] == world.PlayerId).ToArray() ?? new JsonNode[0];
@@ -1205,7 +1238,12 @@ public class DonationJobTests : SocialTest
 		string requestId = (string)requests()[0]["_id"];
 		Assert.Equal(tribeId, (string)requests()[0]["tribe"]);
 		Assert.Contains(SharedDoc("tribechat")[tribeId].AsArray(), l => (string)l["donation"] == requestId);
-		// A second request waits for the cooldown.
+		// A second request waits for the cooldown, also after the game starts again.
+		world.Tap(alchemist.RequestDonationButton);
+		Assert.Equal("REQUEST_ERROR_2", SocialUi.Message());
+		StartAgain();
+		alchemist = AlchemistsTribeTab();
+		Until(() => alchemist.RequestDonationButton.activeInHierarchy, "the tribe's tab offers the request again");
 		world.Tap(alchemist.RequestDonationButton);
 		Assert.Equal("REQUEST_ERROR_2", SocialUi.Message());
 

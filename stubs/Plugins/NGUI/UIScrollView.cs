@@ -42,9 +42,10 @@ public class UIScrollView : MonoBehaviour
 		mStartPosition = mTrans.localPosition;
 	}
 
-	/// <summary>Back to where the scroll view started.</summary>
+	/// <summary>Back to where the scroll view started; nothing while it is inactive.</summary>
 	public void ResetPosition ()
 	{
+		if (!NGUITools.GetActive(this)) return;
 		DisableSpring();
 		MoveRelative(mStartPosition - mTrans.localPosition);
 	}
