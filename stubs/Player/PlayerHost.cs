@@ -1,7 +1,7 @@
 // Stands in for the Unity player: sets the player's folders, fills the engine's table of scenes,
 // loads the first scene and runs frames at a steady rate; input lines from the host ("tap Name",
-// "back", "drag Name dx dz") reach the game as a finger's touch or the back key would, through the
-// NGUI and Input stand-ins.
+// "back", "drag Name dx dz", "pinch Name d") reach the game as a finger's touch or the back key
+// would, through the NGUI, Input and gesture stand-ins.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -116,7 +116,8 @@ namespace PlayerStandIn
 		/// One input line from the host. "tap Name": a finger touches the active object named Name
 		/// and lifts over the next frame; "back": the device's back key (Escape) is pressed for a
 		/// frame; "drag Name dx dz": a finger presses on the object, moves dx, dz over the ground and
-		/// lifts there. Returns false (and says why) for a line it can't deliver.
+		/// lifts there; "pinch Name d": two fingers on the object move d pixels apart (together for a
+		/// negative d). Returns false (and says why) for a line it can't deliver.
 		/// </summary>
 		public static bool Input(string line)
 		{
@@ -137,13 +138,15 @@ namespace PlayerStandIn
 			bool drag = verb == "drag" && words.Length >= 3
 				&& float.TryParse(words[words.Length - 2], NumberStyles.Float, CultureInfo.InvariantCulture, out dx)
 				&& float.TryParse(words[words.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out dz);
-			if (verb != "tap" && !drag)
+			bool pinch = verb == "pinch" && words.Length >= 2
+				&& float.TryParse(words[words.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out dx);
+			if (verb != "tap" && !drag && !pinch)
 			{
-				Console.Error.WriteLine("[player] unknown input '" + line + "' (known: tap ObjectName, drag ObjectName dx dz, back)");
+				Console.Error.WriteLine("[player] unknown input '" + line + "' (known: tap ObjectName, drag ObjectName dx dz, pinch ObjectName d, back)");
 				return false;
 			}
-			if (drag)
-				arg = string.Join(" ", words, 0, words.Length - 2);
+			if (drag || pinch)
+				arg = string.Join(" ", words, 0, words.Length - (drag ? 2 : 1));
 			GameObject go = GameObject.Find(arg);
 			if (go == null)
 			{
@@ -152,6 +155,8 @@ namespace PlayerStandIn
 			}
 			if (drag)
 				Drag(go.transform.position, go.transform.position + new Vector3(dx, 0f, dz));
+			else if (pinch)
+				Pinch(go.transform.position, dx);
 			else
 				Tap(go);
 			return true;
@@ -159,7 +164,7 @@ namespace PlayerStandIn
 
 		/// <summary>
 		/// A finger presses on the world point from, moves to the point to over five frames and
-		/// lifts there (Input.touches).
+		/// lifts there (Input.touches, the drag event with each frame's movement).
 		/// </summary>
 		public static void Drag(Vector3 from, Vector3 to)
 		{
@@ -170,9 +175,43 @@ namespace PlayerStandIn
 			{
 				Touch moved = FingerTouch(Vector2.Lerp(start, end, i / 5f), TouchPhase.Moved);
 				moved.deltaPosition = (end - start) / 5f;
-				s_InputSteps.Enqueue(() => EngineHost.SetTouches(moved));
+				s_InputSteps.Enqueue(() =>
+				{
+					EngineHost.SetTouches(moved);
+					Gesture.Dragging(new DragInfo(moved.position, moved.deltaPosition, 0, 1, false));
+				});
 			}
 			s_InputSteps.Enqueue(() => EngineHost.SetTouches(FingerTouch(end, TouchPhase.Ended)));
+			s_InputSteps.Enqueue(() => EngineHost.SetTouches());
+		}
+
+		/// <summary>
+		/// Two fingers press either side of the world point at, move d pixels apart (together for a
+		/// negative d) over five frames and lift (Input.touches, the pinch event with each frame's
+		/// change of their distance).
+		/// </summary>
+		public static void Pinch(Vector3 at, float d)
+		{
+			Vector2 centre = ScreenPoint(at, false);
+			float gap = Mathf.Max(100f, 100f - d);
+			for (int i = 0; i <= 6; i++)
+			{
+				Vector2 half = new Vector2((gap + d * Math.Min(i, 5) / 5f) / 2f, 0f);
+				TouchPhase phase = i == 0 ? TouchPhase.Began : i == 6 ? TouchPhase.Ended : TouchPhase.Moved;
+				Touch first = FingerTouch(centre - half, phase), second = FingerTouch(centre + half, phase);
+				second.fingerId = 1;
+				if (phase == TouchPhase.Moved)
+				{
+					first.deltaPosition = new Vector2(-d / 10f, 0f);
+					second.deltaPosition = new Vector2(d / 10f, 0f);
+				}
+				s_InputSteps.Enqueue(() =>
+				{
+					EngineHost.SetTouches(first, second);
+					if (phase == TouchPhase.Moved)
+						Gesture.Pinch(new PinchInfo(d / 5f, first.position, second.position));
+				});
+			}
 			s_InputSteps.Enqueue(() => EngineHost.SetTouches());
 		}
 

@@ -783,42 +783,37 @@ public class StrongholdJobsTests
 	[Fact]
 	public void LookAroundTheIslandByDraggingAndPinching()
 	{
+		// An open window (the day's card game too) holds the camera still.
+		Gui.CloseCardGame(world);
+		CloseWindows();
 		RtsCamera rts = RtsCamera.instance;
 		Transform eye = Camera.main.transform;
+		Vector3 island = GameObject.Find("Island").transform.position;
 		float distance = rts.Distance;
 		Vector3 look = rts.LookAt;
 		Vector3 seen = eye.position;
 
 		// One finger drags the island: the camera moves against the finger, at most 5 units a frame.
-		Gesture.Dragging(new DragInfo(new Vector2(300f, 300f), new Vector2(50f, 0f), 0, 1, false));
-		world.Frames(1);
+		Drag(island, island + new Vector3(6f, 0f, 0f));
 		Assert.True(rts.LookAt.x < look.x);
 		Assert.True(eye.position.x < seen.x);
 		look = rts.LookAt;
-		Gesture.Dragging(new DragInfo(new Vector2(300f, 300f), new Vector2(0f, 100000f), 0, 1, false));
-		world.Frames(1);
-		Assert.Equal(-5f, rts.LookAt.z - look.z, 3);
+		Drag(island, island + new Vector3(0f, 0f, 1000f));
+		Assert.Equal(-25f, rts.LookAt.z - look.z, 3);
 
-		// Two fingers pinch: the distance changes, within the camera's limits.
-		for (int i = 0; i < 30; i++)
-		{
-			Gesture.Pinch(new PinchInfo(-200f, new Vector2(200f, 300f), new Vector2(400f, 300f)));
-			world.Frames(1);
-		}
+		// Two fingers pinch together: the camera comes nearer, down to its limit; apart: up to the other.
+		PlayerStandIn.PlayerHost.Pinch(island, -200f);
+		world.Frames(8);
 		Assert.Equal(rts.MinDistance, rts.Distance);
 		Assert.True((eye.position - rts.LookAt).magnitude < (seen - look).magnitude);
-		for (int i = 0; i < 30; i++)
-		{
-			Gesture.Pinch(new PinchInfo(200f, new Vector2(200f, 300f), new Vector2(400f, 300f)));
-			world.Frames(1);
-		}
+		PlayerStandIn.PlayerHost.Pinch(island, 200f);
+		world.Frames(8);
 		Assert.Equal(rts.MaxDistance, rts.Distance);
 
 		// A frozen camera stays where it is.
 		rts.Freeze = true;
 		look = rts.LookAt;
-		Gesture.Dragging(new DragInfo(new Vector2(300f, 300f), new Vector2(50f, 0f), 0, 1, false));
-		world.Frames(1);
+		Drag(island, island + new Vector3(6f, 0f, 0f));
 		Assert.Equal(look, rts.LookAt);
 		rts.Freeze = false;
 		rts.Distance = distance;

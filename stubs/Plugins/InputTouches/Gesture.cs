@@ -1,6 +1,6 @@
 // Stand-in for the Input.Touches gesture framework: the Gesture events the game subscribes to
 // (left mouse button down, single- and multi-finger drag, pinch, rotate) with their data classes
-// (DragInfo, PinchInfo, RotateInfo, Tap). The player stand-in and the tests raise Mouse1Down,
+// (DragInfo, PinchInfo, RotateInfo, Tap). The player stand-in's fingers raise Mouse1Down,
 // Dragging and Pinch through the public static method of the same name; nothing raises the
 // multi-finger drag and rotate events.
 using UnityEngine;

@@ -28,7 +28,7 @@ public class RtsCamera : MonoBehaviour
 
 	/// <summary>The input components leave the camera alone while this is set.</summary>
 	public bool Freeze;
-	/// <summary>Like Freeze, for the current frame only (cleared after the frame).</summary>
+	/// <summary>Like Freeze, for the input components' next Update only (cleared after each frame's Updates).</summary>
 	public bool FreezeForThisFrame;
 	/// <summary>Set by input that moves the camera; cleared once the camera has settled.</summary>
 	public bool moving;
@@ -103,10 +103,19 @@ public class RtsCamera : MonoBehaviour
 		}
 	}
 
+	/// <summary>Clears FreezeForThisFrame after each frame's Updates: a freeze set in a LateUpdate holds the next frame's input.</summary>
+	private System.Collections.IEnumerator Start()
+	{
+		while (true)
+		{
+			yield return null;
+			FreezeForThisFrame = false;
+		}
+	}
+
 	private void LateUpdate()
 	{
 		Step(Time.deltaTime);
-		FreezeForThisFrame = false;
 	}
 
 	/// <summary>Moves the look-at point by (dx, dy, dz) in the frame of the camera's yaw.</summary>
