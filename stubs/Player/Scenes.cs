@@ -187,10 +187,12 @@ namespace PlayerStandIn
 			One(typeof(SceneScript));
 			MainCamera();
 			One(typeof(TouchManager), typeof(Spawner));
+			// The ground's point (where a finger on "Island" presses) is open ground behind the
+			// buildings; its collider spreads around the middle of the island.
 			GameObject ground = new GameObject("Island");
-			ground.transform.position = IslandCentre;
+			ground.transform.position = IslandCentre + new Vector3(0f, 0f, 13f);
 			BoxCollider groundCollider = ground.AddComponent<BoxCollider>();
-			groundCollider.center = new Vector3(0f, -0.5f, 0f);
+			groundCollider.center = new Vector3(0f, -0.5f, -13f);
 			groundCollider.size = new Vector3(200f, 1f, 200f);
 			GameObject zone = new GameObject("SpawnZone");
 			zone.layer = LayerMask.NameToLayer("SpawnZone");
