@@ -1,7 +1,7 @@
 // Stands in for the Unity player: sets the player's folders, fills the engine's table of scenes,
 // loads the first scene and runs frames at a steady rate; input lines from the host ("tap Name",
-// "back", "drag Name dx dz", "pinch Name d") reach the game as a finger's touch or the back key
-// would, through the NGUI, Input and gesture stand-ins.
+// "back", "drag Name dx dz", "pinch Name d", "type Name text") reach the game as a finger's touch,
+// the back key or the keyboard would, through the NGUI, Input and gesture stand-ins.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -117,7 +117,9 @@ namespace PlayerStandIn
 		/// and lifts over the next frame; "back": the device's back key (Escape) is pressed for a
 		/// frame; "drag Name dx dz": a finger presses on the object, moves dx, dz over the ground and
 		/// lifts there; "pinch Name d": two fingers on the object move d pixels apart (together for a
-		/// negative d). Returns false (and says why) for a line it can't deliver.
+		/// negative d); "type Name text": the keyboard gives the text (possibly empty) to the text
+		/// field on the object and its done submits it. Returns false (and says why) for a line it
+		/// can't deliver.
 		/// </summary>
 		public static bool Input(string line)
 		{
@@ -133,6 +135,8 @@ namespace PlayerStandIn
 				s_InputSteps.Enqueue(() => EngineHost.SetKey(KeyCode.Escape, false));
 				return true;
 			}
+			if (verb == "type")
+				return Type(arg);
 			string[] words = arg.Split(' ');
 			float dx = 0f, dz = 0f;
 			bool drag = verb == "drag" && words.Length >= 3
@@ -142,7 +146,7 @@ namespace PlayerStandIn
 				&& float.TryParse(words[words.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out dx);
 			if (verb != "tap" && !drag && !pinch)
 			{
-				Console.Error.WriteLine("[player] unknown input '" + line + "' (known: tap ObjectName, drag ObjectName dx dz, pinch ObjectName d, back)");
+				Console.Error.WriteLine("[player] unknown input '" + line + "' (known: tap ObjectName, drag ObjectName dx dz, pinch ObjectName d, type ObjectName text, back)");
 				return false;
 			}
 			if (drag || pinch)
@@ -159,6 +163,31 @@ namespace PlayerStandIn
 				Pinch(go.transform.position, dx);
 			else
 				Tap(go);
+			return true;
+		}
+
+		/// <summary>
+		/// "Name text": the text field on (or in) the active object named Name gets the text as a
+		/// phone's keyboard gives it (its value is set, the field's validation, limit and onChange
+		/// apply), then the keyboard's done submits it.
+		/// </summary>
+		static bool Type(string arg)
+		{
+			int space = arg.IndexOf(' ');
+			string name = space < 0 ? arg : arg.Substring(0, space);
+			string text = space < 0 ? string.Empty : arg.Substring(space + 1);
+			GameObject go = GameObject.Find(name);
+			UIInput field = go != null ? go.GetComponentInChildren<UIInput>() : null;
+			if (field == null)
+			{
+				Console.Error.WriteLine("[player] type: no active text field named '" + name + "'");
+				return false;
+			}
+			s_InputSteps.Enqueue(() =>
+			{
+				field.value = text;
+				field.Submit();
+			});
 			return true;
 		}
 

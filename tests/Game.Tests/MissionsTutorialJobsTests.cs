@@ -270,8 +270,9 @@ public class TutorialJobsTests
 			Assert.True(world.RunUntil(() => naming == null, 5), "the naming screen did not close");
 			Assert.Equal("Jolly Roger", GameManager.Instance.GetPlayerName());
 			Assert.Equal("Jolly Roger", (string)world.ServerDoc("profile")["name"]);
-			// The tutorial step waiting for the name goes on.
+			// The tutorial step waiting for the name goes on, and so does the upgrade: its window closes.
 			Assert.True(TutorialsManager.Instance.IsElementClicked(ref named));
+			Assert.True(world.RunUntil(() => BuildingInfoPanel.instance == null, 5), "the upgrade stopped at the name");
 			world.AssertNoExceptions();
 		}
 		finally
