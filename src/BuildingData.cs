@@ -898,6 +898,7 @@ public class BuildingData
 			// The message text is URL-encoded before saving, while the author fields are saved as
 			// they are.
 			developerData.AddField("messagetext", NetworkManager.EscapeUrl(messageText));
+			developerData.AddField("giftamounts", giftGoldAmount + "|" + giftRumAmount + "|" + giftSkullsAmount);
 		}
 
 		// The queue section is written only when the queue exists and returns JSON for it.

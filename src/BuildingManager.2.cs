@@ -1246,6 +1246,8 @@ public partial class BuildingManager : MonoBehaviour
     private void OnOwnStrongholdLoadStarted()
     {
         buildingsRequested = false;
+        // A gift the player left on another's island (he is its author) is that player's building.
+        dataList.RemoveAll(d => d != null && d.messageAuthor == GameManager.Instance.GetPlayerId());
         if (PlayerBuildingsReceived)
             StorePlayerBuildings();
     }

@@ -169,7 +169,8 @@ public class TouchManager : MonoBehaviour
 		for (int i = 0; i < hits.Length; i++)
 		{
 			RaycastHit hit = hits[i];
-			if (hit.collider == null)
+			// A marker of the GUI (its colliders are the GUI camera's) is not in the island's world.
+			if (hit.collider == null || NGUITools.FindInParents<UIRoot>(hit.collider.gameObject) != null)
 			{
 				continue;
 			}

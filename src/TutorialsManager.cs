@@ -583,6 +583,13 @@ public class TutorialsManager : MonoBehaviour
 		{
 			HUDElement.Unlock(eHUDElement.PLAYER_NAME, true);
 		}
+		// As FTUE_End.OnComplete has it, whichever completed tutorial ran last: a player with a name
+		// has it on the HUD.
+		if (m_CompleteTutarialsList.Contains(Tutorial.FTUE_End) && GameManager.Instance.IsPlayerNameEntered())
+		{
+			HUDElement.Unlock(eHUDElement.PLAYER_NAME, true);
+			HUDElement.ShowElement(eHUDElement.PLAYER_NAME, true);
+		}
 		// Changing to WAITING starts the selection coroutine; hints run as their own independent
 		// loop.
 		CurrentMode = TutorialsManager.Mode.WAITING;

@@ -125,7 +125,8 @@ internal sealed partial class Server
     /// <summary>
     /// The daily card game. GET /cards/&lt;id&gt;: {"draws": today's draws left, "days": the day of the
     /// player's run of days played}. A POST or PATCH with {left, used, jackpot} records a draw:
-    /// the draws used today (UTC); it is also logged (card_games).
+    /// each post is one more of today's (UTC) draws, made in this opening of the game or an
+    /// earlier one; it is also logged (card_games).
     /// </summary>
     private Reply DailyCardGame(Request r)
     {
@@ -140,9 +141,9 @@ internal sealed partial class Server
             bool yesterday = J.Str(game, "date") == DateTime.UtcNow.AddDays(-1).ToString("yyyy-MM-dd");
             game = J.Obj(("date", today), ("used", 0), ("days", yesterday ? J.Int(game, "days") + 1 : 1));
         }
-        if (r.Data is JsonObject draw)
+        if (r.Data is JsonObject)
         {
-            game["used"] = J.Int(draw, "used", J.Int(game, "used") + 1);
+            game["used"] = J.Int(game, "used") + 1;
             profile["card_game"] = game;
             store.Put(pid, "profile", profile);
             Log(r, "card_games");

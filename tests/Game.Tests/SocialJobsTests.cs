@@ -1108,17 +1108,22 @@ public class FacebookJobTests : SocialTest
 	}
 
 	/// <summary>
-	/// The own profile (the HUD's name) shows the Facebook connection's state, logged out; a tap opens
-	/// the settings on their settings tab with the Facebook login shown. Its connect meets Facebook's
+	/// A pirate with a name has it on the HUD from the start, past his finished tutorials. It opens
+	/// the own profile, which shows the Facebook connection's state, logged out; a tap opens the
+	/// settings on their settings tab with the Facebook login shown. Its connect meets Facebook's
 	/// refusal, and its decline hides it.
 	/// </summary>
 	[Fact]
-	public void TheOwnProfilesFacebookStateOpensTheSettingsLoginWhoseConnectIsRefusedAndDeclineHidesIt()
+	public void ANamedPlayersHudNameAtTheStartOpensHisProfileWhoseFacebookStateOpensTheSettingsLogin()
 	{
-		bool shown = SocialUi.Hud("Stronghold_Layer/PlayerName").activeSelf;
-		HUDElement.ShowElement(eHUDElement.PLAYER_NAME, true);
+		string old = GameManager.Instance.GetPlayerName();
+		string name = "Named " + Guid.NewGuid().ToString("N").Substring(0, 4);
+		GameManager.Instance.LocalPlayerData.SetPlayerName(name);
+		GameManager.Instance.SavePlayerData(true);
+		Until(() => (string)world.ServerDoc("profile")["name"] == name, "the server keeps the name");
 		try
 		{
+			StartAgain();
 			TapHud("Stronghold_Layer/PlayerName");
 			PlayerProfile profile = SocialUi.Current().GetComponent<PlayerProfile>();
 			Until(() => profile.hidableObjectsGroup.activeSelf, "the profile shows the player");
@@ -1142,7 +1147,9 @@ public class FacebookJobTests : SocialTest
 		}
 		finally
 		{
-			HUDElement.ShowElement(eHUDElement.PLAYER_NAME, shown);
+			GameManager.Instance.LocalPlayerData.SetPlayerName(old);
+			GameManager.Instance.SavePlayerData(true);
+			world.RunUntil(() => ((string)world.ServerDoc("profile")["name"] ?? "") == old, 5);
 		}
 	}
 }
@@ -1330,8 +1337,10 @@ public class MessageSignJobTests : IslandSocialTest
 				&& WWW.UnEscapeURL((string)b["messagetext"]) == "Ahoy from your mate"), "the sign is kept on the friend's island");
 			Until(() => SocialUi.Current() == null, "the sign's window closes");
 
-			// Back home; when the player next starts the game, the friend's sign stands on his island.
+			// Back home, the sign left with the friend is not on the player's island; when he next
+			// starts the game, the friend's sign stands there.
 			GoHome();
+			Assert.DoesNotContain(Building.AllInstances, b => b != null && b.buildingType == eBuildingType.GIFT_SIGN);
 			StartAgain();
 			Assert.Single(Building.AllInstances, b => b.buildingType == eBuildingType.GIFT_SIGN);
 			TapBuilding(Building.AllInstances.First(b => b.buildingType == eBuildingType.GIFT_SIGN));
@@ -1393,10 +1402,14 @@ public class GiftBarrelJobTests : IslandSocialTest
 			friend.Post("/give_gift/" + friend.Id, new JsonObject { ["sender_name"] = "Chest Friend " + suffix, ["receiver"] = world.PlayerId, ["gold"] = 60, ["rum"] = 0, ["skulls"] = 2, ["message"] = "Dig, mate!" });
 			string barrelId = (string)world.ServerDoc("buildings").AsArray().Single(b => (string)b["building"] == "GIFT_BARREL")["_id"];
 
-			// At his next start the chest lies on the player's island; a tap digs it up, and the
-			// pop-up shows the sender, his message and the gifts.
+			// At his next start the chest lies on the player's island, and the start's save of it
+			// keeps its gifts; a tap digs it up, and the pop-up shows the sender, his message and
+			// the gifts.
 			GoHome();
 			StartAgain();
+			Func<JsonNode> saved = () => world.ServerDoc("buildings").AsArray().Single(b => (string)b["_id"] == barrelId);
+			Until(() => saved()["construction_started"] != null, "the start saves the chest");
+			Assert.Equal("60|0|2", (string)saved()["giftamounts"]);
 			BuildingGiftBarrel barrel = (BuildingGiftBarrel)Building.AllInstances.Single(b => b.buildingType == eBuildingType.GIFT_BARREL);
 			world.Frames(2);
 			gold = GameManager.Instance.LocalPlayerGoldAmount();

@@ -678,31 +678,45 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		// The storages have room for a gold or rum reward (other tests may have filled them).
 		GameManager.Instance.RemoveGold(Gold);
 		GameManager.Instance.RemoveRum(Rum);
-		// Today's draws come in at the start: the card indicator over the mansion opens the game.
-		// (A game closed earlier in this session is offered again at the next start.)
-		if (UnityEngine.Object.FindObjectOfType<OpenCardGame>() == null)
+		// Today's draws come in at the start: the card indicator over the mansion opens the game;
+		// the intro, then the deal, are each moved on by a tap on the overlay; the cards are
+		// shuffled. (A game closed earlier in this session is offered again at the next start.)
+		DailyCardGame Open(string draws)
 		{
-			GameManager.Instance.Restart();
-			Assert.True(world.RunUntil(() => !GameManager.ApplicationIsRestarting && world.AtHome() && GameManager.PlayerLoaded, 60));
+			if (UnityEngine.Object.FindObjectOfType<OpenCardGame>() == null)
+			{
+				GameManager.Instance.Restart();
+				Assert.True(world.RunUntil(() => !GameManager.ApplicationIsRestarting && world.AtHome() && GameManager.PlayerLoaded, 60));
+			}
+			OpenCardGame indicator = null;
+			Assert.True(world.RunUntil(() => (indicator = UnityEngine.Object.FindObjectOfType<OpenCardGame>()) != null, 5));
+			world.Tap(indicator.gameObject);
+			DailyCardGame opened = GUIManager.Instance.GetCurrentInGameWindow().GetComponent<DailyCardGame>();
+			Assert.Equal(draws, opened.drawsLabel.text);
+			Assert.False(indicator.gameObject.activeSelf);
+			Assert.True(world.RunUntil(() => opened.overlay.activeSelf, 5));
+			world.Tap(opened.overlay);
+			Assert.True(world.RunUntil(() => opened.overlay.activeSelf, 5));
+			world.Tap(opened.overlay);
+			world.Frames(40);
+			return opened;
 		}
 		Assert.NotEmpty(DailyCardGameParams.CardRewards);
-		OpenCardGame indicator = null;
-		Assert.True(world.RunUntil(() => (indicator = UnityEngine.Object.FindObjectOfType<OpenCardGame>()) != null, 5));
-		world.Tap(indicator.gameObject);
-		DailyCardGame game = GUIManager.Instance.GetCurrentInGameWindow().GetComponent<DailyCardGame>();
-		Assert.Equal("2", game.drawsLabel.text);
-		Assert.False(indicator.gameObject.activeSelf);
+		DailyCardGame game = Open("2");
 
-		// The intro, then the deal, each moved on by a tap on the overlay; the cards are shuffled.
-		Assert.True(world.RunUntil(() => game.overlay.activeSelf, 5));
-		world.Tap(game.overlay);
-		Assert.True(world.RunUntil(() => game.overlay.activeSelf, 5));
-		world.Tap(game.overlay);
-		world.Frames(40);
-
-		// Each draw turns a card to its reward, which the player receives.
+		// Each draw turns a card to its reward, which the player receives. The game closed after
+		// the first draw (back, then the overlay) has the second at the next start, which uses up
+		// the day.
 		for (int draw = 1; draw <= 2; draw++)
 		{
+			if (draw == 2)
+			{
+				world.Back();
+				Assert.True(world.RunUntil(() => game.overlay.activeSelf, 5));
+				world.Tap(game.overlay);
+				Assert.True(world.RunUntil(() => game == null, 5));
+				game = Open("1");
+			}
 			Card card = game.cards[draw];
 			int skulls = Skulls, gold = Gold, rum = Rum;
 			world.Tap(card.gameObject);
