@@ -34,8 +34,8 @@ public class ActionDoDamage : AnimAction
 	}
 	
 	/// <summary>
-	/// A soldier target takes precedence over a building; the critical flag reuses the area-damage
-	/// flag.
+	/// A soldier target takes precedence over a building; the damage always applies to that single
+	/// target.
 	/// </summary>
 	public void SetValues( Squad.TargetObjective to, int damage, eWeaponTypes type, bool critical = false )
 	{
@@ -49,7 +49,7 @@ public class ActionDoDamage : AnimAction
 	{
 		weaponType = type;
 		amount = damage;
-		isAreaDamage = critical;
+		isAreaDamage = false;
 	}
 
 	public void SetValues(Vector3 position, int damage, float damageRadius, eWeaponTypes type)
