@@ -45,6 +45,16 @@ public class ActionSpawnParticle : AnimAction
 		
 		base.Do();
 
+        if (ParticleFilePathName.Contains("Resources"))
+        {
+            ParticleFilePathName = ParticleFilePathName.Remove(0, ParticleFilePathName.LastIndexOf("Resources") + 10);
+        }
+
+        if (ParticleFilePathName.Contains(".prefab"))
+        {
+            ParticleFilePathName = ParticleFilePathName.Remove(ParticleFilePathName.LastIndexOf('.'));
+        }
+
         if (string.IsNullOrEmpty(ParticleFilePathName))
         {
             Debug.LogError("Did not set the path for anim event correctly");
