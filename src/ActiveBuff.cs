@@ -175,9 +175,8 @@ public class ActiveBuffContainer
 
         if (activeBuffs.Count > 0)
         {
-            // Local buffs are also removed from the server before reloading; remote player buffs
-            // are only cleared locally.
-            ClearBuffs(!isRemotePlayer);
+            // Buffs are only cleared locally before reloading; the server keeps its copy.
+            ClearBuffs(false);
         }
 		
 		int i;
