@@ -109,6 +109,7 @@ public class AirUnitAI : SquadMemberAI
 		}
 		// Steer away from the average of the touching bodies' positions, measured on the ground
 		// plane only.
+		this.collidingTransforms.RemoveAll (t => t == null || !t.gameObject.activeInHierarchy);
 		if (this.collidingTransforms.Count > 0) {
 			Vector3 vector = Vector3.zero;
 			for (int i = 0; i < this.collidingTransforms.Count; i++) {
