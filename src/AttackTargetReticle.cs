@@ -26,7 +26,7 @@ public class AttackTargetReticle: MonoBehaviour
 	{
 		// With no corners assigned, every child whose name contains "Attack_target_corner" is
 		// used, in child order.
-		if (Corners == null)
+		if (Corners == null || Corners.Count == 0)
 		{
 			// Setup corners automatically
 			Corners = new List<Transform>(4);
