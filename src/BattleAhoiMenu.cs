@@ -22,8 +22,8 @@ public class BattleAhoiMenu : MonoBehaviour {
         bool _hasLighthouse = BuildingManager.Instance.HasLighthouse();
         NGUITools.SetActive(_pvpButtonLocked, !_hasLighthouse);
         bool _enableTournaments = NetworkManager.TournamentsEnabled;
-        // The tournament lock shows only when the lighthouse exists and tournaments are enabled.
-        NGUITools.SetActive(_tournamentButtonLocked, _hasLighthouse && _enableTournaments);
+        // The tournament lock shows unless the lighthouse exists and tournaments are enabled.
+        NGUITools.SetActive(_tournamentButtonLocked, !(_hasLighthouse && _enableTournaments));
 
         // Check for active league map.
         if (GameManager.Instance.hasLeagueMap)
