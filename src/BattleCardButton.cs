@@ -183,9 +183,8 @@ public class BattleCardButton : MonoBehaviour
 					Debug.LogError("Failed BC init #3.8 " + _cardName);
 					return false;
 				}
-				// The leader check is skipped when there is no LeaderManager. Line 199 still uses
-				// LeaderManager.Instance without a check, so a leader card needs a LeaderManager
-				// present.
+				// The leader check and the leader assignment below are skipped when there is no
+				// LeaderManager.
 				if (LeaderManager.Instance)
 				{
 					if (!LeaderManager.Instance.UnitIsLeader(_units [0]))
@@ -195,10 +194,10 @@ public class BattleCardButton : MonoBehaviour
 					}
 				}
 
-				// This is always true here, because an empty list already returned false above.
-				// The card's leader unit becomes the battle's leader as part of initializing the
-				// card.
-				if (_units.Count > 0)
+				// The count check is always true here, because an empty list already returned false
+				// above. When a LeaderManager exists, the card's leader unit becomes the battle's
+				// leader as part of initializing the card.
+				if (_units.Count > 0 && LeaderManager.Instance)
 				{
 					LeaderManager.Instance.Leader = _units [0];
 				}
