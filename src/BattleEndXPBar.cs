@@ -15,6 +15,22 @@ public class BattleEndXPBar : MonoBehaviour
 
 	public Transform master;
 
+	private GameObject fillAudioObject;
+
+	private GameObject fillParticleObject;
+
+	private void OnDestroy()
+	{
+		if (this.fillAudioObject != null)
+		{
+			Object.Destroy(this.fillAudioObject);
+		}
+		if (this.fillParticleObject != null)
+		{
+			Object.Destroy(this.fillParticleObject);
+		}
+	}
+
 	public void Fill()
 	{
 		// With no leader the bar is cleared and no animation runs.
@@ -73,6 +89,7 @@ public class BattleEndXPBar : MonoBehaviour
 			// Holds the starting state for 3 seconds before the bar begins to fill.
 			yield return new WaitForSeconds(3f);
 			GameObject xpParticleGameObject = Object.Instantiate(Resources.Load("Particles/GainXpBarParticle")) as GameObject;
+			this.fillParticleObject = xpParticleGameObject;
 			xpParticleGameObject.transform.parent = this.xpSlider.thumb.transform;
 			xpParticleGameObject.transform.localPosition = Vector3.zero;
 			Transform xpChild = xpParticleGameObject.transform.GetChild(0);
@@ -80,6 +97,7 @@ public class BattleEndXPBar : MonoBehaviour
 			// follows.
 			xpChild.localPosition = new Vector3(xpChild.localPosition.x + 0.01f, xpChild.localPosition.y, xpChild.localPosition.z);
 			GameObject audioSourceGameObject = new GameObject();
+			this.fillAudioObject = audioSourceGameObject;
 			audioSourceGameObject.transform.position = Vector3.zero;
 			AudioSource xpAudioSource = audioSourceGameObject.AddComponent<AudioSource>();
 			xpAudioSource.clip = (Resources.Load("SFX/gain_xp") as AudioClip);
@@ -139,7 +157,7 @@ public class BattleEndXPBar : MonoBehaviour
 				});
 				yield return null;
 			}
-			// The sound and thumb particle are removed only when the loop ends; the level-up
+			// The sound and thumb particle are removed when the loop ends; the level-up
 			// particles are never destroyed here.
 			Object.Destroy(audioSourceGameObject);
 			Object.Destroy(xpParticleGameObject);
