@@ -114,6 +114,7 @@ public class BeginAttack : MonoBehaviour
 		}
 		if(string.IsNullOrEmpty(response))
 		{
+			Invoke ("ReEnableAttackButton",1f);
 			return;
 		}
 		
