@@ -557,14 +557,17 @@ public class BlockerManager : MonoBehaviour
 			if (!matchup)
 				continue;
 
+			bool otherUnlocked = false;
 			foreach (string uniqueParentId in parent.UnlockDependancyANY)
 			{
 				if (uniqueParentId == child.UniqueID)
 					continue;
 
-				if (IsBlockerUnlocked(parent.UniqueID))
-					return true;
+				if (IsBlockerUnlocked(uniqueParentId))
+					otherUnlocked = true;
 			}
+			if (!otherUnlocked && IsBlockerUnlocked(parent.UniqueID))
+				return false;
 		}
 
 		return true;
