@@ -75,21 +75,25 @@ public class BottleOfGrog : PlaceableItem
 	{
 		float timeStamp = Time.time + timeToUse;
 		float tickInterval = 0.5f;
-		// Heal per tick is stacks times 0.5; for example 3 stacks give 1.5, truncated to 1
-		// hitpoint when applied.
+		// Heal per tick is stacks times 0.5; for example 3 stacks give 1.5, with the fraction
+		// carried over to later ticks when applied.
 		float healAmountPerTick = (float)stacksToUse * tickInterval;
+		float healCarried = 0f;
 		float healRadiusSqr = m_Range * m_Range;
 		if (playerUnits.Count > 0)
 		{
 			while (Time.time < timeStamp)
 			{
+				healCarried += healAmountPerTick;
+				int healThisTick = (int)healCarried;
+				healCarried -= healThisTick;
 				for (int i = 0; i < playerUnits.Count; i++)
 				{
 					// Range is rechecked every tick, so units walking out stop healing and units
 					// walking in start.
 					if (ToolKit.SqrDistance2D(location, playerUnits[i].transform.position) <= healRadiusSqr)
 					{
-						playerUnits[i].AddHitpoints((int)healAmountPerTick);
+						playerUnits[i].AddHitpoints(healThisTick);
 					}
 				}
 				// Waiting after the heal means the first tick lands immediately.
