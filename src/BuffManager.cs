@@ -151,13 +151,13 @@ public class BuffManager : MonoBehaviour
     private void buffStatsCallback(string result)
     {
         // The "this == null" check catches a destroyed Unity object when the callback arrives
-        // late. Any response containing the text "null", even inside a value, is dropped.
-        if (this == null || StaticBuffListReceived || result == null || result.Contains("null"))
+        // late. A response without a list of entries is dropped.
+        if (this == null || StaticBuffListReceived || result == null)
             return;
 
         JSONObject rootNode = new JSONObject(result);
         var dataList = rootNode.list;
-        if (dataList.Count == 0)
+        if (dataList == null || dataList.Count == 0)
             return;
 
         // An entry whose enum fields fail to parse is skipped entirely. Numeric fields that are
