@@ -69,11 +69,11 @@ public class BuffShop : MonoBehaviour
 
             // The same index is visited twice on a category change: first to add a header, which
             // does not advance the index, then to add the item. Time.deltaTime does not change
-            // within this single call, so the 30 second cap bounds the loop by a count of passes
-            // rather than by real time.
-            while (index < buffList.Count && timeOut < 30f)
+            // within this single call, so timeOut counts passes and the loop is capped at two
+            // passes per entry rather than by real time.
+            while (index < buffList.Count && timeOut < 2f * buffList.Count)
             {
-                timeOut += Time.deltaTime;
+                timeOut += 1f;
 
                 if (buffList[index].buffCategory != BuffCategory.BUFF_SHOP_STRONGHOLD 
                     && buffList[index].buffCategory != BuffCategory.BUFF_SHOP_TACTICS 
