@@ -438,7 +438,7 @@ public class BuildScenes : MonoBehaviour
 			{
 				// 403 and 404 errors are treated as permanent and end the retries; any other error
 				// tries again.
-				var stopRetrying = !www.error.Contains("403") && !www.error.Contains("404");
+				var stopRetrying = www.error.Contains("403") || www.error.Contains("404");
 				Debug.LogError("Catalog returned error: " + www.error);
 				NetworkManager.DestroyDownload(www);
 				www = null;
