@@ -228,7 +228,7 @@ public class BuildingBaseCreater : MonoBehaviour {
 		}
 		int temp = 0;
 		// The strip alternates winding every other triangle so that all faces point the same way.
-		for (int i = 0; i < verts.Count-index-rounding; i++) {
+		for (int i = 0; i < verts.Count-index-3; i++) {
 			if (temp == 0) {
 				tris.Add (i+1+index); tris.Add (i+3+index); tris.Add (i+2+index);
 				temp = 1;
@@ -272,7 +272,7 @@ public class BuildingBaseCreater : MonoBehaviour {
 			}
 		}
 		temp = 0;
-		for (int i = 0; i < verts.Count-index-rounding; i++) {
+		for (int i = 0; i < verts.Count-index-3; i++) {
 			if (temp == 0) {
 				tris.Add (i+1+index); tris.Add (i+3+index); tris.Add (i+2+index);
 				temp = 1;
@@ -312,7 +312,7 @@ public class BuildingBaseCreater : MonoBehaviour {
 			}
 		}
 		temp = 0;
-		for (int i = 0; i < verts.Count-index-rounding; i++) {
+		for (int i = 0; i < verts.Count-index-3; i++) {
 			if (temp == 0) {
 				tris.Add (i+1+index); tris.Add (i+3+index); tris.Add (i+2+index);
 				temp = 1;
