@@ -223,7 +223,7 @@ public class BuildingBuffShop : Building
 			}
 			else
 			{
-				if (m_fortifiedBuildings.Contains(building) == false)
+				if (mult != 1f && m_fortifiedBuildings.Contains(building) == false)
 				{
 					m_fortifiedBuildings.Add(building);
 
