@@ -262,6 +262,10 @@ public class BuildingData
 		{
 			//Same mission selected. Toggle the mission off.
 			raidMission = null;
+			if (BuildingManager.Instance)
+			{
+				BuildingManager.Instance.SetBuildingData(this);
+			}
 		}
 		else
 		{
