@@ -86,17 +86,21 @@ public class BuildingInfoUpgradeBar : MonoBehaviour {
                     {
                         priceLabel.text = Language.Get("LEADER_SELECT_FREE", "Text");
 
-                        // A new TweenScale is added on every one-second tick while the cost stays
+                        // A single TweenScale is added once and reused while the cost stays
                         // under one skull.
-                        TweenScale tween = priceLabel.cachedGameObject.AddComponent<TweenScale>();
-                        tween.from = new Vector3(1f, 1f, 1f);
-                        tween.to = new Vector3(1.25f, 1.25f, 1.25f);
-                        tween.duration = 1f;
-                        tween.style = UITweener.Style.PingPong;
-                        tween.method = UITweener.Method.BounceOut;
-                        tween.ResetToBeginning();
-                        tween.enabled = true;
-                        tween.PlayForward();
+                        TweenScale tween = priceLabel.cachedGameObject.GetComponent<TweenScale>();
+                        if (tween == null)
+                        {
+                            tween = priceLabel.cachedGameObject.AddComponent<TweenScale>();
+                            tween.from = new Vector3(1f, 1f, 1f);
+                            tween.to = new Vector3(1.25f, 1.25f, 1.25f);
+                            tween.duration = 1f;
+                            tween.style = UITweener.Style.PingPong;
+                            tween.method = UITweener.Method.BounceOut;
+                            tween.ResetToBeginning();
+                            tween.enabled = true;
+                            tween.PlayForward();
+                        }
                     }
                     else
                     {
