@@ -379,12 +379,14 @@ public partial class BuildingMadAlchemist : MonoBehaviour
 			if ((UnitManager.Instance.IsAnyConsumableBeingBrewed() || UnitManager.Instance.IsAnyConsumableBeingUpgraded()) && GUIManager.Instance.GetCurrentLevelType() == LevelType.PLAYER_STRONGHOLD && !showingGang)
 			{
 				HideGangTop();
-				// The icon, bar colour and cancel button are set only when the progress object
-				// becomes active. Switching straight from brewing to upgrading while it stays
-				// visible keeps the old look until it is hidden again.
-				if ((bool)progressObject && !progressObject.activeSelf)
+				// The icon, bar colour and cancel button are set on every pass, so they follow a
+				// switch between brewing and upgrading while the progress object stays visible.
+				if ((bool)progressObject)
 				{
-					NGUITools.SetActive(progressObject, state: true);
+					if (!progressObject.activeSelf)
+					{
+						NGUITools.SetActive(progressObject, state: true);
+					}
 					if (UnitManager.Instance.IsAnyConsumableBeingUpgraded())
 					{
 						if ((bool)upgradedIcon)
@@ -575,15 +577,15 @@ public partial class BuildingMadAlchemist : MonoBehaviour
 	public void InstaFinishClicked()
 	{
 		AudioManager.sharedInstance.PlaySound("SFX/instant_finish", SoundInterruptType.DontInterrupt, false);
-		// Brewing is checked before upgrading, so if both are running, instant finish completes
-		// only the brews.
-		if (UnitManager.Instance.IsAnyConsumableBeingBrewed())
-		{
-			UnitManager.Instance.InstantFinishConsumableBrews();
-		}
-		else if (UnitManager.Instance.IsAnyConsumableBeingUpgraded())
+		// Upgrading is checked before brewing, matching the progress display, so if both are
+		// running, instant finish completes only the upgrade.
+		if (UnitManager.Instance.IsAnyConsumableBeingUpgraded())
 		{
 			UnitManager.Instance.InstantFinishConsumableUpgrades();
+		}
+		else if (UnitManager.Instance.IsAnyConsumableBeingBrewed())
+		{
+			UnitManager.Instance.InstantFinishConsumableBrews();
 		}
 	}
 
