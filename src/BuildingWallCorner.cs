@@ -270,13 +270,13 @@ public class BuildingWallCorner : BuildingWall
 	{
 		if (selectedWalls.Count > 0)
 		{
-			// Offsets are captured before the move. Their indices match selectedWalls only while
-			// no entry is null, because null entries are skipped.
+			// Offsets are captured before the move. Their indices match selectedWalls, with a
+			// zero placeholder for each null entry.
 			List<Vector3> offsets = new List<Vector3>();
 			for (int i = 0; i < selectedWalls.Count; i++)
 			{
 				BuildingWallCorner wall = selectedWalls[i];
-				if (!wall) continue;
+				if (!wall) { offsets.Add(Vector3.zero); continue; }
 
 				offsets.Add(wall.cachedTransform.position - cachedTransform.position);
 			}
