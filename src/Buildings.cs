@@ -508,11 +508,11 @@ public class Buildings
 			return unitTypes;
 		}
 		System.Collections.Generic.List<UnitTypes> unitTypes2 = this.GetUnitTypes(building, level - 1);
-		// When nothing was offered at the previous level, the previous level's empty list is
+		// When nothing was offered at the previous level, every unit offered at this level is
 		// returned.
 		if (unitTypes2.Count <= 0)
 		{
-			return unitTypes2;
+			return unitTypes;
 		}
 		System.Collections.Generic.List<UnitTypes> list = new System.Collections.Generic.List<UnitTypes>();
 		for (int i = 0; i < unitTypes.Count; i++)
