@@ -500,6 +500,19 @@ public class BuyPowerupPanel : MonoBehaviour
     private void OnEnable()
     {
         StartCoroutine(MainBrewPreviewUpdate());
+        if (UnitManager.Instance.IsUpgradingConsumable(powerupType))
+        {
+            StartCoroutine(MainUpgradePreviewUpdate());
+        }
+    }
+
+    private void OnDisable()
+    {
+        // Coroutines stop when the panel is disabled, so their guard flags are cleared here.
+        m_brewMode = false;
+        m_prewViewMode = false;
+        m_initBuy = false;
+        m_initUpgrade = false;
     }
 
     private IEnumerator MainBrewPreviewUpdate()
