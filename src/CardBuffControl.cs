@@ -78,6 +78,7 @@ public class CardBuffControl : MonoBehaviour
 		// Reset happens only after the card is confirmed a leader that the player owns, so
 		// spawning any other card keeps the current aura.
 		ResetBuffs();
+		StopAllCoroutines();
 		
 		UnitTypes summon = leader.GetLeaderType(entity.Level);
 		if (summon == UnitTypes.NONE)
