@@ -557,8 +557,8 @@ public class CardUpgradePanel : MonoBehaviour
 
         StringBuilder sb = new StringBuilder();
 
-        // Only types present at the current level produce a row. Types that appear only at the new
-        // level, like C above, are stored in unitDiff but never shown. Types whose count is
+        // Types present at the current level produce a row first. Types that appear only at the new
+        // level, like C above, follow with an old count of 0. Types whose count is
         // unchanged are skipped.
         for (int i = 0; i < currentUnitCounts.Count; i++)
         {
@@ -573,6 +573,32 @@ public class CardUpgradePanel : MonoBehaviour
             sb.Append("{X}x ").Append(Language.Get(currentCount.First.ToString(), "Units"));
 
             UpgradeInfo info = CreateInfo(Language.Get("CARD_UNITS", "Cards"), sb.ToString(), currentCount.Second, val);
+
+            info.SetIcon("Units_128px");
+        }
+
+        for (int i = 0; i < newUnitCounts.Count; i++)
+        {
+            Tuple<UnitTypes, int> newCount = newUnitCounts[i];
+            bool existed = false;
+            for (int j = 0; j < currentUnitCounts.Count; j++)
+            {
+                if (currentUnitCounts[j].First == newCount.First)
+                {
+                    existed = true;
+                    break;
+                }
+            }
+
+            if (existed)
+            {
+                continue;
+            }
+
+            sb.Length = 0;
+            sb.Append("{X}x ").Append(Language.Get(newCount.First.ToString(), "Units"));
+
+            UpgradeInfo info = CreateInfo(Language.Get("CARD_UNITS", "Cards"), sb.ToString(), 0, newCount.Second);
 
             info.SetIcon("Units_128px");
         }
