@@ -68,7 +68,7 @@ public partial class ChestOpeningCard : MonoBehaviour
 			var state = _animator.GetCurrentAnimatorStateInfo(0);
 			// normalizedTime of 1 or more means the pop-out clip has finished playing once; only
 			// then is the card hidden.
-			if (state.normalizedTime >= 1f)
+			if (!_animator.IsInTransition(0) && !state.IsName("Chest_Opening_Card_Idle") && state.normalizedTime >= 1f)
 			{
 				currentState = CardState.DISABLED_STATE;
                 NGUITools.SetActive(this.gameObject, false);
