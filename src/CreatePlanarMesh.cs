@@ -26,10 +26,10 @@ public class CreatePlanarMesh : MonoBehaviour
 			mesh = new Mesh();
 		}
 
-		// For example, 8 points give w = 4 and h = 4 / 2 = 2, so the grid is 4 by 2. Fewer than 4
-		// points make w / 2 zero, and the division throws.
+		// For example, 8 points give w = 4 and h = 2, so the grid is 4 by 2. Fewer than 4
+		// points give a grid with no faces.
 		int w = points.Count / 2;
-		int h = w / (w / 2);
+		int h = 2;
 
 
 		//Vertices    
