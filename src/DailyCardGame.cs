@@ -42,6 +42,10 @@ public class DailyCardGame : MonoBehaviour
 	public void Init(int numberOfPossibleDraws, int day)
 	{
 		this.numberOfPossibleDraws = numberOfPossibleDraws;
+		this.numberOfSelectedCards = 0;
+		this.numberOfFlippedCards = 0;
+		this.MarkAllAsChoosen = false;
+		this.OverlayClickHandler = 0;
 		this.CurrentDay = day;
 		if (this.banner)
 		{
