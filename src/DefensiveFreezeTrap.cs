@@ -35,6 +35,8 @@ public class DefensiveFreezeTrap : DefensiveBuilding
         Vector3 trapPosition = transform.position;
         for (int i=0; i< unitOnTheBoat.Count; i++)
         {
+            if (unitOnTheBoat[i] == null)
+                continue;
             Vector3 pos = unitOnTheBoat[i].transform.position;
             if (Vector3.Distance(pos, trapPosition) <= GetRange() && unitOnTheBoat[i] != null)
             {
