@@ -17,8 +17,8 @@ public class EventPickup : Pickup
 		gameObject.transform.localScale = Vector3.one;
 		gameObject.transform.localPosition = Vector3.zero;
 		Transform transform = Camera.main.transform;
-		transform.position = new Vector3(transform.position.x, base.transform.position.y, transform.position.z);
-		gameObject.transform.LookAt(transform);
+		Vector3 lookTarget = new Vector3(transform.position.x, base.transform.position.y, transform.position.z);
+		gameObject.transform.LookAt(lookTarget);
 		if (this.m_SpawnParticleResource)
 		{
 			// The spawn effect appears two units above the raised pickup and is destroyed after 2
