@@ -297,7 +297,7 @@ public class FOWGenerator : MonoBehaviour
 		// Squared radii in pixels, compared with squared pixel offsets.
 		int num9 = Mathf.FloorToInt(rev.inner * rev.inner * scale * scale);
 		int num10 = Mathf.FloorToInt(rev.outer * rev.outer * scale * scale);
-		for (int j = num2; j < num4; j++)
+		for (int j = num2; j < num4 && j < num2 + num7; j++)
 		{
 			if (j <= -1 || j >= textureSize)
 			{
