@@ -38,6 +38,7 @@ public class FOWRevealer : MonoBehaviour
 	private void OnDisable()
 	{
 		mRev.isActive = false;
+		LocalUpdated = false;
 	}
 
 	private void OnDestroy()
@@ -88,10 +89,11 @@ public class FOWRevealer : MonoBehaviour
 				LocalUpdated = true;
 			}
 		}
-		else if (!LocalUpdated)
+		else
 		{
 			mRev.isActive = false;
 			mRev.cachedBuffer = null;
+			LocalUpdated = false;
 		}
 	}
 }
