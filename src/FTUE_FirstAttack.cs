@@ -146,11 +146,10 @@ public class FTUE_FirstAttack : TutorialBase
     /// <summary>
     /// Adds each card from the backend response and damages it by one unit if it is not damaged, so
     /// the heal steps have something to heal. The first entry with no card name or a zero amount
-    /// stops the loop. cardsLoaded is set first, so the tutorial goes on even if nothing is added.
+    /// stops the loop. cardsLoaded is set only when a card was added, so the steps have a donor.
     /// </summary>
     void DonorCallback(string response)
     {
-        cardsLoaded = true;
         JSONObject data = new JSONObject(response);
         for (int i = 0, count = data.Count; i < count; ++i)
         {
@@ -158,13 +157,14 @@ public class FTUE_FirstAttack : TutorialBase
             eCardName name = jCard.GetEnum<eCardName>("card", eCardName.NONE);
             int amount = jCard.GetInt("amount", 0);
             if (name == eCardName.NONE || amount == 0)
-                return;
+                break;
 
             // donor ends up holding the last card added from the response.
             donor = CardManager.AddCardToPlayer(name, amount);
             if (!donor.IsDamaged())
                 donor.AddDamage(UnitTypes.SCALLYWAG, 1, true);
         }
+        cardsLoaded = donor != null;
     }
 
     public override void PrepareFirstRun()
@@ -219,7 +219,7 @@ public class FTUE_FirstAttack : TutorialBase
         {
             // Resuming at 4 or later still goes back to step 0 while the squad card is damaged,
             // because the healing steps must finish before the ship dialog makes sense.
-            if (donor.IsDamaged())//we still have some units to heal
+            if (donor == null || donor.IsDamaged())//we still have some units to heal
                 CurrentTutorialStep = 0;
             else
                 CurrentTutorialStep = 4;
