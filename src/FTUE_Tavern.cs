@@ -42,12 +42,12 @@ public class FTUE_Tavern : TutorialBase
     }
 	
     /// <summary>
-    /// Construction stays locked during the early steps; from step 4 on, only the blacksmith may be
+    /// Construction stays locked at step 0; from step 1 on, only the blacksmith may be
     /// built.
     /// </summary>
     public override bool AllowConstruction(eBuildingType type, int magicNum)
     {
-		if ( CurrentTutorialStep >= 4 )
+		if ( CurrentTutorialStep >= 1 )
 		{
 	        if ( type == eBuildingType.BLACKSMITH )
 	        {
