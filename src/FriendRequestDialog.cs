@@ -328,8 +328,8 @@ public class FriendRequestDialog : MonoBehaviour
         {
             if (messageInput != null && messageInput.label != null)
             {
-                // The raw label text is passed to ok, not the filtered message_content.
-                ok(messageInput.label.text);
+                // The filtered message_content is passed to ok.
+                ok(message_content);
             }
             else
             {
