@@ -42,9 +42,9 @@ public class FruitBasketPieces : MonoBehaviour {
 		// Forward speed covers the distance in exactly m_Timer seconds, e.g. 6 units over 1.5 s
 		// gives 4 per second.
 		m_ConstantSpeed = distance/m_Timer;
-		// Upward speed starts at 0.5*10*t^2 and falls by 10 per second; with t = 1 it starts at 5
+		// Upward speed starts at 0.5*10*t and falls by 10 per second; with t = 1 it starts at 5
 		// and ends at -5, making an arc.
-		m_StartSpeed = 0.5f* m_AngleReduction * m_Timer * m_Timer;
+		m_StartSpeed = 0.5f* m_AngleReduction * m_Timer;
 		
 		transform.rotation = Quaternion.LookRotation( m_DestVector - Position); 
 		
