@@ -474,6 +474,10 @@ public class GangProfile : BaseTribePanel
 		{
 			_notorietyRequirement = (int)tribeEmblemAttr["apply_notority_req"].n;
 		}
+		else
+		{
+			_notorietyRequirement = 0;
+		}
 		string tribeName = NetworkManager.UnEscapeUrl(getProperty(tribeEmblemAttr, "name"));
 		// The player's cached gang info is refreshed only when the loaded gang is their own. The
 		// static color, emblem and role properties read from that cache.
