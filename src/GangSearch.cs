@@ -267,6 +267,7 @@ public class GangSearch : BaseTribePanel
 	void OnDisable()
 	{
 		fetchingApplications = false;
+		notorietyCheckRunning = false;
 	}
 
 	void MyTribeApplicationsResult(string jsonString)
