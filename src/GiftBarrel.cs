@@ -108,9 +108,9 @@ public class GiftBarrel : TouchableObject
             if (BuryParticleEffect)
                 Destroy(Instantiate(BuryParticleEffect, transform.position + Vector3.up, Quaternion.identity) as GameObject, 2f);
 
-            // This assumes a "Build" clip exists whenever visiting. The mark appears only once the
+            // Without a "Build" clip the mark appears at once. Otherwise the mark appears only once the
             // bury animation has finished.
-            Invoke("ShowHiddenMark", ChestAnimatorComponent["Build"].length);
+            Invoke("ShowHiddenMark", ChestAnimatorComponent != null && ChestAnimatorComponent.GetClip("Build") != null ? ChestAnimatorComponent["Build"].length : 0f);
         }
         base.Start();
     }
