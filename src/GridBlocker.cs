@@ -115,7 +115,7 @@ public class GridBlocker : TouchableObject
                     }
                 }
             }
-            canUnblockCached = false;
+            canUnblockCached = UnlockDependancyANY == null || UnlockDependancyANY.Length == 0;
         }
 		return canUnblockCached;
     }
