@@ -11,6 +11,12 @@ internal sealed class GridMeshCache
     private static int
         meshCount;
 
+    private static int
+        meshWidth;
+
+    private static int
+        meshHeight;
+
     private static bool IsValid()
     {
         if (meshes == null)
@@ -46,17 +52,20 @@ internal sealed class GridMeshCache
 
     private static Mesh[] GetMeshes(int width, int height)
     {
-        // The meshes are rebuilt only when the cell count changes or a mesh was lost.
-        if (IsValid() && meshCount == width * height)
+        // The meshes are rebuilt only when the grid size changes or a mesh was lost.
+        if (IsValid() && meshCount == width * height && meshWidth == width && meshHeight == height)
         {
             return meshes;
         }
 
         int MAX_MESH = 21666;
         meshCount = width * height;
+        meshWidth = width;
+        meshHeight = height;
         // Example: 200 x 200 = 40000 points need 2 meshes, of 21666 and 18334 points. 21666 points
         // give 64998 vertices per mesh.
         int numMesh = Mathf.CeilToInt((float)meshCount / MAX_MESH);
+        Cleanup();
         meshes = new Mesh[numMesh];
         for (int i = 0, index = 0; index < meshCount; i++, index += MAX_MESH)
         {
