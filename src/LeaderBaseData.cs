@@ -86,18 +86,18 @@ public class LeaderBaseData
     }
 
     /// <summary>
-    /// Differences of totals; level must be at most 8 because level+1 is read.
+    /// Differences of totals; level must be at most 9 because table entry level is read.
     /// </summary>
     public int GetHitpointsIncreaseForLevel(int level)
     {
-        return hpIncreaseTable[level + 1] - hpIncreaseTable[level];
+        return (int)hpIncreaseTable[level] - (level == 0 ? 0 : (int)hpIncreaseTable[level - 1]);
     }
     public int GetDamageIncreaseForLevel(int level)
     {
-        return damageIncreaseTable[level + 1] - damageIncreaseTable[level];
+        return (int)damageIncreaseTable[level] - (level == 0 ? 0 : (int)damageIncreaseTable[level - 1]);
     }
     public float GetSpeedIncreaseForLevel(int level)
     {
-        return speedIncreaseTable[level + 1] - speedIncreaseTable[level];
+        return (float)speedIncreaseTable[level] - (level == 0 ? 0f : (float)speedIncreaseTable[level - 1]);
     }
 }
