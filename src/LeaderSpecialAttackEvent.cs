@@ -112,13 +112,22 @@ public class LeaderSpecialAttackEvent : ReplayEvent {
     public override JSONObject Save() {
         JSONObject obj = base.Save();
 
-        // The short keys "K" and "P" must stay the same as the ones Load reads.
+        // The short keys "K", "P" and "T" must stay the same as the ones Load reads.
         obj.AddField("K", m_UnitIdx);
         JSONObject position = new JSONObject(JSONObject.Type.OBJECT);
         position.AddField("x", m_Position.x);
         position.AddField("y", m_Position.y);
         position.AddField("z", m_Position.z);
         obj.AddField("P", position);
+        JSONObject talent = new JSONObject(JSONObject.Type.OBJECT);
+        talent.AddField("t", (int) m_Talent.talent);
+        talent.AddField("a", m_Talent.area);
+        talent.AddField("d", m_Talent.duration);
+        talent.AddField("r", m_Talent.range);
+        talent.AddField("f", m_Talent.finalDamage);
+        talent.AddField("h", m_Talent.heal);
+        talent.AddField("rd", m_Talent.receivedDamage);
+        obj.AddField("T", talent);
 
         
         return obj;
@@ -142,6 +151,15 @@ public class LeaderSpecialAttackEvent : ReplayEvent {
             m_Position.x = (float) args["P"]["x"].n;
             m_Position.y = (float) args["P"]["y"].n;
             m_Position.z = (float) args["P"]["z"].n;
+        }
+        if (args.HasField("T")) {
+            m_Talent.talent = (TalentTypes) (int) args["T"]["t"].n;
+            m_Talent.area = (float) args["T"]["a"].n;
+            m_Talent.duration = (float) args["T"]["d"].n;
+            m_Talent.range = (float) args["T"]["r"].n;
+            m_Talent.finalDamage = (int) args["T"]["f"].n;
+            m_Talent.heal = (float) args["T"]["h"].n;
+            m_Talent.receivedDamage = (float) args["T"]["rd"].n;
         }
         return true;
     }
