@@ -223,7 +223,7 @@ public class LeadersLounge : MonoBehaviour
 			}
 			else
 			{
-				Debug.LogError("Missing GameObjectImage generator texture!", 0);
+				Debug.LogError("Missing GameObjectImage generator texture!", this);
 			}
 		}
 		
