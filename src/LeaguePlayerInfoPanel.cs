@@ -102,6 +102,7 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 		}
 		else
 		{
+			SetDefault();
 			NGUITools.SetActive(panel, true);
 		}
 
@@ -196,8 +197,8 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 				NGUITools.SetActive(invite.gameObject, true);			
 			}
 
-			// This request is asynchronous, so isOfficerOrLeader below still holds the value from
-			// an earlier response, or false on the first view.
+			// Only leaders and officers check the invite state, once this reply gives our role; the
+			// button then hides if the player is already invited.
 			NetworkManager.Instance.BeginNetworkRequest (new TribeRequest(GameManager.Instance.getTribeId(), true, delegate (string data1)	{
 				JSONObject obj1 = new JSONObject(data1);
 				BaseTribePanel.TribeRole myrole = TribeRole.UNKNOWN;
@@ -221,34 +222,12 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 						}
 					}
 				}
-			}));
 
-			// Only leaders and officers check the invite state; the button then hides if the
-			// player is already invited.
-			if(isOfficerOrLeader)
-			{
-				NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/is_invited/" + GameManager.Instance.getTribeId() + "/" + invitePlayer, null,delegate(string data2) {
-
-				if(this == null)
+				if(isOfficerOrLeader)
 				{
-					return;
+					NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/is_invited/" + GameManager.Instance.getTribeId() + "/" + invitePlayer, null, GetIsInvitedCallback, false, 0));
 				}
-
-				JSONObject obj2 = new JSONObject(data2);
-				bool isInvited = obj2.HasField("invited") && obj2["invited"].b;
-				
-				if (GameManager.Instance.getTribeId() != null && GameManager.Instance.getTribeId() != string.Empty) {
-					
-					Transform traibeInvitation = this.transform.FindChild ("PlayerInfo/Invite");
-					if (traibeInvitation != null && traibeInvitation.gameObject != null && !isInvited) {						
-							NGUITools.SetActive (traibeInvitation.gameObject, true);
-					} else {
-							NGUITools.SetActive (traibeInvitation.gameObject, false);
-					}
-				}
-
-					},false, 0));
-			}
+			}));
 		}
 		else
 		{
@@ -369,6 +348,7 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 		
 		string tribeId = obj.GetString( "_id");
 
+		NGUITools.SetActive(tribeObj, true);
 		NGUITools.SetActive(tribeContainer, true);
 		
 		OpenTribeInfo info = (tribeContainer != null)?tribeContainer.GetComponent<OpenTribeInfo>():null;
