@@ -88,6 +88,7 @@ public class MapMenu : MonoBehaviour
 	{
 		float transparency = 1f;
 		this.m_fadeOut = true;
+		this.m_close = false;
 		while (this.m_fadeOut)
 		{
 			// The scale grows by 15% each step with no cap, so scale and fade stay tied to this
