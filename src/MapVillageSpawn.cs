@@ -36,7 +36,7 @@ public class MapVillageSpawn : MonoBehaviour
 		if (Application.isPlaying && this.UniqueIDString == string.Empty)
 		{
 			// A spawn with an empty unique ID is removed at play time.
-			Debug.LogError("Map spawn found without Unique ID! Please generate one in the editor!", 0);
+			Debug.LogError("Map spawn found without Unique ID! Please generate one in the editor!", base.gameObject);
 			UnityEngine.Object.Destroy(base.gameObject);
 		}
 	}
