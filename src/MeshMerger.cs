@@ -185,6 +185,8 @@ public partial class MeshMerger : MonoBehaviour
 			{
 				foreach(MeshRenderer meshRendererTemp in renderers)
 				{
+					if (!meshRendererTemp)
+						continue;
 					string tempMatName = meshRendererTemp.sharedMaterial.name.Replace(" (Instance)", string.Empty);
 
 					if (tempMatName == mat)
@@ -454,6 +456,13 @@ public partial class MeshMerger : MonoBehaviour
 			uvsLength += uvsTemp.Length;
 
 			rendererCounter++;
+		}
+
+		if (rendererCounter == 0)
+		{
+			renderers.RemoveAt(0);
+			MergeObjects(renderers, id);
+			return;
 		}
 
 		// rendererCounter counts the renderers that fit under the cap, in order. For example, with
@@ -726,6 +735,20 @@ public partial class MeshMerger : MonoBehaviour
 		bool hasNormals = false;
 		bool hasUvs = false;
 		bool hasUv2s = false;
+		int flagVertexCount = 0;
+		for (int forEachId = 0; forEachId < renderers.Count; forEachId++)
+		{
+			Mesh meshTemp = renderers[forEachId].sharedMesh;
+			if (meshTemp == null)
+				continue;
+			if (flagVertexCount + meshTemp.vertexCount > 60000)
+				break;
+			flagVertexCount += meshTemp.vertexCount;
+			if (meshTemp.colors32.Length > 0) hasColors = true;
+			if (meshTemp.normals.Length > 0) hasNormals = true;
+			if (meshTemp.uv.Length > 0) hasUvs = true;
+			if (meshTemp.uv2.Length > 0) hasUv2s = true;
+		}
 		int amount = 0;
 		int boneCount = 0;
 		int vertexCount = 0;
@@ -902,6 +925,13 @@ public partial class MeshMerger : MonoBehaviour
 				useLightProbes = true;
 		}
 
+		if (amount == 0)
+		{
+			renderers.RemoveAt(0);
+			MergeObjects(renderers, forceUseLOD0, onlyPlayerOwned, id);
+			return;
+		}
+
 		// amount is the number of renderers merged here. Any remainder goes to a recursive call
 		// with the next id, and renderers is trimmed so the objects and cleanup below refer only
 		// to this mesh.
@@ -1018,7 +1048,11 @@ public partial class MeshMerger : MonoBehaviour
 
 			RootScript rootTemp = renderers[forEachId].transform.parent.GetComponentInChildren<RootScript>();
 
-			foreach (Transform trans in renderers[forEachId].gameObject.transform)
+			Transform sourceTransform = renderers[forEachId].gameObject.transform;
+			Transform[] children = new Transform[sourceTransform.childCount];
+			for (int childId = 0; childId < children.Length; childId++)
+				children[childId] = sourceTransform.GetChild(childId);
+			foreach (Transform trans in children)
 			{
 				if (rootTemp != null)
 					trans.transform.parent = rootTemp.transform;
