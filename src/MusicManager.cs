@@ -128,7 +128,7 @@ public class MusicManager : MonoBehaviour {
 	public void PlayActionMusic()
 	{
 		m_sClipPath = m_StrongholdClip;
-		StartCoroutine(ActionLoop());
+		StartCoroutine("ActionLoop");
 	}
 	
 	/// <summary>
@@ -137,7 +137,7 @@ public class MusicManager : MonoBehaviour {
 	public void PlayAttackMusic()
 	{
 		m_sClipPath = m_AttackClip;
-		StartCoroutine(ActionLoop());
+		StartCoroutine("ActionLoop");
 	}
 
 	/// <summary>
@@ -148,6 +148,7 @@ public class MusicManager : MonoBehaviour {
 		if(m_MenuClip == null)
 			return;
 
+		m_sCurrentMusic = string.Empty;
 		PlayMusic(m_MenuClip);
 	}
 	
@@ -157,14 +158,14 @@ public class MusicManager : MonoBehaviour {
 	public void PlayNavalMusic()
 	{
 		m_sClipPath = m_NavalClip;
-		StartCoroutine(ActionLoop());
+		StartCoroutine("ActionLoop");
 	}
 
 	//! Added brewmaster's music after purchase NOW (must be launched after removing advert) *
 	public void PlayIntroScreenMusic()
 	{
 		m_sClipPath = m_IntroScreenClip;
-		StartCoroutine(ActionLoop());
+		StartCoroutine("ActionLoop");
 	}
 
 	/// <summary>
@@ -204,6 +205,7 @@ public class MusicManager : MonoBehaviour {
 			yield break;
 		
 		//fade out the old track
+		float fVolumeBeforeFade = m_fMusicVolume;
 		if(m_clip)
 		{
 			// Fade out from the current level to 0 over 3 seconds before switching.
@@ -216,6 +218,8 @@ public class MusicManager : MonoBehaviour {
 			yield return new WaitForSeconds(0.02f);
         }
 		
+		if(!m_bMute)
+			m_fMusicVolume = fVolumeBeforeFade;
 		if(string.IsNullOrEmpty(m_sClipPath))
 		{
 			Debug.LogError("Can't start clip :" + m_sClipPath);
@@ -273,6 +277,7 @@ public class MusicManager : MonoBehaviour {
 	/// </summary>
 	IEnumerator Mutable()
 	{
+		float fVolume = m_fMusicVolume;
 		//wait for fade to finish
 		while(m_bIsFading)
 			yield return new WaitForSeconds(0.02f);
@@ -281,6 +286,7 @@ public class MusicManager : MonoBehaviour {
 		StopCoroutine("ActionLoop");
 		if(m_audio)
 			m_audio.Stop();
+		SetVolume(fVolume);
 
 		// Clearing the current track lets the next Play call restart the same music.
 		m_clip = null;
@@ -292,7 +298,7 @@ public class MusicManager : MonoBehaviour {
 	public void StopMusic(bool fade = true)
 	{
 		if(fade)
-			FadeMusic(m_fMusicVolume, 0, 1);
+			FadeMusic(0, m_fMusicVolume, 1);
 		StartCoroutine(Mutable());
 	}
 	
