@@ -201,7 +201,7 @@ public class NotificationManager : MonoBehaviour
 		{
 			DateTime now = DateTime.Now;
 			DateTime chestTime;
-			if (now.Hour < 12)
+			if (DateTime.UtcNow.Hour < 12)
 			{
 				chestTime = new DateTime(DateTime.UtcNow.Year, DateTime.UtcNow.Month, DateTime.UtcNow.Day, 12, 0, 0);
 			}
