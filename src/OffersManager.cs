@@ -692,6 +692,8 @@ public class OffersManager : MonoBehaviour
             obj = GUIManager.Instance.AddFreeUpgradeIndicator(indicatorPosOnScreen);
             if (obj != null)
             {
+                if (b.FreeUpgradeIndicator != null)
+                    Destroy(b.FreeUpgradeIndicator);
                 b.FreeUpgradeIndicator = obj;
                 fui = obj.GetComponent<FreeUpgradeIndicator>();
                 if (fui != null)
