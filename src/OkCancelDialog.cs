@@ -36,8 +36,8 @@ public class OkCancelDialog : MonoBehaviour {
     }
 
     public void SetMaxLines(int maxLines) {
-        if (titleTextLabel) {
-            titleTextLabel.maxLineCount = maxLines;
+        if (contentTextLabel) {
+            contentTextLabel.maxLineCount = maxLines;
         }
     }
 
