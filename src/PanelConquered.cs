@@ -89,6 +89,16 @@ public class PanelConquered : MonoBehaviour
         System.GC.Collect();
     }
 
+    private void OnDisable()
+    {
+        RaidManager.onBattleAdSeen -= OnBattleAdSeen;
+
+        if (button)
+        {
+            UIEventListener.Get(button).onClick -= OnButtonClicked;
+        }
+    }
+
     private void OnEnable()
     {
         instance = this;
@@ -112,7 +122,7 @@ public class PanelConquered : MonoBehaviour
 
         // Decides the ad button from label text, so it depends on SetLoot having written the
         // labels before the panel is enabled.
-        if (_watchAdButton && AdController._showBattleEndAd && (_goldLabel.text != "0" || _rumLabel.text != "0") && !TutorialsManager.Instance.AnyMainTutorialsLeftToDo())
+        if (_watchAdButton && AdController._showBattleEndAd && (_goldLabel.text.StartsWith("+", StringComparison.Ordinal) || _rumLabel.text.StartsWith("+", StringComparison.Ordinal)) && !TutorialsManager.Instance.AnyMainTutorialsLeftToDo())
         {
             NGUITools.SetActive(_watchAdButton, true);
 
