@@ -308,10 +308,9 @@ public class PearlStore : MonoBehaviour
                                 }
                                 else
                                 {
-                                    // Any decorative key other than the two miniature ships ends
-                                    // the whole fill loop, so later entries are never built and
-                                    // the grid is not repositioned.
-                                    return;
+                                    // Any other decorative key uses the building type parsed from
+                                    // its key.
+                                    specialButton.buildingType = buildingType;
                                 }
 
                                 specialButton.ClickParticleResource = Resources.Load("/Particles/Easter/UpgradeEasterButtomParticle.prefab") as GameObject;
