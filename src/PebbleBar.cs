@@ -24,6 +24,7 @@ public class PebbleBar : MonoBehaviour
     }
 
     private int mPage;
+    private float mShift;
 
     private UIGrid mGrid;
     private List<UISprite> mSprites = new List<UISprite>();
@@ -48,9 +49,11 @@ public class PebbleBar : MonoBehaviour
         go = mGrid.gameObject;
 
         Vector3 pos = mGrid.transform.localPosition;
-        // Centres the row, assuming 24 units per dot; with 5 pages the grid moves left by 60. This
-        // shift accumulates on every rebuild.
-        pos.x -= (PageCount * 24) * 0.5f;
+        // Centres the row, assuming 24 units per dot; with 5 pages the grid moves left by 60. The
+        // previous shift is undone before the new one is applied on every rebuild.
+        pos.x += mShift;
+        mShift = (PageCount * 24) * 0.5f;
+        pos.x -= mShift;
         mGrid.transform.localPosition = pos;
 
         for (int i = 0; i < mSprites.Count; i++)
