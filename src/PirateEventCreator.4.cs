@@ -90,7 +90,7 @@ public partial class PirateEventCreator : MonoBehaviour
             AddSessionCountGameAnalytics(leaderParameters);
             AddFirstPurchase(leaderParameters);
             leaderParameters.Add("Enemy Mansion Level", enemyMansionLevel);
-            leaderParameters.Add("Bonus Gold", chestBonusGold + chestBonusGold);
+            leaderParameters.Add("Bonus Gold", chestBonusGold);
             leaderParameters.Add("Stars Gained", starsGained);
             var leaderName = string.Empty;
             // This mapping must stay in step with GetLeaderName. Any leader not listed leaves
