@@ -274,10 +274,10 @@ public partial class PirateEventCreator : MonoBehaviour {
         PlayerLevel(eventData);
         Glory(eventData);
 
-        // The two flags are exclusive: a timer finish gives "From timer" 0 and "From swap" 1, and
+        // The two flags are exclusive: a timer finish gives "From timer" 1 and "From swap" 0, and
         // the reverse when fromTimerFinish is false.
-        eventData.Add("From timer", fromTimerFinish ? 0 : 1);
-        eventData.Add("From swap", fromTimerFinish ? 1 : 0);
+        eventData.Add("From timer", fromTimerFinish ? 1 : 0);
+        eventData.Add("From swap", fromTimerFinish ? 0 : 1);
 
         EMEvent emEvent = new EMEvent(
 			"Daily Mission Log",
