@@ -249,7 +249,7 @@ public partial class PirateEventCreator : MonoBehaviour
 
 	private static void AddFacebookGameAnalytics(Hashtable ht)
 	{
-		if (ht != null && !ht.ContainsKey("Facebook Call completed"))
+		if (ht != null && !ht.ContainsKey("Facebook"))
 			ht.Add("Facebook", string.IsNullOrEmpty(GameManager.Instance.LocalPlayerData.GetLinkedAccountId()) ? 0 : 1);
 	}
 
