@@ -181,6 +181,12 @@ public class PlaceableItem : Item
             ActiveItem = null;
             IsActive = false;
 
+            if (hasListener)
+            {
+                TouchManager.onRelease -= OnTouchReleased;
+                hasListener = false;
+            }
+
             if (CachedButton != null)
             {
                 CachedButton.ResetStatus();
@@ -215,6 +221,12 @@ public class PlaceableItem : Item
             SetSelected(false);
             ActiveItem = null;
             IsActive = false;
+
+            if (hasListener)
+            {
+                TouchManager.onRelease -= OnTouchReleased;
+                hasListener = false;
+            }
 
             if (CachedButton != null)
             {
