@@ -602,6 +602,7 @@ public class ProductItem : UIDragDropItem {
 		mParent = mTrans.parent;
 		mGrid = NGUITools.FindInParents<UIGrid>(mParent);
 		mTable = NGUITools.FindInParents<UITable>(mParent);
+		cardSlot = null;
 		bool wasActive = NGUITools.GetActive(this);
 		if (wasActive)
 			RefreshWidgetIndex();
@@ -827,6 +828,7 @@ public class ProductItem : UIDragDropItem {
 					upgradeArrow.color = progressBarColor;
 					if (canUpgrade)
 					{
+						NGUITools.SetActive(upgradeArrow.gameObject, true);
 						if (arrowTween == null)
 						{
 							// The arrow tween is created once and reused. It ping-pongs to 1.2x
