@@ -1006,7 +1006,7 @@ public class RaidManager : MonoBehaviour
 		bool result = false;
 		
 		TimeSpan duration = GetCurrentDuration();
-		if (TimeSpan.Compare(duration, maxRaidTime) >= 0)
+		if (TimeSpan.Compare(duration, currentRaidTime > maxRaidTime ? currentRaidTime : maxRaidTime) >= 0)
 		{
             result = true;
 		}
