@@ -19,6 +19,8 @@ public class ReplayManager : MonoBehaviour
 	
 	private ReplayRecord m_RecordForPlayback;
 	
+	private IEnumerator m_PlaybackRoutine;
+	
 	private string m_Id = string.Empty;
 	
 	internal string GetReplayId()
@@ -254,7 +256,8 @@ public class ReplayManager : MonoBehaviour
 		{
 			return;
 		}
-		StartCoroutine(PlayThenReset());
+		m_PlaybackRoutine = PlayThenReset();
+		StartCoroutine(m_PlaybackRoutine);
 	}
 	
 	private IEnumerator PlayThenReset()
@@ -318,7 +321,10 @@ public class ReplayManager : MonoBehaviour
 		EndReplay();
 		// Removes units, buildings and pickups from the scene, then restarts playback of the same
 		// record from its first event.
-		StopCoroutine(PlayThenReset());
+		if (m_PlaybackRoutine != null)
+		{
+			StopCoroutine(m_PlaybackRoutine);
+		}
 		BaseSoldierAI[] array = UnityEngine.Object.FindObjectsOfType(typeof(BaseSoldierAI)) as BaseSoldierAI[];
 		BaseSoldierAI[] array2 = array;
 		for (int i = 0; i < array2.Length; i++)
