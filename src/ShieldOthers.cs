@@ -99,6 +99,9 @@ public class ShieldOthers : TalentEffectBase
 				}
 				yield return new WaitForSeconds(1);
 			}
+
+			for(int index = 0; index < soldierInstances.Count; index++)
+				soldierInstances[index].SetMitigate(1, false);
 		}
 	}
 }
