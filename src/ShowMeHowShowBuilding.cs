@@ -87,9 +87,8 @@ public class ShowMeHowShowBuilding : ShowMeHowBase {
                     return;
                 }
                 // A radial menu for a different type skips the info-button highlight by jumping
-                // straight to the close wait. This dereferences _building, which can still be null
-                // here.
-                if (radialMenu.SelectedBuilding.buildingType == _building.buildingType) {
+                // straight to the close wait. A null _building goes on to step 3, which aborts.
+                if (_building == null || radialMenu.SelectedBuilding.buildingType == _building.buildingType) {
                     ClearHighlights();
                     AdvanceStep();
                 } else {
