@@ -474,7 +474,7 @@ public class SimpleTooltip : MonoBehaviour
                 var a2      = LeaderManager.Instance.GetTalentByLevel(type, UnitTypes.LEADER_MADAME_JUJU, level - 1)[SkillModifierType.SPEED_PERCENT];
                 var lev3     = Mathf.RoundToInt((a2 - 1) * 100f).ToString();
                 variableColor2  = lev3;
-                var lev4 = Mathf.RoundToInt(LeaderManager.Instance.GetTalentByLevel(type, UnitTypes.LEADER_MADAME_JUJU, level - 1)[SkillModifierType.RECEIVED_DAMAGE_REDUCE_VALUE]).ToString();
+                var lev4 = Mathf.RoundToInt(LeaderManager.Instance.GetTalentByLevel(type, UnitTypes.LEADER_MADAME_JUJU, level - 1)[SkillModifierType.RECEIVED_DAMAGE_REDUCE_VALUE] * 100f).ToString();
                 variableColor3 = lev4;
             }
 
