@@ -225,6 +225,15 @@ public class ReplayRecord
     return (m_ObjectRecordCounter - 1);
   }
 
+  /// <summary>
+  /// Uses up the next index with no object, for a replayed spawn that made none, so later indices
+  /// still match the recording.
+  /// </summary>
+  public void SkipObject()
+  {
+    m_ObjectRecordCounter++;
+  }
+
   public void RemoveObject(GameObject obj)
   {
     if (!obj)

@@ -45,7 +45,7 @@ public class SpawnUnitEvent : ReplayEvent
         }
         
 		// The armor level selects the prefab variant; when no prefab is found, nothing is spawned
-		// and no id is registered for this event.
+		// and its id is skipped so later ids stay in sequence.
 		UnityEngine.Object prefab = UnitManager.Instance.GetPrefabForUnitType( (UnitTypes)m_Type, m_ArmorLevel, false, null );
 		if(prefab)
 		{
@@ -96,6 +96,10 @@ public class SpawnUnitEvent : ReplayEvent
 					UnitManager.Instance.AttachWeaponPrefabForUnitType(m_Type, obj, m_WeaponLevel); // Replays now support using levels to display the weapons.
 				}
 			}
+		}
+		else
+		{
+			m_Record.SkipObject();	// Keep the id sequence aligned with the recording.
 		}
 	}
 	
