@@ -161,7 +161,11 @@ public class SpecialGift : TouchableObject
             }
         }
 
-        // Reads m_ParentBuilding without a null check, unlike the message text above.
+        // The event and the message panel need the parent building, which holds the message.
+        if (!m_ParentBuilding)
+        {
+            return;
+        }
         PirateEventCreator.SendReceivedSpecialGiftEvent((m_ParentBuilding.Data.messageText.Length > 0)
              , m_ParentBuilding.Data.messageAuthor);
 
