@@ -152,7 +152,7 @@ public class SpecialShopTab : MonoBehaviour
 				// The preview shows the hitpoint gain, e.g. 500 to 650 shows "+150".
 				nextStatLabels[0].text = "+" + (nextBuildingLevel.hitpoints-buildingLevel.hitpoints);
 				
-				float buildTime = (int)buildingLevel.buildingtime / 60.0f;
+				float buildTime = (int)nextBuildingLevel.buildingtime / 60.0f;
 				if (buildTime < 1) 
 				{
 					nextTimeLabel.text = Language.Get ("UI_UPGRADETIME", "Text").Replace("{X}", (((int)(buildTime * 60) )+ " " + Language.Get ("DURATION_SECOND", "Buildings")));
