@@ -45,6 +45,7 @@ public class SpecialStoreTab : MonoBehaviour
 	
 	internal void CreateCompanyItems()
 	{
+		DestroyCompanyItems();
 		_buildingScrollPanel.MoveToCR(_move);
 		
 		List<StoreData> products = GameManager.Instance.StoreDatas[StoreCategory.EVENT_EASTER];
