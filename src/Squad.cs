@@ -1088,6 +1088,8 @@ public class Squad : MonoBehaviour
         }
 
         GameObject newAttackGroupButton = GameObject.Instantiate(button) as GameObject;
+        m_Button = newAttackGroupButton.GetComponent<SquadButton>();
+        m_Button.m_Squad = this;
         Transform newAttackGroupButtonTransform = newAttackGroupButton.transform;
 
         panel.AddChild(newAttackGroupButtonTransform, false);
@@ -1450,10 +1452,9 @@ public class Squad : MonoBehaviour
         /// <param name="maxDistance">Maximum distance to check.</param>
         public bool GetClosestPositionOnNavMesh(Vector3 fromPos, ref Vector3 targetPosition, float maxDistance = 0.25f, float distanceOffset = 0, bool checkAllSides = true)
         {
-            // Enters this branch when either a collider or a building is set, but every path below
-            // reads TargetCollider; a building whose AiCollider is null reaches this branch with
-            // no collider.
-            if (TargetCollider != null || building != null)
+            // Enters this branch only when a collider is set, since every path below reads
+            // TargetCollider; a building whose AiCollider is null uses the plain position search.
+            if (TargetCollider != null)
             {
                 Vector3 point = TargetCollider.ClosestPointOnBounds(fromPos);
                 // Moves the probe point back toward fromPos by distanceOffset so the unit stops
