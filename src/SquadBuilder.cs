@@ -133,6 +133,7 @@ public class SquadBuilder : MonoBehaviour
 
     #region BuildMgmt
     public bool canSpawn = true;
+    private static int leaderSkillReleaseFrame = -1;
     
     void OnEnable()
     {
@@ -286,6 +287,10 @@ public class SquadBuilder : MonoBehaviour
     {
         if (SquadManager.Instance.m_LeaderUseSkill) {
             SquadManager.Instance.m_LeaderUseSkill = false;
+            leaderSkillReleaseFrame = Time.frameCount;
+            return;
+        }
+        if (leaderSkillReleaseFrame == Time.frameCount) {
             return;
         }
         if (TouchManager.Instance.TouchOnGUI) {
