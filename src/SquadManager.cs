@@ -798,8 +798,9 @@ public class SquadManager : MonoBehaviour
 
             Squad.TargetObjective aiTarget = squad.aiTarget;
             // Registered squads recalculate their AI target only when a user or override target
-            // was just cleared, and only if an AI target already exists.
-            if (requiresPathRecalculation && aiTarget != null &&
+            // was just cleared or the AI target itself is gone, and only if an AI target already exists.
+            if (aiTarget != null &&
+                (requiresPathRecalculation || aiTarget.TargetGameObject == go || !aiTarget.IsValid) &&
                 squad.RecalculateAiTarget(true))
                 requiresPathRecalculation = true;
 
