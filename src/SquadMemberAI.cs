@@ -48,6 +48,8 @@ public class SquadMemberAI : BaseSoldierAI
 
 	private float m_LastSpeed = 1f;
 
+	private Coroutine m_AttackCoroutine;
+
 	public string AttackOrderSound = string.Empty;
 
 	public void SetSquad(Squad squad)
@@ -483,7 +485,7 @@ public class SquadMemberAI : BaseSoldierAI
 
 	public override void AddHitpoints(int amount, bool increaseMax = false)
 	{
-		base.AddHitpoints(amount);
+		base.AddHitpoints(amount, increaseMax);
 		if (m_Squad != null)
 		{
 			m_Squad.UpdateHP();
@@ -666,7 +668,11 @@ public class SquadMemberAI : BaseSoldierAI
 	public void StopAttack()
 	{
 		m_bAttacking = false;
-		StopCoroutine(StartAttack());
+		if (m_AttackCoroutine != null)
+		{
+			StopCoroutine(m_AttackCoroutine);
+			m_AttackCoroutine = null;
+		}
 		if (bUseDamageEvents)
 		{
 			for (int i = 0; i < DamageEvent.Length; i++)
@@ -695,8 +701,11 @@ public class SquadMemberAI : BaseSoldierAI
 		{
 			// Stopping before starting keeps a single attack coroutine running, since StartAttack
 			// also returns at once when m_bAttacking is set.
-			StopCoroutine(StartAttack());
-			StartCoroutine(StartAttack());
+			if (m_AttackCoroutine != null)
+			{
+				StopCoroutine(m_AttackCoroutine);
+			}
+			m_AttackCoroutine = StartCoroutine(StartAttack());
 		}
 		if (ReplayManager.Instance.IsRecording() && m_Squad.GetTarget() != null)
 		{
