@@ -45,6 +45,7 @@ public class Squash : MonoBehaviour
 	
 	void OnDisable()
 	{
+		StopAllCoroutines();
 		 _target.transform.localScale = _oldScale;
 		_target.transform.localPosition = _oldPosition;
 	}
@@ -64,8 +65,8 @@ public class Squash : MonoBehaviour
 	IEnumerator DelaySquashStuff(){
 	
 		UISprite uiSprite = gameObject.GetComponent<UISprite>();
-		// This runs even when a UISprite exists, so a Renderer component is always required here.
-		Material thisMaterial =gameObject.GetComponent<Renderer>().material;
+		// The Renderer material is only needed when there is no UISprite.
+		Material thisMaterial = uiSprite == null ? gameObject.GetComponent<Renderer>().material : null;
 		
 		Vector3 targetScale = _target.transform.localScale;
 		
