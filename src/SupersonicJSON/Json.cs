@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 namespace SupersonicJSON
@@ -134,7 +135,7 @@ namespace SupersonicJSON
                 // to a quoted string.
                 if (value is float || value is int || value is uint || value is long || value is double || value is sbyte || value is byte || value is short || value is ushort || value is ulong || value is decimal)
                 {
-                    builder.Append(value.ToString());
+                    builder.Append(Convert.ToString(value, CultureInfo.InvariantCulture));
                 }
                 else
                 {
@@ -383,14 +384,14 @@ namespace SupersonicJSON
                     return parsedInt;
                 }
                 double parsedDouble;
-                double.TryParse(number, out parsedDouble);
+                double.TryParse(number, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedDouble);
                 return parsedDouble;
             }
             
             void EatWhitespace()
             {
                 // Stops at end of input so PeekChar is not called on -1.
-                while (WHITESPACE.IndexOf(PeekChar()) != -1)
+                while (reader.Peek() != -1 && WHITESPACE.IndexOf(PeekChar()) != -1)
                 {
                     reader.Read();
                     if (reader.Peek() == -1)
