@@ -81,5 +81,9 @@ public class Tactician : TalentEffectBase
 			}
 			yield return new WaitForSeconds(1f);
 		}
+		for (int index = 0; index < this.m_playerSoldierInstances.Count; index++)
+		{
+			this.m_playerSoldierInstances[index].SetMitigate(1f, false);
+		}
 	}
 }
