@@ -229,7 +229,8 @@ public class TribeChatHandler : ChatHandler
         NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/gang_consumable/id/" + id, null, delegate(string result)
         {
             DonationRequest data = new DonationRequest(new JSONObject(result));
-            donationDataStorage[id] = data;
+            if (!string.IsNullOrEmpty(result) && result != "offline")
+                donationDataStorage[id] = data;
             onResult(data);
         }));
     }
