@@ -83,6 +83,8 @@ public class TribeMemberPanel : MonoBehaviour
 
 	private void OnEnable()
 	{
+		// Disabling stopped any running timer, so allow it to start again.
+		_isStartedForActive = false;
 		if(_isOwnTribe)
 		{
 			StartCoroutine(PlayerActiveUpdateTimer());
@@ -160,9 +162,9 @@ public class TribeMemberPanel : MonoBehaviour
 	/// <returns>The active update timer.</returns>
 	IEnumerator PlayerActiveUpdateTimer()
 	{
-		// The flag makes a second start from OnEnable or IsOwnTribe exit at once; it is never
-		// reset, so once the coroutine stops with the object being disabled, later enables do not
-		// restart polling.
+		// The flag makes a second start from OnEnable or IsOwnTribe exit at once; OnEnable resets
+		// it, since the coroutine stops when the object is disabled, so later enables restart
+		// polling.
 		if (!_isStartedForActive)
 		{
 			_isStartedForActive = true;
