@@ -200,6 +200,7 @@ public class TutorialGuideBase : MonoBehaviour
 			if( firstLoaded )
 			{
 				anim.Play( AnimIn );
+				anim.Update( 0f );
 			}
 			// show the character but without enter animation
 			else if( Idle != string.Empty )
@@ -337,6 +338,8 @@ public class TutorialGuideBase : MonoBehaviour
 			}
 			colliderGameObjectForChildSend.SendMessage( "OnRelease", SendMessageOptions.DontRequireReceiver );
 		}
+		guiColliderForChildSend = null;
+		colliderGameObjectForChildSend = null;
 	}
 	
 	/// <summary>
@@ -435,9 +438,16 @@ public class TutorialGuideBase : MonoBehaviour
 			}
 			
 			CheckForMessages();
+			// Already reported here, so Update does not report it again.
+			sendEventOnClick_ = false;
 			if( !characterStay )
 			{
 				Destroy( gameObject );
+			}
+			else if( this.GetComponent< Collider >() )
+			{
+				// A staying guide can be clicked again, also when the click went on to a target.
+				this.GetComponent< Collider >().enabled = true;
 			}
 		}
 	}
