@@ -164,10 +164,14 @@ public class TutorialHLArrow : MonoBehaviour
 				//if at least the source is a gui element we have to convert its position to world space
 				else {
 					// A UI source with a world target is stored in foreground panel space;
-					// otherwise the earlier tween start is kept.
+					// a world source is used in screen space like the target.
 					if( isSourceGUIElement && GUIManager.Instance.foregroundPanel)
 					{
 						fromPosition = GUIManager.Instance.foregroundPanel.cachedTransform.InverseTransformPoint( arrowBase );
+					}
+					else if( !isSourceGUIElement )
+					{
+						fromPosition = arrowBase;
 					}
 
 					toPosition = arrowHead;
@@ -178,6 +182,11 @@ public class TutorialHLArrow : MonoBehaviour
 				if( !VectorExtensions.Compare( transform.rotation, bestAngle ) )
 				{
 					transform.rotation = bestAngle;
+				}
+				
+				if( PointerObject && PointerObject.alpha < 1 )
+				{
+					PointerObject.alpha = 1;
 				}
 			}
 			//we only have 1 target and we should try to center it on the screen
