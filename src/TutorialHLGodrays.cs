@@ -55,10 +55,14 @@ public class TutorialHLGodrays : MonoBehaviour
 			// z is cleared so changes in depth alone do not count as moves.
 			newPosition.z = 0;
 			
-			// setDirty is set when the pointer should show again and cleared on the next move or
-			// check; nothing else reads it here.
+			// setDirty is set when the pointer should show again; the pointer is shown and the flag
+			// cleared on the next move or check.
 			if( lastHighlightPosition_ != newPosition || setDirty )
 			{
+				if( setDirty && OnScreenPointer != null )
+				{
+					OnScreenPointer.alpha = 1f;
+				}
 				setDirty = false;
 			}
 			
