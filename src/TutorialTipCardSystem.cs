@@ -278,14 +278,12 @@ public class TutorialTipCardSystem : TutorialBase
                     GUIManager.Instance.HideIndicators();
                 }
 
-                // Both checks can pass in one frame. Reaching the blacksmith panel directly skips
-                // step 9.
+                // Reaching the blacksmith panel directly skips step 9.
                 if (RadialMenu.current && RadialMenu.current.IsBuildingOfType(eBuildingType.BLACKSMITH))
                 {
                     AdvanceStep();
                 }
-
-                if(GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.BLACKSMITH)
+                else if(GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.BLACKSMITH)
                 {
                     AdvanceStep(2);
                 }
