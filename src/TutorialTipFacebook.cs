@@ -165,10 +165,10 @@ public class TutorialTipFacebook : TutorialBase
 					toCheckAdvancement.element	= eHLElement.GUIDE_DISMISSED_BUTTON;
 					if (TutorialsManager.Instance.IsElementClicked(ref toCheckAdvancement))
 					{
-						// Skips past the settings steps straight to 6, and the displayed step is
-						// synced so IsComplete can succeed at once.
-						AdvanceStep(3);
+						// Moves on to the settings steps; the displayed step is synced first so
+						// step 4 still shows its highlight.
 						CurrentDisplayedStep	= CurrentTutorialStep;
+						AdvanceStep(1);
 					}
 					else if (!TutorialsManager.Instance.InPlayerStronghold())
 					{
