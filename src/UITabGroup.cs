@@ -41,7 +41,7 @@ public class UITabGroup : MonoBehaviour
 				continue;
 			
 			// set default selected tab
-			if (i == 0)
+			if (i == 0 && mSelectedTab == null)
 			{
 				tab.SetSelected(true);
 			}
