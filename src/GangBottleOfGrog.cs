@@ -87,6 +87,7 @@ public class GangBottleOfGrog : PlaceableItem
 		// Value1 is treated as hearts per second, for example 4 per second at 0.5 second ticks
 		// heals 2 per tick.
 		float healAmount = (healTickHeartsAmount * tickRate);
+		float healCarried = 0f;
 		float sqrRange = (m_Range * m_Range);
 		
 		if( soldiersList.Count <= 0 )
@@ -94,13 +95,14 @@ public class GangBottleOfGrog : PlaceableItem
 
 		while( Time.time < endTime )
 		{
+			healCarried += healAmount;
+			int healThisTick = (int) healCarried;
+			healCarried -= healThisTick;
 			for( int i = 0;i < soldiersList.Count; ++ i )
 			{
 				if( ToolKit.SqrDistance2D(explosionCenter,soldiersList[i].transform.position) <= sqrRange )
 				{
-					// The cast truncates, so an odd value with a 0.5 tick loses half a point each
-					// tick, and 1 heals nothing.
-					soldiersList[i].AddHitpoints( (int) healAmount  );
+					soldiersList[i].AddHitpoints( healThisTick );
 				}
 			}
 
