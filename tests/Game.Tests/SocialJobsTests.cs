@@ -1072,6 +1072,18 @@ public class LeagueJobTests : SocialTest
 		Assert.True(rank("League Leader") < rank("Runner Up"));
 		world.AssertNoExceptions();
 	}
+
+	[Fact]
+	public void TheBattleMenuShowsTheLeagueUnlockedOnceTheLighthouseStands()
+	{
+		// The player's lighthouse stands and the server has tournaments on: the battle menu shows
+		// neither the random battle nor the league locked.
+		TapHud("Stronghold_Layer/BattleButton");
+		Transform menu = UnityEngine.Object.FindObjectOfType<BattleAhoiMenu>().transform;
+		Assert.False(menu.Find("PvpButton/Locked").gameObject.activeSelf);
+		Assert.False(menu.Find("LeagueButton/Locked").gameObject.activeSelf);
+		world.AssertNoExceptions();
+	}
 }
 
 [Collection("Game")]
