@@ -556,17 +556,21 @@ public partial class BuildingMadAlchemist : MonoBehaviour
 		if (instaFinishPriceFromTime < 1)
 		{
 			priceLabel.text = Language.Get("LEADER_SELECT_FREE", "Text");
-			// A new TweenScale is added on every refresh, which happens every half second while
+			// The TweenScale is added once and reused on the refreshes, every half second, while
 			// the price stays below 1.
-			TweenScale tweenScale = priceLabel.cachedGameObject.AddComponent<TweenScale>();
-			tweenScale.from = new Vector3(1f, 1f, 1f);
-			tweenScale.to = new Vector3(1.25f, 1.25f, 1.25f);
-			tweenScale.duration = 1f;
-			tweenScale.style = UITweener.Style.PingPong;
-			tweenScale.method = UITweener.Method.BounceOut;
-			tweenScale.ResetToBeginning();
-			tweenScale.enabled = true;
-			tweenScale.PlayForward();
+			TweenScale tweenScale = priceLabel.cachedGameObject.GetComponent<TweenScale>();
+			if (tweenScale == null)
+			{
+				tweenScale = priceLabel.cachedGameObject.AddComponent<TweenScale>();
+				tweenScale.from = new Vector3(1f, 1f, 1f);
+				tweenScale.to = new Vector3(1.25f, 1.25f, 1.25f);
+				tweenScale.duration = 1f;
+				tweenScale.style = UITweener.Style.PingPong;
+				tweenScale.method = UITweener.Method.BounceOut;
+				tweenScale.ResetToBeginning();
+				tweenScale.enabled = true;
+				tweenScale.PlayForward();
+			}
 		}
 		else
 		{
