@@ -365,6 +365,9 @@ namespace UnityEngine
             Enter(states[0].name, Time.time);
         }
 
+        /// <summary>The stand-in takes a transition at once, so a layer is never between two states.</summary>
+        public bool IsInTransition(int layerIndex) => false;
+
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             if (layerIndex == 0) Advance();
