@@ -228,6 +228,47 @@ public class TutorialJobsTests
 	}
 
 	[Fact]
+	public void TavernChapterLetsThePlayerBuyTheBlacksmithItAsksFor()
+	{
+		// A player past the first attack who has no blacksmith yet (one that another job built is
+		// taken off the server's save for this and put back after).
+		JsonNode smithy = world.ServerDoc("buildings").AsArray().FirstOrDefault(b => (string)b["building"] == "BLACKSMITH");
+		if (smithy != null)
+			Tutorial.RemoveServerBuilding(world, (string)smithy["_id"]);
+		Tutorial.Restart(world, new[] { "FTUE_Narrative", "FTUE_Storages", "FTUE_FirstAttack" }, new[] { "0", "1", "2" });
+		try
+		{
+			TutorialsManager tutorials = TutorialsManager.Instance;
+			Assert.True(world.RunUntil(() => tutorials.GetCurrentRunningTutorial() == TutorialsManager.Tutorial.FTUE_Tavern
+				&& tutorials.GuideScreen != null, 15), "the tavern chapter did not start");
+			Assert.Null(Building.GetBuilding(eBuildingType.BLACKSMITH));
+			GameManager.Instance.AddGold(BuildingManager.Instance.GetPriceForLevel(eBuildingType.BLACKSMITH, 1).Get(InGameCurrency.GOLD), false);
+
+			// The guide asks for a blacksmith: the player taps it away and opens the construction
+			// menu's attack category, where the blacksmith is offered and a tap sets one down to place.
+			world.Tap(tutorials.GuideScreen.gameObject);
+			world.Tap(HUDPanel.instance.transform.Find("Stronghold_Layer/ConstructionButton").gameObject);
+			BuildingMenu menu = null;
+			Assert.True(world.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<BuildingMenu>()) != null, 5), "no construction menu");
+			world.Tap(menu._attack.gameObject);
+			ShopItem card = null;
+			Assert.True(world.RunUntil(() => (card = menu._buildingListGrid.GetComponentsInChildren<ShopItem>()
+				.FirstOrDefault(i => i._buildButton.GetComponent<BuildBuildingButton>()?.buildingType == eBuildingType.BLACKSMITH)) != null, 5), "no blacksmith in the menu");
+			Assert.True(card._buildButton.activeInHierarchy, "the blacksmith is not offered");
+			world.Tap(card._buildButton);
+			Assert.True(world.RunUntil(() => BuildingManager.Instance.IsBuildingBeingMoved()
+				&& BuildingManager.Instance.MovedBuildings.Single().buildingType == eBuildingType.BLACKSMITH, 5), "the blacksmith cannot be bought");
+			world.AssertNoExceptions();
+		}
+		finally
+		{
+			if (smithy != null)
+				Tutorial.PutServerBuilding(world, smithy.AsObject());
+			Tutorial.Restart(world, Tutorial.FirstTimeChapters, Tutorial.ChapterRewards);
+		}
+	}
+
+	[Fact]
 	public void PirateNamedInTheTutorialIsSetOnTheServerAndTheTutorialGoesOn()
 	{
 		Tutorial.Restart(world, new string[0], new string[0]);
@@ -404,6 +445,23 @@ static class Tutorial
 	public static void SetServerColony(GameWorld world, JsonObject colony)
 	{
 		Post(world, "/colonies/" + world.PlayerId, colony);
+	}
+
+	/// <summary>A building the server keeps of the player taken off his save.</summary>
+	public static void RemoveServerBuilding(GameWorld world, string id)
+	{
+		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+		{
+			var form = new System.Net.Http.FormUrlEncodedContent(new[] { new System.Collections.Generic.KeyValuePair<string, string>("id", id) });
+			http.PostAsync(world.Server.Url + "/removebuilding/" + world.PlayerId, form).Result.EnsureSuccessStatusCode();
+		}
+	}
+
+	/// <summary>A building saved on the server for the player, as the game saves one.</summary>
+	public static void PutServerBuilding(GameWorld world, JsonObject building)
+	{
+		building["playerid"] = world.PlayerId;
+		Post(world, "/buildings/" + world.PlayerId, building);
 	}
 
 	static void Post(GameWorld world, string path, JsonObject data)
