@@ -18,7 +18,7 @@ internal sealed class ActivateOnlineRequest : NetworkRequest
 		// Answers locally with a false result and returns -1; no network call is made here.
 		string text = " Can't sync ONLINE PROFILE: ";
 		Type type = base.GetType();
-		UnityEngine.Debug.LogError(type + text + this.Endpoint, 0);
+		UnityEngine.Debug.LogError(type + text + this.Endpoint);
 		this.OnResponse("{result: \"false\"}");
 		return -1;
 	}

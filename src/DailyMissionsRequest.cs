@@ -8,7 +8,7 @@ internal sealed class DailyMissionsRequest : NetworkRequest
 		// "/dailyMissions_v2/".
 		if (string.IsNullOrEmpty(playerId))
 		{
-			UnityEngine.Debug.LogError("Player id missing", 0);
+			UnityEngine.Debug.LogError("Player id missing");
 		}
 		this.Endpoint = "/dailyMissions_v2/" + playerId;
 		this.Parameters = null;

@@ -7,13 +7,13 @@ public class EventSpawnParticle : ObjectEventBase
 	{
 		if (this.Parent == null)
 		{
-			Debug.LogError("AnimAction is missing parent! FIX ME", this, 0);
+			Debug.LogError("AnimAction is missing parent! FIX ME", this);
 			return;
 		}
 		base.Do(Param);
 		if (string.IsNullOrEmpty(this.Filename))
 		{
-			Debug.LogError("Did not set the path for anim event correctly", 0);
+			Debug.LogError("Did not set the path for anim event correctly");
 			return;
 		}
 		if (this.Filename.Contains("Resources"))

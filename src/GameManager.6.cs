@@ -88,7 +88,7 @@ public partial class GameManager : MonoBehaviour
 		// "playerid" field.
 		if (string.IsNullOrEmpty(this.LocalPlayerData.GetPlayerId()))
 		{
-			UnityEngine.Debug.LogError("GameManager.SavePlayerData() NOT SAVING SHIT NO PLAYERID", 0);
+			UnityEngine.Debug.LogError("GameManager.SavePlayerData() NOT SAVING SHIT NO PLAYERID");
 			return;
 		}
 		JSONObject jsonobject = new JSONObject(JSONObject.Type.OBJECT);
@@ -232,7 +232,7 @@ public partial class GameManager : MonoBehaviour
 			num = BuildScenes.Instance.GetIndexOfLevel(level);
 			if (num == -1)
 			{
-				UnityEngine.Debug.LogError("The scene \"" + level + "\" could not be found!", 0);
+				UnityEngine.Debug.LogError("The scene \"" + level + "\" could not be found!");
 			}
 			this.LoadLevel(num, type, id, persist, level);
 		}
@@ -316,7 +316,7 @@ public partial class GameManager : MonoBehaviour
 			}
 			else
 			{
-				UnityEngine.Debug.LogError("LocalGame.GetAppParameterValue NO PARAMETER " + key, 0);
+				UnityEngine.Debug.LogError("LocalGame.GetAppParameterValue NO PARAMETER " + key);
 				field = new JSONObject(JSONObject.Type.NULL);
 			}
 			state = ((!field.b) ? 0 : 1);
@@ -595,7 +595,7 @@ public partial class GameManager : MonoBehaviour
 						StoreCategory category = jsonobject2.GetEnum<StoreCategory>("category", StoreCategory.UNIT_CHEAT);
 						if (category == StoreCategory.UNIT_CHEAT)
 						{
-							UnityEngine.Debug.LogError("Invalid store category " + jsonobject2.Print(false), 0);
+							UnityEngine.Debug.LogError("Invalid store category " + jsonobject2.Print(false));
 						}
 						else
 						{
@@ -649,12 +649,12 @@ public partial class GameManager : MonoBehaviour
 			}
 			else
 			{
-				UnityEngine.Debug.LogError("Store list empty", 0);
+				UnityEngine.Debug.LogError("Store list empty");
 			}
 		}
 		else
 		{
-			UnityEngine.Debug.LogError("Store data invalid", 0);
+			UnityEngine.Debug.LogError("Store data invalid");
 		}
 	}
 

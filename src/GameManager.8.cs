@@ -212,7 +212,7 @@ public partial class GameManager : MonoBehaviour
 			XpLevel value;
 			if (!xpLevelInfo.TryGetValue(i, out value))
 			{
-				Debug.LogError("XPLevel " + i + " not found", 0);
+				Debug.LogError("XPLevel " + i + " not found");
 				continue;
 			}
 			LocalPlayerData.SetLevel(i);

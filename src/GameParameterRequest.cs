@@ -52,7 +52,7 @@ internal sealed class GameParameterRequest : NetworkRequest
 		}
 		else
 		{
-			UnityEngine.Debug.LogError("LocalGame.GetGameParameterValue NO PARAMETER " + name, 0);
+			UnityEngine.Debug.LogError("LocalGame.GetGameParameterValue NO PARAMETER " + name);
 			jsonobject = new JSONObject(JSONObject.Type.NULL);
 		}
 		// Wraps the value like a server reply: name "x" with value 5 gives {"key":"x", "value":

@@ -79,7 +79,7 @@ public class InviteFriend : MonoBehaviour
 		JSONObject json = new JSONObject(response, -2, false, false);
 		if (json == null)
 		{
-			Debug.LogError("Unable to load data from server", 0);
+			Debug.LogError("Unable to load data from server");
 			return;
 		}
 		// A missing name leaves {X} replaced with an empty string.

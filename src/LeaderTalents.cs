@@ -253,7 +253,7 @@ public class LeaderTalents : LeaderStatsBase
             }
             else
             {
-                Debug.LogError("Missing GameObjectImage generator texture!", 0);
+                Debug.LogError("Missing GameObjectImage generator texture!");
             }
         }
 

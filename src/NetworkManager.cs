@@ -1339,7 +1339,7 @@ public class NetworkManager : MonoBehaviour
         try {
             dateTime = DateTime.ParseExact (dateString, "yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
         } catch (Exception e) {
-            UnityEngine.Debug.LogError("NetworkManager: Failed to parse date string '" + dateString + "', defaulting to NOW: " + e.Message, 0);
+            UnityEngine.Debug.LogError("NetworkManager: Failed to parse date string '" + dateString + "', defaulting to NOW: " + e.Message);
         }
 
         return dateTime;

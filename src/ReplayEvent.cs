@@ -92,13 +92,13 @@ public abstract class ReplayEvent
 	{
 		if (json == null)
 		{
-			Debug.LogError("Replay load failed. JSON is null.", 0);
+			Debug.LogError("Replay load failed. JSON is null.");
 			return false;
 		}
 		// Only "T" is read here; subclasses load their own fields.
 		if (!json.GetField(ref m_Time, "T"))
 		{
-			Debug.LogError("Replay load failed. Time invalid or not found", 0);
+			Debug.LogError("Replay load failed. Time invalid or not found");
 			return false;
 		}
 		return true;

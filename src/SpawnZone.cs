@@ -85,7 +85,7 @@ public class SpawnZone : MonoBehaviour
         // Fewer than four vertices is treated as a broken setup and counts as outside.
         if (m_Vertices.Count < 4)
         {
-            Debug.LogError("Spawnzone has invalid vertices. Can't get nearest vertex", 0);
+            Debug.LogError("Spawnzone has invalid vertices. Can't get nearest vertex");
             return false;
         }
         
@@ -126,7 +126,7 @@ public class SpawnZone : MonoBehaviour
     {
         if (m_Vertices.Count < 4)
         {
-            Debug.LogError("Spawnzone has invalid vertices. Can't get nearest vertex", 0);
+            Debug.LogError("Spawnzone has invalid vertices. Can't get nearest vertex");
             // Falls back to the zone origin instead of a point on the outline.
             return cachedTransform.position;
         }
@@ -180,7 +180,7 @@ public class SpawnZone : MonoBehaviour
     {
         if (m_Vertices.Count < 4)
         {
-            Debug.LogError("Spawnzone has invalid vertices. Can't get retreat point.", 0);
+            Debug.LogError("Spawnzone has invalid vertices. Can't get retreat point.");
             return cachedTransform.position;
         }
 
