@@ -1210,6 +1210,7 @@ public partial class Tribes : BaseTribePanel
 		{
 			num2 = ((!jSONObject.HasField("gang_type")) ? 0 : ((int)jSONObject["gang_type"].n));
 		}
+		this.reqNotoriety = 0;
 		if (jSONObject.HasField("apply_notority_req"))
 		{
 			this.reqNotoriety = (int)jSONObject["apply_notority_req"].n;
