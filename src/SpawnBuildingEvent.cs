@@ -40,9 +40,12 @@ public class SpawnBuildingEvent : ReplayEvent
 		
 		GameObject obj = BuildingManager.Instance.CreateBuilding(m_Type);
 		
-		// Registration happens even when CreateBuilding returns null, so the ids handed out during
+		// The id is used up even when CreateBuilding returns null, so the ids handed out during
 		// replay stay in the same order as when recording.
-		m_Record.AddObject(obj);	// Map created object to id so we can find it later.
+		if(obj != null)
+			m_Record.AddObject(obj);	// Map created object to id so we can find it later.
+		else
+			m_Record.SkipObject();
 		
 		if(obj != null)
 		{
