@@ -462,6 +462,24 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 	}
 
 	[Fact]
+	public void BattleDeck_ACardSentBackFromASlotByAnotherCanBeDraggedIntoItAgain()
+	{
+		OpenSquadSelection();
+		SelectionSlot slot = SelectionSlots.instance.slots[0];
+		ProductItem first = slot.GetComponentInChildren<ProductItem>();
+		Assert.NotNull(first);
+		ProductItem other = ProductItem.allInstances.First(p => p.cardName != first.cardName && p.cardName != eCardName.NONE && p.cardType == eCardType.UNIT);
+
+		// The card dropped on the slot sends the slot's card back to the others, from where the
+		// player drags it into the slot again.
+		DragCard(other, slot.gameObject);
+		Assert.Equal(other.cardName, slot.cardName);
+		DragCard(first, slot.gameObject);
+		Assert.Equal(first.cardName, slot.cardName);
+		world.AssertNoExceptions();
+	}
+
+	[Fact]
 	public void TrainUnits_InstantHealOfTheSquadHealsItsDamagedCardsForTheSkullsItShows()
 	{
 		SquadSelectionScreen screen = OpenSquadSelection();
