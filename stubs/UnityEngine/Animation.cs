@@ -368,6 +368,14 @@ namespace UnityEngine
         /// <summary>The stand-in takes a transition at once, so a layer is never between two states.</summary>
         public bool IsInTransition(int layerIndex) => false;
 
+        /// <summary>Evaluates the animator deltaTime further on: its states' times move on by it and
+        /// the base layer follows the controller's transitions.</summary>
+        public void Update(float deltaTime)
+        {
+            foreach (int l in new List<int>(m_LayerStart.Keys)) m_LayerStart[l] -= deltaTime;
+            Advance();
+        }
+
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             if (layerIndex == 0) Advance();
