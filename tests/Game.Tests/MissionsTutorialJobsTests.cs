@@ -391,6 +391,15 @@ public class TutorialJobsTests
 			Assert.True(world.RunUntil(() => tutorials.GuideScreen != null, 5), "the tip does not go on after the refusal");
 			Assert.Contains(world.Log.Skip(logStart), l => l.Contains("[Facebook] login"));
 			Assert.False(Prime31.FacebookCombo.isSessionValid());
+			TutorialGuideBase second = tutorials.GuideScreen;
+			world.Tap(second.gameObject);
+			// The hint of the settings: their button, unlocked, is highlighted; in the settings the
+			// last guide speaks.
+			TutorialElementDescriptor settings = new TutorialElementDescriptor { element = eHLElement.SETTINGS_BUTTON };
+			Assert.True(world.RunUntil(() => HUDElement.IsUnlocked(eHUDElement.SETTINGS) && tutorials.ShouldHighlight(ref settings) != null, 5), "the settings are not shown");
+			world.Tap(HUDPanel.instance.transform.Find("Stronghold_Layer/SettingsButton").gameObject);
+			Assert.True(world.RunUntil(() => GUIManager.Instance.CurrentInGamePanelID == PanelContainer.ContainerID.SETTINGS
+				&& tutorials.GuideScreen != null && tutorials.GuideScreen != second, 5), "no guide in the settings");
 			world.Tap(tutorials.GuideScreen.gameObject);
 			Assert.True(world.RunUntil(() => tutorials.IsTutorialCompelete(TutorialsManager.Tutorial.TipFacebook)
 				&& Tutorial.ServerProgress(world, "tutorial").Contains("TipFacebook"), 5), "the tip did not end");
