@@ -186,7 +186,8 @@ public class ActiveBuffContainer
         // early.
         pendingRequestId = -1;
 
-        if(requestResult == null || requestResult.Contains("null"))
+        JSONObject buffObject = new JSONObject( requestResult ?? "null" );
+        if(buffObject.list == null)
         {
             if (OnActiveBuffsReceived != null)
             {
@@ -194,8 +195,6 @@ public class ActiveBuffContainer
             }
             return;
         }
-		
-		JSONObject buffObject = new JSONObject( requestResult );
 		
 		List<JSONObject> buffs = buffObject.list;
 		JSONObject field;
