@@ -377,11 +377,11 @@ public class OffersManager : MonoBehaviour
                 {
                     if (!string.IsNullOrEmpty(download.error))
                     {
-                        // An error containing 403 or 404 keeps the loop going for another attempt;
-                        // any other error ends the retries at once.
-                        bool lastAttemptBeforeGivingUp = !download.error.Contains("403") && !download.error.Contains("404");
+                        // An error containing 403 or 404 ends the retries at once; any other error
+                        // keeps the loop going for another attempt.
+                        bool lastAttemptBeforeGivingUp = download.error.Contains("403") || download.error.Contains("404");
 
-                        UnityEngine.Debug.LogError("Offer image returned error: " + download.error, 0);
+                        UnityEngine.Debug.LogError("Offer image returned error: " + download.error);
 
                         NetworkManager.DestroyDownload(download);
                         download = null;
