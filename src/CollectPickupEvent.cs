@@ -38,7 +38,7 @@ public class CollectPickupEvent : ReplayEvent
 				": No object with index ",
 				this.pickupId,
 				"!"
-			}), 0);
+			}));
 			return;
 		}
 		Pickup component = objectByIndex.GetComponent<Pickup>();

@@ -268,7 +268,7 @@ public class NetworkManager : MonoBehaviour
                     }
                 }
                 if (!string.IsNullOrEmpty (errors)) {
-                    UnityEngine.Debug.LogError ("Ping to host " + ServerURL + " failed with: " + errors, 0);
+                    UnityEngine.Debug.LogError ("Ping to host " + ServerURL + " failed with: " + errors);
                 }
             }
 
@@ -591,7 +591,7 @@ public class NetworkManager : MonoBehaviour
                     }
                 }
             } else {
-                UnityEngine.Debug.LogError ("Did not get app_parameters!", 0);
+                UnityEngine.Debug.LogError ("Did not get app_parameters!");
             }
 
             if (auth.HasField ("game_parameters")) {
@@ -615,7 +615,7 @@ public class NetworkManager : MonoBehaviour
                 var key = LocalGame.gameParameters.Print (false);
                 LocalGame.gameParameters = new JSONObject (key);
             } else {
-                UnityEngine.Debug.LogError ("Did not get game_parameters!", 0);
+                UnityEngine.Debug.LogError ("Did not get game_parameters!");
             }
 
             ApplyParameters ();
@@ -1124,7 +1124,7 @@ public class NetworkManager : MonoBehaviour
                         string msg = req.getResults ();
 
                         if (!string.IsNullOrEmpty (req.request.error)) {
-                            UnityEngine.Debug.LogError ("UpdateNetworkQueue() Reply carries error: " + req.request.error, 0);
+                            UnityEngine.Debug.LogError ("UpdateNetworkQueue() Reply carries error: " + req.request.error);
                         }
 
                         Dictionary<string, string> d = req.request.responseHeaders;

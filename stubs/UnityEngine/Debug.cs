@@ -70,9 +70,6 @@ namespace UnityEngine
 
         public static void LogError(object message) => Emit(LogType.Error, Format(message), CallerStack());
         public static void LogError(object message, Object context) => Emit(LogType.Error, Format(message), CallerStack());
-        // The game's scripts pass a trailing 0 to LogError in a few places; it changes nothing.
-        public static void LogError(object message, int unused) => Emit(LogType.Error, Format(message), CallerStack());
-        public static void LogError(object message, Object context, int unused) => Emit(LogType.Error, Format(message), CallerStack());
 
         public static void LogException(Exception exception) => LogException(exception, null);
 
