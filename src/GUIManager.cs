@@ -459,33 +459,33 @@ public class GUIManager : MonoBehaviour
 
 	public Vector2 CalcPosition(Vector2 a)
 	{
-		float num = Screen.height;
-		float num2 = Screen.width;
+		float screenHeight = Screen.height;
+		float screenWidth = Screen.width;
 		// CalcPosition turns a screen pixel into UI units centred on the screen, scaled so the
 		// screen height spans 1536 units. For example, on a 768-pixel-high screen the factor is 2,
 		// so a point 100 pixels right of centre maps to x = 200.
-		float num3 = 1536f / num;
+		float uiScale = 1536f / screenHeight;
 		// A point exactly on the centre line matches neither branch and keeps its raw pixel value
 		// instead of becoming 0. The inline copies of this conversion in ShowInGamePanel and
 		// ShowNewInGamePanel behave the same way.
-		if (a.y < num * 0.5f)
+		if (a.y < screenHeight * 0.5f)
 		{
-			a.y = 0f - (num * 0.5f - a.y);
+			a.y = 0f - (screenHeight * 0.5f - a.y);
 		}
-		else if (a.y > num * 0.5f)
+		else if (a.y > screenHeight * 0.5f)
 		{
-			a.y -= num * 0.5f;
+			a.y -= screenHeight * 0.5f;
 		}
-		if (a.x < num2 * 0.5f)
+		if (a.x < screenWidth * 0.5f)
 		{
-			a.x = 0f - (num2 * 0.5f - a.x);
+			a.x = 0f - (screenWidth * 0.5f - a.x);
 		}
-		else if (a.x > num2 * 0.5f)
+		else if (a.x > screenWidth * 0.5f)
 		{
-			a.x -= num2 * 0.5f;
+			a.x -= screenWidth * 0.5f;
 		}
-		a.y *= num3;
-		a.x *= num3;
+		a.y *= uiScale;
+		a.x *= uiScale;
 		return a;
 	}
 
@@ -709,8 +709,8 @@ public class GUIManager : MonoBehaviour
 			case PanelContainer.ContainerID.SEND_GIFT:
 			case PanelContainer.ContainerID.RECEIVE_GIFT:
 			{
-				string text2 = Language.Get("ERROR_NEEDS_LIGHTHOUSE", "Errors");
-				Instance.ShowImportantMessage(text2);
+				string message = Language.Get("ERROR_NEEDS_LIGHTHOUSE", "Errors");
+				Instance.ShowImportantMessage(message);
 				return null;
 			}
 			}
@@ -788,27 +788,27 @@ public class GUIManager : MonoBehaviour
 				// where the player tapped.
 				Vector3 from = UICamera.lastEventPosition;
 				from.z = position.z;
-				float num = Screen.height;
-				float num2 = Screen.width;
-				float num3 = 1536f / num;
-				if (from.y < num * 0.5f)
+				float screenHeight = Screen.height;
+				float screenWidth = Screen.width;
+				float uiScale = 1536f / screenHeight;
+				if (from.y < screenHeight * 0.5f)
 				{
-					from.y = 0f - (num * 0.5f - from.y);
+					from.y = 0f - (screenHeight * 0.5f - from.y);
 				}
-				else if (from.y > num * 0.5f)
+				else if (from.y > screenHeight * 0.5f)
 				{
-					from.y -= num * 0.5f;
+					from.y -= screenHeight * 0.5f;
 				}
-				if (from.x < num2 * 0.5f)
+				if (from.x < screenWidth * 0.5f)
 				{
-					from.x = 0f - (num2 * 0.5f - from.x);
+					from.x = 0f - (screenWidth * 0.5f - from.x);
 				}
-				else if (from.x > num2 * 0.5f)
+				else if (from.x > screenWidth * 0.5f)
 				{
-					from.x -= num2 * 0.5f;
+					from.x -= screenWidth * 0.5f;
 				}
-				from.y *= num3;
-				from.x *= num3;
+				from.y *= uiScale;
+				from.x *= uiScale;
 				tweenPosition.from = from;
 			}
 			else
@@ -981,27 +981,27 @@ public class GUIManager : MonoBehaviour
 			tweenPosition.to = position;
 			Vector3 from = UICamera.lastEventPosition;
 			from.z = position.z;
-			float num = Screen.height;
-			float num2 = Screen.width;
-			float num3 = 1536f / num;
-			if (from.y < num * 0.5f)
+			float screenHeight = Screen.height;
+			float screenWidth = Screen.width;
+			float uiScale = 1536f / screenHeight;
+			if (from.y < screenHeight * 0.5f)
 			{
-				from.y = 0f - (num * 0.5f - from.y);
+				from.y = 0f - (screenHeight * 0.5f - from.y);
 			}
-			else if (from.y > num * 0.5f)
+			else if (from.y > screenHeight * 0.5f)
 			{
-				from.y -= num * 0.5f;
+				from.y -= screenHeight * 0.5f;
 			}
-			if (from.x < num2 * 0.5f)
+			if (from.x < screenWidth * 0.5f)
 			{
-				from.x = 0f - (num2 * 0.5f - from.x);
+				from.x = 0f - (screenWidth * 0.5f - from.x);
 			}
-			else if (from.x > num2 * 0.5f)
+			else if (from.x > screenWidth * 0.5f)
 			{
-				from.x -= num2 * 0.5f;
+				from.x -= screenWidth * 0.5f;
 			}
-			from.y *= num3;
-			from.x *= num3;
+			from.y *= uiScale;
+			from.x *= uiScale;
 			tweenPosition.from = from;
 		}
 		else
@@ -2806,8 +2806,8 @@ public class GUIManager : MonoBehaviour
 			}
 			else
 			{
-				string text2 = Language.Get("TREASURE_CHEST_ONE_PER_DAY", "Text");
-				ShowImportantMessage(text2);
+				string message = Language.Get("TREASURE_CHEST_ONE_PER_DAY", "Text");
+				ShowImportantMessage(message);
 			}
 		}));
 	}
@@ -2874,8 +2874,8 @@ public class GUIManager : MonoBehaviour
 				ShowConsumableDonationForReal(a, gangUID);
 				return;
 			}
-			string text2 = Language.Get("REQUEST_ERROR_4", "Text");
-			ShowImportantMessage(text2);
+			string message = Language.Get("REQUEST_ERROR_4", "Text");
+			ShowImportantMessage(message);
 		}));
 	}
 
