@@ -406,20 +406,20 @@ public partial class Tribes : BaseTribePanel
 			return;
 		}
 
-		string text = (!(this.nameBoxText != null)) ? string.Empty : this.nameBoxText.text;
-		string text2 = (!(this.descBoxText != null)) ? string.Empty : this.descBoxText.text;
+		string nameText = (!(this.nameBoxText != null)) ? string.Empty : this.nameBoxText.text;
+		string descriptionText = (!(this.descBoxText != null)) ? string.Empty : this.descBoxText.text;
 
 		// The preview is rebuilt only when the name or description text changed since the last
 		// frame.
-		if (text == this.currentUpdateNameLabel && text2 == this.currentUpdateDescLabel)
+		if (nameText == this.currentUpdateNameLabel && descriptionText == this.currentUpdateDescLabel)
 		{
 			return;
 		}
 
-		this.currentUpdateNameLabel = text;
-		this.currentUpdateDescLabel = text2;
+		this.currentUpdateNameLabel = nameText;
+		this.currentUpdateDescLabel = descriptionText;
 
-		string str = NetworkManager.SanitizeText(text);
+		string str = NetworkManager.SanitizeText(nameText);
 		if ((bool)this.GangNameLabel)
 		{
 			// fixFormatSymbols takes the string by ref and may change it.
@@ -682,8 +682,8 @@ public partial class Tribes : BaseTribePanel
 
 	private void OnChangeValuesApply(GameObject go)
 	{
-		string text = (!(this.nameBoxText != null)) ? string.Empty : this.nameBoxText.text;
-		string arg = NetworkManager.SanitizeText(text);
+		string nameText = (!(this.nameBoxText != null)) ? string.Empty : this.nameBoxText.text;
+		string arg = NetworkManager.SanitizeText(nameText);
 
 		if (string.IsNullOrEmpty(arg))
 		{
@@ -697,9 +697,9 @@ public partial class Tribes : BaseTribePanel
 		}
 		else
 		{
-			string text2 = NetworkManager.EscapeUrl(this.GetLabel("CreateTribe/DescriptionBox/Label"));
+			string description = NetworkManager.EscapeUrl(this.GetLabel("CreateTribe/DescriptionBox/Label"));
 
-			if (NetworkManager.Instance.HasBadWords(text2))
+			if (NetworkManager.Instance.HasBadWords(description))
 			{
 				string title3 = Language.Get("ERROR_GANG_DESCRIPTION_CONTAINS_BAD_WORDS", "Errors");
 				GUIManager.Instance.ShowImportantMessage(title3);
@@ -719,7 +719,7 @@ public partial class Tribes : BaseTribePanel
 				JSONObject jSONObject = new JSONObject(JSONObject.Type.OBJECT);
 				jSONObject.AddField("action", "updateinfo");
 				jSONObject.AddField("name", arg);
-				jSONObject.AddField("description", text2);
+				jSONObject.AddField("description", description);
 				jSONObject.AddField("primary_color", this.createTribePrimaryColor.ToString());
 				jSONObject.AddField("secondary_color", this.createTribeSecondaryColor.ToString());
 				jSONObject.AddField("symbol", this.tribeSymbol);
@@ -1189,11 +1189,11 @@ public partial class Tribes : BaseTribePanel
 		}
 
 		JSONObject jSONObject = new JSONObject(json);
-		string text = this.getProperty(jSONObject, "_id");
+		string tribeId = this.getProperty(jSONObject, "_id");
 		EmblemColor primary = EmblemColor.DarkBlue;
 		EmblemColor secondary = EmblemColor.LightGreen;
-		int num = 1;
-		int num2 = 0;
+		int symbol = 1;
+		int requestType = 0;
 		if (jSONObject.HasField("primary_color"))
 		{
 			primary = (EmblemColor)Enum.Parse(typeof(EmblemColor), jSONObject["primary_color"].str, true);
@@ -1204,22 +1204,22 @@ public partial class Tribes : BaseTribePanel
 		}
 		if (jSONObject.HasField("symbol"))
 		{
-			num = (int)jSONObject["symbol"].n;
+			symbol = (int)jSONObject["symbol"].n;
 		}
 		if (jSONObject.HasField("gang_type"))
 		{
-			num2 = ((!jSONObject.HasField("gang_type")) ? 0 : ((int)jSONObject["gang_type"].n));
+			requestType = ((!jSONObject.HasField("gang_type")) ? 0 : ((int)jSONObject["gang_type"].n));
 		}
 		if (jSONObject.HasField("apply_notority_req"))
 		{
 			this.reqNotoriety = (int)jSONObject["apply_notority_req"].n;
 		}
-		string text3 = NetworkManager.SanitizeText(this.getProperty(jSONObject, "name"));
-		clanName.text = text3;
+		string tribeName = NetworkManager.SanitizeText(this.getProperty(jSONObject, "name"));
+		clanName.text = tribeName;
 
 		if ((bool)headerName)
 		{
-			headerName.text = text3;
+			headerName.text = tribeName;
 		}
 		string description = NetworkManager.UnEscapeUrl(this.getProperty(jSONObject, "description"));
 		description = NetworkManager.RemoveEmoji(description, "@");
@@ -1233,18 +1233,18 @@ public partial class Tribes : BaseTribePanel
 		clanSymbol.color = color;
 		clanEdge.color = color;
 		// The symbol number picks the sprite, for example 3 becomes "Emblem_symbol_3".
-		clanSymbol.spriteName = "Emblem_symbol_" + num;
-		int num3 = 0;
+		clanSymbol.spriteName = "Emblem_symbol_" + symbol;
+		int totalNotoriety = 0;
 		BaseTribePanel.TribeRole tribeRole = BaseTribePanel.TribeRole.UNKNOWN;
-		bool flag = true;
+		bool sumMemberNotoriety = true;
 		List<PlayerData> list = new List<PlayerData>();
 		// When the server sends a gang total, it is used as is and the loop below does not add up
 		// members. Without it, the total is the sum of the members, for example 100 + 250 + 40 =
 		// 390.
 		if (jSONObject.HasField("notoriety"))
 		{
-			num3 = this.GetInt(jSONObject, "notoriety");
-			flag = false;
+			totalNotoriety = this.GetInt(jSONObject, "notoriety");
+			sumMemberNotoriety = false;
 		}
 		if (jSONObject["members"] != null && jSONObject["members"].isContainer)
 		{
@@ -1255,25 +1255,25 @@ public partial class Tribes : BaseTribePanel
 				this.nMemberCount = jSONObject["members"].list.Count;
 				PlayerData playerData = default(PlayerData);
 				playerData.name = this.getProperty(item, "name");
-				string text4 = this.getProperty(item, "id");
-				playerData.id = text4;
-				string text5 = this.getProperty(item, "role");
-				if (text4 == GameManager.Instance.GetPlayerId())
+				string memberId = this.getProperty(item, "id");
+				playerData.id = memberId;
+				string memberRole = this.getProperty(item, "role");
+				if (memberId == GameManager.Instance.GetPlayerId())
 				{
 					// Enum.Parse throws if the role string is not a TribeRole name. Matching
 					// ignores case.
-					tribeRole = (BaseTribePanel.TribeRole)Enum.Parse(typeof(BaseTribePanel.TribeRole), text5, true);
+					tribeRole = (BaseTribePanel.TribeRole)Enum.Parse(typeof(BaseTribePanel.TribeRole), memberRole, true);
 					// Only the leader gets the Modify button. The button is changed only when the
 					// local player appears in the member list.
 					NGUITools.SetActive(modifyButton, tribeRole == BaseTribePanel.TribeRole.LEADER);
 				}
-				playerData.rank = text5;
+				playerData.rank = memberRole;
 				playerData.applicant = false;
-				int num4 = GetInt(item, "notoriety");
-				playerData.notoriety = num4;
-				if (flag)
+				int memberNotoriety = GetInt(item, "notoriety");
+				playerData.notoriety = memberNotoriety;
+				if (sumMemberNotoriety)
 				{
-					num3 += num4;
+					totalNotoriety += memberNotoriety;
 				}
 				item.GetField(ref playerData.level, "xplevel");
 				list.Add(playerData);
@@ -1282,9 +1282,9 @@ public partial class Tribes : BaseTribePanel
 		// Shown as count over the fixed cap, for example "12/50". The same cap of 50 is checked in
 		// OnAcceptMember and CreateForeignTribeInfoWidget.
 		memberLabel.text = Language.Get("GANG_MEMBERS", "Sheet1") + "\n" + nMemberCount + "/50";
-		notorietyAmountLabel.text = num3.ToString();
+		notorietyAmountLabel.text = totalNotoriety.ToString();
 		notorietyRequirementLabel.text = reqNotoriety.ToString();
-		switch (num2)
+		switch (requestType)
 		{
 			case 1:
 				requestTypeLabel.text = Language.Get("GANG_TYPE_ONREQUEST", "Text");
@@ -1298,32 +1298,32 @@ public partial class Tribes : BaseTribePanel
 		// first.
 		list.Sort((PlayerData a, PlayerData b) => b.notoriety.CompareTo(a.notoriety));
 
-		bool flag2 = false;
+		bool playerHasApplied = false;
 		if (jSONObject["applications"] != null && jSONObject["applications"].isContainer)
 		{
 			foreach (JSONObject item2 in jSONObject["applications"].list)
 			{
 				PlayerData applicant = default(PlayerData);
-				string text6 = this.getProperty(item2, "id");
-				applicant.id = text6;
+				string applicantId = this.getProperty(item2, "id");
+				applicant.id = applicantId;
 				applicant.name = this.getProperty(item2, "name");
 				applicant.notoriety = this.GetInt(item2, "notoriety");
 				item2.GetField(ref applicant.level, "xplevel");
 				applicant.applicant = true;
-				if (text6 == GameManager.Instance.GetPlayerId())
+				if (applicantId == GameManager.Instance.GetPlayerId())
 				{
-					flag2 = true;
+					playerHasApplied = true;
 				}
 				// When viewing the player's own gang, applicants are listed only if the player's
 				// role is neither the value 0 nor MEMBER.
-				if (text != string.Empty && text == GameManager.Instance.getTribeId())
+				if (tribeId != string.Empty && tribeId == GameManager.Instance.getTribeId())
 				{
 					if (tribeRole != 0 && tribeRole != BaseTribePanel.TribeRole.MEMBER)
 					{
 						list.Insert(0, applicant);
 					}
 				}
-				else if (GameManager.Instance.getTribeId() == string.Empty && text6 == GameManager.Instance.GetPlayerId())
+				else if (GameManager.Instance.getTribeId() == string.Empty && applicantId == GameManager.Instance.GetPlayerId())
 				{
 					list.Insert(0, applicant);
 				}
@@ -1353,7 +1353,7 @@ public partial class Tribes : BaseTribePanel
 		// ShowInfoJoinButton hides.
 		if (GameManager.Instance.getTribeId() != string.Empty)
 		{
-			if (text == GameManager.Instance.getTribeId())
+			if (tribeId == GameManager.Instance.getTribeId())
 			{
 				this.ShowInfoJoinButton(InfoJoinButtonMode.LEAVE);
 			}
@@ -1362,7 +1362,7 @@ public partial class Tribes : BaseTribePanel
 				this.ShowInfoJoinButton(InfoJoinButtonMode.APPLY);
 			}
 		}
-		else if (this.nMemberCount > 0 && this.nMemberCount <= 50 && !flag2 && GameManager.Instance.GetTribeApplications().Count == 0 && BuildingManager.Instance.GetBuildingLevel(eBuildingType.LIGHTHOUSE) > 1)
+		else if (this.nMemberCount > 0 && this.nMemberCount <= 50 && !playerHasApplied && GameManager.Instance.GetTribeApplications().Count == 0 && BuildingManager.Instance.GetBuildingLevel(eBuildingType.LIGHTHOUSE) > 1)
 		{
 			// The player's gang id is re-queried only if no lookup is already running. The
 			// coroutine then waits on it.
