@@ -202,28 +202,28 @@ public class BuildingUnitHiring : Building
 			Dictionary<UnitTypes, Dictionary<UpgradeType, int>> playerUpgrades = UnitManager.Instance.PlayerUpgrades;
 			PlayAnimation(UnitCreationAnimation, false);
 			// Upgrade levels default to 0 when the unit type or upgrade kind has no entry.
-			int num = 0;
-			int num2 = 0;
+			int damageLevel = 0;
+			int hitpointsLevel = 0;
 			if (playerUpgrades != null && playerUpgrades.ContainsKey(unitType))
 			{
 				if (playerUpgrades[unitType].ContainsKey(UpgradeType.Damage))
 				{
-					num = playerUpgrades[unitType][UpgradeType.Damage];
+					damageLevel = playerUpgrades[unitType][UpgradeType.Damage];
 				}
 				if (playerUpgrades[unitType].ContainsKey(UpgradeType.Hitpoints))
 				{
-					num2 = playerUpgrades[unitType][UpgradeType.Hitpoints];
+					hitpointsLevel = playerUpgrades[unitType][UpgradeType.Hitpoints];
 				}
 			}
 			// The hitpoints level picks the prefab variant, the damage level picks the weapon
 			// attached after spawning.
-			Object prefabForUnitType = UnitManager.Instance.GetPrefabForUnitType(unitType, num2, true);
-			float num3 = 0f;
+			Object prefabForUnitType = UnitManager.Instance.GetPrefabForUnitType(unitType, hitpointsLevel, true);
+			float clipLength = 0f;
 			if (prefabForUnitType != null)
 			{
 				GameObject gameObject = ((!(UnitSpawnLocation == null)) ? (Object.Instantiate(prefabForUnitType, UnitSpawnLocation.position, UnitSpawnLocation.rotation) as GameObject) : (Object.Instantiate(prefabForUnitType, base.transform.position, base.transform.rotation) as GameObject));
 				gameObject.transform.parent = base.transform;
-				UnitManager.Instance.AttachWeaponPrefabForUnitType(unitType, gameObject, num);
+				UnitManager.Instance.AttachWeaponPrefabForUnitType(unitType, gameObject, damageLevel);
 				Animation animation = gameObject.GetComponent<Animation>();
 				if (!animation)
 				{
@@ -232,13 +232,13 @@ public class BuildingUnitHiring : Building
 				if ((bool)animation && animation.GetClip(UnitAnimation) != null)
 				{
 					animation.Play(UnitAnimation);
-					num3 = animation.GetClip(UnitAnimation).length;
+					clipLength = animation.GetClip(UnitAnimation).length;
 				}
 				// Destroyed after its clip length; with no clip found the delay stays 0, so the
 				// figure is removed at once and the next unit follows in the next frame.
-				Object.Destroy(gameObject, num3);
+				Object.Destroy(gameObject, clipLength);
 			}
-			yield return Yielders.Get(num3);
+			yield return Yielders.Get(clipLength);
 		}
 		PlayAnimation("Idle");
 		isCoroutineActive = false;
