@@ -184,15 +184,15 @@ public class TrainingQueue
         MissionManager.Instance.IncStat(MissionManager.StatsTypes.CARDS_HEALED, 1);
         // The gold and rum prices are only read for the healed event. Nothing is charged here.
         PriceData price = CardManager.GetHealingCost(card_name);
-        int num = 0;
-        int num2 = 0;
+        int goldPrice = 0;
+        int rumPrice = 0;
         if (price != null)
         {
-            price.TryGetPrice(InGameCurrency.GOLD, out num);
-            price.TryGetPrice(InGameCurrency.RUM, out num2);
+            price.TryGetPrice(InGameCurrency.GOLD, out goldPrice);
+            price.TryGetPrice(InGameCurrency.RUM, out rumPrice);
         }
         PirateEventCreator.instantFinishLocation = "Barracks";
-        PirateEventCreator.CardHealed(card_name, PirateEventCreator.CardAction.HEALED.ToString(), false, num, num2);
+        PirateEventCreator.CardHealed(card_name, PirateEventCreator.CardAction.HEALED.ToString(), false, goldPrice, rumPrice);
         CardManager.HealCard(card_name);
         type = card_name;
 
@@ -250,14 +250,14 @@ public class TrainingQueue
         {
             eCardName card_name = qi.type;
             PriceData price = CardManager.GetHealingCost(card_name);
-            int num = 0;
-            int num2 = 0;
+            int goldPrice = 0;
+            int rumPrice = 0;
             if (price != null)
             {
-                price.TryGetPrice(InGameCurrency.GOLD, out num);
-                price.TryGetPrice(InGameCurrency.RUM, out num2);
+                price.TryGetPrice(InGameCurrency.GOLD, out goldPrice);
+                price.TryGetPrice(InGameCurrency.RUM, out rumPrice);
             }
-            PirateEventCreator.CardHealed(qi.type, PirateEventCreator.CardAction.HEALED.ToString(), true, num, num2);
+            PirateEventCreator.CardHealed(qi.type, PirateEventCreator.CardAction.HEALED.ToString(), true, goldPrice, rumPrice);
             MissionManager.Instance.OnCollectCard(qi.type, qi.amount);
             MissionManager.Instance.IncStat(MissionManager.StatsTypes.CARDS_HEALED, qi.amount);
             CardManager.HealCard(qi.type);
