@@ -44,17 +44,17 @@ public class ExplosiveDamage
 			}
 		}
 		// Compared with squared 2D distance to skip a square root; distance 3 gives 9.
-		float num = distance * distance;
+		float sqrRange = distance * distance;
 		// True selects EnemyInstances and false selects PlayerInstances.
 		List<BaseSoldierAI> list = ((!isEnemyAttack) ? BaseSoldierAI.PlayerInstances : BaseSoldierAI.EnemyInstances);
 		// Walking backwards keeps indices valid if a hit removes the unit from the list.
-		for (int num2 = list.Count - 1; num2 >= 0; num2--)
+		for (int i = list.Count - 1; i >= 0; i--)
 		{
-			BaseSoldierAI baseSoldierAI = list[num2];
+			BaseSoldierAI baseSoldierAI = list[i];
 			if ((bool)baseSoldierAI && baseSoldierAI.isAlive)
 			{
-				float num3 = ToolKit.SqrDistance2D(position, baseSoldierAI.cachedTransform.position);
-				if (num3 < num)
+				float sqrDistance = ToolKit.SqrDistance2D(position, baseSoldierAI.cachedTransform.position);
+				if (sqrDistance < sqrRange)
 				{
 					baseSoldierAI.Takehit(damage, eWeaponTypes.CANNON, sender);
 				}
@@ -68,9 +68,9 @@ public class ExplosiveDamage
 		bool flag = sender == null;
 		List<Building> outResults;
 		Building.GetBuildingsInRange(out outResults, position, distance);
-		for (int num4 = outResults.Count - 1; num4 >= 0; num4--)
+		for (int i = outResults.Count - 1; i >= 0; i--)
 		{
-			Building building = outResults[num4];
+			Building building = outResults[i];
 			if ((bool)building && building.Attackable(flag))
 			{
 				building.Takehit(damage, sender);
