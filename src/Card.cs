@@ -59,10 +59,10 @@ public class Card : MonoBehaviour
 		m_rewardType = rewardType;
 		if (m_rewardType == CardRewards.GOLD || m_rewardType == CardRewards.RUM)
 		{
-			float num = (float)value / 100f;
+			float storageShare = (float)value / 100f;
 			// The reward is a percentage of the internal storage. Example: value 5 with 10000 gold
 			// stored gives 500.
-			int baseValue = ((m_rewardType != CardRewards.GOLD) ? (int)((float)BuildingManager.Instance.GetInternalRumStorage() * num) : (int)((float)BuildingManager.Instance.GetInternalGoldStorage() * num));
+			int baseValue = ((m_rewardType != CardRewards.GOLD) ? (int)((float)BuildingManager.Instance.GetInternalRumStorage() * storageShare) : (int)((float)BuildingManager.Instance.GetInternalGoldStorage() * storageShare));
 			// Small storages are raised to minValue before the bonus is applied, so the bonus also
 			// multiplies the floor.
 			if (baseValue <= minValue)
@@ -71,8 +71,8 @@ public class Card : MonoBehaviour
 			}
 			// Example: bonusPct 100 gives factor 2, so 500 becomes 1000. The value is then shown
 			// green because it exceeds the base.
-			float num2 = 1f + (float)bonusPct / 100f;
-			m_rewardValue = Mathf.RoundToInt((float)baseValue * num2);
+			float bonusFactor = 1f + (float)bonusPct / 100f;
+			m_rewardValue = Mathf.RoundToInt((float)baseValue * bonusFactor);
 			if (m_rewardValue > baseValue)
 			{
 				m_isDoublerValue = true;
@@ -86,8 +86,8 @@ public class Card : MonoBehaviour
 		{
 			// Skull and jackpot values are absolute amounts, not a share of storage. Only the
 			// bonus scales them.
-			float num3 = 1f + (float)bonusPct / 100f;
-			m_rewardValue = Mathf.RoundToInt((float)value * num3);
+			float bonusFactor = 1f + (float)bonusPct / 100f;
+			m_rewardValue = Mathf.RoundToInt((float)value * bonusFactor);
 			if (m_rewardValue > value)
 			{
 				m_isDoublerValue = true;
@@ -102,8 +102,8 @@ public class Card : MonoBehaviour
 			// For boosts, value is the percentage modifier and is left unscaled. The bonus
 			// lengthens the shown duration instead. Example: bonusPct 50 turns 12 into 18.
 			m_rewardValue = value;
-			float num4 = 1f + (float)bonusPct / 100f;
-			m_productionDuration = Mathf.RoundToInt((float)m_basicProductionMaxValue * num4);
+			float bonusFactor = 1f + (float)bonusPct / 100f;
+			m_productionDuration = Mathf.RoundToInt((float)m_basicProductionMaxValue * bonusFactor);
 			if (m_productionDuration > m_basicProductionMaxValue)
 			{
 				m_isDoublerValue = true;
