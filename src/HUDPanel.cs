@@ -1788,10 +1788,10 @@ public class HUDPanel : MonoBehaviour
         }
         // The grid layout uses six icons per row. For slot n, x = -80 - 180 * (n / 6) and y = -180
         // - 140 * (n % 6). For example, slot 7 sits at (-260, -320).
-        float num = -180f;
-        float num2 = -80f;
-        float num3 = -140f;
-        float num4 = -180f;
+        float startY = -180f;
+        float startX = -80f;
+        float stepY = -140f;
+        float stepX = -180f;
         int NumberOfIconPerRow = 6;
 
         for (int i = 0; i < UnitManager.Units.Length; i++)
@@ -1801,7 +1801,7 @@ public class HUDPanel : MonoBehaviour
 
             if (amount > 0)
             {
-                AddTroopDisplay(num2 + num4 * (float) (count/NumberOfIconPerRow), num + num3 * (float) (count%NumberOfIconPerRow),
+                AddTroopDisplay(startX + stepX * (float) (count/NumberOfIconPerRow), startY + stepY * (float) (count%NumberOfIconPerRow),
                     amount, um.UnitIconTexture(type));
                 count++;
             }
@@ -1814,7 +1814,7 @@ public class HUDPanel : MonoBehaviour
 
             if (amount > 0)
             {
-                AddConsumableDisplay(num2 + num4 * (float) (count/NumberOfIconPerRow), num + num3 * (float) (count%NumberOfIconPerRow),
+                AddConsumableDisplay(startX + stepX * (float) (count/NumberOfIconPerRow), startY + stepY * (float) (count%NumberOfIconPerRow),
                     amount, um.GetConsumableSprite(type));
                 count++;
             }
