@@ -232,31 +232,31 @@ public class LoadingScreen : MonoBehaviour
 	{
 		if (this.progressBar)
 		{
-			float num = 0f;
+			float total = 0f;
 			float bundleTotal = 0f;
 			for (int i = 0; i < this.status.Count; i++)
 			{
 				LoadingScreen.PendingObject pendingObject = this.status[i];
-				num += pendingObject.progressValue;
+				total += pendingObject.progressValue;
 				if (pendingObject.type == LoadingScreen.PendingObject.ObjectType.ASSETBUNDLE)
 				{
 					bundleTotal += pendingObject.progressValue;
 				}
 			}
-			num = Mathf.Max(20f, num);
-			float num2 = 0f;
+			total = Mathf.Max(20f, total);
+			float done = 0f;
 			float bundleDone = 0f;
 			for (int j = 0; j < this.status.Count; j++)
 			{
 				LoadingScreen.PendingObject pendingObject2 = this.status[j];
-				num2 += pendingObject2.progress * pendingObject2.progressValue;
+				done += pendingObject2.progress * pendingObject2.progressValue;
 				if (pendingObject2.type == LoadingScreen.PendingObject.ObjectType.ASSETBUNDLE)
 				{
 					bundleDone += pendingObject2.progress * pendingObject2.progressValue;
 				}
 			}
-			float num3 = (num <= 0f) ? 0f : (num2 / num);
-			this.displayedProgress = Mathf.Max(this.displayedProgress, num3);
+			float progress = (total <= 0f) ? 0f : (done / total);
+			this.displayedProgress = Mathf.Max(this.displayedProgress, progress);
 			this.progressBar.value = this.displayedProgress;
 			if (this.progressLabel)
 			{
