@@ -500,50 +500,50 @@ public partial class GameManager : MonoBehaviour
 	/// </summary>
 	internal float GetGoldMultiplier()
 	{
-		float num = 1f;
+		float multiplier = 1f;
 		if (NetworkManager.GetCurrentUTCTime() < this.LocalPlayerData.GetCoinBoostEndTime())
 		{
-			num += this.LocalPlayerData.GetCoinBoostAmount();
+			multiplier += this.LocalPlayerData.GetCoinBoostAmount();
 		}
 		if (NetworkManager.GetCurrentUTCTime() < this.LocalPlayerData.GetSpecialCoinBoostEndTime())
 		{
-			num += this.LocalPlayerData.GetSpecialCoinBoostAmount();
+			multiplier += this.LocalPlayerData.GetSpecialCoinBoostAmount();
 		}
 		if (NetworkManager.GetCurrentUTCTime() < this.LocalPlayerData.GetPearlCoinBoostEndTime())
 		{
-			num += this.LocalPlayerData.GetPearlCoinBoostAmount();
+			multiplier += this.LocalPlayerData.GetPearlCoinBoostAmount();
 		}
 		if (BuffManager.Instance && BuffManager.Instance.GetIsBuffActive(true, BuffID.OFFER_GOLD_BOOST))
 		{
 			// The offer boost is stored as a full multiplier, so 1 is subtracted to turn it into a
 			// bonus.
-			float num2 = BuffManager.Instance.GetBuffValue(true, BuffID.OFFER_GOLD_BOOST) - 1f;
-			num += num2;
+			float offerBonus = BuffManager.Instance.GetBuffValue(true, BuffID.OFFER_GOLD_BOOST) - 1f;
+			multiplier += offerBonus;
 		}
-		return num;
+		return multiplier;
 	}
 
 	internal float GetRumMultiplier()
 	{
-		float num = 1f;
+		float multiplier = 1f;
 		if (NetworkManager.GetCurrentUTCTime() < this.LocalPlayerData.GetRumBoostEndTime())
 		{
-			num += this.LocalPlayerData.GetRumBoostAmount();
+			multiplier += this.LocalPlayerData.GetRumBoostAmount();
 		}
 		if (NetworkManager.GetCurrentUTCTime() < this.LocalPlayerData.GetSpecialRumBoostEndTime())
 		{
-			num += this.LocalPlayerData.GetSpecialRumBoostAmount();
+			multiplier += this.LocalPlayerData.GetSpecialRumBoostAmount();
 		}
 		if (NetworkManager.GetCurrentUTCTime() < this.LocalPlayerData.GetPearlRumBoostEndTime())
 		{
-			num += this.LocalPlayerData.GetPearlRumBoostAmount();
+			multiplier += this.LocalPlayerData.GetPearlRumBoostAmount();
 		}
 		if (BuffManager.Instance && BuffManager.Instance.GetIsBuffActive(true, BuffID.OFFER_RUM_BOOST))
 		{
-			float num2 = BuffManager.Instance.GetBuffValue(true, BuffID.OFFER_RUM_BOOST) - 1f;
-			num += num2;
+			float offerBonus = BuffManager.Instance.GetBuffValue(true, BuffID.OFFER_RUM_BOOST) - 1f;
+			multiplier += offerBonus;
 		}
-		return num;
+		return multiplier;
 	}
 
 	internal bool HasPassiveTalent()
