@@ -49,12 +49,12 @@ public class BuildingConstructed : MonoBehaviour
 	private void Update()
 	{
 		Vector3 position = base.gameObject.transform.position;
-		float num = position.y - this.m_originalPosition.y;
+		float offset = position.y - this.m_originalPosition.y;
 		// Damped spring: acceleration is -128 times the offset minus 10 times the velocity, so at
 		// offset -10 and rest it starts at 1280 upward.
-		float num2 = num * -this.m_stiffnessCoef - this.m_velocity * this.m_viscosityCoef;
-		this.m_velocity += num2 * Time.deltaTime;
-		float num3 = this.m_velocity * Time.deltaTime;
+		float acceleration = offset * -this.m_stiffnessCoef - this.m_velocity * this.m_viscosityCoef;
+		this.m_velocity += acceleration * Time.deltaTime;
+		float step = this.m_velocity * Time.deltaTime;
 		this.m_time -= Time.deltaTime;
 		// After two seconds the building snaps to its resting position and this component removes
 		// itself.
@@ -66,7 +66,7 @@ public class BuildingConstructed : MonoBehaviour
 		}
 		else
 		{
-			position.y += num3;
+			position.y += step;
 			base.gameObject.transform.position = position;
 		}
 	}
