@@ -475,13 +475,13 @@ public class TutorialsManager : MonoBehaviour
 				}
 			}
 		}
-		int num3;
+		int tutorialValue;
 		// Counts down from 33, the value of TipCardSystem, so every real Tutorial is visited and
 		// LAST_ITEM (34) is never reached. Adding an entry to the enum requires raising this
 		// bound, or the new entry is never loaded.
-		for (num3 = 33; num3 >= 0; num3--)
+		for (tutorialValue = 33; tutorialValue >= 0; tutorialValue--)
 		{
-			Tutorial tutorial = (Tutorial)num3;
+			Tutorial tutorial = (Tutorial)tutorialValue;
 			if (tutorial == Tutorial.NONE || tutorial == Tutorial.LAST_ITEM)
 			{
 				continue;
