@@ -90,17 +90,17 @@ public partial class SplineCreator : MonoBehaviour
 	}
 	private void CollectWayPoints()
 	{
-		int num = Convert.ToInt32(this.closedLoop);
+		int loopSlots = Convert.ToInt32(this.closedLoop);
 		// Sized before filling; closedLoop adds one slot for the repeated first child.
-		this.wayPoints = new Transform[base.transform.childCount + num];
-		int num2 = 0;
+		this.wayPoints = new Transform[base.transform.childCount + loopSlots];
+		int index = 0;
 		foreach (Transform transform in base.transform)
 		{
-			this.wayPoints[num2++] = transform;
+			this.wayPoints[index++] = transform;
 		}
 		if (this.closedLoop)
 		{
-			this.wayPoints[num2++] = base.transform.GetChild(0);
+			this.wayPoints[index++] = base.transform.GetChild(0);
 		}
 		this.needsRebuild = false;
 	}
