@@ -115,8 +115,7 @@ public class CollectResource : MonoBehaviour
 			// Rewards, missions and stats are updated only when something was actually collected.
 			if (numA > 0)
 			{
-				int num4 = numA;
-				PirateEventCreator.CollectReward("RUM COLLECTED", 0, num4, 0, 0, 0);
+				PirateEventCreator.CollectReward("RUM COLLECTED", 0, numA, 0, 0, 0);
 				if (num != 0)
 				{
 					this.OwnerBuilding.Data.ItemAmount += num;
