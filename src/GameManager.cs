@@ -1250,7 +1250,7 @@ public partial class GameManager : MonoBehaviour
 	private void TakeMiscDataFromNetwork()
 	{
 		int num = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("1x1_WALLS", OnDatatableFod, true));
-		int num2 = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("TOPLIST_BROWSE_PRICE_RUM", OnDatatableFod, true));
+		num = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("TOPLIST_BROWSE_PRICE_RUM", OnDatatableFod, true));
 		num = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("FRIEND_INV_POLL_TIME", OnDatatableFod, true));
 		num = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("PEARL_REWARD_RAT", OnDatatableFod, true));
 		num = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("PEARL_REWARD_SEAGULL", OnDatatableFod, true));
