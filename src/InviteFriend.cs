@@ -83,11 +83,11 @@ public class InviteFriend : MonoBehaviour
 			return;
 		}
 		// A missing name leaves {X} replaced with an empty string.
-		string str = this.ReadStringField(json, "name");
-		string str1 = Language.Get("FRIEND_YOU_ARE_FRIENDS_WITH", "Text").Replace("{X}", str);
+		string friendName = this.ReadStringField(json, "name");
+		string message = Language.Get("FRIEND_YOU_ARE_FRIENDS_WITH", "Text").Replace("{X}", friendName);
 		if (GameManager.Instance != null)
 		{
-			GUIManager.Instance.ShowImportantMessage(str1);
+			GUIManager.Instance.ShowImportantMessage(message);
 		}
 	}
 
