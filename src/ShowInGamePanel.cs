@@ -46,8 +46,8 @@ public class ShowInGamePanel : MonoBehaviour
 		{
 			if (!NetworkManager.ChatEnabled)
 			{
-				string text = Language.Get("ERROR_DISABLED", "Errors");
-				GUIManager.Instance.ShowImportantMessage(text);
+				string message = Language.Get("ERROR_DISABLED", "Errors");
+				GUIManager.Instance.ShowImportantMessage(message);
 				return;
 			}
 		}
@@ -57,8 +57,8 @@ public class ShowInGamePanel : MonoBehaviour
 			{
 				if (!TutorialsManager.Instance.CanOpenBattleMenu())
 				{
-					string text2 = Language.Get("COMPLETE_CURRENT_TASK_FIRST", "Tutorial");
-					GUIManager.Instance.ShowImportantMessage(text2);
+					string message = Language.Get("COMPLETE_CURRENT_TASK_FIRST", "Tutorial");
+					GUIManager.Instance.ShowImportantMessage(message);
 					return;
 				}
 				PirateEventCreator.FirstTimeExperience(31);
@@ -72,8 +72,8 @@ public class ShowInGamePanel : MonoBehaviour
 			}
 			if (!NetworkManager.AttacksEnabled)
 			{
-				string text3 = Language.Get("ERROR_DISABLED", "Errors");
-				GUIManager.Instance.ShowImportantMessage(text3);
+				string message = Language.Get("ERROR_DISABLED", "Errors");
+				GUIManager.Instance.ShowImportantMessage(message);
 				return;
 			}
 			RaidManager.Instance._attackType = RaidManager.AttackType.REGULAR_PVP_BATTLE;
@@ -87,18 +87,18 @@ public class ShowInGamePanel : MonoBehaviour
 			// Ranked battles need at least one unit, except during a DOTD week.
 			if (UnitManager.Instance.GetCurrentPopulation() <= 0 && !GameManager.Instance.eventActive)
 			{
-				string text4 = Language.Get("ERROR_NEED_UNITS", "Errors");
+				string message = Language.Get("ERROR_NEED_UNITS", "Errors");
 				// An empty localized string shows no message, but the click is still refused.
-				if (text4.Length > 0)
+				if (message.Length > 0)
 				{
-					GUIManager.Instance.ShowImportantMessage(text4);
+					GUIManager.Instance.ShowImportantMessage(message);
 				}
 				return;
 			}
 			if (!NetworkManager.AttacksEnabled || !NetworkManager.TournamentsEnabled)
 			{
-				string text5 = Language.Get("ERROR_DISABLED", "Errors");
-				GUIManager.Instance.ShowImportantMessage(text5);
+				string message = Language.Get("ERROR_DISABLED", "Errors");
+				GUIManager.Instance.ShowImportantMessage(message);
 				return;
 			}
 			RaidManager.Instance._attackType = RaidManager.AttackType.BRAWL_MATCH;
@@ -126,8 +126,8 @@ public class ShowInGamePanel : MonoBehaviour
 			}
 			if (TutorialsManager.Instance.AnyMainTutorialsLeftToDo() || !BuildingManager.Instance.HasLighthouse())
 			{
-				string text6 = Language.Get("ERROR_NEEDS_LIGHTHOUSE", "Errors");
-				GUIManager.Instance.ShowImportantMessage(text6);
+				string message = Language.Get("ERROR_NEEDS_LIGHTHOUSE", "Errors");
+				GUIManager.Instance.ShowImportantMessage(message);
 			}
 			else if (NetworkManager.TournamentsEnabled)
 			{
@@ -141,8 +141,8 @@ public class ShowInGamePanel : MonoBehaviour
 			}
 			else
 			{
-				string text7 = Language.Get("ERROR_DISABLED", "Errors");
-				GUIManager.Instance.ShowImportantMessage(text7);
+				string message = Language.Get("ERROR_DISABLED", "Errors");
+				GUIManager.Instance.ShowImportantMessage(message);
 			}
 			return;
 		}
@@ -159,9 +159,9 @@ public class ShowInGamePanel : MonoBehaviour
 			if (GameManager.Instance.specialEventType < NetworkManager.loungeEventType())
 			{
 				string title = Language.Get("NO_AD_AVAILABLE_TITLE", "Events");
-				string text8 = Language.Get("EVENT_UNAVAILABLE", "Events");
+				string message = Language.Get("EVENT_UNAVAILABLE", "Events");
 				string btnLabel = Language.Get("PURCHASE_BUTTON", "Store");
-				GUIManager.Instance.ShowOkDialog(title, text8, btnLabel, null, null, 4);
+				GUIManager.Instance.ShowOkDialog(title, message, btnLabel, null, null, 4);
 				return;
 			}
 			// Coming from the radial menu opens the shop without calling ShowInfo.
