@@ -60,7 +60,7 @@ public class EMEvent
 	public Hashtable Data { get { return _data; } }
 
 	/// <summary>
-	/// With a null list, inList is false, so the event goes to every type only when the list is
+	/// With a null list, inList is false, so the event goes to every type unless the list is
 	/// inverted.
 	/// </summary>
 	public bool IsWhiteListedFor( System.Type subType )
@@ -73,7 +73,8 @@ public class EMEvent
 					inList = true;
 		}
 
-		// Normal list: true only for listed types. Inverted list: true only for types not listed.
+		// Normal list: true only for types not listed (the senders to skip). Inverted list: true
+		// only for listed types.
 		// Types must match exactly; subclasses do not match.
 		return ( _invertWhitelist == inList );
 	}
