@@ -34,7 +34,7 @@ public class Chest
 	/// The cards inside, each with how many copies it gives; entries without a known card or
 	/// with no copies are left out.
 	/// </summary>
-	internal readonly List<Tuple<eCardName, int>> dip = new List<Tuple<eCardName, int>>();
+	internal readonly List<Tuple<eCardName, int>> cardAmounts = new List<Tuple<eCardName, int>>();
 
 	public Chest(JSONObject json, bool fromPurchase, string location)
 	{
@@ -65,7 +65,7 @@ public class Chest
 			{
 				continue;
 			}
-			dip.Add(new Tuple<eCardName, int>(name, amount));
+			cardAmounts.Add(new Tuple<eCardName, int>(name, amount));
 		}
 	}
 
@@ -80,10 +80,10 @@ public class Chest
 	/// </summary>
 	public List<CardBase> GetCardBaseList()
 	{
-		List<CardBase> list = new List<CardBase>(dip.Count);
-		for (int i = 0; i < dip.Count; i++)
+		List<CardBase> list = new List<CardBase>(cardAmounts.Count);
+		for (int i = 0; i < cardAmounts.Count; i++)
 		{
-			Tuple<eCardName, int> entry = dip[i];
+			Tuple<eCardName, int> entry = cardAmounts[i];
 			CardData data = CardManager.GetCardDataWithName(entry.First);
 			CardBase card = data != null ? data.CreateCard() : new CardBase(entry.First, 1, eCardRarity.NONE, eCardType.NONE, 0);
 			card.Amount = entry.Second;
@@ -99,18 +99,18 @@ public class Chest
 	/// </summary>
 	public void Open(bool keepHudHidden = false, Action onClose = null)
 	{
-		for (int i = 0; i < dip.Count; i++)
+		for (int i = 0; i < cardAmounts.Count; i++)
 		{
-			PirateEventCreator.CardReceived(dip[i].First.ToString(), dip[i].Second, location, fromPurchase);
+			PirateEventCreator.CardReceived(cardAmounts[i].First.ToString(), cardAmounts[i].Second, location, fromPurchase);
 		}
 
 		UIPanel panel = GUIManager.Instance.ShowInGamePanel(PanelContainer.ContainerID.CHEST_OPENING, false);
 		RewardPanel rewardPanel = panel != null ? panel.GetComponent<RewardPanel>() : null;
 		if (rewardPanel == null)
 		{
-			for (int i = 0; i < dip.Count; i++)
+			for (int i = 0; i < cardAmounts.Count; i++)
 			{
-				CardManager.AddCardToPlayer(dip[i].First, dip[i].Second);
+				CardManager.AddCardToPlayer(cardAmounts[i].First, cardAmounts[i].Second);
 			}
 			if (onClose != null)
 			{

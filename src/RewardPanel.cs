@@ -177,7 +177,7 @@ public class RewardPanel : MonoBehaviour {
         if (chest != null) {
 
 			// chest is cleared right after, so the cards are added once even if this runs again.
-			foreach (var item in chest.dip) {
+			foreach (var item in chest.cardAmounts) {
 
 				CardManager.AddCardToPlayer (item.First, item.Second);
 			}

@@ -658,7 +658,7 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		// The HUD's chest button opens the chest in the chest opening panel; each tap turns one card.
 		GameObject chestButton = Hud("Stronghold_Layer/ChestButton");
 		Assert.True(world.RunUntil(() => chestButton.activeInHierarchy, 5));
-		List<Tuple<eCardName, int>> content = chest.dip.ToList();
+		List<Tuple<eCardName, int>> content = chest.cardAmounts.ToList();
 		Assert.NotEmpty(content);
 		world.Tap(chestButton);
 		RewardPanel panel = RewardPanel.instance;
