@@ -204,24 +204,24 @@ public class FOWGenerator : MonoBehaviour
 			return false;
 		}
 		mRefresh = false;
-		int num = mBuffer1.Length;
-		for (int i = 0; i < num; i++)
+		int pixelCount = mBuffer1.Length;
+		for (int i = 0; i < pixelCount; i++)
 		{
 			// Only red is reset; the other channels keep what Add or Blur last wrote.
 			mBuffer1[i].r = 0;
 		}
 		// Pixels per world unit: 128 / 9512 is about 0.0135, so one pixel spans roughly 74 units.
-		float num2 = (float)textureSize / (float)worldSize;
-		int num3 = 0;
-		int num4 = mStatic.Count;
-		while (num3 < num4)
+		float pixelsPerUnit = (float)textureSize / (float)worldSize;
+		int revealerIndex = 0;
+		int revealerCount = mStatic.Count;
+		while (revealerIndex < revealerCount)
 		{
-			Revealer revealer = mStatic[num3];
+			Revealer revealer = mStatic[revealerIndex];
 			if (revealer.isActive)
 			{
-				Add(revealer, num2);
+				Add(revealer, pixelsPerUnit);
 			}
-			num3++;
+			revealerIndex++;
 		}
 		for (int j = 0; j < blurIterations; j++)
 		{
@@ -240,25 +240,25 @@ public class FOWGenerator : MonoBehaviour
 		}
 		Color32 item = new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue);
 		int cachedY = rev.cachedY;
-		int num = rev.cachedY + rev.cachedSize;
-		while (cachedY < num)
+		int endY = rev.cachedY + rev.cachedSize;
+		while (cachedY < endY)
 		{
 			// Rows and columns outside the texture are skipped, so a revealer at the edge draws
 			// only partly.
 			if (cachedY > -1 && cachedY < textureSize)
 			{
-				int num2 = cachedY * textureSize;
-				int num3 = (cachedY - rev.cachedY) * rev.cachedSize;
+				int bufferRow = cachedY * textureSize;
+				int stencilRow = (cachedY - rev.cachedY) * rev.cachedSize;
 				int cachedX = rev.cachedX;
-				int num4 = rev.cachedX + rev.cachedSize;
-				while (cachedX < num4)
+				int endX = rev.cachedX + rev.cachedSize;
+				while (cachedX < endX)
 				{
 					if (cachedX > -1 && cachedX < textureSize)
 					{
-						int num5 = cachedX - rev.cachedX + num3;
-						if (rev.cachedBuffer[num5])
+						int stencilIndex = cachedX - rev.cachedX + stencilRow;
+						if (rev.cachedBuffer[stencilIndex])
 						{
-							mBuffer1[cachedX + num2] = item;
+							mBuffer1[cachedX + bufferRow] = item;
 						}
 					}
 					cachedX++;
@@ -275,64 +275,64 @@ public class FOWGenerator : MonoBehaviour
 	private void Cache(Revealer rev, float scale)
 	{
 		Vector3 pos = rev.pos;
-		int num = Mathf.FloorToInt((pos.x - rev.outer) * scale);
-		int num2 = Mathf.FloorToInt((pos.z - rev.outer) * scale);
-		int num3 = Mathf.FloorToInt((pos.x + rev.outer) * scale);
-		int num4 = Mathf.FloorToInt((pos.z + rev.outer) * scale);
-		int num5 = Mathf.FloorToInt(pos.x * scale);
-		int num6 = Mathf.FloorToInt(pos.z * scale);
-		num5 = Mathf.Clamp(num5, 0, textureSize - 1);
-		num6 = Mathf.Clamp(num6, 0, textureSize - 1);
+		int minX = Mathf.FloorToInt((pos.x - rev.outer) * scale);
+		int minY = Mathf.FloorToInt((pos.z - rev.outer) * scale);
+		int maxX = Mathf.FloorToInt((pos.x + rev.outer) * scale);
+		int maxY = Mathf.FloorToInt((pos.z + rev.outer) * scale);
+		int centerX = Mathf.FloorToInt(pos.x * scale);
+		int centerY = Mathf.FloorToInt(pos.z * scale);
+		centerX = Mathf.Clamp(centerX, 0, textureSize - 1);
+		centerY = Mathf.Clamp(centerY, 0, textureSize - 1);
 		// Side is the floored outer diameter in pixels; outer 300 at scale 0.0135 gives about 8.
-		int num7 = Mathf.FloorToInt(num3 - num);
-		rev.cachedBuffer = new bool[num7 * num7];
-		rev.cachedSize = num7;
-		rev.cachedX = num;
-		rev.cachedY = num2;
-		int num8 = num7 * num7;
-		for (int i = 0; i < num8; i++)
+		int size = Mathf.FloorToInt(maxX - minX);
+		rev.cachedBuffer = new bool[size * size];
+		rev.cachedSize = size;
+		rev.cachedX = minX;
+		rev.cachedY = minY;
+		int cellCount = size * size;
+		for (int i = 0; i < cellCount; i++)
 		{
 			rev.cachedBuffer[i] = false;
 		}
 		// Squared radii in pixels, compared with squared pixel offsets.
-		int num9 = Mathf.FloorToInt(rev.inner * rev.inner * scale * scale);
-		int num10 = Mathf.FloorToInt(rev.outer * rev.outer * scale * scale);
-		for (int j = num2; j < num4 && j < num2 + num7; j++)
+		int innerSqr = Mathf.FloorToInt(rev.inner * rev.inner * scale * scale);
+		int outerSqr = Mathf.FloorToInt(rev.outer * rev.outer * scale * scale);
+		for (int j = minY; j < maxY && j < minY + size; j++)
 		{
 			if (j <= -1 || j >= textureSize)
 			{
 				continue;
 			}
-			for (int k = num; k < num3; k++)
+			for (int k = minX; k < maxX; k++)
 			{
 				if (k <= -1 || k >= textureSize)
 				{
 					continue;
 				}
-				int num11 = k - num5;
-				int num12 = j - num6;
-				int num13 = num11 * num11 + num12 * num12;
+				int dx = k - centerX;
+				int dy = j - centerY;
+				int distSqr = dx * dx + dy * dy;
 				// The centre pixel is always marked, even when the inner radius is under one
 				// pixel.
-				if (num13 < num9 || (num5 == k && num6 == j))
+				if (distSqr < innerSqr || (centerX == k && centerY == j))
 				{
-					rev.cachedBuffer[k - num + (j - num2) * num7] = true;
+					rev.cachedBuffer[k - minX + (j - minY) * size] = true;
 					continue;
 				}
-				if (num13 >= num10)
+				if (distSqr >= outerSqr)
 				{
 					continue;
 				}
 				// In the outer ring a pixel is set only if the point inner units from the centre
 				// toward it lies inside the texture.
-				Vector2 vector = new Vector2(num11, num12);
+				Vector2 vector = new Vector2(dx, dy);
 				vector.Normalize();
 				vector *= rev.inner;
-				int num14 = num5 + Mathf.FloorToInt(vector.x);
-				int num15 = num6 + Mathf.FloorToInt(vector.y);
-				if (num14 > -1 && num14 < textureSize && num15 > -1 && num15 < textureSize)
+				int innerX = centerX + Mathf.FloorToInt(vector.x);
+				int innerY = centerY + Mathf.FloorToInt(vector.y);
+				if (innerX > -1 && innerX < textureSize && innerY > -1 && innerY < textureSize)
 				{
-					rev.cachedBuffer[k - num + (j - num2) * num7] = true;
+					rev.cachedBuffer[k - minX + (j - minY) * size] = true;
 				}
 			}
 		}
@@ -346,45 +346,45 @@ public class FOWGenerator : MonoBehaviour
 	{
 		for (int i = 0; i < textureSize; i++)
 		{
-			int num = i * textureSize;
-			int num2 = i - 1;
-			if (num2 < 0)
+			int row = i * textureSize;
+			int prevRow = i - 1;
+			if (prevRow < 0)
 			{
-				num2 = 0;
+				prevRow = 0;
 			}
-			int num3 = i + 1;
-			if (num3 == textureSize)
+			int nextRow = i + 1;
+			if (nextRow == textureSize)
 			{
-				num3 = i;
+				nextRow = i;
 			}
-			num2 *= textureSize;
-			num3 *= textureSize;
+			prevRow *= textureSize;
+			nextRow *= textureSize;
 			for (int j = 0; j < textureSize; j++)
 			{
-				int num4 = j - 1;
-				if (num4 < 0)
+				int prevX = j - 1;
+				if (prevX < 0)
 				{
-					num4 = 0;
+					prevX = 0;
 				}
-				int num5 = j + 1;
-				if (num5 == textureSize)
+				int nextX = j + 1;
+				if (nextX == textureSize)
 				{
-					num5 = j;
+					nextX = j;
 				}
-				int num6 = j + num;
-				int num7 = mBuffer1[num6].r;
-				num7 += (int)mBuffer1[num4 + num].r;
-				num7 += (int)mBuffer1[num5 + num].r;
-				num7 += (int)mBuffer1[j + num2].r;
-				num7 += (int)mBuffer1[j + num3].r;
-				num7 += (int)mBuffer1[num4 + num2].r;
-				num7 += (int)mBuffer1[num5 + num2].r;
-				num7 += (int)mBuffer1[num4 + num3].r;
-				num7 += (int)mBuffer1[num5 + num3].r;
-				Color32 color = mBuffer2[num6];
+				int index = j + row;
+				int sum = mBuffer1[index].r;
+				sum += (int)mBuffer1[prevX + row].r;
+				sum += (int)mBuffer1[nextX + row].r;
+				sum += (int)mBuffer1[j + prevRow].r;
+				sum += (int)mBuffer1[j + nextRow].r;
+				sum += (int)mBuffer1[prevX + prevRow].r;
+				sum += (int)mBuffer1[nextX + prevRow].r;
+				sum += (int)mBuffer1[prevX + nextRow].r;
+				sum += (int)mBuffer1[nextX + nextRow].r;
+				Color32 color = mBuffer2[index];
 				// Nine samples of at most 255 sum to at most 2295, so dividing by 9 fits a byte.
-				color.r = (byte)(num7 / 9);
-				mBuffer2[num6] = color;
+				color.r = (byte)(sum / 9);
+				mBuffer2[index] = color;
 			}
 		}
 		Color32[] array = mBuffer1;
