@@ -377,15 +377,15 @@ public class BuyPowerupPanel : MonoBehaviour
                 else if (!UnitManager.Instance.RequirementsMetForUpgrading(powerupType))
                 {
                     PowerUpStat consumableStatsForNextLevel = UnitManager.Instance.GetConsumableStatsForNextLevel(powerupType);
-                    int num = 0;
+                    int requiredLevel = 0;
                     // If there are no next-level stats, the requirement shows as 0 rather than
                     // failing.
                     if (consumableStatsForNextLevel != null)
                     {
-                        num = consumableStatsForNextLevel.levelReq;
+                        requiredLevel = consumableStatsForNextLevel.levelReq;
                     }
 
-                    m_upgradeNotAvailableLabel.text = Language.Get("CONSUMABLE_UPGRADE_REQ_NOT_MET", "Text").Replace("{X}", num.ToString());
+                    m_upgradeNotAvailableLabel.text = Language.Get("CONSUMABLE_UPGRADE_REQ_NOT_MET", "Text").Replace("{X}", requiredLevel.ToString());
                 }
             }
         }
@@ -432,36 +432,36 @@ public class BuyPowerupPanel : MonoBehaviour
 
         if ((bool)m_effectdiff)
         {
-            int num2 = 0;
-            int num3 = 0;
+            int currentEffect = 0;
+            int upgradedEffect = 0;
             if (powerupType == PowerupType.FoofPowder || powerupType == PowerupType.ControlBomb)
             {
                 // For FoofPowder and ControlBomb the effect is a duration taken from the first
                 // stat. Casting to int drops any fractional seconds before the difference is
                 // computed.
-                num2 = (int)UnitManager.Instance.GetUnitConsumableDuration_ENRAGE(powerupType);
-                num3 = (int)UnitManager.Instance.GetUpgradedUnitConsumableDuration_ENRAGE(powerupType);
+                currentEffect = (int)UnitManager.Instance.GetUnitConsumableDuration_ENRAGE(powerupType);
+                upgradedEffect = (int)UnitManager.Instance.GetUpgradedUnitConsumableDuration_ENRAGE(powerupType);
             }
             else
             {
-                num2 = UnitManager.Instance.GetUnitConsumablePower_STUN(powerupType);
-                num3 = UnitManager.Instance.GetUpgradedUnitConsumablePower_STUN(powerupType);
+                currentEffect = UnitManager.Instance.GetUnitConsumablePower_STUN(powerupType);
+                upgradedEffect = UnitManager.Instance.GetUpgradedUnitConsumablePower_STUN(powerupType);
             }
 
             // The difference is shown only when the next level actually improves the stat. A zero
             // or negative difference, for example at max level, leaves the label blank.
-            int num4 = num3 - num2;
-            if (num4 <= 0)
+            int effectGain = upgradedEffect - currentEffect;
+            if (effectGain <= 0)
             {
                 m_effectdiff.text = string.Empty;
             }
             else if (powerupType == PowerupType.FoofPowder || powerupType == PowerupType.ControlBomb)
             {
-                m_effectdiff.text = "+" + num4 + Language.Get("DURATION_SECOND", "Buildings");
+                m_effectdiff.text = "+" + effectGain + Language.Get("DURATION_SECOND", "Buildings");
             }
             else
             {
-                m_effectdiff.text = "+" + num4;
+                m_effectdiff.text = "+" + effectGain;
             }
         }
 
@@ -612,7 +612,7 @@ public class BuyPowerupPanel : MonoBehaviour
             NetworkManager instance = NetworkManager.Instance;
             // Seconds remaining on the upgrade. This is compared against the bracket thresholds in
             // the skull conversion formula.
-            double num = consumableUpgradeTimeLeft.TotalMinutes * 60.0;
+            double secondsLeft = consumableUpgradeTimeLeft.TotalMinutes * 60.0;
             NetworkManager.ResourceToSkullsType skullsType = NetworkManager.ResourceToSkullsType.TIME;
             int requestResult;
             JSONObject value;
@@ -635,56 +635,56 @@ public class BuyPowerupPanel : MonoBehaviour
             else
             {
                 bool flag = false;
-                int num3 = 0;
-                int num4 = 0;
-                float num5 = (float)num;
+                int bracketIndex = 0;
+                int price = 0;
+                float seconds = (float)secondsLeft;
                 if (value != null)
                 {
-                    float num6 = 0f;
-                    float num7 = 0f;
-                    float num8 = 0f;
-                    float num9 = 0f;
-                    int num10 = 1;
+                    float upperSkulls = 0f;
+                    float lowerSkulls = 0f;
+                    float upperSeconds = 0f;
+                    float lowerSeconds = 0f;
+                    int baseSkulls = 1;
                     // Walks the numbered brackets "0", "1", "2"… in order and stops at the first
                     // one whose field 2 is at least the seconds left, or at the last bracket
                     // present. It also stops on a missing entry or one with fewer than five
                     // values, in which case the price stays 0.
                     while (!flag)
                     {
-                        string str = num3.ToString();
-                        int num11 = num3 + 1;
-                        string fieldId = num11.ToString();
+                        string str = bracketIndex.ToString();
+                        int nextIndex = bracketIndex + 1;
+                        string fieldId = nextIndex.ToString();
                         JSONObject field = value.GetField(str);
                         if ((bool)field && field.Count >= 5)
                         {
-                            num8 = field[2].n;
+                            upperSeconds = field[2].n;
                             // When no later bracket exists, the last bracket is used even if the
                             // time left exceeds its field 2. This extrapolates beyond that bracket
                             // instead of capping the price.
-                            if (num5 <= num8 || !value.HasField(fieldId))
+                            if (seconds <= upperSeconds || !value.HasField(fieldId))
                             {
-                                num6 = field[0].n;
-                                num7 = field[1].n;
-                                num9 = field[3].n;
-                                num10 = (int)field[4].n;
+                                upperSkulls = field[0].n;
+                                lowerSkulls = field[1].n;
+                                lowerSeconds = field[3].n;
+                                baseSkulls = (int)field[4].n;
                                 // Clamps the lower bound of each pair so it never exceeds the
                                 // upper bound. This keeps the interpolation from inverting.
-                                if (num6 < num7)
+                                if (upperSkulls < lowerSkulls)
                                 {
-                                    num7 = num6;
+                                    lowerSkulls = upperSkulls;
                                 }
 
-                                if (num8 < num9)
+                                if (upperSeconds < lowerSeconds)
                                 {
-                                    num9 = num8;
+                                    lowerSeconds = upperSeconds;
                                 }
 
                                 // A zero in any bound would make the interpolation meaningless or
                                 // divide by zero, so the bracket's flat value in field 4 is used
                                 // instead.
-                                if (Mathf.Approximately(num6, 0f) || Mathf.Approximately(num7, 0f) || Mathf.Approximately(num8, 0f) || Mathf.Approximately(num9, 0f))
+                                if (Mathf.Approximately(upperSkulls, 0f) || Mathf.Approximately(lowerSkulls, 0f) || Mathf.Approximately(upperSeconds, 0f) || Mathf.Approximately(lowerSeconds, 0f))
                                 {
-                                    num4 = num10;
+                                    price = baseSkulls;
                                 }
                                 else
                                 {
@@ -693,7 +693,7 @@ public class BuyPowerupPanel : MonoBehaviour
                                     // (90 / 540) * 240 + 5 = 45, so the price is 45. Because the
                                     // earlier clamps guarantee field 1 is not above field 0 and
                                     // field 3 is not above field 2, the slope is never negative.
-                                    num4 = Mathf.CeilToInt((num6 - num7) / (num8 - num9) * (num5 - num9) + num10);
+                                    price = Mathf.CeilToInt((upperSkulls - lowerSkulls) / (upperSeconds - lowerSeconds) * (seconds - lowerSeconds) + baseSkulls);
                                 }
 
                                 flag = true;
@@ -704,11 +704,11 @@ public class BuyPowerupPanel : MonoBehaviour
                             flag = true;
                         }
 
-                        num3++;
+                        bracketIndex++;
                     }
                 }
 
-                requestResult = num4;
+                requestResult = price;
             }
 
             if (InstantFinishPrice != null)
