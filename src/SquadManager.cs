@@ -501,7 +501,7 @@ public class SquadManager : MonoBehaviour
 
         // Compares squared 2D distances, skipping the square root. A unit exactly at maxDist is
         // not returned, and the closest one wins.
-        float num1 = maxDist * maxDist;
+        float closestSqrDist = maxDist * maxDist;
         BaseSoldierAI baseSoldierAi1 = null;
         for (int index = 0; index < playerInstances.Count; ++index)
         {
@@ -517,10 +517,10 @@ public class SquadManager : MonoBehaviour
             if (!squadMemberAi.cachedGameObject.activeInHierarchy)
                 continue;
 
-            float num2 = ToolKit.SqrDistance2D(pos, squadMemberAi.cachedTransform.position);
-            if (num2 < (double) num1)
+            float sqrDist = ToolKit.SqrDistance2D(pos, squadMemberAi.cachedTransform.position);
+            if (sqrDist < (double) closestSqrDist)
             {
-                num1 = num2;
+                closestSqrDist = sqrDist;
                 baseSoldierAi1 = squadMemberAi;
             }
         }
@@ -534,7 +534,7 @@ public class SquadManager : MonoBehaviour
         if (enemyInstances.Count <= 0)
             return null;
 
-        float num1 = maxDist * maxDist;
+        float closestSqrDist = maxDist * maxDist;
         BaseSoldierAI baseSoldierAi1 = null;
         for (int index = 0; index < enemyInstances.Count; ++index)
         {
@@ -545,10 +545,10 @@ public class SquadManager : MonoBehaviour
             if (!baseSoldierAi2.isAlive)
                 continue;
 
-            float num2 = ToolKit.SqrDistance2D(pos, baseSoldierAi2.cachedTransform.position);
-            if (num2 < (double) num1)
+            float sqrDist = ToolKit.SqrDistance2D(pos, baseSoldierAi2.cachedTransform.position);
+            if (sqrDist < (double) closestSqrDist)
             {
-                num1 = num2;
+                closestSqrDist = sqrDist;
                 baseSoldierAi1 = baseSoldierAi2;
             }
         }
@@ -563,11 +563,11 @@ public class SquadManager : MonoBehaviour
         if (allInstances.Count <= 0)
             return null;
 
-        float num1 = maxDist * maxDist;
+        float closestSqrDist = maxDist * maxDist;
         Building building1 = null;
         {
             int index = 0;
-            float num2;
+            float sqrDist;
             int count = allInstances.Count;
             for (; index < count; ++index)
             {
@@ -607,10 +607,10 @@ public class SquadManager : MonoBehaviour
                 Vector3 vec1 = !building2.HasAiCollider
                     ? building2.position
                     : building2.AiCollider.ClosestPointOnBounds(pos);
-                num2 = ToolKit.SqrDistance2D(pos, vec1);
-                if (num2 < (double) num1)
+                sqrDist = ToolKit.SqrDistance2D(pos, vec1);
+                if (sqrDist < (double) closestSqrDist)
                 {
-                    num1 = num2;
+                    closestSqrDist = sqrDist;
                     building1 = building2;
                 }
             }
