@@ -520,31 +520,31 @@ public partial class BuildingMadAlchemist : MonoBehaviour
 			NGUITools.SetActive(descriptionLabel2.gameObject, state: true);
 			descriptionLabel2.text = Language.Get(instance.GetConsumableBeingUpgraded().ToString().ToUpper(), "Text") + " - " + Language.Get("UI_LVL", "Text").Replace("{X}", consumableLevel.ToString());
 			float consumableUpgradeInMins = instance.GetUpgradeTimeInMinsToNextLevel(instance.GetConsumableBeingUpgraded());
-			float num = (float)timeLeft.TotalMinutes;
-			float num2 = 1f;
+			float minutesLeft = (float)timeLeft.TotalMinutes;
+			float upgradeProgress = 1f;
 			if (consumableUpgradeInMins > 0f)
 			{
 				// Progress is the share of the total time already spent. For example, 30 minutes
 				// left of a 120-minute upgrade gives 1 - 30/120 = 0.75. Negative time left counts
 				// as zero, and a zero or negative total leaves the bar full.
-				num2 = Mathf.Clamp01(1f - Mathf.Max(num, 0f) / consumableUpgradeInMins);
+				upgradeProgress = Mathf.Clamp01(1f - Mathf.Max(minutesLeft, 0f) / consumableUpgradeInMins);
 			}
-			progressBar.fillAmount = num2;
+			progressBar.fillAmount = upgradeProgress;
 		}
 		else if (instance.IsAnyConsumableBeingBrewed())
 		{
 			timeLeft = instance.GetBrewQueueTimeLeft();
 			NGUITools.SetActive(descriptionLabel2.gameObject, state: false);
 			descriptionLabel.text = Language.Get("UI_TOTAL_BREWING_TIME", "Text");
-			float num3 = instance.TotalBrewInSeconds;
-			float num4 = (float)timeLeft.TotalSeconds;
-			float num5 = 1f;
-			if (num3 > 0f)
+			float totalBrewSeconds = instance.TotalBrewInSeconds;
+			float secondsLeft = (float)timeLeft.TotalSeconds;
+			float brewProgress = 1f;
+			if (totalBrewSeconds > 0f)
 			{
 				// Brewing uses the same formula in seconds, against the queue's total brew time.
-				num5 = Mathf.Clamp01(1f - Mathf.Max(num4, 0f) / num3);
+				brewProgress = Mathf.Clamp01(1f - Mathf.Max(secondsLeft, 0f) / totalBrewSeconds);
 			}
-			progressBar.fillAmount = num5;
+			progressBar.fillAmount = brewProgress;
 		}
 		else
 		{
@@ -604,12 +604,12 @@ public partial class BuildingMadAlchemist : MonoBehaviour
 		{
 			// The cancel message uses half the next level's upgrade cost, rounded down. For
 			// example, a cost of 15 gives 7.
-			int num = Mathf.FloorToInt((float)consumableStatsForNextLevel.upgradeCost * 0.5f);
-			int num2 = GameManager.Instance.GetFreeRumSpace() - GameManager.Instance.LocalPlayerRumAmount();
-			string text = Language.Get("UI_CONFIRM_CANCEL_MESSAGE_RUM", "Text").Replace("{X}", num.ToString());
+			int refundedRum = Mathf.FloorToInt((float)consumableStatsForNextLevel.upgradeCost * 0.5f);
+			int freeRumSpace = GameManager.Instance.GetFreeRumSpace() - GameManager.Instance.LocalPlayerRumAmount();
+			string text = Language.Get("UI_CONFIRM_CANCEL_MESSAGE_RUM", "Text").Replace("{X}", refundedRum.ToString());
 			// The storage warning is only added to the text, and the player can still confirm. The
 			// space is the max rum storage minus the current rum.
-			if (num > num2)
+			if (refundedRum > freeRumSpace)
 			{
 				text = text + "\n\n" + Language.Get("UI_NOT_ENOUGH_STORAGE", "Text");
 			}
