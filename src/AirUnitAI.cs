@@ -111,97 +111,97 @@ public class AirUnitAI : SquadMemberAI
 		// plane only.
 		this.collidingTransforms.RemoveAll (t => t == null || !t.gameObject.activeInHierarchy);
 		if (this.collidingTransforms.Count > 0) {
-			Vector3 vector = Vector3.zero;
+			Vector3 collisionCenter = Vector3.zero;
 			for (int i = 0; i < this.collidingTransforms.Count; i++) {
-				vector += this.collidingTransforms[i].position;
+				collisionCenter += this.collidingTransforms[i].position;
 			}
-			vector /= (float)this.collidingTransforms.Count;
-			this.avoidDirection = vector - this.cachedTransform.position;
+			collisionCenter /= (float)this.collidingTransforms.Count;
+			this.avoidDirection = collisionCenter - this.cachedTransform.position;
 			this.avoidDirection.y = 0f;
 			this.avoidDirection.Normalize ();
-			bool flag = ToolKit.IsPointOnRightSide (this.cachedTransform.position, this.cachedTransform.position + this.cachedTransform.forward, vector);
+			bool obstacleOnRight = ToolKit.IsPointOnRightSide (this.cachedTransform.position, this.cachedTransform.position + this.cachedTransform.forward, collisionCenter);
 			this.avoidDot = Vector3.Dot (this.cachedTransform.forward, this.avoidDirection);
-			this.avoidSide = (!flag) ? 1f : -1f;
+			this.avoidSide = (!obstacleOnRight) ? 1f : -1f;
 			// Avoidance only kicks in when that average lies ahead, with a cosine above 0.25
 			// (about 75 degrees or less off forward).
 			this.isAvoiding = (this.avoidDot > 0.25f);
 		} else {
 			this.isAvoiding = false;
 		}
-		float num = Time.fixedDeltaTime;
-		float num2 = Time.fixedTime;
+		float deltaTime = Time.fixedDeltaTime;
+		float now = Time.fixedTime;
 		Squad squad = this.GetSquad ();
 		Squad.TargetObjective targetObjective = (!squad) ? null : squad.GetTarget ();
-		bool flag2 = true;
+		bool shouldMove = true;
 		SquadMemberAI.States currentState = this.GetCurrentState ();
 		if (currentState == SquadMemberAI.States.Idle) {
-			flag2 = false;
+			shouldMove = false;
 		} else if (currentState == SquadMemberAI.States.WaitForOrders) {
-			flag2 = false;
+			shouldMove = false;
 		}
 		// This replay check forces movement on even in Idle or WaitForOrders.
 		if (ReplayManager.Instance.IsReplaying ()) {
-			flag2 = true;
+			shouldMove = true;
 		}
-		// Fallback goal far off the map; it is only used if a branch below sets flag2 back to
+		// Fallback goal far off the map; it is only used if a branch below sets shouldMove back to
 		// true.
-		Vector3 vector2 = new Vector3 (-2000f, 0f, -2000f);
+		Vector3 goalPosition = new Vector3 (-2000f, 0f, -2000f);
 		if (currentState == SquadMemberAI.States.Retreat) {
-			vector2 = (Vector3)SpawnZone.instance.GetRetreatTargetPoint (this.cachedTransform.position);
+			goalPosition = (Vector3)SpawnZone.instance.GetRetreatTargetPoint (this.cachedTransform.position);
 			// Retreat height follows the target plus the current offset when there is a target,
 			// but never drops below the flight floor.
-			vector2.y = Mathf.Max (this.minFlightHeight, (targetObjective != null) ? (targetObjective.TargetPosition.y + this.heightAboveTarget) : this.minFlightHeight);
+			goalPosition.y = Mathf.Max (this.minFlightHeight, (targetObjective != null) ? (targetObjective.TargetPosition.y + this.heightAboveTarget) : this.minFlightHeight);
 		} else if (targetObjective != null && targetObjective.IsValid) {
-			vector2 = targetObjective.GetClosestTargetPositionOnBounds (this.cachedTransform.position);
-			vector2.y = Mathf.Max (this.minFlightHeight, targetObjective.TargetPosition.y + this.heightAboveTarget);
+			goalPosition = targetObjective.GetClosestTargetPositionOnBounds (this.cachedTransform.position);
+			goalPosition.y = Mathf.Max (this.minFlightHeight, targetObjective.TargetPosition.y + this.heightAboveTarget);
 		} else {
-			flag2 = false;
+			shouldMove = false;
 		}
-		if (!flag2) {
+		if (!shouldMove) {
 			this.currentSpeed = 0f;
 		}
-		if (flag2) {
+		if (shouldMove) {
 			// Every 1 to 4 seconds pick a new height offset of 3 to 4, so units in a squad do not
 			// fly at one exact height.
-			if (this.nextHeightChangeTime < num2) {
-				this.nextHeightChangeTime = num2 + UnityEngine.Random.Range (1f, 4f);
+			if (this.nextHeightChangeTime < now) {
+				this.nextHeightChangeTime = now + UnityEngine.Random.Range (1f, 4f);
 				this.heightAboveTarget = UnityEngine.Random.Range (3f, 4f);
 			}
-			this.distanceToTarget = ToolKit.Distance2D (this.cachedTransform.position, vector2);
+			this.distanceToTarget = ToolKit.Distance2D (this.cachedTransform.position, goalPosition);
 			// Speed cap eases off within 5 units of the goal, e.g. distance 2 with walkSpeed 10
 			// gives 10 * 0.4 = 4, but never below 0.2.
-			float num3 = Mathf.Max (0.2f, this.walkSpeed * Mathf.Min (1f, this.distanceToTarget * 0.2f));
+			float maxSpeed = Mathf.Max (0.2f, this.walkSpeed * Mathf.Min (1f, this.distanceToTarget * 0.2f));
 			// Fly along the current heading and only climb or sink toward the goal; turning is
 			// done below. The 5-unit minimum keeps the slope gentle close in.
-			Vector3 vector3 = this.cachedTransform.forward * Mathf.Max (5f, this.distanceToTarget);
-			vector3.y = vector2.y - this.cachedTransform.position.y;
-			vector3.Normalize ();
+			Vector3 flyDirection = this.cachedTransform.forward * Mathf.Max (5f, this.distanceToTarget);
+			flyDirection.y = goalPosition.y - this.cachedTransform.position.y;
+			flyDirection.Normalize ();
 			if (this.cachedRigidbody) {
-				Vector3 vector4 = vector3 * this.currentSpeed;
-				Vector3 vector5 = vector4 - this.cachedRigidbody.velocity;
+				Vector3 targetVelocity = flyDirection * this.currentSpeed;
+				Vector3 velocityChange = targetVelocity - this.cachedRigidbody.velocity;
 				// Each axis of the velocity change is limited to accelerationRate per physics
 				// step, so corrections stay smooth.
-				vector5.x = Mathf.Clamp (vector5.x, -this.accelerationRate, this.accelerationRate);
-				vector5.y = Mathf.Clamp (vector5.y, -this.accelerationRate, this.accelerationRate);
-				vector5.z = Mathf.Clamp (vector5.z, -this.accelerationRate, this.accelerationRate);
-				this.cachedRigidbody.AddForce (vector5, ForceMode.VelocityChange);
+				velocityChange.x = Mathf.Clamp (velocityChange.x, -this.accelerationRate, this.accelerationRate);
+				velocityChange.y = Mathf.Clamp (velocityChange.y, -this.accelerationRate, this.accelerationRate);
+				velocityChange.z = Mathf.Clamp (velocityChange.z, -this.accelerationRate, this.accelerationRate);
+				this.cachedRigidbody.AddForce (velocityChange, ForceMode.VelocityChange);
 			} else {
-				this.cachedTransform.position += vector3 * this.currentSpeed * num;
+				this.cachedTransform.position += flyDirection * this.currentSpeed * deltaTime;
 			}
 			if (this.isAvoiding) {
 				// While avoiding, slow down to no less than 0.1 and build up the turn weight over
 				// two seconds.
-				this.currentSpeed -= num * this.accelerationRate;
+				this.currentSpeed -= deltaTime * this.accelerationRate;
 				if (this.currentSpeed < 0.1f) {
 					this.currentSpeed = 0.1f;
 				}
-				this.avoidWeight += num * 0.5f;
+				this.avoidWeight += deltaTime * 0.5f;
 				if (this.avoidWeight > 1f) {
 					this.avoidWeight = 1f;
 				}
 				// The avoidance yaw offset builds up toward the side away from the obstacles and
 				// is held within ±75 degrees.
-				this.avoidAngle += num * this.avoidForce * this.avoidSide;
+				this.avoidAngle += deltaTime * this.avoidForce * this.avoidSide;
 				if (this.avoidAngle > 75f) {
 					this.avoidAngle = 75f;
 				} else if (this.avoidAngle < -75f) {
@@ -209,12 +209,12 @@ public class AirUnitAI : SquadMemberAI
 				}
 			} else {
 				if (this.distanceToTarget > 0f) {
-					this.currentSpeed += num * this.accelerationRate;
-					if (this.currentSpeed > num3) {
-						this.currentSpeed = num3;
+					this.currentSpeed += deltaTime * this.accelerationRate;
+					if (this.currentSpeed > maxSpeed) {
+						this.currentSpeed = maxSpeed;
 					}
 				}
-				this.avoidWeight -= num * 0.5f;
+				this.avoidWeight -= deltaTime * 0.5f;
 				if (this.avoidWeight < 0f) {
 					this.avoidWeight = 0f;
 				}
@@ -222,13 +222,13 @@ public class AirUnitAI : SquadMemberAI
 					if (Mathf.Abs (this.avoidAngle) > 0.01f) {
 						// The offset decays at a quarter of its build-up rate and snaps to zero
 						// once it is within 0.01.
-						this.avoidAngle -= Mathf.Min (Mathf.Abs (this.avoidAngle), num * this.avoidForce * 0.25f * Mathf.Sign (this.avoidAngle));
+						this.avoidAngle -= Mathf.Min (Mathf.Abs (this.avoidAngle), deltaTime * this.avoidForce * 0.25f * Mathf.Sign (this.avoidAngle));
 					} else {
 						this.avoidAngle = 0f;
 					}
 				}
 			}
-			Vector3 from = vector2 - this.cachedTransform.position;
+			Vector3 from = goalPosition - this.cachedTransform.position;
 			from.y = 0f;
 			// Use the current heading when the goal is straight below or above, because
 			// LookRotation needs a nonzero vector.
@@ -238,10 +238,10 @@ public class AirUnitAI : SquadMemberAI
 			Quaternion quaternion = Quaternion.LookRotation (from, Vector3.up);
 			float y = this.cachedTransform.rotation.eulerAngles.y;
 			float y2 = quaternion.eulerAngles.y;
-			float num4 = Mathf.LerpAngle (y, y2, Mathf.Min (1f, num * this.rotationSpeed));
+			float turnedYaw = Mathf.LerpAngle (y, y2, Mathf.Min (1f, deltaTime * this.rotationSpeed));
 			// Blend the yaw toward the goal and then toward the avoidance offset; pitch and roll
 			// are always kept at zero.
-			float y3 = Mathf.LerpAngle (num4, y + this.avoidAngle, Mathf.Min (1f, num * this.avoidWeight * this.rotationSpeed));
+			float y3 = Mathf.LerpAngle (turnedYaw, y + this.avoidAngle, Mathf.Min (1f, deltaTime * this.avoidWeight * this.rotationSpeed));
 			this.cachedTransform.rotation = Quaternion.Euler (0f, y3, 0f);
 		}
 		return;
@@ -313,9 +313,9 @@ public class AirUnitAI : SquadMemberAI
 		if (targetGameObject == null) {
 			return false;
 		}
-		float num = target.GetSqrDistanceToTarget (this.cachedTransform.position);
-		float num2 = this.AttackRange * this.AttackRange;
-		return num < num2;
+		float sqrDistance = target.GetSqrDistanceToTarget (this.cachedTransform.position);
+		float sqrAttackRange = this.AttackRange * this.AttackRange;
+		return sqrDistance < sqrAttackRange;
 	}
 
 	/// <summary>
