@@ -4,34 +4,34 @@ using System;
 public partial class GameManager : MonoBehaviour
 {
     /// <summary>
-    /// Thin facade over the stored profile ffo. The setters forward values with no range, null or
-    /// sign check, so callers must keep counters and timers within whatever limits they need.
+    /// Thin facade over the stored profile playerProfile. The setters forward values with no range,
+    /// null or sign check, so callers must keep counters and timers within whatever limits they need.
     /// </summary>
     internal void SetPlayerFileName(string fileName)
     {
-        this.ffo.jfm(fileName);
+        this.playerProfile.jfm(fileName);
     }
     internal int GetMaxTunnels()
     {
-        return this.ffo.jhf();
+        return this.playerProfile.jhf();
     }
     internal void SetMaxTunnels(int value)
     {
         // This is the only setter here that does more than store. It writes the new limit first,
         // then calls fui(false), so fui sees the updated value.
-        this.ffo.jhg(value);
+        this.playerProfile.jhg(value);
         // Keep this after the write. Calling it first would let it act on the previous maximum.
         this.fui(false);
     }
     internal string GetPlayerFileName()
     {
-        return this.ffo.jfd();
+        return this.playerProfile.jfd();
     }
     internal int GetCurrentPlayerDataVersion()
     {
-        // Read from the manager's own field, not from ffo, so it does not change when a different
-        // profile file is selected.
-        return this.fgd;
+        // Read from the manager's own field, not from playerProfile, so it does not change when a
+        // different profile file is selected.
+        return this.friendCount;
     }
     internal bool IsCurrentPlayerFile(string fileName)
     {
@@ -41,91 +41,91 @@ public partial class GameManager : MonoBehaviour
     }
     internal string GetPlayerFilePath()
     {
-        return this.ffo.jff();
+        return this.playerProfile.jff();
     }
     internal int GetMaxBombs()
     {
-        return this.ffo.jhj();
+        return this.playerProfile.jhj();
     }
     internal void SetMaxBombs(int value)
     {
-        this.ffo.jhk(value);
+        this.playerProfile.jhk(value);
     }
     internal int GetBarrels()
     {
-        return this.ffo.jhl();
+        return this.playerProfile.jhl();
     }
     internal void SetBarrels(int value)
     {
-        this.ffo.jhm(value);
+        this.playerProfile.jhm(value);
     }
     internal DateTime GetLastServerTime()
     {
-        return this.ffo.jhn();
+        return this.playerProfile.jhn();
     }
     internal void SetLastServerTime(DateTime value)
     {
-        this.ffo.jho(value);
+        this.playerProfile.jho(value);
     }
     internal float GetTimeShift()
     {
-        return this.ffo.jhp();
+        return this.playerProfile.jhp();
     }
     internal void SetTimeShift(float value)
     {
-        this.ffo.jhq(value);
+        this.playerProfile.jhq(value);
     }
     internal DateTime GetTimeShiftPauseBegin()
     {
-        return this.ffo.jhr();
+        return this.playerProfile.jhr();
     }
     internal void SetTimeShiftPauseBegin(DateTime value)
     {
-        this.ffo.jhs(value);
+        this.playerProfile.jhs(value);
     }
     internal float GetTimeShiftPauseTotal()
     {
-        return this.ffo.jht();
+        return this.playerProfile.jht();
     }
     internal void SetTimeShiftPauseTotal(float value)
     {
-        this.ffo.jhu(value);
+        this.playerProfile.jhu(value);
     }
     internal DateTime GetRefillBegin()
     {
-        return this.ffo.jhv();
+        return this.playerProfile.jhv();
     }
     internal void SetRefillBegin(DateTime value)
     {
-        this.ffo.jhw(value);
+        this.playerProfile.jhw(value);
     }
     internal DateTime GetRefillLast()
     {
-        return this.ffo.jhz();
+        return this.playerProfile.jhz();
     }
     internal void SetRefillLast(DateTime value)
     {
-        this.ffo.jia(value);
+        this.playerProfile.jia(value);
     }
     internal float GetRefillPauseTotal()
     {
-        return this.ffo.jib();
+        return this.playerProfile.jib();
     }
     internal void SetRefillPauseTotal(float value)
     {
-        this.ffo.jic(value);
+        this.playerProfile.jic(value);
     }
     internal DateTime GetCurrentShieldBegin()
     {
-        return this.ffo.jid();
+        return this.playerProfile.jid();
     }
     internal void SetCurrentShieldBegin(DateTime value)
     {
-        this.ffo.jie(value);
+        this.playerProfile.jie(value);
     }
     internal float GetCurrentShieldPauseTotal()
     {
-        return this.ffo.jif();
+        return this.playerProfile.jif();
     }
     /// <summary>
     /// Only an additive form exists for the shield pause total. Each pause adds its length, e.g.
@@ -136,32 +136,32 @@ public partial class GameManager : MonoBehaviour
     {
         // The read and the write are separate steps on the same profile. Two concurrent calls
         // could each read 2.5, and one addition would then be lost.
-        PlayerData playerData = this.ffo;
+        PlayerData playerData = this.playerProfile;
         playerData.jig(playerData.jif() + amount);
     }
     internal DateTime GetBlackoutBegin()
     {
-        return this.ffo.jih();
+        return this.playerProfile.jih();
     }
     internal void SetBlackoutBegin(DateTime value)
     {
-        this.ffo.jii(value);
+        this.playerProfile.jii(value);
     }
     internal float GetBlackoutPauseTotal()
     {
-        return this.ffo.jij();
+        return this.playerProfile.jij();
     }
     internal void SetBlackoutPauseTotal(float value)
     {
-        this.ffo.jik(value);
+        this.playerProfile.jik(value);
     }
     internal DateTime GetTodayBegin()
     {
-        return this.ffo.jil();
+        return this.playerProfile.jil();
     }
     internal void SetTodayBegin(DateTime value)
     {
-        this.ffo.jim(value);
+        this.playerProfile.jim(value);
     }
     /// <summary>
     /// Held as a float while the barrel count above is an int, so fractional availability is kept
@@ -169,11 +169,11 @@ public partial class GameManager : MonoBehaviour
     /// </summary>
     internal float GetAvailableBarrels()
     {
-        return this.ffo.jin();
+        return this.playerProfile.jin();
     }
     internal void SetAvailableBarrels(float value)
     {
-        this.ffo.jio(value);
+        this.playerProfile.jio(value);
     }
     /// <summary>
     /// A null or empty id both count as "no player". Check this before using GetPlayerId, which may
@@ -181,11 +181,11 @@ public partial class GameManager : MonoBehaviour
     /// </summary>
     internal bool HasPlayer()
     {
-        return !String.IsNullOrEmpty(this.ffo.jfn());
+        return !String.IsNullOrEmpty(this.playerProfile.jfn());
     }
     internal string GetPlayerId()
     {
-        return this.ffo.jfn();
+        return this.playerProfile.jfn();
     }
     /// <summary>
     /// The scores from here through the "today" values have getters only in this part. They are
@@ -193,31 +193,31 @@ public partial class GameManager : MonoBehaviour
     /// </summary>
     internal int GetTopScore()
     {
-        return this.ffo.jme();
+        return this.playerProfile.jme();
     }
     internal int GetPersonalBest()
     {
-        return this.ffo.jmg();
+        return this.playerProfile.jmg();
     }
     internal int GetMostCollected()
     {
-        return this.ffo.jmo();
+        return this.playerProfile.jmo();
     }
     internal void SetMostCollected(int value)
     {
-        this.ffo.jmp(value);
+        this.playerProfile.jmp(value);
     }
     internal int GetMostCollectedThisTrip()
     {
-        return this.ffo.jmk();
+        return this.playerProfile.jmk();
     }
     internal int GetMostCollectedTodayAchieved()
     {
-        return this.ffo.jmm();
+        return this.playerProfile.jmm();
     }
     internal int GetMostCollectedToday()
     {
-        return this.ffo.jmi();
+        return this.playerProfile.jmi();
     }
     /// <summary>
     /// The index is forwarded with no bounds check here. Callers can use HasPlaySample to test an
@@ -225,99 +225,99 @@ public partial class GameManager : MonoBehaviour
     /// </summary>
     internal DateTime GetPlaySample(int index)
     {
-        return this.ffo.jot(index);
+        return this.playerProfile.jot(index);
     }
     internal bool HasPlaySample(int index)
     {
-        return this.ffo.jou(index);
+        return this.playerProfile.jou(index);
     }
     internal int GetBarrelsKilled()
     {
-        return this.ffo.jir();
+        return this.playerProfile.jir();
     }
     internal void SetBarrelsKilled(int value)
     {
-        this.ffo.jis(value);
+        this.playerProfile.jis(value);
     }
     internal int GetBarrelsLootedAlive()
     {
-        return this.ffo.jit();
+        return this.playerProfile.jit();
     }
     internal void SetBarrelsLootedAlive(int value)
     {
-        this.ffo.jiu(value);
+        this.playerProfile.jiu(value);
     }
     internal int GetBarrelsLooted()
     {
-        return this.ffo.jiv();
+        return this.playerProfile.jiv();
     }
     internal void SetBarrelsLooted(int value)
     {
-        this.ffo.jiw(value);
+        this.playerProfile.jiw(value);
     }
     internal int GetBarrelsSmashed()
     {
-        return this.ffo.jix();
+        return this.playerProfile.jix();
     }
     internal void SetBarrelsSmashed(int value)
     {
-        this.ffo.jiy(value);
+        this.playerProfile.jiy(value);
     }
     internal int GetBlackouts()
     {
-        return this.ffo.jiz();
+        return this.playerProfile.jiz();
     }
     internal void SetBlackouts(int value)
     {
-        this.ffo.jja(value);
+        this.playerProfile.jja(value);
     }
     internal int GetGhosts()
     {
-        return this.ffo.jjb();
+        return this.playerProfile.jjb();
     }
     internal void SetGhosts(int value)
     {
-        this.ffo.jjc(value);
+        this.playerProfile.jjc(value);
     }
     internal int GetKeys()
     {
-        return this.ffo.jjd();
+        return this.playerProfile.jjd();
     }
     internal void SetKeys(int value)
     {
-        this.ffo.jje(value);
+        this.playerProfile.jje(value);
     }
     internal int GetShields()
     {
-        return this.ffo.jjf();
+        return this.playerProfile.jjf();
     }
     internal void SetShields(int value)
     {
-        this.ffo.jjg(value);
+        this.playerProfile.jjg(value);
     }
     internal int GetParts()
     {
-        return this.ffo.jjh();
+        return this.playerProfile.jjh();
     }
     internal void SetParts(int value)
     {
-        this.ffo.jji(value);
+        this.playerProfile.jji(value);
     }
     internal int GetHistoricalKeys()
     {
-        return this.ffo.jkb();
+        return this.playerProfile.jkb();
     }
     internal void SetHistoricalKeys(int value)
     {
-        this.ffo.jkc(value);
+        this.playerProfile.jkc(value);
     }
     internal string GetNickname()
     {
-        return this.ffo.jln();
+        return this.playerProfile.jln();
     }
     internal void SetNickname(string nickname)
     {
-        this.ffo.jlo(nickname);
+        this.playerProfile.jlo(nickname);
     }
     /// <summary>
     /// Coin amounts are floats, so repeated small additions can pick up rounding error. Round
@@ -325,35 +325,35 @@ public partial class GameManager : MonoBehaviour
     /// </summary>
     internal float GetCoinsDue()
     {
-        return this.ffo.jkd();
+        return this.playerProfile.jkd();
     }
     internal void SetCoinsDue(float value)
     {
-        this.ffo.jke(value);
+        this.playerProfile.jke(value);
     }
     internal float GetCoinsBarrelOut()
     {
-        return this.ffo.jkf();
+        return this.playerProfile.jkf();
     }
     internal void SetCoinsBarrelOut(float value)
     {
-        this.ffo.jkg(value);
+        this.playerProfile.jkg(value);
     }
     internal float GetCoinsTimeShiftPause()
     {
-        return this.ffo.jkh();
+        return this.playerProfile.jkh();
     }
     internal void SetCoinsTimeShiftPause(float value)
     {
-        this.ffo.jki(value);
+        this.playerProfile.jki(value);
     }
     internal int GetBarrelsSwitchedOffWithoutBlackout()
     {
-        return this.ffo.jkj();
+        return this.playerProfile.jkj();
     }
     internal void SetBarrelsSwitchedOffWithoutBlackout(int value)
     {
-        this.ffo.jkk(value);
+        this.playerProfile.jkk(value);
     }
     /// <summary>
     /// These recognition counters are plain set/get with no increment helper. Read, add and set
@@ -361,67 +361,67 @@ public partial class GameManager : MonoBehaviour
     /// </summary>
     internal int GetRecognizedListeningPartnerships()
     {
-        return this.ffo.jkl();
+        return this.playerProfile.jkl();
     }
     internal void SetRecognizedListeningPartnerships(int value)
     {
-        this.ffo.jkm(value);
+        this.playerProfile.jkm(value);
     }
     internal int GetRecognizedCoopGroups()
     {
-        return this.ffo.jkn();
+        return this.playerProfile.jkn();
     }
     internal void SetRecognizedCoopGroups(int value)
     {
-        this.ffo.jko(value);
+        this.playerProfile.jko(value);
     }
     internal int GetRecognizedDuels()
     {
-        return this.ffo.jkp();
+        return this.playerProfile.jkp();
     }
     internal void SetRecognizedDuels(int value)
     {
-        this.ffo.jkq(value);
+        this.playerProfile.jkq(value);
     }
     internal int GetRecognizedPlayAloneWithFriends()
     {
-        return this.ffo.jkr();
+        return this.playerProfile.jkr();
     }
     internal void SetRecognizedPlayAloneWithFriends(int value)
     {
-        this.ffo.jks(value);
+        this.playerProfile.jks(value);
     }
     internal int GetRecognizedPlayAlone()
     {
-        return this.ffo.jkt();
+        return this.playerProfile.jkt();
     }
     internal void SetRecognizedPlayAlone(int value)
     {
-        this.ffo.jku(value);
+        this.playerProfile.jku(value);
     }
     internal int GetRecognizedReferredToClassic()
     {
-        return this.ffo.jkv();
+        return this.playerProfile.jkv();
     }
     internal void SetRecognizedReferredToClassic(int value)
     {
-        this.ffo.jkw(value);
+        this.playerProfile.jkw(value);
     }
     internal int GetRecognizedReferred()
     {
-        return this.ffo.jkx();
+        return this.playerProfile.jkx();
     }
     internal void SetRecognizedReferred(int value)
     {
-        this.ffo.jky(value);
+        this.playerProfile.jky(value);
     }
     internal DateTime GetLastNextTokenTime()
     {
-        return this.ffo.jna();
+        return this.playerProfile.jna();
     }
     internal void SetLastNextTokenTime(DateTime value)
     {
-        this.ffo.jnb(value);
+        this.playerProfile.jnb(value);
     }
     /// <summary>
     /// A plain int with no reserved "none" value defined here. Callers decide what an unset id
@@ -429,10 +429,10 @@ public partial class GameManager : MonoBehaviour
     /// </summary>
     internal int GetCoopProposalId()
     {
-        return this.ffo.jnc();
+        return this.playerProfile.jnc();
     }
     internal void SetCoopProposalId(int value)
     {
-        this.ffo.jnd(value);
+        this.playerProfile.jnd(value);
     }
 }

@@ -21,7 +21,7 @@ public partial class GameManager : MonoBehaviour
 				PurchaseManager.validateReceiptWait -= 0.5f;
 				yield return Yielders.Get(0.5f);
 			}
-			if (fey != null)
+			if (deferredSaveRequest != null)
 			{
 				SavePlayerData(true);
 			}
@@ -141,17 +141,17 @@ public partial class GameManager : MonoBehaviour
 
 		// A value of -1 means no request is outstanding; a new one is only sent after the previous
 		// one clears.
-		while (fhs != -1)
+		while (saveRequestId != -1)
 		{
 			yield return null;
 		}
 		yield return Yielders.EndOfFrame;
-		if (fey != null && (bool)NetworkManager.Instance)
+		if (deferredSaveRequest != null && (bool)NetworkManager.Instance)
 		{
-			fhs = NetworkManager.Instance.BeginNetworkRequest(fey);
+			saveRequestId = NetworkManager.Instance.BeginNetworkRequest(deferredSaveRequest);
 		}
 		// Cleared whether or not it was sent, so the same data is never sent twice.
-		fey = null;
+		deferredSaveRequest = null;
 	}
 
 	private IEnumerator CheckForOldCharacter()
@@ -183,12 +183,12 @@ public partial class GameManager : MonoBehaviour
 	{
 		// Only one caller may queue behind a running level-up sequence; extra calls return at
 		// once.
-		if (fhz)
+		if (levelUpWaiting)
 		{
 			yield break;
 		}
-		fhz = true;
-		while (fhy)
+		levelUpWaiting = true;
+		while (levelUpRunning)
 		{
 			yield return null;
 		}
@@ -200,8 +200,8 @@ public partial class GameManager : MonoBehaviour
 		{
 			yield return null;
 		}
-		fhz = false;
-		fhy = true;
+		levelUpWaiting = false;
+		levelUpRunning = true;
 		// The queue is copied and cleared first so levels added while this runs are handled by the
 		// next call.
 		List<int> levels = new List<int>(availableLevelUps);
@@ -232,7 +232,7 @@ public partial class GameManager : MonoBehaviour
 			}
 			yield return null;
 		}
-		fhy = false;
+		levelUpRunning = false;
 	}
 
 	public IEnumerator HandleDialogBroadcast(JSONObject result)
@@ -261,14 +261,14 @@ public partial class GameManager : MonoBehaviour
 
 	private IEnumerator DownloadRemotePlayersData()
 	{
-		fho = true;
+		pollingRemotePlayers = true;
 		while (RestartDialog.instance == null)
 		{
 			while (GUIManager.Instance.loadingSreenIsOn)
 			{
 				yield return null;
 			}
-			while (fhn || GUIManager.Instance.GetCurrentLevelType() != LevelType.PLAYER_STRONGHOLD || string.IsNullOrEmpty(GetPlayerId()))
+			while (checkingFriendRequests || GUIManager.Instance.GetCurrentLevelType() != LevelType.PLAYER_STRONGHOLD || string.IsNullOrEmpty(GetPlayerId()))
 			{
 				yield return null;
 			}
@@ -282,7 +282,7 @@ public partial class GameManager : MonoBehaviour
 			brawlEnemyUpdateDone(string.Empty);
 			yield return pollInterval;
 		}
-		fho = false;
+		pollingRemotePlayers = false;
 	}
 
 	private IEnumerator SetupChat()

@@ -14,11 +14,11 @@ public partial class GameManager : MonoBehaviour
 	{
 		get
 		{
-			return few;
+			return cardGameAvailable;
 		}
 		set
 		{
-			few = value;
+			cardGameAvailable = value;
 		}
 	}
     #endregion
@@ -77,13 +77,13 @@ public partial class GameManager : MonoBehaviour
 		else if ( obj["key"].str == "BUNNY_REWARD_CATCH" )
 			EasterCurrencyRewardCount = (int)obj["value"].n;
 		else if ( obj["key"].str == "EASTER_BOOST_DURATION" )
-			fgs = (int)obj["value"].n;
+			easterBoostDuration = (int)obj["value"].n;
 		else if ( obj["key"].str == "PEARL_BOOST_DURATION" )
-			fgt = (int)obj["value"].n;
+			pearlBoostDuration = (int)obj["value"].n;
 		else if ( obj["key"].str == "SHOW_WATCH_AD" )
 			displayEmporiumBonusAd = obj["value"].b;
 		else if ( obj["key"].str == "WATCH_AD_REWARD" )
-			fgu = (int)obj["value"].n;
+			watchAdReward = (int)obj["value"].n;
 	}
 
 
@@ -456,10 +456,10 @@ public partial class GameManager : MonoBehaviour
 		freePremiumBuildings.Clear();
 		//Set the building count
 		int count = 0;
-		// A negative count falls back to the stored value fgc.
+		// A negative count falls back to the stored value longestStreak.
 		if (buildingCount < 0)
 		{
-			count = fgc;
+			count = longestStreak;
 		}
 		else
 		{

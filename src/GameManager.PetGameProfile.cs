@@ -7,267 +7,267 @@ using UnityEngine;
 public partial class GameManager : MonoBehaviour
 {
 	/// <summary>
-	/// Each getter below reads from ffo and each Set method writes to it. This manager keeps none
-	/// of these values itself.
+	/// Each getter below reads from playerProfile and each Set method writes to it. This manager
+	/// keeps none of these values itself.
 	/// </summary>
 	internal int GameCoins
 	{
 		get
 		{
-			return ffo.GameCoins;
+			return playerProfile.GameCoins;
 		}
 	}
 
 	internal void SetGameCoins(int value)
 	{
-		ffo.SetGameCoins(value);
+		playerProfile.SetGameCoins(value);
 	}
 
 	internal int GameCash
 	{
 		get
 		{
-			return ffo.GameCash;
+			return playerProfile.GameCash;
 		}
 	}
 
 	internal void SetGameCash(int value)
 	{
-		ffo.SetGameCash(value);
+		playerProfile.SetGameCash(value);
 	}
 
 	internal int GameDesign
 	{
 		get
 		{
-			return ffo.GameDesign;
+			return playerProfile.GameDesign;
 		}
 	}
 
 	internal void SetGameDesign(int value)
 	{
-		ffo.SetGameDesign(value);
+		playerProfile.SetGameDesign(value);
 	}
 
 	internal int GameProgress
 	{
 		get
 		{
-			return ffo.GameProgress;
+			return playerProfile.GameProgress;
 		}
 	}
 
 	internal void SetGameProgress(int value)
 	{
-		ffo.SetGameProgress(value);
+		playerProfile.SetGameProgress(value);
 	}
 
 	internal int PetProgress
 	{
 		get
 		{
-			return ffo.PetProgress;
+			return playerProfile.PetProgress;
 		}
 	}
 
 	internal void SetPetProgress(int value)
 	{
-		ffo.SetPetProgress(value);
+		playerProfile.SetPetProgress(value);
 	}
 
 	internal int Experience
 	{
 		get
 		{
-			return ffo.Experience;
+			return playerProfile.Experience;
 		}
 	}
 
 	internal void SetExperience(int value)
 	{
-		ffo.SetExperience(value);
+		playerProfile.SetExperience(value);
 	}
 
 	internal int Level
 	{
 		get
 		{
-			return ffo.Level;
+			return playerProfile.Level;
 		}
 	}
 
 	internal void SetLevel(int value)
 	{
-		ffo.SetLevel(value);
+		playerProfile.SetLevel(value);
 	}
 
 	internal int GameK
 	{
 		get
 		{
-			return ffo.GameK;
+			return playerProfile.GameK;
 		}
 	}
 
 	internal void SetGameK(int value)
 	{
-		ffo.SetGameK(value);
+		playerProfile.SetGameK(value);
 	}
 
 	internal int GameM
 	{
 		get
 		{
-			return ffo.GameM;
+			return playerProfile.GameM;
 		}
 	}
 
 	internal void SetGameM(int value)
 	{
-		ffo.SetGameM(value);
+		playerProfile.SetGameM(value);
 	}
 
 	internal int EnergyCount
 	{
 		get
 		{
-			return ffo.EnergyCount;
+			return playerProfile.EnergyCount;
 		}
 	}
 
 	internal void SetEnergyCount(int value)
 	{
-		ffo.SetEnergyCount(value);
+		playerProfile.SetEnergyCount(value);
 	}
 
 	internal int InvitedCount
 	{
 		get
 		{
-			return ffo.InvitedCount;
+			return playerProfile.InvitedCount;
 		}
 	}
 
 	internal void SetInvitedCount(int value)
 	{
-		ffo.SetInvitedCount(value);
+		playerProfile.SetInvitedCount(value);
 	}
 
 	internal int Cleaning
 	{
 		get
 		{
-			return ffo.Cleaning;
+			return playerProfile.Cleaning;
 		}
 	}
 
 	internal void SetCleaning(int value)
 	{
-		ffo.SetCleaning(value);
+		playerProfile.SetCleaning(value);
 	}
 
 	internal int Regularity
 	{
 		get
 		{
-			return ffo.Regularity;
+			return playerProfile.Regularity;
 		}
 	}
 
 	internal void SetRegularity(int value)
 	{
-		ffo.SetRegularity(value);
+		playerProfile.SetRegularity(value);
 	}
 
 	internal int DailyBonuses
 	{
 		get
 		{
-			return ffo.DailyBonuses;
+			return playerProfile.DailyBonuses;
 		}
 	}
 
 	internal void SetDailyBonuses(int value)
 	{
-		ffo.SetDailyBonuses(value);
+		playerProfile.SetDailyBonuses(value);
 	}
 
 	internal int RefreshGameCoins
 	{
 		get
 		{
-			return ffo.RefreshGameCoins;
+			return playerProfile.RefreshGameCoins;
 		}
 	}
 
 	internal void SetRefreshGameCoins(int value)
 	{
-		ffo.SetRefreshGameCoins(value);
+		playerProfile.SetRefreshGameCoins(value);
 	}
 
 	internal int RefreshCoinsPrice
 	{
 		get
 		{
-			return ffo.RefreshCoinsPrice;
+			return playerProfile.RefreshCoinsPrice;
 		}
 	}
 
 	internal void SetRefreshCoinsPrice(int value)
 	{
-		ffo.SetRefreshCoinsPrice(value);
+		playerProfile.SetRefreshCoinsPrice(value);
 	}
 
 	internal int RefreshGameDesign
 	{
 		get
 		{
-			return ffo.RefreshGameDesign;
+			return playerProfile.RefreshGameDesign;
 		}
 	}
 
 	internal void SetRefreshGameDesign(int value)
 	{
-		ffo.SetRefreshGameDesign(value);
+		playerProfile.SetRefreshGameDesign(value);
 	}
 
 	internal int RefreshDesignPrice
 	{
 		get
 		{
-			return ffo.RefreshDesignPrice;
+			return playerProfile.RefreshDesignPrice;
 		}
 	}
 
 	internal void SetRefreshDesignPrice(int value)
 	{
-		ffo.SetRefreshDesignPrice(value);
+		playerProfile.SetRefreshDesignPrice(value);
 	}
 
 	internal int MentalHealth
 	{
 		get
 		{
-			return ffo.MentalHealth;
+			return playerProfile.MentalHealth;
 		}
 	}
 
 	internal void SetMentalHealth(int value)
 	{
-		ffo.SetMentalHealth(value);
+		playerProfile.SetMentalHealth(value);
 	}
 
 	internal int PetHealth
 	{
 		get
 		{
-			return ffo.PetHealth;
+			return playerProfile.PetHealth;
 		}
 	}
 
 	internal void SetPetHealth(int value)
 	{
-		ffo.SetPetHealth(value);
+		playerProfile.SetPetHealth(value);
 	}
 
 	/// <summary>
@@ -277,11 +277,11 @@ public partial class GameManager : MonoBehaviour
 	{
 		get
 		{
-			return ffo.ConsumablesDonated;
+			return playerProfile.ConsumablesDonated;
 		}
 		set
 		{
-			ffo.ConsumablesDonated = value;
+			playerProfile.ConsumablesDonated = value;
 		}
 	}
 
@@ -289,59 +289,59 @@ public partial class GameManager : MonoBehaviour
 	{
 		get
 		{
-			return ffo.WebId;
+			return playerProfile.WebId;
 		}
 	}
 
 	internal void SetWebId(int value)
 	{
-		ffo.SetWebId(value);
+		playerProfile.SetWebId(value);
 	}
 
 	internal int Newsletter
 	{
 		get
 		{
-			return ffo.Newsletter;
+			return playerProfile.Newsletter;
 		}
 	}
 
 	internal void SetNewsletter(int value)
 	{
-		ffo.SetNewsletter(value);
+		playerProfile.SetNewsletter(value);
 	}
 
 	internal int LinkOpened
 	{
 		get
 		{
-			return ffo.LinkOpened;
+			return playerProfile.LinkOpened;
 		}
 	}
 
 	internal void SetLinkOpened(int value)
 	{
-		ffo.SetLinkOpened(value);
+		playerProfile.SetLinkOpened(value);
 	}
 
 	internal int FoodStatesCount
 	{
 		get
 		{
-			return ffo.FoodStatesCount;
+			return playerProfile.FoodStatesCount;
 		}
 	}
 
 	internal void SetFoodStatesCount(int value)
 	{
-		ffo.SetFoodStatesCount(value);
+		playerProfile.SetFoodStatesCount(value);
 	}
 
 	internal int ARMExmix
 	{
 		get
 		{
-			return ffo.ARMExmix;
+			return playerProfile.ARMExmix;
 		}
 	}
 
@@ -351,7 +351,7 @@ public partial class GameManager : MonoBehaviour
 	/// </summary>
 	internal void SetARMExmix(int value)
 	{
-		ffo.SetARMExmix(value);
+		playerProfile.SetARMExmix(value);
 		SavePlayerData(true);
 	}
 
@@ -359,7 +359,7 @@ public partial class GameManager : MonoBehaviour
 	{
 		get
 		{
-			return ffo.ARMEtimestamp;
+			return playerProfile.ARMEtimestamp;
 		}
 	}
 
@@ -367,20 +367,20 @@ public partial class GameManager : MonoBehaviour
 	{
 		get
 		{
-			return ffo.ARMCmix;
+			return playerProfile.ARMCmix;
 		}
 	}
 
 	internal void SetARMCmix(int value)
 	{
-		ffo.SetARMCmix(value);
+		playerProfile.SetARMCmix(value);
 	}
 
 	internal int ARMCmixLimit
 	{
 		get
 		{
-			return ffo.ARMCmixLimit;
+			return playerProfile.ARMCmixLimit;
 		}
 	}
 
@@ -388,132 +388,132 @@ public partial class GameManager : MonoBehaviour
 	{
 		get
 		{
-			return ffo.reskinBasket;
+			return playerProfile.reskinBasket;
 		}
 	}
 
 	internal void SetReskinBasket(bool value)
 	{
-		ffo.SetReskinBasket(value);
+		playerProfile.SetReskinBasket(value);
 	}
 
 	internal bool boughtMPT
 	{
 		get
 		{
-			return ffo.boughtMPT;
+			return playerProfile.boughtMPT;
 		}
 	}
 
 	internal void SetBoughtMPT(bool value)
 	{
-		ffo.SetBoughtMPT(value);
+		playerProfile.SetBoughtMPT(value);
 	}
 
 	internal bool iapPromoTriggered
 	{
 		get
 		{
-			return ffo.iapPromoTriggered;
+			return playerProfile.iapPromoTriggered;
 		}
 	}
 
 	internal void SetIapPromoTriggered(bool value)
 	{
-		ffo.SetIapPromoTriggered(value);
+		playerProfile.SetIapPromoTriggered(value);
 	}
 
 	internal bool starterPackShown
 	{
 		get
 		{
-			return ffo.starterPackShown;
+			return playerProfile.starterPackShown;
 		}
 	}
 
 	internal void SetStarterPackShown(bool value)
 	{
-		ffo.SetStarterPackShown(value);
+		playerProfile.SetStarterPackShown(value);
 	}
 
 	internal int ModeUpgradesCount
 	{
 		get
 		{
-			return ffo.ModeUpgradesCount;
+			return playerProfile.ModeUpgradesCount;
 		}
 	}
 
 	internal void SetModeUpgradesCount(int value)
 	{
-		ffo.SetModeUpgradesCount(value);
+		playerProfile.SetModeUpgradesCount(value);
 	}
 
 	internal int AccessoryUpgradesCount
 	{
 		get
 		{
-			return ffo.AccessoryUpgradesCount;
+			return playerProfile.AccessoryUpgradesCount;
 		}
 	}
 
 	internal void SetAccessoryUpgradesCount(int value)
 	{
-		ffo.SetAccessoryUpgradesCount(value);
+		playerProfile.SetAccessoryUpgradesCount(value);
 	}
 
 	internal int PerkUpgradesCount
 	{
 		get
 		{
-			return ffo.PerkUpgradesCount;
+			return playerProfile.PerkUpgradesCount;
 		}
 	}
 
 	internal void SetPerkUpgradesCount(int value)
 	{
-		ffo.SetPerkUpgradesCount(value);
+		playerProfile.SetPerkUpgradesCount(value);
 	}
 
 	/// <summary>
-	/// Reads and writes ffo.initRating directly, with no Set method in between.
+	/// Reads and writes playerProfile.initRating directly, with no Set method in between.
 	/// </summary>
 	internal bool InitRating
 	{
 		get
 		{
-			return ffo.initRating;
+			return playerProfile.initRating;
 		}
 		set
 		{
-			ffo.initRating = value;
+			playerProfile.initRating = value;
 		}
 	}
 
 	/// <summary>
-	/// Returns ffo's list as is. Changes made by callers act on that same list.
+	/// Returns playerProfile's list as is. Changes made by callers act on that same list.
 	/// </summary>
 	internal List<string> AccessoriesInstalled
 	{
 		get
 		{
-			return ffo.AccessoriesInstalled;
+			return playerProfile.AccessoriesInstalled;
 		}
 	}
 
 	/// <summary>
-	/// Kept in fij on this manager, not in ffo, so it is not part of the player values read from
-	/// ffo.
+	/// Kept in nextAccessoryColonyIndex on this manager, not in playerProfile, so it is not part of
+	/// the player values read from playerProfile.
 	/// </summary>
 	internal int NextAccessoryColonyIndex
 	{
 		get
 		{
-			return fij;
+			return nextAccessoryColonyIndex;
 		}
 		set
 		{
-			fij = value;
+			nextAccessoryColonyIndex = value;
 		}
 	}
 
@@ -521,7 +521,7 @@ public partial class GameManager : MonoBehaviour
 	{
 		get
 		{
-			return ffo.CurrentClothes;
+			return playerProfile.CurrentClothes;
 		}
 	}
 
@@ -529,7 +529,7 @@ public partial class GameManager : MonoBehaviour
 	{
 		get
 		{
-			return ffo.CurrentForeground;
+			return playerProfile.CurrentForeground;
 		}
 	}
 
@@ -537,7 +537,7 @@ public partial class GameManager : MonoBehaviour
 	{
 		get
 		{
-			return ffo.CurrentBackground;
+			return playerProfile.CurrentBackground;
 		}
 	}
 
@@ -545,12 +545,12 @@ public partial class GameManager : MonoBehaviour
 	{
 		get
 		{
-			return ffo.BackgroundDisplayedTime;
+			return playerProfile.BackgroundDisplayedTime;
 		}
 	}
 
 	internal void SetBackgroundDisplayedTime(DateTime value)
 	{
-		ffo.SetBackgroundDisplayedTime(value);
+		playerProfile.SetBackgroundDisplayedTime(value);
 	}
 }

@@ -364,21 +364,21 @@ public partial class GameManager : MonoBehaviour {
             }
 
             if (jsonObj.HasField("longest_streak")) {
-                fgc = (int)jsonObj["longest_streak"].n;
+                longestStreak = (int)jsonObj["longest_streak"].n;
                 // Called on both branches so the streak display refreshes even when the server
                 // sent no longest streak.
                 SetFreePremiumBuildings(-1); // update with default values, longest winstreak might have been updated
             }
             else {
-                fgc = 0;
+                longestStreak = 0;
                 SetFreePremiumBuildings(-1); // update with default values, longest winstreak might have been updated
             }
 
             if (jsonObj.HasField("cardSystem")) {
-                fhh = jsonObj["cardSystem"].b;
+                cardSystemPlayer = jsonObj["cardSystem"].b;
             }
             else {
-                fhh = false;
+                cardSystemPlayer = false;
             }
 
             // Receives the session count (1 if missing) and the account age in days (-1 if
@@ -544,7 +544,7 @@ public partial class GameManager : MonoBehaviour {
     internal void DoBrawlQuery(bool fallback) {
         // Must be set before the start-date request so its reply fills the current start rather
         // than the next one.
-        fhm = true;
+        startDateForCurrentBrawl = true;
         tryBrawlEndDate(fallback);
         tryBrawlStartDate(fallback);
     }
@@ -552,8 +552,8 @@ public partial class GameManager : MonoBehaviour {
     internal void tryBrawlEndDate(bool fallback) {
         // -1 means no end-date request is pending. The returned handle stops a second request from
         // being queued while one is outstanding.
-        if (fhi == -1 && NetworkManager.Instance)
-            fhi = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("BRAWL_NEXT_END_DATE", new Action<string>(brawlNextEndDateRetrieved), fallback));
+        if (brawlEndRequestId == -1 && NetworkManager.Instance)
+            brawlEndRequestId = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("BRAWL_NEXT_END_DATE", new Action<string>(brawlNextEndDateRetrieved), fallback));
     }
 
     internal void brawlNextEndDateRetrieved(string result) {
@@ -565,18 +565,18 @@ public partial class GameManager : MonoBehaviour {
         // Quote characters are stripped before conversion. With no value, the end date is set to
         // now.
         if (jsonObj["value"] != null)
-            fgg = Convert.ToDateTime(jsonObj["value"].str.Replace("\"", string.Empty)).ToUniversalTime();
+            brawlEndTime = Convert.ToDateTime(jsonObj["value"].str.Replace("\"", string.Empty)).ToUniversalTime();
         else
-            fgg = NetworkManager.GetCurrentUTCTime().ToUniversalTime();
+            brawlEndTime = NetworkManager.GetCurrentUTCTime().ToUniversalTime();
 
         // Clearing the handle allows the next tryBrawlEndDate call to queue a new request. A
         // literal "null" reply returns early and leaves the handle set.
-        fhi = -1;
+        brawlEndRequestId = -1;
     }
 
     internal void tryBrawlStartDate(bool fallback) {
-        if (fhj == -1 && NetworkManager.Instance) {
-            fhj = NetworkManager.Instance.BeginNetworkRequest(
+        if (brawlStartRequestId == -1 && NetworkManager.Instance) {
+            brawlStartRequestId = NetworkManager.Instance.BeginNetworkRequest(
                 new GameParameterRequest("BRAWL_NEXT_START_DATE", new Action<string>(brawlNextStartDateRetrieved), fallback));
         }
     }
@@ -590,18 +590,18 @@ public partial class GameManager : MonoBehaviour {
             // The first start date after DoBrawlQuery is the current brawl's start, and the next
             // start is unknown until asked again, so it is held at MaxValue. Later replies fill
             // the next start instead.
-            if (fhm) {
-                fgi = Convert.ToDateTime(jsonObj["value"].str.Replace("\"", string.Empty)).ToUniversalTime();
-                fgh = DateTime.MaxValue;
-                fhm = false;
+            if (startDateForCurrentBrawl) {
+                brawlStartTime = Convert.ToDateTime(jsonObj["value"].str.Replace("\"", string.Empty)).ToUniversalTime();
+                nextBrawlStartTime = DateTime.MaxValue;
+                startDateForCurrentBrawl = false;
             }
             else {
-                fgh = Convert.ToDateTime(jsonObj["value"].str.Replace("\"", string.Empty)).ToUniversalTime();
+                nextBrawlStartTime = Convert.ToDateTime(jsonObj["value"].str.Replace("\"", string.Empty)).ToUniversalTime();
             }
         }
         // Resets the pending marker so tryBrawlStartDate can ask again. This happens even when the
         // reply had no "value" field.
-        fhj = -1;
+        brawlStartRequestId = -1;
     }
 
     internal void DoNextBrawlQuery() {
@@ -610,21 +610,21 @@ public partial class GameManager : MonoBehaviour {
 
         // -1 means no league-data request is pending, so each query is queued at most once at a
         // time.
-        if (fhk == -1)
-            fhk = NetworkManager.Instance.BeginNetworkRequest(new PlayerLeagueInfoRequest(GetPlayerId(), new Action<string>(leaderBrawlDataReceived), null, false));
+        if (leagueInfoRequestId == -1)
+            leagueInfoRequestId = NetworkManager.Instance.BeginNetworkRequest(new PlayerLeagueInfoRequest(GetPlayerId(), new Action<string>(leaderBrawlDataReceived), null, false));
 
-        if (fhl == -1)
-            fhl = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("BRAWL_COMBAT_ENABLED", new Action<string>(brawlEnabledFlagReceived), false));
+        if (brawlCombatRequestId == -1)
+            brawlCombatRequestId = NetworkManager.Instance.BeginNetworkRequest(new GameParameterRequest("BRAWL_COMBAT_ENABLED", new Action<string>(brawlEnabledFlagReceived), false));
 
         // MaxValue stands for an unknown end date until brawlNextEndDateRetrieved stores the
         // reply.
-        fgg = DateTime.MaxValue;
+        brawlEndTime = DateTime.MaxValue;
         tryBrawlEndDate(false);
 
         // Moves the known next start into the current slot. MaxValue marks the next start as
         // unknown until a later start-date reply sets it.
-        fgi = fgh;
-        fgh = DateTime.MaxValue;
+        brawlStartTime = nextBrawlStartTime;
+        nextBrawlStartTime = DateTime.MaxValue;
     }
 
     private void leaderBrawlDataReceived(string result) {
@@ -666,15 +666,15 @@ public partial class GameManager : MonoBehaviour {
         else
             LocalPlayerData.SetBrawlPoolPoints(0);
 
-        fhk = -1;
+        leagueInfoRequestId = -1;
     }
 
     private void brawlEnabledFlagReceived(string result) {
         JSONObject jsonObj = new JSONObject(result);
         // Defaults to disabled when the reply has no "value" field.
-        fgj = false;
-        jsonObj.GetField(ref fgj, "value");
-        fhl = -1;
+        brawlCombatEnabled = false;
+        jsonObj.GetField(ref brawlCombatEnabled, "value");
+        brawlCombatRequestId = -1;
     }
 
     internal void ActivateBrawl() {
@@ -685,7 +685,7 @@ public partial class GameManager : MonoBehaviour {
 
         // The forced start coroutine is skipped when that flag is set. The timer coroutines always
         // start.
-        if (!fho) {
+        if (!pollingRemotePlayers) {
             StartCoroutine(DownloadRemotePlayersData());
         }
         StartCoroutine(BrawlTimerCheck());
@@ -750,7 +750,7 @@ public partial class GameManager : MonoBehaviour {
 
             friendsCache.Add(id, new PlayerInfo(id, jo));
         }
-        fgd = friendsCache.Count;
+        friendCount = friendsCache.Count;
         if (onFriendListChange != null)
             onFriendListChange();
     }
@@ -775,8 +775,8 @@ public partial class GameManager : MonoBehaviour {
 
         // The flag lets only one friend-request query run at a time. It is cleared once the
         // response has been handled.
-        if (!fhn && NetworkManager.Instance) {
-            fhn = true;
+        if (!checkingFriendRequests && NetworkManager.Instance) {
+            checkingFriendRequests = true;
 
             NetworkRequest req = new NetworkRequest("/friends/request/" + Instance.GetPlayerId(), null,
                 new Action<string>((response) => {
@@ -845,7 +845,7 @@ public partial class GameManager : MonoBehaviour {
 
                     // The flag is cleared only once the whole response has been processed, so
                     // another check cannot start halfway through.
-                    fhn = false;
+                    checkingFriendRequests = false;
 
                     if (onSocialInviteCountChanged != null)
                         onSocialInviteCountChanged();

@@ -132,22 +132,22 @@ public partial class GameManager : MonoBehaviour
 		jsonobject.AddField("last_event", this.specialEventType.ToString());
 		jsonobject.AddField("lang", this.LocalPlayerData.GetLanguage());
 		jsonobject.AddField("retention_id", this.LocalPlayerData.GetRetentionReward());
-		// The push token is sent only when it is non-empty and differs from the last one sent. fhr
-		// records what was sent, so later saves omit it.
-		if (this.fhr != NotificationManager.m_NotificationToken && NotificationManager.m_NotificationToken != string.Empty)
+		// The push token is sent only when it is non-empty and differs from the last one sent.
+		// lastSentPushToken records what was sent, so later saves omit it.
+		if (this.lastSentPushToken != NotificationManager.m_NotificationToken && NotificationManager.m_NotificationToken != string.Empty)
 		{
 			jsonobject.AddField("push_token", NotificationManager.m_NotificationToken);
-			this.fhr = NotificationManager.m_NotificationToken;
+			this.lastSentPushToken = NotificationManager.m_NotificationToken;
 		}
 		string text = jsonobject["playerid"].str;
-		// The safe path cancels any still-pending save request (fhs, where -1 means none) and
-		// queues a new one. It also drops any deferred snapshot in fey.
+		// The safe path cancels any still-pending save request (saveRequestId, where -1 means none)
+		// and queues a new one. It also drops any deferred snapshot in deferredSaveRequest.
 		if (use_safe)
 		{
-			this.fey = null;
-			if (this.fhs != -1)
+			this.deferredSaveRequest = null;
+			if (this.saveRequestId != -1)
 			{
-				NetworkManager.Instance.CancelNetworkRequest(this.fhs);
+				NetworkManager.Instance.CancelNetworkRequest(this.saveRequestId);
 			}
 			GameManager gameManager = this;
 			NetworkManager instance = NetworkManager.Instance;
@@ -155,12 +155,12 @@ public partial class GameManager : MonoBehaviour
 			Hashtable hashtable = new Hashtable();
 			hashtable.Add("id", text);
 			hashtable.Add("data", jsonobject.Print(false));
-			gameManager.fhs = instance.BeginNetworkRequest(new PlayerRequest2(id, hashtable, new Action<string>(this.OnPlayerSaveCallbackReceived), false));
+			gameManager.saveRequestId = instance.BeginNetworkRequest(new PlayerRequest2(id, hashtable, new Action<string>(this.OnPlayerSaveCallbackReceived), false));
 			return;
 		}
-		// fey holds the latest deferred snapshot. The coroutine starts only when none is pending,
-		// so repeated calls replace the payload instead of starting more coroutines.
-		if (this.fey == null)
+		// deferredSaveRequest holds the latest deferred snapshot. The coroutine starts only when none
+		// is pending, so repeated calls replace the payload instead of starting more coroutines.
+		if (this.deferredSaveRequest == null)
 		{
 			base.StartCoroutine(this.WaitForNetworkManager());
 		}
@@ -169,7 +169,7 @@ public partial class GameManager : MonoBehaviour
 		Hashtable hashtable2 = new Hashtable();
 		hashtable2.Add("id", text);
 		hashtable2.Add("data", jsonobject.Print(false));
-		gameManager2.fey = new PlayerRequest2(id2, hashtable2, new Action<string>(this.OnPlayerSaveCallbackReceived), false);
+		gameManager2.deferredSaveRequest = new PlayerRequest2(id2, hashtable2, new Action<string>(this.OnPlayerSaveCallbackReceived), false);
 	}
 
 	private void OnPlayerSaveCallbackReceived(string _data)
@@ -179,7 +179,7 @@ public partial class GameManager : MonoBehaviour
 			return;
 		}
 		// Marks that no safe save is pending, so the next safe save has nothing to cancel.
-		this.fhs = -1;
+		this.saveRequestId = -1;
 		if (GameManager.accountUpdated != null)
 		{
 			GameManager.accountUpdated();
@@ -285,8 +285,8 @@ public partial class GameManager : MonoBehaviour
 
 	internal void ShowUnitIntros()
 	{
-		// Nothing happens while fhz is set or the intro queue is empty.
-		if (this.fhz || this.availableLevelUps.Count == 0)
+		// Nothing happens while levelUpWaiting is set or the intro queue is empty.
+		if (this.levelUpWaiting || this.availableLevelUps.Count == 0)
 		{
 			return;
 		}
@@ -321,9 +321,9 @@ public partial class GameManager : MonoBehaviour
 			}
 			state = ((!field.b) ? 0 : 1);
 		}
-		// The result is cached in fia as well as returned.
-		this.fia = state > 0;
-		return this.fia;
+		// The result is cached in dailyCardGameActive as well as returned.
+		this.dailyCardGameActive = state > 0;
+		return this.dailyCardGameActive;
 	}
 
 	internal void ShowDailyCardGame()
@@ -334,7 +334,7 @@ public partial class GameManager : MonoBehaviour
 			DailyCardGame component = uipanel.GetComponent<DailyCardGame>();
 			if (component)
 			{
-				component.Init(this.fga, this.fgb);
+				component.Init(this.cardGameDraws, this.cardGameDays);
 			}
 		}
 	}
@@ -428,9 +428,9 @@ public partial class GameManager : MonoBehaviour
 		}
 		// Missing values default to 0 draws and 1 day. These are the values ShowDailyCardGame
 		// passes to Init.
-		this.fga = jsonobject.GetInt("draws", 0);
-		this.fgb = jsonobject.GetInt("days", 1);
-		this.IsCardGameAvailable = this.fga > 0;
+		this.cardGameDraws = jsonobject.GetInt("draws", 0);
+		this.cardGameDays = jsonobject.GetInt("days", 1);
+		this.IsCardGameAvailable = this.cardGameDraws > 0;
 	}
 
 	internal void SetGoldBuff(int amount_100th, int duration)
@@ -467,8 +467,8 @@ public partial class GameManager : MonoBehaviour
 	internal void SetSpecialGoldBuff(int amount_100th)
 	{
 		DateTime t = NetworkManager.GetCurrentUTCTime();
-		// Special buffs take their duration from fgs hours instead of a parameter.
-		DateTime dateTime = t.AddHours((double)Instance.fgs);
+		// Special buffs take their duration from easterBoostDuration hours instead of a parameter.
+		DateTime dateTime = t.AddHours((double)Instance.easterBoostDuration);
 		this.LocalPlayerData.SetSpecialCoinBoostEndTime(dateTime);
 		this.LocalPlayerData.SetSpecialCoinBoostAmount((float)amount_100th / 100f);
 		this.SavePlayerData(false);
@@ -477,7 +477,7 @@ public partial class GameManager : MonoBehaviour
 	internal void SetSpecialRumBuff(int amount_100th)
 	{
 		DateTime t = NetworkManager.GetCurrentUTCTime();
-		DateTime dateTime = t.AddHours((double)Instance.fgs);
+		DateTime dateTime = t.AddHours((double)Instance.easterBoostDuration);
 		this.LocalPlayerData.SetSpecialRumBoostEndTime(dateTime);
 		this.LocalPlayerData.SetSpecialRumBoostAmount((float)amount_100th / 100f);
 		this.SavePlayerData(false);

@@ -152,7 +152,7 @@ public partial class GameManager : MonoBehaviour
 	private int _playerCheckTries;
 	private bool _checkIfPlayerNeeded;
 
-	private static bool few = false;
+	private static bool cardGameAvailable = false;
 
 	// Level loading: LoadLevel stores the scene name or build index to load, the trampoline pass of
 	// LoadLevelCoroutine loads it, and bundle levels keep their name in currentAssetBundleLevel.
@@ -193,18 +193,18 @@ public partial class GameManager : MonoBehaviour
 	public static System.Action tribePlayerListUpdated = null;
 	public static event Action<int> OnLevelUp;
 
-	// Saving: fey is the deferred save waiting to be sent, fhs the id of the queued safe save
-	// (-1 when none), fhr the push token sent last.
-	private PlayerRequest2 fey;
-	private int fhs = -1;
-	private string fhr = string.Empty;
+	// Saving: the deferred save waiting to be sent, the id of the queued safe save (-1 when
+	// none) and the push token sent last.
+	private PlayerRequest2 deferredSaveRequest;
+	private int saveRequestId = -1;
+	private string lastSentPushToken = string.Empty;
 
-	// Store, inventory and the daily card game (fga draws, fgb days).
+	// Store, inventory and the daily card game (its draws and days).
 	internal bool isStoreDataLoaded;
 	private bool fhq;
-	private bool fia;
-	private int fga;
-	private int fgb = 1;
+	private bool dailyCardGameActive;
+	private int cardGameDraws;
+	private int cardGameDays = 1;
 
 	// Special events, from the SPECIAL_EVENT_*_ALTERNATE and bunny keys.
 	internal bool eventActive;
@@ -215,9 +215,9 @@ public partial class GameManager : MonoBehaviour
 	internal int easterMoneyDespawnTimeMax;
 	internal int EasterFlowerPerCoin;
 	internal int EasterCurrencyRewardCount;
-	private int fgs;
-	private int fgt;
-	private int fgu;
+	private int easterBoostDuration;
+	private int pearlBoostDuration;
+	private int watchAdReward;
 	internal bool displayEmporiumBonusAd;
 
 	// Counters of the running special event; CheckForOldCharacter resets them when the event
@@ -238,29 +238,29 @@ public partial class GameManager : MonoBehaviour
 	internal bool HasGivenLimitedGift;
 	private int fgw;
 
-	// Brawl: fgc longest win streak, fgd number of friends, fgg end of the running brawl, fgi its
-	// start, fgh the next start, fgj whether brawl combat is on, fhm whether the next start date
-	// answers for the running brawl; fhi-fhl the ids of the pending queries (-1 when none).
-	private int fgc;
-	private int fgd;
-	private DateTime fgg = DateTime.MaxValue;
-	private DateTime fgh = DateTime.MaxValue;
-	private DateTime fgi = DateTime.MaxValue;
-	private bool fgj;
-	private bool fhm;
-	private int fhi = -1;
-	private int fhj = -1;
-	private int fhk = -1;
-	private int fhl = -1;
+	// Brawl: the longest win streak, the number of friends, the end of the running brawl, its
+	// start, the next start, whether brawl combat is on, whether the next start date answers for
+	// the running brawl; the ids of the pending queries (-1 when none).
+	private int longestStreak;
+	private int friendCount;
+	private DateTime brawlEndTime = DateTime.MaxValue;
+	private DateTime nextBrawlStartTime = DateTime.MaxValue;
+	private DateTime brawlStartTime = DateTime.MaxValue;
+	private bool brawlCombatEnabled;
+	private bool startDateForCurrentBrawl;
+	private int brawlEndRequestId = -1;
+	private int brawlStartRequestId = -1;
+	private int leagueInfoRequestId = -1;
+	private int brawlCombatRequestId = -1;
 
-	// fhh card system player, fhn friend requests being checked, fho remote players being polled,
-	// fhy a level-up sequence running, fhz one waiting, fik Helpshift installed.
-	private bool fhh;
-	private bool fhn;
-	private bool fho;
-	private bool fhy;
-	private bool fhz;
-	private bool fik;
+	// Card system player, friend requests being checked, remote players being polled, a
+	// level-up sequence running, one waiting, Helpshift installed.
+	private bool cardSystemPlayer;
+	private bool checkingFriendRequests;
+	private bool pollingRemotePlayers;
+	private bool levelUpRunning;
+	private bool levelUpWaiting;
+	private bool helpshiftInstalled;
 	private bool googlePlayGamesActive;
 
 	#endregion
@@ -1103,13 +1103,13 @@ public partial class GameManager : MonoBehaviour
 #endregion
 
 	/// <summary>
-	/// Read-only here. Its value comes only from fhh.
+	/// Read-only here. Its value comes only from cardSystemPlayer.
 	/// </summary>
 	public bool CardSystemPlayer
 	{
 		get
 		{
-			return fhh;
+			return cardSystemPlayer;
 		}
 	}
 
@@ -1161,7 +1161,7 @@ public partial class GameManager : MonoBehaviour
 		// The coroutines started here run on later frames, so the GameParameters assignment below
 		// happens before any of them resumes.
 		StartCoroutine(CheckEventVisibility());
-		if (!fho)
+		if (!pollingRemotePlayers)
 		{
 			StartCoroutine(DownloadRemotePlayersData());
 		}
@@ -1174,13 +1174,13 @@ public partial class GameManager : MonoBehaviour
 	{
 		get
 		{
-			return fik;
+			return helpshiftInstalled;
 		}
 	}
 
 	private void SetHelpshiftInstalled(bool value)
 	{
-		fik = value;
+		helpshiftInstalled = value;
 	}
 
 	/// <summary>
@@ -1448,7 +1448,7 @@ public partial class GameManager : MonoBehaviour
 
 	private void StartCardSystem(bool on)
 	{
-		fhh = on;
+		cardSystemPlayer = on;
 	}
 
 	private void InitializeGooglePlayGames(bool on)
@@ -1523,7 +1523,7 @@ public partial class GameManager : MonoBehaviour
 	/// </summary>
 	private IEnumerator BrawlTimerCheck()
 	{
-		while (NetworkManager.GetCurrentUTCTime() < fgg)
+		while (NetworkManager.GetCurrentUTCTime() < brawlEndTime)
 		{
 			yield return pollInterval;
 		}
@@ -1752,7 +1752,7 @@ public partial class GameManager : MonoBehaviour
 	/// </summary>
 	internal int GetBestLoginStreak()
 	{
-		return fgc;
+		return longestStreak;
 	}
 
 	/// <summary>
@@ -1760,7 +1760,7 @@ public partial class GameManager : MonoBehaviour
 	/// </summary>
 	internal void PickedCardGameToday(int picks)
 	{
-		fga = Mathf.Max(0, fga - picks);
+		cardGameDraws = Mathf.Max(0, cardGameDraws - picks);
 	}
 
 	/// <summary>
@@ -1779,7 +1779,7 @@ public partial class GameManager : MonoBehaviour
 
 	internal DateTime GetLeagueExpirationDate()
 	{
-		return fgg;
+		return brawlEndTime;
 	}
 
 	/// <summary>
@@ -1787,7 +1787,7 @@ public partial class GameManager : MonoBehaviour
 	/// </summary>
 	internal DateTime JailFreeTime()
 	{
-		return fgi;
+		return brawlStartTime;
 	}
 
 	/// <summary>
@@ -1795,12 +1795,12 @@ public partial class GameManager : MonoBehaviour
 	/// </summary>
 	internal DateTime GetWsfTime()
 	{
-		return fgh;
+		return nextBrawlStartTime;
 	}
 
 	internal void SetFFW(bool enabled)
 	{
-		fgj = enabled;
+		brawlCombatEnabled = enabled;
 	}
 
 	/// <summary>
@@ -1809,7 +1809,7 @@ public partial class GameManager : MonoBehaviour
 	internal int GetPvPEnergy()
 	{
 		DateTime now = NetworkManager.GetCurrentUTCTime();
-		return (fgj && now >= fgi && now < fgg) ? 1 : 0;
+		return (brawlCombatEnabled && now >= brawlStartTime && now < brawlEndTime) ? 1 : 0;
 	}
 
 	internal int GetTimesVisitedStronghold()
