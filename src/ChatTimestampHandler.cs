@@ -18,7 +18,7 @@ internal sealed class ChatTimestampHandler
 	/// Loads the time of the last read from the saved settings; GameManager calls it when the chat
 	/// is set up.
 	/// </summary>
-	internal static void dil()
+	internal static void LoadLastRead()
 	{
 		DateTime saved;
 		string text = PlayerPrefs.GetString(LastReadKey, string.Empty);

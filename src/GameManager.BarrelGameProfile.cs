@@ -31,7 +31,7 @@ public partial class GameManager : MonoBehaviour
     {
         // Read from the manager's own field, not from playerProfile, so it does not change when a
         // different profile file is selected.
-        return this.friendCount;
+        return this.fgd;
     }
     internal bool IsCurrentPlayerFile(string fileName)
     {

@@ -294,7 +294,7 @@ public partial class GameManager : MonoBehaviour
 		}
 		_chatMessageCountHandler = new ChatMessageCountHandler();
 		_chatTimestampHandler = new ChatTimestampHandler();
-		ChatTimestampHandler.dil();
+		ChatTimestampHandler.LoadLastRead();
 		while (RestartDialog.instance == null)
 		{
 			while (GUIManager.Instance.GetCurrentLevelType() != LevelType.PLAYER_STRONGHOLD || string.IsNullOrEmpty(GetPlayerId()) || GUIManager.Instance.loadingSreenIsOn)
