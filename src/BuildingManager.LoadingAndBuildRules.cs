@@ -86,16 +86,16 @@ public partial class BuildingManager : MonoBehaviour
 
     public bool optimizerRunning
     {
-        get { return cdv; }
+        get { return isOptimizerRunning; }
     }
 
     void SetOptimizerRunning(bool value)
     {
-        cdv = value;
+        isOptimizerRunning = value;
 
         if (LoadingScreen.instance)
         {
-            if (cdv)
+            if (isOptimizerRunning)
             {
                 LoadingScreen.instance.Begin("BuildingsOptimizing", 1);
             }
@@ -593,16 +593,16 @@ public partial class BuildingManager : MonoBehaviour
 
     public bool EvilCampBuildingsReceived
     {
-        get { return cdw; }
+        get { return evilCampBuildingsReceived; }
     }
 
     void SetReceivedEvilBuildings(bool value)
     {
-        cdw = value;
+        evilCampBuildingsReceived = value;
 
         if (LoadingScreen.instance)
         {
-            if (!cdw)
+            if (!evilCampBuildingsReceived)
             {
                 LoadingScreen.instance.Begin("EvilBuildingsLoaded", 1);
             }
@@ -1002,7 +1002,7 @@ public partial class BuildingManager : MonoBehaviour
 
     int GetBuildingCount(eBuildingType type)
     {
-        if (cec < Time.frameCount)
+        if (buildingCountCacheFrame < Time.frameCount)
         {
             UpdateBuildingAmounts();
         }
@@ -1018,7 +1018,7 @@ public partial class BuildingManager : MonoBehaviour
 
     void UpdateBuildingAmounts()
     {
-        cec = Time.frameCount;
+        buildingCountCacheFrame = Time.frameCount;
         buildingCountCache.Clear();
 
         for (int i = 0, iend = dataList.Count; i < iend; i++)
@@ -1199,7 +1199,7 @@ public partial class BuildingManager : MonoBehaviour
 
     public void InvalidateGoldAmount()
     {
-        ced = true;
+        invalidateGoldAmount = true;
     }
 
 }

@@ -21,7 +21,7 @@ public partial class BuildingManager : MonoBehaviour
         ToolKit.DontDestroyOnLoad(gameObject);
         instance = this;
 
-        cdv = false;
+        isOptimizerRunning = false;
         ResourceManager.Preload("Particles/Explosions/Explosion03_Prefab", null);
         ResourceManager.Preload("Particles/BuildingUpgradeFinishedParticle", null);
         ResourceManager.Preload("Particles/Construction", null);
@@ -370,14 +370,14 @@ public partial class BuildingManager : MonoBehaviour
         {
             invalidateRumStorageSpace = true;
             if (building.GetRumAmountInStorage() > 0)
-                cef = true;
+                invalidateRumAmount = true;
         }
 
         if (building.HasGoldStorageSpace())
         {
             invalidateGoldStorageSpace = true;
             if (building.GetGoldAmountInStorage() > 0)
-                ced = true;
+                invalidateGoldAmount = true;
         }
 
         if (data.Type == eBuildingType.MANSION)
@@ -748,12 +748,12 @@ public partial class BuildingManager : MonoBehaviour
 
     public bool PlayerBuildingsReceived
     {
-        get { return cdr; }
+        get { return playerBuildingsReceived; }
     }
 
     private void EnablePlayerBuildingsReceived(bool value)
     {
-        cdr = value;
+        playerBuildingsReceived = value;
     }
 
     private IEnumerator InitPlayerBuildings(JSONObject buildingList)
@@ -923,15 +923,15 @@ public partial class BuildingManager : MonoBehaviour
 
     public bool FriendBuildingsReceived
     {
-        get { return cds; }
+        get { return friendBuildingsReceived; }
     }
 
     private void EnableFriendBuildingsReceived(bool flag)
     {
-        cds = flag;
+        friendBuildingsReceived = flag;
         if (LoadingScreen.instance)
         {
-            if (!cds)
+            if (!friendBuildingsReceived)
                 LoadingScreen.instance.Begin("SpawningBuildings", 1);
             else
                 LoadingScreen.instance.Finish("SpawningBuildings");
@@ -1010,15 +1010,15 @@ public partial class BuildingManager : MonoBehaviour
 
     public bool EnemyBuildingsReceived
     {
-        get { return cdt; }
+        get { return enemyBuildingsReceived; }
     }
 
     private void EnableEnemyBuildingsReceived(bool flag)
     {
-        cdt = flag;
+        enemyBuildingsReceived = flag;
         if (LoadingScreen.instance)
         {
-            if (!cdt)
+            if (!enemyBuildingsReceived)
                 LoadingScreen.instance.Begin("EnemyBuildingsLoaded", 1);
             else
                 LoadingScreen.instance.Finish("EnemyBuildingsLoaded");

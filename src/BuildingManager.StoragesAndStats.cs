@@ -21,9 +21,9 @@ public partial class BuildingManager : MonoBehaviour
     /// <returns>the amount of gold directly allocated to storages</returns>
     public int GetGoldAmountInStorages()
     {
-        // The sum is cached until ced is set again. Anything that changes gold in a building has
-        // to set ced, or this keeps returning the old total.
-        if (ced)
+        // The sum is cached until invalidateGoldAmount is set again. Anything that changes gold in a building has
+        // to set invalidateGoldAmount, or this keeps returning the old total.
+        if (invalidateGoldAmount)
         {
             int sum = 0;
             for (int i = 0; i < dataList.Count; i++)
@@ -36,25 +36,25 @@ public partial class BuildingManager : MonoBehaviour
                     sum += data.GoldAmount;
                 }
             }
-            cee = sum;
-            ced = false;
+            cachedGoldAmount = sum;
+            invalidateGoldAmount = false;
             // Records the frame on which a cached total was last rebuilt. The rum total and the
             // construction count record it the same way.
             GameManager.CacheUpdateFrame = Time.frameCount;
         }
-        return cee;
+        return cachedGoldAmount;
     }
 
     public void InvalidateRumAmount()
     {
-        cef = true;
+        invalidateRumAmount = true;
     }
 
     public int GetRumAmountInStorages()
     {
-        // Cached like the gold total. cef is set again by InvalidateRumAmount, which the add and
+        // Cached like the gold total. invalidateRumAmount is set again by InvalidateRumAmount, which the add and
         // remove methods call first.
-        if (cef)
+        if (invalidateRumAmount)
         {
             int sum = 0;
             for (int i = 0; i < dataList.Count; i++)
@@ -66,16 +66,16 @@ public partial class BuildingManager : MonoBehaviour
                     sum += data.RumAmount;
                 }
             }
-            ceg = sum;
-            cef = false;
+            cachedRumAmount = sum;
+            invalidateRumAmount = false;
             GameManager.CacheUpdateFrame = Time.frameCount;
         }
-        return ceg;
+        return cachedRumAmount;
     }
 
     public bool AreGoldStoragesFull()
     {
-        // Checks the cached total, so gold changes made without clearing ced can give a stale
+        // Checks the cached total, so gold changes made without clearing invalidateGoldAmount can give a stale
         // answer here.
         return GetGoldAmountInStorages() >= GoldStorageSpace;
     }
@@ -674,7 +674,7 @@ public partial class BuildingManager : MonoBehaviour
             count = count - GetPlayerBuildingsBuilding();
         }
         // Stores the latest result for IsCarpenterAvailable to read.
-        cdh = count;
+        lastAvailableCarpenters = count;
         return count;
     }
 
@@ -692,7 +692,7 @@ public partial class BuildingManager : MonoBehaviour
         // Updates the last saved amount of available carpenters
         if (Instance.GetAvailableCarpenters() <= 0) return false;
 
-        if (Instance.cdh <= 0) return false;
+        if (Instance.lastAvailableCarpenters <= 0) return false;
 
         return true;
     }

@@ -965,8 +965,8 @@ public partial class BuildingManager : MonoBehaviour
     /// </summary>
     public void ResetCarpenterAsleep()
     {
-        // cej counts busy carpenters; zero means all are idle.
-        this.cej = 0;
+        // busyCarpenterCount counts busy carpenters; zero means all are idle.
+        this.busyCarpenterCount = 0;
     }
 
     /// <summary>
@@ -976,10 +976,10 @@ public partial class BuildingManager : MonoBehaviour
     public void UpdateCarpenterAsleep(int amount)
     {
         // Update the carpenter sleeping count
-        this.cej += amount;
+        this.busyCarpenterCount += amount;
 
         // Some carpenters are idle
-        if (this.cej < this.GetAvailableCarpenters())
+        if (this.busyCarpenterCount < this.GetAvailableCarpenters())
         {
             // Show the sleep effect
             Building carpenter = Building.GetBuilding(eBuildingType.CARPENTER);

@@ -72,18 +72,18 @@ public partial class BuildingManager : MonoBehaviour
 	private int cachedDefenseCount;
 	private bool invalidateDefenseCount = true;
 	private int cachedBuildingCount;
-	private int cdh;
-	private bool cdr;
-	private bool cds;
-	private bool cdt;
-	private bool cdv;
-	private bool cdw;
-	private int cec = -1;
-	private bool ced = true;
-	private int cee;
-	private bool cef = true;
-	private int ceg;
-	private int cej;
+	private int lastAvailableCarpenters;
+	private bool playerBuildingsReceived;
+	private bool friendBuildingsReceived;
+	private bool enemyBuildingsReceived;
+	private bool isOptimizerRunning;
+	private bool evilCampBuildingsReceived;
+	private int buildingCountCacheFrame = -1;
+	private bool invalidateGoldAmount = true;
+	private int cachedGoldAmount;
+	private bool invalidateRumAmount = true;
+	private int cachedRumAmount;
+	private int busyCarpenterCount;
 	private bool strongholdSceneLoaded;
 
 	/// <summary>
