@@ -31,7 +31,7 @@ public class BuildingWallCorner : BuildingWall
 	/// Every live corner registers here in Awake and leaves in OnDestroy; all connection and
 	/// selection scans walk this list.
 	/// </summary>
-	private static List<BuildingWallCorner> cpi = new List<BuildingWallCorner>();
+	private static List<BuildingWallCorner> allCorners = new List<BuildingWallCorner>();
 
 	public static List<BuildingWallCorner> selectedWalls = new List<BuildingWallCorner>();
 	public static bool connectionsDirty = false;
@@ -39,12 +39,12 @@ public class BuildingWallCorner : BuildingWall
 	protected override void Awake()
 	{
 		base.Awake();
-		cpi.Add(this);
+		allCorners.Add(this);
 	}
 
 	public override void OnDestroy()
 	{
-		cpi.Remove(this);
+		allCorners.Remove(this);
 		base.OnDestroy();
 		// Clearing the remembered position stops automatic placement from steering toward a wall
 		// that no longer exists.
@@ -354,9 +354,9 @@ public class BuildingWallCorner : BuildingWall
 		float roundedGridSize = Mathf.CeilToInt(gridSize);
 		int count = 0;
 
-		for (int i = 0; i < cpi.Count; i++)
+		for (int i = 0; i < allCorners.Count; i++)
 		{
-			BuildingWallCorner wallCorner = cpi[i];
+			BuildingWallCorner wallCorner = allCorners[i];
 			if (!wallCorner) continue;
 			if (wallCorner == this) continue;
 			if (results.Contains(wallCorner)) continue;
@@ -456,9 +456,9 @@ public class BuildingWallCorner : BuildingWall
 
 	public static void UpdateAllConnections()
 	{
-		for (int i = 0; i < cpi.Count; i++)
+		for (int i = 0; i < allCorners.Count; i++)
 		{
-			BuildingWallCorner wall = cpi[i];
+			BuildingWallCorner wall = allCorners[i];
 			if (!wall) continue;
 
 			wall.UpdateConnections();
@@ -475,9 +475,9 @@ public class BuildingWallCorner : BuildingWall
 		// pairs with 3.
 		int[] oppositeConnection = new int[] { 1, 0, 3, 2 };
 
-		for (int i = 0; i < cpi.Count; i++)
+		for (int i = 0; i < allCorners.Count; i++)
 		{
-			BuildingWallCorner wall = cpi[i];
+			BuildingWallCorner wall = allCorners[i];
 			if (!wall) continue;
 
 			for (int ii = 0; ii < 4; ii++)
@@ -527,9 +527,9 @@ public class BuildingWallCorner : BuildingWall
 		float min = Mathf.CeilToInt(Mathf.Min(cachedCollider.bounds.size.x, cachedCollider.bounds.size.z));
 
 		failedConnections.Clear();
-		for (int i = 0; i < cpi.Count; i++)
+		for (int i = 0; i < allCorners.Count; i++)
 		{
-			BuildingWallCorner wall = cpi[i];
+			BuildingWallCorner wall = allCorners[i];
 			if (!wall) continue;
 			if (wall == this) continue;
 			if (connections[0] == wall || connections[1] == wall || connections[2] == wall || connections[3] == wall) continue;
