@@ -12,7 +12,7 @@ public class PageBullets : MonoBehaviour
     public GameObject bulletPrefab;
     public UIGrid grid;
 
-    private List<Tuple<Transform, GameObject, UIButton>> irs = new List<Tuple<Transform, GameObject, UIButton>>();
+    private List<Tuple<Transform, GameObject, UIButton>> bullets = new List<Tuple<Transform, GameObject, UIButton>>();
 
     public int currentIndex = -1;
 
@@ -23,7 +23,7 @@ public class PageBullets : MonoBehaviour
 
         // Starts from the existing count, so repeated calls only add the missing bullets; a
         // smaller max never destroys any.
-        for (int i = irs.Count; i < max; i++)
+        for (int i = bullets.Count; i < max; i++)
         {
             GameObject go = Instantiate(bulletPrefab) as GameObject;
             go.name = i.ToString();
@@ -36,7 +36,7 @@ public class PageBullets : MonoBehaviour
             }
 
             UIButton btn = go.GetComponent<UIButton>();
-            irs.Add(new Tuple<Transform, GameObject, UIButton>(tr, go, btn));
+            bullets.Add(new Tuple<Transform, GameObject, UIButton>(tr, go, btn));
 
             MonoBehaviour mono = null;
 
@@ -55,11 +55,11 @@ public class PageBullets : MonoBehaviour
             }
         }
 
-        for (int i = 0; i < irs.Count; i++)
+        for (int i = 0; i < bullets.Count; i++)
         {
             // Bullets beyond max stay in the list but are hidden, so they can be reused by a later
             // call with a larger max.
-            NGUITools.SetActive(irs[i].Item2, (i < max));
+            NGUITools.SetActive(bullets[i].Item2, (i < max));
         }
 
         if (grid)
@@ -70,17 +70,17 @@ public class PageBullets : MonoBehaviour
 
     public void SetPage(int index)
     {
-        if (irs.Count == 0)
+        if (bullets.Count == 0)
             return;
 
         // Clamped against every created bullet, hidden ones included, not against the max passed
         // last.
-        index = Mathf.Clamp(index, 0, irs.Count - 1);
+        index = Mathf.Clamp(index, 0, bullets.Count - 1);
         currentIndex = index;
 
         if (selected)
         {
-            Vector3 pos = irs[currentIndex].Item1.position;
+            Vector3 pos = bullets[currentIndex].Item1.position;
             if (selected.position.x != pos.x)
             {
                 selected.position = pos;
