@@ -95,13 +95,13 @@ public class BattleLog : MonoBehaviour
 							{
 								return;
 							}
-							// ifl is used to find the button for this request id; a response with
+							// lastRequestId is used to find the button for this request id; a response with
 							// no match in the map is ignored.
-							int ifl = NetworkManager.Instance.lastRequestId;
-							GameObject button = (!this.replayButtonReferences.ContainsKey(ifl)) ? null : this.replayButtonReferences[ifl];
+							int lastRequestId = NetworkManager.Instance.lastRequestId;
+							GameObject button = (!this.replayButtonReferences.ContainsKey(lastRequestId)) ? null : this.replayButtonReferences[lastRequestId];
 							if (button != null)
 							{
-								this.replayButtonReferences.Remove(ifl);
+								this.replayButtonReferences.Remove(lastRequestId);
 								LoadReplay loadReplay = button.GetComponent<LoadReplay>();
 								if (loadReplay != null)
 								{
@@ -307,11 +307,11 @@ public class BattleLog : MonoBehaviour
 		{
 			return;
 		}
-		int ifl = NetworkManager.Instance.lastRequestId;
-		GameObject gameObject = (!this.replayButtonReferences.ContainsKey(ifl)) ? null : this.replayButtonReferences[ifl];
+		int lastRequestId = NetworkManager.Instance.lastRequestId;
+		GameObject gameObject = (!this.replayButtonReferences.ContainsKey(lastRequestId)) ? null : this.replayButtonReferences[lastRequestId];
 		if (gameObject != null)
 		{
-			this.replayButtonReferences.Remove(ifl);
+			this.replayButtonReferences.Remove(lastRequestId);
 			LoadReplay component = gameObject.GetComponent<LoadReplay>();
 			if (component != null)
 			{
