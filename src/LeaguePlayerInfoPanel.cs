@@ -211,8 +211,8 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 						{
 							foreach(JSONObject j in obj1 ["members"].list)
 							{
-								string nid = j.GetString( "id");
-								if(nid == GameManager.Instance.GetPlayerId())
+								string memberId = j.GetString( "id");
+								if(memberId == GameManager.Instance.GetPlayerId())
 								{
 									// Enum.Parse throws if the role string is empty or unknown.
 									myrole  = (TribeRole)System.Enum.Parse(typeof(TribeRole), j.GetString( "role"), true);
@@ -437,8 +437,8 @@ public class LeaguePlayerInfoPanel : BaseTribePanel
 				{
 					foreach(JSONObject j in obj2 ["members"].list)
 					{
-						string nid = j.GetString( "id");
-						if(nid == GameManager.Instance.GetPlayerId())
+						string memberId = j.GetString( "id");
+						if(memberId == GameManager.Instance.GetPlayerId())
 						{
 							myrole  = (TribeRole)System.Enum.Parse(typeof(TribeRole), j.GetString( "role"), true);
 							isOfficerOrLeader = myrole == TribeRole.LEADER || myrole == TribeRole.OFFICER;
