@@ -45,7 +45,7 @@ public partial class UseConsumableDailyMission : BaseQuest
 
 	public override BaseQuest CreateClone ()
 	{
-		UseConsumableDailyMission btd = new UseConsumableDailyMission(this);
-		return btd;
+		UseConsumableDailyMission clone = new UseConsumableDailyMission(this);
+		return clone;
 	}
 }
