@@ -253,9 +253,9 @@ public UIAtlas RenderAtlas;
 		ToolKit.DontDestroyOnLoad(this.gameObject);
 
 		// Tow lines of code added for Samsung Exynos optimisation
-		object[] asd = new object[1024];
-		for(int i = 0; i < 1024; i++) asd[i] = new byte[1024];
-		asd = null;
+		object[] heapBlocks = new object[1024];
+		for(int i = 0; i < 1024; i++) heapBlocks[i] = new byte[1024];
+		heapBlocks = null;
 
 		// Quality has to be set before the atlases load.
 		SetQualityByDeviceModel();
