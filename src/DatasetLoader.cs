@@ -46,8 +46,8 @@ internal sealed partial class DatasetLoader : NetworkRequest
 
             IsLoading = true;
 
-            // Packaged streaming assets are used unless a non-empty ifj differs from ifi; in that
-            // case ido is the root.
+            // Packaged streaming assets are used unless a non-empty datasetHash differs from currentDatasetHash; in that
+            // case generalURL is the root.
             bool DatasetURIsSame = true;
             if (!string.IsNullOrEmpty(NetworkManager.Instance.datasetHash))
             {
