@@ -178,7 +178,7 @@ public partial class PirateEventCreator : MonoBehaviour
                                                          .AddParam("rewardProducts", rewardProducts)
                                            )
             );
-        // The returned event is labelled with fkv() padded to three digits, so 5 becomes "005".
+        // The returned event is labelled with GetPlayerLevel() padded to three digits, so 5 becomes "005".
         return new EMEvent("Attack PvP General", won ? "Win" : "Defeat", string.Format("{0:000}", GameManager.Instance.GetPlayerLevel()), generalParameters);
     }
 
@@ -661,7 +661,7 @@ public partial class PirateEventCreator : MonoBehaviour
         AddInGameTotalTimeSpentGameAnalytics(parameters);
         AddSessionCountGameAnalytics(parameters);
         parameters.Add("Friend level", friendMansionLevel);
-        // foh() is read when the event is built. Whether it already counts this visit depends on
+        // GetFriendsVisited() is read when the event is built. Whether it already counts this visit depends on
         // when the caller updates it.
         parameters.Add("Cumulative visited strongholds", GameManager.Instance.LocalPlayerData.GetFriendsVisited());
         // type is padded to three digits, so 2 becomes "002".
