@@ -11,7 +11,7 @@ public class MainPlayerDisplay : MonoBehaviour {
 
 	public void ShowTrophy(int a) {
 		for (int i = 0; i<_trophy.Length; i++) {
-			// Icon i is shown only when its index equals fmw(); with no match, every icon is
+			// Icon i is shown only when its index equals GetBrawlLvl(); with no match, every icon is
 			// hidden.
 			NGUITools.SetActive (_trophy [i].gameObject, GameManager.Instance.LocalPlayerData.GetBrawlLvl () == i);
 		}
