@@ -303,7 +303,7 @@ public class NetworkManager : MonoBehaviour
 
         Servers = new List<KeyValuePair<string, string>> ();
         Servers.Add (new KeyValuePair<string, string> ("App Store", "https://api.gameserver.example"));
-        Servers.Add (new KeyValuePair<string, string> ("App Store", "http://203.0.113.10"));
+        Servers.Add (new KeyValuePair<string, string> ("App Store", "https://203.0.113.10"));
         string serverOverride = Environment.GetEnvironmentVariable ("GAME_SERVER_URL");
         if (!string.IsNullOrEmpty (serverOverride)) {
             Servers.Clear ();
@@ -1134,12 +1134,14 @@ public class NetworkManager : MonoBehaviour
                         if (useCookies && d != null && d.ContainsKey ("SET-COOKIE"))
                             headers ["COOKIE"] = d ["SET-COOKIE"];
 
+                        bool tampered = false;
                         if (d != null && d.ContainsKey ("X-CS-CONTENT")) { // part of tampering
                             string expected = Cryptography.base26sha1 (msg + _playerId + "ck"); 
                             string cs = d ["X-CS-CONTENT"]; 
 
-                            // Message tampered: drop the authorization and show the connection error
+                            // Message tampered: drop the authorization, keep the payload from the callback and show the connection error
                             if (expected != cs) {
+                                tampered = true;
                                 headers.Remove ("X-CS-Auth");
 
                                 if (DeltaDNA.DDNA.Instance.IsInitialised) {
@@ -1155,7 +1157,7 @@ public class NetworkManager : MonoBehaviour
                             }
                         }
 
-                        if (req.getCompleteDelegate () != null) {
+                        if (!tampered && req.getCompleteDelegate () != null) {
                             req.getCompleteDelegate () (msg);
                         }                            
                     }
