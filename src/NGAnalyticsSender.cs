@@ -24,7 +24,7 @@ public partial class NGAnalyticsSender : EventSender {
 	private string m_CachedPreviousSession;
 
 	static NGAnalyticsSender() {
-		m_AnalyticsServer = "http://analytics.gameservice.example:3004";
+		m_AnalyticsServer = "https://analytics.gameservice.example:3004";
 		m_WaitTime = 5f;
 		maxSendAmount = 10;
 	}
@@ -244,7 +244,7 @@ public partial class NGAnalyticsSender : EventSender {
 		{
 			WWWForm form = new WWWForm();
 			form.AddField("data", object_data.Print());
-			form.AddField("_chk", GeneralTools.CalculateMD5Hash(session.ToString() + "AnalyticData"));
+			form.AddField("_chk", GeneralTools.CalculateMD5Hash(object_data.Print() + "AnalyticData"));
 
 			WWW WWW_request = new WWW(m_AnalyticsServer, form.data);
 			//wait for responce
