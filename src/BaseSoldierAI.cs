@@ -776,6 +776,7 @@ public partial class BaseSoldierAI : MonoBehaviour
             }
         }
 
+        int recordedHit = hitpoints;
         // Damage-taken bonus only ever raises a hit; if zombie powder outweighs enrage the bonus
         // drops below 1 and is ignored rather than reducing damage. Example: 0.3 enrage and 0.1
         // zombie give 1.2, so a 50 hit becomes 60.
@@ -868,9 +869,9 @@ public partial class BaseSoldierAI : MonoBehaviour
             }
         }
         // During replay playback a normal hit is never allowed to kill; only the 99999 value
-        // recorded for a killing blow can bring health to zero, so deaths happen exactly where the
-        // recording had them.
-        if(ReplayManager.Instance.IsReplaying() && m_iHitpoints <= 0 && hitpoints < 99999)
+        // recorded for a killing blow, before any scaling here, can bring health to zero, so deaths
+        // happen exactly where the recording had them.
+        if(ReplayManager.Instance.IsReplaying() && m_iHitpoints <= 0 && recordedHit < 99999)
         {
             m_iHitpoints = 1;
         }

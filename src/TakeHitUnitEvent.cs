@@ -34,7 +34,7 @@ public class TakeHitUnitEvent : ReplayEvent
 			return;
 		}
 		BaseSoldierAI component = objectByIndex.GetComponent<BaseSoldierAI>();
-		component.Takehit(m_Damage, m_Weapon);
+		component.Takehit(m_Damage, m_Weapon, null, true, true);
 	}
 
 	public override JSONObject Save()
