@@ -420,7 +420,7 @@ public partial class BaseSoldierAI : MonoBehaviour
         if (BuffManager.Instance != null && (IsEnemy() && forceAll || !IsEnemy() && !forceAll))
         {
             if (id == BuffID.SHARPEN_SWORDS)
-                SharpenSwordsDamageInc = BuffManager.Instance.GetBuffValue(!forceAll, BuffID.SHARPEN_SWORDS);
+                SharpenSwordsDamageInc = BuffManager.Instance.GetBuffValue(!forceAll, BuffID.SHARPEN_SWORDS) - 1;
             if (id == BuffID.KELPLAR_VESTS)
             {
                 KelpLarVestsHealthMul = BuffManager.Instance.GetBuffValue(!forceAll, BuffID.KELPLAR_VESTS);
@@ -662,7 +662,7 @@ public partial class BaseSoldierAI : MonoBehaviour
         leaderMul = s.leaderMul;
         if (BuffManager.Instance)
         {
-            // Stored as the bonus above 1, while CompleteHandler stores the raw buff value.
+            // Stored as the bonus above 1, as CompleteHandler stores it.
             SharpenSwordsDamageInc = BuffManager.Instance.GetBuffValue(!IsEnemy(), BuffID.SHARPEN_SWORDS) - 1;
         }
         duration = s.duration;
