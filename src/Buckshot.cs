@@ -59,8 +59,8 @@ public class Buckshot : TalentEffectBase
 		// Damage is applied one second after the effects start so the hit lines up with the
 		// visuals.
 		yield return new WaitForSeconds(1f);
-		// Uses leaderInst without a check, so the leader must still exist after the delay.
-		new ExplosiveDamage(leaderSquadMember.cachedGameObject, targetPos, leaderTalentValues.area, leaderTalentValues.finalDamage, null, 1f, "walker_buckshot", true, true, -1f, true);
+		// A leader gone during the delay leaves the shot without a sender.
+		new ExplosiveDamage(leaderSquadMember ? leaderSquadMember.cachedGameObject : null, targetPos, leaderTalentValues.area, leaderTalentValues.finalDamage, null, 1f, "walker_buckshot", true, true, -1f, true);
 		if ((bool)leaderSquadMember)
 		{
 			leaderSquadMember.StopSpecialAttack();
