@@ -23,7 +23,7 @@ public class BuildBuildingButton : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The button is enabled only when a manager exists, CanBuild passes and CanAfford is false.
+	/// The button is enabled only when a manager exists, CanBuild passes and CanAfford is true.
 	/// </summary>
 	public void CheckEnabled()
 	{
@@ -39,12 +39,12 @@ public class BuildBuildingButton : MonoBehaviour
 			{
 				if (BuildingManager.Instance.CanAfford(buildingType, 1))
 				{
-					component.enabled = false;
+					component.enabled = true;
 					component.UpdateColor(true);
 				}
 				else
 				{
-					component.enabled = true;
+					component.enabled = false;
 					component.UpdateColor(true);
 				}
 			}
