@@ -64,8 +64,9 @@ public partial class BuildingManager : MonoBehaviour
 			{
 				return false;
 			}
-			// Never ends by itself: after a full pass it restarts from index 0 while the home
-			// level and conditions hold, otherwise it polls once per frame until they hold again.
+			// Never ends by itself: after a full pass it waits a frame and restarts from index 0
+			// while the home level and conditions hold, otherwise it polls once per frame until they
+			// hold again.
 			while (true)
 			{
 				// Count is re-read every step because buildings can be added or removed between
@@ -88,7 +89,9 @@ public partial class BuildingManager : MonoBehaviour
 					this.state = 1;
 					return true;
 				}
-				this.index = 0;
+				this.current = null;
+				this.state = 1;
+				return true;
 			}
 		}
 
