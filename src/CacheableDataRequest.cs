@@ -36,8 +36,8 @@ internal sealed class CacheableDataRequest : NetworkRequest
 
 	private void OnNetworkResponse(string response)
 	{
-		// An existing entry is not overwritten.
-		if (!Cache.Has(this.cacheKey))
+		// A reply of "offline" is never cached; an existing entry is not overwritten.
+		if (!Cache.Has(this.cacheKey) && response != "offline")
 		{
 			Cache.Add(this.cacheKey, response, this.cacheDuration);
 		}
