@@ -194,6 +194,7 @@ public partial class GameManager : MonoBehaviour
 		}
 		if (availableLevelUps.Count == 0)
 		{
+			levelUpWaiting = false;
 			yield break;
 		}
 		while (!CanShowUnitIntro())
