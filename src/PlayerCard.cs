@@ -257,10 +257,11 @@ public class PlayerCard
 			Damage damage = this.damaged[i];
 			if (damage.Unit != 0)
 			{
+				int level = 1;
 				CardData cardData = CardManager.GetCardDataWithName(this.Name);
 				if (cardData != null)
-					cardData.GetUnitLevel(damage.Unit, this.Level);
-				PriceData price = UnitManager.Instance.GetUnitPrice(damage.Unit, 1);
+					level = cardData.GetUnitLevel(damage.Unit, this.Level);
+				PriceData price = UnitManager.Instance.GetUnitPrice(damage.Unit, level);
 				if (price != null)
 					price.TryGetPrice(InGameCurrency.RUM, out healPrice);
 				healPrice = Mathf.Max(100, healPrice);                                                                
