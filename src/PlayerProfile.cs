@@ -655,6 +655,7 @@ public class PlayerProfile : BaseTribePanel
 				
 				// A tribe-level notoriety value wins. Without one, the members' values are summed.
 				bool notCalculateNotority = true;
+				notority = 0;
 				if(tribeData.HasField("notoriety"))
 				{
 					notority = GetInt(tribeData, "notoriety");
@@ -1047,6 +1048,7 @@ public class PlayerProfile : BaseTribePanel
 		}
 		
 		bool notCalculateNotority = true;
+		notority = 0;
 		if(dataJson.HasField("notoriety"))
 		{
 			notority = GetInt(dataJson, "notoriety");
