@@ -63,6 +63,7 @@ public class RadialMenuBuffs : MonoBehaviour
 		UISprite uisprite = this._sprites[this._index];
 		if (this._sprites[this._index] != null && this._labels[this._index] != null)
 		{
+			NGUITools.SetActive(uisprite.cachedTransform.parent.gameObject, true);
 			BuffManager.Instance.SetActiveBuffIcon(a.yieldType, uisprite, true);
 			// Zero and positive bonuses both get a "+", so 15 shows as "+15%" and -10 as "-10%".
 			if (Mathf.Sign((float)a.buffYield) != -1f)
