@@ -371,14 +371,14 @@ namespace SupersonicJSON
             }
             
             /// <summary>
-            /// A word with no '.' becomes a long, otherwise a double. Text that fails to parse
+            /// A word with no '.' or exponent becomes a long, otherwise a double. Text that fails to parse
             /// yields 0 of that type.
             /// </summary>
             object ParseNumber()
             {
                 string number = NextWord();
                 long parsedInt;
-                if (number.IndexOf('.') == -1)
+                if (number.IndexOfAny(new char[] { '.', 'e', 'E' }) == -1)
                 {
                     long.TryParse(number, out parsedInt);
                     return parsedInt;
