@@ -319,8 +319,10 @@ public class StrongholdJobsTests
 		Assert.Equal(eBuildingShopCategory.DEFENSE, window.GetSelectedCategory());
 		Assert.Equal(Language.Get("MANSION_LEVEL_NOT_MET_CATEGORY", "Sheet1").Replace("{X}", "1"), UnityEngine.Object.FindObjectOfType<ImportantMessage>().GetComponentInChildren<UILabel>().text);
 
-		// A row's build button lays the building out in place of the window.
-		world.Tap(rows.Single(r => r.buildingBase.BuildingType == eBuildingType.ARCHER_TOWER).transform.Find("Build_Button").gameObject);
+		// A row's build button, enabled as the player can pay for the building, lays it out in place of the window.
+		GameObject build = rows.Single(r => r.buildingBase.BuildingType == eBuildingType.ARCHER_TOWER).transform.Find("Build_Button").gameObject;
+		Assert.True(build.GetComponent<UIButton>().enabled);
+		world.Tap(build);
 		Until(() => BuildingManager.Instance.IsBuildingBeingMoved());
 		Assert.Equal(eBuildingType.ARCHER_TOWER, BuildingManager.Instance.MovedBuildings.Single().buildingType);
 		Assert.Equal(PanelContainer.ContainerID.NONE, GUIManager.Instance.CurrentInGamePanelID);
