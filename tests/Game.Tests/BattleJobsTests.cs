@@ -420,6 +420,8 @@ public class BattleJobsTests : IDisposable
 		// his raid on the player.
 		string enemy = AttackOpponent(SmallBase);
 		WinAgainst(enemy, SpawnZone.instance);
+		// The tower's arrows killed some of the squad and wounded others: the health they end with.
+		List<int> health = BaseSoldierAI.PlayerInstances.Select(u => u.m_iHitpoints).OrderBy(h => h).ToList();
 		Assert.True(world.RunUntil(() => !string.IsNullOrEmpty((string)Attacks().Last(a => (string)a["defender"] == enemy)["replayId"]), 10), Why());
 		string recorded = (string)Attacks().Last(a => (string)a["defender"] == enemy)["replayId"];
 		Assert.True(world.RunUntil(() => PanelConquered.instance != null && PanelConquered.instance.GetComponentInChildren<ReturnHome>() != null, 10), Why());
@@ -456,10 +458,11 @@ public class BattleJobsTests : IDisposable
 		Assert.Equal(2, GameManager.Instance.GetTimeScale());
 		Assert.True(world.RunUntil(() => ReplayManager.Instance.GetReplayableTimeRemaining() < paused, 5), Why(logStart));
 		Assert.Matches("^\\d\\d:\\d\\d$", Hud("Replay_Layer/TimeLeft").GetComponent<UILabel>().text);
-		// The replay plays to its end, and the game runs at its own speed again; its home button
-		// takes the player home.
+		// The replay plays to its end, and the game runs at its own speed again; the recorded hits
+		// left the squad as the raid did. Its home button takes the player home.
 		Assert.True(world.RunUntil(() => GameManager.Instance.GetTimeScale() == 1, 20), Why(logStart));
 		Assert.Equal(0, ReplayManager.Instance.GetReplayableTimeRemaining());
+		Assert.Equal(health, BaseSoldierAI.PlayerInstances.Select(u => u.m_iHitpoints).OrderBy(h => h));
 		world.Tap(Hud("Replay_Layer/HomeButton"));
 		Assert.True(world.RunUntil(() => world.AtHome() && !GameManager.isLoadingLevel, 20), Why(logStart));
 		world.AssertNoExceptions();
