@@ -807,6 +807,11 @@ public partial class BaseSoldierAI : MonoBehaviour
             CardBuffControl.instance.ApplyBuff(ref multiplier, CardBuffControl.CardBuffType.TACTICIAN);
             hitpoints = Mathf.RoundToInt(hitpoints * multiplier);
         }
+        // A replayed hit was recorded after this scaling, so playback applies it as recorded.
+        if (ReplayManager.Instance.IsReplaying())
+        {
+            hitpoints = recordedHit;
+        }
         
         // Shown damage is capped at the remaining health, so overkill on a unit with 20 left
         // displays 20, not the raw hit.
@@ -869,9 +874,9 @@ public partial class BaseSoldierAI : MonoBehaviour
             }
         }
         // During replay playback a normal hit is never allowed to kill; only the 99999 value
-        // recorded for a killing blow, before any scaling here, can bring health to zero, so deaths
-        // happen exactly where the recording had them.
-        if(ReplayManager.Instance.IsReplaying() && m_iHitpoints <= 0 && recordedHit < 99999)
+        // recorded for a killing blow can bring health to zero, so deaths happen exactly where the
+        // recording had them.
+        if(ReplayManager.Instance.IsReplaying() && m_iHitpoints <= 0 && hitpoints < 99999)
         {
             m_iHitpoints = 1;
         }
