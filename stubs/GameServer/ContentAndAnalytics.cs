@@ -2,7 +2,7 @@
 // under /content and /analytics (the app parameters s3_bucketv_<major>_<minor> and analytics_url
 // point the client here). The content catalog lists no packs: the stand-in holds no content packs
 // (no art), so a pack is answered 404. The analytics server hands out a player's retention id and
-// keeps the sessions and event batches the client reports; a batch whose checksum does not match
+// keeps the sessions and event batches the client reports; a post whose checksum does not match
 // its text is refused.
 using System.Security.Cryptography;
 using System.Text;
@@ -39,7 +39,7 @@ internal sealed partial class Server
         string text = r.Field("data") ?? string.Empty;
         JsonNode? data = J.Parse(text);
         JsonNode? batch = data?["event"];
-        if (batch != null && r.Field("_chk") != Md5(text + "AnalyticData"))
+        if (r.Field("_chk") != Md5(text + "AnalyticData"))
             return new Reply(J.Text(J.Obj(("error", "checksum mismatch")))) { Status = 400 };
         JsonNode? report = batch ?? data?["session"];
         string? owner = Player(r, J.Str(report, "pid"));
