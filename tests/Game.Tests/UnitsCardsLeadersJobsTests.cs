@@ -402,6 +402,29 @@ public class UnitsCardsLeadersJobsTests : IDisposable
 		Assert.False(barracks.Data.IsTraining());
 		world.Frames(2);
 		Assert.True(finish == null);
+
+		// A card upgraded at the blacksmith holds its unit a level up, whose rum its healing costs
+		// (a clubber's at level 2 is above the least a unit's healing costs); insta-hire ends it.
+		eCardName rare = eCardName.SQUAD3;
+		if (CardManager.GetPlayerCardLevel(rare) < 2)
+		{
+			Blacksmith();
+			GainCards(rare, CardManager.GetLevelAmountRequirement(rare, 2) - CardManager.GetPlayerCardAmount(rare));
+			GameManager.Instance.AddGold(CardManager.GetNextLevelCost(rare).Get(InGameCurrency.GOLD), false);
+			world.Tap(OpenCardDetails(rare).upgradeButton);
+			Assert.True(world.RunUntil(() => CardUpgradePanel.instance?._confirmButton.gameObject.activeSelf == true, 8));
+			world.Tap(CardUpgradePanel.instance._confirmButton.gameObject);
+		}
+		Assert.Equal(2, CardManager.GetPlayerCardLevel(rare));
+		DamageInBattle(rare, 1);
+		JsonNode clubber = ServerTable("unitstats")["units"].AsArray().First(u => (string)u["_unit"] == "CLUBBER")["unit_levels"][1];
+		float discount = 1 - Building.AllInstances.Where(b => b.buildingType == eBuildingType.BASIC_BARRACKS).Sum(b => b.Level) * 0.005f;
+		rum = Rum;
+		world.Tap(HealButton(OpenBarracks(), rare).gameObject);
+		Assert.Equal(rum - Mathf.CeilToInt((int)clubber["price"]["RUM"] * discount), Rum);
+		GameManager.Instance.SetSkullAmount(Skulls + 1000);
+		world.Tap(InWindow("InstaHire"));
+		Assert.False(CardManager.GetPlayerCardWithName(rare).IsDamaged());
 		world.AssertNoExceptions();
 	}
 
