@@ -191,8 +191,8 @@ public class DonationItem : MonoBehaviour
     }
 
     /// <summary>
-    /// Applies the cost to the local balance only after the server replies; gold and rum go through
-    /// the add methods with the cost as given, while skulls are reduced directly.
+    /// Applies the cost to the local balance only after the server replies; gold and rum are taken
+    /// through the remove methods, while skulls are reduced directly.
     /// </summary>
     private void AddResource()
     {
