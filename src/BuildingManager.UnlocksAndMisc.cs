@@ -269,8 +269,6 @@ public partial class BuildingManager : MonoBehaviour
         {
             UnitTypes unitTypes = list2[j];
             UpgradeNoticeItem upgradeNoticeItem2;
-            // Unit items are built but never added to itemList here, so unlocked units produce no
-            // notice entry.
             upgradeNoticeItem = (upgradeNoticeItem2 = new UpgradeNoticeItem());
 
             // Some unit sprites don't follow the naming standard
@@ -292,6 +290,9 @@ public partial class BuildingManager : MonoBehaviour
             upgradeNoticeItem2.isLevelUp = false;
             upgradeNoticeItem2.imageAtlas = QualitySetter.Instance.UnitsReferenceAtlas;
             upgradeNoticeItem2.text = Language.Get(unitTypes.ToString(), "Units");
+
+            // Add it to the list
+            itemList.Add(upgradeNoticeItem2);
         }
 
         // Special cases upgrade (rewards that are not in the buildings database yet)
