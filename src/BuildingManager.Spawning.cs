@@ -777,9 +777,9 @@ public partial class BuildingManager : MonoBehaviour
                 }
                 else
                 {
-                    eBuildingType type = (eBuildingType)Enum.Parse(typeof(eBuildingType), data["building"].str, true);
-                    // A type name that Enum.Parse does not recognise throws rather than returning
-                    // -1.
+                    eBuildingType type = (eBuildingType)(-1);
+                    // A type name not in the enum leaves type at -1.
+                    ToolKit.TryParseEnum(ref type, data["building"].str);
                     if ((int)type == -1)
                     {
                         buildingsValid = false;
