@@ -182,7 +182,7 @@ public partial class BuildingManager : MonoBehaviour
 
             if(buildingObj.HasField("id"))
             {
-                data.Id = buildingObj["id"].ToString();
+                data.Id = buildingObj.GetString("id");
             }
 
 
