@@ -929,10 +929,10 @@ public class BlockerManager : MonoBehaviour
 			int y1 = (int)(y0 + subGrid.gridHeight);
 
 			int maxX = Mathf.Min(x1, grid.grid.Length);
-			for (int x = (int)x0; x < maxX; x++)
+			for (int x = Mathf.Max(0, (int)x0); x < maxX; x++)
 			{
 				int maxY = Mathf.Min(y1, grid.grid[x].Length);
-				for (int y = (int)y0; y < maxY; y++)
+				for (int y = Mathf.Max(0, (int)y0); y < maxY; y++)
 				{
 					AreaGrid.Status v = grid.grid[x][y];
 					if (v == AreaGrid.Status.Occupied)
