@@ -442,8 +442,8 @@ public UIAtlas RenderAtlas;
 	
 	/// <summary>
 	/// Loads one image from StreamingAssets and, if an atlas is given, points that atlas's material
-	/// at it. Files already in the static cache are skipped without touching loadingCounter, so
-	/// each file is loaded only once per process.
+	/// at it. Files already in the static cache (a failed one as null) are skipped without touching
+	/// loadingCounter, so each file is loaded only once per process.
 	/// </summary>
 	IEnumerator AtlasLoading(string file, UIAtlas textureToReplace, string mask)
 	{
@@ -514,6 +514,8 @@ public UIAtlas RenderAtlas;
 		{
 			Debug.LogError(textureWWW.error);
 		}
+		// A file that failed is cached as null, so loads waiting for it as their mask go on.
+		if (!texturesCache.ContainsKey(file)) texturesCache.Add(file, null);
 		
         textureWWW.Dispose();
 		loadingCounter--;
