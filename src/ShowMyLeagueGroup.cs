@@ -332,9 +332,12 @@ public class ShowMyLeagueGroup : MonoBehaviour
 
 				if (GameManager.Instance.IsMe(_myBrawlPlayersData[i].playerID))
 				{
-					// The stripe is never reset, so a reused row keeps the highlight if a
-					// different player later fills it.
 					rowMyBrawl._background.spriteName = "lists_bg_stripe_me";
+				}
+				else
+				{
+					// A reused row that held the player before gets the row's own background back.
+					rowMyBrawl._background.spriteName = _leaguePlayerDisplayPrefab.GetComponent<LeaguePlayerDisplay>()._background.spriteName;
 				}
 
 				// The server's brawl_promo is the count of top ranks that promote, e.g. 3 marks

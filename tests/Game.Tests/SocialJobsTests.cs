@@ -1043,6 +1043,7 @@ public class LeagueJobTests : SocialTest
 		runner.Post("/player/" + runner.Id, new JsonObject { ["brawl_lvl"] = 0, ["brawl_nr"] = 0, ["brawl_pts"] = 100 });
 		ShowMyLeagueGroup group = OpenLeague();
 		Until(() => OwnRow(group) != null, "the group shows the player", 10);
+		int place = int.Parse(OwnRow(group)._rankNumber.text);
 		Assert.Equal(0, (int)world.ServerDoc("profile")["brawl_nr"]);
 		// The group by brawl points (other tests may have left players without points in it).
 		List<LeaguePlayerDisplay> rows = group._scrollPanel.GetComponentsInChildren<LeaguePlayerDisplay>().Where(d => d._rankNumber.text != "").ToList();
@@ -1070,6 +1071,14 @@ public class LeagueJobTests : SocialTest
 		Until(() => best.GetComponentsInChildren<LeaguePlayerDisplay>().Any(d => d._playerName.text == "Runner Up"), "the league's best are listed");
 		Func<string, int> rank = name => int.Parse(best.GetComponentsInChildren<LeaguePlayerDisplay>().Single(d => d._playerName.text == name)._rankNumber.text);
 		Assert.True(rank("League Leader") < rank("Runner Up"));
+
+		// A player passes him: back on the group's tab, only his new place is marked as his.
+		OtherPlayer climber = new OtherPlayer(world, "Climber");
+		climber.Post("/player/" + climber.Id, new JsonObject { ["brawl_lvl"] = 0, ["brawl_nr"] = 0, ["brawl_pts"] = 200 });
+		world.Tap(league.Tab2.Button.gameObject);
+		Until(() => group._scrollPanel.GetComponentsInChildren<LeaguePlayerDisplay>().Any(d => d._playerName.text == "Climber"), "the group shows the climber");
+		LeaguePlayerDisplay own = Assert.Single(group._scrollPanel.GetComponentsInChildren<LeaguePlayerDisplay>(), d => d._background.spriteName == "lists_bg_stripe_me");
+		Assert.Equal((place + 1).ToString(), own._rankNumber.text);
 		world.AssertNoExceptions();
 	}
 
