@@ -204,7 +204,8 @@ public class ShowMyLeagueGroup : MonoBehaviour
 				leagueInfo.GetField(ref brawlDemot, "brawl_demot");
 			}
 
-			List<JSONObject> leaguePlayers = null;
+			// A group without a players field lists no one.
+			List<JSONObject> leaguePlayers = new List<JSONObject>();
 			if (leagueResponse.HasField("league_data"))
 			{
 				JSONObject leagueData = leagueResponse.GetField("league_data");
