@@ -2771,15 +2771,18 @@ public class UnitManager : MonoBehaviour
 		RequestedUnitCount += aCount;
 		Instance.InvalidatePopulation();
 		Hashtable updateParameters = new Hashtable { { "id", GameManager.Instance.GetPlayerId() }, { "data", data.Print() } };
-		NetworkManager.Instance.BeginNetworkRequest(new PostTokenRequest(updateParameters, OnUnitCreated, false));
+		NetworkManager.Instance.BeginNetworkRequest(new PostTokenRequest(updateParameters, (string aMessage) => OnUnitCreated(aMessage, aCount), false));
 	}
 
-	public void OnUnitCreated(string aMessage)
+	public void OnUnitCreated(string aMessage, int aRequestedCount)
 	{
 		JSONObject msg = new JSONObject(aMessage);
 		if (msg["error"] != null)
 		{
 			msg.GetString("message", string.Empty);
+			// The refused units leave the pending count that UnitCreated added them to.
+			RequestedUnitCount -= aRequestedCount;
+			Instance.InvalidatePopulation();
 			return;
 		}
 		// If the reply has no count, one unit is assumed.
