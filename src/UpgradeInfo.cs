@@ -204,11 +204,10 @@ public class UpgradeInfo : MonoBehaviour
 			// Needs both labels assigned; the value label takes the bonus colour to mark that it
 			// changed.
 			_infoValue.color = _infoBonus.color;
-			if(OnUpdateOver != null)
-				OnUpdateOver.Invoke();
-			// With a zero bonus nothing animates, and neither OnUpdateOver nor _updateFinished is
-			// ever set.
-			_updateFinished = true;
 		}
+		// Also with a zero bonus, where nothing animates, so the rows chained behind still run.
+		if(OnUpdateOver != null)
+			OnUpdateOver.Invoke();
+		_updateFinished = true;
 	}
 }
