@@ -204,7 +204,8 @@ public class ShowMyLeagueGroup : MonoBehaviour
 				leagueInfo.GetField(ref brawlDemot, "brawl_demot");
 			}
 
-			List<JSONObject> leaguePlayers = null;
+			// A group without a players field lists no one.
+			List<JSONObject> leaguePlayers = new List<JSONObject>();
 			if (leagueResponse.HasField("league_data"))
 			{
 				JSONObject leagueData = leagueResponse.GetField("league_data");
@@ -332,9 +333,12 @@ public class ShowMyLeagueGroup : MonoBehaviour
 
 				if (GameManager.Instance.IsMe(_myBrawlPlayersData[i].playerID))
 				{
-					// The stripe is never reset, so a reused row keeps the highlight if a
-					// different player later fills it.
 					rowMyBrawl._background.spriteName = "lists_bg_stripe_me";
+				}
+				else
+				{
+					// A reused row that held the player before gets the row's own background back.
+					rowMyBrawl._background.spriteName = _leaguePlayerDisplayPrefab.GetComponent<LeaguePlayerDisplay>()._background.spriteName;
 				}
 
 				// The server's brawl_promo is the count of top ranks that promote, e.g. 3 marks
