@@ -2714,6 +2714,7 @@ public class GUIManager : MonoBehaviour
 				component.SetInstruction(Language.Get("UI_INSTA_FINISH_UPGRADE2", "Text"));
 				double minutes = UnitManager.Instance.GetLongestTimeLeftToCompleteUpgradeUpgrading().TotalMinutes;
 				component.Setup(0, 0, minutes);
+				component.OnClicked += delegate { notEnoughDialogOpen = false; };
 				notEnoughDialogOpen = true;
 			}
 		}
