@@ -145,6 +145,10 @@ public class NextButton : MonoBehaviour
 				{
 					this.reqListener = NetworkManager.Instance.BeginNetworkRequest(new RandomLeagueTargetRequest(new Action<string>(this.GetPlayerCallback), null, false));
 				}
+				else
+				{
+					this.ButtonEnabled();
+				}
 			}, false));
 		}
 	}
@@ -155,6 +159,7 @@ public class NextButton : MonoBehaviour
 		JSONObject jsonobject = new JSONObject(res, -2, false, false);
 		if (!jsonobject.HasField("target"))
 		{
+			this.ButtonEnabled();
 			return;
 		}
 		NextButton.targetName = ((!jsonobject.HasField("name")) ? string.Empty : jsonobject["name"].str);
@@ -166,6 +171,7 @@ public class NextButton : MonoBehaviour
 			{
 				Debug.LogError(base.name + ": Only one other player available");
 				GUIManager.Instance.ShowNoPlayersAvailableDialog();
+				this.ButtonEnabled();
 			}
 			else
 			{
@@ -185,6 +191,7 @@ public class NextButton : MonoBehaviour
 		if (!NetworkManager.IsAValidPlayerId(this.id))
 		{
 			Debug.LogError(base.name + ": Target '" + this.id + "' is not valid object id!");
+			this.ButtonEnabled();
 			return;
 		}
 		this.reqListener2 = NetworkManager.Instance.BeginNetworkRequest(new NetworkRequest("/playeractive/" + this.id, null, delegate(string response)

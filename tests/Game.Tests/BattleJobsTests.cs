@@ -581,6 +581,25 @@ public class BattleJobsTests : IDisposable
 		world.Tap(Hud("Friend_Layer/NextButton"));
 		string next = null;
 		Assert.True(world.RunUntil(() => (next = GameManager.Instance.CurrentLevel.PlayerId) != shown && next != world.PlayerId && OnIslandToAttack(next), 20), Why());
+		// With every other player shielded the server finds no one: the player stays, and next and
+		// attack can be pressed again.
+		Dictionary<string, JsonNode> shields = Directory.GetDirectories(Path.Combine(world.ServerData, "players")).Select(Path.GetFileName)
+			.Where(id => id != world.PlayerId).ToDictionary(id => id, id => PlayerDoc(id, "profile")?["shield"]?.DeepClone());
+		try
+		{
+			foreach (string id in shields.Keys)
+				Post("/player/" + id, ("data", new JsonObject { ["shield"] = DateTimeOffset.UtcNow.AddDays(1).ToUnixTimeSeconds().ToString() }.ToJsonString()));
+			int asked = world.Server.Log.Split("/target/" + world.PlayerId).Length;
+			world.Tap(Hud("Friend_Layer/NextButton"));
+			Assert.True(world.RunUntil(() => world.Server.Log.Split("/target/" + world.PlayerId).Length > asked
+				&& Hud("Friend_Layer/NextButton").GetComponent<UIButton>().isEnabled && Hud("Friend_Layer/AttackButton").GetComponent<UIButton>().isEnabled, 10), Why());
+			Assert.True(OnIslandToAttack(next));
+		}
+		finally
+		{
+			foreach (KeyValuePair<string, JsonNode> shield in shields)
+				Post("/player/" + shield.Key, ("data", new JsonObject { ["shield"] = shield.Value ?? "0" }.ToJsonString()));
+		}
 		world.AssertNoExceptions();
 	}
 
