@@ -86,10 +86,16 @@ public class QuickBattle : MonoBehaviour
 					return;
 				}
 				this._targetId = jsonobject["target"].str;
-				// A repeat of the previous target triggers a new search with no retry limit, so a
-				// server that keeps returning only that one target keeps the request loop going.
+				// A repeat of the previous target triggers a new search; after ten repeats the
+				// player is told that no other player is available.
 				if (this._targetId == this.lastTargetId)
 				{
+					this.retries++;
+					if (this.retries >= 10)
+					{
+						GUIManager.Instance.ShowNoPlayersAvailableDialog();
+						return;
+					}
 					this.FindOpponent();
 					return;
 				}
@@ -133,6 +139,8 @@ public class QuickBattle : MonoBehaviour
 	private string _targetId;
 
 	private string lastTargetId;
+
+	private int retries;
 
 	private string _targetName;
 
