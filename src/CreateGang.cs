@@ -578,15 +578,6 @@ public class CreateGang : BaseTribePanel
 
 	private void UpdateTribe(GameObject ob)
 	{
-		if (_mainRudderScript)
-		{
-			_mainRudderScript.SetActive(true);
-		}
-
-		// The panel is hidden before validation, so a rejected description leaves it hidden with
-		// the rudder shown.
-		NGUITools.SetActive(this.gameObject, false);
-
 		string description = NetworkManager.SanitizeText(descBoxText.text);
 		if (NetworkManager.Instance.HasBadWords(description))
 		{
@@ -594,6 +585,14 @@ public class CreateGang : BaseTribePanel
 			GUIManager.Instance.ShowImportantMessage(message);
 			return;
 		}
+
+		if (_mainRudderScript)
+		{
+			_mainRudderScript.SetActive(true);
+		}
+
+		// The panel is hidden only once the description has passed validation.
+		NGUITools.SetActive(this.gameObject, false);
 
 		int value = 0;
 		if (!int.TryParse(notorietyRequiredLabel.text, out value))

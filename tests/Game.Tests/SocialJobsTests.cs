@@ -371,6 +371,25 @@ public class TribeJobTests : SocialTest
 		world.AssertNoExceptions();
 	}
 
+	[Fact]
+	public void TheLeadersRefusedTribeEditLeavesTheEditorOpenForAnotherTry()
+	{
+		OtherPlayer mate = new OtherPlayer(world, "Mate");
+		string tribeId = NewTribe(mate, world.PlayerId, "Edit Crew " + Guid.NewGuid().ToString("N").Substring(0, 6), true);
+		TribeAction(mate, tribeId, "updateinfo", world.PlayerId, ("description", "Old salts"));
+		GangProfile gang = OpenHub().GetComponentInChildren<GangProfile>();
+		Until(() => gang._modifyButton.activeInHierarchy, "the leader may edit his tribe");
+		world.Tap(gang._modifyButton);
+		CreateGang create = SocialHubMenu.Instance._createGang;
+		Until(() => create.descBoxText.text == "Old salts", "the editor shows the tribe");
+		// A banned word is refused at once.
+		create.descBoxText.text = "Salty shit";
+		world.Tap(create.applyButton);
+		Assert.Equal("ERROR_GANG_DESCRIPTION_CONTAINS_BAD_WORDS", SocialUi.Message());
+		Assert.True(create.gameObject.activeInHierarchy);
+		world.AssertNoExceptions();
+	}
+
 	/// <summary>The hub's tribe search for name, its options left as they are.</summary>
 	SearchPanel SearchTribes(string name)
 	{
