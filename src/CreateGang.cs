@@ -638,6 +638,12 @@ public class CreateGang : BaseTribePanel
 				if (resultJson.HasField("error"))
 				{
 					string error = resultJson["error"].str;
+					if (_mainRudderScript)
+					{
+						_mainRudderScript.SetActive(false);
+					}
+					NGUITools.SetActive(this.gameObject, true);
+					GUIManager.Instance.ShowImportantMessage(Language.Get("ERROR_FAIL", "Errors").Replace("{X}", error));
 					return;
 				}
 

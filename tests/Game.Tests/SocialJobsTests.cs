@@ -387,7 +387,15 @@ public class TribeJobTests : SocialTest
 		world.Tap(create.applyButton);
 		Assert.Equal("ERROR_GANG_DESCRIPTION_CONTAINS_BAD_WORDS", SocialUi.Message());
 		Assert.True(create.gameObject.activeInHierarchy);
+		// The tribe is gone meanwhile (its only member left on another device): the server refuses.
+		TribeAction(mate, tribeId, "leave", world.PlayerId);
+		create.descBoxText.text = "Salty dogs";
+		world.Tap(create.applyButton);
+		Until(() => SocialUi.Message() == "ERROR_FAIL", "the refusal is shown");
+		Assert.True(create.gameObject.activeInHierarchy);
 		world.AssertNoExceptions();
+		// The game still holds the tribe that is gone; the next test starts without it.
+		GameManager.Instance.setTribeId(string.Empty);
 	}
 
 	/// <summary>The hub's tribe search for name, its options left as they are.</summary>
