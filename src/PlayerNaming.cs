@@ -198,15 +198,15 @@ public class PlayerNaming : MonoBehaviour
         if (rudderScript)
         {
             rudderScript.SetActive(false);
-            
-            if (IsTutorialState())
-            {
-                NGUITools.SetActive(_inTutorial, true);
-            }
-            else
-            {
-                NGUITools.SetActive(_outOfTutorial, true);
-            }
+        }
+
+        if (IsTutorialState())
+        {
+            NGUITools.SetActive(_inTutorial, true);
+        }
+        else
+        {
+            NGUITools.SetActive(_outOfTutorial, true);
         }
         
         string availableName = nameLbl.text;
