@@ -517,9 +517,9 @@ public class PlayerProfile : BaseTribePanel
 				{
 					if(memberData.HasField("role"))
 					{
-						// Enum.Parse throws on a role string that matches no TribeRole name. This
-						// parse is also case-sensitive, unlike the others in this class.
-						playerRole = (BaseTribePanel.TribeRole) Enum.Parse(typeof(BaseTribePanel.TribeRole), memberData["role"].str);
+						// Enum.Parse throws on a role string that matches no TribeRole name; case
+						// is ignored, as in the others in this class.
+						playerRole = (BaseTribePanel.TribeRole) Enum.Parse(typeof(BaseTribePanel.TribeRole), memberData["role"].str, true);
 						CheckIfPlayerHasSendInviteRequest();
 					}
 				}
