@@ -855,15 +855,15 @@ public class PlayerProfile : BaseTribePanel
 		}
 		
 		// minNotorietyForApplication is 0 until our tribe data arrives, so this can read true
-		// before the real threshold is known.
+		// before the real threshold is known; our tribe's reply below sets it again.
 		applicantHasEnoughNotoriety = selectedNotoriety >= minNotorietyForApplication;
 		playerHasStronghold = hasLightHouse;		
 		
 		if(GameManager.Instance != null && NetworkManager.Instance != null )
 		{
-			// Invites need a viewed player who is not us, a tribe id on the viewed player and a
+			// Invites need a viewed player who is not us, no tribe on the viewed player and a
 			// tribe of our own. Otherwise that step is marked done immediately.
-			if(selectedPlayerId != GameManager.Instance.GetPlayerId() && tribeId != string.Empty && GameManager.Instance.getTribeId() != string.Empty)
+			if(selectedPlayerId != GameManager.Instance.GetPlayerId() && tribeId == string.Empty && GameManager.Instance.getTribeId() != string.Empty)
 			{
 				NetworkManager.Instance.BeginNetworkRequest(new TribeRequest(GameManager.Instance.getTribeId(), true, delegate(string text) 
   				{																		
@@ -879,6 +879,7 @@ public class PlayerProfile : BaseTribePanel
 						if(GameManager.Instance.getTribeId() != null && GameManager.Instance.getTribeId() != string.Empty)
 						{
 							minNotorietyForApplication = (dataJson.HasField("apply_notority_req") == false ? 0 : (int)dataJson["apply_notority_req"].n);
+							applicantHasEnoughNotoriety = selectedNotoriety >= minNotorietyForApplication;
 							provateName = getProperty(dataJson, "name");
 							if(dataJson["members"] != null && dataJson["members"].isContainer)
 							{
@@ -899,16 +900,12 @@ public class PlayerProfile : BaseTribePanel
 						}
 					}
 					
-					// When invites are allowed, facebookChecked stays false here. Reveal then
-					// waits for the is_invited reply path.
+					// When invites are allowed, the is_invited reply shows the invite button.
 					if(allowInvites)
 					{
 						CheckIfPlayerHasSendInviteRequest();
 					}
-					else
-					{
-						facebookChecked = true;
-					}
+					facebookChecked = true;
 					LoadPlayerDataChecks();
 				}));
 			}

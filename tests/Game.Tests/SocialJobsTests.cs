@@ -566,7 +566,18 @@ public class TribeMembersJobTests : SocialTest
 		OtherPlayer guest = new OtherPlayer(world, name);
 		guest.Post("/player/" + guest.Id, new JsonObject { ["lighthouse_level"] = 2 });
 		string tribeId = NewTribe(guest, world.PlayerId, "Invite Crew " + Guid.NewGuid().ToString("N").Substring(0, 6), false);
+		// The tribe asks for more notoriety than the player has: the invite says so and is not sent.
+		guest.Post("/tribes/" + tribeId, new JsonObject { ["action"] = "updateinfo", ["playerid"] = world.PlayerId, ["apply_notority_req"] = 100 });
 		PlayerProfile profile = OpenProfile(name, guest.Id);
+		Until(() => profile.playerInviteButton.activeInHierarchy, "the leader may invite the player");
+		world.Tap(profile.playerInviteButton);
+		Until(() => SocialUi.Dialog<OkDialog>() != null, "the invite is answered");
+		Assert.Equal("INVITE_NOT_ENOUGH_NOTORIETY_TITLE", SocialUi.Dialog<OkDialog>().titleTextLabel.text);
+		Confirm();
+		Assert.Empty(SharedDoc("tribes")[tribeId]["invitations"].AsArray());
+		guest.Post("/player/" + guest.Id, new JsonObject { ["notoriety"] = 150 });
+		world.Tap(profile.playerBackButton);
+		profile = OpenProfile(name, guest.Id);
 		Until(() => profile.playerInviteButton.activeInHierarchy, "the leader may invite the player");
 		world.Tap(profile.playerInviteButton);
 		Until(() => SharedDoc("tribes")[tribeId]["invitations"].AsArray().Any(i => (string)i == guest.Id), "the player is invited");
