@@ -371,6 +371,33 @@ public class TribeJobTests : SocialTest
 		world.AssertNoExceptions();
 	}
 
+	[Fact]
+	public void TheLeadersRefusedTribeEditLeavesTheEditorOpenForAnotherTry()
+	{
+		OtherPlayer mate = new OtherPlayer(world, "Mate");
+		string tribeId = NewTribe(mate, world.PlayerId, "Edit Crew " + Guid.NewGuid().ToString("N").Substring(0, 6), true);
+		TribeAction(mate, tribeId, "updateinfo", world.PlayerId, ("description", "Old salts"));
+		GangProfile gang = OpenHub().GetComponentInChildren<GangProfile>();
+		Until(() => gang._modifyButton.activeInHierarchy, "the leader may edit his tribe");
+		world.Tap(gang._modifyButton);
+		CreateGang create = SocialHubMenu.Instance._createGang;
+		Until(() => create.descBoxText.text == "Old salts", "the editor shows the tribe");
+		// A banned word is refused at once.
+		create.descBoxText.text = "Salty shit";
+		world.Tap(create.applyButton);
+		Assert.Equal("ERROR_GANG_DESCRIPTION_CONTAINS_BAD_WORDS", SocialUi.Message());
+		Assert.True(create.gameObject.activeInHierarchy);
+		// The tribe is gone meanwhile (its only member left on another device): the server refuses.
+		TribeAction(mate, tribeId, "leave", world.PlayerId);
+		create.descBoxText.text = "Salty dogs";
+		world.Tap(create.applyButton);
+		Until(() => SocialUi.Message() == "ERROR_FAIL", "the refusal is shown");
+		Assert.True(create.gameObject.activeInHierarchy);
+		world.AssertNoExceptions();
+		// The game still holds the tribe that is gone; the next test starts without it.
+		GameManager.Instance.setTribeId(string.Empty);
+	}
+
 	/// <summary>The hub's tribe search for name, its options left as they are.</summary>
 	SearchPanel SearchTribes(string name)
 	{
@@ -539,7 +566,18 @@ public class TribeMembersJobTests : SocialTest
 		OtherPlayer guest = new OtherPlayer(world, name);
 		guest.Post("/player/" + guest.Id, new JsonObject { ["lighthouse_level"] = 2 });
 		string tribeId = NewTribe(guest, world.PlayerId, "Invite Crew " + Guid.NewGuid().ToString("N").Substring(0, 6), false);
+		// The tribe asks for more notoriety than the player has: the invite says so and is not sent.
+		guest.Post("/tribes/" + tribeId, new JsonObject { ["action"] = "updateinfo", ["playerid"] = world.PlayerId, ["apply_notority_req"] = 100 });
 		PlayerProfile profile = OpenProfile(name, guest.Id);
+		Until(() => profile.playerInviteButton.activeInHierarchy, "the leader may invite the player");
+		world.Tap(profile.playerInviteButton);
+		Until(() => SocialUi.Dialog<OkDialog>() != null, "the invite is answered");
+		Assert.Equal("INVITE_NOT_ENOUGH_NOTORIETY_TITLE", SocialUi.Dialog<OkDialog>().titleTextLabel.text);
+		Confirm();
+		Assert.Empty(SharedDoc("tribes")[tribeId]["invitations"].AsArray());
+		guest.Post("/player/" + guest.Id, new JsonObject { ["notoriety"] = 150 });
+		world.Tap(profile.playerBackButton);
+		profile = OpenProfile(name, guest.Id);
 		Until(() => profile.playerInviteButton.activeInHierarchy, "the leader may invite the player");
 		world.Tap(profile.playerInviteButton);
 		Until(() => SharedDoc("tribes")[tribeId]["invitations"].AsArray().Any(i => (string)i == guest.Id), "the player is invited");
