@@ -34,8 +34,8 @@ public class NetworkManager : MonoBehaviour
     internal static string m_ClientVersion = string.Empty;     // Actual client version (which is used for ping)
     internal static string m_UpdateURL = string.Empty;         // URL to the store (can be pointing to opened web too)
     internal static bool m_ActualVersion = false;              // Set once the server parameters have been applied
-    private static Regex banned_emoji = new Regex(@"[\u1F60-\u1F68]|[\u1F20-\u1F23]|[\u1F30-\u1F5F]|[\u2700-\u27Bf]|[\u1F68-\u1F6F]|[\u1F1E-\u1F1F]|[\u1F30-\u1F70]{\u2600-\u26ff]");                           
-                                                                // RegEx looking for Unicode emojis
+    private static Regex banned_emoji = new Regex(@"\uD83D[\uDE00-\uDE8F]|\uD83C[\uDE00-\uDE3F]|\uD83C[\uDF00-\uDFFF]|\uD83D[\uDC00-\uDDFF]|[\u2700-\u27Bf]|\uD83D[\uDE80-\uDEFF]|\uD83C[\uDDE0-\uDDFF]|\uD83D[\uDC00-\uDF0F]|[\u2600-\u26ff]");                           
+                                                                // RegEx looking for Unicode emojis (past U+FFFF as their UTF-16 surrogate pairs)
     internal static List<KeyValuePair<string, string>> Servers;
                                                                 // list with all web services accessible now
     internal static string ServerURL = string.Empty;           // Server URL of what service we will work

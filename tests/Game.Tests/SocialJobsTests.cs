@@ -914,6 +914,9 @@ public class PlayerNameJobTests : SocialTest
 			Assert.False(naming._inTutorial.activeSelf);
 			Assert.Equal("20", naming._outOfTutorialOkLabel.text);
 
+			// An emoji typed into the name is dropped as it is typed; Greek letters stay.
+			naming.InputScript.value = "Ὀδυσσεύς\U0001F600";
+			Assert.Equal("Ὀδυσσεύς", naming.InputScript.value);
 			naming.InputScript.value = taken;
 			world.Tap(ok);
 			Until(() => naming._alreadyInUse.activeSelf, "the name is said to be in use");
