@@ -546,6 +546,7 @@ public class CreateGang : BaseTribePanel
 				if (resultJson.HasField("error"))
 				{
 					string error = resultJson["error"].str;
+					GUIManager.Instance.ShowImportantMessage(Language.Get("ERROR_FAIL", "Errors").Replace("{X}", error));
 					return;
 				}
 

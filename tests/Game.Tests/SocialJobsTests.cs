@@ -341,6 +341,15 @@ public class TribeJobTests : SocialTest
 		CreateGang create = SocialHubMenu.Instance._createGang;
 		Assert.True(create.gameObject.activeInHierarchy);
 		Assert.False(gang.gameObject.activeSelf);
+		// A name another tribe holds is refused, and the form stays for another name.
+		string taken = "Taken Crew " + Guid.NewGuid().ToString("N").Substring(0, 4);
+		OtherPlayer founder = new OtherPlayer(world, "Founder");
+		NewTribe(founder, founder.Id, taken, false);
+		create.nameBoxInput.value = taken;
+		world.Tap(create.createTribeButton);
+		Until(() => SocialUi.Message() == "ERROR_FAIL", "the refusal is shown");
+		Assert.True(create.gameObject.activeInHierarchy);
+		Assert.Equal(string.Empty, GameManager.Instance.getTribeId());
 		create.nameBoxInput.value = "Sea Dogs";
 		Assert.Equal("Sea Dogs", create.bannerNameText.text);
 		// The emblem's symbol is chosen from the editor's choices.
