@@ -1110,6 +1110,7 @@ public class NetworkManager : MonoBehaviour
                                 if (NetworkWorking ()) {
                                     DisconnectedFromNetwork ();
                                 }
+                                m_WorkInProgress = false;
                                 yield break;
                             }
                             continue;
