@@ -1695,7 +1695,7 @@ public class NetworkManager : MonoBehaviour
             return s;
         }
         try {
-            string t = Convert.ToBase64String (LzfCodec.Compress (System.Text.Encoding.ASCII.GetBytes (s)));
+            string t = Convert.ToBase64String (LzfCodec.Compress (System.Text.Encoding.UTF8.GetBytes (s)));
             s = t;
         } catch (System.Exception) {
         }
@@ -1714,7 +1714,7 @@ public class NetworkManager : MonoBehaviour
             byte[] data2 = Convert.FromBase64String (s);
             byte[] data1 = null;            
             data1 = LzfCodec.Decompress (data2);
-            string res = System.Text.Encoding.ASCII.GetString (data1);
+            string res = System.Text.Encoding.UTF8.GetString (data1);
             s = res;
         } catch (System.Exception) {
         }
