@@ -28,13 +28,13 @@ public class MyBezier
 		// Splits t (0..1) across all points as a closed loop. With 4 points and t = 0.6: 2.4, so
 		// segment 2 with local e = 0.4.
 		int tix = (int)(t * points.Length);
+		float e = t * points.Length - tix;
 		
-		
-		// At t = 1 the index would equal the count, so it wraps to segment 0, closing the loop.
+		// At t = 1 the index would equal the count, so it wraps to the start of segment 0,
+		// closing the loop.
 		if (tix == points.Length)
 			tix = 0;
 		
-		float e = t * points.Length - tix;
 		// Four neighbours, wrapped past the end. Segment 2 of 4 uses points 2, 3, 0, 1 and draws
 		// between points 3 and 0.
 		Vector3 q0a = points[normalizePoints(tix , points.Length)];
