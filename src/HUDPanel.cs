@@ -1496,9 +1496,8 @@ public class HUDPanel : MonoBehaviour
 
                             UpdatePrebattlePanels();
 
-                            // Player and gang info is requested only when this check passes: the
-                            // owner is not in my tribe by IsPlayerInMyTribe, while
-                            // isMemberOfTheSameTribe returns true.
+                            // Player and gang info is requested for an owner with a valid id who
+                            // is not in my tribe.
                             if (!(GameManager.Instance.IsPlayerInMyTribe(GameManager.Instance.CurrentLevel.PlayerId)) &&
                                 NetworkManager.IsAValidPlayerId(GameManager.Instance.CurrentLevel.PlayerId))
                             {
